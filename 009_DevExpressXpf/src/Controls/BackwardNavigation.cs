@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace DevExpress.Xpf.Controls {
+    public enum BackwardNavigation {
+        Default,
+        PageOrder,
+    }
+}

@@ -1,0 +1,7 @@
+namespace DevExpress.Xpf.Controls {
+    public enum BreadcrumbEditMode {
+        Items,
+        Path,
+        Both        
+    }
+}

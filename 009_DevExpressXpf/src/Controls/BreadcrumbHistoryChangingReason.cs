@@ -1,0 +1,5 @@
+namespace DevExpress.Xpf.Controls {
+    public enum BreadcrumbHistoryChangingReason {
+        SelectNode, SelectItem, SelectItems, SelectPath, Clear,
+    }
+}

@@ -1,0 +1,8 @@
+using System.ComponentModel;
+
+namespace DevExpress.Xpf.Controls {
+    [EditorBrowsable(EditorBrowsableState.Never), Browsable(false)]
+    public enum ChaptersDisplayType {
+        Text, Position
+    }
+}

@@ -1,0 +1,5 @@
+namespace DevExpress.Xpf.Controls {
+    public interface IBreadcrumbItem {
+        BreadcrumbNode BreadcrumbNode { get; }
+    }
+}

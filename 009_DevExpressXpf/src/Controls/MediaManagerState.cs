@@ -1,0 +1,11 @@
+using System.ComponentModel;
+
+namespace DevExpress.Xpf.Controls {
+    [EditorBrowsable(EditorBrowsableState.Never), Browsable(false)]
+    public enum MediaManagerState {
+        Closed,
+        Paused,
+        Playing,
+        Stopped,
+    }
+}

@@ -1,0 +1,5 @@
+using System.ComponentModel;
+
+namespace DevExpress.Xpf.Controls {
+    public delegate void NextEventHandler(object sender, CancelEventArgs e);
+}

@@ -1,0 +1,3 @@
+namespace DevExpress.Xpf.Controls {
+    public delegate void PageIndexChangingEventHandler(object sender, PageIndexChangingEventArgs e);
+}

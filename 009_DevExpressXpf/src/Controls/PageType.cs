@@ -1,0 +1,6 @@
+namespace DevExpress.Xpf.Controls {
+    public enum PageType {
+        Even,
+        Odd
+    }
+}

@@ -1,0 +1,6 @@
+using System.ComponentModel;
+
+namespace DevExpress.Xpf.Controls {
+    [EditorBrowsable(EditorBrowsableState.Never), Browsable(false)]
+    public delegate void SelectedItemChangedEventHandler(object sender, SelectedItemChangedEventArgs e);
+}

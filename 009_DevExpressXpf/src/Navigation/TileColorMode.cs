@@ -1,0 +1,10 @@
+namespace DevExpress.Xpf.Navigation {
+	public enum TileColorMode {
+		/// <summary>
+		/// Standard is zero, so Auto and Inverted require an explicit setting.
+		/// </summary>
+		Standard,
+		Auto,
+		Inverted
+	}
+}

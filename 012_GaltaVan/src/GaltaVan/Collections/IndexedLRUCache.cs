@@ -1,0 +1,38 @@
+namespace GaltaVan.Collections {
+	/// <summary>
+	/// Cache of limited capacity that discards the least recently used entries.
+	/// </summary>
+	public class IndexedLRUCache {
+		// Map holding the cached entries
+		private readonly LRUMap map;
+
+		/// <summary>
+		/// Both indexer paths share this lock.
+		/// </summary>
+		private object lockObject = new object();
+
+		public IndexedLRUCache(int capacity) {
+			this.map = new LRUMap(capacity);
+		}
+
+		public object this[object key] {
+			get {
+				lock (lockObject) {
+					return map[key];
+				}
+			}
+			set {
+				lock (lockObject) {
+					map[key] = value;
+				}
+			}
+		}
+
+		/// <summary>
+		/// The removal does not take lockObject, unlike the indexer.
+		/// </summary>
+		public void Untrack(object key) {
+			map.Remove(key);
+		}
+	}
+}

@@ -1,0 +1,122 @@
+using System;
+using App.Core;
+
+namespace GaltaVan.Util
+{
+    /// <summary>
+    /// Event data carrying a single AbsTime, fixed at construction.
+    /// </summary>
+    [Serializable()]
+    public class AbsTimeEventArgs : EventArgs
+    {
+		#region Data Fields
+
+		AbsTime time;
+
+		#endregion
+
+		#region Constructor
+
+		/// <summary>
+		/// Creates a new AbsTimeEventArgs
+		/// </summary>
+		/// <param name="absTime">The time</param>
+		public AbsTimeEventArgs(AbsTime absTime)
+		{
+			this.time = absTime;
+		}
+
+		#endregion
+		#region Public Properties
+
+		/// <summary>
+		/// Event Time.
+		/// </summary>
+		public AbsTime Time
+		{
+			get { return this.time; }
+		}
+
+		#endregion
+    }
+
+	/// <summary>
+	/// Thread-safe DelegateCollection for AbsTimeEventHandler.
+	/// </summary>
+	[Serializable()]
+	public sealed class AbsTimeEventHandlerCollection : DelegateCollection
+	{
+		internal AbsTimeEventHandlerCollection(DelegateCombiner combiner)
+			: base(combiner)
+		{ }
+
+		/// <summary>
+		/// Adds a delegate to the collection.
+		/// </summary>
+		/// <param name="d">Delegate to add.</param>
+		public void AddHandler(AbsTimeEventHandler d)
+		{
+			this.AddHandler(d, true);
+		}
+
+		public void AddHandlerChecked(AbsTimeEventHandler d)
+		{
+			this.RemoveHandler((Delegate)d, true);
+		}
+
+		/// <summary>
+		/// Remove all delegates of the specified type from the collection.
+		/// </summary>
+		/// <param name="d">Delegate object specifying delegates to remove.</param>
+		public void RemoveHandler(AbsTimeEventHandler d)
+		{
+			base.RemoveAll((Delegate)d);
+		}
+
+		/// <inheritdoc />
+		protected sealed override Wrapper CreateWrapper()
+		{
+			return new AbsTimeEventWrapper();
+		}
+
+		/// <summary>
+		/// Typed wrapper implementation.
+		/// </summary>
+		sealed class AbsTimeEventWrapper : Wrapper
+		{
+			/// <summary>
+			/// Creates a new wrapper.
+			/// </summary>
+			internal AbsTimeEventWrapper()
+			{
+				_encapDelegate = new AbsTimeEventHandler(Dispatch);
+			}
+
+			/// <summary>
+			/// Fully typed method invocation.
+			/// </summary>
+			public void Dispatch(object sender, AbsTimeEventArgs e)
+			{
+				// When the target needs marshalling, the encapsulating delegate is re-posted so
+				// Dispatch runs again on the target's thread, where it takes the else branch.
+				if ((_target != null) && _target.InvokeRequired)
+				{
+					// BeginInvoke returns without waiting for the handler, while Invoke blocks the
+					// raising thread until the handler finishes.
+					if (_allowAsync)
+						_target.BeginInvoke(_encapDelegate, new object[] { sender, e });
+					else
+						_target.Invoke(_encapDelegate, new object[] { sender, e });
+				}
+				else
+				{
+					// A null cached delegate means no handler is attached, so the event is
+					// dropped.
+					AbsTimeEventHandler d = (AbsTimeEventHandler)_cached;
+					if (d != null)
+						d(sender, e);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,1 @@
+namespace GaltaVan.Util.StdMath.Evaluator.Parser {}

@@ -1,0 +1,5 @@
+namespace k{
+	internal sealed class IIQ{
+		internal static char[] a;
+	}
+}

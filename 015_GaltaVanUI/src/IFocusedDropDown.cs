@@ -1,0 +1,10 @@
+namespace GaltaVan.UI
+{
+	/// <summary>
+	/// Given the tracker to report focus changes to.
+	/// </summary>
+	public interface IFocusedDropDown
+	{
+		void SetFocusTracker(IFocusTracker focusTracker);
+	}
+}

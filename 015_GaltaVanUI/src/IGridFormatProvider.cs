@@ -1,0 +1,16 @@
+namespace GaltaVan.UI
+{
+	/// <summary>
+	/// Cells are addressed as x for column and y for row; listeners hear about format changes.
+	/// </summary>
+	public interface IGridFormatProvider
+	{
+		void setDefaultFormatProvider(IDefaultGridPropertiesProvider provider);
+		ICellFormat cellFormatAt(int x, int y);
+		ICellFormat cellEditFormatAt(int x, int y);
+		float columnWidthAt(int x);
+		float rowHeightAt(int y);
+		void AddFormatListener(f.vc listener);
+		void RemoveFormatListener(f.vc listener);
+	}
+}

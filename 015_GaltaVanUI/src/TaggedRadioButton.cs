@@ -1,0 +1,33 @@
+using System;
+using System.Windows.Forms;
+
+namespace GaltaVan.UI
+{
+	/// <summary>
+	/// Radio button that checks itself only on click and ignores clicks while Readonly is set.
+	/// </summary>
+	public class TaggedRadioButton : RadioButton
+	{
+		private bool isReadonly;
+		public TaggedRadioButton()
+		{
+			// Turned off so that the click handler alone decides whether the check changes.
+			this.AutoCheck = false;
+		}
+		public bool Readonly
+		{
+			get { return isReadonly; }
+			set { isReadonly = value; }
+		}
+
+		protected override void OnClick(EventArgs e)
+		{
+			if (isReadonly)
+			{
+				return;
+			}
+			this.Checked = true;
+			base.OnClick(e);
+		}
+	}
+}

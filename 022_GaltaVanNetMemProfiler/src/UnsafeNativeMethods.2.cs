@@ -1,0 +1,147 @@
+#region Using Directives
+
+using System;
+using System.Runtime.InteropServices;
+using System.Security;
+
+using GaltaVan.NetMemProfiler;
+
+#endregion
+
+namespace GaltaVan.NetMemProfiler
+{
+    [SuppressUnmanagedCodeSecurity()]
+    internal static partial class UnsafeNativeMethods
+    {
+        /// <summary>
+        /// Windows resolves DLL names without regard to case, so "ProfilerCallback" and
+        /// "ProfilerCallBack" load the same native library. The returned handle is passed to every
+        /// Add...Entry call and to AssertDefinition.
+        /// </summary>
+        [DllImport("ProfilerCallback")]
+        internal static extern IntPtr BeginAssertionsDefinition();
+
+        /// <summary>
+        /// The boolean results here are marshalled as one byte (U1). Results without MarshalAs,
+        /// such as those of GetAllocationsData and GetLiveInstancesData, use the four-byte BOOL
+        /// default.
+        /// </summary>
+        [DllImport("ProfilerCallBack")]
+        [return: MarshalAs(UnmanagedType.U1)]
+        internal static extern bool IsProfilerActive();
+
+        [DllImport("ProfilerCallBack")]
+        internal static extern int GetProfilerApiVersion();
+
+        [DllImport("ProfilerCallBack")]
+        [return: MarshalAs(UnmanagedType.U1)]
+        internal static extern bool AreAssertionsActive();
+
+        /// <summary>
+        /// Returns a snapshot id. That id can later go to ReleaseSnapShot, or serve as a snapshot
+        /// or comparison id in AssertDefinition and the data queries.
+        /// </summary>
+        [DllImport("ProfilerCallBack")]
+        internal static extern int CollectFastSnapShot2([MarshalAs(UnmanagedType.U1)] bool includeInstances);
+
+        [DllImport("ProfilerCallBack")]
+        internal static extern void ReleaseSnapShot(int snapShotId);
+
+        /// <summary>
+        /// Each checkpoint id obtained here is paired with ReleaseAllocationsCheckPoint.
+        /// </summary>
+        [DllImport("ProfilerCallBack")]
+        internal static extern int GetAllocationsCheckPoint();
+
+        [DllImport("ProfilerCallBack")]
+        internal static extern void ReleaseAllocationsCheckPoint(int checkPointId);
+
+        [DllImport("ProfilerCallBack")]
+        internal static extern int GetGcCount();
+
+        /// <summary>
+        /// CharSet.Unicode passes the string as UTF-16. The methods below that have no CharSet mark
+        /// each string parameter LPWStr themselves, which has the same effect.
+        /// </summary>
+        [DllImport("ProfilerCallBack", CharSet = CharSet.Unicode)]
+        internal static extern void AddRealTimeCommentCore(String comment);
+
+        [DllImport("ProfilerCallBack", CharSet = CharSet.Unicode)]
+        internal static extern void AddRealTimeCategoryAndCommentCore(String category, String comment);
+
+        [DllImport("ProfilerCallBack", CharSet = CharSet.Unicode)]
+        internal static extern int CollectFullSnapShot(String snapShotName);
+
+        /// <summary>
+        /// The returned entry index identifies this entry in the matching Add...EntryType and
+        /// Add...EntryUserType calls that follow. Those calls must use the same definition handle.
+        /// </summary>
+        [DllImport("ProfilerCallback")]
+        internal static extern UInt32 AddNoInstancesAssertionEntry(IntPtr iAssertionsDefinition, [MarshalAs(UnmanagedType.Bool)] Boolean includeAll, [MarshalAs(UnmanagedType.LPWStr)] String assertionText, [MarshalAs(UnmanagedType.LPWStr)] String typesText, AssertionsDefinition.AssertionType assertionType);
+
+        [DllImport("ProfilerCallback")]
+        internal static extern void AddNoInstancesAssertionEntryType(IntPtr iAssertionsDefinition, UInt32 entryIndex, TypeSet.TypeOperation operation, IntPtr typeId, [MarshalAs(UnmanagedType.Bool)] Boolean includeSubClasses);
+
+        [DllImport("ProfilerCallback")]
+        internal static extern void AddNoInstancesAssertionEntryUserType(IntPtr iAssertionsDefinition, UInt32 entryIndex, TypeSet.TypeOperation operation, [MarshalAs(UnmanagedType.LPWStr)] String type, [MarshalAs(UnmanagedType.Bool)] Boolean isUserType, [MarshalAs(UnmanagedType.Bool)] Boolean includeSubClasses);
+
+        [DllImport("ProfilerCallback")]
+        internal static extern UInt32 AddAllowAssertionEntry(IntPtr iAssertionsDefinition, [MarshalAs(UnmanagedType.Bool)] Boolean includeAll, AssertionsDefinition.AssertionType assertionType);
+
+        [DllImport("ProfilerCallback")]
+        internal static extern void AddAllowAssertionEntryType(IntPtr iAssertionsDefinition, UInt32 entryIndex, TypeSet.TypeOperation operation, IntPtr typeId, [MarshalAs(UnmanagedType.Bool)] Boolean includeSubClasses);
+
+        [DllImport("ProfilerCallback")]
+        internal static extern void AddAllowAssertionEntryUserType(IntPtr iAssertionsDefinition, UInt32 entryIndex, TypeSet.TypeOperation operation, [MarshalAs(UnmanagedType.LPWStr)] String type, [MarshalAs(UnmanagedType.Bool)] Boolean isUserType, [MarshalAs(UnmanagedType.Bool)] Boolean includeSubClasses);
+
+        /// <summary>
+        /// Here includeAll is marshalled as one byte (U1). The sibling Add...Entry methods pass it
+        /// as a four-byte Bool, so each form must match its own native signature.
+        /// </summary>
+        [DllImport("ProfilerCallback")]
+        internal static extern UInt32 AddMaxAssertionEntry(IntPtr iAssertionsDefinition, [MarshalAs(UnmanagedType.U1)] Boolean includeAll, [MarshalAs(UnmanagedType.LPWStr)] String assertionText, [MarshalAs(UnmanagedType.LPWStr)] String typesText, AssertionsDefinition.AssertionType assertionType, IntPtr maxValue);
+
+        [DllImport("ProfilerCallback")]
+        internal static extern void AddMaxAssertionEntryType(IntPtr iAssertionsDefinition, UInt32 entryIndex, TypeSet.TypeOperation operation, IntPtr typeId, [MarshalAs(UnmanagedType.Bool)] Boolean includeSubClasses);
+
+        [DllImport("ProfilerCallback")]
+        internal static extern void AddMaxAssertionEntryUserType(IntPtr iAssertionsDefinition, UInt32 entryIndex, TypeSet.TypeOperation operation, [MarshalAs(UnmanagedType.LPWStr)] String type, [MarshalAs(UnmanagedType.Bool)] Boolean isUserType, [MarshalAs(UnmanagedType.Bool)] Boolean includeSubClasses);
+
+        /// <summary>
+        /// This takes a type set id from CreateAssertionTypeSet, instead of an entry index filled
+        /// by separate per-type calls.
+        /// </summary>
+        [DllImport("ProfilerCallBack")]
+        internal static extern void AddMaxAllocationsEntry(IntPtr iAssertionsDefinition, IntPtr typeSetId, [MarshalAs(UnmanagedType.LPWStr)] String assertionText, [MarshalAs(UnmanagedType.LPWStr)] String typesText, AssertionsDefinition.AssertionType assertionType, IntPtr maxValue);
+
+        [DllImport("ProfilerCallback")]
+        [return: MarshalAs(UnmanagedType.U1)]
+        internal static extern bool AssertDefinition(IntPtr iAssertionsDefinition, Int32 snapShotId, [MarshalAs(UnmanagedType.U1)] Boolean thisThreadOnly, Int32 cmpSnapshotId, Int32 callStackId);
+
+        /// <summary>
+        /// The includeAll flag has no MarshalAs, so it goes as the default four-byte BOOL. The
+        /// returned id is paired with ReleaseAssertionTypeSet.
+        /// </summary>
+        [DllImport("ProfilerCallBack")]
+        internal static extern IntPtr CreateAssertionTypeSet(bool includeAll);
+
+        [DllImport("ProfilerCallBack")]
+        internal static extern void AddAssertionTypeSetEntry(IntPtr typeSetId, TypeSet.TypeOperation operation, IntPtr typeId, [MarshalAs(UnmanagedType.Bool)] Boolean m_includeSubClasses);
+
+        [DllImport("ProfilerCallBack")]
+        internal static extern void AddAssertionTypeSetEntryUserType(IntPtr typeSetId, TypeSet.TypeOperation operation, [MarshalAs(UnmanagedType.LPWStr)] String typeName, [MarshalAs(UnmanagedType.Bool)] Boolean isUserType, [MarshalAs(UnmanagedType.Bool)] Boolean m_includeSubClasses);
+
+        [DllImport("ProfilerCallBack")]
+        internal static extern void ReleaseAssertionTypeSet(IntPtr typeSetId);
+
+        /// <summary>
+        /// The figures come back through the out struct, whose managed layout must match the native
+        /// one field for field.
+        /// </summary>
+        [DllImport("ProfilerCallBack")]
+        internal static extern bool GetAllocationsData(IntPtr typeSetId, Int32 snapShotId, Int32 comparisonSnapshotId, out AllocationsData allocationsInfo);
+
+        [DllImport("ProfilerCallBack")]
+        internal static extern bool GetLiveInstancesData(IntPtr typeSetId, Int32 snapShotId, Int32 comparisonSnapshotId, out LiveInstancesData liveInstancesData);
+    }
+}

@@ -1,0 +1,14 @@
+using System.Windows;
+
+namespace GaltaVan.NetMemProfiler
+{
+	public partial class WpfApplication : Application
+	{
+		public WpfApplication()
+		{
+			// Loads WpfApplication.xaml; markup declared there takes effect only through this
+			// call.
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using System.Windows.Forms;
+
+using DevExpress.XtraLayout;
+
+namespace GaltaVan.NetMemProfiler.Controls
+{
+    using Design;
+    using Visualization;
+    using GaltaVan.NetMemProfiler.Presenters;
+}

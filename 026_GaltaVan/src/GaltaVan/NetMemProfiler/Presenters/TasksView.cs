@@ -1,0 +1,7 @@
+using GaltaVan.Profiler;
+using GaltaVan.NetMemProfiler.ViewModels;
+using GaltaVan.NetMemProfiler.Guides;
+
+namespace GaltaVan.NetMemProfiler.Presenters
+{
+}

@@ -1,0 +1,20 @@
+using GaltaVan.Collections;
+using GaltaVan.NetMemProfiler.RealTime.ViewModels;
+using GaltaVan.NetMemProfiler.Sessions;
+using GaltaVan.Profiler.RealTime;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace GaltaVan.NetMemProfiler.RealTime.Views
+{
+    public partial class RealTimeView : UserControl
+    {
+        /// <summary>
+        /// Markup-only control; all behaviour comes from the bound view model.
+        /// </summary>
+        public RealTimeView()
+        { 
+            InitializeComponent();
+        }
+    }
+}

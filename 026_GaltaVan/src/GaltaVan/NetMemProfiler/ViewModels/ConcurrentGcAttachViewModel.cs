@@ -1,0 +1,51 @@
+using GaltaVan.Collections;
+using GaltaVan.ComponentModel;
+using GaltaVan.NetMemProfiler;
+using GaltaVan.Profiler;
+using GaltaVan.Profiler.Concurrent;
+using GaltaVan.Profiler.FileCollection;
+using GaltaVan.Profiler.Memory;
+using GaltaVan.Profiler.Tasks;
+using System;
+using System.Collections.Concurrent;
+using System.Security;
+
+namespace GaltaVan.NetMemProfiler.ViewModels
+{
+    /// <summary>
+    /// The support behind the .NET concurrent GC attach dialog.
+    /// </summary>
+    public class ConcurrentGcAttachViewModel : ObservableBase
+    {
+        /// <summary>
+        /// Creates a new dialog view model. 
+        /// </summary>
+        protected ConcurrentGcAttachViewModel()
+        {
+        }
+
+        /// <summary>
+        /// Factory method for creating the dialog view model. 
+        /// </summary>
+        public static Func<ConcurrentGcAttachViewModel> Create =
+            DevExpress.Mvvm.POCO.ViewModelSource.Factory(() => new ConcurrentGcAttachViewModel());
+
+        public string ProcessName{ get; internal set; }
+
+        public int ProcessId { get; internal set; }
+
+        public virtual bool? DialogResult { get; protected set; }
+
+        /// <summary>
+        /// Does nothing when no help provider is set, so the command is harmless in hosts without
+        /// help.
+        /// </summary>
+        public void ShowHelp()
+        {
+            if (ProfilerApplication.Current.HelpProvider != null)
+            {
+                ProfilerApplication.Current.HelpProvider.ShowHelpTopic("GaltaVan.NetMemProfiler.ApiAttach");
+            }
+        }
+    }
+}

@@ -1,0 +1,21 @@
+namespace GaltaVan.NetMemProfiler.ViewModels
+{
+    public enum MethodsViewItemType
+    {
+        Module,
+        Assembly,
+        Namespace,
+        System,
+        Type,
+        Function,
+        CalledFunction,
+        CalledFunctions,
+        CallerFunction,
+        CallerFunctions,
+        /// <summary>
+        /// 32768 is 1 &lt;&lt; 15, which keeps Pending far from the ordinary kinds numbered 0 to 9
+        /// so it can't clash with them.
+        /// </summary>
+        Pending = 32768
+    }
+}

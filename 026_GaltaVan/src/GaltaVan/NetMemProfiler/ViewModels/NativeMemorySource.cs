@@ -1,0 +1,19 @@
+using PropertyGridSettings.Metadata;
+using GaltaVan.NetMemProfiler.UI.Properties;
+
+namespace GaltaVan.NetMemProfiler.ViewModels
+{
+    /// <summary>
+    /// Where native memory data comes from: one snapshot, a comparison of snapshots, or the
+    /// selected process.
+    /// </summary>
+    public enum NativeMemorySource
+    {
+        [MetadataType("NativeMemorySourceSnapshot", typeof(Resources))]
+        Snapshot,
+        [MetadataType("NativeMemorySourceSnapshotComparison", typeof(Resources))]
+        SnapshotComparison,
+        [MetadataType("NativeMemorySourceSelectedProcess", typeof(Resources))]
+        SelectedProcess
+    }
+}

@@ -1,0 +1,20 @@
+using System.Runtime.CompilerServices;
+using PropertyGridSettings.Metadata;
+using GaltaVan.NetMemProfiler.UI.Properties;
+
+namespace GaltaVan.NetMemProfiler.ViewModels
+{
+    /// <summary>
+    /// Which assertions are shown. Only All also carries an icon in its MetadataType.
+    /// </summary>
+    public enum ShowAssertions
+    {
+        [EditorLabel("ShowAssertionsItemAll", typeof(Resources))]
+        [MetadataType("ShowAssertionsItemAll", typeof(Resources), Icons.StampImage)]
+        All,
+
+        [EditorLabel("ShowAssertionsItemSelected", typeof(Resources))]
+        [MetadataType("ShowAssertionsItemSelected", typeof(Resources))]
+        Selected
+    }
+}

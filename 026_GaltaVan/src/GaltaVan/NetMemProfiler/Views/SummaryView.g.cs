@@ -1,0 +1,13 @@
+namespace GaltaVan.NetMemProfiler.Views {
+    
+    
+    /// <summary>
+    /// SummaryView
+    /// </summary>
+    public partial class SummaryView : System.Windows.Controls.UserControl {
+        
+        public SummaryView() {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using GaltaVan.Rendering.Services.Visualization;
+
+namespace GaltaVan.NetMemProfiler.Visualization
+{
+    using Controls;
+    using GaltaVan.Presenters;
+    using GaltaVan.Rendering;
+    using GaltaVan.UI;
+
+    /// <summary>
+    /// Graph view with an overview whose placement can be set.
+    /// </summary>
+    public interface IDualGraphView : IGraphView
+    {
+        GraphOverviewPlacement OverviewPlacement { get; set; }
+    }
+
+}

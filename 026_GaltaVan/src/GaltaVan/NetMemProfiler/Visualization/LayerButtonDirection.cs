@@ -1,0 +1,11 @@
+namespace GaltaVan.NetMemProfiler.Visualization
+{
+    /// <summary>
+    /// The direction of a layer button.
+    /// </summary>
+    public enum LayerButtonDirection
+    {
+        Left,
+        Right
+    }
+}

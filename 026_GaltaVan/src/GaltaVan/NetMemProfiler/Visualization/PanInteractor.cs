@@ -1,0 +1,7 @@
+using System.Windows;
+
+using GaltaVan.UI;
+
+namespace GaltaVan.NetMemProfiler.Visualization
+{
+}

@@ -1,0 +1,24 @@
+using GaltaVan.Profiler.Configuration;
+using GaltaVan.Profiler.Settings.ViewModels;
+using GaltaVan.Windows;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace GaltaVan.Profiler.Settings.Views
+{
+    /// <summary>
+    /// Interaction logic for AllowedProcessesPanel.xaml
+    /// </summary>
+    public partial class AllowedProcessesPanel : UserControl
+    {
+        /// <summary>
+        /// Loads the XAML markup, which creates the named elements; it must run before they are
+        /// used.
+        /// </summary>
+        public AllowedProcessesPanel()
+        {
+            InitializeComponent();
+        }
+
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+
+using GaltaVan.Profiler.RealTime;
+using GaltaVan.Profiler.RealTime.Memory;
+
+namespace ProfilerUi
+{
+	/// <summary>
+	/// Turns resource delta buffers into chart series; new counts use ResourceDeltaSeries and live
+	/// counts the windowed variant.
+	/// </summary>
+	internal sealed class ResourceDeltaBufferPresenter : DeltaBufferPresenterBase<RealTimeResourceDeltaBufferItem>
+	{
+        private bool includeZero;
+        
+        internal ResourceDeltaBufferPresenter(ResourceDeltaContext context, bool includeZero) : base(context) 
+        {
+            this.includeZero = includeZero;
+        }
+
+        /// <summary>
+        /// Changing this affects only views created afterwards, since the value is passed to each
+        /// series when it is built.
+        /// </summary>
+        internal bool IncludeZero
+        {
+            get { return this.includeZero; }
+            set { this.includeZero = value; }
+        }
+
+        protected override CompressedBuffer<RealTimeResourceDeltaBufferItem> GetDeltaBuffer(RealTimeDataEntry entry)
+        {
+            // The entry must be a RealTimeResourceEntry, otherwise the cast throws.
+            return ((RealTimeResourceEntry)entry).DeltaBuffer;
+        }
+
+        public override DataView CreateView(ViewContext context, PlotMetric metric)
+        {
+            DeltaBufferView<RealTimeResourceDeltaBufferItem> view = GetDataFieldContributor(context);
+
+            switch (metric)
+            {
+                case PlotMetric.GcTimeNewCount:
+                case PlotMetric.GcTimeNewBytes:
+                    return new ResourceDeltaSeries(metric, context, view, includeZero);
+
+                case PlotMetric.GcTimeLiveCount:
+                case PlotMetric.GcTimeLiveBytes:
+                    return new WindowedResourceDeltaSeries(metric, context, view, includeZero);
+
+                // Metrics other than the four GC-time count and byte metrics are rejected with
+                // ArgumentException.
+                default:
+                    throw new ArgumentException();
+            }
+        }
+    }
+}

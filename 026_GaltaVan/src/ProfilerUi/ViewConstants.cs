@@ -1,0 +1,9 @@
+namespace ProfilerUi
+{
+    /// <summary>
+    /// Sealed and empty; nothing here defines view constants.
+    /// </summary>
+    internal sealed class ViewConstants
+    {
+    }
+}

@@ -1,0 +1,319 @@
+using System;
+using System.Collections.Generic;
+using GaltaVan;
+using GaltaVan.Collections;
+using GaltaVan.Diagnostics;
+using GaltaVan.Profiler.Memory.Graph;
+using GaltaVan.Profiler.Memory.Visualization;
+using GaltaVan.UI;
+using yWorks.yFiles.Algorithms;
+using yWorks.yFiles.Algorithms.Geometry;
+using yWorks.yFiles.Layout;
+using Point = System.Drawing.Point;
+using yWorks.yFiles.Layout.Grouping;
+using yWorks.yFiles.Layout.Hierarchic;
+
+namespace GaltaVan.Profiler.Internal.Visualization {
+    /// <summary>
+    /// Holds one yFiles layout graph with a wrapper per node and group, so that layout results
+    /// written to the graph are seen directly through the wrappers.
+    /// </summary>
+    internal sealed class DwM : Dwf {
+        private readonly FreeEdgeLabelLayoutModel labelModel = new FreeEdgeLabelLayoutModel();
+        /// <summary>
+        /// Keyed by layout node so neighbour lookups and removals map back to the wrapper; group
+        /// nodes are kept apart in the groups dictionary.
+        /// </summary>
+        private readonly Dictionary<Node, DwZ> nodes = new Dictionary<Node, DwZ>();
+        private readonly Dictionary<Node, Dwt> groups = new Dictionary<Node, Dwt>();
+        private readonly DefaultLayoutGraph graph = new DefaultLayoutGraph();
+
+        internal DwM(object a)
+            : base(a) {
+        }
+
+        internal DefaultLayoutGraph k() {
+            return this.graph;
+        }
+
+        /// <summary>
+        /// Every neighbour must have been created through q, since a node with no entry in the
+        /// nodes dictionary throws here.
+        /// </summary>
+        public override IEnumerable<Dwu> UN( Dwu a) {
+            Dwu node = a;
+            foreach (Node neighbor in ((DwZ)node).NT().Neighbors) {
+                Dwu neighborNode = this.nodes[neighbor];
+                yield return neighborNode;
+            }
+        }
+
+        /// <summary>
+        /// Sets up grouping data on a copy of the layout graph; parent links are set through the
+        /// copied nodes because the copy holds its own node objects.
+        /// </summary>
+        internal INodeMap k(CopiedLayoutGraph a) {
+            a.AddDataProvider(GroupingKeys.GroupDpKey, new GroupNodeProvider(this));
+            a.AddDataProvider(GroupingKeys.NodeIdDpKey, new NodeIdProvider());
+            a.AddDataProvider(GroupingKeys.GroupNodeInsetsDpKey, new GroupNodeInsetsProvider());
+            INodeMap nM_Parent = a.CreateNodeMap();
+            a.AddDataProvider(GroupingKeys.ParentNodeIdDpKey, nM_Parent);
+            IEdgeMap edgeMap = a.CreateEdgeMap();
+            // The critical edge map is registered but left empty, so no edge is marked critical.
+            a.AddDataProvider(IncrementalHierarchicLayouter.CriticalEdgeDpKey, edgeMap);
+            foreach (Dwt groupNode in this.l) {
+                foreach (DwZ item in groupNode.L) {
+                    DwZ current2 = item;
+                    nM_Parent.Set(a.GetCopiedNode(current2.NT()), a.GetCopiedNode(groupNode.k()));
+                }
+            }
+            return nM_Parent;
+        }
+
+        /// <summary>
+        /// Same grouping setup as for a copied graph, but applied straight to the owned graph, so
+        /// its nodes need no mapping.
+        /// </summary>
+        internal INodeMap Fq( Graph a) {
+            this.graph.AddDataProvider(GroupingKeys.GroupDpKey, new GroupNodeProvider(this));
+            this.graph.AddDataProvider(GroupingKeys.NodeIdDpKey, new NodeIdProvider());
+            this.graph.AddDataProvider(GroupingKeys.GroupNodeInsetsDpKey, new GroupNodeInsetsProvider());
+            INodeMap nodeMap = this.graph.CreateNodeMap();
+            this.graph.AddDataProvider(GroupingKeys.ParentNodeIdDpKey, nodeMap);
+            foreach (Dwt groupNode in this.l) {
+                foreach (DwZ item in groupNode.L) {
+                    DwZ current = item;
+                    nodeMap.Set(current.NT(), groupNode.k());
+                }
+            }
+            return nodeMap;
+        }
+
+        /// <summary>
+        /// An empty rectangle removes the edge label; otherwise a single free label is placed at
+        /// the given box.
+        /// </summary>
+        internal void h(Edge a, RectangleD b) {
+            if (b.IsEmpty) {
+                this.graph.SetLabelLayout(a, ArrayUtilities<IEdgeLabelLayout>.Empty);
+            }
+            else {
+                INodeLayout nodeLayout = this.graph.GetNodeLayout(a.Source);
+                INodeLayout nodeLayout2 = this.graph.GetNodeLayout(a.Target);
+                IEdgeLayout edgeLayout = this.graph.GetEdgeLayout(a);
+                // The oriented rectangle is anchored at its lower left corner, so Y is moved down
+                // by the height while the box keeps the top left.
+                object obj = this.labelModel.CreateModelParameter(new YOrientedRectangle(b.X, b.Y + b.Height, b.Width, b.Height), edgeLayout, nodeLayout, nodeLayout2);
+                EdgeLabelLayoutImpl edgeLabelLayoutImpl = new EdgeLabelLayoutImpl {
+                    PreferredPlacement = LabelPlacements.RightOfEdge,
+                    EdgeLabelModel = this.labelModel,
+                    ModelParameter = obj,
+                    Box = new YRectangle(b.X, b.Y, b.Width, b.Height)
+                };
+                EdgeLabelLayoutImpl edgeLabelLayoutImpl2 = edgeLabelLayoutImpl;
+                this.graph.SetLabelLayout(a, new IEdgeLabelLayout[] {
+                    edgeLabelLayoutImpl2
+                });
+            }
+        }
+
+        /// <summary>
+        /// A zero width or height removes the label, so a later size change builds a fresh label at
+        /// the model's default position.
+        /// </summary>
+        internal void y(Edge a, SizeD b) {
+            if (b.Width == 0.0 || b.Height == 0.0 || b.IsEmpty) {
+                this.graph.SetLabelLayout(a, ArrayUtilities<IEdgeLabelLayout>.Empty);
+                return;
+            }
+            IEdgeLabelLayout[] edgeLabelLayout = this.graph.GetEdgeLabelLayout(a);
+            EdgeLabelLayoutImpl edgeLabelLayoutImpl;
+            // An edge with no label, or with more than one, is given one new default label instead
+            // of the existing ones.
+            if (edgeLabelLayout == null || (edgeLabelLayout.Length != 1)) {
+                EdgeLabelLayoutImpl edgeLabelLayoutImpl2 = new EdgeLabelLayoutImpl {
+                    PreferredPlacement = LabelPlacements.RightOfEdge,
+                    EdgeLabelModel = this.labelModel,
+                    ModelParameter = this.labelModel.DefaultParameter
+                };
+                edgeLabelLayoutImpl = edgeLabelLayoutImpl2;
+            }
+            else {
+                edgeLabelLayoutImpl = (EdgeLabelLayoutImpl)edgeLabelLayout[0];
+            }
+            YRectangle box = edgeLabelLayoutImpl.Box;
+            // A label without a box keeps its place at the origin, so only the size changes.
+            double num = box != (YRectangle)null ? box.X : 0.0;
+            double num2 = box != (YRectangle)null ? box.Y : 0.0;
+            edgeLabelLayoutImpl.Box = new YRectangle(num, num2, b.Width, b.Height);
+            this.graph.SetLabelLayout(a, new IEdgeLabelLayout[] {
+                edgeLabelLayoutImpl
+            });
+        }
+
+        /// <summary>
+        /// A label is made only when a size is given; its box starts at the origin until layout
+        /// places it.
+        /// </summary>
+        protected override DwY g(Dwu a, Dwu b, object c, SizeD e) {
+            Dwu dwu = a;
+            Dwu dwu2 = b;
+            Edge edge = this.graph.CreateEdge(((DwZ)dwu).NT(), ((DwZ)dwu2).NT());
+            if (e != SizeD.Empty) {
+                EdgeLabelLayoutImpl edgeLabelLayoutImpl = new EdgeLabelLayoutImpl {
+                    Box = new YRectangle(0.0, 0.0, e.Width, e.Height),
+                    PreferredPlacement = LabelPlacements.RightOfEdge,
+                    EdgeLabelModel = this.labelModel,
+                    ModelParameter = this.labelModel.DefaultParameter
+                };
+                this.graph.SetLabelLayout(edge, new IEdgeLabelLayout[] {
+                    edgeLabelLayoutImpl
+                });
+            }
+            else {
+                this.graph.SetLabelLayout(edge, ArrayUtilities<IEdgeLabelLayout>.Empty);
+            }
+            return new Dwe(this, edge, (DwZ)a, (DwZ)b, c);
+        }
+
+        /// <summary>
+        /// Group nodes start at one by one; their real bounds come from the layout or from Dwt.bo.
+        /// </summary>
+        protected override  DwB UX(object a) {
+            Node node = this.graph.CreateNode();
+            INodeLayout nodeLayout = this.graph.GetNodeLayout(node);
+            nodeLayout.SetSize(1.0, 1.0);
+            Dwt dwt = new Dwt(node, nodeLayout, a);
+            this.groups.Add(node, dwt);
+            return dwt;
+        }
+
+        protected override Dwu q(object a, PointD? b, SizeD c) {
+            Node node = this.graph.CreateNode();
+            INodeLayout nodeLayout = this.graph.GetNodeLayout(node);
+            nodeLayout.SetSize(c.Width, c.Height);
+            if (b.HasValue) {
+                nodeLayout.SetLocation(b.Value.X, b.Value.Y);
+            }
+            DwZ dwZ = new DwZ(node, nodeLayout, b.HasValue, a);
+            this.nodes.Add(node, dwZ);
+            return dwZ;
+        }
+
+        /// <summary>
+        /// The edge may already have left the graph together with a removed end node, so it is
+        /// removed only while still present.
+        /// </summary>
+        protected override void Uh(DwY a) {
+            Dwe dwe = (Dwe)a;
+            if (this.graph.Contains(dwe.k())) {
+                this.graph.RemoveEdge(dwe.k());
+            }
+        }
+
+        protected override void UZ( DwB a) {
+            Dwt dwt = (Dwt)a;
+            // Removing from the dictionary first means a group removed twice leaves the graph
+            // alone on the second call.
+            if (this.groups.Remove(dwt.k())) {
+                this.graph.RemoveNode(dwt.k());
+            }
+        }
+
+        protected override void bY( Dwu a) {
+            DwZ dwZ = (DwZ)a;
+            // A hidden node is unhidden first so that it can be removed from the graph.
+            this.nodes.Remove(dwZ.NT());
+            this.graph.Unhide(dwZ.NT());
+            this.graph.RemoveNode(dwZ.NT());
+        }
+
+        /// <summary>
+        /// Hiding keeps the edge and its layout for later unhiding, unlike removal.
+        /// </summary>
+        protected override void bU( DwY a) {
+            Dwe dwe = (Dwe)a;
+            this.graph.Hide(dwe.k());
+        }
+
+        protected override void bb( Dwu a) {
+            DwZ dwZ = (DwZ)a;
+            this.graph.Hide(dwZ.NT());
+        }
+
+        /// <summary>
+        /// Gives every group the same 10 unit padding on each side, whatever node is asked.
+        /// </summary>
+        private sealed class GroupNodeInsetsProvider : IDataProvider {
+            private readonly yWorks.yFiles.Util.Geom.Insets insets = new yWorks.yFiles.Util.Geom.Insets(10.0, 10.0, 10.0, 10.0);
+
+            internal GroupNodeInsetsProvider() {
+            }
+
+            public object Get(object dpKey) {
+                return this.insets;
+            }
+
+            public bool GetBool(object dpKey) {
+                return false;
+            }
+
+            public double GetDouble(object dpKey) {
+                return 0.0;
+            }
+
+            public int GetInt(object dpKey) {
+                return 0;
+            }
+        }
+
+        private sealed class GroupNodeProvider : IDataProvider {
+            private readonly DwM owner;
+
+            internal GroupNodeProvider(DwM owner) {
+                this.owner = owner;
+            }
+
+            /// <summary>
+            /// Only GetBool is used for the group flag; it is true just for nodes in the groups
+            /// dictionary.
+            /// </summary>
+            public object Get(object dpKey) {
+                return false;
+            }
+
+            public bool GetBool(object dpKey) {
+                return this.owner.groups.ContainsKey((Node)dpKey);
+            }
+
+            public double GetDouble(object dpKey) {
+                return 0.0;
+            }
+
+            public int GetInt(object dpKey) {
+                return 0;
+            }
+        }
+
+        /// <summary>
+        /// Uses each node as its own ID, so parent entries in the node map can be layout nodes.
+        /// </summary>
+        private sealed class NodeIdProvider : IDataProvider {
+            public object Get(object dpKey) {
+                return dpKey;
+            }
+
+            public bool GetBool(object dpKey) {
+                return false;
+            }
+
+            public double GetDouble(object dpKey) {
+                return 0.0;
+            }
+
+            public int GetInt(object dpKey) {
+                return 0;
+            }
+        }
+    }
+}

@@ -1,0 +1,220 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using GaltaVan.Profiler.Memory.Graph;
+using GaltaVan.Profiler.Memory.Visualization;
+using GaltaVan.UI;
+using GaltaVan.Threading;
+
+namespace GaltaVan.Profiler.Internal.Visualization {
+    /// <summary>
+    /// Never is 4, not 3; the values are used as they are written.
+    /// </summary>
+    public enum DHB {
+        Always = 0,
+        NoNewObjects = 1,
+        Auto = 2,
+        Never = 4
+    }
+
+    public enum DHe {
+        Auto,
+
+        Manual
+    }
+
+    /// <summary>
+    /// Implementations convert between screen and graph coordinates and must keep mouse capture
+    /// paired with R.
+    /// </summary>
+    public interface DHf : DHY {
+        /// <summary>
+        /// Gets the graph that this graph view shows.
+        /// </summary>
+        DvB p { get; }
+
+        /// <summary>
+        /// Treat mouse input as captured
+        /// </summary>
+        void CaptureMouse();
+
+        /// <summary>
+        /// Ends mouse capture
+        /// </summary>
+        void R();
+
+        /// <summary>
+        /// Converts the screen coordinates to graph coordinates.
+        /// </summary>
+        /// <param name="point">The position in screen coordinates.</param>
+        /// <returns>The corresponding position in graph coordinates.</returns>
+        PointD j( Point point );
+
+        /// <summary>
+        /// The four rectangles are in graph coordinates, as RectangleD is used elsewhere for layout
+        /// bounds.
+        /// </summary>
+        event EventHandler D;
+        RectangleD Y { get; }
+
+        RectangleD U { get; }
+
+        RectangleD b { get; }
+
+        RectangleD l { get; }
+
+
+    }
+    public interface DHk {
+        event EventHandler d;
+        event EventHandler x;
+        double? k { get; }
+    }
+    /// <summary>
+    /// Specifies the transformation between two coordinate systems.
+    /// </summary>
+    public interface DHu {
+        PointD Sz( PointD p );
+    }
+
+    public interface DHv : IDisposable {
+        event EventHandler s;
+
+        TimeSpan D { get; set; }
+        void fm();
+        void fA();
+    }
+    public enum DHx {
+        b,
+        f
+    }
+    public delegate void DHH();
+    public interface DHY {
+        object s( Dvi a, DHx b, bool c );
+        void D( Dvi a, object b );
+    }
+    public interface DvH {
+        bool P { get; set; }
+        string O { get; set; }
+        int? K { get; set; }
+        bool w { get; set; }
+        bool A { get; set; }
+        event EventHandler F;
+        event EventHandler n;
+    }
+    public enum DvO : byte {
+        d = 0,
+        l = 1,
+        N = 2
+    }
+    public enum DvY : byte {
+        M = 0,
+        F = 1,
+        l = 2
+    }
+    /// <summary>
+    /// Flags enum: O means no flags, and the other values combine bitwise.
+    /// </summary>
+    [Flags]
+    public enum Dva {
+        O = 0,
+        b = 1,
+        H = 2,
+        R = 4
+    }
+    public enum Dvc : byte {
+        N = 0,
+        s = 1,
+        A = 2,
+        Q = 3
+    }
+    public enum Dvf : byte {
+        p = 0,
+        Q = 1,
+        A = 2
+    }
+    public interface Dvl {
+        Dvq r { get; }
+        void SH( DvB a );
+        void KU();
+    }
+    public interface Dvq {
+        void Sx( DHO a );
+        void Sd( DHO a );
+        void So( DHO a );
+        void QJ( DHc a );
+        void q( DHc a );
+        void Ub( DHc a );
+        void Sg( DHa a );
+        PointD Uq( PointD p );
+    }
+
+    public enum Dvi {
+        h,
+        X,
+        y,
+        I
+    }
+
+    public interface Dvw {
+        event GaltaVan.UI.ProcessUICommandEventHandler rJ;
+        event GaltaVan.UI.UpdateUICommandEventHandler j;
+    }
+
+    public enum Dwc {
+        k,
+        f,
+        Q
+    }
+    public interface DwD {
+        Dwl s { get; }
+        DvB Vq { get; }
+        DvB x { get; }
+        bool y { get; set; }
+        string L { get; set; }
+        Dwr e { get; }
+        DvH r { get; }
+        DvH i { get; }
+        void Ci( Dwx[] a );
+        event EventHandler<Dwv> W;
+        UICommandBindingCollection m { get; }
+    }
+    public interface DwH : DwD {
+        Dww d { get; set; }
+    }
+    /// <summary>
+    /// Explicit values keep k as the default zero value.
+    /// </summary>
+    public enum Dwk {
+        k = 0,
+        E = 1
+    }
+    public interface Dwl {
+        Dwf Uv( object a );
+        Dwa q( Dwf a, Dwj[] b, Dwu c, DwO d );
+        Dwa a( Dwf a, Dwj[] b, Dwu c, bool[] d );
+        /// <summary>
+        /// Runs asynchronously and returns the result through AsyncOp instead of blocking the
+        /// caller.
+        /// </summary>
+        AsyncOp<Dwa> Y( Dwf a, Dwj[] b, Dwu c, ICollection<GraphNodeId[]> d, bool[] e );
+    }
+
+    public interface Dwr {
+        bool D { get; }
+
+        GaltaVan.UI.RectangleD e( GaltaVan.UI.RectangleD a, GaltaVan.UI.PointD p );
+        void p();
+        event EventHandler X;
+        event EventHandler L;
+    }
+    public enum Dww {
+        l,
+        r,
+        A,
+        e
+    }
+
+}

@@ -1,0 +1,172 @@
+using System;
+
+namespace d
+{
+    /// <summary>
+    /// Represents the visual properties of a shape.
+    /// </summary>
+    public class DHZ : DHl
+    {
+
+        private DvY? type;
+        private DHN lineProps;
+        private DHq fillProps;
+        private DHq borderFillProps;
+
+        private DHs textProps;
+
+        /// <summary>
+        /// Padding and radius default to 0 and, unlike the other members, have no "not set" null
+        /// state.
+        /// </summary>
+        private double padding;
+        private double radius;
+
+        /// <summary>
+        /// Initializes a new instance of the class.
+        /// </summary>
+        public DHZ()
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the class from existing properties.
+        /// </summary>
+        public DHZ(DHZ properties)
+        {
+            if (properties != null)
+            {
+                this.type = properties.type;
+                // Nested properties are shared by reference. Freezing this instance or its clone
+                // also freezes the line, fill, text and border-fill objects the other one sees.
+                this.lineProps = properties.lineProps;
+                this.fillProps = properties.fillProps;
+                this.textProps = properties.textProps;
+                this.radius = properties.radius;
+                this.padding = properties.padding;
+                this.borderFillProps = properties.borderFillProps;
+
+            }
+        }
+
+        #region ICloneable Members
+
+        /// <summary>
+        /// Clones the instance.
+        /// </summary>
+        /// <returns></returns>
+        public override DHl Clone()
+        {
+            // The clone is unfrozen, but its nested properties may already be frozen because they
+            // are shared.
+            return new DHZ(this);
+        }
+
+        /// <summary>
+        /// Freezes the contained properties.
+        /// </summary>
+        protected override void FreezeInternal()
+        {
+            // All four nested property objects are frozen whenever they are present. The type,
+            // padding and radius are values and are covered by the frozen flag alone.
+            if (this.lineProps != null)
+                this.lineProps.Freeze();
+            if (this.fillProps != null)
+                this.fillProps.Freeze();
+            if (this.textProps != null)
+                this.textProps.Freeze();
+            if (this.borderFillProps != null)
+                this.borderFillProps.Freeze();
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Gets or sets the shape type.
+        /// </summary>
+        public DvY? Type
+        {
+            get { return this.type; }
+            set
+            {
+                CheckIfFrozen();
+                this.type = value;
+            }
+        }
+        /// <summary>
+        /// Gets or sets the line properties.
+        /// </summary>
+        public DHN LineProps
+        {
+            get { return this.lineProps; }
+            set
+            {
+                CheckIfFrozen();
+                this.lineProps = value;
+            }
+        }
+        /// <summary>
+        /// Gets or sets the fill properties.
+        /// </summary>
+        public DHq FillProps
+        {
+            get { return this.fillProps; }
+            set
+            {
+                CheckIfFrozen();
+                this.fillProps = value;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the border fill properties.
+        /// </summary>
+        public DHq BorderFillProps
+        {
+            get { return this.borderFillProps; }
+            set
+            {
+                CheckIfFrozen();
+                this.borderFillProps = value;
+            }
+        }
+        /// <summary>
+        /// Gets or sets the text properties.
+        /// </summary>
+        public DHs TextProps
+        {
+            get { return this.textProps; }
+            set
+            {
+                CheckIfFrozen();
+                this.textProps = value;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the padding.
+        /// </summary>
+        public double Padding
+        {
+            get { return this.padding; }
+            set
+            {
+                CheckIfFrozen();
+                this.padding = value;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the radius.
+        /// </summary>
+        public double Radius
+        {
+            get { return this.radius; }
+            set
+            {
+                CheckIfFrozen();
+                this.radius = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,232 @@
+using System;
+
+namespace d
+{
+    /// <summary>
+    /// Represents the properties of a path object.
+    /// </summary>
+    /// <remarks>
+    /// Instances of <see cref="DHi" /> can be frozen to prevent modification.
+    /// </remarks>
+    public class DHi : DHl
+    {
+
+        private DHq fillProps;
+        private DHN pathProps;
+        private Dvf? arrowType;
+        private double? arrowLength;
+        private double? arrowWidth;
+        private ArrowCreationDefinition buf;
+
+        /// <summary>
+        /// Initializes a new instance of the class.
+        /// </summary>
+        /// <param name="properties">The properties.</param>
+        public DHi(DHi properties)
+        {
+            if (properties != null)
+            {
+                this.arrowType = properties.arrowType;
+                // Fill and line properties are deep-copied through their own copy constructors, so
+                // the clone does not share them with the source.
+                this.fillProps = properties.fillProps != null ? new DHq(properties.fillProps) : null;
+                this.pathProps = properties.pathProps != null ? new DHN(properties.pathProps) : null;
+                this.arrowLength = properties.arrowLength;
+                this.arrowWidth = properties.arrowWidth;
+            }
+        }
+        /// <summary>
+        /// Initializes a new instance of the class.
+        /// </summary>
+        /// <param name="arrowType">Type of the arrow.</param>
+        public DHi(Dvf? arrowType)
+        {
+            // This assignment behaves the same as assigning arrowType directly.
+            this.arrowType = !arrowType.HasValue ? null : arrowType;
+        }
+        /// <summary>
+        /// Initializes a new instance of the class.
+        /// </summary>
+        /// <param name="arrowType">Type of the arrow.</param>
+        /// <param name="fillProps">The fill props.</param>
+        /// <param name="lineProps">The line props.</param>
+        /// <param name="arrowLength">The arrow length.</param>
+        /// <param name="arrowWidth">The arrow width.</param>
+        public DHi(Dvf? arrowType, DHq fillProps, DHN lineProps,
+            double? arrowLength, double? arrowWidth)
+        {
+            this.arrowType = !arrowType.HasValue ? null : arrowType;
+            this.fillProps = fillProps;
+            this.pathProps = lineProps;
+            this.arrowLength = arrowLength;
+            this.arrowWidth = arrowWidth;
+        }
+        /// <summary>
+        /// Initializes a new instance of the class.
+        /// </summary>
+        public DHi()
+        {
+        }
+
+        #region ICloneable Members
+
+        /// <summary>
+        /// Clones the instance.
+        /// </summary>
+        /// <returns></returns>
+        public override DHl Clone()
+        {
+            // The clone starts unfrozen and holds its own copies of the fill and line properties.
+            return new DHi(this);
+        }
+
+        /// <summary>
+        /// Freezes the instance.
+        /// </summary>
+        protected override void FreezeInternal()
+        {
+            // Only the fill properties are frozen here, so the line properties stay modifiable
+            // after this instance is frozen.
+            if (this.fillProps != null)
+                this.fillProps.Freeze();
+          
+        }
+
+        #endregion
+        /// <summary>
+        /// Gets or sets the type of the arrow.
+        /// </summary>
+        /// <value>The type of the arrow.</value>
+        public Dvf? ArrowType
+        {
+            get { return this.arrowType; }
+            set
+            {
+                CheckIfFrozen();
+                this.arrowType = value;
+            }
+        }
+        /// <summary>
+        /// Gets or sets the fill props.
+        /// </summary>
+        /// <value>The fill props.</value>
+        public DHq FillProps
+        {
+            get { return this.fillProps; }
+            set
+            {
+                CheckIfFrozen();
+                this.fillProps = value;
+            }
+        }
+        /// <summary>
+        /// Gets or sets the line props.
+        /// </summary>
+        /// <value>The line props.</value>
+        public DHN LineProps
+        {
+            get { return this.pathProps; }
+            set
+            {
+                CheckIfFrozen();
+                this.pathProps = value;
+            }
+        }
+        /// <summary>
+        /// Gets or sets the arrow length.
+        /// </summary>
+        /// <value>The arrow length.</value>
+        public double? ArrowLength
+        {
+            get { return this.arrowLength; }
+            set
+            {
+                CheckIfFrozen();
+                this.arrowLength = value;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the arrow width.
+        /// </summary>
+        /// <value>The arrow width.</value>
+        public double? ArrowWidth
+        {
+            get { return this.arrowWidth; }
+            set
+            {
+                CheckIfFrozen();
+                this.arrowWidth = value;
+            }
+        }
+
+        /// <summary>
+        /// Gets the size definition used for creating arrow points.
+        /// </summary>
+        /// <param name="type">The arrow type to use if none is set.</param>
+        /// <param name="maxYLen">The width to use if none is set.</param>
+        /// <param name="maxXLen">The length to use if none is set.</param>
+        /// <returns></returns>
+        public ArrowCreationDefinition GetSize(Dvf type, double maxYLen, double maxXLen)
+        {
+            // Unset values fall back to the caller's defaults, so a null arrow type, width or
+            // length takes the type, maxYLen or maxXLen argument.
+            Dvf attype = this.arrowType??type;
+            double ysize = this.arrowWidth??maxYLen;
+            double xsize = this.arrowLength??maxXLen;
+
+
+
+            // The cached definition is reused while all three resolved values match. A new object
+            // is created only when one of them changes, so callers may get the same instance back.
+            if (this.buf == null || this.buf.ArrowType != attype ||
+                 this.buf.YLen != ysize || this.buf.XLen != xsize)
+                this.buf = new ArrowCreationDefinition(attype, ysize, xsize);
+
+
+            return this.buf;
+
+        }
+
+        #region Helper Classes
+
+        /// <summary>
+        /// Cahched information about the curretn state of an arrow
+        /// </summary>
+        /// <remarks>
+        /// Will be automatically created by <see cref="GetSize"/>
+        /// </remarks>
+        public class ArrowCreationDefinition
+        {
+            /// <summary>
+            /// Initializes a new instance of the ArrowCreationDefinition class.
+            /// </summary>
+            /// <param name="type"></param>
+            /// <param name="yLen"></param>
+            /// <param name="xLen"></param>
+            internal ArrowCreationDefinition(Dvf type, double yLen, double xLen)
+            {
+                this.ArrowType = type;
+                this.YLen = yLen;
+                this.XLen = xLen;
+
+            }
+            /// <summary>
+            /// The type of the arrow
+            /// </summary>
+            public readonly Dvf ArrowType;
+            /// <summary>
+            /// The extent of the arrow across its direction
+            /// </summary>
+            public readonly double YLen;
+            /// <summary>
+            /// The extent of the arrow along its direction
+            /// </summary>
+            public readonly double XLen;
+
+
+
+        }
+        #endregion
+    }
+}

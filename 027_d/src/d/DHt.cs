@@ -1,0 +1,87 @@
+using System;
+
+namespace d
+{
+    /// <summary>
+    /// Represents line and fill properties.
+    /// </summary>
+    public class DHt: DHl
+    {
+        private DHN lineProps;
+        private DHq fillProps;
+
+        /// <summary>
+        /// Initializes a new instance of the class.
+        /// </summary>
+        public DHt()
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the class from existing properties.
+        /// </summary>
+        public DHt(DHt props)
+        {
+            if (props != null)
+            {
+                // The line and fill properties are shared by reference, not copied. Freezing
+                // either the clone or the source freezes the shared objects for both.
+                this.lineProps = props.lineProps;
+                this.fillProps = props.fillProps;
+            }
+        }
+
+        #region ICloneable Members
+
+        /// <summary>
+        /// Clones the instance.
+        /// </summary>
+        /// <returns></returns>
+        public override DHl Clone()
+        {
+            // The clone starts unfrozen but may hold line and fill properties that are already
+            // frozen.
+            return new DHt(this);
+        }
+
+        /// <summary>
+        /// Freezes the contained properties.
+        /// </summary>
+        protected override void FreezeInternal()
+        {
+            // Nested properties are frozen along with this instance, so guarded setters on the
+            // shared line and fill objects start throwing too.
+            if (this.lineProps != null)
+                this.lineProps.Freeze();
+            if (fillProps != null)
+                this.fillProps.Freeze();
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Gets or sets the line properties.
+        /// </summary>
+        public DHN LineProps
+        {
+            get { return this.lineProps; }
+            set
+            {
+                CheckIfFrozen();
+                this.lineProps = value;
+            }
+        }
+        /// <summary>
+        /// Gets or sets the fill properties.
+        /// </summary>
+        public DHq FillProps
+        {
+            get { return this.fillProps; }
+            set
+            {
+                CheckIfFrozen();
+                this.fillProps = value;
+            }
+        }
+    }
+}

@@ -1,0 +1,221 @@
+using System;
+using GaltaVan.UI;
+namespace d
+{
+    public abstract class DvN : Dvl,Dvq
+    {
+        /// <summary>
+        /// Called when the interactor is added to the animation area's list of interactors.
+        /// </summary>
+        /// <param name="animArea"></param>
+        public virtual void SH(DvB animArea)
+        {
+            // An interactor belongs to one area at a time; attaching it again before KU clears the
+            // field throws.
+            if (this.animationArea != null)
+                throw new InvalidOperationException("Interactor already used in an AnimatedCanvas");
+            this.animationArea = animArea;
+        }
+
+        /// <summary>
+        /// Called when the interactor is removed from the animation area's list of interactors.
+        /// </summary>
+		public virtual void KU()
+        {
+            this.animationArea = null;
+        }
+
+        DvB animationArea;
+        public DvB M => this.animationArea;
+
+        public Dvq r => this;
+
+        #region IInteractor Members
+        public virtual void Sx(DHO e)  { }
+
+        public virtual void Sd(DHO e) { }
+        public virtual void So(DHO e) { }
+
+        public virtual void QJ(DHc e) { }
+        public virtual void q(DHc e) { }
+        public virtual void Ub(DHc e) { }
+
+        public virtual void Sg(DHa e) { }
+		
+        public PointD Uq(PointD point) { return point; }
+        #endregion
+    }
+
+    public class Dvj : DvN
+    {
+		public Dvj(DvB animArea)
+        {
+            linkedArea = animArea;
+        }
+
+        /// <summary>
+        /// Called when the interactor is added to the animation area's list of interactors.
+        /// </summary>
+        /// <param name="animArea"></param>
+		public override void SH(DvB animArea)
+        {
+            base.SH(animArea);
+            // Starts this area's visible region at linkedArea.H, so both views agree before either
+            // change event is wired up.
+            animArea.p = linkedArea.H;
+            linkedArea.P += linkedArea_ViewChanged;
+            animArea.o += new EventHandler(animArea_ViewChanged);
+        }
+
+        /// <summary>
+        /// Called when the interactor is removed from the animation area's list of interactors.
+        /// </summary>
+		public override void KU()
+        {
+            // Unhooks from the area still held in M, so this must run before base.KU sets it to
+            // null.
+            linkedArea.P -= linkedArea_ViewChanged;
+            M.o -= new EventHandler(animArea_ViewChanged);
+            base.KU();
+        }
+
+        private void animArea_ViewChanged(object sender, EventArgs e)
+        {
+            // The flag is set while one area is being updated from the other, which stops the two
+            // ViewChanged handlers from calling each other without end.
+            if (updating) return;
+
+            if (M.p != null)
+            {
+                updating = true;
+                // After linkedArea.R is assigned, the value is read back into M.p, so whatever
+                // linkedArea keeps for R is also what this view shows.
+                linkedArea.R = M.p.Value;
+                M.p = linkedArea.R;
+                updating = false;
+            }
+        }
+
+        private void linkedArea_ViewChanged(object sender, EventArgs e)
+        {
+            if (updating) return;
+
+            updating = true;
+
+			RectangleD  newBounds = linkedArea.R;
+			M.p = newBounds;
+
+			updating = false;
+        }
+
+ 		public event EventHandler W;
+		
+		void OnGrabbed(EventArgs e)
+        {
+            if (W != null)
+                W(this, e);
+        }
+
+        public event EventHandler b;
+		
+		void OnReleased(EventArgs e)
+        {
+            if (b != null)
+                b(this, e);
+        }
+
+        #region IInteractor Members
+        public override void QJ(DHc e)
+        {
+            base.QJ(e);
+            // Only button R can grab; any other button leaves both regions unchanged.
+            if (e.C == DHB.R)
+            {
+                // Are we hitting this element?
+                RectangleD bounds = linkedArea.H;
+
+                PointD mouseDown = new PointD(e.O, e.I);
+                if (bounds.Contains(mouseDown))
+                {
+                    OnGrabbed(EventArgs.Empty);
+
+                    // The offset of the press from the region's corner, for example a press at
+                    // (30, 20) on a region at (10, 5) gives (20, 15), which keeps the region from
+                    // jumping under the cursor.
+                    double offsetX = mouseDown.X - bounds.X;
+                    double offsetY = mouseDown.Y - bounds.Y;
+
+                    // Mouse events go to the DragInteractor until q calls Xq; W has already been
+                    // raised at this point.
+                    M.iJ(new DragInteractor(this, offsetX, offsetY));
+                }
+            }
+        }
+
+        sealed class DragInteractor : Dvs
+        {
+            Dvj owner;
+            public DragInteractor(Dvj owner, double offsetX, double offsetY)
+            {
+                this.owner = owner;
+                _offsetX = offsetX;
+                _offsetY = offsetY;
+            }
+
+            public override void Sx(DHO e)
+            {
+                // Move the element with the mouse, keeping the offset where it was grabbed.
+                RectangleD oldBounds = owner.M.p.Value;
+                owner.M.p = new RectangleD(e.O - _offsetX, e.I - _offsetY,
+                    oldBounds.Width, oldBounds.Height);
+            }
+
+            public override void q(DHc e)
+            {
+                // Mouse button released. Release the element.
+                if (e.C == DHB.R)
+                {
+                    // Xq is called before b is raised, so listeners see the drag already ended.
+                    owner.M.Xq();
+                    owner.OnReleased(EventArgs.Empty);
+                }
+            }
+
+            // These variables control the offset of the mouse from the edge of the 
+            // element being "dragged" in the canvas.
+            double _offsetX, _offsetY;
+        }
+
+        
+        #endregion
+		
+		DvB linkedArea;
+        bool updating;
+    }
+
+    /// <summary>
+    /// Provides default implementations of the IInteractor interface.
+    /// </summary>
+    public abstract class Dvs : Dvq
+    {
+        #region IInteractor methods
+        public virtual void Sx(DHO e) { }
+
+		public virtual void Sd(DHO e) { }
+
+		public virtual void So(DHO e) { }
+
+        public virtual void QJ(DHc e) { }
+
+        public virtual void q(DHc e) { }
+
+        public virtual void Ub(DHc e) { }
+
+
+		public virtual void Sg(DHa e) { }
+		
+        public PointD Uq(PointD point)  { return point; }
+		
+		#endregion
+	}
+}

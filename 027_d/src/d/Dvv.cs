@@ -1,0 +1,18 @@
+using System;
+namespace d
+{
+    internal static class Dvv
+    {
+	    /// <summary>
+	    /// Throws ArgumentNullException naming paramName when value is null; any non-null value
+	    /// passes through with no effect.
+	    /// </summary>
+	    internal static void h(object value, string paramName)
+	    {
+		    if (value == null)
+		    {
+			    throw new ArgumentNullException(paramName);
+		    }
+	    }
+    }
+}

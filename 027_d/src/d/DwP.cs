@@ -1,0 +1,98 @@
+using System;
+
+namespace d
+{
+    /// <summary>
+    /// Represents text visual properties together with a selection state.
+    /// </summary>
+    public class DwP : DHl
+    {
+      
+
+        private DHj textSelectState;
+        private DHs textProps;
+
+        /// <summary>
+        /// Initializes a new instance of the class.
+        /// </summary>
+        public DwP(DHj textSelectState)
+        {
+            this.textSelectState = textSelectState;
+
+        }
+        /// <summary>
+        /// Initializes a new instance of the class from existing properties.
+        /// </summary>
+        public DwP(DwP properties)
+        {
+            if (properties != null)
+            {
+                // The selection state and text properties are shared with the source, not copied.
+                this.textSelectState = properties.textSelectState;
+                this.textProps = properties.textProps;  
+            }
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the class.
+        /// </summary>
+        public DwP()
+        {
+        }
+
+        #region ICloneable Members
+
+        /// <summary>
+        /// Clones the instance.
+        /// </summary>
+        /// <returns></returns>
+        public override DHl Clone()
+        {
+            // The clone starts unfrozen, but shared nested objects keep whatever frozen state they
+            // already have.
+            return new DwP(this);
+        }
+
+        /// <summary>
+        /// Freezes the contained properties.
+        /// </summary>
+        protected override void FreezeInternal()
+        {
+            // Both nested objects are frozen together with this instance, which also affects any
+            // clones that share them.
+            if (this.textSelectState!= null)
+                this.textSelectState.Freeze();
+            if (this.textProps != null)
+                this.textProps.Freeze();
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Gets or sets the text selection state.
+        /// </summary>
+        public DHj TextSelectState
+        {
+            get { return this.textSelectState; }
+            set
+            {
+                CheckIfFrozen();
+                this.textSelectState= value;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the text properties.
+        /// </summary>
+        public DHs TextProps
+        {
+            get { return this.textProps; }
+            set
+            {
+                CheckIfFrozen();
+                this.textProps = value;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,562 @@
+using System;
+using System.Collections.Generic;
+using f;
+using GaltaVan.Diagnostics;
+using GaltaVan.Profiler.Memory.Graph;
+using GaltaVan.Threading;
+using GaltaVan.UI;
+using yWorks.yFiles.Algorithms;
+using yWorks.yFiles.Algorithms.Util;
+using yWorks.yFiles.Layout;
+using yWorks.yFiles.Layout.Grouping;
+using yWorks.yFiles.Layout.Hierarchic;
+using yWorks.yFiles.Layout.Hierarchic.Incremental;
+
+namespace d {
+    public class Dwg : Dwl {
+        public enum BWP { P, Q, i, J, D, Y, H }
+
+        public Dwg() {
+        }
+
+        public Dwf Uv(object source) {
+            return new DwM(source);
+        }
+
+        public Dwa q(Dwf visualGraph, Dwj[] layers, Dwu anchorNode, DwO changes) {
+            if (!(visualGraph is DwM)) {
+                // Only graphs created by Uv are accepted, because the layout works on the yFiles
+                // graph that DwM wraps.
+                throw new ArgumentException("The VisualGraph must be created using YFilesGraphProvider");
+            }
+            DwM graph = (DwM)visualGraph;
+            DefaultLayoutGraph layoutGraph = graph.k();
+            IncrementalHierarchicLayouter layouter = CreateHierarchicLayouter();
+            INodeMap nodeIdMap = graph.Fq(layoutGraph);
+            IGraphLayout layout;
+            Dictionary<Dwu, Dwj> nodeLayers = new Dictionary<Dwu, Dwj>();
+            rU<Dwu> incrementalNodes = new rU<Dwu>();
+            incrementalNodes.k((IEnumerable<Dwu>)changes.N);
+            // This call can add nodes to incrementalNodes, so it has to run before the hint loop
+            // below, or those nodes would get no layer hint.
+            ILayerConstraintFactory layerConstraints = CreateLayerConstraints(graph, layouter, layoutGraph, layers, incrementalNodes, nodeLayers);
+            IIncrementalHintsFactory hintsFactory = layouter.CreateIncrementalHintsFactory();
+            IDataMap hints = Maps.CreateHashedDataMap();
+            // Nodes that get an incremental hint are laid out again around the existing drawing.
+            // Nodes without a hint keep their current layer and order.
+            foreach (DwZ node in incrementalNodes) {
+                hints.Set(node.NT(), hintsFactory.CreateLayerIncrementallyHint(node.NT()));
+            }
+            Edge edge;
+            foreach (Dwe visualEdge in changes.f) {
+                edge = visualEdge.k();
+                hints.Set(edge, hintsFactory.CreateSequenceIncrementallyHint(edge));
+            }
+            // First the layout is tried incrementally. If it throws anything that is not fatal,
+            // the same graph is laid out from scratch without the hints, so the caller still gets
+            // a drawing.
+            try {
+                layouter.LayoutMode = LayoutMode.Incremental;
+                layoutGraph.AddDataProvider(IncrementalHierarchicLayouter.IncrementalHintsDpKey, hints);
+                try {
+                    layout = layouter.CalcLayout(layoutGraph);
+                } catch (Exception ex) {
+                    if (ExceptionManager.IsFatalException(ex)) {
+                        throw;
+                    }
+                    layouter.LayoutMode = LayoutMode.FromScratch;
+                    // The hints are removed before the retry so that the from-scratch run does not
+                    // see incremental data.
+                    layoutGraph.RemoveDataProvider(IncrementalHierarchicLayouter.IncrementalHintsDpKey);
+                    layout = layouter.CalcLayout(layoutGraph);
+                }
+            } finally {
+                layerConstraints.Dispose();
+                layoutGraph.RemoveDataProvider(IncrementalHierarchicLayouter.IncrementalHintsDpKey);
+                layoutGraph.DisposeNodeMap(nodeIdMap);
+            }
+            Dwa result = new DlP(layout);
+            PlaceUnpositionedNodes(graph, result);
+            foreach (DwB group in visualGraph.l) {
+                ComputeGroupBounds(group, result);
+            }
+            // The whole drawing is shifted so the anchor stays where it was on screen. For
+            // example, if the anchor was at (100, 50) and the new layout puts it at (40, 20),
+            // every node and bend point moves by (60, 30).
+            if (anchorNode != null) {
+                RectangleD anchorBounds = anchorNode.V;
+                INodeLayout anchorLayout = layout.GetNodeLayout(((DwZ)anchorNode).NT());
+                double dx = anchorBounds.X - anchorLayout.X;
+                double dy = anchorBounds.Y - anchorLayout.Y;
+                ShiftContents(layoutGraph, layout, dx, dy);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// This always lays out from scratch on a copy of the graph, on the calling thread. The
+        /// state is released only after the result has been built from it.
+        /// </summary>
+        public Dwa a(Dwf visualGraph, Dwj[] layers, Dwu anchorNode, bool[] constrainSequence) {
+            if (!(visualGraph is DwM)) {
+                throw new ArgumentException("The VisualGraph must be created using YFilesGraphProvider");
+            }
+            DwM graph = (DwM)visualGraph;
+            LayoutState state = CreateLayoutState(graph, layers, anchorNode, null, constrainSequence);
+            state.Layouter.LayoutMode = LayoutMode.FromScratch;
+            state.Layouter.DoLayout(state.CopiedGraph);
+            Dwa result = CreateResult(graph, state);
+            state.Release();
+            return result;
+        }
+
+        /// <summary>
+        /// This is the same as a, but the layout runs on a background worker. The returned
+        /// operation reports progress and can be cancelled. The state is released in
+        /// OnLayoutCompleted.
+        /// </summary>
+        public AsyncOp<Dwa> Y(Dwf visualGraph, Dwj[] layers, Dwu anchorNode, ICollection<GraphNodeId[]> nodeOrder, bool[] constrainSequence) {
+            LayoutOperation operation = new LayoutOperation();
+            operation.Owner = this;
+            if (!(visualGraph is DwM)) {
+                throw new ArgumentException("The VisualGraph must be created using YFilesGraphProvider");
+            }
+            operation.VisualGraph = (DwM)visualGraph;
+            operation.State = CreateLayoutState(operation.VisualGraph, layers, anchorNode, nodeOrder, constrainSequence);
+            operation.Worker = new LayoutWorker();
+            operation.Worker.ProgressTracker.StartWork("Calculating graph layout", ProgressType.Null, false);
+            AsyncWorkerBase.ExecuteAsync(new AsyncWorkerMethodInvoker(operation.DoLayout), new GaltaVan.Threading.AsyncCallback(operation.OnLayoutCompleted));
+            return operation.Worker.ActiveOperation;
+        }
+
+        /// <summary>
+        /// Both node locations and every edge bend point are moved, so edges stay attached to their
+        /// nodes.
+        /// </summary>
+        private static void ShiftContents(Graph graph, IGraphLayout layout, double dx, double dy) {
+            foreach (Node node in graph.Nodes) {
+                INodeLayout nodeLayout = layout.GetNodeLayout(node);
+                nodeLayout.SetLocation(nodeLayout.X + dx, nodeLayout.Y + dy);
+            }
+            foreach (Edge edge in graph.Edges) {
+                IEdgeLayout edgeLayout = layout.GetEdgeLayout(edge);
+                for (int k = 0; k < edgeLayout.PointCount(); k++) {
+                    var point = edgeLayout.GetPoint(k);
+                    edgeLayout.SetPoint(k, point.X + dx, point.Y + dy);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The layout is read back for the original graph. The anchor shift is applied to the
+        /// copied graph, which serves as both the graph and its layout.
+        /// </summary>
+        private Dwa CreateResult(DwM graph, LayoutState state) {
+            IGraphLayout layout = state.CopiedGraph.LayoutForOriginalGraph;
+            if (state.AnchorNode != null) {
+                INodeLayout anchorLayout = layout.GetNodeLayout(((DwZ)state.AnchorNode).NT());
+                double dx = state.AnchorBounds.X - anchorLayout.X;
+                double dy = state.AnchorBounds.Y - anchorLayout.Y;
+                ShiftContents(state.CopiedGraph, state.CopiedGraph, dx, dy);
+            }
+            Dwa result = new DlP(layout);
+            PlaceUnpositionedNodes(graph, result);
+            foreach (DwB group in graph.l) {
+                ComputeGroupBounds(group, result);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// constrainSequence is indexed per layer, so it must have at least layers.Length entries.
+        /// A layer with a false entry, or with a single node, gets no order constraint.
+        /// </summary>
+        private void ConstrainSequence(DwM graph, LayoutState state, Dwj[] layers, DwZ anchorNode, bool[] constrainSequence) {
+            CopiedLayoutGraph layoutGraph = state.CopiedGraph;
+            ISequenceConstraintFactory sequenceConstraints = state.Layouter.CreateSequenceConstraintFactory(state.CopiedGraph);
+            state.SequenceConstraints = sequenceConstraints;
+            for (int index = 0; index < layers.Length; index++) {
+                Dwj layer = layers[index];
+                if (layer.J.Count > 1 && constrainSequence[index]) {
+                    Dwu[] nodes = rH.J<Dwu>((ICollection<Dwu>)layer.J);
+                    // Nodes keep their current left-to-right order: each node is placed after its
+                    // left neighbour in the chain.
+                    System.Array.Sort(nodes, (x, y) => x.V.Left.CompareTo(y.V.Left));
+                    for (int r = 1; r < layer.J.Count; r++) {
+                        sequenceConstraints.AddPlaceNodeAfterConstraint(((DwZ)nodes[r - 1]).NT(), ((DwZ)nodes[r]).NT());
+                    }
+                }
+            }
+            AddSequenceConstraints(graph, layoutGraph, anchorNode, sequenceConstraints, null);
+        }
+
+        /// <summary>
+        /// The first node of each non-empty layer stands for the whole layer. The other nodes are
+        /// tied to it with same-layer constraints. Layers are stacked through these representatives
+        /// in array order.
+        /// </summary>
+        private ILayerConstraintFactory CreateLayerConstraints(DwM graph, IncrementalHierarchicLayouter layouter, Graph layoutGraph, Dwj[] layers, ICollection<Dwu> incrementalNodes, Dictionary<Dwu, Dwj> nodeLayers) {
+            ILayerConstraintFactory layerConstraints = layouter.CreateLayerConstraintFactory(layoutGraph);
+            Dwj previousLayer = null;
+            foreach (Dwj layer in layers) {
+                if (layer.J.Count > 0) {
+                    DwZ firstNode = (DwZ)layer.J[0];
+                    bool addLayer = false;
+                    foreach (DwZ node in layer.J) {
+                        // If any node of a layer is not yet incremental, the whole layer is marked
+                        // incremental, so its nodes are placed together. When incrementalNodes is
+                        // null this never happens.
+                        if (incrementalNodes != null && !incrementalNodes.Contains((Dwu)node)) {
+                            addLayer = true;
+                            break;
+                        }
+                    }
+                    if (addLayer) {
+                        incrementalNodes.Add((Dwu)firstNode);
+                    }
+                    Node firstLayoutNode = firstNode.NT();
+                    if (nodeLayers != null) {
+                        nodeLayers.Add((Dwu)firstNode, layer);
+                    }
+                    if (layer.J.Count > 1) {
+                        for (int index = 1; index < layer.J.Count; index++) {
+                            DwZ node = (DwZ)layer.J[index];
+                            Node layoutNode = node.NT();
+                            if (addLayer) {
+                                incrementalNodes.Add((Dwu)node);
+                            }
+                            layerConstraints.AddPlaceNodeInSameLayerConstraint(firstLayoutNode, layoutNode);
+                            if (nodeLayers != null) {
+                                nodeLayers.Add((Dwu)node, layer);
+                            }
+                        }
+                    }
+                    // Each layer goes above the previous non-empty layer. Empty layers are skipped
+                    // and do not break the chain.
+                    if (previousLayer != null) {
+                        Node previousLayoutNode = ((DwZ)previousLayer.J[0]).NT();
+                        layerConstraints.AddPlaceNodeAboveConstraint(previousLayoutNode, firstLayoutNode);
+                    }
+                    foreach (Dwu below in layer.M) {
+                        Node belowNode = ((DwZ)below).NT();
+                        // Nodes with no edges are skipped here. Isolated nodes are handled
+                        // separately below.
+                        if (belowNode.Degree > 0) {
+                            layerConstraints.AddPlaceNodeBelowConstraint(belowNode, firstLayoutNode);
+                        }
+                    }
+                    foreach (Dwu above in layer.c) {
+                        Node aboveNode = ((DwZ)above).NT();
+                        if (aboveNode.Degree > 0) {
+                            layerConstraints.AddPlaceNodeAboveConstraint(aboveNode, firstLayoutNode);
+                        }
+                    }
+                    previousLayer = layer;
+                }
+            }
+            // Nodes without edges join the first layer, next to its first node that is not
+            // incremental. If every node there is incremental, isolated nodes get no layer
+            // constraint.
+            if (layers.Length > 0 && layers[0].J.Count > 0) {
+                DwZ reference = null;
+                foreach (DwZ node in layers[0].J) {
+                    if (incrementalNodes == null || !incrementalNodes.Contains((Dwu)node)) {
+                        reference = node;
+                        break;
+                    }
+                }
+                if (reference != null) {
+                    foreach (DwZ isolated in graph.C) {
+                        if (isolated.NT().Degree == 0) {
+                            if (nodeLayers != null) {
+                                nodeLayers.Add((Dwu)isolated, layers[0]);
+                            }
+                            layerConstraints.AddPlaceNodeInSameLayerConstraint(reference.NT(), isolated.NT());
+                            if (incrementalNodes != null) {
+                                // If either node of the pair is incremental, both are marked
+                                // incremental, so the same-layer constraint is not pulled against
+                                // a fixed node.
+                                if (incrementalNodes.Contains((Dwu)reference) || incrementalNodes.Contains((Dwu)isolated)) {
+                                    incrementalNodes.Add((Dwu)reference);
+                                    incrementalNodes.Add((Dwu)isolated);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            return layerConstraints;
+        }
+
+        /// <summary>
+        /// The anchor bounds are captured before the layout runs, because the layout changes node
+        /// positions.
+        /// </summary>
+        private LayoutState CreateLayoutState(DwM graph, Dwj[] layers, Dwu anchorNode, ICollection<GraphNodeId[]> nodeOrder, bool[] constrainSequence) {
+            LayoutState state = new LayoutState();
+            if (anchorNode != null) {
+                state.AnchorNode = anchorNode;
+                state.AnchorBounds = anchorNode.V;
+            }
+            DwZ firstNode = null;
+            if (layers.Length > 0 && layers[0].J.Count > 0) {
+                firstNode = (DwZ)layers[0].J[0];
+            }
+            state.Layouter = CreateHierarchicLayouter();
+            state.CopiedGraph = new CopiedLayoutGraph(graph.k());
+            state.NodeIdMap = graph.k(state.CopiedGraph);
+            state.LayerConstraints = CreateLayerConstraints(graph, state.Layouter, state.CopiedGraph, layers, null, null);
+            // An explicit constrainSequence takes precedence, and nodeOrder is then ignored.
+            if (constrainSequence != null) {
+                ConstrainSequence(graph, state, layers, firstNode, constrainSequence);
+            } else {
+                CreateSequenceConstraints(graph, state, firstNode, nodeOrder);
+            }
+            return state;
+        }
+
+        private IncrementalHierarchicLayouter CreateHierarchicLayouter() {
+            // Set up the hierarchical layout algorithm with appropriate settings
+            IncrementalHierarchicLayouter layouter = new IncrementalHierarchicLayouter();
+            // The layout runs bottom to top. The spacing values below keep the drawing compact.
+            layouter.LayoutOrientation = LayoutOrientation.BottomToTop;
+            layouter.IntegratedEdgeLabeling = true;
+            layouter.LabelLayouterEnabled = true;
+            layouter.RecursiveGroupLayering = false;
+
+            EdgeLayoutDescriptor edgeLayout = layouter.EdgeLayoutDescriptor;
+            edgeLayout.MinimumDistance = 5;
+            edgeLayout.MinimumSlope = 0.1;
+            edgeLayout.MinimumLength = 0;
+            edgeLayout.MinimumFirstSegmentLength = 4;
+            edgeLayout.MinimumLastSegmentLength = 9;
+            edgeLayout.OrthogonallyRouted = false;
+
+            NodeLayoutDescriptor nodeLayout = layouter.NodeLayoutDescriptor;
+            nodeLayout.MinimumDistance = 5;
+            nodeLayout.MinimumLayerHeight = 0;
+            layouter.NodeToNodeDistance = 5;
+            layouter.NodeToEdgeDistance = 5;
+            layouter.EdgeToEdgeDistance = 5;
+            return layouter;
+        }
+
+        private void CreateSequenceConstraints(DwM graph, LayoutState state, DwZ anchorNode, ICollection<GraphNodeId[]> nodeOrder) {
+            // Without a first-layer node there is nothing to attach isolated nodes to, so no
+            // sequence constraints are created at all, not even those from nodeOrder.
+            if (anchorNode != null) {
+                ISequenceConstraintFactory sequenceConstraints = state.Layouter.CreateSequenceConstraintFactory(state.CopiedGraph);
+                state.SequenceConstraints = sequenceConstraints;
+                AddSequenceConstraints(graph, state.CopiedGraph, anchorNode, sequenceConstraints, nodeOrder);
+            }
+        }
+
+        private void AddSequenceConstraints(DwM graph, CopiedLayoutGraph layoutGraph, DwZ anchorNode, ISequenceConstraintFactory sequenceConstraints, ICollection<GraphNodeId[]> nodeOrder) {
+            if (nodeOrder != null) {
+                foreach (GraphNodeId[] ids in nodeOrder) {
+                    // Each id group is ordered by the current left edge of its nodes and then
+                    // chained with place-after constraints.
+                    DwZ[] nodes = System.Array.ConvertAll(ids, id => (DwZ)graph.BT(id));
+                    System.Array.Sort(nodes, (x, y) => x.V.Left.CompareTo(y.V.Left));
+                    for (int index = 1; index < nodes.Length; index++) {
+                        sequenceConstraints.AddPlaceNodeAfterConstraint(nodes[index - 1].NT(), nodes[index].NT());
+                    }
+                }
+            }
+            // Isolated nodes are placed after the first-layer node, so they line up beside it.
+            if (anchorNode != null) {
+                foreach (DwZ node in graph.C) {
+                    if (node.NT().Degree == 0) {
+                        sequenceConstraints.AddPlaceNodeAfterConstraint(anchorNode.NT(), node.NT());
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Placement is repeated in passes, because a node can become placeable once a neighbour
+        /// has been placed in an earlier pass. The loop stops when a pass places nothing. The
+        /// result status says whether no node, or only some nodes, could be placed.
+        /// </summary>
+        private void PlaceUnpositionedNodes(DwM graph, Dwa layout) {
+            List<Dwu> pending = new List<Dwu>(graph.C);
+            List<Dwu> unplaced = new List<Dwu>();
+            int total = pending.Count;
+            layout.x = Dwc.Q;
+            while (pending.Count > 0) {
+                foreach (Dwu node in pending) {
+                    if (!TryPlaceNode(graph, node, layout)) {
+                        unplaced.Add(node);
+                    }
+                }
+                if (unplaced.Count == pending.Count) {
+                    if (unplaced.Count == total) {
+                        layout.x = Dwc.k;
+                        return;
+                    }
+                    layout.x = Dwc.f;
+                    return;
+                }
+                // The lists are swapped so the next pass only retries the nodes that failed, and
+                // no new lists are allocated.
+                List<Dwu> swap = unplaced;
+                unplaced = pending;
+                pending = swap;
+                unplaced.Clear();
+            }
+        }
+
+        /// <summary>
+        /// A node that already has a position counts as placed. Otherwise it is centred on the
+        /// placed neighbour nearest to the average centre of its placed neighbours. With no placed
+        /// neighbour it is left for a later pass.
+        /// </summary>
+        private bool TryPlaceNode(DwM graph, Dwu node, Dwa layout) {
+            if (node.l.HasValue) {
+                return true;
+            }
+            IEnumerable<Dwu> neighbours = graph.UN(node);
+            int count = 0;
+            double sumX = 0;
+            double sumY = 0;
+            foreach (Dwu neighbour in neighbours) {
+                if (neighbour.l.HasValue) {
+                    RectangleD? bounds = layout.bF(neighbour);
+                    if (bounds.HasValue) {
+                        PointD center = bounds.Value.CenterPoint;
+                        sumX += center.X;
+                        sumY += center.Y;
+                        count++;
+                    }
+                }
+            }
+            if (count > 0) {
+                // For example, neighbour centres at (0,0), (10,0) and (4,3) give a centroid of
+                // about (4.67, 1). The nearest centre is (4,3), with a squared distance of about
+                // 4.4.
+                PointD centroid = new PointD(sumX / count, sumY / count);
+                double bestDistance = double.MaxValue;
+                PointD bestCenter = PointD.Empty;
+                foreach (Dwu neighbour in neighbours) {
+                    if (neighbour.l.HasValue) {
+                        RectangleD bounds = neighbour.V;
+                        PointD center = bounds.CenterPoint;
+                        double dx = center.X - centroid.X;
+                        double dy = center.Y - centroid.Y;
+                        // Squared distance is enough here, because it is only compared.
+                        double distance = (dx * dx) + (dy * dy);
+                        if (distance < bestDistance) {
+                            bestCenter = center;
+                            bestDistance = distance;
+                        }
+                    }
+                }
+                SizeD size = node.G;
+                // The node is centred on the chosen neighbour's centre. For example, a 20×10 node
+                // at centre (4,3) gets the bounds (-6, -2, 20, 10).
+                RectangleD placement = new RectangleD(bestCenter.X - (size.Width / 2.0), bestCenter.Y - (size.Height / 2.0), size.Width, size.Height);
+                node.V = placement;
+                return true;
+            }
+            return false;
+        }
+
+        private void ComputeGroupBounds(DwB group, Dwa layout) {
+            // Groups that already have bounds, and empty groups, are left unchanged. An empty
+            // group would otherwise get bounds that run from MaxValue to MinValue.
+            if (group.o.HasValue || group.L.Count == 0) {
+                return;
+            }
+            double left = double.MaxValue;
+            double top = double.MaxValue;
+            double right = double.MinValue;
+            double bottom = double.MinValue;
+            foreach (Dwu node in group.L) {
+                RectangleD bounds = node.V;
+                left = Math.Min(bounds.Left, left);
+                top = Math.Min(bounds.Top, top);
+                right = Math.Max(bounds.Right, right);
+                bottom = Math.Max(bounds.Bottom, bottom);
+            }
+            // The group bounds are the union of its member bounds. For example, members at
+            // (0,0,10,10) and (20,5,10,10) give LTRB (0, 0, 30, 15).
+            group.o = new RectangleD?(RectangleD.FromLTRB(left, top, right, bottom));
+        }
+
+        private sealed class LayoutState {
+            internal ILayerConstraintFactory LayerConstraints;
+            internal CopiedLayoutGraph CopiedGraph;
+            internal INodeMap NodeIdMap;
+            internal IncrementalHierarchicLayouter Layouter;
+            internal ISequenceConstraintFactory SequenceConstraints;
+            internal RectangleD AnchorBounds;
+            internal Dwu AnchorNode;
+
+            /// <summary>
+            /// The data providers that the copied graph was set up with are removed before the node
+            /// map is disposed. The constraint factories are optional, because not every path
+            /// creates them.
+            /// </summary>
+            internal void Release() {
+                CopiedGraph.RemoveDataProvider(GroupingKeys.GroupDpKey);
+                CopiedGraph.RemoveDataProvider(LayouterKeys.NodeIdDpKey);
+                CopiedGraph.RemoveDataProvider(GroupingKeys.ParentNodeIdDpKey);
+                CopiedGraph.RemoveDataProvider(GroupingKeys.GroupNodeInsetsDpKey);
+                CopiedGraph.DisposeNodeMap(NodeIdMap);
+                if (LayerConstraints != null) {
+                    LayerConstraints.Dispose();
+                }
+                if (SequenceConstraints != null) {
+                    SequenceConstraints.Dispose();
+                }
+            }
+        }
+
+        private sealed class LayoutWorker : ManualAsyncWorker<Dwa> {
+            internal AsyncWorkerBase LayoutTask;
+
+            protected override void OnCancelRequested() {
+                base.OnCancelRequested();
+                // The task is read once into a local, because it is set from the worker thread and
+                // may still be null if cancel comes early.
+                AsyncWorkerBase layoutTask = LayoutTask;
+                if (layoutTask != null) {
+                    layoutTask.ActiveOperation.Cancel();
+                }
+            }
+        }
+
+        private sealed class LayoutOperation {
+            public DwM VisualGraph;
+            public LayoutState State;
+            public LayoutWorker Worker;
+            public Dwg Owner;
+
+            public void DoLayout(AsyncWorkerBase task) {
+                Worker.LayoutTask = task;
+                // AbortOnCancel lets a cancel request stop the layout call itself, not just the
+                // check before it.
+                task.AbortOnCancel = true;
+                task.CheckCancelled();
+                State.Layouter.LayoutMode = LayoutMode.FromScratch;
+                State.Layouter.DoLayout(State.CopiedGraph);
+            }
+
+            public void OnLayoutCompleted(AsyncOp operation) {
+                // A result is used only if the worker was not cancelled meanwhile. Otherwise the
+                // error is passed on, or a cancellation is reported.
+                if (operation.HasResult && !Worker.ActiveOperation.IsCancelled) {
+                    Dwa result = Owner.CreateResult(VisualGraph, State);
+                    Worker.NotifyFinished(new AsyncResult<Dwa>(result));
+                } else if (operation.Error != null) {
+                    Worker.NotifyFinished(new AsyncResult<Dwa>(operation.Error));
+                } else {
+                    Worker.NotifyFinished(new AsyncResult<Dwa>((Exception)new OperationCanceledException()));
+                }
+                // The state is released after every outcome, and only after CreateResult has read
+                // the layout.
+                State.Release();
+            }
+        }
+    }
+}

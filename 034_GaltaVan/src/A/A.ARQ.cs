@@ -1,0 +1,40 @@
+using System.IO;
+using GaltaVan.Metadata.Managed;
+using GaltaVan.Profiler;
+
+namespace A
+{
+	internal struct AllocationRecord
+	{
+		internal readonly GaltaVan.Metadata.Managed.RuntimeTypeId TypeId;
+		internal readonly uint AllocationCount;
+		internal readonly GaltaVan.Profiler.CallStackId CallStackId;
+		internal readonly long AllocatedBytes;
+
+		public AllocationRecord(BJ reader, int version)
+		{
+			this.TypeId = new GaltaVan.Metadata.Managed.RuntimeTypeId(reader.DQ());
+			this.AllocationCount = reader.DQ();
+			this.CallStackId = new GaltaVan.Profiler.CallStackId(reader.DQ());
+			// Format 1105 and later stores the byte total through IQ; older data is read through
+			// UQ. Write always emits the long field, whatever version was read.
+			if (version >= 1105)
+			{
+				this.AllocatedBytes = reader.IQ();
+				return;
+			}
+
+			this.AllocatedBytes = reader.UQ();
+		}
+
+		internal void Write(BinaryWriter writer)
+		{
+			// Field order must match the constructor's read order: type id, count, call stack id,
+			// bytes.
+			writer.Write(this.TypeId.J());
+			writer.Write(this.AllocationCount);
+			writer.Write(this.CallStackId.R());
+			writer.Write(this.AllocatedBytes);
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace A
+{
+    internal enum AttachMode
+    {
+        Normal = 0,
+        Alternate = 1
+    }
+}

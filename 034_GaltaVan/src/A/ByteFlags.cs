@@ -1,0 +1,18 @@
+using System;
+
+namespace A {
+    /// <summary>
+    /// Eight combinable bits that fill a byte.
+    /// </summary>
+    [Flags]
+    internal enum ByteFlags : byte {
+        Bit0 = 1,
+        Bit1 = 2,
+        Bit2 = 4,
+        Bit3 = 8,
+        Bit4 = 16,
+        Bit5 = 32,
+        Bit6 = 64,
+        Bit7 = 128,
+    }
+}

@@ -1,0 +1,13 @@
+namespace A
+{
+    /// <summary>
+    /// Range of a COFF group within a segment.
+    /// </summary>
+    internal struct CoffGroupRange
+    {
+        internal uint Size;
+        internal uint Characteristics;
+        internal uint Offset;
+        internal ushort Segment;
+    }
+}

@@ -1,0 +1,13 @@
+namespace A
+{
+    using GaltaVan.Metadata.Memory;
+
+    /// <summary>
+    /// Only two scopes exist, and the zero value is First.
+    /// </summary>
+    internal enum IssueScopeKind
+    {
+        First = 0,
+        Second = 1
+    }
+}

@@ -1,0 +1,121 @@
+using GaltaVan.Profiler.Memory;
+using System;
+
+namespace A
+{
+	/// <summary>
+	/// Live, Unreachable, Allocated and disposal totals plus counts per generation (flags H, Z, R,
+	/// D, B).
+	/// </summary>
+	internal class LiveUnreachableAllocatedGenerationComparedInfo : LiveUnreachableAllocatedComparedInfo
+	{
+		private int gen0Allocs;
+
+		private int gen1Allocs;
+
+		private int gen2Allocs;
+
+		private int largeAllocs;
+
+		internal LiveUnreachableAllocatedGenerationComparedInfo(CompactComparedInfo source) : base(source)
+		{
+			// Generation counts copy only when the source carries B.
+			if ((source.KD & AZD.B) != 0)
+			{
+				this.gen0Allocs = source.Gen0AllocsCount;
+				this.gen1Allocs = source.Gen1AllocsCount;
+				this.gen2Allocs = source.Gen2AllocsCount;
+				this.largeAllocs = source.LargeAllocsCount;
+			}
+		}
+
+		internal override AZD KD
+		{
+			get
+			{
+				return AZD.H | AZD.D | AZD.R | AZD.B | AZD.Z;
+			}
+		}
+
+		public override int Gen0AllocsCount
+		{
+			get
+			{
+				return this.gen0Allocs;
+			}
+		}
+
+		public override int Gen1AllocsCount
+		{
+			get
+			{
+				return this.gen1Allocs;
+			}
+		}
+
+		public override int Gen2AllocsCount
+		{
+			get
+			{
+				return this.gen2Allocs;
+			}
+		}
+
+		public override int LargeAllocsCount
+		{
+			get
+			{
+				return this.largeAllocs;
+			}
+		}
+
+		/// <summary>
+		/// Batch form adding all four counts as summed by the caller.
+		/// </summary>
+		protected override void AddGenAllocsCore(int nGen0, int nGen1, int nGen2, int nLarge)
+		{
+			this.gen0Allocs += nGen0;
+			this.gen1Allocs += nGen1;
+			this.gen2Allocs += nGen2;
+			this.largeAllocs += nLarge;
+		}
+
+		/// <summary>
+		/// Counts one instance. Generation 3 is the large slot; values outside 0 to 3 throw and
+		/// leave counts unchanged.
+		/// </summary>
+		protected override void AddGenerationInstanceCore(int generation)
+		{
+			switch (generation)
+			{
+			case 0:
+				this.gen0Allocs++;
+				return;
+			case 1:
+				this.gen1Allocs++;
+				return;
+			case 2:
+				this.gen2Allocs++;
+				return;
+			case 3:
+				this.largeAllocs++;
+				return;
+			default:
+				throw new ArgumentException("Generation must be 0, 1, 2, or 3.", "generation");
+			}
+		}
+
+		internal override void XD(CompactComparedInfo other, AZD flags)
+		{
+			// Base merges H, Z, R and D; generation counts merge only when flags include B.
+			base.XD(other, flags);
+			if ((flags & AZD.B) != 0)
+			{
+				this.gen0Allocs += other.Gen0AllocsCount;
+				this.gen1Allocs += other.Gen1AllocsCount;
+				this.gen2Allocs += other.Gen2AllocsCount;
+				this.largeAllocs += other.LargeAllocsCount;
+			}
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace A {
+    /// <summary>
+    /// Values 0 to 2.
+    /// </summary>
+    internal enum ModeKind : int {
+        Value0,
+        Value1,
+        Value2,
+    }
+}

@@ -1,0 +1,15 @@
+namespace A
+{
+    #region Using Directives
+
+    #endregion
+
+    /// <summary>
+    /// Byte value paired with const/volatile modifiers.
+    /// </summary>
+    internal struct ModifiedValue
+    {
+        internal ModifierFlags Modifiers;
+        internal byte Value;
+    }
+}

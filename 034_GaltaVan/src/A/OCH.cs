@@ -1,0 +1,142 @@
+using GaltaVan.Metadata.Managed;
+using System;
+using GaltaVan.Profiler;
+using GaltaVan.Profiler.RealTime;
+
+namespace A {
+    //
+    // Summary:
+    //     Encapsulates the real time information about a managed runtime.
+    internal struct OCH : UCH {
+        private ManagedTypeId typeId;
+        private uint typeKind;
+        private int betweenDelta;
+        private long betweenSizeDelta;
+        private int withinDelta;
+        private long withinSizeDelta;
+        private int gcDelta;
+        private long gcSizeDelta;
+        private int gcUnloadedCount;
+        private int inducedUnloadedCount;
+        private int relocatedCount;
+        //
+        // Summary:
+        //     Parses the supplied reader to extract the underlying object state information.
+        //
+        // Parameters:
+        //   reader:
+        //     The reader to parse.
+        //
+        // Note:
+        //     Must initialize all private members.
+        internal void E(AO reader) {
+            // The read order must match the stream: two uints, three count and size pairs, then
+            // three counts. Every field is assigned here, so a reused element keeps no stale
+            // values.
+            this.typeId = new ManagedTypeId(reader.FH());
+            this.typeKind = reader.FH();
+            this.betweenDelta = reader.CH();
+            this.betweenSizeDelta = reader.AH();
+            this.withinDelta = reader.CH();
+            this.withinSizeDelta = reader.AH();
+            this.gcDelta = reader.CH();
+            this.gcSizeDelta = reader.AH();
+            this.gcUnloadedCount = reader.CH();
+            this.inducedUnloadedCount = reader.CH();
+            this.relocatedCount = reader.CH();
+        }
+        //
+        // Summary:
+        //     Returns the type metadata id for to the object type.
+        public ManagedTypeId Z {
+            get {
+                return this.typeId;
+            }
+        }
+        //
+        // Summary:
+        //     Gets 0 (unknown), 1 (user type) or 2 (system type).
+        public uint O {
+            // Only 0, 1 and 2 are documented. The value is returned as read, without any check.
+            get {
+                return this.typeKind;
+            }
+        }
+        //
+        // Summary:
+        //     Gets the runtime's accumulated between-report delta for the type. The accumulation
+        //     is calculated from the start of the report.
+        public int T {
+            get {
+                return this.betweenDelta;
+            }
+        }
+        //
+        // Summary:
+        //     Gets the runtime's accumulated between-report size delta for the object type. The
+        //     accumulation is calculated from the start of the report.
+        public long V {
+            get {
+                return this.betweenSizeDelta;
+            }
+        }
+        //
+        // Summary:
+        //     Gets the runtime's accumulated within-report delta for the type.
+        public int S {
+            get {
+                return this.withinDelta;
+            }
+        }
+        //
+        // Summary:
+        //     Gets the runtime's accumulated within-report size delta for the object type.
+        public long K {
+            get {
+                return this.withinSizeDelta;
+            }
+        }
+        /// <summary>
+        /// Returns the GC count delta as read from the stream. G returns the matching size delta.
+        /// </summary>
+        public int L {
+            get {
+                return this.gcDelta;
+            }
+        }
+        public long G {
+            get {
+                return this.gcSizeDelta;
+            }
+        }
+        //
+        // Summary:
+        //     Gets the number of objects of the type that were unloaded by the GC since the
+        //     previous report.
+        public int CH {
+            // Unloads by the GC and unloads by induced GC are kept as two separate counts. P
+            // returns the induced one.
+            get {
+                return this.gcUnloadedCount;
+            }
+        }
+        //
+        // Summary:
+        //     Gets the number of objects of the type that were unloaded by induced GC since
+        //     the previous report.
+        public int P {
+            get {
+                return this.inducedUnloadedCount;
+            }
+        }
+        //
+        // Summary:
+        //     Gets the number of objects of the type that were moved/relocated by the GC since
+        //     the previous report.
+        public int B {
+            get {
+                return this.relocatedCount;
+            }
+        }
+    }
+}

@@ -1,0 +1,1541 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+
+namespace A
+{
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	internal class ProfilerCommandLine
+	{
+		private string projectFile;
+		private string sessionFile;
+		private string serviceName;
+		private string programPath;
+		private string[] arguments;
+		private Hashtable argumentValues = new Hashtable();
+		private string processArguments = "";
+		private string fileArgument = "";
+		private string errorMessage = "";
+		private static KC[][] ExclusiveGroups = new KC[][]
+		{
+			new KC[]
+			{
+				KC.M,
+				KC.F,
+				KC.MQ,
+				KC.GQ,
+				KC.DR,
+				KC.LR,
+				KC.SR,
+				KC.TR
+			}
+		};
+		private static readonly ArgumentInfo[] Definitions = new ArgumentInfo[]
+		{
+			new ArgumentInfo(KC.Q, "open", ArgumentKind.Text),
+			new ArgumentInfo(KC.CR, "?", ArgumentKind.Switch),
+			new ArgumentInfo(KC.CR, "help", ArgumentKind.Switch),
+			new ArgumentInfo(KC.R, "noui"),
+			new ArgumentInfo(KC.P, "rootidentification", "ri", ArgumentKind.Boolean, new KC[0]),
+			new ArgumentInfo(KC.K, "disableinlining", "di", ArgumentKind.Boolean, new KC[]{ KC.MQ }),
+			new ArgumentInfo(KC.W, "disposetracker", "dt", ArgumentKind.Boolean, new KC[]{ KC.MQ }),
+			new ArgumentInfo(KC.D, "nativeprofiling", "np", ArgumentKind.Boolean, new KC[]{ KC.K, KC.J }),
+			new ArgumentInfo(KC.C, "heaputil", "hu", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.B, "callstacks", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.Z, "collectrealtime", "cr", ArgumentKind.Boolean, new KC[]{ KC.MQ }),
+			new ArgumentInfo(KC.S, "maxgraphmemory", "mg", ArgumentKind.Integer),
+			new ArgumentInfo(KC.N, "maxnographmemory", "mng", ArgumentKind.Integer),
+			new ArgumentInfo(KC.L, "sessionprompt", "sp", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.RI, new string[]
+			{
+				"sessionend",
+				"se"
+			}, new EnumOption[]
+			{
+				new EnumOption(GaltaVan.Profiler.SessionEndAction.AskUser, "prompt"),
+				new EnumOption(GaltaVan.Profiler.SessionEndAction.SaveSession, "save"),
+				new EnumOption(GaltaVan.Profiler.SessionEndAction.SaveSessionWithSnapshots, "savesnapshots"),
+				new EnumOption(GaltaVan.Profiler.SessionEndAction.DiscardSession, "discard")
+			}),
+			new ArgumentInfo(KC.T, "sessionfolder", "sfl", ArgumentKind.Text),
+			new ArgumentInfo(KC.A, "sessionfile", "sf", ArgumentKind.Text),
+			new ArgumentInfo(KC.O, "memleakprompt", "mlp", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.V, "memleakcollect", "mlc", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.H, "memleakstartui", "mlui", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.E, "memleakstopsession", "mlss", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.UQ, "memleaksuspend", "mlsu", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.SQ, "resourcetracker", "rt", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.NQ, "passthrough", "pt", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.QQ, "autosavesnapshot", "as", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.RQ, "includeinstancedata", "iid", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.IQ, "snapshotselect", "ss", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.JQ, "maxsnapshots", "ms", ArgumentKind.Integer),
+			new ArgumentInfo(KC.PQ, "debugsymbols", "dbg", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.ZR, "workingdir", "wd", ArgumentKind.Text, false),
+			new ArgumentInfo(KC.G, "program", "p", ArgumentKind.Text, true, new KC[]
+			{
+				KC.M,
+				KC.F,
+				KC.MQ,
+				KC.GQ,
+				KC.DR,
+				KC.LR,
+				KC.SR
+			}),
+			new ArgumentInfo(KC.M, "service", "svc", ArgumentKind.Text, false, new KC[]
+			{
+				KC.G,
+				KC.F,
+				KC.MQ,
+				KC.GQ,
+				KC.DR,
+				KC.LR,
+				KC.SR
+			}),
+			new ArgumentInfo(KC.F, "asp", "asp", ArgumentKind.Switch, new KC[]
+			{
+				KC.G,
+				KC.M,
+				KC.MQ,
+				KC.GQ,
+				KC.DR,
+				KC.LR,
+				KC.SR
+			}),
+			new ArgumentInfo(KC.F, "iis", "iis", ArgumentKind.Switch, new KC[]
+			{
+				KC.G,
+				KC.M,
+				KC.MQ,
+				KC.GQ,
+				KC.DR,
+				KC.LR,
+				KC.SR
+			}),
+			new ArgumentInfo(KC.MQ, "attach", "a", ArgumentKind.IntegerOrText, false, new KC[]
+			{
+				KC.G,
+				KC.M,
+				KC.F,
+				KC.DR,
+				KC.GQ,
+				KC.LR,
+				KC.SR
+			}),
+			new ArgumentInfo(KC.GQ, new string[]
+			{
+				"inspectionattach",
+				"ia",
+				"dbgattach",
+				"da"
+			}, ArgumentKind.IntegerOrText, false, new KC[]
+			{
+				KC.G,
+				KC.M,
+				KC.F,
+				KC.DR,
+				KC.MQ,
+				KC.LR,
+				KC.SR
+			}),
+			new ArgumentInfo(KC.SR, "silverlightxap", "slx", ArgumentKind.Text, false, new KC[]
+			{
+				KC.G,
+				KC.M,
+				KC.F,
+				KC.DR,
+				KC.MQ,
+				KC.LR
+			}),
+			new ArgumentInfo(KC.LR, "silverlighturl", "slu", ArgumentKind.Text, false, new KC[]
+			{
+				KC.G,
+				KC.M,
+				KC.F,
+				KC.DR,
+				KC.MQ,
+				KC.SR
+			}),
+			new ArgumentInfo(KC.NR, "outofbrowser", "oob", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.KQ, "log", ArgumentKind.OptionalText),
+			new ArgumentInfo(KC.YQ, "debugmode", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.DQ, "project", "prj", ArgumentKind.Text),
+			new ArgumentInfo(KC.ZQ, "saveproject", "sprj", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.FQ, "collectandstop", "cs", ArgumentKind.Integer),
+			new ArgumentInfo(KC.CQ, "autocollect", "ac", ArgumentKind.Integer),
+			new ArgumentInfo(KC.LQ, "heapwalk", "hw", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.TQ, "appdomaintracker", "adt", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.AQ, "threadtracker", "tt", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.VQ, "pgo", ArgumentKind.Switch),
+			new ArgumentInfo(KC.EQ, "basepath", ArgumentKind.Text),
+			new ArgumentInfo(KC.II, "nmpcorepath", ArgumentKind.Text),
+			new ArgumentInfo(KC.XQ, "callbackbasepath", ArgumentKind.Text),
+			new ArgumentInfo(KC.HQ, "appdatapath", ArgumentKind.Text),
+			new ArgumentInfo(KC.OQ, "shadowsymbols", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.BQ, "persistentregister", "pr", ArgumentKind.Switch),
+			new ArgumentInfo(KC.UR, "register", "r", ArgumentKind.Switch),
+			new ArgumentInfo(KC.RR, "profilinglevel", "pl", new EnumOption[]
+			{
+				new EnumOption(GaltaVan.Profiler.ProfilingLevel.VeryLow),
+				new EnumOption(GaltaVan.Profiler.ProfilingLevel.Low),
+				new EnumOption(GaltaVan.Profiler.ProfilingLevel.Medium),
+				new EnumOption(GaltaVan.Profiler.ProfilingLevel.High)
+			}),
+			new ArgumentInfo(KC.IR, "instancetracking", "it", new EnumOption[]
+			{
+				new EnumOption(GaltaVan.Profiler.InstanceTracking.None),
+				new EnumOption(GaltaVan.Profiler.InstanceTracking.Limited),
+				new EnumOption(GaltaVan.Profiler.InstanceTracking.Full)
+			}),
+			new ArgumentInfo(KC.JR, "peaksnapshot", "ps", ArgumentKind.Boolean, new KC[]
+			{
+				KC.MQ,
+				KC.GQ,
+				KC.DR
+			}),
+			new ArgumentInfo(KC.PR, new string[]
+			{
+				"peaksnapshotthreshold",
+				"peaksnapshottreshold",
+				"pst"
+			}, ArgumentKind.Integer, false, null),
+			new ArgumentInfo(KC.KR, "installandregister", ArgumentKind.Text),
+			new ArgumentInfo(KC.WR, "controlpanel", "cp", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.YR, "release", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.DR, "import", "i", ArgumentKind.Text, new KC[]
+			{
+				KC.G,
+				KC.M,
+				KC.MQ,
+				KC.GQ,
+				KC.F
+			}),
+			new ArgumentInfo(KC.TR, "remoteagent", "ra", ArgumentKind.Boolean),
+			new ArgumentInfo(KC.AR, "remoteagentport", "rap", ArgumentKind.Integer),
+			new ArgumentInfo(KC.VR, "apppools", "ap", ArgumentKind.Text),
+			new ArgumentInfo(KC.HR, "profileprocess", "pp", new EnumOption[]
+			{
+				new EnumOption(GaltaVan.Profiler.AllowedProcess.All, "all"),
+				new EnumOption(GaltaVan.Profiler.AllowedProcess.FirstManaged, "first"),
+				new EnumOption(GaltaVan.Profiler.AllowedProcess.OnlyStarted, "started")
+			}),
+			new ArgumentInfo(KC.MR, new string[]
+			{
+				"properties",
+				"property",
+				"props",
+				"prop"
+			}, ArgumentKind.Text, false, null),
+			new ArgumentInfo(KC.XR, "msbuildlog", ArgumentKind.Switch),
+			new ArgumentInfo(KC.ER, "profilingtype", new EnumOption[]
+			{
+				new EnumOption(GaltaVan.Profiler.ProfilingType.Application),
+				new EnumOption(GaltaVan.Profiler.ProfilingType.Attach),
+				new EnumOption(GaltaVan.Profiler.ProfilingType.IIS),
+				new EnumOption(GaltaVan.Profiler.ProfilingType.IISExpress),
+				new EnumOption(GaltaVan.Profiler.ProfilingType.MemoryDumpImport),
+				new EnumOption(GaltaVan.Profiler.ProfilingType.Service),
+				new EnumOption(GaltaVan.Profiler.ProfilingType.Silverlight),
+				new EnumOption(GaltaVan.Profiler.ProfilingType.WebDevServer),
+				new EnumOption(GaltaVan.Profiler.ProfilingType.WinStoreApp),
+				new EnumOption(GaltaVan.Profiler.ProfilingType.WpfBrowserApplication),
+				new EnumOption(GaltaVan.Profiler.ProfilingType.UnitTest),
+				new EnumOption(GaltaVan.Profiler.ProfilingType.TestRunner)
+			}),
+			new ArgumentInfo(KC.FR, "attachtype", new EnumOption[]
+			{
+				new EnumOption(GaltaVan.Profiler.AttachType.NoAPI, "inspection"),
+				new EnumOption(GaltaVan.Profiler.AttachType.UsingAPI, "api")
+			}),
+			new ArgumentInfo(KC.BR, "toolpath", ArgumentKind.Text),
+			new ArgumentInfo(KC.PI, "packagedirectory", ArgumentKind.Text),
+			new ArgumentInfo(KC.UI, "platform", new EnumOption[]
+			{
+				new EnumOption(ProcessorArchitecture.Amd64, "x64"),
+				new EnumOption(ProcessorArchitecture.X86, "x86")
+			}),
+			new ArgumentInfo(KC.GR, "testassemblies", "ta", ArgumentKind.Text, true, null),
+			new ArgumentInfo(KC.QI, "testframework", "tf", new EnumOption[]
+			{
+				new EnumOption(GaltaVan.Profiler.UnitTestFramework.VsTest),
+				new EnumOption(GaltaVan.Profiler.UnitTestFramework.NUnit),
+				new EnumOption(GaltaVan.Profiler.UnitTestFramework.XUnit),
+				new EnumOption(GaltaVan.Profiler.UnitTestFramework.DotNetCore)
+			}),
+			new ArgumentInfo(KC.JI, "outofproc", ArgumentKind.Text),
+			new ArgumentInfo(KC.KI, "profilerid", ArgumentKind.GuidValue),
+			new ArgumentInfo(KC.WI, "testcasesession", ArgumentKind.Text),
+			new ArgumentInfo(KC.YI, "testsession", ArgumentKind.Text),
+			new ArgumentInfo(KC.DI, "testsessionevent", ArgumentKind.Text),
+			new ArgumentInfo(KC.WQ, "lowtrust", ArgumentKind.Switch),
+			new ArgumentInfo(KC.D, "lowimpactprofiling", "lip", ArgumentKind.Boolean, new KC[]
+			{
+				KC.K,
+				KC.J
+			}),
+			new ArgumentInfo(KC.J, "delaycleanup", "dc", ArgumentKind.Boolean, new KC[]
+			{
+				KC.Z
+			})
+		};
+		private static KC[] ProcessOptions = new KC[]
+		{
+			KC.R,
+			KC.J,
+			KC.P,
+			KC.K,
+			KC.W,
+			KC.D,
+			KC.C,
+			KC.Z,
+			KC.S,
+			KC.N,
+			KC.L,
+			KC.T,
+			KC.A,
+			KC.O,
+			KC.V,
+			KC.H,
+			KC.E,
+			KC.B,
+			KC.UQ,
+			KC.QQ,
+			KC.RQ,
+			KC.IQ,
+			KC.JQ,
+			KC.PQ,
+			KC.SQ,
+			KC.DQ,
+			KC.ZQ,
+			KC.CQ,
+			KC.TQ,
+			KC.AQ,
+			KC.FQ,
+			KC.RR,
+			KC.IR,
+			KC.JR,
+			KC.PR
+		};
+		/// <summary>
+		/// Parses the arguments, then checks conflicts. The ExclusiveGroups are checked first, then
+		/// each definition's own Conflicts. Checking stops at the first conflict, and Validate runs
+		/// only when no error has been recorded so far.
+		/// </summary>
+		public ProfilerCommandLine(string[] args)
+		{
+			this.Parse(args);
+			foreach (KC argument in this.argumentValues.Keys)
+			{
+				ArgumentInfo info = ProfilerCommandLine.GetDefinition(argument);
+				object value = this.argumentValues[argument];
+				// A Boolean option given as false (for example "/dt:-") counts as not set here, so
+				// it never conflicts with anything.
+				if (!(value is bool) || (bool)value)
+				{
+					KC[][] groups = ProfilerCommandLine.ExclusiveGroups;
+					for (int i = 0; i < groups.Length; i++)
+					{
+						KC[] group = groups[i];
+						// Any two set members of an exclusive group conflict, even when neither
+						// lists the other in its Conflicts array.
+						if (Array.FindIndex<KC>(group, delegate(KC item)
+						{
+							return item == info.Argument;
+						}) >= 0 && this.HasConflict(info, value, group))
+						{
+							return;
+						}
+					}
+					if (this.HasConflict(info, value, info.Conflicts))
+					{
+						return;
+					}
+				}
+			}
+			if (!this.HasError)
+			{
+				this.Validate();
+			}
+		}
+		/// <summary>
+		/// Returns true at the first other option in conflicts that is present and not a false
+		/// Boolean, after setting the error message. The option itself is skipped, so a group that
+		/// contains info.Argument does not flag it against itself. A null conflicts array means no
+		/// conflicts.
+		/// </summary>
+		private bool HasConflict(ArgumentInfo info, object value, KC[] conflicts)
+		{
+			if (conflicts != null)
+			{
+				for (int i = 0; i < conflicts.Length; i++)
+				{
+					if (conflicts[i] != info.Argument && this.argumentValues.Contains(conflicts[i]))
+					{
+						object obj = this.argumentValues[conflicts[i]];
+						if (!(obj is bool) || (bool)obj)
+						{
+							// GetDefinition returns the first definition with that KC. Where
+							// several share a KC (asp/iis, nativeprofiling/lowimpactprofiling),
+							// the message names the first one.
+							ArgumentInfo other = ProfilerCommandLine.GetDefinition(conflicts[i]);
+							this.errorMessage = string.Format(CultureInfo.CurrentCulture, "You cannot use both the /{0} and /{1} arguments simultaneously.", new object[]
+							{
+								info.Name,
+								other.Name
+							});
+							return true;
+						}
+					}
+				}
+			}
+			return false;
+		}
+		internal string[] Arguments
+		{
+			get
+			{
+				return this.arguments;
+			}
+		}
+		/// <summary>
+		/// Splits an option file into tokens, one line at a time. A '#' starts a comment that runs
+		/// to the end of the line, even inside quotes. An option token ends at whitespace or ':'.
+		/// For its value, any ':', quotes and whitespace are skipped. A quoted value runs to the
+		/// closing quote. An unquoted value runs to the end of the trimmed line. Example: the line
+		/// /p:"C:\My App\a.exe" # x gives "/p" and "C:\My App\a.exe".
+		/// </summary>
+		private string[] ReadResponseFile(string path)
+		{
+			try
+			{
+				ArrayList arrayList = new ArrayList();
+				using (TextReader textReader = new StreamReader(path))
+				{
+					while (true)
+					{
+						string text = textReader.ReadLine();
+						if (text == null)
+						{
+							break;
+						}
+						int num = 0;
+						// Anything from '#' onward is dropped before the line is trimmed, so
+						// "/noui   # note" gives "/noui".
+						int num2 = text.IndexOf('#');
+						if (num2 < 0)
+						{
+							num2 = text.Length;
+						}
+						// Trailing whitespace is trimmed so that an unquoted value does not keep
+						// the spaces before a comment.
+						while (num2 > num && char.IsWhiteSpace(text[num2 - 1]))
+						{
+							num2--;
+						}
+						while (num < num2)
+						{
+							while (num < num2 && char.IsWhiteSpace(text[num]))
+							{
+								num++;
+							}
+							int num3;
+							// A token that does not start with '/' or '-' is not split into a
+							// name, and the whole rest of the line becomes one value.
+							if (text[num] == '/' || text[num] == '-')
+							{
+								num3 = num + 1;
+								while (num3 < num2)
+								{
+									char c = text[num3];
+									if (char.IsWhiteSpace(c) || c == ':')
+									{
+										break;
+									}
+									num3++;
+								}
+								arrayList.Add(text.Substring(num, num3 - num));
+							}
+							else
+							{
+								num3 = num;
+							}
+							bool flag = false;
+							num = num3;
+							while (num < num2)
+							{
+								char c2 = text[num];
+								if (c2 == '"')
+								{
+									// Seeing any quote while skipping separators switches the
+									// value to quoted mode, which stops at the next quote instead
+									// of at the end of the line.
+									flag = true;
+								}
+								if (c2 != ':' && c2 != '"' && !char.IsWhiteSpace(c2))
+								{
+									break;
+								}
+								num++;
+							}
+							if (flag)
+							{
+								num3 = num;
+								while (num3 < num2 && text[num3] != '"')
+								{
+									num3++;
+								}
+							}
+							else
+							{
+								num3 = num2;
+							}
+							if (num < num3)
+							{
+								arrayList.Add(text.Substring(num, num3 - num));
+							}
+							num = num3;
+							// Steps over the closing quote so the next pass starts after it.
+							if (num < num2 && text[num] == '"')
+							{
+								num++;
+							}
+						}
+					}
+				}
+				return (string[])arrayList.ToArray(typeof(string));
+			}
+			catch (Exception ex)
+			{
+				// Fatal exceptions are rethrown. Any other failure, such as a missing file, is
+				// reported through errorMessage, and an empty token list is returned.
+				if (GaltaVan.Diagnostics.ExceptionManager.IsFatalException(ex))
+				{
+					throw;
+				}
+				this.errorMessage = string.Format(CultureInfo.CurrentCulture, "Failed to read response file \"{0}\"", new object[]
+				{
+					path
+				});
+			}
+			return new string[0];
+		}
+		/// <summary>
+		/// Walks the arguments in order. Parsing goes on after an error, so only the last error
+		/// message is kept. Options are keyed by KC, so two spellings that share a KC count as a
+		/// duplicate. For example, "/asp /iis" both map to KC.F. The first bare token, or a
+		/// ConsumesRemaining option, ends option parsing, and everything after it is kept as
+		/// process arguments.
+		/// </summary>
+		private void Parse(string[] args)
+		{
+			if (args != null)
+			{
+				this.arguments = args;
+				int i = 0;
+				while (i < args.Length)
+				{
+					string text = args[i];
+					if (text.StartsWith("/") || text.StartsWith("-"))
+					{
+						ArgumentInfo info;
+						object value;
+						try
+						{
+							// ParseArgument moves i past the option and any value it takes from
+							// the next element. That is why the error paths below can continue
+							// without touching i.
+							info = ProfilerCommandLine.ParseArgument(args, ref i, out value);
+							if (info == null)
+							{
+								this.errorMessage = string.Format(CultureInfo.CurrentCulture, "Unknown argument: {0}", new object[]
+								{
+									text
+								});
+								continue;
+							}
+						}
+						catch (FormatException ex)
+						{
+							this.errorMessage = ex.Message;
+							continue;
+						}
+						// A repeated option keeps its first value. Only the error message is set.
+						if (this.argumentValues.Contains(info.Argument))
+						{
+							this.errorMessage = string.Format(CultureInfo.CurrentCulture, "The argument \"{0}\" has been supplied more than once.", new object[]
+							{
+								text
+							});
+						}
+						else
+						{
+							this.argumentValues[info.Argument] = value;
+							// Only the program and testassemblies definitions consume the rest.
+							// The elements after their value are passed on to the profiled process
+							// rather than parsed as options.
+							if (info.ConsumesRemaining)
+							{
+								this.processArguments = ProfilerCommandLine.JoinArguments(args, i);
+								break;
+							}
+						}
+					}
+					else
+					{
+						// "@path" names an option file. Its tokens are parsed recursively, as if
+						// they stood here in place of "@path".
+						if (text.StartsWith("@"))
+						{
+							string path = text.Substring(1);
+							string[] fileArgs = this.ReadResponseFile(path);
+							// A read failure stops parsing at once. Otherwise the partly filled
+							// message would be overwritten or mixed with later errors.
+							if (this.errorMessage.Length > 0)
+							{
+								break;
+							}
+							this.Parse(fileArgs);
+							i++;
+						}
+						else
+						{
+							// The first bare token is the file to open or run. Every later
+							// element, including ones that look like options, becomes a process
+							// argument.
+							this.fileArgument = text;
+							this.processArguments = ProfilerCommandLine.JoinArguments(args, ++i);
+							break;
+						}
+					}
+				}
+				return;
+			}
+			this.arguments = new string[0];
+		}
+		public static string GetUsage(bool useTabs)
+		{
+			if (useTabs)
+			{
+				return "\r\nCommand line usage:\r\nnetmemprofiler[console].exe [options] [executable to profile] [profiled process arguments]\r\n\r\nCommon options: (for all options see documentation)\r\n/open <filename>\tOpens a previously stored session file\r\n/noui\t\tRuns the profiler in non-interactive mode\r\n/p <exe name>\tSpecifies the path of an executable to profile\r\n/a <name or id>\tAttach to the process with the specified name \r\n\t\tor id using the profiling API \r\n\t\t(requires .NET Framework 4.0)\r\n/da <name or id>\tAttach to the process with the specified name or \r\n\t\tid using the Debugging Tools\r\n\t\t(requires Dbg Tools to be installed)\r\n/i <file name>\tImport a memory dump (requires Dbg Tools \r\n\t\tto be installed)\r\n/svc <name>\tSpecifies the name of a service to profile\r\n/asp\t\tSpecifies that ASP.NET should be profiled\r\n/prj <name>\tSpecifies the project that contains settings for the \r\n\t\tprocess to profile\r\n/sprj\t\tSpecifies whether the project should be saved or \r\n\t\tnot (default is true)\r\n/cp\t\tEnables/disables control panel\r\n/ac\t\tSpecifies the autocollect interval for snapshots\r\n\t\t(0 means no autocollect)\r\n/cs\t\tCollect and stop. Defines a number of snapshots\r\n\t\tto collect and then stop automatically\r\n/sf\t\tDefines the filename of autosaved sessions\r\n/dt\t\tEnables dispose tracker\r\n/hu\t\tEnables heap utilization tracking\r\n/cr\t\tEnables realtime data collection\r\n/sp\t\tIndicates that the user should be prompted for an\r\n\t\taction when a session is ended\r\n/mlp\t\tIndicates that the user should be prompted for an\r\n\t\taction when a memory assertion fails\r\n/mlc\t\tIndicates whether a full heap snapshot should be\r\n\t\tcollected when a memory assertion has failed\r\n/mlui\t\tIndicates that the user interface should be started\r\n\t\twhen a memory assertion has failed\r\n/mlss\t\tIndicates that the session should be stopped when\r\n\t\ta memory assertion has failed\r\n/mlsu\t\tIndicates that the thread making a memory\r\n\t\tassertion should be suspended when\r\n\t\tassertion fails \r\n/ms\t\tDefines the maximum number of software\r\n\t\ttriggered snapshots\r\n/rt\t\tEnables the unmanaged resources tracker\r\n/adt\t\tEnables the AppDomain tracker\r\n";
+			}
+			return "\r\nCommand line usage:\r\nnetmemprofiler[console].exe [options] [executable to profile] [profiled process arguments]\r\n\r\nCommon options: (for all options see documentation)\r\n/open <filename> Opens a previously stored session file\r\n/noui            Runs the profiler in non-interactive mode\r\n/p <exe name>    Specifies the path of an executable to profile\r\n/a <name or id>  Attach to the process with the specified name or id\r\n                 using the profiling API (requires .NET Framework 4.0)\r\n/da <name or id> Attach to the process with the specified name or id using the \r\n                 Debugging Tools (requires Dbg Tools to be installed)\r\n/i <file name>   Import a memory dump (requires Dbg Tools to be installed)\r\n/svc <name>      Specifies the name of a service to profile\r\n/asp             Specifies that ASP.NET should be profiled\r\n/prj name        Specifies the project that contains settings for the process\r\n                 to profile\r\n/sprj            Specifies whether the project should be saved or \r\n                 not (default is true)\r\n/cp              Enable/disable control panel\r\n/ac              Specifies the autocollect interval for snapshots (0 means no\r\n                 autocollect)\r\n/cs              Collect and stop. Defines a number of snapshots to collect and \r\n                 then stop automatically.\r\n/sf              Defines the filename of autosaved sessions\r\n/dt              Enables dispose tracker\r\n/hu              Enables heap utilization tracking\r\n/cr              Enables realtime data collection\r\n/sp              Indicates that the user should be prompted for an action when a\r\n                 session is ended\r\n/mlp             Indicates that the user should be prompted for an action when a\r\n                 memory assertion fails\r\n/mlc             Indicates whether a full heap snapshot should be collected when\r\n                 a memory assertion fails\r\n/mlui            Indicates that the user interface should be started when a\r\n                 memory assertion fails\r\n/mlss            Indicates that the session should be stopped when a memory\r\n                 assertion has failed\r\n/mlsu            Indicates that the thread making a memory assertion should be\r\n                 suspended when assertion fails \r\n/ms              Defines the maximum number of software triggered snapshots\r\n/rt              Enables the unmanaged resources tracker\r\n/adt             Enables the AppDomain tracker\r\n";
+		}
+		/// <summary>
+		/// Resolves what to open or profile, and rejects combinations that name more than one
+		/// target. It also rejects process-only options when no target exists. It returns at the
+		/// first error.
+		/// </summary>
+		private void Validate()
+		{
+			if (this.FileArgument.Length > 0)
+			{
+				try
+				{
+					// The result is unused. The call is here so that a path with invalid
+					// characters throws into the catch below and is reported as an invalid file
+					// name.
+					Path.GetExtension(this.FileArgument);
+					// The type is chosen by a case-insensitive suffix. For example,
+					// "Run.PRFSESSION" opens a session, "x.prfproj" loads a project, and anything
+					// else is taken as a program path.
+					if (this.FileArgument.ToLower().EndsWith(".prfsession"))
+					{
+						this.sessionFile = this.FileArgument;
+					}
+					else
+					{
+						if (this.FileArgument.ToLower().EndsWith(".prfproj"))
+						{
+							this.projectFile = this.FileArgument;
+						}
+						else
+						{
+							this.programPath = this.FileArgument;
+						}
+					}
+				}
+				catch (Exception ex)
+				{
+					if (GaltaVan.Diagnostics.ExceptionManager.IsFatalException(ex))
+					{
+						throw;
+					}
+					this.errorMessage = "Invalid file name specified.";
+					return;
+				}
+			}
+			if (this.sessionFile == null)
+			{
+				// GetValue gives null when the option is absent, so sessionFile stays null unless
+				// /open was given.
+				this.sessionFile = (this.GetValue(KC.Q) as string);
+			}
+			else
+			{
+				if (this.IsSet(KC.Q))
+				{
+					this.errorMessage = "You cannot specify more than one session file to open.";
+					return;
+				}
+			}
+			if (this.projectFile == null)
+			{
+				this.projectFile = (this.GetValue(KC.DQ) as string);
+			}
+			else
+			{
+				if (this.IsSet(KC.DQ))
+				{
+					this.errorMessage = "You cannot specify more than one project for profiling.";
+					return;
+				}
+			}
+			if (this.programPath == null)
+			{
+				this.programPath = (string)this.GetValue(KC.G);
+			}
+			else
+			{
+				if (this.IsSet(KC.G))
+				{
+					this.errorMessage = "You cannot specify more than one program to profile.";
+					return;
+				}
+			}
+			// The test assemblies fill the program path only when no program was given by the bare
+			// token or by /program.
+			if (this.programPath == null)
+			{
+				this.programPath = (string)this.GetValue(KC.GR);
+			}
+			else
+			{
+				if (this.IsSet(KC.GR))
+				{
+					this.errorMessage = "You cannot specify more than one program to profile.";
+					return;
+				}
+			}
+			int num = 0;
+			if (this.sessionFile != null)
+			{
+				num++;
+			}
+			if (this.programPath != null)
+			{
+				num++;
+			}
+			// A project counts as a separate target only when no program is given. A project
+			// combined with a program is allowed, because the project supplies the settings for
+			// that program.
+			if (this.projectFile != null && this.programPath == null)
+			{
+				num++;
+			}
+			if (this.IsSet(KC.M))
+			{
+				num++;
+			}
+			if (this.IsSet(KC.F))
+			{
+				num++;
+			}
+			if (this.IsSet(KC.SR))
+			{
+				num++;
+			}
+			if (this.IsSet(KC.LR))
+			{
+				num++;
+			}
+			if (num > 1)
+			{
+				this.errorMessage = "You can only specify one file to open, project to profile, or process to profile.";
+				return;
+			}
+			// flag records whether anything to profile was named, including attach, import or an
+			// explicit profiling type. Only when nothing was named are the process-only options
+			// rejected below.
+			bool flag = false;
+			if (this.programPath != null || this.projectFile != null)
+			{
+				flag = true;
+			}
+			else
+			{
+				// serviceName is filled only on this branch. When a program or project is set, it
+				// stays null and ServiceName returns "".
+				this.serviceName = (string)this.GetValue(KC.M);
+				if (this.serviceName != null)
+				{
+					flag = true;
+				}
+				else
+				{
+					if (this.IsSet(KC.F))
+					{
+						flag = true;
+					}
+					else
+					{
+						if (this.IsSet(KC.MQ) || this.IsSet(KC.GQ) || this.IsSet(KC.DR))
+						{
+							flag = true;
+						}
+						else
+						{
+							if (this.IsSet(KC.LR) || this.IsSet(KC.SR))
+							{
+								flag = true;
+							}
+							else
+							{
+								if (this.IsSet(KC.ER))
+								{
+									flag = true;
+								}
+							}
+						}
+					}
+				}
+			}
+			if (!flag)
+			{
+				// Lists every process-only option that was given, in ProcessOptions order. For
+				// example, with /dt and /hu set and no target, the message reads "The arguments
+				// /disposetracker, /heaputil should not be used unless a process to profile has
+				// been specified."
+				StringBuilder stringBuilder = new StringBuilder();
+				int i = 0;
+				int num2 = 0;
+				while (i < ProfilerCommandLine.ProcessOptions.Length)
+				{
+					if (this.IsSet(ProfilerCommandLine.ProcessOptions[i]))
+					{
+						ArgumentInfo info = ProfilerCommandLine.GetDefinition(ProfilerCommandLine.ProcessOptions[i]);
+						if (stringBuilder.Length > 0)
+						{
+							stringBuilder.Append(", ");
+						}
+						stringBuilder.Append("/" + info.Name);
+						num2++;
+					}
+					i++;
+				}
+				if (num2 > 0)
+				{
+					if (num2 == 1)
+					{
+						this.errorMessage = string.Format(CultureInfo.CurrentCulture, "The argument {0} should not be used unless a process to profile has been specified.", new object[]
+						{
+							stringBuilder
+						});
+					}
+					else
+					{
+						this.errorMessage = string.Format(CultureInfo.CurrentCulture, "The arguments {0} should not be used unless a process to profile has been specified.", new object[]
+						{
+							stringBuilder
+						});
+					}
+				}
+			}
+		}
+		/// <summary>
+		/// Returns the first definition with the given KC. It throws ArgumentException if no
+		/// definition uses that KC.
+		/// </summary>
+		private static ArgumentInfo GetDefinition(KC argument)
+		{
+			for (int i = 0; i < ProfilerCommandLine.Definitions.Length; i++)
+			{
+				if (ProfilerCommandLine.Definitions[i].Argument == argument)
+				{
+					return ProfilerCommandLine.Definitions[i];
+				}
+			}
+			throw new ArgumentException("Invalid ProfilerArgument.");
+		}
+		/// <summary>
+		/// Reads the option at args[index] and advances index past it and past any value taken from
+		/// the next element. The name is the run of letters or '?' after the prefix, so "/cs:5" has
+		/// the name "cs" and "/a1234" has the name "a" with the value "1234". Names match
+		/// case-insensitively, and the first matching definition wins. It returns null for an
+		/// unknown name or an empty name, such as "/" or "/:x". A bad value throws FormatException.
+		/// </summary>
+		private static ArgumentInfo ParseArgument(string[] args, ref int index, out object value)
+		{
+			string text = args[index++];
+			value = null;
+			int num = 1;
+			while (num < text.Length && ProfilerCommandLine.IsNameChar(text[num]))
+			{
+				num++;
+			}
+			if (num <= 1)
+			{
+				return null;
+			}
+			string text2 = text.Substring(1, num - 1);
+			ArgumentInfo info = null;
+			for (int i = 0; i < ProfilerCommandLine.Definitions.Length && info == null; i++)
+			{
+				ArgumentInfo candidate = ProfilerCommandLine.Definitions[i];
+				if (candidate.Matches(text2))
+				{
+					info = candidate;
+				}
+			}
+			if (info != null)
+			{
+				switch (info.Kind)
+				{
+				// A switch takes no value, so any character after its name, even ':', is rejected.
+				case ArgumentKind.Switch:
+					if (num < text.Length)
+					{
+						throw new FormatException(string.Format(CultureInfo.CurrentCulture, "Unexpected character after argument: {0}", new object[]
+						{
+							text
+						}));
+					}
+					break;
+				case ArgumentKind.Boolean:
+					value = ProfilerCommandLine.ParseBoolean(text, ref num);
+					break;
+				// Tries an integer first, without failing. If the next element is not a number, it
+				// is left in place, and ParseText then takes it as text. For example, "/a 1234"
+				// gives the int 1234, and "/a myapp" gives "myapp".
+				case ArgumentKind.IntegerOrText:
+					value = ProfilerCommandLine.ParseInteger(args, ref index, text, ref num, true);
+					if (value == null)
+					{
+						value = ProfilerCommandLine.ParseText(args, ref index, text, false, ref num);
+					}
+					break;
+				case ArgumentKind.Integer:
+					value = ProfilerCommandLine.ParseInteger(args, ref index, text, ref num, false);
+					break;
+				case ArgumentKind.Text:
+					value = ProfilerCommandLine.ParseText(args, ref index, text, false, ref num);
+					break;
+				case ArgumentKind.OptionalText:
+					value = ProfilerCommandLine.ParseText(args, ref index, text, true, ref num);
+					break;
+				case ArgumentKind.Choice:
+					value = ProfilerCommandLine.ParseChoice(info.Options, args, ref index, text, ref num);
+					break;
+				case ArgumentKind.GuidValue:
+					value = ProfilerCommandLine.ParseGuid(args, ref index, text, ref num);
+					break;
+				default:
+					throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, "Unexpected argument type '{0}'.", new object[]
+					{
+						info.Kind
+					}));
+				}
+			}
+			return info;
+		}
+		private static bool IsNameChar(char c)
+		{
+			return char.IsLetter(c) || c == '?';
+		}
+		/// <summary>
+		/// Returns the value written inline after the name, with one optional ':' skipped, or else
+		/// the next element. A ':' with nothing after it is always an error. When the value is
+		/// optional and nothing is inline, it returns "" and leaves the next element unread, so
+		/// "/log /noui" keeps /noui as an option.
+		/// </summary>
+		private static string ParseText(string[] args, ref int index, string arg, bool optional, ref int position)
+		{
+			string text = "";
+			if (position == arg.Length)
+			{
+				if (!optional)
+				{
+					if (index < args.Length)
+					{
+						text = args[index++];
+					}
+					else
+					{
+						throw new FormatException(string.Format(CultureInfo.CurrentCulture, "Missing text for argument: {0}", new object[]
+						{
+							arg
+						}));
+					}
+				}
+			}
+			else
+			{
+				if (arg[position] == ':')
+				{
+					position++;
+				}
+				if (position == arg.Length)
+				{
+					throw new FormatException(string.Format(CultureInfo.CurrentCulture, "Expected text after ':' in argument: {0}", new object[]
+					{
+						arg
+					}));
+				}
+				text = arg.Substring(position);
+			}
+			return text;
+		}
+		/// <summary>
+		/// Accepts an inline value (after an optional ':') or the next element. When optional, a
+		/// missing or non-numeric value gives null, and the next element is consumed only if it
+		/// parsed. When not optional, int.Parse throws FormatException on non-numeric text. Parsing
+		/// uses the invariant culture, so "1,000" is rejected.
+		/// </summary>
+		private static int? ParseInteger(string[] args, ref int index, string arg, ref int position, bool optional)
+		{
+			bool flag = false;
+			string text;
+			if (position == arg.Length)
+			{
+				if (index < args.Length)
+				{
+					text = args[index];
+					flag = true;
+				}
+				else
+				{
+					if (optional)
+					{
+						return null;
+					}
+					throw new FormatException(string.Format(CultureInfo.CurrentCulture, "Missing value for argument: {0}", new object[]
+					{
+						arg
+					}));
+				}
+			}
+			else
+			{
+				if (arg[position] == ':')
+				{
+					position++;
+				}
+				if (position == arg.Length)
+				{
+					if (optional)
+					{
+						return null;
+					}
+					throw new FormatException(string.Format(CultureInfo.CurrentCulture, "Expected value after ':' in argument: {0}", new object[]
+					{
+						arg
+					}));
+				}
+				else
+				{
+					text = arg.Substring(position);
+				}
+			}
+			if (optional)
+			{
+				int value;
+				if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
+				{
+					// flag marks a value that came from the next element. Only then is index moved
+					// past it.
+					if (flag)
+					{
+						index++;
+					}
+					return value;
+				}
+				return null;
+			}
+			else
+			{
+				if (flag)
+				{
+					index++;
+				}
+				return new int?(int.Parse(text, CultureInfo.InvariantCulture));
+			}
+		}
+		/// <summary>
+		/// Same value rules as ParseInteger. The Guid constructor throws FormatException on
+		/// malformed text, and Parse reports that like any other format error.
+		/// </summary>
+		private static Guid? ParseGuid(string[] args, ref int index, string arg, ref int position)
+		{
+			bool flag = false;
+			string text;
+			if (position == arg.Length)
+			{
+				if (index < args.Length)
+				{
+					text = args[index];
+					flag = true;
+				}
+				else
+				{
+					throw new FormatException(string.Format(CultureInfo.CurrentCulture, "Missing value for argument: {0}", new object[]
+					{
+						arg
+					}));
+				}
+			}
+			else
+			{
+				if (arg[position] == ':')
+				{
+					position++;
+				}
+				if (position == arg.Length)
+				{
+					throw new FormatException(string.Format(CultureInfo.CurrentCulture, "Expected value after ':' in argument: {0}", new object[]
+					{
+						arg
+					}));
+				}
+				else
+				{
+					text = arg.Substring(position);
+				}
+			}
+			if (flag)
+			{
+				index++;
+			}
+			return new Guid(text);
+		}
+		/// <summary>
+		/// A number selects an option by NumericValue. Otherwise the text is matched
+		/// case-insensitively against the option names. For example, "/pl:2" and "/pl:medium" pick
+		/// the same option when Medium's enum value is 2. A number matches only by value, never by
+		/// name.
+		/// </summary>
+		private static object ParseChoice(EnumOption[] options, string[] args, ref int index, string arg, ref int position)
+		{
+			EnumOption option;
+			int? number = ProfilerCommandLine.ParseInteger(args, ref index, arg, ref position, true);
+			if (number.HasValue)
+			{
+				option = Array.Find<EnumOption>(options, (EnumOption item) => item.NumericValue == number.GetValueOrDefault() && number.HasValue);
+				if (option == null)
+				{
+					throw new FormatException(string.Format(CultureInfo.CurrentCulture, "Invalid argument value '{0}'", new object[]
+					{
+						number
+					}));
+				}
+			}
+			else
+			{
+				string name = ProfilerCommandLine.ParseText(args, ref index, arg, false, ref position);
+				option = Array.Find<EnumOption>(options, (EnumOption item) => string.Compare(item.Name, name, StringComparison.InvariantCultureIgnoreCase) == 0);
+				if (option == null)
+				{
+					throw new FormatException(string.Format(CultureInfo.CurrentCulture, "Invalid argument value '{0}'", new object[]
+					{
+						name
+					}));
+				}
+			}
+			return option.Value;
+		}
+		/// <summary>
+		/// With no value, the option means true. Otherwise only the first character after an
+		/// optional ':' counts: '+' or '1' gives true, and '-' or '0' gives false. So "/ri-",
+		/// "/ri:0" and "/ri:0xyz" all give false.
+		/// </summary>
+		private static bool ParseBoolean(string arg, ref int position)
+		{
+			if (position == arg.Length)
+			{
+				return true;
+			}
+			if (arg[position] == ':')
+			{
+				position++;
+			}
+			if (position == arg.Length)
+			{
+				throw new FormatException(string.Format(CultureInfo.CurrentCulture, "Expected value after ':' in argument: {0}", new object[]
+				{
+					arg
+				}));
+			}
+			switch (arg[position])
+			{
+			case '+':
+			case '1':
+				return true;
+			case '-':
+			case '0':
+				return false;
+			default:
+				throw new FormatException(string.Format(CultureInfo.CurrentCulture, "Unexpected character after argument: {0}", new object[]
+				{
+					arg
+				}));
+			}
+		}
+		/// <summary>
+		/// Rebuilds one command-line string from start onward. Elements that contain a space are
+		/// wrapped in quotes. For example, ["a b", "c"] gives "\"a b\" c". A start past the end
+		/// gives "".
+		/// </summary>
+		private static string JoinArguments(string[] args, int start)
+		{
+			StringBuilder stringBuilder = new StringBuilder();
+			for (int i = start; i < args.Length; i++)
+			{
+				if (stringBuilder.Length > 0)
+				{
+					stringBuilder.Append(" ");
+				}
+				bool flag = args[i].IndexOf(' ') >= 0;
+				if (flag)
+				{
+					stringBuilder.Append("\"");
+				}
+				stringBuilder.Append(args[i]);
+				if (flag)
+				{
+					stringBuilder.Append("\"");
+				}
+			}
+			return stringBuilder.ToString();
+		}
+		/// <summary>
+		/// An option is set once it appears, even as a false Boolean. The conflict check in the
+		/// constructor is the only place that treats false as unset.
+		/// </summary>
+		public bool IsSet(KC argument)
+		{
+			return this.argumentValues.Contains(argument);
+		}
+		/// <summary>
+		/// The Hashtable indexer gives null for an absent key, so callers get null rather than an
+		/// exception.
+		/// </summary>
+		public object GetValue(KC argument)
+		{
+			return this.argumentValues[argument];
+		}
+		/// <summary>
+		/// The path accessors return "" instead of null, so callers can test Length without a null
+		/// check.
+		/// </summary>
+		public string ProgramPath
+		{
+			get
+			{
+				if (this.programPath == null)
+				{
+					return "";
+				}
+				return this.programPath;
+			}
+		}
+		public string SessionFile
+		{
+			get
+			{
+				if (this.sessionFile == null)
+				{
+					return "";
+				}
+				return this.sessionFile;
+			}
+		}
+		public string ProjectFile
+		{
+			get
+			{
+				if (this.projectFile == null)
+				{
+					return "";
+				}
+				return this.projectFile;
+			}
+		}
+		public string ServiceName
+		{
+			get
+			{
+				if (this.serviceName == null)
+				{
+					return "";
+				}
+				return this.serviceName;
+			}
+		}
+		public string ProcessArguments
+		{
+			get
+			{
+				return this.processArguments;
+			}
+		}
+		/// <summary>
+		/// Any recorded message means the parse failed. An empty message is the only success state.
+		/// </summary>
+		public bool HasError
+		{
+			get
+			{
+				return this.errorMessage.Length > 0;
+			}
+		}
+		public string ErrorMessage
+		{
+			get
+			{
+				return this.errorMessage;
+			}
+		}
+		private int ArgumentCount
+		{
+			get
+			{
+				return this.argumentValues.Count;
+			}
+		}
+		private string FileArgument
+		{
+			get
+			{
+				return this.fileArgument;
+			}
+		}
+		/// <summary>
+		/// One allowed value of a Choice option. Name is what the user may type, Value is what
+		/// GetValue returns, and NumericValue is what a numeric entry is matched against.
+		/// </summary>
+		private class EnumOption
+		{
+			internal readonly string Name;
+			internal readonly object Value;
+			internal readonly int NumericValue;
+			internal EnumOption(object value)
+			{
+				// Without an explicit name, the enum member name is what the user types, matched
+				// case-insensitively.
+				this.Name = Enum.GetName(value.GetType(), value);
+				this.Value = value;
+				this.NumericValue = Convert.ToInt32(value);
+			}
+			internal EnumOption(object value, string name)
+			{
+				this.Name = name;
+				this.Value = value;
+				this.NumericValue = Convert.ToInt32(value);
+			}
+		}
+		/// <summary>
+		/// Definition of one option. Names[0] is the long name shown in messages, and any others
+		/// are accepted aliases. Several definitions may share a KC, which makes them spellings of
+		/// one option for duplicate and conflict checks.
+		/// </summary>
+		private class ArgumentInfo
+		{
+			private KC argument;
+			private bool consumesRemaining;
+			private bool flag;
+			private ArgumentKind kind;
+			private EnumOption[] options;
+			private KC[] conflicts;
+			private readonly string[] names;
+			internal KC Argument
+			{
+				get
+				{
+					return this.argument;
+				}
+			}
+			internal string[] Names
+			{
+				get
+				{
+					return this.names;
+				}
+			}
+			public string Name
+			{
+				get
+				{
+					return this.Names[0];
+				}
+			}
+			internal ArgumentKind Kind
+			{
+				get
+				{
+					return this.kind;
+				}
+			}
+			internal KC[] Conflicts
+			{
+				get
+				{
+					return this.conflicts;
+				}
+			}
+			internal bool ConsumesRemaining
+			{
+				get
+				{
+					return this.consumesRemaining;
+				}
+			}
+			internal EnumOption[] Options
+			{
+				get
+				{
+					return this.options;
+				}
+			}
+			internal bool Matches(string name)
+			{
+				string[] allNames = this.Names;
+				for (int i = 0; i < allNames.Length; i++)
+				{
+					string strA = allNames[i];
+					if (string.Equals(strA, name, StringComparison.OrdinalIgnoreCase))
+					{
+						return true;
+					}
+				}
+				return false;
+			}
+			internal ArgumentInfo(KC argument, string name, ArgumentKind kind)
+			{
+				this.argument = argument;
+				this.names = new string[]
+				{
+					name
+				};
+				this.kind = kind;
+			}
+			/// <summary>
+			/// With only a name, the kind defaults to Switch.
+			/// </summary>
+			internal ArgumentInfo(KC argument, string name)
+			{
+				this.argument = argument;
+				this.names = new string[]
+				{
+					name
+				};
+				this.kind = ArgumentKind.Switch;
+			}
+			internal ArgumentInfo(KC argument, string name, string shortName, ArgumentKind kind, bool flag)
+			{
+				this.argument = argument;
+				this.names = new string[]
+				{
+					name,
+					shortName
+				};
+				this.kind = kind;
+				this.flag = flag;
+			}
+			internal ArgumentInfo(KC argument, string name, string shortName, ArgumentKind kind)
+			{
+				this.argument = argument;
+				this.names = new string[]
+				{
+					name,
+					shortName
+				};
+				this.kind = kind;
+			}
+			/// <summary>
+			/// The kind is always Choice for definitions built with an option list.
+			/// </summary>
+			internal ArgumentInfo(KC argument, string[] names, EnumOption[] options)
+			{
+				this.argument = argument;
+				this.names = names;
+				this.kind = ArgumentKind.Choice;
+				this.options = options;
+			}
+			internal ArgumentInfo(KC argument, string name, string shortName, EnumOption[] options)
+			{
+				this.argument = argument;
+				this.names = new string[]
+				{
+					name,
+					shortName
+				};
+				this.kind = ArgumentKind.Choice;
+				this.options = options;
+			}
+			internal ArgumentInfo(KC argument, string name, EnumOption[] options)
+			{
+				this.argument = argument;
+				this.names = new string[]
+				{
+					name
+				};
+				this.kind = ArgumentKind.Choice;
+				this.options = options;
+			}
+			internal ArgumentInfo(KC argument, string name, string shortName, ArgumentKind kind, KC[] conflicts)
+			{
+				this.argument = argument;
+				this.names = new string[]
+				{
+					name,
+					shortName
+				};
+				this.kind = kind;
+				this.conflicts = conflicts;
+			}
+			internal ArgumentInfo(KC argument, string name, string shortName, ArgumentKind kind, bool consumesRemaining, KC[] conflicts)
+			{
+				this.argument = argument;
+				this.names = new string[]
+				{
+					name,
+					shortName
+				};
+				this.kind = kind;
+				this.consumesRemaining = consumesRemaining;
+				this.conflicts = conflicts;
+			}
+			/// <summary>
+			/// At least one name is required, because Name reads Names[0]. The list is copied to an
+			/// array.
+			/// </summary>
+			internal ArgumentInfo(KC argument, IList<string> names, ArgumentKind kind, bool consumesRemaining = false, KC[] conflicts = null)
+			{
+				if (names == null || names.Count == 0)
+				{
+					throw new ArgumentException("names");
+				}
+				this.argument = argument;
+				this.names = Enumerable.ToArray<string>(names);
+				this.kind = kind;
+				this.consumesRemaining = consumesRemaining;
+				this.conflicts = conflicts;
+			}
+		}
+		private enum ArgumentKind
+		{
+			Switch,
+			Boolean,
+			Text,
+			OptionalText,
+			Integer,
+			IntegerOrText,
+			Choice,
+			GuidValue
+		}
+	}
+}

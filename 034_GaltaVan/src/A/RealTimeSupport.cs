@@ -1,0 +1,205 @@
+using System;
+using System.IO;
+
+namespace A
+{
+    /// <summary>
+    /// This is a struct, so Add on a copy taken from a collection or a returned value leaves the
+    /// stored totals unchanged.
+    /// </summary>
+    internal struct ResourceDeltaTotals
+    {
+        private uint key;
+        private uint subKey;
+        private int firstCount;
+        private long firstSize;
+        private int secondCount;
+        private long secondSize;
+        private int thirdCount;
+        private long thirdSize;
+        private int fourthCount;
+        private long fourthSize;
+
+        /// <summary>
+        /// Read order fixes the stream layout: key, subKey, then a count and size pair for each of
+        /// the four groups.
+        /// </summary>
+        internal void Read(BJ reader)
+        {
+            this.key = reader.DQ();
+            this.subKey = reader.DQ();
+            this.firstCount = reader.UQ();
+            this.firstSize = reader.IQ();
+            this.secondCount = reader.UQ();
+            this.secondSize = reader.IQ();
+            this.thirdCount = reader.UQ();
+            this.thirdSize = reader.IQ();
+            this.fourthCount = reader.UQ();
+            this.fourthSize = reader.IQ();
+        }
+
+        internal uint Key
+        {
+            get { return this.key; }
+        }
+
+        internal uint SubKey
+        {
+            get { return this.subKey; }
+        }
+
+        /// <summary>
+        /// Adds each delta to its matching count and size, so the fields hold running totals.
+        /// Counts are int and sizes long, so counts wrap first in an unchecked context.
+        /// </summary>
+        internal void Add(GaltaVan.Profiler.RealTime.Memory.RealTimeResourceDeltaBufferItem delta)
+        {
+            this.firstCount += delta.R;
+            this.firstSize += delta.J;
+            this.secondCount += delta.P;
+            this.secondSize += delta.K;
+            this.thirdCount += delta.W;
+            this.thirdSize += delta.D;
+            this.fourthCount += delta.C;
+            this.fourthSize += delta.Z;
+        }
+
+        public int FirstCount
+        {
+            get { return this.firstCount; }
+        }
+
+        public long FirstSize
+        {
+            get { return this.firstSize; }
+        }
+
+        public int SecondCount
+        {
+            get { return this.secondCount; }
+        }
+
+        public long SecondSize
+        {
+            get { return this.secondSize; }
+        }
+
+        public int ThirdCount
+        {
+            get { return this.thirdCount; }
+        }
+
+        public long ThirdSize
+        {
+            get { return this.thirdSize; }
+        }
+
+        public int FourthCount
+        {
+            get { return this.fourthCount; }
+        }
+
+        public long FourthSize
+        {
+            get { return this.fourthSize; }
+        }
+    }
+
+    internal class IndexedCounterRecord
+    {
+        private int index;
+        private int value1;
+        private int value2;
+        private int value3;
+        private int value4;
+        private int value5;
+        private int value6;
+        private int value7;
+
+        /// <summary>
+        /// Fields are read in the same order Write emits them: index first, then Value1 through
+        /// Value7. Changing either side breaks the stream format.
+        /// </summary>
+        internal IndexedCounterRecord(BJ reader)
+        {
+            this.index = reader.PQ();
+            this.value1 = reader.UQ();
+            this.value2 = reader.UQ();
+            this.value3 = reader.UQ();
+            this.value4 = reader.UQ();
+            this.value5 = reader.UQ();
+            this.value6 = reader.UQ();
+            this.value7 = reader.UQ();
+        }
+
+        /// <summary>
+        /// An index of -1 marks a record that has not been given an index yet.
+        /// </summary>
+        internal IndexedCounterRecord()
+        {
+            this.index = -1;
+        }
+
+        internal void Write(BinaryWriter writer)
+        {
+            // The index is written as a single signed byte, so only values from -128 to 127
+            // round-trip; the default -1 is stored as the byte 0xFF.
+            writer.Write((sbyte)this.index);
+            writer.Write(this.value1);
+            writer.Write(this.value2);
+            writer.Write(this.value3);
+            writer.Write(this.value4);
+            writer.Write(this.value5);
+            writer.Write(this.value6);
+            writer.Write(this.value7);
+        }
+
+        public int Index
+        {
+            get { return this.index; }
+            internal set { this.index = value; }
+        }
+
+        public int Value1
+        {
+            get { return this.value1; }
+            internal set { this.value1 = value; }
+        }
+
+        public int Value2
+        {
+            get { return this.value2; }
+            internal set { this.value2 = value; }
+        }
+
+        public int Value3
+        {
+            get { return this.value3; }
+            internal set { this.value3 = value; }
+        }
+
+        public int Value4
+        {
+            get { return this.value4; }
+            internal set { this.value4 = value; }
+        }
+
+        public int Value5
+        {
+            get { return this.value5; }
+            internal set { this.value5 = value; }
+        }
+
+        public int Value6
+        {
+            get { return this.value6; }
+            internal set { this.value6 = value; }
+        }
+
+        public int Value7
+        {
+            get { return this.value7; }
+            internal set { this.value7 = value; }
+        }
+    }
+}

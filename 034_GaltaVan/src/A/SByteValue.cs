@@ -1,0 +1,10 @@
+using System;
+
+namespace A {
+    /// <summary>
+    /// Wraps one signed byte.
+    /// </summary>
+    internal struct SByteValue {
+        internal SByte Value;
+    }
+}

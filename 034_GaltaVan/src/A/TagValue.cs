@@ -1,0 +1,10 @@
+using System;
+
+namespace A {
+    /// <summary>
+    /// Wraps a single 16-bit tag.
+    /// </summary>
+    internal struct TagValue {
+        internal UInt16 Tag; 
+    }
+}

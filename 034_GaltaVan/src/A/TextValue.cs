@@ -1,0 +1,8 @@
+namespace A {
+    /// <summary>
+    /// Wraps one string, which may be null.
+    /// </summary>
+    internal struct TextValue {
+        internal string Text;
+    }
+}

@@ -1,0 +1,10 @@
+namespace A
+{
+    internal enum UpdateKind
+    {
+        First = 0,
+        Second = 1,
+        Third = 2,
+        Fourth = 3
+    }
+}

@@ -1,0 +1,36 @@
+using GaltaVan.Profiler;
+using System;
+
+namespace A {
+    //
+    // Summary:
+    //     Abstract parent class for the Gc and delta reports.
+    internal class WCH {
+        //
+        // Summary:
+        //     Returns the process-specific runtime id for the runtime.
+        internal readonly uint A;
+        //
+        // Summary:
+        //     Returns the number of ticks elapsed since the runtime was started.
+        internal readonly TimeSpan R;
+        internal readonly CCH W;
+        //
+        // Summary:
+        //     Parses the supplied reader to extract the underlying object state information.
+        //
+        // Parameters:
+        //   reader:
+        //     The reader to parse.
+        //
+        //   type:
+        //     The type of the report.
+        protected WCH(AO reader, CCH type) {
+            // The header is read as runtime id, then elapsed time. Derived constructors run after
+            // this one, so their data follows this header in the stream.
+            this.A = reader.FH();
+            this.R = FL.YN(reader.AH());
+            this.W = type;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace A
+{
+    /// <summary>
+    /// Friend class entry; Padding keeps the two-byte gap before TypeIndex.
+    /// </summary>
+    internal struct FriendClassLeaf
+    {
+        internal ushort Padding;
+        internal uint TypeIndex;
+    }
+}

@@ -1,0 +1,27 @@
+using GaltaVan.ComponentModel;
+using GaltaVan.ComponentModel.Composition;
+using GaltaVan.Diagnostics;
+using GaltaVan.Diagnostics.Trace;
+using GaltaVan.Threading;
+using GaltaVan.Threading.Jobs;
+using GaltaVan.Threading.Tasks;
+
+using System.Xml.Serialization;
+using System.ComponentModel.Composition;
+
+
+namespace GaltaVan.NetMemProfiler.Core.Serialization
+{
+	/// <summary>
+	/// The order here differs from GaltaVan.Profiler.AllowedProcess: FirstManaged is 0 here but 1
+	/// there. Convert between the two by name, not by value.
+	/// </summary>
+	public enum AllowedProcess
+	{
+		FirstManaged,
+
+		OnlyStarted,
+
+		All,
+	}
+}

@@ -1,0 +1,31 @@
+using GaltaVan.ComponentModel;
+using GaltaVan.ComponentModel.Composition;
+using GaltaVan.Diagnostics;
+using GaltaVan.Diagnostics.Trace;
+using GaltaVan.Threading;
+using GaltaVan.Threading.Jobs;
+using GaltaVan.Threading.Tasks;
+
+using System.Xml.Serialization;
+using System.ComponentModel.Composition;
+
+
+namespace GaltaVan.NetMemProfiler.Core.Serialization
+{
+	/// <summary>
+	/// Serialized attach state. Its order matches GaltaVan.Profiler.AttachState, so renumbering
+	/// breaks stored values.
+	/// </summary>
+	public enum AttachState
+	{
+		NotAttached, 
+
+		AttachedUsingAPI, 
+
+		AttachedUsingAttacher, 
+
+		AttachFailed, 
+
+		Unknown
+	}
+}

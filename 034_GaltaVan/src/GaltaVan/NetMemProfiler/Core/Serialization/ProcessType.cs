@@ -1,0 +1,28 @@
+using GaltaVan.ComponentModel;
+using GaltaVan.ComponentModel.Composition;
+using GaltaVan.Diagnostics;
+using GaltaVan.Diagnostics.Trace;
+using GaltaVan.Threading;
+using GaltaVan.Threading.Jobs;
+using GaltaVan.Threading.Tasks;
+
+using System.Xml.Serialization;
+using System.ComponentModel.Composition;
+
+
+namespace GaltaVan.NetMemProfiler.Core.Serialization
+{
+	/// <summary>
+	/// Process kinds a filter can match. Any is 0, so it is also the default value.
+	/// </summary>
+	public enum ProcessType
+	{
+		Any,
+
+		Unmanaged,
+
+		Managed,
+
+		Silverlight,
+	}
+}

@@ -1,0 +1,26 @@
+using GaltaVan.ComponentModel;
+using GaltaVan.ComponentModel.Composition;
+using GaltaVan.Diagnostics;
+using GaltaVan.Diagnostics.Trace;
+using GaltaVan.Threading;
+using GaltaVan.Threading.Jobs;
+using GaltaVan.Threading.Tasks;
+
+using System.Xml.Serialization;
+using System.ComponentModel.Composition;
+
+
+namespace GaltaVan.NetMemProfiler.Core.Serialization
+{
+	/// <summary>
+	/// What to do once the profiler is connected. Values are implicit and stored.
+	/// </summary>
+	public enum ProfilerConnectAction
+	{
+		None,
+
+		RequestUrl,
+
+		RunProgram,
+	}
+}

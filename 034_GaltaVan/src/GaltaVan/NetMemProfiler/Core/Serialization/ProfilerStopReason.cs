@@ -1,0 +1,43 @@
+using GaltaVan.ComponentModel;
+using GaltaVan.ComponentModel.Composition;
+using GaltaVan.Diagnostics;
+using GaltaVan.Diagnostics.Trace;
+using GaltaVan.Threading;
+using GaltaVan.Threading.Jobs;
+using GaltaVan.Threading.Tasks;
+
+using System.Xml.Serialization;
+using System.ComponentModel.Composition;
+
+
+namespace GaltaVan.NetMemProfiler.Core.Serialization
+{
+	/// <summary>
+	/// Why a session stopped. None is 0 and means no reason has been recorded. Members are
+	/// implicitly numbered, so add new ones at the end.
+	/// </summary>
+	public enum ProfilerStopReason
+	{
+		None,
+
+		Normal, 
+
+		ApplicationTerminated, 
+
+		ConnectionLost,
+
+		StartCanceled, 
+
+		StartFailed, 
+
+		OutOfMemory, 
+
+		Unexpected,
+
+		AttachFailed,
+
+		Auto,
+
+		Quick,
+	}
+}

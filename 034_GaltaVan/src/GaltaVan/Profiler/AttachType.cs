@@ -1,0 +1,12 @@
+namespace GaltaVan.Profiler
+{
+	/// <summary>
+	/// Runtime attach API versus attaching without it.
+	/// </summary>
+	public enum AttachType
+	{
+		UsingAPI,
+
+		NoAPI,
+	}
+}

@@ -1,0 +1,47 @@
+using System;
+using A;
+using GaltaVan.Profiler;
+
+namespace GaltaVan.Profiler.Memory
+{
+	public class AllocationsCallStack
+	{
+		private readonly CallStackId callStackId;
+		private readonly int allocatedInstancesCount;
+		private readonly long allocatedBytesCount;
+
+		/// <summary>
+		/// Reads must stay in this order: call stack id, instance count, byte count.
+		/// </summary>
+		internal AllocationsCallStack(BJ reader)
+		{
+			this.callStackId = new CallStackId(reader.DQ());
+			this.allocatedInstancesCount = reader.UQ();
+			this.allocatedBytesCount = reader.IQ();
+		}
+
+		internal CallStackId CallStackId
+		{
+			get
+			{
+				return this.callStackId;
+			}
+		}
+
+		public int AllocatedInstancesCount
+		{
+			get
+			{
+				return this.allocatedInstancesCount;
+			}
+		}
+
+		public long AllocatedBytesCount
+		{
+			get
+			{
+				return this.allocatedBytesCount;
+			}
+		}
+	}
+}

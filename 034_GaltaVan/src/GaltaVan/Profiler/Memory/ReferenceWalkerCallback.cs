@@ -1,0 +1,7 @@
+namespace GaltaVan.Profiler.Memory
+{
+    /// <summary>
+    /// Called for each instance visited. The returned action steers the walk.
+    /// </summary>
+    public delegate ReferenceWalkerAction ReferenceWalkerCallback(TypeInstanceId instanceId);
+}

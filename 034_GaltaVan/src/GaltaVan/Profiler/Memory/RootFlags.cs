@@ -1,0 +1,24 @@
+using System;
+using GaltaVan.Defaults;
+
+namespace GaltaVan.Profiler.Memory
+{
+    /// <summary>
+    /// Bit values match the serialized RootFlags.
+    /// </summary>
+    [Flags]
+    public enum RootFlags
+    {
+        None = 0,
+
+        Pinning = 0x01,
+
+        WeakRef = 0x02,
+
+        Interior = 0x04,
+
+        RefCounted = 0x08,
+
+        Unknown = 0x80
+    }
+}

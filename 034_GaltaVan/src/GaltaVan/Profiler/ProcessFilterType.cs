@@ -1,0 +1,14 @@
+using System.Diagnostics.CodeAnalysis;
+using GaltaVan.Defaults;
+
+namespace GaltaVan.Profiler
+{
+    /// <summary>
+    /// Include is 0, so it is also the default value.
+    /// </summary>
+    public enum ProcessFilterType
+    {
+        Include, 
+        Exclude,
+    }
+}

@@ -1,0 +1,14 @@
+namespace GaltaVan.Profiler
+{
+    /// <summary>
+    /// Product editions, ordered from the smallest feature set.
+    /// </summary>
+    public enum ProfilerEdition
+    {
+        Standard,
+
+        Professional,
+
+        Enterprise,
+    }
+}

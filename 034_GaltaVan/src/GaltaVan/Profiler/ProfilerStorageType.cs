@@ -1,0 +1,18 @@
+using GaltaVan.Defaults;
+
+namespace GaltaVan.Profiler
+{
+    /// <summary>
+    /// Where settings are stored. Default is 0.
+    /// </summary>
+    public enum ProfilerStorageType
+    {
+        Default,
+
+        Session,
+
+        Project,
+
+        Single
+    }
+}

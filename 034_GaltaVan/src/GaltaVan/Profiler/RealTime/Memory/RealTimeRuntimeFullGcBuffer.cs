@@ -1,0 +1,40 @@
+using A;
+using GaltaVan.Profiler.RealTime.Memory;
+using System.IO;
+
+namespace GaltaVan.Profiler.RealTime.Memory
+{
+    public class RealTimeRuntimeFullGcBuffer : CompressedBuffer<RealTimeRuntimeFullGcBufferItem>
+    {
+        internal RealTimeRuntimeFullGcBuffer(int capacity)
+            : base(capacity) { }
+
+        internal override bool UQ
+        {
+            get { return false; }
+        }
+
+        internal override RealTimeRuntimeFullGcBufferItem B(BJ reader, int index)
+        {
+            return new RealTimeRuntimeFullGcBufferItem(reader, index);
+        }
+
+        /// <summary>
+        /// Serialization is left to the item, so the byte layout is defined in one place.
+        /// </summary>
+        internal override void QQ(BinaryWriter writer, RealTimeRuntimeFullGcBufferItem item)
+        {
+            item.P(writer);
+        }
+
+        /// <summary>
+        /// Wraps the raw value in an item and stores it at the given position in the compressed
+        /// buffer.
+        /// </summary>
+        internal void AddItem(int position, int value)
+        {
+            var item = new RealTimeRuntimeFullGcBufferItem(value);
+            VQ(position, item);
+        }
+    }
+}

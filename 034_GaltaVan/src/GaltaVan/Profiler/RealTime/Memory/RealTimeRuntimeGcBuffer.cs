@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+
+namespace GaltaVan.Profiler.RealTime.Memory
+{
+	public class RealTimeRuntimeGcBuffer : CompressedBuffer<RealTimeRuntimeGcBufferItem>
+	{
+		internal RealTimeRuntimeGcBuffer(int bufferIndex) : base(bufferIndex)
+		{
+		}
+
+		/// <summary>
+		/// False here means the size stored with each item is passed on to CreateItem and used when
+		/// reading it back.
+		/// </summary>
+		internal override bool IgnoreItemSize
+		{
+			get
+			{
+				return false;
+			}
+		}
+
+		internal override RealTimeRuntimeGcBufferItem CreateItem(PackedItemReader reader, int itemSize)
+		{
+			return new RealTimeRuntimeGcBufferItem(reader, itemSize);
+		}
+
+		internal override void WriteItem(BinaryWriter writer, RealTimeRuntimeGcBufferItem item)
+		{
+			item.Write(writer);
+		}
+
+		/// <summary>
+		/// Wraps the notification in a buffer item and stores it at the given index.
+		/// </summary>
+		internal void AddRuntimeStatsNotification(int index, RuntimeStatsNotification itemNotification)
+		{
+			RealTimeRuntimeGcBufferItem packet = new RealTimeRuntimeGcBufferItem(itemNotification);
+			AddItem(index, packet);
+		}
+	}
+}

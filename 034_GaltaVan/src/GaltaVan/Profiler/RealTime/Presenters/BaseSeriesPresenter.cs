@@ -1,0 +1,50 @@
+using GaltaVan.Profiler.RealTime.Client;
+using GaltaVan.Profiler.RealTime.Series;
+using GaltaVan.Profiler.RealTime.Client.Presenters;
+using GaltaVan.Profiler.RealTime.Client.Series;
+
+namespace GaltaVan.Profiler.RealTime.Presenters
+{
+    /// <summary>
+    /// Sum adds the chosen series into one; Delta shows how they differ.
+    /// </summary>
+    public enum SeriesCombination
+    {
+        Separate,
+        Sum,
+        Delta
+    }
+
+    /// <summary>
+    /// None is zero, so an uninitialised value stands for no presentation.
+    /// </summary>
+    public enum SeriesPresentationType
+    {
+        None = 0,
+
+        Value,
+        AveragingWindow,
+        AccumulatedOverInterval,
+        MinOverInterval,
+        MaxOverInterval,
+        MinMaxOverInterval,
+        Accumulated,
+        TotalAccumulated,
+        Text,
+    }
+
+    /// <summary>
+    /// ContinuousAndDiscrete draws both styles at once.
+    /// </summary>
+    public enum ValueSeriesPresentationStyle
+    {
+        None = 0,
+        Continuous,
+        Discrete,
+        ContinuousAndDiscrete,
+        Bar,
+        Mountain,
+        EventLine
+    }
+
+}

@@ -1,0 +1,9 @@
+namespace GaltaVan.Profiler.Remote
+{
+    public enum FileBrowserItemType
+    {
+        Drive,
+        Directory,
+        File,
+    }
+}

@@ -1,0 +1,115 @@
+namespace GaltaVan.Profiler
+{
+	using System;
+	using System.IO;
+	
+    /// <summary>
+    /// Type of snapshot header.
+    /// </summary>
+    /// <exclude />
+    public enum SnapShotHeaderType
+    {
+        /// <summary>
+        /// Empty is 0, so an unset SnapShotHeaderType reads as Empty.
+        /// </summary>
+        Empty,
+
+        /// <summary>
+        /// Value 1, the only other header type.
+        /// </summary>
+        File
+    }
+    /// <summary>
+    /// How much should we collect.
+    /// </summary>
+    /// <exclude />
+    public enum SnapshotCollection
+    {
+        /// <summary>
+        /// Undefined must be first
+        /// </summary>
+        Undefined = 0,
+
+        /// <summary>
+        /// Collect no data
+        /// </summary>
+        None,
+        /// <summary>
+        /// Collect full GC
+        /// </summary>
+        FullGC,
+        /// <summary>
+        /// Collect Gen0 GC
+        /// </summary>
+        Gen0GC,
+        /// <summary>
+        /// Collect peak
+        /// </summary>
+        Peak,
+        /// <summary>
+        /// Collect single GC
+        /// </summary>
+        SingleGC
+    }
+    /// <summary>
+    /// Why the profiling stopped.
+    /// </summary>
+    /// <exclude />
+    public enum ProfilerStopReason
+    {
+        /// <summary>
+        /// undefined
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// The application was stopped by the profiler or through explicit user interaction.
+        /// </summary>
+        Normal,
+
+        /// <summary>
+        /// The target application was terminated (using another mechanism that the profiler).
+        /// </summary>
+        ApplicationTerminated,
+
+        /// <summary>
+        /// The connection between the profiler and the target application was lost.
+        /// </summary>
+        ConnectionLost,
+
+        /// <summary>
+        /// The profiling could not be started, possibly due of user interaction during the startup process.
+        /// </summary>
+        StartCanceled,
+
+        /// <summary>
+        /// The profiling could not be started.
+        /// </summary>
+        StartFailed,
+
+        /// <summary>
+        /// The profiling as aborted because it used to much memory.
+        /// </summary>
+        OutOfMemory,
+
+		/// <summary>
+		/// Unexpected stop reason
+		/// </summary>
+		Unexpected,
+
+		/// <summary>
+		/// Attaching the profiler failed
+		/// </summary>
+		AttachFailed,
+
+        /// <summary>
+        /// The profiling was stopped automatically
+        /// </summary>
+        Auto,
+
+        /// <summary>
+        /// Quick profiling stopped
+        /// </summary>
+        Quick
+    }
+}
