@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 
-using GaltaVan.ProjectModel.Interfaces;
-using GaltaVan.Events;
 using GaltaVan.Util;
 using GaltaVan.IO;
 

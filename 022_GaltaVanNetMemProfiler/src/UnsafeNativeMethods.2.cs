@@ -31,20 +31,6 @@ namespace GaltaVan.NetMemProfiler
         internal static extern bool IsProfilerActive();
 
         [DllImport("ProfilerCallBack")]
-        internal static extern int GetProfilerApiVersion();
-
-        [DllImport("ProfilerCallBack")]
-        [return: MarshalAs(UnmanagedType.U1)]
-        internal static extern bool AreAssertionsActive();
-
-        /// <summary>
-        /// Returns a snapshot id. That id can later go to ReleaseSnapShot, or serve as a snapshot
-        /// or comparison id in AssertDefinition and the data queries.
-        /// </summary>
-        [DllImport("ProfilerCallBack")]
-        internal static extern int CollectFastSnapShot2([MarshalAs(UnmanagedType.U1)] bool includeInstances);
-
-        [DllImport("ProfilerCallBack")]
         internal static extern void ReleaseSnapShot(int snapShotId);
 
         /// <summary>
@@ -58,19 +44,6 @@ namespace GaltaVan.NetMemProfiler
 
         [DllImport("ProfilerCallBack")]
         internal static extern int GetGcCount();
-
-        /// <summary>
-        /// CharSet.Unicode passes the string as UTF-16. The methods below that have no CharSet mark
-        /// each string parameter LPWStr themselves, which has the same effect.
-        /// </summary>
-        [DllImport("ProfilerCallBack", CharSet = CharSet.Unicode)]
-        internal static extern void AddRealTimeCommentCore(String comment);
-
-        [DllImport("ProfilerCallBack", CharSet = CharSet.Unicode)]
-        internal static extern void AddRealTimeCategoryAndCommentCore(String category, String comment);
-
-        [DllImport("ProfilerCallBack", CharSet = CharSet.Unicode)]
-        internal static extern int CollectFullSnapShot(String snapShotName);
 
         /// <summary>
         /// The returned entry index identifies this entry in the matching Add...EntryType and
@@ -117,31 +90,5 @@ namespace GaltaVan.NetMemProfiler
         [DllImport("ProfilerCallback")]
         [return: MarshalAs(UnmanagedType.U1)]
         internal static extern bool AssertDefinition(IntPtr iAssertionsDefinition, Int32 snapShotId, [MarshalAs(UnmanagedType.U1)] Boolean thisThreadOnly, Int32 cmpSnapshotId, Int32 callStackId);
-
-        /// <summary>
-        /// The includeAll flag has no MarshalAs, so it goes as the default four-byte BOOL. The
-        /// returned id is paired with ReleaseAssertionTypeSet.
-        /// </summary>
-        [DllImport("ProfilerCallBack")]
-        internal static extern IntPtr CreateAssertionTypeSet(bool includeAll);
-
-        [DllImport("ProfilerCallBack")]
-        internal static extern void AddAssertionTypeSetEntry(IntPtr typeSetId, TypeSet.TypeOperation operation, IntPtr typeId, [MarshalAs(UnmanagedType.Bool)] Boolean m_includeSubClasses);
-
-        [DllImport("ProfilerCallBack")]
-        internal static extern void AddAssertionTypeSetEntryUserType(IntPtr typeSetId, TypeSet.TypeOperation operation, [MarshalAs(UnmanagedType.LPWStr)] String typeName, [MarshalAs(UnmanagedType.Bool)] Boolean isUserType, [MarshalAs(UnmanagedType.Bool)] Boolean m_includeSubClasses);
-
-        [DllImport("ProfilerCallBack")]
-        internal static extern void ReleaseAssertionTypeSet(IntPtr typeSetId);
-
-        /// <summary>
-        /// The figures come back through the out struct, whose managed layout must match the native
-        /// one field for field.
-        /// </summary>
-        [DllImport("ProfilerCallBack")]
-        internal static extern bool GetAllocationsData(IntPtr typeSetId, Int32 snapShotId, Int32 comparisonSnapshotId, out AllocationsData allocationsInfo);
-
-        [DllImport("ProfilerCallBack")]
-        internal static extern bool GetLiveInstancesData(IntPtr typeSetId, Int32 snapShotId, Int32 comparisonSnapshotId, out LiveInstancesData liveInstancesData);
     }
 }

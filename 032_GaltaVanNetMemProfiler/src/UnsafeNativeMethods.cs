@@ -14,7 +14,7 @@ namespace GaltaVan.NetMemProfiler
 	[SuppressMessage("Microsoft.Performance", "CA1812:AvoidUninstantiatedInternalClasses",
 		Justification = "This class is instantiated indirectly when instantiating its methods.")]
 		[UsedImplicitly]
-	internal class UnsafeNativeMethods
+	internal static partial class UnsafeNativeMethods
 	{
 #pragma warning disable SA1310 // Field names must not contain underscore
 		/// <summary>

@@ -11,6 +11,8 @@ using GaltaVan.Diagnostics;
 using GaltaVan.Metadata;
 using GaltaVan.Mvvm;
 using GaltaVan.NetMemProfiler;
+using GaltaVan.NetMemoryProfiler;
+using GaltaVan.NetMemProfiler.Application;
 using GaltaVan.NetMemProfiler.Licensing;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.NetMemProfiler.Updates;
@@ -38,15 +40,15 @@ namespace A
         private ProfilerMainPresenter activePresenter;
         private Version devEnvVersion;
         private bool initializeStarted;
-        private QL outOfProcHost;
+        private OutOfProcServiceProvider outOfProcHost;
         private IExceptionHandler exceptionHandler;
         private IExceptionHandler outOfProcExceptionHandler;
         private string outOfProcServiceName;
-        private UP decompilerService;
+        private global::MemProfiler.DecompilerService decompilerService;
         private EventHandler currentViewChanged;
         private string vsTheme;
         private ProcessSnapshotHeader debugSnapshot;
-        private DN outOfProcDispatcher;
+        private DispatcherReentrantSyncContext outOfProcDispatcher;
         private readonly ISnapshotCallback snapshotCallback;
         private ProfilerMainPresenter testSessionPresenter;
         private ActiveSession testSession;
@@ -54,14 +56,14 @@ namespace A
         private string testConnectorPipeName;
         private bool profileTests;
 
-        public MP(JC arguments)
+        public MP(Args arguments)
             : base(arguments, false)
         {
-            this.exceptionHandler = new WC(MP.log);
+            this.exceptionHandler = new LoggingExceptionHandler(MP.log);
             this.outOfProcExceptionHandler = new OutOfProcExceptionHandler(MP.log);
             // Null when the argument is missing or not a string.
-            this.outOfProcServiceName = arguments.KE(VC.TC) as string;
-            this.snapshotCallback = new UN(this, this.outOfProcExceptionHandler);
+            this.outOfProcServiceName = arguments.GetValue(ProfilerArgument.OutOfProc) as string;
+            this.snapshotCallback = new VsSnapshotCallback(this, this.outOfProcExceptionHandler);
         }
 
         public override event System.EventHandler CurrentViewChanged
@@ -801,8 +803,8 @@ namespace A
                 // sees initializeStarted and returns true at once. Both flags are reset on failure
                 // so a later call can try again.
                 this.initialized = true;
-                DF df = new DF(DialogServices);
-                if (!df.F(false, false, new UpdateCheckFinishedCallback(OnUpdateCheckFinished)))
+                DependencyConfig df = new DependencyConfig(DialogServices);
+                if (!df.EnsureLicenseValid(false, false, new UpdateCheckFinishedCallback(OnUpdateCheckFinished)))
                 {
                     this.initialized = false;
                     this.initializeStarted = false;
@@ -872,23 +874,23 @@ namespace A
 
         protected override void StartOutOfProcService()
         {
-            // Order matters here: the dispatcher must exist before QL.ME gets it, and QL.Instance
-            // is read only after QL.ME has run. The window manager and services are taken from the
+            // Order matters here: the dispatcher must exist before OutOfProcServiceProvider.CreateInstance gets it, and OutOfProcServiceProvider.Instance
+            // is read only after OutOfProcServiceProvider.CreateInstance has run. The window manager and services are taken from the
             // host before any handler is attached.
-            this.outOfProcDispatcher = new DN(System.Windows.Threading.Dispatcher.CurrentDispatcher, this.outOfProcExceptionHandler);
+            this.outOfProcDispatcher = new DispatcherReentrantSyncContext(System.Windows.Threading.Dispatcher.CurrentDispatcher, this.outOfProcExceptionHandler);
             // The callback shuts this application down from the host side.
-            QL.ME(this, this.outOfProcDispatcher, this.outOfProcServiceName, 0, () => { Shutdown(); });
-            this.outOfProcHost = QL.Instance;
-            this.outOfProcHost.DE();
+            OutOfProcServiceProvider.CreateInstance(this, this.outOfProcDispatcher, this.outOfProcServiceName, 0, () => { Shutdown(); });
+            this.outOfProcHost = OutOfProcServiceProvider.Instance;
+            this.outOfProcHost.StartServices();
             WindowManager = this.outOfProcHost.WindowManager;
-            VsService = this.outOfProcHost.SE;
-            WindowHostService = this.outOfProcHost.QE;
+            VsService = this.outOfProcHost.OutOfProcVsService;
+            WindowHostService = this.outOfProcHost.OutOfProcWindowHostService;
             WindowManager.F += this.OnWindowActivated;
             WindowManager.I += this.OnWindowDeactivated;
             WindowManager.V += this.OnWindowClosed;
             WindowManager.Z += this.OnWindowClosing;
 
-            this.decompilerService = new UP(this.outOfProcHost);
+            this.decompilerService = new global::MemProfiler.DecompilerService(this.outOfProcHost);
             GaltaVan.Services.DialogServices.InitDialogOwnerService(new VL(this.outOfProcHost, this.outOfProcDispatcher));
         }
 
@@ -1261,7 +1263,7 @@ namespace A
                             LoadSymbols = (DefaultSettings.LoadSymbols != SymbolLoad.Defer)
                         };
                     }
-                    settings.ProcessStarter = new HN(this, this.outOfProcExceptionHandler, presenter.Comparison.EventInvoker);
+                    settings.ProcessStarter = new VsProcessStarter(this, this.outOfProcExceptionHandler, presenter.Comparison.EventInvoker);
                 }
 
                 await this.StartProfilerAsync(presenter, list, null, null, settings);
@@ -1742,7 +1744,7 @@ namespace A
         /// Exception handler for calls that cross to the IDE process. WCF faults are turned into
         /// ProfilerException, so callers see one exception type for IDE-side failures.
         /// </summary>
-        private class OutOfProcExceptionHandler : WC
+        private class OutOfProcExceptionHandler : LoggingExceptionHandler
         {
             internal OutOfProcExceptionHandler(ILogger logger)
                 : base(logger)

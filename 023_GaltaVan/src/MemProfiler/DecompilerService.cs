@@ -3,19 +3,20 @@ using System.Threading.Tasks;
 using GaltaVan.Profiler.Services;
 using GaltaVan.Profiler.VsIntegration.OutOfProc;
 using GaltaVan.Threading;
+using GaltaVan.NetMemoryProfiler;
 
 namespace MemProfiler
 {
     internal class DecompilerService : IDecompilerService
     {
-        private readonly VsOutOfProcRoot m_Application;
+        private readonly OutOfProcServiceProvider m_Application;
         /// <summary>
         /// Null until first asked, then fixed for the life of this instance, so a service that
         /// connects later is not asked again.
         /// </summary>
         private bool? m_CanDecompile;
 
-        internal DecompilerService(VsOutOfProcRoot app)
+        internal DecompilerService(OutOfProcServiceProvider app)
         {
             m_Application = app;
         }

@@ -733,6 +733,7 @@ namespace S {
                     return owner.callStacks.Count;
                 }
             }
+            int DevExpress.XtraEditors.INavigatableControl.RecordCount { get { return Count; } }
             public void RemoveNavigator(DevExpress.XtraEditors.INavigatorOwner navigatorOwner) {
             }
         }

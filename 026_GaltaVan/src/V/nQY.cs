@@ -18,6 +18,7 @@ namespace V
     using DevExpress.XtraGrid.Views.Grid;
     using DevExpress.XtraGrid.Views.Grid.ViewInfo;
     using DevExpress.XtraTreeList.Columns;
+    using FixedStyle = DevExpress.XtraGrid.Columns.FixedStyle;
 
     using GaltaVan.Diagnostics;
     using GaltaVan.NetMemProfiler;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using f;
 using GaltaVan.Diagnostics;
+using GaltaVan.Profiler.Internal.Visualization;
 using GaltaVan.Profiler.Memory.Graph;
 using GaltaVan.Threading;
 using GaltaVan.UI;
@@ -11,19 +11,33 @@ using yWorks.yFiles.Layout;
 using yWorks.yFiles.Layout.Grouping;
 using yWorks.yFiles.Layout.Hierarchic;
 using yWorks.yFiles.Layout.Hierarchic.Incremental;
+using d;
 
-namespace d {
-    public class Dwg : Dwl {
+namespace GaltaVan.NetMemProfiler.Visualization {
+    public class YFilesGraphProvider : Dwl, IVisualGraphProvider {
         public enum BWP { P, Q, i, J, D, Y, H }
 
-        public Dwg() {
+        public YFilesGraphProvider() {
         }
 
-        public Dwf Uv(object source) {
+        VisualGraph IVisualGraphProvider.CreateVisualGraph(object data) {
+            return Uv(data);
+        }
+
+        public System.Threading.Tasks.Task<VisualGraphLayout> PerformLayoutAsync(VisualGraph visualGraph, NodeLayer[] nodeLayers, VisualNode stableNode, ICollection<GraphNodeId[]> nodeOrders, bool[] fixedLayers, OpInfoToken opInfo) {
+            // An error or cancellation of the layout operation is rethrown by the returned task.
+            return Y(visualGraph, nodeLayers, stableNode, nodeOrders, fixedLayers).GetResultAsync().ContinueWith(t => t.Result.HasResult ? t.Result.Result : throw t.Result.Error, System.Threading.Tasks.TaskContinuationOptions.ExecuteSynchronously);
+        }
+
+        public System.Threading.Tasks.Task<VisualGraphLayout> PerformIncrementalLayoutAsync(VisualGraph visualGraph, NodeLayer[] nodeLayers, VisualNode stableNode, VisualGraphChanges graphChanges, OpInfoToken opInfo) {
+            return System.Threading.Tasks.Task.FromResult(q(visualGraph, nodeLayers, stableNode, graphChanges));
+        }
+
+        public VisualGraph Uv(object source) {
             return new DwM(source);
         }
 
-        public Dwa q(Dwf visualGraph, Dwj[] layers, Dwu anchorNode, DwO changes) {
+        public VisualGraphLayout q(VisualGraph visualGraph, NodeLayer[] layers, VisualNode anchorNode, VisualGraphChanges changes) {
             if (!(visualGraph is DwM)) {
                 // Only graphs created by Uv are accepted, because the layout works on the yFiles
                 // graph that DwM wraps.
@@ -34,9 +48,9 @@ namespace d {
             IncrementalHierarchicLayouter layouter = CreateHierarchicLayouter();
             INodeMap nodeIdMap = graph.Fq(layoutGraph);
             IGraphLayout layout;
-            Dictionary<Dwu, Dwj> nodeLayers = new Dictionary<Dwu, Dwj>();
-            rU<Dwu> incrementalNodes = new rU<Dwu>();
-            incrementalNodes.k((IEnumerable<Dwu>)changes.N);
+            Dictionary<VisualNode, NodeLayer> nodeLayers = new Dictionary<VisualNode, NodeLayer>();
+            HashSet<VisualNode> incrementalNodes = new HashSet<VisualNode>();
+            incrementalNodes.UnionWith((IEnumerable<VisualNode>)changes.AffectedNodes);
             // This call can add nodes to incrementalNodes, so it has to run before the hint loop
             // below, or those nodes would get no layer hint.
             ILayerConstraintFactory layerConstraints = CreateLayerConstraints(graph, layouter, layoutGraph, layers, incrementalNodes, nodeLayers);
@@ -48,7 +62,7 @@ namespace d {
                 hints.Set(node.NT(), hintsFactory.CreateLayerIncrementallyHint(node.NT()));
             }
             Edge edge;
-            foreach (Dwe visualEdge in changes.f) {
+            foreach (Dwe visualEdge in changes.AffectedEdges) {
                 edge = visualEdge.k();
                 hints.Set(edge, hintsFactory.CreateSequenceIncrementallyHint(edge));
             }
@@ -75,16 +89,16 @@ namespace d {
                 layoutGraph.RemoveDataProvider(IncrementalHierarchicLayouter.IncrementalHintsDpKey);
                 layoutGraph.DisposeNodeMap(nodeIdMap);
             }
-            Dwa result = new DlP(layout);
+            VisualGraphLayout result = new YFilesGraphLayout(layout);
             PlaceUnpositionedNodes(graph, result);
-            foreach (DwB group in visualGraph.l) {
+            foreach (VisualGroup group in visualGraph.Groups) {
                 ComputeGroupBounds(group, result);
             }
             // The whole drawing is shifted so the anchor stays where it was on screen. For
             // example, if the anchor was at (100, 50) and the new layout puts it at (40, 20),
             // every node and bend point moves by (60, 30).
             if (anchorNode != null) {
-                RectangleD anchorBounds = anchorNode.V;
+                RectangleD anchorBounds = anchorNode.Bounds;
                 INodeLayout anchorLayout = layout.GetNodeLayout(((DwZ)anchorNode).NT());
                 double dx = anchorBounds.X - anchorLayout.X;
                 double dy = anchorBounds.Y - anchorLayout.Y;
@@ -97,7 +111,7 @@ namespace d {
         /// This always lays out from scratch on a copy of the graph, on the calling thread. The
         /// state is released only after the result has been built from it.
         /// </summary>
-        public Dwa a(Dwf visualGraph, Dwj[] layers, Dwu anchorNode, bool[] constrainSequence) {
+        public VisualGraphLayout a(VisualGraph visualGraph, NodeLayer[] layers, VisualNode anchorNode, bool[] constrainSequence) {
             if (!(visualGraph is DwM)) {
                 throw new ArgumentException("The VisualGraph must be created using YFilesGraphProvider");
             }
@@ -105,7 +119,7 @@ namespace d {
             LayoutState state = CreateLayoutState(graph, layers, anchorNode, null, constrainSequence);
             state.Layouter.LayoutMode = LayoutMode.FromScratch;
             state.Layouter.DoLayout(state.CopiedGraph);
-            Dwa result = CreateResult(graph, state);
+            VisualGraphLayout result = CreateResult(graph, state);
             state.Release();
             return result;
         }
@@ -115,7 +129,7 @@ namespace d {
         /// operation reports progress and can be cancelled. The state is released in
         /// OnLayoutCompleted.
         /// </summary>
-        public AsyncOp<Dwa> Y(Dwf visualGraph, Dwj[] layers, Dwu anchorNode, ICollection<GraphNodeId[]> nodeOrder, bool[] constrainSequence) {
+        public AsyncOp<VisualGraphLayout> Y(VisualGraph visualGraph, NodeLayer[] layers, VisualNode anchorNode, ICollection<GraphNodeId[]> nodeOrder, bool[] constrainSequence) {
             LayoutOperation operation = new LayoutOperation();
             operation.Owner = this;
             if (!(visualGraph is DwM)) {
@@ -151,7 +165,7 @@ namespace d {
         /// The layout is read back for the original graph. The anchor shift is applied to the
         /// copied graph, which serves as both the graph and its layout.
         /// </summary>
-        private Dwa CreateResult(DwM graph, LayoutState state) {
+        private VisualGraphLayout CreateResult(DwM graph, LayoutState state) {
             IGraphLayout layout = state.CopiedGraph.LayoutForOriginalGraph;
             if (state.AnchorNode != null) {
                 INodeLayout anchorLayout = layout.GetNodeLayout(((DwZ)state.AnchorNode).NT());
@@ -159,9 +173,9 @@ namespace d {
                 double dy = state.AnchorBounds.Y - anchorLayout.Y;
                 ShiftContents(state.CopiedGraph, state.CopiedGraph, dx, dy);
             }
-            Dwa result = new DlP(layout);
+            VisualGraphLayout result = new YFilesGraphLayout(layout);
             PlaceUnpositionedNodes(graph, result);
-            foreach (DwB group in graph.l) {
+            foreach (VisualGroup group in graph.Groups) {
                 ComputeGroupBounds(group, result);
             }
             return result;
@@ -171,18 +185,18 @@ namespace d {
         /// constrainSequence is indexed per layer, so it must have at least layers.Length entries.
         /// A layer with a false entry, or with a single node, gets no order constraint.
         /// </summary>
-        private void ConstrainSequence(DwM graph, LayoutState state, Dwj[] layers, DwZ anchorNode, bool[] constrainSequence) {
+        private void ConstrainSequence(DwM graph, LayoutState state, NodeLayer[] layers, DwZ anchorNode, bool[] constrainSequence) {
             CopiedLayoutGraph layoutGraph = state.CopiedGraph;
             ISequenceConstraintFactory sequenceConstraints = state.Layouter.CreateSequenceConstraintFactory(state.CopiedGraph);
             state.SequenceConstraints = sequenceConstraints;
             for (int index = 0; index < layers.Length; index++) {
-                Dwj layer = layers[index];
-                if (layer.J.Count > 1 && constrainSequence[index]) {
-                    Dwu[] nodes = rH.J<Dwu>((ICollection<Dwu>)layer.J);
+                NodeLayer layer = layers[index];
+                if (layer.Nodes.Count > 1 && constrainSequence[index]) {
+                    VisualNode[] nodes = System.Linq.Enumerable.ToArray((ICollection<VisualNode>)layer.Nodes);
                     // Nodes keep their current left-to-right order: each node is placed after its
                     // left neighbour in the chain.
-                    System.Array.Sort(nodes, (x, y) => x.V.Left.CompareTo(y.V.Left));
-                    for (int r = 1; r < layer.J.Count; r++) {
+                    System.Array.Sort(nodes, (x, y) => x.Bounds.Left.CompareTo(y.Bounds.Left));
+                    for (int r = 1; r < layer.Nodes.Count; r++) {
                         sequenceConstraints.AddPlaceNodeAfterConstraint(((DwZ)nodes[r - 1]).NT(), ((DwZ)nodes[r]).NT());
                     }
                 }
@@ -195,49 +209,49 @@ namespace d {
         /// tied to it with same-layer constraints. Layers are stacked through these representatives
         /// in array order.
         /// </summary>
-        private ILayerConstraintFactory CreateLayerConstraints(DwM graph, IncrementalHierarchicLayouter layouter, Graph layoutGraph, Dwj[] layers, ICollection<Dwu> incrementalNodes, Dictionary<Dwu, Dwj> nodeLayers) {
+        private ILayerConstraintFactory CreateLayerConstraints(DwM graph, IncrementalHierarchicLayouter layouter, Graph layoutGraph, NodeLayer[] layers, ICollection<VisualNode> incrementalNodes, Dictionary<VisualNode, NodeLayer> nodeLayers) {
             ILayerConstraintFactory layerConstraints = layouter.CreateLayerConstraintFactory(layoutGraph);
-            Dwj previousLayer = null;
-            foreach (Dwj layer in layers) {
-                if (layer.J.Count > 0) {
-                    DwZ firstNode = (DwZ)layer.J[0];
+            NodeLayer previousLayer = null;
+            foreach (NodeLayer layer in layers) {
+                if (layer.Nodes.Count > 0) {
+                    DwZ firstNode = (DwZ)layer.Nodes[0];
                     bool addLayer = false;
-                    foreach (DwZ node in layer.J) {
+                    foreach (DwZ node in layer.Nodes) {
                         // If any node of a layer is not yet incremental, the whole layer is marked
                         // incremental, so its nodes are placed together. When incrementalNodes is
                         // null this never happens.
-                        if (incrementalNodes != null && !incrementalNodes.Contains((Dwu)node)) {
+                        if (incrementalNodes != null && !incrementalNodes.Contains((VisualNode)node)) {
                             addLayer = true;
                             break;
                         }
                     }
                     if (addLayer) {
-                        incrementalNodes.Add((Dwu)firstNode);
+                        incrementalNodes.Add((VisualNode)firstNode);
                     }
                     Node firstLayoutNode = firstNode.NT();
                     if (nodeLayers != null) {
-                        nodeLayers.Add((Dwu)firstNode, layer);
+                        nodeLayers.Add((VisualNode)firstNode, layer);
                     }
-                    if (layer.J.Count > 1) {
-                        for (int index = 1; index < layer.J.Count; index++) {
-                            DwZ node = (DwZ)layer.J[index];
+                    if (layer.Nodes.Count > 1) {
+                        for (int index = 1; index < layer.Nodes.Count; index++) {
+                            DwZ node = (DwZ)layer.Nodes[index];
                             Node layoutNode = node.NT();
                             if (addLayer) {
-                                incrementalNodes.Add((Dwu)node);
+                                incrementalNodes.Add((VisualNode)node);
                             }
                             layerConstraints.AddPlaceNodeInSameLayerConstraint(firstLayoutNode, layoutNode);
                             if (nodeLayers != null) {
-                                nodeLayers.Add((Dwu)node, layer);
+                                nodeLayers.Add((VisualNode)node, layer);
                             }
                         }
                     }
                     // Each layer goes above the previous non-empty layer. Empty layers are skipped
                     // and do not break the chain.
                     if (previousLayer != null) {
-                        Node previousLayoutNode = ((DwZ)previousLayer.J[0]).NT();
+                        Node previousLayoutNode = ((DwZ)previousLayer.Nodes[0]).NT();
                         layerConstraints.AddPlaceNodeAboveConstraint(previousLayoutNode, firstLayoutNode);
                     }
-                    foreach (Dwu below in layer.M) {
+                    foreach (VisualNode below in layer.NodesBelow) {
                         Node belowNode = ((DwZ)below).NT();
                         // Nodes with no edges are skipped here. Isolated nodes are handled
                         // separately below.
@@ -245,7 +259,7 @@ namespace d {
                             layerConstraints.AddPlaceNodeBelowConstraint(belowNode, firstLayoutNode);
                         }
                     }
-                    foreach (Dwu above in layer.c) {
+                    foreach (VisualNode above in layer.NodesAbove) {
                         Node aboveNode = ((DwZ)above).NT();
                         if (aboveNode.Degree > 0) {
                             layerConstraints.AddPlaceNodeAboveConstraint(aboveNode, firstLayoutNode);
@@ -257,28 +271,28 @@ namespace d {
             // Nodes without edges join the first layer, next to its first node that is not
             // incremental. If every node there is incremental, isolated nodes get no layer
             // constraint.
-            if (layers.Length > 0 && layers[0].J.Count > 0) {
+            if (layers.Length > 0 && layers[0].Nodes.Count > 0) {
                 DwZ reference = null;
-                foreach (DwZ node in layers[0].J) {
-                    if (incrementalNodes == null || !incrementalNodes.Contains((Dwu)node)) {
+                foreach (DwZ node in layers[0].Nodes) {
+                    if (incrementalNodes == null || !incrementalNodes.Contains((VisualNode)node)) {
                         reference = node;
                         break;
                     }
                 }
                 if (reference != null) {
-                    foreach (DwZ isolated in graph.C) {
+                    foreach (DwZ isolated in graph.Nodes) {
                         if (isolated.NT().Degree == 0) {
                             if (nodeLayers != null) {
-                                nodeLayers.Add((Dwu)isolated, layers[0]);
+                                nodeLayers.Add((VisualNode)isolated, layers[0]);
                             }
                             layerConstraints.AddPlaceNodeInSameLayerConstraint(reference.NT(), isolated.NT());
                             if (incrementalNodes != null) {
                                 // If either node of the pair is incremental, both are marked
                                 // incremental, so the same-layer constraint is not pulled against
                                 // a fixed node.
-                                if (incrementalNodes.Contains((Dwu)reference) || incrementalNodes.Contains((Dwu)isolated)) {
-                                    incrementalNodes.Add((Dwu)reference);
-                                    incrementalNodes.Add((Dwu)isolated);
+                                if (incrementalNodes.Contains((VisualNode)reference) || incrementalNodes.Contains((VisualNode)isolated)) {
+                                    incrementalNodes.Add((VisualNode)reference);
+                                    incrementalNodes.Add((VisualNode)isolated);
                                 }
                             }
                         }
@@ -292,15 +306,15 @@ namespace d {
         /// The anchor bounds are captured before the layout runs, because the layout changes node
         /// positions.
         /// </summary>
-        private LayoutState CreateLayoutState(DwM graph, Dwj[] layers, Dwu anchorNode, ICollection<GraphNodeId[]> nodeOrder, bool[] constrainSequence) {
+        private LayoutState CreateLayoutState(DwM graph, NodeLayer[] layers, VisualNode anchorNode, ICollection<GraphNodeId[]> nodeOrder, bool[] constrainSequence) {
             LayoutState state = new LayoutState();
             if (anchorNode != null) {
                 state.AnchorNode = anchorNode;
-                state.AnchorBounds = anchorNode.V;
+                state.AnchorBounds = anchorNode.Bounds;
             }
             DwZ firstNode = null;
-            if (layers.Length > 0 && layers[0].J.Count > 0) {
-                firstNode = (DwZ)layers[0].J[0];
+            if (layers.Length > 0 && layers[0].Nodes.Count > 0) {
+                firstNode = (DwZ)layers[0].Nodes[0];
             }
             state.Layouter = CreateHierarchicLayouter();
             state.CopiedGraph = new CopiedLayoutGraph(graph.k());
@@ -356,8 +370,8 @@ namespace d {
                 foreach (GraphNodeId[] ids in nodeOrder) {
                     // Each id group is ordered by the current left edge of its nodes and then
                     // chained with place-after constraints.
-                    DwZ[] nodes = System.Array.ConvertAll(ids, id => (DwZ)graph.BT(id));
-                    System.Array.Sort(nodes, (x, y) => x.V.Left.CompareTo(y.V.Left));
+                    DwZ[] nodes = System.Array.ConvertAll(ids, id => (DwZ)graph.GetVisualNode(id));
+                    System.Array.Sort(nodes, (x, y) => x.Bounds.Left.CompareTo(y.Bounds.Left));
                     for (int index = 1; index < nodes.Length; index++) {
                         sequenceConstraints.AddPlaceNodeAfterConstraint(nodes[index - 1].NT(), nodes[index].NT());
                     }
@@ -365,7 +379,7 @@ namespace d {
             }
             // Isolated nodes are placed after the first-layer node, so they line up beside it.
             if (anchorNode != null) {
-                foreach (DwZ node in graph.C) {
+                foreach (DwZ node in graph.Nodes) {
                     if (node.NT().Degree == 0) {
                         sequenceConstraints.AddPlaceNodeAfterConstraint(anchorNode.NT(), node.NT());
                     }
@@ -378,28 +392,28 @@ namespace d {
         /// has been placed in an earlier pass. The loop stops when a pass places nothing. The
         /// result status says whether no node, or only some nodes, could be placed.
         /// </summary>
-        private void PlaceUnpositionedNodes(DwM graph, Dwa layout) {
-            List<Dwu> pending = new List<Dwu>(graph.C);
-            List<Dwu> unplaced = new List<Dwu>();
+        private void PlaceUnpositionedNodes(DwM graph, VisualGraphLayout layout) {
+            List<VisualNode> pending = new List<VisualNode>(graph.Nodes);
+            List<VisualNode> unplaced = new List<VisualNode>();
             int total = pending.Count;
-            layout.x = Dwc.Q;
+            layout.AssignedStartPositions = LayoutStartPositions.All;
             while (pending.Count > 0) {
-                foreach (Dwu node in pending) {
+                foreach (VisualNode node in pending) {
                     if (!TryPlaceNode(graph, node, layout)) {
                         unplaced.Add(node);
                     }
                 }
                 if (unplaced.Count == pending.Count) {
                     if (unplaced.Count == total) {
-                        layout.x = Dwc.k;
+                        layout.AssignedStartPositions = LayoutStartPositions.None;
                         return;
                     }
-                    layout.x = Dwc.f;
+                    layout.AssignedStartPositions = LayoutStartPositions.Partial;
                     return;
                 }
                 // The lists are swapped so the next pass only retries the nodes that failed, and
                 // no new lists are allocated.
-                List<Dwu> swap = unplaced;
+                List<VisualNode> swap = unplaced;
                 unplaced = pending;
                 pending = swap;
                 unplaced.Clear();
@@ -411,17 +425,17 @@ namespace d {
         /// placed neighbour nearest to the average centre of its placed neighbours. With no placed
         /// neighbour it is left for a later pass.
         /// </summary>
-        private bool TryPlaceNode(DwM graph, Dwu node, Dwa layout) {
-            if (node.l.HasValue) {
+        private bool TryPlaceNode(DwM graph, VisualNode node, VisualGraphLayout layout) {
+            if (node.Location.HasValue) {
                 return true;
             }
-            IEnumerable<Dwu> neighbours = graph.UN(node);
+            IEnumerable<VisualNode> neighbours = graph.GetNodeNeighbours(node);
             int count = 0;
             double sumX = 0;
             double sumY = 0;
-            foreach (Dwu neighbour in neighbours) {
-                if (neighbour.l.HasValue) {
-                    RectangleD? bounds = layout.bF(neighbour);
+            foreach (VisualNode neighbour in neighbours) {
+                if (neighbour.Location.HasValue) {
+                    RectangleD? bounds = layout.GetNodeBounds(neighbour);
                     if (bounds.HasValue) {
                         PointD center = bounds.Value.CenterPoint;
                         sumX += center.X;
@@ -437,9 +451,9 @@ namespace d {
                 PointD centroid = new PointD(sumX / count, sumY / count);
                 double bestDistance = double.MaxValue;
                 PointD bestCenter = PointD.Empty;
-                foreach (Dwu neighbour in neighbours) {
-                    if (neighbour.l.HasValue) {
-                        RectangleD bounds = neighbour.V;
+                foreach (VisualNode neighbour in neighbours) {
+                    if (neighbour.Location.HasValue) {
+                        RectangleD bounds = neighbour.Bounds;
                         PointD center = bounds.CenterPoint;
                         double dx = center.X - centroid.X;
                         double dy = center.Y - centroid.Y;
@@ -451,28 +465,28 @@ namespace d {
                         }
                     }
                 }
-                SizeD size = node.G;
+                SizeD size = node.Size;
                 // The node is centred on the chosen neighbour's centre. For example, a 20×10 node
                 // at centre (4,3) gets the bounds (-6, -2, 20, 10).
                 RectangleD placement = new RectangleD(bestCenter.X - (size.Width / 2.0), bestCenter.Y - (size.Height / 2.0), size.Width, size.Height);
-                node.V = placement;
+                node.Bounds = placement;
                 return true;
             }
             return false;
         }
 
-        private void ComputeGroupBounds(DwB group, Dwa layout) {
+        private void ComputeGroupBounds(VisualGroup group, VisualGraphLayout layout) {
             // Groups that already have bounds, and empty groups, are left unchanged. An empty
             // group would otherwise get bounds that run from MaxValue to MinValue.
-            if (group.o.HasValue || group.L.Count == 0) {
+            if (group.Bounds.HasValue || group.Nodes.Count == 0) {
                 return;
             }
             double left = double.MaxValue;
             double top = double.MaxValue;
             double right = double.MinValue;
             double bottom = double.MinValue;
-            foreach (Dwu node in group.L) {
-                RectangleD bounds = node.V;
+            foreach (VisualNode node in group.Nodes) {
+                RectangleD bounds = node.Bounds;
                 left = Math.Min(bounds.Left, left);
                 top = Math.Min(bounds.Top, top);
                 right = Math.Max(bounds.Right, right);
@@ -480,7 +494,7 @@ namespace d {
             }
             // The group bounds are the union of its member bounds. For example, members at
             // (0,0,10,10) and (20,5,10,10) give LTRB (0, 0, 30, 15).
-            group.o = new RectangleD?(RectangleD.FromLTRB(left, top, right, bottom));
+            group.Bounds = new RectangleD?(RectangleD.FromLTRB(left, top, right, bottom));
         }
 
         private sealed class LayoutState {
@@ -490,7 +504,7 @@ namespace d {
             internal IncrementalHierarchicLayouter Layouter;
             internal ISequenceConstraintFactory SequenceConstraints;
             internal RectangleD AnchorBounds;
-            internal Dwu AnchorNode;
+            internal VisualNode AnchorNode;
 
             /// <summary>
             /// The data providers that the copied graph was set up with are removed before the node
@@ -512,7 +526,7 @@ namespace d {
             }
         }
 
-        private sealed class LayoutWorker : ManualAsyncWorker<Dwa> {
+        private sealed class LayoutWorker : ManualAsyncWorker<VisualGraphLayout> {
             internal AsyncWorkerBase LayoutTask;
 
             protected override void OnCancelRequested() {
@@ -530,7 +544,7 @@ namespace d {
             public DwM VisualGraph;
             public LayoutState State;
             public LayoutWorker Worker;
-            public Dwg Owner;
+            public YFilesGraphProvider Owner;
 
             public void DoLayout(AsyncWorkerBase task) {
                 Worker.LayoutTask = task;
@@ -546,12 +560,12 @@ namespace d {
                 // A result is used only if the worker was not cancelled meanwhile. Otherwise the
                 // error is passed on, or a cancellation is reported.
                 if (operation.HasResult && !Worker.ActiveOperation.IsCancelled) {
-                    Dwa result = Owner.CreateResult(VisualGraph, State);
-                    Worker.NotifyFinished(new AsyncResult<Dwa>(result));
+                    VisualGraphLayout result = Owner.CreateResult(VisualGraph, State);
+                    Worker.NotifyFinished(new AsyncResult<VisualGraphLayout>(result));
                 } else if (operation.Error != null) {
-                    Worker.NotifyFinished(new AsyncResult<Dwa>(operation.Error));
+                    Worker.NotifyFinished(new AsyncResult<VisualGraphLayout>(operation.Error));
                 } else {
-                    Worker.NotifyFinished(new AsyncResult<Dwa>((Exception)new OperationCanceledException()));
+                    Worker.NotifyFinished(new AsyncResult<VisualGraphLayout>((Exception)new OperationCanceledException()));
                 }
                 // The state is released after every outcome, and only after CreateResult has read
                 // the layout.

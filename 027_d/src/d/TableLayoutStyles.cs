@@ -374,7 +374,7 @@ namespace d
 		/// <summary>
 		/// Nested values that are null are skipped.
 		/// </summary>
-		protected override void h()
+		protected override void FreezeInternal()
 		{
 			if (this.borderFill != null)
 			{

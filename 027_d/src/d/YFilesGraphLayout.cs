@@ -1,17 +1,23 @@
+using GaltaVan.NetMemProfiler.Visualization;
+using GaltaVan.Profiler.Internal.Visualization;
+
 namespace d {
-    internal sealed class YFilesGraphLayout : Dwa {
+    internal sealed class YFilesGraphLayout : VisualGraphLayout {
+        private readonly yWorks.yFiles.Layout.IGraphLayout C;
+
         internal YFilesGraphLayout(yWorks.yFiles.Layout.IGraphLayout graphLayout) {
             C = graphLayout;
         }
 
-        [System.Runtime.CompilerServices.SpecialName]
-        public override GaltaVan.UI.RectangleD UI()
+        public override GaltaVan.UI.RectangleD Bounds => UI();
+
+        private GaltaVan.UI.RectangleD UI()
         {
             yWorks.yFiles.Util.Geom.Rectangle yd = C.GetBoundingBox();
             return new GaltaVan.UI.RectangleD(yd.X, yd.Y, yd.Width, yd.Height);
         }
 
-        public override void bl(Dwf graph)
+        public override void ApplyLayout(VisualGraph graph)
         {
             // Only graphs produced alongside this layout expose the yFiles graph through k(); any
             // other implementation is rejected.
@@ -23,19 +29,19 @@ namespace d {
             // Copies the computed coordinates into the layout graph before the visual nodes and
             // edges refresh, so they read the new positions.
             yWorks.yFiles.Layout.LayoutTool.ApplyGraphLayout((yWorks.yFiles.Layout.LayoutGraph)visualGraph.k(), C);
-            foreach(DwZ node in visualGraph.C)
+            foreach(DwZ node in visualGraph.Nodes)
             {
                 // Nodes are refreshed before edges, since edge paths are computed relative to node
                 // centers.
                 node.NN();
             }
-            foreach(Dwe edge in ((Dwf)visualGraph).p)
+            foreach(Dwe edge in ((VisualGraph)visualGraph).Edges)
             {
                 edge.y();
             }
         }
 
-        public override GaltaVan.UI.PointD[] bq(DwY edge)
+        public override GaltaVan.UI.PointD[] GetEdgePoints(VisualEdge edge)
         {
             Dwe visualEdge = edge as Dwe;
             // An element whose yFiles counterpart is no longer in a graph gets null, because the
@@ -47,7 +53,7 @@ namespace d {
             return null;
         }
 
-        public override System.Nullable<GaltaVan.UI.RectangleD> bv(DwB item)
+        public override System.Nullable<GaltaVan.UI.RectangleD> GetGroupBounds(VisualGroup item)
         {
             Dwt visualItem = item as Dwt;
             if(visualItem != null && visualItem.k().Graph != null)
@@ -63,7 +69,7 @@ namespace d {
             return default(System.Nullable<GaltaVan.UI.RectangleD>);
         }
 
-        public override System.Nullable<GaltaVan.UI.RectangleD> bI(DwY edge)
+        public override System.Nullable<GaltaVan.UI.RectangleD> GetLabelBounds(VisualEdge edge)
         {
             Dwe visualEdge = edge as Dwe;
             if(visualEdge != null && visualEdge.k().Graph != null)
@@ -73,7 +79,7 @@ namespace d {
             return default(System.Nullable<GaltaVan.UI.RectangleD>);
         }
 
-        public override System.Nullable<GaltaVan.UI.RectangleD> bF(Dwu node)
+        public override System.Nullable<GaltaVan.UI.RectangleD> GetNodeBounds(VisualNode node)
         {
             DwZ visualNode = node as DwZ;
             if(visualNode != null && visualNode.NT().Graph != null)
@@ -87,7 +93,7 @@ namespace d {
             return default(System.Nullable<GaltaVan.UI.RectangleD>);
         }
 
-        public override void q(Dwu node, GaltaVan.UI.RectangleD bounds)
+        public override void SetNodeBounds(VisualNode node, GaltaVan.UI.RectangleD bounds)
         {
             DwZ visualNode = node as DwZ;
             if(visualNode != null && visualNode.NT().Graph != null)

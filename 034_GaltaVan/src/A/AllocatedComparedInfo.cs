@@ -14,18 +14,18 @@ namespace A
 		internal AllocatedComparedInfo(CompactComparedInfo source)
 		{
 			// Allocated totals copy only when the source carries R.
-			if ((source.KD & AZD.R) != 0)
+			if ((source.Flags & ComparedInfoFlags.Alloc) != 0)
 			{
 				this.allocatedInstances = source.AllocatedInstancesCount;
 				this.allocatedBytes = source.AllocatedBytesCount;
 			}
 		}
 
-		internal override AZD KD
+		internal override ComparedInfoFlags Flags
 		{
 			get
 			{
-				return AZD.R;
+				return ComparedInfoFlags.Alloc;
 			}
 		}
 
@@ -54,10 +54,10 @@ namespace A
 			this.allocatedBytes += nAllocatedBytes;
 		}
 
-		internal override void XD(CompactComparedInfo other, AZD flags)
+		internal override void AddCore(CompactComparedInfo other, ComparedInfoFlags flags)
 		{
 			// Merges only when flags include R.
-			if ((flags & AZD.R) != 0)
+			if ((flags & ComparedInfoFlags.Alloc) != 0)
 			{
 				this.allocatedInstances += other.AllocatedInstancesCount;
 				this.allocatedBytes += other.AllocatedBytesCount;

@@ -19,7 +19,7 @@ namespace A
 		internal AllocatedDisposalComparedInfo(CompactComparedInfo source) : base(source)
 		{
 			// D counts copy only when the source carries D; R was handled by the base.
-			if ((source.KD & AZD.D) != 0)
+			if ((source.Flags & ComparedInfoFlags.Disposal) != 0)
 			{
 				this.undisposedInstances = source.UndisposedInstancesCount;
 				this.deltaUndisposedInstances = source.DeltaUndisposedInstancesCount;
@@ -28,11 +28,11 @@ namespace A
 			}
 		}
 
-		internal override AZD KD
+		internal override ComparedInfoFlags Flags
 		{
 			get
 			{
-				return AZD.D | AZD.R;
+				return ComparedInfoFlags.Disposal | ComparedInfoFlags.Alloc;
 			}
 		}
 
@@ -81,11 +81,11 @@ namespace A
 			this.deltaFinalizedInstances += nDeltaFinalizedInstances;
 		}
 
-		internal override void XD(CompactComparedInfo other, AZD flags)
+		internal override void AddCore(CompactComparedInfo other, ComparedInfoFlags flags)
 		{
 			// Base merges R first; D counts merge only when flags include D.
-			base.XD(other, flags);
-			if ((flags & AZD.D) != 0)
+			base.AddCore(other, flags);
+			if ((flags & ComparedInfoFlags.Disposal) != 0)
 			{
 				this.undisposedInstances += other.UndisposedInstancesCount;
 				this.deltaUndisposedInstances += other.DeltaUndisposedInstancesCount;

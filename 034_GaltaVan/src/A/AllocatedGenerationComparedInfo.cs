@@ -20,7 +20,7 @@ namespace A
 		internal AllocatedGenerationComparedInfo(CompactComparedInfo source) : base(source)
 		{
 			// Generation counts copy only when the source carries B.
-			if ((source.KD & AZD.B) != 0)
+			if ((source.Flags & ComparedInfoFlags.Generation) != 0)
 			{
 				this.gen0Allocs = source.Gen0AllocsCount;
 				this.gen1Allocs = source.Gen1AllocsCount;
@@ -29,11 +29,11 @@ namespace A
 			}
 		}
 
-		internal override AZD KD
+		internal override ComparedInfoFlags Flags
 		{
 			get
 			{
-				return AZD.R | AZD.B;
+				return ComparedInfoFlags.Alloc | ComparedInfoFlags.Generation;
 			}
 		}
 
@@ -105,11 +105,11 @@ namespace A
 			}
 		}
 
-		internal override void XD(CompactComparedInfo other, AZD flags)
+		internal override void AddCore(CompactComparedInfo other, ComparedInfoFlags flags)
 		{
 			// Base merges R; generation counts merge only when flags include B.
-			base.XD(other, flags);
-			if ((flags & AZD.B) != 0)
+			base.AddCore(other, flags);
+			if ((flags & ComparedInfoFlags.Generation) != 0)
 			{
 				this.gen0Allocs += other.Gen0AllocsCount;
 				this.gen1Allocs += other.Gen1AllocsCount;

@@ -7,7 +7,7 @@ namespace A
     /// <summary>
     /// Defines a specific location by a key and call stack id pair.
     /// </summary>
-    internal struct CallStackLocation : IEquatable<CallStackLocation>, YEG
+    internal struct CallStackLocation : IEquatable<CallStackLocation>, ICallStackKey
     {
         private uint key;
         private CallStackId callStackId;
@@ -29,7 +29,7 @@ namespace A
             [DebuggerStepThrough]
             get { return callStackId; }
         }
-        CallStackId YEG.P => callStackId;
+        CallStackId ICallStackKey.CallStackId => callStackId;
 
 		public override int GetHashCode()
         {

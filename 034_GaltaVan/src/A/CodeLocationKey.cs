@@ -8,7 +8,7 @@ namespace A
 	/// <summary>
 	/// Struct that is used for grouping allocations by code location.
 	/// </summary>
-	internal struct CodeLocationKey: System.IEquatable<CodeLocationKey>, YQD
+	internal struct CodeLocationKey: System.IEquatable<CodeLocationKey>, ICallStackKey
 	{
 		private uint locationId;
 		private CallStackId callStackId;
@@ -23,7 +23,7 @@ namespace A
 
 		internal CallStackId CallStackId { get { return callStackId; } }
 
-		CallStackId YQD.M
+		CallStackId ICallStackKey.CallStackId
 		{
 			get
 			{

@@ -16,18 +16,18 @@ namespace A
 		{
 			// Collected totals copy only when the source carries M; all other groups were copied
 			// by the base chain.
-			if ((source.KD & AZD.M) != 0)
+			if ((source.Flags & ComparedInfoFlags.Collected) != 0)
 			{
 				this.collectedInstances = source.CollectedInstancesCount;
 				this.collectedBytes = source.CollectedBytesCount;
 			}
 		}
 
-		internal override AZD KD
+		internal override ComparedInfoFlags Flags
 		{
 			get
 			{
-				return AZD.H | AZD.D | AZD.R | AZD.M | AZD.B | AZD.Z;
+				return ComparedInfoFlags.Instance | ComparedInfoFlags.Disposal | ComparedInfoFlags.Alloc | ComparedInfoFlags.Collected | ComparedInfoFlags.Generation | ComparedInfoFlags.InstanceStates;
 			}
 		}
 
@@ -56,12 +56,12 @@ namespace A
 			this.collectedBytes += size;
 		}
 
-		internal override void XD(CompactComparedInfo other, AZD flags)
+		internal override void AddCore(CompactComparedInfo other, ComparedInfoFlags flags)
 		{
 			// Base merges every other group under its own flag; M merges only when flags include
 			// M.
-			base.XD(other, flags);
-			if ((flags & AZD.M) != 0)
+			base.AddCore(other, flags);
+			if ((flags & ComparedInfoFlags.Collected) != 0)
 			{
 				this.collectedInstances += other.CollectedInstancesCount;
 				this.collectedBytes += other.CollectedBytesCount;

@@ -3,7 +3,7 @@ using GaltaVan.Profiler;
 
 namespace A
 {
-    internal struct IdCallStackKey : IEquatable<IdCallStackKey>, GUX
+    internal struct IdCallStackKey : IEquatable<IdCallStackKey>, ICallStackKey
     {
         private uint id;
         private CallStackId callStackId;
@@ -23,7 +23,7 @@ namespace A
         }
 
         internal CallStackId CallStackId { get { return this.callStackId; } }
-        CallStackId GUX.Q { get { return this.callStackId; } }
+        CallStackId ICallStackKey.CallStackId { get { return this.callStackId; } }
 
         public override int GetHashCode()
         {

@@ -2,7 +2,7 @@ using GaltaVan.Profiler;
 
 namespace A
 {
-    internal struct LNR : System.IEquatable<LNR>, BNR
+    internal struct LNR : System.IEquatable<LNR>, ICallStackKey
         {
         private uint methodId;
         private CallStackId callStackId;
@@ -17,7 +17,7 @@ namespace A
 
         internal CallStackId O => this.callStackId;
 
-        CallStackId BNR.O => this.callStackId;
+        CallStackId ICallStackKey.CallStackId => this.callStackId;
 
         public override int GetHashCode()
         {

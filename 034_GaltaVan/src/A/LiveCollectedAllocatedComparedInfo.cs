@@ -15,18 +15,18 @@ namespace A
 		{
 			// R values copy only when the source carries R; H and M were handled by base
 			// constructors.
-			if ((source.KD & AZD.R) != 0)
+			if ((source.Flags & ComparedInfoFlags.Alloc) != 0)
 			{
 				this.allocatedInstances = source.AllocatedInstancesCount;
 				this.allocatedBytes = source.AllocatedBytesCount;
 			}
 		}
 
-		internal override AZD KD
+		internal override ComparedInfoFlags Flags
 		{
 			get
 			{
-				return AZD.H | AZD.R | AZD.M;
+				return ComparedInfoFlags.Instance | ComparedInfoFlags.Alloc | ComparedInfoFlags.Collected;
 			}
 		}
 
@@ -55,11 +55,11 @@ namespace A
 			this.allocatedBytes += nAllocatedBytes;
 		}
 
-		internal override void XD(CompactComparedInfo other, AZD flags)
+		internal override void AddCore(CompactComparedInfo other, ComparedInfoFlags flags)
 		{
 			// Base merges H and M; R merges only when flags include R.
-			base.XD(other, flags);
-			if ((flags & AZD.R) != 0)
+			base.AddCore(other, flags);
+			if ((flags & ComparedInfoFlags.Alloc) != 0)
 			{
 				this.allocatedInstances += other.AllocatedInstancesCount;
 				this.allocatedBytes += other.AllocatedBytesCount;

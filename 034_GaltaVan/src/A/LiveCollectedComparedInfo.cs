@@ -15,18 +15,18 @@ namespace A
 		internal LiveCollectedComparedInfo(CompactComparedInfo source) : base(source)
 		{
 			// Collected totals copy only when the source carries M.
-			if ((source.KD & AZD.M) != 0)
+			if ((source.Flags & ComparedInfoFlags.Collected) != 0)
 			{
 				this.collectedInstances = source.CollectedInstancesCount;
 				this.collectedBytes = source.CollectedBytesCount;
 			}
 		}
 
-		internal override AZD KD
+		internal override ComparedInfoFlags Flags
 		{
 			get
 			{
-				return AZD.H | AZD.M;
+				return ComparedInfoFlags.Instance | ComparedInfoFlags.Collected;
 			}
 		}
 
@@ -55,11 +55,11 @@ namespace A
 			this.collectedBytes += size;
 		}
 
-		internal override void XD(CompactComparedInfo other, AZD flags)
+		internal override void AddCore(CompactComparedInfo other, ComparedInfoFlags flags)
 		{
 			// Base merges H first; M totals merge only when flags include M.
-			base.XD(other, flags);
-			if ((flags & AZD.M) != 0)
+			base.AddCore(other, flags);
+			if ((flags & ComparedInfoFlags.Collected) != 0)
 			{
 				this.collectedInstances += other.CollectedInstancesCount;
 				this.collectedBytes += other.CollectedBytesCount;

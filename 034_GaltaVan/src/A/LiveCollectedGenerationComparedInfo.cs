@@ -14,18 +14,18 @@ namespace A
 		internal LiveCollectedGenerationComparedInfo(CompactComparedInfo source) : base(source)
 		{
 			// Collected totals copy only when the source carries M.
-			if ((source.KD & AZD.M) != 0)
+			if ((source.Flags & ComparedInfoFlags.Collected) != 0)
 			{
 				this.collectedInstances = source.CollectedInstancesCount;
 				this.collectedBytes = source.CollectedBytesCount;
 			}
 		}
 
-		internal override AZD KD
+		internal override ComparedInfoFlags Flags
 		{
 			get
 			{
-				return AZD.H | AZD.M | AZD.B;
+				return ComparedInfoFlags.Instance | ComparedInfoFlags.Collected | ComparedInfoFlags.Generation;
 			}
 		}
 
@@ -54,11 +54,11 @@ namespace A
 			this.collectedBytes += size;
 		}
 
-		internal override void XD(CompactComparedInfo other, AZD flags)
+		internal override void AddCore(CompactComparedInfo other, ComparedInfoFlags flags)
 		{
 			// Base merges H and B; M merges only when flags include M.
-			base.XD(other, flags);
-			if ((flags & AZD.M) != 0)
+			base.AddCore(other, flags);
+			if ((flags & ComparedInfoFlags.Collected) != 0)
 			{
 				this.collectedInstances += other.CollectedInstancesCount;
 				this.collectedBytes += other.CollectedBytesCount;

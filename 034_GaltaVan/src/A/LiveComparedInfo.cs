@@ -22,7 +22,7 @@ namespace A
 		/// </summary>
 		internal LiveComparedInfo(CompactComparedInfo source)
 		{
-			if ((source.KD & AZD.H) != 0)
+			if ((source.Flags & ComparedInfoFlags.Instance) != 0)
 			{
 				this.liveInstances = source.LiveInstancesCount;
 				this.liveBytes = source.LiveBytesCount;
@@ -31,11 +31,11 @@ namespace A
 			}
 		}
 
-		internal override AZD KD
+		internal override ComparedInfoFlags Flags
 		{
 			get
 			{
-				return AZD.H;
+				return ComparedInfoFlags.Instance;
 			}
 		}
 
@@ -91,9 +91,9 @@ namespace A
 		/// Adds the other's Live totals only when flags include H, so callers choose which groups
 		/// merge.
 		/// </summary>
-		internal override void XD(CompactComparedInfo other, AZD flags)
+		internal override void AddCore(CompactComparedInfo other, ComparedInfoFlags flags)
 		{
-			if ((flags & AZD.H) != 0)
+			if ((flags & ComparedInfoFlags.Instance) != 0)
 			{
 				this.liveInstances += other.LiveInstancesCount;
 				this.liveBytes += other.LiveBytesCount;

@@ -19,7 +19,7 @@ namespace A
 		internal LiveGenerationComparedInfo(CompactComparedInfo source) : base(source)
 		{
 			// Generation counts copy only when the source carries B; H was copied by the base.
-			if ((source.KD & AZD.B) != 0)
+			if ((source.Flags & ComparedInfoFlags.Generation) != 0)
 			{
 				this.gen0Allocs = source.Gen0AllocsCount;
 				this.gen1Allocs = source.Gen1AllocsCount;
@@ -28,11 +28,11 @@ namespace A
 			}
 		}
 
-		internal override AZD KD
+		internal override ComparedInfoFlags Flags
 		{
 			get
 			{
-				return AZD.H | AZD.B;
+				return ComparedInfoFlags.Instance | ComparedInfoFlags.Generation;
 			}
 		}
 
@@ -104,11 +104,11 @@ namespace A
 			}
 		}
 
-		internal override void XD(CompactComparedInfo other, AZD flags)
+		internal override void AddCore(CompactComparedInfo other, ComparedInfoFlags flags)
 		{
 			// Base merges H; generation counts merge only when flags include B.
-			base.XD(other, flags);
-			if ((flags & AZD.B) != 0)
+			base.AddCore(other, flags);
+			if ((flags & ComparedInfoFlags.Generation) != 0)
 			{
 				this.gen0Allocs += other.Gen0AllocsCount;
 				this.gen1Allocs += other.Gen1AllocsCount;

@@ -23,13 +23,13 @@ namespace A
 		{
 			// Each group copies only if the source carries its flag, so a source lacking R or D
 			// leaves those totals at zero.
-			AZD flags = source.KD;
-			if ((flags & AZD.R) != 0)
+			ComparedInfoFlags flags = source.Flags;
+			if ((flags & ComparedInfoFlags.Alloc) != 0)
 			{
 				this.allocatedInstances = source.AllocatedInstancesCount;
 				this.allocatedBytes = source.AllocatedBytesCount;
 			}
-			if ((flags & AZD.D) != 0)
+			if ((flags & ComparedInfoFlags.Disposal) != 0)
 			{
 				this.undisposedInstances = source.UndisposedInstancesCount;
 				this.deltaUndisposedInstances = source.DeltaUndisposedInstancesCount;
@@ -38,11 +38,11 @@ namespace A
 			}
 		}
 
-		internal override AZD KD
+		internal override ComparedInfoFlags Flags
 		{
 			get
 			{
-				return AZD.H | AZD.D | AZD.R | AZD.Z;
+				return ComparedInfoFlags.Instance | ComparedInfoFlags.Disposal | ComparedInfoFlags.Alloc | ComparedInfoFlags.InstanceStates;
 			}
 		}
 
@@ -115,16 +115,16 @@ namespace A
 			this.deltaFinalizedInstances += nDeltaFinalizedInstances;
 		}
 
-		internal override void XD(CompactComparedInfo other, AZD flags)
+		internal override void AddCore(CompactComparedInfo other, ComparedInfoFlags flags)
 		{
 			// Base merges H and Z; R and D then merge each under its own flag.
-			base.XD(other, flags);
-			if ((flags & AZD.R) != 0)
+			base.AddCore(other, flags);
+			if ((flags & ComparedInfoFlags.Alloc) != 0)
 			{
 				this.allocatedInstances += other.AllocatedInstancesCount;
 				this.allocatedBytes += other.AllocatedBytesCount;
 			}
-			if ((flags & AZD.D) != 0)
+			if ((flags & ComparedInfoFlags.Disposal) != 0)
 			{
 				this.undisposedInstances += other.UndisposedInstancesCount;
 				this.deltaUndisposedInstances += other.DeltaUndisposedInstancesCount;

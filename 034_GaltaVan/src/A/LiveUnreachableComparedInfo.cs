@@ -20,7 +20,7 @@ namespace A
 		{
 			// Z values are copied only when the source carries them; H values were already handled
 			// by the base constructor.
-			if ((source.KD & AZD.Z) != 0)
+			if ((source.Flags & ComparedInfoFlags.InstanceStates) != 0)
 			{
 				this.unreachableInstances = source.UnreachableInstancesCount;
 				this.unreachableBytes = source.UnreachableBytesCount;
@@ -29,11 +29,11 @@ namespace A
 			}
 		}
 
-		internal override AZD KD
+		internal override ComparedInfoFlags Flags
 		{
 			get
 			{
-				return AZD.H | AZD.Z;
+				return ComparedInfoFlags.Instance | ComparedInfoFlags.InstanceStates;
 			}
 		}
 
@@ -94,11 +94,11 @@ namespace A
 			}
 		}
 
-		internal override void XD(CompactComparedInfo other, AZD flags)
+		internal override void AddCore(CompactComparedInfo other, ComparedInfoFlags flags)
 		{
 			// Base merges H first; Z totals merge only when flags include Z.
-			base.XD(other, flags);
-			if ((flags & AZD.Z) != 0)
+			base.AddCore(other, flags);
+			if ((flags & ComparedInfoFlags.InstanceStates) != 0)
 			{
 				this.unreachableInstances += other.UnreachableInstancesCount;
 				this.unreachableBytes += other.UnreachableBytesCount;

@@ -1,6 +1,6 @@
 namespace A
 {
-    struct ObjectCallStackKey : System.IEquatable<ObjectCallStackKey>, A.IPH  
+    struct ObjectCallStackKey : System.IEquatable<ObjectCallStackKey>, GaltaVan.Profiler.ICallStackKey
     {
         private uint _objectId;
         private GaltaVan.Profiler.CallStackId _callStackId;
@@ -21,7 +21,7 @@ namespace A
             get { return _callStackId; }
         }
 
-        GaltaVan.Profiler.CallStackId A.IPH.K
+        GaltaVan.Profiler.CallStackId GaltaVan.Profiler.ICallStackKey.CallStackId
         {
             get { return _callStackId; }
         }

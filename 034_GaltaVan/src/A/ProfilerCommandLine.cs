@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using GaltaVan.Profiler;
 
 namespace A
 {
@@ -22,37 +23,37 @@ namespace A
 		private string processArguments = "";
 		private string fileArgument = "";
 		private string errorMessage = "";
-		private static KC[][] ExclusiveGroups = new KC[][]
+		private static ProfilerArgument[][] ExclusiveGroups = new ProfilerArgument[][]
 		{
-			new KC[]
+			new ProfilerArgument[]
 			{
-				KC.M,
-				KC.F,
-				KC.MQ,
-				KC.GQ,
-				KC.DR,
-				KC.LR,
-				KC.SR,
-				KC.TR
+				ProfilerArgument.Service,
+				ProfilerArgument.ASP,
+				ProfilerArgument.Attach,
+				ProfilerArgument.DbgAttach,
+				ProfilerArgument.Import,
+				ProfilerArgument.SilverlightUrl,
+				ProfilerArgument.SilverlightXap,
+				ProfilerArgument.RemoteService
 			}
 		};
 		private static readonly ArgumentInfo[] Definitions = new ArgumentInfo[]
 		{
-			new ArgumentInfo(KC.Q, "open", ArgumentKind.Text),
-			new ArgumentInfo(KC.CR, "?", ArgumentKind.Switch),
-			new ArgumentInfo(KC.CR, "help", ArgumentKind.Switch),
-			new ArgumentInfo(KC.R, "noui"),
-			new ArgumentInfo(KC.P, "rootidentification", "ri", ArgumentKind.Boolean, new KC[0]),
-			new ArgumentInfo(KC.K, "disableinlining", "di", ArgumentKind.Boolean, new KC[]{ KC.MQ }),
-			new ArgumentInfo(KC.W, "disposetracker", "dt", ArgumentKind.Boolean, new KC[]{ KC.MQ }),
-			new ArgumentInfo(KC.D, "nativeprofiling", "np", ArgumentKind.Boolean, new KC[]{ KC.K, KC.J }),
-			new ArgumentInfo(KC.C, "heaputil", "hu", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.B, "callstacks", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.Z, "collectrealtime", "cr", ArgumentKind.Boolean, new KC[]{ KC.MQ }),
-			new ArgumentInfo(KC.S, "maxgraphmemory", "mg", ArgumentKind.Integer),
-			new ArgumentInfo(KC.N, "maxnographmemory", "mng", ArgumentKind.Integer),
-			new ArgumentInfo(KC.L, "sessionprompt", "sp", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.RI, new string[]
+			new ArgumentInfo(ProfilerArgument.Open, "open", ArgumentKind.Text),
+			new ArgumentInfo(ProfilerArgument.Help, "?", ArgumentKind.Switch),
+			new ArgumentInfo(ProfilerArgument.Help, "help", ArgumentKind.Switch),
+			new ArgumentInfo(ProfilerArgument.NoUI, "noui"),
+			new ArgumentInfo(ProfilerArgument.RootIdentification, "rootidentification", "ri", ArgumentKind.Boolean, new ProfilerArgument[0]),
+			new ArgumentInfo(ProfilerArgument.DisableInlining, "disableinlining", "di", ArgumentKind.Boolean, new ProfilerArgument[]{ ProfilerArgument.Attach }),
+			new ArgumentInfo(ProfilerArgument.DisposeTracker, "disposetracker", "dt", ArgumentKind.Boolean, new ProfilerArgument[]{ ProfilerArgument.Attach }),
+			new ArgumentInfo(ProfilerArgument.NativeProfiling, "nativeprofiling", "np", ArgumentKind.Boolean, new ProfilerArgument[]{ ProfilerArgument.DisableInlining, ProfilerArgument.DelayCleanup }),
+			new ArgumentInfo(ProfilerArgument.HeapUtil, "heaputil", "hu", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.CollectCallStacks, "callstacks", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.CollectRealtime, "collectrealtime", "cr", ArgumentKind.Boolean, new ProfilerArgument[]{ ProfilerArgument.Attach }),
+			new ArgumentInfo(ProfilerArgument.MaxCollectedMemory, "maxgraphmemory", "mg", ArgumentKind.Integer),
+			new ArgumentInfo(ProfilerArgument.MaxUncollectedMemory, "maxnographmemory", "mng", ArgumentKind.Integer),
+			new ArgumentInfo(ProfilerArgument.SessionPrompt, "sessionprompt", "sp", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.SessionEnd, new string[]
 			{
 				"sessionend",
 				"se"
@@ -63,177 +64,177 @@ namespace A
 				new EnumOption(GaltaVan.Profiler.SessionEndAction.SaveSessionWithSnapshots, "savesnapshots"),
 				new EnumOption(GaltaVan.Profiler.SessionEndAction.DiscardSession, "discard")
 			}),
-			new ArgumentInfo(KC.T, "sessionfolder", "sfl", ArgumentKind.Text),
-			new ArgumentInfo(KC.A, "sessionfile", "sf", ArgumentKind.Text),
-			new ArgumentInfo(KC.O, "memleakprompt", "mlp", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.V, "memleakcollect", "mlc", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.H, "memleakstartui", "mlui", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.E, "memleakstopsession", "mlss", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.UQ, "memleaksuspend", "mlsu", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.SQ, "resourcetracker", "rt", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.NQ, "passthrough", "pt", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.QQ, "autosavesnapshot", "as", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.RQ, "includeinstancedata", "iid", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.IQ, "snapshotselect", "ss", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.JQ, "maxsnapshots", "ms", ArgumentKind.Integer),
-			new ArgumentInfo(KC.PQ, "debugsymbols", "dbg", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.ZR, "workingdir", "wd", ArgumentKind.Text, false),
-			new ArgumentInfo(KC.G, "program", "p", ArgumentKind.Text, true, new KC[]
+			new ArgumentInfo(ProfilerArgument.SessionFolder, "sessionfolder", "sfl", ArgumentKind.Text),
+			new ArgumentInfo(ProfilerArgument.SessionFile, "sessionfile", "sf", ArgumentKind.Text),
+			new ArgumentInfo(ProfilerArgument.MemLeakPrompt, "memleakprompt", "mlp", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.MemLeakCollect, "memleakcollect", "mlc", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.MemLeakStartUI, "memleakstartui", "mlui", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.MemLeakStopSession, "memleakstopsession", "mlss", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.MemLeakSuspend, "memleaksuspend", "mlsu", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.ResourceTracker, "resourcetracker", "rt", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.ReturnPassthrough, "passthrough", "pt", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.AutoSaveSnapshots, "autosavesnapshot", "as", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.IncludeInstanceData, "includeinstancedata", "iid", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.AllowSessionSelect, "snapshotselect", "ss", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.MaxSoftwareSnapshots, "maxsnapshots", "ms", ArgumentKind.Integer),
+			new ArgumentInfo(ProfilerArgument.LoadDebugSymbols, "debugsymbols", "dbg", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.WorkingDir, "workingdir", "wd", ArgumentKind.Text, false),
+			new ArgumentInfo(ProfilerArgument.Program, "program", "p", ArgumentKind.Text, true, new ProfilerArgument[]
 			{
-				KC.M,
-				KC.F,
-				KC.MQ,
-				KC.GQ,
-				KC.DR,
-				KC.LR,
-				KC.SR
+				ProfilerArgument.Service,
+				ProfilerArgument.ASP,
+				ProfilerArgument.Attach,
+				ProfilerArgument.DbgAttach,
+				ProfilerArgument.Import,
+				ProfilerArgument.SilverlightUrl,
+				ProfilerArgument.SilverlightXap
 			}),
-			new ArgumentInfo(KC.M, "service", "svc", ArgumentKind.Text, false, new KC[]
+			new ArgumentInfo(ProfilerArgument.Service, "service", "svc", ArgumentKind.Text, false, new ProfilerArgument[]
 			{
-				KC.G,
-				KC.F,
-				KC.MQ,
-				KC.GQ,
-				KC.DR,
-				KC.LR,
-				KC.SR
+				ProfilerArgument.Program,
+				ProfilerArgument.ASP,
+				ProfilerArgument.Attach,
+				ProfilerArgument.DbgAttach,
+				ProfilerArgument.Import,
+				ProfilerArgument.SilverlightUrl,
+				ProfilerArgument.SilverlightXap
 			}),
-			new ArgumentInfo(KC.F, "asp", "asp", ArgumentKind.Switch, new KC[]
+			new ArgumentInfo(ProfilerArgument.ASP, "asp", "asp", ArgumentKind.Switch, new ProfilerArgument[]
 			{
-				KC.G,
-				KC.M,
-				KC.MQ,
-				KC.GQ,
-				KC.DR,
-				KC.LR,
-				KC.SR
+				ProfilerArgument.Program,
+				ProfilerArgument.Service,
+				ProfilerArgument.Attach,
+				ProfilerArgument.DbgAttach,
+				ProfilerArgument.Import,
+				ProfilerArgument.SilverlightUrl,
+				ProfilerArgument.SilverlightXap
 			}),
-			new ArgumentInfo(KC.F, "iis", "iis", ArgumentKind.Switch, new KC[]
+			new ArgumentInfo(ProfilerArgument.ASP, "iis", "iis", ArgumentKind.Switch, new ProfilerArgument[]
 			{
-				KC.G,
-				KC.M,
-				KC.MQ,
-				KC.GQ,
-				KC.DR,
-				KC.LR,
-				KC.SR
+				ProfilerArgument.Program,
+				ProfilerArgument.Service,
+				ProfilerArgument.Attach,
+				ProfilerArgument.DbgAttach,
+				ProfilerArgument.Import,
+				ProfilerArgument.SilverlightUrl,
+				ProfilerArgument.SilverlightXap
 			}),
-			new ArgumentInfo(KC.MQ, "attach", "a", ArgumentKind.IntegerOrText, false, new KC[]
+			new ArgumentInfo(ProfilerArgument.Attach, "attach", "a", ArgumentKind.IntegerOrText, false, new ProfilerArgument[]
 			{
-				KC.G,
-				KC.M,
-				KC.F,
-				KC.DR,
-				KC.GQ,
-				KC.LR,
-				KC.SR
+				ProfilerArgument.Program,
+				ProfilerArgument.Service,
+				ProfilerArgument.ASP,
+				ProfilerArgument.Import,
+				ProfilerArgument.DbgAttach,
+				ProfilerArgument.SilverlightUrl,
+				ProfilerArgument.SilverlightXap
 			}),
-			new ArgumentInfo(KC.GQ, new string[]
+			new ArgumentInfo(ProfilerArgument.DbgAttach, new string[]
 			{
 				"inspectionattach",
 				"ia",
 				"dbgattach",
 				"da"
-			}, ArgumentKind.IntegerOrText, false, new KC[]
+			}, ArgumentKind.IntegerOrText, false, new ProfilerArgument[]
 			{
-				KC.G,
-				KC.M,
-				KC.F,
-				KC.DR,
-				KC.MQ,
-				KC.LR,
-				KC.SR
+				ProfilerArgument.Program,
+				ProfilerArgument.Service,
+				ProfilerArgument.ASP,
+				ProfilerArgument.Import,
+				ProfilerArgument.Attach,
+				ProfilerArgument.SilverlightUrl,
+				ProfilerArgument.SilverlightXap
 			}),
-			new ArgumentInfo(KC.SR, "silverlightxap", "slx", ArgumentKind.Text, false, new KC[]
+			new ArgumentInfo(ProfilerArgument.SilverlightXap, "silverlightxap", "slx", ArgumentKind.Text, false, new ProfilerArgument[]
 			{
-				KC.G,
-				KC.M,
-				KC.F,
-				KC.DR,
-				KC.MQ,
-				KC.LR
+				ProfilerArgument.Program,
+				ProfilerArgument.Service,
+				ProfilerArgument.ASP,
+				ProfilerArgument.Import,
+				ProfilerArgument.Attach,
+				ProfilerArgument.SilverlightUrl
 			}),
-			new ArgumentInfo(KC.LR, "silverlighturl", "slu", ArgumentKind.Text, false, new KC[]
+			new ArgumentInfo(ProfilerArgument.SilverlightUrl, "silverlighturl", "slu", ArgumentKind.Text, false, new ProfilerArgument[]
 			{
-				KC.G,
-				KC.M,
-				KC.F,
-				KC.DR,
-				KC.MQ,
-				KC.SR
+				ProfilerArgument.Program,
+				ProfilerArgument.Service,
+				ProfilerArgument.ASP,
+				ProfilerArgument.Import,
+				ProfilerArgument.Attach,
+				ProfilerArgument.SilverlightXap
 			}),
-			new ArgumentInfo(KC.NR, "outofbrowser", "oob", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.KQ, "log", ArgumentKind.OptionalText),
-			new ArgumentInfo(KC.YQ, "debugmode", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.DQ, "project", "prj", ArgumentKind.Text),
-			new ArgumentInfo(KC.ZQ, "saveproject", "sprj", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.FQ, "collectandstop", "cs", ArgumentKind.Integer),
-			new ArgumentInfo(KC.CQ, "autocollect", "ac", ArgumentKind.Integer),
-			new ArgumentInfo(KC.LQ, "heapwalk", "hw", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.TQ, "appdomaintracker", "adt", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.AQ, "threadtracker", "tt", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.VQ, "pgo", ArgumentKind.Switch),
-			new ArgumentInfo(KC.EQ, "basepath", ArgumentKind.Text),
-			new ArgumentInfo(KC.II, "nmpcorepath", ArgumentKind.Text),
-			new ArgumentInfo(KC.XQ, "callbackbasepath", ArgumentKind.Text),
-			new ArgumentInfo(KC.HQ, "appdatapath", ArgumentKind.Text),
-			new ArgumentInfo(KC.OQ, "shadowsymbols", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.BQ, "persistentregister", "pr", ArgumentKind.Switch),
-			new ArgumentInfo(KC.UR, "register", "r", ArgumentKind.Switch),
-			new ArgumentInfo(KC.RR, "profilinglevel", "pl", new EnumOption[]
+			new ArgumentInfo(ProfilerArgument.SilverlighOob, "outofbrowser", "oob", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.EnableLogging, "log", ArgumentKind.OptionalText),
+			new ArgumentInfo(ProfilerArgument.DebugMode, "debugmode", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.Project, "project", "prj", ArgumentKind.Text),
+			new ArgumentInfo(ProfilerArgument.SaveProject, "saveproject", "sprj", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.CollectAndExit, "collectandstop", "cs", ArgumentKind.Integer),
+			new ArgumentInfo(ProfilerArgument.AutoCollect, "autocollect", "ac", ArgumentKind.Integer),
+			new ArgumentInfo(ProfilerArgument.HeapWalk, "heapwalk", "hw", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.AppDomainTracker, "appdomaintracker", "adt", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.ThreadTracker, "threadtracker", "tt", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.PGO, "pgo", ArgumentKind.Switch),
+			new ArgumentInfo(ProfilerArgument.BasePath, "basepath", ArgumentKind.Text),
+			new ArgumentInfo(ProfilerArgument.NmpCorePath, "nmpcorepath", ArgumentKind.Text),
+			new ArgumentInfo(ProfilerArgument.CallbackBasePath, "callbackbasepath", ArgumentKind.Text),
+			new ArgumentInfo(ProfilerArgument.AppDataPath, "appdatapath", ArgumentKind.Text),
+			new ArgumentInfo(ProfilerArgument.ShadowSymbols, "shadowsymbols", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.Install, "persistentregister", "pr", ArgumentKind.Switch),
+			new ArgumentInfo(ProfilerArgument.LocalInstall, "register", "r", ArgumentKind.Switch),
+			new ArgumentInfo(ProfilerArgument.ProfilingLevel, "profilinglevel", "pl", new EnumOption[]
 			{
 				new EnumOption(GaltaVan.Profiler.ProfilingLevel.VeryLow),
 				new EnumOption(GaltaVan.Profiler.ProfilingLevel.Low),
 				new EnumOption(GaltaVan.Profiler.ProfilingLevel.Medium),
 				new EnumOption(GaltaVan.Profiler.ProfilingLevel.High)
 			}),
-			new ArgumentInfo(KC.IR, "instancetracking", "it", new EnumOption[]
+			new ArgumentInfo(ProfilerArgument.InstanceTracking, "instancetracking", "it", new EnumOption[]
 			{
 				new EnumOption(GaltaVan.Profiler.InstanceTracking.None),
 				new EnumOption(GaltaVan.Profiler.InstanceTracking.Limited),
 				new EnumOption(GaltaVan.Profiler.InstanceTracking.Full)
 			}),
-			new ArgumentInfo(KC.JR, "peaksnapshot", "ps", ArgumentKind.Boolean, new KC[]
+			new ArgumentInfo(ProfilerArgument.PeakSnapshot, "peaksnapshot", "ps", ArgumentKind.Boolean, new ProfilerArgument[]
 			{
-				KC.MQ,
-				KC.GQ,
-				KC.DR
+				ProfilerArgument.Attach,
+				ProfilerArgument.DbgAttach,
+				ProfilerArgument.Import
 			}),
-			new ArgumentInfo(KC.PR, new string[]
+			new ArgumentInfo(ProfilerArgument.PeakSnapshotTreshold, new string[]
 			{
 				"peaksnapshotthreshold",
 				"peaksnapshottreshold",
 				"pst"
 			}, ArgumentKind.Integer, false, null),
-			new ArgumentInfo(KC.KR, "installandregister", ArgumentKind.Text),
-			new ArgumentInfo(KC.WR, "controlpanel", "cp", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.YR, "release", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.DR, "import", "i", ArgumentKind.Text, new KC[]
+			new ArgumentInfo(ProfilerArgument.InstallAndRegister, "installandregister", ArgumentKind.Text),
+			new ArgumentInfo(ProfilerArgument.ControlPanel, "controlpanel", "cp", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.Release, "release", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.Import, "import", "i", ArgumentKind.Text, new ProfilerArgument[]
 			{
-				KC.G,
-				KC.M,
-				KC.MQ,
-				KC.GQ,
-				KC.F
+				ProfilerArgument.Program,
+				ProfilerArgument.Service,
+				ProfilerArgument.Attach,
+				ProfilerArgument.DbgAttach,
+				ProfilerArgument.ASP
 			}),
-			new ArgumentInfo(KC.TR, "remoteagent", "ra", ArgumentKind.Boolean),
-			new ArgumentInfo(KC.AR, "remoteagentport", "rap", ArgumentKind.Integer),
-			new ArgumentInfo(KC.VR, "apppools", "ap", ArgumentKind.Text),
-			new ArgumentInfo(KC.HR, "profileprocess", "pp", new EnumOption[]
+			new ArgumentInfo(ProfilerArgument.RemoteService, "remoteagent", "ra", ArgumentKind.Boolean),
+			new ArgumentInfo(ProfilerArgument.RemoteAgentPort, "remoteagentport", "rap", ArgumentKind.Integer),
+			new ArgumentInfo(ProfilerArgument.AppPools, "apppools", "ap", ArgumentKind.Text),
+			new ArgumentInfo(ProfilerArgument.ProcessSelection, "profileprocess", "pp", new EnumOption[]
 			{
 				new EnumOption(GaltaVan.Profiler.AllowedProcess.All, "all"),
 				new EnumOption(GaltaVan.Profiler.AllowedProcess.FirstManaged, "first"),
 				new EnumOption(GaltaVan.Profiler.AllowedProcess.OnlyStarted, "started")
 			}),
-			new ArgumentInfo(KC.MR, new string[]
+			new ArgumentInfo(ProfilerArgument.Property, new string[]
 			{
 				"properties",
 				"property",
 				"props",
 				"prop"
 			}, ArgumentKind.Text, false, null),
-			new ArgumentInfo(KC.XR, "msbuildlog", ArgumentKind.Switch),
-			new ArgumentInfo(KC.ER, "profilingtype", new EnumOption[]
+			new ArgumentInfo(ProfilerArgument.MsBuildLogFormat, "msbuildlog", ArgumentKind.Switch),
+			new ArgumentInfo(ProfilerArgument.ProfilingType, "profilingtype", new EnumOption[]
 			{
 				new EnumOption(GaltaVan.Profiler.ProfilingType.Application),
 				new EnumOption(GaltaVan.Profiler.ProfilingType.Attach),
@@ -248,79 +249,79 @@ namespace A
 				new EnumOption(GaltaVan.Profiler.ProfilingType.UnitTest),
 				new EnumOption(GaltaVan.Profiler.ProfilingType.TestRunner)
 			}),
-			new ArgumentInfo(KC.FR, "attachtype", new EnumOption[]
+			new ArgumentInfo(ProfilerArgument.AttachType, "attachtype", new EnumOption[]
 			{
 				new EnumOption(GaltaVan.Profiler.AttachType.NoAPI, "inspection"),
 				new EnumOption(GaltaVan.Profiler.AttachType.UsingAPI, "api")
 			}),
-			new ArgumentInfo(KC.BR, "toolpath", ArgumentKind.Text),
-			new ArgumentInfo(KC.PI, "packagedirectory", ArgumentKind.Text),
-			new ArgumentInfo(KC.UI, "platform", new EnumOption[]
+			new ArgumentInfo(ProfilerArgument.ToolPath, "toolpath", ArgumentKind.Text),
+			new ArgumentInfo(ProfilerArgument.PackageDirectory, "packagedirectory", ArgumentKind.Text),
+			new ArgumentInfo(ProfilerArgument.Architecture, "platform", new EnumOption[]
 			{
 				new EnumOption(ProcessorArchitecture.Amd64, "x64"),
 				new EnumOption(ProcessorArchitecture.X86, "x86")
 			}),
-			new ArgumentInfo(KC.GR, "testassemblies", "ta", ArgumentKind.Text, true, null),
-			new ArgumentInfo(KC.QI, "testframework", "tf", new EnumOption[]
+			new ArgumentInfo(ProfilerArgument.TestAssemblies, "testassemblies", "ta", ArgumentKind.Text, true, null),
+			new ArgumentInfo(ProfilerArgument.TestFramework, "testframework", "tf", new EnumOption[]
 			{
 				new EnumOption(GaltaVan.Profiler.UnitTestFramework.VsTest),
 				new EnumOption(GaltaVan.Profiler.UnitTestFramework.NUnit),
 				new EnumOption(GaltaVan.Profiler.UnitTestFramework.XUnit),
 				new EnumOption(GaltaVan.Profiler.UnitTestFramework.DotNetCore)
 			}),
-			new ArgumentInfo(KC.JI, "outofproc", ArgumentKind.Text),
-			new ArgumentInfo(KC.KI, "profilerid", ArgumentKind.GuidValue),
-			new ArgumentInfo(KC.WI, "testcasesession", ArgumentKind.Text),
-			new ArgumentInfo(KC.YI, "testsession", ArgumentKind.Text),
-			new ArgumentInfo(KC.DI, "testsessionevent", ArgumentKind.Text),
-			new ArgumentInfo(KC.WQ, "lowtrust", ArgumentKind.Switch),
-			new ArgumentInfo(KC.D, "lowimpactprofiling", "lip", ArgumentKind.Boolean, new KC[]
+			new ArgumentInfo(ProfilerArgument.OutOfProc, "outofproc", ArgumentKind.Text),
+			new ArgumentInfo(ProfilerArgument.ProfilerId, "profilerid", ArgumentKind.GuidValue),
+			new ArgumentInfo(ProfilerArgument.TestCaseSessionFile, "testcasesession", ArgumentKind.Text),
+			new ArgumentInfo(ProfilerArgument.TestSessionFile, "testsession", ArgumentKind.Text),
+			new ArgumentInfo(ProfilerArgument.TestSessionFileEvent, "testsessionevent", ArgumentKind.Text),
+			new ArgumentInfo(ProfilerArgument.EnableLowTrust, "lowtrust", ArgumentKind.Switch),
+			new ArgumentInfo(ProfilerArgument.NativeProfiling, "lowimpactprofiling", "lip", ArgumentKind.Boolean, new ProfilerArgument[]
 			{
-				KC.K,
-				KC.J
+				ProfilerArgument.DisableInlining,
+				ProfilerArgument.DelayCleanup
 			}),
-			new ArgumentInfo(KC.J, "delaycleanup", "dc", ArgumentKind.Boolean, new KC[]
+			new ArgumentInfo(ProfilerArgument.DelayCleanup, "delaycleanup", "dc", ArgumentKind.Boolean, new ProfilerArgument[]
 			{
-				KC.Z
+				ProfilerArgument.CollectRealtime
 			})
 		};
-		private static KC[] ProcessOptions = new KC[]
+		private static ProfilerArgument[] ProcessOptions = new ProfilerArgument[]
 		{
-			KC.R,
-			KC.J,
-			KC.P,
-			KC.K,
-			KC.W,
-			KC.D,
-			KC.C,
-			KC.Z,
-			KC.S,
-			KC.N,
-			KC.L,
-			KC.T,
-			KC.A,
-			KC.O,
-			KC.V,
-			KC.H,
-			KC.E,
-			KC.B,
-			KC.UQ,
-			KC.QQ,
-			KC.RQ,
-			KC.IQ,
-			KC.JQ,
-			KC.PQ,
-			KC.SQ,
-			KC.DQ,
-			KC.ZQ,
-			KC.CQ,
-			KC.TQ,
-			KC.AQ,
-			KC.FQ,
-			KC.RR,
-			KC.IR,
-			KC.JR,
-			KC.PR
+			ProfilerArgument.NoUI,
+			ProfilerArgument.DelayCleanup,
+			ProfilerArgument.RootIdentification,
+			ProfilerArgument.DisableInlining,
+			ProfilerArgument.DisposeTracker,
+			ProfilerArgument.NativeProfiling,
+			ProfilerArgument.HeapUtil,
+			ProfilerArgument.CollectRealtime,
+			ProfilerArgument.MaxCollectedMemory,
+			ProfilerArgument.MaxUncollectedMemory,
+			ProfilerArgument.SessionPrompt,
+			ProfilerArgument.SessionFolder,
+			ProfilerArgument.SessionFile,
+			ProfilerArgument.MemLeakPrompt,
+			ProfilerArgument.MemLeakCollect,
+			ProfilerArgument.MemLeakStartUI,
+			ProfilerArgument.MemLeakStopSession,
+			ProfilerArgument.CollectCallStacks,
+			ProfilerArgument.MemLeakSuspend,
+			ProfilerArgument.AutoSaveSnapshots,
+			ProfilerArgument.IncludeInstanceData,
+			ProfilerArgument.AllowSessionSelect,
+			ProfilerArgument.MaxSoftwareSnapshots,
+			ProfilerArgument.LoadDebugSymbols,
+			ProfilerArgument.ResourceTracker,
+			ProfilerArgument.Project,
+			ProfilerArgument.SaveProject,
+			ProfilerArgument.AutoCollect,
+			ProfilerArgument.AppDomainTracker,
+			ProfilerArgument.ThreadTracker,
+			ProfilerArgument.CollectAndExit,
+			ProfilerArgument.ProfilingLevel,
+			ProfilerArgument.InstanceTracking,
+			ProfilerArgument.PeakSnapshot,
+			ProfilerArgument.PeakSnapshotTreshold
 		};
 		/// <summary>
 		/// Parses the arguments, then checks conflicts. The ExclusiveGroups are checked first, then
@@ -330,7 +331,7 @@ namespace A
 		public ProfilerCommandLine(string[] args)
 		{
 			this.Parse(args);
-			foreach (KC argument in this.argumentValues.Keys)
+			foreach (ProfilerArgument argument in this.argumentValues.Keys)
 			{
 				ArgumentInfo info = ProfilerCommandLine.GetDefinition(argument);
 				object value = this.argumentValues[argument];
@@ -338,13 +339,13 @@ namespace A
 				// it never conflicts with anything.
 				if (!(value is bool) || (bool)value)
 				{
-					KC[][] groups = ProfilerCommandLine.ExclusiveGroups;
+					ProfilerArgument[][] groups = ProfilerCommandLine.ExclusiveGroups;
 					for (int i = 0; i < groups.Length; i++)
 					{
-						KC[] group = groups[i];
+						ProfilerArgument[] group = groups[i];
 						// Any two set members of an exclusive group conflict, even when neither
 						// lists the other in its Conflicts array.
-						if (Array.FindIndex<KC>(group, delegate(KC item)
+						if (Array.FindIndex<ProfilerArgument>(group, delegate(ProfilerArgument item)
 						{
 							return item == info.Argument;
 						}) >= 0 && this.HasConflict(info, value, group))
@@ -369,7 +370,7 @@ namespace A
 		/// contains info.Argument does not flag it against itself. A null conflicts array means no
 		/// conflicts.
 		/// </summary>
-		private bool HasConflict(ArgumentInfo info, object value, KC[] conflicts)
+		private bool HasConflict(ArgumentInfo info, object value, ProfilerArgument[] conflicts)
 		{
 			if (conflicts != null)
 			{
@@ -380,8 +381,8 @@ namespace A
 						object obj = this.argumentValues[conflicts[i]];
 						if (!(obj is bool) || (bool)obj)
 						{
-							// GetDefinition returns the first definition with that KC. Where
-							// several share a KC (asp/iis, nativeprofiling/lowimpactprofiling),
+							// GetDefinition returns the first definition with that ProfilerArgument. Where
+							// several share a ProfilerArgument (asp/iis, nativeprofiling/lowimpactprofiling),
 							// the message names the first one.
 							ArgumentInfo other = ProfilerCommandLine.GetDefinition(conflicts[i]);
 							this.errorMessage = string.Format(CultureInfo.CurrentCulture, "You cannot use both the /{0} and /{1} arguments simultaneously.", new object[]
@@ -527,8 +528,8 @@ namespace A
 		}
 		/// <summary>
 		/// Walks the arguments in order. Parsing goes on after an error, so only the last error
-		/// message is kept. Options are keyed by KC, so two spellings that share a KC count as a
-		/// duplicate. For example, "/asp /iis" both map to KC.F. The first bare token, or a
+		/// message is kept. Options are keyed by ProfilerArgument, so two spellings that share a ProfilerArgument count as a
+		/// duplicate. For example, "/asp /iis" both map to ProfilerArgument.ASP. The first bare token, or a
 		/// ConsumesRemaining option, ends option parsing, and everything after it is kept as
 		/// process arguments.
 		/// </summary>
@@ -674,11 +675,11 @@ namespace A
 			{
 				// GetValue gives null when the option is absent, so sessionFile stays null unless
 				// /open was given.
-				this.sessionFile = (this.GetValue(KC.Q) as string);
+				this.sessionFile = (this.GetValue(ProfilerArgument.Open) as string);
 			}
 			else
 			{
-				if (this.IsSet(KC.Q))
+				if (this.IsSet(ProfilerArgument.Open))
 				{
 					this.errorMessage = "You cannot specify more than one session file to open.";
 					return;
@@ -686,11 +687,11 @@ namespace A
 			}
 			if (this.projectFile == null)
 			{
-				this.projectFile = (this.GetValue(KC.DQ) as string);
+				this.projectFile = (this.GetValue(ProfilerArgument.Project) as string);
 			}
 			else
 			{
-				if (this.IsSet(KC.DQ))
+				if (this.IsSet(ProfilerArgument.Project))
 				{
 					this.errorMessage = "You cannot specify more than one project for profiling.";
 					return;
@@ -698,11 +699,11 @@ namespace A
 			}
 			if (this.programPath == null)
 			{
-				this.programPath = (string)this.GetValue(KC.G);
+				this.programPath = (string)this.GetValue(ProfilerArgument.Program);
 			}
 			else
 			{
-				if (this.IsSet(KC.G))
+				if (this.IsSet(ProfilerArgument.Program))
 				{
 					this.errorMessage = "You cannot specify more than one program to profile.";
 					return;
@@ -712,11 +713,11 @@ namespace A
 			// token or by /program.
 			if (this.programPath == null)
 			{
-				this.programPath = (string)this.GetValue(KC.GR);
+				this.programPath = (string)this.GetValue(ProfilerArgument.TestAssemblies);
 			}
 			else
 			{
-				if (this.IsSet(KC.GR))
+				if (this.IsSet(ProfilerArgument.TestAssemblies))
 				{
 					this.errorMessage = "You cannot specify more than one program to profile.";
 					return;
@@ -738,19 +739,19 @@ namespace A
 			{
 				num++;
 			}
-			if (this.IsSet(KC.M))
+			if (this.IsSet(ProfilerArgument.Service))
 			{
 				num++;
 			}
-			if (this.IsSet(KC.F))
+			if (this.IsSet(ProfilerArgument.ASP))
 			{
 				num++;
 			}
-			if (this.IsSet(KC.SR))
+			if (this.IsSet(ProfilerArgument.SilverlightXap))
 			{
 				num++;
 			}
-			if (this.IsSet(KC.LR))
+			if (this.IsSet(ProfilerArgument.SilverlightUrl))
 			{
 				num++;
 			}
@@ -771,32 +772,32 @@ namespace A
 			{
 				// serviceName is filled only on this branch. When a program or project is set, it
 				// stays null and ServiceName returns "".
-				this.serviceName = (string)this.GetValue(KC.M);
+				this.serviceName = (string)this.GetValue(ProfilerArgument.Service);
 				if (this.serviceName != null)
 				{
 					flag = true;
 				}
 				else
 				{
-					if (this.IsSet(KC.F))
+					if (this.IsSet(ProfilerArgument.ASP))
 					{
 						flag = true;
 					}
 					else
 					{
-						if (this.IsSet(KC.MQ) || this.IsSet(KC.GQ) || this.IsSet(KC.DR))
+						if (this.IsSet(ProfilerArgument.Attach) || this.IsSet(ProfilerArgument.DbgAttach) || this.IsSet(ProfilerArgument.Import))
 						{
 							flag = true;
 						}
 						else
 						{
-							if (this.IsSet(KC.LR) || this.IsSet(KC.SR))
+							if (this.IsSet(ProfilerArgument.SilverlightUrl) || this.IsSet(ProfilerArgument.SilverlightXap))
 							{
 								flag = true;
 							}
 							else
 							{
-								if (this.IsSet(KC.ER))
+								if (this.IsSet(ProfilerArgument.ProfilingType))
 								{
 									flag = true;
 								}
@@ -848,10 +849,10 @@ namespace A
 			}
 		}
 		/// <summary>
-		/// Returns the first definition with the given KC. It throws ArgumentException if no
-		/// definition uses that KC.
+		/// Returns the first definition with the given ProfilerArgument. It throws ArgumentException if no
+		/// definition uses that ProfilerArgument.
 		/// </summary>
-		private static ArgumentInfo GetDefinition(KC argument)
+		private static ArgumentInfo GetDefinition(ProfilerArgument argument)
 		{
 			for (int i = 0; i < ProfilerCommandLine.Definitions.Length; i++)
 			{
@@ -1215,7 +1216,7 @@ namespace A
 		/// An option is set once it appears, even as a false Boolean. The conflict check in the
 		/// constructor is the only place that treats false as unset.
 		/// </summary>
-		public bool IsSet(KC argument)
+		public bool IsSet(ProfilerArgument argument)
 		{
 			return this.argumentValues.Contains(argument);
 		}
@@ -1223,7 +1224,7 @@ namespace A
 		/// The Hashtable indexer gives null for an absent key, so callers get null rather than an
 		/// exception.
 		/// </summary>
-		public object GetValue(KC argument)
+		public object GetValue(ProfilerArgument argument)
 		{
 			return this.argumentValues[argument];
 		}
@@ -1339,19 +1340,19 @@ namespace A
 		}
 		/// <summary>
 		/// Definition of one option. Names[0] is the long name shown in messages, and any others
-		/// are accepted aliases. Several definitions may share a KC, which makes them spellings of
+		/// are accepted aliases. Several definitions may share a ProfilerArgument, which makes them spellings of
 		/// one option for duplicate and conflict checks.
 		/// </summary>
 		private class ArgumentInfo
 		{
-			private KC argument;
+			private ProfilerArgument argument;
 			private bool consumesRemaining;
 			private bool flag;
 			private ArgumentKind kind;
 			private EnumOption[] options;
-			private KC[] conflicts;
+			private ProfilerArgument[] conflicts;
 			private readonly string[] names;
-			internal KC Argument
+			internal ProfilerArgument Argument
 			{
 				get
 				{
@@ -1379,7 +1380,7 @@ namespace A
 					return this.kind;
 				}
 			}
-			internal KC[] Conflicts
+			internal ProfilerArgument[] Conflicts
 			{
 				get
 				{
@@ -1413,7 +1414,7 @@ namespace A
 				}
 				return false;
 			}
-			internal ArgumentInfo(KC argument, string name, ArgumentKind kind)
+			internal ArgumentInfo(ProfilerArgument argument, string name, ArgumentKind kind)
 			{
 				this.argument = argument;
 				this.names = new string[]
@@ -1425,7 +1426,7 @@ namespace A
 			/// <summary>
 			/// With only a name, the kind defaults to Switch.
 			/// </summary>
-			internal ArgumentInfo(KC argument, string name)
+			internal ArgumentInfo(ProfilerArgument argument, string name)
 			{
 				this.argument = argument;
 				this.names = new string[]
@@ -1434,7 +1435,7 @@ namespace A
 				};
 				this.kind = ArgumentKind.Switch;
 			}
-			internal ArgumentInfo(KC argument, string name, string shortName, ArgumentKind kind, bool flag)
+			internal ArgumentInfo(ProfilerArgument argument, string name, string shortName, ArgumentKind kind, bool flag)
 			{
 				this.argument = argument;
 				this.names = new string[]
@@ -1445,7 +1446,7 @@ namespace A
 				this.kind = kind;
 				this.flag = flag;
 			}
-			internal ArgumentInfo(KC argument, string name, string shortName, ArgumentKind kind)
+			internal ArgumentInfo(ProfilerArgument argument, string name, string shortName, ArgumentKind kind)
 			{
 				this.argument = argument;
 				this.names = new string[]
@@ -1458,14 +1459,14 @@ namespace A
 			/// <summary>
 			/// The kind is always Choice for definitions built with an option list.
 			/// </summary>
-			internal ArgumentInfo(KC argument, string[] names, EnumOption[] options)
+			internal ArgumentInfo(ProfilerArgument argument, string[] names, EnumOption[] options)
 			{
 				this.argument = argument;
 				this.names = names;
 				this.kind = ArgumentKind.Choice;
 				this.options = options;
 			}
-			internal ArgumentInfo(KC argument, string name, string shortName, EnumOption[] options)
+			internal ArgumentInfo(ProfilerArgument argument, string name, string shortName, EnumOption[] options)
 			{
 				this.argument = argument;
 				this.names = new string[]
@@ -1476,7 +1477,7 @@ namespace A
 				this.kind = ArgumentKind.Choice;
 				this.options = options;
 			}
-			internal ArgumentInfo(KC argument, string name, EnumOption[] options)
+			internal ArgumentInfo(ProfilerArgument argument, string name, EnumOption[] options)
 			{
 				this.argument = argument;
 				this.names = new string[]
@@ -1486,7 +1487,7 @@ namespace A
 				this.kind = ArgumentKind.Choice;
 				this.options = options;
 			}
-			internal ArgumentInfo(KC argument, string name, string shortName, ArgumentKind kind, KC[] conflicts)
+			internal ArgumentInfo(ProfilerArgument argument, string name, string shortName, ArgumentKind kind, ProfilerArgument[] conflicts)
 			{
 				this.argument = argument;
 				this.names = new string[]
@@ -1497,7 +1498,7 @@ namespace A
 				this.kind = kind;
 				this.conflicts = conflicts;
 			}
-			internal ArgumentInfo(KC argument, string name, string shortName, ArgumentKind kind, bool consumesRemaining, KC[] conflicts)
+			internal ArgumentInfo(ProfilerArgument argument, string name, string shortName, ArgumentKind kind, bool consumesRemaining, ProfilerArgument[] conflicts)
 			{
 				this.argument = argument;
 				this.names = new string[]
@@ -1513,7 +1514,7 @@ namespace A
 			/// At least one name is required, because Name reads Names[0]. The list is copied to an
 			/// array.
 			/// </summary>
-			internal ArgumentInfo(KC argument, IList<string> names, ArgumentKind kind, bool consumesRemaining = false, KC[] conflicts = null)
+			internal ArgumentInfo(ProfilerArgument argument, IList<string> names, ArgumentKind kind, bool consumesRemaining = false, ProfilerArgument[] conflicts = null)
 			{
 				if (names == null || names.Count == 0)
 				{

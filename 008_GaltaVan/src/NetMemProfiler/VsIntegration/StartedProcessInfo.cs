@@ -1,4 +1,6 @@
 using GaltaVan.Diagnostics;
+using GaltaVan.Profiler.VsIntegration;
+using GaltaVan.Profiler.VsIntegration.Serialization;
 
 namespace GaltaVan.NetMemProfiler.VsIntegration
 {

@@ -44,9 +44,9 @@ namespace GaltaVan.Util
 	/// Thread-safe DelegateCollection for AbsTimeEventHandler.
 	/// </summary>
 	[Serializable()]
-	public sealed class AbsTimeEventHandlerCollection : DelegateCollection
+	public sealed class AbsTimeEventHandlerCollection : EventHandlerCollection<AbsTimeEventArgs>
 	{
-		internal AbsTimeEventHandlerCollection(DelegateCombiner combiner)
+		internal AbsTimeEventHandlerCollection(AbsTimeEventDispatcher combiner)
 			: base(combiner)
 		{ }
 
@@ -56,12 +56,12 @@ namespace GaltaVan.Util
 		/// <param name="d">Delegate to add.</param>
 		public void AddHandler(AbsTimeEventHandler d)
 		{
-			this.AddHandler(d, true);
+			this.Add(d, true);
 		}
 
 		public void AddHandlerChecked(AbsTimeEventHandler d)
 		{
-			this.RemoveHandler((Delegate)d, true);
+			this.Remove((Delegate)d);
 		}
 
 		/// <summary>
@@ -70,7 +70,7 @@ namespace GaltaVan.Util
 		/// <param name="d">Delegate object specifying delegates to remove.</param>
 		public void RemoveHandler(AbsTimeEventHandler d)
 		{
-			base.RemoveAll((Delegate)d);
+			base.Remove((Delegate)d);
 		}
 
 		/// <inheritdoc />
@@ -89,7 +89,7 @@ namespace GaltaVan.Util
 			/// </summary>
 			internal AbsTimeEventWrapper()
 			{
-				_encapDelegate = new AbsTimeEventHandler(Dispatch);
+				InternalHandler = new AbsTimeEventHandler(Dispatch);
 			}
 
 			/// <summary>
@@ -99,20 +99,20 @@ namespace GaltaVan.Util
 			{
 				// When the target needs marshalling, the encapsulating delegate is re-posted so
 				// Dispatch runs again on the target's thread, where it takes the else branch.
-				if ((_target != null) && _target.InvokeRequired)
+				if ((SyncInvoke != null) && SyncInvoke.InvokeRequired)
 				{
 					// BeginInvoke returns without waiting for the handler, while Invoke blocks the
 					// raising thread until the handler finishes.
-					if (_allowAsync)
-						_target.BeginInvoke(_encapDelegate, new object[] { sender, e });
+					if (Asynchronous)
+						SyncInvoke.BeginInvoke(InternalHandler, new object[] { sender, e });
 					else
-						_target.Invoke(_encapDelegate, new object[] { sender, e });
+						SyncInvoke.Invoke(InternalHandler, new object[] { sender, e });
 				}
 				else
 				{
 					// A null cached delegate means no handler is attached, so the event is
 					// dropped.
-					AbsTimeEventHandler d = (AbsTimeEventHandler)_cached;
+					AbsTimeEventHandler d = (AbsTimeEventHandler)DestHandler;
 					if (d != null)
 						d(sender, e);
 				}

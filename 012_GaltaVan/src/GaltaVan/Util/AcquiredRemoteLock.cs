@@ -21,7 +21,7 @@ namespace GaltaVan.Util
 
         #region Data Fields
 
-        LockLifetimeManager lifetimeManager;
+        RemoteReaderWriterLock.RemoteLockLifetimeManager lifetimeManager;
         LockReleaseDelegate keepAliveCallback;
         int lockId;
         int lifetimeManagerId;
@@ -42,12 +42,12 @@ namespace GaltaVan.Util
 
         #region Construction
 
-        internal AcquiredRemoteLock(LockLifetimeManager lifetimeManager, int lockId)
+        internal AcquiredRemoteLock(RemoteReaderWriterLock.RemoteLockLifetimeManager lifetimeManager, int lockId)
         {
             this.lifetimeManager = lifetimeManager;
             this.lockId = lockId;
             this.lifetimeManagerId = -1;
-            this.keepAliveCallback = new LockReleaseDelegate(lifetimeManager.NotifyAlive);
+            this.keepAliveCallback = new LockReleaseDelegate(lifetimeManager.KeepAlive);
         }
         #endregion
 
@@ -72,7 +72,7 @@ namespace GaltaVan.Util
             {
                 try
                 {
-                    lifetimeManager.ReleaseLock(lockId, lifetimeManagerId);
+                    lifetimeManager.Release(lockId, lifetimeManagerId);
                 }
                 catch (Exception ex)
                 {
@@ -96,7 +96,7 @@ namespace GaltaVan.Util
             {
                 // The manager returns -1 when the lock could not be taken. Only a held lock is
                 // registered for keep-alive.
-                lifetimeManagerId = lifetimeManager.AcquireLock(lockId);
+                lifetimeManagerId = lifetimeManager.TakeOwnership(lockId);
                 if (lifetimeManagerId != -1)
                 {
                     RegisterKeepAlive(this);

@@ -23,7 +23,7 @@ namespace GaltaVan.Util
 
         #region Data Fields
 
-        ResourceLifetimeManager lifetimeManager;
+        RemoteResourceBase.RemoteResourceLifetimeManager lifetimeManager;
         ResourceReleaseDelegate keepAliveCallback;
         int resourceId;
         int lifetimeManagerId;
@@ -36,13 +36,13 @@ namespace GaltaVan.Util
 
         #region Construction
 
-		internal AcquiredRemoteResource(ResourceLifetimeManager lifetimeManager, int resourceId)
+		internal AcquiredRemoteResource(RemoteResourceBase.RemoteResourceLifetimeManager lifetimeManager, int resourceId)
         {
             this.lifetimeManager = lifetimeManager;
             this.resourceId = resourceId;
             // A value of -1 marks the resource as not acquired until TryAcquire succeeds.
             this.lifetimeManagerId = -1;
-            this.keepAliveCallback = new ResourceReleaseDelegate(lifetimeManager.NotifyAlive);
+            this.keepAliveCallback = new ResourceReleaseDelegate(lifetimeManager.KeepAlive);
         }
 
         #endregion
@@ -70,7 +70,7 @@ namespace GaltaVan.Util
         {
             // Remoting exceptions are not caught here. A return of -1 means the resource was not
             // granted.
-            lifetimeManagerId = lifetimeManager.Acquire(resourceId);
+            lifetimeManagerId = lifetimeManager.TakeOwnership(resourceId);
             if (lifetimeManagerId != -1)
             {
                 Register(this);

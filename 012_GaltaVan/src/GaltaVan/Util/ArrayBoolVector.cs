@@ -8,7 +8,7 @@ namespace GaltaVan.Util {
   /// It supplies a toArray method to retrieve the internal Array representation as
   /// well as a get_elementArray method for direct access to the backing Array.
   /// </summary>  
-  public class ArrayBoolVector : IBoolVector {
+  public class ArrayBoolVector : IBoolVector, System.Collections.IList {
     #region private
 
     /**

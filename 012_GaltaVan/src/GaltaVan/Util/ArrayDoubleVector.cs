@@ -5,7 +5,7 @@ namespace GaltaVan.Util
 	/// <summary>
 	/// Growable list of doubles backed by an array whose length may exceed Count.
 	/// </summary>
-	public class ArrayDoubleVector : IDoubleVector
+	public class ArrayDoubleVector : IDoubleVector, System.Collections.IList
 	{
 		private const int DEFAULT_INITIAL_CAPACITY = 10;
 

@@ -6,7 +6,7 @@ namespace GaltaVan.Util
 	/// <summary>
 	/// Wraps the given array without copying it, so changes to that array show through this vector.
 	/// </summary>
-	public class ReadOnlyBoolVector : IBoolVector
+	public class ReadOnlyBoolVector : IBoolVector, System.Collections.IList
 	{
 		private bool[] m_elements;
 		private int m_nElements;

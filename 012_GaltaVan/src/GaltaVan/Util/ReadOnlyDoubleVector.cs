@@ -5,7 +5,7 @@ namespace GaltaVan.Util {
 	/// <summary> A class for a vector of double-values that cannot be modified.
     /// 
     /// </summary>
-    public class ReadOnlyDoubleVector : IDoubleVector {
+    public class ReadOnlyDoubleVector : IDoubleVector, System.Collections.IList {
         /// <summary>
         /// Never read in the shown code; Capacity reports the element count instead.
         /// </summary>

@@ -12,6 +12,7 @@ using GaltaVan.Diagnostics;
 using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Mvvm;
+using GaltaVan.NetMemProfiler.Application;
 using GaltaVan.NetMemProfiler.Licensing;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.NetMemProfiler.Updates;
@@ -343,7 +344,7 @@ namespace GaltaVan.NetMemProfiler
                 if (isOutOfProcProfilerServer)
                 {
                     // Out of proc profiler server
-                    app = new OutOfProcProfilerApplication(argInfo);
+                    app = new A.MP(argInfo);
                 }
                 else
                 {
@@ -364,7 +365,7 @@ namespace GaltaVan.NetMemProfiler
                 if (argInfo.HasFlag(ArgFlags.ServiceProcess))
                 {
                     // Don't create any view as this instance is used as launch point for client-facing service.
-                    new StartupCheck(app.DialogServices).Check(true, true, () => { });
+                    new DependencyConfig(app.DialogServices).EnsureLicenseValid(true, true, () => { });
                 }
                 else if (!isOutOfProcProfilerServer)
                 {
@@ -550,8 +551,8 @@ namespace GaltaVan.NetMemProfiler
         {
             // A failed startup check shuts down before ApplicationStarted and before any session
             // launches.
-            var startupCheck = new StartupCheck(this.DialogServices);
-            bool succeeded = startupCheck.Check(false, false, new UpdateCheckFinishedCallback(this.OnCheckForUpdates));
+            var startupCheck = new DependencyConfig(this.DialogServices);
+            bool succeeded = startupCheck.EnsureLicenseValid(false, false, new UpdateCheckFinishedCallback(this.OnCheckForUpdates));
             if (!succeeded)
             {
                 System.Windows.Application.Current.Shutdown();

@@ -2,7 +2,7 @@ using System.Windows;
 
 namespace GaltaVan.NetMemProfiler
 {
-	public partial class WpfApplication : Application
+	public partial class WpfApplication : System.Windows.Application
 	{
 		public WpfApplication()
 		{

@@ -4,6 +4,7 @@ using SciChart.Charting.Visuals.Annotations;
 using SciChart.Charting.Visuals.Axes;
 using SciChart.Charting.Visuals.Events;
 using SciChart.Data.Model;
+using DoubleRange = SciChart.Data.Model.DoubleRange;
 
 using System.Windows;
 

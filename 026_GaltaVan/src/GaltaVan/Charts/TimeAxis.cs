@@ -4,6 +4,7 @@ using SciChart.Charting.Numerics.TickProviders;
 using SciChart.Charting.Visuals.Axes;
 using SciChart.Charting.Visuals.Axes.LabelProviders;
 using SciChart.Data.Model;
+using DoubleRange = SciChart.Data.Model.DoubleRange;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-using DevExpress.Mvvm.Native;
+using DevExpress.Mvvm;
 using GaltaVan.Threading;
 using System;
 using System.Threading.Tasks;

@@ -2,7 +2,6 @@ using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;
 using DevExpress.Mvvm.UI;
 using DevExpress.Xpf.Editors.Flyout;
-using DevExpress.Xpf.Editors.Flyout.Native;
 using GaltaVan.Mvvm;
 using System;
 using System.ComponentModel;

@@ -285,6 +285,26 @@ namespace GaltaVan.Collections
         }
 
         /// <summary>
+        /// Sets are equal when they hold equal elements, whether mutable or immutable.
+        /// </summary>
+        public bool Equals(SortedSet<T> other)
+        {
+            if (other == null || other.Count != Count)
+                return false;
+            for (int i = 0; i < Count; i++)
+            {
+                if (!this[i].Equals(other[i]))
+                    return false;
+            }
+            return true;
+        }
+
+        public override bool Equals(object obj)
+        {
+            return Equals(obj as SortedSet<T>);
+        }
+
+        /// <summary>
         /// Keeps only the elements also found in the given set. The loop walks backwards so that
         /// RemoveAt does not shift the indices still to be visited.
         /// </summary>

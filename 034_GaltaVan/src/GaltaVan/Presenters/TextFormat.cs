@@ -1,4 +1,3 @@
-using GaltaVan.Collections.Generic;
 
 namespace GaltaVan.Presenters
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using GaltaVan.Profiler.IIS;
 
 namespace GaltaVan.Profiler
 {

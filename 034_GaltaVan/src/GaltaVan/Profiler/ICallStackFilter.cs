@@ -7,8 +7,6 @@ namespace GaltaVan.Profiler
     using GaltaVan.Profiler.Memory;
     using GaltaVan.Profiler.Memory.Buffers;
     using GaltaVan.Profiler.Metadata;
-    using GaltaVan.Profiler.Text;
-    using GaltaVan.Threading.Tasks;
     using System.Collections.Concurrent;
     using System.Runtime.CompilerServices;
 

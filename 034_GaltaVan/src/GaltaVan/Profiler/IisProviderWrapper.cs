@@ -3,7 +3,6 @@ using System.ServiceModel;
 using GaltaVan.Profiler.Remote.Services;
 using System.Threading.Tasks;
 using GaltaVan.Profiler.Remote;
-using GaltaVan.Profiler.Controller;
 using GaltaVan.Profiler.Remote.Client;
 
 namespace GaltaVan.Profiler

@@ -1,9 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using GaltaVan.Collections;
-using GaltaVan.Collections.Generic;
 using GaltaVan.Metadata.Managed;
-using GaltaVan.Profiler.MemoryStructures;
 
 namespace GaltaVan.Profiler
 {

@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using GaltaVan.Defaults;
 
 namespace GaltaVan.Profiler
 {

@@ -5,7 +5,6 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using GaltaVan.Diagnostics;
-using GaltaVan.Runtime;
 using GaltaVan.Threading;
 
 namespace GaltaVan.Profiler

@@ -1,7 +1,4 @@
 using GaltaVan.Diagnostics;
-using GaltaVan.Diagnostics.Trace;
-using GaltaVan.Runtime;
-using GaltaVan.Profiler.Common;
 
 using System.Xml.Serialization;
 

@@ -1,6 +1,4 @@
 using GaltaVan.Diagnostics;
-using GaltaVan.Profiler.Controller;
-using GaltaVan.Profiler.Net;
 using GaltaVan.Profiler.Remote;
 using GaltaVan.Profiler.Remote.Services;
 using System;

@@ -1,4 +1,3 @@
-using GaltaVan.Defaults;
 
 namespace GaltaVan.Profiler
 {

@@ -1,6 +1,5 @@
 using System;
 
-using GaltaVan.Profiler.Service;
 
 namespace GaltaVan.Profiler
 {

@@ -59,7 +59,7 @@ namespace GaltaVan.Threading
         /// </summary>
         public void NotifyFinished(AsyncResult result)
         {
-            OnWorkerCompleted(result);
+            FinishOperation(result);
         }
 
         protected override AsyncResult ExecuteCore()
@@ -86,7 +86,7 @@ namespace GaltaVan.Threading
 
         public void NotifyFinished(AsyncResult<TResult> result)
         {
-            OnWorkerCompleted(result);
+            FinishOperation(result);
         }
 
         protected override AsyncResult ExecuteCore()

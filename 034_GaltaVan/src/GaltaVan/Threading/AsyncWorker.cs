@@ -77,7 +77,7 @@ namespace GaltaVan.Threading
             {
                 // Registration with the collection happens at construction, before the worker
                 // starts; FinishOperation performs the matching OnWorkerFinished.
-                this.collection.OnWorkerStarting(this);
+                this.collection.Add(this);
             }
         }
 
@@ -313,7 +313,7 @@ namespace GaltaVan.Threading
         /// <summary>
         /// Gets whether the information collection should be interrupted.
         /// </summary>
-        internal bool Interrupted
+        internal virtual bool Interrupted
         {
             get { return interruptRequested; }
         }
@@ -390,7 +390,7 @@ namespace GaltaVan.Threading
             // the worker as finished.
             if (collection != null)
             {
-                collection.OnWorkerFinished(this);
+                collection.Remove(this);
             }
 
             e = CreateCompletedEventArgs();
@@ -655,7 +655,7 @@ namespace GaltaVan.Threading
         /// </summary>
         public void BeginExecute()
         {
-            NotifyNewTask.BeginExecute(this);
+            AsyncWorkerDispatcher.BeginExecute(this);
         }
         #endregion
     }

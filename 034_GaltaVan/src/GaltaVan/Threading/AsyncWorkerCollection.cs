@@ -61,7 +61,7 @@ namespace GaltaVan.Threading
 
                     // Object.Equals treats two null keys as equal, so a null groupKey selects
                     // every worker without a group.
-                    if (Object.Equals(worker.GroupKey,groupKey))
+                    if (Object.Equals(worker.ContinuationArgument,groupKey))
                     {
                         stopWorkers.Add(worker);
                         this.workers.RemoveAt(i);
@@ -87,7 +87,7 @@ namespace GaltaVan.Threading
 
                     // WorkKey is compared with groupKey and GroupKey with workKey, so callers must
                     // pass the arguments in the order this test uses.
-                    if (Object.Equals(worker.WorkKey, groupKey) && Object.Equals(worker.GroupKey, workKey))
+                    if (Object.Equals(worker.ContinuationKey, groupKey) && Object.Equals(worker.ContinuationArgument, workKey))
                     {
                         stopWorkers.Add(worker);
                         this.workers.RemoveAt(i);

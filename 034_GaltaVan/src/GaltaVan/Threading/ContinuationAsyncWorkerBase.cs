@@ -6,7 +6,7 @@ namespace GaltaVan.Threading
     /// Finishes only when all of its child operations have completed; cancelling it cancels every
     /// child, and a child's cancel or interrupt state counts as its own.
     /// </summary>
-    public abstract class ContinuationAsyncWorkerBase : AsyncWorkerBase, AsyncWorkerBase.IChildAsyncWorker
+    public abstract class ContinuationAsyncWorkerBase : AsyncWorkerBase, AsyncWorkerBase.IAsyncWorker
     {
         private AsyncWorkerBase[] childWorkers = null;
 
@@ -32,7 +32,7 @@ namespace GaltaVan.Threading
                 AsyncWorkerBase childWorker = childOps[i].ProgressWorker;
                 this.ProgressTracker.AddChild(childWorker.ProgressTracker);
                 this.childWorkers[i] = childWorker;
-                childWorker.SetChildWorkerBase(this);
+                childWorker.AddContinuation(this);
             }
         }
 
@@ -45,11 +45,11 @@ namespace GaltaVan.Threading
         /// Before InitChildOperations the child list is null, so this getter and the ones below
         /// would throw there.
         /// </summary>
-        internal override bool IsInterrupting
+        internal override bool Interrupted
         {
             get
             {
-                if (base.IsInterrupting)
+                if (base.Interrupted)
                 {
                     return true;
                 }
@@ -57,7 +57,7 @@ namespace GaltaVan.Threading
                 {
                     foreach (AsyncWorkerBase childWorker in WorkerList)
                     {
-                        if (childWorker != null && childWorker.IsInterrupting)
+                        if (childWorker != null && childWorker.Interrupted)
                             return true;
                     }
 
@@ -76,15 +76,15 @@ namespace GaltaVan.Threading
             foreach (AsyncWorkerBase childWorker in WorkerList)
             {
                 if (childWorker != null)
-                    childWorker.CancelWork();
+                    childWorker.Cancel();
             }
         }
 
-        internal override bool IsCancelling
+        internal override bool Cancelled
         {
             get
             {
-                if (base.IsCancelling)
+                if (base.Cancelled)
                 {
                     return true;
                 }
@@ -92,7 +92,7 @@ namespace GaltaVan.Threading
                 {
                     foreach (AsyncWorkerBase childWorker in WorkerList)
                     {
-                        if (childWorker != null && childWorker.IsCancelling)
+                        if (childWorker != null && childWorker.Cancelled)
                             return true;
                     }
 
@@ -122,7 +122,7 @@ namespace GaltaVan.Threading
         /// Every child is checked, not just the one reporting, so completion is dispatched once the
         /// last unfinished child reports.
         /// </summary>
-        void IChildAsyncWorker.ChildWorkerCompleted(AsyncWorkerBase childWorker)
+        void IAsyncWorker.NotifyParentCompleted(AsyncWorkerBase childWorker)
         {
             bool allFinished = true;
             bool foundChild = false;
@@ -132,7 +132,7 @@ namespace GaltaVan.Threading
                 {
                     foundChild = true;
                 }
-                if (!this.childWorkers[i].ActiveOperation.IsCompleted)
+                if (this.childWorkers[i] == null || !this.childWorkers[i].ActiveOperation.IsCompleted)
                 {
                     allFinished = false;
                 }
@@ -155,7 +155,7 @@ namespace GaltaVan.Threading
         /// <summary>
         /// An interrupt in any child interrupts the whole continuation.
         /// </summary>
-        void IChildAsyncWorker.ChildWorkerInterrupted(AsyncWorkerBase childWorker)
+        void IAsyncWorker.PolledByChildContinuation(AsyncWorkerBase childWorker)
         {
             this.ActiveOperation.Interrupt(EventArgs.Empty);
         }

@@ -8,9 +8,9 @@ namespace GaltaVan.Threading {
 		/// </summary>
 		internal static readonly OpProgressToken None = new OpProgressToken(null);
 
-		private readonly UI progressTracker;
+		private readonly A.UI progressTracker;
 
-		internal OpProgressToken(UI progressTracker) {
+		internal OpProgressToken(A.UI progressTracker) {
 			this.progressTracker = progressTracker;
 		}
 

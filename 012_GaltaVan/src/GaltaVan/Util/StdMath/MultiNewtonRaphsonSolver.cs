@@ -1,6 +1,4 @@
 using GaltaVan.Util;
-using GaltaVan.Util.Diagnostics;
-using GaltaVan.Util.Mathematics;
 using System;
 
 namespace GaltaVan.Util.StdMath

@@ -1,7 +1,6 @@
 namespace GaltaVan.Util.Trees {
 	using System;
 	using GaltaVan;
-	using GaltaVan.Test;
 	using System.Collections;
 	
 	/// <summary> Provides a simple implementation of the ITreeNode interface. This

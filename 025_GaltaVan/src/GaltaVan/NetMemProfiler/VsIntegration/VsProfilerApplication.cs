@@ -1015,7 +1015,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			{
 				initialized = true;
 				canRun = true;
-				if (!EvalPeriodCheck.CheckEvalDaysRemaining(DialogService, false, false,
+				if (!new GaltaVan.NetMemProfiler.Application.DependencyConfig(DialogService).EnsureLicenseValid(false, false,
 					delegate()
 					{
 						UpdateChecker.CheckForUpdates();

@@ -3,7 +3,6 @@ using System.Windows;
 
 using GaltaVan.NetMemProfiler.Presenters;
 
-using DXPanel = DevExpress.Xpf.Docking.Panel;
 
 namespace GaltaVan.NetMemProfiler.Controls
 {

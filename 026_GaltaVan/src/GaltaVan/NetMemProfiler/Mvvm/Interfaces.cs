@@ -1,5 +1,4 @@
 using GaltaVan.Mvvm;
-using Favorite  = GaltaVan.NetMemProfiler.Configuration.Favorite;
 using GaltaVan.NetMemProfiler.Controls;
 using System.Windows.Controls;
 using System.Windows;

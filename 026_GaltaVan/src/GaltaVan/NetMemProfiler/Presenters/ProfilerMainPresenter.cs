@@ -3767,7 +3767,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     snapshotSelector.BeginCompareSnapshots(selectedSnapshot, comparisonSnapshot, runtime, appDomain);
 
                     AsyncOp op = new AsyncOp(
-                        Comparison.CompareSnapshotsAsync(selectedSnapshot, comparisonSnapshot,
+                        Comparison.UpdateComparisonAsync(selectedSnapshot, comparisonSnapshot,
                                 runtime, appDomain, null, comparisonFilter,
                                 opInfo.Token),
                         opInfo);

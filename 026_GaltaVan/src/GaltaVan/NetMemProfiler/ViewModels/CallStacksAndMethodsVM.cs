@@ -10,8 +10,6 @@ using GaltaVan.Metadata;
 using GaltaVan.Diagnostics;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;
-using DevExpress.Mvvm.Native;
-using DevExpress.Mvvm.ModuleInjection;
 using DevExpress.Xpf.Core;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq.Expressions;

@@ -7,6 +7,7 @@ using System.IO;
 
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;
+using DevExpress.Mvvm.DataAnnotations;
 using GaltaVan;
 using GaltaVan.IO;
 using GaltaVan.Mvvm;

@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using DevExpress.Data.ExpressionEditor;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;

@@ -4,6 +4,7 @@ using System.ComponentModel.Design;
 
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;
+using DevExpress.Mvvm.DataAnnotations;
 using GaltaVan;
 using GaltaVan.IO;
 using GaltaVan.Mvvm;

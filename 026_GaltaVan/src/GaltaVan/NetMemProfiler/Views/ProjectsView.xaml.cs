@@ -1,4 +1,3 @@
-using DevExpress.AccessibleNames;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Grid;
 using System.Windows;

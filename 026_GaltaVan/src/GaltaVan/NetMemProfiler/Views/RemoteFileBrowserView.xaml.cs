@@ -1,8 +1,6 @@
-using DevExpress.AccessibleNames;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using DevExpress.Export;
 using DevExpress.Mvvm.UI.Interactivity;
 using DevExpress.Xpf.Grid;
 using DevExpress.Xpf.Core;

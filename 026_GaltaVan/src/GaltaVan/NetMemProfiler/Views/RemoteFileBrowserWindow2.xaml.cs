@@ -1,4 +1,3 @@
-using DevExpress.AccessibleNames;
 using System.Windows;
 using System.Windows.Controls;
 using GaltaVan.Mvvm;

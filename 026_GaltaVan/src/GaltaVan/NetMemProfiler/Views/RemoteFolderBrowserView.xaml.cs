@@ -1,4 +1,3 @@
-using DevExpress.AccessibleNames;
 using DevExpress.Xpf.Grid;
 using System.Windows;
 using System.Windows.Controls;

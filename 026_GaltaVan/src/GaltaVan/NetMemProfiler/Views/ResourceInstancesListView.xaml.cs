@@ -1,4 +1,3 @@
-using DevExpress.AccessibleNames;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Core.Serialization;
 using System.Windows;

@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Docking;
-using DevExpress.Xpf.Docking.VisualElements;
 using System.Windows;
 using System.Windows.Controls;
 

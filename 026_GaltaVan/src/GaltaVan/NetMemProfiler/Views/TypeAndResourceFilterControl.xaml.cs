@@ -3,7 +3,6 @@ using GaltaVan.NetMemProfiler.WpfControls;
 using GaltaVan.Profiler.Memory.Presenters;
 
 using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.Grid.LookUp;
 
 namespace GaltaVan.NetMemProfiler.Views
 {

@@ -1,5 +1,6 @@
 using DevExpress.Xpf.Docking;
 using GaltaVan.Diagnostics;
+using DevExpress.Mvvm;
 using GaltaVan.Mvvm;
 using GaltaVan.NetMemProfiler.ViewModels.Messages;
 using GaltaVan.NetMemProfiler.Visualization;

@@ -1,5 +1,4 @@
 using DevExpress.Data;
-using DevExpress.Data.TreeList;
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Data;

@@ -328,6 +328,8 @@ namespace GaltaVan.NetMemProfiler.Core.Serialization
     [XmlRoot(Namespace = ProfilerProject.Namespace, IsNullable = false)]
     public partial class ProfilerProject
     {
+        public const string Namespace = "http://schemas.memprofiler.example/memprofiler";
+
         [DataMember]
         public RemoteAgentConnectionInfo ConnectionInfo { get; set; }
 

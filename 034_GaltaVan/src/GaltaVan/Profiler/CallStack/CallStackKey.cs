@@ -1,6 +1,6 @@
 using System;
 
-namespace GaltaVan.Profiler.CallStack
+namespace GaltaVan.Profiler
 {
     /// <summary>
     /// Equal parent position and function give equal keys, so repeated chains share one entry.

@@ -1,4 +1,3 @@
-using GaltaVan.Collections.Immutable;
 using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Metadata.Native;

@@ -138,7 +138,7 @@ namespace GaltaVan.Profiler.Memory
                     CheckCancelled();
 
                     CompactComparedInfo value = entry.Value;
-                    CallStackId callid = entry.Key.CallStackID;
+                    CallStackId callid = entry.Key.CallStackId;
 
                     PartialTypeCallStackFlags flags = filter != null ? filter(entry.Key, callid, value) : PartialTypeCallStackFlags.All;
                     if (flags != PartialTypeCallStackFlags.None)

@@ -41,63 +41,63 @@ namespace GaltaVan.Profiler.Memory
                     // None always yields the shared Empty instance, even when clone is true.
                     return Empty;
                 case ComparedInfoFlags.Alloc:
-                    if( !clone && type == typeof( AllocCompactInfo ) )
+                    if( !clone && type == typeof( A.AllocatedComparedInfo ) )
                         return other;
-                    return new AllocCompactInfo( other );
+                    return new A.AllocatedComparedInfo( other );
                 case ComparedInfoFlags.Instance:
-                    if( !clone && type == typeof( InstanceCompactInfo ) )
+                    if( !clone && type == typeof( A.LiveComparedInfo ) )
                         return other;
-                    return new InstanceCompactInfo( other );
+                    return new A.LiveComparedInfo( other );
                 case ComparedInfoFlags.Disposal:
                 case ComparedInfoFlags.Disposal | ComparedInfoFlags.Alloc:
-                    if( !clone && type == typeof( AllocDisposalCompactInfo ) )
+                    if( !clone && type == typeof( A.AllocatedDisposalComparedInfo ) )
                         return other;
-                    return new AllocDisposalCompactInfo( other );
+                    return new A.AllocatedDisposalComparedInfo( other );
                 case ComparedInfoFlags.Generation:
                 case ComparedInfoFlags.Alloc | ComparedInfoFlags.Generation:
-                    if( !clone && type == typeof( GenAllocsCompactInfo) )
+                    if( !clone && type == typeof( A.AllocatedGenerationComparedInfo) )
                         return other;
-                    return new GenAllocsCompactInfo( other );
+                    return new A.AllocatedGenerationComparedInfo( other );
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Alloc:
-                    if( !clone && type == typeof( InstanceAllocCompactInfo ) )
+                    if( !clone && type == typeof( A.LiveAllocatedComparedInfo ) )
                         return other;
-                    return new InstanceAllocCompactInfo( other );
+                    return new A.LiveAllocatedComparedInfo( other );
                 case ComparedInfoFlags.Collected:
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Collected:
-                    if( !clone && type == typeof( CollectedBytesSumCompactInfo ) )
+                    if( !clone && type == typeof( A.LiveCollectedComparedInfo ) )
                         return other;
-                    return new CollectedBytesSumCompactInfo( other );
+                    return new A.LiveCollectedComparedInfo( other );
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Generation:
-                    if( !clone && type == typeof( GenAllocsInstanceCompactInfo ) )
+                    if( !clone && type == typeof( A.LiveGenerationComparedInfo ) )
                         return other;
-                    return new GenAllocsInstanceCompactInfo( other );
+                    return new A.LiveGenerationComparedInfo( other );
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.InstanceStates:
-                    if( !clone && type == typeof( InstanceStatesCompactInfo ) )
+                    if( !clone && type == typeof( A.LiveUnreachableComparedInfo ) )
                         return other;
-                    return new InstanceStatesCompactInfo( other );
+                    return new A.LiveUnreachableComparedInfo( other );
                 case ComparedInfoFlags.Alloc | ComparedInfoFlags.Collected:
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Alloc | ComparedInfoFlags.Collected:
-                    if( !clone && type == typeof( AllocCollectedCompactInfo ) )
+                    if( !clone && type == typeof( A.LiveCollectedAllocatedComparedInfo ) )
                         return other;
-                    return new AllocCollectedCompactInfo( other );
+                    return new A.LiveCollectedAllocatedComparedInfo( other );
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Alloc | ComparedInfoFlags.Generation:
-                    if( !clone && type == typeof( InstanceAllocGenAllocsCompactInfo ) )
+                    if( !clone && type == typeof( A.LiveAllocatedGenerationComparedInfo ) )
                         return other;
-                    return new InstanceAllocGenAllocsCompactInfo( other );
+                    return new A.LiveAllocatedGenerationComparedInfo( other );
                 case ComparedInfoFlags.Collected | ComparedInfoFlags.Generation:
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Collected | ComparedInfoFlags.Generation:
-                    if( !clone && type == typeof( GenAllocsCollectedBytesCompactInfo ) )
+                    if( !clone && type == typeof( A.LiveCollectedGenerationComparedInfo ) )
                         return other;
-                    return new GenAllocsCollectedBytesCompactInfo( other );
+                    return new A.LiveCollectedGenerationComparedInfo( other );
 
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Disposal:
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Disposal | ComparedInfoFlags.Alloc:
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Disposal | ComparedInfoFlags.InstanceStates:
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Alloc | ComparedInfoFlags.InstanceStates:
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Disposal | ComparedInfoFlags.Alloc | ComparedInfoFlags.InstanceStates:
-                    if( !clone && type == typeof( DisposalInstanceCompactInfo ) )
+                    if( !clone && type == typeof( A.LiveUnreachableAllocatedComparedInfo ) )
                         return other;
-                    return new DisposalInstanceCompactInfo( other );
+                    return new A.LiveUnreachableAllocatedComparedInfo( other );
 
                 case ComparedInfoFlags.Disposal | ComparedInfoFlags.Generation:
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Disposal | ComparedInfoFlags.Generation:
@@ -107,9 +107,9 @@ namespace GaltaVan.Profiler.Memory
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Disposal | ComparedInfoFlags.Generation | ComparedInfoFlags.InstanceStates:
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Alloc | ComparedInfoFlags.Generation | ComparedInfoFlags.InstanceStates:
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Disposal | ComparedInfoFlags.Alloc | ComparedInfoFlags.Generation | ComparedInfoFlags.InstanceStates:
-                    if( !clone && type == typeof( GenAllocsDisposalInstanceCompactInfo ) )
+                    if( !clone && type == typeof( A.LiveUnreachableAllocatedGenerationComparedInfo ) )
                         return other;
-                    return new GenAllocsDisposalInstanceCompactInfo( other );
+                    return new A.LiveUnreachableAllocatedGenerationComparedInfo( other );
 
                 case ComparedInfoFlags.Disposal | ComparedInfoFlags.Collected:
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Disposal | ComparedInfoFlags.Collected:
@@ -129,9 +129,9 @@ namespace GaltaVan.Profiler.Memory
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Disposal | ComparedInfoFlags.Collected | ComparedInfoFlags.Generation | ComparedInfoFlags.InstanceStates:
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Alloc | ComparedInfoFlags.Collected | ComparedInfoFlags.Generation | ComparedInfoFlags.InstanceStates:
                 case ComparedInfoFlags.Instance | ComparedInfoFlags.Disposal | ComparedInfoFlags.Alloc | ComparedInfoFlags.Collected | ComparedInfoFlags.Generation | ComparedInfoFlags.InstanceStates:
-                    if ( !clone && type == typeof( GenAllocsCollectedBytesInstanceCompactInfo ) )
+                    if ( !clone && type == typeof( A.FullComparedInfo ) )
                         return other;
-                    return new GenAllocsCollectedBytesInstanceCompactInfo( other );
+                    return new A.FullComparedInfo( other );
 
                 default:
                     throw new ArgumentException( "flags" );

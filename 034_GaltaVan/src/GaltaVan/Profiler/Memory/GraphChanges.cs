@@ -1,4 +1,3 @@
-using GaltaVan.Collections.Generic;
 using GaltaVan.Internal.Collections;
 using System;
 using System.Collections.Generic;

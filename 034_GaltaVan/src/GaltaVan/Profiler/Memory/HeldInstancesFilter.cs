@@ -36,7 +36,7 @@ namespace GaltaVan.Profiler.Memory
 
             internal InstanceSet HeldInstances => includedInstances;
 
-            public virtual bool IsInstanceIncluded(TypeInstanceId instanceId, Metadata.Managed.ManagedType type, CallStack callStack, int generation)
+            public virtual bool IsInstanceIncluded(TypeInstanceId instanceId, GaltaVan.Metadata.Managed.ManagedType type, CallStack callStack, int generation)
             {
                 // Only membership in the set counts; the type, call stack and generation are
                 // ignored.
@@ -48,19 +48,19 @@ namespace GaltaVan.Profiler.Memory
             /// </summary>
             public bool IsAnyInstanceIncluded => true;
 
-            public bool IsTypeIncluded(Metadata.Managed.ManagedType type)
+            public bool IsTypeIncluded(GaltaVan.Metadata.Managed.ManagedType type)
             {
                 return false;
             }
 
             public bool IsAnyTypeIncluded => false;
 
-            public virtual bool IsTypeExcluded(Metadata.Managed.ManagedType type)
+            public virtual bool IsTypeExcluded(GaltaVan.Metadata.Managed.ManagedType type)
             {
                 return false;
             }
 
-            public PartialTypeCallStackFlags IsAllocationIncluded(Metadata.Managed.ManagedType type, CallStack callStack, CompactComparedInfo partialCallStackInfo)
+            public PartialTypeCallStackFlags IsAllocationIncluded(GaltaVan.Metadata.Managed.ManagedType type, CallStack callStack, CompactComparedInfo partialCallStackInfo)
             {
                 return PartialTypeCallStackFlags.None;
             }

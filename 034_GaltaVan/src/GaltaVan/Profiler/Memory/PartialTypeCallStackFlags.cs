@@ -1,4 +1,3 @@
-using GaltaVan.Defaults;
 
 namespace GaltaVan.Profiler.Memory
 {
@@ -23,6 +22,8 @@ namespace GaltaVan.Profiler.Memory
         LargeAllocsCount = 32, 
 
         CollectedInstances = 64,
+
+        AllocationCounts = Gen0AllocsCount | Gen1AllocsCount | Gen2AllocsCount | LargeAllocsCount,
 
         All = 0x0803F,
     }

@@ -9,10 +9,7 @@ using System.Security;
 namespace GaltaVan.Profiler.Memory
 {
     using GaltaVan.Diagnostics;
-    using GaltaVan.Metadata.AppDomains;
     using GaltaVan.Metadata.Managed;
-    using GaltaVan.Metadata.Managed.Unsafe;
-    using GaltaVan.Threading.Tasks;
 
     /// <summary>
     /// ErrorResult is negative, so a check for a result below zero treats it as a failure. The

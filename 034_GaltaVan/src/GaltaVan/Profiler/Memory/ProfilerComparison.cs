@@ -1,6 +1,5 @@
 using GaltaVan.Diagnostics;
 using GaltaVan.Metadata.Managed;
-using GaltaVan.Profiler.Memory.Collections;
 using GaltaVan.Profiler.Runtime;
 using GaltaVan.Threading;
 

@@ -1,5 +1,4 @@
 using System;
-using GaltaVan.Defaults;
 
 namespace GaltaVan.Profiler.Memory
 {

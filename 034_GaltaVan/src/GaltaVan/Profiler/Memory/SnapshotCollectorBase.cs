@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
-using GaltaVan.Profiler.Files;
 using GaltaVan.Threading;
 
 namespace GaltaVan.Profiler.Memory

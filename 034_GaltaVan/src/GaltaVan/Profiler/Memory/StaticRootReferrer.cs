@@ -1,5 +1,4 @@
 using GaltaVan.Metadata.Managed;
-using GaltaVan.ThirdParty.VisualStudio;
 using System;
 using System.IO;
 

@@ -64,14 +64,6 @@ namespace GaltaVan.Profiler.Memory
     /// </summary>
     public abstract class TypeInstancesFilter : TypeInstancesFilterBase
     {
-        /// <summary>
-        /// Flags that mark an allocation as only partly included.
-        /// </summary>
-        internal const PartialTypeCallStackFlags PartialFlags = PartialTypeCallStackFlags.Callstack
-            | PartialTypeCallStackFlags.SourceBlock
-            | PartialTypeCallStackFlags.SourceMethod
-            | PartialTypeCallStackFlags.Concrete;
-
         private TypeInstancesFilterDefinition m_definition;
 
         private ProfilerComparison m_comparison;

@@ -1,5 +1,4 @@
 using GaltaVan.Metadata.Managed;
-using GaltaVan.Runtime.Serialization;
 using GaltaVan.Serialization;
 using System;
 using System.Collections.Generic;

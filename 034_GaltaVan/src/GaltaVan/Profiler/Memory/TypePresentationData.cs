@@ -1,7 +1,5 @@
 using GaltaVan.Collections;
 using GaltaVan.NetMemProfiler.Core.Serialization;
-using GaltaVan.Profiler.Controller.Services;
-using GaltaVan.Profiler.Controller.Services.IO;
 using GaltaVan.Serialization;
 using System;
 using System.Collections.Generic;

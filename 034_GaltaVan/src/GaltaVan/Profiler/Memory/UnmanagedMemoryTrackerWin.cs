@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using GaltaVan.Diagnostics;
 using GaltaVan.Metadata.Native;
-using GaltaVan.Profiler.Internal.Native;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.WinInterop.Kernel;
 

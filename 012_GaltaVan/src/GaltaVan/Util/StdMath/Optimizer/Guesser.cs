@@ -110,6 +110,9 @@ namespace GaltaVan.Util.StdMath.Optimizer
 
         #region Input types
 
+        public abstract class Input
+        {}
+
         /// <summary>
         /// Marks a linear parameter which linear parameters doesn't have to be varied.
         /// </summary>

@@ -5,6 +5,7 @@ using DevExpress.Mvvm;
 
 
 using DevExpress.Mvvm.POCO;
+using DevExpress.Mvvm.DataAnnotations;
 
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.RealTime.Memory;

@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
-using DevExpress.Xpf.WindowsUI;
 using GaltaVan.Mvvm;
 using GaltaVan.NetMemProfiler.Updates.ViewModels;
 using GaltaVan.NetMemProfiler.WpfControls;

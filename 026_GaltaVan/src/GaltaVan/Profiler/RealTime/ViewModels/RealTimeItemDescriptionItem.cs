@@ -1,5 +1,4 @@
 using DevExpress.Mvvm.POCO;
-using DevExpress.Xpf.NavBar;
 using GaltaVan.ComponentModel;
 using GaltaVan.Diagnostics;
 using GaltaVan.Mvvm;

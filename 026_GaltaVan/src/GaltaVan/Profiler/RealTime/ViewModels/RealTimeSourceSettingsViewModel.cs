@@ -2,6 +2,7 @@ using System;
 using System.Windows.Input;
 using System.Windows.Interop;
 using DevExpress.Mvvm;
+using DevExpress.Mvvm.POCO;
 using System.Linq.Expressions;
 using System.Windows;
 using GaltaVan.Diagnostics;
@@ -18,7 +19,7 @@ namespace GaltaVan.Profiler.RealTime.ViewModels
         
         public static RealTimeSourceSettingsViewModel Create()
         {
-            return ViewModelSource.Factory(() => new RealTimeSourceSettingsViewModel());            
+            return ViewModelSource.Factory(() => new RealTimeSourceSettingsViewModel())();
         }
 
         #region Session information

@@ -8,7 +8,7 @@ using yWorks.yFiles.Algorithms;
 using yWorks.yFiles.Algorithms.Geometry;
 using yWorks.yFiles.Layout;
 using GaltaVan.Profiler.Memory.Graph;
-using GaltaVan.Profiler.Memory.Visualization;
+using GaltaVan.NetMemProfiler.Visualization;
 using GaltaVan.Threading;
 
 namespace GaltaVan.Profiler.Internal.Visualization {
@@ -16,7 +16,7 @@ namespace GaltaVan.Profiler.Internal.Visualization {
     /// Wraps one layout edge; label and bend data live in the owner's layout graph, not in this
     /// object.
     /// </summary>
-    internal sealed class Dwe : DwY {
+    internal sealed class Dwe : VisualEdge {
         private readonly DwM owner;
         private readonly Edge edge;
         private readonly DwZ source;
@@ -34,46 +34,52 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             this.target = target;
         }
 
-        public override Dwu UY() {
+        public override VisualNode FromNode => UY();
+        public override RectangleD LabelBounds { get => UU(); set => UR( value ); }
+        public override SizeD LabelSize { get => Ub(); set => UD( value ); }
+        public override VisualNode ToNode => Ul();
+        public override bool HasPoints => Uq();
+
+        private VisualNode UY() {
             return source;
         }
 
-        public override RectangleD UU() {
-            return DlP.y( edge, owner.k() );
+        private RectangleD UU() {
+            return YFilesGraphLayout.GetEdgeLabelBounds( edge, owner.k() );
         }
 
-        public override void UR( RectangleD c ) {
+        private void UR( RectangleD c ) {
             // The label is rewritten only on a real change, which avoids rebuilding the label
             // model parameter.
-            if( l != c ) {
+            if( LabelBounds != c ) {
                 owner.h( edge, c );
             }
         }
 
-        public override SizeD Ub() {
-            return l.Size;
+        private SizeD Ub() {
+            return LabelBounds.Size;
         }
 
-        public override void UD( SizeD c ) {
+        private void UD( SizeD c ) {
             // A label is resized only when the size really changes; a zero size removes it in the
             // owner.
-            if( P != c ) {
+            if( LabelSize != c ) {
                 owner.y( edge, c );
             }
         }
 
-        public override Dwu Ul() {
+        private VisualNode Ul() {
             return target;
         }
 
         /// <summary>
         /// Without set points, an edge is routed only when both ends have a location.
         /// </summary>
-        public override bool Uq() {
+        private bool Uq() {
             if( !hasPoints ) {
-                PointD? location = source.l;
+                PointD? location = source.Location;
                 if( location.HasValue ) {
-                    return target.l.HasValue;
+                    return target.Location.HasValue;
                 }
                 return false;
             }
@@ -84,15 +90,15 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             return edge;
         }
 
-        public override PointD[] Uv() {
-            return DlP.h( edge, owner.k() );
+        public override PointD[] GetPoints() {
+            return YFilesGraphLayout.GetEdgePoints( edge, owner.k() );
         }
 
         /// <summary>
         /// Setting points marks the edge as routed, so Uq is true afterwards.
         /// </summary>
-        public override void Ua( PointD[] c ) {
-            DlP.u( edge, owner.k(), c );
+        public override void SetPoints( PointD[] c ) {
+            YFilesGraphLayout.SetEdgePoints( edge, owner.k(), c );
             hasPoints = true;
         }
 
@@ -105,7 +111,7 @@ namespace GaltaVan.Profiler.Internal.Visualization {
     /// Wraps a group's layout node; its member lists are filled by the caller and read when
     /// grouping keys are built.
     /// </summary>
-    internal sealed class Dwt : DwB {
+    internal sealed class Dwt : VisualGroup {
         private readonly NodeCollection nodes = new NodeCollection();
         private readonly EdgeCollection edges = new EdgeCollection();
         private bool hasBounds;
@@ -122,7 +128,11 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// Returns null until bounds are set, because the initial one by one layout size is no real
         /// value.
         /// </summary>
-        public override RectangleD? UF() {
+        public override RectangleD? Bounds { get => UF(); set => bo( value ); }
+        public override ICollection<VisualNode> Nodes => UR();
+        public override ICollection<VisualEdge> Edges => Uo();
+
+        private RectangleD? UF() {
             if( hasBounds ) {
                 return new RectangleD?( new RectangleD( layout.X, layout.Y, layout.Width, layout.Height ) );
             }
@@ -132,7 +142,7 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// <summary>
         /// Passing null only clears the flag and leaves the layout's last values in place.
         /// </summary>
-        public override void bo( RectangleD? a ) {
+        private void bo( RectangleD? a ) {
             if( a.HasValue ) {
                 layout.SetLocation( a.Value.X, a.Value.Y );
                 layout.SetSize( a.Value.Width, a.Value.Height );
@@ -143,11 +153,11 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             }
         }
 
-        public override IList<Dwu> UR() {
+        private IList<VisualNode> UR() {
             return nodes;
         }
 
-        public override IList<DwY> Uo() {
+        private IList<VisualEdge> Uo() {
             return edges;
         }
 
@@ -158,15 +168,15 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// <summary>
         /// Clears membership only; the group node stays in the layout graph.
         /// </summary>
-        public override void UD() {
+        public override void Clear() {
             nodes.Clear();
             edges.Clear();
         }
 
-        private sealed class NodeCollection : Collection<Dwu> {
+        private sealed class NodeCollection : Collection<VisualNode> {
         }
 
-        private sealed class EdgeCollection : Collection<DwY> {
+        private sealed class EdgeCollection : Collection<VisualEdge> {
         }
     }
 
@@ -174,7 +184,7 @@ namespace GaltaVan.Profiler.Internal.Visualization {
     /// Wraps a displayed node; the location flag tells a set position from the layout's default
     /// origin.
     /// </summary>
-    internal sealed class DwZ : Dwu {
+    internal sealed class DwZ : VisualNode {
         private bool hasLocation;
         private readonly Node node;
         private readonly INodeLayout layout;
@@ -189,20 +199,24 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// <summary>
         /// Always returns the layout values, even while no location has been set.
         /// </summary>
-        public override RectangleD US() {
+        public override RectangleD Bounds { get => US(); set => bR( value ); }
+        public override PointD? Location { get => Ua(); set => bD( value ); }
+        public override SizeD Size { get => Ug(); set => bS( value ); }
+
+        private RectangleD US() {
             return new RectangleD( layout.X, layout.Y, layout.Width, layout.Height );
         }
 
         /// <summary>
         /// Setting bounds also fixes the location, so Ua returns it afterwards.
         /// </summary>
-        public override void bR( RectangleD a ) {
+        private void bR( RectangleD a ) {
             layout.SetLocation( a.X, a.Y );
             layout.SetSize( a.Width, a.Height );
             hasLocation = true;
         }
 
-        public override PointD? Ua() {
+        private PointD? Ua() {
             if( !hasLocation ) {
                 return default( PointD? );
             }
@@ -212,7 +226,7 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// <summary>
         /// Null clears only the flag; the old coordinates stay in the layout.
         /// </summary>
-        public override void bD( PointD? a ) {
+        private void bD( PointD? a ) {
             if( a.HasValue ) {
                 layout.SetLocation( a.Value.X, a.Value.Y );
                 hasLocation = true;
@@ -222,11 +236,11 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             }
         }
 
-        public override SizeD Ug() {
+        private SizeD Ug() {
             return new SizeD( layout.Width, layout.Height );
         }
 
-        public override void bS( SizeD a ) {
+        private void bS( SizeD a ) {
             layout.SetSize( a.Width, a.Height );
         }
 

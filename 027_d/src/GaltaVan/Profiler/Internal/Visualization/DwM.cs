@@ -4,7 +4,7 @@ using GaltaVan;
 using GaltaVan.Collections;
 using GaltaVan.Diagnostics;
 using GaltaVan.Profiler.Memory.Graph;
-using GaltaVan.Profiler.Memory.Visualization;
+using GaltaVan.NetMemProfiler.Visualization;
 using GaltaVan.UI;
 using yWorks.yFiles.Algorithms;
 using yWorks.yFiles.Algorithms.Geometry;
@@ -18,7 +18,7 @@ namespace GaltaVan.Profiler.Internal.Visualization {
     /// Holds one yFiles layout graph with a wrapper per node and group, so that layout results
     /// written to the graph are seen directly through the wrappers.
     /// </summary>
-    internal sealed class DwM : Dwf {
+    internal sealed class DwM : VisualGraph {
         private readonly FreeEdgeLabelLayoutModel labelModel = new FreeEdgeLabelLayoutModel();
         /// <summary>
         /// Keyed by layout node so neighbour lookups and removals map back to the wrapper; group
@@ -40,10 +40,10 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// Every neighbour must have been created through q, since a node with no entry in the
         /// nodes dictionary throws here.
         /// </summary>
-        public override IEnumerable<Dwu> UN( Dwu a) {
-            Dwu node = a;
+        public override IEnumerable<VisualNode> GetNodeNeighbours( VisualNode a) {
+            VisualNode node = a;
             foreach (Node neighbor in ((DwZ)node).NT().Neighbors) {
-                Dwu neighborNode = this.nodes[neighbor];
+                VisualNode neighborNode = this.nodes[neighbor];
                 yield return neighborNode;
             }
         }
@@ -61,8 +61,8 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             IEdgeMap edgeMap = a.CreateEdgeMap();
             // The critical edge map is registered but left empty, so no edge is marked critical.
             a.AddDataProvider(IncrementalHierarchicLayouter.CriticalEdgeDpKey, edgeMap);
-            foreach (Dwt groupNode in this.l) {
-                foreach (DwZ item in groupNode.L) {
+            foreach (Dwt groupNode in this.Groups) {
+                foreach (DwZ item in groupNode.Nodes) {
                     DwZ current2 = item;
                     nM_Parent.Set(a.GetCopiedNode(current2.NT()), a.GetCopiedNode(groupNode.k()));
                 }
@@ -80,8 +80,8 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             this.graph.AddDataProvider(GroupingKeys.GroupNodeInsetsDpKey, new GroupNodeInsetsProvider());
             INodeMap nodeMap = this.graph.CreateNodeMap();
             this.graph.AddDataProvider(GroupingKeys.ParentNodeIdDpKey, nodeMap);
-            foreach (Dwt groupNode in this.l) {
-                foreach (DwZ item in groupNode.L) {
+            foreach (Dwt groupNode in this.Groups) {
+                foreach (DwZ item in groupNode.Nodes) {
                     DwZ current = item;
                     nodeMap.Set(current.NT(), groupNode.k());
                 }
@@ -155,9 +155,9 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// A label is made only when a size is given; its box starts at the origin until layout
         /// places it.
         /// </summary>
-        protected override DwY g(Dwu a, Dwu b, object c, SizeD e) {
-            Dwu dwu = a;
-            Dwu dwu2 = b;
+        protected override VisualEdge CreateVisualEdge(VisualNode a, VisualNode b, object c, SizeD e) {
+            VisualNode dwu = a;
+            VisualNode dwu2 = b;
             Edge edge = this.graph.CreateEdge(((DwZ)dwu).NT(), ((DwZ)dwu2).NT());
             if (e != SizeD.Empty) {
                 EdgeLabelLayoutImpl edgeLabelLayoutImpl = new EdgeLabelLayoutImpl {
@@ -179,7 +179,7 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// <summary>
         /// Group nodes start at one by one; their real bounds come from the layout or from Dwt.bo.
         /// </summary>
-        protected override  DwB UX(object a) {
+        protected override  VisualGroup CreateVisualGroup(object a) {
             Node node = this.graph.CreateNode();
             INodeLayout nodeLayout = this.graph.GetNodeLayout(node);
             nodeLayout.SetSize(1.0, 1.0);
@@ -188,7 +188,7 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             return dwt;
         }
 
-        protected override Dwu q(object a, PointD? b, SizeD c) {
+        protected override VisualNode CreateVisualNode(object a, PointD? b, SizeD c) {
             Node node = this.graph.CreateNode();
             INodeLayout nodeLayout = this.graph.GetNodeLayout(node);
             nodeLayout.SetSize(c.Width, c.Height);
@@ -204,14 +204,14 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// The edge may already have left the graph together with a removed end node, so it is
         /// removed only while still present.
         /// </summary>
-        protected override void Uh(DwY a) {
+        protected override void DestroyVisualEdge(VisualEdge a) {
             Dwe dwe = (Dwe)a;
             if (this.graph.Contains(dwe.k())) {
                 this.graph.RemoveEdge(dwe.k());
             }
         }
 
-        protected override void UZ( DwB a) {
+        protected override void DestroyVisualGroup( VisualGroup a) {
             Dwt dwt = (Dwt)a;
             // Removing from the dictionary first means a group removed twice leaves the graph
             // alone on the second call.
@@ -220,7 +220,7 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             }
         }
 
-        protected override void bY( Dwu a) {
+        protected override void DestroyVisualNode( VisualNode a) {
             DwZ dwZ = (DwZ)a;
             // A hidden node is unhidden first so that it can be removed from the graph.
             this.nodes.Remove(dwZ.NT());
@@ -231,12 +231,12 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// <summary>
         /// Hiding keeps the edge and its layout for later unhiding, unlike removal.
         /// </summary>
-        protected override void bU( DwY a) {
+        protected override void HideVisualEdge( VisualEdge a) {
             Dwe dwe = (Dwe)a;
             this.graph.Hide(dwe.k());
         }
 
-        protected override void bb( Dwu a) {
+        protected override void HideVisualNode( VisualNode a) {
             DwZ dwZ = (DwZ)a;
             this.graph.Hide(dwZ.NT());
         }

@@ -4,11 +4,12 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using GaltaVan.Profiler.Memory.Graph;
-using GaltaVan.Profiler.Memory.Visualization;
+using GaltaVan.NetMemProfiler.Visualization;
 using GaltaVan.UI;
 using GaltaVan.Threading;
+using d;
 
-namespace GaltaVan.Profiler.Internal.Visualization {
+namespace d {
     /// <summary>
     /// Never is 4, not 3; the values are used as they are written.
     /// </summary>
@@ -192,14 +193,14 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         E = 1
     }
     public interface Dwl {
-        Dwf Uv( object a );
-        Dwa q( Dwf a, Dwj[] b, Dwu c, DwO d );
-        Dwa a( Dwf a, Dwj[] b, Dwu c, bool[] d );
+        VisualGraph Uv( object a );
+        VisualGraphLayout q( VisualGraph a, NodeLayer[] b, VisualNode c, VisualGraphChanges d );
+        VisualGraphLayout a( VisualGraph a, NodeLayer[] b, VisualNode c, bool[] d );
         /// <summary>
         /// Runs asynchronously and returns the result through AsyncOp instead of blocking the
         /// caller.
         /// </summary>
-        AsyncOp<Dwa> Y( Dwf a, Dwj[] b, Dwu c, ICollection<GraphNodeId[]> d, bool[] e );
+        AsyncOp<VisualGraphLayout> Y( VisualGraph a, NodeLayer[] b, VisualNode c, ICollection<GraphNodeId[]> d, bool[] e );
     }
 
     public interface Dwr {

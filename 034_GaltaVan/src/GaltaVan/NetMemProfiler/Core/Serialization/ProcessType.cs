@@ -1,10 +1,6 @@
 using GaltaVan.ComponentModel;
-using GaltaVan.ComponentModel.Composition;
 using GaltaVan.Diagnostics;
-using GaltaVan.Diagnostics.Trace;
 using GaltaVan.Threading;
-using GaltaVan.Threading.Jobs;
-using GaltaVan.Threading.Tasks;
 
 using System.Xml.Serialization;
 using System.ComponentModel.Composition;

@@ -1,12 +1,8 @@
 using System;
 
 using GaltaVan.ComponentModel;
-using GaltaVan.ComponentModel.Composition;
 using GaltaVan.Diagnostics;
-using GaltaVan.Diagnostics.Trace;
 using GaltaVan.Threading;
-using GaltaVan.Threading.Jobs;
-using GaltaVan.Threading.Tasks;
 
 using System.Xml.Serialization;
 using System.ComponentModel.Composition;

@@ -8,7 +8,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
     /// <summary>
     /// The analysis result for a specific analysis.
     /// </summary>
-    public sealed class AnalysisResult
+    public sealed partial class AnalysisResult
     {
         /// <summary>
         /// Stores instances either grouped per issue key in issueMap, or flat in typeInstanceList,

@@ -3,8 +3,6 @@ using GaltaVan.Collections;
 using GaltaVan.Serialization;
 using GaltaVan.Memory;
 using GaltaVan.Profiler.Memory;
-using GaltaVan.Profiler.Memory.Analysis.Leaks;
-using GaltaVan.Profiler.Memory.Analysis.Struts;
 
 namespace GaltaVan.Profiler.Memory.Analysis
 {

@@ -1,6 +1,4 @@
 using GaltaVan.Profiler.Memory;
-using GaltaVan.Threading.Tasks;
-using GaltaVan.Windows.Native;
 using System;
 using System.Runtime.Versioning;
 using System.Security;
@@ -8,9 +6,7 @@ using System.Security;
 namespace GaltaVan.Profiler.Memory.Buffers
 {
     using GaltaVan.Diagnostics;
-    using GaltaVan.Metadata.AppDomains;
     using GaltaVan.Profiler.Metadata;
-    using GaltaVan.Profiler.Neutral.Memory;
     using System.Collections.Concurrent;
     using System.Linq.Expressions;
     using System.Runtime.CompilerServices;
@@ -36,7 +32,6 @@ namespace GaltaVan.Profiler.Memory.Buffers
 namespace GaltaVan.Profiler.Core
 {
     using GaltaVan.Diagnostics;
-    using GaltaVan.Metadata.AppDomains;
     using GaltaVan.Metadata.Managed;
     using GaltaVan.Metadata.Native;
     using System.Diagnostics.Contracts;

@@ -1,4 +1,3 @@
-using GaltaVan.Collections.Concurrent;
 using GaltaVan.Threading;
 using DQV;
 using System;
@@ -8,7 +7,6 @@ namespace GaltaVan.Profiler.Memory.Buffers
 {
     using GaltaVan.Collections;
     using GaltaVan.Profiler.Memory;
-    using GaltaVan.Threading.Tasks;
 
     /// <summary>
     /// Buffer of addresses, resolvable back to names and descriptions. It owns resources and must

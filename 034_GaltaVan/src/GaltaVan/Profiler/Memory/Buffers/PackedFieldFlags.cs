@@ -5,9 +5,7 @@ using System.Diagnostics.Contracts;
 namespace GaltaVan.Profiler.Memory.Buffers
 {
     using GaltaVan.Diagnostics;
-    using GaltaVan.Metadata.AppDomains;
     using GaltaVan.Metadata.Managed;
-    using GaltaVan.Threading.Tasks;
     using GaltaVan.Threading;
 
     /// <summary>

@@ -48,7 +48,7 @@ namespace GaltaVan.Profiler.Memory.Filters
 
             // In spite of its name, this set holds the types the filter includes; IsTypeIncluded
             // returns true for its members.
-            var excludedTypes = new HashSet<Metadata.Managed.ManagedType>();
+            var excludedTypes = new HashSet<GaltaVan.Metadata.Managed.ManagedType>();
 
             foreach (var typeInfo in profilerProcess.GetRuntimeTypes())
             {
@@ -105,15 +105,15 @@ namespace GaltaVan.Profiler.Memory.Filters
 
         private class Filter : TypeInstancesFilter
         {
-            ICollection<Metadata.Managed.ManagedType> m_types;
+            ICollection<GaltaVan.Metadata.Managed.ManagedType> m_types;
 
-            internal Filter(DelegateInstancesFilter definition, ProfilerComparison comparison, ICollection<Metadata.Managed.ManagedType> managedTypes) :
+            internal Filter(DelegateInstancesFilter definition, ProfilerComparison comparison, ICollection<GaltaVan.Metadata.Managed.ManagedType> managedTypes) :
                 base(comparison, definition)
             {
                 m_types = managedTypes;
             }
 
-            public override bool IsTypeIncluded(Metadata.Managed.ManagedType type)
+            public override bool IsTypeIncluded(GaltaVan.Metadata.Managed.ManagedType type)
             {
                 return m_types.Contains(type);
             }

@@ -1,7 +1,6 @@
 using GaltaVan.Diagnostics;
 using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
-using GaltaVan.Profiler.Memory.Graph.Framework;
 
 namespace GaltaVan.Profiler.Memory.Graph
 {

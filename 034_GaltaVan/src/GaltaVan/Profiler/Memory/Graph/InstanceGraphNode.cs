@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using GaltaVan.Metadata.Managed;
-using GaltaVan.Profiler.Memory.Graph.Framework;
 
 namespace GaltaVan.Profiler.Memory.Graph
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GaltaVan.Profiler.Memory.Graph.Framework;
 
 namespace GaltaVan.Profiler.Memory.Graph
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GaltaVan.Metadata.Managed;
-using GaltaVan.Profiler.Memory.Graph.Framework;
 
 namespace GaltaVan.Profiler.Memory.Graph
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using GaltaVan.Diagnostics;
 using GaltaVan.Threading;
 
-using GaltaVan.Profiler.Memory.Collections;
 
 using V = GaltaVan.Profiler.Memory;
 

@@ -4,7 +4,6 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
    using System.IO;
 
-   using GaltaVan.Profiler.RealTime.Refl;
 
    using GaltaVan.Metadata.Native;
 

@@ -1,7 +1,6 @@
 namespace GaltaVan.Profiler.RealTime.Memory
 {
     using GaltaVan.Metadata.Native;
-    using GaltaVan.Profiler.ProtocolData;
     using GaltaVan.Profiler.Runtime;
     using System;
     using System.Collections.Generic;

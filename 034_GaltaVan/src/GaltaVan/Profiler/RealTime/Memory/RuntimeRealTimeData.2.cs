@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 
 using GaltaVan.Profiler.Runtime;
-using GaltaVan.Profiler.Processes;
 
 using GaltaVan.Metadata.Managed;
 
 using GaltaVan;
-using GaltaVan.Profiler.RealTime.Memory.Serialization;
 using ProfilerSessions;
 
 namespace GaltaVan.Profiler.RealTime.Memory

@@ -3,7 +3,6 @@ using System.IO;
 
 namespace GaltaVan.Profiler.RealTime.PerfCounters
 {
-    using GaltaVan.Profiler.Neutral;
     using System.Runtime.CompilerServices;
     using static GaltaVan.Diagnostics.TraceUtils;
 

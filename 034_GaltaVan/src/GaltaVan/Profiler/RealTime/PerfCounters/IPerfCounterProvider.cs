@@ -1,10 +1,8 @@
 using GaltaVan.Diagnostics;
-using GaltaVan.Profiler.Neutral;
 using GaltaVan.Profiler.RealTime.PerfCounters;
 
 namespace GaltaVan.Profiler.RealTime.PerfCounters
 {
-    using GaltaVan.Threading.Tasks;
     using System.Runtime.CompilerServices;
     using XmlReader = System.Xml.XmlReader;
 

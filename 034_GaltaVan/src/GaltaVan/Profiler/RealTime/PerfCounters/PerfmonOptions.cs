@@ -8,7 +8,6 @@ using System.Security.Cryptography;
 
 namespace GaltaVan.Profiler.RealTime.PerfCounters
 {
-    using GaltaVan.Threading.Tasks;
     using System.Runtime.CompilerServices;
 
     /// <summary>

@@ -1,7 +1,4 @@
-using GaltaVan.Profiler.RealTime.Client;
 using GaltaVan.Profiler.RealTime.Series;
-using GaltaVan.Profiler.RealTime.Client.Presenters;
-using GaltaVan.Profiler.RealTime.Client.Series;
 
 namespace GaltaVan.Profiler.RealTime.Presenters
 {

@@ -1,10 +1,7 @@
-using GaltaVan.Profiler.RealTime.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
-using GaltaVan.NetMemProfiler.Cils;
-using GaltaVan.Profiler.RealTime.Diagnostics;
 using GaltaVan.Profiler.RealTime.Memory;
 
 namespace GaltaVan.Profiler.RealTime.Presenters

@@ -8,7 +8,6 @@ using GaltaVan.Diagnostics;
 using GaltaVan.Profiler.Remote;
 using GaltaVan.Profiler.Remote.Services;
 using GaltaVan.Profiler.Remote.Client;
-using GaltaVan.NetMemProfiler.Core.ServiceModel;
 
 namespace GaltaVan.Profiler.Remote.Client
 {

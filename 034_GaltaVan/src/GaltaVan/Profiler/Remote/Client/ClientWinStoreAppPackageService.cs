@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using GaltaVan.Diagnostics;
 using GaltaVan.Profiler.Remote;
 using GaltaVan.Profiler.Remote.Services;
-using GaltaVan.NetMemProfiler.Core.ServiceModel;
 
 namespace GaltaVan.Profiler.Remote.Client
 {

@@ -1,4 +1,3 @@
-using GaltaVan.Profiler.Windows.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
 

@@ -1,4 +1,3 @@
-using GaltaVan.Profiler.Remote.Server;
 using System;
 
 namespace GaltaVan.Profiler.Remote.Client

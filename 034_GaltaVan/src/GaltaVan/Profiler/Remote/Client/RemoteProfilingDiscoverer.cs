@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ServiceModel;
 using System.Threading;
-using GaltaVan.Profiler.Remote.Server;
 using GaltaVan.Threading;
 
 namespace GaltaVan.Profiler.Remote.Client

@@ -788,7 +788,7 @@ namespace GaltaVan.Profiler.Remote.Client
                 this.ongoingDownload.UpdateDownloadProgress();
             }
 
-            public override IAsyncResult BeginWrite(byte[] buffer, int offset, int count, AsyncCallback callback, object state)
+            public override IAsyncResult BeginWrite(byte[] buffer, int offset, int count, System.AsyncCallback callback, object state)
             {
                 // The position is counted when the write is queued, not when it finishes.
                 IAsyncResult ar =  base.BeginWrite(buffer, offset, count, callback, state);

@@ -1,6 +1,3 @@
-using GaltaVan.ProfilerServices;
-using GaltaVan.ServiceModel;
-using GaltaVan.ServiceModel.Composition;
 using System;
 using System.ServiceModel;
 using GaltaVan.Diagnostics;

@@ -1,5 +1,3 @@
-using GaltaVan.ProfilerServices;
-using GaltaVan.ServiceModel;
 using System;
 using System.ServiceModel;
 

@@ -1,4 +1,3 @@
-using GaltaVan.ProfilerServices;
 using System;
 using System.IO;
 using System.ServiceModel;

@@ -1,5 +1,4 @@
 using GaltaVan.Profiler.Providers;
-using GaltaVan.ProfilerServices;
 using System.ServiceModel;
 
 namespace GaltaVan.Profiler.Remote.Services

@@ -8,15 +8,6 @@ using System.ServiceModel.Description;
 namespace GaltaVan.Profiler.Remote.Services
 {
     /// <summary>
-    /// Callback interface implemented by the remote profiler client.
-    /// </summary>
-#pragma warning disable CA1711 // Identifiers should not have incorrect suffix
-    public interface IProfilerSessionCallbackClient : IRemoteCallbackClient
-#pragma warning restore CA1711 // Identifiers should not have incorrect suffix
-    {
-    }
-
-    /// <summary>
     /// Service contract implemented by the remote profiler process
     /// </summary>
     [ServiceContract(SessionMode = SessionMode.Required, CallbackContract = typeof(IProfilerSessionCallbackClient))]

@@ -1,9 +1,6 @@
 using GaltaVan.Diagnostics;
-using GaltaVan.ProfilerServices;
-using GaltaVan.ServiceModel;
 using System;
 using System.ServiceModel;
-using GaltaVan.ServiceModel.Composition;
 
 namespace GaltaVan.Profiler.Remote.Services
 {

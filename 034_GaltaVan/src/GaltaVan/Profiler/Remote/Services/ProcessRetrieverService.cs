@@ -1,9 +1,7 @@
 using Pinvoke = GaltaVan.Profiler.Windows.Diagnostics.Pinvoke;
 using GaltaVan.Diagnostics;
-using GaltaVan.ProfilerServices;
 using System.ServiceModel;
 using GaltaVan.NetMemProfiler.Core.Serialization;
-using GaltaVan.Profiler.Windows.Diagnostics;
 using ProcessType = GaltaVan.NetMemProfiler.Core.Serialization.ProcessType;
 
 namespace GaltaVan.Profiler.Remote.Services

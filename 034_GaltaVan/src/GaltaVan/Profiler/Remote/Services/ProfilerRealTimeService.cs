@@ -1,5 +1,4 @@
 using GaltaVan.Profiler.Runtime;
-using GaltaVan.ProfilerServices;
 using System;
 using System.IO;
 using System.ServiceModel;

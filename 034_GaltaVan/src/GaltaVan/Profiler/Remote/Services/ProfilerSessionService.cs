@@ -1,6 +1,4 @@
 using GaltaVan.Diagnostics;
-using GaltaVan.ProfilerServices;
-using GaltaVan.ServiceModel;
 using System;
 using System.ServiceModel;
 

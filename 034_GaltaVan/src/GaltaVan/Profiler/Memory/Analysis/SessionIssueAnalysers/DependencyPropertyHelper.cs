@@ -5,7 +5,6 @@ using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
 using System.Diagnostics;
 using GaltaVan.Profiler.Memory;
-using GaltaVan.Profiler.Memory.Logging;
 
 namespace GaltaVan.Profiler.Memory.Analysis.SessionIssueAnalysers
 {

@@ -4,7 +4,6 @@ using System.Reflection;
 using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Profiler.Memory;
-using GaltaVan.Profiler.Memory.Logging;
 using GaltaVan.Profiler.Runtime;
 
 namespace GaltaVan.Profiler.Memory.Analysis.SessionIssueAnalysers

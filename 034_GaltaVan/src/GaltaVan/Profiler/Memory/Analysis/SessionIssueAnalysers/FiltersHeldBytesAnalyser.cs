@@ -6,7 +6,6 @@ using GaltaVan.IO;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Analysis;
-using GaltaVan.Profiler.Memory.Logging;
 using GaltaVan.Threading;
 
 namespace GaltaVan.Profiler.Memory.Analysis.SessionIssueAnalysers

@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using GaltaVan.Diagnostics;
-using GaltaVan.NetMemProfiler.Core.Settings;
-using GaltaVan.NetMemProfiler.Core.Utility;
 
 namespace GaltaVan.NetMemProfiler.Core.Serialization.RealTime.Series
 {

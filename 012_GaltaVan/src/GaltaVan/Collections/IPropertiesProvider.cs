@@ -1,0 +1,14 @@
+namespace GaltaVan.Collections
+{
+    /// <summary>
+    /// Supplies named properties, such as those of a launch configuration, for the references
+    /// to them in a text.
+    /// </summary>
+    public interface IPropertiesProvider
+    {
+        /// <summary>
+        /// Returns the text with its property references replaced by their values.
+        /// </summary>
+        string ExpandProperties(string text);
+    }
+}

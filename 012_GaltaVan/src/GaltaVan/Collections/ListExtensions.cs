@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using System.Collections.Immutable;
+
+namespace GaltaVan.Collections
+{
+    /// <summary>
+    /// Extension methods for lists.
+    /// </summary>
+    public static class ListExtensions
+    {
+        /// <summary>
+        /// The items as an immutable array; an immutable array is returned as it is.
+        /// </summary>
+        public static ImmutableArray<T> AsImmutableArray<T>(this IEnumerable<T> items)
+        {
+            if (items is ImmutableArray<T>)
+                return (ImmutableArray<T>)items;
+            return ImmutableArray.CreateRange(items);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GaltaVan.UI
+{
+    public enum HorizontalAlignment
+    {
+        Center
+    }
+}

@@ -1,0 +1,4 @@
+namespace GaltaVan.UI
+{
+    public delegate void ProcessUICommandEventHandler(object sender, ProcessUICommandEventArgs e);
+}

@@ -1,0 +1,11 @@
+namespace GaltaVan.NetMemProfiler
+{
+    /// <summary>
+    /// The answers offered by ILaunchSessionCallbacks.AskQuestion.
+    /// </summary>
+    public enum LaunchMessageButtons
+    {
+        OK,
+        YesNo,
+    }
+}

@@ -1,0 +1,304 @@
+using System;
+using System.IO;
+using GaltaVan.Collections;
+using GaltaVan.Diagnostics;
+using GaltaVan.Profiler;
+using GaltaVan.Profiler.Memory;
+using GaltaVan.Threading;
+
+namespace GaltaVan.NetMemProfiler
+{
+    /// <summary>
+    /// Launches what the profiler's command line asks for: it checks the arguments, builds the
+    /// start info and session settings of the process to profile, creates the session and has
+    /// the host start it. Without a user interface (console or /noui) it also answers for the
+    /// session until it stops, and sets the profiler's exit code: 2 for argument errors.
+    /// </summary>
+    public sealed class OutOfProcServiceLaunchSession : IDisposable
+    {
+        private static readonly ILogger dbgLogger = LoggerManager.GetLogger("GaltaVan.NetMemProfiler.OutOfProcServiceLaunchSession");
+
+        private readonly SessionFileManager sessionFileManager;
+        private readonly ILaunchSessionCallbacks callbacks;
+        private readonly Args args;
+        private readonly ILogger stdLogger;
+        private readonly bool isConsole;
+        private readonly ProfilerTaskScheduler scheduler;
+        private ActiveSession activeSession;
+        private bool isUIStarted;
+        private int exitCode;
+
+        internal OutOfProcServiceLaunchSession(SessionFileManager sessionFileManager, ILaunchSessionCallbacks callbacks, Args args, ILogger stdLogger, bool isConsole)
+        {
+            this.sessionFileManager = sessionFileManager;
+            this.callbacks = callbacks;
+            this.args = args;
+            this.stdLogger = stdLogger;
+            this.isConsole = isConsole;
+            this.scheduler = new ProfilerTaskScheduler(new EventInvoker(), callbacks.AsyncOpWaiter, isConsole);
+        }
+
+        /// <summary>
+        /// The session started from the command line, until it has stopped.
+        /// </summary>
+        public ActiveSession ActiveSession
+        {
+            get { return this.activeSession; }
+        }
+
+        public ProfilerTaskScheduler Scheduler
+        {
+            get { return this.scheduler; }
+        }
+
+        public int ExitCode
+        {
+            get { return this.exitCode; }
+        }
+
+        /// <summary>
+        /// True when the profiler starts without its window: from the console or with /noui.
+        /// </summary>
+        public bool IsOutOfProcStartup
+        {
+            get { return this.isConsole || this.args.IsSet(ProfilerArgument.NoUI); }
+        }
+
+        /// <summary>
+        /// Set once a view shows the session; the view then answers for it.
+        /// </summary>
+        public bool IsUIStarted
+        {
+            get { return this.isUIStarted; }
+            set { this.isUIStarted = value; }
+        }
+
+        /// <summary>
+        /// Launches the command line. Errors are shown through the callbacks; without a user
+        /// interface they abort the launch.
+        /// </summary>
+        internal SessionLaunchResult LaunchSession(SessionCreator sessionCreator, SessionSettings settings, DataCollectionRuleCollection collectionRules, bool isStartup)
+        {
+            SessionLaunchResult failed = this.IsOutOfProcStartup ? SessionLaunchResult.Aborted : SessionLaunchResult.Failed;
+            if (this.args.HasError)
+            {
+                this.ShowArgumentError(this.args.ErrorMessage);
+                return failed;
+            }
+
+            if (this.args.IsSet(ProfilerArgument.Help))
+            {
+                this.callbacks.ShowArgumentError(string.Empty);
+                return SessionLaunchResult.Aborted;
+            }
+
+            if (this.args.SessionFile.Length > 0)
+            {
+                if (!this.IsOutOfProcStartup)
+                    return SessionLaunchResult.Success;
+
+                this.callbacks.ShowError("Cannot open session file when running non-interactive.");
+                this.exitCode = 2;
+                return SessionLaunchResult.Aborted;
+            }
+
+            ProfilerProject project = null;
+            ProfileProcessStartInfo startInfo = this.GetStartInfo();
+            if (this.args.ProjectFile.Length > 0)
+            {
+                try
+                {
+                    project = new ProfilerProject(this.args.ProjectFile);
+                    settings = project.Settings.Clone();
+                    collectionRules = project.InstanceDataCollectionRules;
+                    if (startInfo == null)
+                        startInfo = project.StartInfo;
+                }
+                catch (Exception ex)
+                {
+                    if (ExceptionManager.IsFatalException(ex))
+                        throw;
+
+                    dbgLogger.Warn("Failed to load project.", ex);
+                    this.ShowArgumentError(string.Format("Failed to load project '{0}': {1}", this.args.ProjectFile, ex.Message));
+                    return failed;
+                }
+            }
+
+            if (startInfo == null)
+            {
+                if (!this.IsOutOfProcStartup)
+                    return SessionLaunchResult.None;
+
+                this.ShowArgumentError("No process to profile has been specified.");
+                return SessionLaunchResult.Aborted;
+            }
+
+            if (!this.RetrieveSessionArguments(settings))
+                return failed;
+
+            ActiveSession session = sessionCreator(project, startInfo, settings, collectionRules, null);
+            if (this.IsOutOfProcStartup)
+            {
+                this.activeSession = session;
+                session.StateChanged += this.ActiveSession_StateChanged;
+            }
+
+            if (!this.callbacks.StartSession())
+            {
+                this.exitCode = 1;
+                return failed;
+            }
+
+            this.stdLogger.Info(string.Format("Profiling session started: {0}", startInfo.ProgramPath));
+            return SessionLaunchResult.Success;
+        }
+
+        /// <summary>
+        /// Stops the session started from the command line, if it still runs.
+        /// </summary>
+        public void ShutdownService()
+        {
+            ActiveSession session = this.activeSession;
+            if (session != null && session.State != ActiveSessionState.Stopped)
+            {
+                using (ProfilerAsyncTask task = this.scheduler.BeginTask())
+                {
+                    task.WaitForFinished(session.StopAsync(), ErrorAction.Report);
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            if (this.activeSession != null)
+            {
+                this.activeSession.StateChanged -= this.ActiveSession_StateChanged;
+                this.activeSession.Release();
+                this.activeSession = null;
+            }
+        }
+
+        private ProfileProcessStartInfo GetStartInfo()
+        {
+            ProfileProcessStartInfo startInfo = null;
+            if (this.args.ProgramPath.Length > 0)
+            {
+                startInfo = new ProfileProcessStartInfo(ProfilingType.Application, this.args.ProgramPath);
+                startInfo.ProgramArguments = this.args.ProcessArguments;
+                string workingDir = this.args.GetValue(ProfilerArgument.WorkingDir) as string;
+                if (string.IsNullOrEmpty(workingDir))
+                {
+                    // A working directory inside the profiler's own folder is not passed on.
+                    string currentDir = Directory.GetCurrentDirectory();
+                    if (!currentDir.StartsWith(ProfilerFolders.GetProfilerBasePath(), StringComparison.OrdinalIgnoreCase))
+                        workingDir = currentDir;
+                }
+                if (!string.IsNullOrEmpty(workingDir))
+                    startInfo.WorkingDirectory = workingDir;
+            }
+            else if (this.args.ServiceName.Length > 0)
+            {
+                startInfo = new ProfileProcessStartInfo(ProfilingType.Service, this.args.ServiceName);
+                startInfo.ProgramArguments = this.args.ProcessArguments;
+            }
+            else if (this.args.IsSet(ProfilerArgument.ASP))
+            {
+                startInfo = new ProfileProcessStartInfo(ProfilingType.IIS, "ASP.NET");
+            }
+
+            if (startInfo != null && this.args.IsSet(ProfilerArgument.ProcessSelection))
+                startInfo.AllowedProcesses = (AllowedProcess)this.args.GetValue(ProfilerArgument.ProcessSelection);
+
+            return startInfo;
+        }
+
+        /// <summary>
+        /// Lays the session options of the command line over the settings. Instance tracking
+        /// below Full turns off the trackers that need it, unless they are asked for.
+        /// </summary>
+        private bool RetrieveSessionArguments(SessionSettings settings)
+        {
+            if (this.args.IsSet(ProfilerArgument.ProfilingLevel))
+                settings.ProfilingLevel = (ProfilingLevel)this.args.GetValue(ProfilerArgument.ProfilingLevel);
+
+            InstanceTracking? instanceTracking = this.args.GetValue(ProfilerArgument.InstanceTracking) as InstanceTracking?;
+            if (instanceTracking != null)
+            {
+                settings.InstanceTracking = instanceTracking.Value;
+                if (instanceTracking.Value != InstanceTracking.Full)
+                {
+                    settings.EnableDisposeTracker = false;
+                    settings.TrackPeakMemory = false;
+                    settings.TrackHeapUtilization = false;
+                }
+            }
+
+            bool? value;
+            if ((value = this.GetBool(ProfilerArgument.DisposeTracker)) != null)
+                settings.EnableDisposeTracker = value.Value;
+            if ((value = this.GetBool(ProfilerArgument.HeapUtil)) != null)
+                settings.TrackHeapUtilization = value.Value;
+            if ((value = this.GetBool(ProfilerArgument.CollectRealtime)) != null)
+                settings.CollectRealTime = value.Value;
+            if ((value = this.GetBool(ProfilerArgument.ResourceTracker)) != null)
+                settings.EnableResourceTracker = value.Value;
+            if ((value = this.GetBool(ProfilerArgument.NativeProfiling)) != null)
+                settings.EnableNativeProfiling = value.Value;
+            if ((value = this.GetBool(ProfilerArgument.PeakSnapshot)) != null)
+                settings.TrackPeakMemory = value.Value;
+            if (this.args.IsSet(ProfilerArgument.SessionEnd))
+                settings.SessionEndAction = (SessionEndAction)this.args.GetValue(ProfilerArgument.SessionEnd);
+            if (this.args.IsSet(ProfilerArgument.CollectAndExit))
+                settings.AutoCollectStopCount = (int)this.args.GetValue(ProfilerArgument.CollectAndExit);
+
+            bool needsFull = (settings.EnableDisposeTracker || settings.TrackPeakMemory || settings.TrackHeapUtilization);
+            if (needsFull && instanceTracking != null && instanceTracking.Value != InstanceTracking.Full)
+            {
+                this.ShowArgumentError("The dispose tracker, heap utilization tracker and peak memory tracker require full instance tracking.");
+                return false;
+            }
+
+            return true;
+        }
+
+        private bool? GetBool(ProfilerArgument argument)
+        {
+            return this.args.GetValue(argument) as bool?;
+        }
+
+        private void ShowArgumentError(string message)
+        {
+            this.callbacks.ShowArgumentError(message);
+            this.exitCode = 2;
+        }
+
+        /// <summary>
+        /// Without a view, a stopped session offers to be saved and then ends the profiler.
+        /// </summary>
+        private void ActiveSession_StateChanged(object sender, SessionStateEventArgs e)
+        {
+            if (e.State != ActiveSessionState.Stopped || this.isUIStarted)
+                return;
+
+            this.scheduler.QueueSessionAction(() =>
+            {
+                ActiveSession session = (ActiveSession)sender;
+                string message = string.IsNullOrEmpty(session.StopMessage) ? "The profiling session has been stopped." : session.StopMessage;
+                if (session.SavedSessionFile == null && session.Settings.SessionEndAction == SessionEndAction.AskUser && this.callbacks.AskSaveSession(message))
+                {
+                    string fileName = this.callbacks.BrowseSessionFile();
+                    if (!string.IsNullOrEmpty(fileName))
+                    {
+                        using (ProfilerAsyncTask task = this.scheduler.BeginTask())
+                        {
+                            task.WaitForFinished(session.SaveAsync(fileName, null, true), ErrorAction.Report);
+                        }
+                    }
+                }
+
+                this.callbacks.Shutdown();
+            });
+        }
+    }
+}

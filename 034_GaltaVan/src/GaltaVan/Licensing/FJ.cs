@@ -1,0 +1,6 @@
+/// <summary>
+/// The licence type coded in a registration key (three bits).
+/// </summary>
+internal enum FJ : short
+{
+}

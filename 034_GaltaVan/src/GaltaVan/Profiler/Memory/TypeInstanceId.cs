@@ -1,0 +1,82 @@
+using System;
+
+namespace GaltaVan.Profiler.Memory
+{
+    /// <summary>
+    /// Id of a managed instance in a snapshot; zero means no instance, which is what Empty holds.
+    /// </summary>
+    [Serializable]
+    public struct TypeInstanceId : IFormattable, IComparable, IEquatable<TypeInstanceId>, IComparable<TypeInstanceId>
+    {
+        public static readonly TypeInstanceId Empty;
+
+        readonly uint iid;
+
+        public TypeInstanceId(uint iid)
+        {
+            this.iid = iid;
+        }
+
+        public bool HasValue
+        {
+            get { return iid != 0; }
+        }
+
+        public int FastHashCode
+        {
+            get { return (int)iid; }
+        }
+
+        public uint ToValue()
+        {
+            return iid;
+        }
+
+        public override string ToString()
+        {
+            return "#" + iid.ToString("N0");
+        }
+
+        public string ToString(string format, IFormatProvider formatProvider)
+        {
+            return "#" + iid.ToString("N0", formatProvider);
+        }
+
+        public static bool operator ==(TypeInstanceId x, TypeInstanceId y)
+        {
+            return x.iid == y.iid;
+        }
+
+        public static bool operator !=(TypeInstanceId x, TypeInstanceId y)
+        {
+            return x.iid != y.iid;
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is TypeInstanceId && ((TypeInstanceId)obj).iid == iid;
+        }
+
+        public override int GetHashCode()
+        {
+            return (int)iid;
+        }
+
+        public bool Equals(TypeInstanceId other)
+        {
+            return iid == other.iid;
+        }
+
+        int IComparable.CompareTo(object obj)
+        {
+            if (!(obj is TypeInstanceId))
+                throw new ArgumentException("The provided object is not a TypeInstanceId", nameof(obj));
+            return iid.CompareTo(((TypeInstanceId)obj).iid);
+        }
+
+        public int CompareTo(TypeInstanceId other)
+        {
+            return iid.CompareTo(other.iid);
+        }
+    }
+}

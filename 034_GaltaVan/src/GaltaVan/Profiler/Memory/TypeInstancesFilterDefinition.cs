@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using GaltaVan.Serialization;
+using GaltaVan.Threading;
+
+namespace GaltaVan.Profiler.Memory
+{
+    using Analysis;
+
+    /// <summary>
+    /// Describes a filter of type instances by its settings only, so it can be stored, compared
+    /// and later turned into an <see cref="ITypeInstancesFilter"/> for a comparison.
+    /// Two definitions are equal when they are of the same class and EqualsNoBase says so.
+    /// </summary>
+    public abstract class TypeInstancesFilterDefinition
+    {
+        private const string NameAttribute = "Name";
+
+        private string m_name;
+
+        static TypeInstancesFilterDefinition()
+        {
+            // ReadObject resolves the element name of a stored definition to its class, so every
+            // definition class is registered before the first one is read.
+            foreach (Type type in typeof(TypeInstancesFilterDefinition).Assembly.GetTypes())
+            {
+                if (!type.IsAbstract && typeof(TypeInstancesFilterDefinition).IsAssignableFrom(type))
+                    SerializationTypeMapper.GetSerializationName(type);
+            }
+        }
+
+        protected TypeInstancesFilterDefinition(string name)
+        {
+            m_name = name ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Reads a definition written by <see cref="Write"/>: the element carries the name as an
+        /// attribute and the settings of the derived class as child elements (read by ReadCore).
+        /// </summary>
+        internal TypeInstancesFilterDefinition(HierarchicalReader reader)
+        {
+            bool isEmpty = reader.IsEmptyElement;
+            m_name = reader.ReadStartElementAndAttribute(reader.Reader.LocalName, NameAttribute);
+            if (!isEmpty)
+            {
+                ReadCore(reader);
+                reader.ReadEndElement();
+            }
+        }
+
+        public string Name
+        {
+            get { return m_name; }
+        }
+
+        public abstract ITypeInstancesFilter CreateFilter(ProfilerComparison comparison, OpInfoToken opInfo);
+
+        public virtual bool IsSingleType
+        {
+            get { return false; }
+        }
+
+        public virtual bool IsPersistable
+        {
+            get { return false; }
+        }
+
+        public virtual bool IsSessionSpecific
+        {
+            get { return false; }
+        }
+
+        public virtual bool RequiresAnalysisResult
+        {
+            get { return false; }
+        }
+
+        public virtual bool NeedAnalysisUpdate(ICollection<AnalysisIssueId> changedIssues)
+        {
+            return false;
+        }
+
+        public virtual bool HasOptimizedCombine(TypeInstancesFilterDefinition other)
+        {
+            return false;
+        }
+
+        protected virtual TypeInstancesFilterDefinition CombineWith(TypeInstancesFilterDefinition other, string combinedName)
+        {
+            return new CombinedTypeInstancesFilterDefinition(combinedName, this, other);
+        }
+
+        /// <summary>
+        /// Returns a definition that includes only the instances included by both definitions. A
+        /// null definition includes everything, so the other one is returned as it is.
+        /// </summary>
+        public static TypeInstancesFilterDefinition Combine(TypeInstancesFilterDefinition first, TypeInstancesFilterDefinition second)
+        {
+            if (first == null)
+                return second;
+            if (second == null || first.Equals(second))
+                return first;
+
+            string combinedName = first.Name + " of " + second.Name;
+            if (first.HasOptimizedCombine(second))
+                return first.CombineWith(second, combinedName);
+            if (second.HasOptimizedCombine(first))
+                return second.CombineWith(first, combinedName);
+
+            return new CombinedTypeInstancesFilterDefinition(combinedName, first, second);
+        }
+
+        protected abstract bool EqualsNoBase(TypeInstancesFilterDefinition other);
+
+        protected abstract int GetHashCodeNoBase();
+
+        public override bool Equals(object obj)
+        {
+            if (ReferenceEquals(this, obj))
+                return true;
+            if (obj == null || obj.GetType() != GetType())
+                return false;
+            return EqualsNoBase((TypeInstancesFilterDefinition)obj);
+        }
+
+        public override int GetHashCode()
+        {
+            return GetType().GetHashCode() ^ GetHashCodeNoBase();
+        }
+
+        public override string ToString()
+        {
+            return m_name;
+        }
+
+        internal void Write(HierarchicalWriter writer)
+        {
+            writer.WriteStartElement(SerializationTypeMapper.GetSerializationName(this));
+            writer.WriteAttribute(NameAttribute, m_name);
+            WriteCore(writer);
+            writer.WriteEndElement();
+        }
+
+        internal virtual void WriteCore(HierarchicalWriter writer)
+        {
+        }
+
+        internal virtual void ReadCore(HierarchicalReader reader)
+        {
+        }
+    }
+}

@@ -1,0 +1,83 @@
+// Stand-in for DevExpress Data filtering: filter criteria as a tree of operators (property, value, binary comparison), cloneable.
+using System;
+
+namespace DevExpress.Data.Filtering
+{
+    public enum BinaryOperatorType { Equal, NotEqual, Greater, Less, LessOrEqual, GreaterOrEqual, BitwiseAnd, BitwiseOr, BitwiseXor, Divide, Modulo, Multiply, Plus, Minus }
+
+    public abstract class CriteriaOperator
+    {
+        /// <summary>A deep copy of the criteria tree (null stays null).</summary>
+        public static CriteriaOperator Clone(CriteriaOperator op)
+        {
+            return ReferenceEquals(op, null) ? null : op.CloneCore();
+        }
+
+        protected abstract CriteriaOperator CloneCore();
+    }
+
+    public class OperandProperty : CriteriaOperator
+    {
+        public OperandProperty() { }
+
+        public OperandProperty(string propertyName)
+        {
+            PropertyName = propertyName;
+        }
+
+        public string PropertyName { get; set; }
+
+        protected override CriteriaOperator CloneCore()
+        {
+            return new OperandProperty(PropertyName);
+        }
+    }
+
+    public class OperandValue : CriteriaOperator
+    {
+        public OperandValue() { }
+
+        public OperandValue(object value)
+        {
+            Value = value;
+        }
+
+        public virtual object Value { get; set; }
+
+        protected override CriteriaOperator CloneCore()
+        {
+            return new OperandValue(Value);
+        }
+    }
+
+    public class BinaryOperator : CriteriaOperator
+    {
+        public BinaryOperator() { }
+
+        public BinaryOperator(CriteriaOperator leftOperand, CriteriaOperator rightOperand, BinaryOperatorType type)
+        {
+            LeftOperand = leftOperand;
+            RightOperand = rightOperand;
+            OperatorType = type;
+        }
+
+        public BinaryOperator(string propertyName, object value, BinaryOperatorType type)
+            : this(new OperandProperty(propertyName), new OperandValue(value), type)
+        {
+        }
+
+        public BinaryOperator(string propertyName, object value)
+            : this(propertyName, value, BinaryOperatorType.Equal)
+        {
+        }
+
+        public CriteriaOperator LeftOperand { get; set; }
+        public CriteriaOperator RightOperand { get; set; }
+        public BinaryOperatorType OperatorType { get; set; }
+
+        protected override CriteriaOperator CloneCore()
+        {
+            return new BinaryOperator(Clone(LeftOperand), Clone(RightOperand), OperatorType);
+        }
+    }
+}

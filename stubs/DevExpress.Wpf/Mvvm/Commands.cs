@@ -1,0 +1,199 @@
+// Stand-in for DevExpress MVVM: DelegateCommand and AsyncCommand, commands that run their delegates and report CanExecute (no WPF types).
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Input;
+
+namespace DevExpress.Mvvm
+{
+    public interface IDelegateCommand : ICommand
+    {
+        void RaiseCanExecuteChanged();
+    }
+
+    public interface IAsyncCommand : IDelegateCommand
+    {
+        bool IsExecuting { get; }
+        bool IsCancellationRequested { get; }
+        CancellationTokenSource CancellationTokenSource { get; }
+        Task ExecuteAsync(object parameter);
+    }
+
+    /// <summary>Holds the CanExecuteChanged handlers and raises them on demand.</summary>
+    public abstract class CommandBase : ICommand
+    {
+        public event EventHandler CanExecuteChanged;
+
+        public virtual void RaiseCanExecuteChanged()
+        {
+            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public abstract bool CanExecute(object parameter);
+        public abstract void Execute(object parameter);
+
+        /// <summary>Converts a command parameter to T, as a binding would hand it over.</summary>
+        protected static T ConvertParameter<T>(object parameter)
+        {
+            if (parameter == null)
+                return default(T);
+            if (parameter is T t)
+                return t;
+            Type target = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            if (target.IsEnum)
+                return (T)(parameter is string s ? Enum.Parse(target, s) : Enum.ToObject(target, parameter));
+            return (T)Convert.ChangeType(parameter, target, System.Globalization.CultureInfo.InvariantCulture);
+        }
+    }
+
+    public abstract class CommandBase<T> : CommandBase, IDelegateCommand
+    {
+        protected Func<T, bool> canExecuteMethod;
+
+        protected CommandBase(Func<T, bool> canExecuteMethod)
+        {
+            this.canExecuteMethod = canExecuteMethod;
+        }
+
+        public virtual bool CanExecute(T parameter)
+        {
+            return canExecuteMethod == null || canExecuteMethod(parameter);
+        }
+
+        public override bool CanExecute(object parameter)
+        {
+            return CanExecute(ConvertParameter<T>(parameter));
+        }
+    }
+
+    public class DelegateCommand<T> : CommandBase<T>
+    {
+        protected Action<T> executeMethod;
+
+        public DelegateCommand(Action<T> executeMethod) : this(executeMethod, null, null) { }
+
+        public DelegateCommand(Action<T> executeMethod, bool useCommandManager) : this(executeMethod, null, useCommandManager) { }
+
+        public DelegateCommand(Action<T> executeMethod, Func<T, bool> canExecuteMethod, bool? useCommandManager = null)
+            : base(canExecuteMethod)
+        {
+            if (executeMethod == null)
+                throw new ArgumentNullException(nameof(executeMethod));
+            this.executeMethod = executeMethod;
+        }
+
+        public virtual void Execute(T parameter)
+        {
+            if (!CanExecute(parameter))
+                return;
+            executeMethod(parameter);
+        }
+
+        public override void Execute(object parameter)
+        {
+            Execute(ConvertParameter<T>(parameter));
+        }
+    }
+
+    public class DelegateCommand : DelegateCommand<object>
+    {
+        public DelegateCommand(Action executeMethod) : this(executeMethod, null, null) { }
+
+        public DelegateCommand(Action executeMethod, bool useCommandManager) : this(executeMethod, null, useCommandManager) { }
+
+        public DelegateCommand(Action executeMethod, Func<bool> canExecuteMethod, bool? useCommandManager = null)
+            : base(executeMethod == null ? null : new Action<object>(p => executeMethod()),
+                   canExecuteMethod == null ? null : new Func<object, bool>(p => canExecuteMethod()),
+                   useCommandManager)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Runs a Task-returning delegate; while it runs IsExecuting is true and CanExecute is false.
+    /// </summary>
+    public class AsyncCommand<T> : CommandBase<T>, IAsyncCommand, System.ComponentModel.INotifyPropertyChanged
+    {
+        protected Func<T, Task> executeMethod;
+        bool isExecuting;
+
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        public AsyncCommand(Func<T, Task> executeMethod) : this(executeMethod, null, null) { }
+
+        public AsyncCommand(Func<T, Task> executeMethod, Func<T, bool> canExecuteMethod, bool? useCommandManager = null)
+            : base(canExecuteMethod)
+        {
+            if (executeMethod == null)
+                throw new ArgumentNullException(nameof(executeMethod));
+            this.executeMethod = executeMethod;
+        }
+
+        public CancellationTokenSource CancellationTokenSource { get; private set; }
+
+        public bool IsCancellationRequested => CancellationTokenSource != null && CancellationTokenSource.IsCancellationRequested;
+
+        public bool IsExecuting
+        {
+            get { return isExecuting; }
+            private set
+            {
+                if (isExecuting == value)
+                    return;
+                isExecuting = value;
+                PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(IsExecuting)));
+                RaiseCanExecuteChanged();
+            }
+        }
+
+        public void Cancel()
+        {
+            CancellationTokenSource?.Cancel();
+        }
+
+        public override bool CanExecute(T parameter)
+        {
+            if (IsExecuting)
+                return false;
+            return base.CanExecute(parameter);
+        }
+
+        public override void Execute(object parameter)
+        {
+            ExecuteAsync(ConvertParameter<T>(parameter));
+        }
+
+        public async Task ExecuteAsync(T parameter)
+        {
+            if (!CanExecute(parameter))
+                return;
+            CancellationTokenSource = new CancellationTokenSource();
+            IsExecuting = true;
+            try
+            {
+                await executeMethod(parameter);
+            }
+            finally
+            {
+                IsExecuting = false;
+            }
+        }
+
+        Task IAsyncCommand.ExecuteAsync(object parameter)
+        {
+            return ExecuteAsync(ConvertParameter<T>(parameter));
+        }
+    }
+
+    public class AsyncCommand : AsyncCommand<object>
+    {
+        public AsyncCommand(Func<Task> executeMethod) : this(executeMethod, null, null) { }
+
+        public AsyncCommand(Func<Task> executeMethod, Func<bool> canExecuteMethod, bool? useCommandManager = null)
+            : base(executeMethod == null ? null : new Func<object, Task>(p => executeMethod()),
+                   canExecuteMethod == null ? null : new Func<object, bool>(p => canExecuteMethod()),
+                   useCommandManager)
+        {
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Globalization;
+using GaltaVan.Util;
+using Xunit;
+
+namespace GaltaVan.Tests.Foundation
+{
+	public class TimeConvertTests
+	{
+		[Fact]
+		public void OnlyFixedLengthTimeBasesHaveAMultiplier()
+		{
+			Assert.Equal(60.0, TimeConvert.GetTimeBaseMultiplier(TimeBase.MINUTES));
+			Assert.Equal(1e-3, TimeConvert.GetTimeBaseMultiplier(TimeBase.MilliSeconds));
+			Assert.Throws<ArgumentOutOfRangeException>(() => TimeConvert.GetTimeBaseMultiplier(TimeBase.MONTHS));
+		}
+
+		[Fact]
+		public void FormatStringDropsTheCoarserPartsAndRefusesAnInvertedRange()
+		{
+			var culture = CultureInfo.InvariantCulture;
+			Assert.Equal("MMM dd, yyyy H:mm:ss", TimeConvert.GetTimeFormatString(DateTimeFormat.Medium, TimeBase.YEARS, TimeBase.SECONDS, culture));
+			Assert.Equal("H:mm", TimeConvert.GetTimeFormatString(DateTimeFormat.Medium, TimeBase.HOURS, TimeBase.MINUTES, culture));
+			Assert.Throws<ArgumentOutOfRangeException>(() =>
+				TimeConvert.GetTimeFormatString(DateTimeFormat.Short, TimeBase.MINUTES, TimeBase.HOURS, culture));
+		}
+
+		[Fact]
+		public void ConversionToDoubleTruncatesToThePrecisionAndRoundTrips()
+		{
+			var dt = new DateTime(2021, 5, 17, 14, 37, 52, 400);
+			var cal = CultureInfo.InvariantCulture.Calendar;
+			Assert.Equal(TimeConvert.LocalDateTimeToDouble(new DateTime(2021, 5, 17, 14, 37, 0)),
+				TimeConvert.LocalDateTimeToDouble(dt, TimeBase.MINUTES, cal));
+			Assert.Equal(TimeConvert.LocalDateTimeToDouble(new DateTime(2021, 1, 1)),
+				TimeConvert.LocalDateTimeToDouble(dt, TimeBase.YEARS, cal));
+			Assert.Throws<ArgumentOutOfRangeException>(() => TimeConvert.LocalDateTimeToDouble(dt, TimeBase.MilliSeconds, cal));
+			var whole = new DateTime(2021, 5, 17, 14, 37, 52);
+			Assert.Equal(whole, TimeConvert.DoubleToLocalDateTime(TimeConvert.LocalDateTimeToDouble(whole)));
+		}
+	}
+}

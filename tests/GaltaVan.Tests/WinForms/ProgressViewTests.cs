@@ -1,0 +1,62 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using DevExpress.XtraEditors;
+using GaltaVan.NetMemProfiler.Controls;
+using Xunit;
+
+namespace GaltaVan.Tests.WinForms
+{
+	// The progress views over the DevExpress WinForms editors, created under Mono/Xvfb.
+	public class ProgressViewTests
+	{
+		const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+		[Fact]
+		public void ProgressViewControlShowsItsLabelTextAndTakesNewOnes()
+		{
+			using (var view = new ProgressViewControl())
+			{
+				var label = (LabelControl)view.Controls.Find("progressLabel", true)[0];
+				Assert.IsType<PanelControl>(label.Parent);
+				Assert.Equal("Performing operation, please wait...", label.Text);
+
+				PropertyInfo progressLabel = typeof(ProgressViewControl).GetProperty("ProgressLabel", Any);
+				progressLabel.SetValue(view, "Collecting snapshot");
+				Assert.Equal("Collecting snapshot", label.Text);
+				Assert.Equal("Collecting snapshot", progressLabel.GetValue(view));
+			}
+		}
+
+		[Fact]
+		public void StdProgressViewMovesTheProgressBarAndHidesItWhenThePositionIsUnknown()
+		{
+			using (var bar = new ProgressBarControl())
+			using (var label = new LabelControl())
+			using (var form = new Form())
+			{
+				form.Controls.Add(bar);
+				form.Controls.Add(label);
+				form.Show();
+				Type type = typeof(ProgressViewControl).Assembly.GetType("GaltaVan.NetMemProfiler.Controls.StdProgressView");
+				object view = Activator.CreateInstance(type, Any, null, new object[] { bar, label }, null);
+				Assert.False(bar.Visible);
+				Assert.False(label.Visible);
+
+				type.GetProperty("Visible").SetValue(view, true);
+				type.GetProperty("ProgressLabelText").SetValue(view, "Loading");
+				type.GetProperty("ProgressPosition").SetValue(view, (int?)40);
+				Assert.Equal(40, bar.Position);
+				Assert.True(bar.Visible);
+				Assert.Equal("Loading", label.Text);
+				Assert.True(label.Visible);
+
+				type.GetProperty("ProgressPosition").SetValue(view, null);
+				Assert.Null(type.GetProperty("ProgressPosition").GetValue(view));
+				Assert.Equal(0, bar.Position);
+				Assert.False(bar.Visible);
+				Assert.True(label.Visible);
+			}
+		}
+	}
+}
