@@ -10,6 +10,7 @@ using System.Collections;
 
 using GaltaVan;
 using GaltaVan.Util;
+using GaltaVan.Collections;
 
 using GaltaVan.WinInterop;
 

@@ -83,7 +83,7 @@ namespace GaltaVan.UI {
         /// clear isRetVecValid, so entries added after an earlier call are not included until that
         /// happens.
         /// </summary>
-        protected internal override CommandData[] GetEntries() {
+        public override CommandData[] GetEntries() {
             if (!isRetVecValid) {
                 retVec = new CommandData[srcEntries.Count];
                 int defaultIndex = PickDefault();
@@ -95,6 +95,9 @@ namespace GaltaVan.UI {
             }
             return retVec;
         }
+
+        // The entries array is rebuilt on each change, so it serves as the version.
+        public override object Version => GetEntries();
 
         public void SetLastUsed(UICommand lastUsedCommand) {
             if (this.lastUsedCommand == lastUsedCommand) {

@@ -296,8 +296,8 @@ namespace GaltaVan.Profiler.VsIntegration
             projectLaunchSettings.Environment = settings.Environment;
             projectLaunchSettings.Executable = settings.Executable;
             projectLaunchSettings.LaunchDebugEngineGuid = settings.LaunchDebugEngineGuid;
-            projectLaunchSettings.LaunchOperation = settings.LaunchOperation;
-            projectLaunchSettings.LaunchOptions = settings.LaunchOptions;
+            projectLaunchSettings.LaunchOperation = (ProjectLaunchOperation)settings.LaunchOperation;
+            projectLaunchSettings.LaunchOptions = (ProjectLaunchOptions)settings.LaunchOptions;
             projectLaunchSettings.Options = settings.Options;
             projectLaunchSettings.PortName = settings.PortName;
             projectLaunchSettings.PortSupplierGuid = settings.PortSupplierGuid;

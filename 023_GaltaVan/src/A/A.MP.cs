@@ -278,7 +278,7 @@ namespace A
                 log.Info("Begin  CanStartProfiling");
                 try
                 {
-                    bool? canStart = this.outOfProcDispatcher.U<IOutOfProcVsService, bool>(this.VsService, MP.CanStartFromVisualStudio);
+                    bool? canStart = this.outOfProcDispatcher.InvokeInBackgroundValue<IOutOfProcVsService, bool>(this.VsService, MP.CanStartFromVisualStudio);
                     return canStart.GetValueOrDefault();
                 }
                 finally
@@ -898,12 +898,12 @@ namespace A
         {
             // The dispatcher exists only after StartOutOfProcService, so before that these calls
             // do nothing.
-            this.outOfProcDispatcher?.D();
+            this.outOfProcDispatcher?.BlockNonBlockingCalls();
         }
 
         protected override void EndBlockingOperation()
         {
-            this.outOfProcDispatcher?.J();
+            this.outOfProcDispatcher?.UnblockNonBlockingCalls();
         }
 
         /// <summary>

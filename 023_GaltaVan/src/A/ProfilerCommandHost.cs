@@ -8,9 +8,9 @@ using System.Windows.Input;
 namespace A
 {
     /// <summary>
-    /// Binds numeric command ids to profiler commands or command data through base.O.
+    /// Binds numeric command ids to profiler commands or command data through base.AddCommand.
     /// </summary>
-    internal class ProfilerCommandHost : SN
+    internal class ProfilerCommandHost : OutOfProcWindowBase
     {
         private readonly MP application;
 
@@ -32,15 +32,15 @@ namespace A
             this.RegisterCommand(8321u, ProfilerCommands.CollectPeakSnapshot);
             this.RegisterCommand(8324u, viewModel.NewSessionCommand);
             this.RegisterCommand(8705u, viewModel.ClearSessionCommand);
-            // Command data entries go straight to base.O. Plain commands go through
+            // Command data entries go straight to base.AddCommand. Plain commands go through
             // RegisterCommand, which casts the id to int.
-            base.O(8192, viewModel.StartVsProjectCommandData);
-            base.O(8326, viewModel.DebugVsProjectCommandData);
-            base.O(8448, viewModel.StartSelectedVsProjectCommandData);
-            base.O(8327, viewModel.DebugSelectedVsProjectCommandData);
-            base.O(8449, viewModel.StartSelectedVsWebProjectCommandData);
-            base.O(8328, viewModel.DebugSelectedVsWebProjectCommandData);
-            base.O(8305, viewModel.StartProjectActiveCommandData);
+            base.AddCommand(8192, viewModel.StartVsProjectCommandData);
+            base.AddCommand(8326, viewModel.DebugVsProjectCommandData);
+            base.AddCommand(8448, viewModel.StartSelectedVsProjectCommandData);
+            base.AddCommand(8327, viewModel.DebugSelectedVsProjectCommandData);
+            base.AddCommand(8449, viewModel.StartSelectedVsWebProjectCommandData);
+            base.AddCommand(8328, viewModel.DebugSelectedVsWebProjectCommandData);
+            base.AddCommand(8305, viewModel.StartProjectActiveCommandData);
             this.RegisterCommand(8272u, ProfilerCommands.CopyAll);
             this.RegisterCommand(8311u, ProfilerCommands.ColumnChooser);
             this.RegisterCommand(8309u, viewModel.ResetLayoutCommand);
@@ -51,12 +51,12 @@ namespace A
             this.RegisterCommand(8195u, viewModel.StartAspNetCommand);
             this.RegisterCommand(8196u, viewModel.StartServiceCommand);
             this.RegisterCommand(8310u, viewModel.StartWpfAppCommand);
-            // The cast picks the base.O overload that takes NewCommandData.
-            base.O(8704, (NewCommandData)viewModel.ProfileTestsCommandData);
+            // The cast picks the base.AddCommand overload that takes NewCommandData.
+            base.AddCommand(8704, (NewCommandData)viewModel.ProfileTestsCommandData);
             this.RegisterCommand(8320u, viewModel.StartSilverlightCommand);
             this.RegisterCommand(8337u, viewModel.StartWinStoreCommand);
-            base.O(8297, viewModel.AttachCommandData);
-            base.O(8308, viewModel.ImportDumpCommandData);
+            base.AddCommand(8297, viewModel.AttachCommandData);
+            base.AddCommand(8308, viewModel.ImportDumpCommandData);
             this.RegisterCommand(8294u, viewModel.OpenProjectCommand);
             this.RegisterCommand(8293u, viewModel.NewProjectCommand);
             this.RegisterCommand(8295u, viewModel.SaveProjectCommand);
@@ -69,7 +69,7 @@ namespace A
         /// </summary>
         private void RegisterCommand(uint commandId, ICommand command)
         {
-            base.O((int)commandId, command);
+            base.AddCommand((int)commandId, command);
         }
     }
 }

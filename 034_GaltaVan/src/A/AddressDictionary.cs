@@ -82,12 +82,12 @@ namespace A
         /// Initializes a new instance of the <see cref="SVT{T0}"/> class.
         /// </summary>
         /// <param name="keyFactory">An optional factory used to create the stored keys.</param>
-        public SVT(TVT<T0> keyFactory = null)
+        public SVT(KeyTransform<T0> keyFactory = null)
             : this(null, keyFactory)
         {
         }
 
-        public SVT(System.Collections.Generic.IEqualityComparer<T0> comparer, TVT<T0> keyFactory = null)
+        public SVT(System.Collections.Generic.IEqualityComparer<T0> comparer, KeyTransform<T0> keyFactory = null)
         {
             if (comparer == null)
                 comparer = System.Collections.Generic.EqualityComparer<T0>.Default;
@@ -128,7 +128,7 @@ namespace A
         /// <param name="value">The value to add.</param>
         /// <param name="factory">An optional factory used to create the stored key.</param>
         /// <returns>The newly added value or any existing value matching <paramref name="value"/>.</returns>
-        public T0 K(T0 value, TVT<T0> factory)
+        public T0 K(T0 value, KeyTransform<T0> factory)
         {
             if (this.buckets == null)
                 this.Initialize();
@@ -199,7 +199,7 @@ namespace A
 
             T0 keyOrValue;
             // The per-call factory takes precedence over the one given to the constructor.
-            TVT<T0> keyFactory = factory ?? this.defaultKeyFactory;
+            KeyTransform<T0> keyFactory = factory ?? this.defaultKeyFactory;
             if (keyFactory != null)
             {
                 keyOrValue = keyFactory(value);
@@ -369,7 +369,7 @@ namespace A
         /// </summary>
         private readonly System.Collections.Generic.IEqualityComparer<T0> comparer;
 
-        private readonly TVT<T0> defaultKeyFactory;
+        private readonly KeyTransform<T0> defaultKeyFactory;
 
         /// <summary>
         /// Stores the indices into the <see cref="entries"/> array.

@@ -1,7 +1,6 @@
 namespace A
 {
     using GaltaVan;
-    using GaltaVan.Profiler.Memory.Analysis.Contexts;
 
     /// <summary>
     /// Consecutive ids from 1950 up; adding a value should keep the sequence unbroken.

@@ -1,6 +1,5 @@
 namespace A
 {
-    using GaltaVan.Metadata.Memory;
 
     /// <summary>
     /// Only two scopes exist, and the zero value is First.

@@ -1,7 +1,6 @@
 namespace A
 {
     using GaltaVan.Metadata.Managed;
-    using GaltaVan.Metadata.Memory;
 
     internal static class ProfilerIds
     {

@@ -9,7 +9,7 @@ namespace Arena
     /// <summary>
     /// Hash-table key; equality and hashing both use the address index and the call stack id.
     /// </summary>
-    internal struct OCT: IEquatable<OCT>, IObjTypeKey
+    internal struct OCT: IEquatable<OCT>, ICallStackKey
     {
         private uint objAddrIdx;
         private CallStackId cid;
@@ -24,7 +24,7 @@ namespace Arena
 
         internal CallStackId CallStackId { get { return this.cid;} }
 
-        CallStackId IObjTypeKey.Cid { get { return this.cid;} }
+        CallStackId ICallStackKey.CallStackId { get { return this.cid;} }
 
         public override int GetHashCode()
         {

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Xml;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using GaltaVan.NetMemProfiler.Core.Serialization;
@@ -95,6 +96,18 @@ namespace GaltaVan.Tests.Model
 			Assert.Equal(@"C:\s\Cloud.sln", read.ProgramPath);
 			Assert.Equal(AllowedProcess.All, read.AllowedProcesses);
 			Assert.Equal(new[] { "WaWorkerHost" }, read.ProcessFilter.ProcessNames);
+		}
+
+		[Fact]
+		public void EmptyFilterDefinitionsReadBackAsEmptyAndAnotherElementIsRefused()
+		{
+			string xml;
+			var read = XmlRoundTrip(new ProfilerProject { FilterDefinitions = new FilterDefinitions { Filters = new object[0] } }, out xml);
+
+			Assert.NotNull(read.FilterDefinitions.Filters);
+			Assert.Empty(read.FilterDefinitions.Filters);
+			IXmlSerializable other = new FilterDefinitions();
+			Assert.Throws<XmlException>(() => other.ReadXml(XmlReader.Create(new StringReader("<Other/>"))));
 		}
 	}
 }

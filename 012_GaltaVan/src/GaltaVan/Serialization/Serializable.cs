@@ -3,6 +3,7 @@ using System.Runtime.Serialization;
 using System.Security;
 using System.Security.Permissions;
 using GaltaVan.Util;
+using GaltaVan.Diagnostics;
 
 namespace GaltaVan.Serialization
 {

@@ -1,5 +1,4 @@
 using System;
-using App.Core;
 
 namespace GaltaVan.Util
 {

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Threading;
 
 using GaltaVan.Diagnostics;
-using App.Core;
 
 namespace GaltaVan.Util
 {

@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using System.Collections;
 using System.Threading;
 using System.Runtime.Remoting.Lifetime;
-using App.Core;
 
 namespace GaltaVan.Util
 {

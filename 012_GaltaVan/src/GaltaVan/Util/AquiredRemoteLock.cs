@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Collections;
+using GaltaVan.Diagnostics;
 
 namespace GaltaVan.Util
 {

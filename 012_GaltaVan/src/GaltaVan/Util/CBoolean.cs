@@ -62,7 +62,7 @@ namespace GaltaVan.Util
         public static CBoolean FromBooleanEx(BooleanEx val)
         {
             // Only a Valid BooleanEx yields an instance; otherwise the result is null.
-            if( val.Valid )
+            if( val.HasValue )
                 return new CBoolean( val.Value );
             return null;
         }

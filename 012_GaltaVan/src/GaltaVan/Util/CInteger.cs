@@ -33,7 +33,7 @@ namespace GaltaVan.Util
 		}
 		public static CInteger FromIntEx(IntEx val)
 		{
-			if (val.Valid)
+			if (val.HasValue)
 				return new CInteger(val.Value);
 			return null;
 		}

@@ -1,4 +1,5 @@
 using System;
+using GaltaVan.Collections;
 using System.Collections;
 
 namespace GaltaVan.Util {

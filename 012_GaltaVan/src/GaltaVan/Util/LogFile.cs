@@ -23,7 +23,7 @@ namespace GaltaVan.Util
         {
             // An empty path falls back to "<exe path>.log". A null path throws here.
             if (filePath.Length == 0) // if empty string, then use default file path in ex directory w/ ex name and .log
-                    filePath = Application.ExecutablePath + ".log";
+                    filePath = System.Windows.Forms.Application.ExecutablePath + ".log";
 
             // Deletion happens before the header is written, so a clobbered log starts with a
             // fresh header.
@@ -121,7 +121,7 @@ namespace GaltaVan.Util
         // Search order: default (.exe path + .log), user registry, local .ini
         public static string GetLogPath() 
         {
-            string path = Application.ExecutablePath +  ".log"; // default log file
+            string path = System.Windows.Forms.Application.ExecutablePath +  ".log"; // default log file
             // Later sources override earlier ones, so an ini entry beats the registry, which beats
             // the default.
             GetStringFromRegistry("Path", ref path); // user can override default directory and name via settings in Registry
@@ -260,7 +260,7 @@ namespace GaltaVan.Util
         {
             try 
             {
-                IniFile ini = new IniFile(Application.ExecutablePath + ".ini", IniFile.Permissions.eRead);
+                IniFile ini = new IniFile(System.Windows.Forms.Application.ExecutablePath + ".ini", IniFile.Permissions.eRead);
                 string data2 = ini.ReadString("LogFile", value);
                 // An empty ini value counts as absent, so it never overrides the caller's default.
                 if (data2.Length != 0) 
@@ -276,7 +276,7 @@ namespace GaltaVan.Util
         {
             try 
             {
-                IniFile ini = new IniFile(Application.ExecutablePath + ".ini", IniFile.Permissions.eRead);
+                IniFile ini = new IniFile(System.Windows.Forms.Application.ExecutablePath + ".ini", IniFile.Permissions.eRead);
                 int? data2;
                 if ((data2 = ini.ReadInt("LogFile", value)) != null) 
                 {
@@ -291,7 +291,7 @@ namespace GaltaVan.Util
         {
             try 
             {
-                IniFile ini = new IniFile(Application.ExecutablePath + ".ini", IniFile.Permissions.eRead);
+                IniFile ini = new IniFile(System.Windows.Forms.Application.ExecutablePath + ".ini", IniFile.Permissions.eRead);
                 bool? data2;
                 if ((data2 = ini.ReadBool("LogFile", value)) != null) 
                 {

@@ -160,7 +160,7 @@ namespace GaltaVan.Util
 						if (owner.LockState == ReaderWriterLockState.NoLock)
 						{
 							removedSponsor = true;
-							ServerSponsoredMbrObject.RemoveSponsorFrom(this);
+							ServerSponsoredMbrObject.RemoveSponsor(this);
 						}
 					}
 					currentState = owner.LockState; 
@@ -334,7 +334,7 @@ namespace GaltaVan.Util
 					// readers join silently.
 					if (LockState == ReaderWriterLockState.NoLock)
 					{
-						ServerSponsoredMbrObject.AddSponsorTo(lifetimeManager);
+						ServerSponsoredMbrObject.AddSponsor(lifetimeManager);
 						serverSponsorizeLifetime = true;
 					}
 					lockInfo = new LockData(++lastLockId, lockData);
@@ -366,7 +366,7 @@ namespace GaltaVan.Util
 			{
 				if (writerLock == null && readerLocks.Count == 0)
 				{
-					ServerSponsoredMbrObject.AddSponsorTo(lifetimeManager);
+					ServerSponsoredMbrObject.AddSponsor(lifetimeManager);
 					writerLock = new LockData(++lastLockId, lockData);
 					acquiredLock = new AcquiredRemoteLock(lifetimeManager, writerLock.lockId);
 				}
@@ -471,11 +471,11 @@ namespace GaltaVan.Util
 					removedSponsor = true;
 					if (currLockState == ReaderWriterLockState.NoLock)
 					{
-						ServerSponsoredMbrObject.RemoveSponsorFrom(lifetimeManager);
+						ServerSponsoredMbrObject.RemoveSponsor(lifetimeManager);
 					}
 					else if (prevLockState == ReaderWriterLockState.NoLock)
 					{
-						ServerSponsoredMbrObject.AddSponsorTo(lifetimeManager);
+						ServerSponsoredMbrObject.AddSponsor(lifetimeManager);
 					}
 				}
 			}

@@ -208,12 +208,12 @@ namespace GaltaVan.Util
 					if (isActive)
 					{
 						Add(this);
-						ServerSponsoredMbrObject.AddSponsorTo(lifetimeManager);
+						ServerSponsoredMbrObject.AddSponsor(lifetimeManager);
 					}
 					else
 					{
 						Remove(this);
-						ServerSponsoredMbrObject.RemoveSponsorFrom(lifetimeManager);
+						ServerSponsoredMbrObject.RemoveSponsor(lifetimeManager);
 					}
 				}
 			}

@@ -1,4 +1,5 @@
 using System;
+using GaltaVan.Diagnostics;
 using System.Threading;
 
 namespace GaltaVan.Util

@@ -16,6 +16,10 @@ namespace GaltaVan.Util
         MONTHS = 7,
         YEARS = 8,
 
-        Seconds = SECONDS
+        Seconds = SECONDS,
+        Second = SECONDS,
+        Msec = MilliSeconds,
+        Days = DAYS,
+        Month = MONTHS
     }
 }

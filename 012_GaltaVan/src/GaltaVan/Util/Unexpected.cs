@@ -1,4 +1,5 @@
 using System;
+using GaltaVan.Diagnostics;
 
 namespace GaltaVan.Util
 {

@@ -26,6 +26,11 @@ namespace GaltaVan.Util
 			this.interval = interval;
 		}
 
+		public VanillaTimer(EventHandler tick, TimeSpan interval)
+			: this(tick, (int)interval.TotalMilliseconds)
+		{
+		}
+
 		public object SyncRootObject { get; set; }
 
 		public bool Enabled

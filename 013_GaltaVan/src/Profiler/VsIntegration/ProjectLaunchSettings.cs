@@ -64,7 +64,7 @@ namespace GaltaVan.Profiler.VsIntegration
             // puts it first again.
             this.AdditionalDebugEngines = GetAdditionalDebugEngines(native.pDebugEngines, native.dwDebugEngineCount, native.guidLaunchDebugEngine);
             this.ProcessId = (int)native.dwProcessId;
-            this.SendToOutputWindow = native.fSendToOutputWindow != 0;
+            this.SendToOutputWindow = native.fSendToOutputWindow;
             this.LaunchDebugEngineGuid = native.guidLaunchDebugEngine;
             this.PortSupplierGuid = native.guidPortSupplier;
             this.ProcessLanguageGuid = native.guidProcessLanguage;
@@ -185,9 +185,9 @@ namespace GaltaVan.Profiler.VsIntegration
                 // handle value does not fit.
                 var startupInfo = new VsDebugStartupInfo()
                 {
-                    hStdInput = (uint)this.StandardInputHandle.ToInt32(),
-                    hStdOutput = (uint)this.StandardOutputHandle.ToInt32(),
-                    hStdError = (uint)this.StandardErrorHandle.ToInt32(),
+                    hStdInput = this.StandardInputHandle,
+                    hStdOutput = this.StandardOutputHandle,
+                    hStdError = this.StandardErrorHandle,
                     flags = StartfUseStdHandles
                 };
 

@@ -3,6 +3,7 @@ namespace GaltaVan.WinInterop
 	using System;
 	using System.Runtime.InteropServices;
 	using GaltaVan.WinInterop;
+	using GaltaVan.WinInterop.Gdi;
 	/// <summary>
 	/// Suppressing the security stack walk makes these native calls cheaper; callers inside the
 	/// assembly carry responsibility for the arguments passed.

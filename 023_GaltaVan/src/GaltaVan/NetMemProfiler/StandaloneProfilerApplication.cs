@@ -344,7 +344,7 @@ namespace GaltaVan.NetMemProfiler
                 if (isOutOfProcProfilerServer)
                 {
                     // Out of proc profiler server
-                    app = new A.MP(argInfo);
+                    app = new global::A.MP(argInfo);
                 }
                 else
                 {

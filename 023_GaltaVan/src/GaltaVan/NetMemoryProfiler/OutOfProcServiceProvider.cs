@@ -9,6 +9,7 @@ using GaltaVan.Profiler.VsIntegration;
 using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Threading;
 using GaltaVan.Profiler.VsIntegration.OutOfProc;
 
 namespace GaltaVan.NetMemoryProfiler

@@ -235,6 +235,12 @@ namespace DevExpress.Xpf.Grid
             return dataController.GetRow(rowHandle);
         }
 
+        /// <summary>The row, once loaded; list sources here are loaded whole, so it is at once.</summary>
+        public System.Threading.Tasks.Task<object> GetRowAsync(int rowHandle)
+        {
+            return System.Threading.Tasks.Task.FromResult(GetRow(rowHandle));
+        }
+
         public bool IsValidRowHandle(int rowHandle)
         {
             return dataController.IsValidRowHandle(rowHandle);

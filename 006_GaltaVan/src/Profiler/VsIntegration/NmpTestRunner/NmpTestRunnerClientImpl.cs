@@ -15,6 +15,8 @@ using GaltaVan.Profiler.VsIntegration.NmpTestRunner;
 
 namespace GaltaVan.Profiler.VsIntegration.NmpTestRunner
 {
+    using FrameworkVersion = Microsoft.VisualStudio.TestPlatform.ObjectModel.FrameworkVersion;
+
     /// <summary>
     /// Swaps the test platform's private static launcher through reflection, so that test executors
     /// start with the profiler's environment variables.

@@ -1,4 +1,5 @@
 using System;
+using GaltaVan.Util.StdMath.Optimizer;
 
 namespace GaltaVan.Util.NonLinear {
 	/// <summary>
@@ -111,7 +112,7 @@ namespace GaltaVan.Util.NonLinear {
 			current = (double[]) p.Clone();
 			function = f;
 			int iDim = p.Length;
-			LeastSquaresSolver solver = new LeastSquaresSolver(iDim);
+			LeastSquareFitter solver = new LeastSquareFitter(iDim);
 			int i, j;
 
 			// Column buffers are reused across calls while the parameter count stays the same.
@@ -150,15 +151,15 @@ namespace GaltaVan.Util.NonLinear {
 				}
 
 				int nResiduals = residuals.Length;
-				solver.Reset();
+				solver.beginFit();
 				for (i = 0; i < nResiduals; i++) {
 					for (j = 0; j < iDim; j++)
 						row[j] = jacob[j][i];
 					// Each residual adds one linearised equation J·d = -r, so the solver gives the
 					// Gauss-Newton correction.
-					solver.AddEquation(row, -residuals[i]);
+					solver.addLine(row, -residuals[i]);
 				}
-				double[] correct = solver.Solve();
+				double[] correct = solver.solve();
 				lastStep = correct;
 				if (correct == null)
 					return current;

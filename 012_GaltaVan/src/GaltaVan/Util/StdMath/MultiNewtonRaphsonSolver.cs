@@ -1,5 +1,6 @@
 using GaltaVan.Util;
 using System;
+using GaltaVan.Util.StdMath.Optimizer;
 
 namespace GaltaVan.Util.StdMath
 {

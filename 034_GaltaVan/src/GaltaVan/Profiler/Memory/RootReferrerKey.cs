@@ -1,7 +1,6 @@
 using System;
 
 using GaltaVan.Diagnostics;
-using GaltaVan.Memory;
 
 using SP = GaltaVan.Profiler.Memory;
 
