@@ -9,7 +9,6 @@ using System.Drawing;
 namespace GaltaVan.UI
 {
     using GaltaVan.Diagnostics;
-    using Collections.Generic;
     using GaltaVan.UI.Properties;
     using PopupMenu = DevExpress.XtraBars.PopupMenu;
 

@@ -6,7 +6,6 @@ using System.Windows.Forms.Design;
 
 
 using GaltaVan.Collections;
-using GaltaVan.UI.Controls.GroupBox2000;
 
 namespace GaltaVan.UI
 {

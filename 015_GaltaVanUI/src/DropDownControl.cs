@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using GaltaVan.Collections;
-using GaltaVan.UI.Controls.GroupBox2000;
 
 
 namespace GaltaVan.UI

@@ -447,6 +447,15 @@ namespace GaltaVan.UI
 			base.Dispose (disposing);
 		}
 
+		[StructLayout(LayoutKind.Sequential)]
+		private class RECT
+		{
+			public int left;
+			public int top;
+			public int right;
+			public int bottom;
+		}
+
 		[StructLayout(LayoutKind.Sequential, CharSet=CharSet.Auto)]
 		private class TCITEM 
 		{

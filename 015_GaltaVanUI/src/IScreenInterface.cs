@@ -10,8 +10,8 @@ namespace GaltaVan.UI
 		void Update();
 		void Scroll(int dx, int dy, System.Drawing.Rectangle scrollRect,
 					System.Drawing.Rectangle clipRect);
-		f.qM CreateGraphics();
-		f.qM CreateMetricsGraphics();
+		GaltaVan.Drawing.HybridGraphics CreateGraphics();
+		GaltaVan.Drawing.HybridGraphics CreateMetricsGraphics();
 		bool isInitialized();
 	}
 }

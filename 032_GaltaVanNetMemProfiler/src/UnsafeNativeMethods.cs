@@ -109,6 +109,15 @@ namespace GaltaVan.NetMemProfiler
 		[DllImport("kernel32.dll", CharSet = CharSet.Auto)]
 		internal static extern IntPtr GetModuleHandle(string lpModuleName);
 
+		[DllImport("kernel32.dll", CharSet = CharSet.Auto)]
+		internal static extern int GetModuleFileName(IntPtr hModule, System.Text.StringBuilder lpFilename, int nSize);
+
+		[DllImport("kernel32.dll")]
+		internal static extern IntPtr GetCurrentProcess();
+
+		[DllImport("kernel32.dll")]
+		internal static extern bool TerminateProcess(IntPtr hProcess, int uExitCode);
+
 
 #pragma warning restore SA1310 // Field names must not contain underscore
 	}

@@ -24,13 +24,15 @@ namespace SciChart.Charting.Visuals
         public AxisCollection XAxes { get; } = new AxisCollection();
         public AxisCollection YAxes { get; } = new AxisCollection();
 
-        public event EventHandler Rendered;
+        /// <summary>The chart library's own runtime key: this stand-in renders nothing and has no use for it.</summary>
+        public static void SetRuntimeLicenseKey(string key)
+        {
+        }
 
-        /// <summary>Asks for a new render pass; without a renderer it only tells the listeners.</summary>
+        /// <summary>Asks for a new render pass.</summary>
         public void InvalidateElement()
         {
             InvalidateVisual();
-            Rendered?.Invoke(this, EventArgs.Empty);
         }
     }
 

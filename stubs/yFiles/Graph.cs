@@ -19,10 +19,6 @@ namespace yWorks.yFiles.Algorithms
         /// <summary>The visible edges, in creation order.</summary>
         public IEnumerable<Edge> Edges => edges.ToArray();
 
-        public int NodeCount => nodes.Count;
-
-        public int EdgeCount => edges.Count;
-
         public Node CreateNode()
         {
             Node node = new Node(this);
@@ -170,10 +166,6 @@ namespace yWorks.yFiles.Algorithms
 
         /// <summary>The number of visible edges at the node (a self-loop counts twice).</summary>
         public int Degree => OutEdgeList.Count + InEdgeList.Count;
-
-        public int InDegree => InEdgeList.Count;
-
-        public int OutDegree => OutEdgeList.Count;
 
         public IEnumerable<Edge> OutEdges => OutEdgeList.ToArray();
 

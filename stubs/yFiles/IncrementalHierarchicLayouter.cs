@@ -103,7 +103,8 @@ namespace yWorks.yFiles.Layout.Hierarchic
             foreach (Edge edge in target.Edges)
             {
                 MsaglNode source, sink;
-                if (nodeMap.TryGetValue(edge.Source, out source) && nodeMap.TryGetValue(edge.Target, out sink))
+                // A self-loop gets no route of its own: it stays a point at its node's centre.
+                if (edge.Source != edge.Target && nodeMap.TryGetValue(edge.Source, out source) && nodeMap.TryGetValue(edge.Target, out sink))
                 {
                     var msaglEdge = new MsaglEdge(source, sink);
                     graph.Edges.Add(msaglEdge);
@@ -148,9 +149,16 @@ namespace yWorks.yFiles.Layout.Hierarchic
             foreach (var pair in edgeMap)
             {
                 IEdgeLayout layout = target.GetEdgeLayout(pair.Key);
+                // The polyline runs from centre to centre over the bends; the curve is cut at the
+                // node borders, so its ends give the ports.
                 List<Point> path = pair.Value.UnderlyingPolyline != null
                     ? pair.Value.UnderlyingPolyline.Select(toScreen).ToList()
-                    : new List<Point> { toScreen(pair.Value.Curve.Start), toScreen(pair.Value.Curve.End) };
+                    : new List<Point> { toScreen(pair.Value.Source.Center), toScreen(pair.Value.Target.Center) };
+                if (pair.Value.Curve != null)
+                {
+                    path[0] = toScreen(pair.Value.Curve.Start);
+                    path[path.Count - 1] = toScreen(pair.Value.Curve.End);
+                }
                 layout.ClearPoints();
                 for (int i = 1; i < path.Count - 1; i++)
                     layout.AddPoint(path[i].X, path[i].Y);

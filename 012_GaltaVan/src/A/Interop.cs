@@ -26,7 +26,7 @@ namespace A
 		/// <summary>
 		/// CharSet Auto picks the wide or ANSI entry point of the shell function for the platform.
 		/// </summary>
-		[DllImport("Shell32", EntryPoint="SHFileOperation", CharSet=CharSet.Auto)]  internal static extern int SHFileOperation( PJ fileOp );
+		[DllImport("Shell32", EntryPoint="SHFileOperation", CharSet=CharSet.Auto)]  internal static extern int SHFileOperation( GaltaVan.WinInterop.Shell.SHFILEOPSTRUCT fileOp );
 		[DllImport("Shell32", EntryPoint="FindExecutable", CharSet=CharSet.Auto)]  internal static extern IntPtr FindExecutable( [MarshalAs(UnmanagedType.LPTStr)] string file, [MarshalAs(UnmanagedType.LPTStr)] string directory, [MarshalAs(UnmanagedType.LPTStr)] StringBuilder result);
 		/// <summary>
 		/// No CharSet is set, but both strings are marshalled as UTF-16. outBufSize must not exceed

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 
 using GaltaVan;
-using GaltaVan.Text;
 
 namespace GaltaVan.UI.RichTexts
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using GaltaVan.Collections.Generic;
 
 namespace GaltaVan.UI.RichTexts
 {

@@ -1,6 +1,5 @@
 using System;
 
-using GaltaVan.Collections.Generic;
 
 namespace GaltaVan.UI.RichTexts
 {

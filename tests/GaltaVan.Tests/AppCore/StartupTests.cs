@@ -32,6 +32,24 @@ namespace GaltaVan.Tests.AppCore
         }
 
         [Fact]
+        public void SessionFileNamesExpandTheProjectAndNeverOverwrite()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "appcore-sessions");
+            Directory.CreateDirectory(folder);
+            string first = Path.Combine(folder, "Run Proj.prfsession");
+            File.WriteAllText(first, "");
+            try
+            {
+                Assert.Equal(Path.Combine(folder, "Run Proj (2).prfsession"),
+                    A.SessionPathUtilities.CreateSessionPath("Run %PROJECT%", "Proj", folder, null));
+            }
+            finally
+            {
+                File.Delete(first);
+            }
+        }
+
+        [Fact]
         public void UnexpectedExceptionIsRethrownUnlessAHandlerTakesIt()
         {
             Exception handled = null;

@@ -26,6 +26,15 @@ namespace GaltaVan.Tests.Foundation
 		}
 
 		[Fact]
+		public void DurationFormatsSplitSecondsAndDropLeadingZeroParts()
+		{
+			Assert.Equal("1d 2h 3m 4s", DoubleUtilities.toString(93784, "##d ##h ##m #0s"));
+			Assert.Equal("3m 0s", DoubleUtilities.toString(180, "##d ##h ##m #0s"));
+			Assert.Equal("01h02m05s", DoubleUtilities.toString(3725, "00h00m00s"));
+			Assert.Equal("2.50", DoubleUtilities.toString(2.5, "0.00"));
+		}
+
+		[Fact]
 		public void ConversionToDoubleTruncatesToThePrecisionAndRoundTrips()
 		{
 			var dt = new DateTime(2021, 5, 17, 14, 37, 52, 400);

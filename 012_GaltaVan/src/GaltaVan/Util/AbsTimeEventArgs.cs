@@ -55,12 +55,12 @@ namespace GaltaVan.Util
 		/// <param name="d">Delegate to add.</param>
 		public void AddHandler(AbsTimeEventHandler d)
 		{
-			this.Add(d, true);
+			this.Add(new EventHandler<AbsTimeEventArgs>(d), true);
 		}
 
 		public void AddHandlerChecked(AbsTimeEventHandler d)
 		{
-			this.Remove((Delegate)d);
+			this.Remove(new EventHandler<AbsTimeEventArgs>(d));
 		}
 
 		/// <summary>
@@ -69,7 +69,7 @@ namespace GaltaVan.Util
 		/// <param name="d">Delegate object specifying delegates to remove.</param>
 		public void RemoveHandler(AbsTimeEventHandler d)
 		{
-			base.Remove((Delegate)d);
+			base.Remove(new EventHandler<AbsTimeEventArgs>(d));
 		}
 
 		/// <inheritdoc />
@@ -88,7 +88,7 @@ namespace GaltaVan.Util
 			/// </summary>
 			internal AbsTimeEventWrapper()
 			{
-				InternalHandler = new AbsTimeEventHandler(Dispatch);
+				InternalHandler = new EventHandler<AbsTimeEventArgs>(Dispatch);
 			}
 
 			/// <summary>
@@ -111,7 +111,7 @@ namespace GaltaVan.Util
 				{
 					// A null cached delegate means no handler is attached, so the event is
 					// dropped.
-					AbsTimeEventHandler d = (AbsTimeEventHandler)DestHandler;
+					EventHandler<AbsTimeEventArgs> d = (EventHandler<AbsTimeEventArgs>)DestHandler;
 					if (d != null)
 						d(sender, e);
 				}

@@ -51,7 +51,7 @@ namespace GaltaVan.Util
             return Undefined;
         }
 
-        public static implicit operator double(DoubleEx value)
+        public static explicit operator double(DoubleEx value)
         {
             return value.Value;
         }

@@ -59,11 +59,11 @@ namespace GaltaVan.Threading
             object workerId,
             object userState )
         {
-            // The worker id doubles as the lock object and the continuation key, so it must be a
-            // non-null reference shared by nothing else.
+            // The worker id doubles as the lock object and the continuation key; without one the
+            // worker locks on an object of its own.
             this.userState = userState;
             this.collection = collection;
-            this.state = workerId;
+            this.state = workerId ?? new object();
             activeOperation = CreateActiveAsyncOperation(syncInvoker ?? EventInvoker.Global, userState);
             progressTracker = new ProgressTracker();
             progressTracker.Progress += progressTracker_Progress;

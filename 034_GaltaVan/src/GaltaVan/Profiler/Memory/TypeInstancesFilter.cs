@@ -9,7 +9,7 @@ using System.Text;
 namespace GaltaVan.Profiler.Memory
 {
     using Analysis;
-    using DotNetProfiler.Common;
+    using GaltaVan.Threading;
     using IO;
 
     /// <summary>

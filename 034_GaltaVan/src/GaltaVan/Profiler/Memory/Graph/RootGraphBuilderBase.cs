@@ -5,10 +5,10 @@ using GaltaVan.Diagnostics;
 using GaltaVan.Threading;
 
 
-using V = GaltaVan.Profiler.Memory;
-
 namespace GaltaVan.Profiler.Memory.Graph
 {
+    using V = GaltaVan.Profiler.Memory;
+
     public partial class RootGraphBuilderBase
     {
         static GaltaVan.Diagnostics.StopwatchEx stopwatch = new GaltaVan.Diagnostics.StopwatchEx("AddShortestRootPathInstances");
