@@ -117,7 +117,7 @@ namespace GaltaVan.UI {
         /// </summary>
         public void add(String[] newEntries) {
             for (int i = 0; i < newEntries.Length; i++) {
-                CommandData cmdData = UICommandManager.getCommandData(newEntries[i]);
+                CommandData cmdData = UICommandManager.GetCommandData(newEntries[i]);
                 if (cmdData == null) {
                     throw new ArgumentException("Command not registered: " + newEntries[i]);
                 }
@@ -127,7 +127,7 @@ namespace GaltaVan.UI {
 
         public void add(UICommand[] newEntries) {
             for (int i = 0; i < newEntries.Length; i++) {
-                CommandData cmdData = UICommandManager.getCommandData(newEntries[i].getId());
+                CommandData cmdData = UICommandManager.GetCommandData(newEntries[i].getId());
                 if (cmdData == null) {
                     throw new ArgumentException("Command not registered: " + newEntries[i].getId());
                 }
@@ -140,7 +140,7 @@ namespace GaltaVan.UI {
         }
 
         public void add(String newEntry) {
-            CommandData cmdData = UICommandManager.getCommandData(newEntry);
+            CommandData cmdData = UICommandManager.GetCommandData(newEntry);
             if (cmdData == null) {
                 throw new ArgumentException("Command not registered: " + newEntry);
             }
@@ -148,7 +148,7 @@ namespace GaltaVan.UI {
         }
 
         public void add(UICommand newEntry) {
-            CommandData cmdData = UICommandManager.getCommandData(newEntry.getId());
+            CommandData cmdData = UICommandManager.GetCommandData(newEntry.getId());
             if (cmdData == null) {
                 throw new ArgumentException("Command not registered: " + newEntry.getId());
             }

@@ -72,7 +72,7 @@ namespace GaltaVan.Profiler
         public string ToString(SyntaxLanguage language, TypeNameOptions options)
         {
             if (this.type != null)
-                return this.type.ToString(language, options);
+                return this.type.TypeName.ToString(language, options);
 
             return this.typeName;
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using GaltaVan.Collections.Generic;
 using GaltaVan.Metadata;
 
 namespace GaltaVan.Profiler.Memory.Graph

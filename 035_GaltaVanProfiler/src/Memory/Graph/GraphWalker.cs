@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Runtime.Versioning;
-using GaltaVan.Collections.Concurrent;
 using GaltaVan.Collections;
 
 using GaltaVan.Profiler.Memory.Graph;
-using static GaltaVan.Profiler.Memory.Graph.GraphNode;
 
 namespace GaltaVan.Profiler.Memory.Graph
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Graph;
-using GaltaVan.Profiler.Memory.Graph.Collections;
-using static GaltaVan.Profiler.Memory.Graph.GraphNode;
 
 #pragma warning disable CA1061 // Do not hide base class methods
 #pragma warning disable CA1063 // Implement IDisposable Correctly

@@ -1,8 +1,6 @@
 using System;
 
 using GaltaVan.Profiler.Memory.Graph;
-using GaltaVan.Profiler.Memory.Graph.Collections;
-using static GaltaVan.Profiler.Memory.Graph.GraphNode;
 
 namespace GaltaVan.Profiler.Memory.Graph
 {

@@ -98,7 +98,7 @@ namespace GaltaVan.Profiler.Memory.Graph
 
         #region Internal Members
 
-        internal override GraphNode<TypeInstanceId> CreateClone()
+        internal override GraphNode<TypeInstanceId> Clone()
         {
             return new InstanceGraphNode(this);
         }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Graph;
-using static GaltaVan.Profiler.Memory.Graph.GraphNode;
 
 namespace GaltaVan.Profiler.Memory.Graph
 {

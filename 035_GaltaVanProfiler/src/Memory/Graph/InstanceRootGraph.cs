@@ -43,7 +43,7 @@ namespace GaltaVan.Profiler.Memory.Graph
         /// throws InvalidCastException.
         /// </summary>
         internal GraphEdgeData<TypeInstanceId> CreateData(GraphElementType edgeType, StructuredField field,
-            ReferenceType referenceType)
+            BackReferenceType referenceType)
         {
             var edgeData = (InstanceGraphEdgeData) CreateData(edgeType);
             edgeData.Add(field, referenceType);
@@ -55,7 +55,7 @@ namespace GaltaVan.Profiler.Memory.Graph
         /// edge data.
         /// </summary>
         internal GraphEdgeData<TypeInstanceId> CreateData(GraphElementType edgeType, StructuredField field, string fieldName,
-            int? fieldIndex, ReferenceType referenceType)
+            int? fieldIndex, BackReferenceType referenceType)
         {
             var edgeData = (InstanceGraphEdgeData) CreateData(edgeType);
             edgeData.Add(field, fieldName, fieldIndex, referenceType);

@@ -101,7 +101,7 @@ namespace GaltaVan.Profiler.Memory.Graph
       }
     }
 
-    internal override GraphNode<T> CloneNode()
+    internal override GraphNode<T> Clone()
     {
       return new RootGraphNode<T>(this);
     }

@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using GaltaVan.Collections;
 using GaltaVan.Profiler.Memory.Internal;
 using GaltaVan.ComponentModel;
-using GaltaVan.Profiler.Memory.Graph.Collections;
 
 namespace GaltaVan.Profiler.Memory.Internal
 {

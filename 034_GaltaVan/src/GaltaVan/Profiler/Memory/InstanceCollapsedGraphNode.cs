@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using GaltaVan.Metadata.Managed;
 
+using GaltaVan.Profiler.Memory.Graph;
+
 namespace GaltaVan.Profiler.Memory
 {
     /// <summary>

@@ -6,6 +6,8 @@ using System.Linq;
 
 using GaltaVan.Threading;
 
+using GaltaVan.Profiler.Memory.Graph;
+
 namespace GaltaVan.Profiler.Memory
 {
     public class RootGraph<T> : RootGraphBase<T>

@@ -3,6 +3,8 @@ using System.ComponentModel;
 
 using GaltaVan.Metadata.Managed;
 
+using GaltaVan.Profiler.Memory.Graph;
+
 namespace GaltaVan.Profiler.Memory
 {
     /// <summary>

@@ -1,0 +1,15 @@
+#pragma warning disable 1591
+using System.Runtime.InteropServices;
+
+namespace GaltaVan.WinInterop.User {
+    /// <summary>
+    /// user32 functions. SendMessage returns the window procedure's result for the message.
+    /// </summary>
+    internal static class UnsafeNativeMethods {
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
+        internal static extern nint SendMessage(nint hWnd, int msg, nint wParam, nint lParam);
+
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
+        internal static extern nint SendMessage(nint hWnd, int msg, int wParam, int lParam);
+    }
+}
