@@ -196,7 +196,9 @@ namespace DevExpress.XtraBars
 		public BarSubItem(BarManager manager, string caption) { Manager = manager; Caption = caption; }
 		public event EventHandler Popup;
 		public event EventHandler CloseUp;
-		public void RaisePopup() { if (Popup != null) Popup(this, EventArgs.Empty); }
+		public void RaisePopup() { opened = true; if (Popup != null) Popup(this, EventArgs.Empty); }
+		public void RaiseCloseUp() { opened = false; if (CloseUp != null) CloseUp(this, EventArgs.Empty); }
+		internal bool opened;
 	}
 
 	public class BarItemLink : IDisposable
@@ -223,6 +225,8 @@ namespace DevExpress.XtraBars
 	{
 		internal BarSubItemLink(BarSubItem item) : base(item) { }
 		public new BarSubItem Item { get { return (BarSubItem)base.Item; } }
+		/// <summary>True while the sub menu is shown (between its Popup and CloseUp).</summary>
+		public bool Opened { get { return Item.opened; } }
 	}
 
 	public class BarItemLinkCollection : IEnumerable

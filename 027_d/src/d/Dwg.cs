@@ -14,7 +14,7 @@ using yWorks.yFiles.Layout.Hierarchic.Incremental;
 using d;
 
 namespace GaltaVan.NetMemProfiler.Visualization {
-    public class YFilesGraphProvider : Dwl, IVisualGraphProvider {
+    public class YFilesGraphProvider : IVisualGraphProvider {
         public enum BWP { P, Q, i, J, D, Y, H }
 
         public YFilesGraphProvider() {
@@ -138,7 +138,7 @@ namespace GaltaVan.NetMemProfiler.Visualization {
             operation.VisualGraph = (DwM)visualGraph;
             operation.State = CreateLayoutState(operation.VisualGraph, layers, anchorNode, nodeOrder, constrainSequence);
             operation.Worker = new LayoutWorker();
-            operation.Worker.ProgressTracker.StartWork("Calculating graph layout", ProgressType.Null, false);
+            operation.Worker.ProgressTracker.StartWork("Calculating graph layout", ProgressType.Unknown, false);
             AsyncWorkerBase.ExecuteAsync(new AsyncWorkerMethodInvoker(operation.DoLayout), new GaltaVan.Threading.AsyncCallback(operation.OnLayoutCompleted));
             return operation.Worker.ActiveOperation;
         }

@@ -3,7 +3,7 @@ namespace A
     /// <summary>
     /// Called per reference between instances during a heap walk; returned action steers traversal.
     /// </summary>
-    internal delegate GaltaVan.Profiler.Memory.ReferenceWalkerAction EdgeWalkHandler(GaltaVan.Profiler.Memory.Graph.GraphEdgeKey<GaltaVan.Profiler.Memory.TypeInstanceId> edgeKey, UOX state); 
+    internal delegate GaltaVan.Profiler.Memory.ReferenceWalkerAction EdgeWalkHandler(GaltaVan.Profiler.Memory.Graph.GraphEdgeKey<GaltaVan.Profiler.Memory.TypeInstanceId> edgeKey, EdgeSearchState state); 
 
     /// <summary>
     /// Three-value category used alongside the edge walk callback.

@@ -33,6 +33,9 @@ namespace GaltaVan.Tests.Metadata
 			Assert.Equal("Ns.Outer.Inner<int>", name.ToString(SyntaxLanguage.CSharp, options | TypeNameOptions.UseBuiltInTypeNames));
 			Assert.Equal("Outer.Inner", name.ToString(SyntaxLanguage.CSharp, TypeNameOptions.IncludeNestedName));
 			Assert.True(name.StartsWith("Ns.Outer"));
+
+			TypeName array = TypeName.FromReflectionTypeName("Ns.List`1[[System.Int32]][]");
+			Assert.Equal("Ns.List<int>[]", array.ToString(SyntaxLanguage.CSharp, options | TypeNameOptions.UseBuiltInTypeNames));
 		}
 
 		[Fact]

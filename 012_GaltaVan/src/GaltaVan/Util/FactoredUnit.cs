@@ -10,9 +10,9 @@ namespace GaltaVan.Util
   /// A unit written as a product of other units raised to powers, each factor optionally carrying
   /// its own prefix; the first factor's prefix acts as the prefix of the whole unit.
   /// </summary>
-  internal sealed class FactoredUnit : Unit
+  internal sealed class MultipleUnit : Unit
   {
-    Factor[] factors;
+    MultipleUnitFactor[] factors;
 
     // the symbol strings are cached here for efficiency reasons...
     string symbol;
@@ -25,20 +25,20 @@ namespace GaltaVan.Util
     string rtfSymbol;
     UnitFactors lastRtfSymbolFactors;
 
-    internal FactoredUnit(string physicalQuantity, Factor[] factors, bool isPredefined)
-      : base(ExtractMultiplier(factors), ExtractSiPowers(factors), isPredefined, HasUnknownFactor(factors), physicalQuantity, UnitGroup.Unknown)
+    internal MultipleUnit(string physicalQuantity, MultipleUnitFactor[] factors, bool isPredefined)
+      : base(CalculateFactorMultiplier(factors), CalculateUnitFactorPowers(factors), isPredefined, HasUnknownFactor(factors), physicalQuantity, SI_TYPE.Unknown)
     {
       this.factors = factors;
     }
 
-    internal FactoredUnit(string physicalQuantity, Factor[] factors)
-      : base(ExtractMultiplier(factors), ExtractSiPowers(factors), true, HasUnknownFactor(factors), physicalQuantity, UnitGroup.Unknown)
+    internal MultipleUnit(string physicalQuantity, MultipleUnitFactor[] factors)
+      : base(CalculateFactorMultiplier(factors), CalculateUnitFactorPowers(factors), true, HasUnknownFactor(factors), physicalQuantity, SI_TYPE.Unknown)
     {
       this.factors = factors;
     }
 
-    internal FactoredUnit(Factor[] factors)
-      : base(ExtractMultiplier(factors), ExtractSiPowers(factors), false, HasUnknownFactor(factors), String.Empty, UnitGroup.Unknown)
+    internal MultipleUnit(MultipleUnitFactor[] factors)
+      : base(CalculateFactorMultiplier(factors), CalculateUnitFactorPowers(factors), false, HasUnknownFactor(factors), String.Empty, SI_TYPE.Unknown)
     {
       this.factors = factors;
     }
@@ -47,7 +47,7 @@ namespace GaltaVan.Util
     /// Any factor of unknown unit makes the whole product unknown; a null array counts as having
     /// none.
     /// </summary>
-    static bool HasUnknownFactor(Factor[] factors)
+    static bool HasUnknownFactor(MultipleUnitFactor[] factors)
     {
       if( factors != null )
         for( int i = 0; i < factors.Length; i++ )
@@ -74,18 +74,18 @@ namespace GaltaVan.Util
       if( prefix == this.UnitPrefix )
         return this;
 
-      var newFactors = new Factor[factors.Length];
+      var newFactors = new MultipleUnitFactor[factors.Length];
       for( int i = 0; i < newFactors.Length; i++ )
       {
-        Factor factor = factors[i];
+        MultipleUnitFactor factor = factors[i];
         if( i == 0 )
-          newFactors[0] = new Factor(factor.unit, factor.power, prefix);
+          newFactors[0] = new MultipleUnitFactor(factor.unit, factor.power, prefix);
         else
           newFactors[i] = factor;
       }
 
       // The result is never predefined, even when this unit was.
-      return new FactoredUnit(this.PhysicalQuantity, newFactors, false);
+      return new MultipleUnit(this.PhysicalQuantity, newFactors, false);
     }
 
     /// <summary>
@@ -105,7 +105,7 @@ namespace GaltaVan.Util
       bool negativeSequence = false;
       for( int i = 0; i < factors.Length; i++ )
       {
-        Factor e = factors[i];
+        MultipleUnitFactor e = factors[i];
         double power;
 
         bool negExp = false;
@@ -290,13 +290,13 @@ namespace GaltaVan.Util
     /// Appends the distinct groups of the factors after the first nGroups entries and returns the
     /// new count; groups must be large enough for every group value.
     /// </summary>
-    int ExtractUnitGroups(UnitGroup[] groups, int nGroups)
+    int ExtractUnitGroups(SI_TYPE[] groups, int nGroups)
     {
       for( int i = 0; i < factors.Length; i++ )
       {
-        UnitGroup ug = factors[i].unit.Group;
+        SI_TYPE ug = factors[i].unit.SiType;
 
-        if( ug != UnitGroup.None )
+        if( ug != SI_TYPE.Unspecified )
         {
           int j = 0;
 
@@ -312,16 +312,16 @@ namespace GaltaVan.Util
       return nGroups;
     }
 
-    UnitGroup[] ExtractUnitGroups()
+    SI_TYPE[] ExtractUnitGroups()
     {
-      UnitGroup[] ug = new UnitGroup[Unit.GroupIntroducers.Length];
+      SI_TYPE[] ug = new SI_TYPE[Unit.units.Length];
       int nGroups = 0;
-      if( this.Group != UnitGroup.None )
-        ug[nGroups++] = this.Group;
+      if( this.SiType != SI_TYPE.Unspecified )
+        ug[nGroups++] = this.SiType;
 
       nGroups = ExtractUnitGroups(ug, nGroups);
 
-      UnitGroup[] res = new UnitGroup[nGroups];
+      SI_TYPE[] res = new SI_TYPE[nGroups];
       for( int i = 0; i < nGroups; i++ )
         res[i] = ug[i];
       return res;
@@ -332,13 +332,13 @@ namespace GaltaVan.Util
     /// zero powers dropped, while siMultiplier and siPowers keep only the rest. Example: km^2 with
     /// multiplier 1000 divides siMultiplier by 1e6 and removes 2 from the length power.
     /// </summary>
-    Factor[] ExtractNonSiFactors(out double siMultiplier, out double[] siPowers)
+    MultipleUnitFactor[] ExtractNonSiFactors(out double siMultiplier, out double[] siPowers)
     {
       siMultiplier = this.GetSiMultiplier();
       // Nine entries, one per SI base unit index used by GetSiPowers.
       siPowers = new double[9];
       for( int i = 0; i < 9; i++ )
-        siPowers[i] = this.GetSiPowers()[i];
+        siPowers[i] = this.GetUnitFactors()[i];
 
       ArrayList nonSiFactors = new ArrayList();
       for( int i = 0; i < factors.Length; i++ )
@@ -348,16 +348,16 @@ namespace GaltaVan.Util
           nonSiFactors.Add(factors[i]);
           siMultiplier = siMultiplier / Math.Pow(factors[i].unit.GetSiMultiplier(), factors[i].power);
           for( int j = 0; j < 9; j++ )
-            siPowers[j] -= factors[i].unit.GetSiPowers()[j] * factors[i].power;
+            siPowers[j] -= factors[i].unit.GetUnitFactors()[j] * factors[i].power;
         }
       }
 
       for( int i = 0; i < nonSiFactors.Count - 1; i++ )
       {
-        Factor f = (Factor)nonSiFactors[i];
+        MultipleUnitFactor f = (MultipleUnitFactor)nonSiFactors[i];
         for( int j = i + 1; j < nonSiFactors.Count; j++ )
         {
-          Factor g = (Factor)nonSiFactors[j];
+          MultipleUnitFactor g = (MultipleUnitFactor)nonSiFactors[j];
           if( f.unit == g.unit )
           {
             f.power += g.power;
@@ -374,7 +374,7 @@ namespace GaltaVan.Util
         }
       }
 
-      Factor[] newFactors = new Factor[nonSiFactors.Count];
+      MultipleUnitFactor[] newFactors = new MultipleUnitFactor[nonSiFactors.Count];
       nonSiFactors.CopyTo(newFactors);
 
       return newFactors;
@@ -389,18 +389,18 @@ namespace GaltaVan.Util
       return numSiUnits;
     }
 
-    internal static Factor[] createSIFactors(double[] powers)
+    internal static MultipleUnitFactor[] CalcMultipleFactors(double[] powers)
     {
       int numSiUnits = getSIFactorsLength(powers);
 
-      Factor[] siFactors = new Factor[numSiUnits];
+      MultipleUnitFactor[] siFactors = new MultipleUnitFactor[numSiUnits];
 
       int j = 0;
       for( int i = 0; i < powers.Length; i++ )
       {
         if( powers[i] != 0.0 )
         {
-          siFactors[j++] = new Factor(Units.SIUnits[i], powers[i]);
+          siFactors[j++] = new MultipleUnitFactor(Units.AllUnits[i], powers[i]);
         }
       }
 
@@ -411,7 +411,7 @@ namespace GaltaVan.Util
     /// Fills quotient with numerator minus denominator*denomPower and returns how many entries are
     /// nonzero; zero means an exact match.
     /// </summary>
-    internal static int divideFactors(double[] numerator, double[] denominator, double[] quotient, double denomPower)
+    internal static int CalcUnitFactorPowerUsingDifference(double[] numerator, double[] denominator, double[] quotient, double denomPower)
     {
       int i = numerator.Length;
       int nQuotient = 0;
@@ -449,7 +449,7 @@ namespace GaltaVan.Util
       return weight;
     }
 
-    static double calcPowerWeight(Factor[] factors)
+    static double calcPowerWeight(MultipleUnitFactor[] factors)
     {
       double weight = 0.0;
       for( int i = 0; i < factors.Length; i++ )
@@ -462,8 +462,8 @@ namespace GaltaVan.Util
 
     static bool canUseUnit(DerivedUnit unit, bool[] allowedGroups)
     {
-      UnitGroup group = unit.Group;
-      return unit.GetSiMultiplier() == 1.0 && group != UnitGroup.None && allowedGroups[(int)group];
+      SI_TYPE group = unit.SiType;
+      return unit.GetSiMultiplier() == 1.0 && group != SI_TYPE.Unspecified && allowedGroups[(int)group];
     }
 
     /// <summary>
@@ -472,7 +472,7 @@ namespace GaltaVan.Util
     /// maxFactors. Starting later indexes on recursion avoids repeating the same combination in
     /// another order.
     /// </summary>
-    static Factor[] matchFactors(int unitIndex, double[] factors, int maxDerivedFactors, int maxFactors, bool[] allowedGroups)
+    static MultipleUnitFactor[] matchFactors(int unitIndex, double[] factors, int maxDerivedFactors, int maxFactors, bool[] allowedGroups)
     {
       if( maxFactors <= 0 )
         return null;
@@ -492,11 +492,11 @@ namespace GaltaVan.Util
         minLength = siFactorsLength - 1;
       }
 
-      Factor[] minLengthMatches = null;
+      MultipleUnitFactor[] minLengthMatches = null;
 
       if( maxDerivedFactors > 0 )
       {
-        double[] dividedFactors = new double[Units.SIUnits.Count];
+        double[] dividedFactors = new double[Units.AllUnits.Count];
         for( int i = unitIndex; i < Units.DerivedUnits.Count; i++ )
         {
           if( canUseUnit(Units.DerivedUnits[i], allowedGroups) )
@@ -505,7 +505,7 @@ namespace GaltaVan.Util
             {
               for( int positivePower = 1; positivePower >= -1; positivePower -= 2 )
               {
-                int nQuotient = divideFactors(factors, Units.DerivedUnits[i].GetSiPowers(), dividedFactors, power * positivePower);
+                int nQuotient = CalcUnitFactorPowerUsingDifference(factors, Units.DerivedUnits[i].GetUnitFactors(), dividedFactors, power * positivePower);
                 if( nQuotient == 0 )
                 {
                   // An exact single derived unit cannot be beaten on length, so later searches are
@@ -531,7 +531,7 @@ namespace GaltaVan.Util
                   maxDerivedFactors = Math.Min(maxDerivedFactors, nQuotient + 1); // At most we are using one more derived than what can be used
                   maxFactors = Math.Min(maxFactors, nQuotient + 1); // At most we are using one more factor than what can be used
 
-                  Factor[] factorMatches = matchFactors(i + 1, dividedFactors, maxDerivedFactors - 1, maxFactors - 1, allowedGroups);
+                  MultipleUnitFactor[] factorMatches = matchFactors(i + 1, dividedFactors, maxDerivedFactors - 1, maxFactors - 1, allowedGroups);
                   if( factorMatches != null )
                   {
                     if( !foundSolution || factorMatches.Length < minLength )
@@ -567,15 +567,15 @@ namespace GaltaVan.Util
       if( !foundSolution || minLengthUnitIndex < 0 )
       {
         if( foundSolution || (getSIFactorsLength(factors) <= maxFactors) )
-          return createSIFactors(factors);
+          return CalcMultipleFactors(factors);
 
         return null;
       }
       else
       {
         // The chosen derived unit goes first, followed by the recursive remainder.
-        Factor[] minFactors = new Factor[minLength + 1];
-        minFactors[0] = new Factor(Units.DerivedUnits[minLengthUnitIndex], minLengthPower);
+        MultipleUnitFactor[] minFactors = new MultipleUnitFactor[minLength + 1];
+        minFactors[0] = new MultipleUnitFactor(Units.DerivedUnits[minLengthUnitIndex], minLengthPower);
         for( int i = 1; i <= minLength; i++ )
           minFactors[i] = minLengthMatches[i - 1];
 
@@ -592,10 +592,10 @@ namespace GaltaVan.Util
       CancelFactors();
 
       bool foundNewSiFactors;
-      Factor[] preSiFactors = new Factor[0];
+      MultipleUnitFactor[] preSiFactors = new MultipleUnitFactor[0];
 
       double siMultiplier = this.GetSiMultiplier();
-      double[] siPowers = this.GetSiPowers();
+      double[] siPowers = this.GetUnitFactors();
 
       bool extractedNonSiFactors = false;
 
@@ -607,25 +607,25 @@ namespace GaltaVan.Util
         // Caps the search depth, since matchFactors recurses once per derived factor.
         int maxSiFactors = Math.Min(maxTotalFactors, 4); // Max of three derived factors and one SI factor
 
-        bool[] allowedGroups = new bool[GroupIntroducers.Length];
+        bool[] allowedGroups = new bool[units.Length];
         var unitGroups = ExtractUnitGroups();
         // When nothing but Unknown is present, the groups introduced by Unknown are allowed.
-        if( unitGroups.Length == 1 && unitGroups[0] == UnitGroup.Unknown )
+        if( unitGroups.Length == 1 && unitGroups[0] == SI_TYPE.Unknown )
         {
-          for( int i = 0; i < GroupIntroducers[0].Length; i++ )
+          for( int i = 0; i < units[0].Length; i++ )
           {
-            allowedGroups[(int)GroupIntroducers[0][i]] = true;
+            allowedGroups[(int)units[0][i]] = true;
           }
         }
         else
         {
           for( int i = 0; i < unitGroups.Length; i++ )
           {
-            if( unitGroups[i] != UnitGroup.Unknown )
+            if( unitGroups[i] != SI_TYPE.Unknown )
             {
-              for( int j = 0; j < GroupIntroducers[(int)unitGroups[i]].Length; j++ )
+              for( int j = 0; j < units[(int)unitGroups[i]].Length; j++ )
               {
-                UnitGroup unitGroup = GroupIntroducers[(int)unitGroups[i]][j];
+                SI_TYPE unitGroup = units[(int)unitGroups[i]][j];
                 allowedGroups[(int)unitGroup] = true;
               }
             }
@@ -636,8 +636,8 @@ namespace GaltaVan.Util
 
         if( newFactors != null )
         {
-          Factor[] usedOldFactors = (Factor[])factors.Clone();
-          Factor[] newFinalFactors = new Factor[newFactors.Length];
+          MultipleUnitFactor[] usedOldFactors = (MultipleUnitFactor[])factors.Clone();
+          MultipleUnitFactor[] newFinalFactors = new MultipleUnitFactor[newFactors.Length];
 
           // Try to find original factors (with prefixes) which could be used instead of the new factors
 
@@ -646,7 +646,7 @@ namespace GaltaVan.Util
 
           for( int j = 0; j < newFactors.Length; j++ )
           {
-            Factor nf = newFactors[j];
+            MultipleUnitFactor nf = newFactors[j];
             bool found = false;
             for( int i = 0; !found && i < factors.Length; i++ )
             {
@@ -656,12 +656,12 @@ namespace GaltaVan.Util
               {
                 if( powerSign != 0 ) // Never zero
                 {
-                  Factor f = usedOldFactors[i];
-                  if( f != null && f.unit.SameSiPowers(nf.unit, Math.Abs(powerSign / nf.power)) )
+                  MultipleUnitFactor f = usedOldFactors[i];
+                  if( f != null && f.unit.DerivedFrom(nf.unit, Math.Abs(powerSign / nf.power)) )
                   {
                     usedOldFactors[i] = null;
                     int newPower = nf.power < 0 ? -powerSign : powerSign;
-                    newFinalFactors[j] = new Factor(f.unit, newPower, f.prefix);
+                    newFinalFactors[j] = new MultipleUnitFactor(f.unit, newPower, f.prefix);
                     double newMultiplier = f.unit.GetSiMultiplier();
 
                     if( f.prefix != Prefix.Undefined )
@@ -696,7 +696,7 @@ namespace GaltaVan.Util
           {
             for( int i = 0; i < newFinalFactors.Length; i++ )
             {
-              Factor newFactor = newFinalFactors[i];
+              MultipleUnitFactor newFactor = newFinalFactors[i];
               Prefix currentPrefix = (newFactor.prefix != Prefix.Undefined) ? newFactor.prefix : newFactor.unit.UnitPrefix;
 
               Prefix newPrefix = Prefix.CalcPrefix(finalSiMultiplier, newFactor.power, currentPrefix, newFactor.unit.GetAllowedPrefixes());
@@ -705,7 +705,7 @@ namespace GaltaVan.Util
               // A looser tolerance than above, because the prefix steps are rounded.
               if( Math.Abs(testMultiplier - finalSiMultiplier) < 1e-10 )
               {
-                newFinalFactors[i] = new Factor(newFactor.unit, newFactor.power, newPrefix);
+                newFinalFactors[i] = new MultipleUnitFactor(newFactor.unit, newFactor.power, newPrefix);
                 foundAll = true;
                 break;
               }
@@ -723,7 +723,7 @@ namespace GaltaVan.Util
 
           if( foundAll )
           {
-            factors = new Factor[preSiFactors.Length + newFinalFactors.Length];
+            factors = new MultipleUnitFactor[preSiFactors.Length + newFinalFactors.Length];
             for( int i = 0; i < preSiFactors.Length; i++ )
               factors[i] = preSiFactors[i];
 
@@ -741,16 +741,16 @@ namespace GaltaVan.Util
 
     void Assign(Unit other)
     {
-      if( other is FactoredUnit )
+      if( other is MultipleUnit )
       {
-        var otherF = (FactoredUnit)other;
-        factors = new Factor[otherF.factors.Length];
+        var otherF = (MultipleUnit)other;
+        factors = new MultipleUnitFactor[otherF.factors.Length];
         for( int i = 0; i < factors.Length; i++ )
           factors[i] = otherF.factors[i];
       }
       else
       {
-        factors = new Factor[] { new Factor(other) };
+        factors = new MultipleUnitFactor[] { new MultipleUnitFactor(other) };
       }
     }
 
@@ -760,7 +760,7 @@ namespace GaltaVan.Util
     /// </summary>
     void Reorder()
     {
-      Factor[] newFactors = new Factor[factors.Length];
+      MultipleUnitFactor[] newFactors = new MultipleUnitFactor[factors.Length];
       int k = 0;
       for( int i = 0; i < factors.Length; i++ )
       {
@@ -796,10 +796,10 @@ namespace GaltaVan.Util
 
       for( int j = 0; j < factorList.Count - 1; j++ )
       {
-        Factor f = (Factor)factorList[j];
+        MultipleUnitFactor f = (MultipleUnitFactor)factorList[j];
         for( int k = j + 1; k < factorList.Count; k++ )
         {
-          Factor g = (Factor)factorList[k];
+          MultipleUnitFactor g = (MultipleUnitFactor)factorList[k];
           if( f.unit == g.unit && f.prefix == g.prefix )
           {
             f.power += g.power;
@@ -815,7 +815,7 @@ namespace GaltaVan.Util
         }
       }
 
-      factors = (Factor[])factorList.ToArray(typeof(Factor));
+      factors = (MultipleUnitFactor[])factorList.ToArray(typeof(MultipleUnitFactor));
       Reorder();
     }
 
@@ -834,17 +834,17 @@ namespace GaltaVan.Util
         case UnitTransform.MatchPredefined:
         {
           Unit e = null;
-          for( int i = 0; e == null && i < Units.PredefinedUnits.Count; i++ )
+          for( int i = 0; e == null && i < Units.UnitInstances.Count; i++ )
           {
-            Unit u = Units.PredefinedUnits[i];
-            if( u.SameUnit(this) )
+            Unit u = Units.UnitInstances[i];
+            if( u.Same(this) )
               e = u;
           }
 
-          for( int i = 0; e == null && i < Units.PredefinedFactoredUnits.Count; i++ )
+          for( int i = 0; e == null && i < Units.DerivedByUnits.Count; i++ )
           {
-            Unit u = Units.PredefinedFactoredUnits[i];
-            if( u.SameUnit(this) )
+            Unit u = Units.DerivedByUnits[i];
+            if( u.Same(this) )
               e = u;
           }
 
@@ -874,7 +874,7 @@ namespace GaltaVan.Util
     /// <summary>
     /// Returns the internal array, not a copy.
     /// </summary>
-    internal Factor[] GetFactors()
+    internal MultipleUnitFactor[] GetFactors()
     {
       return factors;
     }

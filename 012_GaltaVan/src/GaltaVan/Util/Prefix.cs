@@ -44,6 +44,11 @@ namespace GaltaVan.Util
         public static readonly Prefix[] THOUSAND_PREFIXES = CreateThousandPrefixes();
 
         /// <summary>
+        /// The list allowing no prefix but None, for units that take none (e.g. %).
+        /// </summary>
+        public static readonly Prefix[] NONE_PREFIX = { None };
+
+        /// <summary>
         /// Natural logarithm of the base of <see cref="Exponent"/>.
         /// </summary>
         public static readonly double LogExponentBase = Math.Log(10);
@@ -166,6 +171,25 @@ namespace GaltaVan.Util
                     exp = preferredPrefix.exponent;
             }
             return FromExponent(exp, allowedPrefixes);
+        }
+
+        /// <summary>
+        /// The prefix that, on a factor raised to power and now carrying currentPrefix, takes up the
+        /// multiplier: 1 / GetMultiplier(result, power, currentPrefix) is multiplier when one fits.
+        /// </summary>
+        public static Prefix CalcPrefix(double multiplier, double power, Prefix currentPrefix, ImmutableArray<Prefix> allowedPrefixes)
+        {
+            int exp = (int)Math.Round(Math.Log(multiplier) / LogExponentBase / power);
+            return FromExponent(currentPrefix.exponent + exp, allowedPrefixes);
+        }
+
+        /// <summary>
+        /// The multiplier from a factor raised to power with unitPrefix to the same factor with prefix:
+        /// 10^((unitPrefix - prefix) * power).
+        /// </summary>
+        public static double GetMultiplier(Prefix prefix, double power, Prefix unitPrefix)
+        {
+            return Math.Pow(10, (unitPrefix.exponent - prefix.exponent) * power);
         }
 
         public static Prefix CalcPrefix(double value, Prefix preferredPrefix)

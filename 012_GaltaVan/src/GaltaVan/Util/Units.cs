@@ -6,7 +6,7 @@ namespace GaltaVan.Util
 {
     public static class Units {
         /// <summary>
-        /// These values match the index passed as the last argument to each BaseUnit below. They
+        /// These values match the index passed as the last argument to each SingleUnit below. They
         /// also match the order of the BaseUnits list in the static constructor.
         /// </summary>
         const int MeterIndex=0, KilogramIndex=1, SecondIndex=2, AmpereIndex=3, KelvinIndex=4, MoleIndex=5, CandelaIndex=6, RadianIndex=7, SteradianIndex=8;
@@ -18,76 +18,76 @@ namespace GaltaVan.Util
 		/// Prefix.Kilo.
 		/// </summary>
 		public static readonly Unit 
-			Meter=new BaseUnit("m","metre", "Length", UnitCategory.General, 0),
-			Kilogram = new BaseUnit("g", "gram", "Mass", UnitCategory.General, Prefix.Kilo, 1),
-			Second=new BaseUnit("s", "second", "Time", UnitCategory.General, 2, ImmutableArray.Create(Prefix.Atto, Prefix.Femto, Prefix.Nano, Prefix.Micro, Prefix.Milli, Prefix.None)),
-			Ampere = new BaseUnit("A", "ampere", "Current", UnitCategory.Electricity, 3),
-			Kelvin  = new BaseUnit("K", "kelvin", "Temperature", UnitCategory.Temperature, 4),
+			Meter=new SingleUnit("m","metre", "Length", SI_TYPE.Meter, 0),
+			Kilogram = new SingleUnit("g", "gram", "Mass", SI_TYPE.Kilogram, Prefix.Kilo, 1),
+			Second=new SingleUnit("s", "second", "Time", SI_TYPE.Second, 2, ImmutableArray.Create(Prefix.Atto, Prefix.Femto, Prefix.Nano, Prefix.Micro, Prefix.Milli, Prefix.None)),
+			Ampere = new SingleUnit("A", "ampere", "Current", SI_TYPE.Ampere, 3),
+			Kelvin  = new SingleUnit("K", "kelvin", "Temperature", SI_TYPE.Kelvin, 4),
 
-			Mole=new BaseUnit("mol", "mole", "Amount", UnitCategory.Chemistry, 5),
-			Candela   =new BaseUnit("cd", "candela", "Intensity", UnitCategory.Photometry, 6),
-			Radian=new BaseUnit("rad", "radian", "Plane angle", UnitCategory.Angle, 7),
-			Steradian=new BaseUnit("sr", "steradian", "Solid angle", UnitCategory.Angle, 8), 
+			Mole=new SingleUnit("mol", "mole", "Amount", SI_TYPE.Unspecified, 5),
+			Candela   =new SingleUnit("cd", "candela", "Intensity", SI_TYPE.Unspecified, 6),
+			Radian=new SingleUnit("rad", "radian", "Plane angle", SI_TYPE.Unspecified, 7),
+			Steradian=new SingleUnit("sr", "steradian", "Solid angle", SI_TYPE.Unspecified, 8), 
 
-			Percent =new DerivedUnit("%", "percent", "Percent", new Unit.Factor[0], 
+			Percent =new DerivedUnit("%", "percent", "Percent", new Unit.MultipleUnitFactor[0], 
 					ListExtensions.AsImmutableArray(Prefix.NONE_PREFIX)),
 
-			Empty =new DerivedUnit("", "", "", new Unit.Factor[0], 
+			Empty =new DerivedUnit("", "", "", new Unit.MultipleUnitFactor[0], 
 					ListExtensions.AsImmutableArray(Prefix.NONE_PREFIX)),
 
-			Newton = new DerivedUnit("N", "newton", "Force", UnitCategory.Mechanics,
-					new Unit.Factor[] { new Unit.Factor(Meter), new Unit.Factor(Kilogram), new Unit.Factor(Second,-2d) }),
+			Newton = new DerivedUnit("N", "newton", "Force", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter), new Unit.MultipleUnitFactor(Kilogram), new Unit.MultipleUnitFactor(Second,-2d) }),
 
-			Pascal   =new DerivedUnit("Pa", "pascal", "Pressure", UnitCategory.Mechanics,
-					new Unit.Factor[] { new Unit.Factor(Meter, -1d), new Unit.Factor(Kilogram), new Unit.Factor(Second,-2d) }), 
+			Pascal   =new DerivedUnit("Pa", "pascal", "Pressure", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter, -1d), new Unit.MultipleUnitFactor(Kilogram), new Unit.MultipleUnitFactor(Second,-2d) }), 
 
-			Joule =new DerivedUnit("J", "joule", "Energy", UnitCategory.Energy,
-					new Unit.Factor[] { new Unit.Factor(Meter,2d), new Unit.Factor(Kilogram), new Unit.Factor(Second,-2d) }),
+			Joule =new DerivedUnit("J", "joule", "Energy", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter,2d), new Unit.MultipleUnitFactor(Kilogram), new Unit.MultipleUnitFactor(Second,-2d) }),
 
-			Watt =new DerivedUnit("W", "watt", "Power", UnitCategory.Energy,
-					new Unit.Factor[] { new Unit.Factor(Meter,2d), new Unit.Factor(Kilogram), new Unit.Factor(Second,-3d) }), 
+			Watt =new DerivedUnit("W", "watt", "Power", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter,2d), new Unit.MultipleUnitFactor(Kilogram), new Unit.MultipleUnitFactor(Second,-3d) }), 
 
-			Coulomb =new DerivedUnit("C", "coulomb", "Charge", UnitCategory.Electricity,
-					new Unit.Factor[] { new Unit.Factor(Second), new Unit.Factor(Ampere) }), 
+			Coulomb =new DerivedUnit("C", "coulomb", "Charge", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Second), new Unit.MultipleUnitFactor(Ampere) }), 
 
-			Volt =new DerivedUnit("V", "volt", "Potential", UnitCategory.Electricity,
-					new Unit.Factor[] { new Unit.Factor(Meter,2d), new Unit.Factor(Kilogram), new Unit.Factor(Second,-3d), new Unit.Factor(Ampere,-1d) }),
+			Volt =new DerivedUnit("V", "volt", "Potential", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter,2d), new Unit.MultipleUnitFactor(Kilogram), new Unit.MultipleUnitFactor(Second,-3d), new Unit.MultipleUnitFactor(Ampere,-1d) }),
 
-			Ohm   =new DerivedUnit("ohm", "ohm", "Resistance", UnitCategory.Electricity,
-					new Unit.Factor[] { new Unit.Factor(Meter,2d), new Unit.Factor(Kilogram), new Unit.Factor(Second,-3d), new Unit.Factor(Ampere,-2d) }), 
+			Ohm   =new DerivedUnit("ohm", "ohm", "Resistance", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter,2d), new Unit.MultipleUnitFactor(Kilogram), new Unit.MultipleUnitFactor(Second,-3d), new Unit.MultipleUnitFactor(Ampere,-2d) }), 
 
-			Siemens   =new DerivedUnit("S", "siemens", "Conductance", UnitCategory.Electricity,
-					new Unit.Factor[] { new Unit.Factor(Meter,-2d), new Unit.Factor(Kilogram,-1d), new Unit.Factor(Second,3d), new Unit.Factor(Ampere,2d) }),
+			Siemens   =new DerivedUnit("S", "siemens", "Conductance", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter,-2d), new Unit.MultipleUnitFactor(Kilogram,-1d), new Unit.MultipleUnitFactor(Second,3d), new Unit.MultipleUnitFactor(Ampere,2d) }),
 
-			Farad  =new DerivedUnit("F", "farad", "Capacitance", UnitCategory.Electricity,
-					new Unit.Factor[] { new Unit.Factor(Meter,-2d), new Unit.Factor(Kilogram,-1d), new Unit.Factor(Second,4d), new Unit.Factor(Ampere,2d) }),
+			Farad  =new DerivedUnit("F", "farad", "Capacitance", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter,-2d), new Unit.MultipleUnitFactor(Kilogram,-1d), new Unit.MultipleUnitFactor(Second,4d), new Unit.MultipleUnitFactor(Ampere,2d) }),
 
-			Weber  =new DerivedUnit("Wb", "weber", "Magnetic flux", UnitCategory.Magnetism,
-					new Unit.Factor[] { new Unit.Factor(Meter,2d), new Unit.Factor(Kilogram), new Unit.Factor(Second,-2d), new Unit.Factor(Ampere,-1d) }), 
+			Weber  =new DerivedUnit("Wb", "weber", "Magnetic flux", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter,2d), new Unit.MultipleUnitFactor(Kilogram), new Unit.MultipleUnitFactor(Second,-2d), new Unit.MultipleUnitFactor(Ampere,-1d) }), 
 
-			Henry=new DerivedUnit("H", "henry", "Inductance", UnitCategory.Magnetism,
-					new Unit.Factor[] { new Unit.Factor(Meter,2d), new Unit.Factor(Kilogram), new Unit.Factor(Second,-2d), new Unit.Factor(Ampere,-2d) }),
+			Henry=new DerivedUnit("H", "henry", "Inductance", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter,2d), new Unit.MultipleUnitFactor(Kilogram), new Unit.MultipleUnitFactor(Second,-2d), new Unit.MultipleUnitFactor(Ampere,-2d) }),
 
-			Tesla =new DerivedUnit("T", "tesla", "Magnetic flux density", UnitCategory.Magnetism,
-					new Unit.Factor[] { new Unit.Factor(Kilogram), new Unit.Factor(Second,-2d), new Unit.Factor(Ampere,-1d) }),
+			Tesla =new DerivedUnit("T", "tesla", "Magnetic flux density", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Kilogram), new Unit.MultipleUnitFactor(Second,-2d), new Unit.MultipleUnitFactor(Ampere,-1d) }),
 
-			Lumen =new DerivedUnit("lm", "lumen", "Luminous flux", UnitCategory.Photometry,
-					new Unit.Factor[] { new Unit.Factor(Candela), new Unit.Factor(Steradian) }),
+			Lumen =new DerivedUnit("lm", "lumen", "Luminous flux", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Candela), new Unit.MultipleUnitFactor(Steradian) }),
 
-			Lux   =new DerivedUnit("lx", "lux", "Illuminance", UnitCategory.Photometry,
-					new Unit.Factor[] { new Unit.Factor(Meter,-2d), new Unit.Factor(Candela), new Unit.Factor(Steradian) }),
+			Lux   =new DerivedUnit("lx", "lux", "Illuminance", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter,-2d), new Unit.MultipleUnitFactor(Candela), new Unit.MultipleUnitFactor(Steradian) }),
 
-			Hertz =new DerivedUnit("Hz", "hertz", "Frequency", UnitCategory.Frequency,
-					new Unit.Factor[] { new Unit.Factor(Second,-1d) }), 
+			Hertz =new DerivedUnit("Hz", "hertz", "Frequency", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Second,-1d) }), 
 
-			Becquerel   =new DerivedUnit("Bq", "becquerel", "Activity", UnitCategory.Radiation,
-					new Unit.Factor[] { new Unit.Factor(Second,-1d) }), 
+			Becquerel   =new DerivedUnit("Bq", "becquerel", "Activity", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Second,-1d) }), 
 
-			Gray  =new DerivedUnit("Gy", "gray", "Adsorbed dose", UnitCategory.Radiation,
-					new Unit.Factor[] { new Unit.Factor(Meter,-2d), new Unit.Factor(Second,-2d) }), 
+			Gray  =new DerivedUnit("Gy", "gray", "Adsorbed dose", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter,-2d), new Unit.MultipleUnitFactor(Second,-2d) }), 
 
-			Celcius    =new DerivedUnit("°C", "°C", "Temperature", UnitCategory.Temperature,
-					new Unit.Factor[] { new Unit.Factor(Kelvin) });
+			Celcius    =new DerivedUnit("°C", "°C", "Temperature", SI_TYPE.Unspecified,
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Kelvin) });
 
 		/// <summary>
 		/// The number after the factors scales the unit against the product of those factors. For
@@ -97,58 +97,58 @@ namespace GaltaVan.Util
 		/// </summary>
 		public static readonly Unit 
 			Litre=new DerivedUnit("l", "litre", "Volume", 
-					new Unit.Factor[] { new Unit.Factor(Meter,3d) }, 0.001, ImmutableArray.Create(Prefix.Micro, Prefix.Milli, Prefix.None)),
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter,3d) }, 0.001, ImmutableArray.Create(Prefix.Micro, Prefix.Milli, Prefix.None)),
 
 			Liter=new DerivedUnit("L", "liter", "Volume", 
-					new Unit.Factor[] { new Unit.Factor(Meter,3d) }, 0.001, ImmutableArray.Create(Prefix.Micro, Prefix.Milli, Prefix.None)),
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter,3d) }, 0.001, ImmutableArray.Create(Prefix.Micro, Prefix.Milli, Prefix.None)),
 
 			Angstrom=new DerivedUnit("Å", "ångström", "Length", 
-					new Unit.Factor[] { new Unit.Factor(Meter) }, 0.0000000001),
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter) }, 0.0000000001),
 
 			Barn=new DerivedUnit("b", "barn", "Cross section",
-					new Unit.Factor[] { new Unit.Factor(Meter,2d) }, 0.0000000000000000000000000001), 
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter,2d) }, 0.0000000000000000000000000001), 
 
 			Tonne   =new DerivedUnit("t", "tonne", "Mass", 
-					new Unit.Factor[] { new Unit.Factor(Kilogram) }, 1000d), 
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Kilogram) }, 1000d), 
 
 			Gram=new DerivedUnit("g", "gram", "Mass", 
-					new Unit.Factor[] { new Unit.Factor(Kilogram) }, 0.001), 
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Kilogram) }, 0.001), 
 
 			Bar  =new DerivedUnit("bar", "bar", "Pressure", 
-					new Unit.Factor[] { new Unit.Factor(Pascal) }, 100000d), 
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Pascal) }, 100000d), 
 
 			Curie =new DerivedUnit("Ci", "curie", "Radioactivity", 
-					new Unit.Factor[] { new Unit.Factor(Becquerel) }, 30700000000d), 
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Becquerel) }, 30700000000d), 
 
 			Rontgen=new DerivedUnit("R", "röntgen", "Exposure to radiation",
-					new Unit.Factor[] { new Unit.Factor(Coulomb), new Unit.Factor(Kilogram,-1d) }, 0.0002058),
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Coulomb), new Unit.MultipleUnitFactor(Kilogram,-1d) }, 0.0002058),
 
 			Rad   =new DerivedUnit("rd", "rad", "Ionizing radiation adsorbed", 
-					new Unit.Factor[] { new Unit.Factor(Gray) }, 0.01), 
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Gray) }, 0.01), 
 
 			Calorie = new DerivedUnit("cal", "calorie", "Energy", 
-					new Unit.Factor[] { new Unit.Factor(Joule) }, 4.1868), 
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Joule) }, 4.1868), 
 
 			Inch  = new DerivedUnit("in", "inch", "Length", 
-					new Unit.Factor[] { new Unit.Factor(Meter) }, 0.0254), 
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter) }, 0.0254), 
 
 			Pound = new DerivedUnit("lb", "pound", "Mass", 
-					new Unit.Factor[] { new Unit.Factor(Kilogram) }, 0.45359237), 
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Kilogram) }, 0.45359237), 
 
 			KgForce= new DerivedUnit("kgf", "kilogram-force", "Force", 
-					new Unit.Factor[] { new Unit.Factor(Newton) }, 9.080665), 
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Newton) }, 9.080665), 
 
 			Atmosphere=new DerivedUnit("atm", "standard atmosphere", "Pressure", 
-					new Unit.Factor[] { new Unit.Factor(Pascal) }, 101325d), 
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Pascal) }, 101325d), 
 
 			Hour  =new DerivedUnit("h", "hour", "Time",
-					new Unit.Factor[] { new Unit.Factor(Second) }, 3600d), 
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Second) }, 3600d), 
 
 			Minute=new DerivedUnit("min", "minute", "Time", 
-					new Unit.Factor[] { new Unit.Factor(Second) }, 60d), 
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Second) }, 60d), 
 
 			Molar =new DerivedUnit("M", "molar", "Concentration", 
-					new Unit.Factor[] { new Unit.Factor(Mole), new Unit.Factor(Meter, -3d) }, 0.001);
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Mole), new Unit.MultipleUnitFactor(Meter, -3d) }, 0.001);
 
 
 		/// <summary>
@@ -156,34 +156,41 @@ namespace GaltaVan.Util
 		/// They are listed in DerivedByUnits but are left out of UnitInstances.
 		/// </summary>
 		public static readonly Unit
-			CubicMeter    = new DerivedByUnit("Volume", new Unit.Factor[] { new Unit.Factor(Meter, 3d) }),
-			SquareMeter   = new DerivedByUnit("Area", new Unit.Factor[] { new Unit.Factor(Meter, 2d) }),
+			CubicMeter    = new MultipleUnit("Volume", new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter, 3d) }),
+			SquareMeter   = new MultipleUnit("Area", new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter, 2d) }),
 
-			KgPerCubicMeter   = new DerivedByUnit("Density", new Unit.Factor[] { new Unit.Factor(Kilogram), new Unit.Factor(Meter, -3d) }),
+			KgPerCubicMeter   = new MultipleUnit("Density", new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Kilogram), new Unit.MultipleUnitFactor(Meter, -3d) }),
 
-			MeterPerSec       = new DerivedByUnit("Velocity", new Unit.Factor[] { new Unit.Factor(Meter), new Unit.Factor(Second,-1d) }),
+			MeterPerSec       = new MultipleUnit("Velocity", new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter), new Unit.MultipleUnitFactor(Second,-1d) }),
 
-			RadPerSec         = new DerivedByUnit("Angular velocity", new Unit.Factor[] { new Unit.Factor(Radian), new Unit.Factor(Second,-1d) }),
+			RadPerSec         = new MultipleUnit("Angular velocity", new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Radian), new Unit.MultipleUnitFactor(Second,-1d) }),
 
-			M_P_S2            = new DerivedByUnit("Acceleration", new Unit.Factor[] { new Unit.Factor(Meter), new Unit.Factor(Second,-2d) }),
+			M_P_S2            = new MultipleUnit("Acceleration", new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter), new Unit.MultipleUnitFactor(Second,-2d) }),
 
-			M2_P_S            = new DerivedByUnit("Kinematic viscosity", new Unit.Factor[] { new Unit.Factor(Meter, 2d), new Unit.Factor(Second,-1d) }),
+			M2_P_S            = new MultipleUnit("Kinematic viscosity", new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter, 2d), new Unit.MultipleUnitFactor(Second,-1d) }),
 
-			NS_P_M2           = new DerivedByUnit("Dynamic viscosity", new Unit.Factor[] { new Unit.Factor(Newton), new Unit.Factor(Second), new Unit.Factor(Meter,-2d) }), 
-			J_P_KM            = new DerivedByUnit("Molar entropy", new Unit.Factor[] { new Unit.Factor(Joule), new Unit.Factor(Kelvin,-1d), new Unit.Factor(Mole,-1d) }),
+			NS_P_M2           = new MultipleUnit("Dynamic viscosity", new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Newton), new Unit.MultipleUnitFactor(Second), new Unit.MultipleUnitFactor(Meter,-2d) }), 
+			J_P_KM            = new MultipleUnit("Molar entropy", new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Joule), new Unit.MultipleUnitFactor(Kelvin,-1d), new Unit.MultipleUnitFactor(Mole,-1d) }),
 
-			MOL_P_M3          = new DerivedByUnit("Concentration", new Unit.Factor[] { new Unit.Factor(Mole), new Unit.Factor(Meter,-3d) }),
+			MOL_P_M3          = new MultipleUnit("Concentration", new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Mole), new Unit.MultipleUnitFactor(Meter,-3d) }),
 
-			V_P_M             = new DerivedByUnit("Electric field strength", new Unit.Factor[] { new Unit.Factor(Volt), new Unit.Factor(Meter,-1d) }),
+			V_P_M             = new MultipleUnit("Electric field strength", new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Volt), new Unit.MultipleUnitFactor(Meter,-1d) }),
 
-			A_P_M             = new DerivedByUnit("Magnetic field strength", new Unit.Factor[] { new Unit.Factor(Ampere), new Unit.Factor(Meter,-1d) }), 
+			A_P_M             = new MultipleUnit("Magnetic field strength", new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Ampere), new Unit.MultipleUnitFactor(Meter,-1d) }), 
 
-			CD_P_M2           = new DerivedByUnit("Luminance", new Unit.Factor[] { new Unit.Factor(Candela), new Unit.Factor(Meter,-2d) });
+			CD_P_M2           = new MultipleUnit("Luminance", new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Candela), new Unit.MultipleUnitFactor(Meter,-2d) });
 
-        internal static System.Collections.ObjectModel.ReadOnlyCollection<BaseUnit> BaseUnits;
+        internal static System.Collections.ObjectModel.ReadOnlyCollection<SingleUnit> BaseUnits;
         internal static readonly System.Collections.ObjectModel.ReadOnlyCollection<DerivedUnit> DerivedUnits;
-        internal static readonly System.Collections.ObjectModel.ReadOnlyCollection<DerivedByUnit> DerivedByUnits;
+        internal static readonly System.Collections.ObjectModel.ReadOnlyCollection<MultipleUnit> DerivedByUnits;
         internal static readonly System.Collections.ObjectModel.ReadOnlyCollection<Unit> UnitInstances;
+
+        /// <summary>
+        /// Base units first, in power-index order, then the derived units: index i below
+        /// Unit.UNITS_COUNT is the unit of power i, and symbols are looked up in this order.
+        /// </summary>
+        internal static System.Collections.ObjectModel.ReadOnlyCollection<Unit> allUnits { get { return UnitInstances; } }
+        public static System.Collections.ObjectModel.ReadOnlyCollection<Unit> AllUnits { get { return UnitInstances; } }
 
         /// <summary>
         /// The static constructor body runs after all the field initializers above. Every Unit
@@ -193,9 +200,9 @@ namespace GaltaVan.Util
 
             // The fields are typed Unit, so each explicit cast throws InvalidCastException if that
             // unit is built as a different subclass. This order must match the index constants.
-            BaseUnits = new System.Collections.ObjectModel.ReadOnlyCollection<BaseUnit>(
-                new BaseUnit[] { (BaseUnit) Units.Meter, (BaseUnit) Units.Kilogram, (BaseUnit) Units.Second, (BaseUnit) Units.Ampere, (BaseUnit) Units.Kelvin, (BaseUnit) Units.Mole,
-                    (BaseUnit) Units.Candela, (BaseUnit) Units.Radian, (BaseUnit) Units.Steradian});
+            BaseUnits = new System.Collections.ObjectModel.ReadOnlyCollection<SingleUnit>(
+                new SingleUnit[] { (SingleUnit) Units.Meter, (SingleUnit) Units.Kilogram, (SingleUnit) Units.Second, (SingleUnit) Units.Ampere, (SingleUnit) Units.Kelvin, (SingleUnit) Units.Mole,
+                    (SingleUnit) Units.Candela, (SingleUnit) Units.Radian, (SingleUnit) Units.Steradian});
 
             // Empty is not in this list, so it never appears in UnitInstances.
             DerivedUnits = new System.Collections.ObjectModel.ReadOnlyCollection<DerivedUnit>(
@@ -210,10 +217,10 @@ namespace GaltaVan.Util
                     (DerivedUnit) Units.Pound, (DerivedUnit) Units.KgForce, (DerivedUnit) Units.Atmosphere, (DerivedUnit) Units.Hour,
                     (DerivedUnit) Units.Minute, (DerivedUnit) Units.Molar});
 
-            DerivedByUnits = new System.Collections.ObjectModel.ReadOnlyCollection<DerivedByUnit>(
-                new DerivedByUnit[] { (DerivedByUnit) Units.CubicMeter, (DerivedByUnit) Units.SquareMeter, (DerivedByUnit) Units.KgPerCubicMeter, (DerivedByUnit) Units.MeterPerSec,
-                    (DerivedByUnit) Units.RadPerSec, (DerivedByUnit) Units.M_P_S2, (DerivedByUnit) Units.M2_P_S, (DerivedByUnit) Units.NS_P_M2, (DerivedByUnit) Units.J_P_KM,
-                    (DerivedByUnit) Units.MOL_P_M3, (DerivedByUnit) Units.V_P_M, (DerivedByUnit) Units.A_P_M, (DerivedByUnit) Units.CD_P_M2});
+            DerivedByUnits = new System.Collections.ObjectModel.ReadOnlyCollection<MultipleUnit>(
+                new MultipleUnit[] { (MultipleUnit) Units.CubicMeter, (MultipleUnit) Units.SquareMeter, (MultipleUnit) Units.KgPerCubicMeter, (MultipleUnit) Units.MeterPerSec,
+                    (MultipleUnit) Units.RadPerSec, (MultipleUnit) Units.M_P_S2, (MultipleUnit) Units.M2_P_S, (MultipleUnit) Units.NS_P_M2, (MultipleUnit) Units.J_P_KM,
+                    (MultipleUnit) Units.MOL_P_M3, (MultipleUnit) Units.V_P_M, (MultipleUnit) Units.A_P_M, (MultipleUnit) Units.CD_P_M2});
 
             // The array is sized for base and derived units only: 9 + 37 = 46 entries.
             var unitInstancesTemp = new Unit[BaseUnits.Count + DerivedUnits.Count];

@@ -59,6 +59,11 @@ namespace GaltaVan.NetMemProfiler
 
         public abstract IProfilerMainPresenter CreateView();
 
+        /// <summary>
+        /// The open session views, in the order they were created.
+        /// </summary>
+        public abstract IProfilerMainPresenter[] GetAllPresenters();
+
         public abstract Task<IProfilerMainPresenter> CreateSessionPresenterAsync(CancellationToken cancellationToken);
 
         public abstract void ResetLayout();

@@ -15,6 +15,7 @@ using GaltaVan.Mvvm;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler;
+using GaltaVan.Profiler.RealTime.Series;
 using GaltaVan.Profiler.Services;
 
 namespace GaltaVan.NetMemProfiler
@@ -42,6 +43,11 @@ namespace GaltaVan.NetMemProfiler
         public override UserPreferences Preferences => this.preferences;
 
         public SessionFileManager SessionFileManager => this.sessionFileManager;
+
+        /// <summary>
+        /// The real-time series kinds that the session views can show.
+        /// </summary>
+        public RealTimeSeriesFactoryManager RealTimeSeriesFactoryManager { get; } = new RealTimeSeriesFactoryManager();
 
         /// <summary>
         /// The session view of the active document, or null when the active document is no
@@ -189,9 +195,9 @@ namespace GaltaVan.NetMemProfiler
                 this.viewModel.ActiveDocument = this.viewModel.Documents.LastOrDefault();
         }
 
-        internal IEnumerable<ProfilerMainPresenter> GetAllPresenters()
+        public override IProfilerMainPresenter[] GetAllPresenters()
         {
-            return this.presenters.ToArray();
+            return this.presenters.Cast<IProfilerMainPresenter>().ToArray();
         }
     }
 }

@@ -1,5 +1,5 @@
 using System;
-using GaltaVan.Text;
+using A;
 using GaltaVan.Metadata;
 
 namespace GaltaVan.Profiler.Memory.Presenters

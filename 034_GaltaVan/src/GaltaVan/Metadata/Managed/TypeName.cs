@@ -37,6 +37,8 @@ namespace GaltaVan.Metadata.Managed
         private readonly CorElementType mElementType;
         private readonly ReadOnlyCollection<TypeName> mGenericArguments;
         private readonly bool mIsRawName;
+        // The array rank ("[]", "[,]", ...) written after the generic arguments of an array of a generic type.
+        private string mArraySuffix = string.Empty;
 
         public TypeName(Type type)
         {
@@ -118,11 +120,13 @@ namespace GaltaVan.Metadata.Managed
                 return new TypeName(assemblyName, null, null, text, CorElementType.End, null, false);
 
             TypeName[] genericArguments = null;
+            string arraySuffix = string.Empty;
             int argIndex = IndexOfChar(text, '[', 0, text.Length, false);
             // "[]" after a name is an array rank, not an argument list.
             if (argIndex >= 0 && argIndex + 1 < text.Length && text[argIndex + 1] != ']' && text[argIndex + 1] != ',')
             {
-                ParseGenericTypeArgumentsFromString(text, argIndex, text.Length - argIndex, out genericArguments);
+                int argEnd = ParseGenericTypeArgumentsFromString(text, argIndex, text.Length - argIndex, out genericArguments);
+                arraySuffix = text.Substring(argEnd);
                 text = text.Substring(0, argIndex);
             }
 
@@ -144,7 +148,9 @@ namespace GaltaVan.Metadata.Managed
             if (text.Length == 0)
                 throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, "Invalid type name '{0}'", str));
 
-            return new TypeName(assemblyName, declaringType, typeNamespace, text, CorElementType.End, genericArguments, true);
+            var typeName = new TypeName(assemblyName, declaringType, typeNamespace, text, CorElementType.End, genericArguments, true);
+            typeName.mArraySuffix = arraySuffix;
+            return typeName;
         }
 
         /// <summary>
@@ -301,6 +307,7 @@ namespace GaltaVan.Metadata.Managed
                     sb.Append(name);
                     if ((options & TypeNameOptions.IncludeGenericArguments) != 0)
                         AppendGenericArguments(mGenericArguments, 0, mGenericArguments.Count, language, options, sb);
+                    sb.Append(mArraySuffix);
                 }
             }
             if ((options & TypeNameOptions.IncludeAssembly) != 0 && mAssemblyName != null)

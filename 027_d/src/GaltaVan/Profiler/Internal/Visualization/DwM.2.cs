@@ -10,6 +10,7 @@ using yWorks.yFiles.Layout;
 using GaltaVan.Profiler.Memory.Graph;
 using GaltaVan.NetMemProfiler.Visualization;
 using GaltaVan.Threading;
+using d;
 
 namespace GaltaVan.Profiler.Internal.Visualization {
     /// <summary>

@@ -1,0 +1,75 @@
+using GaltaVan.Metadata.Managed;
+
+namespace GaltaVan.Metadata
+{
+    /// <summary>
+    /// Formats the names of managed types in one syntax language, as the views show them.
+    /// </summary>
+    public class NameProvider : SyntaxProvider
+    {
+        public static readonly NameProvider Default = new NameProvider(SyntaxLanguage.CSharp, true);
+
+        private readonly SyntaxLanguage language;
+        private readonly bool useBuiltInTypeNames;
+
+        /// <param name="useBuiltInTypeNames">Whether the language's keywords (int, string, ...) replace
+        /// the names of the built-in types.</param>
+        public NameProvider(SyntaxLanguage language, bool useBuiltInTypeNames)
+        {
+            this.language = language;
+            this.useBuiltInTypeNames = useBuiltInTypeNames;
+        }
+
+        public SyntaxLanguage Language
+        {
+            get { return language; }
+        }
+
+        private TypeNameOptions BuiltInOption
+        {
+            get { return useBuiltInTypeNames ? TypeNameOptions.UseBuiltInTypeNames : TypeNameOptions.None; }
+        }
+
+        /// <summary>
+        /// The name with its declaring types and generic arguments, without the namespace.
+        /// </summary>
+        public override string GetNestedName(ManagedType type)
+        {
+            return GetName(type, TypeNameOptions.IncludeNestedName | TypeNameOptions.IncludeGenericArguments | BuiltInOption);
+        }
+
+        public string GetNamespace(ManagedType type)
+        {
+            // A nested type is in the namespace of its outermost declaring type.
+            while (type.DeclaringType != null)
+                type = type.DeclaringType;
+            return type.Namespace;
+        }
+
+        public string GetFullName(ManagedType type)
+        {
+            return GetName(type, TypeNameOptions.IncludeNamespaceAndName | TypeNameOptions.IncludeGenericArguments | BuiltInOption);
+        }
+
+        /// <summary>
+        /// The full name, always with the built-in type keywords.
+        /// </summary>
+        public string GetBuiltInTypeName(ManagedType type)
+        {
+            return GetName(type, TypeNameOptions.IncludeNamespaceAndName | TypeNameOptions.IncludeGenericArguments | TypeNameOptions.UseBuiltInTypeNames);
+        }
+
+        /// <summary>
+        /// The full name followed by the assembly's name, as in "System.Uri, System".
+        /// </summary>
+        public string GetFullNameWithAssembly(ManagedType type)
+        {
+            return GetName(type, TypeNameOptions.IncludeNamespaceAndName | TypeNameOptions.IncludeGenericArguments | TypeNameOptions.IncludeAssembly | BuiltInOption);
+        }
+
+        public string GetName(ManagedType type, TypeNameOptions options)
+        {
+            return type.TypeName.ToString(language, options);
+        }
+    }
+}
