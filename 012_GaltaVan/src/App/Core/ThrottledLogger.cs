@@ -259,7 +259,7 @@ namespace App.Core {
         /// <summary>
         /// Can we log debug-level information
         /// </summary>
-        public bool IsDebugOn {
+        public bool IsDebugEnabled {
             // Target is read twice, so a concurrent change between the reads may mix two loggers.
             get { return (Target != null) ? Target.IsDebugEnabled : false; }
         }
@@ -267,28 +267,28 @@ namespace App.Core {
         /// <summary>
         /// Can we log info-level information
         /// </summary>
-        public bool IsInfoOn {
+        public bool IsInfoEnabled {
             get { return (Target != null) ? Target.IsInfoEnabled : false; }
         }
 
         /// <summary>
         /// Can we log warning-level information
         /// </summary>
-        public bool IsWarnOn {
+        public bool IsWarnEnabled {
             get { return (Target != null) ? Target.IsWarnEnabled : false; }
         }
 
         /// <summary>
         /// Can we log error-level information
         /// </summary>
-        public bool IsErrorOn {
+        public bool IsErrorEnabled {
             get { return (Target != null) ? Target.IsErrorEnabled : false; }
         }
 
         /// <summary>
         /// Can we log fatal-level information
         /// </summary>
-        public bool IsFatalOn {
+        public bool IsFatalEnabled {
             get { return (Target != null) ? Target.IsFatalEnabled : false; }
         }
 
@@ -296,7 +296,7 @@ namespace App.Core {
         /// Outputs a debug-message
         /// </summary>
         public void Debug(String str, Exception ex) {
-            if (IsDebugOn)
+            if (IsDebugEnabled)
                 Log(str.ToString(), ex, LogLevel.Debug);
         }
 
@@ -304,7 +304,7 @@ namespace App.Core {
         /// Outputs a debug-message
         /// </summary>
         public void Debug(String str) {
-            if (IsDebugOn)
+            if (IsDebugEnabled)
                 Log(str, null, LogLevel.Debug);
         }
 
@@ -312,7 +312,7 @@ namespace App.Core {
         /// Outputs a info-level message
         /// </summary>
         public void Info(String str, Exception ex) {
-            if (IsInfoOn)
+            if (IsInfoEnabled)
                 Log(str, ex, LogLevel.Info);
         }
 
@@ -320,7 +320,7 @@ namespace App.Core {
         /// Outputs a info-level message
         /// </summary>
         public void Info(String str) {
-            if (IsInfoOn)
+            if (IsInfoEnabled)
                 Log(str, null, LogLevel.Info);
         }
 
@@ -328,7 +328,7 @@ namespace App.Core {
         /// Outputs a warn-level message
         /// </summary>
         public void Warn(String str, Exception ex) {
-            if (IsWarnOn)
+            if (IsWarnEnabled)
                 Log(str, ex, LogLevel.Warn);
         }
 
@@ -337,7 +337,7 @@ namespace App.Core {
         /// Outputs a warn-level message
         /// </summary>
         public void Warn(String str) {
-            if (IsWarnOn)
+            if (IsWarnEnabled)
                 Log(str, null, LogLevel.Warn);
         }
 
@@ -345,7 +345,7 @@ namespace App.Core {
         /// Outputs an error-level message
         /// </summary>
         public void Error(String str, Exception ex) {
-            if (IsErrorOn)
+            if (IsErrorEnabled)
                 Log(str, ex, LogLevel.Error);
         }
 
@@ -353,7 +353,7 @@ namespace App.Core {
         /// Outputs an error-level message
         /// </summary>
         public void Error(String str) {
-            if (IsErrorOn)
+            if (IsErrorEnabled)
                 Log(str, null, LogLevel.Error);
         }
 
@@ -361,7 +361,7 @@ namespace App.Core {
         /// Outputs a fatal-level message
         /// </summary>
         public void Fatal(String str, Exception ex) {
-            if (IsFatalOn)
+            if (IsFatalEnabled)
                 Log(str, ex, LogLevel.Fatal);
         }
 
@@ -369,7 +369,7 @@ namespace App.Core {
         /// Outputs a fatal-level message
         /// </summary>
         public void Fatal(String str) {
-            if (IsFatalOn)
+            if (IsFatalEnabled)
                 Log(str, null, LogLevel.Fatal);
         }
     }

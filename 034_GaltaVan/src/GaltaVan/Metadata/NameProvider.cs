@@ -67,6 +67,32 @@ namespace GaltaVan.Metadata
             return GetName(type, TypeNameOptions.IncludeNamespaceAndName | TypeNameOptions.IncludeGenericArguments | TypeNameOptions.IncludeAssembly | BuiltInOption);
         }
 
+        // A runtime type is named as the managed type it is loaded from.
+        public string GetNestedName(RuntimeType type)
+        {
+            return GetNestedName(type.ManagedType);
+        }
+
+        public string GetNamespace(RuntimeType type)
+        {
+            return GetNamespace(type.ManagedType);
+        }
+
+        public string GetFullName(RuntimeType type)
+        {
+            return GetFullName(type.ManagedType);
+        }
+
+        public string GetBuiltInTypeName(RuntimeType type)
+        {
+            return GetBuiltInTypeName(type.ManagedType);
+        }
+
+        public string GetFullNameWithAssembly(RuntimeType type)
+        {
+            return GetFullNameWithAssembly(type.ManagedType);
+        }
+
         public string GetName(ManagedType type, TypeNameOptions options)
         {
             return type.TypeName.ToString(language, options);

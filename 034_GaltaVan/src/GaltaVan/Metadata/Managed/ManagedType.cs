@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 namespace GaltaVan.Metadata.Managed
@@ -16,6 +17,7 @@ namespace GaltaVan.Metadata.Managed
         private CorElementType corElementType;
         private bool isResolved;
         private TypeName typeName;
+        private readonly List<RuntimeType> runtimeTypes = new List<RuntimeType>();
 
         protected ManagedType()
         {
@@ -106,6 +108,19 @@ namespace GaltaVan.Metadata.Managed
         public string GetBuiltInTypeName(SyntaxLanguage language)
         {
             return TypeName.ToString(language, TypeNameOptions.IncludeNamespaceAndName | TypeNameOptions.IncludeGenericArguments | TypeNameOptions.UseBuiltInTypeNames);
+        }
+
+        /// <summary>
+        /// The runtime types (e.g. the constructed generics) loaded from this type.
+        /// </summary>
+        public RuntimeType[] RuntimeTypes
+        {
+            get { return runtimeTypes.ToArray(); }
+        }
+
+        internal void AddRuntimeType(RuntimeType runtimeType)
+        {
+            runtimeTypes.Add(runtimeType);
         }
 
         public virtual bool IsGenericParameter

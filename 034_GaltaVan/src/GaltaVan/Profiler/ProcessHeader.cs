@@ -1,0 +1,48 @@
+using System;
+using System.Globalization;
+
+using Data = GaltaVan.NetMemProfiler.Core.Serialization;
+
+namespace GaltaVan.Profiler
+{
+    /// <summary>
+    /// What a session knows about one of its profiled processes: its number in the session, its OS
+    /// process id, name and start time. It is read from the session file's process header and updated
+    /// from it (D) while the session runs.
+    /// </summary>
+    public sealed class ProcessHeader
+    {
+        public ProcessHeader(Data.ProcessHeader header, bool isPrimaryProcess)
+        {
+            this.ProcessId = new SessionProcessId(header.ProcessNo);
+            this.D(header);
+            this.IsPrimaryProcess |= isPrimaryProcess;
+        }
+
+        public SessionProcessId ProcessId { get; }
+
+        public int OsPid { get; private set; }
+
+        public string ProcessName { get; private set; }
+
+        public bool IsPrimaryProcess { get; private set; }
+
+        /// <summary>
+        /// Null when the session file doesn't hold the start time.
+        /// </summary>
+        public DateTime? ProcessStartTime { get; private set; }
+
+        /// <summary>
+        /// Takes the values of a newer header of the same process.
+        /// </summary>
+        public void D(Data.ProcessHeader header)
+        {
+            this.OsPid = header.Pid;
+            this.ProcessName = header.ProcessName;
+            this.IsPrimaryProcess = header.IsPrimaryProcess;
+            DateTime startTime;
+            this.ProcessStartTime = DateTime.TryParse(header.ProcessStartTime, CultureInfo.InvariantCulture,
+                DateTimeStyles.RoundtripKind, out startTime) ? startTime : (DateTime?)null;
+        }
+    }
+}
