@@ -16,16 +16,16 @@ namespace Units
         /// Every member forwards to this stream, so none of them can be used once it is null.
         /// </summary>
         private Stream baseStream;
-        private EventHandlerStore events;
+        private EventDispatcher<EventArgs> events;
 
         /// <summary>
         /// Gets the handlers that are called after the stream has been closed.
         /// </summary>
-        public EventHandlerCollection ClosedHandlers
+        public EventHandlerCollection<EventArgs> ClosedHandlers
         {
             get
             {
-                return events.Handlers;
+                return events.Collection;
             }
         }
 
@@ -35,7 +35,7 @@ namespace Units
 		/// <param name="stream">The underlying stream.</param>
 		public NotifyingStream(Stream stream)
 		{
-            events = new EventHandlerStore();
+            events = new EventDispatcher<EventArgs>();
             baseStream = stream;
 		}
 
@@ -70,7 +70,7 @@ namespace Units
         /// </summary>
         protected virtual void OnClosed()
         {
-            events.Raise(this, EventArgs.Empty);
+            events.Invoke(this, EventArgs.Empty);
         }
 
 		/// <summary>

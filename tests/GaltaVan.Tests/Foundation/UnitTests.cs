@@ -1,0 +1,38 @@
+using System;
+using GaltaVan.Util;
+using Xunit;
+
+namespace GaltaVan.Tests.Foundation
+{
+	public class UnitTests
+	{
+		[Fact]
+		public void PrefixedUnitConvertsFromItsBaseUnit()
+		{
+			// The axis path: pick a prefix for the range, set it, and take the multiplier.
+			Unit second = Unit.Create("s");
+			Prefix prefix = second.CalcPrefix(0.005);
+			Assert.Equal(Prefix.Milli, prefix);
+			Unit ms = second.SetPrefix(prefix);
+			Assert.Equal("ms", ms.GetSymbolString(true));
+			Assert.Equal(1000, second.WantUnit(ms, false).Multiplier, 9);
+		}
+
+		[Fact]
+		public void ParsedUnitsConvertByTheirSiFactors()
+		{
+			Assert.Equal(0.001, Unit.Create("m").WantUnit("km").Multiplier, 12);
+			Assert.Equal(3600, Unit.Create("h").WantUnit("s").Multiplier, 9);
+			Assert.True(Unit.Create("N").DerivedFrom("kg*m/s^2"));
+		}
+
+		[Fact]
+		public void UnitStringErrorsAreRejected()
+		{
+			Assert.Throws<ArgumentException>(() => Unit.Create("m/(s"));
+			Assert.Throws<ArgumentException>(() => Unit.Create("qq"));
+			Assert.True(Unit.Create("qq", true, UnitTransform.None).IsUnknown);
+			Assert.Null(Unit.Create(""));
+		}
+	}
+}
