@@ -6,6 +6,8 @@ namespace Units
 	/// <summary>Stream that passes every call through to an inner stream.</summary>
 	public partial class StreamWrapper : Stream
 	{
+		private Stream dest;
+
 		public StreamWrapper(Stream d)
 		{
 			dest = d;

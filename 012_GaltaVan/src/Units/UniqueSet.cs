@@ -10,6 +10,10 @@ namespace Units
     /// <typeparam name="T">The type of the element stored in this set.</typeparam>
     public partial class UniqueSet<T> : ICollection<T>, IEnumerable<T>, IEnumerable
     {
+        private Dictionary<T, bool> _dict;
+        private IEqualityComparer<T> _comparer;
+        private bool _hasNull;
+
         /// <summary>
         /// Initializes a new instance of the UniqueSet{T} class.
         /// </summary>

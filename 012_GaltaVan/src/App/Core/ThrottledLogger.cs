@@ -87,11 +87,11 @@ namespace App.Core {
         }
 
         static ThrottledLogger() {
-            BackgroundThread vThread = new BackgroundThread(new ThreadStart(Flusher));
-            vThread.n = "Logger";
-            // Presumably makes the thread a background one, so it does not keep the process alive.
-            vThread.w = true;
-            vThread.X();
+            Thread vThread = new Thread(new ThreadStart(Flusher));
+            vThread.Name = "Logger";
+            // Makes the thread a background one, so it does not keep the process alive.
+            vThread.IsBackground = true;
+            vThread.Start();
         }
 
         /// <summary>
