@@ -172,7 +172,7 @@ namespace A
                 CallStackId callStackId = kvp.Key.O;
                 if (callStackId == CallStackId.Empty)
                     continue;
-                callStackData.C(callStackId);
+                callStackData.SetCallStackId(callStackId);
                 CompactComparedInfo data = kvp.Value;
 
                 ManagedType type = _process.GetManagedType(typeId);
@@ -282,7 +282,7 @@ namespace A
                 if (callStackId == CallStackId.Empty)
                     continue;
 
-                callStack.C(callStackId);
+                callStack.SetCallStackId(callStackId);
                 CompactComparedInfo data = kvp.Value;
 
                 // Entries excluded by the filter still count toward expected progress but never

@@ -116,14 +116,14 @@ namespace A
                                 // instance's own type.
                                 if (propertyInfo.OwnerType.IsAssignableFrom(instanceType))
                                 {
-                                    StructuredField field = process.XP(propertyInfo.OwnerType, propertyInfo.PropertyType, propertyInfo.Name, System.Reflection.FieldAttributes.Public);
+                                    StructuredField field = process.GetOrAddCustomField(propertyInfo.OwnerType, propertyInfo.PropertyType, propertyInfo.Name, System.Reflection.FieldAttributes.Public);
                                     referencesCollector.W(instanceId, entry.Value, field);
                                     referencesCollector.D(depedencyInstanceId, entry.Value);
                                 }
                                 else
                                 {
                                     string dependencyName = propertyInfo.OwnerType.ToString(SyntaxLanguage.CSharp, TypeNameOptions.IncludeNestedName | TypeNameOptions.IncludeGenericArguments | TypeNameOptions.UseBuiltInInternalTypeNames) + "." + propertyInfo.Name;
-                                    StructuredField field = process.XP(instanceType, propertyInfo.PropertyType, dependencyName, System.Reflection.FieldAttributes.Public);
+                                    StructuredField field = process.GetOrAddCustomField(instanceType, propertyInfo.PropertyType, dependencyName, System.Reflection.FieldAttributes.Public);
                                     // see http://social.msdn.microsoft.com/Forums/vstudio/en-US/31ca8223-439c-4681-83e4-d8f03ebc379c/dependency-properties-with-private-setter?forum=wpf
                                     referencesCollector.W(instanceId, entry.Value, field);
                                     referencesCollector.D(depedencyInstanceId, entry.Value);

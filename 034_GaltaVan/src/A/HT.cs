@@ -570,14 +570,14 @@ namespace A
                             // with its plain name.
                             if (dpp.AttachedProperty) {
                                 string ownerName = dpp.ManagedDependencyPropertyType.ToString(SyntaxLanguage.CSharp, TypeNameOptions.IncludeNestedName | TypeNameOptions.IncludeGenericArguments | TypeNameOptions.UseBuiltInInternalTypeNames) + "." + dpp.PropertyName;
-                                StructuredField sf = prc.CreateField(doTi, dpp.PropertyType, ownerName, FieldAttributes.Public);
+                                StructuredField sf = prc.GetOrAddCustomField(doTi, dpp.PropertyType, ownerName, FieldAttributes.Public);
                                 newRefFilter.AddFieldReference(doId, val.Id, sf);
                                 // Besides the field reference from the object, the value is also
                                 // recorded as referenced by the entries array.
                                 newRefFilter.AddInstanceReference(unknownDataArrayId, val.Id);
                             }
                             else {
-                                StructuredField sf = prc.CreateField(dpp.ManagedDependencyPropertyType, dpp.PropertyType, dpp.PropertyName, FieldAttributes.Public);
+                                StructuredField sf = prc.GetOrAddCustomField(dpp.ManagedDependencyPropertyType, dpp.PropertyType, dpp.PropertyName, FieldAttributes.Public);
                                 newRefFilter.AddFieldReference(doId, val.Id, sf);
                                 newRefFilter.AddInstanceReference(unknownDataArrayId, val.Id);
                             }

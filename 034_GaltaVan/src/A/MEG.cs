@@ -191,7 +191,7 @@ namespace A
                         {
                             // The shared call stack of the group is reloaded for each instance,
                             // and only when a filter will read it.
-                            group.stack.E(accessor.Q);
+                            group.stack.SetCallStackId(accessor.Q);
                             var instanceId = new TypeInstanceId(it.G);
 
                             if (!combinedFilter.IsInstanceIncluded(instanceId, type.ManagedType,
@@ -305,7 +305,7 @@ namespace A
                     var managedType = type.ManagedType;
 
                     // The call stack here is loaded from M, while the other walks use Q.
-                    callStack.E(accessor.M);
+                    callStack.SetCallStackId(accessor.M);
 
                     int age;
                     // The age is always computed in this method, even when there is no filter,
@@ -399,7 +399,7 @@ namespace A
 
                 if (combinedFilter != null)
                 {
-                    callStack.E(accessor.Q);
+                    callStack.SetCallStackId(accessor.Q);
 
                     if (!combinedFilter.IsInstanceIncluded(new TypeInstanceId(item.G), type.ManagedType,
                         callStack, info.AgeGen))

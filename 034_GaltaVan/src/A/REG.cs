@@ -160,7 +160,7 @@ namespace A
 
                 // One CallStack object is reloaded for every entry so that none is allocated
                 // inside the loop.
-                cs.E(callStackId);
+                cs.SetCallStackId(callStackId);
 
                 if (!(surveyCallStack.Matches(cs, IncludeAllocations.Direct)))
                     continue;

@@ -160,7 +160,7 @@ namespace A
                     bool instanceIncluded = true;
                     if (instancesFilter != null)
                     {
-                        callStackData.C(instance.N);
+                        callStackData.SetCallStackId(instance.N);
 
                         instanceIncluded = instancesFilter.IsInstanceIncluded(id, runtimeType.ManagedType, callStackData,
                             _comparison.VE(runtimeType.Runtime.B, instance.State, instance.GcCount));
@@ -198,7 +198,7 @@ namespace A
                             TypeInstanceAccessor instance = new TypeInstanceAccessor(dataData, toId.ToValue());
                             RuntimeType runtimeType = _process.GetRuntimeType(instance.TypeId);
 
-                            callStackData.C(instance.N);
+                            callStackData.SetCallStackId(instance.N);
 
                             instanceIncluded = instancesFilter.IsInstanceIncluded(toId, runtimeType.ManagedType, callStackData,
                                 _comparison.VE(runtimeType.Runtime.B, instance.State, instance.GcCount));

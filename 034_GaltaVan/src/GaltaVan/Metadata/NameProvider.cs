@@ -97,5 +97,18 @@ namespace GaltaVan.Metadata
         {
             return type.TypeName.ToString(language, options);
         }
+
+        public string GetName(TypeField field)
+        {
+            return field.Name;
+        }
+
+        /// <summary>
+        /// The field path in this provider's language, e.g. "entries[3].key".
+        /// </summary>
+        public string GetFullName(StructuredField field)
+        {
+            return field.GetFullName(language);
+        }
     }
 }

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
+using GaltaVan.Metadata.Managed;
 
 namespace GaltaVan.Profiler
 {
@@ -45,6 +48,51 @@ namespace GaltaVan.Profiler
         {
             this.PeakSnapshot = peakSnapshot;
             this.IsPeakSnapshotCollected = false;
+        }
+
+        /// <summary>
+        /// Set in the field index of a custom field: such an index is resolved through HJ instead of
+        /// the field table of a type.
+        /// </summary>
+        private const uint CustomFieldFlag = 0x40000000;
+
+        private readonly List<StructuredField> customFields = new List<StructuredField>();
+        private readonly Dictionary<Tuple<RuntimeType, RuntimeType, string>, StructuredField> customFieldsByKey =
+            new Dictionary<Tuple<RuntimeType, RuntimeType, string>, StructuredField>();
+
+        /// <summary>
+        /// A pseudo field of <paramref name="ownerType"/> added by the analysers (e.g. for a dependency
+        /// property value), created on first request; later requests get the same field. Its id is
+        /// its index in this process with the custom field flag set.
+        /// </summary>
+        internal StructuredField GetOrAddCustomField(RuntimeType ownerType, RuntimeType fieldType, string name, FieldAttributes attributes)
+        {
+            var key = Tuple.Create(ownerType, fieldType, name);
+            lock (this.customFields)
+            {
+                StructuredField field;
+                if (!this.customFieldsByKey.TryGetValue(key, out field))
+                {
+                    uint id = (uint)this.customFields.Count | CustomFieldFlag;
+                    CorElementType elementType = fieldType != null ? fieldType.CorElementType : CorElementType.CLASS;
+                    field = new StructuredField(new TypeField(id, ownerType, name, attributes, 0, elementType, fieldType, true, false), null);
+                    this.customFields.Add(field);
+                    this.customFieldsByKey.Add(key, field);
+                }
+                return field;
+            }
+        }
+
+        /// <summary>
+        /// The custom field of the given id (see GetOrAddCustomField); null for an unknown id.
+        /// </summary>
+        internal StructuredField HJ(uint id)
+        {
+            int index = (int)(id & ~CustomFieldFlag);
+            lock (this.customFields)
+            {
+                return index < this.customFields.Count ? this.customFields[index] : null;
+            }
         }
 
         protected virtual void OnRealTimeDataChanged()

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using GaltaVan.Profiler.Runtime;
 
 namespace GaltaVan.Metadata.Managed
@@ -13,6 +15,8 @@ namespace GaltaVan.Metadata.Managed
         private readonly RuntimeTypeId id;
         private readonly ManagedType managedType;
         private readonly RuntimeType baseType;
+        private readonly List<TypeField> fields = new List<TypeField>();
+        private StructuredField[] structuredReferenceFields;
 
         internal RuntimeType(ManagedRuntime runtime, RuntimeTypeId id, ManagedType managedType, RuntimeType baseType)
         {
@@ -154,6 +158,121 @@ namespace GaltaVan.Metadata.Managed
         public bool IsAssignableFrom(RuntimeType type)
         {
             return type != null && (type == this || type.IsSubClassOf(this));
+        }
+
+        /// <summary>
+        /// Adds a field declared by this type, as the metadata of the session is read.
+        /// </summary>
+        internal void AddField(TypeField field)
+        {
+            fields.Add(field);
+            structuredReferenceFields = null;
+        }
+
+        /// <summary>
+        /// The fields declared by this type (not its base types) that match the Static/Instance and
+        /// Public/NonPublic flags, as System.Type.GetFields with DeclaredOnly.
+        /// </summary>
+        public IEnumerable<TypeField> EnumFields(BindingFlags bindingFlags)
+        {
+            foreach (TypeField field in fields)
+            {
+                if (Matches(field, bindingFlags))
+                    yield return field;
+            }
+        }
+
+        /// <summary>
+        /// All fields declared by this type, static and instance.
+        /// </summary>
+        public IEnumerable<TypeField> EnumFields()
+        {
+            return fields;
+        }
+
+        public TypeField[] GetFields(BindingFlags bindingFlags)
+        {
+            return new List<TypeField>(EnumFields(bindingFlags)).ToArray();
+        }
+
+        public TypeField[] GetInstanceFields()
+        {
+            return GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        }
+
+        public bool HasFields(BindingFlags bindingFlags)
+        {
+            foreach (TypeField field in EnumFields(bindingFlags))
+                return true;
+            return false;
+        }
+
+        /// <summary>
+        /// The declared field of the given name that matches the flags; null when there is none.
+        /// </summary>
+        public TypeField GetField(string name, BindingFlags bindingFlags)
+        {
+            foreach (TypeField field in EnumFields(bindingFlags))
+            {
+                if (field.Name == name)
+                    return field;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The instance fields that hold references, base type fields first; a value type field
+        /// contributes one entry for each reference field inside it. Built once, so callers may
+        /// compare the entries by identity.
+        /// </summary>
+        public StructuredField[] GetStructuredReferenceFields()
+        {
+            StructuredField[] result = structuredReferenceFields;
+            if (result == null)
+            {
+                List<StructuredField> list = new List<StructuredField>();
+                if (baseType != null)
+                    list.AddRange(baseType.GetStructuredReferenceFields());
+                foreach (TypeField field in EnumFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (ManagedType.IsElementTypeClass(field.ElementType))
+                    {
+                        list.Add(new StructuredField(field, null));
+                    }
+                    else if (field.ElementType == CorElementType.VALUETYPE && field.FieldType != null && field.FieldType != this)
+                    {
+                        foreach (StructuredField nested in field.FieldType.GetStructuredReferenceFields())
+                            list.Add(new StructuredField(field, nested));
+                    }
+                }
+                structuredReferenceFields = result = list.ToArray();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The reference field at <paramref name="fieldIndex"/> of an instance of this type: an entry of
+        /// GetStructuredReferenceFields, or for an array the element slot of that index (taken as a
+        /// flat index; no caller hands in a layout yet), with the index kept when
+        /// <paramref name="includeArrayIndices"/> is set. Null for an index out of range.
+        /// </summary>
+        internal StructuredField B(int fieldIndex, ArrayLayout arrayLayout, bool includeArrayIndices)
+        {
+            if (IsArray)
+            {
+                int[] indices = includeArrayIndices ? new int[] { fieldIndex } : null;
+                return new StructuredField(new ArrayIndexField(this, CorElementType.CLASS, null, indices), null);
+            }
+            StructuredField[] referenceFields = GetStructuredReferenceFields();
+            return fieldIndex >= 0 && fieldIndex < referenceFields.Length ? referenceFields[fieldIndex] : null;
+        }
+
+        private static bool Matches(TypeField field, BindingFlags bindingFlags)
+        {
+            BindingFlags kind = field.IsStatic ? BindingFlags.Static : BindingFlags.Instance;
+            BindingFlags access = (field.Attributes & FieldAttributes.FieldAccessMask) == FieldAttributes.Public
+                ? BindingFlags.Public : BindingFlags.NonPublic;
+            return (bindingFlags & kind) != 0 && (bindingFlags & access) != 0;
         }
 
         public override string ToString()

@@ -88,7 +88,7 @@ namespace GaltaVan.Profiler.Memory
                     includeFunc = (key, callStack, val) =>
                     {
                         ManagedType type = process.GetManagedType(key.AllocatedType);
-                        profFunctionCache.SetKey(callStack);
+                        profFunctionCache.SetCallStackId(callStack);
                         return filter.IsAllocationIncluded(type, profFunctionCache, val);
                     };
 
@@ -110,7 +110,7 @@ namespace GaltaVan.Profiler.Memory
                         UnmanagedResource resource = process.GetUnmanagedResource(key.ResourceID);
                         // The shared CallStack object is re-pointed for each entry, so the filter
                         // must not keep it after the call returns.
-                        profFunctionCache.SetKey(callStack);
+                        profFunctionCache.SetCallStackId(callStack);
                         if (!filter.IsAllocationIncluded(resource, profFunctionCache, val))
                             return PartialTypeCallStackFlags.None;
                         return PartialTypeCallStackFlags.All;

@@ -94,7 +94,7 @@ namespace GaltaVan.Profiler.Memory
                         // One CallStack object is reused for every instance; it is pointed at the
                         // current id just before the filter reads it, so the filter must not keep
                         // it past the call.
-                        callStack.SetIdInt64Value(cs);
+                        callStack.SetCallStackId(cs);
                         var flags = typeFilter.IsAllocationIncluded(type, callStack, info);
                         return flags;
                     };
@@ -119,7 +119,7 @@ namespace GaltaVan.Profiler.Memory
                     {
                         UnmanagedResource resource = profiledProcess.GetUnmanagedResource(k.Resource);
 
-                        callStack.SetIdInt64Value(cs);
+                        callStack.SetCallStackId(cs);
                         // Resource filtering is all or nothing: an excluded resource yields None
                         // and an included one yields All, never a partial flag set.
                         if (resourceFilter.IsAllocationIncluded(resource, callStack, info) == false)

@@ -1,0 +1,11 @@
+namespace GaltaVan.Metadata
+{
+    /// <summary>
+    /// One frame of a call stack: the function called and the source line reached in it
+    /// (zero when the line is not known).
+    /// </summary>
+    public interface ICallStackFrame
+    {
+        int LineNumber { get; }
+    }
+}
