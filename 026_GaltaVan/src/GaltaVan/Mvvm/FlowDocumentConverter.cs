@@ -9,6 +9,7 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
+using FormattedText = GaltaVan.Presenters.FormattedText;
 
 namespace GaltaVan.Mvvm
 {

@@ -1,6 +1,7 @@
 using System.Windows;
 
 using DevExpress.Mvvm;
+using GaltaVan.Presenters;
 
 namespace GaltaVan.Mvvm
 {
