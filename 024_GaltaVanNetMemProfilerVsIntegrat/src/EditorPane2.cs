@@ -22,6 +22,8 @@ using GaltaVan.NetMemProfiler.Presenters;
 
 namespace GaltaVan.NetMemProfiler.VsIntegration
 {
+	using UI = GaltaVan.UI;
+
 	[ComVisible( true )]
 	public sealed class EditorPane2 : WindowPane, IVsPersistDocData, IPersistFileFormat,
 		IPersist, IVsStatusbarUser, IVsWindowFrameNotify, IVsWindowFrameNotify2, IMemProfilerView, IOleCommandTarget

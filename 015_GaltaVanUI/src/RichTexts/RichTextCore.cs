@@ -93,7 +93,7 @@ namespace GaltaVan.UI.RichTexts
                 float pageScale = g.PageScale;
                 System.Drawing.GraphicsUnit pageUnit = g.PageUnit;
                 if (pageUnit == System.Drawing.GraphicsUnit.Pixel)
-                    scale = GaltaVan.Drawing.GraphicsScale.FromReal(g.DpiX / g.PageScale);
+                    scale = GaltaVan.Drawing.GraphicsScale.FromPixel(g.DpiX / g.PageScale);
                 else
                     scale = GaltaVan.Drawing.GraphicsScale.From(pageScale, pageUnit);
             }

@@ -637,7 +637,7 @@ namespace A
 
         protected override IProcessStarterFactory CreateProcessStarterFactory()
         {
-            return new GN(this.outOfProcHost, this.outOfProcExceptionHandler);
+            return new global::NetMemProfiler.VsIntegration.Dialogs.VsProfileProcessStarterFactory(this.outOfProcHost, this.outOfProcExceptionHandler);
         }
 
         protected override ProfilerApplicationViewModel CreateViewModel()
@@ -1273,7 +1273,7 @@ namespace A
 
         private bool CanDeploy(ProfileProcessStartInfo startInfo)
         {
-            XC dC = startInfo as XC;
+            VsProjectProfileProcessStartInfo dC = startInfo as VsProjectProfileProcessStartInfo;
             return dC != null && dC.CanDeploy;
         }
 
@@ -1711,7 +1711,7 @@ namespace A
         }
 
         /// <summary>
-        /// Only start infos of type XC can require deployment.
+        /// Only start infos of type VsProjectProfileProcessStartInfo can require deployment.
         /// </summary>
         private bool RequiresDeploy(Tuple<VsProject, ProfileProcessStartInfo> item)
         {

@@ -45,8 +45,8 @@ namespace A
 
         internal static void CopyFrom(this PSI_ info, PSI resultInfo)
         {
-            info.ProfilingType = resultInfo.ProfilingType;
-            info.ConnectAction = resultInfo.ConnectAction;
+            info.ProfilingType = (ProfilingType)resultInfo.ProfilingType;
+            info.ConnectAction = (ProfilerConnectAction)resultInfo.ConnectAction;
             info.ProgramPath = !string.IsNullOrEmpty(resultInfo.Program) ? resultInfo.Program : resultInfo.ProgramPath ?? "";
             info.ProgramArguments = resultInfo.ProgramArguments ?? "";
             info.WorkingDirectory = resultInfo.WorkingDirectory ?? "";
@@ -54,21 +54,21 @@ namespace A
             info.WebPort = resultInfo.WebPort;
             info.ProcessId = resultInfo.ProcessId;
 #pragma warning disable CS0612 // Type or member is obsolete
-            info.AttachType = resultInfo.AttachType;
+            info.AttachType = (AttachType)resultInfo.AttachType;
 #pragma warning restore CS0612 // Type or member is obsolete
             info.ProcessName = resultInfo.ProcessName ?? "";
             info.AttachRuntimeVersion = string.IsNullOrEmpty(resultInfo.AttachRuntimeVersion) ? null :
                 new Version(resultInfo.AttachRuntimeVersion);
 #pragma warning disable CS0612 // Type or member is obsolete
             if (resultInfo.WebDevVersion.HasValue)
-                info.WebDevVersion = resultInfo.WebDevVersion.Value;
+                info.WebDevVersion = (WebDevVersion)resultInfo.WebDevVersion.Value;
 #pragma warning restore CS0612 // Type or member is obsolete
             info.VirtualPath = resultInfo.VirtualPath ?? "";
             info.RequestUrl = resultInfo.RequestUrl ?? "";
             info.Site = resultInfo.Site ?? string.Empty;
 
 
-            if (info.ProfilingType == ProfilingType.WinStore)
+            if (info.ProfilingType == ProfilingType.WinStoreApp)
             {
                 var helper = new WinStoreHelper(ProfilerFolders.ExecutablePath);
                 info.WinStoreApp = helper.GetAppFromId(resultInfo.WinStorePackageId, resultInfo.WinStoreAppUserModelId);
@@ -90,9 +90,10 @@ namespace A
                 info.ConnectStartInfo.UseShellExecute = resultInfo.ConnectStartInfo.UseShellExecute;
             }
 
-            info.AllowedProcesses = resultInfo.AllowedProcesses;
+            // The two enums order their members differently, so they are mapped by name.
+            info.AllowedProcesses = (AllowedProcess)Enum.Parse(typeof(AllowedProcess), resultInfo.AllowedProcesses.ToString());
             info.AllowedAppPoolNames = resultInfo.AllowedAppPoolNames;
-            info.TestFramework = resultInfo.TestFramework;
+            info.TestFramework = (UnitTestFramework)resultInfo.TestFramework;
         }
 
         internal static void CopyFrom(this GaltaVan.Profiler.AzureComputeEmulatorStartInfo info, AZS resultInfo)

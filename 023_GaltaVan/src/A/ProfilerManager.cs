@@ -19,7 +19,7 @@ namespace A
         }
 
         internal VsProjectProfileProcessStartInfo(VsProject? project, bool isDotNetCore, bool canDeploy)
-            : base(ProfilingType.Project, "Project")
+            : base(ProfilingType.VisualStudioProject, "Project")
         {
             this.Project = project;
             this.IsDotNetCore = isDotNetCore;
@@ -139,7 +139,7 @@ namespace A
 
         internal void AddCommand(int id, System.Windows.Input.ICommand command)
         {
-            HK.S(command, nameof(command));
+            GaltaVan.Diagnostics.ArgumentChecker.NotNull(command, nameof(command));
             AddCommand(new System.ComponentModel.Design.CommandID(this.cmdGroup, id),
                 new GaltaVan.Mvvm.NewCommandData(command, null));
         }
@@ -151,14 +151,14 @@ namespace A
 
         internal void AddCommand(System.ComponentModel.Design.CommandID cmdId, System.Windows.Input.ICommand command)
         {
-            HK.S(command, nameof(command));
+            GaltaVan.Diagnostics.ArgumentChecker.NotNull(command, nameof(command));
             AddCommand(cmdId, new GaltaVan.Mvvm.NewCommandData(command, null));
         }
 
         internal void AddCommand(System.ComponentModel.Design.CommandID cmdId, GaltaVan.Mvvm.NewCommandData commandData)
         {
-            HK.S(cmdId, nameof(cmdId));
-            HK.S(commandData, nameof(commandData));
+            GaltaVan.Diagnostics.ArgumentChecker.NotNull(cmdId, nameof(cmdId));
+            GaltaVan.Diagnostics.ArgumentChecker.NotNull(commandData, nameof(commandData));
             // Dictionary.Add throws on a duplicate ID, so each ID can be registered only once per
             // window.
             this.commands.Add(cmdId, commandData);

@@ -10,7 +10,7 @@ namespace A {
         /// Returns 0 on success; CharSet Auto picks the Unicode entry point on Windows NT systems.
         /// </summary>
         [DllImport("Shell32", CharSet=CharSet.Auto, EntryPoint="SHFileOperation")]
-        internal static extern Int32 SHFileOperation(DW fileOperation);
+        internal static extern Int32 SHFileOperation(GaltaVan.WinInterop.Shell.SHFILEOPSTRUCT fileOperation);
 
         /// <summary>
         /// Values returned of 32 or less mean failure; result needs a capacity of at least

@@ -6,7 +6,7 @@ using GaltaVan.ServiceProcess;
 
 namespace A
 {
-    internal class XUnitProfileLauncher : LN
+    internal class XUnitProfileLauncher : InstalledToolProcessStarter
     {
         internal XUnitProfileLauncher(ProfileProcessStartInfo startInfo)
             : base(startInfo)
@@ -20,28 +20,28 @@ namespace A
 
             List<string> runnerPaths = null;
 
-            if (string.IsNullOrEmpty(NQ.ToolPath))
+            if (string.IsNullOrEmpty(StartInfo.ToolPath))
             {
-                bool asX86 = !GaltaVan.Diagnostics.ProcessInfo.Is64BitOS || NQ.RunAs64Bit == false;
+                bool asX86 = !GaltaVan.Diagnostics.ProcessInfo.Is64BitOS || StartInfo.RunAs64Bit == false;
                 string exeName = asX86 ? "tools\\xunit.console.x86.exe" : "tools\\xunit.console.exe"; 
-                runnerPaths = DI("xunit.runner.console", exeName);
+                runnerPaths = GetFoldersInPackages("xunit.runner.console", exeName);
             }
 
-            string runnerPath = CI(null, runnerPaths);
+            string runnerPath = GetBestVersion(null, runnerPaths);
             if (string.IsNullOrEmpty(runnerPath))
             {
                 throw new ProfilerException("Cannot locate XUnit console runner.");
             }
 
             var p = new System.Diagnostics.ProcessStartInfo(runnerPath);
-            string qpath = "\"" + NQ.ProgramPath + "\"";
-            string args = NQ.ProgramArguments ?? "";
+            string qpath = "\"" + StartInfo.ProgramPath + "\"";
+            string args = StartInfo.ProgramArguments ?? "";
             if (!string.IsNullOrEmpty(args))
             {
                 qpath += " " + args;
             }
             p.Arguments = qpath;
-            StartProfilingFromStartInfo(NQ, p, resourceTrackerEnabled);
+            StartProfilingFromStartInfo(StartInfo, p, resourceTrackerEnabled);
             return Task.FromResult(true);
         }
     }

@@ -11,6 +11,13 @@ namespace DevExpress.Mvvm
         void RaiseCanExecuteChanged();
     }
 
+    /// <summary>A command whose parameter has the type T.</summary>
+    public interface ICommand<T> : ICommand
+    {
+        bool CanExecute(T parameter);
+        void Execute(T parameter);
+    }
+
     public interface IAsyncCommand : IDelegateCommand
     {
         bool IsExecuting { get; }
@@ -66,7 +73,7 @@ namespace DevExpress.Mvvm
         }
     }
 
-    public class DelegateCommand<T> : CommandBase<T>
+    public class DelegateCommand<T> : CommandBase<T>, ICommand<T>
     {
         protected Action<T> executeMethod;
 

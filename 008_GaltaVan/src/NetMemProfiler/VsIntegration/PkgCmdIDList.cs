@@ -72,5 +72,45 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 
 			IDC_NEW_SESSION = 0x2084,			/*8324*/
 			IDC_MANAGE_FILTERS = 0x2085;		/*8325*/
+
+		/// <summary>
+		/// The names MemProfilerVSPackage uses. Where an IDC_* command does the same, the cmdid is that
+		/// id; the others follow 0x2085.
+		/// </summary>
+		public const uint
+            cmdidStartVsProject = IDC_START_PROJECT,
+            cmdidStartSelectedVsProject = IDC_START_SELECTED_PROJECT,
+            cmdidStartSelectedVsWebProject = IDC_START_SELECTED_WEBPROJECT,
+            cmdidLauncher = IDC_START_EXE,
+            cmdidAspLauncher = IDC_START_ASPNET,
+            cmdidServiceLauncher = IDC_START_SERVICE,
+            cmdidCollectSnapshot = IDC_COLLECT,
+            cmdidCollectGen0Snapshot = IDC_COLLECT_GEN0,
+            cmdidCopyAll = IDC_COPY_ALL,
+            cmdidShowProjectsWindow = IDC_SHOW_PROJECT,
+            cmdidNewProject = IDC_NEW_PROJECT,
+            cmdidOpenProject = IDC_LOAD_PROJECT,
+            cmdidSaveProject = IDC_SAVE_PROJECT,
+            cmdidSaveProjectAs = IDC_SAVE_PROJECT_AS,
+            cmdidAttachToProcess = IDC_ATTACH,
+            cmdidImportMemoryDump = IDC_IMPORT_DUMP,
+            cmdidResetLayout = IDC_RESET_LAYOUT,
+            cmdidWpfBrowserLauncher = IDC_START_WPF_APP,
+            cmdidColumnChooser = IDC_COLUMN_CHOSER,
+            cmdidShowIgnoredIssues = IDC_SHOW_IGNORED_ISSUES,
+            cmdidSilverlight = IDC_START_SILVERLIGHT,
+            cmdidCollectPeakSnapshot = IDC_COLLECT_PEAK_SNAPSHOT,
+            cmdidStartNewSession = IDC_NEW_SESSION,
+            cmdidClearSession = 0x2086,          /* 8326 */
+            cmdidDebugVsProject = 0x2087,        /* 8327 */
+            cmdidDebugSelectedVsProject = 0x2088,    /* 8328 */
+            cmdidDebugSelectedVsWebProject = 0x2089, /* 8329 */
+            cmdidWinStore = 0x208A,              /* 8330 */
+            cmdidTestRunner = 0x208B,            /* 8331 */
+            cmdidSettings = 0x208C,              /* 8332 */
+            cmdidOnlyDetectTrivialDupes = 0x208D,    /* 8333 */
+            cmdidAutoDetectAllDuplicates = 0x208E,   /* 8334 */
+            cmdidNoAutoDetectTrivialDuplicates = 0x208F, /* 8335 */
+            cmdidDetectAllDuplicates = 0x2090;   /* 8336 */
 	}
 }

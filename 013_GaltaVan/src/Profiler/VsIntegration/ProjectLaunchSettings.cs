@@ -104,7 +104,7 @@ namespace GaltaVan.Profiler.VsIntegration
             this.LaunchOperation = (ProjectLaunchOperation)native.dlo;
             this.AdditionalDebugEngines = GetAdditionalDebugEngines(native.pDebugEngines, native.dwDebugEngineCount, native.guidLaunchDebugEngine);
             this.ProcessId = (int)native.dwProcessId;
-            this.SendToOutputWindow = native.fSendToOutputWindow != 0;
+            this.SendToOutputWindow = native.fSendToOutputWindow;
             this.LaunchDebugEngineGuid = native.guidLaunchDebugEngine;
             this.PortSupplierGuid = native.guidPortSupplier;
             this.ProcessLanguageGuid = native.guidProcessLanguage;
@@ -172,7 +172,7 @@ namespace GaltaVan.Profiler.VsIntegration
             native.guidPortSupplier = this.PortSupplierGuid;
             native.bstrPortName = this.PortName;
             native.bstrOptions = this.Options;
-            native.fSendToOutputWindow = this.SendToOutputWindow ? 1 : 0;
+            native.fSendToOutputWindow = this.SendToOutputWindow;
             native.dwProcessId = (uint)this.ProcessId;
             native.pUnknown = this.Unknown;
             native.guidProcessLanguage = this.ProcessLanguageGuid;

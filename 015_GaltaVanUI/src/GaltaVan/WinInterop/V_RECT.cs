@@ -13,5 +13,13 @@ namespace GaltaVan.WinInterop
 		internal int top;
 		internal int right;
 		internal int bottom;
+
+		internal V_RECT(int left, int top, int right, int bottom)
+		{
+			this.left = left;
+			this.top = top;
+			this.right = right;
+			this.bottom = bottom;
+		}
 	}
 }

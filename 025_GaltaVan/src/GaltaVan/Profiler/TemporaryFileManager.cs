@@ -129,7 +129,7 @@ namespace GaltaVan.Profiler
                     string[] oldTemporaryFiles = (string[])key.GetValue("TemporaryFiles", new string[0]);
                     if( oldTemporaryFiles.Length != 0 )
                     {
-                        ArrayUtilities.Remove(ref oldTemporaryFiles, fileName);
+                        GaltaVan.Internal.Collections.ArrayUtilities.RemoveItem(ref oldTemporaryFiles, fileName);
                     }
                     // Checked again after removal so that an emptied list deletes the value
                     // instead of storing an empty array.
@@ -194,7 +194,7 @@ namespace GaltaVan.Profiler
                     string[] oldTemporaryFolders = (string[])key.GetValue("TemporaryFolders", new string[0]);
                     if (oldTemporaryFolders.Length != 0)
                     {
-                        ArrayUtilities.Remove(ref oldTemporaryFolders, folder);
+                        GaltaVan.Internal.Collections.ArrayUtilities.RemoveItem(ref oldTemporaryFolders, folder);
                     }
                     if (oldTemporaryFolders.Length != 0)
                     {

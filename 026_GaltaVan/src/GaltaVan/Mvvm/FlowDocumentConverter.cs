@@ -77,7 +77,7 @@ namespace GaltaVan.Mvvm
                     documentBuilder = new FlowDocumentBuilder(control);
                 else
                 {
-                    ResourceDictionary resourceDict = parameter as ResourceDictionary ?? Application.Current.Resources;
+                    ResourceDictionary resourceDict = parameter as ResourceDictionary ?? System.Windows.Application.Current.Resources;
                     throw new NotImplementedException();
                 }
 
@@ -129,7 +129,7 @@ namespace GaltaVan.Mvvm
                 }
                 else
                 {
-                    ResourceDictionary resourceDict = parameter as ResourceDictionary ?? Application.Current.Resources;
+                    ResourceDictionary resourceDict = parameter as ResourceDictionary ?? System.Windows.Application.Current.Resources;
                     throw new NotImplementedException();
                 }
 

@@ -39,7 +39,7 @@ namespace GaltaVan.Mvvm
             RegisterAttributedTypes();
         }
 
-        public ViewFromViewModelLocator(Application application)
+        public ViewFromViewModelLocator(System.Windows.Application application)
             : base(application)
         {
             RegisterAttributedTypes();
@@ -103,10 +103,8 @@ namespace GaltaVan.Mvvm
 
         private void RegisterAttributedTypes()
         {
-            var types = GetTypes();
-            while(types.MoveNext())
+            foreach (Type type in GetTypes())
             {
-                Type type = types.Current;
                 ViewForAttribute viewForAttribute = type.GetCustomAttribute<ViewForAttribute>();
                 if(viewForAttribute != null)
                 {

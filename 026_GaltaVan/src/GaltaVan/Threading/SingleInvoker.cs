@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 
-using GaltaVan.Reactive;
 
 namespace GaltaVan.Threading
 {

@@ -92,6 +92,26 @@ namespace GaltaVan.Threading
         }
 
         /// <summary>
+        /// True when the caller runs outside the captured context; always false without one.
+        /// </summary>
+        public bool InvokeRequired
+        {
+            get { return syncContext != null && SynchronizationContext.Current != syncContext; }
+        }
+
+        /// <summary>
+        /// Runs the action synchronously on the captured context, or directly when no switch is
+        /// needed.
+        /// </summary>
+        public void Invoke(Action action)
+        {
+            if (InvokeRequired)
+                syncContext.Send(postCallback, action);
+            else
+                action();
+        }
+
+        /// <summary>
         /// Shared static delegates avoid allocating a new callback on each post; the Action travels
         /// as the state object.
         /// </summary>

@@ -44,6 +44,18 @@ namespace GaltaVan.WpfControls {
 		}
 	}
 
+	[Serializable]
+	[StructLayout(LayoutKind.Sequential)]
+	public struct WINDOWPLACEMENT
+	{
+		public int length;
+		public int flags;
+		public int showCmd;
+		public POINT minPosition;
+		public POINT maxPosition;
+		public RECT normalPosition;
+	}
+
 	/// <summary>
 	/// Window placement functionality
 	/// </summary>

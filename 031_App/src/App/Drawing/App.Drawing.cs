@@ -1,10 +1,12 @@
 	using System;
 	using System.Drawing;
 	using System.Drawing.Drawing2D;
-	//---------------------------------- FontDescriptor ----------------------------------------------
-	namespace App.Drawing {
-		public class FontDescriptor : IDisposable, ICloneable {
-			Font2 cachedManagedFont;
+	using Gdi = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods;
+	using User = GaltaVan.WinInterop.User.UnsafeNativeMethods;
+	//---------------------------------- HybridFont ----------------------------------------------
+	namespace GaltaVan.Drawing {
+		public class HybridFont : IDisposable, ICloneable {
+			GdiFont cachedManagedFont;
 			Font cachedFont;
 			FontStyle fontStyle;
 			FontFamily fontFamily;
@@ -12,24 +14,24 @@
 			float fontSize;
 			GraphicsUnit fontUnit;
 			internal static char[] Delimiters;
-			public FontDescriptor(FontFamily family, float size, FontStyle style, GraphicsUnit unit, byte gdiCharSet) {
+			public HybridFont(FontFamily family, float size, FontStyle style, GraphicsUnit unit, byte gdiCharSet) {
 				fontFamily = family;
 				fontSize = size;
 				fontStyle = style;
 				fontUnit = unit;
 				charSet = gdiCharSet;
 			}
-			public FontDescriptor(FontFamily family, float size, FontStyle style, GraphicsUnit unit) : this(family, size, style, unit, 0) {
+			public HybridFont(FontFamily family, float size, FontStyle style, GraphicsUnit unit) : this(family, size, style, unit, 0) {
 			}
-			public FontDescriptor(FontFamily family, float size, FontStyle style) : this(family, size, style, GraphicsUnit.Point, 0) {
+			public HybridFont(FontFamily family, float size, FontStyle style) : this(family, size, style, GraphicsUnit.Point, 0) {
 			}
-			public FontDescriptor(string familyName, float size) : this(new FontFamily(familyName), size, FontStyle.Regular, GraphicsUnit.Point, 0) {
+			public HybridFont(string familyName, float size) : this(new FontFamily(familyName), size, FontStyle.Regular, GraphicsUnit.Point, 0) {
 			}
 			/// <summary>
 			/// Copy constructor used by Clone. The cached fonts are cloned rather than shared, so
 			/// disposing either descriptor leaves the other's fonts usable.
 			/// </summary>
-			FontDescriptor(FontDescriptor ff) {
+			HybridFont(HybridFont ff) {
 				fontFamily = ff.fontFamily;
 				fontSize = ff.fontSize;
 				fontStyle = ff.fontStyle;
@@ -39,7 +41,7 @@
 					cachedFont = (Font)ff.cachedFont.Clone();
 				}
 				if(ff.cachedManagedFont!=null) {
-					cachedManagedFont = (Font2)ff.cachedManagedFont.Clone();
+					cachedManagedFont = (GdiFont)ff.cachedManagedFont.Clone();
 				}
 			}
 			public void Dispose() {
@@ -53,14 +55,14 @@
 				}
 			}
 			public System.Object Clone() {
-				return new FontDescriptor(this);
+				return new HybridFont(this);
 			}
 			/// <summary>
 			/// Builds the font on first use and then keeps it. The returned font is owned by this
 			/// descriptor and is disposed by Dispose, so callers that need to keep a font should
 			/// use CopyFont.
 			/// </summary>
-			internal Font GetCachedFont() {
+			internal Font GetFont() {
 				if(cachedFont==null) {
 					cachedFont = new Font(fontFamily, fontSize, fontStyle, fontUnit, charSet);
 				}
@@ -71,18 +73,18 @@
 			/// font.
 			/// </summary>
 			public Font CopyFont() {
-				return (Font)GetCachedFont().Clone();
+				return (Font)GetFont().Clone();
 			}
-			internal Font2 GetManagedFont() {
+			internal GdiFont GetGdiFont() {
 				if(cachedManagedFont==null) {
-					cachedManagedFont = new Font2(fontFamily, fontSize, fontStyle, fontUnit, charSet);
+					cachedManagedFont = new GdiFont(fontFamily, fontSize, fontStyle, fontUnit, charSet);
 				}
 				return cachedManagedFont;
 			}
-			public Font2 CopyManagedFont() {
-				return (Font2)GetManagedFont().Clone();
+			public GdiFont CopyManagedFont() {
+				return (GdiFont)GetGdiFont().Clone();
 			}
-			public FontFamily Family {
+			public FontFamily FontFamily {
 				get {
 					return fontFamily;
 				}
@@ -132,18 +134,18 @@
 					// it. Every other unit converts at a fixed scale.
 					GraphicsScale converter;
 					if(fontUnit==GraphicsUnit.Pixel) {
-						IntPtr hdc = NativeHelper.@is(IntPtr.Zero);
+						IntPtr hdc = User.GetDC(IntPtr.Zero);
 						try {
 							// Get the Logical dpy of this applications primary monitor.
-							int lpixelY = NativeGdi.vv(hdc, 90);
-							converter = GraphicsScale.FromDpi(lpixelY);
+							int lpixelY = Gdi.GetDeviceCaps(hdc, 90);
+							converter = GraphicsScale.FromPixel(lpixelY);
 						} finally {
 							// Runs in finally so the device context obtained above is handed back
 							// even if the DPI query or the conversion throws.
-							NativeHelper.h(IntPtr.Zero, hdc);
+							User.ReleaseDC(IntPtr.Zero, hdc);
 						}
 					} else {
-						converter = GraphicsScale.Create(1.0f, fontUnit);
+						converter = GraphicsScale.From(1.0f, fontUnit);
 					}
 					return converter.ConvertPixelsTo(fontSize, GraphicsUnit.Point);
 				}
@@ -154,40 +156,40 @@
 				}
 			}
 		}
-		//---------------------------------- PenDescriptor ----------------------------------------------
-		public class PenDescriptor : IDisposable, ICloneable {
+		//---------------------------------- HybridPen ----------------------------------------------
+		public class HybridPen : IDisposable, ICloneable {
 			System.Drawing.Color penColor;
 			float penWidth;
 			System.Drawing.Drawing2D.LineCap lineCap;
 			System.Drawing.Drawing2D.LineJoin lineJoin;
 			System.Drawing.Drawing2D.DashStyle dashStyle;
-			StrokePen cachedStrokePen;
+			GdiPen cachedStrokePen;
 			Pen cachedPen;
 			/// <summary>
 			/// Copy constructor used by Clone. Cached pens are cloned, not shared, so each
 			/// descriptor disposes only its own.
 			/// </summary>
-			PenDescriptor(PenDescriptor p) {
+			HybridPen(HybridPen p) {
 				this.penColor = p.penColor;
 				this.penWidth = p.penWidth;
 				this.lineCap = p.lineCap;
 				this.lineJoin = p.lineJoin;
 				this.dashStyle = p.dashStyle;
 				if(p.cachedStrokePen != null) {
-					this.cachedStrokePen = (StrokePen)p.cachedStrokePen.Clone();
+					this.cachedStrokePen = (GdiPen)p.cachedStrokePen.Clone();
 				}
 				if(p.cachedPen != null) {
 					this.cachedPen = (Pen)p.cachedPen.Clone();
 				}
 			}
-			public PenDescriptor(Color color) {
+			public HybridPen(Color color) {
 				this.penColor = color;
 				this.penWidth = 1.0f;
 				this.lineCap = System.Drawing.Drawing2D.LineCap.Flat;
 				this.lineJoin = System.Drawing.Drawing2D.LineJoin.Miter;
 				this.dashStyle = System.Drawing.Drawing2D.DashStyle.Solid;
 			}
-			public PenDescriptor(Color color, float weight) {
+			public HybridPen(Color color, float weight) {
 				this.penColor = color;
 				this.penWidth = weight;
 				this.lineCap = System.Drawing.Drawing2D.LineCap.Flat;
@@ -216,8 +218,8 @@
 				pen.LineJoin = lineJoin;
 				return pen;
 			}
-			StrokePen CreateStrokePen() {
-				StrokePen pen = new StrokePen(penColor, penWidth);
+			GdiPen CreateStrokePen() {
+				GdiPen pen = new GdiPen(penColor, penWidth);
 				pen.DashStyle = dashStyle;
 				pen.StartCap = lineCap;
 				pen.LineJoin = lineJoin;
@@ -236,14 +238,14 @@
 			public Pen CopyPen() {
 				return (Pen)GetPen().Clone();
 			}
-			internal StrokePen GetStrokePen() {
+			internal GdiPen GetGdiPen() {
 				if(cachedStrokePen==null) {
 					cachedStrokePen = CreateStrokePen();
 				}
 				return cachedStrokePen;
 			}
-			public StrokePen CopyStrokePen() {
-				return (StrokePen)GetStrokePen().Clone();
+			public GdiPen CopyStrokePen() {
+				return (GdiPen)GetGdiPen().Clone();
 			}
 			public System.Drawing.Color Color {
 				get {
@@ -320,45 +322,45 @@
 				ClearCache();
 			}
 			public object Clone() {
-				return new PenDescriptor(this);
+				return new HybridPen(this);
 			}
 		}
 		//---------------------------------- StandardPens ----------------------------------------------
 		public sealed class StandardPens {
-			static PenDescriptor black;
-			static PenDescriptor white;
-			static PenDescriptor cyan;
-			static PenDescriptor red;
+			static HybridPen black;
+			static HybridPen white;
+			static HybridPen cyan;
+			static HybridPen red;
 			StandardPens() {
 			}
-			public static PenDescriptor Black {
+			public static HybridPen Black {
 				get {
 					if(black == null) {
-						black = new PenDescriptor(Color.Black);
+						black = new HybridPen(Color.Black);
 					}
 					return black;
 				}
 			}
-			public static PenDescriptor White {
+			public static HybridPen White {
 				get {
 					if(white == null) {
-						white = new PenDescriptor(Color.White);
+						white = new HybridPen(Color.White);
 					}
 					return white;
 				}
 			}
-			public static PenDescriptor Cyan {
+			public static HybridPen Cyan {
 				get {
 					if(cyan == null) {
-						cyan = new PenDescriptor(Color.Cyan);
+						cyan = new HybridPen(Color.Cyan);
 					}
 					return cyan;
 				}
 			}
-			public static PenDescriptor Red {
+			public static HybridPen Red {
 				get {
 					if(red == null) {
-						red = new PenDescriptor(Color.Red);
+						red = new HybridPen(Color.Red);
 					}
 					return red;
 				}
@@ -367,38 +369,38 @@
 		//---------------------------------- ClipRegion ----------------------------------------------
 		public class ClipRegion : System.IDisposable {
 			Region region;
-			RegionBuilder nativeRegion;
+			GdiRegion nativeRegion;
 			/// <summary>
 			/// Used only when the native region has to be derived from the managed one. It records
 			/// which Graphics that derived handle was built for.
 			/// </summary>
 			WeakReference cachedGraphics;
-			RegionBuilder cachedNativeRegion;
+			GdiRegion cachedNativeRegion;
 			public ClipRegion() {
 				region = new Region();
-				nativeRegion = new RegionBuilder();
+				nativeRegion = new GdiRegion();
 			}
 			public ClipRegion(Rectangle rectangle) {
 				region = new Region(rectangle);
-				nativeRegion = new RegionBuilder(rectangle);
+				nativeRegion = new GdiRegion(rectangle);
 			}
 			public ClipRegion(RectangleF rectangle) {
 				region = new Region(rectangle);
-				nativeRegion = new RegionBuilder(rectangle);
+				nativeRegion = new GdiRegion(rectangle);
 			}
 			/// <summary>
 			/// A region built from a native handle has no managed Region until GetRegion builds
 			/// one, and a region built from a managed Region has no native form. In either case the
 			/// set operations below would throw on the missing half.
 			/// </summary>
-			internal ClipRegion(RegionBuilder rgn) {
+			internal ClipRegion(GdiRegion rgn) {
 				this.nativeRegion = rgn;
 			}
 			internal ClipRegion(Region rgn) {
 				this.region = rgn;
 			}
 			public static ClipRegion FromHandle(IntPtr hRrgn) {
-				return new ClipRegion(RegionBuilder.FromNativeHandle(hRrgn));
+				return new ClipRegion(GdiRegion.FromHrgn(hRrgn));
 			}
 			/// <summary>
 			/// Every set operation is applied to both forms in the same order, so that the managed
@@ -406,63 +408,63 @@
 			/// </summary>
 			public void IntersectWith(RectangleF rect) {
 				region.Intersect(rect);
-				nativeRegion.IntersectWith(rect);
+				nativeRegion.Intersect(rect);
 			}
 			public void IntersectWith(Rectangle rect) {
 				region.Intersect(rect);
-				nativeRegion.IntersectWith(rect);
+				nativeRegion.Intersect(rect);
 			}
 			public void IntersectWith(ClipRegion region) {
 				this.region.Intersect(region.region);
-				nativeRegion.IntersectWith(region.nativeRegion);
+				nativeRegion.Intersect(region.nativeRegion);
 			}
 			public void UnionWith(RectangleF rect) {
 				region.Union(rect);
-				nativeRegion.UnionWith(rect);
+				nativeRegion.Union(rect);
 			}
 			public void UnionWith(Rectangle rect) {
 				region.Union(rect);
-				nativeRegion.UnionWith(rect);
+				nativeRegion.Union(rect);
 			}
 			public void UnionWith(ClipRegion region) {
 				this.region.Union(region.region);
-				nativeRegion.UnionWith(region.nativeRegion);
+				nativeRegion.Union(region.nativeRegion);
 			}
 			public void ExcludeFrom(RectangleF rect) {
 				region.Exclude(rect);
-				nativeRegion.ExcludeWith(rect);
+				nativeRegion.Exclude(rect);
 			}
 			public void ExcludeFrom(Rectangle rect) {
 				region.Exclude(rect);
-				nativeRegion.ExcludeWith(rect);
+				nativeRegion.Exclude(rect);
 			}
 			public void ExcludeFrom(ClipRegion region) {
 				this.region.Exclude(region.region);
-				nativeRegion.ExcludeWith(region.nativeRegion);
+				nativeRegion.Exclude(region.nativeRegion);
 			}
 			public void ComplementWith(RectangleF rect) {
 				region.Complement(rect);
-				nativeRegion.ComplementWith(rect);
+				nativeRegion.Complement(rect);
 			}
 			public void ComplementWith(Rectangle rect) {
 				region.Complement(rect);
-				nativeRegion.ComplementWith(rect);
+				nativeRegion.Complement(rect);
 			}
 			public void ComplementWith(ClipRegion region) {
 				this.region.Complement(region.region);
-				nativeRegion.ComplementWith(region.nativeRegion);
+				nativeRegion.Complement(region.nativeRegion);
 			}
 			public void XorWith(RectangleF rect) {
 				region.Xor(rect);
-				nativeRegion.XorWith(rect);
+				nativeRegion.Xor(rect);
 			}
 			public void XorWith(Rectangle rect) {
 				region.Xor(rect);
-				nativeRegion.XorWith(rect);
+				nativeRegion.Xor(rect);
 			}
 			public void XorWith(ClipRegion region) {
 				this.region.Xor(region.region);
-				nativeRegion.XorWith(region.nativeRegion);
+				nativeRegion.Xor(region.nativeRegion);
 			}
 			internal bool HasNativeRegion() {
 				return nativeRegion!=null;
@@ -472,7 +474,7 @@
 			/// from the managed region for this Graphics. The result stays owned by this object, so
 			/// callers must not dispose it.
 			/// </summary>
-			internal RegionBuilder GetNativeRegion(System.Drawing.Graphics graphics) {
+			internal GdiRegion GetNativeRegion(System.Drawing.Graphics graphics) {
 				if(nativeRegion!=null) {
 					return nativeRegion;
 				}
@@ -493,24 +495,24 @@
 					// earlier call is no longer usable.
 					cachedNativeRegion.Dispose();
 				}
-				RefCountedHandle gdiRgn = new RefCountedHandle(region.GetHrgn(graphics));
-				cachedNativeRegion = new RegionBuilder(gdiRgn);
+				GdiHandle gdiRgn = new GdiHandle(region.GetHrgn(graphics));
+				cachedNativeRegion = new GdiRegion(gdiRgn);
 				cachedGraphics = new WeakReference(graphics);
-				// The RegionBuilder is built on the counted handle and this releases the local
+				// The GdiRegion is built on the counted handle and this releases the local
 				// reference to it, so the handle's lifetime is left to the builder.
-				gdiRgn.Release();
+				gdiRgn.RemoveReference();
 				return cachedNativeRegion;
 			}
 			internal Region GetRegion() {
 				// The managed Region is built lazily from the native region only when it is
 				// missing, and then kept for later calls.
 				if(region == null) {
-					region = nativeRegion.GetRegion();
+					region = nativeRegion.ToRegion();
 				}
 				return region;
 			}
 			/// <summary>
-			/// Also releases the handle behind the native region. Any RegionBuilder obtained
+			/// Also releases the handle behind the native region. Any GdiRegion obtained
 			/// earlier from GetNativeRegion becomes unusable.
 			/// </summary>
 			public void Dispose() {

@@ -3,7 +3,7 @@ using System.Drawing;
 
 
 
-namespace App.Drawing
+namespace GaltaVan.Drawing
 {
     public partial struct GraphicsScale
     {
@@ -16,9 +16,9 @@ namespace App.Drawing
         private GraphicsUnit unit;
 
         /// <summary>
-        /// Only physical units are accepted. Pixel scales must come from FromDpi.
+        /// Only physical units are accepted. Pixel scales must come from FromPixel.
         /// </summary>
-        public static GraphicsScale Create(float scale, GraphicsUnit physicalUnit)
+        public static GraphicsScale From(float scale, GraphicsUnit physicalUnit)
 		{
 			if (physicalUnit != GraphicsUnit.Document && physicalUnit != GraphicsUnit.Inch && physicalUnit != GraphicsUnit.Millimeter && physicalUnit != GraphicsUnit.Point)
 			{
@@ -31,22 +31,31 @@ namespace App.Drawing
 			return new GraphicsScale(scale, physicalUnit);
 		}
 
-        public static GraphicsScale FromSource(qM source)
+        public static GraphicsScale FromSource(HybridGraphics source)
 		{
-			if (source.g_ != GraphicsUnit.Pixel)
+			if (source.PageUnit != GraphicsUnit.Pixel)
 			{
-				return Create(source.f_, source.g_);
+				return From(source.PageScale, source.PageUnit);
 			}
-			return FromDpi(source.i_);
+			return FromPixel(source.DpiX);
 		}
 
         public static GraphicsScale FromGraphics(Graphics graphics)
 		{
 			if (graphics.PageUnit != GraphicsUnit.Pixel)
 			{
-				return Create(graphics.PageScale, graphics.PageUnit);
+				return From(graphics.PageScale, graphics.PageUnit);
 			}
-			return FromDpi(graphics.DpiX);
+			return FromPixel(graphics.DpiX);
+		}
+
+        static GraphicsScale FromContext(GdiGraphics context)
+		{
+			if (context.PageUnit != GraphicsUnit.Pixel)
+			{
+				return From(context.PageScale, context.PageUnit);
+			}
+			return FromPixel(context.DpiX);
 		}
 
         public static GraphicsScale FromUnitScale(float scale, GraphicsUnit physicalUnit)
@@ -80,7 +89,7 @@ namespace App.Drawing
 			return new GraphicsScale(dpi, GraphicsUnit.Pixel);
 		}
 
-        public static GraphicsScale FromDpi(float dpi)
+        public static GraphicsScale FromPixel(float dpi)
 		{
 			if (dpi <= 0f)
 			{
@@ -165,7 +174,7 @@ namespace App.Drawing
 			}
 		}
 
-        public float ConvertToPixels(float value, GraphicsUnit sourceUnit)
+        public float Convert(float value, GraphicsUnit sourceUnit)
 		{
 			float factor = (unit == GraphicsUnit.Pixel) ? 1f : scaleOrDpi;
 			switch (sourceUnit)
@@ -190,15 +199,15 @@ namespace App.Drawing
 
         public static float ConvertFromContext(GdiGraphics context, float value, GraphicsUnit targetUnit)
 		{
-			return Fv(context).ConvertPixelsTo(value, targetUnit);
+			return FromContext(context).ConvertPixelsTo(value, targetUnit);
 		}
 
-        public static float ConvertFromSurface(qM source, float value, GraphicsUnit targetUnit)
+        public static float ConvertFromSurface(HybridGraphics source, float value, GraphicsUnit targetUnit)
 		{
 			return FromSource(source).ConvertPixelsTo(value, targetUnit);
 		}
 
-        public bool IsInitialized
+        public bool IsDefined
 		{
 			get
 			{
@@ -224,7 +233,7 @@ namespace App.Drawing
 			}
 		}
 
-        public float PixelsPerInch
+        public float Dpi
 		{
 			get
 			{

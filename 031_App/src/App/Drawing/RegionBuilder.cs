@@ -1,15 +1,16 @@
 using System;
 using System.Drawing;
+using Gdi = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods;
 
 
 
-namespace App.Drawing
+namespace GaltaVan.Drawing
 {
     /// <summary>
     /// Describes a clip area as a linked chain of combine steps. The chain is evaluated on demand
     /// into a GDI region for a given scale and offset, or into a GDI+ Region.
     /// </summary>
-    public sealed class RegionBuilder : ICloneable, IDisposable
+    public sealed class GdiRegion : ICloneable, IDisposable
     {
         private enum CombineKind
         {
@@ -79,13 +80,13 @@ namespace App.Drawing
 
         private sealed class HandleOp : RegionOp
         {
-            internal RefCountedHandle Handle;
+            internal GdiHandle Handle;
 
-            internal HandleOp(RefCountedHandle handle, CombineKind kind) : base(kind)
+            internal HandleOp(GdiHandle handle, CombineKind kind) : base(kind)
 			{
 				Handle = handle;
 				// Every HandleOp holds its own reference on the handle, and Dispose releases it.
-				handle.AddRef();
+				handle.AddReference();
 			}
 
             internal override RegionOp Copy()
@@ -105,7 +106,7 @@ namespace App.Drawing
 
         private bool isShared;
 
-        private RefCountedHandle cachedHandle;
+        private GdiHandle cachedHandle;
 
         private float cachedScale;
 
@@ -113,21 +114,21 @@ namespace App.Drawing
 
         private float cachedOffsetY;
 
-        public RegionBuilder()
+        public GdiRegion()
 		{
 		}
 
-        public RegionBuilder(RectangleF rect)
+        public GdiRegion(RectangleF rect)
 		{
 			Append(new RectOp(rect, CombineKind.Replace));
 		}
 
-        public RegionBuilder(Rectangle rect)
+        public GdiRegion(Rectangle rect)
 		{
 			Append(new RectOp(new RectangleF(rect.X, rect.Y, rect.Width, rect.Height), CombineKind.Replace));
 		}
 
-        internal RegionBuilder(RefCountedHandle handle)
+        internal GdiRegion(GdiHandle handle)
 		{
 			Append(new HandleOp(handle, CombineKind.Replace));
 		}
@@ -136,7 +137,7 @@ namespace App.Drawing
         /// Clone shares the op chain with the source and marks both builders shared, so whichever
         /// one appends first copies the chain before changing it.
         /// </summary>
-        private RegionBuilder(RegionBuilder source)
+        private GdiRegion(GdiRegion source)
 		{
 			source.isShared = true;
 			isShared = true;
@@ -146,29 +147,29 @@ namespace App.Drawing
 			{
 				if (op is HandleOp)
 				{
-					((HandleOp)op).Handle.AddRef();
+					((HandleOp)op).Handle.AddReference();
 				}
 			}
 			cachedHandle = source.cachedHandle;
 			if (cachedHandle != null)
 			{
-				cachedHandle.AddRef();
+				cachedHandle.AddReference();
 			}
 			cachedScale = source.cachedScale;
 			cachedOffsetX = source.cachedOffsetX;
 			cachedOffsetY = source.cachedOffsetY;
 		}
 
-        public static RegionBuilder FromNativeHandle(IntPtr regionHandle)
+        public static GdiRegion FromHrgn(IntPtr regionHandle)
 		{
 			// Copies the caller's region into a new empty region with combine mode 5, so the
 			// builder does not depend on the caller's handle staying alive.
-			IntPtr copyHandle = NativeGdi.ff(0, 0, 0, 0);
-			NativeGdi.fC(copyHandle, regionHandle, IntPtr.Zero, 5);
-			RefCountedHandle handle = new RefCountedHandle(copyHandle);
-			RegionBuilder builder = new RegionBuilder(handle);
+			IntPtr copyHandle = Gdi.CreateRectRgn(0, 0, 0, 0);
+			Gdi.CombineRgn(copyHandle, regionHandle, IntPtr.Zero, 5);
+			GdiHandle handle = new GdiHandle(copyHandle);
+			GdiRegion builder = new GdiRegion(handle);
 			// Drops the constructor's reference, leaving the HandleOp's reference as the only one.
-			handle.Release();
+			handle.RemoveReference();
 			return builder;
 		}
 
@@ -191,7 +192,7 @@ namespace App.Drawing
 			// Any change makes the cached native region stale, so it is dropped here.
 			if (cachedHandle != null)
 			{
-				cachedHandle.Release();
+				cachedHandle.RemoveReference();
 				cachedHandle = null;
 			}
 			if (tail != null)
@@ -213,87 +214,87 @@ namespace App.Drawing
 			isShared = false;
 		}
 
-        public void IntersectWith(RectangleF rect)
+        public void Intersect(RectangleF rect)
 		{
 			Append(new RectOp(rect, CombineKind.Intersect));
 		}
 
-        public void IntersectWith(Rectangle rect)
+        public void Intersect(Rectangle rect)
 		{
 			Append(new RectOp(new RectangleF(rect.X, rect.Y, rect.Width, rect.Height), CombineKind.Intersect));
 		}
 
-        public void IntersectWith(RegionBuilder other)
+        public void Intersect(GdiRegion other)
 		{
 			other.isShared = true;
 			Append(new NestedOp(other.head, CombineKind.Intersect));
 		}
 
-        public void UnionWith(RectangleF rect)
+        public void Union(RectangleF rect)
 		{
 			Append(new RectOp(rect, CombineKind.Union));
 		}
 
-        public void UnionWith(Rectangle rect)
+        public void Union(Rectangle rect)
 		{
 			Append(new RectOp(new RectangleF(rect.X, rect.Y, rect.Width, rect.Height), CombineKind.Union));
 		}
 
-        public void UnionWith(RegionBuilder other)
+        public void Union(GdiRegion other)
 		{
 			other.isShared = true;
 			Append(new NestedOp(other.head, CombineKind.Union));
 		}
 
-        public void ExcludeWith(RectangleF rect)
+        public void Exclude(RectangleF rect)
 		{
 			Append(new RectOp(rect, CombineKind.Exclude));
 		}
 
-        public void ExcludeWith(Rectangle rect)
+        public void Exclude(Rectangle rect)
 		{
 			Append(new RectOp(new RectangleF(rect.X, rect.Y, rect.Width, rect.Height), CombineKind.Exclude));
 		}
 
-        public void ExcludeWith(RegionBuilder other)
+        public void Exclude(GdiRegion other)
 		{
 			other.isShared = true;
 			Append(new NestedOp(other.head, CombineKind.Exclude));
 		}
 
-        public void ComplementWith(RectangleF rect)
+        public void Complement(RectangleF rect)
 		{
 			Append(new RectOp(rect, CombineKind.Complement));
 		}
 
-        public void ComplementWith(Rectangle rect)
+        public void Complement(Rectangle rect)
 		{
 			Append(new RectOp(new RectangleF(rect.X, rect.Y, rect.Width, rect.Height), CombineKind.Complement));
 		}
 
-        public void ComplementWith(RegionBuilder other)
+        public void Complement(GdiRegion other)
 		{
 			other.isShared = true;
 			Append(new NestedOp(other.head, CombineKind.Complement));
 		}
 
-        public void XorWith(RectangleF rect)
+        public void Xor(RectangleF rect)
 		{
 			Append(new RectOp(rect, CombineKind.Xor));
 		}
 
-        public void XorWith(Rectangle rect)
+        public void Xor(Rectangle rect)
 		{
 			Append(new RectOp(new RectangleF(rect.X, rect.Y, rect.Width, rect.Height), CombineKind.Xor));
 		}
 
-        public void XorWith(RegionBuilder other)
+        public void Xor(GdiRegion other)
 		{
 			other.isShared = true;
 			Append(new NestedOp(other.head, CombineKind.Xor));
 		}
 
-        public bool IsEmpty
+        public bool IsInfinite
 		{
 			get
 			{
@@ -303,9 +304,9 @@ namespace App.Drawing
 			}
 		}
 
-        private RefCountedHandle CreateHandle(RegionOp op)
+        private GdiHandle CreateHandle(RegionOp op)
 		{
-			RefCountedHandle result;
+			GdiHandle result;
 			if (op is NestedOp)
 			{
 				result = BuildHandle(((NestedOp)op).Inner);
@@ -317,29 +318,29 @@ namespace App.Drawing
 				// Maps into device space with scale and offset, rounding every edge up. For
 				// example, Left 1.2 at scale 2 and offset 0 gives ceil(2.4) = 3.
 				Rectangle rectangle = Rectangle.FromLTRB((int)Math.Ceiling(rect.Left * cachedScale + cachedOffsetX), (int)Math.Ceiling(rect.Top * cachedScale + cachedOffsetY), (int)Math.Ceiling(rect.Right * cachedScale + cachedOffsetX), (int)Math.Ceiling(rect.Bottom * cachedScale + cachedOffsetY));
-				IntPtr regionHandle = NativeGdi.ff(rectangle.Left, rectangle.Top, rectangle.Right, rectangle.Bottom);
-				result = new RefCountedHandle(regionHandle);
+				IntPtr regionHandle = Gdi.CreateRectRgn(rectangle.Left, rectangle.Top, rectangle.Right, rectangle.Bottom);
+				result = new GdiHandle(regionHandle);
 				return result;
 			}
 			result = ((HandleOp)op).Handle;
-			result.AddRef();
+			result.AddReference();
 			return result;
 		}
 
-        private RefCountedHandle BuildHandle(RegionOp chain)
+        private GdiHandle BuildHandle(RegionOp chain)
 		{
-			RefCountedHandle result = null;
+			GdiHandle result = null;
 			// A Replace step discards what came before. A Union that comes before any region is
 			// skipped, because the start is treated as unbounded.
 			for (RegionOp op = chain; op != null; op = op.Next)
 			{
 				if (op.Kind == CombineKind.Intersect)
 				{
-					RefCountedHandle operand = CreateHandle(op);
+					GdiHandle operand = CreateHandle(op);
 					if (result != null)
 					{
-						NativeGdi.fC(result.Handle(), result.Handle(), operand.Handle(), 1);
-						operand.Release();
+						Gdi.CombineRgn(result.Handle, result.Handle, operand.Handle, 1);
+						operand.RemoveReference();
 						continue;
 					}
 					result = operand;
@@ -353,37 +354,37 @@ namespace App.Drawing
 						{
 							continue;
 						}
-						RefCountedHandle operand = CreateHandle(op);
-						NativeGdi.fC(result.Handle(), result.Handle(), operand.Handle(), 2);
-						operand.Release();
+						GdiHandle operand = CreateHandle(op);
+						Gdi.CombineRgn(result.Handle, result.Handle, operand.Handle, 2);
+						operand.RemoveReference();
 						continue;
 					}
 					else if (op.Kind == CombineKind.Xor)
 					{
 						if (result != null)
 						{
-							RefCountedHandle operand = CreateHandle(op);
-							NativeGdi.fC(result.Handle(), result.Handle(), operand.Handle(), 3);
-							operand.Release();
+							GdiHandle operand = CreateHandle(op);
+							Gdi.CombineRgn(result.Handle, result.Handle, operand.Handle, 3);
+							operand.RemoveReference();
 							continue;
 						}
 						// An Xor or Complement with no prior region gives an empty region, and the
 						// operand is ignored.
-						result = new RefCountedHandle(NativeGdi.ff(0, 0, 0, 0));
+						result = new GdiHandle(Gdi.CreateRectRgn(0, 0, 0, 0));
 						continue;
 					}
 					else if (op.Kind == CombineKind.Complement)
 					{
 						if (result != null)
 						{
-							RefCountedHandle operand = CreateHandle(op);
+							GdiHandle operand = CreateHandle(op);
 							// The operands are swapped, so the result is the operand minus the
 							// current region.
-							NativeGdi.fC(result.Handle(), operand.Handle(), result.Handle(), 4);
-							operand.Release();
+							Gdi.CombineRgn(result.Handle, operand.Handle, result.Handle, 4);
+							operand.RemoveReference();
 							continue;
 						}
-						result = new RefCountedHandle(NativeGdi.ff(0, 0, 0, 0));
+						result = new GdiHandle(Gdi.CreateRectRgn(0, 0, 0, 0));
 						continue;
 					}
 					else if (op.Kind == CombineKind.Exclude)
@@ -392,20 +393,20 @@ namespace App.Drawing
 						{
 							// An Exclude with no prior region starts from the largest 16-bit
 							// coordinate range, which stands for everything.
-							result = new RefCountedHandle(NativeGdi.ff(-32768, -32768, 32767, 32767));
+							result = new GdiHandle(Gdi.CreateRectRgn(-32768, -32768, 32767, 32767));
 						}
-						RefCountedHandle operand = CreateHandle(op);
-						NativeGdi.fC(result.Handle(), result.Handle(), operand.Handle(), 4);
-						operand.Release();
+						GdiHandle operand = CreateHandle(op);
+						Gdi.CombineRgn(result.Handle, result.Handle, operand.Handle, 4);
+						operand.RemoveReference();
 						continue;
 					}
 				}
 				result = CreateHandle(op);
 			}
-			return result ?? new RefCountedHandle(NativeGdi.ff(-32768, -32768, 32767, 32767));
+			return result ?? new GdiHandle(Gdi.CreateRectRgn(-32768, -32768, 32767, 32767));
 		}
 
-        internal IntPtr GetCachedHandle(float scale, float offsetX, float offsetY)
+        internal IntPtr GetHRgn(float scale, float offsetX, float offsetY)
 		{
 			// The cached handle is rebuilt only when the scale or offset changes, and this builder
 			// keeps ownership of it. The caller must not free the returned handle.
@@ -413,14 +414,14 @@ namespace App.Drawing
 			{
 				if (cachedHandle != null)
 				{
-					cachedHandle.Release();
+					cachedHandle.RemoveReference();
 				}
 				cachedScale = scale;
 				cachedOffsetX = offsetX;
 				cachedOffsetY = offsetY;
 				cachedHandle = BuildHandle(head);
 			}
-			return cachedHandle.Handle();
+			return cachedHandle.Handle;
 		}
 
         private Region CreateRegion(RegionOp op)
@@ -437,7 +438,7 @@ namespace App.Drawing
 				result = new Region(rect);
 				return result;
 			}
-			result = Region.FromHrgn(((HandleOp)op).Handle.Handle());
+			result = Region.FromHrgn(((HandleOp)op).Handle.Handle);
 			return result;
 		}
 
@@ -515,28 +516,28 @@ namespace App.Drawing
 			return region ?? new Region();
 		}
 
-        internal Region GetRegion()
+        internal Region ToRegion()
 		{
 			return BuildRegion(head);
 		}
 
         public object Clone()
 		{
-			return new RegionBuilder(this);
+			return new GdiRegion(this);
 		}
 
         private void Dispose(bool disposing)
 		{
 			if (cachedHandle != null)
 			{
-				cachedHandle.Release();
+				cachedHandle.RemoveReference();
 				cachedHandle = null;
 			}
 			for (RegionOp op = head; op != null; op = op.Next)
 			{
 				if (op is HandleOp)
 				{
-					((HandleOp)op).Handle.Release();
+					((HandleOp)op).Handle.RemoveReference();
 				}
 			}
 			head = null;
@@ -549,7 +550,7 @@ namespace App.Drawing
 			GC.SuppressFinalize(this);
 		}
 
-        ~RegionBuilder()
+        ~GdiRegion()
 		{
 			Dispose(false);
 		}

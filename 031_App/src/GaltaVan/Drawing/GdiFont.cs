@@ -1,6 +1,7 @@
 namespace GaltaVan.Drawing
 {
     using GaltaVan.WinInterop;
+    using Gdi = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods;
     using System;
     using System.Collections;
     using System.Drawing;
@@ -64,7 +65,7 @@ namespace GaltaVan.Drawing
         ///		</param>
         public GdiFont(FontFamily family, float emSize, FontStyle style, GraphicsUnit unit)
         {
-            this.entry = GdiFontEntry.Create(family, emSize, unit, style, (byte)PInvoke.DEFAULT_CHARSET);
+            this.entry = GdiFontEntry.Create(family, emSize, unit, style, (byte)Gdi.DEFAULT_CHARSET);
         }
 
         /// <summary>
@@ -79,7 +80,7 @@ namespace GaltaVan.Drawing
         /// </remarks>
         public GdiFont(string faceName, float size)
         {
-            this.entry = GdiFontEntry.Create(new FontFamily(faceName), size, GraphicsUnit.Point, FontStyle.Regular, (byte)PInvoke.DEFAULT_CHARSET);
+            this.entry = GdiFontEntry.Create(new FontFamily(faceName), size, GraphicsUnit.Point, FontStyle.Regular, (byte)Gdi.DEFAULT_CHARSET);
         }
 
         /// <summary>

@@ -4,6 +4,8 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Text;
 using System.Runtime.InteropServices;
+using Gdi = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods;
+using User = GaltaVan.WinInterop.User.UnsafeNativeMethods;
 
 namespace GaltaVan.Drawing
 {
@@ -13,8 +15,8 @@ namespace GaltaVan.Drawing
         /// Stock objects are shared by the system and are never deleted here; selecting them only
         /// swaps what the device context draws with.
         /// </summary>
-        readonly static System.IntPtr NullBrushHandle = WinInterop.Gdi.GetStockObject(WinInterop.Gdi.StockObject.NullBrush);
-        readonly static System.IntPtr NullPenHandle = WinInterop.Gdi.GetStockObject(WinInterop.Gdi.StockObject.NullPen);
+        readonly static System.IntPtr NullBrushHandle = Gdi.GetStockObject(WinInterop.Gdi.StockObject.NullBrush);
+        readonly static System.IntPtr NullPenHandle = Gdi.GetStockObject(WinInterop.Gdi.StockObject.NullPen);
         readonly static StringFormat DefaultStrFormat = StringFormat.GenericDefault;
         /// <summary>
         /// Upper bound on points per Polyline call and on the size of the shared per-thread point
@@ -87,7 +89,7 @@ namespace GaltaVan.Drawing
         int[] metricsDx;
         int[] dx;
 
-        TextRenderingQuality textRenderingQuality = TextRenderingQuality.ResolutionDependent;
+        TextRenderingQuality textRenderingQuality = TextRenderingQuality.Normal;
         bool resolutionIndependentText = false;
 
         /// <summary>
@@ -135,7 +137,7 @@ namespace GaltaVan.Drawing
         /// </summary>
         public static GdiGraphics FromHwnd(IntPtr hWnd)
         {
-            return new GdiGraphics(hWnd, GaltaVan.WinInterop.User.GetDC(hWnd));
+            return new GdiGraphics(hWnd, User.GetDC(hWnd));
         }
 
         private void Init()
@@ -143,11 +145,11 @@ namespace GaltaVan.Drawing
             // Resolution is read once from the device context at construction; all later unit and
             // font conversions use these cached values, so a device whose DPI changes afterwards
             // keeps the old figures.
-            this.resolution = new Size(WinInterop.Gdi.GetDeviceCaps(hDC, WinInterop.Gdi.LOGPIXELSX),
-                                       WinInterop.Gdi.GetDeviceCaps(hDC, WinInterop.Gdi.LOGPIXELSY));
+            this.resolution = new Size(Gdi.GetDeviceCaps(hDC, Gdi.LOGPIXELSX),
+                                       Gdi.GetDeviceCaps(hDC, Gdi.LOGPIXELSY));
             // Transparent background mode is set once here so text never paints a background box;
             // the previous mode is kept in orgBkMode.
-            this.orgBkMode = WinInterop.Gdi.SetBkMode(hDC, WinInterop.Gdi.TRANSPARENT);
+            this.orgBkMode = Gdi.SetBkMode(hDC, Gdi.TRANSPARENT);
         }
 
         /// <summary>
@@ -218,8 +220,8 @@ namespace GaltaVan.Drawing
                     xform.eDx = 0;
                     xform.eDy = 0;
 
-                    WinInterop.Gdi.SetWorldTransform(hDC, ref xform);
-                    WinInterop.Gdi.SetGraphicsMode(hDC, WinInterop.Gdi.GM_COMPATIBLE);
+                    Gdi.SetWorldTransform(hDC, ref xform);
+                    Gdi.SetGraphicsMode(hDC, Gdi.GM_COMPATIBLE);
                     advancedMode = false;
                 }
             }
@@ -240,13 +242,13 @@ namespace GaltaVan.Drawing
                 if (!advancedMode)
                 {
                     // We have to set advanced mode first in Win98.
-                    WinInterop.Gdi.SetGraphicsMode(hDC, WinInterop.Gdi.GM_ADVANCED);
+                    Gdi.SetGraphicsMode(hDC, Gdi.GM_ADVANCED);
                     advancedMode = true;
                 }
 
                 // SetWorldTransform only takes effect in GM_ADVANCED mode, which is why the mode
                 // is switched first.
-                WinInterop.Gdi.SetWorldTransform(hDC, ref xform);
+                Gdi.SetWorldTransform(hDC, ref xform);
             }
         }
 
@@ -265,7 +267,7 @@ namespace GaltaVan.Drawing
                     currentPenHandle.RemoveReference();
                     currentPenHandle = null;
                 }
-                IntPtr oldHandle = WinInterop.Gdi.SelectObject(this.hDC, NullPenHandle);
+                IntPtr oldHandle = Gdi.SelectObject(this.hDC, NullPenHandle);
                 // Only the first SelectObject's previous handle is kept, so hOrgPen always holds
                 // the pen that was in the context before this object changed it. Dispose and
                 // GetHdc restore that pen.
@@ -287,7 +289,7 @@ namespace GaltaVan.Drawing
                         currentPenHandle.RemoveReference();
 
                     this.currentPenHandle = penHandle;
-                    IntPtr oldHandle = WinInterop.Gdi.SelectObject(this.hDC, this.currentPenHandle.Handle);
+                    IntPtr oldHandle = Gdi.SelectObject(this.hDC, this.currentPenHandle.Handle);
                     if (this.hOrgPen == IntPtr.Zero)
                     {
                         this.hOrgPen = oldHandle;
@@ -316,7 +318,7 @@ namespace GaltaVan.Drawing
                     this.currentBrushHandle.RemoveReference();
                     this.currentBrushHandle = null;
                 }
-                IntPtr oldHandle = WinInterop.Gdi.SelectObject(this.hDC, NullBrushHandle);
+                IntPtr oldHandle = Gdi.SelectObject(this.hDC, NullBrushHandle);
                 if (this.hOrgBrush == IntPtr.Zero)
                 {
                     this.hOrgBrush = oldHandle;
@@ -332,7 +334,7 @@ namespace GaltaVan.Drawing
                         this.currentBrushHandle.RemoveReference();
 
                     this.currentBrushHandle = brushHandle;
-                    IntPtr oldHandle = WinInterop.Gdi.SelectObject(this.hDC, this.currentBrushHandle.Handle);
+                    IntPtr oldHandle = Gdi.SelectObject(this.hDC, this.currentBrushHandle.Handle);
                     if (this.hOrgBrush == IntPtr.Zero)
                     {
                         this.hOrgBrush = oldHandle;
@@ -370,7 +372,7 @@ namespace GaltaVan.Drawing
             // SelectMetricsFont may have put a different font into the device context in between.
             if ((object)this.currentFontHandle != (object)this.selectedFontHandle)
             {
-                IntPtr oldHandle = WinInterop.Gdi.SelectObject(this.hDC, this.currentFontHandle.Handle);
+                IntPtr oldHandle = Gdi.SelectObject(this.hDC, this.currentFontHandle.Handle);
                 if (this.hOrgFont == IntPtr.Zero)
                 {
                     this.hOrgFont = oldHandle;
@@ -403,7 +405,7 @@ namespace GaltaVan.Drawing
 
             if ((object)this.currentMetricsFontHandle != (object)this.selectedFontHandle)
             {
-                IntPtr oldHandle = WinInterop.Gdi.SelectObject(this.hDC, this.currentMetricsFontHandle.Handle);
+                IntPtr oldHandle = Gdi.SelectObject(this.hDC, this.currentMetricsFontHandle.Handle);
                 if (this.hOrgFont == IntPtr.Zero)
                 {
                     this.hOrgFont = oldHandle;
@@ -434,8 +436,8 @@ namespace GaltaVan.Drawing
             int wx2 = (int)(x2 * scale + xOffset + 0.5f);
             int wy2 = (int)(y2 * scale + yOffset + 0.5f);
 
-            WinInterop.Gdi.MoveToEx(this.hDC, wx1, wy1, null);
-            WinInterop.Gdi.LineTo(this.hDC, wx2, wy2);
+            Gdi.MoveToEx(this.hDC, wx1, wy1, null);
+            Gdi.LineTo(this.hDC, wx2, wy2);
         }
 
         public void DrawLine(GdiPen pen, PointF start, PointF end)
@@ -464,17 +466,17 @@ namespace GaltaVan.Drawing
             int rop2 = (int)rasterOp.GetRop2();
             // The ROP2 is changed only for a non-copy operation and put back right after drawing,
             // so later calls see the mode that was there before.
-            if (rop2 != WinInterop.Gdi.R2_COPYPEN)
+            if (rop2 != Gdi.R2_COPYPEN)
             {
-                int oldRop2 = WinInterop.Gdi.SetROP2(hDC, rop2);
-                WinInterop.Gdi.MoveToEx(this.hDC, wx1, wy1, null);
-                WinInterop.Gdi.LineTo(this.hDC, wx2, wy2);
-                WinInterop.Gdi.SetROP2(hDC, oldRop2);
+                int oldRop2 = Gdi.SetROP2(hDC, rop2);
+                Gdi.MoveToEx(this.hDC, wx1, wy1, null);
+                Gdi.LineTo(this.hDC, wx2, wy2);
+                Gdi.SetROP2(hDC, oldRop2);
             }
             else
             {
-                WinInterop.Gdi.MoveToEx(this.hDC, wx1, wy1, null);
-                WinInterop.Gdi.LineTo(this.hDC, wx2, wy2);
+                Gdi.MoveToEx(this.hDC, wx1, wy1, null);
+                Gdi.LineTo(this.hDC, wx2, wy2);
             }
         }
 
@@ -519,7 +521,7 @@ namespace GaltaVan.Drawing
                     buff[i].y = (int)(lines[idx++].Y * scale + yOffset + 0.5f);
                 }
 
-                WinInterop.Gdi.Polyline(hDC, lineBuff, points);
+                Gdi.Polyline(hDC, lineBuff, points);
 
                 remainPoints -= points;
             }
@@ -554,7 +556,7 @@ namespace GaltaVan.Drawing
                         buff[i].y = lines[idx++].Y + iYoffset;
                     }
 
-                    WinInterop.Gdi.Polyline(hDC, buff, points);
+                    Gdi.Polyline(hDC, buff, points);
 
                     remainPoints -= points;
                 }
@@ -571,7 +573,7 @@ namespace GaltaVan.Drawing
                         buff[i].y = (int)(lines[idx++].Y * scale + yOffset + 0.5f);
                     }
 
-                    WinInterop.Gdi.Polyline(hDC, lineBuff, points);
+                    Gdi.Polyline(hDC, lineBuff, points);
 
                     remainPoints -= points;
                 }
@@ -590,7 +592,7 @@ namespace GaltaVan.Drawing
 
             // PATCOPY paints with the selected brush and ignores the pen, so only the brush is
             // selected here.
-            WinInterop.Gdi.PatBlt(hDC, wx1, wy1, wx2 - wx1, wy2 - wy1, WinInterop.Gdi.PATCOPY);
+            Gdi.PatBlt(hDC, wx1, wy1, wx2 - wx1, wy2 - wy1, Gdi.PATCOPY);
         }
 
         public void FillRectangle(GdiBrush brush, RectangleF rect)
@@ -618,7 +620,7 @@ namespace GaltaVan.Drawing
 
             // The ternary raster op from rasterOp combines the brush pattern with the destination,
             // with no change to the device context's ROP2.
-            WinInterop.Gdi.PatBlt(hDC, wx1, wy1, wx2 - wx1, wy2 - wy1, rasterOp.GetRop());
+            Gdi.PatBlt(hDC, wx1, wy1, wx2 - wx1, wy2 - wy1, rasterOp.GetRop());
         }
 
         public void FillRectangle(GdiBrush brush, RectangleF rect, RasterOp rasterOp)
@@ -649,7 +651,7 @@ namespace GaltaVan.Drawing
 
             // GDI treats right and bottom as exclusive for the interior, so the outline runs from
             // left/top to one pixel before right/bottom with a one-pixel pen.
-            WinInterop.Gdi.Rectangle(this.hDC, iX, iY, iRight, iBottom);
+            Gdi.Rectangle(this.hDC, iX, iY, iRight, iBottom);
         }
 
         public void DrawRectangle(GdiPen pen, int x, int y, int width, int height)
@@ -661,7 +663,7 @@ namespace GaltaVan.Drawing
             int iRight = (int)((x + width) * scale + xOffset + 0.5f);
             int iBottom = (int)((y + height) * scale + yOffset + 0.5f);
 
-            WinInterop.Gdi.Rectangle(this.hDC, iX, iY, iRight, iBottom);
+            Gdi.Rectangle(this.hDC, iX, iY, iRight, iBottom);
         }
 
         public void DrawRectangle(GdiPen pen, Rectangle rect)
@@ -673,7 +675,7 @@ namespace GaltaVan.Drawing
             int wx2 = (int)(rect.Right * scale + xOffset + 0.5f);
             int wy2 = (int)(rect.Bottom * scale + yOffset + 0.5f);
 
-            WinInterop.Gdi.Rectangle(this.hDC, wx1, wy1, wx2, wy2);
+            Gdi.Rectangle(this.hDC, wx1, wy1, wx2, wy2);
         }
 
         public void DrawRectangle(GdiPen pen, RectangleF rect)
@@ -685,7 +687,7 @@ namespace GaltaVan.Drawing
             int wx2 = (int)(rect.Right * scale + xOffset + 0.5f);
             int wy2 = (int)(rect.Bottom * scale + yOffset + 0.5f);
 
-            WinInterop.Gdi.Rectangle(this.hDC, wx1, wy1, wx2, wy2);
+            Gdi.Rectangle(this.hDC, wx1, wy1, wx2, wy2);
         }
 
         public void DrawRectangle(GdiPen pen, float x, float y, float width, float height, RasterOp rasterOp)
@@ -699,15 +701,15 @@ namespace GaltaVan.Drawing
             int iBottom = (int)((y + height) * scale + yOffset + 0.5f);
 
             int rop2 = (int)rasterOp.GetRop2();
-            if (rop2 != WinInterop.Gdi.R2_COPYPEN)
+            if (rop2 != Gdi.R2_COPYPEN)
             {
-                int oldRop2 = WinInterop.Gdi.SetROP2(hDC, rop2);
-                WinInterop.Gdi.Rectangle(this.hDC, iX, iY, iRight, iBottom);
-                WinInterop.Gdi.SetROP2(hDC, oldRop2);
+                int oldRop2 = Gdi.SetROP2(hDC, rop2);
+                Gdi.Rectangle(this.hDC, iX, iY, iRight, iBottom);
+                Gdi.SetROP2(hDC, oldRop2);
             }
             else
             {
-                WinInterop.Gdi.Rectangle(this.hDC, iX, iY, iRight, iBottom);
+                Gdi.Rectangle(this.hDC, iX, iY, iRight, iBottom);
             }
         }
 
@@ -740,7 +742,7 @@ namespace GaltaVan.Drawing
             int wWidth = (int)(ellipseWidth * scale + 0.5f);
             int wHeight = (int)(ellipseHeight * scale + 0.5f);
 
-            WinInterop.Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
+            Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
         }
 
         public void DrawRoundedRectangle(GdiPen pen, int x, int y, int width, int height, int ellipseWidth, int ellipseHeight)
@@ -755,7 +757,7 @@ namespace GaltaVan.Drawing
             int wWidth = (int)(ellipseWidth * scale + 0.5f);
             int wHeight = (int)(ellipseHeight * scale + 0.5f);
 
-            WinInterop.Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
+            Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
         }
 
         public void DrawRoundedRectangle(GdiPen pen, Rectangle rect, Size ellipseSize)
@@ -769,7 +771,7 @@ namespace GaltaVan.Drawing
             int wWidth = (int)(ellipseSize.Width * scale + 0.5f);
             int wHeight = (int)(ellipseSize.Height * scale + 0.5f);
 
-            WinInterop.Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
+            Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
         }
 
         public void DrawRoundedRectangle(GdiPen pen, RectangleF rect, SizeF ellipseSize)
@@ -783,7 +785,7 @@ namespace GaltaVan.Drawing
             int wWidth = (int)(ellipseSize.Width * scale + 0.5f);
             int wHeight = (int)(ellipseSize.Height * scale + 0.5f);
 
-            WinInterop.Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
+            Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
         }
 
         public void DrawRoundedRectangle(GdiPen pen, float x, float y, float width, float height, float ellipseWidth, float ellipseHeight, RasterOp rasterOp)
@@ -799,15 +801,15 @@ namespace GaltaVan.Drawing
             int wHeight = (int)(ellipseHeight * scale + 0.5f);
 
             int rop2 = (int)rasterOp.GetRop2();
-            if (rop2 != WinInterop.Gdi.R2_COPYPEN)
+            if (rop2 != Gdi.R2_COPYPEN)
             {
-                int oldRop2 = WinInterop.Gdi.SetROP2(hDC, rop2);
-                WinInterop.Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
-                WinInterop.Gdi.SetROP2(hDC, oldRop2);
+                int oldRop2 = Gdi.SetROP2(hDC, rop2);
+                Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
+                Gdi.SetROP2(hDC, oldRop2);
             }
             else
             {
-                WinInterop.Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
+                Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
             }
         }
 
@@ -841,7 +843,7 @@ namespace GaltaVan.Drawing
             int wWidth = (int)(ellipseWidth * scale + 0.5f);
             int wHeight = (int)(ellipseHeight * scale + 0.5f);
 
-            WinInterop.Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
+            Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
         }
 
         public void FillRoundedRectangle(GdiBrush brush, int x, int y, int width, int height, int ellipseWidth, int ellipseHeight)
@@ -855,7 +857,7 @@ namespace GaltaVan.Drawing
 
             int wWidth = (int)(ellipseWidth * scale + 0.5f);
             int wHeight = (int)(ellipseHeight * scale + 0.5f);
-            WinInterop.Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
+            Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
         }
 
         public void FillRoundedRectangle(GdiBrush brush, Rectangle rect, Size ellipseSize)
@@ -869,7 +871,7 @@ namespace GaltaVan.Drawing
             int wWidth = (int)(ellipseSize.Width * scale + 0.5f);
             int wHeight = (int)(ellipseSize.Height * scale + 0.5f);
 
-            WinInterop.Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
+            Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
         }
 
         public void FillRoundedRectangle(GdiBrush brush, RectangleF rect, SizeF ellipseSize)
@@ -883,7 +885,7 @@ namespace GaltaVan.Drawing
             int wWidth = (int)(ellipseSize.Width * scale + 0.5f);
             int wHeight = (int)(ellipseSize.Height * scale + 0.5f);
 
-            WinInterop.Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
+            Gdi.RoundRect(hDC, wx1, wy1, wx2, wy2, wWidth, wHeight);
         }
 
         /// <summary>
@@ -928,7 +930,7 @@ namespace GaltaVan.Drawing
                 {
                     this.gcpResults.nGlyphs = s.Length;
                     this.gcpResults.lpDx = (IntPtr)pdx;
-                    WinInterop.Gdi.GetCharacterPlacement(hDC, s, s.Length, 0, gcpResults, 0);
+                    Gdi.GetCharacterPlacement(hDC, s, s.Length, 0, gcpResults, 0);
                 }
 
                 // The metrics font must be selected during GetCharacterPlacement and replaced by
@@ -950,15 +952,15 @@ namespace GaltaVan.Drawing
                         prevx = actx;
                     }
 
-                    WinInterop.Gdi.SetTextColor(hDC, WinInterop.Gdi.RGB(((GdiSolidBrush)brush).Color));
-                    WinInterop.Gdi.ExtTextOut(hDC, nx, ny, WinInterop.Gdi.ETO_Options.NONE, null, s, s.Length, dx);
+                    Gdi.SetTextColor(hDC, Gdi.RGB(((GdiSolidBrush)brush).Color));
+                    Gdi.ExtTextOut(hDC, nx, ny, WinInterop.Gdi.ETO_Options.NONE, null, s, s.Length, dx);
                 }
             }
             else
             {
                 SelectFont(font);
-                WinInterop.Gdi.SetTextColor(hDC, WinInterop.Gdi.RGB(((GdiSolidBrush)brush).Color));
-                WinInterop.Gdi.ExtTextOut(hDC, nx, ny, WinInterop.Gdi.ETO_Options.NONE, null, s, s.Length, null);
+                Gdi.SetTextColor(hDC, Gdi.RGB(((GdiSolidBrush)brush).Color));
+                Gdi.ExtTextOut(hDC, nx, ny, WinInterop.Gdi.ETO_Options.NONE, null, s, s.Length, null);
             }
         }
 
@@ -1038,14 +1040,14 @@ namespace GaltaVan.Drawing
 
             // Background mode is set again because code holding the raw device context may have
             // changed it.
-            WinInterop.Gdi.SetBkMode(hDC, WinInterop.Gdi.TRANSPARENT);
-            WinInterop.Gdi.SetTextColor(hDC, WinInterop.Gdi.RGB(((GdiSolidBrush)brush).Color));
+            Gdi.SetBkMode(hDC, Gdi.TRANSPARENT);
+            Gdi.SetTextColor(hDC, Gdi.RGB(((GdiSolidBrush)brush).Color));
             if (manualVCenter)
             {
                 WinInterop.V_RECT textSize = new WinInterop.V_RECT(wx1, wy1, wx2, wy2);
                 // DT_CALCRECT measures without drawing; it changes textSize only, so vr keeps the
                 // layout rectangle.
-                WinInterop.User.DrawText(hDC, s, s.Length, ref textSize, options |
+                User.DrawText(hDC, s, s.Length, ref textSize, options |
                     (int)WinInterop.User.DrawTextFlags.DT_CALCRECT);
 
                 // Calculate the vertical space not used by the text
@@ -1066,7 +1068,7 @@ namespace GaltaVan.Drawing
                         break;
                 }
             }
-            WinInterop.User.DrawText(hDC, s, s.Length, ref vr, options);
+            User.DrawText(hDC, s, s.Length, ref vr, options);
         }
 
         public SizeF MeasureString(string s, GdiFont font, int width, StringFormat strFormat)
@@ -1082,7 +1084,7 @@ namespace GaltaVan.Drawing
             {
                 SelectMetricsFont(font);
 
-                WinInterop.Gdi.GetTextExtentPoint32(hDC, s, s.Length, out size);
+                Gdi.GetTextExtentPoint32(hDC, s, s.Length, out size);
 
                 // Dividing by scale gives the target size in page units, so the result is in the
                 // caller's units and not in device pixels.
@@ -1095,7 +1097,7 @@ namespace GaltaVan.Drawing
             else
             {
                 SelectFont(font);
-                WinInterop.Gdi.GetTextExtentPoint32(hDC, s, s.Length, out size);
+                Gdi.GetTextExtentPoint32(hDC, s, s.Length, out size);
 
                 // Device-pixel extents are turned back into page units.
                 return new SizeF(size.cx / scale, size.cy / scale);
@@ -1110,7 +1112,7 @@ namespace GaltaVan.Drawing
             {
                 SelectMetricsFont(font);
 
-                WinInterop.Gdi.GetTextExtentPoint32(hDC, s, s.Length, out size);
+                Gdi.GetTextExtentPoint32(hDC, s, s.Length, out size);
 
                 float prefSize = font.GetSize(resolution.Height, this.worldScale, this.scale) / scale;
 
@@ -1121,7 +1123,7 @@ namespace GaltaVan.Drawing
             else
             {
                 SelectFont(font);
-                WinInterop.Gdi.GetTextExtentPoint32(hDC, s, s.Length, out size);
+                Gdi.GetTextExtentPoint32(hDC, s, s.Length, out size);
 
                 return new SizeF(size.cx / scale, size.cy / scale);
             }
@@ -1183,7 +1185,7 @@ namespace GaltaVan.Drawing
 
             SelectFont(font);
 
-            WinInterop.User.DrawText(hDC, text, text.Length, ref vr, options);
+            User.DrawText(hDC, text, text.Length, ref vr, options);
 
             // DT_CALCRECT stretches vr to fit the text from (0, 0), so right and bottom are the
             // measured width and height in pixels.
@@ -1199,7 +1201,7 @@ namespace GaltaVan.Drawing
             int nx2 = (int)Math.Ceiling((x + width) * scale + xOffset);
             int ny2 = (int)Math.Ceiling((y + height) * scale + yOffset);
 
-            WinInterop.Gdi.Ellipse(hDC, nx, ny, nx2, ny2);
+            Gdi.Ellipse(hDC, nx, ny, nx2, ny2);
         }
 
         public void DrawEllipse(GdiPen pen, int x, int y, int width, int height)
@@ -1273,7 +1275,7 @@ namespace GaltaVan.Drawing
             int nXEndArc = (int)Math.Ceiling(cosRadiansEnd * scale + xOffset);
             int nYEndArc = (int)Math.Ceiling(sinRadiansEnd * scale + yOffset);
 
-            WinInterop.Gdi.Arc(this.hDC, nLeft, nTop, nRight, nBottom, nXStartArc,
+            Gdi.Arc(this.hDC, nLeft, nTop, nRight, nBottom, nXStartArc,
                 nYStartArc, nXEndArc, nYEndArc);
         }
 
@@ -1303,7 +1305,7 @@ namespace GaltaVan.Drawing
             int nRight = (int)Math.Ceiling((x + width) * scale + xOffset);
             int nBottom = (int)Math.Ceiling((y + height) * scale + yOffset);
 
-            WinInterop.Gdi.Ellipse(hDC, nX, nY, nRight, nBottom);
+            Gdi.Ellipse(hDC, nX, nY, nRight, nBottom);
         }
 
         public void FillEllipse(GdiBrush brush, int x, int y, int width, int height)
@@ -1330,7 +1332,7 @@ namespace GaltaVan.Drawing
             SelectPen(null);
             SelectBrush(brush);
             // The fill mode stays set on the device context after the call.
-            WinInterop.Gdi.SetPolyFillMode(hDC, (FillMode.Alternate == fillMode) ?
+            Gdi.SetPolyFillMode(hDC, (FillMode.Alternate == fillMode) ?
                 WinInterop.Gdi.PolyFillMode.ALTERNATE : WinInterop.Gdi.PolyFillMode.WINDING);
 
             if (lineBuff == null)
@@ -1358,7 +1360,7 @@ namespace GaltaVan.Drawing
                 }
             }
 
-            WinInterop.Gdi.Polygon(hDC, buff, points.Length);
+            Gdi.Polygon(hDC, buff, points.Length);
         }
 
         public void FillPolygon(GdiBrush brush, PointF[] points, System.Drawing.Drawing2D.FillMode fillMode)
@@ -1368,7 +1370,7 @@ namespace GaltaVan.Drawing
 
             SelectPen(null);
             SelectBrush(brush);
-            WinInterop.Gdi.SetPolyFillMode(hDC, (FillMode.Alternate == fillMode) ?
+            Gdi.SetPolyFillMode(hDC, (FillMode.Alternate == fillMode) ?
                 WinInterop.Gdi.PolyFillMode.ALTERNATE : WinInterop.Gdi.PolyFillMode.WINDING);
 
             if (lineBuff == null)
@@ -1382,7 +1384,7 @@ namespace GaltaVan.Drawing
                 buff[i].y = (int)(points[i].Y * scale + yOffset + 0.5f);
             }
 
-            WinInterop.Gdi.Polygon(hDC, buff, points.Length);
+            Gdi.Polygon(hDC, buff, points.Length);
         }
 
         public void FillPolygon(GdiBrush brush, Point[] points)
@@ -1406,7 +1408,7 @@ namespace GaltaVan.Drawing
             int wy1 = (int)Math.Ceiling(rect.Y * scale + yOffset);
             int wx2 = (int)Math.Ceiling((rect.Right) * scale + xOffset);
             int wy2 = (int)Math.Ceiling((rect.Bottom) * scale + yOffset);
-            WinInterop.Gdi.IntersectClipRect(hDC, wx1, wy1, wx2, wy2);
+            Gdi.IntersectClipRect(hDC, wx1, wy1, wx2, wy2);
         }
 
         public void IntersectClip(GdiRegion region)
@@ -1416,7 +1418,7 @@ namespace GaltaVan.Drawing
             newRegion.Intersect(region);
             // Selecting a region into a device context copies it as the clip region, so the
             // temporary region can be disposed right after.
-            WinInterop.Gdi.SelectObject(hDC, newRegion.GetHRgn(this.scale, this.xOffset, this.yOffset));
+            Gdi.SelectObject(hDC, newRegion.GetHRgn(this.scale, this.xOffset, this.yOffset));
             newRegion.Dispose();
         }
 
@@ -1428,7 +1430,7 @@ namespace GaltaVan.Drawing
             try
             {
                 IntPtr hRegion = region.GetHRgn(this.scale, this.xOffset, this.yOffset);
-                WinInterop.Gdi.FillRgn(hDC, hRegion, brushHandle.Handle);
+                Gdi.FillRgn(hDC, hRegion, brushHandle.Handle);
             }
             finally
             {
@@ -1441,7 +1443,7 @@ namespace GaltaVan.Drawing
             get
             {
                 WinInterop.V_RECT rect;
-                int result = GaltaVan.WinInterop.Gdi.GetClipBox(hDC, out rect);
+                int result = Gdi.GetClipBox(hDC, out rect);
                 // GetClipBox returns 0 for error and 1 for a null region; any other value means a
                 // bounding box exists.
                 if (result == 0)
@@ -1476,8 +1478,8 @@ namespace GaltaVan.Drawing
                 GdiRegion region;
                 // GetClipRgn needs an existing region to copy into; a result other than 1 means
                 // there is no clip region, and an empty GdiRegion is returned.
-                GdiHandle handle = new GdiHandle(WinInterop.Gdi.CreateRectRgn(0, 0, 0, 0));
-                int result = WinInterop.Gdi.GetClipRgn(hDC, handle.Handle);
+                GdiHandle handle = new GdiHandle(Gdi.CreateRectRgn(0, 0, 0, 0));
+                int result = Gdi.GetClipRgn(hDC, handle.Handle);
                 if (result == 1)
                     region = new GdiRegion(handle);
                 else
@@ -1492,12 +1494,12 @@ namespace GaltaVan.Drawing
                 if (value == null || value.IsInfinite)
                 {
                     // A null region in SelectClipRgn removes all clipping.
-                    WinInterop.Gdi.SelectClipRgn(hDC, (IntPtr)(0));
+                    Gdi.SelectClipRgn(hDC, (IntPtr)(0));
                 }
                 else
                 {
                     IntPtr hRegion = value.GetHRgn(scale, xOffset, yOffset);
-                    WinInterop.Gdi.SelectObject(hDC, hRegion);
+                    Gdi.SelectObject(hDC, hRegion);
                 }
             }
         }
@@ -1581,7 +1583,7 @@ namespace GaltaVan.Drawing
                     xform.eDx = transformElements[4];
                     xform.eDy = transformElements[5];
 
-                    WinInterop.Gdi.SetWorldTransform(hDC, ref xform);
+                    Gdi.SetWorldTransform(hDC, ref xform);
                 }
 
                 // Integer extents lose precision, so the larger side of the ratio is scaled up.
@@ -1594,13 +1596,13 @@ namespace GaltaVan.Drawing
                 // Equal extents mean a 1:1 mapping, and the mapping mode is left unchanged.
                 if (num2 != num3)
                 {
-                    WinInterop.Gdi.SetMapMode(hDC, WinInterop.Gdi.MM_ANISOTROPIC);
+                    Gdi.SetMapMode(hDC, Gdi.MM_ANISOTROPIC);
 
-                    WinInterop.Gdi.SetWindowExtEx(hDC, num2, num2, null);
-                    WinInterop.Gdi.SetViewportExtEx(hDC, num3, num3, null);
+                    Gdi.SetWindowExtEx(hDC, num2, num2, null);
+                    Gdi.SetViewportExtEx(hDC, num3, num3, null);
                 }
 
-                WinInterop.Gdi.SetViewportOrgEx(this.hDC, (int)Math.Round(num7), (int)Math.Round(num8), null);
+                Gdi.SetViewportOrgEx(this.hDC, (int)Math.Round(num7), (int)Math.Round(num8), null);
             }
             else if (advancedMode)
             {
@@ -1612,26 +1614,26 @@ namespace GaltaVan.Drawing
                 xform.eDx = 0;
                 xform.eDy = 0;
 
-                WinInterop.Gdi.SetWorldTransform(hDC, ref xform);
-                WinInterop.Gdi.SetGraphicsMode(hDC, WinInterop.Gdi.GM_COMPATIBLE);
+                Gdi.SetWorldTransform(hDC, ref xform);
+                Gdi.SetGraphicsMode(hDC, Gdi.GM_COMPATIBLE);
                 advancedMode = false;
             }
 
             if (this.hOrgPen != IntPtr.Zero)
             {
-                WinInterop.Gdi.SelectObject(this.hDC, this.hOrgPen);
+                Gdi.SelectObject(this.hDC, this.hOrgPen);
                 this.hOrgPen = IntPtr.Zero;
             }
 
             if (this.hOrgBrush != IntPtr.Zero)
             {
-                WinInterop.Gdi.SelectObject(this.hDC, this.hOrgBrush);
+                Gdi.SelectObject(this.hDC, this.hOrgBrush);
                 this.hOrgBrush = IntPtr.Zero;
             }
 
             if (this.hOrgFont != IntPtr.Zero)
             {
-                WinInterop.Gdi.SelectObject(this.hDC, this.hOrgFont);
+                Gdi.SelectObject(this.hDC, this.hOrgFont);
                 this.hOrgFont = IntPtr.Zero;
             }
 
@@ -1675,19 +1677,19 @@ namespace GaltaVan.Drawing
 
             // Mapping mode and origins are reset to device defaults; the world transform and
             // graphics mode are not reset here.
-            WinInterop.Gdi.SetMapMode(hDC, WinInterop.Gdi.MM_TEXT);
-            WinInterop.Gdi.SetWindowOrgEx(hDC, 0, 0, null);
-            WinInterop.Gdi.SetViewportOrgEx(hDC, 0, 0, null);
+            Gdi.SetMapMode(hDC, Gdi.MM_TEXT);
+            Gdi.SetWindowOrgEx(hDC, 0, 0, null);
+            Gdi.SetViewportOrgEx(hDC, 0, 0, null);
 
             hDcRetrieved = false;
         }
 
         public void Flush()
         {
-            WinInterop.Gdi.GdiFlush();
+            Gdi.GdiFlush();
             // Reading a pixel makes the driver finish queued drawing; GdiFlush alone only empties
             // this thread's batch.
-            WinInterop.Gdi.GetPixel(hDC, 10, 10);
+            Gdi.GetPixel(hDC, 10, 10);
         }
 
         public float PageScale
@@ -1747,11 +1749,11 @@ namespace GaltaVan.Drawing
             if (this.hDC != IntPtr.Zero)
             {
                 if (hOrgPen != IntPtr.Zero)
-                    WinInterop.Gdi.SelectObject(this.hDC, this.hOrgPen);
+                    Gdi.SelectObject(this.hDC, this.hOrgPen);
                 if (hOrgBrush != IntPtr.Zero)
-                    WinInterop.Gdi.SelectObject(this.hDC, this.hOrgBrush);
+                    Gdi.SelectObject(this.hDC, this.hOrgBrush);
                 if (hOrgFont != IntPtr.Zero)
-                    WinInterop.Gdi.SelectObject(this.hDC, this.hOrgFont);
+                    Gdi.SelectObject(this.hDC, this.hOrgFont);
 
                 this.hOrgPen = IntPtr.Zero;
                 this.hOrgBrush = IntPtr.Zero;
@@ -1790,7 +1792,7 @@ namespace GaltaVan.Drawing
                     }
                     else
                     {
-                        WinInterop.User.ReleaseDC(hWnd, hDC);
+                        User.ReleaseDC(hWnd, hDC);
                     }
                 }
                 hDC = IntPtr.Zero;

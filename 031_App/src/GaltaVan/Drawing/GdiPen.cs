@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Drawing.Drawing2D;
 using GaltaVan.WinInterop;
+using Gdi = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods;
 
 namespace GaltaVan.Drawing
 {

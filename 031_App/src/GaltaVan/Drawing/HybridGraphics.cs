@@ -5,6 +5,7 @@ namespace GaltaVan.Drawing
 	using System.Drawing.Drawing2D;
 	using System.Security.Permissions;
 	using GaltaVan.WinInterop;
+	using Gdi = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods;
 
     /// <summary>
     /// Provides a drawing surface using either GDI or GDI+.

@@ -90,6 +90,45 @@ namespace GaltaVan.Profiler
             this.testCaseSessionFilePath = data.TestCaseSessionFilePath;
         }
 
+        /// <summary>
+        /// Writes these settings into data, the form kept in project files; what data holds
+        /// beyond them stays as it was.
+        /// </summary>
+        internal Data.SessionSettings ToSerialized(Data.SessionSettings data)
+        {
+            data.ProfilingLevel = (Data.ProfilingLevel)this.profilingLevel;
+            data.InstanceTracking = (Data.InstanceTracking)this.instanceTracking;
+            data.CollectRealTime = this.collectRealTime;
+            data.EnableDisposeTracker = this.enableDisposeTracker;
+            data.TrackHeapUtilization = this.trackHeapUtilization;
+            data.EnableAllocationCallStacks = this.enableAllocationCallStacks;
+            data.EnableRootIdentification = this.enableRootIdentification;
+            data.DisableInlining = this.disableInlining;
+            data.EnableResourceTracker = this.enableResourceTracker;
+            data.EnableNativeProfiling = this.enableNativeProfiling;
+            data.TrackPeakMemory = this.trackPeakMemory;
+            data.PeakMemoryTreshold = this.peakMemoryTreshold;
+            data.AppDomainThreadTracking = (Data.AppDomainThreadTracking)this.appDomainThreadTracking;
+            data.SessionEndAction = (Data.SessionEndAction)this.sessionEndAction;
+            data.MemoryLeakAction = (Data.MemoryLeakAction)this.memLeakAction;
+            data.CollectFullSnapshot = data.MemLeakCollectFullSnapshot = this.memLeakCollectFullSnapshot;
+            data.StartUI = data.MemLeakStartUI = this.memLeakStartUI;
+            data.StopSession = data.MemLeakStopSession = this.memLeakStopSession;
+            data.LoadSymbols = (Data.SymbolLoad)this.loadSymbols;
+            data.AutomaticallySaveSnapShots = this.automaticallySaveSnapShots;
+            data.IncludeInstanceData = this.includeInstanceData;
+            data.IncludeInstanceAddress = this.includeInstanceAddress;
+            data.SelectSaveSnapShots = this.selectSaveSnapShots;
+            data.AutoCollectSnapshots = this.autoCollectSnapshots;
+            data.AutoCollectInterval = this.autoCollectInterval;
+            data.AutoCollectStopCount = this.autoCollectStopCount;
+            data.MaxTriggeredSnapShots = this.maxTriggeredSnapShots;
+            data.SendSessionForTestSession = (Data.SendProfilerSession)this.sendSessionForTestSession;
+            data.SendSessionForTestCase = (Data.SendProfilerSession)this.sendSessionForTestCase;
+            data.TestCaseSessionFilePath = this.testCaseSessionFilePath;
+            return data;
+        }
+
         public ProfilingLevel ProfilingLevel { get => this.profilingLevel; set => this.Set(ref this.profilingLevel, value); }
         public InstanceTracking InstanceTracking { get => this.instanceTracking; set => this.Set(ref this.instanceTracking, value); }
         public bool CollectRealTime { get => this.collectRealTime; set => this.Set(ref this.collectRealTime, value); }

@@ -27,7 +27,7 @@ namespace GaltaVan.Profiler {
                          case UnitTestFramework.NUnit:
                              return new NUnitStarter( startInfo);
                          case UnitTestFramework.XUnit:
-                             return new XUnitStarter( startInfo);
+                             return new A.XUnitProfileLauncher( startInfo);
                          case UnitTestFramework.DotNetCore:
                              return new DotNetCoreStarter( startInfo);
                          case UnitTestFramework.Custom:

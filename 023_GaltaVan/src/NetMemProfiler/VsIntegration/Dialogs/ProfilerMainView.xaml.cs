@@ -10,6 +10,9 @@ using GaltaVan.Profiler.VsIntegration;
 using GaltaVan.Profiler.VsIntegration.OutOfProc;
 
 using VsOutOfProc = GaltaVan.Profiler.VsIntegration.OutOfProc;
+using VsService = GaltaVan.NetMemoryProfiler.OutOfProcServiceProvider;
+using VsProfileProcessStartInfo = A.VsProjectProfileProcessStartInfo;
+using VsDebugCustomStarter = A.VsProcessStarter;
 
 namespace NetMemProfiler.VsIntegration.Dialogs
 {
@@ -145,7 +148,7 @@ namespace NetMemProfiler.VsIntegration.Dialogs
         protected override async System.Threading.Tasks.Task StartProcessAsync(bool resourceTrackerEnabled,
             GaltaVan.Threading.OpInfoToken opInfo)
         {
-            VsOutOfProc.IOutOfProcVsService serviceToken = this.vsService.OutOfProcService;
+            VsOutOfProc.IOutOfProcVsService serviceToken = this.vsService.OutOfProcVsService;
 
             // With no connection to the development environment, the project cannot be started.
             // The method therefore throws before any start is attempted.

@@ -27,6 +27,8 @@ using EnvDTE80;
 using GaltaVan.Diagnostics;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
+using GaltaVan.Profiler.VsIntegration;
+using GaltaVan.Profiler.VsIntegration.OutOfProc;
 using GaltaVan.NetMemProfiler.Controls;
 using GaltaVan.Collections;
 

@@ -4,7 +4,6 @@ using System.ComponentModel.Design;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
 using System.Windows;
-using GaltaVan.Profiler.Composite;
 using GaltaVan.Profiler;
 
 using Microsoft.VisualStudio;
@@ -38,7 +37,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
         private ProjectsPresenter projectsPresenter;
         private ProjectsViewModel projectsModel;
         private ITrackSelection trackSelection;
-        private SelectionContainer selectionContainer = new SelectionContainer();
+        private Microsoft.VisualStudio.Shell.SelectionContainer selectionContainer = new Microsoft.VisualStudio.Shell.SelectionContainer();
 
         public ProjectsToolWindow()
             : base(null)

@@ -1,6 +1,7 @@
 using System;
 
 using GaltaVan.Presenters;
+using GaltaVan.NetMemProfiler.Presenters;
 
 namespace GaltaVan.NetMemProfiler.BaseUI {
     /// <summary>

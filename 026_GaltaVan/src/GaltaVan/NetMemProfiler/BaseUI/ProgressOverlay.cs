@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using GaltaVan.NetMemProfiler.Presenters;
 
 namespace GaltaVan.NetMemProfiler.BaseUI {
     /// <summary>

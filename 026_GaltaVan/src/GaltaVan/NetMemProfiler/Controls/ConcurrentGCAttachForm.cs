@@ -3,9 +3,9 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using GaltaVan.NetMemProfiler.Controls;
-using GaltaVan.Profiler.Icons;
 using GaltaVan.Util;
 using GaltaVan.Profiler.Presenters;
+using DevExpress.XtraEditors.Controls;
 
 namespace GaltaVan.NetMemProfiler.Controls
 {

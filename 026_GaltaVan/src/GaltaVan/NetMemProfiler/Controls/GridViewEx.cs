@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using GaltaVan.Collections;
-using GaltaVan.Profiler.CLR;
 using DevExpress.XtraGrid;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;
@@ -14,8 +13,6 @@ using DevExpress.XtraGrid.Filter;
 using DevExpress.Data.Filtering;
 using DevExpress.XtraGrid.Views.Grid.Customization;
 using DevExpress.Utils.Menu;
-using GaltaVan.Profiler.Icons;
-using GaltaVan.Runtime;
 using GaltaVan.WinInterop.User;
 using System.Runtime.InteropServices;
 

@@ -4,6 +4,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using System.ComponentModel;
+using GaltaVan.Util;
 
 namespace GaltaVan.NetMemProfiler.Controls
 {

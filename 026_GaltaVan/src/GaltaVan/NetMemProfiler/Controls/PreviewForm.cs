@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
 using GaltaVan.NetMemProfiler.Properties;
-using GaltaVan.Runtime;
 using System.Diagnostics;
 
 namespace GaltaVan.NetMemProfiler.Controls

@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using GaltaVan;
 using GaltaVan.ComponentModel;
 using GaltaVan.Drawing;
-using GaltaVan.Presentation;
 using GaltaVan.UI;
 using GaltaVan.Metadata;
 
@@ -35,8 +34,6 @@ using GaltaVan.Diagnostics;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory.ResourceTracker;
 
-using GaltaVan.NetMemProfiler.Resources;
-using GaltaVan.NetMemProfiler.Commands;
 using GaltaVan.NetMemProfiler.Services;
 
 namespace GaltaVan.NetMemProfiler.Controls

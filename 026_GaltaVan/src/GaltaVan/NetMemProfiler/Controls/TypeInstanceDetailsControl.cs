@@ -21,6 +21,8 @@ using GaltaVan.UI;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Analysis;
+using GaltaVan.NetMemProfiler.BaseUI;
+using GaltaVan.NetMemProfiler.Forms.Common;
 
 namespace GaltaVan.NetMemProfiler.Controls
 {

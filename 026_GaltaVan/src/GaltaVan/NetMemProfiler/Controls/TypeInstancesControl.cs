@@ -4,7 +4,6 @@ using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Analysis;
-using GaltaVan.Profiler.Memory.Analysis.Presenters;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.Profiler.Memory.Presenters;
 

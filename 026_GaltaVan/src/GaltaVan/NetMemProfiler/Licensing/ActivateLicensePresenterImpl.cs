@@ -1,4 +1,3 @@
-using GaltaVan.NetMemProfiler.Logging;
 using GaltaVan.NetMemProfiler.LicensingService;
 using System;
 using System.Windows.Forms;

@@ -8,7 +8,7 @@ using DevExpress.Xpf.Core;
 
 namespace GaltaVan.NetMemProfiler.Licensing
 {
-    [Mvvm.ViewForAttribute(typeof(EvaluationViewModel))]
+    [GaltaVan.Mvvm.ViewForAttribute(typeof(EvaluationViewModel))]
     public partial class EvaluationWindow : DXWindow
     {
         #region Constructors

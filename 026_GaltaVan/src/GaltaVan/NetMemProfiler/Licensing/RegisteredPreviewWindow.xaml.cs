@@ -8,7 +8,7 @@ namespace GaltaVan.NetMemProfiler.Licensing
     /// <summary>
     /// Interaction logic for RegisteredPreviewWindow.xaml
     /// </summary>
-    [Mvvm.ViewForAttribute(typeof(RegisteredPreviewViewModel))]
+    [GaltaVan.Mvvm.ViewForAttribute(typeof(RegisteredPreviewViewModel))]
     public partial class RegisteredPreviewWindow : DXWindow
     {
         #region Constructors

@@ -1,6 +1,5 @@
 using GaltaVan.NetMemProfiler.Licensing;
 using GaltaVan.Profiler.Presenters;
-using GaltaVan.Profiler.Presenters.Licensing;
 using System;
 using System.Windows.Forms;
 

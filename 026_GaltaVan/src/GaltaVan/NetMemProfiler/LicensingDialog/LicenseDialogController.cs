@@ -5,6 +5,7 @@ using GaltaVan.NetMemProfiler.Licensing;
 using System.ComponentModel;
 using GaltaVan.Diagnostics;
 using System.Windows.Forms;
+using GaltaVan.NetMemProfiler.Licensing.Internal;
 
 namespace GaltaVan.NetMemProfiler.LicensingDialog
 {

@@ -1977,7 +1977,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
         /// <summary>
         /// Gets whether the resource tracker is enabled for the current profiling.
         /// </summary>
-        protected bool ResourceTrackerEnabled
+        internal bool ResourceTrackerEnabled
         {
             get
             {

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 
-using GaltaVan.NetMemProfiler.Pages;
 using GaltaVan.NetMemProfiler.Properties;
 using GaltaVan.Profiler;
 

@@ -18,22 +18,12 @@ using DevExpress.XtraGrid.Views.Base;
 using GaltaVan;
 using GaltaVan.Collections;
 using GaltaVan.ApplicationFramework;
-using GaltaVan.Profiler.Data;
 using GaltaVan.Profiler.Memory;
-using GaltaVan.ApplicationFramework.Services;
-using GaltaVan.ApplicationFramework.Windows;
-using GaltaVan.ApplicationFramework.UI.WinForms.Presentation;
-using GaltaVan.ApplicationFramework.UI.WinForms.Services;
-using GaltaVan.ApplicationFramework.UI.WinForms.Services.Utilities;
-using GaltaVan.Profiler.Communication.Messages;
 
 using GaltaVan.Profiler.Presenters;
 using GaltaVan.Profiler.Memory.Analysis;
-using GaltaVan.Profiler.Memory.Hierarchies;
-using GaltaVan.Profiler.Windows;
 using GaltaVan.Profiler.Controls;
 
-using GaltaVan.NetMemProfiler.DataCollection;
 using GaltaVan.NetMemProfiler.Settings.ViewModels;
 
 #endregion //Using directives

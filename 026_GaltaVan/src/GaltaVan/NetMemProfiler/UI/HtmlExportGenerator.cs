@@ -4,15 +4,10 @@ using System.Collections.ObjectModel;
 using System.Text;
 using System.Globalization;
 using System.IO;
-using GaltaVan.NetMemProfiler.Commands;
-using GaltaVan.ProgressReporting;
-using GaltaVan.UI.Images;
 using GaltaVan.Presenters;
 using GaltaVan.Profiler;
-using GaltaVan.Profiler.Management;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Drawing;
-using GaltaVan.Runtime;
 using GaltaVan.Profiler.Memory.Analysis;
 
 namespace GaltaVan.NetMemProfiler.UI

@@ -3,12 +3,9 @@
 using System;
 using System.Collections.Generic;
 using GaltaVan.Collections;
-using GaltaVan.NetMemProfiler.Commands;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.Profiler;
-using GaltaVan.Profiler.Management;
 using GaltaVan.Profiler.Memory;
-using GaltaVan.Profiler.Memory.Generations;
 using System.Globalization;
 using System.ComponentModel;
 using System.Windows.Forms;

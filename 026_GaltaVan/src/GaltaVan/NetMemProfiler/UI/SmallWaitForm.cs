@@ -3,7 +3,6 @@
 using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
-using GaltaVan.UI.Images;
 
 using GaltaVan.Threading;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory.Graph;
 using GaltaVan.NetMemProfiler.Presenters;
-using GaltaVan.Rendering.Graph;
 using System.Windows.Forms;
 using GaltaVan.Drawing;
 using GaltaVan.Presenters;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Input;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;
-using GaltaVan.Analysis;
 using DevExpress.Xpf.Grid;
 
 namespace GaltaVan.NetMemProfiler.ViewModels

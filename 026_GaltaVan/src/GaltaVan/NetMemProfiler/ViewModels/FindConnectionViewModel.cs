@@ -13,15 +13,10 @@ using GaltaVan.IO;
 using GaltaVan.Mvvm;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Client;
-using GaltaVan.Profiler.Server;
 using GaltaVan.Profiler.Remote;
-using GaltaVan.Profiler.Control;
-using GaltaVan.Profiler.UI;
-using GaltaVan.Profiler.UI.Application;
 using GaltaVan.Profiler.Remote.Client;
 using GaltaVan.ComponentModel;
-using GaltaVan.Profiler.Control.Interfaces;
-using GaltaVan.Profiler.CommandServer;
+using GaltaVan.NetMemProfiler.Core.Serialization;
 #endregion // Using Directives
 
 namespace GaltaVan.NetMemProfiler.ViewModels

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using GaltaVan;
 using GaltaVan.Collections;
 using GaltaVan.ComponentModel;
-using GaltaVan.ComponentModel.DataAnnotations;
 using GaltaVan.Diagnostics;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Presenters;

@@ -1,7 +1,6 @@
 using GaltaVan.Collections;
 using GaltaVan.ComponentModel;
 using GaltaVan.Profiler;
-using GaltaVan.Profiler.FileCollection;
 using GaltaVan.Profiler.Memory.Analysis;
 using System;
 using System.Collections.Concurrent;

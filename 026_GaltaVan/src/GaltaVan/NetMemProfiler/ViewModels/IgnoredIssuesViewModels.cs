@@ -4,11 +4,9 @@ using System.ComponentModel;
 using System.Windows;
 using System.Runtime.CompilerServices;
 using System.ComponentModel.DataAnnotations;
-using GaltaVan.Collections.Generic;
 using GaltaVan;
 using GaltaVan.Diagnostics;
 using GaltaVan.Collections;
-using GaltaVan.Collections.ObjectModel;
 using GaltaVan.NetMemProfiler;
 using GaltaVan.Mvvm;
 using GaltaVan.Presenters;
@@ -19,14 +17,10 @@ using GaltaVan.Threading;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Analysis;
-using GaltaVan.Profiler.Memory.SqlServer;
-using GaltaVan.Profiler.USages;
-using GaltaVan.Profiler.Strings;
 using GaltaVan.Profiler.Presenters;
 
 namespace GaltaVan.NetMemProfiler.ViewModels
 {
-    using GaltaVan.NetMemProfiler.Strings;
 
     /// <summary>
     /// Wraps one ignored issue for display; equality follows the identity of the wrapped

@@ -1,7 +1,6 @@
 using GaltaVan;
 using GaltaVan.Collections;
 using GaltaVan.Profiler;
-using GaltaVan.Profiler.ControlPanel.Filters;
 using GaltaVan.Profiler.Presenters;
 
 namespace GaltaVan.NetMemProfiler.ViewModels

@@ -1,5 +1,4 @@
 using PropertyGridSettings.Metadata;
-using GaltaVan.NetMemProfiler.UI.Properties;
 
 namespace GaltaVan.NetMemProfiler.ViewModels
 {

@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Input;
 using GaltaVan.Diagnostics;
-using GaltaVan.NetMemProfiler.AnalysisSource;
 using GaltaVan.NetMemProfiler.Views;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;

@@ -1,7 +1,6 @@
 namespace GaltaVan.NetMemProfiler.ViewModels
 {
     using System;
-    using GaltaVan.Gui;
     using GaltaVan.Mvvm;
 
     /// <summary>

@@ -13,10 +13,6 @@ using GaltaVan.IO;
 using GaltaVan.Mvvm;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Client;
-using GaltaVan.Profiler.Control;
-using GaltaVan.Profiler.Server;
-using GaltaVan.Profiler.UI;
-using GaltaVan.Profiler.UI.Application;
 
 #endregion // Using Directives
 

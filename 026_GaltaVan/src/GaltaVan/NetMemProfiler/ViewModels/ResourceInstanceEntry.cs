@@ -1,4 +1,3 @@
-using GaltaVan.NetMemProfiler.AnalysisSource;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.ResourceTracker;

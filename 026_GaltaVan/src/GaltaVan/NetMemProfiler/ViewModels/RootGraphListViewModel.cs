@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using DevExpress.Mvvm;
-using GaltaVan.NetMemProfiler.Core.Application;
 
 namespace GaltaVan.NetMemProfiler.ViewModels
 {

@@ -5,11 +5,9 @@ using System.Windows;
 using System.Windows.Input;
 using System.Runtime.CompilerServices;
 using System.ComponentModel.DataAnnotations;
-using GaltaVan.Collections.Generic;
 using GaltaVan;
 using GaltaVan.Diagnostics;
 using GaltaVan.Collections;
-using GaltaVan.Collections.ObjectModel;
 using GaltaVan.NetMemProfiler;
 using GaltaVan.Mvvm;
 using GaltaVan.Presenters;
@@ -20,11 +18,7 @@ using GaltaVan.Threading;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Analysis;
-using GaltaVan.Profiler.Memory.SqlServer;
-using GaltaVan.Profiler.USages;
-using GaltaVan.Profiler.Strings;
 using GaltaVan.Profiler.Presenters;
-using GaltaVan.NetMemProfiler.Strings;
 using DevExpress.Mvvm;
 
 namespace GaltaVan.NetMemProfiler.ViewModels

@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using PropertyGridSettings.Metadata;
-using GaltaVan.NetMemProfiler.UI.Properties;
 
 namespace GaltaVan.NetMemProfiler.ViewModels
 {

@@ -2,14 +2,12 @@ namespace GaltaVan.NetMemProfiler.ViewModels
 {
     using DevExpress.Mvvm.POCO;
     using GaltaVan.Mvvm;
-    using GaltaVan.NetMemProfiler.Dialogs;
     using GaltaVan.NetMemProfiler.Presenters;
     using GaltaVan.Profiler.Memory;
 
     using GaltaVan.Rpc;
 
     using GaltaVan.NetMemProfiler;
-    using GaltaVan.NetMemProfiler.Visualization.UI;
     using GaltaVan.NetMemProfiler.Visualization.ViewModels;
     using GaltaVan.NetMemProfiler.Visualization;
     using GaltaVan.Diagnostics;

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using GaltaVan.NetMemProfiler.Visualization;
 
 namespace GaltaVan.NetMemProfiler.Views
 {

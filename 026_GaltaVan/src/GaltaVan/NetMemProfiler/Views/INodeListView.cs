@@ -1,6 +1,5 @@
 using System;
 using GaltaVan.Metadata;
-using GaltaVan.Presentation;
 
 namespace GaltaVan.NetMemProfiler.Views
 {

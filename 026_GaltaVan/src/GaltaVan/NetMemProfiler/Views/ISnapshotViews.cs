@@ -1,4 +1,5 @@
 using GaltaVan.Profiler.Memory;
+using GaltaVan.NetMemProfiler.Presenters;
 
 namespace GaltaVan.NetMemProfiler.Views
 {

@@ -1,6 +1,7 @@
 using System;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.NetMemProfiler.Presenters;
+using GaltaVan.NetMemProfiler.Visualization;
 
 namespace GaltaVan.NetMemProfiler.Views
 {

@@ -11,5 +11,14 @@ namespace GaltaVan.WinInterop.User {
 
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
         internal static extern nint SendMessage(nint hWnd, int msg, int wParam, int lParam);
+
+        [DllImport("user32.dll")]
+        internal static extern System.IntPtr GetDC(System.IntPtr hWnd);
+
+        [DllImport("user32.dll")]
+        internal static extern int ReleaseDC(System.IntPtr hWnd, System.IntPtr hDC);
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        internal static extern int DrawText(System.IntPtr hDC, string lpString, int nCount, ref GaltaVan.WinInterop.V_RECT lpRect, int uFormat);
     }
 }

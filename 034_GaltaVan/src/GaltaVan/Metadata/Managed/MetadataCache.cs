@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Reflection;
-using GaltaVan.Metadata.Cctor;
 
 namespace GaltaVan.Metadata.Managed
 {
@@ -143,6 +142,17 @@ namespace GaltaVan.Metadata.Managed
                     if (!x[i].Equals(y[i])) return false;
                 }
                 return true;
+            }
+
+            public int GetHashCode(T[] obj)
+            {
+                if (obj == null) return 0;
+                int hashCode = obj.Length;
+                for (int i = 0; i < obj.Length; i++)
+                {
+                    hashCode = hashCode * 31 + obj[i].GetHashCode();
+                }
+                return hashCode;
             }
         }
     }

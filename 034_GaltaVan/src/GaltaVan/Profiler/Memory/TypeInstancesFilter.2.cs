@@ -211,7 +211,7 @@ namespace GaltaVan.Profiler.Memory
 
         private static string GetDefinitionName(PersistableType type)
         {
-            Guard.ArgNotNull(type, "type");
+            GaltaVan.Diagnostics.ArgumentChecker.NotNull(type, "type");
             // The name uses C# syntax with namespace and generic arguments, and becomes the
             // filter's display name.
             var typeName = type.ToString(SyntaxLanguage.CSharp, TypeNameOptions.IncludeNamespaceAndName | TypeNameOptions.IncludeGenericArguments | TypeNameOptions.UseFriendlyNames);
@@ -337,7 +337,7 @@ namespace GaltaVan.Profiler.Memory
 
         protected override bool EqualsNoBase(TypeInstancesFilterDefinition other)
         {
-            return ArrayHelper.ArrayEquals<PersistableType>(m_types, ((MultiTypesInstancesFilterDefinition)other).m_types);
+            return ArrayHelpers.ArrayEquals<PersistableType>(m_types, ((MultiTypesInstancesFilterDefinition)other).m_types);
         }
 
         protected override int GetHashCodeNoBase()
@@ -392,8 +392,8 @@ namespace GaltaVan.Profiler.Memory
 
         internal MultiTypeInstancesFilter(MultiTypesInstancesFilterDefinition definition, ProfilerComparison comparison, ICollection<ManagedType> types)
         {
-            Guard.ArgNotNull(comparison, "comparison");
-            Guard.ArgNotNull(types, "types");
+            GaltaVan.Diagnostics.ArgumentChecker.NotNull(comparison, "comparison");
+            GaltaVan.Diagnostics.ArgumentChecker.NotNull(types, "types");
 
             m_definition = definition;
             m_comparison = comparison;
@@ -469,7 +469,7 @@ namespace GaltaVan.Profiler.Memory
             foreach(ManagedType type in m_types)
             {
                 // Types are appended in HashSet order; the result is true in every case.
-                hashBuilder.Append(type.Id.ToValue());
+                hashBuilder.Append(type.Id.ToUInt32());
             }
 
             return true;

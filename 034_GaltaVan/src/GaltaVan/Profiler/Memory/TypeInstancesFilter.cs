@@ -24,12 +24,12 @@ namespace GaltaVan.Profiler.Memory
             : base(name)
         {
             // At least one inner filter is required; a null element also asserts.
-            AssertHelper.NotNullOrEmpty(filters, nameof(filters));
+            GaltaVan.Diagnostics.ArgumentChecker.NotNullOrEmpty(filters, nameof(filters));
 
             List<TypeInstancesFilterDefinition> adjustedFilters = new List<TypeInstancesFilterDefinition>(filters.Count);
             foreach (TypeInstancesFilterDefinition filter in filters)
             {
-                AssertHelper.NotNull(filter, nameof(filters));
+                GaltaVan.Diagnostics.ArgumentChecker.NotNull(filter, nameof(filters));
 
                 // Only an all-match combined filter is flattened, including when this one is a
                 // union. Nested union filters are kept as single entries.
@@ -177,7 +177,7 @@ namespace GaltaVan.Profiler.Memory
                 filters.Add((TypeInstancesFilterDefinition)reader.ReadObject());
             }
 
-            this.m_filters = EnumerableUtilities.AsReadOnlyCollection(filters);
+            this.m_filters = GaltaVan.Collections.ArrayUtilities.AsReadOnlyCopy(filters);
         }
 
         internal override void WriteCore(HierarchicalWriter writer)

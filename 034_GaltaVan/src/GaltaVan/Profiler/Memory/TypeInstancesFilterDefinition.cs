@@ -12,7 +12,7 @@ namespace GaltaVan.Profiler.Memory
     /// and later turned into an <see cref="ITypeInstancesFilter"/> for a comparison.
     /// Two definitions are equal when they are of the same class and EqualsNoBase says so.
     /// </summary>
-    public abstract class TypeInstancesFilterDefinition
+    public abstract class TypeInstancesFilterDefinition : ISessionStorableItem
     {
         private const string NameAttribute = "Name";
 

@@ -56,9 +56,9 @@ namespace GaltaVan.Profiler.Memory
         internal long collectedBytes;
 
         /// <summary>
-        /// Flags for the counter groups that have been filled or merged; returned through XQ.
+        /// Flags for the counter groups that have been filled or merged; returned through RepFlags.
         /// </summary>
-        private KG includedData;
+        private ComparedInfoFlags includedData;
 
         public MutableCompactComparedInfo() { }
 
@@ -117,12 +117,12 @@ namespace GaltaVan.Profiler.Memory
                 return;
             }
 
-            // The flags are taken from other's EQ, not its XQ, so the copy claims whatever groups
+            // The flags are taken from other's Flags, not its RepFlags, so the copy claims whatever groups
             // the source type declares it supports.
-            includedData = other.EQ;
-            if ((includedData & KG.Q) != 0)
+            includedData = other.Flags;
+            if ((includedData & ComparedInfoFlags.Instance) != 0)
             {
-                // The Q group carries live, new-live, unreachable, disposed and memory-leak counts
+                // The Instance group carries live, new-live, unreachable, disposed and memory-leak counts
                 // together.
                 liveInstances = other.LiveInstancesCount;
                 liveBytes = other.LiveBytesCount;
@@ -149,7 +149,7 @@ namespace GaltaVan.Profiler.Memory
                 memoryLeakInstances = 0;
             }
 
-            if ((includedData & KG.J) != 0)
+            if ((includedData & ComparedInfoFlags.Alloc) != 0)
             {
                 allocatedInstances = other.AllocatedInstancesCount;
                 allocatedBytes = other.AllocatedBytesCount;
@@ -160,9 +160,9 @@ namespace GaltaVan.Profiler.Memory
                 allocatedBytes = 0L;
             }
 
-            // Unlike the other checks, this requires the whole R mask to be present, not just any
+            // Unlike the other checks, this requires the whole Disposal mask to be present, not just any
             // one of its bits.
-            if ((includedData & KG.R) == KG.R)
+            if ((includedData & ComparedInfoFlags.Disposal) == ComparedInfoFlags.Disposal)
             {
                 undisposedInstances = other.UndisposedInstancesCount;
                 deltaUndisposedInstances = other.DeltaUndisposedInstancesCount;
@@ -177,7 +177,7 @@ namespace GaltaVan.Profiler.Memory
                 deltaFinalizedInstances = 0;
             }
 
-            if ((includedData & KG.P) != 0)
+            if ((includedData & ComparedInfoFlags.Collected) != 0)
             {
                 collectedInstances = other.CollectedInstancesCount;
                 collectedBytes = other.CollectedBytesCount;
@@ -188,7 +188,7 @@ namespace GaltaVan.Profiler.Memory
                 collectedBytes = 0L;
             }
 
-            if ((includedData & KG.K) != 0)
+            if ((includedData & ComparedInfoFlags.Generation) != 0)
             {
                 gen0Allocs = other.Gen0AllocsCount;
                 gen1Allocs = other.Gen1AllocsCount;
@@ -206,11 +206,11 @@ namespace GaltaVan.Profiler.Memory
 
         /// <summary>
         /// This type can hold every counter group, so it declares all flags as supported; which
-        /// ones actually have data is in XQ.
+        /// ones actually have data is in RepFlags.
         /// </summary>
-        internal override KG EQ => KG.Q | KG.R | KG.J | KG.P | KG.K | KG.W;
+        internal override ComparedInfoFlags Flags => ComparedInfoFlags.Instance | ComparedInfoFlags.Disposal | ComparedInfoFlags.Alloc | ComparedInfoFlags.Collected | ComparedInfoFlags.Generation | ComparedInfoFlags.InstanceStates;
 
-        internal override KG XQ => includedData;
+        internal override ComparedInfoFlags RepFlags => includedData;
 
         /// <inheritdoc />
         public override int LiveInstancesCount => liveInstances;
@@ -301,7 +301,7 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
-        /// Adds bulk generation counts and marks the K group as holding data even when all four
+        /// Adds bulk generation counts and marks the Generation group as holding data even when all four
         /// deltas are zero.
         /// </summary>
         protected override void AddGenAllocsCore(int nGen0, int nGen1, int nGen2, int nLarge)
@@ -310,11 +310,11 @@ namespace GaltaVan.Profiler.Memory
             gen1Allocs += nGen1;
             gen2Allocs += nGen2;
             largeAllocs += nLarge;
-            includedData |= KG.K;
+            includedData |= ComparedInfoFlags.Generation;
         }
 
         /// <summary>
-        /// Reachable instances count as live; anything else counts as unreachable. Q is set in both
+        /// Reachable instances count as live; anything else counts as unreachable. Instance is set in both
         /// cases.
         /// </summary>
         protected override void AddInstanceCore(InstanceState state, long size)
@@ -339,14 +339,14 @@ namespace GaltaVan.Profiler.Memory
                     if ((state & InstanceState.Disposed) != 0)
                     {
                         this.disposedInstances++;
-                        // W marks that disposed, leak or unreachable counts are present, which FQ
+                        // InstanceStates marks that disposed, leak or unreachable counts are present, which AddCore
                         // uses to decide whether to merge them.
-                        this.includedData |= KG.W;
+                        this.includedData |= ComparedInfoFlags.InstanceStates;
                     }
                     if ((state & InstanceState.MemoryLeak) != 0)
                     {
                         this.memoryLeakInstances++;
-                        this.includedData |= KG.W;
+                        this.includedData |= ComparedInfoFlags.InstanceStates;
                     }
                 }
             }
@@ -356,10 +356,10 @@ namespace GaltaVan.Profiler.Memory
                 {
                     this.unreachableInstances++;
                     this.unreachableBytes += size;
-                    this.includedData |= KG.W;
+                    this.includedData |= ComparedInfoFlags.InstanceStates;
                 }
             }
-            this.includedData |= KG.Q;
+            this.includedData |= ComparedInfoFlags.Instance;
         }
 
         /// <summary>
@@ -386,7 +386,7 @@ namespace GaltaVan.Profiler.Memory
                     throw new ArgumentException("Generation must be 0, 1, 2, or 3.", nameof(generation));
             }
 
-            this.includedData |= KG.K;
+            this.includedData |= ComparedInfoFlags.Generation;
         }
 
         protected override void AddAllocatedInstancesCore(int nAllocatedInstances, long nAllocatedBytes)
@@ -395,12 +395,12 @@ namespace GaltaVan.Profiler.Memory
             {
                 this.allocatedInstances += nAllocatedInstances;
                 this.allocatedBytes += nAllocatedBytes;
-                this.includedData |= KG.J;
+                this.includedData |= ComparedInfoFlags.Alloc;
             }
         }
 
         /// <summary>
-        /// Sets J as well as R, so this group also marks allocation data as present even though no
+        /// Sets Alloc as well as Disposal, so this group also marks allocation data as present even though no
         /// allocation counter changes.
         /// </summary>
         protected override void AddAllocatedInstancesCore(int nUndisposedInstances, int nDeltaUndisposedInstances, int nFinalizedInstances, int nDeltaFinalizedInstances)
@@ -411,7 +411,7 @@ namespace GaltaVan.Profiler.Memory
                 this.deltaUndisposedInstances += nDeltaUndisposedInstances;
                 this.finalizedInstances += nFinalizedInstances;
                 this.deltaFinalizedInstances += nDeltaFinalizedInstances;
-                this.includedData |= KG.R | KG.J;
+                this.includedData |= ComparedInfoFlags.Disposal | ComparedInfoFlags.Alloc;
             }
         }
 
@@ -421,7 +421,7 @@ namespace GaltaVan.Profiler.Memory
             {
                 this.collectedInstances++;
                 this.collectedBytes += size;
-                this.includedData |= KG.P;
+                this.includedData |= ComparedInfoFlags.Collected;
             }
         }
 
@@ -429,14 +429,14 @@ namespace GaltaVan.Profiler.Memory
         /// Adds the groups selected by dataFlags from other into this object. The flags are ORed in
         /// first, so they are claimed even if other's counters for that group are zero.
         /// </summary>
-        internal override void FQ(CompactComparedInfo other, KG dataFlags)
+        internal override void AddCore(CompactComparedInfo other, ComparedInfoFlags dataFlags)
         {
             unchecked
             {
                 includedData |= dataFlags;
-                // Q merges only live and new-live counts; unreachable, disposed and leak counts
-                // need W, unlike CopyFrom where Q covers all of them.
-                if ((dataFlags & KG.Q) != 0)
+                // Instance merges only live and new-live counts; unreachable, disposed and leak counts
+                // need InstanceStates, unlike CopyFrom where Instance covers all of them.
+                if ((dataFlags & ComparedInfoFlags.Instance) != 0)
                 {
                     this.liveInstances += other.LiveInstancesCount;
                     liveBytes += other.LiveBytesCount;
@@ -444,8 +444,8 @@ namespace GaltaVan.Profiler.Memory
                     newLiveBytes += other.NewLiveBytesCount;
                 }
 
-                // Requires every bit of the W mask, not just one.
-                if ((dataFlags & KG.W) == KG.W)
+                // Requires every bit of the InstanceStates mask, not just one.
+                if ((dataFlags & ComparedInfoFlags.InstanceStates) == ComparedInfoFlags.InstanceStates)
                 {
                     unreachableInstances += other.UnreachableInstancesCount;
                     unreachableBytes += other.UnreachableBytesCount;
@@ -454,13 +454,13 @@ namespace GaltaVan.Profiler.Memory
                     this.memoryLeakInstances += other.MemoryLeakInstancesCount;
                 }
 
-                if ((dataFlags & KG.J) != 0)
+                if ((dataFlags & ComparedInfoFlags.Alloc) != 0)
                 {
                     this.allocatedInstances += other.AllocatedInstancesCount;
                     allocatedBytes += other.AllocatedBytesCount;
                 }
 
-                if ((dataFlags & KG.R) != 0)
+                if ((dataFlags & ComparedInfoFlags.Disposal) != 0)
                 {
                     this.undisposedInstances += other.UndisposedInstancesCount;
                     this.deltaUndisposedInstances += other.DeltaUndisposedInstancesCount;
@@ -468,13 +468,13 @@ namespace GaltaVan.Profiler.Memory
                     this.deltaFinalizedInstances += other.DeltaFinalizedInstancesCount;
                 }
 
-                if ((dataFlags & KG.P) != 0)
+                if ((dataFlags & ComparedInfoFlags.Collected) != 0)
                 {
                     this.collectedInstances += other.CollectedInstancesCount;
                     this.collectedBytes += other.CollectedBytesCount;
                 }
 
-                if ((dataFlags & KG.K) != 0)
+                if ((dataFlags & ComparedInfoFlags.Generation) != 0)
                 {
                     this.gen0Allocs += other.Gen0AllocsCount;
                     this.gen1Allocs += other.Gen1AllocsCount;

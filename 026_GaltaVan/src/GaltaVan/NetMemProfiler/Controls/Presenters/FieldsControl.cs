@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Profiler.Memory;
-using GaltaVan.Profiler.ViewModel;
 using DevExpress.XtraEditors;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory.Presenters;

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 
 using GaltaVan.Diagnostics;
 using GaltaVan.Collections;
-using GaltaVan.UI.PropertyEdit;
-using GaltaVan.UI.PropertyEdit.Default;
 
 namespace GaltaVan.NetMemProfiler.Forms.Common
 {

@@ -1,6 +1,5 @@
 using System;
 using GaltaVan.NetMemProfiler.Presenters;
-using GaltaVan.Presentation;
 
 namespace GaltaVan.NetMemProfiler.Views.Settings
 {

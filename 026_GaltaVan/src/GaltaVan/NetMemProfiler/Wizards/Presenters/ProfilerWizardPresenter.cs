@@ -12,6 +12,7 @@ using System.Windows;
 using GaltaVan.Profiler.Remote;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Collections;
+using GaltaVan.NetMemProfiler.Core.Serialization;
 
 namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 {

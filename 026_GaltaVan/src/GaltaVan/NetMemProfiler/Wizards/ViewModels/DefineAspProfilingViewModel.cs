@@ -12,9 +12,7 @@ using DevExpress.Mvvm.POCO;
 using GaltaVan;
 using GaltaVan.ComponentModel;
 using GaltaVan.Collections;
-using GaltaVan.ComponentModel.Rpc;
 using GaltaVan.Diagnostics;
-using GaltaVan.Rpc.Client;
 using GaltaVan.VistaHelper;
 
 using GaltaVan.Profiler;

@@ -1,5 +1,4 @@
 using GaltaVan.ComponentModel;
-using GaltaVan.Rpc.Client;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Remote;
 using System.ServiceModel;

@@ -1,6 +1,5 @@
 using System;
 using GaltaVan.ComponentModel;
-using GaltaVan.Rpc.Client;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Remote;
 using System.ServiceModel;

@@ -3,7 +3,6 @@ using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Remote;
 using GaltaVan.Collections;
 using GaltaVan.NetMemProfiler.ViewModels;
-using GaltaVan.Rpc.Client;
 using GaltaVan.Profiler;
 using System.ServiceModel;
 

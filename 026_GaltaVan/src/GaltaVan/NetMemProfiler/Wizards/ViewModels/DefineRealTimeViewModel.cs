@@ -1,7 +1,6 @@
 using System;
 using GaltaVan.ComponentModel;
 using GaltaVan.Profiler.Remote;
-using GaltaVan.Rpc.Client;
 using GaltaVan.Collections;
 using System.ServiceModel;
 	

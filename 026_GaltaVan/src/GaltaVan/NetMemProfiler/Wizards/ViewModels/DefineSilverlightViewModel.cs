@@ -14,7 +14,6 @@ using GaltaVan.Profiler;
 using GaltaVan.Profiler.Remote.Client;
 using GaltaVan.Threading;
 
-using GaltaVan.NetMemProfiler.AppProfiling.Views;
 using GaltaVan.NetMemProfiler.ViewModels;
 
 namespace GaltaVan.NetMemProfiler.Wizards.ViewModels

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using GaltaVan.Profiler.Remote.Client;
+using GaltaVan.NetMemProfiler.Core.Serialization;
 namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
 {
     /// <summary>

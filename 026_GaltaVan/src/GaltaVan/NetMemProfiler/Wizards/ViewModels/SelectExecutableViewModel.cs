@@ -14,7 +14,6 @@ using GaltaVan.Diagnostics;
 using GaltaVan.Mvvm;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Remote;
-using GaltaVan.Profiler.Server;
 using GaltaVan.Threading;
 
 using GaltaVan.NetMemProfiler.ViewModels;

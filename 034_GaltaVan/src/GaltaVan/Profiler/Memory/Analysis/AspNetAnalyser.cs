@@ -113,7 +113,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
             {
                 // Single-instance views use the registered title. Type and filter views use the
                 // plural.
-                if (detailsLevel == IssueDetailsLevel.Single)
+                if (detailsLevel == IssueDetailsLevel.Instance)
                     return this.Title;
 
                 return "ASP.NET session state instances";
@@ -124,7 +124,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 IssueDetailsLevel details = foundIssue.DetailsLevel;
                 switch (details)
                 {
-                    case IssueDetailsLevel.Single:
+                    case IssueDetailsLevel.Instance:
                     {
                         UsedSummaryData data = (UsedSummaryData)foundIssue.Data;
 
@@ -148,7 +148,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 {
                     case IssueDetailsLevel.Filter:
                     case IssueDetailsLevel.Type:
-                    case IssueDetailsLevel.Single:
+                    case IssueDetailsLevel.Instance:
                         return true;
                 }
 

@@ -62,6 +62,16 @@ namespace GaltaVan.Profiler.Memory.Analysis
         public ReadOnlyCollection<TypeInstanceId> TypeInstanceIds => instances ?? ArrayUtilities<TypeInstanceId>.EmptyCollection;
         public ReadOnlyCollection<ManagedType> Types => types ?? ArrayUtilities<ManagedType>.EmptyCollection;
 
+        private static ReadOnlyCollection<T> asReadOnlyCollection<T>(ICollection<T> items)
+        {
+            if (items == null || items.Count == 0)
+                return ArrayUtilities<T>.EmptyCollection;
+
+            T[] array = new T[items.Count];
+            items.CopyTo(array, 0);
+            return new ReadOnlyCollection<T>(array);
+        }
+
         public CombinedIssueSource Combine(CombinedIssueSource other)
         {
             // A null argument returns this same instance, so no new object is built.

@@ -4,7 +4,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
     /// Links an issue to a type instance, its combined source and related links; Tag holds caller
     /// data.
     /// </summary>
-    internal struct IssueData {
+    internal abstract class IssueData {
 
         internal GaltaVan.Profiler.Memory.TypeInstanceId TypeInstanceId;
 

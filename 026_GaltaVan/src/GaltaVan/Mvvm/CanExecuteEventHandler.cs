@@ -1,0 +1,4 @@
+namespace GaltaVan.Mvvm
+{
+    public delegate void CanExecuteEventHandler(object sender, CanExecuteEventArgs e);
+}

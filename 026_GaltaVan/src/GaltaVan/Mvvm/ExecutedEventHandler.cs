@@ -1,0 +1,4 @@
+namespace GaltaVan.Mvvm
+{
+    public delegate void ExecutedEventHandler(object sender, ExecutedEventArgs e);
+}

@@ -1,0 +1,75 @@
+namespace GaltaVan.NetMemProfiler.ViewModels
+{
+    /// <summary>
+    /// A column of a view model driven grid: the field it shows, how it is shown, and whether it
+    /// is available and visible. Captions come from ColumnHeader.
+    /// </summary>
+    public class ColumnVM : ColumnHeader
+    {
+        private bool visible;
+        private bool available = true;
+        private FieldCaption format;
+
+        public ColumnVM(string fieldName, ColumnType columnType)
+        {
+            this.FieldName = fieldName;
+            this.ColumnType = columnType;
+        }
+
+        public string FieldName { get; private set; }
+
+        public ColumnType ColumnType { get; private set; }
+
+        /// <summary>
+        /// The name of the grid column, when it differs from the field name.
+        /// </summary>
+        public string ColumnName { get; set; }
+
+        public NumericProgressType ProgressType { get; set; }
+
+        public bool Visible
+        {
+            get { return this.visible; }
+            set
+            {
+                if (this.visible != value)
+                {
+                    this.visible = value;
+                    RaisePropertyChanged(nameof(Visible));
+                }
+            }
+        }
+
+        /// <summary>
+        /// False when the column does not apply to the current data; it is then not offered at all.
+        /// </summary>
+        public bool Available
+        {
+            get { return this.available; }
+            set
+            {
+                if (this.available != value)
+                {
+                    this.available = value;
+                    RaisePropertyChanged(nameof(Available));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The number format of the column's values.
+        /// </summary>
+        public FieldCaption Format
+        {
+            get { return this.format; }
+            set
+            {
+                if (this.format != value)
+                {
+                    this.format = value;
+                    RaisePropertyChanged(nameof(Format));
+                }
+            }
+        }
+    }
+}
