@@ -2,6 +2,8 @@ namespace GaltaVan.UI
 {
     public enum HorizontalAlignment
     {
-        Center
+        Left,
+        Center,
+        Right
     }
 }

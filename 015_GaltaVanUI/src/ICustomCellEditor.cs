@@ -20,6 +20,6 @@ namespace GaltaVan.UI
 		Control Parent { get; set; }
 		Rectangle Bounds { get; set; }
 		bool Modified { get; }
-		f.vq CellData { get; }
+		GaltaVan.Util.IGridCell CellData { get; }
 	}
 }

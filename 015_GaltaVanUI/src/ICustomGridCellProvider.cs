@@ -7,8 +7,8 @@ namespace GaltaVan.UI
 	/// </summary>
 	public interface ICustomGridCellProvider
 	{
-		void Paint(Graphics g, f.vq cell, Rectangle rect);
+		void Paint(Graphics g, GaltaVan.Util.IGridCell cell, Rectangle rect);
 
-		ICustomCellEditor GetCellEditor(f.vq cell);
+		ICustomCellEditor GetCellEditor(GaltaVan.Util.IGridCell cell);
 	}
 }

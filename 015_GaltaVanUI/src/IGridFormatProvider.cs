@@ -10,7 +10,7 @@ namespace GaltaVan.UI
 		ICellFormat cellEditFormatAt(int x, int y);
 		float columnWidthAt(int x);
 		float rowHeightAt(int y);
-		void AddFormatListener(f.vc listener);
-		void RemoveFormatListener(f.vc listener);
+		void AddFormatListener(GaltaVan.Util.IEventListener listener);
+		void RemoveFormatListener(GaltaVan.Util.IEventListener listener);
 	}
 }

@@ -4,9 +4,10 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 
 using System.Drawing.Drawing2D;
-using GaltaVan.WinInterop.UxTheme;
+using GaltaVan.WinInterop;
+using static GaltaVan.WinInterop.UxTheme;
 using GaltaVan.WinInterop.Gdi;
-using UnsafeNativeMethods = GaltaVan.WinInterop.UxTheme.UnsafeNativeMethods;
+using UnsafeNativeMethods = GaltaVan.WinInterop.UxTheme;
 
 namespace GaltaVan.UI
 {
@@ -86,7 +87,7 @@ namespace GaltaVan.UI
 			if (hTheme != IntPtr.Zero)
 			{
 				UnsafeNativeMethods.GetThemeColor(hTheme, (int)partId, 0,
-					(int)ThemeProperty.TMT_FILLCOLOR, out color);
+					TMT_FILLCOLOR, out color);
 			}
 
 			// The theme colour is stored as 0x00BBGGRR; the bytes are reordered into red, green
@@ -145,11 +146,11 @@ namespace GaltaVan.UI
 			return new System.Drawing.Size(size.cx, size.cy);
 		}
 
-		private static f.qX GetThemeBackgroundRegion(IntPtr theme, Rectangle bounds, int part, int state)
+		private static GaltaVan.Drawing.HybridRegion GetThemeBackgroundRegion(IntPtr theme, Rectangle bounds, int part, int state)
 		{
-			f.qX rgn = null;
+			GaltaVan.Drawing.HybridRegion rgn = null;
 
-			RECT rect = new RECT(bounds.Left, bounds.Top, bounds.Right, bounds.Bottom);
+			V_RECT rect = new V_RECT(bounds.Left, bounds.Top, bounds.Right, bounds.Bottom);
 			IntPtr rgnHandle = IntPtr.Zero;
 
 			UnsafeNativeMethods.GetThemeBackgroundRegion(theme, IntPtr.Zero, part, state, ref rect, ref rgnHandle);
@@ -161,7 +162,7 @@ namespace GaltaVan.UI
 			IntPtr hWndRgn = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods.CreateRectRgn(rect.left, rect.top, rect.right, rect.bottom);
 			GaltaVan.WinInterop.Gdi.UnsafeNativeMethods.CombineRgn(rgnHandle, rgnHandle, hWndRgn, 3);
 
-			rgn = f.qX.Yf(rgnHandle);
+			rgn = GaltaVan.Drawing.HybridRegion.FromHrgn(rgnHandle);
 
 			// Both native regions are deleted once the managed region has been built from them.
 			GaltaVan.WinInterop.Gdi.UnsafeNativeMethods.DeleteObject(rgnHandle);
@@ -173,15 +174,15 @@ namespace GaltaVan.UI
 
 		private static Rectangle GetThemeContentRect(IntPtr hTheme, IntPtr hDC, Rectangle bounds, int part, int state)
 		{
-			RECT rootRect = new RECT(bounds.Left, bounds.Top, bounds.Right, bounds.Bottom);
-			RECT cRect = new RECT();
+			V_RECT rootRect = new V_RECT(bounds.Left, bounds.Top, bounds.Right, bounds.Bottom);
+			V_RECT cRect = new V_RECT();
 
 			UnsafeNativeMethods.GetThemeBackgroundContentRect(hTheme, hDC, part, state, ref rootRect, ref cRect);
 
 			return new Rectangle(cRect.left, cRect.top, cRect.right - cRect.left, cRect.bottom - cRect.top);
 		}
 
-		public static Rectangle DrawHeader(f.qM g, Rectangle bounds, UIElementState state, f.qS backBrush)
+		public static Rectangle DrawHeader(GaltaVan.Drawing.HybridGraphics g, Rectangle bounds, UIElementState state, GaltaVan.Drawing.HybridBrush backBrush)
 		{
 			IntPtr hTheme = GetTheme("header");
 			int part = HP_HEADERITEM;
@@ -206,7 +207,7 @@ namespace GaltaVan.UI
 			return DrawTheme(g, hTheme, bounds, part, uiState, backBrush);
 		}
 
-		public static Rectangle DrawHeaderFiller(f.qM g, Rectangle bounds, f.qS backBrush)
+		public static Rectangle DrawHeaderFiller(GaltaVan.Drawing.HybridGraphics g, Rectangle bounds, GaltaVan.Drawing.HybridBrush backBrush)
 		{
 			IntPtr hTheme = GetTheme("header");
 
@@ -216,26 +217,26 @@ namespace GaltaVan.UI
 			return DrawTheme(g, hTheme, bounds, part, uiState, backBrush);
 		}
 
-		private static Rectangle DrawTheme(f.qM g, IntPtr hTheme, Rectangle bounds, int part, int state, f.qS backBrush)
+		private static Rectangle DrawTheme(GaltaVan.Drawing.HybridGraphics g, IntPtr hTheme, Rectangle bounds, int part, int state, GaltaVan.Drawing.HybridBrush backBrush)
 		{
 			Rectangle rcContent = Rectangle.Empty;
 
-			RECT rootRect = new RECT(bounds.Left, bounds.Top, bounds.Right, bounds.Bottom);
+			V_RECT rootRect = new V_RECT(bounds.Left, bounds.Top, bounds.Right, bounds.Bottom);
 
 			// The brush fills only the part's themed region, so the corners outside it stay
 			// unpainted.
 			if (backBrush != null)
 			{
-				using (f.qX bgRgn = GetThemeBackgroundRegion(hTheme, bounds, part, state))
+				using (GaltaVan.Drawing.HybridRegion bgRgn = GetThemeBackgroundRegion(hTheme, bounds, part, state))
 				{
 					if (bgRgn != null)
-						g.gw(backBrush, bgRgn);
+						g.FillRegion(backBrush, bgRgn);
 				}
 			}
 
 
 			// The device context is always released in finally, even when drawing throws.
-			IntPtr hDC = g.Pv();
+			IntPtr hDC = g.GetHdc();
 			try
 			{
 				UnsafeNativeMethods.DrawThemeBackground(hTheme, hDC, part, state, ref rootRect, ref rootRect);
@@ -244,7 +245,7 @@ namespace GaltaVan.UI
 			}
 			finally
 			{
-				g.ew(hDC);
+				g.ReleaseHdc(hDC);
 			}
 
 			return rcContent;

@@ -2,6 +2,8 @@ namespace GaltaVan.UI
 {
     public enum VerticalAlignment
     {
-        Center
+        Top,
+        Center,
+        Bottom
     }
 }

@@ -213,7 +213,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			}
 		}
 
-		public ProfilerMainView MainPresenter
+		public ProfilerMainPresenter MainPresenter
 		{
 			get { return this.m_mainPresenter; }
 		}

@@ -43,6 +43,7 @@ namespace SciChart.Charting.Visuals.Axes
     {
         new IRange VisibleRange { get; set; }
         bool IsXAxis { get; }
+        bool IsHorizontalAxis { get; }
         bool IsLogarithmicAxis { get; }
         IRange VisibleRangeLimit { get; set; }
         RangeClipMode VisibleRangeLimitMode { get; set; }
@@ -129,6 +130,7 @@ namespace SciChart.Charting.Visuals.Axes
         public IComparable MajorDelta { get; set; }
         public IComparable MinorDelta { get; set; }
         public bool IsXAxis { get; set; }
+        public bool IsHorizontalAxis => IsXAxis;
         public virtual bool IsLogarithmicAxis => false;
         public ISciChartSurface ParentSurface { get; set; }
         public TickProvider<double> TickProvider { get; set; }

@@ -22,9 +22,19 @@ namespace SciChart.Charting.ChartModifiers
         MouseMove
     }
 
+    /// <summary>The canvas over a chart on which modifiers draw and capture the mouse.</summary>
+    public interface IChartModifierSurface : IHitTestable
+    {
+        UIElementCollection Children { get; }
+        double ActualWidth { get; }
+        double ActualHeight { get; }
+        bool CaptureMouse();
+        void ReleaseMouseCapture();
+    }
+
     public interface IChartModifier
     {
-        IHitTestable ModifierSurface { get; }
+        IChartModifierSurface ModifierSurface { get; }
         ISciChartSurface ParentSurface { get; }
     }
 
@@ -50,7 +60,7 @@ namespace SciChart.Charting.ChartModifiers
             set => SetValue(ExecuteOnProperty, value);
         }
 
-        public IHitTestable ModifierSurface { get; set; }
+        public IChartModifierSurface ModifierSurface { get; set; }
         public ISciChartSurface ParentSurface { get; set; }
         public IAxis XAxis => XAxes.FirstOrDefault();
         public IAxis YAxis => YAxes.FirstOrDefault();

@@ -57,7 +57,7 @@ namespace A
 	}
 	internal interface IPerfCounterBufferStorage : IPerfCounterBuffer
 	{
-		void Read(KQ reader, bool includeHeader, int version);
+		void Read(BJ reader, bool includeHeader, int version);
 		void Write(BinaryWriter writer, bool includeHeader, int version);
 		CollectedPerformanceCounterBufferData GetCollectedData();
 		int BufferIndex

@@ -17,9 +17,9 @@ namespace A
         /// reached for handles made with one.
         /// </summary>
         public static readonly HelperProcessHandle Invalid = new HelperProcessHandle();
-        private readonly SafeProcessHandle targetProcess;
+        private readonly GaltaVan.WinInterop.SafeProcessHandle targetProcess;
 
-        internal HelperProcessHandle(IntPtr handle, SafeProcessHandle targetProcess) :
+        internal HelperProcessHandle(IntPtr handle, GaltaVan.WinInterop.SafeProcessHandle targetProcess) :
               base(true)
         {
             this.targetProcess = targetProcess;

@@ -57,7 +57,7 @@ namespace A
 
         internal abstract IEnumerable<GaltaVan.Profiler.Memory.TypeInstanceId> InstanceIds { get; }
 
-        internal abstract IEnumerable<DCH> Entries { get; }
+        internal abstract IEnumerable<GaltaVan.Profiler.Memory.Analysis.IssueInstanceData> Entries { get; }
 
         internal abstract int InstanceCount { get; }
 
@@ -65,6 +65,6 @@ namespace A
 
         internal abstract bool Contains(GaltaVan.Profiler.Memory.TypeInstanceId instanceId);
 
-        internal abstract void RemoveAll(Predicate<DCH> match);
+        internal abstract void RemoveAll(Predicate<GaltaVan.Profiler.Memory.Analysis.IssueInstanceData> match);
     }
 }

@@ -10,7 +10,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
     /// </summary>
     internal sealed class StartedProcessInfo
     {
-        private ProcessInfo mProcessInfo;
+        private GaltaVan.Diagnostics.ProcessInfo mProcessInfo;
         private string[] mTempFiles;
         private DbgLaunchAction mLaunchAction;
 
@@ -19,7 +19,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
         }
 
 
-        internal ProcessInfo ProcessInfo
+        internal GaltaVan.Diagnostics.ProcessInfo ProcessInfo
         {
             get { return mProcessInfo; }
             set { mProcessInfo = value;}

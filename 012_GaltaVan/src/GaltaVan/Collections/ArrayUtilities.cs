@@ -27,5 +27,33 @@ namespace GaltaVan.Collections
             items.CopyTo(copy, 0);
             return new ReadOnlyCollection<T>(copy);
         }
+
+        /// <summary>
+        /// Binary search over the items that getter returns for the indexes index..index+length-1,
+        /// which must be sorted. Returns the index of an item equal to value, or the bitwise
+        /// complement of the index of the first larger item (as Array.BinarySearch does). A null
+        /// comparer uses Comparer&lt;T&gt;.Default.
+        /// </summary>
+        public static int BinarySearch<T>(System.Func<int, T> getter, int index, int length, T value, IComparer<T> comparer)
+        {
+            if (comparer == null)
+                comparer = Comparer<T>.Default;
+
+            int lo = index;
+            int hi = index + length - 1;
+            while (lo <= hi)
+            {
+                int mid = lo + ((hi - lo) >> 1);
+                int order = comparer.Compare(getter(mid), value);
+                if (order == 0)
+                    return mid;
+                if (order < 0)
+                    lo = mid + 1;
+                else
+                    hi = mid - 1;
+            }
+
+            return ~lo;
+        }
     }
 }

@@ -10,5 +10,11 @@ namespace GaltaVan.Collections
         /// Returns the text with its property references replaced by their values.
         /// </summary>
         string ExpandProperties(string text);
+
+        /// <summary>
+        /// True when the text holds a property reference, so its value is only known once the
+        /// properties are expanded.
+        /// </summary>
+        bool HasAnyProperty(string text);
     }
 }

@@ -33,11 +33,11 @@ namespace GaltaVan.Charts
 
             UnitProperty = DependencyProperty.Register(
                 "Unit", typeof(Unit), typeof(PrefixedNumericAxis),
-                new PropertyMetadata(Units.Empty,
+                new PropertyMetadata(GaltaVan.Util.Units.Empty,
                 (s, e) =>
                 {
                     ((PrefixedNumericAxis)s).OnUnitChanged();
-                }, (d, baseValue) => baseValue ?? Units.Empty));
+                }, (d, baseValue) => baseValue ?? GaltaVan.Util.Units.Empty));
 
             ActualUnitProperty = DependencyProperty.Register(
                 "ActualUnit", typeof(Unit), typeof(PrefixedNumericAxis),

@@ -19,7 +19,6 @@ using GaltaVan.ComponentModel;
 using GaltaVan.Diagnostics;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Graph;
-using GaltaVan.Measurement.Memory;
 using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Drawing;

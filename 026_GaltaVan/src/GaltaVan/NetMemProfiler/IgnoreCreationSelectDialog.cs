@@ -13,7 +13,6 @@ using GaltaVan.UI;
 using GaltaVan.Metadata;
 using GaltaVan.Diagnostics;
 using GaltaVan.NetMemProfiler;
-using GaltaVan.NetMemProfiler.Grid;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.Metadata.Managed;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using GaltaVan.NetMemProfiler.Grid;
 using GaltaVan.Profiler;
 using System.ComponentModel;
 using GaltaVan.NetMemProfiler.Presenters;

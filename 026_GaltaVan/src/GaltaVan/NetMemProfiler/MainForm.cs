@@ -8,10 +8,7 @@ namespace GaltaVan.NetMemProfiler
     using GaltaVan.Application;
     using GaltaVan.Diagnostics;
     using GaltaVan.NetMemProfiler.Controls;
-    using GaltaVan.NetMemProfiler.DX;
     using GaltaVan.NetMemProfiler.Licensing;
-    using GaltaVan.Rendering.Forms;
-    using GaltaVan.Runtime;
     using GaltaVan.UI;
     using System.Windows;
     using GaltaVan.NetMemProfiler.Guides;

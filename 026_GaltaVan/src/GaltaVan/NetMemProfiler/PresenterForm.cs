@@ -2,7 +2,6 @@ using System.Windows.Forms;
 
 namespace GaltaVan.NetMemProfiler
 {
-    using GaltaVan.Rendering.Forms;
 
     using GaltaVan.UI;
 }

@@ -131,17 +131,16 @@ namespace GaltaVan.Drawing
 			}
 		}
 
-        public float ConvertPixelsTo(float value, GraphicsUnit targetUnit)
+        public float Convert(float value, GraphicsUnit sourceUnit)
 		{
 			// For a physical scale, each page unit covers scaleOrDpi units, so the result is
 			// divided by it.
 			float divisor = (unit == GraphicsUnit.Pixel) ? 1f : scaleOrDpi;
-			switch (targetUnit)
+			switch (sourceUnit)
 			{
 			case GraphicsUnit.Document:
-				// For a Pixel scale at 96 dpi, 96 pixels converted to Inch give 96 * 96 / 1 =
-				// 9216, because ToUnit multiplies by the DPI. The target unit goes into the
-				// divisor.
+				// For a Pixel scale at 96 dpi, 300 Document units (one inch) give 300 * 96 / 300 = 96
+				// pixels.
 				return ToUnit(value, 300f) / divisor;
 			case GraphicsUnit.Inch:
 				return ToUnit(value, 1f) / divisor;
@@ -165,7 +164,7 @@ namespace GaltaVan.Drawing
 			case GraphicsUnit.Millimeter:
 				return value * unitsPerInch / 25.4f;
 			case GraphicsUnit.Pixel:
-				// For a Pixel scale at 96 dpi, converting 1 Inch gives 1 / 96 * 1 pixel.
+				// For a Pixel scale at 96 dpi, 96 pixels converted to Inch give 96 / 96 * 1 = 1.
 				return value / scaleOrDpi * unitsPerInch;
 			case GraphicsUnit.Point:
 				return value * unitsPerInch / 72f;
@@ -174,10 +173,10 @@ namespace GaltaVan.Drawing
 			}
 		}
 
-        public float Convert(float value, GraphicsUnit sourceUnit)
+        public float ConvertPixelsTo(float value, GraphicsUnit targetUnit)
 		{
 			float factor = (unit == GraphicsUnit.Pixel) ? 1f : scaleOrDpi;
-			switch (sourceUnit)
+			switch (targetUnit)
 			{
 			case GraphicsUnit.Document:
 				return FromUnit(value, 300f) * factor;

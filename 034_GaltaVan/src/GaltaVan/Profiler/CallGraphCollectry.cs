@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using GaltaVan.Collections;
 
 namespace GaltaVan.Profiler
 {

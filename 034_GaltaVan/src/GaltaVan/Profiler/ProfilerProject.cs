@@ -144,7 +144,8 @@ namespace GaltaVan.Profiler
             var d = new Data.ProfileProcessStartInfo();
             d.ProfilingType = ByName<Data.ProfilingType>(info.ProfilingType);
             d.ConnectAction = ByName<Data.ProfilerConnectAction>(info.ConnectAction);
-            d.ProgramPath = info.ProgramPath;
+            // XML files hold the path as Program; ProgramPath is never written there.
+            d.Program = info.ProgramPath;
             d.ProgramArguments = info.ProgramArguments;
             d.WorkingDirectory = info.WorkingDirectory;
             d.ServiceName = info.ServiceName;

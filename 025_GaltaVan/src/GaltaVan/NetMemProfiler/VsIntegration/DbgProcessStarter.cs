@@ -8,6 +8,7 @@ using GaltaVan;
 using GaltaVan.Diagnostics;
 using GaltaVan.NetMemProfiler.Application;
 using GaltaVan.Profiler;
+using GaltaVan.Profiler.VsIntegration;
 using GaltaVan.Threading;
 
 namespace GaltaVan.NetMemProfiler.VsIntegration
@@ -92,7 +93,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
             return startedProcInfo.ProcessInfo;
         }
 
-        public ProcessInfo LaunchAppPackage(WinStoreApp app, System.Collections.Specialized.StringDictionary environment, ProcessInitializer processInitializer)
+        public ProcessInfo LaunchAppPackage(WinStoreApp app, IDictionary<string, string> environment, ProcessInitializer processInitializer)
         {
             if (app == null)
                 throw new ArgumentNullException("app");
@@ -107,7 +108,11 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
             {
                 try
                 {
-                    startedProcInfo = application.Package.LaunchAppPackage(app, environment);
+                    var environmentVariables = new System.Collections.Specialized.StringDictionary();
+                    if (environment != null)
+                        foreach (KeyValuePair<string, string> variable in environment)
+                            environmentVariables[variable.Key] = variable.Value;
+                    startedProcInfo = application.Package.LaunchAppPackage(app, environmentVariables);
                     lock (startedProcesses)
                         startedProcesses.Add(startedProcInfo);
                 }

@@ -1095,7 +1095,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                     dbgInfo.dwDebugEngineCount = (uint)debugEngineGuids.Length;
                     dbgInfo.dwProcessId = 0;
 
-                    dbgInfo.fSendToOutputWindow = 0;
+                    dbgInfo.fSendToOutputWindow = false;
                     dbgInfo.guidLaunchDebugEngine = debugEngineGuid;
                     dbgInfo.guidPortSupplier = Guid.Empty;
                     dbgInfo.guidProcessLanguage = GuidCSharp;

@@ -2624,7 +2624,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			{
 			}
 
-			public ProcessInfo LaunchAppPackage(WinStoreApp app, StringDictionary environment, ProcessInitializer processInitializer)
+			public ProcessInfo LaunchAppPackage(WinStoreApp app, IDictionary<string, string> environment, ProcessInitializer processInitializer)
 			{
 				throw new NotSupportedException();
 			}

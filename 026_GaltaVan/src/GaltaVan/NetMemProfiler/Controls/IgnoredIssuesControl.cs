@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 
-using GaltaVan.Profiler.ViewModels;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Analysis;
 

@@ -4,7 +4,6 @@ using DevExpress.XtraLayout;
 
 namespace GaltaVan.NetMemProfiler.Controls
 {
-    using Design;
     using Visualization;
     using GaltaVan.NetMemProfiler.Presenters;
 }

@@ -168,7 +168,7 @@ namespace GaltaVan.NetMemProfiler.Guides
                 if (currentIndex > stepIndex)
                     return GuideStepState.Completed;
 
-                return GuideStepState.Unavailable;
+                return GuideStepState.NotAvailable;
             }
 
             private bool IsInvestigationStep(ProfilerGuideStep step)

@@ -1,5 +1,4 @@
 using DevExpress.Data.Filtering;
-using DevExpress.Data.Filtering.Exceptions;
 using DevExpress.Data.Filtering.Helpers;
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -6,7 +6,6 @@ using GaltaVan.Profiler.Memory.Presenters;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using GaltaVan.Extensions;
 
 namespace GaltaVan.NetMemProfiler.Presenters {
     /// <summary>

@@ -1,4 +1,3 @@
-using GaltaVan.Collections.Immutable;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler.Memory.Analysis;

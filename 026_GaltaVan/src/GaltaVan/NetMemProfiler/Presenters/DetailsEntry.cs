@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 
 using GaltaVan.NetMemProfiler.Data;
-using GaltaVan.NetMemProfiler.ComponentModel;
 using System.CodeDom.Compiler;
 
 namespace GaltaVan.NetMemProfiler.Presenters

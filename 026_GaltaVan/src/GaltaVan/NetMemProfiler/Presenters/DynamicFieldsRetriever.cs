@@ -4,28 +4,19 @@
 using System.Collections.Generic;
 
 using GaltaVan;
-using GaltaVan.Profiler.Communication.Types;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
 
 using GaltaVan.ApplicationFramework;
-using GaltaVan.ApplicationFramework.Commands;
-using GaltaVan.ApplicationFramework.Services;
-using GaltaVan.ApplicationFramework.Windows;
 
-using GaltaVan.ApplicationFramework.UI.Presentation.Presenters;
-using GaltaVan.ApplicationFramework.UI.Presentation.Services;
 using GaltaVan.Profiler.Memory.Analysis;
 
 
-using GaltaVan.ApplicationFramework.UI.Presentation.Views;
 
 
-using GaltaVan.ApplicationFramework.Shell;
 
 using GaltaVan.Profiler.Presenters;
-using GaltaVan.Profiler.Windows;
 using GaltaVan.IO;
 using GaltaVan.Profiler.Controls;
 #endregion //using directives

@@ -9,7 +9,6 @@ using DevExpress.Xpf.Grid;
 using GaltaVan;
 using GaltaVan.Collections;
 using GaltaVan.ComponentModel;
-using GaltaVan.Data.Presenters;
 using GaltaVan.Diagnostics;
 using GaltaVan.Mvvm;
 using GaltaVan.Presenters;
@@ -17,10 +16,6 @@ using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Analysis;
 using GaltaVan.Profiler.Memory.Presenters;
-using GaltaVan.NetMemProfiler.Commands;
-using GaltaVan.NetMemProfiler.Configuration;
-using GaltaVan.NetMemProfiler.Diagrams;
-using GaltaVan.NetMemProfiler.Dialogs;
 using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.NetMemProfiler.Properties;
 

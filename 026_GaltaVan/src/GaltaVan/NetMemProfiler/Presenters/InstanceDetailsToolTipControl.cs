@@ -1,9 +1,7 @@
 using System.Windows.Forms;
 
 using GaltaVan.Profiler.Memory;
-using GaltaVan.Profiler.Memory.Analysis.Presenters;
 using GaltaVan.Profiler.Memory.Presenters;
-using GaltaVan.Profiler.ViewModel;
 
 using GaltaVan.UI;
 using GaltaVan.Metadata;

@@ -5,14 +5,10 @@ using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Diagnostics;
 using GaltaVan.NetMemProfiler.Properties;
 using GaltaVan.NetMemProfiler.Data;
-using GaltaVan.Profiler.Management;
 using GaltaVan.Profiler.Presenters;
 using GaltaVan.Profiler.Core;
-using GaltaVan.Profiler.Threading;
 using System.Collections;
 using GaltaVan.NetMemProfiler.Controls;
-using GaltaVan.NetMemProfiler.Threading;
-using GaltaVan.ServiceModel;
 using GaltaVan.Profiler.Memory.Presenters;
 using GaltaVan.UI;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Threading;
 
-using GaltaVan.Collections.Generic;
 using GaltaVan.Diagnostics;
 using GaltaVan.Presenters;
 

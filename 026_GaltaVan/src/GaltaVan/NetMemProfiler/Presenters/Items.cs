@@ -1,5 +1,4 @@
 using System;
-using GaltaVan.NetMemProfiler.UI.Properties;
 using GaltaVan.NetMemProfiler.Visualization;
 using GaltaVan.NetMemProfiler.ViewModels;
 using PropertyGridSettings.Metadata;

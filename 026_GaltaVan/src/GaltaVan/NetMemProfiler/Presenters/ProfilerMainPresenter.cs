@@ -18,7 +18,6 @@ using GaltaVan.Metadata.Managed;
 using GaltaVan.Metadata.Native;
 using GaltaVan.Mvvm;
 using GaltaVan.NetMemProfiler;
-using GaltaVan.NetMemProfiler.ProfilerItems;
 using GaltaVan.NetMemProfiler.RealTime.Presenters;
 using GaltaVan.NetMemProfiler.ResourceTracker;
 using GaltaVan.NetMemProfiler.ResourceTracker.Presenters;
@@ -34,7 +33,6 @@ using GaltaVan.Profiler.RealTime;
 using GaltaVan.Profiler.RealTime.Presenters;
 using GaltaVan.Profiler.Remote.Client;
 using GaltaVan.Profiler.Runtime;
-using GaltaVan.Reflection;
 using GaltaVan.Threading;
 
 namespace GaltaVan.NetMemProfiler.Presenters

@@ -7,7 +7,6 @@ using GaltaVan.NetMemProfiler;
 using GaltaVan.NetMemProfiler.UI;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
-using GaltaVan.Profiler.Memory.Rules;
 using GaltaVan.Profiler.Presenters;
 using GaltaVan.Profiler.Storage;
 

@@ -6,7 +6,6 @@ using GaltaVan.Diagnostics;
 using GaltaVan.Profiler.Memory.Analysis;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler;
-using GaltaVan.NetMemProfiler.Configuration;
 using GaltaVan.NetMemProfiler.Application;
 using Profiler.Views;
 using K;

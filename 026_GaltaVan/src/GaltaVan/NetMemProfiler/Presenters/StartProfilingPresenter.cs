@@ -4,7 +4,6 @@ using DevExpress.Mvvm;
 using GaltaVan.Diagnostics;
 using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler;
-using GaltaVan.Profiler.Memory.Rules;
 using GaltaVan.Profiler.Presenters;
 using GaltaVan.NetMemProfiler.Guides;
 using GaltaVan.Threading;

@@ -3,14 +3,12 @@ using System.Windows.Forms;
 
 using GaltaVan.Profiler.Diagnostics;
 using GaltaVan.NetMemProfiler.Data;
-using GaltaVan.NetMemProfiler.Management;
 using GaltaVan.Profiler.Presenters;
 using DevExpress.XtraBars;
 using DevExpress.XtraGrid.Views.Grid;
 using GaltaVan.NetMemProfiler.Controls;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Diagnostics;
-using GaltaVan.NetMemProfiler.Services;
 using System.ServiceModel;
 using DevExpress.XtraGrid;
 using DevExpress.XtraEditors;

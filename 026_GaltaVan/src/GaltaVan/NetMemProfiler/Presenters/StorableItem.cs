@@ -1,7 +1,6 @@
 using GaltaVan.Diagnostics;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Presenters;
-using GaltaVan.Profiler.Serialization;
 using GaltaVan.Profiler.Storage;
 
 using GaltaVan;

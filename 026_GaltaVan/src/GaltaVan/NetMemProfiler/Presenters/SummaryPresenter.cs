@@ -5,7 +5,6 @@ using GaltaVan.NetMemProfiler.Guides;
 using GaltaVan.NetMemProfiler.ViewModels;
 
 using DevExpress.Mvvm;
-using GaltaVan.NetMemProfiler.Infrastructure;
 
 namespace GaltaVan.NetMemProfiler.Presenters
 {

@@ -5,14 +5,12 @@ using System.ComponentModel;
 using GaltaVan;
 using GaltaVan.Collections;
 using GaltaVan.Diagnostics;
-using GaltaVan.NetMemProfiler.Commands;
 using GaltaVan.NetMemProfiler.Guides;
 using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler;
 using GaltaVan.Threading;
 
 using DevExpress.Mvvm;
-using GaltaVan.NetMemProfiler.Infrastructure;
 using GaltaVan.NetMemProfiler;
 
 namespace GaltaVan.NetMemProfiler.Presenters
@@ -195,9 +193,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         if (this.m_guideRunner != null && !this.MainPresenter.HasActiveTask)
                         {
                             var state = this.m_guideRunner.GetStepState(step);
-                            // Only completed or not-started steps can be clicked. Active and other
-                            // states are disabled.
-                            return state == GuideStepState.Completed || state == GuideStepState.NotStarted;
+                            // Only the current step and the steps the runner makes available can
+                            // be clicked; the runner ignores clicks on any other step.
+                            return state == GuideStepState.Current || state == GuideStepState.Available;
                         }
 
                         return false;
@@ -269,7 +267,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
         }
 
         /// <summary>
-        /// Completed marks the item finished, Active marks it active, and any other state clears
+        /// Completed marks the item finished, Current marks it active, and any other state clears
         /// both. Steps with no item in view are ignored.
         /// </summary>
         public void UpdateStepState(ProfilerGuideStep step, GuideStepState state)
@@ -284,7 +282,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     case GuideStepState.Completed:
                         finished = true;
                         break;
-                    case GuideStepState.Active:
+                    case GuideStepState.Current:
                         active = true;
                         break;
                 }

@@ -5,27 +5,20 @@ using System.Linq;
 
 using DevExpress.Mvvm;
 
-using GaltaVan.Linq;
 using GaltaVan.ComponentModel;
 using GaltaVan.Collections;
 using GaltaVan.Diagnostics;
-using GaltaVan.Dispatching;
 using GaltaVan.Threading;
 using GaltaVan.Profiler.Memory;
 
 using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
-using GaltaVan.NetMemProfiler.Models;
 using GaltaVan.NetMemProfiler.ResourceTracker;
-using GaltaVan.NetMemProfiler.Session;
 using GaltaVan.NetMemProfiler.ViewModels;
-using GaltaVan.NetMemProfiler.Utility;
-using GaltaVan.NetMemProfiler.Presenters.TypeInstanceDetails;
 using GaltaVan.Profiler.Memory.ResourceTracker;
 using GaltaVan.Metadata.Native;
 
 using SR = GaltaVan.NetMemProfiler.Resources.Strings;
-using GaltaVan.NetMemProfiler.Resources.Images;
 using GaltaVan.NetMemProfiler.ResourceTracker.Presenters;
 
 namespace GaltaVan.NetMemProfiler.Presenters

@@ -6,14 +6,11 @@ using GaltaVan;
 using GaltaVan.Diagnostics;
 using GaltaVan.Mvvm;
 using GaltaVan.Presenters;
-using GaltaVan.WinAPI;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Analysis;
-using GaltaVan.Profiler.Memory.Analysis.Issues;
 using GaltaVan.Profiler.Memory.Presenters;
 using GaltaVan.Profiler.Services;
-using GaltaVan.NetMemProfiler.Dialogs;
 using GaltaVan.NetMemProfiler.ViewModels;
 
 namespace GaltaVan.NetMemProfiler.Presenters

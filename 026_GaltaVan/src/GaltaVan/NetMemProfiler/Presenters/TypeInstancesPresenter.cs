@@ -12,7 +12,6 @@ using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Analysis;
 using GaltaVan.Threading;
 using GaltaVan.UI;
-using GaltaVan.UI.Collections;
 
 namespace GaltaVan.NetMemProfiler.Presenters
 {

@@ -13,14 +13,10 @@ using GaltaVan.Metadata.Managed;
 using GaltaVan.Metadata.Native;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.ResourceTracker;
-using GaltaVan.Profiler.Components;
 using GaltaVan.UI;
-using GaltaVan.UI.FontIcons;
 
 using GaltaVan.NetMemProfiler.Application;
 using GaltaVan.NetMemProfiler.Presenters;
-using GaltaVan.NetMemProfiler.Presenters.Search;
-using GaltaVan.NetMemProfiler.Services;
 
 namespace GaltaVan.NetMemProfiler.Presenters
 {

@@ -7,10 +7,8 @@ using System.Net;
 using System.Reflection;
 using System.Xml;
 using GaltaVan.Diagnostics;
-using GaltaVan.Forms;
 using GaltaVan.Mvvm;
 
-using GaltaVan.NetMemProfiler.Updates.ViewModels;
 using GaltaVan.NetMemProfiler.Updates.Views;
 
 using GaltaVan.ComponentModel;

@@ -20,5 +20,20 @@ namespace GaltaVan.WinInterop.User {
 
         [DllImport("user32.dll", CharSet = CharSet.Unicode)]
         internal static extern int DrawText(System.IntPtr hDC, string lpString, int nCount, ref GaltaVan.WinInterop.V_RECT lpRect, int uFormat);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        internal static extern bool PostThreadMessage(int idThread, int msg, System.IntPtr wParam, System.IntPtr lParam);
+
+        [DllImport("user32.dll")]
+        internal static extern int GetMessage(out MSG lpMsg, System.IntPtr hWnd, int wMsgFilterMin, int wMsgFilterMax);
+
+        [DllImport("user32.dll")]
+        internal static extern bool TranslateMessage(ref MSG lpMsg);
+
+        [DllImport("user32.dll")]
+        internal static extern System.IntPtr DispatchMessage(ref MSG lpMsg);
+
+        [DllImport("user32.dll")]
+        internal static extern System.IntPtr GetActiveWindow();
     }
 }

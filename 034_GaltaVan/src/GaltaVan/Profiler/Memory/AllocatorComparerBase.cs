@@ -1,3 +1,4 @@
+using GaltaVan.Collections;
 using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Metadata.Native;
@@ -280,7 +281,7 @@ namespace GaltaVan.Profiler.Memory
                 else
                 {
                     comparedAllocator = new ComparedAllocator(ComparedObjectFlags.Added | (recursive ? ComparedObjectFlags.IsRecursive : 0));
-                    var newCallStack = new SmallList<object>();
+                    var newCallStack = new CompactList<object>();
                     newCallStack.Add(key);
                     callStackIndex++;
                     for (; callStackIndex < callStackCount; callStackIndex++)
@@ -307,7 +308,7 @@ namespace GaltaVan.Profiler.Memory
         private static int CountMatchingFrames(
             List<object> callStack,
             int callStackListIndex,
-            SmallList<object> smallCallStack)
+            CompactList<object> smallCallStack)
         {
             int maxCount = Math.Min(callStack.Count - callStackListIndex, smallCallStack.Count);
             for (int i = 1; i < maxCount; i++)
@@ -322,7 +323,7 @@ namespace GaltaVan.Profiler.Memory
         private static int CountMatchingItems(
             List<object> callStack,
             int callStackIndex,
-            SmallList<object> comparisonCallStack)
+            CompactList<object> comparisonCallStack)
         {
             int maxCount = Math.Min(callStack.Count - callStackIndex, comparisonCallStack.Count);
             for (int i = 1; i < maxCount; i++)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GaltaVan.Collections;
-using GaltaVan.Profiler.Memory.Test;
 using yWorks.yFiles.Algorithms;
 
 namespace GaltaVan.Profiler.Memory.Graph

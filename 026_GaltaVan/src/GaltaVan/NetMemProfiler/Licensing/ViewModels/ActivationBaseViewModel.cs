@@ -2,7 +2,6 @@ using GaltaVan.Licensing;
 using GaltaVan.ComponentModel;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
-using GaltaVan.NetMemProfiler.Application;
 using GaltaVan.NetMemProfiler.LicensingService;
 using System.Windows.Input;
 

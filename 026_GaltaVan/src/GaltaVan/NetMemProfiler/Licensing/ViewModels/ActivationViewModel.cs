@@ -4,7 +4,6 @@ using GaltaVan.Licensing;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;
-using GaltaVan.NetMemProfiler.Application;
 using GaltaVan.NetMemProfiler.LicensingService;
 using System.Windows.Input;
 

@@ -5,7 +5,6 @@ using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;
 using DevExpress.Mvvm.UI;
 using GaltaVan.Licensing;
-using GaltaVan.NetMemProfiler.Application;
 using GaltaVan.NetMemProfiler.LicensingService;
 using GaltaVan.NetMemProfiler.Licensing.ViewModels;
 using GaltaVan.Mvvm;

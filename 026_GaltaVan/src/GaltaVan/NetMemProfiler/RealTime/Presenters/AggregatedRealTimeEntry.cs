@@ -2,7 +2,6 @@ using System;
 
 using GaltaVan.ComponentModel;
 
-using GaltaVan.NetMemProfiler.Core.RealTime.Presenters;
 using GaltaVan.Profiler.RealTime.Memory;
 using GaltaVan.Collections;
 

@@ -1,7 +1,6 @@
 using DevExpress.Mvvm.UI.Interactivity;
 using GaltaVan.Collections;
 using GaltaVan.Diagnostics;
-using GaltaVan.Imaging.WPF;
 using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Metadata.Native;
@@ -10,8 +9,6 @@ using GaltaVan.Profiler.RealTime;
 using GaltaVan.Profiler.RealTime.Memory;
 using GaltaVan.Profiler.Runtime;
 using GaltaVan.Threading;
-using GaltaVan.Windows.UI.Views;
-using GaltaVan.Xpf.Windows;
 using System;
 using System.Collections;
 using System.Collections.Generic;

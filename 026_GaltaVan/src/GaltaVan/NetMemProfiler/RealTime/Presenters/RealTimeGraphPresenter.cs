@@ -17,15 +17,12 @@ using GaltaVan.Metadata.Managed;
 using GaltaVan.Metadata.Native;
 using GaltaVan.NetMemProfiler.Data;
 using GaltaVan.NetMemProfiler.Presenters;
-using GaltaVan.NetMemProfiler.RealTime.Presenters.Commands;
 using GaltaVan.NetMemProfiler.RealTime.ViewModels;
 using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.RealTime;
 using GaltaVan.Profiler.RealTime.Memory;
 using GaltaVan.Threading;
-using GaltaVan.Profiler.RealTime.Memory.Resource;
-using GaltaVan.Profiler.RealTime.Gc;
 using GaltaVan.Drawing;
 
 namespace GaltaVan.NetMemProfiler.RealTime.Presenters

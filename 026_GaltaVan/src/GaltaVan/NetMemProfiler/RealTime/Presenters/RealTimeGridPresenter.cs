@@ -9,7 +9,6 @@ using GaltaVan.NetMemProfiler.Mvvm;
 using System.ComponentModel;
 using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.NetMemProfiler.RealTime.ViewModels;
-using GaltaVan.NetMemProfiler.Commands;
 using GaltaVan.NetMemProfiler.Presenters;
 
 

@@ -4,8 +4,6 @@ using GaltaVan.NetMemProfiler.RealTime.Presenters;
 
 using GaltaVan.Profiler.RealTime.Memory;
 using GaltaVan.Profiler.RealTime;
-using GaltaVan.Profiler.RealTime.Memory.Traffic;
-using GaltaVan.Profiler.RealTime.Gc;
 
 namespace GaltaVan.NetMemProfiler.RealTime.ViewModels {
   /// <summary>

@@ -4,8 +4,6 @@ using Abt.Controls.SciChart.Numerics.CoordinateCalculators;
 using Abt.Controls.SciChart.Visuals.Annotations;
 using DevExpress.Mvvm.POCO;
 using GaltaVan.ComponentModel;
-using GaltaVan.ComponentModel.Aspects;
-using GaltaVan.Timing;
 using I = System.Collections.Generic;
 using System;
 using System.Collections.Generic;
@@ -17,7 +15,6 @@ using System.Windows.Media;
 using GaltaVan.Charts;
 using GaltaVan.NetMemProfiler.RealTime.Presenters;
 using GaltaVan.NetMemProfiler.ViewModels;
-using GaltaVan.Profiler.RealTime.DataFiles;
 using GaltaVan.Profiler.RealTime.Memory;
 
 namespace GaltaVan.NetMemProfiler.RealTime.ViewModels

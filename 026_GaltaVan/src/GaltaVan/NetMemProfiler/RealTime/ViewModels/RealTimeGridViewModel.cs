@@ -7,9 +7,6 @@ using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler.RealTime;
 using GaltaVan.Profiler.RealTime.Memory;
 using GaltaVan.Profiler.RealTime.ViewModels;
-using GaltaVan.RealTime;
-using GaltaVan.Runtime;
-using GaltaVan.Text;
 using System;
 
 namespace GaltaVan.NetMemProfiler.RealTime.ViewModels

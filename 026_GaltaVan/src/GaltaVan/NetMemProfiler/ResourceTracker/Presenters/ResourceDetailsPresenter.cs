@@ -19,7 +19,6 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using GaltaVan.NetMemProfiler.Presenters;
-using GaltaVan.NetMemProfiler.ViewModels.Commands;
 
 namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
 {

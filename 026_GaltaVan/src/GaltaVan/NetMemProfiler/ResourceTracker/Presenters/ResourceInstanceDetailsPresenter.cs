@@ -9,12 +9,10 @@ using GaltaVan.Presenters;
 using GaltaVan.Metadata;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Analysis;
-using GaltaVan.Profiler.Instances;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.ResourceTracker;
 using GaltaVan.Profiler.Presenters;
 using GaltaVan.Metadata.Native;
-using GaltaVan.NetMemProfiler.ResourceTracker.ViewModels;
 namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
 {
     public class ResourceInstanceDetailsPresenter : DetailsPresenterBase, IResourceInstanceDetailsPresenter

@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
 using GaltaVan.Mvvm;
-using GaltaVan.NetMemProfiler.Updates.ViewModels;
 using GaltaVan.NetMemProfiler.WpfControls;
 
 namespace GaltaVan.NetMemProfiler.Updates.Views

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using A;
 
 namespace GaltaVan.Profiler.RealTime.Memory
 {
@@ -13,7 +14,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 		/// False here means the size stored with each item is passed on to CreateItem and used when
 		/// reading it back.
 		/// </summary>
-		internal override bool IgnoreItemSize
+		internal override bool UQ
 		{
 			get
 			{
@@ -21,12 +22,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
 			}
 		}
 
-		internal override RealTimeRuntimeGcBufferItem CreateItem(PackedItemReader reader, int itemSize)
+		internal override RealTimeRuntimeGcBufferItem B(BJ reader, int itemSize)
 		{
 			return new RealTimeRuntimeGcBufferItem(reader, itemSize);
 		}
 
-		internal override void WriteItem(BinaryWriter writer, RealTimeRuntimeGcBufferItem item)
+		internal override void QQ(BinaryWriter writer, RealTimeRuntimeGcBufferItem item)
 		{
 			item.Write(writer);
 		}
@@ -37,7 +38,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 		internal void AddRuntimeStatsNotification(int index, RuntimeStatsNotification itemNotification)
 		{
 			RealTimeRuntimeGcBufferItem packet = new RealTimeRuntimeGcBufferItem(itemNotification);
-			AddItem(index, packet);
+			VQ(index, packet);
 		}
 	}
 }

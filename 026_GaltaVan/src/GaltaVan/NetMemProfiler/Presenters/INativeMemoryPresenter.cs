@@ -1,0 +1,9 @@
+namespace GaltaVan.NetMemProfiler.Presenters
+{
+    /// <summary>
+    /// The presenter of the native memory page.
+    /// </summary>
+    public interface INativeMemoryPresenter : IDetailsPresenter
+    {
+    }
+}

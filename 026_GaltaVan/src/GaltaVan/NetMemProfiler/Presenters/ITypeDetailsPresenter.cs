@@ -1,0 +1,9 @@
+namespace GaltaVan.NetMemProfiler.Presenters
+{
+    /// <summary>
+    /// The presenter of the type details page.
+    /// </summary>
+    public interface ITypeDetailsPresenter : IDetailsPresenter
+    {
+    }
+}

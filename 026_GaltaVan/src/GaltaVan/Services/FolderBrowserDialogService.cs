@@ -1,0 +1,57 @@
+using System;
+using System.Windows;
+using DevExpress.Mvvm;
+using Forms = System.Windows.Forms;
+
+namespace GaltaVan.Services
+{
+    /// <summary>
+    /// Shows the Windows Forms folder browser, owned by the window that the dialog services find
+    /// (FallbackOwner when nothing better is found).
+    /// </summary>
+    public class FolderBrowserDialogService : IFolderBrowserDialogService
+    {
+        public FolderBrowserDialogService(Window fallbackOwner = null)
+        {
+            FallbackOwner = fallbackOwner;
+        }
+
+        internal Window FallbackOwner { get; set; }
+
+        public string StartPath { get; set; }
+
+        public string ResultPath { get; private set; }
+
+        public bool ShowDialog()
+        {
+            using (var dialog = new Forms.FolderBrowserDialog())
+            {
+                dialog.SelectedPath = StartPath;
+
+                DialogServices.BeginShowDialog();
+                try
+                {
+                    bool releaseHwnd;
+                    IntPtr hWnd = DialogServices.GetOwnerHwnd(null, null, FallbackOwner, out releaseHwnd);
+                    try
+                    {
+                        if (dialog.ShowDialog(new Win32Window(hWnd)) != Forms.DialogResult.OK)
+                            return false;
+                    }
+                    finally
+                    {
+                        if (releaseHwnd)
+                            DialogServices.ReleaseOwnerHwnd(hWnd);
+                    }
+                }
+                finally
+                {
+                    DialogServices.EndShowDialog();
+                }
+
+                ResultPath = dialog.SelectedPath;
+                return true;
+            }
+        }
+    }
+}

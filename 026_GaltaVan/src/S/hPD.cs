@@ -1,0 +1,44 @@
+namespace S {
+	using Microsoft.Win32;
+
+	/// <summary>
+	/// A key under HKEY_CURRENT_USER holding integer values by name.
+	/// </summary>
+	internal sealed class hPD
+	{
+		private readonly string keyPath;
+
+		private hPD(string keyPath)
+		{
+			this.keyPath = keyPath;
+		}
+
+		/// <summary>
+		/// The key at the given path below HKEY_CURRENT_USER; it is created on the first write.
+		/// </summary>
+		internal static hPD us(string keyPath)
+		{
+			return new hPD(keyPath);
+		}
+
+		/// <summary>
+		/// The integer value stored under the name, or defaultValue when there is none.
+		/// </summary>
+		internal int ph(string name, int defaultValue)
+		{
+			using (RegistryKey key = Registry.CurrentUser.OpenSubKey(this.keyPath))
+			{
+				object value = key != null ? key.GetValue(name) : null;
+				return value is int ? (int)value : defaultValue;
+			}
+		}
+
+		internal void pl(string name, int value)
+		{
+			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(this.keyPath))
+			{
+				key.SetValue(name, value, RegistryValueKind.DWord);
+			}
+		}
+	}
+}

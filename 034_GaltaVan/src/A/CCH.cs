@@ -1,0 +1,14 @@
+namespace A
+{
+    /// <summary>
+    /// The content type that starts each entry of a combined real time report (HCH): N and A
+    /// are GC reports (RCH), H is a managed delta report (NCH). The numeric values are chosen
+    /// here in that order.
+    /// </summary>
+    internal enum CCH : int
+    {
+        N = 0,
+        A = 1,
+        H = 2,
+    }
+}

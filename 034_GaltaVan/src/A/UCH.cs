@@ -1,0 +1,27 @@
+using GaltaVan.Metadata.Managed;
+
+namespace A
+{
+    /// <summary>
+    /// The per-type real time information that the GC report entries (OCH) and the managed delta
+    /// entries (ZCH) share.
+    /// </summary>
+    internal interface UCH
+    {
+        ManagedTypeId Z { get; }
+
+        uint O { get; }
+
+        int T { get; }
+
+        long V { get; }
+
+        int S { get; }
+
+        long K { get; }
+
+        int P { get; }
+
+        int B { get; }
+    }
+}

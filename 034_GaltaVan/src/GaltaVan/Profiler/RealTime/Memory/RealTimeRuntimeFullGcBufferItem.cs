@@ -1,0 +1,40 @@
+using System.IO;
+using A;
+
+namespace GaltaVan.Profiler.RealTime.Memory
+{
+    /// <summary>
+    /// The object references of a runtime's heap found at a full GC.
+    /// </summary>
+    public struct RealTimeRuntimeFullGcBufferItem : ICompressedItem<RealTimeRuntimeFullGcBufferItem>
+    {
+        public RealTimeRuntimeFullGcBufferItem(int objectReferencesCount)
+        {
+            this.ObjectReferencesCount = objectReferencesCount;
+        }
+
+        /// <summary>
+        /// Reads what P stored; bytes of a larger stored item are skipped.
+        /// </summary>
+        internal RealTimeRuntimeFullGcBufferItem(BJ reader, int itemSize)
+        {
+            this.ObjectReferencesCount = reader.UQ();
+            if (itemSize > sizeof(int))
+            {
+                reader.Skip(itemSize - sizeof(int));
+            }
+        }
+
+        public int ObjectReferencesCount { get; }
+
+        internal void P(BinaryWriter writer)
+        {
+            writer.Write(this.ObjectReferencesCount);
+        }
+
+        public bool Equals(RealTimeRuntimeFullGcBufferItem other)
+        {
+            return this.ObjectReferencesCount == other.ObjectReferencesCount;
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System.IO;
+using A;
+
+namespace GaltaVan.Profiler.RealTime.Memory
+{
+    /// <summary>
+    /// The GC counts of a runtime after a real-time report: collections per generation, the bytes
+    /// moved and the root references.
+    /// </summary>
+    public struct RealTimeRuntimeGcBufferItem : ICompressedItem<RealTimeRuntimeGcBufferItem>
+    {
+        // The bytes Write stores.
+        private const int ItemSize = 28;
+
+        public RealTimeRuntimeGcBufferItem(int gen0GcCount, int gen1GcCount, int gen2GcCount, long bytesMoved, int rootReferencesCount, int nonNullRootReferencesCount)
+        {
+            this.Gen0GcCount = gen0GcCount;
+            this.Gen1GcCount = gen1GcCount;
+            this.Gen2GcCount = gen2GcCount;
+            this.BytesMoved = bytesMoved;
+            this.RootReferencesCount = rootReferencesCount;
+            this.NonNullRootReferencesCount = nonNullRootReferencesCount;
+        }
+
+        /// <summary>
+        /// Reads what Write stored; bytes of a larger stored item are skipped.
+        /// </summary>
+        internal RealTimeRuntimeGcBufferItem(BJ reader, int itemSize)
+        {
+            this.Gen0GcCount = reader.UQ();
+            this.Gen1GcCount = reader.UQ();
+            this.Gen2GcCount = reader.UQ();
+            this.BytesMoved = reader.IQ();
+            this.RootReferencesCount = reader.UQ();
+            this.NonNullRootReferencesCount = reader.UQ();
+            if (itemSize > ItemSize)
+            {
+                reader.Skip(itemSize - ItemSize);
+            }
+        }
+
+        public int Gen0GcCount { get; }
+
+        public int Gen1GcCount { get; }
+
+        public int Gen2GcCount { get; }
+
+        public long BytesMoved { get; }
+
+        public int RootReferencesCount { get; }
+
+        public int NonNullRootReferencesCount { get; }
+
+        internal void Write(BinaryWriter writer)
+        {
+            writer.Write(this.Gen0GcCount);
+            writer.Write(this.Gen1GcCount);
+            writer.Write(this.Gen2GcCount);
+            writer.Write(this.BytesMoved);
+            writer.Write(this.RootReferencesCount);
+            writer.Write(this.NonNullRootReferencesCount);
+        }
+
+        public bool Equals(RealTimeRuntimeGcBufferItem other)
+        {
+            return this.Gen0GcCount == other.Gen0GcCount && this.Gen1GcCount == other.Gen1GcCount
+                && this.Gen2GcCount == other.Gen2GcCount && this.BytesMoved == other.BytesMoved
+                && this.RootReferencesCount == other.RootReferencesCount
+                && this.NonNullRootReferencesCount == other.NonNullRootReferencesCount;
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Drawing;
+using GaltaVan.Drawing;
+using Xunit;
+
+namespace GaltaVan.Tests.Foundation
+{
+	public class DrawingTests
+	{
+		[Fact]
+		public void GraphicsScaleConvertsPhysicalUnitsToPixelsAndBack()
+		{
+			GraphicsScale screen = GraphicsScale.FromPixel(96);
+			Assert.Equal(96f, screen.Convert(72f, GraphicsUnit.Point), 3);
+			Assert.Equal(1f, screen.ConvertPixelsTo(96f, GraphicsUnit.Inch), 3);
+			// A page in points at scale 2: one page unit covers two points.
+			GraphicsScale page = GraphicsScale.From(2f, GraphicsUnit.Point);
+			Assert.Equal(36f, page.Convert(1f, GraphicsUnit.Inch), 3);
+			Assert.Throws<ArgumentException>(() => GraphicsScale.From(1f, GraphicsUnit.Pixel));
+			Assert.Throws<ArgumentException>(() => GraphicsScale.FromPixel(0f));
+			Assert.Throws<InvalidOperationException>(() => new GraphicsScale().IsPixel);
+		}
+
+		[Fact]
+		public void GdiRegionChainBuildsTheCombinedArea()
+		{
+			using (var region = new GdiRegion(new Rectangle(0, 0, 10, 10)))
+			using (var hole = new GdiRegion(new Rectangle(0, 0, 5, 10)))
+			{
+				region.Exclude(hole);
+				region.Union(new Rectangle(20, 0, 5, 5));
+				using (Region r = region.ToRegion())
+				{
+					Assert.True(r.IsVisible(7, 5));
+					Assert.False(r.IsVisible(2, 5));
+					Assert.True(r.IsVisible(22, 2));
+				}
+			}
+		}
+
+		[Fact]
+		public void GdiRegionCloneIsNotChangedByLaterStepsOnTheSource()
+		{
+			using (var region = new GdiRegion(new Rectangle(0, 0, 10, 10)))
+			{
+				var copy = (GdiRegion)region.Clone();
+				region.Intersect(new Rectangle(0, 0, 2, 2));
+				using (Region r = copy.ToRegion())
+					Assert.True(r.IsVisible(8, 8));
+				using (Region r = region.ToRegion())
+					Assert.False(r.IsVisible(8, 8));
+				Assert.True(new GdiRegion().IsInfinite);
+				copy.Dispose();
+			}
+		}
+
+		[Fact]
+		public void HybridPenKeepsItsCachedPenUntilAPropertyReallyChanges()
+		{
+			using (var pen = new HybridPen(Color.Red, 2f))
+			{
+				Pen first = pen.GetPen();
+				pen.Color = Color.Red;
+				Assert.Same(first, pen.GetPen());
+				pen.Width = 3f;
+				Pen second = pen.GetPen();
+				Assert.NotSame(first, second);
+				Assert.Equal(3f, second.Width);
+				Assert.Equal(pen.StartCap, second.EndCap);
+			}
+		}
+	}
+}
