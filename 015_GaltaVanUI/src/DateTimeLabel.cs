@@ -54,7 +54,7 @@ namespace GaltaVan.UI {
             // again once the label is defined.
             string s = "";
             if (!getUndefined()) {
-                s = GaltaVanDateTime.DateTimeToString(
+                s = TimeConvert.DoubleAbsTimeToString(
                     getDoubleValue(),
                     m_DateTimeFormat,
                     m_MaxTimeBase,
@@ -137,11 +137,11 @@ namespace GaltaVan.UI {
         /// Gets and sets the value that the label displays
         /// </summary>
         public DateTime Value {
-            get { return GaltaVanDateTime.DateTimeFromDouble(m_Value); }
+            get { return TimeConvert.DoubleToLocalDateTime(m_Value); }
             set {
                 // Assigning a DateTime also marks the label as defined. setDoubleValue does not,
                 // so a double set while undefined stays hidden.
-                m_Value = GaltaVanDateTime.DateTimeToDouble(value);
+                m_Value = TimeConvert.LocalDateTimeToDouble(value);
                 setUndefined(false);
             }
         }

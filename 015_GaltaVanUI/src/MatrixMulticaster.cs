@@ -44,10 +44,10 @@ namespace GaltaVan.UI
 					mx.dataChanged(mxe.startRow, mxe.startColumn,
 						mxe.nRows, mxe.nColumns);
 					break;
-				case MatrixEvent.COLUMN_HEADER_CHANGED:
+				case MatrixEvent.COLUMNHEADER_CHANGED:
 					mx.columnHeaderChanged(mxe.startColumn, mxe.nColumns);
 					break;
-				case MatrixEvent.ROW_HEADER_CHANGED:
+				case MatrixEvent.ROWHEADER_CHANGED:
 					mx.rowHeaderChanged(mxe.startRow, mxe.nRows);
 					break;
 				case MatrixEvent.SIZE_CHANGED:
@@ -66,7 +66,7 @@ namespace GaltaVan.UI
         public void rowHeaderChanged(int startRow, int nRows)
 		{
 			MatrixEvent mx = new MatrixEvent();
-			mx.idEvent = MatrixEvent.ROW_HEADER_CHANGED;
+			mx.idEvent = MatrixEvent.ROWHEADER_CHANGED;
 			mx.startRow = startRow;
 			mx.nRows = nRows;
             callListeners(mx);
@@ -75,7 +75,7 @@ namespace GaltaVan.UI
 		public void columnHeaderChanged(int startCol, int nCols)
 		{
 			MatrixEvent mx = new MatrixEvent();
-			mx.idEvent = MatrixEvent.COLUMN_HEADER_CHANGED;
+			mx.idEvent = MatrixEvent.COLUMNHEADER_CHANGED;
 			mx.startColumn = startCol;
 			mx.nColumns = nCols;
             callListeners(mx);

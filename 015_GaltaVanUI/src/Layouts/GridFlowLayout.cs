@@ -234,7 +234,7 @@ namespace GaltaVan.UI.Layouts {
             } else {
                 // The array is replaced by a longer one that is one slot bigger, and the new row
                 // goes into the last slot.
-                m_Rows = (GridRow[])f.re.FM(m_Rows, m_Rows.Length + 1);
+                Array.Resize(ref m_Rows, m_Rows.Length + 1);
             }
 
             m_Rows[m_Rows.Length - 1] = row;

@@ -14,7 +14,7 @@ namespace A
 
         internal ClientServicesRetrieverService(IServicesRetrieverServiceClient remoteService)
         {
-            JS.C(remoteService, "remoteService");
+            Check.ArgumentNotNull(remoteService, "remoteService");
 
             this.remoteService = remoteService;
         }

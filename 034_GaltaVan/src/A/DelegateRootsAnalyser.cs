@@ -372,11 +372,11 @@ namespace A
 		/// Collects the reference fields of a closure type that link onward: the "&lt;&gt;4__this"
 		/// field, and closure-typed fields whose names start with "CS$&lt;&gt;8". Matching is
 		/// ordinal on these exact generated names. The result starts as
-		/// default(ICQ&lt;StructuredField&gt;) and gets only the fields matched here.
+		/// default(InlineValueCollection&lt;StructuredField&gt;) and gets only the fields matched here.
 		/// </summary>
-		private static ICQ<StructuredField> GetClosureFields(RuntimeType type)
+		private static InlineValueCollection<StructuredField> GetClosureFields(RuntimeType type)
 		{
-			ICQ<StructuredField> fields = default(ICQ<StructuredField>);
+			InlineValueCollection<StructuredField> fields = default(InlineValueCollection<StructuredField>);
 			var structuredFields = type.GetStructuredReferenceFields();
 			if (structuredFields != null)
 			{
@@ -964,9 +964,9 @@ namespace A
 		/// </summary>
 		private sealed class ClosureCase
 		{
-			internal ICQ<TypeInstanceId> DelegateClosures;
+			internal InlineValueCollection<TypeInstanceId> DelegateClosures;
 
-			internal ICQ<TypeInstanceId> EventHandlerClosures;
+			internal InlineValueCollection<TypeInstanceId> EventHandlerClosures;
 		}
 
 		private class DelegateFields

@@ -22,8 +22,8 @@ namespace A
 
         internal DirectRemoteProfilingConnectionDiscoverer(DirectRemoteProfilingConnectionType connectionType, RemoteProfilingManager connectionManager)
         {
-            JS.C(connectionType, "connectionType");
-            JS.C(connectionManager, "connectionManager");
+            GaltaVan.Diagnostics.Check.ArgumentNotNull(connectionType, "connectionType");
+            GaltaVan.Diagnostics.Check.ArgumentNotNull(connectionManager, "connectionManager");
 
             this.connectionManager = connectionManager;
             this.connectionType = connectionType;

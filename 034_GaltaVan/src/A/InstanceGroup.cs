@@ -19,7 +19,7 @@ namespace A
             Instances = instanceIds as TypeInstanceId[];
             if (Instances == null)
             {
-                Instances = VGH.T<TypeInstanceId>(instanceIds);
+                Instances = GaltaVan.Collections.ArrayHelper.ToArray<TypeInstanceId>(instanceIds);
             }
 
             // A value of -1 means that no index has been set.

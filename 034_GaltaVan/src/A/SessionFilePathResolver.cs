@@ -25,10 +25,10 @@ namespace A
             DateTime dateNow = DateTime.Now;
 
             string dateString = dateNow.ToString("yyyy-MM-dd");
-            dateString = JP.SQ(dateString, '-');
+            dateString = GaltaVan.IO.FileUtilities.MakeValidFileName(dateString, '-');
             // "hh" is the 12-hour clock, so 14:05 and 02:05 both give "02_05".
             string timeString = dateNow.ToString("hh_mm");
-            timeString = JP.SQ(timeString, '_');
+            timeString = GaltaVan.IO.FileUtilities.MakeValidFileName(timeString, '_');
 
 
             //Search in the lower case copy of the template, so that the
@@ -74,11 +74,11 @@ namespace A
             if (!templateLower.EndsWith(".prfsession"))
                 profilerSessionOutputfileTemplate = profilerSessionOutputfileTemplate + ".prfsession";
 
-            profilerSessionOutputfileTemplate = JP.NQ(profilerSessionOutputfileTemplate, '-');
+            profilerSessionOutputfileTemplate = GaltaVan.IO.FileUtilities.MakeValidFilePath(profilerSessionOutputfileTemplate, '-');
 
             // If the template is already an absolute path, Path.Combine returns it unchanged and
             // baseDirectory is ignored.
-            return JP.B(Path.GetFullPath(Path.Combine(baseDirectory, profilerSessionOutputfileTemplate)));
+            return GaltaVan.IO.FileUtilities.CreateUniqueFilePath(Path.GetFullPath(Path.Combine(baseDirectory, profilerSessionOutputfileTemplate)));
         }
     }
 }

@@ -101,7 +101,7 @@ namespace A
                     throw new ArgumentOutOfRangeException("streamType");
             }
 
-            var unsafeHandle = GaltaVan.WinInterop.Kernel.UnsafeNativeMethods.GetCurrentProcess().DangerousGetHandle(); 
+            var unsafeHandle = GaltaVan.WinInterop.Kernel.UnsafeNativeMethods.GetCurrentProcess(); 
             IntPtr handle; 
 
             // Access 0x40000000 is GENERIC_WRITE, so the target process can only write. The handle

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using GaltaVan.Diagnostics;
 using GaltaVan.Profiler;
-using GaltaVan.ServiceProcess;
 
 namespace A
 {

@@ -384,8 +384,8 @@ namespace GaltaVan {
         {
             this.name = name;
             this.bindingInfo = bindingInfo;
-            this.ports = GaltaVan.Collections.CollectionsUtil.CreateRoCollection<int>(ports);
-            this.baseUrls = GaltaVan.Collections.CollectionsUtil.CreateRoCollection<string>(baseUrls);
+            this.ports = GaltaVan.Collections.ArrayUtilities.AsReadOnlyCopy<int>(ports);
+            this.baseUrls = GaltaVan.Collections.ArrayUtilities.AsReadOnlyCopy<string>(baseUrls);
         }
 
         /// <summary>

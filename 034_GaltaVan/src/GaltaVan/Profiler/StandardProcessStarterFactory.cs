@@ -16,7 +16,7 @@ namespace GaltaVan.Profiler {
                  case ProfilingType.AzureComputeEmulator:
                     // The cast goes through object, so a start info of another runtime type fails
                     // here with an InvalidCastException.
-                    return new AzureComputeEmulatorStarter((AzureComputeEmulatorStartInfo)(object)startInfo);
+                    return new ProcessStarter.AzureComputeEmulatorStarter((AzureComputeEmulatorStartInfo)(object)startInfo);
 
                  case ProfilingType.UnitTest:
                      // Only reached for unit test profiling; every branch returns or throws, so

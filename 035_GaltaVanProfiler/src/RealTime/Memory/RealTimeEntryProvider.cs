@@ -1,4 +1,3 @@
-using GaltaVan.Profiler.Managed;
 using GaltaVan.Threading;
 using System.Collections.Generic;
 using System.Threading.Tasks;

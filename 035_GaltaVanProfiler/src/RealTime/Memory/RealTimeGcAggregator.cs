@@ -49,7 +49,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 if (gcBuffer.ExpandedCount > 0)
                 {
-                    var item = gcBuffer.LastItem.Item;
+                    var item = gcBuffer.LastItem;
 
                     data.AddGc(
                         GetUndisposedInstancesCount(ref item),
@@ -59,7 +59,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
                 if (fullGcBuffer.ExpandedCount > 0)
                 {
-                    var item = fullGcBuffer.LastItem.Item;
+                    var item = fullGcBuffer.LastItem;
                     var liveCounts = GetLiveCounts(ref item);
                     int disposedInstancesCount = GetDisposedInstancesCount(ref item);
 
@@ -76,7 +76,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 if (referenceIndex >= gcBuffer.LinearIndexBase &&
                     referenceIndex < gcBuffer.ExpandedTotalCount)
                 {
-                    var item = gcBuffer[referenceIndex].Item;
+                    var item = gcBuffer[referenceIndex];
 
                     data.AddGc(
                         GetUndisposedInstancesCount(ref item),
@@ -93,7 +93,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 if (referenceIndex >= fullGcBuffer.LinearIndexBase &&
                     referenceIndex < fullGcBuffer.ExpandedTotalCount)
                 {
-                    var item = fullGcBuffer[referenceIndex].Item;
+                    var item = fullGcBuffer[referenceIndex];
                     var liveCounts = GetLiveCounts(ref item);
                     var disposedInstances = GetDisposedInstancesCount(ref item);
 

@@ -21,7 +21,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         internal override CompressedBuffer<RealTimeDeltaBufferItem> GetBuffer(RealTimeDataEntry entry)
         {
             // The entry must be a RealTimeTypeEntry, otherwise the cast throws.
-            return ((RealTimeManagedEntryBase)(RealTimeTypeEntry)entry).DeltaBuffer;
+            return ((RealTimeTypeEntry)entry).DeltaBuffer;
         }
 
         internal override ExtendedSize GetAllocedSize(ref RealTimeDeltaBufferItem item)

@@ -38,12 +38,12 @@ namespace GaltaVan.Profiler.RealTime
 				changeType = ExpandedBuffer.UpdateExpansion(this.ReportTimes.TotalCount - 1);
 			}
 
-      // No event is raised for NoChange. ValuesAdded is mapped directly, and every other change is
+      // No event is raised for None. Appended is mapped directly, and every other change is
       // reported as ValuesChanged.
-      if (changeType != BufferModification.NoChange)
+      if (changeType != BufferModification.None)
 				ExpandedDataChanged?.Invoke(this,
 					RealTimeSeriesChangeTypeEventArgs.FromChangeType(
-						changeType == BufferModification.ValuesAdded ? RealTimeSeriesChangeType.ValuesAdded : RealTimeSeriesChangeType.ValuesChanged));
+						changeType == BufferModification.Appended ? RealTimeSeriesChangeType.ValuesAdded : RealTimeSeriesChangeType.ValuesChanged));
 
       return changeType;
     }

@@ -35,5 +35,17 @@ namespace GaltaVan.WinInterop.User {
 
         [DllImport("user32.dll")]
         internal static extern System.IntPtr GetActiveWindow();
+
+        [DllImport("user32.dll")]
+        internal static extern System.IntPtr GetTopWindow(System.IntPtr hWnd);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        internal static extern System.IntPtr GetWindow(System.IntPtr hWnd, GetWindow_Cmd uCmd);
+
+        [DllImport("user32.dll")]
+        internal static extern int GetWindowThreadProcessId(System.IntPtr hWnd, out int processId);
+
+        [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
+        internal static extern bool PostMessage(System.Runtime.InteropServices.HandleRef hWnd, WindowMessage msg, System.IntPtr wParam, System.IntPtr lParam);
     }
 }

@@ -26,7 +26,7 @@ namespace GaltaVan.Metadata.Managed
         /// </summary>
         public MethodName(MethodInfo methodInfo)
         {
-            KD.Q(methodInfo, nameof(methodInfo));
+            GaltaVan.Diagnostics.Check.ArgumentNotNull(methodInfo, nameof(methodInfo));
 
             mDeclaringType = methodInfo.DeclaringType != null ? new TypeName( methodInfo.DeclaringType) : null;
             mName = methodInfo.Name;
@@ -70,7 +70,7 @@ namespace GaltaVan.Metadata.Managed
 
         public MethodName(ManagedMethod method)
         {
-            KD.Q(method, nameof(method));
+            GaltaVan.Diagnostics.Check.ArgumentNotNull(method, nameof(method));
 
             // ManagedMethod may report no argument info; then parameters and generic arguments
             // stay empty even if the method has them.
@@ -153,7 +153,7 @@ namespace GaltaVan.Metadata.Managed
 
         public static MethodName FromReflectionMethodName(string reflectionMethodName, bool throwOnError)
         {
-            KD.Q(reflectionMethodName, nameof(reflectionMethodName));
+            GaltaVan.Diagnostics.Check.ArgumentNotNull(reflectionMethodName, nameof(reflectionMethodName));
             Contract.Ensures(!throwOnError || Contract.Result<MethodName>() != null);
 
             return FromStringHelper(reflectionMethodName, 0, reflectionMethodName.Length, true, throwOnError);
