@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using GaltaVan.Diagnostics;
 using GaltaVan.WinInterop;
+using User = GaltaVan.WinInterop.User;
+using Gdi = GaltaVan.WinInterop.Gdi;
 
 namespace GaltaVan.UI
 {
@@ -95,22 +97,22 @@ namespace GaltaVan.UI
 				// creation or style update keeps the bars that were last chosen.
 				if (getHScroll())
 				{
-					cp.Style |= NativeStyles.WS_HSCROLL;
+					cp.Style |= User.WS.HSCROLL;
 				}
 
 				else
 				{
-					cp.Style &= ~NativeStyles.WS_HSCROLL;
+					cp.Style &= ~User.WS.HSCROLL;
 				}
 
 				if (getVScroll())
 				{
-					cp.Style |= NativeStyles.WS_VSCROLL;
+					cp.Style |= User.WS.VSCROLL;
 				}
 
 				else
 				{
-					cp.Style &= ~NativeStyles.WS_VSCROLL;
+					cp.Style &= ~User.WS.VSCROLL;
 				}
 
 				return cp;
@@ -258,8 +260,8 @@ namespace GaltaVan.UI
 				}
 
 				// Adjust vertical scrollbar.
-				si.fMask = User.SIF_DISABLENOSCROLL |
-					User.SIF_POS | User.SIF_PAGE | User.SIF_RANGE;
+				si.fMask = User.SIF.DISABLENOSCROLL |
+					User.SIF.POS | User.SIF.PAGE | User.SIF.RANGE;
 				si.nMin = 0;
 				// The range is inclusive, so the last unit is the size minus one. NEVER collapses
 				// the range to 0 so the bar shows no scroll.
@@ -274,8 +276,8 @@ namespace GaltaVan.UI
 				User.UnsafeNativeMethods.SetScrollInfo(Handle, VERTICAL, si, redraw);
 
 				// Adjust horizontal scrollbar.
-				si.fMask = User.SIF_DISABLENOSCROLL |
-					User.SIF_POS | User.SIF_PAGE | User.SIF_RANGE;
+				si.fMask = User.SIF.DISABLENOSCROLL |
+					User.SIF.POS | User.SIF.PAGE | User.SIF.RANGE;
 				si.nMin = 0;
 				si.nMax = (horizontalVisible != ScrollBarVisible.NEVER) ?
 					contentsSize.Width / xScale - 1 : 0;
@@ -440,7 +442,7 @@ namespace GaltaVan.UI
 					xScrollRect.Bottom);
 
 				User.UnsafeNativeMethods.ScrollWindowEx(this.Handle, dx, dy,
-					scrollRect, scrollRect, IntPtr.Zero, null, User.SW_INVALIDATE);
+					scrollRect, scrollRect, IntPtr.Zero, null, (int)User.SW.INVALIDATE);
 			}
 
 			else
@@ -450,14 +452,14 @@ namespace GaltaVan.UI
 					xScrollRect.Bottom);
 
 				User.UnsafeNativeMethods.ScrollWindowEx(this.Handle, dx, 0,
-					scrollRect, scrollRect, IntPtr.Zero, null, User.SW_INVALIDATE);
+					scrollRect, scrollRect, IntPtr.Zero, null, (int)User.SW.INVALIDATE);
 
 				scrollRect = new Gdi.CRECT(yScrollRect.X,
 					yScrollRect.Y, yScrollRect.Right,
 					yScrollRect.Bottom);
 
 				User.UnsafeNativeMethods.ScrollWindowEx(this.Handle, 0, dy,
-					scrollRect, scrollRect, IntPtr.Zero, null, User.SW_INVALIDATE);
+					scrollRect, scrollRect, IntPtr.Zero, null, (int)User.SW.INVALIDATE);
 			}
 		}
 
@@ -519,35 +521,35 @@ namespace GaltaVan.UI
 			User.SCROLLINFO scrollInfo = new User.SCROLLINFO();
 
 			// Get info about SB_VERT (SB_HORZ is 0),
-			scrollInfo.fMask = User.SIF_POS | User.SIF_PAGE | User.SIF_RANGE;
+			scrollInfo.fMask = User.SIF.POS | User.SIF.PAGE | User.SIF.RANGE;
 			User.UnsafeNativeMethods.GetScrollInfo(this.Handle, VERTICAL, scrollInfo);
 
 			int oldY = displayOrigin.Y;
 			switch (scrollCode)
 			{
-				case User.SB_THUMBPOSITION:
+				case (int)User.ScrollEvent.THUMBPOSITION:
 					// nPos is read back from the bar in scaled units, so it is turned back into
 					// pixels here.
 					oldY = absoluteScroll(VERTICAL, scrollInfo.nPos * yScale);
 					break;
-				case User.SB_THUMBTRACK:
+				case (int)User.ScrollEvent.THUMBTRACK:
 					// The thumb position arrives in the 16-bit high word of wParam, so it is only
 					// correct because the range was scaled under 32767. Multiplying by the scale
 					// turns it back into pixels, so position 100 with yScale 4 becomes 400.
 					oldY = absoluteScroll(VERTICAL, pos * yScale);
 					break;
 
-				case User.SB_LINEDOWN:
+				case (int)User.ScrollEvent.LINEDOWN:
 					oldY += deltaScroll(VERTICAL, LINEDOWN, 20);
 					break;
-				case User.SB_LINEUP:
+				case (int)User.ScrollEvent.LINEUP:
 					oldY += deltaScroll(VERTICAL, LINEUP, -20);
 					break;
-				case User.SB_PAGEDOWN:
+				case (int)User.ScrollEvent.PAGEDOWN:
 					// nPage comes back in scaled units, as set by syncScrollbars.
 					oldY += deltaScroll(VERTICAL, PAGEDOWN, scrollInfo.nPage);
 					break;
-				case User.SB_PAGEUP:
+				case (int)User.ScrollEvent.PAGEUP:
 					oldY += deltaScroll(VERTICAL, PAGEUP, -scrollInfo.nPage);
 					break;
 			}
@@ -568,30 +570,30 @@ namespace GaltaVan.UI
 			User.SCROLLINFO scrollInfo = new User.SCROLLINFO();
 
 			// Get info about SB_HORZ (SB_VERT is 1),
-			scrollInfo.fMask = User.SIF_POS | User.SIF_PAGE | User.SIF_RANGE;
+			scrollInfo.fMask = User.SIF.POS | User.SIF.PAGE | User.SIF.RANGE;
 			User.UnsafeNativeMethods.GetScrollInfo(this.Handle, HORIZONTAL, scrollInfo);
 
 			int oldX = displayOrigin.X;
 			switch (scrollCode)
 			{
-				case User.SB_THUMBPOSITION:
+				case (int)User.ScrollEvent.THUMBPOSITION:
 					oldX = absoluteScroll(HORIZONTAL, scrollInfo.nPos * xScale);
 					break;
-				case User.SB_THUMBTRACK:
+				case (int)User.ScrollEvent.THUMBTRACK:
 					oldX = absoluteScroll(HORIZONTAL, pos * xScale);
 					break;
 
-				case User.SB_LINEDOWN:
+				case (int)User.ScrollEvent.LINEDOWN:
 					oldX += deltaScroll(HORIZONTAL, LINEDOWN, 20);
 					break;
-				case User.SB_LINEUP:
+				case (int)User.ScrollEvent.LINEUP:
 					oldX += deltaScroll(HORIZONTAL, LINEUP, -20);
 					break;
-				case User.SB_PAGEDOWN:
+				case (int)User.ScrollEvent.PAGEDOWN:
 					oldX += deltaScroll(HORIZONTAL, PAGEDOWN,
 						scrollInfo.nPage);
 					break;
-				case User.SB_PAGEUP:
+				case (int)User.ScrollEvent.PAGEUP:
 					oldX += deltaScroll(HORIZONTAL, PAGEUP, -scrollInfo.nPage);
 					break;
 			}
@@ -608,13 +610,13 @@ namespace GaltaVan.UI
 		{
 			switch (msg.Msg)
 			{
-				case User.WM_VSCROLL:
+				case (int)User.WM.VSCROLL:
 					// For scroll messages the low word of wParam holds the scroll code and the
 					// high word holds the thumb position.
 					msg.Result = (IntPtr)wmVScroll((int)msg.LParam, (int)msg.WParam & 0xffff, (int)msg.WParam >> 16);
 					break;
 
-				case User.WM_HSCROLL:
+				case (int)User.WM.HSCROLL:
 					msg.Result = (IntPtr)wmHScroll((int)msg.LParam, (int)msg.WParam & 0xffff, (int)msg.WParam >> 16);
 					break;
 

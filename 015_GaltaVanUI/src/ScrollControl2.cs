@@ -5,6 +5,8 @@ using System.Windows.Forms;
 
 using GaltaVan.WinInterop.User;
 using GaltaVan.WinInterop.Gdi;
+using ScrollBar = GaltaVan.WinInterop.User.ScrollBar;
+using UnsafeNativeMethods = GaltaVan.WinInterop.User.UnsafeNativeMethods;
 using GaltaVan.Util;
 using GaltaVan.Diagnostics;
 

@@ -1,5 +1,6 @@
-// Stand-in for DevExpress Data filtering: filter criteria as a tree of operators (property, value, binary comparison), cloneable.
+// Stand-in for DevExpress Data filtering: filter criteria as a tree of operators (property, value, binary comparison, and/or groups, functions), cloneable.
 using System;
+using System.Collections.Generic;
 
 namespace DevExpress.Data.Filtering
 {
@@ -78,6 +79,48 @@ namespace DevExpress.Data.Filtering
         protected override CriteriaOperator CloneCore()
         {
             return new BinaryOperator(Clone(LeftOperand), Clone(RightOperand), OperatorType);
+        }
+    }
+
+    public enum GroupOperatorType { And, Or }
+
+    public enum FunctionOperatorType { StartsWith, Contains }
+
+    public class CriteriaOperatorCollection : List<CriteriaOperator>
+    {
+    }
+
+    public class GroupOperator : CriteriaOperator
+    {
+        public GroupOperatorType OperatorType { get; set; }
+
+        public CriteriaOperatorCollection Operands { get; } = new CriteriaOperatorCollection();
+
+        protected override CriteriaOperator CloneCore()
+        {
+            var copy = new GroupOperator { OperatorType = OperatorType };
+            foreach (CriteriaOperator operand in Operands)
+            {
+                copy.Operands.Add(Clone(operand));
+            }
+            return copy;
+        }
+    }
+
+    public class FunctionOperator : CriteriaOperator
+    {
+        public FunctionOperatorType OperatorType { get; set; }
+
+        public CriteriaOperatorCollection Operands { get; } = new CriteriaOperatorCollection();
+
+        protected override CriteriaOperator CloneCore()
+        {
+            var copy = new FunctionOperator { OperatorType = OperatorType };
+            foreach (CriteriaOperator operand in Operands)
+            {
+                copy.Operands.Add(Clone(operand));
+            }
+            return copy;
         }
     }
 }

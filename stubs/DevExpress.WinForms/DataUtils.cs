@@ -1,6 +1,7 @@
 // Stand-in for DevExpress.Data.Utils and DevExpress.Data.Extensions: SafeProcess starts a document, link or
 // program as the shell does, swallowing the errors a failed start gives; the extension class holds the small
-// collection helpers the project's view models may call (none are called yet: it makes the using resolve).
+// collection helpers the project's view models may call (none are called yet: it makes the using resolve);
+// WeakEventHandler is the weak event handler type that project fields are declared with.
 using System;
 using System.Diagnostics;
 
@@ -23,6 +24,11 @@ namespace DevExpress.Data.Utils
 			catch (InvalidOperationException) { return false; }
 		}
 		public static bool Start(string fileName) { return Start(fileName, null, null); }
+	}
+
+	/// <summary>An event handler that holds its owner weakly; the project only declares fields of this type.</summary>
+	public class WeakEventHandler<TOwner, TEventArgs, THandler> where TOwner : class
+	{
 	}
 }
 

@@ -497,8 +497,8 @@ namespace d {
 				return b;
 
 			// The same merge applies to fonts: missing members come from b, and a stays unchanged.
-			if( a.n == null || a.W == null || a.T == null || a.b == null )
-				return new DHs( a.W ?? b.W, a.b ?? b.b, a.T ?? b.T, a.n ?? b.n );
+			if( a.FontColor == null || a.FontName == null || a.FontStyle == null || a.FontSize == null )
+				return new DHs( a.FontName ?? b.FontName, a.FontSize ?? b.FontSize, a.FontStyle ?? b.FontStyle, a.FontColor ?? b.FontColor );
 
 			return a;
 		}

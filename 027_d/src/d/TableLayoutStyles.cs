@@ -50,7 +50,7 @@ namespace d
 
 		static DHq()
 		{
-			DHq.J.bM();
+			DHq.J.Freeze();
 		}
 
 		public System.Nullable<Color> Y
@@ -61,7 +61,7 @@ namespace d
 			}
 			set
 			{
-				this.y();
+				this.CheckIfFrozen();
 				this.fillColor = value;
 			}
 		}
@@ -74,7 +74,7 @@ namespace d
 			}
 			set
 			{
-				this.y();
+				this.CheckIfFrozen();
 				this.fillScale = value;
 			}
 		}
@@ -87,7 +87,7 @@ namespace d
 			}
 			set
 			{
-				this.y();
+				this.CheckIfFrozen();
 				this.fillBasis = value;
 			}
 		}
@@ -229,7 +229,7 @@ namespace d
 
 		static DHN()
 		{
-			DHN.Y.bM();
+			DHN.Y.Freeze();
 		}
 
 		public System.Nullable<Color> H
@@ -240,7 +240,7 @@ namespace d
 			}
 			set
 			{
-				this.y();
+				this.CheckIfFrozen();
 				this.lineColor1 = value;
 			}
 		}
@@ -253,7 +253,7 @@ namespace d
 			}
 			set
 			{
-				this.y();
+				this.CheckIfFrozen();
 				this.lineColor2 = value;
 			}
 		}
@@ -378,15 +378,15 @@ namespace d
 		{
 			if (this.borderFill != null)
 			{
-				this.borderFill.bM();
+				this.borderFill.Freeze();
 			}
 			if (this.row0Line != null)
 			{
-				this.row0Line.bM();
+				this.row0Line.Freeze();
 			}
 			if (this.rowNLine != null)
 			{
-				this.rowNLine.bM();
+				this.rowNLine.Freeze();
 			}
 		}
 
@@ -398,7 +398,7 @@ namespace d
 			}
 			set
 			{
-				this.y();
+				this.CheckIfFrozen();
 				this.borderFill = value;
 			}
 		}
@@ -411,7 +411,7 @@ namespace d
 			}
 			set
 			{
-				this.y();
+				this.CheckIfFrozen();
 				this.borderColor = value;
 			}
 		}
@@ -424,7 +424,7 @@ namespace d
 			}
 			set
 			{
-				this.y();
+				this.CheckIfFrozen();
 				this.row0Line = value;
 			}
 		}
@@ -437,7 +437,7 @@ namespace d
 			}
 			set
 			{
-				this.y();
+				this.CheckIfFrozen();
 				this.rowNLine = value;
 			}
 		}
@@ -450,7 +450,7 @@ namespace d
 			}
 			set
 			{
-				this.y();
+				this.CheckIfFrozen();
 				this.borderExtent = value;
 			}
 		}

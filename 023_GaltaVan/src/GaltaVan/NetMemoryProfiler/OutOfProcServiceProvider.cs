@@ -11,6 +11,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using GaltaVan.Profiler.VsIntegration.OutOfProc;
+using GaltaVan.NetMemProfiler.Commands;
 
 namespace GaltaVan.NetMemoryProfiler
 {

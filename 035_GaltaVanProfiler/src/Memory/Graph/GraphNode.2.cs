@@ -167,7 +167,7 @@ namespace GaltaVan.Profiler.Memory.Graph
             if(this.type != type || this.nonShortestRootPathLevel != nonShortestPathLevel)
             {
                 var itemToAdd = this.GetWriteableCopy();
-                itemToAdd.type = RootGraphBase<T>.MergeGraphElementTypes(this.type, type);
+                itemToAdd.type = RootGraphBase<T>.GetMergedContents(this.type, type);
                 itemToAdd.nonShortestRootPathLevel = Math.Min(this.nonShortestRootPathLevel, nonShortestPathLevel);
                 return itemToAdd;
             } else

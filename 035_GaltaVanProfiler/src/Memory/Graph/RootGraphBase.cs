@@ -115,7 +115,7 @@ namespace GaltaVan.Profiler.Memory.Graph
 
                 foreach (var node in _nodes)
                 {
-                    node?.OnFrozen();
+                    node?.Freeze();
                 }
             }
         }
@@ -422,7 +422,7 @@ namespace GaltaVan.Profiler.Memory.Graph
 
         internal virtual void AddNodeToLayer(ShortestNodeLayer<T> layer, GraphNode<T> node)
         {
-            layer.AddItem(node);
+            layer.AddNode(node);
         }
 
         /// <summary>

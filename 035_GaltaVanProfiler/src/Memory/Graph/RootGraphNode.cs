@@ -14,7 +14,7 @@ namespace GaltaVan.Profiler.Memory.Graph
   public sealed class RootGraphNode<T> : SingleGraphNode<T> where T : IEquatable<T>
   {
     private int shortestPathLevel;
-    private ArrayBuilder<GraphNodeId> references;
+    private ArrayList<GraphNodeId> references;
     private RootReferrer root;
 
     /// <summary>
@@ -34,7 +34,7 @@ namespace GaltaVan.Profiler.Memory.Graph
       this.root = original.root;
       this.shortestPathLevel = original.shortestPathLevel;
       // Copies the reference list so changes to the clone do not alter the original's builder.
-      this.references = new ArrayBuilder<GraphNodeId>(original.references);
+      this.references = new ArrayList<GraphNodeId>(original.references);
     }
 
     public override int MaxShortestDistance
@@ -44,10 +44,10 @@ namespace GaltaVan.Profiler.Memory.Graph
 
     public override IList<GraphNodeId> References
     {
-      // Complete is called on every read, so callers should not hold the returned list across
+      // The list itself is returned, so callers should not hold it across
       // later AddReference or RemoveReference calls.
-      get { return references.Complete(); }
-      internal set { references = new ArrayBuilder<GraphNodeId>(value); }     
+      get { return references.List; }
+      internal set { references = new ArrayList<GraphNodeId>(value); }     
     }
 
     public override IList<GraphNodeId> Referrers

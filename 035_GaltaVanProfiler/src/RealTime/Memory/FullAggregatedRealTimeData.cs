@@ -76,7 +76,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         public ICollection<AggregatedRealTimeResourceData> ResourceEntries { get; private set; }
 
         /// <summary>
-        /// Writes only the entries whose ChangedFields is not None, and counts them first so the
+        /// Writes only the entries with a ChangedFields flag set, and counts them first so the
         /// reader can size its arrays.
         /// </summary>
         internal void Serialize(BinaryWriter writer)
@@ -89,7 +89,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 foreach (AggregatedRealTimeTypeData item in TypeEntries)
                 {
-                    if (item.ChangedFields != ChangedFields.None)
+                    if (item.ChangedFields != 0)
                     {
                         typeEntryCount++;
                     }
@@ -103,9 +103,9 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 foreach (AggregatedRealTimeTypeData item in TypeEntries)
                 {
-                    if (item.ChangedFields != ChangedFields.None)
+                    if (item.ChangedFields != 0)
                     {
-                        item.Serialize(writer);
+                        item.Write(writer);
                     }
                 }
             }
@@ -116,7 +116,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 foreach (AggregatedRealTimeResourceData item in ResourceEntries)
                 {
-                    if (item.ChangedFields != ChangedFields.None)
+                    if (item.ChangedFields != 0)
                     {
                         resourceEntryCount++;
                     }
@@ -134,9 +134,9 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 {
                     foreach (AggregatedRealTimeResourceData item in ResourceEntries)
                     {
-                        if (item.ChangedFields != ChangedFields.None)
+                        if (item.ChangedFields != 0)
                         {
-                            item.Serialize(writer);
+                            item.Write(writer);
                         }
                     }
                 }

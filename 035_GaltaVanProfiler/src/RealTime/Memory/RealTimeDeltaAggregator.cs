@@ -79,8 +79,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 }
                 else if (buf.IsReduced)
                 {
-                    item.AllocsReduced = true;
-                    item.TotalsReduced = true;
+                    item.AggregateReducedAllocsBase(true);
+                    item.AggregateReducedDelta(true);
                 }
             }
         }
@@ -102,7 +102,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 var compItem = buf.GetAtCompressedIndex(compIndex);
                 var itemData = compItem.Item;
 
-                item.SetAmortized(
+                item.AddDelta(
                     this.GetTotalSize(ref itemData),
                     buf.LastChangeCount > endLastKnownReportIndex);
 
@@ -138,10 +138,10 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
                 // Sums are divided by seconds, so the rates are per time unit rather than per
                 // report.
-                item.SetAlloced(
-                    amortizedInstancesCount: instancesCount / averagingTime,
-                    amortizedBytesCount: totalBytes / averagingTime,
-                    reduceAllocInstancesCount: buf.LastChangeCount > reportedIndexAdjust);
+                item.AddAllocsBase(
+                    instancesCount / averagingTime,
+                    totalBytes / averagingTime,
+                    buf.LastChangeCount > reportedIndexAdjust);
             }
         }
 

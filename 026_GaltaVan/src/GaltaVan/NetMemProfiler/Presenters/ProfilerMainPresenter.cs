@@ -632,33 +632,33 @@ namespace GaltaVan.NetMemProfiler.Presenters
             mainViewModel.NoAutoDetectTrivialDuplicatesCommandData = new CheckCommandData(
                 state =>
                 {
-                    m_presenterSettings.AutoDetectDuplicates = DuplicateAnalysisLevel.Disabled;
+                    m_presenterSettings.AutoDetectDuplicates = DuplicateAnalysisLevel.None;
                 },
                 state =>
                 {
-                    state.IsChecked = (m_presenterSettings.AutoDetectDuplicates == DuplicateAnalysisLevel.Disabled);
+                    state.IsChecked = (m_presenterSettings.AutoDetectDuplicates == DuplicateAnalysisLevel.None);
                     return !HasActiveTask;
                 });
 
             mainViewModel.OnlyDetectTrivialDuplicatesCommandData = new CheckCommandData(
                 state =>
                 {
-                    m_presenterSettings.AutoDetectDuplicates = DuplicateAnalysisLevel.Trivial;
+                    m_presenterSettings.AutoDetectDuplicates = DuplicateAnalysisLevel.OnlyTrivial;
                 },
                 state =>
                 {
-                    state.IsChecked = (m_presenterSettings.AutoDetectDuplicates == DuplicateAnalysisLevel.Trivial);
+                    state.IsChecked = (m_presenterSettings.AutoDetectDuplicates == DuplicateAnalysisLevel.OnlyTrivial);
                     return !HasActiveTask;
                 });
 
             mainViewModel.AutoDetectAllDuplicatesCommandData = new CheckCommandData(
                 state =>
                 {
-                    m_presenterSettings.AutoDetectDuplicates = DuplicateAnalysisLevel.FullAnalysis;
+                    m_presenterSettings.AutoDetectDuplicates = DuplicateAnalysisLevel.All;
                 },
                 state =>
                 {
-                    state.IsChecked = (m_presenterSettings.AutoDetectDuplicates == DuplicateAnalysisLevel.FullAnalysis);
+                    state.IsChecked = (m_presenterSettings.AutoDetectDuplicates == DuplicateAnalysisLevel.All);
                     return !HasActiveTask;
                 });
 
@@ -4372,7 +4372,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
         {
             // A stack is used, so the newest request runs first. The queue is cleared when an
             // analysis is cancelled or fails, or when the comparison version changes.
-            pendingAnalyses.Push(new PendingAnalysis { Level = DuplicateAnalysisLevel.FullAnalysis, Types = ArrayUtilities.ToArray(types) });
+            pendingAnalyses.Push(new PendingAnalysis { Level = DuplicateAnalysisLevel.All, Types = ArrayUtilities.ToArray(types) });
             CheckPendingAnalysis();
         }
 

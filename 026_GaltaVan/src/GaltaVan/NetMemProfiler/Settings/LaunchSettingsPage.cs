@@ -619,9 +619,9 @@ namespace GaltaVan.NetMemProfiler.Settings
 		{
 			get
 			{
-				// Editing is locked only while a session is running; no session, or the None and
+				// Editing is locked only while a session is running; no session, or the Idle and
 				// Stopped states, leave the page editable.
-				return m_activeSession != null && m_activeSession.State != ActiveSessionState.None && m_activeSession.State != ActiveSessionState.Stopped;
+				return m_activeSession != null && m_activeSession.State != ActiveSessionState.Idle && m_activeSession.State != ActiveSessionState.Stopped;
 			}
 		}
 

@@ -39,11 +39,11 @@ namespace GaltaVan.Profiler.RealTime
 			}
 
       // No event is raised for None. Appended is mapped directly, and every other change is
-      // reported as ValuesChanged.
+      // reported as Changed.
       if (changeType != BufferModification.None)
 				ExpandedDataChanged?.Invoke(this,
 					RealTimeSeriesChangeTypeEventArgs.FromChangeType(
-						changeType == BufferModification.Appended ? RealTimeSeriesChangeType.ValuesAdded : RealTimeSeriesChangeType.ValuesChanged));
+						changeType == BufferModification.Appended ? RealTimeSeriesChangeType.Appended : RealTimeSeriesChangeType.Changed));
 
       return changeType;
     }

@@ -47,5 +47,14 @@ namespace GaltaVan.WinInterop.User {
 
         [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
         internal static extern bool PostMessage(System.Runtime.InteropServices.HandleRef hWnd, WindowMessage msg, System.IntPtr wParam, System.IntPtr lParam);
+
+        [DllImport("user32.dll")]
+        internal static extern int SetScrollInfo(System.IntPtr hWnd, int fnBar, [In] SCROLLINFO lpsi, bool fRedraw);
+
+        [DllImport("user32.dll")]
+        internal static extern bool GetScrollInfo(System.IntPtr hWnd, int fnBar, [In, Out] SCROLLINFO lpsi);
+
+        [DllImport("user32.dll")]
+        internal static extern int ScrollWindowEx(System.IntPtr hWnd, int dx, int dy, GaltaVan.WinInterop.Gdi.CRECT prcScroll, GaltaVan.WinInterop.Gdi.CRECT prcClip, System.IntPtr hrgnUpdate, GaltaVan.WinInterop.Gdi.CRECT prcUpdate, int flags);
     }
 }

@@ -104,6 +104,14 @@ namespace GaltaVan.Profiler.Memory
             return new InstanceSet(instanceIds);
         }
 
+        /// <summary>
+        /// An empty map from the comparison's instances to values.
+        /// </summary>
+        public InstanceDictionary<TValue> CreateInstanceDictionary<TValue>()
+        {
+            return new InstanceDictionary<TValue>();
+        }
+
         protected virtual void OnPrimarySessionChanged(EventArgs e)
         {
             this.eventInvoker.RaiseEvent(this.PrimarySessionChanged, this, e);

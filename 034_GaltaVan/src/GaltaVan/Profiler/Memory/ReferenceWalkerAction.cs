@@ -13,6 +13,19 @@ namespace GaltaVan.Profiler.Memory
 
         Stop,
 
-        StopAtDepth
+        StopAtDepth,
+
+        // The answers of the graph walkers (RootGraphBase, ReferenceWalker).
+        Continue,
+
+        Skip,
+
+        SkipNode,
+
+        SkipLayer,
+
+        FoundRootDescend,
+
+        FoundRootStop
     }
 }

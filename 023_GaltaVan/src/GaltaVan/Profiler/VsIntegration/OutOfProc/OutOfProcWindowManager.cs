@@ -14,6 +14,7 @@ using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Settings;
 using GaltaVan.Profiler.VsIntegration;
 using GaltaVan.Profiler.VsIntegration.OutOfProc;
+using GaltaVan.NetMemProfiler.Commands;
 
 namespace GaltaVan.Profiler.VsIntegration.OutOfProc
 {

@@ -60,6 +60,11 @@ namespace GaltaVan.Profiler.Memory.Graph
         /// <summary>
         /// Kept on its own bit so it can combine with the path flags.
         /// </summary>
-        Weak = 0x200
+        Weak = 0x200,
+
+        /// <summary>
+        /// The node is held by the finalizer; kept apart from Weak when contents are merged.
+        /// </summary>
+        Finalizer = 0x400
     }
 }

@@ -21,7 +21,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             this.ObjectReferencesCount = reader.UQ();
             if (itemSize > sizeof(int))
             {
-                reader.Skip(itemSize - sizeof(int));
+                reader.SkipBytes(itemSize - sizeof(int));
             }
         }
 

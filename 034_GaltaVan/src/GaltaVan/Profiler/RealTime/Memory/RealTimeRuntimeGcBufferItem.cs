@@ -35,7 +35,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             this.NonNullRootReferencesCount = reader.UQ();
             if (itemSize > ItemSize)
             {
-                reader.Skip(itemSize - ItemSize);
+                reader.SkipBytes(itemSize - ItemSize);
             }
         }
 

@@ -13,7 +13,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
     /// </summary>
     public class ResourceRealTimeData : RealTimeDataBase
     {
-        internal ResourceRealTimeData(FullRealTimeData data)
+        internal ResourceRealTimeData(ProcessRealTimeData data)
             : base(data)
         {
             this.resourceEntries = new Dictionary<ResourceKey, RealTimeResourceEntry>(250);

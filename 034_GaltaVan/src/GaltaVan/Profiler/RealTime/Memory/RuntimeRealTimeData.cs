@@ -13,7 +13,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
     /// </summary>
     public class RuntimeRealTimeData : RealTimeDataBase
     {
-        internal RuntimeRealTimeData(FullRealTimeData owner, ManagedRuntime runtime)
+        internal RuntimeRealTimeData(ProcessRealTimeData owner, ManagedRuntime runtime)
             : base(owner)
         {
             this.runtime = runtime;

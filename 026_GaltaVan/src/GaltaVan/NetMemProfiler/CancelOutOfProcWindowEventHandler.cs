@@ -1,0 +1,4 @@
+namespace GaltaVan.NetMemProfiler
+{
+	internal delegate void CancelOutOfProcWindowEventHandler(object sender, CancelOutOfProcWindowEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace GaltaVan.NetMemProfiler
+{
+	internal delegate void OutOfProcWindowEventHandler(object sender, OutOfProcWindowEventArgs e);
+}
