@@ -17,6 +17,7 @@ using GaltaVan.NetMemProfiler.Licensing;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.NetMemProfiler.Updates;
 using GaltaVan.NetMemProfiler.ViewModels;
+using ProjectStartType = GaltaVan.NetMemProfiler.VsIntegration.ProjectStartType;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Remote;
 using GaltaVan.Profiler.Remote.Client;
@@ -110,7 +111,7 @@ namespace A
             {
                 if (this.activePresenter != value)
                 {
-                    this.WindowManager.Q(value);
+                    this.WindowManager.ActivateWindowForData(value);
                 }
             }
         }
@@ -265,7 +266,7 @@ namespace A
 
         internal IOutOfProcWindowHostService WindowHostService { get; private set; }
 
-        internal DT WindowManager { get; private set; }
+        internal OutOfProcWindowManager WindowManager { get; private set; }
 
         /// <summary>
         /// Only Visual Studio project and solution targets ask the IDE. A null result from the
@@ -657,10 +658,10 @@ namespace A
                 BeginBlockingOperation();
                 try
                 {
-                    ZT windowData = this.WindowManager.M();
-                    await this.WindowHostService.CreateEditorWindowHostAsync(windowData.EE, "ProfilerSession", true).WithContext();
+                    OutOfProcWindow windowData = this.WindowManager.CreateWindow();
+                    await this.WindowHostService.CreateEditorWindowHostAsync(windowData.WindowId, "ProfilerSession", true).WithContext();
                     cancellationToken.ThrowIfCancellationRequested();
-                    return (ProfilerMainPresenter)this.WindowManager.H(windowData, "ProfilerSession");
+                    return (ProfilerMainPresenter)this.WindowManager.InitWindow(windowData, "ProfilerSession");
                 }
                 finally
                 {
@@ -708,7 +709,7 @@ namespace A
                 {
                     Project = project,
                     LoadSymbols = project.Settings.LoadSymbols != SymbolLoad.Defer
-                }, EP.S).Forget(this.HandleException);
+                }, ProjectStartType.Normal).Forget(this.HandleException);
                 return;
             }
             base.LaunchFromProject(project, presenter);
@@ -752,7 +753,7 @@ namespace A
 
             if (vsProfilingType.HasValue)
             {
-                await this.OS(presenter, vsProfilingType.Value, startInfo, EP.S);
+                await this.OS(presenter, vsProfilingType.Value, startInfo, ProjectStartType.Normal);
             }
             else
             {
@@ -782,10 +783,10 @@ namespace A
         {
             // A window that refuses the file blocks opening it. A presenter without window data
             // always allows it.
-            ZT windowData = this.WindowManager.J(presenter);
+            OutOfProcWindow windowData = this.WindowManager.GetWindowForData(presenter);
             if (windowData != null)
             {
-                if (!await windowData.NE(fileName, true))
+                if (!await windowData.TrySetCaptionAsync(fileName, true))
                 {
                     MessageBoxServiceExtensions.ShowMessage(this.MessageBoxService, "Cannot open session file. File may be open in another document window.", "Open session file", MessageButton.OK, MessageIcon.Warning);
                     return false;
@@ -863,10 +864,10 @@ namespace A
             {
                 // Handlers are detached before the window manager is disposed, so no window event
                 // reaches this instance while it is being shut down.
-                WindowManager.F -= OnWindowActivated;
-                WindowManager.I -= OnWindowDeactivated;
-                WindowManager.V -= OnWindowClosed;
-                WindowManager.Z -= OnWindowClosing;
+                WindowManager.WindowActivated -= OnWindowActivated;
+                WindowManager.WindowDeactivated -= OnWindowDeactivated;
+                WindowManager.WindowClosed -= OnWindowClosed;
+                WindowManager.WindowPrepareClose -= OnWindowClosing;
                 this.WindowManager.Dispose();
             }
             base.Shutdown();
@@ -885,10 +886,10 @@ namespace A
             WindowManager = this.outOfProcHost.WindowManager;
             VsService = this.outOfProcHost.OutOfProcVsService;
             WindowHostService = this.outOfProcHost.OutOfProcWindowHostService;
-            WindowManager.F += this.OnWindowActivated;
-            WindowManager.I += this.OnWindowDeactivated;
-            WindowManager.V += this.OnWindowClosed;
-            WindowManager.Z += this.OnWindowClosing;
+            WindowManager.WindowActivated += this.OnWindowActivated;
+            WindowManager.WindowDeactivated += this.OnWindowDeactivated;
+            WindowManager.WindowClosed += this.OnWindowClosed;
+            WindowManager.WindowPrepareClose += this.OnWindowClosing;
 
             this.decompilerService = new global::MemProfiler.DecompilerService(this.outOfProcHost);
             GaltaVan.Services.DialogServices.InitDialogOwnerService(new VL(this.outOfProcHost, this.outOfProcDispatcher));
@@ -925,7 +926,7 @@ namespace A
             return false;
         }
 
-        private bool CanStartProjects(VsProject project, EP mode, NewCommandData commandData)
+        private bool CanStartProjects(VsProject project, ProjectStartType mode, NewCommandData commandData)
         {
             if (commandData != null)
             {
@@ -942,10 +943,10 @@ namespace A
 
         /// <summary>
         /// Before initialization has started, the edition check is skipped and the command stays
-        /// enabled. StartProjects runs DoInitialize and LS for EP.P later. Visibility follows
+        /// enabled. StartProjects runs DoInitialize and LS for ProjectStartType.Debug later. Visibility follows
         /// whether a solution is loaded, even when starting is refused.
         /// </summary>
-        private bool CanStartProjects(VsProject[] projects, EP mode, NewCommandData commandData)
+        private bool CanStartProjects(VsProject[] projects, ProjectStartType mode, NewCommandData commandData)
         {
             if (commandData != null)
             {
@@ -955,7 +956,7 @@ namespace A
             if (this.initializeStarted)
             {
                 bool flag = ProfilerSettings.Edition >= ProfilerEdition.Professional;
-                if (mode == EP.P && !flag)
+                if (mode == ProjectStartType.Debug && !flag)
                 {
                     return false;
                 }
@@ -999,7 +1000,7 @@ namespace A
         /// A solution target builds and starts the startup projects. A project target or None does
         /// nothing, and any other type launches from the saved project.
         /// </summary>
-        private void LaunchActiveProject(VsProject[] projects, EP mode)
+        private void LaunchActiveProject(VsProject[] projects, ProjectStartType mode)
         {
             if (DoInitialize())
             {
@@ -1022,7 +1023,7 @@ namespace A
                                 {
                                     Project = activeProject,
                                     LoadSymbols = loadSymbols != SymbolLoad.Defer
-                                }, EP.S);
+                                }, ProjectStartType.Normal);
                                 task.Forget(this.exceptionHandler.UnhandledException);
                                 break;
                             }
@@ -1034,7 +1035,7 @@ namespace A
             }
         }
 
-        private bool StartProject(VsProject project, bool buildSolution, EP mode)
+        private bool StartProject(VsProject project, bool buildSolution, ProjectStartType mode)
         {
             return project != null && this.StartProjects(new VsProject[] { project }, buildSolution, mode);
         }
@@ -1043,12 +1044,12 @@ namespace A
         /// Project settings override the default symbol loading. Defer maps to not loading symbols
         /// at start.
         /// </summary>
-        private bool StartProjects(VsProject[] projects, bool buildSolution, EP mode)
+        private bool StartProjects(VsProject[] projects, bool buildSolution, ProjectStartType mode)
         {
             if (DoInitialize())
             {
-                // Only EP.P mode requires an edition above Individual here.
-                if (mode == EP.P && !this.LS())
+                // Only ProjectStartType.Debug mode requires an edition above Individual here.
+                if (mode == ProjectStartType.Debug && !this.LS())
                 {
                     return false;
                 }
@@ -1099,7 +1100,7 @@ namespace A
         /// Fire-and-forget entry point: every exception is caught and routed to exceptionHandler,
         /// since callers only call Forget on the task.
         /// </summary>
-        internal async Task YS(VsProject[] projects, bool buildSolution, IProfilerMainPresenter presenter, SessionStartSettings settings, EP mode)
+        internal async Task YS(VsProject[] projects, bool buildSolution, IProfilerMainPresenter presenter, SessionStartSettings settings, ProjectStartType mode)
         {
             try
             {
@@ -1124,9 +1125,9 @@ namespace A
 
                         if (startInfo != null && startInfo.ProfilingType != ProfilingType.None)
                         {
-                            // Azure compute emulator projects are rejected only in EP.P mode; in
-                            // EP.S mode they are kept.
-                            if (startInfo.ProfilingType == ProfilingType.AzureComputeEmulator && mode == EP.P)
+                            // Azure compute emulator projects are rejected only in ProjectStartType.Debug mode; in
+                            // ProjectStartType.Normal mode they are kept.
+                            if (startInfo.ProfilingType == ProfilingType.AzureComputeEmulator && mode == ProjectStartType.Debug)
                             {
                                 MessageBoxServiceExtensions.ShowMessage(this.MessageBoxService, "Debug profiling is not supported for Azure compute emulator projects.", ".NET Memory Profiler", MessageButton.OK, MessageIcon.Error);
                             }
@@ -1200,7 +1201,7 @@ namespace A
             }
         }
 
-        internal Task OS(IProfilerMainPresenter presenter, ProfilingType profilingType, SessionStartSettings settings, EP mode)
+        internal Task OS(IProfilerMainPresenter presenter, ProfilingType profilingType, SessionStartSettings settings, ProjectStartType mode)
         {
             if (profilingType == ProfilingType.VisualStudioSolution)
             {
@@ -1218,7 +1219,7 @@ namespace A
         /// ProfilerException aborts the whole launch with a message. Returns false when nothing is
         /// left to start.
         /// </summary>
-        private async Task<bool> FinishProfileProjectAsync(ProfileProcessStartInfo[] startInfos, SessionStartSettings settings, IProfilerMainPresenter presenter, EP mode)
+        private async Task<bool> FinishProfileProjectAsync(ProfileProcessStartInfo[] startInfos, SessionStartSettings settings, IProfilerMainPresenter presenter, ProjectStartType mode)
         {
             using (Logger.LogScope(MP.log, "FinishProfileProject"))
             {
@@ -1251,9 +1252,9 @@ namespace A
                     presenter = await this.CreateSessionPresenterAsync(CancellationToken.None);
                 }
 
-                if (mode == EP.P)
+                if (mode == ProjectStartType.Debug)
                 {
-                    // In EP.P mode the settings object is created if missing, and the passed-in
+                    // In ProjectStartType.Debug mode the settings object is created if missing, and the passed-in
                     // object gets its ProcessStarter replaced, so the caller's instance is
                     // changed.
                     if (settings == null)
@@ -1305,17 +1306,17 @@ namespace A
             }
         }
 
-        private void OnWindowActivated(object sender, JT e)
+        private void OnWindowActivated(object sender, OutOfProcWindowEventArgs e)
         {
             this.CS(e.Window.WindowData as ProfilerMainPresenter);
         }
 
-        private void OnWindowClosed(object sender, JT e)
+        private void OnWindowClosed(object sender, OutOfProcWindowEventArgs e)
         {
             this.TS(e.Window.WindowData as ProfilerMainPresenter);
         }
 
-        private void OnWindowDeactivated(object sender, JT e)
+        private void OnWindowDeactivated(object sender, OutOfProcWindowEventArgs e)
         {
             this.CS(null);
         }
@@ -1324,7 +1325,7 @@ namespace A
         /// A null Window means the whole host is closing. Open sessions are confirmed first, then
         /// unsaved projects, and a refusal at either step cancels the close.
         /// </summary>
-        private void OnWindowClosing(object sender, HT e)
+        private void OnWindowClosing(object sender, CancelOutOfProcWindowEventArgs e)
         {
             if (e.Window == null)
             {
@@ -1401,10 +1402,10 @@ namespace A
         {
             using (Logger.LogScope(MP.log, "CreateView"))
             {
-                ZT editorWindowData = this.WindowManager.M();
-                this.WindowHostService.CreateEditorWindowHostAsync(editorWindowData.EE, "ProfilerSession", true).Wait();
+                OutOfProcWindow editorWindowData = this.WindowManager.CreateWindow();
+                this.WindowHostService.CreateEditorWindowHostAsync(editorWindowData.WindowId, "ProfilerSession", true).Wait();
 
-                return (ProfilerMainPresenter)this.WindowManager.H(editorWindowData, "ProfilerSession");
+                return (ProfilerMainPresenter)this.WindowManager.InitWindow(editorWindowData, "ProfilerSession");
             }
         }
 
@@ -1463,69 +1464,69 @@ namespace A
 
         private void StartStartupProjects(NewCommandData commandData)
         {
-            StartProjects(VsService.GetStartupProjects(), true, EP.S);
+            StartProjects(VsService.GetStartupProjects(), true, ProjectStartType.Normal);
         }
 
         private bool CanStartStartupProjects(NewCommandData commandData)
         {
-            return CanStartProjects(VsService.GetStartupProjects(), EP.S, commandData);
+            return CanStartProjects(VsService.GetStartupProjects(), ProjectStartType.Normal, commandData);
         }
 
         private void DebugStartupProjects(NewCommandData commandData)
         {
-            StartProjects(VsService.GetStartupProjects(), true, EP.P);
+            StartProjects(VsService.GetStartupProjects(), true, ProjectStartType.Debug);
         }
 
         private bool CanDebugStartupProjects(NewCommandData commandData)
         {
-            return CanStartProjects(VsService.GetStartupProjects(), EP.P, commandData);
+            return CanStartProjects(VsService.GetStartupProjects(), ProjectStartType.Debug, commandData);
         }
 
         private void StartSelectedProject(NewCommandData commandData)
         {
-            StartProject(VsService.GetSelectedProject(false), false, EP.S);
+            StartProject(VsService.GetSelectedProject(false), false, ProjectStartType.Normal);
         }
 
         private bool CanStartSelectedProject(NewCommandData commandData)
         {
-            return CanStartProjects(VsService.GetSelectedProject(false), EP.S, commandData);
+            return CanStartProjects(VsService.GetSelectedProject(false), ProjectStartType.Normal, commandData);
         }
 
         private void DebugSelectedProject(NewCommandData commandData)
         {
-            StartProject(VsService.GetSelectedProject(false), false, EP.P);
+            StartProject(VsService.GetSelectedProject(false), false, ProjectStartType.Debug);
         }
 
         private bool CanDebugSelectedProject(NewCommandData commandData)
         {
-            return CanStartProjects(VsService.GetSelectedProject(false), EP.P, commandData);
+            return CanStartProjects(VsService.GetSelectedProject(false), ProjectStartType.Debug, commandData);
         }
 
         private void StartSelectedWebProject(NewCommandData commandData)
         {
 
-            StartProject(VsService.GetSelectedProject(true), false, EP.S);
+            StartProject(VsService.GetSelectedProject(true), false, ProjectStartType.Normal);
         }
 
         private bool CanStartSelectedWebProject(NewCommandData commandData)
         {
-            return CanStartProjects(VsService.GetSelectedProject(true), EP.S, commandData);
+            return CanStartProjects(VsService.GetSelectedProject(true), ProjectStartType.Normal, commandData);
         }
 
         private void DebugSelectedWebProject(NewCommandData commandData)
         {
 
-            StartProject(VsService.GetSelectedProject(true), false, EP.P);
+            StartProject(VsService.GetSelectedProject(true), false, ProjectStartType.Debug);
         }
 
         private bool CanDebugSelectedWebProject(NewCommandData commandData)
         {
-            return CanStartProjects(VsService.GetSelectedProject(true), EP.P, commandData);
+            return CanStartProjects(VsService.GetSelectedProject(true), ProjectStartType.Debug, commandData);
         }
 
         private void StartActiveProject(NewCommandData commandData)
         {
-            LaunchActiveProject(VsService.GetStartupProjects(), EP.S);
+            LaunchActiveProject(VsService.GetStartupProjects(), ProjectStartType.Normal);
         }
 
         private bool CanStartActiveProject(NewCommandData commandData)

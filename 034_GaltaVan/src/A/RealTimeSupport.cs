@@ -54,14 +54,14 @@ namespace A
         /// </summary>
         internal void Add(GaltaVan.Profiler.RealTime.Memory.RealTimeResourceDeltaBufferItem delta)
         {
-            this.firstCount += delta.R;
-            this.firstSize += delta.J;
-            this.secondCount += delta.P;
-            this.secondSize += delta.K;
-            this.thirdCount += delta.W;
-            this.thirdSize += delta.D;
-            this.fourthCount += delta.C;
-            this.fourthSize += delta.Z;
+            this.firstCount += delta.AllocedInstancesCount;
+            this.firstSize += delta.AllocedBytesCount;
+            this.secondCount += delta.AllocedAssociatedInstancesCount;
+            this.secondSize += delta.AllocedAssociatedBytesCount;
+            this.thirdCount += delta.TotalInstancesCount;
+            this.thirdSize += delta.TotalBytesCount;
+            this.fourthCount += delta.TotalAssociatedInstancesCount;
+            this.fourthSize += delta.TotalAssociatedBytesCount;
         }
 
         public int FirstCount

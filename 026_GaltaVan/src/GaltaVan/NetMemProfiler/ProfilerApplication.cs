@@ -43,7 +43,7 @@ namespace GaltaVan.NetMemProfiler
         /// <summary>
         /// The view that is the target of commands, or null when there is none.
         /// </summary>
-        public abstract IProfilerMainPresenter CurrentView { get; }
+        public abstract IProfilerMainPresenter CurrentView { get; set; }
 
         public abstract IProfilerMainPresenter PrimaryView { get; }
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 
 using DevExpress.Mvvm;
@@ -53,7 +54,17 @@ namespace GaltaVan.NetMemProfiler
         /// The session view of the active document, or null when the active document is no
         /// session.
         /// </summary>
-        public override IProfilerMainPresenter CurrentView => (this.viewModel?.ActiveDocument as SessionDocumentViewModel)?.SessionPresenter;
+        public override IProfilerMainPresenter CurrentView
+        {
+            get { return (this.viewModel?.ActiveDocument as SessionDocumentViewModel)?.SessionPresenter; }
+            // Activates the presenter's document; a presenter of another application is ignored.
+            set
+            {
+                var presenter = value as ProfilerMainPresenter;
+                if (presenter != null && this.presenters.Contains(presenter))
+                    this.viewModel.ActiveDocument = presenter.DocumentModel;
+            }
+        }
 
         /// <summary>
         /// The standalone profiler has no decompiler of its own; hosts that have one override this.
@@ -193,6 +204,86 @@ namespace GaltaVan.NetMemProfiler
             this.viewModel.Documents.Remove(presenter.DocumentModel);
             if (this.viewModel.ActiveDocument == presenter.DocumentModel)
                 this.viewModel.ActiveDocument = this.viewModel.Documents.LastOrDefault();
+        }
+
+        /// <summary>
+        /// Called before the first use of the profiler; the standalone profiler is ready from its
+        /// start, hosts that start it later override this.
+        /// </summary>
+        public virtual bool DoInitialize()
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Only a development environment can start its projects and solutions.
+        /// </summary>
+        public virtual bool CanStartProfiling(IProfilerMainPresenter presenter, ProfilingType profilingType)
+        {
+            return profilingType != ProfilingType.VisualStudioProject && profilingType != ProfilingType.VisualStudioSolution;
+        }
+
+        /// <summary>
+        /// Collects the pending peak snapshot of the presenter's running session, if there is one.
+        /// </summary>
+        public virtual void CollectPeakSnapshot(IProfilerMainPresenter presenter)
+        {
+            ProfilerMainPresenter sessionPresenter = this.FindActivePresenter(presenter);
+            if (sessionPresenter?.Comparison.PrimarySession is ActiveSession session && session.HasPendingPeakSnapshot)
+            {
+                using (ProfilerAsyncTask task = sessionPresenter.TaskScheduler.BeginTask())
+                    task.WaitForFinished(session.CollectPendingPeakSnapshotAsync(), ErrorAction.Report);
+            }
+        }
+
+        /// <summary>
+        /// Forgets the snapshots collected while a debugger stopped the process; only hosts with a
+        /// debugger keep any.
+        /// </summary>
+        public virtual void InvalidateDebugSnapshots()
+        {
+        }
+
+        /// <summary>
+        /// The starters of the processes that a session profiles.
+        /// </summary>
+        protected virtual IProcessStarterFactory CreateProcessStarterFactory()
+        {
+            return new StandardProcessStarterFactory();
+        }
+
+        /// <summary>
+        /// Told about each snapshot collected; null when the host needs no notice.
+        /// </summary>
+        protected virtual ISnapshotCallback SnapshotCallback => null;
+
+        /// <summary>
+        /// The presenter that a command for suggestedPresenter acts on: the suggested one, else the
+        /// current view.
+        /// </summary>
+        protected virtual ProfilerMainPresenter FindActivePresenter(IProfilerMainPresenter suggestedPresenter)
+        {
+            return (suggestedPresenter ?? this.CurrentView) as ProfilerMainPresenter;
+        }
+
+        /// <summary>
+        /// Whether fileName may be opened in presenter; the standalone profiler asks nobody.
+        /// </summary>
+        protected virtual Task<bool> AllowOpenSessionAsync(ProfilerMainPresenter presenter, string fileName)
+        {
+            return Task.FromResult(true);
+        }
+
+        /// <summary>
+        /// Bracket an operation that waits on the UI thread; a host whose calls come in on that
+        /// thread holds them meanwhile.
+        /// </summary>
+        protected virtual void BeginBlockingOperation()
+        {
+        }
+
+        protected virtual void EndBlockingOperation()
+        {
         }
 
         public override IProfilerMainPresenter[] GetAllPresenters()

@@ -11,6 +11,8 @@ namespace GaltaVan.Profiler
 
 		Other,
 
-		Ignored
+		Ignored,
+
+		WebAppHost
 	}
 }

@@ -9,7 +9,7 @@ namespace GaltaVan.Profiler
     /// A process profiled in a session, known by its header. It tracks the process' pending peak
     /// snapshot: set when the peak memory grows, collected once, reset when the peak is reset.
     /// </summary>
-    public class ProfiledProcess
+    public partial class ProfiledProcess
     {
         public ProfiledProcess(ProfilerSession session, ProcessHeader header)
         {

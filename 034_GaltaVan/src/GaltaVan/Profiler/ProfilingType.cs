@@ -24,6 +24,7 @@ namespace GaltaVan.Profiler
 		AzureComputeEmulator,
 		UnitTest,
 		VisualStudioProject,
+		VisualStudioSolution,
 	}
 
 }

@@ -49,6 +49,22 @@ namespace GaltaVan.Profiler.Memory.Graph
 
         abstract internal GraphNode<T> Clone();
 
+        /// <summary>
+        /// The clone is a new node, so it is never frozen even when this node is.
+        /// </summary>
+        internal GraphNode<T> CreateNonfrozenClone()
+        {
+            return Clone();
+        }
+
+        /// <summary>
+        /// Called before a node's links change; a frozen node is shared and must not change.
+        /// </summary>
+        internal virtual void OnCacheInvalidate()
+        {
+            EnsureNotFrozen();
+        }
+
         public bool IsOrigin
         {
             get { return (type & GraphElementType.Origin) != 0; }

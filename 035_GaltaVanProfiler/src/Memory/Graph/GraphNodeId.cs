@@ -63,5 +63,7 @@ namespace GaltaVan.Profiler.Memory.Graph
         {
             return id;
         }
+
+        internal int RawId => id;
     }
 }

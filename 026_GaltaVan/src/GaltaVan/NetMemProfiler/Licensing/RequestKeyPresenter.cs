@@ -20,13 +20,13 @@ namespace GaltaVan.NetMemProfiler.Licensing
     /// </summary>
     class RequestKeyPresenter : IDisposable
     {
-        private RegistrationStatus m_regStatus;
+        private GaltaVan.Licensing.LicensingState m_regStatus;
 
         private int m_hardwareId;
 
         private ActivationFormData m_activationData;
 
-        internal RequestKeyPresenter(RegistrationStatus regStatus, ActivationFormData activationData)
+        internal RequestKeyPresenter(GaltaVan.Licensing.LicensingState regStatus, ActivationFormData activationData)
         {
             this.ViewModel = RequestKeyViewModel.Create();
             this.m_regStatus = regStatus;

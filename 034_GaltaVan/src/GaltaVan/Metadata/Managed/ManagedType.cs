@@ -23,6 +23,14 @@ namespace GaltaVan.Metadata.Managed
         {
         }
 
+        /// <summary>
+        /// A type known only by its id, its metadata not read (yet).
+        /// </summary>
+        internal ManagedType(ManagedTypeId id)
+            : this(id, string.Empty, string.Empty, false, CorElementType.CLASS, false)
+        {
+        }
+
         protected ManagedType(ManagedTypeId id, string typeNamespace, string name, bool isPublic, CorElementType elementType, bool isResolved)
         {
             Initialize(id, typeNamespace, name, isPublic, elementType, isResolved);

@@ -34,6 +34,11 @@ namespace GaltaVan.Profiler.Memory
             get { return this.rootFlags; }
         }
 
+        public bool IsWeak
+        {
+            get { return (this.rootFlags & RootFlags.WeakRef) != 0; }
+        }
+
         public abstract ManagedType Type { get; }
 
         public abstract string Text { get; }

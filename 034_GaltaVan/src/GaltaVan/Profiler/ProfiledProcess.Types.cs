@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using GaltaVan.Metadata.Managed;
+
+namespace GaltaVan.Profiler
+{
+    /// <summary>
+    /// The store of the process' managed types, by id. A type that the data readers meet before
+    /// its metadata is added uninitialized (only its id known). The runtime types are those loaded
+    /// from the stored managed types.
+    /// </summary>
+    public partial class ProfiledProcess
+    {
+        private readonly Dictionary<ManagedTypeId, ManagedType> managedTypes = new Dictionary<ManagedTypeId, ManagedType>();
+
+        /// <summary>
+        /// The managed type of the given id; null when the process has no such type.
+        /// </summary>
+        public ManagedType GetManagedType(ManagedTypeId typeId)
+        {
+            lock (this.managedTypes)
+            {
+                ManagedType type;
+                this.managedTypes.TryGetValue(typeId, out type);
+                return type;
+            }
+        }
+
+        /// <summary>
+        /// Adds a type known only by its id (its names are not resolved); an id already stored
+        /// gives the stored type.
+        /// </summary>
+        public ManagedType AddUnitializedManagedType(ManagedTypeId typeId)
+        {
+            lock (this.managedTypes)
+            {
+                ManagedType type;
+                if (!this.managedTypes.TryGetValue(typeId, out type))
+                {
+                    type = new ManagedType(typeId);
+                    this.managedTypes.Add(typeId, type);
+                }
+                return type;
+            }
+        }
+
+        public ManagedType[] GetManagedTypes()
+        {
+            lock (this.managedTypes)
+            {
+                ManagedType[] types = new ManagedType[this.managedTypes.Count];
+                this.managedTypes.Values.CopyTo(types, 0);
+                return types;
+            }
+        }
+
+        /// <summary>
+        /// The runtime type of the given id; null when none of the process' types has loaded it.
+        /// </summary>
+        public RuntimeType GetRuntimeType(RuntimeTypeId typeId)
+        {
+            foreach (ManagedType type in this.GetManagedTypes())
+            {
+                foreach (RuntimeType runtimeType in type.RuntimeTypes)
+                {
+                    if (runtimeType.Id == typeId)
+                        return runtimeType;
+                }
+            }
+            return null;
+        }
+
+        public RuntimeType[] GetRuntimeTypes()
+        {
+            return this.GetRuntimeTypes((Predicate<RuntimeType>)null);
+        }
+
+        public RuntimeType[] GetRuntimeTypes(ManagedType type)
+        {
+            return type != null ? type.RuntimeTypes : new RuntimeType[0];
+        }
+
+        public RuntimeType[] GetRuntimeTypes(Predicate<RuntimeType> match)
+        {
+            List<RuntimeType> runtimeTypes = new List<RuntimeType>();
+            foreach (ManagedType type in this.GetManagedTypes())
+            {
+                foreach (RuntimeType runtimeType in type.RuntimeTypes)
+                {
+                    if (match == null || match(runtimeType))
+                        runtimeTypes.Add(runtimeType);
+                }
+            }
+            return runtimeTypes.ToArray();
+        }
+
+        /// <summary>
+        /// The runtime types of the process that derive from <paramref name="type"/> (directly or
+        /// not), the type itself left out.
+        /// </summary>
+        public RuntimeType[] GetSubClasses(RuntimeType type)
+        {
+            return this.GetRuntimeTypes(t => t != type && type.IsAssignableFrom(t));
+        }
+    }
+}
