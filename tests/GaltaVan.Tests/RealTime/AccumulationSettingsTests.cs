@@ -1,4 +1,6 @@
+using System.Linq;
 using GaltaVan.Profiler.RealTime.Presenters;
+using GaltaVan.Profiler.RealTime.ViewModels;
 using Xunit;
 
 namespace GaltaVan.Tests.RealTime
@@ -22,6 +24,18 @@ namespace GaltaVan.Tests.RealTime
             Assert.Equal(10d, recent.AccumulationInterval);
             Assert.Equal(1, recentChanges);
             Assert.Same(recent, settings.GetAccumulationIntervalProvider(true));
+        }
+
+        [Fact]
+        public void AccumulationIntervals_OfferedAreNeverShorterThanTheRecentDataInterval()
+        {
+            var vm = new AccumulationSettingsVM(new AccumulationSettings { RecentDataAccumulationInterval = 1 });
+            Assert.Equal(1d, vm.AvailableAccumulationIntervals.Min(i => i.Value));
+            Assert.Equal(60d, vm.AvailableRecentDataAccumulationIntervals.Max(i => i.Value));
+
+            vm.RecentDataAccumulationInterval = 60;
+
+            Assert.Equal(60d, vm.AvailableAccumulationIntervals.Min(i => i.Value));
         }
     }
 }
