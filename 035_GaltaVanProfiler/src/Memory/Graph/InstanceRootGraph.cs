@@ -1,6 +1,6 @@
 namespace GaltaVan.Profiler.Memory.Graph
 {
-    using Metadata.Managed;
+    using GaltaVan.Metadata.Managed;
 
     /// <summary>
     /// Root graph whose nodes are single instances and whose edges carry the referencing fields.
