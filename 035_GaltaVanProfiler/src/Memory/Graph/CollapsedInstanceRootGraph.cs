@@ -695,7 +695,7 @@ namespace GaltaVan.Profiler.Memory.Graph
                 var field = GetFirstMatchingField(collapsedInstances, toNode, false, out commonFieldName, out referenceCount);
                 // Reference data comes from RootGraph.GetReferenceData and is then given a field.
                 // Whether that object is shared between edges is decided by RootGraph.
-                edgeData.AddField(field, commonFieldName, referenceCount, BackReferenceType.Reachable);
+                edgeData.Add(field, commonFieldName, referenceCount, BackReferenceType.Reachable);
             }
 
             return edgeData;
@@ -848,7 +848,7 @@ namespace GaltaVan.Profiler.Memory.Graph
                                 StructuredField field = GetFirstMatchingField(new[] { refId }, itemNode,
                                                                               false, out string fieldName,
                                                                               out int? referenceCount);
-                                GraphEdgeData<TypeInstanceId> referencing = instanceRootGraph.GetReferenceData(fromType, field, fieldName,
+                                GraphEdgeData<TypeInstanceId> referencing = instanceRootGraph.CreateData(fromType, field, fieldName,
                                                                                                                referenceCount, BackReferenceType.Field);
                                 instanceRootGraph.AddHeldBackReference(refNode, itemNode, referencing);
                             }
@@ -881,7 +881,7 @@ namespace GaltaVan.Profiler.Memory.Graph
         {
             ProfiledProcess process = _comparison.PrimaryProcess;
             StructuredField field = RelatedReference.GetField(index, process.GetRuntimeType(instance.TypeId), process, instance.GetAddress(), true);
-            return ((InstanceRootGraph)RootGraph).GetReferenceData(elementType, field, BackReferenceType.Field);
+            return ((InstanceRootGraph)RootGraph).CreateData(elementType, field, BackReferenceType.Field);
         }
 
         /// <summary>

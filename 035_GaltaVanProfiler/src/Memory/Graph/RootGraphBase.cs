@@ -576,7 +576,7 @@ namespace GaltaVan.Profiler.Memory.Graph
 
         internal virtual bool RemoveNodeFromLayer(ShortestNodeLayer<T> layer, GraphNode<T> node)
         {
-            return layer.RemoveItem(node); ;
+            return layer.RemoveNode(node); ;
         }
 
         /// <summary>

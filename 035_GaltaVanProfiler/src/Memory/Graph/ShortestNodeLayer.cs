@@ -63,7 +63,7 @@ namespace GaltaVan.Profiler.Memory.Graph
     public ReadOnlyCollection<GraphNode<T>> ItemNodes
     {
       // The read-only wrapper is cached and reset to null whenever itemNodes changes.
-      get { return readOnlyItemNodes ?? (readOnlyItemNodes = itemNodes.AsReadOnly()); }
+      get { return readOnlyItemNodes ?? (readOnlyItemNodes = itemNodes.ToList().AsReadOnly()); }
     }
 
     public int MaxShortestRootPathDistance
@@ -86,7 +86,7 @@ namespace GaltaVan.Profiler.Memory.Graph
 
     public ReadOnlyCollection<GraphNode<T>> RootNodes
     {
-      get { return readOnlyRootNodes ?? (readOnlyRootNodes = rootNodes.AsReadOnly()); }
+      get { return readOnlyRootNodes ?? (readOnlyRootNodes = rootNodes.ToList().AsReadOnly()); }
     }
 
     public int StrongRootNodesCount

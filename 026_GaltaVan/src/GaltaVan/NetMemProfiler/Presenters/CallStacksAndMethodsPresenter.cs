@@ -188,11 +188,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     }
                     else
                         return "MethodsTreeStandard_NoInstances";
-                case FieldSet.FirstAllocation:
+                case FieldSet.Dispose:
                     return "MethodsTreeDisposed";
-                case FieldSet.HeapUtil:
+                case FieldSet.HeapUtilization:
                     return "MethodsTreeHeapUtil";
-                case FieldSet.MemLeaks:
+                case FieldSet.LeakAssertion:
                     return "MethodsTreeMemLeaks";
                 default:
                     return null;
@@ -213,11 +213,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     }
                     else
                         return "CallStacksStandard_NoInstances";
-                case FieldSet.FirstAllocation:
+                case FieldSet.Dispose:
                     return "CallStacksDisposed";
-                case FieldSet.HeapUtil:
+                case FieldSet.HeapUtilization:
                     return "CallStacksHeapUtil";
-                case FieldSet.MemLeaks:
+                case FieldSet.LeakAssertion:
                     return "CallStacksMemLeaks";
                 default:
                     return null;

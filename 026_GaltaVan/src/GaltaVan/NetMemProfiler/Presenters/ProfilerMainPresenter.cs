@@ -2130,17 +2130,17 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
             FieldSet[] availableFieldSets = new FieldSet[fieldSetCount];
             int nextIndex = 0;
-            availableFieldSets[nextIndex++] = FieldSet.Normal;
+            availableFieldSets[nextIndex++] = FieldSet.Standard;
 
             if (disposeTracker)
                 availableFieldSets[nextIndex++] = FieldSet.Dispose;
 
             // Heap utilization or unreachable instances enables extra context
             if (heapUtil || unreachableInstances)
-                availableFieldSets[nextIndex++] = FieldSet.HeapUtil;
+                availableFieldSets[nextIndex++] = FieldSet.HeapUtilization;
 
             if (memLeaks)
-                availableFieldSets[nextIndex++] = FieldSet.Memory;
+                availableFieldSets[nextIndex++] = FieldSet.LeakAssertion;
 
             return availableFieldSets;
         }

@@ -199,9 +199,9 @@ namespace GaltaVan.NetMemProfiler.ViewModels
             {
                 case FieldSet.Standard:
                     return "Standard";
-                case FieldSet.DisposeInfo:
+                case FieldSet.Dispose:
                     return "Dispose info";
-                case FieldSet.MemLeaks:
+                case FieldSet.LeakAssertion:
                     return "Memory leaks";
                 case FieldSet.HeapUtilization:
                     return "Heap utilization";

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 
+using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
 
 using GaltaVan.Profiler.Memory.Graph;
@@ -128,7 +129,7 @@ namespace GaltaVan.Profiler.Memory
                     this.nonShortestPathLevel = other.nonShortestPathLevel;
             }
             
-             this.edgeType = RootGraphBase<T>.RecalculateEdgeType( this.edgeType, other.EdgeType );
+             this.edgeType = RootGraphBase<T>.GetMergedContents( this.edgeType, other.EdgeType );
         }
 
         /// <summary>
@@ -166,7 +167,7 @@ namespace GaltaVan.Profiler.Memory
                 }
             }
 
-            GraphElementType newType = RootGraphBase<T>.RecalculateEdgeType( this.edgeType, newData.EdgeType );
+            GraphElementType newType = RootGraphBase<T>.GetMergedContents( this.edgeType, newData.EdgeType );
             if( newType != this.edgeType )
             {
                 retValue = true;
@@ -182,7 +183,7 @@ namespace GaltaVan.Profiler.Memory
         /// </summary>
         internal void AdjustToType( GraphElementType graphElementType )
         {
-            this.edgeType = RootGraphBase<T>.RecalculateEdgeType( this.edgeType, graphElementType );
+            this.edgeType = RootGraphBase<T>.GetMergedContents( this.edgeType, graphElementType );
 
             if( ( graphElementType & GraphElementType.ShortestPath ) != 0 )
             {
@@ -264,6 +265,8 @@ namespace GaltaVan.Profiler.Memory
         private int referencesCount;
         private bool hasCount;
         private bool hasCommonField;
+        private string commonFieldName;
+        private BackReferenceType backReferenceType;
 
         internal InstanceGraphEdgeData(GraphElementType edgeType, int nonShortestPathLevel)
             : base(edgeType, nonShortestPathLevel)
@@ -277,6 +280,8 @@ namespace GaltaVan.Profiler.Memory
             this.referencesCount = other.referencesCount;
             this.hasCount = other.hasCount;
             this.hasCommonField = other.hasCommonField;
+            this.commonFieldName = other.commonFieldName;
+            this.backReferenceType = other.backReferenceType;
         }
 
         internal override GraphEdgeData<TypeInstanceId> Clone()
@@ -316,6 +321,9 @@ namespace GaltaVan.Profiler.Memory
                         this.commonField = null;
                     }
 
+                    if (!string.Equals(this.commonFieldName, otherData.commonFieldName))
+                        this.commonFieldName = null;
+
                     if (this.hasCount && otherData.hasCount)
                     {
                         this.referencesCount += otherData.referencesCount;
@@ -329,9 +337,13 @@ namespace GaltaVan.Profiler.Memory
             else
             {
                 this.commonField = null;
+                this.commonFieldName = null;
                 this.hasCount = false;
                 this.hasCommonField = false;
             }
+
+            if (this.backReferenceType != otherData.backReferenceType)
+                this.backReferenceType = BackReferenceType.Unknown;
         }
 
         /// <summary>
@@ -346,9 +358,10 @@ namespace GaltaVan.Profiler.Memory
 
             if( otherData.hasCommonField && this.hasCommonField )
             {
-                if( !object.Equals( this.commonField, otherData.commonField ) )
+                if( !object.Equals( this.commonField, otherData.commonField ) || this.commonFieldName != otherData.commonFieldName )
                 {
                     this.commonField = otherData.commonField;
+                    this.commonFieldName = otherData.commonFieldName;
                     retValue = true;
                 }
 
@@ -361,6 +374,12 @@ namespace GaltaVan.Profiler.Memory
                         retValue = true;
                     }
                 }
+            }
+
+            if( this.backReferenceType != otherData.backReferenceType )
+            {
+                this.backReferenceType = otherData.backReferenceType;
+                retValue = true;
             }
 
             return retValue;
@@ -384,6 +403,36 @@ namespace GaltaVan.Profiler.Memory
             this.hasCount = referencesCount != null;
         }
 
+        internal void Add( StructuredField structuredField, BackReferenceType referenceType )
+        {
+            SetCommonField( structuredField );
+            this.commonFieldName = structuredField?.RemoveArrayIndices().GetFullName( SyntaxLanguage.CSharp );
+            this.backReferenceType = referenceType;
+        }
+
+        internal void Add( StructuredField structuredField, string fieldName, int? referencesCount, BackReferenceType referenceType )
+        {
+            SetCommonField( structuredField, referencesCount );
+            this.commonFieldName = fieldName;
+            this.backReferenceType = referenceType;
+        }
+
+        /// <summary>
+        /// Gets the name of the common field, or null when the merged edges disagree on it.
+        /// </summary>
+        public string CommonFieldName
+        {
+            get { return this.hasCommonField ? this.commonFieldName : null; }
+        }
+
+        /// <summary>
+        /// Gets how the edge holds its target; merged edges of different kinds give Unknown.
+        /// </summary>
+        public BackReferenceType BackReferenceType
+        {
+            get { return this.backReferenceType; }
+        }
+
         /// <summary>
         /// Gets the number of references through the associated common field. 
         /// </summary>
@@ -404,107 +453,6 @@ namespace GaltaVan.Profiler.Memory
         public StructuredField CommonField
         {
             get { return this.hasCommonField ? this.commonField : null; }
-        }
-    }
-
-    /// <summary>
-    /// Represents an edge in a root graph.
-    /// </summary>
-    public struct GraphEdge<T>
-        where T : IEquatable<T>
-    {
-        private GraphNode<T> fromNode;
-        private GraphNode<T> toNode;
-        private GraphEdgeData<T> data;
-
-        /// <summary>
-        /// Initializes a new instance of the <see cref="GraphEdge{T}"/> struct.
-        /// </summary>
-        /// <param name="fromNode">The node the edge starts at.</param>
-        /// <param name="toNode">The node the edge ends at.</param>
-        /// <param name="data">The edge data.</param>
-        public GraphEdge( GraphNode<T> fromNode, GraphNode<T> toNode, GraphEdgeData<T> data )
-        {
-            this.fromNode = fromNode;
-            this.toNode = toNode;
-            this.data = data;
-        }
-
-        /// <summary>
-        /// Initializes a new instance of the <see cref="GraphEdge{T}"/> struct.
-        /// </summary>
-        /// <param name="edgeKey">The key holding the nodes of the edge.</param>
-        /// <param name="data">The edge data.</param>
-        public GraphEdge( GraphEdgeKey<T> edgeKey, GraphEdgeData<T> data )
-        {
-            this.fromNode = edgeKey.FromNode;
-            this.toNode = edgeKey.ToNode;
-            this.data = data;
-        }
-
-        /// <summary>
-        /// Gets the node the edge starts at.
-        /// </summary>
-        public GraphNode<T> FromNode
-        {
-            get { return this.fromNode; }
-        }
-
-        /// <summary>
-        /// Gets the node the edge ends at.
-        /// </summary>
-        public GraphNode<T> ToNode
-        {
-            get { return this.toNode; }
-        }
-
-        /// <summary>
-        /// Gets the type of the edge.
-        /// </summary>
-        public GraphElementType EdgeType
-        {
-            get { return this.data.EdgeType; }
-        }
-
-        /// <summary>
-        /// Gets the data associated with the edge.
-        /// </summary>
-        [EditorBrowsable( EditorBrowsableState.Never )]
-        public GraphEdgeData<T> Data
-        {
-            get { return this.data; }
-        }
-
-        /// <summary>
-        /// Gets a value indicating whether this edge is part of any root path.
-        /// </summary>
-        public bool IsAnyRootPathEdge
-        {
-            get { return this.data.IsAnyRootPathEdge; }
-        }
-
-        /// <summary>
-        /// Gets a value indicating whether this edge is part of a shortest root path.
-        /// </summary>
-        public bool IsShortestRootPathEdge
-        {
-            get { return this.data.IsShortestRootPathEdge; }
-        }
-
-        /// <summary>
-        /// Gets the non-shortest path level of the edge.
-        /// </summary>
-        public int NonShortestPathLevel
-        {
-            get { return this.data.NonShortestPathLevel; }
-        }
-
-        /// <summary>
-        /// Gets the hot reference level of the edge.
-        /// </summary>
-        public int HotReferenceLevel
-        {
-            get { return this.data.HotReferenceLevel; }
         }
     }
 }

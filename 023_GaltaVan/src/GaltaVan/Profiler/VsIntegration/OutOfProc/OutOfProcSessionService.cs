@@ -584,7 +584,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
             bool success = _syncContext.TryInvokeNonBlocking(() =>
             {
                 var presenter = _windowManager.GetPresenter(windowId) as ProfilerMainPresenter;
-                result = presenter?.PresenterSettings?.FieldSet;
+                result = (FieldSet?)presenter?.PresenterSettings?.FieldSet;
             });
             if (!success)
                 _vsPackage.CommandService?.ShowActivityIndicator();
@@ -599,7 +599,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
             _syncContext.BeginInvokeAlways(() =>
             {
                 var presenter = _windowManager.GetPresenter(windowId) as ProfilerMainPresenter;
-                presenter?.PresenterSettings?.SetFieldSet(fieldSet, isSingleFieldSet);
+                presenter?.PresenterSettings?.SetFieldSet((GaltaVan.NetMemProfiler.FieldSet)fieldSet, isSingleFieldSet);
             });
         }
 

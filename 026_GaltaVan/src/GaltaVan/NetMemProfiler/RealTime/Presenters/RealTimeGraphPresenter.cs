@@ -411,9 +411,9 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
         {
             base.PresenterSettingsChanged(e);
 
-			// Dispose columns are shown only for the full field set. This flag feeds the
+			// Dispose columns are shown only for the dispose field set. This flag feeds the
 			// visibility and enabled rules below.
-			bool showDisposeInfo= this.PresenterSettings.FieldSet == FieldSet.Full;
+			bool showDisposeInfo= this.PresenterSettings.FieldSet == FieldSet.Dispose;
 			this.m_showDisposeInfo = showDisposeInfo;
             this.UpdateAllPlotsAndState(false);
         }

@@ -76,8 +76,6 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
         {
             switch (this.PresenterSettings.FieldSet)
             {
-                case FieldSet.All:
-                case FieldSet.Constructors:
                 case FieldSet.Standard:
                     GaltaVan.Profiler.InstanceTracking instanceTracking;
                     // With no session yet, the application default tracking setting decides the
