@@ -122,6 +122,19 @@ namespace GaltaVan.Profiler
             }
         }
 
+        public override ProfiledProcess PrimaryProcess
+        {
+            get { return this.ProfiledProcess; }
+        }
+
+        public override ProfiledProcess GetProcess(SessionProcessId processId)
+        {
+            lock (this.processes)
+            {
+                return this.processes.FirstOrDefault(p => p.Header.ProcessId.Equals(processId));
+            }
+        }
+
         /// <summary>
         /// True while a process has a peak snapshot whose collection hasn't begun.
         /// </summary>

@@ -67,6 +67,22 @@ namespace GaltaVan.Profiler
 
         public virtual bool HasMemoryLeaks { get; protected set; }
 
+        /// <summary>
+        /// The process the session profiles first; null while the session holds no process.
+        /// </summary>
+        public virtual ProfiledProcess PrimaryProcess
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// The session's process with the given id, or null when it holds none by that id.
+        /// </summary>
+        public virtual ProfiledProcess GetProcess(SessionProcessId processId)
+        {
+            return null;
+        }
+
         public InstanceSet CreateInstanceSet()
         {
             return new InstanceSet();

@@ -80,6 +80,14 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
+        /// The primary process of the compared session, or null without one.
+        /// </summary>
+        public ProfiledProcess PrimaryProcess
+        {
+            get { return this.primarySession?.PrimaryProcess; }
+        }
+
+        /// <summary>
         /// Enters the read lock for a reader that started on <paramref name="comparisonVersion"/>;
         /// if the comparison has changed since, the lock is left again and the read fails.
         /// </summary>

@@ -205,7 +205,7 @@ namespace GaltaVan.Profiler.Memory
             this.EnterRead();
             try
             {
-                ProfiledProcess profiledProcess = this.ProfiledProcess;
+                ProfiledProcess profiledProcess = this.PrimaryProcess;
                 ISharedTypeHeap heap = this.SharedTypeHeap;
 
                 List<ToVisit> itemsToVisit = new List<ToVisit>();
