@@ -11,7 +11,7 @@ namespace GaltaVan.UI
 	{
 		#region Private state
 		/// <summary>
-		/// Measured in unit. GetSize and GetFont convert it to a world size for a DrawingScale.
+		/// Measured in unit. GetSize and GetFont convert it to a world size for a GraphicsScale.
 		/// </summary>
 		float size;
 		int weight;
@@ -26,7 +26,7 @@ namespace GaltaVan.UI
         /// Font for the last requested world size. GetFont returns this very object, so it stays
         /// owned here. Setters that change the look dispose it, and so does Dispose.
         /// </summary>
-        GaltaVan.Drawing.ScaledFont currentFont;
+        GaltaVan.Drawing.HybridFont currentFont;
 
 		#endregion
 
@@ -146,10 +146,10 @@ namespace GaltaVan.UI
         /// <summary>
         /// Gets size fo the font scaled by the scale factor given.
         /// </summary>
-		public float GetSize(GaltaVan.Drawing.DrawingScale scale)
+		public float GetSize(GaltaVan.Drawing.GraphicsScale scale)
 		{
             // Same conversion as GetFont, without creating or caching a font.
-            return scale.ToWorldSize(size, unit);
+            return scale.Convert(size, unit);
 		}
 
         public GraphicsUnit Unit
@@ -239,14 +239,14 @@ namespace GaltaVan.UI
         /// <summary>
         /// Gets the cached font (if possible). 
         /// </summary>
-        public GaltaVan.Drawing.ScaledFont GetFont(GaltaVan.Drawing.DrawingScale scale)
+        public GaltaVan.Drawing.HybridFont GetFont(GaltaVan.Drawing.GraphicsScale scale)
         {
             // The cache is reused only while the scaled size is exactly equal. Any scale change
             // that alters it creates a new font.
-            float size = scale.ToWorldSize(this.size, unit);
+            float size = scale.Convert(this.size, unit);
             // Style, unit, name and charset changes clear the cache through their setters, so only
             // the size is compared here.
-            if (currentFont != null && currentFont.GetSize() == size)
+            if (currentFont != null && currentFont.Size == size)
                 return currentFont;
 
             GaltaVan.Diagnostics.Logger logger = GaltaVan.Diagnostics.LoggerManager.GetLogger("GaltaVan.Test");
@@ -254,7 +254,7 @@ namespace GaltaVan.UI
             logger.Info("Creating font:" + family + ", " + size + "- " + scale);
 
             // Created in GraphicsUnit.World because size has already been converted by the scale.
-            currentFont = new GaltaVan.Drawing.ScaledFont(family, size, style, GraphicsUnit.World, gdiCharSet);
+            currentFont = new GaltaVan.Drawing.HybridFont(family, size, style, GraphicsUnit.World, gdiCharSet);
 
             return currentFont;
         }
@@ -263,11 +263,11 @@ namespace GaltaVan.UI
         /// Gets a new font. This method should be used when the font needs
         /// to be physical, i.e. measured in pixels and not relative to the mscene scale.
         /// </summary>
-        public GaltaVan.Drawing.ScaledFont ToPhysicalFont()
+        public GaltaVan.Drawing.HybridFont ToPhysicalFont()
         {
             // Uses the stored size and unit without scaling and is not cached. The caller owns the
             // returned font.
-            return new GaltaVan.Drawing.ScaledFont(family, size, style, unit, gdiCharSet);
+            return new GaltaVan.Drawing.HybridFont(family, size, style, unit, gdiCharSet);
         }
 
 		/// <summary>

@@ -90,12 +90,12 @@ namespace GaltaVan.UI.RichTexts
             this.italic = font.Italic;
             this.underline = font.Underline ? Underline.Single : Underline.None;
 
-            // Only a QBrush has one plain color to read. For any other brush the color stays at
+            // Only a HybridSolidBrush has one plain color to read. For any other brush the color stays at
             // default(Color), which is Color.Empty.
-            if ( charProperties.TextBrush is GaltaVan.RichTextLib.QBrush )
-                this.color = ((GaltaVan.RichTextLib.QBrush)charProperties.TextBrush).Color;
-            if ( charProperties.BackBrush is GaltaVan.RichTextLib.QBrush )
-                this.backColor = ((GaltaVan.RichTextLib.QBrush)charProperties.BackBrush).Color;
+            if ( charProperties.TextBrush is GaltaVan.Drawing.HybridSolidBrush )
+                this.color = ((GaltaVan.Drawing.HybridSolidBrush)charProperties.TextBrush).Color;
+            if ( charProperties.BackBrush is GaltaVan.Drawing.HybridSolidBrush )
+                this.backColor = ((GaltaVan.Drawing.HybridSolidBrush)charProperties.BackBrush).Color;
 
             this.script = charProperties.Script;
             this.yOffset = charProperties.YOffset;
@@ -105,14 +105,14 @@ namespace GaltaVan.UI.RichTexts
         #region Internal Methods
 
         /// <summary>
-        /// Maps any brush that is not a QBrush to Color.Empty. Merge compares against that value,
-        /// so two non-QBrush brushes count as the same color.
+        /// Maps any brush that is not a HybridSolidBrush to Color.Empty. Merge compares against that value,
+        /// so two non-solid brushes count as the same color.
         /// </summary>
-        internal static Color GetColorFromBrush( GaltaVan.RichTextLib.QBrushBase brush )
+        internal static Color GetColorFromBrush( GaltaVan.Drawing.HybridBrush brush )
         {
-            if ( brush is GaltaVan.RichTextLib.QBrush )
+            if ( brush is GaltaVan.Drawing.HybridSolidBrush )
             {
-                return ((GaltaVan.RichTextLib.QBrush)brush).Color;
+                return ((GaltaVan.Drawing.HybridSolidBrush)brush).Color;
             }
             else
             {

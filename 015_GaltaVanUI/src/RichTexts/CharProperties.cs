@@ -1,6 +1,6 @@
 using System;
 using GaltaVan.Drawing;
-using Font = GaltaVan.Drawing.Font;
+using Font = GaltaVan.Drawing.HybridFont;
 
 namespace GaltaVan.UI.RichTexts
 {
@@ -24,7 +24,7 @@ namespace GaltaVan.UI.RichTexts
 		/// <summary>
 		/// Font metrics are computed once here from the given font, so the font must not be null.
 		/// </summary>
-		internal CharProperties(CharFormatFlags flags, Font font, float actualFontHeight, ColorBrush textBrush, ColorBrush backBrush, Script script, float yOffset)
+		internal CharProperties(CharFormatFlags flags, Font font, float actualFontHeight, HybridBrush textBrush, HybridBrush backBrush, Script script, float yOffset)
 		{
 			this.flags = flags;
 			this.font = font;
@@ -118,7 +118,7 @@ namespace GaltaVan.UI.RichTexts
             }
         }
 
-        internal ColorBrush TextBrush
+        internal HybridBrush TextBrush
         {
             get
             {
@@ -126,7 +126,7 @@ namespace GaltaVan.UI.RichTexts
             }
         }
 
-        internal ColorBrush BackBrush
+        internal HybridBrush BackBrush
         {
             get
             {
@@ -168,8 +168,8 @@ namespace GaltaVan.UI.RichTexts
 
         private CharFormatFlags flags;
         private float yOffset;
-        private ColorBrush textBrush;
-        private ColorBrush backBrush;
+        private HybridBrush textBrush;
+        private HybridBrush backBrush;
         private Script script;
         private Font font;
         private FontMetrics fontMetrics;

@@ -3,7 +3,7 @@ using System.Drawing;
 
 using GaltaVan.UI;
 using GaltaVan.Drawing;
-using Font = GaltaVan.Drawing.Font;
+using Font = GaltaVan.Drawing.HybridFont;
 
 namespace GaltaVan.UI.RichTexts
 {
@@ -46,8 +46,8 @@ namespace GaltaVan.UI.RichTexts
             Font font = FontCache.GetFont(fontFamily, actualHeight, fontStyle, GraphicsUnit.Point);
 
             // A null brush means no colour was set and the drawing colour of the caller applies.
-            ColorBrush textBrush = charFormat.HasColor ? BrushCache.GetBrush(charFormat.Color) : null;
-            ColorBrush backBrush = charFormat.HasBackColor ? BrushCache.GetBrush(charFormat.BackColor) : null;
+            HybridBrush textBrush = charFormat.HasColor ? BrushCache.GetBrush(charFormat.Color) : null;
+            HybridBrush backBrush = charFormat.HasBackColor ? BrushCache.GetBrush(charFormat.BackColor) : null;
 
             return new CharProperties(charFormat.Flags, font, height,
                 textBrush, backBrush, charFormat.HasScript ? charFormat.Script : Script.None,
@@ -87,8 +87,8 @@ namespace GaltaVan.UI.RichTexts
 
             Font font = FontCache.GetFont(fontFamily, actualHeight, fontStyle, GraphicsUnit.Point);
 
-            ColorBrush textBrush = charFormat.HasColor ? BrushCache.GetBrush(charFormat.Color) : baseProperties.TextBrush;
-            ColorBrush backBrush = charFormat.HasBackColor ? BrushCache.GetBrush(charFormat.BackColor) : baseProperties.BackBrush;
+            HybridBrush textBrush = charFormat.HasColor ? BrushCache.GetBrush(charFormat.Color) : baseProperties.TextBrush;
+            HybridBrush backBrush = charFormat.HasBackColor ? BrushCache.GetBrush(charFormat.BackColor) : baseProperties.BackBrush;
 
             float yOffset = charFormat.HasYOffset ? charFormat.YOffset : baseProperties.YOffset;
             

@@ -1,6 +1,6 @@
 using System.Drawing;
 using GaltaVan.Drawing;
-using Font = GaltaVan.Drawing.Font;
+using Font = GaltaVan.Drawing.HybridFont;
 
 namespace GaltaVan.UI.RichTexts
 {

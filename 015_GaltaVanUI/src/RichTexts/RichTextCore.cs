@@ -29,9 +29,9 @@ namespace GaltaVan.UI.RichTexts
         private int firstInvalidLayoutArea;
         private int firstInvalidStartIndexArea;
 
-        private f.GraphicsMetricsProvider metricsGraphicsProvider;
-        private f.GraphicsMetrics areaMetricsGraphics;
-        private f.GraphicsMetrics createdMetricsGraphics;
+        private f.IMetricsGraphicsProvider metricsGraphicsProvider;
+        private f.HybridGraphics areaMetricsGraphics;
+        private f.HybridGraphics createdMetricsGraphics;
         private int areaMetricsGraphicsCount;
         private int metricsGraphicsUseCount;
 
@@ -77,13 +77,13 @@ namespace GaltaVan.UI.RichTexts
             get { return selection; }
         }
 
-        public f.GraphicsMetricsProvider MetricsGraphicsProvider
+        public f.IMetricsGraphicsProvider MetricsGraphicsProvider
         {
             get { return metricsGraphicsProvider; }
             set { metricsGraphicsProvider = value; }
         }
 
-        internal f.GraphicsScale ValidateGraphics(f.GraphicsMetrics g)
+        internal f.GraphicsScale ValidateGraphics(f.HybridGraphics g)
         {
             // The first Graphics fixes the scale and the resolution dependence. Later Graphics
             // must match them, or the call throws, because cached layouts are measured in that
@@ -104,20 +104,20 @@ namespace GaltaVan.UI.RichTexts
 
                 if (newPageUnit == System.Drawing.GraphicsUnit.Pixel)
                 {
-                    if (!scale.IsReal || scale.Real != (g.DpiY / g.PageScale))
+                    if (!scale.IsPixel || scale.Dpi != (g.DpiY / g.PageScale))
                         throw new InvalidOperationException("Scale of Graphics is not allowed to change.");
                 }
-                else if (scale.Unit != newPageUnit || scale.Value != newPageScale)
+                else if (scale.Unit != newPageUnit || scale.ScalingFactor != newPageScale)
                     throw new InvalidOperationException("Scale of Graphics is not allowed to change.");
             }
 
             if (resolutionIndependent.IsDefined)
             {
-                if (resolutionIndependent != g.DpiIndependent)
+                if (resolutionIndependent != g.ResolutionIndependentText)
                     throw new InvalidOperationException("Cannot change resolution dependence in Graphics.");
             }
             else
-                resolutionIndependent = g.DpiIndependent;
+                resolutionIndependent = g.ResolutionIndependentText;
 
             return scale;
         }
@@ -132,7 +132,7 @@ namespace GaltaVan.UI.RichTexts
         /// supplied by an area takes priority; otherwise one is created on demand and disposed when
         /// the count returns to zero.
         /// </summary>
-        internal f.GraphicsMetrics GetMetricsGraphics()
+        internal f.HybridGraphics GetMetricsGraphics()
         {
             metricsGraphicsUseCount++;
             if (areaMetricsGraphics != null)
@@ -142,7 +142,7 @@ namespace GaltaVan.UI.RichTexts
             return createdMetricsGraphics;
         }
 
-        internal void ReleaseMetricsGraphics(f.GraphicsMetrics metricsGraphics)
+        internal void ReleaseMetricsGraphics(f.HybridGraphics metricsGraphics)
         {
             if (metricsGraphicsUseCount == 0)
                 throw new InvalidOperationException("Use count error while releasing metrics graphics.");
@@ -164,7 +164,7 @@ namespace GaltaVan.UI.RichTexts
             }
         }
 
-        internal void AddAreaMetricsGraphics(f.GraphicsMetrics value)
+        internal void AddAreaMetricsGraphics(f.HybridGraphics value)
         {
             if (value == null)
                 throw new ArgumentNullException();
@@ -185,7 +185,7 @@ namespace GaltaVan.UI.RichTexts
             areaMetricsGraphicsCount++;
         }
 
-        internal void RemoveAreaMetricsGraphics(f.GraphicsMetrics value)
+        internal void RemoveAreaMetricsGraphics(f.HybridGraphics value)
         {
             if (value == null)
                 throw new ArgumentNullException();
@@ -561,7 +561,7 @@ namespace GaltaVan.UI.RichTexts
             }
             if (nAreas > 0)
             {
-                f.GraphicsMetrics g = GetMetricsGraphics();
+                f.HybridGraphics g = GetMetricsGraphics();
                 try
                 {
                     for (int i = 0; i < nAreas; i++)

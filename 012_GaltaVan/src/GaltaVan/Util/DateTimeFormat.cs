@@ -9,6 +9,9 @@ namespace GaltaVan.Util
         Short = 0,
         Medium = 1,
         Long = 2,
-        Full = 3
+        Full = 3,
+        SmartDate,
+        AbsoluteTime,
+        Fixed13
     }
 }

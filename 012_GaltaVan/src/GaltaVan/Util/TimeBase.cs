@@ -20,6 +20,9 @@ namespace GaltaVan.Util
         Second = SECONDS,
         Msec = MilliSeconds,
         Days = DAYS,
-        Month = MONTHS
+        Month = MONTHS,
+        SECOND = SECONDS, MINUTE = MINUTES, HOUR = HOURS, DAY = DAYS, MONTH = MONTHS, YEAR = YEARS,
+        Minutes = MINUTES, Hours = HOURS, Months = MONTHS, Years = YEARS,
+        Default = SECONDS
     }
 }

@@ -106,7 +106,7 @@ namespace GaltaVan.UI.Plots
       
       if(plotPart is XYCurve)
       {        
-        if(axisType==AxisType.XAxis)
+        if(axisType==AxisType.X)
           axis=((XYCurve)plotPart).getXAxis();
         else
           axis=((XYCurve)plotPart).getYAxis();
@@ -161,7 +161,7 @@ namespace GaltaVan.UI.Plots
       Plot plot=plotContainer.getPlot();
       RectangleF plotPartArea=plot.PlotPartArea;
 
-      if(axisType==AxisType.XAxis)
+      if(axisType==AxisType.X)
       {
         top=(int)plotPartArea.Top;
         height=(int)plotPartArea.Height;
@@ -206,7 +206,7 @@ namespace GaltaVan.UI.Plots
       if(plot.PlotPartArea.Contains(p))
       {
         // Adding 0.5 maps the centre of the pixel rather than its edge.
-        if(axisType==AxisType.XAxis)
+        if(axisType==AxisType.X)
           start=axis.ScreenToAxis(p.X+0.5);
         else
           start=axis.ScreenToAxis(p.Y+0.5);
@@ -239,7 +239,7 @@ namespace GaltaVan.UI.Plots
       Plot plot=plotContainer.getPlot();
       RectangleF plotPartArea=plot.PlotPartArea;
       int intPoint;
-      if(axisType==AxisType.XAxis)
+      if(axisType==AxisType.X)
       {
         // Clamps the pointer to the plot area so the interval never extends beyond the visible
         // axis.

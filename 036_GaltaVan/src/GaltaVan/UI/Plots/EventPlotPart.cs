@@ -94,7 +94,7 @@ namespace GaltaVan.UI.Plots
 			
 			// Orientation is in tenths of a degree (DrawEvent divides by 10), so 900 stands labels
 			// upright for a vertical marker on the X axis.
-			orientation = axisType == AxisType.XAxisType ? 900 : 0;
+			orientation = axisType == AxisType.X ? 900 : 0;
 			
 			richText.setDefaultFont(eventFont);
 
@@ -307,7 +307,7 @@ namespace GaltaVan.UI.Plots
 					{
 						int screenPos = axisScaler.PlotToScreen(pos);
 
-						if ( axisType == AxisType.XAxisType ) 
+						if ( axisType == AxisType.X ) 
 						{
 							int dist = Math.Abs(pt.X-screenPos);
 							if ( dist < distance )
@@ -390,7 +390,7 @@ namespace GaltaVan.UI.Plots
 			plotText.align = textAlign;
 			plotText.textBrush = textBrush;
 			plotText.moveDirection = 0;
-			plotText.scrollDirection = (axisType == AxisType.XAxisType) ?
+			plotText.scrollDirection = (axisType == AxisType.X) ?
 				1 : 2;
 			plotText.orientation = orientation;
 			plotText.priority = 12;
@@ -453,7 +453,7 @@ namespace GaltaVan.UI.Plots
 			plotText.width = 0;
 			plotText.id.internalId = pos;
 
-			if ( axisType == AxisType.XAxisType ) 
+			if ( axisType == AxisType.X ) 
 			{
 				// Draw vertical line
 				if ( orientation != 0 ) 
@@ -602,7 +602,7 @@ namespace GaltaVan.UI.Plots
 			RectangleF plotPartRect = plot.PlotPartArea;
 			SizeF strSize = CalculateTextSize(str,filledGraphics);
 			
-			if ( axisType == AxisType.XAxisType ) 
+			if ( axisType == AxisType.X ) 
 			{
 				// Draw vertical line
 				if ( orientation != 0 ) 

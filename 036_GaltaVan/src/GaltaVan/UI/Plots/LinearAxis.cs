@@ -668,7 +668,7 @@ namespace GaltaVan.UI.Plots
         {
             foreach (LinearAxis.LinearAxisScaler scaler in this.Scalers)
             {
-                scaler.SetScalerData(pixelScrollOffset, AxisType == AxisType.X_AXIS ? PlotPartArea.Left : PlotPartArea.Bottom, AxisRange, rangeLength, length, orgFrom, scaleChanged);
+                scaler.SetScalerData(pixelScrollOffset, AxisType == AxisType.X ? PlotPartArea.Left : PlotPartArea.Bottom, AxisRange, rangeLength, length, orgFrom, scaleChanged);
                 // Without multi-scale or multi-offset, each series maps 1:1 to the axis, resetting
                 // any earlier factor or offset.
                 if (!MultiScale && !MultiOffset)
@@ -698,7 +698,7 @@ namespace GaltaVan.UI.Plots
         {
             foreach (LinearAxis.LinearAxisScaler scaler in this.Scalers)
             {
-                scaler.SetScalerData(pixelScrollOffset, AxisType == AxisType.X_AXIS ? PlotPartArea.Left : PlotPartArea.Bottom, AxisRange, rangeLength, length, orgFrom, false);
+                scaler.SetScalerData(pixelScrollOffset, AxisType == AxisType.X ? PlotPartArea.Left : PlotPartArea.Bottom, AxisRange, rangeLength, length, orgFrom, false);
                 if (!MultiScale && !MultiOffset)
                     scaler.SetScalerFactorAndOffset(1, 0);
             }
@@ -710,7 +710,7 @@ namespace GaltaVan.UI.Plots
             this.Scalers.Add(newScaler);
             if (PlotPartArea != RectangleF.Empty)
             {
-                newScaler.SetScalerData(pixelScrollOffset, AxisType == AxisType.X_AXIS ? PlotPartArea.Left : PlotPartArea.Bottom, AxisRange, rangeLength, length, orgFrom, true);
+                newScaler.SetScalerData(pixelScrollOffset, AxisType == AxisType.X ? PlotPartArea.Left : PlotPartArea.Bottom, AxisRange, rangeLength, length, orgFrom, true);
             }
 
             return newScaler;
@@ -770,7 +770,7 @@ namespace GaltaVan.UI.Plots
         {
             if (length == 0) return 0;	// Surely, somebody has forgot to call setLength?
 
-            if (AxisType == AxisType.X_AXIS)
+            if (AxisType == AxisType.X)
                 return ((axisPos - orgFrom) * length / rangeLength + PlotPartArea.Left - pixelScrollOffset);
             else
                 // Change sign to increase from bottom to top (left to right for the X_Axis)
@@ -779,7 +779,7 @@ namespace GaltaVan.UI.Plots
 
         public override double ScreenToAxis(double screenPos)
         {
-            if (AxisType == AxisType.X_AXIS)
+            if (AxisType == AxisType.X)
                 return (length != 0 ? (screenPos - PlotPartArea.Left + pixelScrollOffset) * rangeLength / length : 0) + orgFrom;
             else
                 // Change sign to increase from bottom to top (left to right for the X_Axis)
@@ -897,7 +897,7 @@ namespace GaltaVan.UI.Plots
                     ptsOffset = 0;
                 }
 
-                if (axisType == AxisType.X_AXIS)
+                if (axisType == AxisType.X)
                 {
                     // PTS:
                     ptsFactor = length / this.axisRangeLength / scalerFactor;

@@ -186,10 +186,10 @@ namespace GaltaVan.UI.Plots
                 if (this.isInitialized()) owner.Update();
             }
 
-            public void scroll(int dx, int dy, Rect scrollRect, Rect clipRect) {
+            public void Scroll(int dx, int dy, Rectangle scrollRect, Rectangle clipRect) {
                 if (this.isInitialized()) {
-                    RECT wrc = new RECT(scrollRect.left, scrollRect.top, scrollRect.right, scrollRect.bottom);
-                    RECT wrct = new RECT(clipRect.left, clipRect.top, clipRect.right, clipRect.bottom);
+                    RECT wrc = new RECT(scrollRect.Left, scrollRect.Top, scrollRect.Right, scrollRect.Bottom);
+                    RECT wrct = new RECT(clipRect.Left, clipRect.Top, clipRect.Right, clipRect.Bottom);
 
                     // SW_INVALIDATE marks the area uncovered by the scroll as invalid, so it is
                     // repainted afterwards.
@@ -294,10 +294,10 @@ namespace GaltaVan.UI.Plots
         }
 
         #region ### IUICommandListener (PlotControl level)###
-    public bool processCommand(UICommand cmd, CommandState cmdState) {
+    public bool ProcessCommand(UICommand cmd, CommandState cmdState) {
       return this.helper.processCommand(cmd, cmdState);
     }
-    public bool updateCommand(UICommand cmd, CommandUpdater cu) {
+    public bool UpdateCommand(UICommand cmd, CommandUpdater cu) {
       return this.helper.updateCommand(cmd, cu);
     }
     #endregion

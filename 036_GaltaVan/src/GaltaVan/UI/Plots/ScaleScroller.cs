@@ -51,7 +51,7 @@ namespace GaltaVan.UI.Plots {
 		private ScrollerPositions m_scrollerPositions = new ScrollerPositions();
 		private Range m_relativeRange = new Range();
 
-		private ScrollDirection m_scrollDirection = ScrollDirection.Horisontal;
+		private ScrollDirection m_scrollDirection = ScrollDirection.Horizontal;
 
 		private Timer m_timer;
 
@@ -241,7 +241,7 @@ namespace GaltaVan.UI.Plots {
 		}
 
 		private int GetResizeArrowSize() {
-			if (this.m_scrollDirection == ScrollDirection.Horisontal) {
+			if (this.m_scrollDirection == ScrollDirection.Horizontal) {
 				return 4 * SystemInformation.BorderSize.Width + GetStripeSize(2) +
 					SystemInformation.HorizontalScrollBarArrowWidth;
 			} else {
@@ -269,7 +269,7 @@ namespace GaltaVan.UI.Plots {
 			int borderHeight = borderSize.Height;
 
 			if (this.m_activeEnd == ScaleEnd.Both) {
-				if (this.m_scrollDirection == ScrollDirection.Horisontal) {
+				if (this.m_scrollDirection == ScrollDirection.Horizontal) {
 					this.m_scrollerPositions.m_lowArrowStart = 0;
 					this.m_scrollerPositions.m_lowArrowEnd = arrowWidth;
 					this.m_scrollerPositions.m_highArrowEnd = clientRect.Width;
@@ -283,12 +283,12 @@ namespace GaltaVan.UI.Plots {
 					resizeArrowSize = 4 * borderHeight + GetStripeSize(2) + arrowHeight;
 				}
 			} else {
-				int length = m_scrollDirection == ScrollDirection.Horisontal ? clientRect.Width : clientRect.Height;
+				int length = m_scrollDirection == ScrollDirection.Horizontal ? clientRect.Width : clientRect.Height;
 				m_scrollerPositions.m_lowArrowStart = 0;
 				m_scrollerPositions.m_lowArrowEnd = 0;
 				m_scrollerPositions.m_highArrowEnd = length;
 				m_scrollerPositions.m_highArrowStart = length;
-				if (m_scrollDirection == ScrollDirection.Horisontal) {
+				if (m_scrollDirection == ScrollDirection.Horizontal) {
 					resizeArrowSize = 4 * borderWidth + GetStripeSize(2) + arrowWidth;
 				} else {
 					resizeArrowSize = 4 * borderHeight + GetStripeSize(2) + arrowHeight;
@@ -355,7 +355,7 @@ namespace GaltaVan.UI.Plots {
 						// symmetrically about the middle. The clamp keeps at least 2 borders of
 						// box on each side of centre.
 						if (bothEnds) {
-							if (m_scrollDirection == ScrollDirection.Horisontal) {
+							if (m_scrollDirection == ScrollDirection.Horizontal) {
 								low = Math.Min(-2 * borderWidth, low);
 								m_relativeRange.From = -CalculateT(-low, CT_RESIZE_BOTH);
 								m_relativeRange.To = -m_relativeRange.From;
@@ -368,7 +368,7 @@ namespace GaltaVan.UI.Plots {
 							}
 							high = -low;
 						} else {
-							if (m_scrollDirection == ScrollDirection.Horisontal) {
+							if (m_scrollDirection == ScrollDirection.Horizontal) {
 								// Without Shift, the low handle stops 4 borders short of the high
 								// handle, so the box never inverts. Only one end of the relative
 								// range changes and the other stays at +-0.5.
@@ -391,7 +391,7 @@ namespace GaltaVan.UI.Plots {
 						// move together.
 						high = Math.Min(high, this.m_scrollerPositions.m_highArrowStart - resizeArrowSize - m_xMiddle);
 						if (bothEnds) {
-							if (m_scrollDirection == ScrollDirection.Horisontal) {
+							if (m_scrollDirection == ScrollDirection.Horizontal) {
 								high = Math.Max(2 * borderWidth, high);
 								m_relativeRange.To = CalculateT(high, CT_RESIZE_BOTH);
 								m_relativeRange.From = -m_relativeRange.To;
@@ -402,7 +402,7 @@ namespace GaltaVan.UI.Plots {
 							}
 							low = -high;
 						} else {
-							if (m_scrollDirection == ScrollDirection.Horisontal) {
+							if (m_scrollDirection == ScrollDirection.Horizontal) {
 								high = Math.Max(this.m_scrollerPositions.m_lowResizeArrowEnd + 4 * borderWidth - m_xMiddle, high);
 								m_relativeRange.To = CalculateT(high, CT_RESIZE);
 								m_relativeRange.From = -0.5;
@@ -455,7 +455,7 @@ namespace GaltaVan.UI.Plots {
 			int arrowWidth = SystemInformation.HorizontalScrollBarArrowWidth;
 			int arrowHeight = SystemInformation.VerticalScrollBarArrowHeight;
 			int width;
-			if (this.m_scrollDirection == ScrollDirection.Horisontal) {
+			if (this.m_scrollDirection == ScrollDirection.Horizontal) {
 				width = clientRect.Width;
 				if (activeEnd == ScaleEnd.Both) {
 					return CalcPlotScrollXRange(width - 2 * arrowWidth);
@@ -476,7 +476,7 @@ namespace GaltaVan.UI.Plots {
 			Rectangle clientRect = this.ClientRectangle;
 
 			this.m_xInitialRange = GetInitialRange(this.m_activeEnd);
-			if (this.m_scrollDirection == ScrollDirection.Horisontal) {
+			if (this.m_scrollDirection == ScrollDirection.Horizontal) {
 				if (this.m_activeEnd == ScaleEnd.Both) {
 					this.m_xMiddle = clientRect.X + clientRect.Width / 2.0;
 				} else if (this.m_activeEnd == ScaleEnd.Low) {
@@ -503,13 +503,13 @@ namespace GaltaVan.UI.Plots {
 				double bothTRange;
 
 				int resizeArrowSize = GetResizeArrowSize();
-				if (this.m_scrollDirection == ScrollDirection.Horisontal) {
+				if (this.m_scrollDirection == ScrollDirection.Horizontal) {
 					bothTRange = clientRect.Width - 2 * resizeArrowSize - 2 * SystemInformation.HorizontalScrollBarArrowWidth;
 				} else {
 					bothTRange = clientRect.Height - 2 * resizeArrowSize - 2 * SystemInformation.VerticalScrollBarArrowHeight;
 				}
 				double range;
-				if (this.m_scrollDirection == ScrollDirection.Horisontal) {
+				if (this.m_scrollDirection == ScrollDirection.Horizontal) {
 					range = clientRect.Width - resizeArrowSize;
 				} else {
 					range = clientRect.Height - resizeArrowSize;
@@ -549,7 +549,7 @@ namespace GaltaVan.UI.Plots {
 
 			this.OnScroll(new ScaleScrollEventArgs(scrollDiff));
 
-			if (this.m_scrollDirection == ScrollDirection.Horisontal) {
+			if (this.m_scrollDirection == ScrollDirection.Horizontal) {
 				this.m_lastScrollPosition += scrollDiff;
 			} else {
 				this.m_lastScrollPosition -= scrollDiff;
@@ -558,14 +558,14 @@ namespace GaltaVan.UI.Plots {
 
 		private void DrawStripes(Graphics g, int x, int y, int size, int nStripes) {
 			for (int i = 0; i < nStripes; i++) {
-				if (this.m_scrollDirection == ScrollDirection.Horisontal) {
+				if (this.m_scrollDirection == ScrollDirection.Horizontal) {
 					g.DrawLine(SystemPens.ControlLightLight, x + i * 4, y, x + i * 4, y + size);
 				} else {
 					g.DrawLine(SystemPens.ControlLightLight, x, y + i * 4, x + size, y + i * 4);
 				}
 			}
 			for (int i = 0; i < nStripes; i++) {
-				if (this.m_scrollDirection == ScrollDirection.Horisontal) {
+				if (this.m_scrollDirection == ScrollDirection.Horizontal) {
 					g.DrawLine(SystemPens.ControlDark, x + i * 4 + 1, y, x + i * 4 + 1, y + size);
 					g.DrawLine(SystemPens.ControlDark, x + i * 4 + 2, y, x + i * 4 + 2, y + size);
 				} else {
@@ -589,7 +589,7 @@ namespace GaltaVan.UI.Plots {
 			// Arrows drawn at exactly the system scroll-button size use the native themed scroll
 			// button. Other sizes, such as the wider resize handles, get a plain button with a
 			// hand-drawn triangle.
-			if (this.m_scrollDirection == ScrollDirection.Horisontal) {
+			if (this.m_scrollDirection == ScrollDirection.Horizontal) {
 				modernLook = (arrowWidth == rect.Width && arrowHeight == rect.Height);
 			} else {
 				modernLook = sbWidth == rect.Width && sbHeight == rect.Height;
@@ -671,7 +671,7 @@ namespace GaltaVan.UI.Plots {
 			int borderWidth = borderSize.Width;
 			int borderHeight = borderSize.Height;
 
-			if (this.m_scrollDirection == ScrollDirection.Horisontal) {
+			if (this.m_scrollDirection == ScrollDirection.Horizontal) {
 				rect.X = this.m_scrollerPositions.m_lowResizeArrowEnd;
 				rect.Y = clientRect.Y;
 				rect.Width = this.m_scrollerPositions.m_highResizeArrowStart - rect.X;
@@ -698,7 +698,7 @@ namespace GaltaVan.UI.Plots {
 				int minSizeToPaintStripes = 3 * stripesSize / 2;
 				if (sSize > minSizeToPaintStripes) {
 					int d = minSizeToPaintStripes / 2;
-					if (this.m_scrollDirection == ScrollDirection.Horisontal) {
+					if (this.m_scrollDirection == ScrollDirection.Horizontal) {
 						rect.Inflate(0, -borderHeight);
 						g.DrawLine(SystemPens.ControlLightLight, a - d, rect.Bottom - 1, a - d, rect.Y);
 						g.DrawLine(SystemPens.ControlLightLight, a - d, rect.Y, a + d, rect.Y);
@@ -742,7 +742,7 @@ namespace GaltaVan.UI.Plots {
 			IntPtr hBackground = Gdi.CreateSolidBrush(backgroundColor);
 			IntPtr hDC;
 
-			if (this.m_scrollDirection == ScrollDirection.Horisontal) {
+			if (this.m_scrollDirection == ScrollDirection.Horizontal) {
 				// Draw background
 				hDC = g.GetHdc();
 				IntPtr hOldObject = Gdi.SelectObject(hDC, hBackground);
@@ -820,7 +820,7 @@ namespace GaltaVan.UI.Plots {
 		protected override void OnMouseMove(MouseEventArgs e) {
 			// While dragging, the offset captured on mouse-down is removed, so pos refers to the
 			// grabbed part's reference point rather than to the raw cursor.
-			int pos = (this.m_scrollDirection == ScrollDirection.Horisontal ? e.X : e.Y) - m_mouseScrollOffset;
+			int pos = (this.m_scrollDirection == ScrollDirection.Horizontal ? e.X : e.Y) - m_mouseScrollOffset;
 			if (this.m_pressedPart != ScrollerPart.None) {
 				// Shift is read live on each move, so pressing or releasing it mid-drag switches
 				// between one-end and symmetric resizing.
@@ -865,7 +865,7 @@ namespace GaltaVan.UI.Plots {
 		/// </summary>
 		protected override void OnMouseDown(MouseEventArgs e) {
 			if (e.Button == MouseButtons.Left) {
-				int pos = (this.m_scrollDirection == ScrollDirection.Horisontal ? e.X : e.Y);
+				int pos = (this.m_scrollDirection == ScrollDirection.Horizontal ? e.X : e.Y);
 
 				this.RetrievePressedPart(pos);
 
@@ -979,7 +979,7 @@ namespace GaltaVan.UI.Plots {
 			Point wp = PointToClient(new Point(p.x, p.y));
 
 			int pos;
-			if (m_scrollDirection == ScrollDirection.Horisontal) {
+			if (m_scrollDirection == ScrollDirection.Horizontal) {
 				pos = wp.X;
 			} else {
 				pos = wp.Y;
@@ -997,7 +997,7 @@ namespace GaltaVan.UI.Plots {
 					break;
 			}
 
-			if (m_scrollDirection == ScrollDirection.Horisontal) {
+			if (m_scrollDirection == ScrollDirection.Horizontal) {
 				wp.X = pos;
 			} else {
 				wp.Y = pos;

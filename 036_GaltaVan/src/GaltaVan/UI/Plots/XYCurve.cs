@@ -725,7 +725,7 @@ namespace GaltaVan.UI.Plots{
 
 		public bool addHorizontalLineWhenOutside=true;
 
-		public CurveAppearance curveAppearance=new CurveAppearance(new PenDescr(Color.Red,0.75f,GraphicsUnit.Point),CurveAppearance.DATA_CONNECT_LINE,null);
+		public CurveAppearance curveAppearance=new CurveAppearance(new PenDescr(Color.Red,0.75f,GraphicsUnit.Point),CurveAppearance.DC_LINE,null);
 		private bool usePlotDataColor=true;
 
 		private bool plotFunctionChanged;
@@ -1551,7 +1551,7 @@ namespace GaltaVan.UI.Plots{
 
         private void drawSegment(HybridGraphics g,NormalLineSegment segment){
             //Now draw the curve
-            if(segment.nPoints>=2 && segment.appearance.dataConnect==CurveAppearance.DATA_CONNECT_LINE){
+            if(segment.nPoints>=2 && segment.appearance.dataConnect==CurveAppearance.DC_LINE){
                 // Segments built with a GDI pen are drawn with polyPolyLine directly on the HDC.
                 if(segment.hPen!=IntPtr.Zero){
                     IntPtr hDC=g.GetHdc(true,true);
@@ -1579,7 +1579,7 @@ namespace GaltaVan.UI.Plots{
         }
         
         private void drawSelectedSegment(HybridGraphics outlineGraphics,HybridGraphics filledGraphics,NormalLineSegment segment){
-            if(segment.nPoints>=2 && segment.appearance.dataConnect==CurveAppearance.DATA_CONNECT_LINE){
+            if(segment.nPoints>=2 && segment.appearance.dataConnect==CurveAppearance.DC_LINE){
                 // The selection outline is a black pen 4 units wider than the curve pen, or a
                 // fixed 5 px under optimizeDrawing.
                 HybridPen pen=new HybridPen(Color.Black,plot.optimizeDrawing ? 5 : segment.appearance.curvePen.GetWidth(plot.GraphicsScale)+4);
@@ -2986,7 +2986,7 @@ namespace GaltaVan.UI.Plots{
 
 		private DataPointAndLineDistance FindClosestDataPoint(PlotDataArray plotDataArray,Point pt,bool onlyDataPoints){
             // Without connecting lines, only data points can be nearest.
-            if(curveAppearance.dataConnect==CurveAppearance.DATA_CONNECT_NONE){
+            if(curveAppearance.dataConnect==CurveAppearance.DC_NONE){
                 onlyDataPoints=true;
             }
             plotDataArray.Lock();
