@@ -13,6 +13,7 @@ using GaltaVan.Util;
 using GaltaVan.Collections;
 
 using GaltaVan.WinInterop;
+using User = GaltaVan.WinInterop.User.UnsafeNativeMethods;
 
 namespace GaltaVan.UI {
 	public abstract class AdvancedFileDialog : System.Windows.Forms.CommonDialog

@@ -673,7 +673,7 @@ namespace GaltaVan.UI
 
             ImageListBuilder ilb = m_imageListBuilder;
             FillItems(
-                new StaticCommandSet(CollectionHelper.ToList<CommandData>(commands)),
+                new StaticCommandSet(CollectionHelper.ToList<CommandData>(commands).ToArray()),
                 m_barManager, ilb, menu.ItemLinks, true, false, true, listener);
 
             return menu;

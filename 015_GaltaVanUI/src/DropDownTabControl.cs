@@ -8,6 +8,8 @@ namespace GaltaVan.UI
 	using System.Drawing.Drawing2D;
 	using GaltaVan.WinInterop;
 	using System.Collections.Specialized;
+	using User = GaltaVan.WinInterop.User.UnsafeNativeMethods;
+	using Gdi = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods;
 	/// <summary>
 	/// Tab control where a tab can carry a control that pops up below a small down-arrow button
 	/// drawn on that tab.

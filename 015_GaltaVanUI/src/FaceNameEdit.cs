@@ -108,7 +108,7 @@ namespace GaltaVan.UI {
 			
 			// The font is built at a fixed 96 dpi only to read its charset. It is disposed again
 			// straight away.
-			Font testFont = newDescr.GetFont(96f).Value;
+			Font testFont = newDescr.GetFont(GraphicsScale.FromPixel(96f)).CopyFont();
 
 			GaltaVan.WinInterop.Gdi.LOGFONT logFont = new GaltaVan.WinInterop.Gdi.LOGFONT();
 			testFont.ToLogFont(logFont);
@@ -193,7 +193,7 @@ namespace GaltaVan.UI {
 			}
 			
 			// Drawn at the target surface's DpiY, so the preview's point size matches the screen.
-			Font drawFont = fontDescr.GetFont(graph.DpiY).Value;
+			Font drawFont = fontDescr.GetFont(GraphicsScale.FromPixel(graph.DpiY)).CopyFont();
 			try
 			{
 				graph.DrawString(text, drawFont, drawBrush,

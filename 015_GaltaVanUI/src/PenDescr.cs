@@ -62,6 +62,14 @@ namespace GaltaVan.UI
 		public GraphicsUnit Unit
 		{
 			get { return unit; }
+			set
+			{
+				if (unit != value)
+				{
+					ReleasePen();
+					unit = value;
+				}
+			}
 		}
 
 		/// <summary>

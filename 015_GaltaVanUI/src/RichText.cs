@@ -43,7 +43,7 @@ namespace GaltaVan.UI
 		static extern void RichText_Release (IntPtr hInstance);
 
 		[DllImport("NativeGaltaVanUI.dll")]
-		static extern void RichText_SetDefaultFont (IntPtr hInstance, LOGFONT font);
+		static extern void RichText_SetDefaultFont (IntPtr hInstance, GaltaVan.WinInterop.V_LOGFONT font);
 
 		[DllImport("NativeGaltaVanUI.dll")]
 		static extern void RichText_Clear (IntPtr hInstance);
@@ -68,11 +68,11 @@ namespace GaltaVan.UI
 
 		[DllImport("NativeGaltaVanUI.dll")]
 		[return: MarshalAs (UnmanagedType.BStr)]
-		static extern string RichText_convertSimpleRTFtoFullRTF ([MarshalAs (UnmanagedType.LPTStr)] string simpleRTF, LOGFONT defaultFont);
+		static extern string RichText_convertSimpleRTFtoFullRTF ([MarshalAs (UnmanagedType.LPTStr)] string simpleRTF, GaltaVan.WinInterop.V_LOGFONT defaultFont);
 
 		[DllImport("NativeGaltaVanUI.dll")]
 		[return: MarshalAs (UnmanagedType.BStr)]
-		static extern string RichText_convertFullRTFtoSimpleRTF ([MarshalAs (UnmanagedType.LPTStr)] string simpleRTF, LOGFONT defaultFont);
+		static extern string RichText_convertFullRTFtoSimpleRTF ([MarshalAs (UnmanagedType.LPTStr)] string simpleRTF, GaltaVan.WinInterop.V_LOGFONT defaultFont);
 
 		[DllImport("NativeGaltaVanUI.dll")]
 		[return: MarshalAs (UnmanagedType.BStr)]
@@ -88,14 +88,14 @@ namespace GaltaVan.UI
 		/// This builds the LOGFONT that the native engine expects. The height is in twips, weight
 		/// is 700 for bold and 400 otherwise, and italic, strikeout and underline are 0 or 1 bytes.
 		/// </summary>
-		static GaltaVan.WinInterop.Gdi.LOGFONT ToLogFont (FontDescr font)
+		static GaltaVan.WinInterop.V_LOGFONT ToLogFont (FontDescr font)
 		{
-			GaltaVan.WinInterop.Gdi.LOGFONT logFont = new GaltaVan.WinInterop.Gdi.LOGFONT ();
+			GaltaVan.WinInterop.V_LOGFONT logFont = new GaltaVan.WinInterop.V_LOGFONT ();
 
 			// GetSize is asked for the size in units of 0.05 pt, which is one twip (1/20 point),
 			// so a 12 pt font gives an lfHeight of 240. Rounding rather than truncating keeps
 			// fractional sizes such as 10.5 pt at their nearest twip (210).
-			logFont.lfHeight = (int) Math.Round ((double) font.GetSize (UnitConversion.GetScale (0.05f, GraphicsUnit.Point)));
+			logFont.lfHeight = (int) Math.Round ((double) font.GetSize (GaltaVan.Drawing.GraphicsScale.From (0.05f, GraphicsUnit.Point)));
 			logFont.lfItalic = (byte) (((font.Style & FontStyle.Italic) != 0) ? 1 : 0);
 			logFont.lfStrikeOut = (byte) (((font.Style & FontStyle.Strikeout) != 0) ? 1 : 0);
 			logFont.lfUnderline = (byte) (((font.Style & FontStyle.Underline) != 0) ? 1 : 0);
@@ -407,7 +407,7 @@ namespace GaltaVan.UI
 			// again.
 			if (font != defaultFont) {
 				fontDescr.fillDescriptor (font);
-				LOGFONT logFont = ToLogFont (fontDescr);
+				GaltaVan.WinInterop.V_LOGFONT logFont = ToLogFont (fontDescr);
 				RichText_SetDefaultFont (hRichTextInstance, logFont);
 				defaultFont = font;
 				defaultFontDescr = null;
@@ -691,20 +691,20 @@ namespace GaltaVan.UI
 			}
 		}
 
-		public Size calculateSize (GaltaVan.Gfx.IGraphics g, int width)
+		public Size calculateSize (GaltaVan.Drawing.HybridGraphics g, int width)
 		{
 			CheckDisposed ();
 			if (g == null) {
 				return Size.Empty;
 			}
-			IntPtr hDC = g.GetHDC ();
+			IntPtr hDC = g.GetHdc ();
 
 			try {
 				SIZE sizel = RichText_CalculateSize (this.hRichTextInstance, hDC, width);
 				return new Size (sizel.cx, sizel.cy);
 			}
 			finally {
-				g.ReleaseHDC (hDC);
+				g.ReleaseHdc (hDC);
 			}
 		}
 

@@ -837,7 +837,7 @@ namespace GaltaVan.UI {
 
         internal Size SizeFromClientSize(int width, int height)
         {
-            RECT rect = new RECT(0, 0, width, height);
+            GaltaVan.WinInterop.V_RECT rect = new GaltaVan.WinInterop.V_RECT(0, 0, width, height);
             CreateParams cp = CreateParams;
             // Converts the client size to the full window size using the current window styles.
             GaltaVan.WinInterop.User.UnsafeNativeMethods.AdjustWindowRectEx(ref rect, cp.Style, false, cp.ExStyle);

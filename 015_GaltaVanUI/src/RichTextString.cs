@@ -69,10 +69,10 @@ namespace GaltaVan.UI
         {
             // Null or empty rich strings collapse to Empty, so their source flags are both false
             // instead of reflecting the RichString format.
-            if (richString.IsNullOrEmpty())
+            if (string.IsNullOrEmpty(richString.Text))
                 return RichTextString.Empty;
 
-            return new RichTextString(richString.Text, richString.IsRTF);
+            return new RichTextString(richString.Text, richString.IsRtf);
         }
 
         /// <summary>
@@ -151,11 +151,11 @@ namespace GaltaVan.UI
             // RichString built from null.
             if (sourceIsPlainText)
             {
-                return RichString.NewPlain(plainText); 
+                return RichString.Plain(plainText); 
             }
             else
             {
-                return RichString.NewRTF(rtf);
+                return RichString.Rtf(rtf);
             }
         }
 

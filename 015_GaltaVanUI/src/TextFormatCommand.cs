@@ -61,8 +61,8 @@ namespace GaltaVan.UI
 			// alongside the "Font size" label.
 			ComboBoxCommandData sizeData = new ComboBoxCommandData(FONT_SIZE , STANDARD_SIZES, null , "Font size", new SizeEditor (), 45 , 0);
 			
-			UICommandManager.addDefaultCommandData(FACE_NAME, faceData);
-			UICommandManager.addDefaultCommandData(FONT_SIZE, sizeData);
+			UICommandManager.AddDefaultCommandData(faceData);
+			UICommandManager.AddDefaultCommandData(sizeData);
 		}
 	 
 

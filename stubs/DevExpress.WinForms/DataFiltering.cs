@@ -51,6 +51,45 @@ namespace DevExpress.Data.Filtering
         }
     }
 
+    /// <summary>A value given by name, filled in when the criteria is evaluated.</summary>
+    public class OperandParameter : OperandValue
+    {
+        public OperandParameter() { }
+
+        public OperandParameter(string parameterName, object value)
+            : base(value)
+        {
+            ParameterName = parameterName;
+        }
+
+        public string ParameterName { get; set; }
+
+        protected override CriteriaOperator CloneCore()
+        {
+            return new OperandParameter(ParameterName, Value);
+        }
+    }
+
+    /// <summary>A fixed value written in the criteria.</summary>
+    public class ConstantValue : OperandValue
+    {
+        public ConstantValue() { }
+
+        public ConstantValue(object value)
+            : base(value)
+        {
+        }
+
+        protected override CriteriaOperator CloneCore()
+        {
+            return new ConstantValue(Value);
+        }
+    }
+
+    public enum UnaryOperatorType { }
+
+    public enum Aggregate { }
+
     public class BinaryOperator : CriteriaOperator
     {
         public BinaryOperator() { }

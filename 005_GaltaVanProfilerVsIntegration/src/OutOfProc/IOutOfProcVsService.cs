@@ -21,7 +21,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
 
         [OperationContract]
         [FaultContract(typeof(OutOfProcFault))]
-        Task<ProfileProcessStartInfo> ExtractProcessStartInfoAsync(VsProject project);
+        Task<GaltaVan.Profiler.VsIntegration.Serialization.ProfileProcessStartInfo> ExtractProcessStartInfoAsync(VsProject project);
 
         [OperationContract]
         Task<BuildProjectResult> BuildSolutionAsync(bool needDeploy);

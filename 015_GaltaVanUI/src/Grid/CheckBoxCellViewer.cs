@@ -324,7 +324,7 @@ namespace GaltaVan.UI.Grid
 
             public GaltaVan.Util.CellType CellType
             {
-                get { return GaltaVan.Util.CellType.Boolean; }
+                get { return GaltaVan.Util.CellType.Bool; }
             }
 
             public event EventHandler ValueChanged;

@@ -28,7 +28,7 @@ namespace GaltaVan.UI.Grid
             switch (cell.CellType)
             {
                 // the value type decides the formatting
-                case CellType.AUTO:
+                case CellType.Unknown:
                     if (value is double)
                     {
                         return ((double)value).ToString(cell.FormatString, formatProvider);
@@ -45,9 +45,9 @@ namespace GaltaVan.UI.Grid
                     }
                     break;
 
-                // The cast throws if the value is not a boxed double, including null; AUTO checks
+                // The cast throws if the value is not a boxed double, including null; Unknown checks
                 // the type first instead.
-                case CellType.DOUBLE:
+                case CellType.Float:
                     return ((double)value).ToString(cell.FormatString, formatProvider);
             }
             

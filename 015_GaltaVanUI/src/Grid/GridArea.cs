@@ -466,9 +466,9 @@ namespace GaltaVan.UI.Grid {
 
 			HybridBrush backBrush = null;
 			if (gridElement.BackColor != Color.Transparent)
-				backBrush = BrushCache.GetSolidBrush(gridElement.BackColor);
+				backBrush = BrushCache.GetBrush(gridElement.BackColor);
 
-			HybridBrush foreBrush = BrushCache.GetSolidBrush(gridElement.ForeColor);
+			HybridBrush foreBrush = BrushCache.GetBrush(gridElement.ForeColor);
 
 			StringFormat stringFormat;
 			stringFormat = new StringFormat(StringFormat.GenericDefault);

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Drawing;
 
 using GaltaVan;
+using GaltaVan.Collections;
 using GaltaVan.Util;
 
 namespace GaltaVan.UI.Grid {
@@ -175,7 +176,7 @@ namespace GaltaVan.UI.Grid {
                 cellProperties.Value = null;
             }
             if(!cellProperties.HasProperty((int)GridElementProperty.CellType)) {
-                cellProperties.CellType = CellType.Automatic;
+                cellProperties.CellType = CellType.Unknown;
             }
             if(!cellProperties.HasProperty((int)GridElementProperty.Viewer)) {
                 cellProperties.Viewer = defaultCellViewer;

@@ -419,7 +419,7 @@ namespace GaltaVan.UI.Grid
 		{
 			if( gridContents != null )
 			{
-				using( HybridGraphics g = new HybridGraphics( e.Graphics, GraphicsType.Any ) )
+				using( HybridGraphics g = new HybridGraphics( e.Graphics, GraphicsType.GdiPlus ) )
 					gridArea.Draw( g, e.ClipRectangle );
 			}
 		}

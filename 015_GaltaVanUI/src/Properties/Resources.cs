@@ -5,7 +5,7 @@ using System.Resources;
 namespace GaltaVan.UI.Properties
 {
     /// <summary>
-    /// Strongly typed access to the GaltaVan.UI string resources.
+    /// Strongly typed access to the GaltaVan.UI string and image resources.
     /// </summary>
     internal class Resources
     {
@@ -35,5 +35,15 @@ namespace GaltaVan.UI.Properties
         }
 
         internal static string NoMenuItemsItem { get { return ResourceManager.GetString("NoMenuItemsItem", resourceCulture); } }
+
+        internal static System.Drawing.Bitmap msg_info { get { return (System.Drawing.Bitmap)ResourceManager.GetObject("msg_info", resourceCulture); } }
+
+        internal static System.Drawing.Bitmap msg_warning { get { return (System.Drawing.Bitmap)ResourceManager.GetObject("msg_warning", resourceCulture); } }
+
+        internal static System.Drawing.Bitmap msg_critical { get { return (System.Drawing.Bitmap)ResourceManager.GetObject("msg_critical", resourceCulture); } }
+
+        internal static System.Drawing.Bitmap dnarrow { get { return (System.Drawing.Bitmap)ResourceManager.GetObject("dnarrow", resourceCulture); } }
+
+        internal static System.Drawing.Bitmap uparrow { get { return (System.Drawing.Bitmap)ResourceManager.GetObject("uparrow", resourceCulture); } }
     }
 }

@@ -65,9 +65,9 @@ namespace GaltaVan.UI.RichTexts
             this.height = font.SizeInPoints;
             this.bold = font.Bold;
             this.italic = font.Italic;
-            // Font only reports underline as on or off, so on maps to Underline.Single and no
+            // Font only reports underline as on or off, so on maps to Underline.Normal and no
             // other underline style can come from a Font.
-            this.underline = font.Underline ? Underline.Single : Underline.None;
+            this.underline = font.Underline ? Underline.Normal : Underline.None;
         }
 
         /// <summary>
@@ -82,13 +82,13 @@ namespace GaltaVan.UI.RichTexts
             else
                 this.flags = (CharFormatFlags)0x3FD;
 
-            GaltaVan.RichTextLib.QFont font = charProperties.Font;
+            GaltaVan.Drawing.HybridFont font = charProperties.Font;
 
             this.fontFamily = font.FontFamily;
             this.height = charProperties.ActualFontHeight;
-            this.bold = font.Bold;
-            this.italic = font.Italic;
-            this.underline = font.Underline ? Underline.Single : Underline.None;
+            this.bold = font.IsBold;
+            this.italic = font.IsItalic;
+            this.underline = font.IsUnderline ? Underline.Normal : Underline.None;
 
             // Only a HybridSolidBrush has one plain color to read. For any other brush the color stays at
             // default(Color), which is Color.Empty.
@@ -127,7 +127,7 @@ namespace GaltaVan.UI.RichTexts
         /// </summary>
         internal void Merge( CharProperties charProperties )
         {
-            GaltaVan.RichTextLib.QFont font = charProperties.Font;
+            GaltaVan.Drawing.HybridFont font = charProperties.Font;
 
             // The flag is checked first because fontFamily may be null once the bit is cleared,
             // and Equals on null would throw.
@@ -144,17 +144,17 @@ namespace GaltaVan.UI.RichTexts
             if ( (this.flags & CharFormatFlags.Height) != 0 && this.height != charProperties.ActualFontHeight )
                 this.flags &= ~CharFormatFlags.Height;
 
-            if ( (this.flags & CharFormatFlags.Bold) != 0 && this.bold != font.Bold )
+            if ( (this.flags & CharFormatFlags.Bold) != 0 && this.bold != font.IsBold )
                 this.flags &= ~CharFormatFlags.Bold;
 
-            if ( (this.flags & CharFormatFlags.Italic) != 0 && this.italic != font.Italic )
+            if ( (this.flags & CharFormatFlags.Italic) != 0 && this.italic != font.IsItalic )
                 this.flags &= ~CharFormatFlags.Italic;
 
             if ( (this.flags & CharFormatFlags.Underline) != 0 )
             {
                 // The same on/off mapping as in the constructors is used, so a format holding an
-                // underline style other than Single never matches a font, and the bit is cleared.
-                if ( this.underline != ( font.Underline ? Underline.Single : Underline.None ) )
+                // underline style other than Normal never matches a font, and the bit is cleared.
+                if ( this.underline != ( font.IsUnderline ? Underline.Normal : Underline.None ) )
                     this.flags &= ~CharFormatFlags.Underline;
             }
 

@@ -72,9 +72,9 @@ namespace GaltaVan.UI.RichTexts
 
             FontStyle fontStyle = FontStyle.Regular;
             // Style bits not set in the format are taken from the base font itself.
-            bool bold = charFormat.HasBold ? charFormat.Bold : baseProperties.Font.Bold;
-            bool italic = charFormat.HasItalic ? charFormat.Italic : baseProperties.Font.Italic;
-            bool underline = charFormat.HasUnderline ? charFormat.Underline != Underline.None: baseProperties.Font.Underline;
+            bool bold = charFormat.HasBold ? charFormat.Bold : baseProperties.Font.IsBold;
+            bool italic = charFormat.HasItalic ? charFormat.Italic : baseProperties.Font.IsItalic;
+            bool underline = charFormat.HasUnderline ? charFormat.Underline != Underline.None: baseProperties.Font.IsUnderline;
 
             if (bold)
                 fontStyle = fontStyle | FontStyle.Bold;

@@ -17,11 +17,12 @@ namespace GaltaVan.UI.RichTexts
 		Picture,
 		Document,
 		Unknown,
-		Char,
-		ToggleDest,
 		Ignored,
-		ColorTable,
-		DocAttr,
-		Info,
+		// RtfParser's names for the groups of the word table.
+		Char = Character,
+		ToggleDest = Special,
+		ColorTable = ColorComponent,
+		DocAttr = Information,
+		Info = Document,
 	}
 }

@@ -131,7 +131,7 @@ namespace GaltaVan.UI.RichTexts
                     this.SetParaProperty(ref cwInfo, ref state2);
                     break;
 
-                case CtrlWordType.Special:
+                case CtrlWordType.SpecialCharacter:
                     // Tells ParseRtfDestination to append cwInfo.ch as a single character of text.
                     parsedCtrlWordsInfo.parseEnd = ParseEnd.SpecialChar;
                     parsedCtrlWordsInfo.ch = cwInfo.ch;

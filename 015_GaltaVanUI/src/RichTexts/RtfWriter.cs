@@ -152,7 +152,7 @@ namespace GaltaVan.UI.RichTexts
 		private void AppendCharProperties(StringBuilder builder, CharProperties props) {
 
 			// Output base settings.
-			int fontIndex = FindFontIndex(props.Font);
+			int fontIndex = FindFontIndex(props.Font.GetFont());
 			// \plain clears every character attribute from the run before, so only the attributes
 			// written below stay on.
 			builder.Append("\\plain\\f");
@@ -162,7 +162,7 @@ namespace GaltaVan.UI.RichTexts
 			// 21.
 			builder.Append((int)(props.ActualFontHeight * 2 + 0.5)); // all chars must at least have a size
 			// Output attributes.
-			Font font = props.Font;
+			Font font = props.Font.GetFont();
 			if (font.Bold) {
 				builder.Append("\\b");
 			}

@@ -25,6 +25,7 @@ using GaltaVan.Profiler.Services;
 using GaltaVan.Profiler.VsIntegration;
 using GaltaVan.Profiler.VsIntegration.OutOfProc;
 using GaltaVan.Threading;
+using RemoteAgentConnectionInfo = GaltaVan.NetMemProfiler.Core.Serialization.RemoteAgentConnectionInfo;
 
 namespace A
 {
@@ -322,7 +323,7 @@ namespace A
         /// </summary>
         private MP.TestSessionFiles CreateTestSessionFiles(SessionSettings settings)
         {
-            if (settings.SendSessionForTestCase != SendProfilerSession.No || settings.SendSessionForTestSession != SendProfilerSession.No)
+            if (settings.SendSessionForTestCase != SendProfilerSession.Never || settings.SendSessionForTestSession != SendProfilerSession.Never)
             {
                 string text = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
                 try
@@ -337,13 +338,13 @@ namespace A
                 {
                     string text2 = "";
                     string text3 = "";
-                    if (settings.SendSessionForTestCase != SendProfilerSession.No)
+                    if (settings.SendSessionForTestCase != SendProfilerSession.Never)
                     {
                         text2 = Path.Combine(text, "TestCase.prfsession");
                     }
-                    if (settings.SendSessionForTestSession != SendProfilerSession.No)
+                    if (settings.SendSessionForTestSession != SendProfilerSession.Never)
                     {
-                        text3 = YC.S("NmpDataCollector (%DATE% %TIME%)", null, text, null);
+                        text3 = SessionPathUtilities.CreateSessionPath("NmpDataCollector (%DATE% %TIME%)", null, text, null);
                     }
                     // A fresh Guid string is used as TestSessionFileEvent for each test session.
                     return new MP.TestSessionFiles(text, text2, text3, Guid.NewGuid().ToString());
@@ -457,11 +458,11 @@ namespace A
             using (Logger.LogScope(MP.log, "InitTestSession"))
             {
                 ActiveSession activeSession = this.testSession;
-                if (activeSession == null || activeSession.State == ActiveSessionState.Ended)
+                if (activeSession == null || activeSession.State == ActiveSessionState.Stopped)
                 {
                     IProfilerMainPresenter obj = await this.CreateSessionPresenterAsync(CancellationToken.None);
                     this.testSessionPresenter = (ProfilerMainPresenter)obj;
-                    ProfileProcessStartInfo processStartInfo = new ProfileProcessStartInfo(ProfilingType.TestRun, null);
+                    ProfileProcessStartInfo processStartInfo = new ProfileProcessStartInfo(ProfilingType.TestRunner, null);
                     ActiveSession localSession = null;
                     this.testSession = null;
                     this.testSessionFiles = null;
@@ -507,7 +508,7 @@ namespace A
         /// </summary>
         private void OnTestSessionStateChanged(object sender, SessionStateEventArgs e)
         {
-            if (e.State == ActiveSessionState.Ended)
+            if (e.State == ActiveSessionState.Stopped)
             {
                 this.RC();
                 this.testSessionPresenter = null;
@@ -708,7 +709,7 @@ namespace A
                 this.YS(VsService.GetStartupProjects(), true, null, new SessionStartSettings
                 {
                     Project = project,
-                    LoadSymbols = project.Settings.LoadSymbols != SymbolLoad.Defer
+                    LoadSymbols = project.Settings.LoadSymbols != SymbolLoad.WhenViewable
                 }, ProjectStartType.Normal).Forget(this.HandleException);
                 return;
             }
@@ -892,7 +893,7 @@ namespace A
             WindowManager.WindowPrepareClose += this.OnWindowClosing;
 
             this.decompilerService = new global::MemProfiler.DecompilerService(this.outOfProcHost);
-            GaltaVan.Services.DialogServices.InitDialogOwnerService(new VL(this.outOfProcHost, this.outOfProcDispatcher));
+            GaltaVan.Services.DialogServices.InitDialogOwnerService(new DialogOwnerService(this.outOfProcHost, this.outOfProcDispatcher));
         }
 
         protected override void BeginBlockingOperation()
@@ -1022,7 +1023,7 @@ namespace A
                                 Task task = YS(VsService.GetStartupProjects(), true, null, new SessionStartSettings
                                 {
                                     Project = activeProject,
-                                    LoadSymbols = loadSymbols != SymbolLoad.Defer
+                                    LoadSymbols = loadSymbols != SymbolLoad.WhenViewable
                                 }, ProjectStartType.Normal);
                                 task.Forget(this.exceptionHandler.UnhandledException);
                                 break;
@@ -1061,7 +1062,7 @@ namespace A
                 }
                 SessionStartSettings settings = new SessionStartSettings
                 {
-                    LoadSymbols = loadSymbols != SymbolLoad.Defer,
+                    LoadSymbols = loadSymbols != SymbolLoad.WhenViewable,
                     Project = activeProject
                 };
                 this.YS(projects, buildSolution, null, settings, mode).Forget(this.exceptionHandler.UnhandledException);
@@ -1116,7 +1117,7 @@ namespace A
                             // A fault for one project shows a message and skips that project; the
                             // remaining projects are still tried.
                             GaltaVan.Profiler.VsIntegration.Serialization.ProfileProcessStartInfo serializedStartInfo = await vsService.ExtractProcessStartInfoAsync(project).WithContext();
-                            startInfo = SK.S(serializedStartInfo);
+                            startInfo = ProfileProcessStartInfoSerializer.ToProfileProcessStartInfo(serializedStartInfo);
                         }
                         catch (FaultException<OutOfProcFault> ex)
                         {
@@ -1145,7 +1146,7 @@ namespace A
                             MessageBoxServiceExtensions.ShowMessage(this.MessageBoxService, "The solution contains more than one startup project. Only the first started process will be profiled. To profile multiple processes in the same session, you need to use the Enterprise edition of .NET Memory Profiler.", ".NET Memory Profiler", MessageButton.OK, MessageIcon.Warning);
                         }
 
-                        BuildProjectResult buildResult = BuildProjectResult.Succeeded;
+                        BuildProjectResult buildResult = BuildProjectResult.Success;
                         bool startProfiling = false;
                         // Deployment is requested for the whole build if any single start info
                         // needs it.
@@ -1161,7 +1162,7 @@ namespace A
                             foreach (Tuple<VsProject, ProfileProcessStartInfo> item in startInfos)
                             {
                                 buildResult = await vsService.BuildProjectAsync(item.Item1, deploy);
-                                if (buildResult != BuildProjectResult.Succeeded)
+                                if (buildResult != BuildProjectResult.Success)
                                 {
                                     break;
                                 }
@@ -1170,10 +1171,10 @@ namespace A
 
                         switch (buildResult)
                         {
-                            case BuildProjectResult.Succeeded:
+                            case BuildProjectResult.Success:
                                 startProfiling = true;
                                 break;
-                            case BuildProjectResult.NotInitiated:
+                            case BuildProjectResult.InitializeFailed:
                                 // A build that never started lets the user choose to profile
                                 // without building. Any other failure stops the launch.
                                 MessageResult result = MessageBoxServiceExtensions.ShowMessage(this.MessageBoxService, "Failed to initiate project build, possibly due to a conflict with another Visual Studio package. Do you want to start profiling without building the project?", ".NET Memory Profiler", MessageButton.YesNo, MessageIcon.Warning);
@@ -1261,7 +1262,7 @@ namespace A
                     {
                         settings = new SessionStartSettings
                         {
-                            LoadSymbols = (DefaultSettings.LoadSymbols != SymbolLoad.Defer)
+                            LoadSymbols = (DefaultSettings.LoadSymbols != SymbolLoad.WhenViewable)
                         };
                     }
                     settings.ProcessStarter = new VsProcessStarter(this, this.outOfProcExceptionHandler, presenter.Comparison.EventInvoker);
@@ -1350,9 +1351,9 @@ namespace A
                     return;
                 }
 
-                if (e.Window.BE is EditorWpfControl editor)
+                if (e.Window.Content is EditorWpfControl editor)
                 {
-                    editor.U();
+                    editor.SaveLayout_Click();
                 }
             }
 
@@ -1536,7 +1537,7 @@ namespace A
 
         private void StartExe()
         {
-            StartProfilingWizard(ProfilingType.GenericApplication, "Profile Application");
+            StartProfilingWizard(ProfilingType.Application, "Profile Application");
         }
 
         private bool CanStartExe()
@@ -1546,7 +1547,7 @@ namespace A
 
         private void StartAspNet()
         {
-            StartProfilingWizard(ProfilingType.WebServer, "Profile ASP.NET");
+            StartProfilingWizard(ProfilingType.IIS, "Profile ASP.NET");
         }
 
         private bool CanStartAspNet()
@@ -1556,7 +1557,7 @@ namespace A
 
         private void StartService()
         {
-            StartProfilingWizard(ProfilingType.WindowsService, "Profile Windows Service");
+            StartProfilingWizard(ProfilingType.Service, "Profile Windows Service");
         }
 
         private bool CanStartService()
@@ -1566,7 +1567,7 @@ namespace A
 
         private void StartWpfApp()
         {
-            StartProfilingWizard(ProfilingType.WpfApplication, "Profile WPF Browser Application");
+            StartProfilingWizard(ProfilingType.WpfBrowserApplication, "Profile WPF Browser Application");
         }
 
         /// <summary>
@@ -1579,7 +1580,7 @@ namespace A
 
         private void StartUnitTest()
         {
-            StartProfilingWizard(ProfilingType.VSUnitTest, "Profile Unit Tests");
+            StartProfilingWizard(ProfilingType.UnitTest, "Profile Unit Tests");
         }
 
         private bool CanStartUnitTest()
@@ -1609,7 +1610,7 @@ namespace A
 
         private void ImportDump(NewCommandData commandData)
         {
-            StartProfilingWizard(ProfilingType.ImportDump, null);
+            StartProfilingWizard(ProfilingType.MemoryDumpImport, null);
         }
 
         /// <summary>
@@ -1624,7 +1625,7 @@ namespace A
 
         private void Attach(NewCommandData commandData)
         {
-            StartProfilingWizard(ProfilingType.AttachToProcess, null);
+            StartProfilingWizard(ProfilingType.Attach, null);
         }
 
         /// <summary>
@@ -1675,7 +1676,7 @@ namespace A
                 {
                     switch (profilingType)
                     {
-                        case ProfilingType.WpfApplication:
+                        case ProfilingType.WpfBrowserApplication:
                             if (string.IsNullOrEmpty(WpfBrowserHelper.RetrieveWpfPresentationHost()))
                             {
                                 return;
@@ -1694,8 +1695,8 @@ namespace A
                                 return;
                             }
                             break;
-                        case ProfilingType.AttachToProcess:
-                        case ProfilingType.ImportDump:
+                        case ProfilingType.Attach:
+                        case ProfilingType.MemoryDumpImport:
                             if (!LS())
                             {
                                 return;

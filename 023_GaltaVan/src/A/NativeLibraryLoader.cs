@@ -50,7 +50,7 @@ namespace A
                 logger.Info("'d3dcompiler_47' loaded from OS.");
             }
 
-            if (KC.D())
+            if (GaltaVan.VistaHelper.VistaTools.IsVista())
             {
                 logger.Info("Loading VistaHelper.");
                 // LoadLibrary appends ".dll" to a name with no extension, so this loads

@@ -84,7 +84,7 @@ namespace A
     /// <summary>
     /// OutOfProc wrapper for a VS window.
     /// </summary>
-    internal class OutOfProcWindowBase
+    internal class OutOfProcWindowBase : GaltaVan.NetMemProfiler.Commands.ICommandHandler
     {
         readonly FrameworkElement? root;
         readonly System.Collections.Generic.Dictionary<System.ComponentModel.Design.CommandID, GaltaVan.Mvvm.NewCommandData> commands = new System.Collections.Generic.Dictionary<System.ComponentModel.Design.CommandID, GaltaVan.Mvvm.NewCommandData>();
@@ -234,6 +234,21 @@ namespace A
             }
 
             return false;
+        }
+
+        bool GaltaVan.NetMemProfiler.Commands.ICommandHandler.IsSupported(System.ComponentModel.Design.CommandID commandID)
+        {
+            return this.HasCommand(commandID);
+        }
+
+        System.Threading.Tasks.Task GaltaVan.NetMemProfiler.Commands.ICommandHandler.PostCommand(System.ComponentModel.Design.CommandID commandID)
+        {
+            return this.ExecCommand(commandID);
+        }
+
+        bool? GaltaVan.NetMemProfiler.Commands.ICommandHandler.QueryCommandStatus(System.ComponentModel.Design.CommandID commandID, out GaltaVan.Mvvm.NewCommandData commandData)
+        {
+            return this.QueryCommand(commandID, out commandData);
         }
 
         internal bool? QueryCommand(System.ComponentModel.Design.CommandID cmdID)

@@ -28,7 +28,7 @@ namespace d
         /// Raises the <see cref="CanvasBoundsChanged"/> event.
         /// </summary>
         /// <param name="e"></param>
-        protected virtual void OnCanvasBoundsChangedInternal(EventArgs e)
+        protected virtual void pw(EventArgs e)
         {
             // The handler is read twice, so a handler removed on another thread between the check
             // and the call can cause a NullReferenceException.
@@ -42,7 +42,7 @@ namespace d
         /// Raises the <see cref="CanvasTransformChanged"/> event.
         /// </summary>
         /// <param name="e"></param>
-        protected virtual void OnCanvasTransformChangedInternal(EventArgs e)
+        protected virtual void pj(EventArgs e)
         {
             // This uses the same check-then-invoke pattern as the bounds event.
             if (CanvasTransformChanged != null)
@@ -52,31 +52,31 @@ namespace d
         }
 
         /// <summary>
-        /// Freezes the layout.
+        /// Opens a batch; batches nest.
         /// </summary>
-        public abstract void FreezeLayout();
+        public abstract void BeginBatch();
 
         /// <summary>
-        /// Freezes the layout for a specific visual.
+        /// Closes a batch; the callback runs when the outermost batch's animations have ended.
         /// </summary>
-        /// <param name="visual">The visual object that defines the region to cache.</param>
-        public abstract void FreezeLayout(DHH visual);
+        /// <param name="callbackOnEnded">Called once the batch has ended; may be null.</param>
+        public abstract void EndBatch(DHH callbackOnEnded);
 
         /// <summary>
-        /// Unfreezes the layout.
+        /// Completes every running batch at once.
         /// </summary>
-        public abstract void UnfreezeLayout();
+        public abstract void FlushPending();
 
         /// <summary>
-        /// Unfreezes the layout at the specified time.
+        /// Schedules a progress animation of the given duration.
         /// </summary>
-        /// <param name="time">The time to unfreeze the layout at.</param>
-        public abstract DHk UnfreezeLayout(TimeSpan time);
+        /// <param name="duration">The duration of the animation.</param>
+        public abstract DHk Schedule(TimeSpan duration);
 
         /// <summary>
-        /// Gets whether the transformations are cached.
+        /// Gets whether batches are still animating.
         /// </summary>
-        public abstract bool IsLayoutFrozen
+        public abstract bool HasPendingGroups
         {
             get;
         }

@@ -326,7 +326,7 @@ namespace d {
 		{
 			get
 			{
-				return animationController.I;
+				return animationController.HasPendingGroups;
 			}
 		}
 
@@ -806,7 +806,7 @@ namespace d {
 
 		public void InvalidateCache()
 		{
-			animationController.fo();
+			animationController.BeginBatch();
 		}
 
 		/// <summary>
@@ -851,7 +851,7 @@ namespace d {
 
 		public void InvalidateCache( DHH image )
 		{
-			animationController.fo( image );
+			animationController.EndBatch( image );
 		}
 
 		/// <summary>
@@ -990,7 +990,7 @@ namespace d {
 
 		public void BeginAnimation()
 		{
-			animationController.fp();
+			animationController.FlushPending();
 		}
 
 		public RectangleD? MapRect( RectangleD rect )
@@ -1389,7 +1389,7 @@ namespace d {
 		/// </summary>
 		private void StartAnimation( TimeSpan duration )
 		{
-			DHk animation = animationController.fp( duration );
+			DHk animation = animationController.Schedule( duration );
 			animation.x += ( sender, e ) => ApplyAnimationStep( animation.k ?? 0.0 );
 		}
 

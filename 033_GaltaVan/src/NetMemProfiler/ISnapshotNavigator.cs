@@ -9,7 +9,6 @@ using GaltaVan.Profiler.Memory.ResourceTracker;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.Profiler;
 using GaltaVan.NetMemProfiler.ResourceTracker;
-using GaltaVan.NetMemProfiler.Presenters.Search;
 using GaltaVan.Profiler.Memory.Analysis;
 using GaltaVan.Threading;
 

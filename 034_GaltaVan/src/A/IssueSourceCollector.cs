@@ -57,7 +57,7 @@ namespace A
             {
                 TypeInstanceAccessor temp = comparison.GetTypeInstanceAccessor(instanceId);
                 AddType(process.GetRuntimeType(temp.TypeId).ManagedType);
-                AddCallStack(temp.O);
+                AddCallStack(temp.CreatedByCallStackId);
             }
 
             // Instances beyond maxInstanceCount are dropped without notice. Adding a duplicate
@@ -116,7 +116,7 @@ namespace A
         {
             get
             {
-                return instanceIds ?? ArrayUtilities<TypeInstanceId>.EmptyCollection;
+                return (ICollection<TypeInstanceId>)instanceIds ?? ArrayUtilities<TypeInstanceId>.EmptyCollection;
             }
         }
 
@@ -124,7 +124,7 @@ namespace A
         {
             get
             {
-                return types ?? ArrayUtilities<ManagedType>.EmptyCollection;
+                return (ICollection<ManagedType>)types ?? ArrayUtilities<ManagedType>.EmptyCollection;
             }
         }
 

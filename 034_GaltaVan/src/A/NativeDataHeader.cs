@@ -1,7 +1,6 @@
 namespace A
 {
     using GaltaVan;
-    using GaltaVan.Profiler.Native;
     using System;
 
     /// <summary>

@@ -6,13 +6,10 @@ using GaltaVan.IO;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Metadata.Native;
 using GaltaVan.Profiler.Memory.ResourceTracker;
-using GaltaVan.Runtime;
-using GaltaVan.Runtime.Managed;
 using System;
 using System.Collections.Concurrent;
 using System.Runtime.CompilerServices;
 using GaltaVan.Profiler;
-using ModuleId = GaltaVan.Metadata.ModuleId;
 
 #endregion
 

@@ -55,5 +55,41 @@ namespace GaltaVan.Collections
 
             return ~lo;
         }
+
+        /// <summary>
+        /// A copy of the items as an array, so later changes to the source do not show; null for
+        /// a null sequence.
+        /// </summary>
+        public static T[] ToArray<T>(IEnumerable<T> items)
+        {
+            return items == null ? null : System.Linq.Enumerable.ToArray(items);
+        }
+
+        /// <summary>
+        /// As ToArray above, for a sequence whose items are all of type T.
+        /// </summary>
+        public static T[] ToArray<T>(System.Collections.IEnumerable items)
+        {
+            return items == null ? null : System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Cast<T>(items));
+        }
+
+        /// <summary>
+        /// True when both dictionaries hold the same keys with equal values (or are both null).
+        /// </summary>
+        public static bool DictionaryEquals<TKey, TValue>(IDictionary<TKey, TValue> x, IDictionary<TKey, TValue> y)
+        {
+            if (ReferenceEquals(x, y))
+                return true;
+            if (x == null || y == null || x.Count != y.Count)
+                return false;
+
+            var comparer = EqualityComparer<TValue>.Default;
+            foreach (var pair in x)
+            {
+                if (!y.TryGetValue(pair.Key, out TValue value) || !comparer.Equals(pair.Value, value))
+                    return false;
+            }
+            return true;
+        }
     }
 }

@@ -82,6 +82,14 @@ namespace GaltaVan.Collections
             }
         }
 
+        /// <summary>
+        /// Replaces the contents with the items, raising one reset for the whole change.
+        /// </summary>
+        public void Update(IEnumerable<T> items)
+        {
+            AddRange(items, true);
+        }
+
         public void RemoveRange(int index, int count)
         {
             SuspendNotifications();

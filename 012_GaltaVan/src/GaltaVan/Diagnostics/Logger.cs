@@ -13,6 +13,33 @@ namespace GaltaVan.Diagnostics {
 			this.log = log;
 		}
 
+		/// <summary>
+		/// Logs the start of a scope at debug level, and its end when the returned object is
+		/// disposed.
+		/// </summary>
+		public static IDisposable LogScope(ILogger logger, string scopeName) {
+			logger.Debug("Begin " + scopeName);
+			return new Scope(logger, scopeName);
+		}
+
+		private sealed class Scope : IDisposable {
+			ILogger logger;
+			readonly string scopeName;
+
+			internal Scope(ILogger logger, string scopeName) {
+				this.logger = logger;
+				this.scopeName = scopeName;
+			}
+
+			public void Dispose() {
+				// The end is logged once, however often the scope is disposed.
+				if (this.logger != null) {
+					this.logger.Debug("End " + this.scopeName);
+					this.logger = null;
+				}
+			}
+		}
+
 		#region ILogger Members
 		/// <summary>
 		/// Each method forwards directly to the log4net logger supplied at construction.

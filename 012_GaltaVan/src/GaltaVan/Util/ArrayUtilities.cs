@@ -30,6 +30,23 @@ namespace GaltaVan.Util
 		}
 
 		/// <summary>
+		/// A copy of the array with the item inserted at the index.
+		/// </summary>
+		public static Array Insert(object item, int index, Array array)
+		{
+			Array result = Array.CreateInstance(array.GetType().GetElementType(), array.Length + 1);
+			Array.Copy(array, 0, result, 0, index);
+			result.SetValue(item, index);
+			Array.Copy(array, index, result, index + 1, array.Length - index);
+			return result;
+		}
+
+		public static bool Contains(Array array, object item)
+		{
+			return Array.IndexOf(array, item) >= 0;
+		}
+
+		/// <summary>
 		/// A copy of the array without the first occurrence of the item; the array itself when the
 		/// item is not in it.
 		/// </summary>

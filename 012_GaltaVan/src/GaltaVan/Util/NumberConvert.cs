@@ -39,6 +39,19 @@ namespace GaltaVan.Util
 		}
 
 		/// <summary>
+		/// Writes the value in the prefix of the unit that suits it; a 'p' in the format stands
+		/// for the prefix character (nothing when the value takes no prefix). The unit's symbol
+		/// itself is not written.
+		/// </summary>
+		public static string DoubleToString(double value, string format, Unit unit, CultureInfo culture)
+		{
+			Prefix prefix = unit.CalcPrefix(value);
+			char prefixChar = prefix.Char;
+			string prefixFormat = format.Replace("p", prefixChar == '\0' ? "" : "'" + prefixChar + "'");
+			return DoubleToString(value * unit.GetMultiplier(prefix), prefixFormat, culture);
+		}
+
+		/// <summary>
 		/// Reads a number ([sign]digits[.digits][e[sign]digits]) at index and moves index past it.
 		/// </summary>
 		public static double FastStringToDouble(string str, ref int index)

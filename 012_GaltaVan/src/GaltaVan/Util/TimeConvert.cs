@@ -93,8 +93,10 @@ namespace GaltaVan.Util
         /// One block per DateTimeFormat value, in enum order. Inside a block, row N is the format
         /// for minimum precision N, so rows must stay in TimeBase order. Rows get shorter as
         /// precision coarsens, and indexing past a row's end throws IndexOutOfRangeException. For
-        /// example, the first block has 11 rows, while the other three have 9, so minimum
-        /// precisions 9 and 10 only exist in the first block.
+        /// example, the first block has 11 rows, while the others have 9, so minimum
+        /// precisions 9 and 10 only exist in the first block. The last three blocks, SmartDate
+        /// (abbreviated month, for a time read against today), AbsoluteTime (numeric, for time
+        /// axis ticks) and Fixed13 (fixed-width, zero-padded fields), write fractions with "f".
         /// </summary>
         static string[][][] englishDateTimeFormats =
             {
@@ -146,6 +148,42 @@ namespace GaltaVan.Util
                     new string[] { "dddd, MMMM dd, yyyy H:mm", "dddd, MMMM dd H:mm", "dddd, MMMM dd H:mm", "H:mm" },
                     new string[] { "dddd, MMMM dd, yyyy", "dddd, MMMM dd", "dddd, MMMM dd" },
                     new string[] { "MMMM, yyyy", "MMMM" },
+                    new string[] { "yyyy" }
+                },
+                new string[] []  
+                {
+                    new string[] { "MMM d, yyyy H:mm:ss.fffffff", "MMM d H:mm:ss.fffffff", "MMM d H:mm:ss.fffffff", "H:mm:ss.fffffff" },
+                    new string[] { "MMM d, yyyy H:mm:ss.ffffff", "MMM d H:mm:ss.ffffff", "MMM d H:mm:ss.ffffff", "H:mm:ss.ffffff" },
+                    new string[] { "MMM d, yyyy H:mm:ss.fff", "MMM d H:mm:ss.fff", "MMM d H:mm:ss.fff", "H:mm:ss.fff" },
+                    new string[] { "MMM d, yyyy H:mm:ss", "MMM d H:mm:ss", "MMM d H:mm:ss", "H:mm:ss" },
+                    new string[] { "MMM d, yyyy H:mm", "MMM d H:mm", "MMM d H:mm", "H:mm" },
+                    new string[] { "MMM d, yyyy H:mm", "MMM d H:mm", "MMM d H:mm", "H:mm" },
+                    new string[] { "MMM d, yyyy", "MMM d", "MMM d" },
+                    new string[] { "MMM yyyy", "MMM" },
+                    new string[] { "yyyy" }
+                },
+                new string[] []  
+                {
+                    new string[] { "yyyy-MM-dd HH:mm:ss.fffffff", "MM-dd HH:mm:ss.fffffff", "MM-dd HH:mm:ss.fffffff", "HH:mm:ss.fffffff" },
+                    new string[] { "yyyy-MM-dd HH:mm:ss.ffffff", "MM-dd HH:mm:ss.ffffff", "MM-dd HH:mm:ss.ffffff", "HH:mm:ss.ffffff" },
+                    new string[] { "yyyy-MM-dd HH:mm:ss.fff", "MM-dd HH:mm:ss.fff", "MM-dd HH:mm:ss.fff", "HH:mm:ss.fff" },
+                    new string[] { "yyyy-MM-dd HH:mm:ss", "MM-dd HH:mm:ss", "MM-dd HH:mm:ss", "HH:mm:ss" },
+                    new string[] { "yyyy-MM-dd HH:mm", "MM-dd HH:mm", "MM-dd HH:mm", "HH:mm" },
+                    new string[] { "yyyy-MM-dd HH:mm", "MM-dd HH:mm", "MM-dd HH:mm", "HH:mm" },
+                    new string[] { "yyyy-MM-dd", "MM-dd", "MM-dd" },
+                    new string[] { "yyyy-MM", "MMM" },
+                    new string[] { "yyyy" }
+                },
+                new string[] []  
+                {
+                    new string[] { "MM/dd/yy HH:mm:ss.fffffff", "MM/dd HH:mm:ss.fffffff", "MM/dd HH:mm:ss.fffffff", "HH:mm:ss.fffffff" },
+                    new string[] { "MM/dd/yy HH:mm:ss.ffffff", "MM/dd HH:mm:ss.ffffff", "MM/dd HH:mm:ss.ffffff", "HH:mm:ss.ffffff" },
+                    new string[] { "MM/dd/yy HH:mm:ss.fff", "MM/dd HH:mm:ss.fff", "MM/dd HH:mm:ss.fff", "HH:mm:ss.fff" },
+                    new string[] { "MM/dd/yy HH:mm:ss", "MM/dd HH:mm:ss", "MM/dd HH:mm:ss", "HH:mm:ss" },
+                    new string[] { "MM/dd/yy HH:mm", "MM/dd HH:mm", "MM/dd HH:mm", "HH:mm" },
+                    new string[] { "MM/dd/yy HH:mm", "MM/dd HH:mm", "MM/dd HH:mm", "HH:mm" },
+                    new string[] { "MM/dd/yy", "MM/dd", "MM/dd" },
+                    new string[] { "MM/yyyy", "MM" },
                     new string[] { "yyyy" }
                 }
             };

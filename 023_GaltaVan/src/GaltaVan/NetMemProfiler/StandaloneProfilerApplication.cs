@@ -40,6 +40,7 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Input;
 using System.Xml.Serialization;
+using EventInvoker = GaltaVan.Threading.EventInvoker;
 
 namespace GaltaVan.NetMemProfiler
 {
@@ -230,7 +231,7 @@ namespace GaltaVan.NetMemProfiler
         public override void ResetLayout()
         {
             base.ResetLayout();
-            this.activeMainWindow?.ResetLayout();
+            this.activeMainWindow?.ResetDockLayout();
         }
 
         public override void ShowSourceDocument(string documentName, int sourceLine)
@@ -483,7 +484,7 @@ namespace GaltaVan.NetMemProfiler
                 settings, null,
                 dataCollectionRules,
                 comparison, 
-                settings.LoadSymbols == SymbolLoad.Local, 
+                settings.LoadSymbols == SymbolLoad.Always, 
                 configProperties);
         }
 

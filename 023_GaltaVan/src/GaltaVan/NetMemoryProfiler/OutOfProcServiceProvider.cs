@@ -3,7 +3,6 @@ using System.ServiceModel;
 using Dx = DevExpress.Xpf;
 
 using GaltaVan.Diagnostics;
-using GaltaVan.Profiler.NetMemoryProfiling;
 using GaltaVan.Profiler.Remote;
 using GaltaVan.Profiler.VsIntegration;
 using System.Diagnostics;
@@ -11,6 +10,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using GaltaVan.Profiler.VsIntegration.OutOfProc;
+using GaltaVan.NetMemProfiler;
 using GaltaVan.NetMemProfiler.Commands;
 
 namespace GaltaVan.NetMemoryProfiler
@@ -25,9 +25,9 @@ namespace GaltaVan.NetMemoryProfiler
 
         #region Private Fields
 
-        private readonly MemProfilerHostApp mpApp;
+        private readonly global::A.MP mpApp;
         private readonly string baseServiceName;
-        private readonly DispatcherSynchronizationContext dispContext;
+        private readonly global::A.DispatcherReentrantSyncContext dispContext;
         private readonly object initSync = new object();
         private int initProcessId;
         private ServiceHost hostService;
@@ -57,7 +57,7 @@ namespace GaltaVan.NetMemoryProfiler
         /// Only CreateInstance calls this, so a process holds at most one provider, reachable
         /// through Instance.
         /// </summary>
-        private OutOfProcServiceProvider(MemProfilerHostApp ctx, DispatcherSynchronizationContext dispContext, string baseServiceName, int initProcessId, Action shutdownAction)
+        private OutOfProcServiceProvider(global::A.MP ctx, global::A.DispatcherReentrantSyncContext dispContext, string baseServiceName, int initProcessId, Action shutdownAction)
         {
             this.mpApp = ctx;
             this.dispContext = dispContext;
@@ -84,7 +84,7 @@ namespace GaltaVan.NetMemoryProfiler
         /// <value>
         /// The dispatcher synchronization context.
         /// </value>
-        public DispatcherSynchronizationContext DispatcherSynchronizationContext
+        public global::A.DispatcherReentrantSyncContext DispatcherSynchronizationContext
         {
             get { return this.dispContext; }
         }
@@ -170,12 +170,22 @@ namespace GaltaVan.NetMemoryProfiler
         /// Throws on a second call, so StartServices and the exit watch can run for one provider
         /// only.
         /// </summary>
-        internal static void CreateInstance(MemProfilerHostApp ctx, DispatcherSynchronizationContext dispContext, string baseServiceName, int initProcessId, Action shutdownAction)
+        internal static void CreateInstance(global::A.MP ctx, global::A.DispatcherReentrantSyncContext dispContext, string baseServiceName, int initProcessId, Action shutdownAction)
         {
             if (Instance != null)
                 throw new InvalidOperationException("OutOfProcServiceProvider already initialized.");
 
             Instance = new OutOfProcServiceProvider(ctx, dispContext, baseServiceName, initProcessId, shutdownAction);
+        }
+
+        /// <summary>
+        /// The services work on the application that created this provider; it must be
+        /// initialized before the hosts take calls.
+        /// </summary>
+        internal void EnsureApplicationInitialized()
+        {
+            if (this.mpApp.ViewModel == null)
+                throw new InvalidOperationException("The profiler application is not initialized.");
         }
 
         public bool IsProfiling()
@@ -200,8 +210,8 @@ namespace GaltaVan.NetMemoryProfiler
 
             // The services this process serves listen on nameBinding1. The host services it calls
             // back into are on nameBinding2, which shares baseServiceName.
-            var nameBinding1 = nameBinding.CreateBindingInfo("localhost/NmpVsOutOfProc/" + this.baseServiceName);
-            var nameBinding2 = nameBinding.CreateBindingInfo("localhost/NmpVsOutOfProcHost/" + this.baseServiceName);
+            var nameBinding1 = nameBinding.CreateBindingInfo("localhost/NmpVsOutOfProc/" + this.baseServiceName, null);
+            var nameBinding2 = nameBinding.CreateBindingInfo("localhost/NmpVsOutOfProcHost/" + this.baseServiceName, null);
 
             // These clients must exist before the window manager and the default command handler
             // are built, because both are given outOfProcWindowHostService.
@@ -217,7 +227,7 @@ namespace GaltaVan.NetMemoryProfiler
             SynchronizationContext.SetSynchronizationContext(this.dispContext);
             try
             {
-                this.hostService = CreateServiceHost<IOutOfProcService>(nameBinding1, new ClientService(this, this.dispContext), "OutOfProcService");
+                this.hostService = CreateServiceHost<IOutOfProcService>(nameBinding1, new OutOfProcServiceBase(this, this.dispContext), "OutOfProcService");
                 this.windowService = CreateServiceHost<OutOfProcWindowService, IOutOfProcWindowService>(nameBinding1, "OutOfProcWindowService");
 
                 this.CommandService = new OutOfProcCommandService(this);
@@ -232,7 +242,7 @@ namespace GaltaVan.NetMemoryProfiler
                 SynchronizationContext.SetSynchronizationContext(syncContext);
             }
 
-            DefaultCommandHandler = new DefaultCommandHandler(this.mpApp, this.outOfProcWindowHostService);
+            DefaultCommandHandler = new global::A.ProfilerCommandHost(this.mpApp, this.outOfProcWindowHostService);
 
             // Runs on a long-running task because it blocks until the services stop, which may be
             // for the whole life of the process.
@@ -428,6 +438,11 @@ namespace GaltaVan.NetMemoryProfiler
             // No showwindow command while waiting, so we shutdown
             if (timeout)
                 ShutdownProcessHandler();
+        }
+
+        bool IOutOfProcServiceProvider.InitializeProfilerService()
+        {
+            return this.mpApp.DoInitialize();
         }
 
         void IOutOfProcServiceProvider.SetMainThreadBlocked()

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using GaltaVan.Profiler;
 using System.ComponentModel;
 using GaltaVan.NetMemProfiler.Presenters;
+using GaltaVan.NetMemProfiler.ViewModels;
 
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Analysis;

@@ -1,12 +1,22 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using DevExpress.Mvvm;
 using GaltaVan.Metadata;
+using GaltaVan.Collections;
 using GaltaVan.Mvvm;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.NetMemProfiler.ViewModels;
+using GaltaVan.Profiler;
+using GaltaVan.Profiler.Memory;
+using GaltaVan.Profiler.RealTime.Presenters;
+using GaltaVan.Profiler.Remote;
+using GaltaVan.Threading;
 using GaltaVan.Profiler.Services;
+using RemoteAgentConnectionInfo = GaltaVan.NetMemProfiler.Core.Serialization.RemoteAgentConnectionInfo;
 
 namespace GaltaVan.NetMemProfiler
 {
@@ -18,6 +28,9 @@ namespace GaltaVan.NetMemProfiler
     public abstract class ProfilerApplication
     {
         private static ProfilerApplication current;
+
+        private readonly List<ProfilerProject> loadedProjects = new List<ProfilerProject>();
+        private ProfilerProject activeProject;
 
         protected ProfilerApplication()
         {
@@ -31,6 +44,28 @@ namespace GaltaVan.NetMemProfiler
         public static ProfilerApplication Current => current;
 
         public abstract event EventHandler CurrentViewChanged;
+
+        public event EventHandler<ProfilerProjectEventArgs> ProjectLoaded;
+
+        public event EventHandler<ProfilerProjectEventArgs> ProjectUnloaded;
+
+        public event EventHandler ActiveProjectChanged;
+
+        /// <summary>
+        /// The loaded project that new sessions use, or null.
+        /// </summary>
+        public ProfilerProject ActiveProject
+        {
+            get { return this.activeProject; }
+            set
+            {
+                if (this.activeProject != value)
+                {
+                    this.activeProject = value;
+                    this.ActiveProjectChanged?.Invoke(this, EventArgs.Empty);
+                }
+            }
+        }
 
         public abstract bool CanCreateView { get; }
 
@@ -59,6 +94,82 @@ namespace GaltaVan.NetMemProfiler
 
         public abstract IProfilerMainPresenter CreateView();
 
+        public ProfilerProject[] GetLoadedProjects()
+        {
+            return this.loadedProjects.ToArray();
+        }
+
+        /// <summary>
+        /// Reads the project file, unless a project of that file is loaded already; then that
+        /// project is returned.
+        /// </summary>
+        public ProfilerProject LoadProject(string filePath)
+        {
+            string fullPath = Path.GetFullPath(filePath);
+            ProfilerProject project = this.loadedProjects.FirstOrDefault(p => string.Equals(p.FilePath, fullPath, StringComparison.OrdinalIgnoreCase));
+            if (project == null)
+            {
+                project = new ProfilerProject(fullPath);
+                this.loadedProjects.Add(project);
+                this.OnProjectLoaded(new ProfilerProjectEventArgs(project));
+            }
+
+            return project;
+        }
+
+        /// <summary>
+        /// An unloaded project stops being the active one.
+        /// </summary>
+        public void UnloadProject(ProfilerProject project)
+        {
+            if (!this.loadedProjects.Remove(project))
+                return;
+
+            if (this.ActiveProject == project)
+                this.ActiveProject = null;
+
+            this.OnProjectUnloaded(new ProfilerProjectEventArgs(project));
+        }
+
+        /// <summary>
+        /// Asks whether the changes of a modified project are saved. False when the user
+        /// cancels; then the caller goes no further.
+        /// </summary>
+        public bool PromptSaveProject(ProfilerProject project)
+        {
+            if (!project.IsModified)
+                return true;
+
+            MessageResult result = this.MessageBoxService.ShowMessage(
+                string.Format("Do you want to save the changes to the project '{0}'?", project.Name),
+                ".NET Memory Profiler", MessageButton.YesNoCancel, MessageIcon.Question);
+            if (result == MessageResult.Cancel)
+                return false;
+
+            if (result == MessageResult.Yes)
+                project.Save(project.FilePath);
+
+            return true;
+        }
+
+        /// <summary>
+        /// PromptSaveProject for every loaded project, until the user cancels.
+        /// </summary>
+        public bool PromptSaveProjects()
+        {
+            return this.loadedProjects.ToArray().All(this.PromptSaveProject);
+        }
+
+        protected virtual void OnProjectLoaded(ProfilerProjectEventArgs e)
+        {
+            this.ProjectLoaded?.Invoke(this, e);
+        }
+
+        protected virtual void OnProjectUnloaded(ProfilerProjectEventArgs e)
+        {
+            this.ProjectUnloaded?.Invoke(this, e);
+        }
+
         /// <summary>
         /// The open session views, in the order they were created.
         /// </summary>
@@ -75,5 +186,76 @@ namespace GaltaVan.NetMemProfiler
         public abstract void StartProfilerUI();
 
         public abstract void UpdateUI();
+
+        /// <summary>
+        /// Creates a session that profiles the processes started from startInfos on this machine;
+        /// the session joins comparison.
+        /// </summary>
+        public abstract ActiveSession CreateLocalSession(ProfilerProject project, ProfileProcessStartInfo[] startInfos,
+            SessionSettings settings, RealTimeLayoutsStorage realTimeLayouts, DataCollectionRuleCollection dataCollectionRules,
+            ProfilerComparison comparison, bool loadSymbols, IPropertiesProvider configProperties = null);
+
+        /// <summary>
+        /// Creates a session run by the profiling agent that connectionInfo names.
+        /// </summary>
+        public ActiveSession CreateLocalSession(ProfilerProject project, ProfileProcessStartInfo startInfo,
+            SessionSettings settings, RealTimeLayoutsStorage realTimeLayouts, DataCollectionRuleCollection dataCollectionRules,
+            ProfilerComparison comparison, bool loadSymbols, IPropertiesProvider configProperties = null)
+        {
+            return this.CreateLocalSession(project, new[] { startInfo }, settings, realTimeLayouts, dataCollectionRules,
+                comparison, loadSymbols, configProperties);
+        }
+
+        public abstract Task<ActiveSession> CreateRemoteSessionAsync(RemoteAgentConnectionInfo connectionInfo,
+            IRemoteProfilingCredentialsProvider credentialsProvider, ProfilerProject project, ProfileProcessStartInfo[] startInfos,
+            SessionSettings settings, RealTimeLayoutsStorage realTimeLayouts, DataCollectionRuleCollection dataCollectionRules,
+            ProfilerComparison comparison, IPropertiesProvider configProperties, OpInfoToken opInfo);
+
+        public abstract Task OpenSessionAsync(IProfilerMainPresenter presenter, string fileName);
+
+        public abstract Task OpenSessionAsync(IProfilerMainPresenter presenter, SessionFileHeader sessionFile);
+
+        public abstract Task BrowseAndOpenSessionAsync(IProfilerMainPresenter presenter);
+
+        public abstract bool CanCreateSession(IProfilerMainPresenter presenter);
+
+        public abstract void LaunchFromProject(ProfilerProject project, IProfilerMainPresenter presenter);
+
+        public abstract bool CheckCanProfileProcess(ProfileProcessStartInfo startInfo);
+
+        public abstract bool CanStartProfiling(IProfilerMainPresenter presenter, ProfilingType profilingType);
+
+        public abstract bool CanCollectPeakSnapshot(IProfilerMainPresenter presenter);
+
+        public abstract void CollectPeakSnapshot(IProfilerMainPresenter presenter);
+
+        /// <summary>
+        /// The session views whose session profiles the process with the OS process id.
+        /// </summary>
+        public abstract IProfilerMainPresenter[] FindPresentersForProcess(int processId);
+
+        /// <summary>
+        /// The snapshot collected while a debugger stopped the process, or null.
+        /// </summary>
+        public abstract ProcessSnapshotHeader GetDebugSnapshot(ActiveSession session, int processId);
+
+        public abstract void InvalidateDebugSnapshots();
+
+        /// <summary>
+        /// Collects a snapshot of snapshotProcesses (all processes when null) in the presenter's
+        /// session.
+        /// </summary>
+        public abstract Task CollectSnapshotAsync(IProfilerMainPresenter presenter, string name,
+            ICollection<ProfiledProcess> snapshotProcesses, SnapshotCollection snapshotCollection, bool isDebugSnapshot);
+
+        public Task CollectSnapshotAsync(IProfilerMainPresenter presenter, SnapshotCollection snapshotCollection)
+        {
+            return this.CollectSnapshotAsync(presenter, null, snapshotCollection);
+        }
+
+        public Task CollectSnapshotAsync(IProfilerMainPresenter presenter, string name, SnapshotCollection snapshotCollection)
+        {
+            return this.CollectSnapshotAsync(presenter, name, null, snapshotCollection, false);
+        }
     }
 }

@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.ExceptionServices;
+using System.Security.Principal;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
 using DevExpress.Mvvm;
+using GaltaVan.Collections;
 using NLog.Config;
 using NLog.Targets;
 
@@ -16,8 +18,13 @@ using GaltaVan.Mvvm;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler;
+using GaltaVan.Profiler.Memory;
+using GaltaVan.Profiler.RealTime.Presenters;
 using GaltaVan.Profiler.RealTime.Series;
+using GaltaVan.Profiler.Remote;
 using GaltaVan.Profiler.Services;
+using GaltaVan.Threading;
+using RemoteAgentConnectionInfo = GaltaVan.NetMemProfiler.Core.Serialization.RemoteAgentConnectionInfo;
 
 namespace GaltaVan.NetMemProfiler
 {
@@ -34,6 +41,7 @@ namespace GaltaVan.NetMemProfiler
         private ProfilerApplicationViewModel viewModel;
         private SessionFileManager sessionFileManager;
         private UserPreferences preferences;
+        private ProjectsPresenter projectsPresenter;
 
         public override IDialogServices DialogServices => this.dialogServices;
 
@@ -46,9 +54,29 @@ namespace GaltaVan.NetMemProfiler
         public SessionFileManager SessionFileManager => this.sessionFileManager;
 
         /// <summary>
+        /// The presenter of the loaded projects, shared by every window that shows them; made on
+        /// first use.
+        /// </summary>
+        public ProjectsPresenter ProjectsPresenter
+        {
+            get
+            {
+                if (this.projectsPresenter == null)
+                    this.projectsPresenter = new ProjectsPresenter(this, ProjectsViewModel.Create());
+                return this.projectsPresenter;
+            }
+        }
+
+        /// <summary>
         /// The real-time series kinds that the session views can show.
         /// </summary>
         public RealTimeSeriesFactoryManager RealTimeSeriesFactoryManager { get; } = new RealTimeSeriesFactoryManager();
+
+        /// <summary>
+        /// The status messages of the running operations, shown in the status bar of the session
+        /// views.
+        /// </summary>
+        public StatusMessageTracker StatusMessageTracker { get; } = new StatusMessageTracker();
 
         /// <summary>
         /// The session view of the active document, or null when the active document is no
@@ -218,7 +246,7 @@ namespace GaltaVan.NetMemProfiler
         /// <summary>
         /// Only a development environment can start its projects and solutions.
         /// </summary>
-        public virtual bool CanStartProfiling(IProfilerMainPresenter presenter, ProfilingType profilingType)
+        public override bool CanStartProfiling(IProfilerMainPresenter presenter, ProfilingType profilingType)
         {
             return profilingType != ProfilingType.VisualStudioProject && profilingType != ProfilingType.VisualStudioSolution;
         }
@@ -226,7 +254,7 @@ namespace GaltaVan.NetMemProfiler
         /// <summary>
         /// Collects the pending peak snapshot of the presenter's running session, if there is one.
         /// </summary>
-        public virtual void CollectPeakSnapshot(IProfilerMainPresenter presenter)
+        public override void CollectPeakSnapshot(IProfilerMainPresenter presenter)
         {
             ProfilerMainPresenter sessionPresenter = this.FindActivePresenter(presenter);
             if (sessionPresenter?.Comparison.PrimarySession is ActiveSession session && session.HasPendingPeakSnapshot)
@@ -240,7 +268,7 @@ namespace GaltaVan.NetMemProfiler
         /// Forgets the snapshots collected while a debugger stopped the process; only hosts with a
         /// debugger keep any.
         /// </summary>
-        public virtual void InvalidateDebugSnapshots()
+        public override void InvalidateDebugSnapshots()
         {
         }
 
@@ -284,6 +312,276 @@ namespace GaltaVan.NetMemProfiler
 
         protected virtual void EndBlockingOperation()
         {
+        }
+
+        /// <summary>
+        /// Deletes the saved layout files; one file that cannot be deleted does not stop the
+        /// others, and a missing layout folder means there is nothing to reset.
+        /// </summary>
+        public override void ResetLayout()
+        {
+            string layoutFolder = Path.Combine(ProfilerFolders.LocalApplicationDataFolder, "Layout");
+            if (!Directory.Exists(layoutFolder))
+                return;
+
+            foreach (string layoutFile in Directory.GetFiles(layoutFolder, "*.xml").Concat(Directory.GetFiles(layoutFolder, "*.docklayout")))
+            {
+                try
+                {
+                    File.Delete(layoutFile);
+                }
+                catch (Exception e) when (!ExceptionManager.IsFatalException(e))
+                {
+                    logger.Warn(string.Format("Failed to delete layout file '{0}'", layoutFile), e);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Whether any session view is profiling a running session.
+        /// </summary>
+        public bool IsProfiling()
+        {
+            return this.presenters.Any(presenter => presenter.IsProfiling);
+        }
+
+        public virtual bool CanProfileSilverlight => false;
+
+        public virtual bool CanProfileWinStore => false;
+
+        /// <summary>
+        /// The standalone profiler shows its projects in the start page; hosts with a projects
+        /// window override this.
+        /// </summary>
+        public virtual void ShowProjectsWindow()
+        {
+        }
+
+        /// <summary>
+        /// A local session is run by the native profiler agent, which is loaded into the profiled
+        /// processes and reports to the session. This program holds no agent, so no local session
+        /// can be created here.
+        /// </summary>
+        public override ActiveSession CreateLocalSession(ProfilerProject project, ProfileProcessStartInfo[] startInfos,
+            SessionSettings settings, RealTimeLayoutsStorage realTimeLayouts, DataCollectionRuleCollection dataCollectionRules,
+            ProfilerComparison comparison, bool loadSymbols, IPropertiesProvider configProperties = null)
+        {
+            if (startInfos == null || startInfos.Length == 0)
+                throw new ArgumentException("No process to profile.", nameof(startInfos));
+
+            throw new ProfilerException("The native profiler agent is not available, so the session cannot be started.");
+        }
+
+        /// <summary>
+        /// A remote session is run by the profiling agent on the other machine, reached through
+        /// the remote agent connector, which this program does not hold.
+        /// </summary>
+        public override Task<ActiveSession> CreateRemoteSessionAsync(RemoteAgentConnectionInfo connectionInfo,
+            IRemoteProfilingCredentialsProvider credentialsProvider, ProfilerProject project, ProfileProcessStartInfo[] startInfos,
+            SessionSettings settings, RealTimeLayoutsStorage realTimeLayouts, DataCollectionRuleCollection dataCollectionRules,
+            ProfilerComparison comparison, IPropertiesProvider configProperties, OpInfoToken opInfo)
+        {
+            return Task.FromException<ActiveSession>(new ProfilerException("The remote profiling agent connector is not available, so the session cannot be started."));
+        }
+
+        public override Task OpenSessionAsync(IProfilerMainPresenter presenter, string fileName)
+        {
+            return this.OpenSessionAsync(presenter, this.SessionFileManager.LookupSessionFile(Path.GetFullPath(fileName)));
+        }
+
+        /// <summary>
+        /// Opens the session file in presenter, or in a new view when presenter is null or busy
+        /// with another session.
+        /// </summary>
+        public override async Task OpenSessionAsync(IProfilerMainPresenter presenter, SessionFileHeader sessionFile)
+        {
+            ProfilerMainPresenter sessionPresenter = await this.GetSessionPresenterAsync(presenter);
+            if (sessionPresenter == null || !await this.AllowOpenSessionAsync(sessionPresenter, sessionFile.FilePath))
+                return;
+
+            var opInfo = new OpInfo();
+            Task<ProfilerSession> loadTask = this.SessionFileManager.LoadSessionAsync(sessionFile, opInfo.Token);
+            using (ProfilerAsyncTask task = sessionPresenter.TaskScheduler.BeginTask())
+            {
+                await task.WaitForFinishedAsync(new AsyncOp(loadTask, opInfo), WaitBehavior.AlwaysEnableCancel, ErrorAction.ShowMessage);
+                if (task.Error == null && loadTask.Status == TaskStatus.RanToCompletion)
+                    sessionPresenter.Comparison.PrimarySession = loadTask.Result;
+            }
+        }
+
+        public override async Task BrowseAndOpenSessionAsync(IProfilerMainPresenter presenter)
+        {
+            var settings = new FileDialogSettings
+            {
+                Filter = "Profiler session files (*.prfsession)|*.prfsession",
+                DefaultExt = ".prfsession"
+            };
+            string fileName = this.DialogServices.ShowFileOpenDialog(settings);
+            if (!string.IsNullOrEmpty(fileName))
+                await this.OpenSessionAsync(presenter, fileName);
+        }
+
+        /// <summary>
+        /// A session needs a view: the active one when it can be reused, else a new one.
+        /// </summary>
+        public override bool CanCreateSession(IProfilerMainPresenter presenter)
+        {
+            ProfilerMainPresenter sessionPresenter = this.FindActivePresenter(presenter);
+            return (sessionPresenter != null && this.CanReuseActivePresenter(sessionPresenter)) || this.CanCreateView;
+        }
+
+        public override void LaunchFromProject(ProfilerProject project, IProfilerMainPresenter presenter)
+        {
+            if (project == null)
+                throw new ArgumentNullException(nameof(project));
+
+            var startSettings = new SessionStartSettings
+            {
+                Project = project,
+                LoadSymbols = project.Settings.LoadSymbols == SymbolLoad.Always
+            };
+            this.StartProfilerAsync(presenter, new[] { project.StartInfo }, null, null, startSettings).Forget(this.HandleException);
+        }
+
+        /// <summary>
+        /// Creates a session for processStartInfos in a view that can take it, and starts it. The
+        /// settings and collection rules come from the project, else from the defaults.
+        /// </summary>
+        public virtual async Task StartProfilerAsync(IProfilerMainPresenter presenter, IEnumerable<ProfileProcessStartInfo> processStartInfos,
+            RemoteAgentConnectionInfo agentConnectionInfo, RemoteProfilingCredentials credentials, SessionStartSettings startInfo)
+        {
+            ProfilerMainPresenter sessionPresenter = await this.GetSessionPresenterAsync(presenter);
+            if (sessionPresenter == null)
+                return;
+
+            ProfilerProject project = startInfo?.Project;
+            SessionSettings settings = project != null ? project.Settings.Clone() : this.DefaultSettings.Clone();
+            DataCollectionRuleCollection rules = this.DefaultInstanceDataCollectionRules;
+            ProfileProcessStartInfo[] startInfos = processStartInfos.ToArray();
+            foreach (ProfileProcessStartInfo processStartInfo in startInfos)
+            {
+                if (!this.CheckCanProfileProcess(processStartInfo))
+                    return;
+            }
+
+            ActiveSession session;
+            using (ProfilerAsyncTask task = sessionPresenter.TaskScheduler.BeginTask())
+            {
+                if (agentConnectionInfo != null)
+                {
+                    var opInfo = new OpInfo();
+                    Task<ActiveSession> remoteSessionTask = this.CreateRemoteSessionAsync(agentConnectionInfo,
+                        new CredentialsProviderWithPrompt(credentials, this.DialogServices), project, startInfos, settings, null, rules, sessionPresenter.Comparison, null, opInfo.Token);
+                    task.WaitForFinished(new AsyncOp(remoteSessionTask, opInfo), ErrorAction.ShowMessage);
+                    if (task.Error != null)
+                        return;
+
+                    session = remoteSessionTask.Result;
+                }
+                else
+                {
+                    session = this.CreateLocalSession(project, startInfos, settings, null, rules, sessionPresenter.Comparison,
+                        startInfo != null && startInfo.LoadSymbols, null);
+                }
+            }
+
+            try
+            {
+                await sessionPresenter.StartProfilerAsync();
+            }
+            finally
+            {
+                session.Release();
+            }
+        }
+
+        /// <summary>
+        /// Collects a snapshot in the presenter's running session; nothing happens while the
+        /// session is not running or its comparison is being modified.
+        /// </summary>
+        public override async Task CollectSnapshotAsync(IProfilerMainPresenter presenter, string name,
+            ICollection<ProfiledProcess> snapshotProcesses, SnapshotCollection snapshotCollection, bool isDebugSnapshot)
+        {
+            ProfilerMainPresenter sessionPresenter = this.FindActivePresenter(presenter);
+            if (sessionPresenter?.Comparison.PrimarySession is ActiveSession session && session.State == ActiveSessionState.Running)
+            {
+                var opInfo = new OpInfo();
+                Task<int> collectTask = session.CollectSnapshotAsync(name, snapshotProcesses, snapshotCollection, opInfo.Token);
+                using (ProfilerAsyncTask task = sessionPresenter.TaskScheduler.BeginTask())
+                    await task.WaitForFinishedAsync(new AsyncOp(collectTask, opInfo), ErrorAction.ShowMessage);
+            }
+        }
+
+        public override IProfilerMainPresenter[] FindPresentersForProcess(int processId)
+        {
+            return this.presenters
+                .Where(presenter => presenter.Comparison.PrimarySession is ActiveSession session && session.GetProcessFromOsPid(processId) != null)
+                .Cast<IProfilerMainPresenter>()
+                .ToArray();
+        }
+
+        /// <summary>
+        /// Only a host with a debugger keeps debug snapshots; here there are none.
+        /// </summary>
+        public override ProcessSnapshotHeader GetDebugSnapshot(ActiveSession session, int processId)
+        {
+            return null;
+        }
+
+        public override bool CanCollectPeakSnapshot(IProfilerMainPresenter presenter)
+        {
+            return this.FindActivePresenter(presenter)?.Comparison.PrimarySession is ActiveSession session && session.HasPendingPeakSnapshot;
+        }
+
+        /// <summary>
+        /// Only ASP.NET under the local IIS and Windows services need administrator rights.
+        /// </summary>
+        public override bool CheckCanProfileProcess(ProfileProcessStartInfo startInfo)
+        {
+            string target;
+            switch (startInfo.ProfilingType)
+            {
+                case ProfilingType.IIS:
+                    target = "ASP.NET using the local IIS Web server";
+                    break;
+                case ProfilingType.Service:
+                    target = "a Windows service";
+                    break;
+                default:
+                    return true;
+            }
+
+            if (new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator))
+                return true;
+
+            this.MessageBoxService.ShowMessage(
+                "To profile " + target + ", you must run .NET Memory Profiler in the context of an administrator account.",
+                ".NET Memory Profiler", MessageButton.OK, MessageIcon.Warning);
+            return false;
+        }
+
+        /// <summary>
+        /// A view with no session and no running task takes a new session.
+        /// </summary>
+        protected virtual bool CanReuseActivePresenter(ProfilerMainPresenter sessionPresenter)
+        {
+            return sessionPresenter.Session == null && !sessionPresenter.TaskScheduler.HasActiveTask;
+        }
+
+        /// <summary>
+        /// The view that a new session goes to: the suggested or current one when it can be
+        /// reused, else a new view; null when no view can be had.
+        /// </summary>
+        protected async Task<ProfilerMainPresenter> GetSessionPresenterAsync(IProfilerMainPresenter suggestedPresenter)
+        {
+            ProfilerMainPresenter sessionPresenter = this.FindActivePresenter(suggestedPresenter);
+            if (sessionPresenter != null && this.CanReuseActivePresenter(sessionPresenter))
+                return sessionPresenter;
+
+            if (!this.CanCreateView)
+                return null;
+
+            return (ProfilerMainPresenter)await this.CreateSessionPresenterAsync(CancellationToken.None);
         }
 
         public override IProfilerMainPresenter[] GetAllPresenters()

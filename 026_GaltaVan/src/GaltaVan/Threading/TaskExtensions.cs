@@ -22,11 +22,59 @@ namespace GaltaVan.Threading
             task.ContinueWith(t => exceptionHandler(t.Exception), TaskContinuationOptions.OnlyOnFaulted);
         }
 
+        /// <summary>
+        /// For handlers such as ExceptionManager.UnexpectedException that answer whether the
+        /// exception should go on; nobody observes the continuation, so the answer is dropped.
+        /// </summary>
+        internal static void Forget(this System.Threading.Tasks.Task task, Func<Exception, bool> exceptionHandler)
+        {
+            task.ContinueWith(t => exceptionHandler(t.Exception), TaskContinuationOptions.OnlyOnFaulted);
+        }
+
         internal static void Forget(this System.Threading.Tasks.Task task, IExceptionHandler exceptionHandler)
         {
             // Unexpected exceptions are asked to be rethrown, which happens on a continuation
             // thread nobody observes.
             task.ContinueWith(t => exceptionHandler.HandleException(t.Exception, UnexpectedExceptionAction.RethrowUnexpected), TaskContinuationOptions.OnlyOnFaulted);
+        }
+
+        /// <summary>
+        /// Blocks until the task has ended; its exception, if any, is thrown as it is.
+        /// </summary>
+        internal static void AwaiterResult(System.Threading.Tasks.Task task)
+        {
+            task.GetAwaiter().GetResult();
+        }
+
+        internal static TResult AwaiterResult<TResult>(Task<TResult> task)
+        {
+            return task.GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// The await continues on the caller's synchronization context.
+        /// </summary>
+        internal static System.Runtime.CompilerServices.ConfiguredTaskAwaitable WithContext(this System.Threading.Tasks.Task task)
+        {
+            return task.ConfigureAwait(true);
+        }
+
+        internal static System.Runtime.CompilerServices.ConfiguredTaskAwaitable<TResult> WithContext<TResult>(this Task<TResult> task)
+        {
+            return task.ConfigureAwait(true);
+        }
+
+        /// <summary>
+        /// The await continues on any thread, not on the caller's synchronization context.
+        /// </summary>
+        internal static System.Runtime.CompilerServices.ConfiguredTaskAwaitable ContextFree(this System.Threading.Tasks.Task task)
+        {
+            return task.ConfigureAwait(false);
+        }
+
+        internal static System.Runtime.CompilerServices.ConfiguredTaskAwaitable<TResult> ContextFree<TResult>(this Task<TResult> task)
+        {
+            return task.ConfigureAwait(false);
         }
 
         internal static TResult GetSyncResult<TResult>(this Task<TResult> task)

@@ -155,6 +155,10 @@
 					return charSet;
 				}
 			}
+			/// <summary>Line spacing of this font on the screen, in pixels, as Font.GetHeight gives it.</summary>
+			public float GetHeight() {
+				return GetFont().GetHeight();
+			}
 		}
 		//---------------------------------- HybridPen ----------------------------------------------
 		public class HybridPen : IDisposable, ICloneable {

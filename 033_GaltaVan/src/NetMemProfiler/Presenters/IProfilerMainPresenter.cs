@@ -12,7 +12,6 @@ using GaltaVan.Metadata;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Runtime;
 using GaltaVan.NetMemProfiler.RealTime.Presenters;
-using GaltaVan.NetMemProfiler.Presenters.Search;
 
 namespace GaltaVan.NetMemProfiler.Presenters
 {

@@ -6,6 +6,8 @@ namespace GaltaVan.Metadata
     /// </summary>
     public interface ICallStackFrame
     {
+        FunctionBase Function { get; }
+
         int LineNumber { get; }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using GaltaVan.Metadata.Internal;
+using GaltaVan.Metadata.Managed;
 
 namespace GaltaVan.Metadata
 {
@@ -13,7 +14,7 @@ namespace GaltaVan.Metadata
         /// The name is built here from the module; a null module yields a fixed placeholder name so
         /// the function still has a name to display.
         /// </summary>
-        internal ModuleFunction(  MetadataImporter importer, ModuleInfo module, int token)
+        internal ModuleFunction(  MetadataImporter importer, ModuleBase module, int token)
             : base(importer, FunctionType.Module, module, token)
         {
             string fullName;

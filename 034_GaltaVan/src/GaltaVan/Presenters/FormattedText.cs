@@ -35,6 +35,17 @@ namespace GaltaVan.Presenters
 			}
 		}
 
+		/// <summary>
+		/// Text built by a FormattedTextBuilder: its document model as built, with the plain text
+		/// of its runs as Text.
+		/// </summary>
+		internal FormattedText( IList<Block> blocks, string plainText )
+		{
+			this.Text = plainText ?? string.Empty;
+			this.TextFormat = TextFormat.Plain;
+			this.Blocks = blocks;
+		}
+
 		public string Text { get; private set; }
 
 		public TextFormat TextFormat { get; private set; }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using GaltaVan.Metadata;
 
 namespace GaltaVan.Profiler
 {
@@ -31,6 +33,33 @@ namespace GaltaVan.Profiler
         public void SetCallStackId(CallStackId callStackId)
         {
             this.callStackId = callStackId;
+        }
+
+        /// <summary>
+        /// The node of the innermost frame of this call stack.
+        /// </summary>
+        public CallTreeNode TopNode
+        {
+            get { return this.process.ZT(this.callStackId); }
+        }
+
+        /// <summary>
+        /// The frame of a node of this call stack; null for the root node, which holds no frame.
+        /// </summary>
+        public CallStackFrame GetCallStackFrame(CallTreeNode node)
+        {
+            return node.HasFrame ? this.process.GetFrame(node.T) : null;
+        }
+
+        /// <summary>
+        /// The frames of this call stack, the innermost one first.
+        /// </summary>
+        public ICallStackFrame[] GetCallStackFrames()
+        {
+            List<ICallStackFrame> frames = new List<ICallStackFrame>();
+            for (CallTreeNode node = TopNode; node.HasFrame; node = this.process.ZT(node.R))
+                frames.Add(GetCallStackFrame(node));
+            return frames.ToArray();
         }
     }
 }

@@ -10,7 +10,7 @@ namespace GaltaVan.Profiler
     {
         public static readonly ManagedExecutionContextFilter Empty = new ManagedExecutionContextFilter(null, null);
 
-        private ManagedExecutionContextFilter(ProfiledProcess process, ManagedRuntime runtime)
+        internal ManagedExecutionContextFilter(ProfiledProcess process, ManagedRuntime runtime)
         {
             this.Process = process;
             this.Runtime = runtime;

@@ -13,6 +13,19 @@ namespace GaltaVan.Profiler
     {
         private readonly Dictionary<ManagedTypeId, ManagedType> managedTypes = new Dictionary<ManagedTypeId, ManagedType>();
 
+        private TypeNameCache typeNameCache;
+
+        /// <summary>
+        /// The index of the process' types by name; one per process.
+        /// </summary>
+        public TypeNameCache GetTypeNameCache()
+        {
+            lock (this.managedTypes)
+            {
+                return this.typeNameCache ?? (this.typeNameCache = new TypeNameCache(this));
+            }
+        }
+
         /// <summary>
         /// The managed type of the given id; null when the process has no such type.
         /// </summary>

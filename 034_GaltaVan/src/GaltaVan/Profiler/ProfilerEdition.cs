@@ -7,8 +7,12 @@ namespace GaltaVan.Profiler
     {
         Standard,
 
+        Individual,
+
         Professional,
 
         Enterprise,
+
+        Unrestricted,
     }
 }

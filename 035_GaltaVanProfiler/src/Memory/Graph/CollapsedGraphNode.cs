@@ -35,7 +35,7 @@ namespace GaltaVan.Profiler.Memory.Graph
 		internal CollapsedGraphNode( GraphNodeId id, CollapsedRootGraph<T> collapsedGraph )
 			: base( id, (GraphElementType)0 )
 		{
-			A.KD.Q( collapsedGraph, "collapsedGraph" );
+			GaltaVan.Diagnostics.ArgumentChecker.NotNull( collapsedGraph, "collapsedGraph" );
 
 			this.baseGraph = collapsedGraph.RootGraph;
 		}
@@ -43,7 +43,7 @@ namespace GaltaVan.Profiler.Memory.Graph
 		internal CollapsedGraphNode( CollapsedGraphNode<T> other, CollapsedRootGraph<T> collapsedGraph )
 			: base( other.Id, other.NodeType, other.NonShortestRootPathLevel )
 		{
-			A.KD.Q( collapsedGraph, "collapsedGraph" );
+			GaltaVan.Diagnostics.ArgumentChecker.NotNull( collapsedGraph, "collapsedGraph" );
 
 			this.baseGraph = collapsedGraph.RootGraph;
 
@@ -241,6 +241,17 @@ namespace GaltaVan.Profiler.Memory.Graph
 
 		protected virtual void OnNodeRemoved( SingleGraphNode<T> node )
 		{
+		}
+
+		/// <summary>
+		/// An empty node gets its set.
+		/// </summary>
+		void EnsureNodesCreated()
+		{
+			if ( this.nodes == null )
+			{
+				this.nodes = new HashSet<GraphNodeId>();
+			}
 		}
 
 		void EnsureNodesNotShared()

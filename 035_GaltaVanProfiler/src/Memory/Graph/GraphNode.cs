@@ -13,7 +13,35 @@ namespace GaltaVan.Profiler.Memory.Graph
 
         abstract public CollapseDirection CollapseDirection { get; }
 
-        abstract internal bool TryMergeNode(SingleGraphNode<T> other);
+        /// <summary>
+        /// Adds the single node when CanMergeNode accepts it.
+        /// </summary>
+        internal virtual bool TryMergeNode(SingleGraphNode<T> other)
+        {
+            return CanMergeNode(other) && AddInternal(other);
+        }
+
+        internal abstract bool AddInternal(SingleGraphNode<T> singleNode);
+
+        internal abstract bool RemoveInternal(SingleGraphNode<T> singleNode);
+
+        /// <summary>
+        /// Empties the node: its element types and level go back to none.
+        /// </summary>
+        internal virtual void ClearInternal()
+        {
+            Reset();
+        }
+
+        /// <summary>
+        /// Merges a member's element types and keeps the lower non-shortest level.
+        /// </summary>
+        internal void AddTypeRefs(GraphElementType type, int nonShortestLevel)
+        {
+            EnsureNotFrozen();
+            NodeType |= type;
+            NonShortestRootPathLevel = Math.Min(NonShortestRootPathLevel, nonShortestLevel);
+        }
 
         /// <summary>
         /// Sealed so no subclass can reopen cloning without the owning CollapsedRootGraph.
@@ -33,7 +61,10 @@ namespace GaltaVan.Profiler.Memory.Graph
         {
         }
 
-        abstract internal bool CanMergeNode( SingleGraphNode<T> other);
+        internal virtual bool CanMergeNode( SingleGraphNode<T> other)
+        {
+            return false;
+        }
 
         /// <summary>
         /// Returns null by default; only subclasses that index their single nodes by item id

@@ -37,7 +37,7 @@ namespace GaltaVan.Profiler.Memory.Graph
                 }
                 else
                 {
-                    extracted = new ExtractedNode(extractedNodeOrigin, A.GDQ.L<GraphNodeId>(collapsedGraphNode.Nodes));
+                    extracted = new ExtractedNode(extractedNodeOrigin, GaltaVan.Collections.ArrayHelper.ToArray<GraphNodeId>(collapsedGraphNode.Nodes));
                 }
 
                 list.Add(extracted);
@@ -47,8 +47,8 @@ namespace GaltaVan.Profiler.Memory.Graph
             this.extractedNodes = list.AsReadOnly();
             // The value dictionaries are held by reference, not copied, so later edits through
             // graphChanges show up here.
-            this.primaryNodeValues = graphChanges.T;
-            this.secondaryNodeValues = graphChanges.A;
+            this.primaryNodeValues = graphChanges.AddedLayerChanges;
+            this.secondaryNodeValues = graphChanges.RemovedLayerChanges;
         }
 
         internal ReadOnlyCollection<RevertableGraphChanges<T>.ExtractedNode> ExtractedNodes

@@ -5,7 +5,7 @@ namespace GaltaVan.Profiler.Memory.Graph
 {
     /// <summary>
     /// Collapsed node for roots that tallies how many of its member roots fall into each root kind;
-    /// the tallies are kept in step by SQ (add) and TQ (remove) and cleared by NQ.
+    /// the tallies are kept in step by AddInternal (add) and RemoveInternal (remove) and cleared by ClearInternal.
     /// </summary>
     public class RootCollapsedGraphNode<T> : CollapsedGraphNode<T> where T : IEquatable<T>
     {
@@ -22,7 +22,7 @@ namespace GaltaVan.Profiler.Memory.Graph
         }
 
         /// <summary>
-        /// Copy constructor used by LQ; all seven tallies must be copied or the clone would report
+        /// Copy constructor used by CopyForRoot; all seven tallies must be copied or the clone would report
         /// different root kinds than the source.
         /// </summary>
         private RootCollapsedGraphNode(RootCollapsedGraphNode<T> source, CollapsedRootGraph<T> graph) : base(source, graph)
@@ -224,26 +224,26 @@ namespace GaltaVan.Profiler.Memory.Graph
         /// </summary>
         public int GetRootTypeCount(RootType rootType, bool isWeak)
         {
-            if (isWeak && rootType != RootType.RefCountedHandle)
+            if (isWeak && rootType != RootType.GCHandle)
             {
                 return 0;
             }
 
             switch (rootType)
             {
-                case RootType.LocalVar:
-                case RootType.ParamVar:
+                case RootType.Local:
+                case RootType.Argument:
                 // Local variables, parameters and stack roots share one tally, so any of the three
                 // returns the combined method count.
-                case RootType.Stack:
+                case RootType.Method:
                     return this.methodsCount;
-                case RootType.FinalizerQueue:
+                case RootType.Finalizer:
                     return this.finalizerQueuesCount;
-                case RootType.StaticVar:
+                case RootType.StaticField:
                     return this.staticFieldsCount;
-                case RootType.UnknownRoot:
+                case RootType.Other:
                     return this.otherRootsCount;
-                case RootType.RefCountedHandle:
+                case RootType.GCHandle:
                     // Strong handle count merges plain and ref-counted handles. Example: 2 plain
                     // and 1 ref-counted give 3.
                     if (isWeak)
@@ -261,39 +261,39 @@ namespace GaltaVan.Profiler.Memory.Graph
         /// Adds a member and updates the tally only when it is a root node and the base accepts it;
         /// a non-root node is never added here.
         /// </summary>
-        internal override bool SQ(SingleGraphNode<T> node)
+        internal override bool AddInternal(SingleGraphNode<T> node)
         {
             var rootGraphNode = node as RootGraphNode<T>;
 
-            if (rootGraphNode != null && base.SQ(node))
+            if (rootGraphNode != null && base.AddInternal(node))
             {
-                // Must classify exactly as TQ does, otherwise removing a node would decrement a
+                // Must classify exactly as RemoveInternal does, otherwise removing a node would decrement a
                 // different tally than adding it incremented.
                 switch (rootGraphNode.Root.RootType)
                 {
-                    case RootType.LocalVar:
-                    case RootType.ParamVar:
-                    case RootType.Stack:
+                    case RootType.Local:
+                    case RootType.Argument:
+                    case RootType.Method:
                         this.methodsCount++;
                         break;
-                    case RootType.FinalizerQueue:
+                    case RootType.Finalizer:
                         this.finalizerQueuesCount++;
                         break;
-                    case RootType.StaticVar:
+                    case RootType.StaticField:
                         this.staticFieldsCount++;
                         break;
-                    case RootType.UnknownRoot:
+                    case RootType.Other:
                         this.otherRootsCount++;
                         break;
-                    case RootType.RefCountedHandle:
+                    case RootType.GCHandle:
                         var rootFlags = rootGraphNode.Root.RootFlags;
                         // WEAK is tested before REF_COUNTED, so a handle with both flags counts as
                         // weak only.
-                        if ((rootFlags & RootFlags.WEAK) != RootFlags.NONE)
+                        if ((rootFlags & RootFlags.WeakRef) != RootFlags.None)
                         {
                             this.weakGcHandlesCount++;
                         }
-                        else if ((rootFlags & RootFlags.REF_COUNTED) != RootFlags.NONE)
+                        else if ((rootFlags & RootFlags.RefCounted) != RootFlags.None)
                         {
                             this.refCountedGcHandlesCount++;
                         }
@@ -314,10 +314,10 @@ namespace GaltaVan.Profiler.Memory.Graph
         /// Resets the node: clears base state, sets the root referrer element at the non-shortest
         /// path level, then zeroes all tallies so they match the now empty membership.
         /// </summary>
-        internal override void NQ()
+        internal override void ClearInternal()
         {
-            base.NQ();
-            base.XQ(GraphElementType.RootReferrer, base.NonShortestRootPathLevel);
+            base.ClearInternal();
+            base.AddTypeRefs(GraphElementType.RootReferrer, base.NonShortestRootPathLevel);
             this.methodsCount = 0;
             this.staticFieldsCount = 0;
             this.gcHandlesCount = 0;
@@ -327,45 +327,45 @@ namespace GaltaVan.Profiler.Memory.Graph
             this.finalizerQueuesCount = 0;
         }
 
-        internal override CollapsedGraphNode<T> LQ(CollapsedRootGraph<T> graph)
+        internal override CollapsedGraphNode<T> CopyForRoot(CollapsedRootGraph<T> graph)
         {
             return new RootCollapsedGraphNode<T>(this, graph);
         }
 
         /// <summary>
-        /// Reverse of SQ; tallies only change when the base actually removes the node, so a failed
+        /// Reverse of AddInternal; tallies only change when the base actually removes the node, so a failed
         /// removal cannot drive a count below its true value.
         /// </summary>
-        internal override bool TQ(SingleGraphNode<T> node)
+        internal override bool RemoveInternal(SingleGraphNode<T> node)
         {
             RootGraphNode<T> rootGraphNode = node as RootGraphNode<T>;
-            if (rootGraphNode != null && base.TQ(node))
+            if (rootGraphNode != null && base.RemoveInternal(node))
             {
                 switch (rootGraphNode.Root.RootType)
                 {
-                    case RootType.LocalVar:
-                    case RootType.ParamVar:
-                    case RootType.Stack:
+                    case RootType.Local:
+                    case RootType.Argument:
+                    case RootType.Method:
                         this.methodsCount--;
                         break;
-                    case RootType.FinalizerQueue:
+                    case RootType.Finalizer:
                         this.finalizerQueuesCount--;
                         break;
-                    case RootType.StaticVar:
+                    case RootType.StaticField:
                         this.staticFieldsCount--;
                         break;
-                    case RootType.UnknownRoot:
+                    case RootType.Other:
                         this.otherRootsCount--;
                         break;
-                    case RootType.RefCountedHandle:
+                    case RootType.GCHandle:
                         var rootFlags = rootGraphNode.Root.RootFlags;
-                        // Same flag precedence as SQ so the decrement hits the tally that was
+                        // Same flag precedence as AddInternal so the decrement hits the tally that was
                         // incremented.
-                        if ((rootFlags & RootFlags.WEAK) != RootFlags.NONE)
+                        if ((rootFlags & RootFlags.WeakRef) != RootFlags.None)
                         {
                             this.weakGcHandlesCount--;
                         }
-                        else if ((rootFlags & RootFlags.REF_COUNTED) != RootFlags.NONE)
+                        else if ((rootFlags & RootFlags.RefCounted) != RootFlags.None)
                         {
                             this.refCountedGcHandlesCount--;
                         }

@@ -101,6 +101,8 @@ namespace GaltaVan.Profiler.Memory.Graph
 
         public ICollection<RootGraphNode<T>> RootNodes => this.rootNodes.Values;
 
+        public bool ContainsItemNode(T itemId) => this.itemNodes.ContainsKey(itemId);
+
         public override IEnumerable<GraphNode<T>> AllNodes =>
             this.itemNodes.Values.Cast<GraphNode<T>>().Concat(this.rootNodes.Values);
 

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using GaltaVan;
 using GaltaVan.Collections;
 using GaltaVan.NetMemProfiler.Presenters;
+using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler.Memory;
 
 namespace GaltaVan.NetMemProfiler.Controls

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 
-using GaltaVan.NetMemProfiler.Data;
 using System.CodeDom.Compiler;
 
 namespace GaltaVan.NetMemProfiler.Presenters

@@ -1,5 +1,6 @@
 using GaltaVan.Diagnostics;
 using GaltaVan.Profiler.Memory;
+using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler.Presenters;
 using GaltaVan.Profiler.Storage;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
+using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.UI;
 

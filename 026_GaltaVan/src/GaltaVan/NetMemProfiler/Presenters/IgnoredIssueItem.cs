@@ -5,6 +5,7 @@ using GaltaVan;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory.Analysis;
 
+using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler.Presenters;
 
 namespace GaltaVan.NetMemProfiler.Presenters

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Diagnostics;
 using GaltaVan.NetMemProfiler.Properties;
-using GaltaVan.NetMemProfiler.Data;
 using GaltaVan.Profiler.Presenters;
 using GaltaVan.Profiler.Core;
 using System.Collections;

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 
 using GaltaVan.Profiler.Diagnostics;
-using GaltaVan.NetMemProfiler.Data;
 using GaltaVan.Profiler.Presenters;
 using DevExpress.XtraBars;
 using DevExpress.XtraGrid.Views.Grid;

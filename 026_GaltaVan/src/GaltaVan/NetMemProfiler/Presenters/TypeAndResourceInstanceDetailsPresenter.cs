@@ -18,7 +18,6 @@ using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler.Memory.ResourceTracker;
 using GaltaVan.Metadata.Native;
 
-using SR = GaltaVan.NetMemProfiler.Resources.Strings;
 using GaltaVan.NetMemProfiler.ResourceTracker.Presenters;
 
 namespace GaltaVan.NetMemProfiler.Presenters

@@ -1,4 +1,3 @@
-using GaltaVan.NetMemProfiler.Data;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Presenters;
 using System.Collections.Generic;

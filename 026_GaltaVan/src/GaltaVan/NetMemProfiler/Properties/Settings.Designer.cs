@@ -22,5 +22,41 @@ namespace GaltaVan.NetMemProfiler.Properties {
                 return ((string)(this["NetMemProfilerBase_LicenseManager_LicenseManagerService"]));
             }
         }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("True")]
+        public bool UpgradeRequired {
+            get {
+                return ((bool)(this["UpgradeRequired"]));
+            }
+            set {
+                this["UpgradeRequired"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string MainFormGeometry {
+            get {
+                return ((string)(this["MainFormGeometry"]));
+            }
+            set {
+                this["MainFormGeometry"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("True")]
+        public bool TasksAutoHide {
+            get {
+                return ((bool)(this["TasksAutoHide"]));
+            }
+            set {
+                this["TasksAutoHide"] = value;
+            }
+        }
     }
 }

@@ -251,9 +251,30 @@ namespace GaltaVan.NetMemProfiler.ViewModels
     }
     public class DetailsViewModel : ProfilerViewModelBase
     {
+        private bool active;
+
         public DetailsViewModel()
         {
                 
+        }
+
+        /// <summary>
+        /// Gets or sets whether this is the shown sub view of its page.
+        /// </summary>
+        public bool Active
+        {
+            get
+            {
+                return this.active;
+            }
+            set
+            {
+                if (this.active != value)
+                {
+                    this.active = value;
+                    this.RaisePropertyChanged("Active");
+                }
+            }
         }
     }
 }

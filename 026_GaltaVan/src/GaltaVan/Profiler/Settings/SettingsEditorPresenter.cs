@@ -5,6 +5,7 @@ using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.RealTime.Presenters;
 using GaltaVan.Profiler.RealTime.Series;
 using GaltaVan.Profiler.Remote.Client;
+using RemoteAgentConnectionInfo = GaltaVan.NetMemProfiler.Core.Serialization.RemoteAgentConnectionInfo;
 using GaltaVan.Profiler.Settings.ComponentModel;
 using GaltaVan.Profiler.Settings.ViewModels;
 using GaltaVan.Profiler.Storage;

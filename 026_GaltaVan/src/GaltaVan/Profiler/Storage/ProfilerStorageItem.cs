@@ -144,6 +144,16 @@ namespace GaltaVan.Profiler.Storage
 
         public event EventHandler Modified;
 
+        /// <summary>
+        /// With cloneStorage set the item works on a copy of the storage, written back by
+        /// ApplyChanges; else on the storage itself.
+        /// </summary>
+        internal StorableStorageItem(string name, ProfilerStorageType storageType, TStorage storage, bool cloneStorage)
+            : base(name, storageType, cloneStorage ? (TStorage)storage.Clone() : storage, true)
+        {
+            this.m_originalStorage = storage;
+            this.Storage.Changed += this.clonedCollection_Changed;
+        }
 
         /// <summary>
         /// Marks the item dirty and raises Modified on any change of the watched collection.

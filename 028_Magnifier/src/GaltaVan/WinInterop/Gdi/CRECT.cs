@@ -12,6 +12,9 @@ namespace GaltaVan.WinInterop.Gdi {
         internal int right;
         internal int bottom;
 
+        internal CRECT() {
+        }
+
         internal CRECT(int left, int top, int right, int bottom) {
             this.left = left;
             this.top = top;

@@ -5,6 +5,7 @@ namespace GaltaVan.WinInterop.Gdi {
     /// </summary>
     internal enum StockObject {
         NullBrush = 5,
+        WhitePen = 6,
         NullPen = 8,
     }
 }

@@ -18,6 +18,12 @@ namespace GaltaVan.WinInterop.Gdi {
         internal const int R2_COPYPEN = 13;
         internal const int PATCOPY = 0x00F00021;
         internal const int DEFAULT_CHARSET = 1;
+        internal const int PS_SOLID = 0;
+        internal const int R2_XORPEN = 7;
+        internal const int BS_PATTERN = 3;
+        internal const int DSTINVERT = 0x00550009;
+        internal const StockObject WHITE_PEN = StockObject.WhitePen;
+        internal const StockObject NULL_BRUSH = StockObject.NullBrush;
 
         /// <summary>COLORREF of a colour: red in the low byte, then green, then blue.</summary>
         internal static int RGB(Color color) {
@@ -51,6 +57,10 @@ namespace GaltaVan.WinInterop.Gdi {
         [DllImport("gdi32.dll")]
         internal static extern IntPtr CreateSolidBrush(int crColor);
         [DllImport("gdi32.dll")]
+        internal static extern IntPtr CreatePen(int fnPenStyle, int nWidth, int crColor);
+        [DllImport("gdi32.dll")]
+        internal static extern IntPtr CreateBrushIndirect(ref LOGBRUSH lplb);
+        [DllImport("gdi32.dll")]
         internal static extern IntPtr ExtCreatePen(int dwPenStyle, int dwWidth, ref V_LOGBRUSH lplb, int dwStyleCount, IntPtr lpStyle);
         [DllImport("gdi32.dll", CharSet = CharSet.Auto)]
         internal static extern IntPtr CreateFontIndirect(ref V_LOGFONT lplf);
@@ -68,6 +78,8 @@ namespace GaltaVan.WinInterop.Gdi {
         internal static extern int SetPolyFillMode(IntPtr hdc, PolyFillMode iPolyFillMode);
         [DllImport("gdi32.dll")]
         internal static extern bool PatBlt(IntPtr hdc, int nXLeft, int nYLeft, int nWidth, int nHeight, int dwRop);
+        [DllImport("gdi32.dll")]
+        internal static extern bool PatBlt(IntPtr hdc, int nXLeft, int nYLeft, int nWidth, int nHeight, PatBltFlags dwRop);
         [DllImport("gdi32.dll")]
         internal static extern bool Rectangle(IntPtr hdc, int nLeftRect, int nTopRect, int nRightRect, int nBottomRect);
         [DllImport("gdi32.dll")]
@@ -102,5 +114,19 @@ namespace GaltaVan.WinInterop.Gdi {
         internal static extern bool GdiFlush();
         [DllImport("gdi32.dll")]
         internal static extern int GetPixel(IntPtr hdc, int nXPos, int nYPos);
+        [DllImport("gdi32.dll")]
+        internal static extern int SetBkColor(IntPtr hdc, int crColor);
+        [DllImport("gdi32.dll")]
+        internal static extern bool BitBlt(IntPtr hdcDest, int nXDest, int nYDest, int nWidth, int nHeight, IntPtr hdcSrc, int nXSrc, int nYSrc, int dwRop);
+        [DllImport("gdi32.dll")]
+        internal static extern bool BitBlt(IntPtr hdcDest, int nXDest, int nYDest, int nWidth, int nHeight, IntPtr hdcSrc, int nXSrc, int nYSrc, TernaryRasterOperations dwRop);
+        [DllImport("gdi32.dll")]
+        internal static extern bool StretchBlt(IntPtr hdcDest, int nXOriginDest, int nYOriginDest, int nWidthDest, int nHeightDest, IntPtr hdcSrc, int nXOriginSrc, int nYOriginSrc, int nWidthSrc, int nHeightSrc, TernaryRasterOperations dwRop);
+        [DllImport("gdi32.dll")]
+        internal static extern IntPtr CreateCompatibleDC(IntPtr hdc);
+        [DllImport("gdi32.dll")]
+        internal static extern IntPtr CreateBitmap(int nWidth, int nHeight, int cPlanes, int cBitsPerPel, byte[] lpvBits);
+        [DllImport("gdi32.dll")]
+        internal static extern IntPtr CreateDIBitmap(IntPtr hdc, [In] BITMAPINFOHEADER lpbmih, int fdwInit, byte[] lpbInit, [In] BITMAPINFO256 lpbmi, int fuUsage);
     }
 }

@@ -4,6 +4,7 @@ namespace GaltaVan.WinInterop.User {
     /// Window message ids.
     /// </summary>
     internal enum WM {
+        PAINT = 0x000F,
         GETDLGCODE = 0x0087,
         HSCROLL = 0x0114,
         VSCROLL = 0x0115,

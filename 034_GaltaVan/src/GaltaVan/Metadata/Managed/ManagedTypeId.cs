@@ -32,6 +32,11 @@ namespace GaltaVan.Metadata.Managed
             return id;
         }
 
+        public int ToInt32()
+        {
+            return (int)id;
+        }
+
         public static bool operator ==(ManagedTypeId x, ManagedTypeId y)
         {
             return x.id == y.id;

@@ -135,8 +135,8 @@ namespace GaltaVan.Metadata.Managed
             this.mName = name;
             // A null parameter or generic argument list is stored as an empty read-only
             // collection, as the string parser passes null when none are given.
-            this.mParameters = GDQ.T(parameters, false);
-            this.mGenericArguments = GDQ.T(genericArguments, false);
+            this.mParameters = GaltaVan.Collections.ArrayUtilities.AsReadOnlyCopy(parameters ?? GaltaVan.Collections.ArrayUtilities<ParameterName>.EmptyCollection, false);
+            this.mGenericArguments = GaltaVan.Collections.ArrayUtilities.AsReadOnlyCopy(genericArguments ?? GaltaVan.Collections.ArrayUtilities<TypeName>.EmptyCollection, false);
             this.mHasArgumentInfo = parametersSpecified;
         }
 

@@ -88,6 +88,14 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
+        /// The types of the primary process by name, or null without a primary process.
+        /// </summary>
+        public TypeNameCache TypeNameCache
+        {
+            get { return this.PrimaryProcess?.GetTypeNameCache(); }
+        }
+
+        /// <summary>
         /// Enters the read lock for a reader that started on <paramref name="comparisonVersion"/>;
         /// if the comparison has changed since, the lock is left again and the read fails.
         /// </summary>

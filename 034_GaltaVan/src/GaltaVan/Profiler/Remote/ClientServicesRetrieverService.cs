@@ -15,7 +15,7 @@ namespace GaltaVan.Profiler.Remote
 
         internal ClientServicesRetrieverService(Services.IServicesRetrieverServiceClient remoteService)
         {
-            DebugEx.CheckNotNull(remoteService, nameof(remoteService));
+            Check.ArgumentNotNull(remoteService, nameof(remoteService));
 
             this.remoteService = remoteService;
         }

@@ -244,7 +244,7 @@ namespace GaltaVan.Profiler.Remote
         public int PeakSnapshotChangeCount { get; set; }
 
         [DataMember(EmitDefaultValue = false)]
-        public GaltaVan.Profiler.RealTime.PerfCounters.CollectedPerformanceCountersData? CollectedPerfCounters { get; set; }
+        public GaltaVan.Profiler.RealTime.PerfCounters.CollectedPerformanceCounterData? CollectedPerfCounters { get; set; }
 
         [DataMember(EmitDefaultValue = false)]
         public int PerfCountersChangeCount { get; set; }

@@ -6,7 +6,10 @@ namespace GaltaVan.UI.Plots
 	using System.Drawing.Imaging;
 
 	using GaltaVan.WinInterop;
-	using GaltaVan.UI.MethodMarshaling;
+	using Gdi = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods;
+	using StockObject = GaltaVan.WinInterop.Gdi.StockObject;
+	using PatBltFlags = GaltaVan.WinInterop.Gdi.PatBltFlags;
+	using TernaryRasterOperations = GaltaVan.WinInterop.Gdi.TernaryRasterOperations;
 	using GaltaVan.Util;
 	using GaltaVan.Util.StdMath.Function;
 	using GaltaVan.Drawing;
@@ -555,7 +558,7 @@ namespace GaltaVan.UI.Plots
 			hLowDC = lowBitmap.GetHdc();
 			hTmpDC = tmpBitmap.GetHdc();
 			// create the pens to be used
-			IntPtr whitePen = Gdi.GetStockObject( StockObject.WHITE_PEN );
+			IntPtr whitePen = Gdi.GetStockObject( StockObject.WhitePen );
 
 			Gdi.SelectObject( hHighDC, whitePen );
 			Gdi.SelectObject( hLowDC, whitePen );
@@ -597,7 +600,7 @@ namespace GaltaVan.UI.Plots
 			// The two lines above are the REAL positive and negative mask
 
 			// Now copy the hline array into the masks
-			IntPtr hobjPos = Gdi.GetStockObject( StockObject.WHITE_PEN );
+			IntPtr hobjPos = Gdi.GetStockObject( StockObject.WhitePen );
 
 			Gdi.SelectObject( hPosDC, hobjPos );
 			Gdi.SelectObject( hNegDC, hobjPos );

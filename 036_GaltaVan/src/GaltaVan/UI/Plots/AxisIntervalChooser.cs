@@ -7,6 +7,7 @@ using GaltaVan.Util;
 
 using GaltaVan;
 using GaltaVan.WinInterop;
+using Gdi = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods;
 using Math = System.Math;
 
 

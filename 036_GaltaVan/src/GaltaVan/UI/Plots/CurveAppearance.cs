@@ -19,6 +19,14 @@ namespace GaltaVan.UI.Plots
     public const int DC_NONE=0;
     public const int DC_LINE=1;
 
+    /// <summary>
+    /// Order of a curve's X values: rising, falling, mixed, or not yet known.
+    /// </summary>
+    public const int DATA_ORDER_ASCENDING=0;
+    public const int DATA_ORDER_DESCENDING=1;
+    public const int DATA_ORDER_UNORDERED=2;
+    public const int DATA_ORDER_UNKNOWN=3;
+
     public CurveAppearance(PenDescr curvePen,int dataConnect,DataSymbol symbol)
     {
       this.curvePen=curvePen;

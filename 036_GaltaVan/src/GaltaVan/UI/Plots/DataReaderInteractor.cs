@@ -6,6 +6,8 @@ using System.Text;
 using System.Drawing;
 using GaltaVan.UI;
 using GaltaVan.WinInterop;
+using Gdi = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods;
+using User = GaltaVan.WinInterop.User.UnsafeNativeMethods;
 using System.Windows.Forms;
 using GaltaVan.Util;
 
@@ -800,7 +802,7 @@ namespace GaltaVan.UI.Plots
                     if (axis.UnitType == AxisUnitType.AbsoluteTime ||
                         axis.UnitType == AxisUnitType.RelativeTime)
                     {
-                        return Unit.SECOND;
+                        return GaltaVan.Util.Units.Second;
                     }
 
                     if (curve == null)
@@ -875,7 +877,7 @@ namespace GaltaVan.UI.Plots
                 Unit unit = GetUnit(scalarAxis, curve);
                 // Second-based units, which include every time axis through GetUnit, are shown as
                 // hours, minutes and seconds rather than with a unit prefix.
-                if (unit != null && unit.Equals(Unit.SECOND))
+                if (unit != null && unit.Equals(GaltaVan.Util.Units.Second))
                 {
                     val = NumberConvert.DoubleToString(delta, "##h##m##s");
                 }

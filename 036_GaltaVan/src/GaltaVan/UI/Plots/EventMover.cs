@@ -1,4 +1,5 @@
 using System;
+using GaltaVan.Diagnostics;
 using System.Drawing;
 
 using System.Windows.Forms;
@@ -134,7 +135,7 @@ namespace GaltaVan.UI.Plots
 
                 for (int i = 0; i < nPlotDataEntries; i++)
                 {
-                    if (plotDataTypes[i] == PlotDataType.DOUBLE && this.indexEventPos == -1)
+                    if (plotDataTypes[i] == PlotDataType.X && this.indexEventPos == -1)
                     {
                         this.indexEventPos = i;
                     }

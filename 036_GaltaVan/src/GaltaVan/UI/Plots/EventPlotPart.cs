@@ -5,6 +5,7 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 using GaltaVan.WinInterop;
+using Gdi = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods;
 using Range = GaltaVan.Util.Range;
 
 
@@ -567,10 +568,10 @@ namespace GaltaVan.UI.Plots
 			else 
 			{
 				// GDI version:
-				IntPtr hPen = Gdi.CreatePen(PenStyle.PS_SOLID, (int) eventLinePen.Width, Gdi.RGB(eventLinePen.Color));
+				IntPtr hPen = Gdi.CreatePen(Gdi.PS_SOLID, (int) eventLinePen.Width, Gdi.RGB(eventLinePen.Color));
 				IntPtr hdc = g.GetHdc();
 				IntPtr hOldPen = Gdi.SelectObject(hdc, hPen);
-				int oldRop = Gdi.SetROP2(hdc, (int) ROP.R2_XORPEN);
+				int oldRop = Gdi.SetROP2(hdc, Gdi.R2_XORPEN);
 
 				Gdi.MoveToEx(hdc, (int) point1.X, (int) point1.Y, null);
 				Gdi.LineTo(hdc, (int) point2.X, (int) point2.Y);
@@ -777,7 +778,7 @@ namespace GaltaVan.UI.Plots
 				{
 					// The first XScreen or Y column is taken as the position and the first STRING
 					// column as the label. Any later ones are ignored.
-					if ( dataTypes[j] == PlotDataType.XScreen && indexEventPos == -1 ) 
+					if ( dataTypes[j] == PlotDataType.X && indexEventPos == -1 ) 
 					{
 						indexEventPos = j;
 					}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Immutable;
 using System.Drawing;
 using System.Globalization;
 using System.Text;
@@ -65,7 +66,7 @@ namespace GaltaVan.UI.Plots
             offsetStr = null;
             exponentInTickTexts = false;
 
-            Prefix prefix = Prefix.NONE;
+            Prefix prefix = Prefix.None;
             double minValue = range.From;
             double maxValue = range.To;
             double scaler = 1;
@@ -284,24 +285,24 @@ namespace GaltaVan.UI.Plots
 
                 if (autoPrefix && scaledTicks == null)
                 {
-                    if (UnitType == AxisUnitType.QUANTITY && unitStr != null)
-                        prefix = Prefix.FromExponent(maxValueExpValue);
+                    if (UnitType == AxisUnitType.Standard && unitStr != null)
+                        prefix = Prefix.FromExponent(maxValueExpValue, ImmutableArray.Create(Prefix.THOUSAND_PREFIXES));
                     else
-                        prefix = Prefix.NONE;
+                        prefix = Prefix.None;
 
-                    if (prefix == Prefix.ERROR)
-                        prefix = Prefix.NONE;
+                    if (prefix == Prefix.Error)
+                        prefix = Prefix.None;
                 }
 
                 String format;
                 // Plain notation is used when, after the prefix, the step has at most 3 decimals
                 // and values have at most 6 integer exponents. Otherwise labels are shown as
                 // mantissa times a power of ten, without a prefix.
-                if ((tickExpValue - Prefix.GetExponent(prefix)) >= -3 && (maxValueExpValue - Prefix.GetExponent(prefix)) <= 6)
+                if ((tickExpValue - prefix.Exponent) >= -3 && (maxValueExpValue - prefix.Exponent) <= 6)
                 {
                     // Normal notation
-                    longTickText = (maxValueExpValue - Prefix.GetExponent(prefix)) > 3;
-                    format = tickFormatStrs[Math.Max(0, -(tickExpValue - Prefix.GetExponent(prefix)))];
+                    longTickText = (maxValueExpValue - prefix.Exponent) > 3;
+                    format = tickFormatStrs[Math.Max(0, -(tickExpValue - prefix.Exponent))];
                 }
                 else
                 {
@@ -311,12 +312,12 @@ namespace GaltaVan.UI.Plots
                     // capped at index 3.
                     format = exponentTickFormatStrs[Math.Min(maxValueExpValue - tickExpValue, 3)];
                     exponentInTickTexts = true;
-                    prefix = Prefix.NONE;
+                    prefix = Prefix.None;
                 }
 
                 double expConv = 1;
                 if (exponentInTickTexts)
-                    expConv = Math.Pow(10.0d, (double)(-(maxValueExpValue - Prefix.GetExponent(prefix))));
+                    expConv = Math.Pow(10.0d, (double)(-(maxValueExpValue - prefix.Exponent)));
 
                 // Loop through all ticks and update tick texts.
                 double cTickPos = floatTrunc(lowest, currTickDist);
@@ -352,7 +353,7 @@ namespace GaltaVan.UI.Plots
                             // Rich-text markup for a multiplication dot and a superscript
                             // exponent. The same markup is used for the offset text below.
                             sb.Append("\\bullet 10{\\super ");
-                            sb.Append(maxValueExpValue - Prefix.GetExponent(prefix));
+                            sb.Append(maxValueExpValue - prefix.Exponent);
                             sb.Append("}");
                         }
                     }
@@ -376,7 +377,7 @@ namespace GaltaVan.UI.Plots
                         double printedPos = offset * expConv * Prefix.GetMultiplier(prefix);
                         sb.Append(printedPos.ToString(format, Plot.PlotCulture));
                         sb.Append("\\bullet 10{\\super ");
-                        sb.Append(maxValueExpValue - Prefix.GetExponent(prefix));
+                        sb.Append(maxValueExpValue - prefix.Exponent);
                         sb.Append("}");
                     }
                     // A trailing '+' marks the text as an offset added to every tick label.
@@ -523,6 +524,7 @@ namespace GaltaVan.UI.Plots
 
             double newTickDist;
             double factor;
+            double minNew;
 
             // Keep doing this until we got visible data at both ends.
             do
@@ -534,7 +536,7 @@ namespace GaltaVan.UI.Plots
                 factor = newTickDist / currTickDist;
 
                 // Calculate where the closes tick would be BELOW (or on) the low anchor point ( compare with old min tick (which is <= oldMin))
-                double minNew = Math.Floor(minOld / newTickDist) * newTickDist;
+                minNew = Math.Floor(minOld / newTickDist) * newTickDist;
 
                 // If anchor point is too closely do left, go to next. Make sure we get new min <= the anchop point.
                 if (((anchorPoint - axisRange.Min) * factor) >= (minNew + newTickDist - minOld))
@@ -598,7 +600,7 @@ namespace GaltaVan.UI.Plots
 
 
             this.calcTickDistanceIndex(interval, tickIndex);
-            double tickDistance = this.calcTickDistance(tickIndex);
+            double tickDistance = calcTickDistance(tickIndex);
 
             // The ideal shift is the series centre minus the axis centre. It is rounded down to
             // the tick grid, and the next grid step is also tried.

@@ -394,7 +394,7 @@ namespace GaltaVan.UI.Plots
                     buff.Append(aTypeStr);
                 }
 
-                if ((typeNUnitFlags & (int) TypeNUnitFlags.UnitInParenthesis) != 0)
+                if ((typeNUnitFlags & 8) != 0)
                 {
                     if (aUnitStr != null && aUnitStr.Length > 0)
                     {
@@ -442,13 +442,13 @@ namespace GaltaVan.UI.Plots
 
             Prefix prefix;
             double suggestedTickMultiplier = 1.0;
-            if (UnitType == AxisUnitType.NORMAL && unitStr != null)
-                prefix = GaltaVan.Util.Prefix.FromValue(Math.Max(Math.Abs(minVal), Math.Abs(maxVal)));
+            if (UnitType == AxisUnitType.Standard && unitStr != null)
+                prefix = GaltaVan.Util.Prefix.CalcPrefix(Math.Max(Math.Abs(minVal), Math.Abs(maxVal)));
             else
-                prefix = GaltaVan.Util.Prefix.NONE;
+                prefix = GaltaVan.Util.Prefix.None;
 
-            if (prefix == GaltaVan.Util.Prefix.ERROR)
-                prefix = GaltaVan.Util.Prefix.NONE;
+            if (prefix == GaltaVan.Util.Prefix.Error)
+                prefix = GaltaVan.Util.Prefix.None;
             else
             {
                 double invMult = GaltaVan.Util.Prefix.GetMultiplier(prefix);
@@ -474,7 +474,7 @@ namespace GaltaVan.UI.Plots
             factTickDist = expStep * Math.Pow(this.logBase, factTickDist);
             factTickDist *= expRange;
 
-            int initTickDistanceIndex = ScalarAxis.CalcTickDistanceBase10Index(factTickDist);
+            int initTickDistanceIndex = CalcTickDistanceBase10Index(factTickDist);
             // The search starts two steps finer than the estimate and coarsens until ticks fit.
             int tickDistanceIndex = initTickDistanceIndex - 2;
             TickDistanceIndex _tickDistanceIndex;

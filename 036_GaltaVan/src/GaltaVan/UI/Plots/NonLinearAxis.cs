@@ -1,6 +1,7 @@
 namespace GaltaVan.UI.Plots
 {
     using System;
+    using System.Collections.Immutable;
     using System.Drawing;
     using System.Text;
     using System.Windows.Forms;
@@ -62,7 +63,7 @@ namespace GaltaVan.UI.Plots
         {
             majorTickDatas.Clear();
             exponentInTickTexts = false;
-            GaltaVan.Util.Prefix prefix = GaltaVan.Util.Prefix.NONE;
+            GaltaVan.Util.Prefix prefix = GaltaVan.Util.Prefix.None;
             bool doAllowPrefixes = true;
 
             //  ... calculate some axis-auxiliary values
@@ -105,24 +106,24 @@ namespace GaltaVan.UI.Plots
                 maxRangeBound2 = from;
             }
 
-            if (UnitType == AxisUnitType.NORMAL && unitStr != null && doAllowPrefixes != false)
-                prefix = Prefix.FromExponent(maxRangeBoundBase10Log);
+            if (UnitType == AxisUnitType.Standard && unitStr != null && doAllowPrefixes != false)
+                prefix = Prefix.FromExponent(maxRangeBoundBase10Log, ImmutableArray.Create(Prefix.THOUSAND_PREFIXES));
             else
-                prefix = Prefix.NONE;
+                prefix = Prefix.None;
 
-            if (prefix == GaltaVan.Util.Prefix.ERROR)
-                prefix = Prefix.NONE;
+            if (prefix == GaltaVan.Util.Prefix.Error)
+                prefix = Prefix.None;
 
             string tickTextFormat;
             // Plain decimal labels are used only while the tick step is no finer than 10^-3 and
             // the range no larger than 10^6 after the prefix; otherwise exponent form is used and
             // the prefix is dropped.
-            if (tickDistanceBase10Log - Prefix.GetExponent(prefix) >= -3 && maxRangeBoundBase10Log - Prefix.GetExponent(prefix) <= 6)
+            if (tickDistanceBase10Log - prefix.Exponent >= -3 && maxRangeBoundBase10Log - prefix.Exponent <= 6)
             {
-                this.longTickText = maxRangeBoundBase10Log - Prefix.GetExponent(prefix) > 3;
+                this.longTickText = maxRangeBoundBase10Log - prefix.Exponent > 3;
                 // The format index is the number of decimals needed for the tick step, e.g. a step
                 // of 0.01 with no prefix selects index 2.
-                tickTextFormat = tickFormatStrs[Math.Max(0, -(tickDistanceBase10Log - (Prefix.GetExponent(prefix))))];
+                tickTextFormat = tickFormatStrs[Math.Max(0, -(tickDistanceBase10Log - (prefix.Exponent)))];
             }
             else
             {
@@ -130,12 +131,12 @@ namespace GaltaVan.UI.Plots
                 // Significant digits in exponent form are capped at index 3.
                 tickTextFormat = exponentTickFormatStrs[Math.Min(maxRangeBoundBase10Log - tickDistanceBase10Log, 3)];
                 exponentInTickTexts = true;
-                prefix = GaltaVan.Util.Prefix.NONE;
+                prefix = GaltaVan.Util.Prefix.None;
             }
 
             double tickMultiplier = 1.0;
             if (exponentInTickTexts)
-                tickMultiplier = Math.Pow(10.0, -(maxRangeBoundBase10Log - Prefix.GetExponent(prefix)));
+                tickMultiplier = Math.Pow(10.0, -(maxRangeBoundBase10Log - prefix.Exponent));
 
             // Finds the first tick at or above the lower bound; tickPosBelow keeps the last
             // position below it.
@@ -164,7 +165,7 @@ namespace GaltaVan.UI.Plots
                     double tickVal = tickBelow * tickMultiplier * Prefix.GetMultiplier(prefix);       // remove exponent part from tick coordinate, add prefix
                     buff.Append(tickVal.ToString(tickTextFormat, this.Plot.PlotCulture));
                     buff.Append("\\bullet 10{\\super ");
-                    buff.Append((maxRangeBoundBase10Log - Prefix.GetExponent(prefix)));
+                    buff.Append((maxRangeBoundBase10Log - prefix.Exponent));
                     buff.Append("}");
                 }
 
@@ -201,7 +202,7 @@ namespace GaltaVan.UI.Plots
                     double tickVal = offset * tickMultiplier * Prefix.GetMultiplier(prefix);       // remove exponent part from tick coordinate, add prefix
                     buff.Append(tickVal.ToString(tickTextFormat, Plot.PlotCulture));
                     buff.Append("\\bullet 10{\\super ");
-                    buff.Append((maxRangeBoundBase10Log - Prefix.GetExponent(prefix)));
+                    buff.Append((maxRangeBoundBase10Log - prefix.Exponent));
                     buff.Append("}");
                 }
                 buff.Append('+');
@@ -224,7 +225,7 @@ namespace GaltaVan.UI.Plots
                     buff.Append(aTypeStr);
                 }
 
-                if ((typeNUnitFlags & (int)TypeNUnitFlags.UnitInParenthesis) != 0)
+                if ((typeNUnitFlags & 8) != 0)
                 {
                     if (aUnitStr != null && aUnitStr.Length > 0)
                     {

@@ -1,4 +1,6 @@
 using System;
+using PlotCommand = Plots.PlotCommands;
+using GaltaVan.Diagnostics;
 using System.Collections;
 using System.Drawing;
 using System.ComponentModel;
@@ -8,6 +10,8 @@ using GaltaVan;
 using GaltaVan.Util;
 using GaltaVan.Drawing;
 using GaltaVan.WinInterop;
+using RECT = GaltaVan.WinInterop.Gdi.CRECT;
+using User = GaltaVan.WinInterop.User.UnsafeNativeMethods;
 
 namespace GaltaVan.UI.Plots
 {
@@ -81,7 +85,7 @@ namespace GaltaVan.UI.Plots
             this.screenInterface = screenInterface;
             m_plotInteractionManager = new PlotInteractionManager();
 
-            UICommandManager.addCommands(typeof(PlotCommand));
+            UICommandManager.AddCommandClass(typeof(PlotCommand));
             plot.PlotPartRemoved += new PlotPartEventHandler(plot_plotPartRemoved);
         }
 
@@ -501,53 +505,53 @@ namespace GaltaVan.UI.Plots
         /// <returns>True if the command was processed by this container.</returns>
         public bool processCommand(UICommand cmd, CommandState cmdState)
         {
-            if (cmd == PlotCommand.SELECTION_MODE)
+            if (cmd == PlotCommand.SelectionMode)
             {
                 modeTracker.enterMode(selectionMode, false);
                 return true;
             }
-            else if (cmd == PlotCommand.ZOOM_MODE)
+            else if (cmd == PlotCommand.ZoomMode)
             {
                 modeTracker.enterMode(zoomMode, false);
                 return true;
             }
-            else if (cmd == PlotCommand.DATA_READER)
+            else if (cmd == PlotCommand.DataReader)
             {
                 modeTracker.enterMode(dataReaderMode, false);
                 return true;
             }
-            else if (cmd == PlotCommand.ZOOM_IN)
+            else if (cmd == PlotCommand.ZoomIn)
             {
                 plot.zoomIn(this.lastMouseClickPos);
                 return true;
             }
-            else if (cmd == PlotCommand.ZOOM_OUT)
+            else if (cmd == PlotCommand.ZoomOut)
             {
                 plot.zoomOut(lastMouseClickPos);
                 return true;
             }
-            else if (cmd == PlotCommand.SCALE_TO_SHOW_ALL)
+            else if (cmd == PlotCommand.ScaleToShowAll)
             {
                 scaleToShowAll(AxisType.X);
                 scaleToShowAll(AxisType.Y);
                 return true;
             }
-            else if (cmd == PlotCommand.AUTOSCALE_ALL)
+            else if (cmd == PlotCommand.AutoscaleAll)
             {
                 toggleAutoscaleAll();
                 return true;
             }
-            else if (cmd == PlotCommand.AUTOSCALE_X)
+            else if (cmd == PlotCommand.AutoscaleX)
             {
                 toggleAutoscaleX();
                 return true;
             }
-            else if (cmd == PlotCommand.AUTOSCALE_Y)
+            else if (cmd == PlotCommand.AutoscaleY)
             {
                 toggleAutoscaleY();
                 return true;
             }
-            else if (cmd == PlotCommand.UNDO_ZOOM)
+            else if (cmd == PlotCommand.UndoZoom)
             {
                 restoreZoomState();
                 return true;
@@ -573,7 +577,7 @@ namespace GaltaVan.UI.Plots
         /// <returns>True if the command was updated by this container.</returns>
         public bool updateCommand(UICommand cmd, CommandUpdater cu)
         {
-            if (cmd == PlotCommand.SELECTION_MODE)
+            if (cmd == PlotCommand.SelectionMode)
             {
                 if (modeTracker.getCurrentMode() == selectionMode)
                 {
@@ -586,7 +590,7 @@ namespace GaltaVan.UI.Plots
                 }
                 return true;
             }
-            else if (cmd == PlotCommand.ZOOM_MODE)
+            else if (cmd == PlotCommand.ZoomMode)
             {
                 if (modeTracker.getCurrentMode() == zoomMode)
                 {
@@ -599,7 +603,7 @@ namespace GaltaVan.UI.Plots
                 }
                 return true;
             }
-            else if (cmd == PlotCommand.DATA_READER)
+            else if (cmd == PlotCommand.DataReader)
             {
                 if (modeTracker.getCurrentMode() == dataReaderMode)
                 {
@@ -612,33 +616,33 @@ namespace GaltaVan.UI.Plots
                 }
                 return true;
             }
-            else if (cmd == PlotCommand.SCALE_TO_SHOW_ALL
-                || cmd == PlotCommand.ZOOM_IN
-                || cmd == PlotCommand.ZOOM_OUT
+            else if (cmd == PlotCommand.ScaleToShowAll
+                || cmd == PlotCommand.ZoomIn
+                || cmd == PlotCommand.ZoomOut
                 || cmd == UICommand.COPY)
             {
                 cu.Enabled = true;
                 return true;
             }
-            else if (cmd == PlotCommand.AUTOSCALE_ALL)
+            else if (cmd == PlotCommand.AutoscaleAll)
             {
                 cu.Enabled = true;
                 cu.Checked = getAutoscaleX() && getAutoscaleY();
                 return true;
             }
-            else if (cmd == PlotCommand.AUTOSCALE_X)
+            else if (cmd == PlotCommand.AutoscaleX)
             {
                 cu.Enabled = true;
                 cu.Checked = getAutoscaleX() && !getAutoscaleY();
                 return true;
             }
-            else if (cmd == PlotCommand.AUTOSCALE_Y)
+            else if (cmd == PlotCommand.AutoscaleY)
             {
                 cu.Enabled = true;
                 cu.Checked = !getAutoscaleX() && getAutoscaleY();
                 return true;
             }
-            else if (cmd == PlotCommand.UNDO_ZOOM)
+            else if (cmd == PlotCommand.UndoZoom)
             {
                 // Undo is enabled only while there is saved zoom history.
                 cu.Enabled = zoomStates.Count > 0;
@@ -908,23 +912,15 @@ namespace GaltaVan.UI.Plots
 
                     switch (asdata.type)
                     {
-                        case StandardAutoscale.MinMaxAll:
+                        case Ranging.FREE_RANGE:
                             lowUnlocked = !asdata.lowEnd.locked;
                             highUnlocked = !asdata.highEnd.locked;
                             break;
-                        case StandardAutoscale.MinAll:
+                        case Ranging.LOCKED_RANGE:
                             highUnlocked = !asdata.highEnd.locked && !asdata.highEnd.locked;
                             break;
-                        case StandardAutoscale.MaxAll:
+                        case Ranging.EXPANDING_RANGE:
                             lowUnlocked = !asdata.highEnd.locked && !asdata.highEnd.locked;
-                            break;
-                        case StandardAutoscale.MinMaxScreen:
-                            lowUnlocked = !asdata.lowEnd.locked;
-                            highUnlocked = !asdata.highEnd.locked;
-                            break;
-                        case StandardAutoscale.MinMaxVisible:
-                            lowUnlocked = !asdata.lowEnd.locked;
-                            highUnlocked = !asdata.highEnd.locked;
                             break;
                     }
 

@@ -1,10 +1,14 @@
 using System;
+using PlotCommand = Plots.PlotCommands;
+using GaltaVan.Diagnostics;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using GaltaVan.Util;
 using GaltaVan.WinInterop;
 using GaltaVan.Drawing;
+using RECT = GaltaVan.WinInterop.Gdi.CRECT;
+using User = GaltaVan.WinInterop.User.UnsafeNativeMethods;
 
 namespace GaltaVan.UI.Plots
 {
@@ -193,7 +197,7 @@ namespace GaltaVan.UI.Plots
 
                     // SW_INVALIDATE marks the area uncovered by the scroll as invalid, so it is
                     // repainted afterwards.
-                    User.ScrollWindowEx(owner.Handle, dx, dy, wrc, wrct, IntPtr.Zero, (RECT)null, Winuser.SW_INVALIDATE);
+                    User.ScrollWindowEx(owner.Handle, dx, dy, wrc, wrct, IntPtr.Zero, (RECT)null, (int)GaltaVan.WinInterop.User.SW.INVALIDATE);
                 }
             }
 
@@ -1690,7 +1694,7 @@ namespace GaltaVan.UI.Plots
         {
           // Both branches pass the message on unchanged, so paint messages get no special handling
           // here.
-          if (m.Msg == WM.PAINT) {
+          if (m.Msg == (int)GaltaVan.WinInterop.User.WM.PAINT) {
             base.WndProc(ref m);
             return;
           } else {

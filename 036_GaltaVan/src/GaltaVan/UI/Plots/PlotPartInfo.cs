@@ -7,6 +7,14 @@ namespace GaltaVan.UI.Plots
   {
     public object customData;
 
+    /// <summary>
+    /// Order of a part's data positions: rising, falling, mixed, or not yet known.
+    /// </summary>
+    public const int ASCENDING=0;
+    public const int DESCENDING=1;
+    public const int UNSORTED=2;
+    public const int UNDEFINED=3;
+
     public abstract PlotPart create(Plot plot);
 
     /// <summary>

@@ -3,6 +3,8 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using GaltaVan.WinInterop;
+using Gdi = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods;
+using LOGBRUSH = GaltaVan.WinInterop.Gdi.LOGBRUSH;
 using GaltaVan.Drawing;
 
 namespace GaltaVan.UI.Plots
@@ -28,7 +30,7 @@ namespace GaltaVan.UI.Plots
 			logBrush.lbColor = Gdi.RGB( Color.White );
 			logBrush.lbStyle = Gdi.BS_PATTERN;
 			logBrush.lbHatch = (int) hatchBitmap.GetHbitmap();
-			hSelectionBrush = Gdi.CreateBrushIndirect( logBrush );
+			hSelectionBrush = Gdi.CreateBrushIndirect( ref logBrush );
 		}
 
 		public PlotPartSelection( Plot plot )
@@ -146,7 +148,7 @@ namespace GaltaVan.UI.Plots
 			// XOR in the given colour.
 			IntPtr windowDC = destGraphics.GetHdc();
 			Gdi.SetBkColor( windowDC, Gdi.RGB( color ) );
-			Gdi.SetTextColor( windowDC, Gdi.RGB( 0, 0, 0 ) );
+			Gdi.SetTextColor( windowDC, Gdi.RGB( Color.Black ) );
 
 			IntPtr bitmapDC = selectionBitmap.GetHdc();
 

@@ -3,6 +3,8 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 using GaltaVan.WinInterop;
+using Gdi = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods;
+using LOGBRUSH = GaltaVan.WinInterop.Gdi.LOGBRUSH;
 using GaltaVan.Drawing;
 using GaltaVan.UI;
 using GaltaVan.UI.Plots;
@@ -49,7 +51,7 @@ namespace GaltaVan.UI.Plots
 			lb.lbColor = Gdi.RGB(Color.White);
 			lb.lbStyle = BsPattern;
 			lb.lbHatch = (int)b.GetHbitmap();
-			hAnimationBrush = Gdi.CreateBrushIndirect(lb);
+			hAnimationBrush = Gdi.CreateBrushIndirect(ref lb);
 		}
 
 		public PlotPartSelector(IPlotContainer plotContainer, IPlotSelectionListener listener, bool updatePlotContainer)
@@ -98,8 +100,8 @@ namespace GaltaVan.UI.Plots
 				GdiGraphics backGraphics = new GdiGraphics(backBitmapDc);
 				GdiGraphics maskGraphics = new GdiGraphics(maskBitmapDc);
 				
-				HybridGraphics backHGraphics = new HybridGraphics(maskGraphics, GraphicsType.Inaccurate);
-				HybridGraphics maskHGraphics = new HybridGraphics(backGraphics, GraphicsType.Inaccurate);
+				HybridGraphics backHGraphics = new HybridGraphics(maskGraphics, GraphicsType.Gdi);
+				HybridGraphics maskHGraphics = new HybridGraphics(backGraphics, GraphicsType.Gdi);
 				maskHGraphics.FillRectangle(GaltaVan.Drawing.HybridBrushes.White, 0, 0, width, height);
 				backHGraphics.FillRectangle(GaltaVan.Drawing.HybridBrushes.White, 0, 0, width, height);
 				for (int i=0; i < selectedPlotParts.Length; ++i)

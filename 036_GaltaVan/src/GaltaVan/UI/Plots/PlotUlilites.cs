@@ -1,8 +1,6 @@
 using System.Resources;
 using System.Windows.Forms;
 using DevExpress.Utils.Design;
-using GaltaVan.UI.Controls;
-using GaltaVan.UI.Utils;
 
 namespace GaltaVan.UI.Plots
 {

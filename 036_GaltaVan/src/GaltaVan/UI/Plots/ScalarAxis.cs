@@ -135,7 +135,7 @@ namespace GaltaVan.UI.Plots
 
         private ScalarAxis.ISector currentSector; // If no sectorization, this sector is used
 
-        private AxisUnitType axisUnitType = AxisUnitType.Arithmetic;
+        private AxisUnitType axisUnitType = AxisUnitType.Standard;
         private ScalingType scalingType;
 
         protected double offset;            // offset in axis scale, e.g. x=offset+y
@@ -178,7 +178,7 @@ namespace GaltaVan.UI.Plots
         protected double orgFrom = -1; // The original range.from that pixelScrollOffset starts to count from
 
         GaltaVan.Util.Rect workRectangle = new GaltaVan.Util.Rect();
-        SIZE workSize = new SIZE();
+        GaltaVan.WinInterop.Gdi.SIZE workSize = new GaltaVan.WinInterop.Gdi.SIZE();
 
         protected RichText richText = new RichText();
 

@@ -1,9 +1,13 @@
 using System;
+using GaltaVan.Diagnostics;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using GaltaVan;
 using GaltaVan.WinInterop;
+using Gdi = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods;
+using User = GaltaVan.WinInterop.User.UnsafeNativeMethods;
+using POINT = GaltaVan.WinInterop.Gdi.POINT;
 using Keys = System.Windows.Forms.Keys;
 using Timer = System.Windows.Forms.Timer;
 using GaltaVan.Drawing;
@@ -975,7 +979,7 @@ namespace GaltaVan.UI.Plots {
 			this.InitInitialValues(false, 0);
 
 			POINT p = new POINT();
-			User.GetCursorPos(p);
+			User.GetCursorPos(out p);
 			Point wp = PointToClient(new Point(p.x, p.y));
 
 			int pos;

@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 
 using GaltaVan.Util;
 using GaltaVan.WinInterop;
+using Gdi = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods;
 using GaltaVan.Drawing;
 
 using GaltaVan.Util.StdMath.Function;
@@ -145,9 +146,9 @@ namespace GaltaVan.UI.Plots{
                         DrawLines(g,pen,xData,yData,pointsPerLine,nLines);
                     }else{
                         IntPtr hDC=g.GetHdc(true,true);
-                        IntPtr hOldPen=GaltaVan.WinInterop.Gdi.SelectObject(hDC,hPen);
+                        IntPtr hOldPen=Gdi.SelectObject(hDC,hPen);
                         GdiHelper.polyPolyLine(hDC,xData,yData,pointsPerLine,nLines);
-                        GaltaVan.WinInterop.Gdi.SelectObject(hDC,hOldPen);
+                        Gdi.SelectObject(hDC,hOldPen);
                     
                         g.ReleaseHdc(hDC);
                     }
@@ -561,7 +562,7 @@ namespace GaltaVan.UI.Plots{
             /// </summary>
             internal NormalLineSegment(CurveAppearance appearance,bool singlePixelLine){
                 this.appearance=appearance;
-                if(appearance.symbol!=null && appearance.symbol.Type!=DataSymbol.Type.BLANK){
+                if(appearance.symbol!=null && appearance.symbol.Type!=DataSymbol.ST_NONE){
                     hasSymbols=true;
                 }
                 if(singlePixelLine){
@@ -705,6 +706,7 @@ namespace GaltaVan.UI.Plots{
         private double xOffset;
         private double yOffset;
         private PlotData plotData;
+        private string name=string.Empty;
 
         private int nChanges=-1;
         private Range bufferRange=new Range();
@@ -762,6 +764,16 @@ namespace GaltaVan.UI.Plots{
         public double MaxRangeLengthX{
             get{return maxRangeLengthX;}
             set{maxRangeLengthX=value;}
+        }
+
+        /// <summary>
+        /// The name shown for the curve, e.g. by the data reader; never null.
+        /// </summary>
+        public string getName(){
+            return name;
+        }
+        public void setName(string name){
+            this.name=(name!=null) ? name : string.Empty;
         }
 
         public override AbsTime GetTimeOrigin(AxisType axisType){
@@ -1585,7 +1597,7 @@ namespace GaltaVan.UI.Plots{
                 HybridPen pen=new HybridPen(Color.Black,plot.optimizeDrawing ? 5 : segment.appearance.curvePen.GetWidth(plot.GraphicsScale)+4);
                 DrawLines(filledGraphics,pen,segment.xData,segment.yData,segment.pointsPerLine,segment.nLines);
             }
-            if(segment.appearance.symbol!=null && segment.appearance.symbol.Type!=DataSymbol.Type.BLANK){
+            if(segment.appearance.symbol!=null && segment.appearance.symbol.Type!=DataSymbol.ST_NONE){
                 segment.appearance.symbol.initSelectedGraphics(outlineGraphics,filledGraphics,plot.GraphicsScale);
                 for(int i=0; i<segment.nPoints; i++){
                     float windowX=segment.xData[i];
@@ -2725,7 +2737,7 @@ namespace GaltaVan.UI.Plots{
                     // The per-pixel min/max mode needs ascending X, a non-empty range, 1:1
                     // resolution, no symbols and a thin pen. Every other case uses polylines.
                     if(dataOrder==CurveAppearance.DATA_ORDER_ASCENDING && xRange.From<xRange.To && plot.OneToOneResolution){
-                        if(curveAppearance.symbol==null || curveAppearance.symbol.Type==DataSymbol.Type.BLANK){
+                        if(curveAppearance.symbol==null || curveAppearance.symbol.Type==DataSymbol.ST_NONE){
                             if(plot.optimizeDrawing || curveAppearance.curvePen.GetWidth(plot.GraphicsScale)<=1.5f){
                                 rect=updateVLines();
                             }else{
@@ -3044,7 +3056,7 @@ namespace GaltaVan.UI.Plots{
                         double windowDistSq;
                         // With a symbol, the distance is measured to the symbol's outline and then
                         // squared to match the other branch.
-                        if(curveAppearance.symbol!=null && curveAppearance.symbol.Type!=DataSymbol.Type.BLANK){
+                        if(curveAppearance.symbol!=null && curveAppearance.symbol.Type!=DataSymbol.ST_NONE){
                             windowDistSq=curveAppearance.symbol.distanceFromPoint((float)windowDeltaX,(float)windowDeltaY,plot.GraphicsScale);
                             windowDistSq*=windowDistSq;
                         }else{

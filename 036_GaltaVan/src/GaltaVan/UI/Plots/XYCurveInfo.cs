@@ -1,3 +1,5 @@
+using GaltaVan.Util.StdMath.Function;
+
 namespace GaltaVan.UI.Plots
 {
 	/// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using GaltaVan.WinInterop;
+using Gdi = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods;
 using GaltaVan.Drawing;
 
 namespace GaltaVan.UI.Plots

@@ -5,15 +5,16 @@ using GaltaVan.Threading;
 using System.Windows.Threading;
 using System.Windows.Interop;
 using GaltaVan.Services;
+using GaltaVan.NetMemProfiler;
 
 namespace GaltaVan.Profiler.VsIntegration.OutOfProc
 {
 	internal class DialogOwnerService : DispatcherObject, GaltaVan.Services.IDialogOwnerService
 	{
-        private readonly OutOfProcServerImpl serverImpl;
-        private IOutOfProcDialogOwnerSite site;
+        private readonly GaltaVan.NetMemoryProfiler.OutOfProcServiceProvider serverImpl;
+        private global::A.DispatcherReentrantSyncContext site;
 
-		internal DialogOwnerService(OutOfProcServerImpl serverImpl, IOutOfProcDialogOwnerSite site)
+		internal DialogOwnerService(GaltaVan.NetMemoryProfiler.OutOfProcServiceProvider serverImpl, global::A.DispatcherReentrantSyncContext site)
 		{
 			this.serverImpl = serverImpl;
             this.site = site;
@@ -110,18 +111,18 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
 		private S InvokeVsService<S>(Func<IOutOfProcWindowHostService, S> func)
 			 where S : class
 		{
-			return this.site.InvokeService<IOutOfProcWindowHostService, S>(serverImpl.RSC, func);
+			return this.site.InvokeInBackground(serverImpl.OutOfProcWindowHostService, func);
 		}
 
 		private void InvokeVsService(Action<IOutOfProcWindowHostService> func)
 		{
-			this.site.InvokeService<IOutOfProcWindowHostService>(serverImpl.RSC, func);
+			this.site.InvokeInBackground(serverImpl.OutOfProcWindowHostService, func);
 		}
 
 		private S? InvokeVsServiceValue<S>(Func<IOutOfProcWindowHostService, S> func)
 			 where S : struct
 		{
-			return this.site.InvokeServiceValue<IOutOfProcWindowHostService, S>(serverImpl.RSC, func);
+			return this.site.InvokeInBackgroundValue(serverImpl.OutOfProcWindowHostService, func);
 		}
 
         /// <summary>

@@ -4,6 +4,7 @@ using System.ServiceModel;
 using System.Threading;
 using System.ComponentModel.Design;
 using GaltaVan.Diagnostics;
+using GaltaVan.NetMemProfiler;
 using GaltaVan.NetMemProfiler.Commands;
 using GaltaVan.Threading;
 
@@ -18,24 +19,24 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
 		ConcurrencyMode = ConcurrencyMode.Multiple, InstanceContextMode = InstanceContextMode.Single)]
 	public class OutOfProcCommandService : IOutOfProcCommandService
 	{
-        private readonly OutOfProcServerImpl serverImpl;
-        private readonly WindowCollection<ServerWindowData> windows;
+        private readonly GaltaVan.NetMemoryProfiler.OutOfProcServiceProvider serverImpl;
+        private readonly OutOfProcWindowManager windows;
         private int pendingCount;
         private bool updateCommandsPosted;
 
         private readonly IReentrantSyncContext syncContext;
 
         public OutOfProcCommandService()
-            :this((OutOfProcServerImpl)OutOfProcServerImpl.Instance)
+            :this(GaltaVan.NetMemoryProfiler.OutOfProcServiceProvider.Instance)
 		{
             
         }
 
-        internal OutOfProcCommandService(OutOfProcServerImpl serverImpl)
+        internal OutOfProcCommandService(GaltaVan.NetMemoryProfiler.OutOfProcServiceProvider serverImpl)
 		{
             this.serverImpl = serverImpl;
-            windows = serverImpl.Windows;
-            syncContext = serverImpl.SyncContext;
+            windows = serverImpl.WindowManager;
+            syncContext = serverImpl.DispatcherSynchronizationContext;
         }
 
         public void ExecuteOneWayCommand(OutOfProcWindowId windowId, Guid cmdSetId, int cmdId)
@@ -48,7 +49,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
             ICommandHandler commandHandler;
             if (windowId != OutOfProcWindowId.Empty)
             {
-	            ServerWindowData windowData = windows.Find(windowId);
+	            OutOfProcWindow windowData = windows.GetWindow(windowId);
 				commandHandler = windowData?.CommandHandler;
             }
             else
@@ -116,7 +117,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
 			ICommandHandler commandHandler;
 			if (windowId != OutOfProcWindowId.Empty)
 			{
-				ServerWindowData windowData = windows.Find(windowId);
+				OutOfProcWindow windowData = windows.GetWindow(windowId);
 				commandHandler = windowData?.CommandHandler;
 			}
 			else
@@ -126,7 +127,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
 			
 			// Stays Unavailable when there is no handler, the command is not supported, or
 			// QueryCommandStatus returns null.
-			UpdateCommandResult result = UpdateCommandResult.Unavailable;
+			UpdateCommandResult result = UpdateCommandResult.Unknown;
 			remoteCmdData = null;
 
 			if (commandHandler != null)
@@ -174,12 +175,12 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
 						else
 						{
 							UpdateStatus();
-							result = UpdateCommandResult.Queried;
+							result = UpdateCommandResult.Busy;
 						}
 					}
 					else
 					{
-						result = UpdateCommandResult.Queried;
+						result = UpdateCommandResult.Busy;
 					}
 				}
 			}
@@ -205,7 +206,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
 				// The flag is cleared before UpdateUI, so queries made during the update can post
 				// a fresh refresh.
 				Volatile.Write(ref updateCommandsPosted, false);
-				var vsService = serverImpl.VsService;
+				var vsService = serverImpl.OutOfProcVsService;
 				try
 				{
 					if (vsService != null)

@@ -32,12 +32,12 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
 
         /// <summary>
         /// WCF creates instances through this constructor, so ProfilerApplication.Current and
-        /// VsOutOfProcRoot.Instance must already exist before the host opens.
+        /// OutOfProcServiceProvider.Instance must already exist before the host opens.
         /// </summary>
         public OutOfProcProjectService()
             : this((ProfilerApplicationImpl)ProfilerApplication.Current,
-                 (IOutOfProcWindowManager)VsOutOfProcRoot.Instance.WindowManager,
-                  VsOutOfProcRoot.Instance.UserSyncContext)
+                 GaltaVan.NetMemoryProfiler.OutOfProcServiceProvider.Instance.WindowManager,
+                  GaltaVan.NetMemoryProfiler.OutOfProcServiceProvider.Instance.DispatcherSynchronizationContext)
         {
         }
 

@@ -12,21 +12,19 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
     [ServiceBehavior(UseSynchronizationContext = false, IncludeExceptionDetailInFaults = true, ConcurrencyMode = ConcurrencyMode.Multiple, InstanceContextMode = InstanceContextMode.Single)]
     class OutOfProcServiceBase : GaltaVan.Profiler.VsIntegration.OutOfProc.IOutOfProcService
     {
-        private readonly OutOfProcServerImpl serverImpl;
-        private readonly WindowCollection<ServerWindowData> windows;
+        private readonly IOutOfProcServiceProvider serverImpl;
         private readonly IReentrantSyncContext syncContext;
 
-        internal OutOfProcServiceBase(OutOfProcServerImpl serverImpl, IReentrantSyncContext syncContext)
+        internal OutOfProcServiceBase(IOutOfProcServiceProvider serverImpl, IReentrantSyncContext syncContext)
         {
             this.serverImpl = serverImpl;
             this.syncContext = syncContext;
-            windows = serverImpl.Windows;
         }
 
         public void Connect(int hostProcId)
         {
             // Connect and ShutDown block the caller until the server has finished.
-            syncContext.Invoke(()=>this.serverImpl.Connect(hostProcId));
+            syncContext.Invoke(()=>this.serverImpl.SetInitProcessId(hostProcId));
         }
 
 
@@ -39,7 +37,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
 
         public void ShutDown()
         {
-            syncContext.Invoke(this.serverImpl.ShutDown);
+            syncContext.Invoke(this.serverImpl.RequestShutdown);
         }
 
         private bool InitializeProfilerService()

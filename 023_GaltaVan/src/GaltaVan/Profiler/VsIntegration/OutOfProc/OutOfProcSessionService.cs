@@ -17,7 +17,6 @@ using GaltaVan.Profiler.Presenters;
 using GaltaVan.Profiler.RealTime.Presenters;
 using GaltaVan.Profiler.VsIntegration;
 using GaltaVan.Threading;
-using GaltaVan.Profiler.VSIntegration;
 
 namespace GaltaVan.Profiler.VsIntegration.OutOfProc
 {
@@ -45,13 +44,13 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
         /// </summary>
         private List<PendingStart> _pendingProcesses = new List<PendingStart>();
         private int _startId;
-        private VsPackageIntegration _vsPackage;
+        private GaltaVan.NetMemoryProfiler.OutOfProcServiceProvider _vsPackage;
 
         public OutOfProcSessionService()
             : this(ProfilerApplication.Current,
-            OutOfProcIntegration.Instance.WindowManager,
-            (IReentrantSyncContext)OutOfProcIntegration.Instance.SyncContext,
-            OutOfProcIntegration.Instance)
+            GaltaVan.NetMemoryProfiler.OutOfProcServiceProvider.Instance.WindowManager,
+            GaltaVan.NetMemoryProfiler.OutOfProcServiceProvider.Instance.DispatcherSynchronizationContext,
+            GaltaVan.NetMemoryProfiler.OutOfProcServiceProvider.Instance)
         {
         }
 
@@ -59,7 +58,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
             ProfilerApplication profilerApplication,
             IWindowManager windowManager,
             IReentrantSyncContext syncContext,
-            VsPackageIntegration vsPackage)
+            GaltaVan.NetMemoryProfiler.OutOfProcServiceProvider vsPackage)
         {
             _profilerApplication = profilerApplication;
             _windowManager = windowManager;
@@ -171,9 +170,9 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
         {
             var session = _sessionFileManager.GetActiveSession(new SessionId(sessionId.ToString()));
             var startProcesses = session?.StartProcesses;
-            if (startProcesses != null && session.State == ActiveSessionState.Active)
+            if (startProcesses != null && session.State == ActiveSessionState.Running)
             {
-                return startProcesses.Any(s => s.ProfilingType == ProfilingType.Test);
+                return startProcesses.Any(s => s.ProfilingType == ProfilingType.TestRunner);
             }
             else
             {
@@ -438,7 +437,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
                 {
                     if (_windowManager.GetPresenter(windowId) is ProfilerMainPresenter presenter)
                     {
-                        ProfileProcessStartInfo profileInfo = new ProfileProcessStartInfo(ProfilingType.Test,
+                        ProfileProcessStartInfo profileInfo = new ProfileProcessStartInfo(ProfilingType.TestRunner,
                             title ?? "Test session");
 
                         ActiveSession? session = null;

@@ -33,18 +33,18 @@ namespace GaltaVan.NetMemProfiler
     internal class OutOfProcWindow : IKeyboardInputSite
     {
         private readonly IOutOfProcWindowHostService hostService;
-        private readonly OutOfProcServices services;
+        private readonly global::A.DispatcherReentrantSyncContext services;
         private readonly OutOfProcWindowId id;
 
         /// <summary>
         /// Creates a window without content; GetHandle and WaitUntilWindowShownAsync wait until
         /// SetContent is called.
         /// </summary>
-        internal OutOfProcWindow(OutOfProcWindowId id, IOutOfProcWindowHostService hostService, OutOfProcServices callBacks) : this(id, hostService, (ICommandHandler)null, (Control)null, callBacks)
+        internal OutOfProcWindow(OutOfProcWindowId id, IOutOfProcWindowHostService hostService, global::A.DispatcherReentrantSyncContext callBacks) : this(id, hostService, (ICommandHandler)null, (Control)null, callBacks)
         {
         }
 
-        internal OutOfProcWindow(OutOfProcWindowId id, IOutOfProcWindowHostService hostService, ICommandHandler commandHander, Control root, OutOfProcServices callBacks)
+        internal OutOfProcWindow(OutOfProcWindowId id, IOutOfProcWindowHostService hostService, ICommandHandler commandHander, Control root, global::A.DispatcherReentrantSyncContext callBacks)
         {
             this.id = id;
             this.hostService = hostService;
@@ -235,7 +235,7 @@ namespace GaltaVan.NetMemProfiler
         bool IKeyboardInputSite.OnNoMoreTabStops(System.Windows.Input.TraversalRequest request)
         {
             // Returns false, keeping focus here, when the host cannot be reached.
-            return this.services.TryInvoke(this.hostService, services => services.TabOut(id, new WpfTraversalRequest(request))).GetValueOrDefault();
+            return this.services.InvokeInBackgroundValue(this.hostService, services => services.TabOut(id, new WpfTraversalRequest(request))).GetValueOrDefault();
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace GaltaVan.NetMemProfiler
 
             MSG currentMessage = msg;
             bool currentHandled = handled;
-            handled = this.services.TryInvoke(this.hostService, services => services.EndPreProcessMessage(this.id,
+            handled = this.services.InvokeInBackgroundValue(this.hostService, services => services.EndPreProcessMessage(this.id,
                 new GaltaVan.Profiler.VsIntegration.OutOfProc.WindowsMessage(currentMessage), currentHandled)).GetValueOrDefault();
         }
 
@@ -278,7 +278,7 @@ namespace GaltaVan.NetMemProfiler
 
                     MSG currentMessage = msg;
                     bool currentHandled = handled;
-                    handled = this.services.TryInvoke(this.hostService, services => services.BeginPreProcessMessage(this.id, new GaltaVan.Profiler.VsIntegration.OutOfProc.WindowsMessage(currentMessage), currentHandled)).GetValueOrDefault();
+                    handled = this.services.InvokeInBackgroundValue(this.hostService, services => services.BeginPreProcessMessage(this.id, new GaltaVan.Profiler.VsIntegration.OutOfProc.WindowsMessage(currentMessage), currentHandled)).GetValueOrDefault();
                 }
             }
         }
@@ -313,16 +313,16 @@ namespace GaltaVan.NetMemProfiler
         internal OutOfProcWindow Window => window;
     }
 
-    internal class OutOfProcWindowManager : IOutOfProcWindowManager, IDisposable
+    internal class OutOfProcWindowManager : IOutOfProcWindowManager, IWindowManager, IDisposable
     {
         private ProfilerApplicationImpl profiler;
         private readonly Dictionary<OutOfProcWindowId, OutOfProcWindow> windows = new Dictionary<OutOfProcWindowId, OutOfProcWindow>();
         private static readonly GaltaVan.Diagnostics.ILogger Logger = GaltaVan.Diagnostics.LoggerManager.GetLogger(typeof(OutOfProcWindowManager));
         private object syncRoot = new object();
         private IOutOfProcWindowHostService toolWindowHostService;
-        private OutOfProcServices callBacks;
+        private global::A.DispatcherReentrantSyncContext callBacks;
 
-        public OutOfProcWindowManager(ProfilerApplicationImpl profiler, IOutOfProcWindowHostService toolWindowHostService, OutOfProcServices callBacks)
+        public OutOfProcWindowManager(ProfilerApplicationImpl profiler, IOutOfProcWindowHostService toolWindowHostService, global::A.DispatcherReentrantSyncContext callBacks)
         {
             this.profiler = profiler;
             this.toolWindowHostService = toolWindowHostService;
@@ -353,7 +353,7 @@ namespace GaltaVan.NetMemProfiler
 
             if (selectedWindow != null)
             {
-                callBacks.TryExecute(toolWindowHostService, services => services.ActivateWindow(selectedWindow.WindowId));
+                callBacks.InvokeInBackground(toolWindowHostService, services => services.ActivateWindow(selectedWindow.WindowId));
             }
         }
 
@@ -383,6 +383,11 @@ namespace GaltaVan.NetMemProfiler
                 windows.TryGetValue(id, out OutOfProcWindow window);
                 return window;
             }
+        }
+
+        public object GetPresenter(OutOfProcWindowId windowId)
+        {
+            return this.GetWindow(windowId)?.WindowData;
         }
 
         public OutOfProcWindow GetWindowForData(object windowData)
@@ -476,7 +481,7 @@ namespace GaltaVan.NetMemProfiler
                         var presenter2 = new SettingsEditorPresenter(
                             this.profiler.SessionFileManager, this.profiler.RemoteProfilingManager, this.profiler.RealTimeSeriesFactoryManager);
                         var id = window.WindowId;
-                        var commandHandler = new OutOfProcProjectCommandHandler(content1, content1.MainViewControl,
+                        var commandHandler = new global::A.ProjectEditorWindow(content1, content1.MainViewControl,
                             presenter2.ViewModel, id, this.toolWindowHostService);
 
                         content1.DataContext = presenter2.ViewModel;

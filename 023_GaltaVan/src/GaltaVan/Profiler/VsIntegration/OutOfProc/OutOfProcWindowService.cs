@@ -13,7 +13,6 @@ using GaltaVan.Diagnostics;
 using GaltaVan.Threading;
 using GaltaVan.NetMemProfiler;
 using System.Runtime.CompilerServices;
-using GaltaVan.Profiler.VsIntegration.WinApi;
 
 namespace GaltaVan.Profiler.VsIntegration.OutOfProc
 {
@@ -24,24 +23,24 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
     [ServiceBehavior(IncludeExceptionDetailInFaults = true, InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
     public class OutOfProcWindowService : IOutOfProcWindowService
     {
-        readonly ApplicationServiceImpl appService;
+        readonly GaltaVan.NetMemoryProfiler.OutOfProcServiceProvider appService;
         readonly OutOfProcWindowManager windowManager;
         readonly IReentrantSyncContext syncContext;
 
         private static readonly ILogger logger = LoggerManager.GetLogger(typeof(OutOfProcWindowService));
         private ProfilerApplicationImpl profilerApp;
 
-        public OutOfProcWindowService() : this(ApplicationServiceImpl.Instance, (ProfilerApplicationImpl)ProfilerApplication.Current)
+        public OutOfProcWindowService() : this(GaltaVan.NetMemoryProfiler.OutOfProcServiceProvider.Instance, (ProfilerApplicationImpl)ProfilerApplication.Current)
         {
         }
 
-        internal OutOfProcWindowService(ApplicationServiceImpl appService, ProfilerApplicationImpl profilerApplication)
+        internal OutOfProcWindowService(GaltaVan.NetMemoryProfiler.OutOfProcServiceProvider appService, ProfilerApplicationImpl profilerApplication)
         {
             this.appService = appService;
             this.profilerApp = profilerApplication;
 
             windowManager = appService.WindowManager;
-            syncContext = appService.SyncContext;
+            syncContext = appService.DispatcherSynchronizationContext;
 
             // The application must be initialized before any service call can use the window
             // manager.
@@ -61,8 +60,8 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
                     return OutOfProcWindowId.Empty;
                 }
                 
-                var data = windowManager.NewWindow();
-                windowManager.CreateWindow(data, windowType);
+                var data = windowManager.CreateWindow();
+                windowManager.InitWindow(data, windowType);
 
                 return data.WindowId;
             });
@@ -72,12 +71,12 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
         {
             logger.Info($"Close window {windowId}");
             // Only the lookup runs on the calling thread; the close itself is marshalled.
-            var data = windowManager.GetWindowData(windowId);
+            var data = windowManager.GetWindow(windowId);
             if (data != null)
             {
                 syncContext.Invoke(()=>
                 {
-                    windowManager.CloseWindow(data);
+                    windowManager.OnWindowClosed(data);
                 });
             }
             else
@@ -90,8 +89,8 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
         {
             return syncContext.InvokeAsync<int>(async () =>
             {
-                var data = windowManager.GetWindowData(windowId);
-                var result = await data.GetHandleAsync();
+                var data = windowManager.GetWindow(windowId);
+                var result = await data.GetHandle();
                 // The contract carries the handle as an int, so it is narrowed here.
                 return OutOfProcParameter.NarrowSigned(result);
             });
@@ -101,19 +100,19 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
         {
             return syncContext.InvokeAsync(() =>
             {
-                var data = windowManager.GetWindowData(windowId);
+                var data = windowManager.GetWindow(windowId);
                 // An unknown window yields an empty caption, never null.
-                return data?.Title ?? "";
+                return data?.Caption ?? "";
             });
         }
 
         public void OnAttached(OutOfProcWindowId windowId)
         {
             logger.Info($"Attach window {windowId}");
-            var data = windowManager.GetWindowData(windowId);
+            var data = windowManager.GetWindow(windowId);
             if (data != null)
             {
-                syncContext.Invoke(data.OnAttached);
+                syncContext.Invoke(data.SetupWindowKeyboard);
             }
             else
             {
@@ -124,7 +123,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
         public void OnWindowActivated(OutOfProcWindowId windowId)
         {
             logger.Info($"Window activated {windowId}");
-            var data = windowManager.GetWindowData(windowId);
+            var data = windowManager.GetWindow(windowId);
             if (data != null)
             {
                 // IsActive is set on the calling thread, even before the window's WindowData
@@ -144,7 +143,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
         public void OnWindowDeactivated(OutOfProcWindowId windowId)
         {
             logger.Info($"Window deactivated {windowId}");
-            var data = windowManager.GetWindowData(windowId);
+            var data = windowManager.GetWindow(windowId);
             if (data != null)
             {
                 data.IsActive = false;
@@ -162,13 +161,13 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
         public bool PrepareClose(OutOfProcWindowId windowId)
         {
             logger.Info($"Prepare close for {windowId}");
-            var data = windowManager.GetWindowData(windowId);
+            var data = windowManager.GetWindow(windowId);
 
             // An Empty id is passed through with null data to the manager's PrepareClose; only a
             // non-empty id with no window skips it.
             if (windowId == OutOfProcWindowId.Empty || data != null)
             {
-                return syncContext.Invoke(() => windowManager.PrepareClose(data));
+                return syncContext.Invoke<bool>(() => windowManager.OnPrepareClose(data));
             }
             else
             {
@@ -186,9 +185,9 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
             // The caller does not wait for this; the theme is applied later on the sync context.
             syncContext.BeginInvokeAlways(() =>
             {
-                var profApp = (ProfilerApplicationImpl)profilerApp;
+                var profApp = (global::A.MP)profilerApp;
 
-                profApp.ThemeName = themeName;
+                profApp.BS = themeName;
             });
             
         }

@@ -3,6 +3,7 @@ using GaltaVan.Metadata.Native;
 using GaltaVan.NetMemProfiler.RealTime.ViewModels;
 using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler.RealTime;
+using GaltaVan.Profiler.RealTime.Memory;
 
 namespace GaltaVan.NetMemProfiler.RealTime.Presenters
 {

@@ -15,7 +15,6 @@ using GaltaVan.Charts;
 using GaltaVan.Diagnostics;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Metadata.Native;
-using GaltaVan.NetMemProfiler.Data;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.NetMemProfiler.RealTime.ViewModels;
 using GaltaVan.NetMemProfiler.ViewModels;

@@ -1,6 +1,5 @@
 using GaltaVan.Collections;
 using GaltaVan.NetMemProfiler.RealTime.ViewModels;
-using GaltaVan.NetMemProfiler.Sessions;
 using GaltaVan.NetMemProfiler.WpfControls;
 using GaltaVan.Profiler.RealTime;
 using System.Windows;

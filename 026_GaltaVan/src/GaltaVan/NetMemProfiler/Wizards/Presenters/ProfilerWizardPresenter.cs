@@ -12,7 +12,7 @@ using System.Windows;
 using GaltaVan.Profiler.Remote;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Collections;
-using GaltaVan.NetMemProfiler.Core.Serialization;
+using RemoteAgentConnectionInfo = GaltaVan.NetMemProfiler.Core.Serialization.RemoteAgentConnectionInfo;
 
 namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 {

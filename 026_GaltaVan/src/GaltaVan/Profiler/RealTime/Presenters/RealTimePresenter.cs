@@ -1,6 +1,5 @@
 using DevExpress.Data;
 using GaltaVan.Collections;
-using GaltaVan.Collections.Immutable;
 using GaltaVan.Collections.Sorting;
 using GaltaVan.Diagnostics;
 using GaltaVan.Metadata;

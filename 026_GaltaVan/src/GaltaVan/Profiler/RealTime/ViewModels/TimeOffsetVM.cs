@@ -1,7 +1,6 @@
 using DevExpress.Mvvm;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Editors.Settings;
-using GaltaVan.Collections.Immutable;
 using GaltaVan.ComponentModel;
 using GaltaVan.Diagnostics;
 using GaltaVan.Profiler.RealTime.Presenters;

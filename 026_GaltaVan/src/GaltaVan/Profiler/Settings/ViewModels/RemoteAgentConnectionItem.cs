@@ -1,4 +1,5 @@
 using GaltaVan.Profiler.Remote.Client;
+using RemoteAgentConnectionInfo = GaltaVan.NetMemProfiler.Core.Serialization.RemoteAgentConnectionInfo;
 using System;
 
 namespace GaltaVan.Profiler.Settings.ViewModels

@@ -1,6 +1,5 @@
 namespace GaltaVan.Profiler.Settings.ViewModels
 {
-    using GaltaVan.Profiler.Settings.Data;
     using System;
 
     public class SessionSettingsViewModel : SettingsPageViewModel, ISessionSettingsEditor, ISessionPropertiesEditor

@@ -7,7 +7,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
     /// The catalogue of analysis issues. Each analyser registers the issues it reports from its
     /// static constructor; results, ignore rules and presenters look them up by id.
     /// </summary>
-    public static class AnalysisIssueManager
+    public static partial class AnalysisIssueManager
     {
         private static readonly object syncRoot = new object();
 

@@ -295,7 +295,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                         {
                             this.CheckCancelled();
 
-                            this.StartAnalyser(analyser);
+                            analyser.OpToken = this.StartAnalyser(analyser);
 
                             try
                             {

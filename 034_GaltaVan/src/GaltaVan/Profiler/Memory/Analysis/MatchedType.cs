@@ -16,6 +16,14 @@ namespace GaltaVan.Profiler.Memory.Analysis
             this.runtimeTypes = runtimeTypes ?? new RuntimeType[0];
         }
 
+        /// <summary>
+        /// The matched runtime types themselves (subclasses are matched by <see cref="IsMatch"/>).
+        /// </summary>
+        internal RuntimeType[] RuntimeTypes
+        {
+            get { return runtimeTypes; }
+        }
+
         public bool IsMatch(RuntimeType type)
         {
             if (type == null)

@@ -22,6 +22,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
             this.NonNullRootReferencesCount = nonNullRootReferencesCount;
         }
 
+        internal RealTimeRuntimeGcBufferItem(RuntimeStatsNotification notification)
+            : this(notification.Gen0GcCount, notification.Gen1GcCount, notification.Gen2GcCount, notification.BytesMoved,
+                notification.RootReferencesCount, notification.NonNullRootReferencesCount)
+        {
+        }
+
         /// <summary>
         /// Reads what Write stored; bytes of a larger stored item are skipped.
         /// </summary>

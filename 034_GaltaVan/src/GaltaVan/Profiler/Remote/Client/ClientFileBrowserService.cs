@@ -73,7 +73,7 @@ namespace GaltaVan.Profiler.Remote.Client
 IFileBrowserServiceClient fileBrowserService;
         internal ClientFileBrowserService(IFileBrowserServiceClient fileBrowserService)
         {
-            VerifyHelpers.VerifyArgumentNotNull(fileBrowserService, "fileBrowserService");
+            Check.ArgumentNotNull(fileBrowserService, "fileBrowserService");
             this.fileBrowserService = fileBrowserService;
         }
 
@@ -100,7 +100,7 @@ IFileBrowserServiceClient fileBrowserService;
             FileBrowserItem[] items =
                 await System.Threading.Tasks.Task.Factory.FromAsync(
                     (cb, state) => service.BeginGetRootItems(cb, state),
-                    (ar) => service.EndGetRootItems(ar))
+                    (ar) => service.EndGetRootItems(ar), null)
                                                  .ConfigureAwait(false);
 
             // The token is not passed to the remote call; it is only observed here, after the
@@ -116,7 +116,7 @@ IFileBrowserServiceClient fileBrowserService;
             FileBrowserItem[] items =
                 await System.Threading.Tasks.Task.Factory.FromAsync(
                     (cb, state) => service.BeginGetDirectoryItems(path, searchPattern, cb, state),
-                    (ar) => service.EndGetDirectoryItems(ar))
+                    (ar) => service.EndGetDirectoryItems(ar), null)
                                                  .ConfigureAwait(false);
 
             // As with the root items, the response is discarded if cancellation was requested
@@ -132,7 +132,7 @@ IFileBrowserServiceClient fileBrowserService;
         bool exists =
             await System.Threading.Tasks.Task.Factory.FromAsync(
                 (cb, state) => service.BeginFileExists(path, cb, state),
-                (ar) => service.EndFileExists(ar))
+                (ar) => service.EndFileExists(ar), null)
             .ConfigureAwait(false);
 
             cancellationToken.ThrowIfCancellationRequested();
@@ -148,7 +148,7 @@ IFileBrowserServiceClient fileBrowserService;
         bool exists =
             await System.Threading.Tasks.Task.Factory.FromAsync(
                 (cb, state) => service.BeginDirectoryExists(path, cb, state),
-                (ar) => service.EndDirectoryExists(ar))
+                (ar) => service.EndDirectoryExists(ar), null)
             .ConfigureAwait(false);
 
             cancellationToken.ThrowIfCancellationRequested();
@@ -157,12 +157,12 @@ IFileBrowserServiceClient fileBrowserService;
         }
 
         /// <summary>
-        /// Closing is delegated to WcfHelpers; clearing the field afterwards makes later calls
+        /// Closing is delegated to ServiceExtensions; clearing the field afterwards makes later calls
         /// through Service throw ObjectDisposedException.
         /// </summary>
         public void Dispose()
         {
-            WcfHelpers.Close(this.fileBrowserService);
+            ServiceExtensions.CloseChannelAsync(this.fileBrowserService);
             this.fileBrowserService = null;
         }
     }

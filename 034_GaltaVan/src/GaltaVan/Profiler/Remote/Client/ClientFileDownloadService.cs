@@ -41,7 +41,7 @@ namespace GaltaVan.Profiler.Remote.Client
             {
                 // Cancelling the token stops the copy; the input stream is still removed and
                 // disposed below.
-                await inputStream.CopyToAsync(outputStream, t.CancellationToken).ConfigureAwait(false);
+                await inputStream.CopyToAsync(outputStream, 81920, t.CancellationToken).ConfigureAwait(false);
             }
             catch (Exception)
             {
@@ -89,7 +89,7 @@ namespace GaltaVan.Profiler.Remote.Client
                 }
             }
 
-            ProxyHelper.DisposeProxy(server);
+            ServiceExtensions.CloseChannelAsync(server);
             server = null;
         }
     }

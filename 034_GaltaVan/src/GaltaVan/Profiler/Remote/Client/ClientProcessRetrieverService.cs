@@ -32,7 +32,7 @@ namespace GaltaVan.Profiler.Remote.Client
 readonly IProcessRetrieverServiceClient service;
         internal ClientProcessRetrieverService(IProcessRetrieverServiceClient remoteService)
         {
-            VerifyHelpers.VerifyArgumentNotNull(remoteService, "remoteService");
+            Check.ArgumentNotNull(remoteService, "remoteService");
             this.service = remoteService;
         }
 
@@ -45,7 +45,7 @@ readonly IProcessRetrieverServiceClient service;
             ExtendedProcessInfo[] processes =
                 await System.Threading.Tasks.Task.Factory.FromAsync(
                     (cb, state) => this.service.BeginGetProcesses(iProcessType, cb, state),
-                    (ar) => this.service.EndGetProcesses(ar))
+                    (ar) => this.service.EndGetProcesses(ar), null)
                                                 .ConfigureAwait(false);
 
             // The token only takes effect once the whole process list has been received; the

@@ -46,7 +46,7 @@ namespace GaltaVan.Profiler.Remote.Client
         {
             return System.Threading.Tasks.Task.Factory.FromAsync(
                 (cb, state) => this.silverlightService.BeginGetIsSilverlightInstalled(cb, state),
-                (ar) => this.silverlightService.EndGetIsSilverlightInstalled(ar));
+                (ar) => this.silverlightService.EndGetIsSilverlightInstalled(ar), null);
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace GaltaVan.Profiler.Remote.Client
         {
             return System.Threading.Tasks.Task.Factory.FromAsync(
                 (cb, state) => this.silverlightService.BeginGetSilverlightPackageInfo(packagePath, cb, state),
-                (ar) => this.silverlightService.EndGetSilverlightPackageInfo(ar));
+                (ar) => this.silverlightService.EndGetSilverlightPackageInfo(ar), null);
         }
     }
 }

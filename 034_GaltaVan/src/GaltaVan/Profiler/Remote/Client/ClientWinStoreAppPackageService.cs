@@ -28,7 +28,7 @@ IWinStoreAppPackageRetrieverServiceClient service;
 
         internal ClientWinStoreAppRetriever(IWinStoreAppPackageRetrieverServiceClient service)
         {
-            VerifyHelpers.VerifyArgumentNotNull(service, "service");
+            Check.ArgumentNotNull(service, "service");
             this.service = service;
         }
 
@@ -48,7 +48,7 @@ IWinStoreAppPackageRetrieverServiceClient service;
                 WinStoreAppCollection partialResult =
                     await System.Threading.Tasks.Task.Factory.FromAsync(
                         (cb, state) => this.service.BeginGetLaunchableApps(requestGuid, fullResult == null ? 0 : fullResult.Apps.Length, cb, state),
-                        (ar) => this.service.EndGetLaunchableApps(ar))
+                        (ar) => this.service.EndGetLaunchableApps(ar), null)
                                                      .ConfigureAwait(false);
 
                 // Checked between batches, so cancellation stops the loop before the next request

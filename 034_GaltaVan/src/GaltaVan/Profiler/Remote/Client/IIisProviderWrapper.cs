@@ -7,9 +7,9 @@ namespace GaltaVan.Profiler.Remote.Client
     {
         Task<InstalledIisExpress> GetInstalledIisExpress();
 
-        Task<IisExpressSite[]> GetDefaultIisExpressSites();
+        Task<IISExpressSite[]> GetDefaultIisExpressSites();
 
-        Task<IisExpressSite[]> GetIisExpressSites(string configPath);
+        Task<IISExpressSite[]> GetIisExpressSites(string configPath);
 
         Task<string[]> GetIisVirtualDirectories();
         

@@ -43,16 +43,16 @@ namespace GaltaVan.Profiler.Remote.Client {
                 Task<bool>.Factory.FromAsync(fallbackResult, this.EndGetIsIisExpressInstalled) ? 1 : 0);
         }
 
-        public Task<IisExpressSite[]> GetDefaultIisExpressSites() {
+        public Task<IISExpressSite[]> GetDefaultIisExpressSites() {
             IAsyncResult nResult = this.client.BeginGetDefaultIisExpressSites(null, null);
             return
-                Task<IisExpressSite[]>.Factory.FromAsync(nResult, this.EndGetDefaultIisExpressSites);
+                Task<IISExpressSite[]>.Factory.FromAsync(nResult, this.EndGetDefaultIisExpressSites);
         }
 
-        public Task<IisExpressSite[]> GetIisExpressSites(string configPath) {
+        public Task<IISExpressSite[]> GetIisExpressSites(string configPath) {
             IAsyncResult nResult = this.client.BeginGetIisExpressSites(configPath, null, null);
             return
-                Task<IisExpressSite[]>.Factory.FromAsync(nResult, this.EndGetIisExpressSites);
+                Task<IISExpressSite[]>.Factory.FromAsync(nResult, this.EndGetIisExpressSites);
         }
 
         public Task<string[]> GetIisVirtualDirectories() {
@@ -81,11 +81,11 @@ namespace GaltaVan.Profiler.Remote.Client {
             return this.client.EndGetIsIisExpressInstalled(result);
         }
 
-        private IisExpressSite[] EndGetDefaultIisExpressSites(IAsyncResult result) {
+        private IISExpressSite[] EndGetDefaultIisExpressSites(IAsyncResult result) {
             return this.client.EndGetDefaultIisExpressSites(result);
         }
 
-        private IisExpressSite[] EndGetIisExpressSites(IAsyncResult result) {
+        private IISExpressSite[] EndGetIisExpressSites(IAsyncResult result) {
             return this.client.EndGetIisExpressSites(result);
         }
 

@@ -1,4 +1,3 @@
-using Pinvoke = GaltaVan.Profiler.Windows.Diagnostics.Pinvoke;
 using GaltaVan.Diagnostics;
 using System.ServiceModel;
 using GaltaVan.NetMemProfiler.Core.Serialization;

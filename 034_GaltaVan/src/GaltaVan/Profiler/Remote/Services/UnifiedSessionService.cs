@@ -13,13 +13,13 @@ namespace GaltaVan.Profiler.Remote.Services
         bool GetIsIisExpressInstalled();
 
         [OperationContract]
-        IisExpressSite[] GetDefaultIisExpressSites();
+        IISExpressSite[] GetDefaultIisExpressSites();
 
         /// <summary>
         /// Reads sites from the given config file rather than from the default one.
         /// </summary>
         [OperationContract]
-        IisExpressSite[] GetIisExpressSites(string configPath);
+        IISExpressSite[] GetIisExpressSites(string configPath);
 
         [OperationContract]
         string[] GetIisVirtualDirectories();
@@ -51,12 +51,12 @@ namespace GaltaVan.Profiler.Remote.Services
         [OperationContract(AsyncPattern = true)]
         IAsyncResult BeginGetDefaultIisExpressSites(AsyncCallback callback, object asyncState);
 
-        IisExpressSite[] EndGetDefaultIisExpressSites(IAsyncResult res);
+        IISExpressSite[] EndGetDefaultIisExpressSites(IAsyncResult res);
 
         [OperationContract(AsyncPattern = true)]
         IAsyncResult BeginGetIisExpressSites(string configPath, AsyncCallback callback, object asyncState);
 
-        IisExpressSite[] EndGetIisExpressSites(IAsyncResult res);
+        IISExpressSite[] EndGetIisExpressSites(IAsyncResult res);
 
         [OperationContract(AsyncPattern = true)]
         IAsyncResult BeginGetIisVirtualDirectories(AsyncCallback callback, object asyncState);

@@ -1,0 +1,273 @@
+using System;
+using System.Collections.Generic;
+
+using GaltaVan.Collections;
+using GaltaVan.Metadata.Managed;
+using GaltaVan.NetMemProfiler.ViewModels;
+using GaltaVan.Profiler;
+using GaltaVan.Profiler.Memory;
+using GaltaVan.Threading;
+
+namespace GaltaVan.NetMemProfiler.Presenters
+{
+    /// <summary>
+    /// The presenter of the type details: the instances of one type, or of one type instance
+    /// filter, with their root paths and allocation call stacks. It is shown as the types and
+    /// filters sub view of the type/filter/resource details page.
+    /// </summary>
+    public class TypeDetailsPresenter : DetailsPresenterBase, ITypeDetailsPresenter
+    {
+        private readonly TypeDetailsViewModel viewModel;
+        private readonly TypeRootPathsBrowser rootPathsBrowser;
+        private readonly TypeCallStacksBrowser callStacksBrowser;
+
+        private ManagedType? m_selectedType;
+        private TypeInstancesFilterDefinition? m_selectedFilter;
+        private ICollection<ManagedType> m_navigationTypes = ArrayUtilities<ManagedType>.Empty;
+        private ICollection<TypeInstancesFilterDefinition> m_navigationFilters = ArrayUtilities<TypeInstancesFilterDefinition>.Empty;
+
+        private AsyncOp? activeInstancesOp;
+
+        internal TypeDetailsPresenter(ProfilerMainPresenter owner)
+            : base(owner, new TypeDetailsViewModel())
+        {
+            this.viewModel = (TypeDetailsViewModel)base.ViewModel;
+            this.viewModel.MainProgress = owner.ViewModel.MainProgress;
+
+            this.rootPathsBrowser = new TypeRootPathsBrowser(owner, this.viewModel.RootPathsBrowser);
+            this.callStacksBrowser = new TypeCallStacksBrowser(owner, this.viewModel.CallStacksBrowser);
+
+            this.UpdateSelection();
+        }
+
+        public event EventHandler? SelectedTypeChanged;
+
+        public event EventHandler? SelectedFilterChanged;
+
+        /// <summary>
+        /// Occurs just before another type or filter is shown, so the state being left can be
+        /// recorded.
+        /// </summary>
+        public event EventHandler? BeforeStateKeyChange;
+
+        internal new TypeDetailsViewModel ViewModel => this.viewModel;
+
+        public TypeRootPathsBrowser RootPathsBrowser => this.rootPathsBrowser;
+
+        public TypeCallStacksBrowser CallStacksBrowser => this.callStacksBrowser;
+
+        /// <summary>
+        /// The shown type; null while a filter or nothing is shown.
+        /// </summary>
+        public ManagedType? SelectedType => this.m_selectedType;
+
+        /// <summary>
+        /// The shown filter; null while a type or nothing is shown.
+        /// </summary>
+        public TypeInstancesFilterDefinition? SelectedFilter => this.m_selectedFilter;
+
+        public ICollection<ManagedType> NavigationTypes => this.m_navigationTypes;
+
+        public ICollection<TypeInstancesFilterDefinition> NavigationFilters => this.m_navigationFilters;
+
+        public override bool HasValidState => this.m_selectedType != null || this.m_selectedFilter != null;
+
+        public string DetailsTitle
+        {
+            get
+            {
+                if (this.m_selectedFilter != null)
+                {
+                    return string.Format(ProfilerCultureInfo.CurrentCulture, "Filter details - {0}", this.m_selectedFilter.Name);
+                }
+                if (this.m_selectedType != null)
+                {
+                    return string.Format(ProfilerCultureInfo.CurrentCulture, "Type details - {0}", this.NameProvider.GetNestedName(this.m_selectedType));
+                }
+                return "Type details";
+            }
+        }
+
+        /// <summary>
+        /// Shows the instances of a type. The navigation types are the ones that history entries
+        /// may step through; null means none.
+        /// </summary>
+        public void SetSelectedType(ManagedType? type, ICollection<ManagedType>? navigationTypes)
+        {
+            if (type != this.m_selectedType || this.m_selectedFilter != null)
+            {
+                this.BeforeStateKeyChange?.Invoke(this, EventArgs.Empty);
+            }
+
+            bool changed = type != this.m_selectedType || this.m_selectedFilter != null;
+            this.m_selectedType = type;
+            this.m_selectedFilter = null;
+            this.m_navigationTypes = navigationTypes ?? ArrayUtilities<ManagedType>.Empty;
+            this.m_navigationFilters = ArrayUtilities<TypeInstancesFilterDefinition>.Empty;
+
+            if (changed)
+            {
+                this.UpdateSelection();
+                this.SelectedTypeChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Shows the instances of a filter. A filter that has not been compared yet is compared
+        /// first; the returned operation then ends when the filter is shown. Null when it is shown
+        /// at once.
+        /// </summary>
+        public AsyncOp? SetSelectedFilter(TypeInstancesFilterDefinition? filter, ICollection<TypeInstancesFilterDefinition>? navigationFilters)
+        {
+            if (!object.Equals(filter, this.m_selectedFilter) || this.m_selectedType != null)
+            {
+                this.BeforeStateKeyChange?.Invoke(this, EventArgs.Empty);
+            }
+
+            this.m_selectedType = null;
+            this.m_selectedFilter = filter;
+            this.m_navigationTypes = ArrayUtilities<ManagedType>.Empty;
+            this.m_navigationFilters = navigationFilters ?? ArrayUtilities<TypeInstancesFilterDefinition>.Empty;
+
+            AsyncOp? compareOp = null;
+            if (filter != null && this.Comparison.GetComparedFilter(filter) == null)
+            {
+                compareOp = this.Comparison.ExecuteReadTask(opInfo => this.Comparison.CompareFiltersAsync(new List<TypeInstancesFilterDefinition> { filter }, opInfo));
+                compareOp.GetResult(res =>
+                {
+                    // A filter replaced meanwhile is not shown.
+                    if (res.HasResult && object.Equals(this.m_selectedFilter, filter))
+                    {
+                        this.UpdateSelection();
+                    }
+                });
+            }
+            else
+            {
+                this.UpdateSelection();
+            }
+
+            this.SelectedFilterChanged?.Invoke(this, EventArgs.Empty);
+            return compareOp;
+        }
+
+        protected internal override void ProcessChanged()
+        {
+            base.ProcessChanged();
+            this.SetSelectedType(null, null);
+        }
+
+        protected internal override void ComparisonVersionChanged()
+        {
+            // The compared data of the shown type or filter belongs to the previous version.
+            this.UpdateSelection();
+        }
+
+        /// <summary>
+        /// Points the call stacks browser at the shown type or filter, and the root paths browser
+        /// at its instances, which are retrieved in the background.
+        /// </summary>
+        private void UpdateSelection()
+        {
+            this.CancelInstancesOp();
+
+            this.viewModel.SelectedType = this.m_selectedType;
+            this.viewModel.Clear();
+
+            ITypeInstancesFilter? filter = null;
+            if (this.m_selectedType != null && this.Session != null)
+            {
+                filter = new MultiTypeInstancesFilter(this.Comparison, new[] { this.m_selectedType });
+            }
+            else if (this.m_selectedFilter != null)
+            {
+                filter = this.Comparison.GetComparedFilter(this.m_selectedFilter)?.Filter;
+            }
+            this.callStacksBrowser.Type = filter;
+
+            this.rootPathsBrowser.SetInstances(this.m_selectedFilter, null);
+            if (this.m_selectedType != null && this.Session != null)
+            {
+                var instancesOp = this.Comparison.GetTypeInstancesAsync(this.m_selectedType, true, int.MaxValue, TypeInstanceId.Empty);
+                this.activeInstancesOp = instancesOp;
+                instancesOp.GetResult(res =>
+                {
+                    // Only the operation still current may fill the browser.
+                    if (this.activeInstancesOp == instancesOp)
+                    {
+                        this.activeInstancesOp = null;
+                        if (res.HasResult)
+                        {
+                            this.rootPathsBrowser.SetInstances(null, res.Result);
+                        }
+                    }
+                });
+            }
+        }
+
+        private void CancelInstancesOp()
+        {
+            if (this.activeInstancesOp != null)
+            {
+                this.activeInstancesOp.Cancel();
+                this.activeInstancesOp = null;
+            }
+        }
+
+        private sealed class TypeDetailsPresenterState : DetailsPresenterState
+        {
+            internal ManagedType? m_selectedType;
+            internal TypeInstancesFilterDefinition? m_selectedFilter;
+            internal ICollection<ManagedType>? m_navigationTypes;
+            internal ICollection<TypeInstancesFilterDefinition>? m_navigationFilters;
+            internal int m_selectedRootPath;
+            internal int m_selectedCallStack;
+
+            /// <summary>
+            /// A state with neither a type nor a filter counts as empty.
+            /// </summary>
+            public override bool IsEmpty => this.m_selectedType == null && this.m_selectedFilter == null;
+        }
+
+        public override DetailsPresenterState GetPresenterState()
+        {
+            return new TypeDetailsPresenterState
+            {
+                m_selectedType = this.m_selectedType,
+                m_selectedFilter = this.m_selectedFilter,
+                m_navigationTypes = this.m_navigationTypes,
+                m_navigationFilters = this.m_navigationFilters,
+                m_selectedRootPath = this.rootPathsBrowser.SelectedIndex,
+                m_selectedCallStack = this.callStacksBrowser.SelectedIndex
+            };
+        }
+
+        public override void ApplyPresenterState(DetailsPresenterState viewState)
+        {
+            if (!(viewState is TypeDetailsPresenterState state))
+            {
+                throw new ArgumentException("Invalid viewState", nameof(viewState));
+            }
+
+            if (state.m_selectedFilter != null)
+            {
+                this.SetSelectedFilter(state.m_selectedFilter, state.m_navigationFilters);
+            }
+            else
+            {
+                this.SetSelectedType(state.m_selectedType, state.m_navigationTypes);
+            }
+
+            this.rootPathsBrowser.SelectedIndex = state.m_selectedRootPath;
+            this.callStacksBrowser.SelectedIndex = state.m_selectedCallStack;
+        }
+
+        public override void Dispose()
+        {
+            this.CancelInstancesOp();
+            this.rootPathsBrowser.Dispose();
+            this.callStacksBrowser.Dispose();
+            base.Dispose();
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+
+using GaltaVan.Metadata.Managed;
+
+namespace GaltaVan.Profiler.Memory
+{
+    /// <summary>
+    /// Changes to the references of the heap, as found by the analysers: additional references
+    /// (e.g. a dependency property value seen as a field of its owner) and references to hide
+    /// (e.g. the internal table that really holds such a value).
+    /// </summary>
+    public class ReferencesFilter
+    {
+        private readonly Dictionary<InstanceReference, StructuredField> additionalReferences = new Dictionary<InstanceReference, StructuredField>();
+        private readonly HashSet<InstanceReference> hiddenReferences = new HashSet<InstanceReference>();
+
+        /// <summary>
+        /// Adds a reference from <paramref name="fromId"/> to <paramref name="toId"/> through
+        /// <paramref name="field"/>.
+        /// </summary>
+        public void AddReference(TypeInstanceId fromId, TypeInstanceId toId, StructuredField field)
+        {
+            this.additionalReferences[new InstanceReference(fromId, toId)] = field;
+        }
+
+        /// <summary>
+        /// Hides the reference from <paramref name="fromId"/> to <paramref name="toId"/>.
+        /// </summary>
+        public void AddExclude(TypeInstanceId fromId, TypeInstanceId toId)
+        {
+            this.hiddenReferences.Add(new InstanceReference(fromId, toId));
+        }
+
+        public bool IsAdditionalReference(TypeInstanceId fromId, TypeInstanceId toId)
+        {
+            return this.additionalReferences.ContainsKey(new InstanceReference(fromId, toId));
+        }
+
+        public bool IsReferenceHidden(TypeInstanceId fromId, TypeInstanceId toId)
+        {
+            return this.hiddenReferences.Contains(new InstanceReference(fromId, toId));
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System.IO;
+using A;
+
+namespace GaltaVan.Profiler.RealTime.Memory
+{
+    /// <summary>
+    /// The allocation deltas and totals of a type (or of all types), one item per real-time report.
+    /// </summary>
+    public class RealTimeDeltaBuffer : CompressedBuffer<RealTimeDeltaBufferItem>
+    {
+        // The bytes QQ stores for one item.
+        private const int ItemSize = 24;
+
+        internal RealTimeDeltaBuffer(int linearIndexBase)
+            : base(linearIndexBase)
+        {
+        }
+
+        internal override bool UQ
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// Reads what QQ stored; bytes of a larger stored item are skipped.
+        /// </summary>
+        internal override RealTimeDeltaBufferItem B(BJ reader, int itemSize)
+        {
+            var item = new RealTimeDeltaBufferItem(reader.UQ(), reader.IQ(), reader.UQ(), reader.IQ());
+            if (itemSize > ItemSize)
+            {
+                reader.SkipBytes(itemSize - ItemSize);
+            }
+
+            return item;
+        }
+
+        internal override void QQ(BinaryWriter writer, RealTimeDeltaBufferItem item)
+        {
+            writer.Write(item.AllocsCount);
+            writer.Write(item.BytesCount);
+            writer.Write(item.TotalInstancesCount);
+            writer.Write(item.TotalBytesCount);
+        }
+    }
+}

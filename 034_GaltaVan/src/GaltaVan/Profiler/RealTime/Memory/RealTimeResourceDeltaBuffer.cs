@@ -1,0 +1,50 @@
+using System.IO;
+using A;
+
+namespace GaltaVan.Profiler.RealTime.Memory
+{
+    /// <summary>
+    /// The allocation deltas and totals of an unmanaged resource, one item per real-time report.
+    /// </summary>
+    public class RealTimeResourceDeltaBuffer : CompressedBuffer<RealTimeResourceDeltaBufferItem>
+    {
+        // The bytes QQ stores for one item.
+        private const int ItemSize = 48;
+
+        internal RealTimeResourceDeltaBuffer(int linearIndexBase)
+            : base(linearIndexBase)
+        {
+        }
+
+        internal override bool UQ
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// Reads what QQ stored; bytes of a larger stored item are skipped.
+        /// </summary>
+        internal override RealTimeResourceDeltaBufferItem B(BJ reader, int itemSize)
+        {
+            var item = new RealTimeResourceDeltaBufferItem(reader.UQ(), reader.IQ(), reader.UQ(), reader.IQ(), reader.UQ(), reader.IQ(), reader.UQ(), reader.IQ());
+            if (itemSize > ItemSize)
+            {
+                reader.SkipBytes(itemSize - ItemSize);
+            }
+
+            return item;
+        }
+
+        internal override void QQ(BinaryWriter writer, RealTimeResourceDeltaBufferItem item)
+        {
+            writer.Write(item.AllocedInstancesCount);
+            writer.Write(item.AllocedBytesCount);
+            writer.Write(item.AllocedAssociatedInstancesCount);
+            writer.Write(item.AllocedAssociatedBytesCount);
+            writer.Write(item.TotalInstancesCount);
+            writer.Write(item.TotalBytesCount);
+            writer.Write(item.TotalAssociatedInstancesCount);
+            writer.Write(item.TotalAssociatedBytesCount);
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System.IO;
+using A;
+
+namespace GaltaVan.Profiler.RealTime.Memory
+{
+    /// <summary>
+    /// The live and disposed instances of a type after each full garbage collection.
+    /// </summary>
+    public class RealTimeTypeFullGcBuffer : CompressedBuffer<RealTimeTypeFullGcBufferItem>
+    {
+        // The bytes QQ stores for one item.
+        private const int ItemSize = 16;
+
+        internal RealTimeTypeFullGcBuffer(int linearIndexBase)
+            : base(linearIndexBase)
+        {
+        }
+
+        internal override bool UQ
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// Reads what QQ stored; bytes of a larger stored item are skipped.
+        /// </summary>
+        internal override RealTimeTypeFullGcBufferItem B(BJ reader, int itemSize)
+        {
+            var item = new RealTimeTypeFullGcBufferItem(reader.UQ(), reader.IQ(), reader.UQ());
+            if (itemSize > ItemSize)
+            {
+                reader.SkipBytes(itemSize - ItemSize);
+            }
+
+            return item;
+        }
+
+        internal override void QQ(BinaryWriter writer, RealTimeTypeFullGcBufferItem item)
+        {
+            writer.Write(item.LiveInstancesCount);
+            writer.Write(item.LiveBytesCount);
+            writer.Write(item.DisposedInstancesCount);
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System.IO;
+using A;
+
+namespace GaltaVan.Profiler.RealTime.Memory
+{
+    /// <summary>
+    /// The undisposed and finalized instance counts of a type after each garbage collection.
+    /// </summary>
+    public class RealTimeTypeGcBuffer : CompressedBuffer<RealTimeTypeGcBufferItem>
+    {
+        // The bytes QQ stores for one item.
+        private const int ItemSize = 8;
+
+        internal RealTimeTypeGcBuffer(int linearIndexBase)
+            : base(linearIndexBase)
+        {
+        }
+
+        internal override bool UQ
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// Reads what QQ stored; bytes of a larger stored item are skipped.
+        /// </summary>
+        internal override RealTimeTypeGcBufferItem B(BJ reader, int itemSize)
+        {
+            var item = new RealTimeTypeGcBufferItem(reader.UQ(), reader.UQ());
+            if (itemSize > ItemSize)
+            {
+                reader.SkipBytes(itemSize - ItemSize);
+            }
+
+            return item;
+        }
+
+        internal override void QQ(BinaryWriter writer, RealTimeTypeGcBufferItem item)
+        {
+            writer.Write(item.UndisposedInstancesCount);
+            writer.Write(item.FinalizedInstancesCount);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace GaltaVan.UI.Plots
+{
+	/// <summary>
+	/// Event data of DataPointMoveEventHandler.
+	/// </summary>
+	public class DataPointMoveEventArgs : EventArgs
+	{
+	}
+}

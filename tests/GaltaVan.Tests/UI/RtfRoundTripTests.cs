@@ -1,0 +1,30 @@
+using System.Drawing;
+using GaltaVan.UI.RichTexts;
+using Xunit;
+
+namespace GaltaVan.Tests.UI
+{
+	// The clipboard copy of the types label: an RTF fragment is parsed into rich text data and
+	// written back as a complete document.
+	public class RtfRoundTripTests
+	{
+		static string RoundTrip(string rtf)
+		{
+			var parser = new RtfParser();
+			parser.DefaultFont = new Font(FontFamily.GenericSansSerif, 10f);
+			parser.SetRtfString(rtf);
+			return new RtfWriter(parser.GetDocumentText()).GenerateRTFString();
+		}
+
+		[Fact]
+		public void CharacterFormatsSurviveParsingAndWriting()
+		{
+			string output = RoundTrip(@"{\rtf1 plain {\b bold} {\ul under}\par}");
+
+			Assert.StartsWith(@"{\rtf1", output);
+			Assert.Contains("plain", output);
+			Assert.Matches(@"\\b[\\ ][^{}]*bold", output);
+			Assert.Matches(@"\\ul[\\ ][^{}]*under", output);
+		}
+	}
+}
