@@ -54,7 +54,7 @@ namespace GaltaVan.UI {
 		{
 			Format = DateTimePickerFormat.Custom;
 			// The custom format is rebuilt from all three settings whenever any of them changes.
-			CustomFormat = DateTimeFormattingInfo.createPattern(m_DateTimeFormat, m_MaxTimeBase, m_Precision);
+			CustomFormat = TimeConvert.GetTimeFormatString(m_DateTimeFormat, m_MaxTimeBase, m_Precision);
 		}
 		
 		public bool Modified
@@ -65,7 +65,7 @@ namespace GaltaVan.UI {
 		
 		public double getDoubleValue()
 		{
-			return GaltaVan.Util.DateAndTime.toDouble(Value);
+			return GaltaVan.Util.TimeConvert.LocalDateTimeToDouble(Value);
 		}
 
 		[Category("Appearance")]
@@ -171,7 +171,7 @@ namespace GaltaVan.UI {
 			setUndefined(false);
 			
 			Checked = true;
-			Value = DateAndTime.toDateTime(value);
+			Value = TimeConvert.DoubleToLocalDateTime(value);
 
 			updateLabel();
 		}
@@ -185,16 +185,16 @@ namespace GaltaVan.UI {
 				if (m_Undefined)
 					return AbsTime.Undefined;
 				else
-					return new AbsTime(DateAndTime.toDouble(Value));
+					return new AbsTime(TimeConvert.LocalDateTimeToDouble(Value));
 			}
 			set
 			{
-				if (value.isDefined())
+				if (!double.IsNaN(value.ToDouble()))
 				{
 					setUndefined(false);
 					
 					Checked = true;
-					Value = DateAndTime.toDateTime(value.getDoubleValue());
+					Value = TimeConvert.DoubleToLocalDateTime(value.ToDouble());
 				}
 				else
 					setUndefined(true);

@@ -141,6 +141,9 @@ namespace GaltaVan.UI.RichTexts
                 builder.Append("\\tx");
                 builder.Append((int)(tab.Position * 20));
             }
+            // The trailing space ends the last control word when the paragraph's text follows
+            // directly, without character properties in between; RTF drops that space.
+            builder.Append(" ");
         }
 
 		/// <summary>

@@ -64,7 +64,7 @@ namespace d
                 // Size is abstract and is read at every recompute, but the result is cached until
                 // the canvas transform object changes. A size change alone does not refresh
                 // Bounds.
-                PointD p = Canvas.UpdateNode(this.topLeftIndex);
+                PointD p = Canvas.GetCurrentPoint(this.topLeftIndex);
                 p.X += this.offsetInLayout.X;
                 p.Y += this.offsetInLayout.Y;
                 return new RectangleD(p, this.Size);
@@ -136,8 +136,8 @@ namespace d
                 if (isSingle)
                     return this.size;
 
-                PointD p1 = Canvas.UpdateNode(pIndex);
-                PointD p2 = Canvas.UpdateNode(endIndex);
+                PointD p1 = Canvas.GetCurrentPoint(pIndex);
+                PointD p2 = Canvas.GetCurrentPoint(endIndex);
 
                 // For example, start (10,10) and end (30,25) give a size of 20x15.
                 return new SizeD(p2.X - p1.X, p2.Y - p1.Y);
@@ -156,14 +156,14 @@ namespace d
                 {
                     // In single-point mode the rectangle is centered on the node. For example,
                     // node (50,50) with size 20x10 gives left 40, top 45.
-                    PointD p = Canvas.UpdateNode(pIndex);
+                    PointD p = Canvas.GetCurrentPoint(pIndex);
                     return new RectangleD
                         (p.X - this.size.Width / 2, p.Y - size.Height / 2, size.Width, size.Height);
                 }
                 else
                 {
-                    PointD p1 = Canvas.UpdateNode(pIndex);
-                    PointD p2 = Canvas.UpdateNode(endIndex);
+                    PointD p1 = Canvas.GetCurrentPoint(pIndex);
+                    PointD p2 = Canvas.GetCurrentPoint(endIndex);
                     // In two-point mode the start node is taken as left-top and the end node as
                     // right-bottom.
                     return RectangleD.FromLTRB(p1.X, p1.Y, p2.X, p2.Y);

@@ -29,7 +29,7 @@ namespace d
         /// <summary>
         /// Called when one of the inner props are modified.
         /// </summary>
-        public abstract void InvalidateCache();
+        public abstract void Refresh();
 
         /// <summary>
         /// Gets or sets the location.
@@ -43,14 +43,14 @@ namespace d
                 if (this.location != value)
                 {
                     this.location = value;
-                    InvalidateCache();
+                    Refresh();
                 }
             }
         }
 
         private void OnGeometryChanged(object sender, PropertyChangedEventArgs e)
         {
-            this.InvalidateCache();
+            this.Refresh();
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace d
                         this.geomentry = new DHM();
                     }
                     this.geomentry.PropertyChanged += OnGeometryChanged;
-                    this.InvalidateCache();
+                    this.Refresh();
                 }
             }
         }
@@ -117,7 +117,7 @@ namespace d
                 if (this.selected != value)
                 {
                     this.selected = value;
-                    this.InvalidateCache();
+                    this.Refresh();
                 }
             }
         }
@@ -127,14 +127,14 @@ namespace d
         /// </summary>
         /// <param name="clipRect"></param>
         /// <returns>The clip area.</returns>
-        public abstract RectangleD? GetClipArea(RectangleD clipRect);
+        public abstract RectangleD? MapRectangle(RectangleD clipRect);
 
         /// <summary>
         /// Returns the location.
         /// </summary>
         /// <param name="location"></param>
         /// <returns>The location.</returns>
-        public abstract PointD? GetLocation(PointD location);
+        public abstract PointD? MapPoint(PointD location);
     }
 
     /// <summary>

@@ -154,6 +154,48 @@ namespace d {
 
 		protected abstract Dve CreateAreaObject( DHi style, DHN brush, int startIndex, int endIndex, DvO animation );
 
+		protected abstract Dvg CreateCurveObject( DHj style, int[] indexes, DvO animation );
+
+		protected abstract DvZ CreateTextObject( string text, DHs font, int index, PointD alignment, DvO animation );
+
+		protected abstract DHP CreateImageObject( DHr bitmap, int index, PointD alignment, DvO animation );
+
+		protected abstract DvM CreatePolylineObject( DHq pen, int[] indexes, DvO animation );
+
+		protected abstract DHD CreateShapeObject( DvY shape, DHq pen, DHN brush, SizeD size, int index, DvO animation );
+
+		protected abstract DHD CreateShapeObject( DvY shape, DHq pen, DHN brush, int startIndex, int endIndex, DvO animation );
+
+		protected abstract Dvt CreateLabelObject( string text, DHs font, int index, PointD alignment, DvO animation );
+
+		protected abstract DHw CreateAnimationController();
+
+		/// <summary>
+		/// The layout point shown at the view's top left corner.
+		/// </summary>
+		public abstract PointD ViewOrigin { get; set; }
+
+		/// <summary>
+		/// Moves the view to the scale and origin, animated over the duration.
+		/// </summary>
+		public abstract void SetView( double scale, PointD origin, bool animate, TimeSpan duration );
+
+		/// <summary>
+		/// Changes scale and origin as little as needed for the view at that scale to show validRect.
+		/// </summary>
+		protected abstract void ConstrainToRect( ref double scale, RectangleD validRect, ref PointD origin );
+
+		/// <summary>
+		/// The current view transform. Draw objects compare it by reference to know when their cached
+		/// bounds and resources are stale, so a new object is returned after each change.
+		/// </summary>
+		public abstract object CanvasTransform { get; }
+
+		/// <summary>
+		/// The area of the canvas on the screen.
+		/// </summary>
+		public abstract RectangleD CanvasRegion { get; }
+
 		/// <summary>
 		/// Get or set the rectangle, in virtual coordinates, from which the graph should be layouted.
 		/// </summary>
@@ -964,8 +1006,8 @@ namespace d {
 		{
 			foreach( Dvu drawObject in GetDrawObjects( drawMode ) )
 			{
-				if( drawObject.y( bounds ) )
-					drawObject.Ng( context );
+				if( drawObject.Intersects( bounds ) )
+					drawObject.Paint( context );
 			}
 		}
 
@@ -995,18 +1037,18 @@ namespace d {
 
 		public RectangleD? MapRect( RectangleD rect )
 		{
-			if( layout != null && layout.o )
+			if( layout != null && layout.Selected )
 			{
-				return layout.fE( rect );
+				return layout.MapRectangle( rect );
 			}
 			return new RectangleD?( rect );
 		}
 
 		public PointD? MapPoint( PointD point )
 		{
-			if( layout != null && layout.o )
+			if( layout != null && layout.Selected )
 			{
-				return layout.fE( point );
+				return layout.MapPoint( point );
 			}
 			return new PointD?( point );
 		}
@@ -1150,7 +1192,7 @@ namespace d {
 				if( featureLayer != null )
 					featureLayer.QJ( args );
 
-				if( args.B )
+				if( args.Finished )
 					return;
 			}
 		}
@@ -1169,7 +1211,7 @@ namespace d {
 				if( featureLayer != null )
 					featureLayer.Sd( args );
 
-				if( args.B )
+				if( args.Finished )
 					return;
 			}
 		}
@@ -1188,7 +1230,7 @@ namespace d {
 				if( featureLayer != null )
 					featureLayer.So( args );
 
-				if( args.B )
+				if( args.Finished )
 					return;
 			}
 		}
@@ -1207,7 +1249,7 @@ namespace d {
 				if( featureLayer != null )
 					featureLayer.Sx( args );
 
-				if( args.B )
+				if( args.Finished )
 					return;
 			}
 		}
@@ -1226,7 +1268,7 @@ namespace d {
 				if( featureLayer != null )
 					featureLayer.q( args );
 
-				if( args.B )
+				if( args.Finished )
 					return;
 			}
 		}
@@ -1245,7 +1287,7 @@ namespace d {
 				if( featureLayer != null )
 					featureLayer.Sg( args );
 
-				if( args.B )
+				if( args.Finished )
 					return;
 			}
 		}
@@ -1341,8 +1383,8 @@ namespace d {
 			{
 				foreach( Dvu drawObject in GetDrawObjects( drawMode ) )
 				{
-					if( !animated || drawObject.y( bounds ) )
-						drawObject.Ng( context );
+					if( !animated || drawObject.Intersects( bounds ) )
+						drawObject.Paint( context );
 				}
 			}
 			finally
@@ -1361,7 +1403,7 @@ namespace d {
 			{
 				foreach( Dvu drawObject in GetDrawObjects( drawMode ) )
 				{
-					drawObject.Ng( context );
+					drawObject.Paint( context );
 				}
 			}
 			finally

@@ -60,11 +60,11 @@ namespace d
 		public override void SH(DvB animArea)
         {
             base.SH(animArea);
-            // Starts this area's visible region at linkedArea.H, so both views agree before either
+            // Starts this area's visible region at linkedArea.ViewBounds, so both views agree before either
             // change event is wired up.
-            animArea.p = linkedArea.H;
-            linkedArea.P += linkedArea_ViewChanged;
-            animArea.o += new EventHandler(animArea_ViewChanged);
+            animArea.LayoutRect = linkedArea.ViewBounds;
+            linkedArea.ViewChanged += linkedArea_ViewChanged;
+            animArea.LayoutRectChanged += new EventHandler(animArea_ViewChanged);
         }
 
         /// <summary>
@@ -74,8 +74,8 @@ namespace d
         {
             // Unhooks from the area still held in M, so this must run before base.KU sets it to
             // null.
-            linkedArea.P -= linkedArea_ViewChanged;
-            M.o -= new EventHandler(animArea_ViewChanged);
+            linkedArea.ViewChanged -= linkedArea_ViewChanged;
+            M.LayoutRectChanged -= new EventHandler(animArea_ViewChanged);
             base.KU();
         }
 
@@ -85,13 +85,13 @@ namespace d
             // ViewChanged handlers from calling each other without end.
             if (updating) return;
 
-            if (M.p != null)
+            if (M.LayoutRect != null)
             {
                 updating = true;
-                // After linkedArea.R is assigned, the value is read back into M.p, so whatever
+                // After linkedArea.ViewRect is assigned, the value is read back into M.LayoutRect, so whatever
                 // linkedArea keeps for R is also what this view shows.
-                linkedArea.R = M.p.Value;
-                M.p = linkedArea.R;
+                linkedArea.ViewRect = M.LayoutRect.Value;
+                M.LayoutRect = linkedArea.ViewRect;
                 updating = false;
             }
         }
@@ -102,8 +102,8 @@ namespace d
 
             updating = true;
 
-			RectangleD  newBounds = linkedArea.R;
-			M.p = newBounds;
+			RectangleD  newBounds = linkedArea.ViewRect;
+			M.LayoutRect = newBounds;
 
 			updating = false;
         }
@@ -129,12 +129,12 @@ namespace d
         {
             base.QJ(e);
             // Only button R can grab; any other button leaves both regions unchanged.
-            if (e.C == DHB.R)
+            if (e.EventHandler == DHB.R)
             {
                 // Are we hitting this element?
-                RectangleD bounds = linkedArea.H;
+                RectangleD bounds = linkedArea.ViewBounds;
 
-                PointD mouseDown = new PointD(e.O, e.I);
+                PointD mouseDown = new PointD(e.X, e.Y);
                 if (bounds.Contains(mouseDown))
                 {
                     OnGrabbed(EventArgs.Empty);
@@ -147,7 +147,7 @@ namespace d
 
                     // Mouse events go to the DragInteractor until q calls Xq; W has already been
                     // raised at this point.
-                    M.iJ(new DragInteractor(this, offsetX, offsetY));
+                    M.BeginInteractive(new DragInteractor(this, offsetX, offsetY));
                 }
             }
         }
@@ -165,18 +165,18 @@ namespace d
             public override void Sx(DHO e)
             {
                 // Move the element with the mouse, keeping the offset where it was grabbed.
-                RectangleD oldBounds = owner.M.p.Value;
-                owner.M.p = new RectangleD(e.O - _offsetX, e.I - _offsetY,
+                RectangleD oldBounds = owner.M.LayoutRect.Value;
+                owner.M.LayoutRect = new RectangleD(e.X - _offsetX, e.Y - _offsetY,
                     oldBounds.Width, oldBounds.Height);
             }
 
             public override void q(DHc e)
             {
                 // Mouse button released. Release the element.
-                if (e.C == DHB.R)
+                if (e.EventHandler == DHB.R)
                 {
                     // Xq is called before b is raised, so listeners see the drag already ended.
-                    owner.M.Xq();
+                    owner.M.EndInteractive();
                     owner.OnReleased(EventArgs.Empty);
                 }
             }

@@ -185,7 +185,7 @@ namespace d
                 {
                     // Each point is resolved through the canvas at the moment the bounds are
                     // computed. The element stores only indexes, not coordinates.
-                    PointD p = canvas.UpdateNode(vIndexes[i]);
+                    PointD p = canvas.GetCurrentPoint(vIndexes[i]);
                     result.Union(p);
                 }
 
@@ -240,7 +240,7 @@ namespace d
                 {
                     // The logic matches the bounds computation in Dvg: an empty index array gives
                     // an empty rectangle, and each node is resolved through the canvas.
-                    PointD p = canvas.UpdateNode(vIndexes[i]);
+                    PointD p = canvas.GetCurrentPoint(vIndexes[i]);
                     result.Union(p);
                 }
 
@@ -310,23 +310,23 @@ namespace d
      
             // The direction is classified from center to start, but the sign or angle below is
             // taken from start to end.
-            Dvc dir = DvB.Direction(center, start);
+            Dvc dir = DvB.GetLineSegmentDirection(center, start);
             double dx= 0, dy= 0; 
             switch (dir)
             {
-                case Dvc.Horizontal: 
+                case Dvc.s: 
                     // A horizontal arrow points toward +X when end lies right of start, otherwise
                     // toward -X. Equal X gives -1.
                     dx = end.X > start.X ? 1 : -1;
                     dy = 0;
                     break;
-                case Dvc.Vertical:
+                case Dvc.A:
                     dx = 0;
                     // A vertical arrow points toward -Y when end lies above start (smaller Y),
                     // otherwise toward +Y.
                     dy = end.Y < start.Y ? -1:1 ;
                     break;
-                case Dvc.Diagonal: 
+                case Dvc.Q: 
      
                     // For a diagonal the unit direction comes from the start-to-end angle. For
                     // example, start (0,0) and end (1,1) give dx = dy ≈ 0.707.
@@ -506,7 +506,7 @@ namespace d
                 // The node point is treated as the center. Half the size is subtracted so the
                 // rectangle is centered on node plus offset; for example, node (100,100) with size
                 // 20x10 gives top-left (90,95).
-                PointD p =  this.Canvas.UpdateNode(this.topLeftIndex);
+                PointD p =  this.Canvas.GetCurrentPoint(this.topLeftIndex);
                 p.X += this.offsetInLayout.X - this.basicSize.Width / 2;
                 p.Y += this.offsetInLayout.Y - this.basicSize.Height / 2;
                 return new RectangleD(p, this.basicSize);
@@ -576,7 +576,7 @@ namespace d
             {
                 // Unlike the centered variant, the node point plus offset is used directly as the
                 // rectangle's top-left corner.
-                PointD p = this.Canvas.UpdateNode(this.bottomRightIndex);
+                PointD p = this.Canvas.GetCurrentPoint(this.bottomRightIndex);
                 p.X += this.offsetInLayout.X;
                 p.Y += this.offsetInLayout.Y;
                 return new RectangleD(p, this.basicSize);

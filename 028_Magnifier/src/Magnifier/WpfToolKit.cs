@@ -394,6 +394,23 @@ namespace Magnifier
             }
         }
 
+        event EventHandler d.DHk.d
+        {
+            add { this.AddCompletedHandler(value); }
+            remove { this.RemoveCompletedHandler(value); }
+        }
+
+        event EventHandler d.DHk.x
+        {
+            add { this.AddProgressChangedHandler(value); }
+            remove { this.RemoveProgressChangedHandler(value); }
+        }
+
+        double? d.DHk.k
+        {
+            get { return this.Progress; }
+        }
+
         public void AddProgressChangedHandler(EventHandler value)
         {
             EventHandler prev;

@@ -26,5 +26,13 @@ namespace GaltaVan.Tests.UI
 			Assert.Matches(@"\\b[\\ ][^{}]*bold", output);
 			Assert.Matches(@"\\ul[\\ ][^{}]*under", output);
 		}
+
+		[Fact]
+		public void AParagraphFormatIsEndedBeforeTheParagraphText()
+		{
+			string output = RoundTrip(@"{\rtf1 one\par\qc two\par}");
+
+			Assert.Matches(@"\\qc[\\ ][^{}]*two", output);
+		}
 	}
 }

@@ -74,6 +74,44 @@ namespace GaltaVan.Collections
         }
 
         /// <summary>
+        /// True when both lists hold equal items in the same order (or are both null).
+        /// </summary>
+        public static bool ListEquals<T>(IList<T> x, IList<T> y)
+        {
+            if (ReferenceEquals(x, y))
+                return true;
+            if (x == null || y == null || x.Count != y.Count)
+                return false;
+
+            var comparer = EqualityComparer<T>.Default;
+            for (int i = 0; i < x.Count; i++)
+            {
+                if (!comparer.Equals(x[i], y[i]))
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// As ListEquals, for read-only lists.
+        /// </summary>
+        public static bool ReadOnlyListEquals<T>(this IReadOnlyList<T> x, IReadOnlyList<T> y)
+        {
+            if (ReferenceEquals(x, y))
+                return true;
+            if (x == null || y == null || x.Count != y.Count)
+                return false;
+
+            var comparer = EqualityComparer<T>.Default;
+            for (int i = 0; i < x.Count; i++)
+            {
+                if (!comparer.Equals(x[i], y[i]))
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>
         /// True when both dictionaries hold the same keys with equal values (or are both null).
         /// </summary>
         public static bool DictionaryEquals<TKey, TValue>(IDictionary<TKey, TValue> x, IDictionary<TKey, TValue> y)

@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 using GaltaVan.Diagnostics;
 using GaltaVan.NetMemProfiler;
 using GaltaVan.Profiler.Memory;
+using GaltaVan.Profiler.Memory.Analysis;
 using GaltaVan.Profiler.RealTime.Presenters;
 using GaltaVan.Threading;
 

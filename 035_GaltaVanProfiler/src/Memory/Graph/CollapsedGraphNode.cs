@@ -283,7 +283,7 @@ namespace GaltaVan.Profiler.Memory.Graph
 
 					foreach ( GraphNodeId nodeId in this.nodes! )
 					{
-						SingleGraphNode<T> node = this.baseGraph.GetNode( nodeId );
+						SingleGraphNode<T> node = (SingleGraphNode<T>)this.baseGraph.GetNode( nodeId );
 						if ( node.IsRootPathNode || node.IsRootNode )
 						{
 							this.minShortestDistance =

@@ -158,7 +158,7 @@ namespace GaltaVan.Profiler.Memory.Graph
                             var currentRelated = GetCurrentParent(itemNode, true);
                             if (currentRelated != relatedInstancesNode)
                             {
-                                relatedInstancesNode.AddNode(itemNode);
+                                relatedInstancesNode.AddInternal(itemNode);
 
                                 if (currentRelated is RelatedInstancesNode relatedInto)
                                 {

@@ -334,8 +334,12 @@ namespace GaltaVan.Profiler.Memory.Graph
             if (removeFromCurrent && this.parents.TryGetValue(node.Id, out var current) && current != combinedNode)
                 RemoveFromRelatedOrCollapsed(current, node);
 
-            if (combinedNode is CollapsedGraphNode<T>)
-                combinedNode.AddInternal(node);
+            if (combinedNode is CollapsedGraphNode<T> collapsed)
+            {
+                collapsed.AddInternal(node);
+                if (!collapsed.Nodes.Contains(node.Id))
+                    return;
+            }
             this.parents[node.Id] = combinedNode;
         }
 

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
+using System.Xml.Linq;
 using DevExpress.Xpf.Docking.Base;
 
 namespace DevExpress.Xpf.Docking
@@ -18,6 +19,8 @@ namespace DevExpress.Xpf.Docking
             DependencyProperty.Register("Caption", typeof(object), typeof(BaseLayoutItem), new PropertyMetadata(null));
         public static readonly DependencyProperty IsActiveProperty =
             DependencyProperty.Register("IsActive", typeof(bool), typeof(BaseLayoutItem), new PropertyMetadata(false));
+        public static readonly DependencyProperty AllowHideProperty =
+            DependencyProperty.Register("AllowHide", typeof(bool), typeof(BaseLayoutItem), new PropertyMetadata(true));
 
         public object Caption
         {
@@ -29,6 +32,13 @@ namespace DevExpress.Xpf.Docking
         {
             get { return (bool)GetValue(IsActiveProperty); }
             internal set { SetValue(IsActiveProperty, value); }
+        }
+
+        /// <summary>Whether the item may be hidden (see DockLayoutManager.HideView).</summary>
+        public bool AllowHide
+        {
+            get { return (bool)GetValue(AllowHideProperty); }
+            set { SetValue(AllowHideProperty, value); }
         }
 
         /// <summary>The group that holds this item.</summary>
@@ -179,6 +189,46 @@ namespace DevExpress.Xpf.Docking
                 foreach (BaseLayoutItem child in group.Items.ToList())
                     foreach (BaseLayoutItem i in Walk(child))
                         yield return i;
+        }
+
+        /// <summary>Hides the item (collapses it) or shows it again.</summary>
+        public void HideView(BaseLayoutItem item, bool hide)
+        {
+            item.Visibility = hide ? Visibility.Collapsed : Visibility.Visible;
+        }
+
+        /// <summary>
+        /// Writes the layout: for each named item, whether it is hidden and whether it is the
+        /// selected item of its group, as Item elements of a Layout element.
+        /// </summary>
+        public void SaveLayoutToXml(string path)
+        {
+            var root = new XElement("Layout");
+            foreach (BaseLayoutItem item in GetItems())
+            {
+                if (string.IsNullOrEmpty(item.Name))
+                    continue;
+                root.Add(new XElement("Item",
+                    new XAttribute("Name", item.Name),
+                    new XAttribute("Hidden", item.Visibility != Visibility.Visible),
+                    new XAttribute("Selected", item.Parent != null && item.Parent.SelectedItem == item)));
+            }
+            root.Save(path);
+        }
+
+        /// <summary>Applies a layout written by SaveLayoutToXml to the items of the same names.</summary>
+        public virtual void RestoreLayoutFromXml(string path)
+        {
+            var items = GetItems().Where(i => !string.IsNullOrEmpty(i.Name)).ToDictionary(i => i.Name);
+            foreach (XElement element in XElement.Load(path).Elements("Item"))
+            {
+                BaseLayoutItem item;
+                if (!items.TryGetValue((string)element.Attribute("Name") ?? string.Empty, out item))
+                    continue;
+                HideView(item, (bool?)element.Attribute("Hidden") == true);
+                if ((bool?)element.Attribute("Selected") == true && item.Parent != null)
+                    item.Parent.SelectedItem = item;
+            }
         }
 
         internal void ActivateItem(BaseLayoutItem item)

@@ -16,7 +16,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
     public abstract class DetailsPresenterBase : IDetailsPresenter, IDisposable
     {
         private readonly ProfilerMainPresenter mainPresenter;
-        private readonly ProfilerViewModelBase viewModel;
+        private ProfilerViewModelBase viewModel;
         private readonly UpdateLock updateLock = new UpdateLock();
 
         /// <summary>
@@ -59,7 +59,23 @@ namespace GaltaVan.NetMemProfiler.Presenters
         /// </summary>
         public DetailsPresenterBase Parent { get; set; }
 
-        public ProfilerViewModelBase ViewModel => this.viewModel;
+        public ProfilerViewModelBase ViewModel
+        {
+            get => this.viewModel;
+            // A presenter that creates its view model after construction hands it over here.
+            protected set
+            {
+                if (this.viewModel != null)
+                {
+                    this.viewModel.PropertyChanged -= this.viewModel_PropertyChanged;
+                }
+                this.viewModel = value;
+                if (value != null)
+                {
+                    value.PropertyChanged += this.viewModel_PropertyChanged;
+                }
+            }
+        }
 
         public ProfilerSession Session => this.mainPresenter.Session;
 

@@ -1,15 +1,30 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using GaltaVan.ComponentModel;
+using GaltaVan.Diagnostics;
 using GaltaVan.NetMemProfiler.Presenters;
+using GaltaVan.NetMemProfiler.ViewModels;
+using GaltaVan.Presenters;
 
 namespace GaltaVan.NetMemProfiler.Presenters
 {
 	/// <summary>
 	/// Abstract base class for root path and neighbour presenters.
 	/// </summary>
-	public abstract partial class SortableProfilerBrowser<T> : ProfilerBrowser<T>, j.IBrowserPresenter2<T>, j.IEntryPresenter<T>, j.IBrowserPresenter, IDisposable where T : class
+	public abstract partial class SortableProfilerBrowser<T> : ProfilerBrowser<T>, ISortableProfilerBrowser<T>, IDisposable where T : class
 	{
+		private static readonly ILogger dbgLogger;
+
+		private readonly SortableProfilerBrowserViewModel m_browserView;
+		private readonly FormattedTextBuilder m_headerBuilder = new FormattedTextBuilder();
+		private readonly FormattedTextBuilder m_contentsBuilder = new FormattedTextBuilder();
+		private bool m_updatingSortItems;
+		private bool m_narrowDetailsInfo;
+		private bool m_showDispose;
+		private bool m_showHeapUtilization;
+		private bool m_showMemLeakInformation;
+
 
 		#region Construction
 
@@ -19,25 +34,21 @@ namespace GaltaVan.NetMemProfiler.Presenters
 		/// </summary>
 		static SortableProfilerBrowser()
 		{
-			dbgLogger = GaltaVan.Diagnostics.LoggerManager.GetLogger("GaltaVan.NetMemProfiler.Presenters.SortableProfilerBrowser<>");
+			dbgLogger = LoggerManager.GetLogger("GaltaVan.NetMemProfiler.Presenters.SortableProfilerBrowser<>");
 		}
 
-		protected SortableProfilerBrowser(ProfilerUi.IMainPresenter mainPresenter, ProfilerUi.IBrowserView2 browserView, ProfilerUi.IProgressView progressView) : base(mainPresenter, browserView, progressView)
+		protected SortableProfilerBrowser(ProfilerMainPresenter mainPresenter, SortableProfilerBrowserViewModel browserView) : base(mainPresenter, browserView)
 		{
 			this.m_showHeapUtilization = true;
 
-			global::ProfilerUi.ArgumentChecks.A(browserView, "browserView");
 			m_browserView = browserView;
 
 			UpdateSortItems();
-
-			m_browserView.HideZeroSortStacksChanged += new EventHandler(browserView_HideZeroSortStacksChanged);
-			m_browserView.SelectedSortEntryChanged += new EventHandler(browserView_SelectedSortEntryChanged);
 		}
 
-		protected ProfilerUi.DetailsView DetailsInfoView {
+		protected new SortableProfilerBrowserViewModel ViewModel {
 			get {
-				return m_browserView.O;
+				return m_browserView;
 			}
 		}
 
@@ -47,19 +58,19 @@ namespace GaltaVan.NetMemProfiler.Presenters
 			// If it does not, the first item is chosen; with no items at all the selection becomes
 			// null.
 			string currentSortField = sortFields.Length > 0 ? sortFields[0] : null;
-			if (m_browserView.b != null)
-				currentSortField = m_browserView.b.L;
+			if (m_browserView.SelectedSortItem != null)
+				currentSortField = m_browserView.SelectedSortItem.FieldId;
 
-			ProfilerUi.SortItem match = null;
+			BrowserSortItem match = null;
 
 			// This flag stops the selection-changed handler from refreshing halfway through the
 			// rebuild. A single refresh is done at the end instead.
 			m_updatingSortItems = true;
-			ProfilerUi.SortItem[] sortItems = new ProfilerUi.SortItem[sortFields.Length + secondarySortFields.Length];
+			BrowserSortItem[] sortItems = new BrowserSortItem[sortFields.Length + secondarySortFields.Length];
 			int i = 0;
 			foreach (string entry in sortFields)
 			{
-				sortItems[i] = new ProfilerUi.SortItem(entry, k, n, false);
+				sortItems[i] = new BrowserSortItem(entry, ShowPerSec, ShowUtilPercent, false);
 				if (entry == currentSortField)
 					match = sortItems[i];
 				i++;
@@ -68,18 +79,18 @@ namespace GaltaVan.NetMemProfiler.Presenters
 			{
 				// Secondary fields follow the main fields and are created with the final flag set
 				// to true.
-				sortItems[i] = new ProfilerUi.SortItem(entry, k, n, true);
+				sortItems[i] = new BrowserSortItem(entry, ShowPerSec, ShowUtilPercent, true);
 				if (entry == currentSortField)
 					match = sortItems[i];
 				i++;
 			}
 
-			m_browserView.V = Array.AsReadOnly<ProfilerUi.SortItem>(sortItems);
+			m_browserView.SortItems = Array.AsReadOnly<BrowserSortItem>(sortItems);
 
 			if (match == null && sortItems.Length > 0)
 				match = sortItems[0];
 				
-			m_browserView.b = match;
+			m_browserView.SelectedSortItem = match;
 
 			m_updatingSortItems = false;
 
@@ -89,7 +100,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
 		#region Properties
 
-		public ProfilerUi.IBrowserView2 BrowserView { get { return m_browserView; } }
+		public SortableProfilerBrowserViewModel BrowserView { get { return m_browserView; } }
+
+		protected bool ShowPerSec { get { return this.PresenterSettings.ShowPerSec; } }
+
+		protected bool ShowUtilPercent { get { return this.PresenterSettings.ShowUtilPercent; } }
 
 		public bool NarrowDetailsInfo { get { return m_narrowDetailsInfo; } set { m_narrowDetailsInfo = value; } }
 
@@ -125,10 +140,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
 			else
 			{
 				// Create new array, needed because we need to sort it
-				result = global::Helpers.CollectionHelpers.J(entries);
+				result = new T[entries.Count];
+				entries.CopyTo(result, 0);
 			}
 
-			IComparer<T> comparer = CreateComparer(sortFieldId, n);
+			IComparer<T> comparer = CreateComparer(sortFieldId, ShowUtilPercent);
 
 			Array.Sort(result, comparer);
 
@@ -174,19 +190,19 @@ namespace GaltaVan.NetMemProfiler.Presenters
         {
             get
             {
-                if ( m_browserView.b != null)
-                    return m_browserView.b.L;
+                if ( m_browserView.SelectedSortItem != null)
+                    return m_browserView.SelectedSortItem.FieldId;
                 // This field is the fallback when nothing is selected. The setter ignores names
                 // that are not in the list.
                 return "AllocatedInstancesCount";
             }
             set
             {
-                foreach( ProfilerUi.SortItem item in m_browserView.V)
+                foreach( BrowserSortItem item in m_browserView.SortItems)
                 {
-                    if( item.L == value )
+                    if( item.FieldId == value )
                     {
-                        m_browserView.b = item;
+                        m_browserView.SelectedSortItem = item;
                         break;
                     }
                 }
@@ -195,11 +211,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
 		public bool HideZeroSortStacks { 
 			get { 
-				return m_browserView.o; 
+				return m_browserView.HideZeroSortEntries; 
 			}
 			set
 			{
-				m_browserView.o = value;
+				m_browserView.HideZeroSortEntries = value;
 			}
 		}
 
@@ -208,18 +224,18 @@ namespace GaltaVan.NetMemProfiler.Presenters
 			List<string> mainSortEntries = new List<string>();
 			List<string> secondarySortEntries = new List<string>();
 
-			switch (r)
+			switch (PresenterSettings.FieldSet)
 			{
-				case j.FieldSetKind.Standard:
-					AppendStandardSortEntries(mainSortEntries, secondarySortEntries, D.NG());
+				case FieldSet.Standard:
+					AppendStandardSortEntries(mainSortEntries, secondarySortEntries, PresenterSettings.IsSingleFieldSet);
 					break;
-				case j.FieldSetKind.MemAllocs:
+				case FieldSet.Dispose:
 					AppendDisposeSortEntries(mainSortEntries, secondarySortEntries);
 					break;
-				case j.FieldSetKind.HeapUtilization:
+				case FieldSet.HeapUtilization:
 					AppendHeapUtilizationSortEntries(mainSortEntries, secondarySortEntries);
 					break;
-				case j.FieldSetKind.AssertLeak:
+				case FieldSet.LeakAssertion:
 					AppendLeakAssertionSortEntries(mainSortEntries, secondarySortEntries);
 					break;
 				default:
@@ -251,7 +267,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 		{
 			get
 			{
-				return s;
+				return HasInstanceCallStacks;
 			}
 		}
 
@@ -259,7 +275,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 		{
 			get
 			{
-				return m_showDispose && N.HasFullInstanceTracking;
+				return m_showDispose && HasFullInstanceTracking;
 			}
 		}
 
@@ -267,7 +283,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 		{
 			get
 			{
-				return m_showDispose && N.HasInstanceCallStacks;
+				return m_showDispose && HasInstanceCallStacks;
 			}
 		}
 
@@ -291,7 +307,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 		{
 			get
 			{
-				return this.HasAllocationInfo && this.m_showHeapUtilization && this.N.HasInstanceCallStacks;
+				return this.HasAllocationInfo && this.m_showHeapUtilization && HasInstanceCallStacks;
 			}
 		}
 
@@ -316,7 +332,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 		{
 			get
 			{
-				return m_showMemLeakInformation && N.HasFullInstanceTracking;
+				return m_showMemLeakInformation && HasFullInstanceTracking;
 			}
 		}
 
@@ -324,7 +340,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 		{
 			get
 			{
-				return m_showMemLeakInformation && N.HasInstanceCallStacks;
+				return m_showMemLeakInformation && HasInstanceCallStacks;
 			}
 		}
 
@@ -334,60 +350,104 @@ namespace GaltaVan.NetMemProfiler.Presenters
 			T currentEntry = entry;
 			// The time between the snapshots is the primary minus the comparison accumulated
 			// runtime. It is passed to both info builders.
-			TimeSpan snapshotDelta = N.PrimarySnapshot.AccumulatedRuntime - N.ComparisonSnapshot.AccumulatedRuntime;
+			TimeSpan snapshotDelta = Comparison.PrimarySnapshot.AccumulatedRuntime - Comparison.ComparisonSnapshot.AccumulatedRuntime;
 
-            ProfilerUi.InfoBuilder infoLeft = CreateInfoBuilder(currentEntry, snapshotDelta, k, n);
-            ProfilerUi.InfoBuilder infoRight = CreateInfoBuilder(currentEntry, snapshotDelta, k, n);
+            InfoBuilder infoLeft = CreateInfoBuilder(currentEntry, snapshotDelta, ShowPerSec, ShowUtilPercent, m_headerBuilder);
+            InfoBuilder infoRight = CreateInfoBuilder(currentEntry, snapshotDelta, ShowPerSec, ShowUtilPercent, m_contentsBuilder);
 
+			AppendViewInfo(infoLeft, infoRight);
+
+			m_browserView.DetailsInfoHeader = infoLeft.ToFormattedText();
+			m_browserView.DetailsInfoContents = infoRight.ToFormattedText();
+
+			dbgLogger.Debug("UpdateEntryDetails leave, " + infoLeft.IsEmpty);
+		}
+
+		protected virtual void AppendViewInfo(InfoBuilder infoLeft, InfoBuilder infoRight)
+		{
 			// Unlike UpdateSortItems, an unknown kind here throws nothing and leaves both panes
 			// with only their builder contents.
-			switch (r)
+			switch (PresenterSettings.FieldSet)
 			{
-				case j.FieldSetKind.Standard:
-					AppendStandardViewInfo(infoLeft, infoRight, D.NG());
+				case FieldSet.Standard:
+					AppendStandardViewInfo(infoLeft, infoRight, PresenterSettings.IsSingleFieldSet);
 					break;
-				case j.FieldSetKind.MemAllocs:
+				case FieldSet.Dispose:
 					AppendDisposeViewInfo(infoLeft, infoRight);
 					break;
-				case j.FieldSetKind.HeapUtilization:
+				case FieldSet.HeapUtilization:
 					AppendHeapUtilizationViewInfo(infoLeft, infoRight);
 					break;
-				case j.FieldSetKind.AssertLeak:
+				case FieldSet.LeakAssertion:
 					AppendLeakAssertionViewInfo(infoLeft, infoRight);
 					break;
 			}
-
-			this.DetailsInfoView.r = infoLeft.X();
-			this.DetailsInfoView.P = infoRight.X();
-
-			this.DetailsInfoView.k = infoLeft.q();
-			this.DetailsInfoView.H = infoRight.q();
-
-			dbgLogger.Debug("UpdateEntryDetails leave, " + infoLeft.X());
 		}
 
-		private void browserView_SelectedSortEntryChanged(object sender, EventArgs e)
+		#region Entry specific members
+
+		/// <summary>
+		/// Tells whether the entry is kept when zero sort values are hidden.
+		/// </summary>
+		protected abstract bool FilterEntry(T entry, string sortFieldId);
+
+		protected abstract IComparer<T> CreateComparer(string sortFieldId, bool showUtilPercent);
+
+		protected abstract InfoBuilder CreateInfoBuilder(T entry, TimeSpan timeBetweenSnapshots, bool showPerSec, bool showUtilPercent, FormattedTextBuilder contentsBuilder);
+
+		protected abstract void AppendStandardSortEntries(List<string> sortEntries, List<string> secondaryEntries, bool isSingleFieldSet);
+
+		protected virtual void AppendDisposeSortEntries(List<string> sortEntries, List<string> secondaryEntries)
 		{
-			if (!m_updatingSortItems)
-				UpdateFromCurrentEntries();
+			AppendStandardSortEntries(sortEntries, secondaryEntries, false);
 		}
 
-		private void browserView_HideZeroSortStacksChanged(object sender, EventArgs e)
+		protected virtual void AppendHeapUtilizationSortEntries(List<string> sortEntries, List<string> secondaryEntries)
 		{
-            // Unlike the sort selection handler, this one refreshes even while the sort items are
-            // being rebuilt.
-            UpdateFromCurrentEntries();
+			AppendStandardSortEntries(sortEntries, secondaryEntries, false);
 		}
 
-		#region Dispose
-
-		public override void Dispose()
+		protected virtual void AppendLeakAssertionSortEntries(List<string> sortEntries, List<string> secondaryEntries)
 		{
-			base.Dispose();
-			m_browserView.HideZeroSortStacksChanged -= new EventHandler(browserView_HideZeroSortStacksChanged);
-			m_browserView.SelectedSortEntryChanged -= new EventHandler(browserView_SelectedSortEntryChanged);
+			AppendStandardSortEntries(sortEntries, secondaryEntries, false);
+		}
+
+		protected virtual void AppendStandardViewInfo(InfoBuilder headerBuilder, InfoBuilder contentsBuilder, bool isSingleFieldSet)
+		{
+		}
+
+		protected virtual void AppendDisposeViewInfo(InfoBuilder headerBuilder, InfoBuilder contentsBuilder)
+		{
+			AppendStandardViewInfo(headerBuilder, contentsBuilder, false);
+		}
+
+		protected virtual void AppendHeapUtilizationViewInfo(InfoBuilder headerBuilder, InfoBuilder contentsBuilder)
+		{
+			AppendStandardViewInfo(headerBuilder, contentsBuilder, false);
+		}
+
+		protected virtual void AppendLeakAssertionViewInfo(InfoBuilder headerBuilder, InfoBuilder contentsBuilder)
+		{
+			AppendStandardViewInfo(headerBuilder, contentsBuilder, false);
 		}
 
 		#endregion
+
+		protected override void OnViewModelPropertyChanged(PropertyChangedEventArgs e)
+		{
+			base.OnViewModelPropertyChanged(e);
+
+			if (e.PropertyName == nameof(SortableProfilerBrowserViewModel.SelectedSortItem))
+			{
+				if (!m_updatingSortItems)
+					UpdateFromCurrentEntries();
+			}
+			else if (e.PropertyName == nameof(SortableProfilerBrowserViewModel.HideZeroSortEntries))
+			{
+				// Unlike the sort selection handler, this one refreshes even while the sort items
+				// are being rebuilt.
+				UpdateFromCurrentEntries();
+			}
+		}
 	}
 }

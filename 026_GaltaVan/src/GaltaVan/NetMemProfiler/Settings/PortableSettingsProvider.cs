@@ -8,6 +8,8 @@ using GaltaVan.Diagnostics;
 
 namespace GaltaVan.NetMemProfiler.Settings
 {
+    using Application = System.Windows.Forms.Application;
+
     /// <summary>
     /// Settings provider for the memory profiler.
     /// </summary>

@@ -36,7 +36,7 @@ namespace GaltaVan.Profiler.Memory
 				}
 
 				ManagedType managedType = primaryProcess.GetManagedType(instance.TypeId);
-				ICQ<StructuredField> references = entry.C;
+				InlineValueCollection<StructuredField> references = entry.C;
 				// Unless array indexes are requested, fields that differ only by index collapse
 				// into one, so paths through different slots of the same array become equal.
 				if (managedType.IsArray && (options & TypeRootPathOptions.IncludeArrayIndexes) == 0)
@@ -60,7 +60,7 @@ namespace GaltaVan.Profiler.Memory
 						}
 					}
 
-					references = new ICQ<StructuredField>(filteredReferences.Keys);
+					references = new InlineValueCollection<StructuredField>(filteredReferences.Keys);
 				}
 
 				classEntries[i] = new RootPathEntry<ManagedType>(managedType, references, entry.ReferenceFieldsTruncated);

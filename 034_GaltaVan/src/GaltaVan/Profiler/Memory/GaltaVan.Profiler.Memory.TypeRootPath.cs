@@ -79,8 +79,8 @@ namespace GaltaVan.Profiler.Memory
 				filteredFields.Clear();
 				int sourceIndex = 0, compareIndex = 0;
 				bool changed = false;
-				ICQ<StructuredField> sourceFields = sourceEntry.C;
-				ICQ<StructuredField> compareFields = compareEntry.C;
+				InlineValueCollection<StructuredField> sourceFields = sourceEntry.C;
+				InlineValueCollection<StructuredField> compareFields = compareEntry.C;
 
 				// Standard sorted merge. Equal fields are added once. For example, source [a, c]
 				// and compare [b, c] give [a, b, c].
@@ -126,7 +126,7 @@ namespace GaltaVan.Profiler.Memory
 						filteredFields.Add(sourceFields[sourceIndex++]);
 					}
 
-					var filteredReferences = new ICQ<StructuredField>(filteredFields);
+					var filteredReferences = new InlineValueCollection<StructuredField>(filteredFields);
 					sourceEntry.C = filteredReferences;
 				}
 

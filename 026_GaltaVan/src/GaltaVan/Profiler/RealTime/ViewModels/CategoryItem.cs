@@ -48,7 +48,7 @@ namespace GaltaVan.Profiler.RealTime.ViewModels
                 {
                     case RealTimeSeriesCategoryType.PerformanceCounters:
                         return "Performance counters";
-                    case RealTimeSeriesCategoryType.Profiler:
+                    case RealTimeSeriesCategoryType.ProfilerSeries:
                         return "Profiler series";
                     default:
                         return "Unknown";

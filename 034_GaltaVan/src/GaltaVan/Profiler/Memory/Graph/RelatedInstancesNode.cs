@@ -92,7 +92,7 @@ namespace GaltaVan.Profiler.Memory.Graph
         {
             get
             {
-                // This assumes every removed instance is also in _instancesSet. AddNode only
+                // This assumes every removed instance is also in _instancesSet. AddInternal only
                 // records instances found there, which keeps that true.
                 return _instancesSet.Count - _removedInstances.Count;
             }
@@ -219,7 +219,7 @@ namespace GaltaVan.Profiler.Memory.Graph
         /// Despite the name, this takes the item back out of the removed set, so the instance is
         /// visible again. It returns false if the item was not removed.
         /// </summary>
-        internal override bool RemoveNode(SingleGraphNode<TypeInstanceId> item)
+        internal override bool RemoveInternal(SingleGraphNode<TypeInstanceId> item)
         {
             ItemGraphNode<TypeInstanceId> node = item as ItemGraphNode<TypeInstanceId>;
             if (node != null && _instancesSet.Contains(node.ItemId) &&
@@ -255,7 +255,7 @@ namespace GaltaVan.Profiler.Memory.Graph
         /// Despite the name, this marks the item's instance as removed from the group. It returns
         /// false if the instance is not in the set or is already removed.
         /// </summary>
-        internal override bool AddNode(SingleGraphNode<TypeInstanceId> item)
+        internal override bool AddInternal(SingleGraphNode<TypeInstanceId> item)
         {
             ItemGraphNode<TypeInstanceId> node = item as ItemGraphNode<TypeInstanceId>;
             if (node != null && _instancesSet.Contains(node.ItemId) &&

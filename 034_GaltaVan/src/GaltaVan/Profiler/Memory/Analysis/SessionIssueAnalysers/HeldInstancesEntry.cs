@@ -17,7 +17,7 @@ namespace GaltaVan.Profiler.Memory.Analysis.SessionIssueAnalysers
         {
             this.Instances = instances as TypeInstanceId[];
             if (this.Instances == null)
-                this.Instances = ArrayUtils.ToArray<TypeInstanceId>(instances);
+                this.Instances = GaltaVan.Collections.ArrayUtilities.ToArray<TypeInstanceId>(instances);
 
             // -1 means no index has been set.
             this.IndexFullyHeldBy = -1;

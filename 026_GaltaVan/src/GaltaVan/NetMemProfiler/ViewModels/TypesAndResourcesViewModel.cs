@@ -1,0 +1,9 @@
+namespace GaltaVan.NetMemProfiler.ViewModels
+{
+    /// <summary>
+    /// The "Types/Resources" page of the main window (one of ProfilerMainViewModel's pages).
+    /// </summary>
+    public class TypesAndResourcesViewModel : ProfilerViewModelBase
+    {
+    }
+}

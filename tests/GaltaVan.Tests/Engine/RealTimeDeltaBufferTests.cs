@@ -1,0 +1,50 @@
+using System.IO;
+using System.Text;
+using A;
+using GaltaVan.Profiler.RealTime.Memory;
+using Xunit;
+
+namespace GaltaVan.Tests.Engine
+{
+    /// <summary>
+    /// The type and resource samples of the real-time data keep every count through the session
+    /// data they are written to and read back from.
+    /// </summary>
+    public class RealTimeDeltaBufferTests
+    {
+        [Fact]
+        public void TypeAndResourceSamplesReadBackWithEveryCount()
+        {
+            var types = new RealTimeDeltaBuffer(0);
+            types.VQ(0, new RealTimeDeltaBufferItem(1, 2L << 33, 3, 4L << 34));
+            var typesCopy = new RealTimeDeltaBuffer(0);
+            Copy(types.D, typesCopy.L);
+            Assert.Equal(types[0], typesCopy[0]);
+
+            var resources = new RealTimeResourceDeltaBuffer(0);
+            resources.VQ(0, new RealTimeResourceDeltaBufferItem(1, 2L << 33, 3, 4L << 34, 5, 6L << 35, 7, 8L << 36));
+            var resourcesCopy = new RealTimeResourceDeltaBuffer(0);
+            Copy(resources.D, resourcesCopy.L);
+            Assert.Equal(resources[0], resourcesCopy[0]);
+
+            var fullGc = new RealTimeTypeFullGcBuffer(0);
+            fullGc.VQ(0, new RealTimeTypeFullGcBufferItem(1, 2L << 33, 3));
+            var fullGcCopy = new RealTimeTypeFullGcBuffer(0);
+            Copy(fullGc.D, fullGcCopy.L);
+            Assert.Equal(fullGc[0], fullGcCopy[0]);
+        }
+
+        private delegate void Writer(BinaryWriter writer, bool current, int index);
+
+        private delegate void Reader(BJ reader, bool current, int index);
+
+        private static void Copy(Writer write, Reader read)
+        {
+            var stream = new MemoryStream();
+            write(new BinaryWriter(stream), false, 0);
+            stream.Position = 0;
+            using (var reader = new BJ(stream, true, Encoding.UTF8))
+                read(reader, false, 0);
+        }
+    }
+}
