@@ -5,6 +5,7 @@ using GaltaVan.Presenters;
 using System.Globalization;
 using System.Reflection;
 using GaltaVan.Profiler.Presenters;
+using GaltaVan.NetMemProfiler.Application.Util;
 
 namespace GaltaVan.NetMemProfiler {
     /// <summary>
@@ -46,7 +47,7 @@ namespace GaltaVan.NetMemProfiler {
         protected FormattedTextBuilder Builder { get { return cb; } }
 
         protected virtual string GetFieldCaption(string fieldId) {
-            return CommonFieldTextProvider.GetFieldCaption(fieldId, this.showPerSec, this.showUtilPercent);
+            return FieldFormatHelper.GetFieldCaption(fieldId, this.showPerSec, this.showUtilPercent);
         }
 
         protected virtual string GetPlainFieldText(string fieldId, CultureInfo cultureInfo) {
@@ -187,21 +188,21 @@ namespace GaltaVan.NetMemProfiler {
                         // Rate over the snapshot interval, e.g. 300 instances over 60 s gives
                         // 5.00. A zero interval gives Infinity or NaN.
                         value = value / this.TimeBetweenSnapShots.TotalSeconds;
-                        return CommonFieldTextProvider.ToString(value, "N2", cultureInfo);
+                        return FieldFormatHelper.FormatNumber(value, "N2", cultureInfo);
                     }
                     break;
                 case "AllocatedBytesCount":
                     if (this.ShowPerSec) {
                         double? value = this.callStack.AllocatedBytesCount;
                         value = value / this.TimeBetweenSnapShots.TotalSeconds;
-                        return CommonFieldTextProvider.ToString(value, "N1", cultureInfo);
+                        return FieldFormatHelper.FormatNumber(value, "N1", cultureInfo);
                     }
-                    return CommonFieldTextProvider.ToString(this.callStack.AllocatedBytesCount, cultureInfo);
+                    return FieldFormatHelper.FormatNumber(this.callStack.AllocatedBytesCount, cultureInfo);
                 default:
                     return base.GetPlainFieldText(fieldId, cultureInfo);
             }
             // Reached only for AllocatedInstancesCount when per-second display is off.
-            return CommonFieldTextProvider.ToString(this.callStack.AllocatedInstancesCount, cultureInfo);
+            return FieldFormatHelper.FormatNumber(this.callStack.AllocatedInstancesCount, cultureInfo);
         }
     }
 
@@ -254,14 +255,14 @@ namespace GaltaVan.NetMemProfiler {
                             // gives 0.25.
                             perc = (double?)value / (double?)instanceSetCallStack.AllocatedInstancesCount;
                         }
-                        return CommonFieldTextProvider.ToPercentString(perc, cultureInfo);
+                        return FieldFormatHelper.FormatPercent(perc, cultureInfo);
                     } else if (this.ShowPerSec) {
                         double? valueDouble = (double?)value;
                         valueDouble = valueDouble / this.TimeBetweenSnapShots.TotalSeconds;
-                        return CommonFieldTextProvider.ToString(valueDouble, "N1", cultureInfo);
+                        return FieldFormatHelper.FormatNumber(valueDouble, "N1", cultureInfo);
                     }
 
-                    return CommonFieldTextProvider.ToString(value, cultureInfo);
+                    return FieldFormatHelper.FormatNumber(value, cultureInfo);
                 default:
                     return base.GetPlainFieldText(fieldId, cultureInfo);
             }

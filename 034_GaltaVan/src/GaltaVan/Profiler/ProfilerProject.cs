@@ -18,6 +18,7 @@ namespace GaltaVan.Profiler
         private readonly Data.ProfilerProject data;
         private readonly ProfileProcessStartInfo startInfo;
         private readonly SessionSettings settings;
+        private readonly Memory.DataCollectionRuleCollection instanceDataCollectionRules;
         private string filePath;
         private bool isModified;
 
@@ -32,6 +33,9 @@ namespace GaltaVan.Profiler
             this.settings = this.data.SessionSettings != null ? new SessionSettings(this.data.SessionSettings) : new SessionSettings();
             this.startInfo = this.data.StartInfo != null ? ToStartInfo(this.data.StartInfo) : new ProfileProcessStartInfo();
             this.settings.SettingsChanged += (sender, e) => this.IsModified = true;
+            this.instanceDataCollectionRules = this.data.InstanceDataCollectionRules != null
+                ? new Memory.DataCollectionRuleCollection(this.data.InstanceDataCollectionRules) : new Memory.DataCollectionRuleCollection(true);
+            this.instanceDataCollectionRules.RulesChanged += (sender, e) => this.IsModified = true;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -47,6 +51,8 @@ namespace GaltaVan.Profiler
         public ProfileProcessStartInfo StartInfo => this.startInfo;
 
         public SessionSettings Settings => this.settings;
+
+        public Memory.DataCollectionRuleCollection InstanceDataCollectionRules => this.instanceDataCollectionRules;
 
         public bool IsModified
         {
@@ -68,6 +74,7 @@ namespace GaltaVan.Profiler
         {
             this.data.StartInfo = ToData(this.startInfo);
             this.data.SessionSettings = this.settings.ToSerialized(this.data.SessionSettings ?? new Data.SessionSettings());
+            this.data.InstanceDataCollectionRules = this.instanceDataCollectionRules.ToSerialized();
             using (Stream stream = File.Create(filePath))
             {
                 serializer.Serialize(stream, this.data);

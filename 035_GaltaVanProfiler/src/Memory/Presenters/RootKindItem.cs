@@ -16,9 +16,9 @@ namespace GaltaVan.Profiler.Memory.Presenters
 
         public static RootKindItem Normal = new RootKindItem(RootFlags.None);
         public static RootKindItem RefCounted = new RootKindItem(RootFlags.RefCounted);
-        public static RootKindItem Pinned = new RootKindItem(RootFlags.Pinned);
-        public static RootKindItem PinnedRefCounted = new RootKindItem(RootFlags.RefCounted | RootFlags.Pinned);
-        public static RootKindItem PinnedWeak = new RootKindItem(RootFlags.WeakRef | RootFlags.Pinned);
+        public static RootKindItem Pinned = new RootKindItem(RootFlags.Pinning);
+        public static RootKindItem PinnedRefCounted = new RootKindItem(RootFlags.RefCounted | RootFlags.Pinning);
+        public static RootKindItem PinnedWeak = new RootKindItem(RootFlags.WeakRef | RootFlags.Pinning);
         public static RootKindItem Weak = new RootKindItem(RootFlags.WeakRef);
         public static RootKindItem WeakRefCounted = new RootKindItem(RootFlags.RefCounted | RootFlags.WeakRef);
 

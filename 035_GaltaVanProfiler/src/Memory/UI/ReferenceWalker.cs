@@ -128,7 +128,7 @@ namespace GaltaVan.Profiler.Memory.UI
                 // Only Continue expands further; Skip and SkipNode drop this edge's referrers.
                 if (nextAction == ReferenceWalkerAction.Continue)
                 {
-                    SingleGraphNode<TypeInstanceId> fromNode = graph.GetNode(fromEdgeKey.FromNode);
+                    SingleGraphNode<TypeInstanceId> fromNode = (SingleGraphNode<TypeInstanceId>)graph.GetNode(fromEdgeKey.FromNode);
                     AddIncomingEdges(fromNode, context);
                 }
             }
@@ -149,7 +149,7 @@ namespace GaltaVan.Profiler.Memory.UI
                     && !context.IsOnKnownPath(fromEdgeKey))
                 {
                     Queue<GraphEdgeKey<TypeInstanceId>> referrerQueue;
-                    SingleGraphNode<TypeInstanceId> fromGraphNode = graph.GetNode(fromNode);
+                    SingleGraphNode<TypeInstanceId> fromGraphNode = (SingleGraphNode<TypeInstanceId>)graph.GetNode(fromNode);
 
                     if (fromGraphNode.IsShortestRootPathNode)
                     {

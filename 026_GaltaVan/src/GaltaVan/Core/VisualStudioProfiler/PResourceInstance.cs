@@ -292,13 +292,13 @@ namespace GaltaVan.Core.VisualStudioProfiler
                     // Call contexts other than these three add no icon.
                     switch( instanceCallStack.CallContext )
                     {
-                        case CallContext.ManagedInterop:
+                        case CallContext.UnmanagedInterop:
                             builder.AppendPresenterIcon("UnmanagedInterop.png", "Creation context: Unmanaged interop");
                             break;
-                        case CallContext.Managed:
+                        case CallContext.InternalCall:
                             builder.AppendPresenterIcon("ManagedClass.png", "Creation context: Managed runtime");
                             break;
-                        case CallContext.Unmanaged:
+                        case CallContext.OtherUnmanaged:
                             builder.AppendPresenterIcon("OtherUnmanaged.png", "Creation context: Other unmanaged");
                             break;
                     }

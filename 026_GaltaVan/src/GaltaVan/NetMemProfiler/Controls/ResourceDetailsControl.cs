@@ -138,7 +138,7 @@ namespace GaltaVan.NetMemProfiler.Controls
                     CallContext filteredCreationContext = (CallContext)(int)colFilter.Filter.Value;
                     switch ( filteredCreationContext )
                     {
-                        case CallContext.Managed:
+                        case CallContext.InternalCall:
                             if ( isNewFilter )
                             {
                                 if ( isNew )
@@ -158,7 +158,7 @@ namespace GaltaVan.NetMemProfiler.Controls
                             }
                             else
                                 return "Only show unmanaged interop instances";
-                        case CallContext.Unmanaged:
+                        case CallContext.OtherUnmanaged:
                             if ( isNewFilter )
                             {
                                 if ( isNew )

@@ -1,6 +1,7 @@
 using GaltaVan.Profiler.Memory;
 using System;
 using System.Windows;
+using GaltaVan.NetMemProfiler.Application.Util;
 namespace GaltaVan.NetMemProfiler.Presenters
 {
     /// <summary>
@@ -31,7 +32,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         public override string ToString()
         {
-            return GaltaVan.NetMemProfiler.CommonFieldTextProvider.GetFieldCaption(m_fieldId, m_showPerSec, m_showUtilPercent);
+            return FieldFormatHelper.GetFieldCaption(m_fieldId, m_showPerSec, m_showUtilPercent);
         }
     }
 }

@@ -8,6 +8,7 @@ using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Presenters;
+using GaltaVan.NetMemProfiler.Application.Util;
 
 namespace GaltaVan.NetMemProfiler.Presenters
 {
@@ -186,7 +187,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
         /// </summary>
         protected override bool FilterEntry(ComparedInstanceSetCallStack entry, string sortFieldId)
         {
-            long? value = CommonFieldTextProvider.GetRawFieldValue(entry, sortFieldId);
+            long? value = FieldFormatHelper.GetFieldValue(entry, sortFieldId);
             return value.GetValueOrDefault() > 0;
         }
 
@@ -752,8 +753,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
             public int Compare(ComparedInstanceSetCallStack ccs1, ComparedInstanceSetCallStack ccs2)
             {
-                double? value1 = CommonFieldTextProvider.GetFieldValue(ccs1, this.sortFieldId, false, TimeSpan.Zero, false, this.showUtilPercent);
-                double? value2 = CommonFieldTextProvider.GetFieldValue(ccs2, this.sortFieldId, false, TimeSpan.Zero, false, this.showUtilPercent);
+                double? value1 = FieldFormatHelper.GetDisplayValue(ccs1, this.sortFieldId, false, TimeSpan.Zero, false, this.showUtilPercent);
+                double? value2 = FieldFormatHelper.GetDisplayValue(ccs2, this.sortFieldId, false, TimeSpan.Zero, false, this.showUtilPercent);
 
                 // Sorts in descending order: the larger value gets -1 and comes first. When either
                 // value is null the pair compares as equal (0), so entries with no value stay

@@ -19,12 +19,12 @@ namespace GaltaVan.NetMemProfiler.Presenters {
 
         internal bool IncludeAllInstantiations { get; set; }
 
-        public IgnoreRootPathEntrySelector(ProfilerMainPresenter mainPresenter, Profiler.Presenters.RootPathsBrowserViewModel<ManagedType> browserView)
+        public IgnoreRootPathEntrySelector(ProfilerMainPresenter mainPresenter, RootPathsBrowserViewModel<ManagedType> browserView)
             : base(mainPresenter, browserView) {
             m_itemView = browserView.ItemView;
             // TopConsecutive style is what lets GetIgnoreRootPath treat the selection as one
             // unbroken run whose last item can be the root.
-            m_itemView.SelectionStyle = Profiler.Presenters.ConsecutiveSelectionStyle.TopConsecutive;
+            m_itemView.SelectionStyle = ConsecutiveSelectionStyle.TopConsecutive;
             m_itemView.SelectedItems.CollectionChanged += SelectedItems_CollectionChanged;
         }
 

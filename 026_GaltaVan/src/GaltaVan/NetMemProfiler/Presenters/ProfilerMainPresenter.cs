@@ -2419,7 +2419,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     using (TaskScheduler.BeginTask())
                     {
                         if (m_comparison.PrimarySession is ActiveSession activeSession
-                            && activeSession.State != ActiveSessionState.None
+                            && activeSession.State != ActiveSessionState.Idle
                             && activeSession.State != ActiveSessionState.Stopped)
                         {
                             activeSession.QuickStop(true);
@@ -2538,7 +2538,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             {
                 ActiveSession? session = m_activeSession;
                 return session != null
-                    && session.State != ActiveSessionState.None && session.State != ActiveSessionState.Stopped;
+                    && session.State != ActiveSessionState.Idle && session.State != ActiveSessionState.Stopped;
             }
         }
 
@@ -2586,7 +2586,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             {
                 ActiveSession? session = Comparison.PrimarySession as ActiveSession;
 
-                if (session == null || session.State != ActiveSessionState.None)
+                if (session == null || session.State != ActiveSessionState.Idle)
                 {
                     Debug.Assert(false,
                                  "Unexpected session type passed to StartProfiler().",

@@ -412,7 +412,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         }
                         result = true;
                     }
-                    else if (primarySession.State == GaltaVan.Profiler.ActiveSessionState.Shutdown)
+                    else if (primarySession.State == GaltaVan.Profiler.ActiveSessionState.Stopped)
                     {
                         // Running process terminated; the old session should be replaced.
                         result = true;

@@ -16,6 +16,7 @@ using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Threading;
 using GaltaVan.Profiler;
 using GaltaVan.NetMemProfiler;
+using GaltaVan.NetMemProfiler.Application.Util;
 
 namespace GaltaVan.NetMemProfiler.Presenters
 {
@@ -429,17 +430,17 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 switch (fieldId)
                 {
                     case "LiveInstancesCount":
-                        return CommonFieldTextProvider.ToString(rootPath.LiveInstancesCount, cultureInfo);
+                        return FieldFormatHelper.FormatNumber(rootPath.LiveInstancesCount, cultureInfo);
                     case "LiveBytesCount":
-                        return CommonFieldTextProvider.ToString(rootPath.LiveBytesCount, cultureInfo);
+                        return FieldFormatHelper.FormatNumber(rootPath.LiveBytesCount, cultureInfo);
                     case "NewLiveInstancesCount":
-                        return CommonFieldTextProvider.ToString(rootPath.NewLiveInstancesCount, cultureInfo);
+                        return FieldFormatHelper.FormatNumber(rootPath.NewLiveInstancesCount, cultureInfo);
                     case "NewLiveBytesCount":
-                        return CommonFieldTextProvider.ToString(rootPath.NewLiveBytesCount, cultureInfo);
+                        return FieldFormatHelper.FormatNumber(rootPath.NewLiveBytesCount, cultureInfo);
                     case "MemoryLeakInstancesCount":
-                        return CommonFieldTextProvider.ToString(rootPath.MemoryLeakInstancesCount, cultureInfo);
+                        return FieldFormatHelper.FormatNumber(rootPath.MemoryLeakInstancesCount, cultureInfo);
                     case "DisposedInstancesCount":
-                        return CommonFieldTextProvider.ToString(rootPath.DisposedInstancesCount, cultureInfo);
+                        return FieldFormatHelper.FormatNumber(rootPath.DisposedInstancesCount, cultureInfo);
                     default:
                         throw new InvalidOperationException("Unexpected field");
                 }

@@ -33,15 +33,15 @@ namespace GaltaVan.NetMemProfiler.WpfControls
                 {
                     switch (callContext)
                     {
-                        case CallContext.Managed:
+                        case CallContext.Standard:
                             // Managed calls get no icon. Unknown values and non-CallContext input
                             // get WpfResources.Empty instead of null.
                             return null;
-                        case CallContext.Unmanaged:
+                        case CallContext.UnmanagedInterop:
                             return WpfResources.UnmanagedInteropSmall;
                         case CallContext.InternalCall:
                             return WpfResources.ManagedClassSmall; 
-                        case CallContext.Other:
+                        case CallContext.OtherUnmanaged:
                             return WpfResources.OtherUnmanagedSmall;
                     }
                 }
@@ -51,13 +51,13 @@ namespace GaltaVan.NetMemProfiler.WpfControls
             {
                 switch (c)
                 {
-                    case CallContext.Managed:
+                    case CallContext.Standard:
                         return "Managed";
-                    case CallContext.Unmanaged:
+                    case CallContext.UnmanagedInterop:
                         return "Unmanaged interop";
                     case CallContext.InternalCall:
                         return "Internal call";
-                    case CallContext.Other:
+                    case CallContext.OtherUnmanaged:
                         return "Other unmanaged";
                 }
             }

@@ -228,16 +228,16 @@ namespace GaltaVan.NetMemProfiler.WpfControls
                 {
                     switch ((AnalysisInfoLevel)value)
                     {
-                        // VeryHighWarning and HighWarning share the same icon.
-                        case AnalysisInfoLevel.VeryHighWarning:
+                        // Error and SeriousWarning share the same icon.
+                        case AnalysisInfoLevel.Error:
                             return WpfResources.SeriousWarning;
-                        case AnalysisInfoLevel.IndirectHighWarning:
+                        case AnalysisInfoLevel.IndirectWarning:
                             return WpfResources.IndirectWarning;
-                        case AnalysisInfoLevel.HighWarning:
+                        case AnalysisInfoLevel.SeriousWarning:
                             return WpfResources.SeriousWarning;
-                        case AnalysisInfoLevel.MediumWarning:
+                        case AnalysisInfoLevel.Warning:
                             return WpfResources.Warning;
-                        case AnalysisInfoLevel.LowWarning:
+                        case AnalysisInfoLevel.MinorWarning:
                             return WpfResources.MinorWarning;
                         case AnalysisInfoLevel.Suggestion:
                             return WpfResources.Suggestion;

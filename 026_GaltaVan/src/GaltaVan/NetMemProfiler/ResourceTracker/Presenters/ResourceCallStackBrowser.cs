@@ -291,7 +291,7 @@ namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
                     case CallContext.UnmanagedInterop:
                         headerBuilder.AppendResourcesImage( "UnmanagedInteropSmall", "Creation context: Unmanaged interop" );
                         break;
-                    case CallContext.ManagedRuntime:
+                    case CallContext.InternalCall:
                         headerBuilder.AppendResourcesImage( "ManagedClassSmall", "Creation context: Managed runtime" );
                         break;
                     case CallContext.OtherUnmanaged:

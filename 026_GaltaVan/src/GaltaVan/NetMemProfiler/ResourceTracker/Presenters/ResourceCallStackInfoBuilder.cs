@@ -6,6 +6,7 @@ using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.ResourceTracker;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.Presenters;
+using GaltaVan.NetMemProfiler.Application.Util;
 
 namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
 {
@@ -58,25 +59,25 @@ namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
             switch ( fieldId )
             {
                 case nameof( ComparedResourceCallStack.LiveInstancesCount ):
-                    return CommonFieldTextProvider.ToString( ((ComparedInstanceSetCallStack)callStack).LiveInstancesCount, cultureInfo );
+                    return FieldFormatHelper.FormatNumber( ((ComparedInstanceSetCallStack)callStack).LiveInstancesCount, cultureInfo );
                 case nameof( ComparedResourceCallStack.LiveBytesCount ):
-                    return CommonFieldTextProvider.ToString( ((ComparedInstanceSetCallStack)callStack).LiveBytesCount, cultureInfo );
+                    return FieldFormatHelper.FormatNumber( ((ComparedInstanceSetCallStack)callStack).LiveBytesCount, cultureInfo );
                 case nameof( ComparedResourceCallStack.NewLiveInstancesCount ):
-                    return CommonFieldTextProvider.ToString( ((ComparedInstanceSetCallStack)callStack).NewLiveInstancesCount, cultureInfo );
+                    return FieldFormatHelper.FormatNumber( ((ComparedInstanceSetCallStack)callStack).NewLiveInstancesCount, cultureInfo );
                 case nameof( ComparedResourceCallStack.NewLiveBytesCount ):
-                    return CommonFieldTextProvider.ToString( ((ComparedInstanceSetCallStack)callStack).NewLiveBytesCount, cultureInfo );
+                    return FieldFormatHelper.FormatNumber( ((ComparedInstanceSetCallStack)callStack).NewLiveBytesCount, cultureInfo );
                 case nameof( ComparedResourceCallStack.AllocatedInstancesCount ):
                     // Per-second rate: for example 120 allocations over 60 seconds between
                     // snapshots gives 2.00; instances use two decimals, bytes one.
                     if ( ShowPerSec )
-                        return CommonFieldTextProvider.ToString( (double?)((ComparedInstanceSetCallStack)callStack).AllocatedInstancesCount / TimeBetweenSnapShots.TotalSeconds, "N2", cultureInfo );
+                        return FieldFormatHelper.FormatNumber( (double?)((ComparedInstanceSetCallStack)callStack).AllocatedInstancesCount / TimeBetweenSnapShots.TotalSeconds, "N2", cultureInfo );
                     else
-                        return CommonFieldTextProvider.ToString( ((ComparedInstanceSetCallStack)callStack).AllocatedInstancesCount, cultureInfo );
+                        return FieldFormatHelper.FormatNumber( ((ComparedInstanceSetCallStack)callStack).AllocatedInstancesCount, cultureInfo );
                 case nameof(ComparedResourceCallStack.AllocatedBytesCount ):
                     if ( ShowPerSec )
-                        return CommonFieldTextProvider.ToString( (double?)((ComparedInstanceSetCallStack)callStack).AllocatedBytesCount / TimeBetweenSnapShots.TotalSeconds, "N1", cultureInfo );
+                        return FieldFormatHelper.FormatNumber( (double?)((ComparedInstanceSetCallStack)callStack).AllocatedBytesCount / TimeBetweenSnapShots.TotalSeconds, "N1", cultureInfo );
                     else
-                        return CommonFieldTextProvider.ToString( ((ComparedInstanceSetCallStack)callStack).AllocatedBytesCount, cultureInfo );
+                        return FieldFormatHelper.FormatNumber( ((ComparedInstanceSetCallStack)callStack).AllocatedBytesCount, cultureInfo );
                 // Any unrecognised id, including the "Associated" field ids, throws
                 // ArgumentException.
                 default:

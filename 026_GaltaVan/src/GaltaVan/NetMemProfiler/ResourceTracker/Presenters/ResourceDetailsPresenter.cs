@@ -19,6 +19,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using GaltaVan.NetMemProfiler.Presenters;
+using GaltaVan.NetMemProfiler.Application.Util;
 
 namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
 {
@@ -868,28 +869,28 @@ namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
                         // Per-second rates divide by the time between snapshots; for example, 300
                         // allocations over 60 seconds show as 5.00.
                         return ShowPerSec
-                                ? CommonFieldTextProvider.ToString(this.resourceInfo.AllocatedInstancesCount
+                                ? FieldFormatHelper.FormatNumber(this.resourceInfo.AllocatedInstancesCount
                                     / TimeBetweenSnapShots.TotalSeconds, "N2", cultureInfo)
-                                : CommonFieldTextProvider.ToString(this.resourceInfo.AllocatedInstancesCount, cultureInfo);
+                                : FieldFormatHelper.FormatNumber(this.resourceInfo.AllocatedInstancesCount, cultureInfo);
 
 
                     case "AllocatedBytesCount":
                         return ShowPerSec
-                            ? CommonFieldTextProvider.ToString(this.resourceInfo.AllocatedBytesCount
+                            ? FieldFormatHelper.FormatNumber(this.resourceInfo.AllocatedBytesCount
                                 / TimeBetweenSnapShots.TotalSeconds, "N1", cultureInfo)
-                            : CommonFieldTextProvider.ToString(this.resourceInfo.AllocatedBytesCount, cultureInfo);
+                            : FieldFormatHelper.FormatNumber(this.resourceInfo.AllocatedBytesCount, cultureInfo);
 
                     case "AssociatedAllocatedInstancesCount":
                         return ShowPerSec
-                            ? CommonFieldTextProvider.ToString(this.resourceInfo.AssociatedAllocatedInstancesCount
+                            ? FieldFormatHelper.FormatNumber(this.resourceInfo.AssociatedAllocatedInstancesCount
                                 / TimeBetweenSnapShots.TotalSeconds, "N2", cultureInfo)
-                            : CommonFieldTextProvider.ToString((int?)this.resourceInfo.AssociatedAllocatedInstancesCount, cultureInfo);
+                            : FieldFormatHelper.FormatNumber((int?)this.resourceInfo.AssociatedAllocatedInstancesCount, cultureInfo);
 
                     case "AssociatedAllocatedBytesCount":
                         return ShowPerSec
-                        ? CommonFieldTextProvider.ToString(this.resourceInfo.AssociatedAllocatedBytesCount
+                        ? FieldFormatHelper.FormatNumber(this.resourceInfo.AssociatedAllocatedBytesCount
                             / TimeBetweenSnapShots.TotalSeconds, "N1", cultureInfo)
-                        : CommonFieldTextProvider.ToString((long?)this.resourceInfo.AssociatedAllocatedBytesCount, cultureInfo);
+                        : FieldFormatHelper.FormatNumber((long?)this.resourceInfo.AssociatedAllocatedBytesCount, cultureInfo);
 
                     default:
                         return base.GetPlainFieldText(fieldId, cultureInfo);

@@ -418,13 +418,13 @@ namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
                 // checks for a null stack.
                 switch( instance.GetCallStack( Process ).CallContext )
                 {
-                    case CallContext.Interop:
+                    case CallContext.UnmanagedInterop:
                         textBuilder.AppendResourcesImage( "UnmanagedInteropSmall", "Creation context: Unmanaged interop" );
                         break;
-                    case CallContext.Managed:
+                    case CallContext.InternalCall:
                         textBuilder.AppendResourcesImage( "ManagedClassSmall", "Creation context: Managed runtime" );
                         break;
-                    case CallContext.Unmanaged:
+                    case CallContext.OtherUnmanaged:
                         textBuilder.AppendResourcesImage( "OtherUnmanagedSmall", "Creation context: Other unmanaged" );
                         break;
                 }

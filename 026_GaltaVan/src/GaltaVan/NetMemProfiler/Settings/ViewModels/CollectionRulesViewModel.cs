@@ -91,19 +91,19 @@ namespace GaltaVan.NetMemProfiler.Settings.ViewModels {
             rules.CollectInstances = CollectInstanceData;
 
             if (this.maxStringSize.HasValue) {
-                var rule = new DataCollectionRule() { DataCollection = InstanceDataCollection.CollectLimited, Size = maxStringSize.Value };
+                var rule = new DataCollectionRule() { DataCollection = InstanceDataCollection.AlwaysIfSizeLess, Size = maxStringSize.Value };
                 rule.AddClass(new DataCollectionClass(CollectionClassType.String));
                 rules.Add(rule);
             }
 
             if (this.maxArraySize.HasValue) {
-                var rule = new DataCollectionRule() { DataCollection = InstanceDataCollection.CollectLimited, Size = maxArraySize.Value };
-                rule.AddClass(new DataCollectionClass(CollectionClassType.SingleDimensionArray));
+                var rule = new DataCollectionRule() { DataCollection = InstanceDataCollection.AlwaysIfSizeLess, Size = maxArraySize.Value };
+                rule.AddClass(new DataCollectionClass(CollectionClassType.Array));
                 rules.Add(rule);
             }
 
-            var allRule = new DataCollectionRule() { DataCollection = InstanceDataCollection.DoNotCollect };
-            allRule.AddClass(new DataCollectionClass(CollectionClassType.AllInstances));
+            var allRule = new DataCollectionRule() { DataCollection = InstanceDataCollection.Never };
+            allRule.AddClass(new DataCollectionClass(CollectionClassType.Any));
             rules.Add(allRule);
 
             return rules;
@@ -120,18 +120,18 @@ namespace GaltaVan.NetMemProfiler.Settings.ViewModels {
                     return classes != null && classes.Length == 1 && classes[0].ClassType == CollectionClassType.String;
                 });
 
-                // A string rule with any mode other than CollectLimited is read as no limit.
-                if (stringRule != null && stringRule.DataCollection == InstanceDataCollection.CollectLimited)
+                // A string rule with any mode other than AlwaysIfSizeLess is read as no limit.
+                if (stringRule != null && stringRule.DataCollection == InstanceDataCollection.AlwaysIfSizeLess)
                     this.maxStringSize = stringRule.Size;
                 else
                     this.maxStringSize = null;
 
                 var arrayRule = collectionRules.SingleOrDefault(r => {
                     DataCollectionClass[] classes = r.GetClasses();
-                    return classes != null && classes.Length == 1 && classes[0].ClassType == CollectionClassType.SingleDimensionArray;
+                    return classes != null && classes.Length == 1 && classes[0].ClassType == CollectionClassType.Array;
                 });
 
-                if (arrayRule != null && arrayRule.DataCollection == InstanceDataCollection.CollectLimited) {
+                if (arrayRule != null && arrayRule.DataCollection == InstanceDataCollection.AlwaysIfSizeLess) {
                     this.maxArraySize = arrayRule.Size;
                 } else {
                     this.maxArraySize = null;

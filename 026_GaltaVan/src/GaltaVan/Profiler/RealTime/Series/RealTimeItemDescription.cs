@@ -38,15 +38,15 @@ namespace GaltaVan.Profiler.RealTime.Series
             this.DefaultPresentationStyle = data.DefaultPresentationStyle;
             // When no presentation type is given, the type is derived from ValueType. Any supplied
             // style is then discarded so that it cannot mismatch the derived type.
-            if (data.DefaultPresentationType == SeriesPresentationType.Unknown)
+            if (data.DefaultPresentationType == SeriesPresentationType.None)
             {
                 this.DefaultPresentationType = RealTimeSeriesCommon.GetDefaultPresentationType(this.ValueType);
-                this.DefaultPresentationStyle = ValueSeriesPresentationStyle.Unknown;
+                this.DefaultPresentationStyle = ValueSeriesPresentationStyle.None;
             }
 
             // The style is derived only when none was given or it was discarded above. It depends
             // on the final presentation type and the continuous and discrete flags.
-            if (this.DefaultPresentationStyle == ValueSeriesPresentationStyle.Unknown)
+            if (this.DefaultPresentationStyle == ValueSeriesPresentationStyle.None)
             {
                 this.DefaultPresentationStyle =
                     RealTimeSeriesCommon.GetDefaultStyle(this.DefaultPresentationType, this.HasContinuousData,

@@ -242,8 +242,8 @@ namespace GaltaVan.Profiler.RealTime.ViewModels
         /// </summary>
         internal RealTimeSeriesGroup CreateNewGroupSettings(
             RealTimeGroupDescription groupDescription,
-            SeriesPresentationType type = SeriesPresentationType.Default,
-            ValueSeriesPresentationStyle style = ValueSeriesPresentationStyle.Default)
+            SeriesPresentationType type = SeriesPresentationType.None,
+            ValueSeriesPresentationStyle style = ValueSeriesPresentationStyle.None)
         {
             var colorIndex = this.GetNewColorIndex(groupDescription);
 
@@ -259,8 +259,8 @@ namespace GaltaVan.Profiler.RealTime.ViewModels
         internal RealTimeSeriesSettings CreateNewSeriesSettings(
             RealTimeSeriesDescription seriesDescription,
             bool? isIncludedOverride,
-            SeriesPresentationType type = SeriesPresentationType.Default,
-            ValueSeriesPresentationStyle style = ValueSeriesPresentationStyle.Default)
+            SeriesPresentationType type = SeriesPresentationType.None,
+            ValueSeriesPresentationStyle style = ValueSeriesPresentationStyle.None)
         {
             // The first presentation type available for the value type is passed to the
             // constructor. The requested type is applied afterwards by InitTypeAndStyle.

@@ -129,7 +129,7 @@ namespace GaltaVan.Profiler.Settings.ViewModels
             {
                 var r = new DataCollectionRule()
                 {
-                    DataCollection = InstanceDataCollection.InstanceAndDataSummary,
+                    DataCollection = InstanceDataCollection.AlwaysIfSizeLess,
                     Size = (int)maxStringSize.Value
                 };
                 r.AddClass(new DataCollectionClass(CollectionClassType.String));
@@ -140,7 +140,7 @@ namespace GaltaVan.Profiler.Settings.ViewModels
             {
                 var r = new DataCollectionRule()
                 {
-                    DataCollection = InstanceDataCollection.InstanceAndDataSummary,
+                    DataCollection = InstanceDataCollection.AlwaysIfSizeLess,
                     Size = (int)maxArraySize.Value
                 };
                 r.AddClass(new DataCollectionClass(CollectionClassType.Array));
@@ -150,9 +150,9 @@ namespace GaltaVan.Profiler.Settings.ViewModels
             // Don't collect data for remaining classes
             var r2 = new DataCollectionRule()
             {
-                DataCollection = InstanceDataCollection.InstanceDataOnly,
+                DataCollection = InstanceDataCollection.Never,
             };
-            r2.AddClass(new DataCollectionClass(CollectionClassType.Other));
+            r2.AddClass(new DataCollectionClass(CollectionClassType.Any));
             rules.Add(r2);
 
             return rules;
@@ -176,7 +176,7 @@ namespace GaltaVan.Profiler.Settings.ViewModels
                         return c?.Length == 1 && c[0].ClassType == CollectionClassType.String;
                     });
 
-                if (stringRule?.DataCollection == InstanceDataCollection.InstanceAndDataSummary)
+                if (stringRule?.DataCollection == InstanceDataCollection.AlwaysIfSizeLess)
                 {
                     maxStringSize = stringRule.Size;
                 }
@@ -193,7 +193,7 @@ namespace GaltaVan.Profiler.Settings.ViewModels
                     });
 
 
-                if (arrayRule?.DataCollection == InstanceDataCollection.InstanceAndDataSummary)
+                if (arrayRule?.DataCollection == InstanceDataCollection.AlwaysIfSizeLess)
                 {
                     maxArraySize = arrayRule.Size;
                 }

@@ -56,7 +56,7 @@ namespace GaltaVan.Profiler.Settings.ViewModels
             if (settings != null)
             {
                 bool isActiveSession = this.IsActiveSession;
-                bool trackInstances = settings.InstanceTracking == InstanceTracking.Enabled;
+                bool trackInstances = settings.InstanceTracking == InstanceTracking.Full;
 
                 this.CollectStacksAvailable = !isActiveSession;
 

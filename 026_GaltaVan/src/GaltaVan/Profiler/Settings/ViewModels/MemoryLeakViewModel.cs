@@ -17,7 +17,7 @@ namespace GaltaVan.Profiler.Settings.ViewModels
             base.OnSettingsChanged();
 
             // Recomputed each time the settings are replaced.
-            AreActionsEnabled = Settings.MemLeakAction == MemoryLeakAction.Enabled;
+            AreActionsEnabled = Settings.MemLeakAction == MemoryLeakAction.PerformActions;
         }
 
         public virtual bool AreActionsEnabled { get; protected set; }

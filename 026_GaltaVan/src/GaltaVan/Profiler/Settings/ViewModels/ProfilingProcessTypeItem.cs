@@ -16,26 +16,26 @@ namespace GaltaVan.Profiler.Settings.ViewModels
         {
             switch (ProfilingType)
             {
-                case ProfilingType.NotProfiled:
+                case ProfilingType.None:
                     return "None (settings only project)";
                 // The IIS Express and IIS kinds share one label.
-                case ProfilingType.IISExpressService:
-                case ProfilingType.IISExpressAppHost:
-                case ProfilingType.IISService:
+                case ProfilingType.IISExpress:
+                case ProfilingType.WebDevServer:
+                case ProfilingType.IIS:
                     return "ASP.NET application";
-                case ProfilingType.Standalone:
+                case ProfilingType.Application:
                     return "Standalone application";
-                case ProfilingType.WindowsService:
+                case ProfilingType.Service:
                     return "Windows Service";
                 case ProfilingType.Silverlight:
                     return "Silverlight application";
-                case ProfilingType.WPFBrowser:
+                case ProfilingType.WpfBrowserApplication:
                     return "WPF Browser Application";
-                case ProfilingType.VSCurrentProject:
+                case ProfilingType.StartupSolutionTarget:
                     return "Startup target of current Visual Studio project";
-                case ProfilingType.VSCurrentProjectTarget:
+                case ProfilingType.SelectedSolutionTarget:
                     return "Selected target of current Visual Studio project";
-                case ProfilingType.UniversalAppLive:
+                case ProfilingType.WinStoreApp:
                     return "Windows app";
                 case ProfilingType.UnitTest:
                     return "Unit tests";

@@ -63,7 +63,7 @@ namespace GaltaVan.Profiler.Settings.ViewModels
             {
                 // With no session attached, or one that is only registered or shut down, the
                 // session counts as not running.
-                return this.activeSession != null ? this.activeSession.State != ActiveSessionState.Registered && this.activeSession.State != ActiveSessionState.Shutdown : false;
+                return this.activeSession != null ? this.activeSession.State != ActiveSessionState.Idle && this.activeSession.State != ActiveSessionState.Stopped : false;
             }
         }
 

@@ -186,7 +186,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
             this._isUsed = true;
 
-            using (AcquiredSharedReadLock l = this._comparison.EnterRead())
+            using (AcquiredSlimReadLock l = this._comparison.EnterRead())
             {
                 UR.C();
 

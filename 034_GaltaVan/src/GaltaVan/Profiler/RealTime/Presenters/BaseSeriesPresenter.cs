@@ -41,7 +41,9 @@ namespace GaltaVan.Profiler.RealTime.Presenters
         ContinuousAndDiscrete,
         Bar,
         Mountain,
-        EventLine
+        EventLine,
+        Label,
+        Points
     }
 
 }

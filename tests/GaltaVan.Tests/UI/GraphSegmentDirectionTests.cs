@@ -1,0 +1,22 @@
+using d;
+using GaltaVan.UI;
+using Xunit;
+
+namespace GaltaVan.Tests.UI
+{
+	// How the graph view classifies an edge segment (it decides how arrow heads are drawn):
+	// coordinates closer than 0.1 count as equal, so nearly aligned segments are straight.
+	public class GraphSegmentDirectionTests
+	{
+		[Fact]
+		public void NearlyAlignedSegmentsCountAsStraight()
+		{
+			var start = new PointD(0, 0);
+
+			Assert.Equal(Dvc.s, DvB.GetLineSegmentDirection(start, new PointD(10, 0.05)));
+			Assert.Equal(Dvc.A, DvB.GetLineSegmentDirection(start, new PointD(0.05, 10)));
+			Assert.Equal(Dvc.Q, DvB.GetLineSegmentDirection(start, new PointD(10, 10)));
+			Assert.Equal(Dvc.N, DvB.GetLineSegmentDirection(start, new PointD(0.05, -0.05)));
+		}
+	}
+}
