@@ -128,8 +128,8 @@ namespace d
         public override void QJ(DHc e)
         {
             base.QJ(e);
-            // Only button R can grab; any other button leaves both regions unchanged.
-            if (e.EventHandler == DHB.R)
+            // Only the left button can grab; any other button leaves both regions unchanged.
+            if (e.EventHandler == (DHB)GaltaVan.NetMemProfiler.Visualization.CanvasMouseButton.Left)
             {
                 // Are we hitting this element?
                 RectangleD bounds = linkedArea.ViewBounds;
@@ -173,7 +173,7 @@ namespace d
             public override void q(DHc e)
             {
                 // Mouse button released. Release the element.
-                if (e.EventHandler == DHB.R)
+                if (e.EventHandler == (DHB)GaltaVan.NetMemProfiler.Visualization.CanvasMouseButton.Left)
                 {
                     // Xq is called before b is raised, so listeners see the drag already ended.
                     owner.M.EndInteractive();

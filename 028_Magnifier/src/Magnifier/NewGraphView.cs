@@ -103,7 +103,7 @@ namespace GaltaVan.NetMemProfiler
 		/// The host is moved to index 0 because WinForms docks controls in reverse z-order. That
 		/// way Fill takes only the space left by the container's other docked controls.
 		/// </summary>
-		public global::d.DualGraphView CreateDualGraphView(System.Windows.Forms.ContainerControl container)
+		public IDualGraphView CreateDualGraphView(System.Windows.Forms.ContainerControl container)
 		{
 			System.Windows.Forms.Integration.ElementHost host = new System.Windows.Forms.Integration.ElementHost();
 			host.Dock = System.Windows.Forms.DockStyle.Fill;

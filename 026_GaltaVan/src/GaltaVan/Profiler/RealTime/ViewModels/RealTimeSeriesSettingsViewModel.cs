@@ -334,7 +334,7 @@ namespace GaltaVan.Profiler.RealTime.ViewModels
                             // If even one series is drawn as points, the axis-order choice is
                             // hidden for the whole selection.
                             if (item.ValueSeriesPresentationStyle ==
-                                Presenters.ValueSeriesPresentationStyle.Points)
+                                Presenters.ValueSeriesPresentationStyle.Discrete)
                             {
                                 axisOrderOk = false;
                             }
@@ -357,14 +357,14 @@ namespace GaltaVan.Profiler.RealTime.ViewModels
 
 
                     // Mixed values fall back here so that the icons can still be drawn. These are
-                    // a default type, Lines, and red.
+                    // a default type, Continuous, and red.
                     var presentationType = this.PresentationType.GetValueOrDefault();
-                    var valueStyle = this.ValueSeriesPresentationStyle ?? Presenters.ValueSeriesPresentationStyle.Lines;
+                    var valueStyle = this.ValueSeriesPresentationStyle ?? Presenters.ValueSeriesPresentationStyle.Continuous;
                     var sd = this.ItemDescription;
                     var color = this.Color ?? Colors.Red;
 
                     // The icon for the currently selected type shows the current style. Every
-                    // other type shows its own default style. For example, with Lines selected on
+                    // other type shows its own default style. For example, with Continuous selected on
                     // one type, a second type's icon uses GetDefaultStyle for that type.
                     AvailablePresentationTypes = combinedTypes.Select(t =>
                         new SeriesPresentationTypeItem(

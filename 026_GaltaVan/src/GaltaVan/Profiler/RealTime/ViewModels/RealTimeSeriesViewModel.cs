@@ -194,7 +194,7 @@ namespace GaltaVan.Profiler.RealTime.ViewModels
             }
         }
 
-        private bool NeedAxis => this.Settings.ValueSeriesPresentationStyle != ValueSeriesPresentationStyle.Label;
+        private bool NeedAxis => this.Settings.ValueSeriesPresentationStyle != ValueSeriesPresentationStyle.EventLine;
         
         public override ValueSeriesPresentationStyle ValueSeriesPresentationStyle
         {

@@ -1,5 +1,6 @@
 namespace GaltaVan.Profiler.RealTime.Memory
 {
+    using A;
     using SessionFiles;
     using GaltaVan.Profiler.Runtime;
     using System;
@@ -26,7 +27,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// place. An unknown resource id gets a placeholder and is listed in scanResult; without a
         /// scanResult it throws IOException.
         /// </summary>
-        internal void ReadResources(ReportReader reader, bool initial, int index, ReportChanges scanResult)
+        internal void ReadResources(BJ reader, bool initial, int index, ReportChanges scanResult)
         {
             ProfiledProcess process = this.Owner.Process;
 
@@ -34,7 +35,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             // the same count.
             int totalCount = this.AccumulatedReportTimes.TotalCount;
 
-            int size = reader.j();
+            int size = reader.UQ();
             if (!initial)
             {
                 // The new dictionary is sized from the record count that was just read.
@@ -43,8 +44,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             for (int i = 0; i < size; i++)
             {
-                uint resourceId = reader.N();
-                uint kindId = reader.N();
+                uint resourceId = reader.DQ();
+                uint kindId = reader.DQ();
                 ResourceDescriptor kind = process.R((ManagedRuntime)null, kindId);
                 ResourceKey key = new ResourceKey(resourceId, kindId);
                 RealTimeResourceEntry entry;
@@ -85,7 +86,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             }
 
             // Read summary data
-            int summaryCount = reader.j();
+            int summaryCount = reader.UQ();
             // The summary section follows the resource section in the stream, and the same
             // replace-or-update rule applies.
             if (!initial)
@@ -95,7 +96,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             for (int s = 0; s < summaryCount; s++)
             {
-                uint kindId = reader.N();
+                uint kindId = reader.DQ();
                 ResourceDescriptor kind = process.R((ManagedRuntime)null, kindId);
                 RealTimeResourceSummaryEntry summaryEntry;
                 if (!this.summaryEntries.TryGetValue(kindId, out summaryEntry))

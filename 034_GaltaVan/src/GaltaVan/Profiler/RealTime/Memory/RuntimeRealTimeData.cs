@@ -1,5 +1,6 @@
 namespace GaltaVan.Profiler.RealTime.Memory
 {
+    using A;
     using SessionFiles;
     using GaltaVan.Metadata.Managed;
     using GaltaVan.Profiler.Runtime;
@@ -53,7 +54,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         }
 
 
-        internal void ReadReports(ReportReader reader, bool current, int index, ReportChanges scanResult)
+        internal void ReadReports(BJ reader, bool current, int index, ReportChanges scanResult)
         {
             ProfiledProcess process = this.Owner.Process;
 
@@ -67,12 +68,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             // The counts are taken after the history buffers are read, so entries and summaries
             // see the updated totals.
-            IndexPair indices = new IndexPair(this.AccumulatedReportTimes.TotalCount, this.GcReportIndices.TotalCount,
+            AnalysisSummaryEntry indices = new AnalysisSummaryEntry(this.AccumulatedReportTimes.TotalCount, this.GcReportIndices.TotalCount,
                 this.FullGcReportIndices.TotalCount);
 
             // When current is false, the type and summary maps are replaced. When it is true,
             // existing entries are updated in place.
-            int size = reader.j();
+            int size = reader.UQ();
             if (!current)
             {
                 this.typeEntries = new Dictionary<TypeKey, RealTimeTypeEntry>(size);
@@ -81,8 +82,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
             var fullData = this.Owner;
             for (int i = 0; i < size; i++)
             {
-                var typeId = new ManagedTypeId(reader.N());
-                uint kindId = reader.N();
+                var typeId = new ManagedTypeId(reader.DQ());
+                uint kindId = reader.DQ();
                 ResourceDescriptor kind = process.R(this.runtime, kindId);
 
                 TypeKey key = new TypeKey(typeId, kindId);
@@ -121,7 +122,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             }
 
             // Read summary data
-            int summaryCount = reader.j();
+            int summaryCount = reader.UQ();
             if (!current)
             {
                 this.summaryEntries = new Dictionary<uint,RealTimeTypeSummaryEntry>(summaryCount);
@@ -129,7 +130,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             for (int s = 0; s < summaryCount; s++)
             {
-                uint kindId = reader.N();
+                uint kindId = reader.DQ();
                 ResourceDescriptor kind = process.R(this.runtime, kindId);
                 RealTimeTypeSummaryEntry summaryEntry;
                 if (!this.summaryEntries.TryGetValue(kindId, out summaryEntry))
@@ -208,12 +209,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// <summary>
         /// Pairs a report index with the GC and full GC sample positions that start at that report.
         /// </summary>
-        IndexPair GetIntermeditateSummaryInfo(int fromIndex)
+        AnalysisSummaryEntry GetIntermeditateSummaryInfo(int fromIndex)
         {
             int gcReportIndex = FindStartIndex(this.gcReportIndices, fromIndex);
             int fullGcReportIndex = FindStartIndex(this.fullGcReportIndices, fromIndex);
 
-            return new IndexPair(fromIndex, gcReportIndex, fullGcReportIndex);
+            return new AnalysisSummaryEntry(fromIndex, gcReportIndex, fullGcReportIndex);
         }
 
 
@@ -224,14 +225,14 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// </summary>
         internal void WriteData(BinaryWriter writer, bool current, int reportIndex, IDictionary<ManagedTypeId, int> activeIndices)
         {
-            IndexPair indices = null;
+            AnalysisSummaryEntry indices = null;
             int gcReportIndex;
             int fullGcReportIndex;
             if (current)
             {
                 indices = GetIntermeditateSummaryInfo(reportIndex);
-                gcReportIndex = indices.K;
-                fullGcReportIndex = indices.U;
+                gcReportIndex = indices.FinalizationBufferItemCount;
+                fullGcReportIndex = indices.FullGcItemCount;
             }
             else
             {
@@ -253,12 +254,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
             this.gcReports.D(writer, current, gcReportIndex);
             this.fullGcReports.D(writer, current, fullGcReportIndex);
 
-            Dictionary<ManagedTypeId, IndexPair> typeIndices = null;
+            Dictionary<ManagedTypeId, AnalysisSummaryEntry> typeIndices = null;
 
             int typeCount;
             if (current)
             {
-                typeIndices = new Dictionary<ManagedTypeId, IndexPair>();
+                typeIndices = new Dictionary<ManagedTypeId, AnalysisSummaryEntry>();
                 // typeCount must equal the number of records the loop below writes. Both use the
                 // same type-id lookup in typeIndices.
                 typeCount = this.WriteTypeIndices(activeIndices, typeIndices);
@@ -274,7 +275,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 foreach (var pair in this.typeEntries)
                 {
-                    IndexPair typeIndicies = null;
+                    AnalysisSummaryEntry typeIndicies = null;
                     if (!current || typeIndices.TryGetValue(pair.Key.n, out typeIndicies))
                     {
                         writer.Write(pair.Key.n.f());
@@ -300,7 +301,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// count is taken per stored entry, so one type id held under two kinds counts twice,
         /// matching the write loop. Active types with no entry add nothing.
         /// </summary>
-        int WriteTypeIndices(IDictionary<ManagedTypeId, int> activeIndices, Dictionary<ManagedTypeId, IndexPair> typeIndices)
+        int WriteTypeIndices(IDictionary<ManagedTypeId, int> activeIndices, Dictionary<ManagedTypeId, AnalysisSummaryEntry> typeIndices)
         {
             int typeCount = 0;
             if (activeIndices != null && activeIndices.Count > 0)
@@ -311,7 +312,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                     typeIndices.Add(pair.Key, indices);
                 }
 
-                IndexPair typeIndexValue;
+                AnalysisSummaryEntry typeIndexValue;
                 foreach (var pair in this.typeEntries)
                 {
                     if (typeIndices.TryGetValue(pair.Key.n, out typeIndexValue))

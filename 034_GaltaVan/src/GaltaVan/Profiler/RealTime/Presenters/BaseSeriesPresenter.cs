@@ -41,9 +41,7 @@ namespace GaltaVan.Profiler.RealTime.Presenters
         ContinuousAndDiscrete,
         Bar,
         Mountain,
-        EventLine,
-        Label,
-        Points
+        EventLine
     }
 
 }

@@ -1,0 +1,26 @@
+using GaltaVan.Profiler;
+
+namespace GaltaVan.Profiler.Memory
+{
+    /// <summary>
+    /// The execution context and the instance filter that the compared data is limited to.
+    /// </summary>
+    public partial class ProfilerComparison
+    {
+        private ManagedExecutionContextFilter executionContextFilter = ManagedExecutionContextFilter.Empty;
+
+        /// <summary>
+        /// The process and runtime that the compared data is taken from; Empty selects all.
+        /// </summary>
+        public ManagedExecutionContextFilter ExecutionContextFilter
+        {
+            get { return this.executionContextFilter; }
+            private set { this.executionContextFilter = value ?? ManagedExecutionContextFilter.Empty; }
+        }
+
+        /// <summary>
+        /// The filter that the whole comparison is limited to, or null when it is not filtered.
+        /// </summary>
+        public ITypeInstancesFilter ComparisonTypeInstancesFilter { get; private set; }
+    }
+}
