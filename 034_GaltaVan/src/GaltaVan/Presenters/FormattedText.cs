@@ -62,6 +62,11 @@ namespace GaltaVan.Presenters
 			return new FormattedText( text, TextFormat.Plain );
 		}
 
+		public static implicit operator FormattedText( string text )
+		{
+			return FromPlain( text );
+		}
+
 		public static FormattedText FromHtml( string html )
 		{
 			return new FormattedText( html, TextFormat.Html );

@@ -15,7 +15,7 @@ namespace GaltaVan.Profiler
     /// share: the id, the settings, the state events and the AsyncOp forms of their task methods.
     /// The session lives while it is referenced (AddRef/Release); the last Release stops it.
     /// </summary>
-    public abstract class ActiveSession : ProfilerSession
+    public abstract partial class ActiveSession : ProfilerSession
     {
         private readonly SessionSettings settings = new SessionSettings();
         private readonly List<ProfiledProcess> processes = new List<ProfiledProcess>();
@@ -50,6 +50,12 @@ namespace GaltaVan.Profiler
         public event CancelEventHandler SosHackFailed;
 
         public event EventHandler<SingleProcessApplicationRunningEventArgs> SingleProcessRunning;
+
+        /// <summary>
+        /// Raised when the data access library for the runtime of a memory dump cannot be found;
+        /// a handler that sets Settings asks for another try.
+        /// </summary>
+        public event RuntimeVersionMismatchEventHandler RuntimeVersionMismatch;
 
         public SessionId Id { get; }
 

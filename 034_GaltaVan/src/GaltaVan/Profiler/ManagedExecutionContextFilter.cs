@@ -27,6 +27,17 @@ namespace GaltaVan.Profiler
             return this.Process == null || this.Process == process;
         }
 
+        /// <summary>True when no process is selected, so the data of every process is.</summary>
+        public bool AllProcessesIncluded
+        {
+            get { return this.Process == null; }
+        }
+
+        public bool IsIncluded(SessionProcessId processId)
+        {
+            return this.Process == null || this.Process.Id.Equals(processId);
+        }
+
         /// <summary>
         /// With a runtime selected, data of another runtime, or of no runtime, is left out.
         /// </summary>

@@ -18,6 +18,7 @@ namespace GaltaVan.Profiler
 
         protected ProfilerSession()
         {
+            this.SessionFile = new SessionFile(this, null);
         }
 
         /// <summary>
@@ -33,7 +34,13 @@ namespace GaltaVan.Profiler
             this.CollectRealTime = settings.CollectRealTime;
             this.InstanceAddressesIncluded = settings.IncludeInstanceAddress;
             this.AppDomainThreadTracking = settings.AppDomainThreadTracking;
+            this.SessionFile = new SessionFile(this, null);
         }
+
+        /// <summary>
+        /// The session's snapshots and the file they are kept in.
+        /// </summary>
+        public SessionFile SessionFile { get; protected set; }
 
         public virtual string DisplayName { get; protected set; }
 
@@ -66,6 +73,11 @@ namespace GaltaVan.Profiler
         }
 
         public virtual bool HasMemoryLeaks { get; protected set; }
+
+        /// <summary>
+        /// The issues ignored in this session only (the session storage of ignore rules).
+        /// </summary>
+        public GaltaVan.Profiler.Memory.Analysis.IgnoredIssuesCollection IgnoredIssues { get; } = new GaltaVan.Profiler.Memory.Analysis.IgnoredIssuesCollection();
 
         /// <summary>
         /// The process the session profiles first; null while the session holds no process.

@@ -29,6 +29,7 @@ namespace GaltaVan.Profiler
             this.snapShotNumber = snapShotNumber;
             this.name = name;
             this.snapshotGC = snapshotGC;
+            this.SnapshotTime = DateTime.Now;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -50,6 +51,11 @@ namespace GaltaVan.Profiler
         {
             get { return this.snapshotGC; }
         }
+
+        /// <summary>
+        /// When the snapshot was collected; a header is made as its snapshot is collected.
+        /// </summary>
+        public DateTime SnapshotTime { get; internal set; }
 
         public string Name
         {

@@ -1,5 +1,6 @@
 using System;
 
+using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.ResourceTracker;
 

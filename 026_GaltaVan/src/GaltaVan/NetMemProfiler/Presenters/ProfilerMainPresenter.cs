@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
+using Debug = System.Diagnostics.Debug;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;

@@ -5,5 +5,9 @@ namespace GaltaVan.NetMemProfiler.ViewModels
     /// </summary>
     public class TypesAndResourcesViewModel : ProfilerViewModelBase
     {
+        public TypesAndResourcesViewModel()
+        {
+            this.Header = "Types/Resources";
+        }
     }
 }

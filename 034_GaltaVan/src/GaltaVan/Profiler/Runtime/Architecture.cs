@@ -10,7 +10,7 @@ namespace GaltaVan.Profiler.Runtime
         
         X86 = 1,
         
-        Amd64 = 2,
+        X64 = 2,
         
         Arm = 3,
     }

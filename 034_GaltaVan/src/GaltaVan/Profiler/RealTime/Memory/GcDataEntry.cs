@@ -1,13 +1,37 @@
+using GaltaVan.Metadata.Managed;
+
 namespace GaltaVan.Profiler.RealTime.Memory
 {
     /// <summary>
-    /// The GC data of one type that the agent reports after a full GC: the live instances and bytes,
-    /// and the number of collections.
+    /// The data of one type (s) under one resource kind (n) in a real-time report of the agent: its
+    /// instance update and, after a full GC, its live instances and bytes.
     /// </summary>
-    internal struct GcDataEntry
+    internal struct GcDataEntry : IInstanceUpdateEntry
     {
+        internal ManagedTypeId s;
+        internal uint n;
+        // The allocations since the previous report.
+        internal long B;
+        internal int instanceCount;
+        internal long totalBytes;
+        internal int referenceCount;
+        internal long referenceBytes;
+        internal int undisposedCount;
+        internal int finalizedCount;
         internal int LiveInstanceCount;
         internal long LiveBytes;
         internal int CollectionCount;
+
+        public int InstanceCount => this.instanceCount;
+
+        public long TotalBytes => this.totalBytes;
+
+        public int ReferenceCount => this.referenceCount;
+
+        public long ReferenceBytes => this.referenceBytes;
+
+        public int UndisposedCount => this.undisposedCount;
+
+        public int FinalizedCount => this.finalizedCount;
     }
 }

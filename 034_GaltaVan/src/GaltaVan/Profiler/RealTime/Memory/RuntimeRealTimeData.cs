@@ -358,13 +358,13 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             if (this.gcReports.ExpandedCount == 0 && !this.gcReports.IsReduced)
             {
-                this.gcReports.y(new GcSample());
+                this.gcReports.AddRuntimeStatsNotification(this.gcReports.ExpandedTotalCount, new RuntimeStatsNotification());
                 this.gcReportIndices.I(totalCount - 1);
             }
 
             if (full && this.fullGcReports.ExpandedCount == 0 && !this.fullGcReports.IsReduced)
             {
-                this.fullGcReports.A(0);
+                this.fullGcReports.AddItem(this.fullGcReports.ExpandedTotalCount, 0);
                 this.fullGcReportIndices.I(totalCount - 1);
             }
         }
@@ -437,13 +437,13 @@ namespace GaltaVan.Profiler.RealTime.Memory
             this.gcReportIndices.I(previousTotalCount);
 
             // Update Gc stats
-            this.gcReports.y(snapshot.x);
+            this.gcReports.AddRuntimeStatsNotification(this.gcReports.ExpandedTotalCount, snapshot.x);
             // Full GC data is appended only when the snapshot carries heap information, so the
             // full GC buffers can be shorter than the GC buffers.
             if (hasHeapInformation)
             {
                 this.fullGcReportIndices.I(previousTotalCount);
-                this.fullGcReports.A(snapshot.x.q);
+                this.fullGcReports.AddItem(this.fullGcReports.ExpandedTotalCount, snapshot.x.ObjectReferencesCount);
             }
 
             this.ownedSum = 0;

@@ -17,5 +17,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
         internal int RootReferencesCount;
 
         internal int NonNullRootReferencesCount;
+
+        /// <summary>The object references counted at a full GC.</summary>
+        internal int ObjectReferencesCount;
     }
 }

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using GaltaVan.Metadata.Managed;
+
+namespace GaltaVan.Profiler.RealTime.Memory
+{
+    /// <summary>
+    /// What reading stored real-time reports added: the type ids and resource ids that were not
+    /// known yet, and the new entries.
+    /// </summary>
+    internal sealed class ReportChanges
+    {
+        internal readonly List<ManagedTypeId> P = new List<ManagedTypeId>();
+        internal readonly List<RealTimeInstanceSetEntry> n = new List<RealTimeInstanceSetEntry>();
+        internal readonly List<uint> s = new List<uint>();
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace GaltaVan.Profiler.RealTime.Memory
+{
+    /// <summary>
+    /// A real-time report of one runtime between GCs: its time and the instance updates of each type.
+    /// </summary>
+    internal sealed class TypeDeltaReport
+    {
+        internal TimeSpan U;
+        internal GcDataEntry[] Q;
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using GaltaVan.Diagnostics;
+using GaltaVan.NetMemProfiler;
+using GaltaVan.Profiler;
+using GaltaVan.Profiler.Memory;
+using GaltaVan.Threading;
+using Xunit;
+
+namespace GaltaVan.Tests.AppCore
+{
+    /// <summary>
+    /// The console start's launch: what it does with the command line before a session exists.
+    /// </summary>
+    public class OutOfProcServiceLaunchSessionTests
+    {
+        [Fact]
+        public void ConsoleWithoutProcessAbortsWithArgumentError()
+        {
+            var callbacks = new Callbacks();
+            var launch = new OutOfProcServiceLaunchSession(new SessionFileManager(), callbacks, new Args(new string[0]), LoggerManager.GetLogger("test"), true);
+
+            var result = launch.LaunchSession((p, s, st, r, c) => throw new InvalidOperationException(), new SessionSettings(), null, true);
+
+            Assert.Equal(SessionLaunchResult.Aborted, result);
+            Assert.Equal(2, launch.ExitCode);
+            Assert.Equal(new[] { "No process to profile has been specified." }, callbacks.Errors);
+        }
+
+        [Fact]
+        public void HelpAbortsWithUsageAndNoErrorCode()
+        {
+            var callbacks = new Callbacks();
+            var launch = new OutOfProcServiceLaunchSession(new SessionFileManager(), callbacks, new Args(new[] { "/?" }), LoggerManager.GetLogger("test"), true);
+
+            var result = launch.LaunchSession((p, s, st, r, c) => throw new InvalidOperationException(), new SessionSettings(), null, true);
+
+            Assert.Equal(SessionLaunchResult.Aborted, result);
+            Assert.Equal(0, launch.ExitCode);
+            Assert.Equal(new[] { string.Empty }, callbacks.Errors);
+        }
+
+        private sealed class Callbacks : ILaunchSessionCallbacks
+        {
+            public readonly List<string> Errors = new List<string>();
+
+            public IAsyncOpWaiter AsyncOpWaiter => null;
+            public void Shutdown() { }
+            public string BrowseSessionFile() => null;
+            public bool AskSaveSession(string message) => false;
+            public SnapShotSaveSelection[] SelectSnapshotsToSave(ActiveSession session, SnapshotHeader[] snapshots) => null;
+            public void ShowArgumentError(string message) => this.Errors.Add(message);
+            public LaunchMessageResult AskQuestion(string message, string consoleMessage, LaunchMessageButtons buttons, LaunchMessageResult defaultResult) => defaultResult;
+            public void ShowError(string message) => this.Errors.Add(message);
+            public void ShowInformation(string message) { }
+            public bool StartSession() => false;
+            public void StartUI() { }
+            public LeakAssertionOptions ShowLeakAssertions(ProfiledProcess process, MemoryLeak[] leaks) => null;
+        }
+    }
+}
