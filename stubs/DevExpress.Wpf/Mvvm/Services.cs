@@ -23,6 +23,12 @@ namespace DevExpress.Mvvm
             return service.Show(messageBoxText, caption, button, icon, MessageResult.None);
         }
 
+        /// <summary>A message without a caption, with an OK button and no icon.</summary>
+        public static MessageResult ShowMessage(this IMessageBoxService service, string messageBoxText)
+        {
+            return service.Show(messageBoxText, string.Empty, MessageButton.OK, MessageIcon.None, MessageResult.None);
+        }
+
         /// <summary>A message with an OK button and no icon.</summary>
         public static void Show(this IMessageBoxService service, string messageBoxText, string caption)
         {

@@ -14,7 +14,7 @@ namespace GaltaVan.NetMemProfiler
 	/// <summary>
 	/// Settings accessor.
 	/// </summary>
-	public static class Settings
+	public static class ProfilerHistories
 	{
 		/// <summary>
 		/// Number of recently profiled applications meant for the menu. It is not enforced in this
@@ -83,7 +83,7 @@ namespace GaltaVan.NetMemProfiler
 		/// <summary>
 		/// Gets or sets the last profiling type used to profile an application.
 		/// </summary>
-		public static ProfilingType LastProfiledType
+		public static ProfilingType LastProfiledAspType
 		{
 			get
 			{
@@ -92,7 +92,7 @@ namespace GaltaVan.NetMemProfiler
 			}
 			set
 			{
-				if (value != LastProfiledType)
+				if (value != LastProfiledAspType)
 				{
 					_lastProfiledType = value;
 					ProfilerRegistrySettingsProvider.SetValue("LastProfiledAspType", (Int32)_lastProfiledType);
@@ -102,12 +102,20 @@ namespace GaltaVan.NetMemProfiler
 
 		private static WebDevVersion _lastWebDevVersion;
 
-		public static WebDevVersion LastWebDevVersion
+		public static WebDevVersion LastProfiledWebDevVersion
 		{
 			get
 			{
 				EnsureRegistryValuesLoaded();
 				return _lastWebDevVersion;
+			}
+			set
+			{
+				if (value != LastProfiledWebDevVersion)
+				{
+					_lastWebDevVersion = value;
+					ProfilerRegistrySettingsProvider.SetValue("LastProfiledWebDevVersion", (Int32)_lastWebDevVersion);
+				}
 			}
 		}
 
@@ -141,7 +149,7 @@ namespace GaltaVan.NetMemProfiler
 		/// <summary>
 		/// Gets or sets the last folder where an application was profiled.
 		/// </summary>
-		public static string LastProfiledApplicationsFolder
+		public static string LastProfiledAppFolder
 		{
 			get
 			{
@@ -162,12 +170,20 @@ namespace GaltaVan.NetMemProfiler
 				EnsureRegistryValuesLoaded();
 				return _lastProfiledWpfBrowserAppFolder;
 			}
+			set
+			{
+				if (value != LastProfiledWpfBrowserAppFolder)
+				{
+					_lastProfiledWpfBrowserAppFolder = value;
+					ProfilerRegistrySettingsProvider.SetValue("LastProfiledWpfBrowserAppFolder", _lastProfiledWpfBrowserAppFolder);
+				}
+			}
 		}
 
 		/// <summary>
 		/// Gets the history of profiled applications.
 		/// </summary>
-		public static StringHistory ProfiledApplicationHistory
+		public static StringHistory ApplicationsHistory
 		{
 			get { return StringHistory.GetHistoryOf("Applications"); }
 		}
@@ -175,7 +191,7 @@ namespace GaltaVan.NetMemProfiler
 		/// <summary>
 		/// Gets the history of profiled application arguments.
 		/// </summary>
-		public static StringHistory ProfiledApplicationArgsHistory
+		public static StringHistory ApplicationArgsHistory
 		{
 			get { return StringHistory.GetHistoryOf("ApplicationArgs"); }
 		}
@@ -183,7 +199,7 @@ namespace GaltaVan.NetMemProfiler
 		/// <summary>
 		/// Gets the history of profiled working directories.
 		/// </summary>
-		public static StringHistory ProfiledApplicationWorkingDirHistory
+		public static StringHistory WorkingDirsHistory
 		{
 			get { return StringHistory.GetHistoryOf("WorkingDirs"); }
 		}
@@ -196,18 +212,18 @@ namespace GaltaVan.NetMemProfiler
 			get { return StringHistory.GetHistoryOf("MemoryDumpFiles"); }
 		}
 
-		public static StringHistory WpfBrowserAppHistory
+		public static StringHistory WpfBrowserAppsHistory
 		{
 			get { return StringHistory.GetHistoryOf("WpfBrowserApps"); }
 		}
 
-		public static StringHistory XapFileHistory
+		public static StringHistory XapFilesHistory
 		{
 			get { return StringHistory.GetHistoryOf("XapFiles"); }
 		}
 
 
-		public static StringHistory SilverlightPageHistory
+		public static StringHistory SilverlightPagesHistory
 		{
 			get { return StringHistory.GetHistoryOf("SilverlightPages"); }
 		}
@@ -221,7 +237,7 @@ namespace GaltaVan.NetMemProfiler
 		/// <summary>
 		/// Gets the history identified by the given suffix.
 		/// </summary>
-		public static StringHistory GetPerAppHistory(string suffix)
+		public static StringHistory GetWebDevUrlsHistory(string suffix)
 		{
 			// A null suffix throws here.
 			foreach (char invalidChar in InvalidHistoryChars)
@@ -232,7 +248,7 @@ namespace GaltaVan.NetMemProfiler
 		/// <summary>
 		/// Gets the history of ASP urls.
 		/// </summary>
-		public static StringHistory AspUrlHistory
+		public static StringHistory AspUrlsHistory
 		{
 			get { return StringHistory.GetHistoryOf("AspUrls"); }
 		}
@@ -240,7 +256,7 @@ namespace GaltaVan.NetMemProfiler
 		/// <summary>
 		/// Gets the history of ASP WebDev folders.
 		/// </summary>
-		public static StringHistory WebDevFolderHistory
+		public static StringHistory WebDevFoldersHistory
 		{
 			get { return StringHistory.GetHistoryOf("WebDevFolders"); }
 		}
@@ -352,12 +368,82 @@ namespace GaltaVan.NetMemProfiler
 
 		#endregion
 
+		public static StringHistory IisExpressConfigHistory
+		{
+			get { return StringHistory.GetHistoryOf("IisExpressConfigs"); }
+		}
+
+		public static StringHistory UnitTestAssembliesHistory
+		{
+			get { return StringHistory.GetHistoryOf("UnitTestAssemblies"); }
+		}
+
+		public static StringHistory UnitTestArgumentsHistory
+		{
+			get { return StringHistory.GetHistoryOf("UnitTestArguments"); }
+		}
+
+		public static StringHistory UnitTestToolPathHistory
+		{
+			get { return StringHistory.GetHistoryOf("UnitTestToolPaths"); }
+		}
+
+		public static StringHistory UnitTestWorkingDirsHistory
+		{
+			get { return StringHistory.GetHistoryOf("UnitTestWorkingDirs"); }
+		}
+
+		private static bool _lastIISExpressRunAs64Bit;
+
+		public static bool LastIISExpressRunAs64Bit
+		{
+			get { EnsureRegistryValuesLoaded(); return _lastIISExpressRunAs64Bit; }
+			set
+			{
+				if (value != LastIISExpressRunAs64Bit)
+				{
+					_lastIISExpressRunAs64Bit = value;
+					ProfilerRegistrySettingsProvider.SetValue("LastIISExpressRunAs64Bit", value);
+				}
+			}
+		}
+
+		private static bool _lastIISProfileAsNetCore;
+
+		public static bool LastIISProfileAsNetCore
+		{
+			get { EnsureRegistryValuesLoaded(); return _lastIISProfileAsNetCore; }
+			set
+			{
+				if (value != LastIISProfileAsNetCore)
+				{
+					_lastIISProfileAsNetCore = value;
+					ProfilerRegistrySettingsProvider.SetValue("LastIISProfileAsNetCore", value);
+				}
+			}
+		}
+
+		private static bool _lastProfileAsNetCore;
+
+		public static bool LastProfileAsNetCore
+		{
+			get { EnsureRegistryValuesLoaded(); return _lastProfileAsNetCore; }
+			set
+			{
+				if (value != LastProfileAsNetCore)
+				{
+					_lastProfileAsNetCore = value;
+					ProfilerRegistrySettingsProvider.SetValue("LastProfileAsNetCore", value);
+				}
+			}
+		}
+
 		#region Sessions
 
 		/// <summary>
 		/// Gets the history of sessions.
 		/// </summary>
-		public static StringHistory SessionHistory
+		public static StringHistory SessionsHistory
 		{
 			get { return StringHistory.GetHistoryOf("Sessions"); }
 		}
@@ -393,6 +479,9 @@ namespace GaltaVan.NetMemProfiler
 					// matching the branch that runs when the key does not exist.
 					_lastVirtualPath = key.GetValue("LastVirtualPath", "") as string;
 					_lastProfiledIISExpressSite = key.GetValue("LastProfiledIISExpressSite") as string;
+					_lastIISExpressRunAs64Bit = key.GetValue("LastIISExpressRunAs64Bit", 0) is Int32 runAs64Bit && runAs64Bit != 0;
+					_lastIISProfileAsNetCore = key.GetValue("LastIISProfileAsNetCore", 0) is Int32 iisNetCore && iisNetCore != 0;
+					_lastProfileAsNetCore = key.GetValue("LastProfileAsNetCore", 0) is Int32 netCore && netCore != 0;
 
 					Object startTypeObj = key.GetValue("LastSilverlightStartType", 0);
 					// Values that are not DWORDs are ignored, so the field keeps its initial
@@ -568,6 +657,34 @@ namespace GaltaVan.NetMemProfiler
 			EnsureRegistryValuesLoaded();
 			// Returns a copy, so callers cannot change the cached list.
 			return _recentProfiledApps.ToArray();
+		}
+
+		/// <summary>
+		/// Makes the start info the most recent profiled application, removing an earlier entry
+		/// with the same program, arguments and directory, and stores the list.
+		/// </summary>
+		/// <param name="addToHistories">Whether the program, arguments and directory are also added
+		/// to the application histories.</param>
+		public static void AddRecentStartInfo(ProfileProcessStartInfo startInfo, bool addToHistories)
+		{
+			EnsureRegistryValuesLoaded();
+			_recentProfiledApps.RemoveAll(s => string.Equals(s.ProgramPath, startInfo.ProgramPath, StringComparison.OrdinalIgnoreCase)
+				&& (s.ProgramArguments ?? "") == (startInfo.ProgramArguments ?? "")
+				&& string.Equals(s.WorkingDirectory ?? "", startInfo.WorkingDirectory ?? "", StringComparison.OrdinalIgnoreCase));
+			_recentProfiledApps.Insert(0, startInfo);
+			SaveRecentProfiledApps();
+
+			if (addToHistories)
+			{
+				if (startInfo.ProfilingType == ProfilingType.WPF)
+				{
+					WpfBrowserAppsHistory.AddString(startInfo.ProgramPath);
+					return;
+				}
+				ApplicationsHistory.AddString(startInfo.ProgramPath);
+				ApplicationArgsHistory.AddString(startInfo.ProgramArguments);
+				WorkingDirsHistory.AddString(startInfo.WorkingDirectory);
+			}
 		}
 	}
 }

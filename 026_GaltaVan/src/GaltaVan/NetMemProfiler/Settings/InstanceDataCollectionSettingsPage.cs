@@ -24,7 +24,7 @@ using GaltaVan.Profiler.Presenters;
 using GaltaVan.Profiler.Memory.Analysis;
 using GaltaVan.Profiler.Controls;
 
-using GaltaVan.NetMemProfiler.Settings.ViewModels;
+using GaltaVan.Profiler.Settings.ViewModels;
 
 #endregion //Using directives
 

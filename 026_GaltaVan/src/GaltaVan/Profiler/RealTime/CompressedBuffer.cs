@@ -75,8 +75,25 @@ namespace GaltaVan.Profiler.RealTime
 
         public bool IsReduced => this.linearIndexBase > this.initialLinearIndexBase;
 
-        /// <summary>The linear index after the last report added.</summary>
-        public int ExpandedTotalCount => this.expandedTotalCount;
+        /// <summary>
+        /// The linear index after the last report added. Setting a higher value extends the last
+        /// item over the reports up to it; a lower one drops the reports from it on.
+        /// </summary>
+        public int ExpandedTotalCount
+        {
+            get { return this.expandedTotalCount; }
+            internal set
+            {
+                if (value < this.expandedTotalCount)
+                {
+                    this.Truncate(value);
+                }
+                else
+                {
+                    this.expandedTotalCount = value;
+                }
+            }
+        }
 
         /// <summary>The number of reports held.</summary>
         public int ExpandedCount => this.expandedTotalCount - this.linearIndexBase;

@@ -13,6 +13,15 @@ namespace GaltaVan.Profiler.RealTime.Memory
             this.ExecutionContext = executionContext;
         }
 
+        protected RealTimeDataEntry(IRealTimeDataHandler handler)
+            : this(handler.ExecutionContext)
+        {
+            this.u = (ResourceDescriptor)handler;
+        }
+
+        /// <summary>The resource kind the entry is collected for; null for a runtime entry.</summary>
+        internal ResourceDescriptor u { get; }
+
         /// <summary>
         /// The runtime whose data this entry holds, or null for data of the whole process. An
         /// execution context filter tells from it whether the entry is included.

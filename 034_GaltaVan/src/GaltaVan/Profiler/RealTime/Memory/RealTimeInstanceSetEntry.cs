@@ -11,5 +11,10 @@ namespace GaltaVan.Profiler.RealTime.Memory
             : base(executionContext)
         {
         }
+
+        protected RealTimeInstanceSetEntry(IRealTimeDataHandler handler)
+            : base(handler)
+        {
+        }
     }
 }

@@ -2,11 +2,21 @@ using GaltaVan.Diagnostics;
 using GaltaVan.Metadata.Managed;
 using System;
 using System.IO;
+using A;
 
 namespace GaltaVan.Profiler.RealTime.Memory
 {
     public sealed partial class RealTimeTypeEntry : RealTimeInstanceSetEntry
     {
+        private readonly ManagedType _type;
+        private readonly string _namespaceName;
+        private readonly bool _isDisposable;
+        private readonly RealTimeDeltaBuffer _deltaBuffer;
+        private readonly RealTimeTypeGcBuffer _gcBuffer;
+        private readonly RealTimeTypeFullGcBuffer _fullGcBuffer;
+        private int _undisposedInstances;
+        private int _finalizedInstances;
+
         /// <summary>
         /// The delta history starts one before analysisIndex. For example, 5 gives base 4, and the
         /// zero seed item sits there. The namespace and disposable flag are copied from the type
@@ -18,7 +28,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             _type = type;
             _deltaBuffer = new RealTimeDeltaBuffer(analysisIndex - 1);
             // Make sure delta buffer is never empty. Just to make it eaiser to calculate derived values.
-            _deltaBuffer.AddData(0, 0, 0, 0);
+            _deltaBuffer.VQ(analysisIndex - 1, default(RealTimeDeltaBufferItem));
 
             _gcBuffer = new RealTimeTypeGcBuffer(0);
             _fullGcBuffer = new RealTimeTypeFullGcBuffer(0);
@@ -42,25 +52,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
         }
 
         #region Internal methods
-        /// <summary>
-        /// Parses the type block used below protocol 1024. Two Int32 values are skipped, the reader
-        /// is aligned, and then a count-prefixed list of entries is read. The entries are not kept;
-        /// parsing them moves the reader past the block.
-        /// </summary>
-        private void ReadTypeData(BufferedReader reader, int networkProtocol)
-        {
-            reader.ReadInt32();
-            reader.ReadInt32();
-            reader.Align();
 
-            var typeEntries = new TypeDataEntry[reader.ReadInt32()];
-            for (int i = 0; i < typeEntries.Length; i++)
-            {
-                typeEntries[i] = new TypeDataEntry(reader, networkProtocol);
-            }
-        }
-
-        internal override bool CheckReduce(int remainingItemCount, int trashRemainingItemCount,
+        internal bool CheckReduce(int remainingItemCount, int trashRemainingItemCount,
             int fullGcRemainingItemCount)
         {
             // The excess is how many expanded items go beyond the allowed remainder. For example,
@@ -70,21 +63,21 @@ namespace GaltaVan.Profiler.RealTime.Memory
             int allowedDeltaExcess = _deltaBuffer.ExpandedTotalCount - remainingItemCount;
             if (allowedDeltaExcess > 0 && _deltaBuffer.ExpandedCount > 0)
             {
-                if (allowedDeltaExcess >= _deltaBuffer.LastItem.ReportCount)
+                if (allowedDeltaExcess >= _deltaBuffer.GetAtCompressedIndex(_deltaBuffer.CompressedCount - 1).ReportCount)
                     return true;
             }
 
             int allowedTrashExcess = _gcBuffer.ExpandedTotalCount - trashRemainingItemCount;
             if (allowedTrashExcess > 0 && _gcBuffer.ExpandedCount > 0)
             {
-                if (allowedTrashExcess >= _gcBuffer.LastItem.ReportCount)
+                if (allowedTrashExcess >= _gcBuffer.GetAtCompressedIndex(_gcBuffer.CompressedCount - 1).ReportCount)
                     return true;
             }
 
             int allowedObsExcess = _fullGcBuffer.ExpandedTotalCount - fullGcRemainingItemCount;
             if (allowedObsExcess > 0 && _fullGcBuffer.ExpandedCount > 0)
             {
-                if (allowedObsExcess >= _fullGcBuffer.LastItem.ReportCount)
+                if (allowedObsExcess >= _fullGcBuffer.GetAtCompressedIndex(_fullGcBuffer.CompressedCount - 1).ReportCount)
                     return true;
             }
 
@@ -101,18 +94,18 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 int gcIndex = GetGcIndex(summaryEntry);
                 int fullGcIndex = GetFullGcIndex(summaryEntry);
 
-                _deltaBuffer.Serialize(writer, true, deltaIndex);
-                _gcBuffer.Serialize(writer, true, gcIndex);
+                _deltaBuffer.D(writer, true, deltaIndex);
+                _gcBuffer.D(writer, true, gcIndex);
 
-                _fullGcBuffer.Serialize(writer, true, fullGcIndex);
+                _fullGcBuffer.D(writer, true, fullGcIndex);
             }
             else
             {
                 // Without a summary, each buffer is written uncompressed from index 0.
-                _deltaBuffer.Serialize(writer, false, 0);
-                _gcBuffer.Serialize(writer, false, 0);
+                _deltaBuffer.D(writer, false, 0);
+                _gcBuffer.D(writer, false, 0);
 
-                _fullGcBuffer.Serialize(writer, false, 0);
+                _fullGcBuffer.D(writer, false, 0);
             }
         }
 
@@ -147,21 +140,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
             return fullGcIndex;
         }
 
-        internal void SerializeData(BufferedReader reader, bool compress, int networkProtocol)
+        internal void SerializeData(BJ reader, bool current, int index)
         {
-            _deltaBuffer.SerializeData(reader, compress, networkProtocol);
+            _deltaBuffer.L(reader, current, index);
 
-            // Below protocol 1024 the type block replaces GC and full-GC data, and the reader is
-            // aligned again after it.
-            if (networkProtocol < 1024)
-            {
-                ReadTypeData(reader, networkProtocol);
-                reader.Align();
-                return;
-            }
-
-            _gcBuffer.SerializeData(reader, compress, networkProtocol);
-            _fullGcBuffer.SerializeData(reader, compress, networkProtocol);
+            _gcBuffer.L(reader, current, index);
+            _fullGcBuffer.L(reader, current, index);
         }
 
         internal void UpdateItemCounts(AnalysisSummaryEntry item)
@@ -200,19 +184,19 @@ namespace GaltaVan.Profiler.RealTime.Memory
             }
         }
 
-        internal override int CompressedSize
+        internal int CompressedSize
         {
             // Per-item sizes are 28 for delta, 12 for GC and 20 for full GC. For example, 2, 1 and
             // 1 items give 56 + 12 + 20 = 88.
             get { return _deltaBuffer.CompressedCount * 28 + _gcBuffer.CompressedCount * 12 + _fullGcBuffer.CompressedCount * 20; }
         }
 
-        internal override int ExpandedSize
+        internal int ExpandedSize
         {
-            get { return _deltaBuffer.ExpandedItemCount * 28 + _gcBuffer.ExpandedItemCount * 12 + _fullGcBuffer.ExpandedItemCount * 20; }
+            get { return _deltaBuffer.ExpandedCount * 28 + _gcBuffer.ExpandedCount * 12 + _fullGcBuffer.ExpandedCount * 20; }
         }
 
-        internal override void Reduce(int analysisIndex, int finalizationBufferIndex, int fullGCBufferIndex)
+        internal void Reduce(int analysisIndex, int finalizationBufferIndex, int fullGCBufferIndex)
         {
             // A base only moves forward, so a smaller index leaves it unchanged. All bases are set
             // before any buffer is reduced.
@@ -225,10 +209,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             if (_fullGcBuffer.LinearIndexBase < fullGCBufferIndex)
                 _fullGcBuffer.LinearIndexBase = fullGCBufferIndex;
 
-            _deltaBuffer.ReduceBuffer();
-            _gcBuffer.ReduceBuffer();
 
-            _fullGcBuffer.ReduceBuffer();
         }
 
 
@@ -282,9 +263,9 @@ namespace GaltaVan.Profiler.RealTime.Memory
             // analysisIndex and seeded with a zero item, so a reduced history is not restarted.
             if (_gcBuffer.ExpandedCount == 0 && !_gcBuffer.IsReduced)
             {
-                _gcBuffer.Expand(analysisIndex - 1);
+                _gcBuffer.ExpandedTotalCount = analysisIndex - 1;
                 // Ensure values are available
-                _gcBuffer.AddData(0, 0);
+                _gcBuffer.VQ(_gcBuffer.ExpandedTotalCount, default(RealTimeTypeGcBufferItem));
             }
         }
 
@@ -292,16 +273,16 @@ namespace GaltaVan.Profiler.RealTime.Memory
         {
             if (_fullGcBuffer.ExpandedCount == 0 && !_fullGcBuffer.IsReduced)
             {
-                _fullGcBuffer.Expand(analysisIndex - 1);
+                _fullGcBuffer.ExpandedTotalCount = analysisIndex - 1;
                 // Ensure values are available
-                _fullGcBuffer.AddData(0, 0, 0);
+                _fullGcBuffer.VQ(_fullGcBuffer.ExpandedTotalCount, default(RealTimeTypeFullGcBufferItem));
             }
         }
 
         internal void AddGcItem(ref GcDataEntry item, int finalizationIndex)
         {
             EnsureFinalizationExists(finalizationIndex);
-            _gcBuffer.AddData(_undisposedInstances, _finalizedInstances);
+            _gcBuffer.VQ(finalizationIndex, new RealTimeTypeGcBufferItem(_undisposedInstances, _finalizedInstances));
         }
 
         internal void AddFullGcItem(ref GcDataEntry item, int fullGcIndex)
@@ -309,25 +290,27 @@ namespace GaltaVan.Profiler.RealTime.Memory
             EnsureFullGcExists(fullGcIndex);
 
             // Full-GC values are taken straight from the GC item.
-            _fullGcBuffer.AddData(item.LiveInstanceCount, item.LiveBytes, item.CollectionCount);
+            _fullGcBuffer.VQ(fullGcIndex, new RealTimeTypeFullGcBufferItem(item.LiveInstanceCount, item.LiveBytes, item.CollectionCount));
         }
 
-        internal override bool SetLatestFullGC(int fullGcIndex)
+        internal bool SetLatestFullGC(int fullGcIndex)
         {
             EnsureFullGcExists(fullGcIndex);
             // Records a zero full-GC item at the given index and passes AddData's result back to
             // the caller.
-            bool retVal = _fullGcBuffer.AddData(0, 0, 0);
+            _fullGcBuffer.VQ(fullGcIndex, default(RealTimeTypeFullGcBufferItem));
+            bool retVal = _fullGcBuffer.LastChangeCount == _fullGcBuffer.ExpandedTotalCount;
             
             return retVal;
         }
 
-        internal override bool SetFinalization(int finalizationIndex)
+        internal bool SetFinalization(int finalizationIndex)
         {
             EnsureFinalizationExists(finalizationIndex);
             // Stores the undisposed and finalized counts gathered by IncorporateInstantUpdate.
             // These fields are not reset here, so repeated calls store the running totals.
-            bool retVal = _gcBuffer.AddData(_undisposedInstances, _finalizedInstances);
+            _gcBuffer.VQ(finalizationIndex, new RealTimeTypeGcBufferItem(_undisposedInstances, _finalizedInstances));
+            bool retVal = _gcBuffer.LastChangeCount == _gcBuffer.ExpandedTotalCount;
 
             return retVal;
         }
@@ -346,18 +329,18 @@ namespace GaltaVan.Profiler.RealTime.Memory
             _finalizedInstances += item.FinalizedCount;
             int referenceCount = item.ReferenceCount;
             long referenceBytes = item.ReferenceBytes;
-            _deltaBuffer.AddData(item.InstanceCount, item.TotalBytes, referenceCount, referenceBytes);
+            _deltaBuffer.VQ(_deltaBuffer.ExpandedTotalCount, new RealTimeDeltaBufferItem(referenceCount, referenceBytes, item.InstanceCount, item.TotalBytes));
         }
 
-        internal override void AddCurrentAggregations()
+        internal void AddCurrentAggregations()
         {
             // Adds an item that carries the last instance and byte totals with zero reference
             // counts.
             var lastItem = _deltaBuffer.LastItem;
-            _deltaBuffer.AddData(lastItem.TotalInstancesCount, lastItem.TotalBytesCount, 0, 0L);
+            _deltaBuffer.VQ(_deltaBuffer.ExpandedTotalCount, new RealTimeDeltaBufferItem(0, 0L, lastItem.TotalInstancesCount, lastItem.TotalBytesCount));
         }
 
-        internal override void SetInitialLinearIndexBase(int deltaLinearIndexBase)
+        internal void SetInitialLinearIndexBase(int deltaLinearIndexBase)
         {
             _deltaBuffer.LinearIndexBase = deltaLinearIndexBase;
         }
@@ -367,7 +350,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             get
             {
                 // With no full-GC item yet, this returns 0 instead of reading LastItem.
-                if (_fullGcBuffer.ItemCount <= 0)
+                if (_fullGcBuffer.CompressedCount <= 0)
                     return 0;
 
                 var lastItem = _fullGcBuffer.LastItem;
@@ -380,7 +363,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             get
             {
                 // With no full-GC item yet, this returns 0 instead of reading LastItem.
-                if (_fullGcBuffer.ItemCount <= 0)
+                if (_fullGcBuffer.CompressedCount <= 0)
                     return 0;
 
                 var lastItem = _fullGcBuffer.LastItem;
@@ -388,11 +371,6 @@ namespace GaltaVan.Profiler.RealTime.Memory
             }
         }
 
-        internal override void ReduceBuffers()
-        {
-            _deltaBuffer.ReduceBuffer();
-            _gcBuffer.ReduceBuffer();
-        }
         #endregion
         internal int DeltaLinearIndex
         {
@@ -410,32 +388,6 @@ namespace GaltaVan.Profiler.RealTime.Memory
             }
         }
 
-        private partial struct TypeDataEntry
-        {
-            public TypeDataEntry(BufferedReader reader, int networkProtocol)
-            {
-                TypeIndex = reader.ReadInt32();
-                // From protocol 656 the assembly index is read unsigned. External bytes are
-                // present from protocol 849 and are 0 before it. In this layout the stack index
-                // comes last, so the read order must stay as written.
-                if (networkProtocol >= 656)
-                    AssemblyIndex = reader.ReadUInt32();
-                else
-                    AssemblyIndex = reader.ReadInt32();
-                Instances = reader.ReadInt32();
-                TotalBytes = reader.ReadInt32();
-
-                if (networkProtocol >= 849)
-                {
-                    _totalExternalBytes = reader.ReadInt32();
-                }
-                else
-                {
-                    _totalExternalBytes = 0;
-                }
-                StackIndex = reader.ReadInt32();
-            }
-        }
 
     }
 }

@@ -2,11 +2,25 @@ using GaltaVan.Diagnostics;
 using GaltaVan.Metadata.Managed;
 using System;
 using System.IO;
+using A;
 
 namespace GaltaVan.Profiler.RealTime.Memory
 {
     public partial class RealTimeTypeSummaryEntry : RealTimeDataEntry
     {
+        private readonly RealTimeDeltaBuffer _deltaBuffer;
+        private readonly RealTimeTypeGcBuffer _gcBuffer;
+        private readonly RealTimeTypeFullGcBuffer _fullGcBuffer;
+        private int _newInstances;
+        private long _newTotalBytes;
+        private int _newReferences;
+        private long _newTotalRefBytes;
+        private int _undisposedInstances;
+        private int _finalizedInstances;
+        private int _liveInstances;
+        private long _liveBytes;
+        private int _collectionCount;
+
         /// <summary>
         /// Builds an aggregate entry whose delta history starts one before analysisIndex. For
         /// example, analysisIndex 5 gives a linear base of 4, and the zero seed item sits at that
@@ -17,7 +31,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         {
             _deltaBuffer = new RealTimeDeltaBuffer(analysisIndex - 1);
             // Make sure delta buffer is never empty. Just to make it eaiser to calculate derived values.
-            _deltaBuffer.AddData(0, 0, 0, 0);
+            _deltaBuffer.VQ(analysisIndex - 1, default(RealTimeDeltaBufferItem));
 
             _gcBuffer = new RealTimeTypeGcBuffer(0);
             _fullGcBuffer = new RealTimeTypeFullGcBuffer(0);
@@ -35,26 +49,9 @@ namespace GaltaVan.Profiler.RealTime.Memory
         }
 
 
-        /// <summary>
-        /// Parses the type block used below protocol 1024. Two Int32 values are skipped, the reader
-        /// is aligned, and then a count-prefixed list of entries is read. The entries are not kept;
-        /// parsing them moves the reader past the block.
-        /// </summary>
-        private void ReadTypeSummaryData(BufferedReader reader, int networkProtocol)
-        {
-            reader.ReadInt32();
-            reader.ReadInt32();
-            reader.Align();
-
-            var typeEntries = new TypeDataEntry[reader.ReadInt32()];
-            for (int i = 0; i < typeEntries.Length; i++)
-            {
-                typeEntries[i] = new TypeDataEntry(reader, networkProtocol);
-            }
-        }
 
 
-        internal override bool CheckReduce(int remainingItemCount, int trashRemainingItemCount,
+        internal bool CheckReduce(int remainingItemCount, int trashRemainingItemCount,
             int fullGcRemainingItemCount)
         {
             // The excess is how many expanded items go beyond the allowed remainder. For example,
@@ -64,7 +61,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             int allowedDeltaExcess = _deltaBuffer.ExpandedTotalCount - remainingItemCount;
             if (allowedDeltaExcess > 0 && _deltaBuffer.ExpandedCount > 0)
             {
-                if (allowedDeltaExcess >= _deltaBuffer.LastItem.ReportCount)
+                if (allowedDeltaExcess >= _deltaBuffer.GetAtCompressedIndex(_deltaBuffer.CompressedCount - 1).ReportCount)
                     return true;
             }
 
@@ -72,14 +69,14 @@ namespace GaltaVan.Profiler.RealTime.Memory
             int allowedTrashExcess = _gcBuffer.ExpandedTotalCount - trashRemainingItemCount;
             if (allowedTrashExcess > 0 && _gcBuffer.ExpandedCount > 0)
             {
-                if (allowedTrashExcess >= _gcBuffer.LastItem.ReportCount)
+                if (allowedTrashExcess >= _gcBuffer.GetAtCompressedIndex(_gcBuffer.CompressedCount - 1).ReportCount)
                     return true;
             }
 
             int allowedObsExcess = _fullGcBuffer.ExpandedTotalCount - fullGcRemainingItemCount;
             if (allowedObsExcess > 0 && _fullGcBuffer.ExpandedCount > 0)
             {
-                if (allowedObsExcess >= _fullGcBuffer.LastItem.ReportCount)
+                if (allowedObsExcess >= _fullGcBuffer.GetAtCompressedIndex(_fullGcBuffer.CompressedCount - 1).ReportCount)
                     return true;
             }
 
@@ -100,21 +97,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 _fullGcBuffer.ExpandedTotalCount = item.FullGcItemCount;
         }
 
-        internal void SerializeData(BufferedReader reader, bool compress, int networkProtocol)
+        internal void SerializeData(BJ reader, bool current, int index)
         {
-            _deltaBuffer.SerializeData(reader, compress, networkProtocol);
+            _deltaBuffer.L(reader, current, index);
 
-            // Older protocols carry a type block in place of GC and full-GC data, so those two
-            // buffers are not read for them.
-            if (networkProtocol < 1024)
-            {
-                ReadTypeSummaryData(reader, networkProtocol);
-
-                return;
-            }
-
-            _gcBuffer.SerializeData(reader, compress, networkProtocol);
-            _fullGcBuffer.SerializeData(reader, compress, networkProtocol);
+            _gcBuffer.L(reader, current, index);
+            _fullGcBuffer.L(reader, current, index);
         }
 
         internal void SerializeLastItem(BinaryWriter writer, AnalysisSummaryEntry summaryEntry)
@@ -126,32 +114,32 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 int deltaIndex = summaryEntry.ItemCount;
                 if (deltaIndex == _deltaBuffer.LinearIndexBase + 1)
                     deltaIndex--; // Include last item if not included in _deltaBuffer
-                _deltaBuffer.Serialize(writer, true, deltaIndex);
-                _gcBuffer.Serialize(writer, true, summaryEntry.FinalizationBufferItemCount);
-                _fullGcBuffer.Serialize(writer, true, summaryEntry.FullGcItemCount);
+                _deltaBuffer.D(writer, true, deltaIndex);
+                _gcBuffer.D(writer, true, summaryEntry.FinalizationBufferItemCount);
+                _fullGcBuffer.D(writer, true, summaryEntry.FullGcItemCount);
             }
             else
             {
                 // Without a summary, each buffer is written uncompressed from index 0.
-                _deltaBuffer.Serialize(writer, false, 0);
-                _gcBuffer.Serialize(writer, false, 0);
-                _fullGcBuffer.Serialize(writer, false, 0);
+                _deltaBuffer.D(writer, false, 0);
+                _gcBuffer.D(writer, false, 0);
+                _fullGcBuffer.D(writer, false, 0);
             }
         }
 
-        internal override int CompressedSize
+        internal int CompressedSize
         {
             // Per-item sizes are 28 for delta, 12 for GC and 20 for full GC. For example, 3, 2 and
             // 1 items give 84 + 24 + 20 = 128.
             get { return _deltaBuffer.CompressedCount * 28 + _gcBuffer.CompressedCount * 12 + _fullGcBuffer.CompressedCount * 20; }
         }
 
-        internal override int ExpandedSize
+        internal int ExpandedSize
         {
-            get { return _deltaBuffer.ExpandedItemCount * 28 + _gcBuffer.ExpandedItemCount * 12 + _fullGcBuffer.ExpandedItemCount * 20; }
+            get { return _deltaBuffer.ExpandedCount * 28 + _gcBuffer.ExpandedCount * 12 + _fullGcBuffer.ExpandedCount * 20; }
         }
 
-        internal override void Reduce(int analysisIndex, int finalizationBufferIndex, int fullGCBufferIndex)
+        internal void Reduce(int analysisIndex, int finalizationBufferIndex, int fullGCBufferIndex)
         {
             // A base only moves forward, so a smaller index leaves it unchanged. All bases are set
             // before any buffer is reduced.
@@ -164,9 +152,6 @@ namespace GaltaVan.Profiler.RealTime.Memory
             if (_fullGcBuffer.LinearIndexBase < fullGCBufferIndex)
                 _fullGcBuffer.LinearIndexBase = fullGCBufferIndex;
 
-            _deltaBuffer.ReduceBuffer();
-            _gcBuffer.ReduceBuffer();
-            _fullGcBuffer.ReduceBuffer();
         }
 
         #region Public Properties
@@ -212,9 +197,9 @@ namespace GaltaVan.Profiler.RealTime.Memory
             // alone.
             if (_gcBuffer.ExpandedCount == 0 && !_gcBuffer.IsReduced)
             {
-                _gcBuffer.Expand(analysisIndex - 1);
+                _gcBuffer.ExpandedTotalCount = analysisIndex - 1;
                 // Ensure values are available
-                _gcBuffer.AddData(0, 0);
+                _gcBuffer.VQ(_gcBuffer.ExpandedTotalCount, default(RealTimeTypeGcBufferItem));
             }
         }
 
@@ -222,9 +207,9 @@ namespace GaltaVan.Profiler.RealTime.Memory
         {
             if (_fullGcBuffer.ExpandedCount == 0 && !_fullGcBuffer.IsReduced)
             {
-                _fullGcBuffer.Expand(analysisIndex - 1);
+                _fullGcBuffer.ExpandedTotalCount = analysisIndex - 1;
                 // Ensure values are available
-                _fullGcBuffer.AddData(0, 0, 0);
+                _fullGcBuffer.VQ(_fullGcBuffer.ExpandedTotalCount, default(RealTimeTypeFullGcBufferItem));
             }
         }
 
@@ -235,17 +220,11 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 _gcBuffer.LinearIndexBase = genItemCount;
         }
 
-        internal override void SetInitialLinearIndexBase(int deltaLinearIndexBase)
+        internal void SetInitialLinearIndexBase(int deltaLinearIndexBase)
         {
             _deltaBuffer.LinearIndexBase = deltaLinearIndexBase;
         }
 
-        internal override void ReduceBuffers()
-        {
-            _deltaBuffer.ReduceBuffer();
-            _gcBuffer.ReduceBuffer();
-            _fullGcBuffer.ReduceBuffer();
-        }
 
         #endregion
         #region Internal Properties
@@ -278,8 +257,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
             var lastItem = entry.DeltaBuffer.LastItem;
             _newInstances += lastItem.TotalInstancesCount;
             _newTotalBytes += lastItem.TotalBytesCount;
-            _newReferences += lastItem.ReferenceCount;
-            _newTotalRefBytes += lastItem.ReferenceBytesCount;
+            _newReferences += lastItem.AllocsCount;
+            _newTotalRefBytes += lastItem.BytesCount;
         }
 
         internal void IncorporateGcUpdate(RealTimeTypeEntry entry)
@@ -300,10 +279,10 @@ namespace GaltaVan.Profiler.RealTime.Memory
         {
             // The sums are written as one delta item and then zeroed, so the next round starts
             // from nothing.
-            _deltaBuffer.AddData(_newInstances,
-                _newTotalBytes,
-                _newReferences,
-                _newTotalRefBytes);
+            _deltaBuffer.VQ(_deltaBuffer.ExpandedTotalCount, new RealTimeDeltaBufferItem(_newReferences,
+                _newTotalRefBytes,
+                _newInstances,
+                _newTotalBytes));
 
             _newInstances = 0;
             _newTotalBytes = 0L;
@@ -317,8 +296,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
             // This runs first, so an empty buffer gets its base and zero seed before the
             // aggregated item is added.
             EnsureFinalizationExists(finalizationIndex);
-            _gcBuffer.AddData(_undisposedInstances,
-                _finalizedInstances);
+            _gcBuffer.VQ(finalizationIndex, new RealTimeTypeGcBufferItem(_undisposedInstances,
+                _finalizedInstances));
             _undisposedInstances = 0;
             _finalizedInstances = 0;
         }
@@ -328,37 +307,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
         internal void CreateAggregateFullGcBufferItem(int fullGcIndex)
         {
             EnsureFullGcExists(fullGcIndex);
-            _fullGcBuffer.AddData(_liveInstances, _liveBytes, _collectionCount);
+            _fullGcBuffer.VQ(fullGcIndex, new RealTimeTypeFullGcBufferItem(_liveInstances, _liveBytes, _collectionCount));
 
             _liveInstances = 0;
             _liveBytes = 0L;
             _collectionCount = 0;
         }
 
-        /// <summary>
-        /// Buffer type data
-        /// </summary>
-        private partial struct TypeDataEntry
-        {
-            public TypeDataEntry(BufferedReader reader, int networkProtocol)
-            {
-
-
-                TypeIndex = reader.ReadInt32();
-                // From protocol 659 the assembly index is read unsigned. The read order must match
-                // the stream layout.
-                if (networkProtocol >= 659)
-                    AssemblyIndex = reader.ReadUInt32();
-                else
-                    AssemblyIndex = reader.ReadInt32();
-
-                StackIndex = reader.ReadInt32();
-
-                Instances = reader.ReadInt32();
-                TotalBytes = reader.ReadInt32();
-
-                ExtendedData = new ExtendedTypeData(reader);
-            }
-        }
     }
 }

@@ -115,8 +115,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
                     fullData.v(entry);
                 }
-                entry.u(reader, current, index);
-                entry.R(indices);
+                entry.SerializeData(reader, current, index);
+                entry.UpdateItemCounts(indices);
 
                 this.Owner.yg(entry.Type);
             }
@@ -140,8 +140,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
                     this.Owner.W(summaryEntry);
                 }
 
-                summaryEntry.m(reader, current, index);
-                summaryEntry.y(indices);
+                summaryEntry.SerializeData(reader, current, index);
+                summaryEntry.UpdateItemCoutns(indices);
             }
 
             // Totals are recomputed because entries may have been added or replaced by this read.
@@ -163,20 +163,20 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 if (this.Owner.yy(typeEntry))
                 {
-                    this.ownedSum += typeEntry.s;
-                    this.activeTotal += typeEntry.f;
+                    this.ownedSum += typeEntry.CompressedSize;
+                    this.activeTotal += typeEntry.ExpandedSize;
                 }
                 else
                 {
-                    this.inactiveSum += typeEntry.s;
-                    this.inactiveTotal += typeEntry.f;
+                    this.inactiveSum += typeEntry.CompressedSize;
+                    this.inactiveTotal += typeEntry.ExpandedSize;
                 }
             }
 
             foreach (RealTimeTypeSummaryEntry summaryEntry in this.summaryEntries.Values)
             {
-                this.ownedSum += summaryEntry.s;
-                this.activeTotal += summaryEntry.f;
+                this.ownedSum += summaryEntry.CompressedSize;
+                this.activeTotal += summaryEntry.ExpandedSize;
             }
 
             this.ownedSum += this.runtimeEntry.s;
@@ -280,7 +280,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                     {
                         writer.Write(pair.Key.n.f());
                         writer.Write(pair.Key.o);
-                        pair.Value.X(writer, typeIndicies);
+                        pair.Value.SerializeLastItem(writer, typeIndicies);
                     }
                 }
             }
@@ -292,7 +292,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             foreach (var summary in this.summaryEntries)
             {
                 writer.Write(summary.Key);
-                summary.Value.I(writer, indices);
+                summary.Value.SerializeLastItem(writer, indices);
             }
         }
 
@@ -424,12 +424,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
                     this.AddTypeEntry(typeEntry);
                 }
 
-                typeEntry.Z(ref typeInfo);
+                typeEntry.IncorporateInstantUpdate(ref typeInfo);
 
-                typeEntry.O(ref typeInfo, gcReportTotalCount);
+                typeEntry.AddGcItem(ref typeInfo, gcReportTotalCount);
                 if (hasHeapInformation)
                 {
-                    typeEntry.k(ref typeInfo, fullGcReportTotalCount);
+                    typeEntry.AddFullGcItem(ref typeInfo, fullGcReportTotalCount);
                 }
             }
 
@@ -456,50 +456,50 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 // Fill in missing history
                 if (typeEntry.DeltaBuffer.ExpandedTotalCount < report_index)
                 {
-                    typeEntry.@as();
-                    typeEntry.ab(gcReportTotalCount);
+                    typeEntry.AddCurrentAggregations();
+                    typeEntry.SetFinalization(gcReportTotalCount);
                     if (hasHeapInformation)
                     {
-                        typeEntry.ai(fullGcReportTotalCount);
+                        typeEntry.SetLatestFullGC(fullGcReportTotalCount);
                     }
                 }
 
                 ResourceDescriptor kind = ((RealTimeDataEntry)typeEntry).u;
 
                 RealTimeTypeSummaryEntry typeSummaryEntry = this.GetSummaryEntry(previousTotalCount, kind);
-                typeSummaryEntry.v(typeEntry);
+                typeSummaryEntry.IncorporateInstantUpdate(typeEntry);
 
-                typeSummaryEntry.A(typeEntry);
+                typeSummaryEntry.IncorporateGcUpdate(typeEntry);
                 if (hasHeapInformation)
                 {
-                    typeSummaryEntry.t(typeEntry);
+                    typeSummaryEntry.IncorporateFullGcUpdate(typeEntry);
                 }
 
                 if (this.Owner.yy(typeEntry))
                 {
-                    this.ownedSum += typeEntry.s;
-                    this.activeTotal += typeEntry.f;
+                    this.ownedSum += typeEntry.CompressedSize;
+                    this.activeTotal += typeEntry.ExpandedSize;
                 }
                 else
                 {
-                    this.inactiveSum += typeEntry.s;
-                    this.inactiveTotal += typeEntry.f;
+                    this.inactiveSum += typeEntry.CompressedSize;
+                    this.inactiveTotal += typeEntry.ExpandedSize;
                 }
             }
 
             // Summaries are finished only after every type entry has been fed into them.
             foreach (RealTimeTypeSummaryEntry typeSummaryEntry in this.summaryEntries.Values)
             {
-                typeSummaryEntry.n();
-                typeSummaryEntry.Z(gcReportTotalCount);
+                typeSummaryEntry.CreateAggregateDeltaBufferItem();
+                typeSummaryEntry.CreateAggregateGcBufferItem(gcReportTotalCount);
 
                 if (hasHeapInformation)
                 {
-                    typeSummaryEntry.hu(fullGcReportTotalCount);
+                    typeSummaryEntry.CreateAggregateFullGcBufferItem(fullGcReportTotalCount);
                 }
 
-                this.ownedSum += typeSummaryEntry.s;
-                this.activeTotal += typeSummaryEntry.f;
+                this.ownedSum += typeSummaryEntry.CompressedSize;
+                this.activeTotal += typeSummaryEntry.ExpandedSize;
             }
 
             this.ownedSum += this.runtimeEntry.s;
@@ -551,7 +551,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                     this.AddTypeEntry(typeEntry);
                 }
 
-                typeEntry.Z(ref typeInfo);
+                typeEntry.IncorporateInstantUpdate(ref typeInfo);
 
                 this.accumulatedAllocCount += typeInfo.B;
             }
@@ -566,33 +566,33 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 // Fill in missing history
                 if (typeEntry.DeltaBuffer.ExpandedTotalCount < newReportTotalCount)
                 {
-                    typeEntry.@as();
+                    typeEntry.AddCurrentAggregations();
                 }
 
                 ResourceDescriptor kind = ((RealTimeDataEntry)typeEntry).u;
 
                 // A summary first created here starts at the index of the report being applied.
                 RealTimeTypeSummaryEntry typeSummaryEntry = this.GetSummaryEntry(reportTotalCount, kind);
-                typeSummaryEntry.v(typeEntry);
+                typeSummaryEntry.IncorporateInstantUpdate(typeEntry);
 
                 if (this.Owner.yy(typeEntry))
                 {
-                    this.ownedSum += typeEntry.s;
-                    this.activeTotal += typeEntry.f;
+                    this.ownedSum += typeEntry.CompressedSize;
+                    this.activeTotal += typeEntry.ExpandedSize;
                 }
                 else
                 {
-                    this.inactiveSum += typeEntry.s;
-                    this.inactiveTotal += typeEntry.f;
+                    this.inactiveSum += typeEntry.CompressedSize;
+                    this.inactiveTotal += typeEntry.ExpandedSize;
                 }
             }
 
             foreach (RealTimeTypeSummaryEntry typeSummaryEntry in this.summaryEntries.Values)
             {
-                typeSummaryEntry.n();
+                typeSummaryEntry.CreateAggregateDeltaBufferItem();
 
-                this.ownedSum += typeSummaryEntry.s;
-                this.activeTotal += typeSummaryEntry.f;
+                this.ownedSum += typeSummaryEntry.CompressedSize;
+                this.activeTotal += typeSummaryEntry.ExpandedSize;
             }
 
             this.ownedSum += this.runtimeEntry.s;
@@ -633,7 +633,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 foreach (RealTimeTypeSummaryEntry typeSummaryEntry in this.summaryEntries.Values)
                 {
                     typeSummaryEntry.aD();
-                    this.activeTotal += typeSummaryEntry.f;
+                    this.activeTotal += typeSummaryEntry.ExpandedSize;
                 }
 
                 this.runtimeEntry.aD();
@@ -647,11 +647,11 @@ namespace GaltaVan.Profiler.RealTime.Memory
                     typeEntry.aD();
                     if (finished)
                     {
-                        this.activeTotal += typeEntry.f;
+                        this.activeTotal += typeEntry.ExpandedSize;
                     }
                     else
                     {
-                        this.inactiveTotal += typeEntry.f;
+                        this.inactiveTotal += typeEntry.ExpandedSize;
                     }
                 }
             }
@@ -710,21 +710,21 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             foreach (RealTimeTypeSummaryEntry typeSummaryEntry in this.summaryEntries.Values)
             {
-                typeSummaryEntry.V(recentIndex, recentGcReportIndex, recentFullGcReportIndex);
-                this.activeTotal += typeSummaryEntry.f;
+                typeSummaryEntry.Reduce(recentIndex, recentGcReportIndex, recentFullGcReportIndex);
+                this.activeTotal += typeSummaryEntry.ExpandedSize;
             }
 
             foreach (RealTimeTypeEntry typeEntry in this.typeEntries.Values)
             {
                 if (this.Owner.yy(typeEntry))
                 {
-                    typeEntry.V(recentIndex, recentGcReportIndex, recentFullGcReportIndex);
-                    this.activeTotal += typeEntry.f;
+                    typeEntry.Reduce(recentIndex, recentGcReportIndex, recentFullGcReportIndex);
+                    this.activeTotal += typeEntry.ExpandedSize;
                 }
                 else
                 {
-                    typeEntry.V(finishedIndex, finishedGcReportIndex, finishedFullGcReportIndex);
-                    this.inactiveTotal += typeEntry.f;
+                    typeEntry.Reduce(finishedIndex, finishedGcReportIndex, finishedFullGcReportIndex);
+                    this.inactiveTotal += typeEntry.ExpandedSize;
                 }
             }
         }
