@@ -261,7 +261,7 @@ namespace GaltaVan.NetMemProfiler
 			get { return StringHistory.GetHistoryOf("WebDevFolders"); }
 		}
 
-		private static SilverlightStartType _lastSilverlightStartType = SilverlightStartType.Url;
+		private static SilverlightStartType _lastSilverlightStartType = SilverlightStartType.RequestUrl;
 
 		/// <summary>
 		/// Gets or sets the last used silverlight start type.
@@ -355,7 +355,7 @@ namespace GaltaVan.NetMemProfiler
 			}
 		}
 
-		private static AttachType _lastAttachType = AttachType.WorkingSet;
+		private static AttachType _lastAttachType;
 
 		public static AttachType LastAttachType
 		{
@@ -505,9 +505,9 @@ namespace GaltaVan.NetMemProfiler
 					else
 					{
 						// If the key exists but the value is missing or not a DWORD, the type
-						// falls back to AspDevWebServer. If the key itself is missing, the field
+						// falls back to WebDevServer. If the key itself is missing, the field
 						// keeps its default.
-						_lastProfiledType = ProfilingType.AspDevWebServer;
+						_lastProfiledType = ProfilingType.WebDevServer;
 					}
 
 					Object profiledWebDevTypeObj = key.GetValue("LastProfiledWebDevVersion", null);
@@ -517,7 +517,7 @@ namespace GaltaVan.NetMemProfiler
 					}
 					else
 					{
-						_lastWebDevVersion = WebDevVersion.WebDev_Auto;
+						_lastWebDevVersion = default(WebDevVersion);
 					}
 				}
 				else
@@ -587,7 +587,8 @@ namespace GaltaVan.NetMemProfiler
 
 				for (int i = 0; i < applications.Length; i++)
 				{
-					ProfileProcessStartInfo startInfo = new ProfileProcessStartInfo(ProfilingType.Executable, applications[i]);
+					ProfileProcessStartInfo startInfo = new ProfileProcessStartInfo(ProfilingType.Application, applications[i]);
+					startInfo.ProgramPath = applications[i];
 					startInfo.ProgramArguments = args[i];
 					startInfo.WorkingDirectory = dirs[i];
 					_recentProfiledApps.Add(startInfo);
@@ -676,7 +677,7 @@ namespace GaltaVan.NetMemProfiler
 
 			if (addToHistories)
 			{
-				if (startInfo.ProfilingType == ProfilingType.WPF)
+				if (startInfo.ProfilingType == ProfilingType.WpfBrowserApplication)
 				{
 					WpfBrowserAppsHistory.AddString(startInfo.ProgramPath);
 					return;

@@ -65,7 +65,7 @@ namespace GaltaVan.Collections
                 }
                 else
                 {
-                    return GaltaVan.Internal.Collections.ArrayUtilities<T>.Empty;
+                    return ArrayUtilities<T>.Empty;
                 }
             }
         }
@@ -452,7 +452,7 @@ namespace GaltaVan.Collections
             }
             else
             {
-                return ((IList<T>)GaltaVan.Internal.Collections.ArrayUtilities<T>.Empty).GetEnumerator();
+                return ((IList<T>)ArrayUtilities<T>.Empty).GetEnumerator();
             }
         }
 

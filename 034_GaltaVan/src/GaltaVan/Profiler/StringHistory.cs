@@ -16,6 +16,11 @@ namespace GaltaVan.Profiler
 		/// </summary>
 		public const int MaxCount = 20;
 
+		/// <summary>
+		/// Stored in place of an empty string, as the profiler's other multi-string values do.
+		/// </summary>
+		private const string EmptyRegValue = "~__<empty>__~";
+
 		private const string HistoriesKeyName = @"Software\GaltaVan\MemProfiler4\Histories";
 
 		private static readonly Dictionary<string, StringHistory> _histories = new Dictionary<string, StringHistory>();
@@ -32,7 +37,7 @@ namespace GaltaVan.Profiler
 				if (stored != null)
 				{
 					foreach (string s in stored)
-						_strings.Add(s == GaltaVan.NetMemProfiler.ProfilerHistories.EmptyRegValue ? "" : s);
+						_strings.Add(s == EmptyRegValue ? "" : s);
 				}
 			}
 		}
@@ -89,7 +94,7 @@ namespace GaltaVan.Profiler
 			for (int i = 0; i < stored.Length; i++)
 			{
 				if (stored[i].Length == 0)
-					stored[i] = GaltaVan.NetMemProfiler.ProfilerHistories.EmptyRegValue;
+					stored[i] = EmptyRegValue;
 			}
 			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(HistoriesKeyName))
 			{
