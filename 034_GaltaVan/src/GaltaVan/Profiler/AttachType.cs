@@ -8,5 +8,7 @@ namespace GaltaVan.Profiler
 		UsingAPI,
 
 		NoAPI,
+
+		ApiAttachOnly,
 	}
 }

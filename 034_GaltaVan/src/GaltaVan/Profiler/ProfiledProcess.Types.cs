@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using GaltaVan.Metadata.Managed;
+using GaltaVan.Profiler.RealTime.Memory;
+using GaltaVan.Profiler.Runtime;
 
 namespace GaltaVan.Profiler
 {
@@ -54,6 +56,35 @@ namespace GaltaVan.Profiler
                     this.managedTypes.Add(typeId, type);
                 }
                 return type;
+            }
+        }
+
+        private readonly Dictionary<ManagedRuntime, Dictionary<uint, ResourceDescriptor>> resourceDescriptors =
+            new Dictionary<ManagedRuntime, Dictionary<uint, ResourceDescriptor>>();
+
+        /// <summary>
+        /// The descriptor of a resource kind of a runtime; the same kind id of the same runtime
+        /// always gives the same descriptor.
+        /// </summary>
+        internal ResourceDescriptor GetResourceDescriptor(ManagedRuntime runtime, uint kindId)
+        {
+            lock (this.resourceDescriptors)
+            {
+                Dictionary<uint, ResourceDescriptor> kinds;
+                if (!this.resourceDescriptors.TryGetValue(runtime, out kinds))
+                {
+                    kinds = new Dictionary<uint, ResourceDescriptor>();
+                    this.resourceDescriptors.Add(runtime, kinds);
+                }
+
+                ResourceDescriptor descriptor;
+                if (!kinds.TryGetValue(kindId, out descriptor))
+                {
+                    descriptor = new ResourceDescriptor(runtime, kindId);
+                    kinds.Add(kindId, descriptor);
+                }
+
+                return descriptor;
             }
         }
 

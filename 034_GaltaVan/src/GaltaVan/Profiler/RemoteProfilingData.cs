@@ -49,7 +49,12 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Collect single GC
         /// </summary>
-        SingleGC
+        SingleGC,
+        /// <summary>
+        /// A snapshot holding type data only. Numbered as in the serialized SnapshotCollection
+        /// (where 6 is DebugSnapshot), since SerialConverters casts by value.
+        /// </summary>
+        TypeOnly = 7
     }
     /// <summary>
     /// Why the profiling stopped.
@@ -110,6 +115,17 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Quick profiling stopped
         /// </summary>
-        Quick
+        Quick,
+
+        // Appended so the values of the members above stay the same, in the order of the
+        // serialized ProfilerStopReason, which is cast to this one by value.
+        Attach,
+        Remote,
+        ApplicationNotFound,
+        ProcessManagerProcessNotFound,
+        AttachAlreadyRunning,
+        SessionTimedOut,
+        AspNetNotLoaded,
+        ServiceFailed,
     }
 }

@@ -477,7 +477,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                             settings = m_application.DefaultSettings;
                         }
 
-                        if (settings != null && settings.InstanceTracking == InstanceTracking.TypeSummary)
+                        if (settings != null && settings.InstanceTracking == InstanceTracking.None)
                         {
                             cmdData.IsChecked = settings.TrackPeakMemory;
 
@@ -502,7 +502,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     // new session becomes the one started, and it is released afterwards.
                     ActiveSession? session = m_activeSession;
 
-                    if (session == null || session.StartInfo.ProfilingType == ProfilingType.Import)
+                    if (session == null || session.StartInfo.ProfilingType == ProfilingType.MemoryDumpImport)
                     {
                         return;
                     }
@@ -549,7 +549,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         // The start command is shown for a stopped, non-import session, and the
                         // stop command in every other case.
                         if (session != null
-                            && !IsProfiling && session.StartInfo.ProfilingType != ProfilingType.Import)
+                            && !IsProfiling && session.StartInfo.ProfilingType != ProfilingType.MemoryDumpImport)
                         {
                             cmdData.Visible = true;
                             return !HasActiveTask;
@@ -573,7 +573,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     {
                         ActiveSession? session = m_activeSession;
                         if (session != null
-                            && !IsProfiling && session.StartInfo.ProfilingType != ProfilingType.Import)
+                            && !IsProfiling && session.StartInfo.ProfilingType != ProfilingType.MemoryDumpImport)
                         {
                             cmdData.Visible = false;
                             return false;
@@ -2630,7 +2630,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         if (info.ProfilingType == ProfilingType.Attach)
                         {
                             isAttachSessionStart = true;
-                        } else if (info.ProfilingType == ProfilingType.Import)
+                        } else if (info.ProfilingType == ProfilingType.MemoryDumpImport)
                         {
                             isImportStart = true;
                         }
@@ -2670,7 +2670,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                             //  Collect initial snapshot of the imported process
                             if (session.State == ActiveSessionState.Running)
                             {
-                                await Application.CollectSnapshotAsync(this, SnapshotCollection.Full);
+                                await Application.CollectSnapshotAsync(this, SnapshotCollection.FullGC);
                             }
 
                             return session.State == ActiveSessionState.Running;
@@ -2775,7 +2775,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         return retVal.IsHidden || retVal.DialogResult == MessageBoxResult.Yes;
                     }
                 }
-                case ProfilingType.AspNetCore:
+                case ProfilingType.IIS:
                 {
                     if (!acquiredIis)
                     {
@@ -2828,7 +2828,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         MessageButton.OK, MessageIcon.Warning);
                     return false;
                 }
-                case ProfilingType.Executable:
+                case ProfilingType.Application:
                 {
                     break;
                 }
@@ -2878,8 +2878,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
         {
             switch (startInfo.ProfilingType)
             {
-                case ProfilingType.ASPNET:
-                    if (startInfo.ConnectAction == ProfilerConnectAction.ShowLink
+                case ProfilingType.WebDevServer:
+                    if (startInfo.ConnectAction == ProfilerConnectAction.RequestUrl
                         && startInfo.RequestUrl.Length > 0)
                     {
                         ProfilerHistories.GetWebDevUrlsHistory(
@@ -2888,21 +2888,21 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
                     ProfilerHistories.WebDevFoldersHistory.AddString(startInfo.ProgramPath);
                     ProfilerHistories.LastVirtualPath = startInfo.VirtualPath;
-                    ProfilerHistories.LastProfiledAspType = ProfilingType.ASPNET;
+                    ProfilerHistories.LastProfiledAspType = ProfilingType.WebDevServer;
                     ProfilerHistories.LastProfiledWebDevVersion = startInfo.WebDevVersion;
                     break;
-                case ProfilingType.AspNetCore:
-                    if (startInfo.ConnectAction == ProfilerConnectAction.ShowLink
+                case ProfilingType.IIS:
+                    if (startInfo.ConnectAction == ProfilerConnectAction.RequestUrl
                         && startInfo.RequestUrl.Length > 0)
                     {
                         ProfilerHistories.AspUrlsHistory.AddString(startInfo.RequestUrl);
                     }
 
-                    ProfilerHistories.LastProfiledAspType = ProfilingType.AspNetCore;
+                    ProfilerHistories.LastProfiledAspType = ProfilingType.IIS;
                     ProfilerHistories.LastProfileAsNetCore = startInfo.IsDotNetCore;
                     break;
                 case ProfilingType.IISExpress:
-                    if (startInfo.ConnectAction == ProfilerConnectAction.ShowLink
+                    if (startInfo.ConnectAction == ProfilerConnectAction.RequestUrl
                         && startInfo.RequestUrl.Length > 0 && !string.IsNullOrEmpty(startInfo.Site))
                     {
                         ProfilerHistories.GetWebDevUrlsHistory(startInfo.Site)
@@ -2915,7 +2915,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     ProfilerHistories.LastIISProfileAsNetCore = startInfo.IsDotNetCore;
                     ProfilerHistories.IisExpressConfigHistory.AddString(startInfo.IISExpressConfig);
                     break;
-                case ProfilingType.WPF:
+                case ProfilingType.WpfBrowserApplication:
                     // An invalid path makes GetDirectoryName throw. That only skips remembering
                     // the folder.
                     try
@@ -2928,7 +2928,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
                     ProfilerHistories.AddRecentStartInfo(startInfo, true);
                     break;
-                case ProfilingType.Executable:
+                case ProfilingType.Application:
                     ProfilerHistories.AddRecentStartInfo(startInfo, true);
                     m_application.Preferences.DefaultAllowedExecutableProcesses = startInfo.AllowedProcesses;
                     break;
@@ -2967,7 +2967,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 }
                 catch (ProfilerAttachException ex)
                 {
-                    if (ex.Error == ApiAttachError.ConcurrentGarbageCollection)
+                    if (ex.Error == ApiAttachError.ProcessHasConcurrentGC)
                     {
                         string processName = "";
                         try
@@ -3075,7 +3075,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 {
                     // Release ASP.NET profiling as early as possible since other profilers
                     // can't be started as long as ASP.NET are profiled
-                    if (info.ProfilingType == ProfilingType.AspNetCore)
+                    if (info.ProfilingType == ProfilingType.IIS)
                     {
                         IisExpressHelper.ReleaseAspProfiling();
                         break;
@@ -3253,7 +3253,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 if (!string.IsNullOrEmpty(message))
                 {
                     if (session.SavedSessionFile == null
-                        && session.Settings.SessionEndAction == SessionEndAction.None
+                        && session.Settings.SessionEndAction == SessionEndAction.AskUser
                         && CanSaveSession())
                     {
                         message += "\nDo you want to save profiler session?";
@@ -3618,7 +3618,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 bool saveAs = false;
                 // Asks only for a running session without an end action that has something to
                 // save. Cancel aborts the stop, and No stops without saving.
-                if (isRunning && session.Settings.SessionEndAction == SessionEndAction.None && CanSaveSession())
+                if (isRunning && session.Settings.SessionEndAction == SessionEndAction.AskUser && CanSaveSession())
                 {
                     var result = DialogServices.ShowMessage("Do you want to save profiler session?", GetSessionCaption(),
                                                         offerSave ? MessageButton.YesNoCancel : MessageButton.YesNo,
@@ -3798,7 +3798,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
         }
 
         /// <summary>
-        /// async void, queued by the session callbacks. With AskForAction, leak reports stay paused
+        /// async void, queued by the session callbacks. With AskUser, leak reports stay paused
         /// until the dialog is handled. Reports resume unless the user stopped the session.
         /// </summary>
         async void HandleMemoryLeaks(ProfiledProcess process, MemoryLeak[] memoryLeaks)
@@ -3812,7 +3812,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 DispatcherOperation? showMainWindowOp = null;
                 bool resumeReports = true;
 
-                if (session.Settings.MemLeakAction == MemoryLeakAction.AskForAction)
+                if (session.Settings.MemLeakAction == MemoryLeakAction.AskUser)
                 {
                     var model = NewLeakAssertionsWindowViewModel.Create();
                     model.ShowStartUI = false;
@@ -3830,7 +3830,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
                     if (model.CollectFullSnapshot)
                     {
-                        await CollectSnapshotAsync(SnapshotCollection.Full);
+                        await CollectSnapshotAsync(SnapshotCollection.FullGC);
                     }
 
                     if (model.StopSession)

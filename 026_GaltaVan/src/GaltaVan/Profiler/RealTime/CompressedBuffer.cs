@@ -73,6 +73,13 @@ namespace GaltaVan.Profiler.RealTime
             }
         }
 
+        /// <summary>Releases the spare capacity of the item lists; the items are unchanged.</summary>
+        internal void Compact()
+        {
+            this.items.TrimExcess();
+            this.reportIndices.TrimExcess();
+        }
+
         public bool IsReduced => this.linearIndexBase > this.initialLinearIndexBase;
 
         /// <summary>

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Threading;
+using GaltaVan.Metadata.Managed;
+using GaltaVan.Profiler.RealTime.Memory;
 using GaltaVan.Threading;
 
 namespace GaltaVan.Profiler.RealTime
@@ -30,6 +33,79 @@ namespace GaltaVan.Profiler.RealTime
         public void LeaveRead()
         {
             this.dataLock.ReleaseReaderLock();
+        }
+
+        private readonly List<RealTimeInstanceSetEntry> instanceSetEntries = new List<RealTimeInstanceSetEntry>();
+        private readonly List<RealTimeTypeSummaryEntry> typeSummaryEntries = new List<RealTimeTypeSummaryEntry>();
+        private readonly HashSet<RealTimeInstanceSetEntry> inactiveEntries = new HashSet<RealTimeInstanceSetEntry>();
+        private readonly HashSet<ManagedTypeId> typeIdsToUpdate = new HashSet<ManagedTypeId>();
+        private readonly HashSet<uint> resourceIdsToUpdate = new HashSet<uint>();
+
+        /// <summary>The type and resource entries of all the runtimes, in the order they were created.</summary>
+        public IReadOnlyList<RealTimeInstanceSetEntry> InstanceSetEntries => this.instanceSetEntries;
+
+        /// <summary>The per-kind type summaries of all the runtimes, in the order they were created.</summary>
+        public IReadOnlyList<RealTimeTypeSummaryEntry> TypeSummaryEntries => this.typeSummaryEntries;
+
+        internal void AddInstanceSetEntry(RealTimeInstanceSetEntry entry)
+        {
+            this.instanceSetEntries.Add(entry);
+        }
+
+        internal void AddTypeSummaryEntry(RealTimeTypeSummaryEntry entry)
+        {
+            this.typeSummaryEntries.Add(entry);
+        }
+
+        /// <summary>
+        /// An entry is active (counted on the owned side and rebased to the recent report) unless
+        /// it has been marked inactive.
+        /// </summary>
+        internal bool IsActiveEntry(RealTimeInstanceSetEntry entry)
+        {
+            return !this.inactiveEntries.Contains(entry);
+        }
+
+        internal void SetEntryActive(RealTimeInstanceSetEntry entry, bool active)
+        {
+            if (active)
+            {
+                this.inactiveEntries.Remove(entry);
+            }
+            else
+            {
+                this.inactiveEntries.Add(entry);
+            }
+        }
+
+        /// <summary>A type met before its metadata was read is noted, so its names can be fetched later.</summary>
+        internal void NoteTypeToUpdate(ManagedType type)
+        {
+            if (!type.IsResolved)
+            {
+                this.typeIdsToUpdate.Add(type.Id);
+            }
+        }
+
+        internal void NoteResourceIdToUpdate(uint resourceId)
+        {
+            this.resourceIdsToUpdate.Add(resourceId);
+        }
+
+        /// <summary>The ids of the types noted since the last call, whose names are still to be read; clears them.</summary>
+        public IList<ManagedTypeId> GetTypeIdsToUpdate()
+        {
+            var ids = new List<ManagedTypeId>(this.typeIdsToUpdate);
+            this.typeIdsToUpdate.Clear();
+            return ids;
+        }
+
+        /// <summary>The resource ids noted since the last call; clears them.</summary>
+        public IList<uint> GetResourceIdsToUpdate()
+        {
+            var ids = new List<uint>(this.resourceIdsToUpdate);
+            this.resourceIdsToUpdate.Clear();
+            return ids;
         }
     }
 }

@@ -52,6 +52,9 @@ namespace GaltaVan.Metadata.Managed
             get { return id; }
         }
 
+        /// <summary>False for a type known only by its id, whose metadata is not read yet.</summary>
+        internal bool IsResolved => this.isResolved;
+
         public string Name
         {
             get { return name; }

@@ -35,7 +35,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 		private IHelpProvider m_helpProvider;
 		
 		/// <summary>
-		/// Only the target pages needed for initialProfilingType are created; Unspecified creates
+		/// Only the target pages needed for initialProfilingType are created; None creates
 		/// all of them. Pages not created stay null, and every page-flow branch must handle that.
 		/// </summary>
 		public ProfilerWizardPresenter( ProfilerApplication application, ProfilingType initialProfilingType)
@@ -47,46 +47,46 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 
 			Caption = GetDefaultCaptionName( initialProfilingType );
 
-			if ( initialProfilingType == ProfilingType.Unspecified )
+			if ( initialProfilingType == ProfilingType.None )
 			{
 				selectProfilingTypePage = ViewModelSource.Create<SelectProfilingTypeViewModel>();
 			}
 
 			var app = application.RemoteProfilingManager;
 
-			if ( initialProfilingType == ProfilingType.Unspecified || initialProfilingType == ProfilingType.Executable )
+			if ( initialProfilingType == ProfilingType.None || initialProfilingType == ProfilingType.Application )
 			{
 				selectExecutablePage = SelectExecutablePageViewModel.Create( app );
 			}
 
-			if ( initialProfilingType == ProfilingType.Unspecified || initialProfilingType == ProfilingType.UnitTest )
+			if ( initialProfilingType == ProfilingType.None || initialProfilingType == ProfilingType.UnitTest )
 			{
 				unitTestPage = DefineUnitTestProfilingViewModel.Create( app );
 			}
 
-			if (initialProfilingType == ProfilingType.Unspecified || initialProfilingType == ProfilingType.BrowserApplication)
+			if (initialProfilingType == ProfilingType.None || initialProfilingType == ProfilingType.WpfBrowserApplication)
 			{
 				selectBrowserAppPage = SelectBrowserAppViewModel.Create( app );
 			}
 
-			if ( initialProfilingType == ProfilingType.ASPNET || initialProfilingType == ProfilingType.ASPNETLocal ||
-				initialProfilingType == ProfilingType.ASPNETExpress || initialProfilingType == ProfilingType.Unspecified )
+			if ( initialProfilingType == ProfilingType.IIS || initialProfilingType == ProfilingType.WebDevServer ||
+				initialProfilingType == ProfilingType.IISExpress || initialProfilingType == ProfilingType.None )
 			{
 				aspProfilingPage = DefineAspProfilingViewModel.Create( app );
 			}
 
-			if ( initialProfilingType == ProfilingType.Silverlight || initialProfilingType == ProfilingType.Unspecified )
+			if ( initialProfilingType == ProfilingType.Silverlight || initialProfilingType == ProfilingType.None )
 			{
 				selectSilverlightPage = DefineSilverlightViewModel.Create( app );
 				selectSilverlightPage.SetParentViewModel( viewModel );
 			}
 
-			if (initialProfilingType == ProfilingType.WinStoreApp || initialProfilingType == ProfilingType.Unspecified)
+			if (initialProfilingType == ProfilingType.WinStoreApp || initialProfilingType == ProfilingType.None)
 			{												
 				selectWinStoreAppPage = SelectWinStoreAppViewModel.Create( app, new WinStoreHelper( ProfilerFolders.ExecutablePath ) );
 			}
 
-			if ( initialProfilingType == ProfilingType.Service || initialProfilingType == ProfilingType.Unspecified )
+			if ( initialProfilingType == ProfilingType.Service || initialProfilingType == ProfilingType.None )
 			{
 				servicePage = SelectServiceViewModel.Create( app );
 			}
@@ -108,13 +108,13 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 			{
 				resourcePage = ViewModelSource.Create<DefineResourcesViewModel>();
 
-				if ( initialProfilingType == ProfilingType.AttachToProcess || initialProfilingType == ProfilingType.Unspecified )
+				if ( initialProfilingType == ProfilingType.Attach || initialProfilingType == ProfilingType.None )
 				{
 					attachToProcessPage = AttachToProcessViewModel.Create( app );
 					attachInstanceTrackingPage = ViewModelSource.Create<DefineAttachInstanceTrackingViewModel>();
 				}
 
-				if ( initialProfilingType == ProfilingType.ImportDump || initialProfilingType == ProfilingType.Unspecified )
+				if ( initialProfilingType == ProfilingType.MemoryDumpImport || initialProfilingType == ProfilingType.None )
 				{
 					importDumpPage = ImportDumpViewModel.Create( app );
 				}
@@ -176,27 +176,27 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 		{
 			switch ( profilingType )
 			{
-				case ProfilingType.Executable:
+				case ProfilingType.Application:
 					return "Profile Application";
-				case ProfilingType.AttachToProcess:
+				case ProfilingType.Attach:
 					return "Attach to Process";
-				case ProfilingType.ASPNET:
-				case ProfilingType.ASPNETLocal:
-				case ProfilingType.ASPNETExpress:
+				case ProfilingType.IIS:
+				case ProfilingType.WebDevServer:
+				case ProfilingType.IISExpress:
 					return "Profile ASP.NET";
-				case ProfilingType.ImportDump:
+				case ProfilingType.MemoryDumpImport:
 					return "Import Memory Dump";
-				case ProfilingType.VSStartUpProject:
+				case ProfilingType.StartupSolutionTarget:
 					return "Profile Visual Studio StartUp Project";
 				case ProfilingType.Service:
 					return "Profile Windows Service";
 				case ProfilingType.Silverlight:
 					return "Profile Silverlight Application";
-				case ProfilingType.VSTestRunner:
+				case ProfilingType.TestRunner:
 					return "Profile Visual Studio Test Runner";
 				case ProfilingType.WinStoreApp:
 					return "Profile Windows App";
-				case ProfilingType.BrowserApplication:
+				case ProfilingType.WpfBrowserApplication:
 					return "Profile WPF Browser Application";
 				default:
 					return "Start Profiling";
@@ -301,20 +301,20 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 		}
 
 		/// <summary>
-		/// ASP.NET variants are always resolved by the ASP.NET page, so an initial ASPNET type can
-		/// come back as ASPNETLocal or ASPNETExpress, or the reverse.
+		/// ASP.NET variants are always resolved by the ASP.NET page, so an initial IIS type can
+		/// come back as WebDevServer or IISExpress, or the reverse.
 		/// </summary>
 		public ProfilingType SelectedProfilingType
 		{
 			get
 			{
-				// With Unspecified, the type page exists because the constructor created it for
+				// With None (unspecified), the type page exists because the constructor created it for
 				// that case.
 				var profilingType = m_initialProfilingType;
-				if ( profilingType == ProfilingType.Unspecified )
+				if ( profilingType == ProfilingType.None )
 					profilingType = selectProfilingTypePage.ProfilingType;
-				if ( profilingType == ProfilingType.ASPNET || profilingType == ProfilingType.ASPNETLocal ||
-					profilingType == ProfilingType.ASPNETExpress )
+				if ( profilingType == ProfilingType.IIS || profilingType == ProfilingType.WebDevServer ||
+					profilingType == ProfilingType.IISExpress )
 				{
 					profilingType = aspProfilingPage.ProfilingType;
 				}
@@ -353,8 +353,8 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 			switch ( profilingType )
 			{
 
-				case ProfilingType.VSDebugTarget:
-				case ProfilingType.VSStartUpProject:
+				case ProfilingType.SelectedSolutionTarget:
+				case ProfilingType.StartupSolutionTarget:
 					return new ProfileProcessStartInfo( this.SelectedProfilingType, null );
 			}
 			var page = GetProcessSelectionPage();
@@ -427,15 +427,15 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 			switch ( this.SelectedProfilingType )
 			{
 
-				case ProfilingType.Executable:
+				case ProfilingType.Application:
 					return selectExecutablePage;
 				case ProfilingType.UnitTest:
 					return unitTestPage;
-				case ProfilingType.AttachToProcess:
+				case ProfilingType.Attach:
 					return attachToProcessPage;
-				case ProfilingType.ASPNET:
-				case ProfilingType.ASPNETLocal:
-				case ProfilingType.ASPNETExpress:
+				case ProfilingType.IIS:
+				case ProfilingType.WebDevServer:
+				case ProfilingType.IISExpress:
 					return aspProfilingPage;
 				case ProfilingType.WinStoreApp:
 					return selectWinStoreAppPage;
@@ -443,9 +443,9 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 					return servicePage;
 				case ProfilingType.Silverlight:
 					return selectSilverlightPage;
-				case ProfilingType.BrowserApplication:
+				case ProfilingType.WpfBrowserApplication:
 					return selectBrowserAppPage;
-				case ProfilingType.ImportDump:
+				case ProfilingType.MemoryDumpImport:
 					return importDumpPage;
 				default:
 					return null;
@@ -521,20 +521,20 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 			get {
 				SessionSettings settings = m_settings.Clone();
 				var profilingType = SelectedProfilingType;
-				if ( profilingType == ProfilingType.ImportDump || profilingType == ProfilingType.AttachToProcess  )
+				if ( profilingType == ProfilingType.MemoryDumpImport || profilingType == ProfilingType.Attach  )
 				{
 					settings.EnableAllocationCallStacks = false;
 					settings.EnableDisposeTracker = false;
 					settings.TrackHeapUtilization = false;
-					if ( profilingType == ProfilingType.ImportDump )
+					if ( profilingType == ProfilingType.MemoryDumpImport )
 						settings.CollectRealTime = false;
 					settings.AppDomainThreadTracking = AppDomainThreadTracking.None;
 					settings.EnableResourceTracker = false;
-					settings.IncludeInstanceAddress = this.SelectedProfilingType == ProfilingType.ImportDump && this.importDumpPage != null &&
+					settings.IncludeInstanceAddress = this.SelectedProfilingType == ProfilingType.MemoryDumpImport && this.importDumpPage != null &&
 						this.importDumpPage.IncludeInstanceAddresses;
 					// Instance tracking comes from its own page only when attaching through the
 					// API; otherwise, and always for imports, it is None.
-					if ( this.SelectedProfilingType == ProfilingType.AttachToProcess && this.attachToProcessPage.Settings.AttachUsingAPI )
+					if ( this.SelectedProfilingType == ProfilingType.Attach && this.attachToProcessPage.Settings.AttachUsingAPI )
 					{
 						settings.InstanceTracking = this.attachInstanceTrackingPage.InstanceTracking;
 					}
@@ -679,29 +679,29 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 				switch ( selectProfilingTypePage.ProfilingType )
 				{
 
-					case ProfilingType.Executable:
+					case ProfilingType.Application:
 						return selectExecutablePage;
 					case ProfilingType.UnitTest:
 						return unitTestPage;
-					case ProfilingType.BrowserApplication:
+					case ProfilingType.WpfBrowserApplication:
 						return selectBrowserAppPage;
 					case ProfilingType.Silverlight:
 						return selectSilverlightPage;
 					case ProfilingType.WinStoreApp:
 						return selectWinStoreAppPage;
-					case ProfilingType.ASPNET:
-					case ProfilingType.ASPNETLocal:
-					case ProfilingType.ASPNETExpress:
+					case ProfilingType.IIS:
+					case ProfilingType.WebDevServer:
+					case ProfilingType.IISExpress:
 						return aspProfilingPage;
 					case ProfilingType.Service:
 						return servicePage;
-					case ProfilingType.AttachToProcess:
+					case ProfilingType.Attach:
 						return attachToProcessPage;
-					case ProfilingType.VSDebugTarget:
+					case ProfilingType.SelectedSolutionTarget:
 						// With OnlyStartInfo, the wizard stops after the target is chosen and no
 						// collection pages follow.
 						return OnlyStartInfo ? null : profilingLevelPage;
-					case ProfilingType.Unspecified:
+					case ProfilingType.None:
 						return OnlyStartInfo ? null : profilingLevelPage;
 					default:
 						return null;
@@ -790,8 +790,8 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 			}
 			else if ( page == instanceCollectPage )
 			{
-				if ( SelectedProfilingType == ProfilingType.AttachToProcess ||
-					SelectedProfilingType == ProfilingType.ImportDump)
+				if ( SelectedProfilingType == ProfilingType.Attach ||
+					SelectedProfilingType == ProfilingType.MemoryDumpImport)
 				{
 					return null;
 				}
@@ -803,8 +803,8 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 		}
 
 		/// <summary>
-		/// With no current page, the start page follows the initial type. For example, Unspecified
-		/// begins at the type selection page and VSStartUpProject goes straight to the level page.
+		/// With no current page, the start page follows the initial type. For example, None
+		/// begins at the type selection page and StartupSolutionTarget goes straight to the level page.
 		/// </summary>
 		private WizardPageViewModel GetNextPage()
 		{
@@ -813,30 +813,30 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 				switch ( m_initialProfilingType )
 				{
 					
-					case ProfilingType.Executable:
+					case ProfilingType.Application:
 						return selectExecutablePage;
 					case ProfilingType.UnitTest:
 						return unitTestPage;
-					case ProfilingType.BrowserApplication:
+					case ProfilingType.WpfBrowserApplication:
 						return selectBrowserAppPage;
 					case ProfilingType.Silverlight:
 						return selectSilverlightPage;
 					case ProfilingType.WinStoreApp:
 						return selectWinStoreAppPage;
-					case ProfilingType.ASPNET:
-					case ProfilingType.ASPNETLocal:
-					case ProfilingType.ASPNETExpress:
+					case ProfilingType.IIS:
+					case ProfilingType.WebDevServer:
+					case ProfilingType.IISExpress:
 						return aspProfilingPage;
 					case ProfilingType.Service:
 						return servicePage;
-					case ProfilingType.AttachToProcess:
+					case ProfilingType.Attach:
 						return attachToProcessPage;
-					case ProfilingType.ImportDump:
+					case ProfilingType.MemoryDumpImport:
 						return importDumpPage;
-					case ProfilingType.VSStartUpProject:
-					case ProfilingType.VSDebugTarget:
+					case ProfilingType.StartupSolutionTarget:
+					case ProfilingType.SelectedSolutionTarget:
 						return profilingLevelPage;
-					case ProfilingType.Unspecified:
+					case ProfilingType.None:
 						return selectProfilingTypePage;
 					default:
 						return null;
@@ -851,7 +851,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 		/// <summary>
 		/// Controls Finish. On a target selection page, Finish is enabled only when that page is
 		/// the last one (OnlyStartInfo) or when a next page exists. On the type page, only
-		/// VSDebugTarget can finish at once. Later pages can always finish.
+		/// SelectedSolutionTarget can finish at once. Later pages can always finish.
 		/// </summary>
 		private bool HasFullStartInfo
 		{
@@ -859,7 +859,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 			{
 				if ( currPage == selectProfilingTypePage )
 				{
-					return SelectedProfilingType == ProfilingType.VSDebugTarget;
+					return SelectedProfilingType == ProfilingType.SelectedSolutionTarget;
 				}
 				else if ( currPage == selectExecutablePage || currPage == unitTestPage || currPage == selectBrowserAppPage ||
 					currPage == aspProfilingPage || currPage == selectWinStoreAppPage || currPage == attachToProcessPage ||

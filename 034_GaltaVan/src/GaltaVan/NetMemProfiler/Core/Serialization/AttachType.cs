@@ -16,5 +16,7 @@ namespace GaltaVan.NetMemProfiler.Core.Serialization
 		UsingAPI,
 
 		NoAPI,
+
+		ApiAttachOnly,
 	}
 }

@@ -35,5 +35,14 @@ namespace GaltaVan.NetMemProfiler.Core.Serialization
 		Auto,
 
 		Quick,
+
+		Attach,
+		Remote,
+		ApplicationNotFound,
+		ProcessManagerProcessNotFound,
+		AttachAlreadyRunning,
+		SessionTimedOut,
+		AspNetNotLoaded,
+		ServiceFailed,
 	}
 }

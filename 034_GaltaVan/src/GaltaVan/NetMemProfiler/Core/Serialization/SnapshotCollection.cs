@@ -48,5 +48,10 @@ namespace GaltaVan.NetMemProfiler.Core.Serialization
         SingleGC,
 
         DebugSnapshot,
+
+        /// <summary>
+        /// A snapshot holding type data only.
+        /// </summary>
+        TypeOnly,
 	}
 }

@@ -139,6 +139,14 @@ namespace GaltaVan.Profiler.RealTime.Memory
             get { return _deltaBuffer.ExpandedCount * 28 + _gcBuffer.ExpandedCount * 12 + _fullGcBuffer.ExpandedCount * 20; }
         }
 
+        /// <summary>Releases the spare capacity of the three buffers; their items are unchanged.</summary>
+        internal void Compact()
+        {
+            _deltaBuffer.Compact();
+            _gcBuffer.Compact();
+            _fullGcBuffer.Compact();
+        }
+
         internal void Reduce(int analysisIndex, int finalizationBufferIndex, int fullGCBufferIndex)
         {
             // A base only moves forward, so a smaller index leaves it unchanged. All bases are set

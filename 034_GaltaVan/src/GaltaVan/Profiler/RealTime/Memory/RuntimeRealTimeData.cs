@@ -84,7 +84,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 var typeId = new ManagedTypeId(reader.DQ());
                 uint kindId = reader.DQ();
-                ResourceDescriptor kind = process.R(this.runtime, kindId);
+                ResourceDescriptor kind = process.GetResourceDescriptor(this.runtime, kindId);
 
                 TypeKey key = new TypeKey(typeId, kindId);
                 RealTimeTypeEntry entry;
@@ -113,12 +113,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
                         scanResult.n.Add(entry);
                     }
 
-                    fullData.v(entry);
+                    fullData.AddInstanceSetEntry(entry);
                 }
                 entry.SerializeData(reader, current, index);
                 entry.UpdateItemCounts(indices);
 
-                this.Owner.yg(entry.Type);
+                this.Owner.NoteTypeToUpdate(entry.Type);
             }
 
             // Read summary data
@@ -131,13 +131,13 @@ namespace GaltaVan.Profiler.RealTime.Memory
             for (int s = 0; s < summaryCount; s++)
             {
                 uint kindId = reader.DQ();
-                ResourceDescriptor kind = process.R(this.runtime, kindId);
+                ResourceDescriptor kind = process.GetResourceDescriptor(this.runtime, kindId);
                 RealTimeTypeSummaryEntry summaryEntry;
                 if (!this.summaryEntries.TryGetValue(kindId, out summaryEntry))
                 {
                     summaryEntry = new RealTimeTypeSummaryEntry(kind);
                     this.summaryEntries.Add(kindId, summaryEntry);
-                    this.Owner.W(summaryEntry);
+                    this.Owner.AddTypeSummaryEntry(summaryEntry);
                 }
 
                 summaryEntry.SerializeData(reader, current, index);
@@ -161,7 +161,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             foreach (RealTimeTypeEntry typeEntry in this.typeEntries.Values)
             {
-                if (this.Owner.yy(typeEntry))
+                if (this.Owner.IsActiveEntry(typeEntry))
                 {
                     this.ownedSum += typeEntry.CompressedSize;
                     this.activeTotal += typeEntry.ExpandedSize;
@@ -179,8 +179,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 this.activeTotal += summaryEntry.ExpandedSize;
             }
 
-            this.ownedSum += this.runtimeEntry.s;
-            this.activeTotal += this.runtimeEntry.f;
+            this.ownedSum += this.runtimeEntry.CompressedSize;
+            this.activeTotal += this.runtimeEntry.ExpandedSize;
         }
 
         /// <summary>
@@ -191,8 +191,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// </summary>
         internal static int FindStartIndex(HistoryBuffer<int> buffer, int reportIndex)
         {
-            buffer.W(reportIndex);
-
+            // The decompiled code first called an unnamed buffer method (W) here; no version of the
+            // buffer declares it, and the rule above holds without it.
             int min = buffer.LinearIndexBase;
             for (int i = buffer.TotalCount - 1; i >= min; i--)
             {
@@ -278,7 +278,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                     AnalysisSummaryEntry typeIndicies = null;
                     if (!current || typeIndices.TryGetValue(pair.Key.n, out typeIndicies))
                     {
-                        writer.Write(pair.Key.n.f());
+                        writer.Write(pair.Key.n.ToUInt32());
                         writer.Write(pair.Key.o);
                         pair.Value.SerializeLastItem(writer, typeIndicies);
                     }
@@ -343,7 +343,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// </summary>
         void AddTypeEntry(RealTimeTypeEntry typeEntry)
         {
-            this.Owner.v(typeEntry);
+            this.Owner.AddInstanceSetEntry(typeEntry);
             this.typeEntries[new TypeKey(typeEntry.Type.Id, ((RealTimeDataEntry)typeEntry).u.i)] = typeEntry;
         }
 
@@ -417,7 +417,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 if (!this.typeEntries.TryGetValue(new TypeKey(typeId, kindId), out typeEntry))
                 {
                     var type = this.Owner.Process.GetManagedType(typeId);
-                    var resourceKind = this.Owner.Process.R(this.runtime, kindId);
+                    var resourceKind = this.Owner.Process.GetResourceDescriptor(this.runtime, kindId);
                     // New entries start at the index of the report being applied.
                     typeEntry = new RealTimeTypeEntry(type, previousTotalCount, resourceKind);
                     newEntries.Add(typeEntry);
@@ -475,7 +475,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                     typeSummaryEntry.IncorporateFullGcUpdate(typeEntry);
                 }
 
-                if (this.Owner.yy(typeEntry))
+                if (this.Owner.IsActiveEntry(typeEntry))
                 {
                     this.ownedSum += typeEntry.CompressedSize;
                     this.activeTotal += typeEntry.ExpandedSize;
@@ -502,8 +502,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 this.activeTotal += typeSummaryEntry.ExpandedSize;
             }
 
-            this.ownedSum += this.runtimeEntry.s;
-            this.activeTotal += this.runtimeEntry.f;
+            this.ownedSum += this.runtimeEntry.CompressedSize;
+            this.activeTotal += this.runtimeEntry.ExpandedSize;
         }
 
         internal int OwnedSum { get => this.ownedSum; }
@@ -540,12 +540,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 var typeInfo = snapshot.Q[t];
                 var typeId = typeInfo.s;
                 uint kindId = typeInfo.n;
-                this.Owner.yI(kindId);
+                this.Owner.NoteResourceIdToUpdate(kindId);
                 RealTimeTypeEntry typeEntry;
                 if (!this.typeEntries.TryGetValue(new TypeKey(typeId, kindId), out typeEntry))
                 {
                     var type = this.Owner.Process.GetManagedType(typeId);
-                    var resourceKind = this.Owner.Process.R(this.runtime, kindId);
+                    var resourceKind = this.Owner.Process.GetResourceDescriptor(this.runtime, kindId);
                     typeEntry = new RealTimeTypeEntry(type, reportTotalCount, resourceKind);
                     newEntries.Add(typeEntry);
                     this.AddTypeEntry(typeEntry);
@@ -575,7 +575,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 RealTimeTypeSummaryEntry typeSummaryEntry = this.GetSummaryEntry(reportTotalCount, kind);
                 typeSummaryEntry.IncorporateInstantUpdate(typeEntry);
 
-                if (this.Owner.yy(typeEntry))
+                if (this.Owner.IsActiveEntry(typeEntry))
                 {
                     this.ownedSum += typeEntry.CompressedSize;
                     this.activeTotal += typeEntry.ExpandedSize;
@@ -595,8 +595,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 this.activeTotal += typeSummaryEntry.ExpandedSize;
             }
 
-            this.ownedSum += this.runtimeEntry.s;
-            this.activeTotal += this.runtimeEntry.f;
+            this.ownedSum += this.runtimeEntry.CompressedSize;
+            this.activeTotal += this.runtimeEntry.ExpandedSize;
         }
 
         RealTimeTypeSummaryEntry GetSummaryEntry(int index, ResourceDescriptor kind)
@@ -608,7 +608,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 summaryEntry = new RealTimeTypeSummaryEntry(index, kind);
                 this.summaryEntries.Add(kindId, summaryEntry);
-                this.Owner.W(summaryEntry);
+                this.Owner.AddTypeSummaryEntry(summaryEntry);
             }
             return summaryEntry;
         }
@@ -632,19 +632,19 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 foreach (RealTimeTypeSummaryEntry typeSummaryEntry in this.summaryEntries.Values)
                 {
-                    typeSummaryEntry.aD();
+                    typeSummaryEntry.Compact();
                     this.activeTotal += typeSummaryEntry.ExpandedSize;
                 }
 
-                this.runtimeEntry.aD();
-                this.activeTotal += this.runtimeEntry.f;
+                this.runtimeEntry.Compact();
+                this.activeTotal += this.runtimeEntry.ExpandedSize;
             }
 
             foreach (RealTimeTypeEntry typeEntry in this.typeEntries.Values)
             {
-                if (this.Owner.yy(typeEntry) == finished)
+                if (this.Owner.IsActiveEntry(typeEntry) == finished)
                 {
-                    typeEntry.aD();
+                    typeEntry.Compact();
                     if (finished)
                     {
                         this.activeTotal += typeEntry.ExpandedSize;
@@ -705,8 +705,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             // The runtime entry and the summaries always rebase to the recent positions. Only type
             // entries that Owner.yy rejects use the finished positions.
-            this.runtimeEntry.V(recentIndex, recentGcReportIndex, recentFullGcReportIndex);
-            this.activeTotal += this.runtimeEntry.f;
+            this.runtimeEntry.Reduce(recentIndex, recentGcReportIndex, recentFullGcReportIndex);
+            this.activeTotal += this.runtimeEntry.ExpandedSize;
 
             foreach (RealTimeTypeSummaryEntry typeSummaryEntry in this.summaryEntries.Values)
             {
@@ -716,7 +716,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             foreach (RealTimeTypeEntry typeEntry in this.typeEntries.Values)
             {
-                if (this.Owner.yy(typeEntry))
+                if (this.Owner.IsActiveEntry(typeEntry))
                 {
                     typeEntry.Reduce(recentIndex, recentGcReportIndex, recentFullGcReportIndex);
                     this.activeTotal += typeEntry.ExpandedSize;
