@@ -31,6 +31,26 @@ namespace GaltaVan.Profiler
         /// </summary>
         public SessionFileHeader SavedSessionFile { get; protected set; }
 
+        private GaltaVan.Profiler.RealTime.SessionRealTimeData realTimeData;
+
+        /// <summary>
+        /// The session's real-time data; null when the session doesn't collect real-time data.
+        /// </summary>
+        public GaltaVan.Profiler.RealTime.SessionRealTimeData RealTimeData
+        {
+            get
+            {
+                if (!this.CollectRealTime)
+                    return null;
+                lock (this.processes)
+                {
+                    if (this.realTimeData == null)
+                        this.realTimeData = new GaltaVan.Profiler.RealTime.SessionRealTimeData(this);
+                    return this.realTimeData;
+                }
+            }
+        }
+
         /// <summary>
         /// The pipe that a process started with startInfo connects to.
         /// </summary>

@@ -73,7 +73,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                         scanResult.n.Add(entry);
                     }
 
-                    this.Owner.v(entry);
+                    this.Owner.AddInstanceSetEntry(entry);
                 }
 
                 // This is called for every record, new or existing, and is handed the reader, so
@@ -82,7 +82,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
                 entry.y(totalCount);
 
-                this.Owner.yL(entry.Resource);
+                this.Owner.NoteResourceIdToUpdate(resourceId);
             }
 
             // Read summary data
@@ -151,7 +151,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 ResourceDeltaItem resInfo = snapshot.P[r];
                 uint resourceId = resInfo.u;
                 uint kindId = resInfo.n;
-                this.Owner.yI(kindId);
+                this.Owner.NoteResourceIdToUpdate(kindId);
 
                 var process = this.Owner.Process;
 
@@ -186,7 +186,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 RealTimeResourceSummaryEntry summaryEntry = this.GetSummaryEntry(index, kind);
                 summaryEntry.A(resourceEntry);
 
-                if (this.Owner.yy(resourceEntry))
+                if (this.Owner.IsActiveEntry(resourceEntry))
                 {
                     this.ownedSum += resourceEntry.s;
                     this.activeTotal += resourceEntry.f;
@@ -230,7 +230,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// </summary>
         void AddResourceEntry(RealTimeResourceEntry resourceEntry)
         {
-            this.Owner.v(resourceEntry);
+            this.Owner.AddInstanceSetEntry(resourceEntry);
             this.resourceEntries[new ResourceKey(resourceEntry.Resource.s, ((RealTimeDataEntry)resourceEntry).u.i)] = resourceEntry;
         }
 
@@ -266,7 +266,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             foreach (RealTimeResourceEntry resEntry in this.resourceEntries.Values)
             {
-                if (this.Owner.yy(resEntry))
+                if (this.Owner.IsActiveEntry(resEntry))
                 {
                     resEntry.V(recentIndex, 0, 0);
                     this.activeTotal += resEntry.f;
@@ -299,16 +299,16 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 foreach (RealTimeResourceSummaryEntry summaryEntry in this.summaryEntries.Values)
                 {
-                    summaryEntry.aD();
+                    summaryEntry.Compact();
                     this.activeTotal += summaryEntry.f;
                 }
             }
 
             foreach (RealTimeResourceEntry resEntry in this.resourceEntries.Values)
             {
-                if (this.Owner.yy(resEntry) == finished)
+                if (this.Owner.IsActiveEntry(resEntry) == finished)
                 {
-                    resEntry.aD();
+                    resEntry.Compact();
                     if (finished)
                     {
                         this.activeTotal += resEntry.f;

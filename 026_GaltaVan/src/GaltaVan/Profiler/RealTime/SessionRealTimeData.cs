@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+
+namespace GaltaVan.Profiler.RealTime
+{
+    /// <summary>
+    /// The real-time data of a running session: it follows the session's processes and tells, once
+    /// and after each update, that real-time data has arrived for any of them. Updates may be
+    /// raised on a background thread.
+    /// </summary>
+    public class SessionRealTimeData
+    {
+        private readonly object syncRoot = new object();
+        private readonly HashSet<ProfiledProcess> processes = new HashSet<ProfiledProcess>();
+        private readonly ActiveSession session;
+        private volatile bool hasRealTimeData;
+
+        internal SessionRealTimeData(ActiveSession session)
+        {
+            if (session == null)
+                throw new ArgumentNullException(nameof(session));
+            this.session = session;
+            session.ProcessesChanged += this.Session_ProcessesChanged;
+            this.Session_ProcessesChanged(session, EventArgs.Empty);
+        }
+
+        public event EventHandler RealTimeDataUpdated;
+
+        /// <summary>
+        /// True once real-time data has arrived for any process of the session.
+        /// </summary>
+        public bool HasRealTimeData
+        {
+            get { return this.hasRealTimeData; }
+        }
+
+        private void Session_ProcessesChanged(object sender, EventArgs e)
+        {
+            lock (this.syncRoot)
+            {
+                var current = new HashSet<ProfiledProcess>(this.session.GetProfiledProcesses());
+                foreach (ProfiledProcess process in this.processes)
+                {
+                    if (!current.Contains(process))
+                        process.RealTimeDataChanged -= this.Process_RealTimeDataChanged;
+                }
+
+                foreach (ProfiledProcess process in current)
+                {
+                    if (!this.processes.Contains(process))
+                        process.RealTimeDataChanged += this.Process_RealTimeDataChanged;
+                }
+
+                this.processes.Clear();
+                this.processes.UnionWith(current);
+            }
+        }
+
+        private void Process_RealTimeDataChanged(object sender, EventArgs e)
+        {
+            this.hasRealTimeData = true;
+            this.RealTimeDataUpdated?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}
