@@ -181,7 +181,7 @@ namespace S
 			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.BackColor = Color.White;
-            this.BackgroundImage = hgI.Ke;
+            this.BackgroundImage = SharedPresentation.Resources2.Ke;
 			this.CancelButton = aboutOKButton;
 			this.ClientSize = new System.Drawing.Size(450, 305);
 			this.Controls.Add(this.aboutActiveUserData);

@@ -21,10 +21,10 @@ namespace SharedPresentation {
 		
 		public override string ToString() {
 			// Built on first call and cached. Flags never change, so the text stays valid, but it
-			// keeps whatever Culture.Formatter gave at that first call.
+			// keeps whatever ProfilerCultureInfo.CurrentCulture gave at that first call.
 			if (this.text == null)
 				this.text = GaltaVan.Profiler.Memory.RootReferrer.GetRootFlagsText(
-					Culture.Formatter, this.flags, true);
+					GaltaVan.Profiler.Presenters.ProfilerCultureInfo.CurrentCulture, this.flags, true);
 
 			return this.text;
 		}

@@ -691,5 +691,12 @@ namespace SharedPresentation {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+        
+        internal static System.Drawing.Bitmap Ke {
+            get {
+                object obj = ResourceManager.GetObject("Ke", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
     }
 }

@@ -9,13 +9,13 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using GaltaVan.UI;
-using d;
+using GaltaVan.Diagnostics;
 
-namespace Magnifier
+namespace GaltaVan.NetMemProfiler.Visualization.Wpf
 {
-    internal sealed partial class ZoomCanvas : CanvasBase
+    internal sealed partial class WpfAnimatedCanvas : AnimatedCanvas
     {
-        internal ZoomCanvas( ITransformTarget target, IImageProvider imageProvider )
+        internal WpfAnimatedCanvas( IWpfCanvasContainer target, IWpfImageResolver imageProvider )
             : this( target, imageProvider, null )
         {
         }
@@ -24,8 +24,8 @@ namespace Magnifier
         /// InitializeTransforms comes first so the transforms exist before the selection handler
         /// can fire. It reads GetHost, which relies on the host set up by the base constructor.
         /// </summary>
-        internal ZoomCanvas( ITransformTarget target, IImageProvider imageProvider, AnimationBatch animator )
-            : base( (IVisualHost)target, (CanvasState)animator )
+        internal WpfAnimatedCanvas( IWpfCanvasContainer target, IWpfImageResolver imageProvider, WpfAnimationController animator )
+            : base( target, animator )
         {
             this.InitializeTransforms();
 
@@ -36,9 +36,9 @@ namespace Magnifier
             // ApplyAnimationDuration.
             this.caches = new BrushCache[3];
 
-            this.caches[0] = new BrushCache( d.CacheMode.Normal, TimeSpan.Zero, null );
+            this.caches[0] = new BrushCache( ElementAnimation.None, TimeSpan.Zero, null );
 
-            ( (IVisualHost)target ).CT( this.OnSelectionChanged );
+            this.ActiveAreaChanged += this.OnSelectionChanged;
         }
 
         private void OnSelectionChanged( object sender, EventArgs e )
@@ -46,42 +46,55 @@ namespace Magnifier
             this.UpdateSelection();
         }
 
-        protected override CanvasState CreateState()
+        protected override AnimationController CreateAnimationController()
         {
-            return new AnimationBatch();
+            return new WpfAnimationController();
         }
 
-        internal AnimationBatch GetAnimator()
+        internal WpfAnimationController GetAnimator()
         {
-            return (AnimationBatch)this.jj();
+            return (WpfAnimationController)this.AnimationController;
         }
 
-        internal void SetAnimator( AnimationBatch animator )
+        internal void SetAnimator( WpfAnimationController animator )
         {
-            this.HR( animator );
+            this.AnimationController = animator;
         }
 
-        internal ITransformTarget GetHost()
+        public new IWpfCanvasContainer Container
         {
-            return (ITransformTarget)this.jw();
+            get { return this.GetHost(); }
+        }
+
+        /// <summary>
+        /// The background is drawn in the DefaultAppearance background color.
+        /// </summary>
+        public Brush Background
+        {
+            get { return new SolidColorBrush( WpfAnimatedCanvas.ToWpfColor( this.DefaultAppearance.BackgroundColor ) ); }
+        }
+
+        internal IWpfCanvasContainer GetHost()
+        {
+            return (IWpfCanvasContainer)base.Container;
         }
 
         /// <summary>
         /// Reads the cursor in screen coordinates through Win32, so it works outside mouse events.
         /// Its mapping to model space must stay the same as in GetModelPosition.
         /// </summary>
-        public override PointD CursorPosition
+        public override PointD CanvasMousePosition
         {
             get
             {
                 GaltaVan.WinInterop.Gdi.POINT pt;
                 GaltaVan.WinInterop.User.UnsafeNativeMethods.GetCursorPos( out pt );
 
-                PointD o = ( (IVisualHost)this.GetHost() ).j( new System.Drawing.Point( pt.x, pt.y ) );
-                PointD p = this.ToModelPoint( o );
-                if( this.jK() != null )
+                PointD o = this.GetHost().ScreenToContainer( new System.Drawing.Point( pt.x, pt.y ) );
+                PointD p = this.ToCanvas( o );
+                if( this.MouseFilter != null )
                 {
-                    p = this.jK().Sz( p );
+                    p = this.MouseFilter.FilterMousePosition( p );
                 }
                 return p;
             }
@@ -93,27 +106,27 @@ namespace Magnifier
         /// scale 2 the square is 4 model units wide. Elements are tried from the end of the list
         /// backward, so a later one wins over an earlier one at the same spot.
         /// </summary>
-        public override ICanvasElement HitTest( PointD point )
+        public override CanvasElement HitTest( PointD point )
         {
             const int SIZE = 4;
             double s = SIZE / this.CurrentScale;
             RectangleD bounds = new RectangleD( point.X - s, point.Y - s, s * 2, s * 2 );
 
             Geometry geom = null;
-            List<ICanvasElement> foundGeomList = null;
-            IList<ICanvasElement> elements = this.iY( d.RenderOptions.Symbols );
+            List<CanvasElement> foundGeomList = null;
+            IList<CanvasElement> elements = this.GetElements( CanvasLayer.Contents );
             for( int i = elements.Count - 1; i >= 0; i-- )
             {
-                ICanvasElement element = elements[i];
-                if( element.ss().IntersectsWith( bounds ) )
+                CanvasElement element = elements[i];
+                if( element.Bounds.IntersectsWith( bounds ) )
                 {
                     // The geometry and list are made lazily, so no candidates means no allocation.
                     if( geom == null )
                     {
                         // The first pass uses a radius of one screen pixel, so an exact hit wins
                         // over a near one.
-                        geom = new EllipseGeometry( ZoomCanvas.ToWpfPoint( point ), 1 / this.CurrentScale, 1 / this.CurrentScale );
-                        foundGeomList = new List<ICanvasElement>();
+                        geom = new EllipseGeometry( WpfAnimatedCanvas.ToWpfPoint( point ), 1 / this.CurrentScale, 1 / this.CurrentScale );
+                        foundGeomList = new List<CanvasElement>();
                     }
 
                     foundGeomList.Add( element );
@@ -130,9 +143,9 @@ namespace Magnifier
             {
                 // The second pass widens the radius to 4 screen pixels among the same candidates,
                 // in the same order.
-                geom = new EllipseGeometry( ZoomCanvas.ToWpfPoint( point ), SIZE / this.CurrentScale, SIZE / this.CurrentScale );
+                geom = new EllipseGeometry( WpfAnimatedCanvas.ToWpfPoint( point ), SIZE / this.CurrentScale, SIZE / this.CurrentScale );
 
-                foreach( ICanvasElement element in foundGeomList )
+                foreach( CanvasElement element in foundGeomList )
                 {
                     IHitTestable geomObj = element as IHitTestable;
                     if( geomObj != null )
@@ -146,11 +159,11 @@ namespace Magnifier
             return null;
         }
 
-        public override bool IsPointerOver
+        public override bool IsMouseOver
         {
             get
             {
-                return this.GetHost().GetTarget().IsMouseOver;
+                return this.GetHost().InputElement.IsMouseOver;
             }
         }
 
@@ -158,67 +171,67 @@ namespace Magnifier
         /// Each handler builds an event in model coordinates, dispatches it, and then returns Ic()
         /// of that event.
         /// </summary>
-        internal bool HandleMouseMove( MouseEventArgs args )
+        public bool NotifyMouseMove( MouseEventArgs args )
         {
-            PointerEvent pointerEvent = this.CreatePointerEvent( args );
-            this.Fv( pointerEvent );
-            return pointerEvent.Ic();
+            CanvasMouseEventArgs pointerEvent = this.CreatePointerEvent( args );
+            this.OnMouseMove( pointerEvent );
+            return pointerEvent.Handled;
         }
 
-        internal bool HandleMouseDown( MouseEventArgs args )
+        public bool NotifyMouseEnter( MouseEventArgs args )
         {
-            PointerEvent pointerEvent = this.CreatePointerEvent( args );
-            this.FX( pointerEvent );
-            return pointerEvent.Ic();
+            CanvasMouseEventArgs pointerEvent = this.CreatePointerEvent( args );
+            this.OnMouseEnter( pointerEvent );
+            return pointerEvent.Handled;
         }
 
-        internal bool HandleMouseUp( MouseEventArgs args )
+        public bool NotifyMouseLeave( MouseEventArgs args )
         {
-            PointerEvent pointerEvent = this.CreatePointerEvent( args );
-            this.Fm( pointerEvent );
-            return pointerEvent.Ic();
+            CanvasMouseEventArgs pointerEvent = this.CreatePointerEvent( args );
+            this.OnMouseLeave( pointerEvent );
+            return pointerEvent.Handled;
         }
 
-        internal bool HandleButtonDown( MouseButtonEventArgs args )
+        public bool NotifyMouseDown( MouseButtonEventArgs args )
         {
-            ButtonEvent buttonEvent = this.CreateButtonEvent( args );
-            this.Ji( buttonEvent );
-            return buttonEvent.Ic();
+            CanvasMouseButtonEventArgs buttonEvent = this.CreateButtonEvent( args );
+            this.OnMouseDown( buttonEvent );
+            return buttonEvent.Handled;
         }
 
-        internal bool HandleButtonUp( MouseButtonEventArgs args )
+        public bool NotifyMouseUp( MouseButtonEventArgs args )
         {
-            ButtonEvent buttonEvent = this.CreateButtonEvent( args );
-            this.FR( buttonEvent );
-            return buttonEvent.Ic();
+            CanvasMouseButtonEventArgs buttonEvent = this.CreateButtonEvent( args );
+            this.OnMouseUp( buttonEvent );
+            return buttonEvent.Handled;
         }
 
-        internal bool HandleWheel( MouseWheelEventArgs args )
+        public bool NotifyMouseWheel( MouseWheelEventArgs args )
         {
-            WheelEvent wheelEvent = this.CreateWheelEvent( args );
-            this.Jb( wheelEvent );
-            return wheelEvent.Ic();
+            CanvasMouseWheelEventArgs wheelEvent = this.CreateWheelEvent( args );
+            this.OnMouseWheel( wheelEvent );
+            return wheelEvent.Handled;
         }
 
-        private PointerEvent CreatePointerEvent( MouseEventArgs args )
+        private CanvasMouseEventArgs CreatePointerEvent( MouseEventArgs args )
         {
             PointD p = this.GetModelPosition( args );
 
-            return new PointerEvent( p.X, p.Y );
+            return new CanvasMouseEventArgs( p.X, p.Y );
         }
 
-        private ButtonEvent CreateButtonEvent( MouseButtonEventArgs args )
+        private CanvasMouseButtonEventArgs CreateButtonEvent( MouseButtonEventArgs args )
         {
             PointD p = this.GetModelPosition( args );
 
-            return new ButtonEvent( p.X, p.Y, ToButtonKind( args.ChangedButton ), args.ClickCount );
+            return new CanvasMouseButtonEventArgs( p.X, p.Y, ToButtonKind( args.ChangedButton ), args.ClickCount );
         }
 
-        private WheelEvent CreateWheelEvent( MouseWheelEventArgs args )
+        private CanvasMouseWheelEventArgs CreateWheelEvent( MouseWheelEventArgs args )
         {
             PointD p = this.GetModelPosition( args );
 
-            return new WheelEvent( p.X, p.Y, args.Delta );
+            return new CanvasMouseWheelEventArgs( p.X, p.Y, args.Delta );
         }
 
         /// <summary>
@@ -227,12 +240,12 @@ namespace Magnifier
         /// </summary>
         private PointD GetModelPosition( MouseEventArgs args )
         {
-            Point p = args.GetPosition( this.GetHost().GetTarget() );
+            Point p = args.GetPosition( this.GetHost().InputElement );
 
-            PointD q = this.ToModelPoint( ZoomCanvas.ToPointD( p ) );
-            if( this.jK() != null )
+            PointD q = this.ToCanvas( WpfAnimatedCanvas.ToPointD( p ) );
+            if( this.MouseFilter != null )
             {
-                q = this.jK().Sz( q );
+                q = this.MouseFilter.FilterMousePosition( q );
             }
             return q;
         }
@@ -240,18 +253,18 @@ namespace Magnifier
         /// <summary>
         /// XButton1 and XButton2 map to None.
         /// </summary>
-        static MouseButtonKind ToButtonKind( MouseButton button )
+        static CanvasMouseButton ToButtonKind( MouseButton button )
         {
             switch( button )
             {
                 case MouseButton.Left:
-                    return MouseButtonKind.Left;
+                    return CanvasMouseButton.Left;
                 case MouseButton.Middle:
-                    return MouseButtonKind.Middle;
+                    return CanvasMouseButton.Middle;
                 case MouseButton.Right:
-                    return MouseButtonKind.Right;
+                    return CanvasMouseButton.Right;
                 default:
-                    return MouseButtonKind.None;
+                    return CanvasMouseButton.None;
             }
         }
 
@@ -283,26 +296,26 @@ namespace Magnifier
             return false;
         }
 
-        public override Renderer CreateRenderer( RenderMode mode )
+        public override CanvasMagnifier CreateMagnifier( MagnifierStyle mode )
         {
             switch( mode )
             {
-                case RenderMode.Quality:
-                    return new MagnifierAdorner( this );
-                case RenderMode.Performance:
-                    return new SoftwareRenderer( this );
+                case MagnifierStyle.Balloon:
+                    return new WpfCanvasMagnifier( this );
+                case MagnifierStyle.MagnifyingGlass:
+                    return new WpfMagnifyingGlassMagnifier( this );
                 default:
                     throw new ArgumentException( "style" );
             }
         }
 
-        public static readonly Typeface DefaultTypeface = new Typeface( new FontFamily( CanvasBase.O ), FontStyles.Normal, FontWeights.Normal, FontStretches.Normal );
+        public static readonly Typeface DefaultTypeface = new Typeface( new FontFamily( AnimatedCanvas.DefaultFontName ), FontStyles.Normal, FontWeights.Normal, FontStretches.Normal );
 
         protected override void Refresh()
         {
             base.Refresh();
 
-            ( (IVisualHost)this.GetHost() ).e();
+            this.GetHost().InvalidateRender();
         }
 
         /// <summary>
@@ -310,11 +323,11 @@ namespace Magnifier
         /// </summary>
         private void UpdateSelection()
         {
-            RectangleD? selection = this.y();
+            RectangleD? selection = this.ActiveArea;
 
             if( selection.HasValue )
             {
-                this.selectionGeometry = new RectangleGeometry( ZoomCanvas.ToWpfRect( selection.Value ) );
+                this.selectionGeometry = new RectangleGeometry( WpfAnimatedCanvas.ToWpfRect( selection.Value ) );
             }
             else
             {
@@ -331,7 +344,7 @@ namespace Magnifier
         /// children are added. Only the Back and Symbols layers can be opened; any other layer
         /// throws.
         /// </summary>
-        private sealed class SnapshotVisual : IRenderable
+        private sealed class SnapshotVisual : ICanvasLayerProvider
         {
             internal SnapshotVisual( Rect bounds )
                 : base()
@@ -361,13 +374,13 @@ namespace Magnifier
                 return this.root;
             }
 
-            object IRenderable.s( d.RenderOptions layer, LayerOptions options, bool flag )
+            object ICanvasLayerProvider.BeginLayerDrawing( CanvasLayer layer, CanvasRenderContents options, bool flag )
             {
                 switch( layer )
                 {
-                    case d.RenderOptions.Back:
+                    case CanvasLayer.Background:
                         return this.backVisual.RenderOpen();
-                    case d.RenderOptions.Symbols:
+                    case CanvasLayer.Contents:
                         return this.symbolVisual.RenderOpen();
                     default:
                         throw new ArgumentException();
@@ -377,7 +390,7 @@ namespace Magnifier
             /// <summary>
             /// Closing the context commits what was drawn into that layer's visual.
             /// </summary>
-            void IRenderable.D( d.RenderOptions layer, object context )
+            void ICanvasLayerProvider.EndLayerDrawing( CanvasLayer layer, object context )
             {
                 ( (DrawingContext)context ).Close();
             }
@@ -389,14 +402,14 @@ namespace Magnifier
             private SolidColorBrush background = new SolidColorBrush( Colors.Transparent );
         }
 
-        internal void UpdateOverlayBounds()
+        public override void NotifyContainerSizeChanged()
         {
-            RectangleD rect = ( (IVisualHost)this.GetHost() ).b();
+            RectangleD rect = this.GetHost().EffectiveContainerBounds;
 
             this.offsetTransform.X = rect.X;
             this.offsetTransform.Y = rect.Y;
 
-            this.Fb( EventArgs.Empty );
+            this.OnTransformChanged( EventArgs.Empty );
         }
 
         /// <summary>
@@ -404,11 +417,11 @@ namespace Magnifier
         /// </summary>
         protected void RedrawOverlay()
         {
-            DrawingContext ctx = (DrawingContext)( (IRenderable)this.GetHost() ).s( d.RenderOptions.Overlay, LayerOptions.Immediate, false );
+            DrawingContext ctx = (DrawingContext)this.GetHost().BeginLayerDrawing( CanvasLayer.Overlay, CanvasRenderContents.OnlyVisible, false );
 
             this.DrawOverlay( ctx );
 
-            ( (IRenderable)this.GetHost() ).D( d.RenderOptions.Overlay, ctx );
+            this.GetHost().EndLayerDrawing( CanvasLayer.Overlay, ctx );
         }
 
         /// <summary>
@@ -420,7 +433,7 @@ namespace Magnifier
         {
             if( this.selectionGeometry != null )
             {
-                Rect rect = ZoomCanvas.ToWpfRect( this.jZ() );
+                Rect rect = WpfAnimatedCanvas.ToWpfRect( this.VisibleBounds );
                 CombinedGeometry geom = new CombinedGeometry( GeometryCombineMode.Exclude, new RectangleGeometry( rect ), this.selectionGeometry );
                 dc.DrawGeometry( new SolidColorBrush( (Color)ColorConverter.ConvertFromString( "#30d0d0d0" ) ),
                                 null, geom );
@@ -441,23 +454,23 @@ namespace Magnifier
         /// background, and a bitmap on white. Nothing happens for an empty area, a NaN coordinate,
         /// or a width or height of zero or less.
         /// </summary>
-        public override void CopyToClipboard( bool value )
+        public override void ToClipBoard( bool value )
         {
-            if( this.jX().IsEmpty || double.IsNaN( this.jX().X ) || double.IsNaN( this.jX().Y ) ||
-                double.IsNaN( this.jX().Width ) || double.IsNaN( this.jX().Height ) ||
-                this.jX().Width <= 0 || this.jX().Height <= 0 )
+            if( this.Bounds.IsEmpty || double.IsNaN( this.Bounds.X ) || double.IsNaN( this.Bounds.Y ) ||
+                double.IsNaN( this.Bounds.Width ) || double.IsNaN( this.Bounds.Height ) ||
+                this.Bounds.Width <= 0 || this.Bounds.Height <= 0 )
                 return;
 
             // The snapshot shifts the area to the origin, so the bitmap starts at the area's
             // top-left corner.
-            SnapshotVisual dvVisual = new SnapshotVisual( ZoomCanvas.ToWpfRect( this.jX() ) );
-            this.JP( dvVisual );
+            SnapshotVisual dvVisual = new SnapshotVisual( WpfAnimatedCanvas.ToWpfRect( this.Bounds ) );
+            this.RenderAll( dvVisual );
 
             // At 96 DPI one model unit is one pixel. Sizes round up, so a width of 100.2 gives 101
             // pixels.
             RenderTargetBitmap bmpSource = new RenderTargetBitmap(
-                    (int)Math.Ceiling( this.jX().Width ),
-                    (int)Math.Ceiling( this.jX().Height ),
+                    (int)Math.Ceiling( this.Bounds.Width ),
+                    (int)Math.Ceiling( this.Bounds.Height ),
                     96, 96, PixelFormats.Default );
             bmpSource.Render( dvVisual.GetRootVisual() );
 
@@ -475,8 +488,8 @@ namespace Magnifier
             dvVisual.SetBackground( Colors.White );
 
             bmpSource = new RenderTargetBitmap(
-                    (int)Math.Ceiling( this.jX().Width ),
-                    (int)Math.Ceiling( this.jX().Height ),
+                    (int)Math.Ceiling( this.Bounds.Width ),
+                    (int)Math.Ceiling( this.Bounds.Height ),
                     96, 96, PixelFormats.Default );
             bmpSource.Render( dvVisual.GetRootVisual() );
 
@@ -491,54 +504,55 @@ namespace Magnifier
         /// <summary>
         /// Jumps to the zoom at once and keeps Center.
         /// </summary>
-        public override double Zoom
+        public override double ZoomFactor
         {
+            get { return this.CurrentScale; }
             set
             {
-                this.AnimateZoomTo( value, this.Center, true, TimeSpan.Zero );
+                this.SetTransform( value, this.Origin, true, TimeSpan.Zero );
             }
         }
 
-        public override PointD ToViewPoint( PointD point )
+        public override PointD ToContainer( PointD point )
         {
-            return ZoomCanvas.ToPointD( this.transformGroup.Transform( ZoomCanvas.ToWpfPoint( point ) ) );
+            return WpfAnimatedCanvas.ToPointD( this.transformGroup.Transform( WpfAnimatedCanvas.ToWpfPoint( point ) ) );
         }
 
-        public override RectangleD ToViewRect( RectangleD rect )
+        public override RectangleD ToContainer( RectangleD rect )
         {
-            return ZoomCanvas.ToRectD( this.transformGroup.TransformBounds( ZoomCanvas.ToWpfRect( rect ) ) );
+            return WpfAnimatedCanvas.ToRectangleD( this.transformGroup.TransformBounds( WpfAnimatedCanvas.ToWpfRect( rect ) ) );
         }
 
-        public override PointD ToModelPoint( PointD point )
+        public override PointD ToCanvas( PointD point )
         {
-            return ZoomCanvas.ToPointD( this.transformGroup.Inverse.Transform( ZoomCanvas.ToWpfPoint( point ) ) );
+            return WpfAnimatedCanvas.ToPointD( this.transformGroup.Inverse.Transform( WpfAnimatedCanvas.ToWpfPoint( point ) ) );
         }
 
-        public override RectangleD ToModelRect( RectangleD rect )
+        public override RectangleD ToCanvas( RectangleD rect )
         {
-            return ZoomCanvas.ToRectD( this.transformGroup.Inverse.TransformBounds( ZoomCanvas.ToWpfRect( rect ) ) );
+            return WpfAnimatedCanvas.ToRectangleD( this.transformGroup.Inverse.TransformBounds( WpfAnimatedCanvas.ToWpfRect( rect ) ) );
         }
 
         /// <summary>
         /// For any part the style leaves unset, this falls back to the style from je() and to the
-        /// CanvasBase color and size.
+        /// AnimatedCanvas color and size.
         /// </summary>
-        protected override TextElementBase CreateTextElement( string text, TextStyle style, int index, PointD offset, d.CacheMode mode )
+        protected internal override GaltaVan.NetMemProfiler.Visualization.TextElement CreateTextElement( string text, TextAppearance style, int index, PointD offset, ElementAnimation mode )
         {
             if( style == null )
             {
-                style = this.je();
+                style = new TextAppearance( this.DefaultAppearance.DefaultFontFamily, this.DefaultAppearance.DefaultFontSize, null, this.DefaultAppearance.DefaultTextColor );
             }
 
             System.Drawing.Color color;
 
-            color = style.yB() != null ? style.yB().GetValueOrDefault() : CanvasBase.P;
+            color = style.Color != null ? style.Color.GetValueOrDefault() : AnimatedCanvas.DefaultTextColor;
 
             Brush fontBrush = this.GetCache( mode ).GetSolidBrush( color, true );
 
             Typeface typeface = this.GetTypeface( style );
 
-            double sz = style.yN() != null ? (float)style.yN().GetValueOrDefault() : CanvasBase.H;
+            double sz = style.Size != null ? (float)style.Size.GetValueOrDefault() : AnimatedCanvas.DefaultFontSize;
             FormattedText formattedText = new FormattedText( text, CultureInfo.CurrentCulture,
                 FlowDirection.LeftToRight, typeface, sz, fontBrush );
 
@@ -551,21 +565,21 @@ namespace Magnifier
             return new TextElement( this, mode, formattedText, size, index, offset );
         }
 
-        protected override LabelElementBase CreateLabelElement( string text, TextStyle style, int index, PointD offset, d.CacheMode mode )
+        protected internal override BoxTextElement CreateLabelElement( string text, TextAppearance style, int index, PointD offset, ElementAnimation mode )
         {
             if( style == null )
             {
-                style = this.je();
+                style = new TextAppearance( this.DefaultAppearance.DefaultFontFamily, this.DefaultAppearance.DefaultFontSize, null, this.DefaultAppearance.DefaultTextColor );
             }
 
             System.Drawing.Color color;
-            color = style.yB() != null ? style.yB().GetValueOrDefault() : CanvasBase.P;
+            color = style.Color != null ? style.Color.GetValueOrDefault() : AnimatedCanvas.DefaultTextColor;
 
             Brush fontBrush = this.caches[(int)mode].GetSolidBrush( color, true );
 
             Typeface typeface = this.GetTypeface( style );
 
-            double sz = style.yN() != null ? (float)style.yN().GetValueOrDefault() : CanvasBase.H;
+            double sz = style.Size != null ? (float)style.Size.GetValueOrDefault() : AnimatedCanvas.DefaultFontSize;
 
             FormattedText formattedText = new FormattedText( text, CultureInfo.CurrentCulture,
                                  FlowDirection.LeftToRight, typeface, sz, fontBrush );
@@ -575,13 +589,13 @@ namespace Magnifier
             return new LabelElement( this, mode, formattedText, size, index, offset );
         }
 
-        public override SizeD MeasureText( string text, TextStyle style )
+        public override SizeD MeasureText( string text, TextAppearance style )
         {
             Typeface typeface = this.GetTypeface( style );
 
-            // A null style uses CanvasBase.H. The brush only serves the constructor and does not
+            // A null style uses AnimatedCanvas.DefaultFontSize. The brush only serves the constructor and does not
             // affect the size.
-            float sz = ( style == null ) ? CanvasBase.H : style.yN() != null ? (float)style.yN().GetValueOrDefault() : CanvasBase.H;
+            float sz = ( style == null ) ? AnimatedCanvas.DefaultFontSize : style.Size != null ? (float)style.Size.GetValueOrDefault() : AnimatedCanvas.DefaultFontSize;
 
             double size = sz;
             FormattedText formattedText = new FormattedText( text, CultureInfo.CurrentCulture,
@@ -590,7 +604,7 @@ namespace Magnifier
             return new SizeD( formattedText.Width, formattedText.Height );
         }
 
-        public override SizeD MeasureImage( ImageRequest request )
+        public override SizeD MeasureImage( CanvasImage request )
         {
             ImageSource source = this.GetImageSource( request );
             if( source != null )
@@ -607,13 +621,13 @@ namespace Magnifier
         /// mode the image is drawn directly. Returns null when no provider is set or the provider
         /// gives no image.
         /// </summary>
-        protected override ImageElementBase CreateImageElement( ImageRequest request, int index, PointD offset, d.CacheMode mode )
+        protected internal override GaltaVan.NetMemProfiler.Visualization.ImageElement CreateImageElement( CanvasImage request, int index, PointD offset, ElementAnimation mode )
         {
             ImageSource source = this.GetImageSource( request );
 
             if( source != null )
             {
-                if( mode != d.CacheMode.Normal )
+                if( mode != ElementAnimation.None )
                 {
                     BrushCache cache = this.caches[(int)mode];
                     ImageBrush brush = cache.GetImageBrush( source, false );
@@ -631,11 +645,11 @@ namespace Magnifier
             }
         }
 
-        private ImageSource GetImageSource( ImageRequest request )
+        private ImageSource GetImageSource( CanvasImage request )
         {
             if( this.imageProvider != null )
             {
-                return this.imageProvider.CreateImage( request );
+                return this.imageProvider.ResolveWpfImage( request.ImageName );
             }
             else
             {
@@ -643,12 +657,12 @@ namespace Magnifier
             }
         }
 
-        protected override PolylineElementBase CreatePolylineElement( PolylineData data, int[] indices, d.CacheMode mode )
+        protected internal override ArrowPolylineElement CreatePolylineElement( LineAppearance data, int[] indices, ElementAnimation mode )
         {
             return new PolylineShape( this, mode, data, indices );
         }
 
-        protected override PolylineOutlineBase CreatePolylineOutline( StrokeStyle stroke, int[] indices, d.CacheMode mode )
+        protected internal override PolylineElement CreatePolylineOutline( PenAppearance stroke, int[] indices, ElementAnimation mode )
         {
             BrushCache cache = this.caches[(int)mode];
             Pen pen = cache.GetPen( stroke, true );
@@ -656,7 +670,7 @@ namespace Magnifier
             return new PolylineOutline( this, mode, pen, indices );
         }
 
-        protected override PolygonElementBase CreatePolygonElement( PolygonData polygon, FillStyle fill, int firstIndex, int secondIndex, d.CacheMode mode )
+        protected internal override ArrowElement CreatePolygonElement( ArrowAppearance polygon, FillAppearance fill, int firstIndex, int secondIndex, ElementAnimation mode )
         {
             BrushCache cache = this.caches[(int)mode];
 
@@ -665,8 +679,8 @@ namespace Magnifier
             return new PolygonShape( this, mode, polygon, bg, firstIndex, secondIndex );
         }
 
-        protected override ShapeElementBase CreateShapeElement( ShapeKind kind, StrokeStyle stroke, FillStyle fill, SizeD size,
-            int positionIndex, d.CacheMode mode )
+        protected internal override GaltaVan.NetMemProfiler.Visualization.ShapeElement CreateShapeElement( CanvasShapeType kind, PenAppearance stroke, FillAppearance fill, SizeD size,
+            int positionIndex, ElementAnimation mode )
         {
             BrushCache cache = this.caches[(int)mode];
             Pen pen = cache.GetPen( stroke, true );
@@ -675,7 +689,7 @@ namespace Magnifier
             return new ShapeElement( this, mode, kind, pen, bg, size, positionIndex );
         }
 
-        protected override ShapeElementBase CreateShapeElementAt( ShapeKind kind, StrokeStyle stroke, FillStyle fill, int positionIndex, int sizeIndex, d.CacheMode mode )
+        protected internal override GaltaVan.NetMemProfiler.Visualization.ShapeElement CreateShapeElementAt( CanvasShapeType kind, PenAppearance stroke, FillAppearance fill, int positionIndex, int sizeIndex, ElementAnimation mode )
         {
             BrushCache cache = this.caches[(int)mode];
             Pen pen = cache.GetPen( stroke, true );
@@ -694,9 +708,9 @@ namespace Magnifier
 
             if( duration != null )
             {
-                TimelineGroup group = this.GetAnimator().CurrentGroup;
-                this.caches[(int)d.CacheMode.FadeIn] = new BrushCache( d.CacheMode.FadeIn, duration.Value, group );
-                this.caches[(int)d.CacheMode.FadeOut] = new BrushCache( d.CacheMode.FadeOut, duration.Value, group );
+                CombinedTimeline group = this.GetAnimator().CurrentTimeline;
+                this.caches[(int)ElementAnimation.FadeIn] = new BrushCache( ElementAnimation.FadeIn, duration.Value, group );
+                this.caches[(int)ElementAnimation.FadeOut] = new BrushCache( ElementAnimation.FadeOut, duration.Value, group );
             }
         }
 
@@ -705,8 +719,8 @@ namespace Magnifier
         /// </summary>
         public override void ClearAnimationCaches()
         {
-            this.caches[(int)d.CacheMode.FadeIn] = null;
-            this.caches[(int)d.CacheMode.FadeOut] = null;
+            this.caches[(int)ElementAnimation.FadeIn] = null;
+            this.caches[(int)ElementAnimation.FadeOut] = null;
 
             base.ClearAnimationCaches();
         }
@@ -716,7 +730,7 @@ namespace Magnifier
         /// shrinks the pen to zero thickness and then removes it. The result is null for a null
         /// stroke, otherwise the pen now on the drawing. A current pen must have a SolidColorBrush.
         /// </summary>
-        private Pen AnimatePen( GeometryDrawing drawing, StrokeStyle stroke, TimeSpan? duration )
+        private Pen AnimatePen( GeometryDrawing drawing, PenAppearance stroke, TimeSpan? duration )
         {
             Pen currPen = drawing.Pen;
 
@@ -726,22 +740,22 @@ namespace Magnifier
                 return null;
             }
 
-            StrokeStyle resolvedStroke = this.ResolveStroke( stroke, currPen );
+            PenAppearance resolvedStroke = this.ResolveStroke( stroke, currPen );
 
             Pen newPen = null;
 
-            BrushCache cache = this.caches[(int)d.CacheMode.Normal];
+            BrushCache cache = this.caches[(int)ElementAnimation.None];
 
             if( duration != null )
             {
                 // A group taken from the animator runs together with the other animations of the
                 // batch. Otherwise one is made for this pen alone.
-                TimelineGroup group = this.GetAnimator().CurrentGroup ?? new TimelineGroup();
+                CombinedTimeline group = this.GetAnimator().CurrentTimeline ?? new CombinedTimeline();
 
                 // Once the group reports a change, a drawing still holding the animated pen
                 // switches to the cached pen of the final stroke, or to no pen when the stroke was
                 // null. The check on drawing.Pen leaves alone a pen set by a later update.
-                group.AddChangedHandler( ( sender, e ) =>
+                group.Completed += ( ( sender, e ) =>
                 {
                     if( newPen != null && drawing.Pen == newPen )
                     {
@@ -775,17 +789,17 @@ namespace Magnifier
                 {
                     // With no current pen, a new one starts at zero thickness and grows in. The
                     // stroke must carry a color here, because Value throws on a null color.
-                    baseColor = ZoomCanvas.ToMediaColor( stroke.y().Value );
+                    baseColor = WpfAnimatedCanvas.ToWpfColor( stroke.Color.Value );
                     baseThickness = 0;
 
-                    newPen = new Pen( cache.GetSolidBrush( stroke.y().Value, false ), baseThickness );
+                    newPen = new Pen( cache.GetSolidBrush( stroke.Color.Value, false ), baseThickness );
                 }
 
                 Duration time = new Duration( duration.Value );
 
                 if( stroke != null )
                 {
-                    Color color = ZoomCanvas.ToMediaColor( stroke.y().Value );
+                    Color color = WpfAnimatedCanvas.ToWpfColor( stroke.Color.Value );
                     if( color != baseColor )
                     {
                         // A cached pen may be frozen, and the clone is a modifiable copy that can
@@ -799,14 +813,14 @@ namespace Magnifier
                             new ColorAnimation( baseColor, color, time ) );
                     }
 
-                    if( stroke.k() != null && baseThickness != stroke.k() )
+                    if( stroke.Width != null && baseThickness != stroke.Width )
                     {
                         newPen = newPen ?? currPen.Clone();
-                        newPen.Thickness = stroke.k().Value;
+                        newPen.Thickness = stroke.Width.Value;
 
                         group.AddAnimation( newPen,
                             Pen.ThicknessProperty,
-                            new DoubleAnimation( baseThickness, stroke.k().Value, time ) );
+                            new DoubleAnimation( baseThickness, stroke.Width.Value, time ) );
                     }
                 }
                 else
@@ -826,9 +840,9 @@ namespace Magnifier
                     drawing.Pen = newPen;
                     // Only a group made here gets CreateWatcher; a group from the animator is left
                     // as it is.
-                    if( this.GetAnimator().CurrentGroup == null )
+                    if( this.GetAnimator().CurrentTimeline == null )
                     {
-                        group.CreateWatcher();
+                        group.BeginPendingAnimations();
                     }
                 }
             }
@@ -848,7 +862,7 @@ namespace Magnifier
         /// LinearGradientBrush with at least two stops, or a SolidColorBrush. For a gradient the
         /// first two stops are the two colors; for a solid brush both colors are its one color.
         /// </summary>
-        private Brush AnimateBrush( GeometryDrawing drawing, FillStyle fill, TimeSpan? duration )
+        private Brush AnimateBrush( GeometryDrawing drawing, FillAppearance fill, TimeSpan? duration )
         {
             Brush currBrush = drawing.Brush;
 
@@ -869,27 +883,27 @@ namespace Magnifier
                 color2 = color;
             }
 
-            FillStyle targetFill = this.ResolveFill( fill, currBrush );
+            FillAppearance targetFill = this.ResolveFill( fill, currBrush );
 
-            TimelineGroup group = null;
+            CombinedTimeline group = null;
             Duration time = new Duration();
 
             if( duration != null )
             {
-                group = this.GetAnimator().CurrentGroup ?? new TimelineGroup();
+                group = this.GetAnimator().CurrentTimeline ?? new CombinedTimeline();
                 time = new Duration( duration.Value );
             }
 
             Brush frozenBrush = null;
             Brush newBrush = null;
-            BrushCache cache = this.caches[(int)d.CacheMode.Normal];
+            BrushCache cache = this.caches[(int)ElementAnimation.None];
 
             // Two target colors give a gradient. Only a stop whose color differs is animated; the
             // other stop already has its target in the cached gradient.
-            if( targetFill.k() != null && targetFill.VR() != null )
+            if( targetFill.FillStart != null && targetFill.FillEnd != null )
             {
-                Color color3 = ZoomCanvas.ToMediaColor( targetFill.k().Value );
-                Color color4 = ZoomCanvas.ToMediaColor( targetFill.VR().Value );
+                Color color3 = WpfAnimatedCanvas.ToWpfColor( targetFill.FillStart.Value );
+                Color color4 = WpfAnimatedCanvas.ToWpfColor( targetFill.FillEnd.Value );
 
                 if( color != color3 || color2 != color4 )
                 {
@@ -927,7 +941,7 @@ namespace Magnifier
                 // With one target color, a gradient in place has both stops animated to that
                 // color, so the brush type does not switch mid-animation. A solid brush animates
                 // straight to the new color.
-                Color color5 = ZoomCanvas.ToMediaColor( ( targetFill.k() ?? targetFill.VR() ).Value );
+                Color color5 = WpfAnimatedCanvas.ToWpfColor( ( targetFill.FillStart ?? targetFill.FillEnd ).Value );
                 // Nothing changes when both current colors already equal the target.
                 if( color5 != color || color5 != color2 )
                 {
@@ -935,7 +949,7 @@ namespace Magnifier
                     {
                         LinearGradientBrush gradient =
                             (LinearGradientBrush)cache.GetFillBrush(
-                                targetFill.Vk(), false );
+                                targetFill.CreateGradient(), false );
 
                         if( duration != null )
                         {
@@ -994,7 +1008,7 @@ namespace Magnifier
                     {
                         // Restores the shared frozen brush only if no later update has replaced
                         // the animated copy.
-                        group.AddChangedHandler( ( sender, e ) =>
+                        group.Completed += ( ( sender, e ) =>
                           {
                               if( drawing.Brush == newBrush )
                               {
@@ -1003,9 +1017,9 @@ namespace Magnifier
                           } );
                     }
 
-                    if( this.GetAnimator().CurrentGroup == null )
+                    if( this.GetAnimator().CurrentTimeline == null )
                     {
-                        group.CreateWatcher();
+                        group.BeginPendingAnimations();
                     }
                 }
             }
@@ -1015,25 +1029,25 @@ namespace Magnifier
         }
 
         /// <summary>
-        /// Fills the unset parts of a stroke from the current pen, or from CanvasBase.b and
+        /// Fills the unset parts of a stroke from the current pen, or from AnimatedCanvas.DefaultPenColor and
         /// thickness 1 when there is no pen. A stroke with neither part set is returned as is. For
         /// example, a stroke with only thickness 3 over a red pen of 1 becomes red at 3. It throws
         /// when the color must come from a pen whose brush is not a SolidColorBrush.
         /// </summary>
-        private StrokeStyle ResolveStroke( StrokeStyle stroke, Pen currPen )
+        private PenAppearance ResolveStroke( PenAppearance stroke, Pen currPen )
         {
             if( stroke == null )
             {
                 return null;
             }
 
-            if( stroke.y() != null || stroke.k() != null )
+            if( stroke.Color != null || stroke.Width != null )
             {
                 if( currPen != null )
                 {
                     SolidColorBrush currBrush = null;
 
-                    if( stroke.y() == null )
+                    if( stroke.Color == null )
                     {
                         currBrush = currPen.Brush as SolidColorBrush;
                         if( currBrush == null )
@@ -1043,15 +1057,15 @@ namespace Magnifier
                         }
                     }
 
-                    return new StrokeStyle(
-                                    stroke.y() != null ? stroke.y() : ZoomCanvas.ToDrawingColor( currBrush.Color ),
-                                    stroke.k() != null ? stroke.k().Value : currPen.Thickness );
+                    return new PenAppearance(
+                                    stroke.Color != null ? stroke.Color : WpfAnimatedCanvas.ToDrawingColor( currBrush.Color ),
+                                    stroke.Width != null ? stroke.Width.Value : currPen.Thickness );
                 }
                 else
                 {
-                    return new StrokeStyle(
-                                    stroke.y() != null ? stroke.y() : CanvasBase.b,
-                                    stroke.k() != null ? stroke.k().Value : 1 );
+                    return new PenAppearance(
+                                    stroke.Color != null ? stroke.Color : AnimatedCanvas.DefaultPenColor,
+                                    stroke.Width != null ? stroke.Width.Value : 1 );
                 }
             }
             else
@@ -1064,20 +1078,20 @@ namespace Magnifier
         /// A fill with no color keeps the current colors: both stops of a gradient, or the single
         /// solid color. The current brush must be a LinearGradientBrush or a SolidColorBrush.
         /// </summary>
-        private FillStyle ResolveFill( FillStyle fill, Brush currBrush )
+        private FillAppearance ResolveFill( FillAppearance fill, Brush currBrush )
         {
-            if( fill.k() == null && fill.VR() == null )
+            if( fill.FillStart == null && fill.FillEnd == null )
             {
                 LinearGradientBrush lgBrush = currBrush as LinearGradientBrush;
                 if( lgBrush != null )
                 {
-                    return new FillStyle( ZoomCanvas.ToDrawingColor( lgBrush.GradientStops[0].Color ),
-                                   ZoomCanvas.ToDrawingColor( lgBrush.GradientStops[1].Color ) );
+                    return new FillAppearance( WpfAnimatedCanvas.ToDrawingColor( lgBrush.GradientStops[0].Color ),
+                                   WpfAnimatedCanvas.ToDrawingColor( lgBrush.GradientStops[1].Color ) );
                 }
                 else
                 {
                     SolidColorBrush solidColor = (SolidColorBrush)currBrush;
-                    return new FillStyle( ZoomCanvas.ToDrawingColor( solidColor.Color ), null );
+                    return new FillAppearance( WpfAnimatedCanvas.ToDrawingColor( solidColor.Color ), null );
                 }
             }
             else
@@ -1090,21 +1104,21 @@ namespace Magnifier
         /// Only the Italic and Bold flags affect the typeface; other flags are ignored. A null
         /// style gives the shared DefaultTypeface.
         /// </summary>
-        private Typeface GetTypeface( TextStyle style )
+        private Typeface GetTypeface( TextAppearance style )
         {
             if( style != null )
             {
-                System.Drawing.FontStyle fontStyle = style.yy() != null ? style.yy().GetValueOrDefault() : 0;
+                System.Drawing.FontStyle fontStyle = style.FontStyle != null ? style.FontStyle.GetValueOrDefault() : 0;
 
                 FontStyle italic = ( fontStyle & System.Drawing.FontStyle.Italic ) != 0 ? FontStyles.Italic : FontStyles.Normal;
                 FontWeight weight = ( fontStyle & System.Drawing.FontStyle.Bold ) != 0 ? FontWeights.Bold : FontWeights.Normal;
 
-                return new Typeface( new FontFamily( style.y() ?? CanvasBase.O ), italic, weight,
+                return new Typeface( new FontFamily( style.FontFamily ?? AnimatedCanvas.DefaultFontName ), italic, weight,
                   FontStretches.Normal );
             }
             else
             {
-                return ZoomCanvas.DefaultTypeface;
+                return WpfAnimatedCanvas.DefaultTypeface;
             }
         }
 
@@ -1138,7 +1152,7 @@ namespace Magnifier
         /// Rect.Empty carries infinite values, so it is mapped to RectangleD.Empty rather than
         /// copied.
         /// </summary>
-        internal static RectangleD ToRectD( Rect rect )
+        internal static RectangleD ToRectangleD( Rect rect )
         {
             if( rect.IsEmpty )
             {
@@ -1148,7 +1162,7 @@ namespace Magnifier
             return new RectangleD( rect.X, rect.Y, rect.Width, rect.Height );
         }
 
-        internal static Color ToMediaColor( System.Drawing.Color color )
+        internal static Color ToWpfColor( System.Drawing.Color color )
         {
             return Color.FromArgb( color.A, color.R, color.G, color.B );
         }
@@ -1166,7 +1180,7 @@ namespace Magnifier
             /// may be shared between drawings. In FadeIn and FadeOut each new item gets an
             /// animation in timelines over the duration, so those caches need a group.
             /// </summary>
-            internal BrushCache( d.CacheMode mode, TimeSpan duration, TimelineGroup timelines )
+            internal BrushCache( ElementAnimation mode, TimeSpan duration, CombinedTimeline timelines )
             {
                 this.mode = mode;
                 this.timelines = timelines;
@@ -1175,7 +1189,7 @@ namespace Magnifier
             }
 
 
-            internal Pen GetPen( StrokeStyle stroke, bool cache )
+            internal Pen GetPen( PenAppearance stroke, bool cache )
             {
                 if( stroke == null )
                 {
@@ -1186,16 +1200,16 @@ namespace Magnifier
                 // builds an item that is not stored.
                 if( !this.pens.TryGetValue( stroke, out Pen pen ) )
                 {
-                    var color = stroke.y();
+                    var color = stroke.Color;
                     SolidColorBrush brush = this.GetSolidBrush(
-                        color != null ? color.GetValueOrDefault() : CanvasBase.b, cache );
+                        color != null ? color.GetValueOrDefault() : AnimatedCanvas.DefaultPenColor, cache );
 
-                    var thickness = stroke.k();
+                    var thickness = stroke.Width;
                     pen = new Pen( brush, thickness != null ? thickness.GetValueOrDefault() : 1 );
 
                     if( cache )
                     {
-                        if( this.mode == d.CacheMode.Normal )
+                        if( this.mode == ElementAnimation.None )
                         {
                             // Only Normal items are frozen. A fade pen holds an animated brush and
                             // could not be frozen.
@@ -1213,13 +1227,13 @@ namespace Magnifier
                 {
                     Color mediaColor = Color.FromArgb( color.A, color.R, color.G, color.B );
 
-                    if( this.mode != d.CacheMode.Normal )
+                    if( this.mode != ElementAnimation.None )
                     {
                         Color fromColor, toColor;
 
                         // FadeIn runs alpha from 0 to the color's own alpha, and FadeOut runs it
                         // back to 0; RGB is kept. A color with alpha 200 fades in from 0 to 200.
-                        if( this.mode == d.CacheMode.FadeIn )
+                        if( this.mode == ElementAnimation.FadeIn )
                         {
                             fromColor = Color.FromArgb( 0, mediaColor.R, mediaColor.G, mediaColor.B );
                             toColor = Color.FromArgb( mediaColor.A, mediaColor.R, mediaColor.G, mediaColor.B );
@@ -1244,7 +1258,7 @@ namespace Magnifier
 
                     if( cache )
                     {
-                        if( this.mode == d.CacheMode.Normal )
+                        if( this.mode == ElementAnimation.None )
                         {
                             brush.Freeze();
                         }
@@ -1264,9 +1278,9 @@ namespace Magnifier
                     brush.Viewbox = new Rect( 0, 0, source.Width, source.Height );
                     brush.ViewboxUnits = BrushMappingMode.Absolute;
 
-                    if( this.mode != d.CacheMode.Normal )
+                    if( this.mode != ElementAnimation.None )
                     {
-                        if( this.mode == d.CacheMode.FadeIn )
+                        if( this.mode == ElementAnimation.FadeIn )
                         {
                             this.timelines.AddAnimation( brush, Brush.OpacityProperty,
                                 new DoubleAnimation( 0.0, 1.0, this.duration ) );
@@ -1283,7 +1297,7 @@ namespace Magnifier
 
                     if( cache )
                     {
-                        if( this.mode == d.CacheMode.Normal )
+                        if( this.mode == ElementAnimation.None )
                         {
                             brush.Freeze();
                         }
@@ -1293,18 +1307,64 @@ namespace Magnifier
                 return brush;
             }
 
-            private Dictionary<StrokeStyle, Pen> pens = new Dictionary<StrokeStyle, Pen>();
-            private Dictionary<FillStyle, LinearGradientBrush> gradientBrushes = new Dictionary<FillStyle, LinearGradientBrush>();
+            /// <summary>
+            /// Two colors give a vertical gradient from the first to the second; one color gives
+            /// a solid brush. In the fade modes both stops fade like GetSolidBrush colors.
+            /// </summary>
+            internal Brush GetFillBrush( FillAppearance fill, bool cache )
+            {
+                if( fill == null )
+                {
+                    return null;
+                }
+
+                if( fill.FillStart == null || fill.FillEnd == null )
+                {
+                    return this.GetSolidBrush( fill.FillStart ?? fill.FillEnd ?? AnimatedCanvas.DefaultPenColor, cache );
+                }
+
+                if( !this.gradientBrushes.TryGetValue( fill, out LinearGradientBrush brush ) )
+                {
+                    brush = new LinearGradientBrush( WpfAnimatedCanvas.ToWpfColor( fill.FillStart.Value ), WpfAnimatedCanvas.ToWpfColor( fill.FillEnd.Value ), 90 );
+                    if( this.mode != ElementAnimation.None )
+                    {
+                        // As in GetSolidBrush, the alpha runs from 0 (FadeIn) or to 0 (FadeOut),
+                        // and the base value is the end color.
+                        bool fadeIn = this.mode == ElementAnimation.FadeIn;
+                        foreach( GradientStop stop in brush.GradientStops )
+                        {
+                            Color color = stop.Color;
+                            Color clear = Color.FromArgb( 0, color.R, color.G, color.B );
+                            stop.Color = fadeIn ? color : clear;
+                            this.timelines.AddAnimation( stop, GradientStop.ColorProperty,
+                                new ColorAnimation( fadeIn ? clear : color, fadeIn ? color : clear, this.duration ) );
+                        }
+                    }
+
+                    if( cache )
+                    {
+                        if( this.mode == ElementAnimation.None )
+                        {
+                            brush.Freeze();
+                        }
+                        this.gradientBrushes.Add( fill, brush );
+                    }
+                }
+                return brush;
+            }
+
+            private Dictionary<PenAppearance, Pen> pens = new Dictionary<PenAppearance, Pen>();
+            private Dictionary<FillAppearance, LinearGradientBrush> gradientBrushes = new Dictionary<FillAppearance, LinearGradientBrush>();
             private Dictionary<System.Drawing.Color, SolidColorBrush> solidBrushes = new Dictionary<System.Drawing.Color, SolidColorBrush>();
 
             private Dictionary<ImageSource, ImageBrush> imageBrushes = new Dictionary<ImageSource, ImageBrush>();
 
-            private d.CacheMode mode;
+            private ElementAnimation mode;
             private Duration duration = new Duration( TimeSpan.FromSeconds( 1.0 ) );
-            private TimelineGroup timelines;
+            private CombinedTimeline timelines;
         }
 
-        private IImageProvider imageProvider;
+        private IWpfImageResolver imageProvider;
 
         private BrushCache[] caches;
 
@@ -1320,7 +1380,7 @@ namespace Magnifier
         /// The getter reads the pan as it is now, mid-animation included, while Center holds the
         /// target. The setter jumps to the given center at once and keeps TargetZoom.
         /// </summary>
-        public override PointD ViewOffset
+        public PointD ViewOffset
         {
             get
             {
@@ -1338,11 +1398,11 @@ namespace Magnifier
                     throw new ArgumentException();
                 }
 
-                this.AnimateZoomTo( this.TargetZoom, value, true, TimeSpan.Zero );
+                this.SetTransform( this.TargetZoomFactor, value, true, TimeSpan.Zero );
             }
         }
 
-        public override PointD Center
+        public override PointD Origin
         {
             get
             {
@@ -1354,7 +1414,7 @@ namespace Magnifier
         /// This is the scale as shown now, which differs from TargetZoom during an animation. Hit
         /// tests and overlay pen widths use it, so they follow the visible zoom.
         /// </summary>
-        public override double CurrentScale
+        internal double CurrentScale
         {
             get
             {
@@ -1362,7 +1422,7 @@ namespace Magnifier
             }
         }
 
-        public override double TargetZoom
+        public override double TargetZoomFactor
         {
             get
             {
@@ -1378,7 +1438,7 @@ namespace Magnifier
             }
         }
 
-        private BrushCache GetCache( d.CacheMode mode )
+        private BrushCache GetCache( ElementAnimation mode )
         {
             return this.caches[(int)mode];
         }
@@ -1394,7 +1454,7 @@ namespace Magnifier
             this.scaleTransform = new ScaleTransform( this.targetZoom, this.targetZoom );
             this.panTransform = new TranslateTransform( -this.currentCenter.X, -this.currentCenter.Y );
 
-            RectangleD rect = ( (IVisualHost)this.GetHost() ).b();
+            RectangleD rect = this.GetHost().EffectiveContainerBounds;
             this.offsetTransform = new TranslateTransform( rect.X, rect.Y );
 
             // The group applies pan, then scale, then offset, so a model point p lands at (p -
@@ -1410,15 +1470,15 @@ namespace Magnifier
             // includes every animated step.
             this.transformGroup.Changed += this.OnTransformChanged;
 
-            this.GetHost().SetTransform( this.transformGroup );
+            this.GetHost().Transform = this.transformGroup;
         }
 
         private void OnTransformChanged( object sender, EventArgs e )
         {
-            this.Fb( EventArgs.Empty );
+            this.OnTransformChanged( EventArgs.Empty );
         }
 
-        public override void AnimateZoomTo( double zoom, PointD center, bool willRedraw, TimeSpan time )
+        protected override void SetTransformCore( double zoom, PointD center, bool willRedraw, TimeSpan time )
         {
             bool scaleChanged = false;
             bool panningChanged = false;
@@ -1439,7 +1499,7 @@ namespace Magnifier
 
             if( willRedraw )
             {
-                this.yQ( ref zoom, RectangleD.Empty, ref center );
+                this.AdjustVisibleBounds( ref zoom, RectangleD.Empty, ref center );
             }
 
             // The same checks run again because yQ receives zoom and center by reference and may
@@ -1478,8 +1538,7 @@ namespace Magnifier
                 // while the view is still moving.
                 if( time.Ticks > 0 )
                 {
-                    this.Xj();
-                    TimelineGroup group = this.GetAnimator().CurrentGroup;
+                    CombinedTimeline group = this.GetAnimator().CurrentTimeline;
 
                     group.AddAnimation( this.panTransform,
                         TranslateTransform.XProperty,
@@ -1500,7 +1559,7 @@ namespace Magnifier
                     // When this action runs, the final values become base values and the
                     // animations are removed. The transforms keep the target once the clocks are
                     // gone.
-                    this.iP( new AnimationEventArgs( () =>
+                    this.AddAnimationFinishedCallback( () =>
                     {
                         this.scaleTransform.ScaleX = zoom;
                         this.scaleTransform.ScaleY = zoom;
@@ -1511,13 +1570,13 @@ namespace Magnifier
                         this.panTransform.Y = -center.Y;
                         this.panTransform.BeginAnimation( TranslateTransform.XProperty, null );
                         this.panTransform.BeginAnimation( TranslateTransform.YProperty, null );
-                    } ) );
+                    } );
                 }
                 else
                 {
                     // With no duration the base values are set directly and all animation clocks
                     // are dropped. A clock left running would keep overriding the new values.
-                    this.GetAnimator().FlushPending();
+                    this.GetAnimator().StopAnimation();
 
                     this.scaleTransform.ScaleX = zoom;
                     this.scaleTransform.ScaleY = zoom;
@@ -1534,20 +1593,20 @@ namespace Magnifier
             // Notifications fire after the transforms are set or animated, scale first, then pan.
             if( scaleChanged )
             {
-                this.iZ( EventArgs.Empty );
+                this.OnTargetZoomFactorChanged( EventArgs.Empty );
             }
             if( panningChanged )
             {
-                this.id( EventArgs.Empty );
+                this.OnTransformChanged( EventArgs.Empty );
             }
         }
 
-        public override TimerBase CreateTimer( TimeSpan interval, EventHandler handler )
+        public override ICanvasTimer CreateTimer( TimeSpan interval, EventHandler handler )
         {
             return new TimerWrapper( interval, handler );
         }
 
-        public override RenderMode RenderMode
+        public override MagnifierStyle PreferredMagnifier
         {
             get
             {
@@ -1555,9 +1614,9 @@ namespace Magnifier
                 // stands for tier 2. Anything below tier 2 uses the software renderer.
                 if( RenderCapability.Tier < ( 2 << 16 ) )
                 {
-                    return RenderMode.Performance;
+                    return MagnifierStyle.MagnifyingGlass;
                 }
-                return RenderMode.Quality;
+                return MagnifierStyle.Balloon;
             }
         }
 
@@ -1565,7 +1624,7 @@ namespace Magnifier
         /// The DispatcherTimer ticks on the dispatcher thread it was made on. After Dispose the
         /// timer is gone, so no other member may be used.
         /// </summary>
-        private sealed class TimerWrapper : TimerBase, IDisposable
+        private sealed class TimerWrapper : ICanvasTimer
         {
             internal TimerWrapper( TimeSpan interval, EventHandler handler )
             {
@@ -1584,24 +1643,16 @@ namespace Magnifier
                 this.timer.Stop();
             }
 
-            public TimeSpan GetInterval()
+            public TimeSpan Interval
             {
-                return this.timer.Interval;
+                get { return this.timer.Interval; }
+                set { this.timer.Interval = value; }
             }
 
-            public void SetInterval( TimeSpan interval )
+            public event EventHandler Tick
             {
-                this.timer.Interval = interval;
-            }
-
-            public void AddTick( EventHandler handler )
-            {
-                this.timer.Tick += handler;
-            }
-
-            public void RemoveTick( EventHandler handler )
-            {
-                this.timer.Tick -= handler;
+                add { this.timer.Tick += value; }
+                remove { this.timer.Tick -= value; }
             }
 
             public void Dispose()
@@ -1617,19 +1668,19 @@ namespace Magnifier
         /// A polyline with an optional border, drawn as a wider pen beneath the line, and optional
         /// arrow heads at either end. Hit tests only see the line.
         /// </summary>
-        private sealed class PolylineShape : PolylineElementBase, IHitTestable
+        private sealed class PolylineShape : ArrowPolylineElement, IHitTestable
         {
-            internal PolylineShape( CanvasBase owner, d.CacheMode mode, PolylineData data, int[] indices )
+            internal PolylineShape( AnimatedCanvas owner, ElementAnimation mode, LineAppearance data, int[] indices )
                 : base( owner, mode, indices )
             {
                 this.ApplyStyle( this.GetOwner().GetCache( mode ), data );
             }
 
-            private void ApplyStyle( BrushCache cache, PolylineData data )
+            private void ApplyStyle( BrushCache cache, LineAppearance data )
             {
-                StrokeStyle outlineStroke = null;
-                StrokeStyle lineStroke;
-                double? width = data.Ql();
+                PenAppearance outlineStroke = null;
+                PenAppearance lineStroke;
+                double? width = data.Width;
                 double lineWidth = width.HasValue ? width.GetValueOrDefault() : 0;
                 // A positive width draws the line in data.k at that width, over a border pen of
                 // border * 2 + width, so the border shows on each side. Width 3 with border 1
@@ -1637,35 +1688,35 @@ namespace Magnifier
                 // no border.
                 if( lineWidth > 0 )
                 {
-                    lineStroke = new StrokeStyle( data.k(), lineWidth );
-                    if( data.y() != null )
+                    lineStroke = new PenAppearance( data.Color, lineWidth );
+                    if( data.Stroke != null )
                     {
-                        double? borderWidth = data.y().k();
+                        double? borderWidth = data.Stroke.Width;
                         double border = borderWidth.HasValue ? borderWidth.GetValueOrDefault() : 1;
-                        System.Drawing.Color? borderColor = data.y().y();
-                        outlineStroke = new StrokeStyle( borderColor ?? data.k(), border * 2 + lineWidth );
+                        System.Drawing.Color? borderColor = data.Stroke.Color;
+                        outlineStroke = new PenAppearance( borderColor ?? data.Color, border * 2 + lineWidth );
                     }
                 }
                 else
                 {
-                    lineStroke = data.y();
+                    lineStroke = data.Stroke;
                 }
 
                 this.linePen = cache.GetPen( lineStroke, true );
                 this.outlinePen = cache.GetPen( outlineStroke, true );
 
-                if( data.Qi() != null )
+                if( data.SourceArrow != null )
                 {
-                    this.startArrow = data.Qi().VM( ArrowKind.Standard, 4, 4 );
-                    this.startArrowPen = cache.GetPen( GetArrowStroke( data.Qi(), data.y() ), true );
-                    this.startArrowBrush = cache.GetFillBrush( GetArrowFill( data.Qi(), data.k() ), true );
+                    this.startArrow = data.SourceArrow.GetArrowData( CanvasArrowType.Delta, 4, 4 );
+                    this.startArrowPen = cache.GetPen( GetArrowStroke( data.SourceArrow, data.Stroke ), true );
+                    this.startArrowBrush = cache.GetFillBrush( GetArrowFill( data.SourceArrow, data.Color ), true );
                 }
 
-                if( data.QN() != null )
+                if( data.TargetArrow != null )
                 {
-                    this.endArrow = data.QN().VM( ArrowKind.Standard, 4, 4 );
-                    this.endArrowPen = cache.GetPen( GetArrowStroke( data.QN(), data.y() ), true );
-                    this.endArrowBrush = cache.GetFillBrush( GetArrowFill( data.QN(), data.k() ), true );
+                    this.endArrow = data.TargetArrow.GetArrowData( CanvasArrowType.Delta, 4, 4 );
+                    this.endArrowPen = cache.GetPen( GetArrowStroke( data.TargetArrow, data.Stroke ), true );
+                    this.endArrowBrush = cache.GetFillBrush( GetArrowFill( data.TargetArrow, data.Color ), true );
                 }
             }
 
@@ -1673,56 +1724,56 @@ namespace Magnifier
             /// An arrow fill with no color of its own takes the line color. An arrow without a fill
             /// gets none.
             /// </summary>
-            private static FillStyle GetArrowFill( PolygonData arrow, System.Drawing.Color? lineColor )
+            private static FillAppearance GetArrowFill( ArrowAppearance arrow, System.Drawing.Color? lineColor )
             {
-                FillStyle fill = arrow.Vk();
+                FillAppearance fill = arrow.ArrowFill;
                 if( fill != null )
                 {
-                    if( fill.k().HasValue || fill.VR().HasValue || !lineColor.HasValue )
+                    if( fill.FillStart.HasValue || fill.FillEnd.HasValue || !lineColor.HasValue )
                     {
                         return fill;
                     }
-                    return new FillStyle( lineColor );
+                    return new FillAppearance( lineColor );
                 }
                 return null;
             }
 
-            private static StrokeStyle GetArrowStroke( PolygonData arrow, StrokeStyle lineStroke )
+            private static PenAppearance GetArrowStroke( ArrowAppearance arrow, PenAppearance lineStroke )
             {
                 if( arrow == null )
                 {
                     return null;
                 }
 
-                StrokeStyle stroke = arrow.VR();
+                PenAppearance stroke = arrow.ArrowOutline;
                 if( stroke == null )
                 {
                     return null;
                 }
 
-                double? width = stroke.k();
-                System.Drawing.Color? color = stroke.y();
+                double? width = stroke.Width;
+                System.Drawing.Color? color = stroke.Color;
 
                 if( lineStroke != null )
                 {
-                    width = width ?? ( lineStroke.k() ?? 1 );
-                    color = color ?? ( lineStroke.y() ?? CanvasBase.b );
+                    width = width ?? ( lineStroke.Width ?? 1 );
+                    color = color ?? ( lineStroke.Color ?? AnimatedCanvas.DefaultPenColor );
                 }
                 else
                 {
                     width = width ?? 1;
-                    color = color ?? CanvasBase.b;
+                    color = color ?? AnimatedCanvas.DefaultPenColor;
                 }
 
                 // The pen is doubled because outlines are drawn before fills; the fill covers the
                 // inner half, so the visible border keeps the set width. Width 1 gives a pen of 2.
                 width = width * 2;
-                return new StrokeStyle( color, width );
+                return new PenAppearance( color, width );
             }
 
-            public ZoomCanvas GetOwner()
+            public WpfAnimatedCanvas GetOwner()
             {
-                return (ZoomCanvas)this.sH();
+                return (WpfAnimatedCanvas)this.Canvas;
             }
 
             /// <summary>
@@ -1730,17 +1781,17 @@ namespace Magnifier
             /// false for it against the last kept point. With fewer than two kept points the
             /// drawings are left as they were.
             /// </summary>
-            protected override void RebuildGeometry()
+            protected override void PrepareRender()
             {
                 this.geometry = new StreamGeometry();
-                int[] indices = base.h();
+                int[] indices = this.GetPointIds();
                 List<PointD> points = new List<PointD>();
-                PointD last = this.GetOwner().@is( indices[0] );
+                PointD last = this.GetOwner().GetPoint( indices[0] );
                 points.Add( last );
                 for( int i = 1; i < indices.Length; i++ )
                 {
-                    PointD point = this.GetOwner().@is( indices[i] );
-                    if( !CanvasBase.uc( last, point ) )
+                    PointD point = this.GetOwner().GetPoint( indices[i] );
+                    if( !AnimatedCanvas.EqualsDelta( last, point ) )
                     {
                         last = point;
                         points.Add( last );
@@ -1765,7 +1816,7 @@ namespace Magnifier
                     PointD first = points[0];
                     startTip = first;
                     startBase = next;
-                    ShortenEndpoint( this.startArrow.U / 2, next, ref first );
+                    ShortenEndpoint( this.startArrow.Length / 2, next, ref first );
                     points[0] = first;
                 }
 
@@ -1775,17 +1826,17 @@ namespace Magnifier
                     PointD final = points[points.Count - 1];
                     endTip = final;
                     endBase = previous;
-                    ShortenEndpoint( this.endArrow.U / 2, previous, ref final );
+                    ShortenEndpoint( this.endArrow.Length / 2, previous, ref final );
                     points[points.Count - 1] = final;
                 }
 
                 using( StreamGeometryContext ctx = this.geometry.Open() )
                 {
-                    ctx.BeginFigure( ZoomCanvas.ToWpfPoint( points[0] ), false, false );
+                    ctx.BeginFigure( WpfAnimatedCanvas.ToWpfPoint( points[0] ), false, false );
                     Point[] rest = new Point[points.Count - 1];
                     for( int i = 0; i < rest.Length; i++ )
                     {
-                        rest[i] = ZoomCanvas.ToWpfPoint( points[i + 1] );
+                        rest[i] = WpfAnimatedCanvas.ToWpfPoint( points[i + 1] );
                     }
                     ctx.PolyLineTo( rest, true, false );
                 }
@@ -1840,7 +1891,7 @@ namespace Magnifier
             /// The order is arrow outlines, line border, arrow fills, then the line, so the fills
             /// and the line cover the inner halves of the outlines.
             /// </summary>
-            protected override void DrawContent( object context )
+            protected override void RenderCore( object context )
             {
                 DrawingContext dc = (DrawingContext)context;
                 if( this.startArrowOutline != null )
@@ -1869,15 +1920,15 @@ namespace Magnifier
                 }
             }
 
-            private void AddArrowFigure( PointD tip, PointD from, ArrowSpec arrow, StreamGeometryContext ctx )
+            private void AddArrowFigure( PointD tip, PointD from, ArrowAppearance.Data arrow, StreamGeometryContext ctx )
             {
-                PointD[] points = PolygonElementBase.s( tip, tip, from, arrow );
-                ArrowKind kind = arrow.q;
-                ctx.BeginFigure( ZoomCanvas.ToWpfPoint( points[0] ), PolygonElementBase.ss( kind ), PolygonElementBase.sX( kind ) );
+                PointD[] points = ArrowElement.GetRotatedArrowPoints( tip, tip, from, arrow );
+                CanvasArrowType kind = arrow.Type;
+                ctx.BeginFigure( WpfAnimatedCanvas.ToWpfPoint( points[0] ), ArrowElement.IsClosed( kind ), ArrowElement.IsFilled( kind ) );
                 Point[] rest = new Point[points.Length - 1];
                 for( int i = 0; i < rest.Length; i++ )
                 {
-                    rest[i] = ZoomCanvas.ToWpfPoint( points[i + 1] );
+                    rest[i] = WpfAnimatedCanvas.ToWpfPoint( points[i + 1] );
                 }
                 ctx.PolyLineTo( rest, true, false );
             }
@@ -1900,14 +1951,14 @@ namespace Magnifier
             /// After a build the border pen is animated. Before one, only the pen to use is stored,
             /// and it is not cached.
             /// </summary>
-            public override void UpdatePen( StrokeStyle stroke, TimeSpan? duration )
+            public override void ChangePenAppearance( PenAppearance stroke, TimeSpan? duration )
             {
                 if( this.outlineDrawing != null )
                 {
                     this.outlinePen = this.GetOwner().AnimatePen( this.outlineDrawing, stroke, duration );
                     return;
                 }
-                this.outlinePen = this.GetOwner().caches[(int)d.CacheMode.Normal].GetPen( stroke, false );
+                this.outlinePen = this.GetOwner().caches[(int)ElementAnimation.None].GetPen( stroke, false );
             }
 
             /// <summary>
@@ -1916,10 +1967,10 @@ namespace Magnifier
             /// that were built with a fill drawing. Returns true when a new arrow outline drawing
             /// was made.
             /// </summary>
-            public override bool UpdateGeometry( PolylineData data, TimeSpan? duration )
+            public override bool ChangeAppearance( LineAppearance data, TimeSpan? duration )
             {
-                ZoomCanvas owner = this.GetOwner();
-                BrushCache cache = owner.caches[(int)d.CacheMode.Normal];
+                WpfAnimatedCanvas owner = this.GetOwner();
+                BrushCache cache = owner.caches[(int)ElementAnimation.None];
                 if( this.outlineDrawing == null )
                 {
                     this.ApplyStyle( cache, data );
@@ -1927,24 +1978,24 @@ namespace Magnifier
                 }
 
                 bool drawingAdded = false;
-                StrokeStyle outlineStroke = null;
-                StrokeStyle lineStroke;
-                double? width = data.Ql();
+                PenAppearance outlineStroke = null;
+                PenAppearance lineStroke;
+                double? width = data.Width;
                 double lineWidth = width.HasValue ? width.GetValueOrDefault() : 0;
                 if( lineWidth > 0 )
                 {
-                    lineStroke = new StrokeStyle( data.k(), lineWidth );
-                    if( data.y() != null )
+                    lineStroke = new PenAppearance( data.Color, lineWidth );
+                    if( data.Stroke != null )
                     {
-                        double? borderWidth = data.y().k();
+                        double? borderWidth = data.Stroke.Width;
                         double border = borderWidth.HasValue ? borderWidth.GetValueOrDefault() : 1;
-                        System.Drawing.Color? borderColor = data.y().y();
-                        outlineStroke = new StrokeStyle( borderColor ?? data.k(), border * 2 + lineWidth );
+                        System.Drawing.Color? borderColor = data.Stroke.Color;
+                        outlineStroke = new PenAppearance( borderColor ?? data.Color, border * 2 + lineWidth );
                     }
                 }
                 else
                 {
-                    lineStroke = data.y();
+                    lineStroke = data.Stroke;
                 }
 
                 // A drawing built without a pen has no geometry, so it gets the path now and the
@@ -1961,9 +2012,9 @@ namespace Magnifier
                 }
                 owner.AnimatePen( this.lineDrawing, lineStroke, duration );
 
-                if( data.Qi() != null && this.startArrowFill != null )
+                if( data.SourceArrow != null && this.startArrowFill != null )
                 {
-                    StrokeStyle arrowStroke = GetArrowStroke( data.Qi(), data.y() );
+                    PenAppearance arrowStroke = GetArrowStroke( data.SourceArrow, data.Stroke );
                     if( arrowStroke != null )
                     {
                         if( this.startArrowOutline == null )
@@ -1977,12 +2028,12 @@ namespace Magnifier
                     {
                         owner.AnimatePen( this.startArrowOutline, null, duration );
                     }
-                    owner.AnimateBrush( this.startArrowFill, GetArrowFill( data.Qi(), data.k() ), duration );
+                    owner.AnimateBrush( this.startArrowFill, GetArrowFill( data.SourceArrow, data.Color ), duration );
                 }
 
-                if( data.QN() != null && this.endArrowFill != null )
+                if( data.TargetArrow != null && this.endArrowFill != null )
                 {
-                    StrokeStyle arrowStroke = GetArrowStroke( data.QN(), data.y() );
+                    PenAppearance arrowStroke = GetArrowStroke( data.TargetArrow, data.Stroke );
                     if( arrowStroke != null )
                     {
                         if( this.endArrowOutline == null )
@@ -1996,7 +2047,7 @@ namespace Magnifier
                     {
                         owner.AnimatePen( this.endArrowOutline, null, duration );
                     }
-                    owner.AnimateBrush( this.endArrowFill, GetArrowFill( data.QN(), data.k() ), duration );
+                    owner.AnimateBrush( this.endArrowFill, GetArrowFill( data.TargetArrow, data.Color ), duration );
                 }
 
                 return drawingAdded;
@@ -2013,8 +2064,8 @@ namespace Magnifier
             private Pen startArrowPen;
             private Brush startArrowBrush;
             private Brush endArrowBrush;
-            private ArrowSpec startArrow;
-            private ArrowSpec endArrow;
+            private ArrowAppearance.Data startArrow;
+            private ArrowAppearance.Data endArrow;
             private StreamGeometry geometry;
             private GeometryDrawing outlineDrawing;
             private GeometryDrawing lineDrawing;
@@ -2024,33 +2075,33 @@ namespace Magnifier
             private GeometryDrawing endArrowOutline;
         }
 
-        private sealed class PolylineOutline : PolylineOutlineBase, IHitTestable
+        private sealed class PolylineOutline : PolylineElement, IHitTestable
         {
-            internal PolylineOutline( CanvasBase owner, d.CacheMode mode, Pen pen, int[] indices )
+            internal PolylineOutline( AnimatedCanvas owner, ElementAnimation mode, Pen pen, int[] indices )
                 : base( owner, mode, indices )
             {
                 this.pen = pen;
             }
 
-            public ZoomCanvas GetOwner()
+            public WpfAnimatedCanvas GetOwner()
             {
-                return (ZoomCanvas)this.sH();
+                return (WpfAnimatedCanvas)this.Canvas;
             }
 
             /// <summary>
             /// With fewer than two kept points there is no drawing, so nothing is drawn and hit
             /// tests fail.
             /// </summary>
-            protected override void RebuildGeometry()
+            protected override void PrepareRender()
             {
-                int[] indices = base.h();
+                int[] indices = this.GetPointIds();
                 List<PointD> points = new List<PointD>();
-                PointD last = this.GetOwner().@is( indices[0] );
+                PointD last = this.GetOwner().GetPoint( indices[0] );
                 points.Add( last );
                 for( int i = 1; i < indices.Length; i++ )
                 {
-                    PointD point = this.GetOwner().@is( indices[i] );
-                    if( !CanvasBase.uc( last, point ) )
+                    PointD point = this.GetOwner().GetPoint( indices[i] );
+                    if( !AnimatedCanvas.EqualsDelta( last, point ) )
                     {
                         last = point;
                         points.Add( last );
@@ -2062,11 +2113,11 @@ namespace Magnifier
                     StreamGeometry geometry = new StreamGeometry();
                     using( StreamGeometryContext ctx = geometry.Open() )
                     {
-                        ctx.BeginFigure( ZoomCanvas.ToWpfPoint( points[0] ), false, false );
+                        ctx.BeginFigure( WpfAnimatedCanvas.ToWpfPoint( points[0] ), false, false );
                         Point[] rest = new Point[points.Count - 1];
                         for( int i = 0; i < rest.Length; i++ )
                         {
-                            rest[i] = ZoomCanvas.ToWpfPoint( points[i + 1] );
+                            rest[i] = WpfAnimatedCanvas.ToWpfPoint( points[i + 1] );
                         }
                         ctx.PolyLineTo( rest, true, false );
                     }
@@ -2077,7 +2128,7 @@ namespace Magnifier
                 this.drawing = null;
             }
 
-            protected override void DrawContent( object context )
+            protected override void RenderCore( object context )
             {
                 if( this.drawing != null )
                 {
@@ -2086,14 +2137,14 @@ namespace Magnifier
                 }
             }
 
-            public override void UpdatePen( StrokeStyle stroke, TimeSpan? duration )
+            public override void ChangePenAppearance( PenAppearance stroke, TimeSpan? duration )
             {
                 if( this.drawing != null )
                 {
                     this.pen = this.GetOwner().AnimatePen( this.drawing, stroke, duration );
                     return;
                 }
-                this.pen = this.GetOwner().caches[(int)d.CacheMode.Normal].GetPen( stroke, false );
+                this.pen = this.GetOwner().caches[(int)ElementAnimation.None].GetPen( stroke, false );
             }
 
             public bool HitTest( Geometry hitGeometry )
@@ -2105,25 +2156,25 @@ namespace Magnifier
             private GeometryDrawing drawing;
         }
 
-        private sealed class PolygonShape : PolygonElementBase, IHitTestable
+        private sealed class PolygonShape : ArrowElement, IHitTestable
         {
-            internal PolygonShape( CanvasBase owner, d.CacheMode mode, PolygonData polygon, Brush brush, int firstIndex, int secondIndex )
+            internal PolygonShape( AnimatedCanvas owner, ElementAnimation mode, ArrowAppearance polygon, Brush brush, int firstIndex, int secondIndex )
                 : base( owner, mode, polygon, firstIndex, secondIndex )
             {
                 this.brush = brush;
             }
 
-            protected override void DrawContent( object context )
+            protected override void RenderCore( object context )
             {
                 StreamGeometry geometry = new StreamGeometry();
-                PointD[] points = base.k();
+                PointD[] points = this.GetArrowPoints();
                 using( StreamGeometryContext ctx = geometry.Open() )
                 {
-                    ctx.BeginFigure( ZoomCanvas.ToWpfPoint( points[0] ), PolygonElementBase.ss( base.h() ), PolygonElementBase.sX( base.h() ) );
+                    ctx.BeginFigure( WpfAnimatedCanvas.ToWpfPoint( points[0] ), ArrowElement.IsClosed( this.ArrowType ), ArrowElement.IsFilled( this.ArrowType ) );
                     Point[] rest = new Point[points.Length - 1];
                     for( int i = 0; i < rest.Length; i++ )
                     {
-                        rest[i] = ZoomCanvas.ToWpfPoint( points[i + 1] );
+                        rest[i] = WpfAnimatedCanvas.ToWpfPoint( points[i + 1] );
                     }
                     ctx.PolyLineTo( rest, true, false );
                 }
@@ -2132,7 +2183,7 @@ namespace Magnifier
                 dc.DrawGeometry( Brushes.Red, null, geometry );
             }
 
-            public override void UpdatePen( StrokeStyle stroke, TimeSpan? duration )
+            public override void ChangePenAppearance( PenAppearance stroke, TimeSpan? duration )
             {
             }
 
@@ -2144,25 +2195,25 @@ namespace Magnifier
             private Brush brush;
         }
 
-        private sealed class ShapeElement : ShapeElementBase, IHitTestable
+        private sealed class ShapeElement : GaltaVan.NetMemProfiler.Visualization.ShapeElement, IHitTestable
         {
-            internal ShapeElement( CanvasBase owner, d.CacheMode mode, ShapeKind kind, Pen pen, Brush brush, SizeD size, int positionIndex )
+            internal ShapeElement( AnimatedCanvas owner, ElementAnimation mode, CanvasShapeType kind, Pen pen, Brush brush, SizeD size, int positionIndex )
                 : base( owner, mode, kind, size, positionIndex )
             {
                 this.pen = pen;
                 this.brush = brush;
             }
 
-            internal ShapeElement( CanvasBase owner, d.CacheMode mode, ShapeKind kind, Pen pen, Brush brush, int positionIndex, int sizeIndex )
+            internal ShapeElement( AnimatedCanvas owner, ElementAnimation mode, CanvasShapeType kind, Pen pen, Brush brush, int positionIndex, int sizeIndex )
                 : base( owner, mode, kind, positionIndex, sizeIndex )
             {
                 this.pen = pen;
                 this.brush = brush;
             }
 
-            public ZoomCanvas GetOwner()
+            public WpfAnimatedCanvas GetOwner()
             {
-                return (ZoomCanvas)this.sH();
+                return (WpfAnimatedCanvas)this.Canvas;
             }
 
             /// <summary>
@@ -2171,13 +2222,13 @@ namespace Magnifier
             /// 0, 10, 90 and 100. The rounded-rectangle radius of 5 is in model units, so it scales
             /// with zoom. Any other kind throws.
             /// </summary>
-            protected override void RebuildGeometry()
+            protected override void PrepareRender()
             {
-                Rect rect = ZoomCanvas.ToWpfRect( base.ss() );
+                Rect rect = WpfAnimatedCanvas.ToWpfRect( this.Bounds );
                 Geometry geometry;
-                switch( base.k() )
+                switch( this.ShapeType )
                 {
-                    case ShapeKind.Hexagon:
+                    case CanvasShapeType.Hexagon:
                         {
                             double inset = 0.5 * rect.Height / 2;
                             double left = rect.X;
@@ -2201,10 +2252,10 @@ namespace Magnifier
                             geometry = hexagon;
                             break;
                         }
-                    case ShapeKind.Rectangle:
+                    case CanvasShapeType.Rectangle:
                         geometry = new RectangleGeometry( rect );
                         break;
-                    case ShapeKind.RoundedRectangle:
+                    case CanvasShapeType.RoundedRectangle:
                         double radiusX = 5;
                         double radiusY = 5;
                         geometry = new RectangleGeometry( rect, radiusX, radiusY );
@@ -2215,7 +2266,7 @@ namespace Magnifier
                 this.drawing = new GeometryDrawing( this.brush, this.pen, geometry );
             }
 
-            protected override void DrawContent( object context )
+            protected override void RenderCore( object context )
             {
                 if( this.drawing != null )
                 {
@@ -2232,7 +2283,7 @@ namespace Magnifier
             /// <summary>
             /// Before a build, the cached pen is only stored for the next build.
             /// </summary>
-            public override void UpdatePen( StrokeStyle stroke, TimeSpan? duration )
+            public override void ChangePenAppearance( PenAppearance stroke, TimeSpan? duration )
             {
                 if( this.drawing != null )
                 {
@@ -2242,7 +2293,7 @@ namespace Magnifier
                 this.pen = this.GetOwner().NormalCache.GetPen( stroke, true );
             }
 
-            public override void UpdateFill( FillStyle fill, TimeSpan? duration )
+            public override void ChangeFillAppearance( FillAppearance fill, TimeSpan? duration )
             {
                 if( this.drawing != null )
                 {
@@ -2257,25 +2308,25 @@ namespace Magnifier
             private Brush brush;
         }
 
-        private sealed class TextElement : TextElementBase, IHitTestable
+        private sealed class TextElement : GaltaVan.NetMemProfiler.Visualization.TextElement, IHitTestable
         {
-            internal TextElement( ZoomCanvas owner, d.CacheMode mode, FormattedText text, SizeD size, int index, PointD offset )
+            internal TextElement( WpfAnimatedCanvas owner, ElementAnimation mode, FormattedText text, SizeD size, int index, PointD offset )
                 : base( owner, mode, size, index, offset )
             {
                 this.text = text;
             }
 
-            public ZoomCanvas GetOwner()
+            public WpfAnimatedCanvas GetOwner()
             {
-                return (ZoomCanvas)this.sH();
+                return (WpfAnimatedCanvas)this.Canvas;
             }
 
-            protected override void DrawContent( object context )
+            protected override void RenderCore( object context )
             {
-                PointD position = this.GetOwner().@is( base.k() );
-                PointD offset = base.h();
+                PointD position = this.GetOwner().GetPoint( this.ReferencePointId );
+                PointD offset = this.Offset;
                 DrawingContext dc = (DrawingContext)context;
-                dc.DrawText( this.text, new Point( position.X + offset.X, position.Y - base.rl().Height / 2 + offset.Y ) );
+                dc.DrawText( this.text, new Point( position.X + offset.X, position.Y - this.TextSize.Height / 2 + offset.Y ) );
             }
 
             /// <summary>
@@ -2289,25 +2340,25 @@ namespace Magnifier
             private FormattedText text;
         }
 
-        private sealed class LabelElement : LabelElementBase, IHitTestable
+        private sealed class LabelElement : BoxTextElement, IHitTestable
         {
-            internal LabelElement( ZoomCanvas owner, d.CacheMode mode, FormattedText text, SizeD size, int index, PointD offset )
+            internal LabelElement( WpfAnimatedCanvas owner, ElementAnimation mode, FormattedText text, SizeD size, int index, PointD offset )
                 : base( owner, mode, size, index, offset )
             {
                 this.text = text;
             }
 
-            public ZoomCanvas GetOwner()
+            public WpfAnimatedCanvas GetOwner()
             {
-                return (ZoomCanvas)this.sH();
+                return (WpfAnimatedCanvas)this.Canvas;
             }
 
-            protected override void DrawContent( object context )
+            protected override void RenderCore( object context )
             {
-                PointD position = this.GetOwner().@is( base.y() );
-                PointD offset = base.k();
+                PointD position = this.GetOwner().GetPoint( this.ReferencePointId );
+                PointD offset = this.Offset;
                 DrawingContext dc = (DrawingContext)context;
-                dc.DrawText( this.text, new Point( position.X + offset.X, position.Y - base.h().Height / 2 + offset.Y ) );
+                dc.DrawText( this.text, new Point( position.X + offset.X, position.Y - this.TextSize.Height / 2 + offset.Y ) );
             }
 
             public bool HitTest( Geometry hitGeometry )
@@ -2318,36 +2369,36 @@ namespace Magnifier
             private FormattedText text;
         }
 
-        private sealed class ImageElement : ImageElementBase, IHitTestable
+        private sealed class ImageElement : GaltaVan.NetMemProfiler.Visualization.ImageElement, IHitTestable
         {
             /// <summary>
             /// Exactly one of image and imageBrush is set, and DrawContent picks by which one it
             /// is.
             /// </summary>
-            internal ImageElement( ZoomCanvas owner, d.CacheMode mode, ImageSource image, int index, PointD offset )
+            internal ImageElement( WpfAnimatedCanvas owner, ElementAnimation mode, ImageSource image, int index, PointD offset )
                 : base( owner, mode, index, offset )
             {
-                ArgumentCheck.h( image, "image" );
+                ArgumentChecker.NotNull( image, "image" );
                 this.image = image;
             }
 
-            internal ImageElement( ZoomCanvas owner, d.CacheMode mode, ImageBrush imageBrush, int index, PointD offset )
+            internal ImageElement( WpfAnimatedCanvas owner, ElementAnimation mode, ImageBrush imageBrush, int index, PointD offset )
                 : base( owner, mode, index, offset )
             {
-                ArgumentCheck.h( imageBrush, "imageBrush" );
+                ArgumentChecker.NotNull( imageBrush, "imageBrush" );
                 this.imageBrush = imageBrush;
             }
 
-            public ZoomCanvas GetOwner()
+            public WpfAnimatedCanvas GetOwner()
             {
-                return (ZoomCanvas)this.sH();
+                return (WpfAnimatedCanvas)this.Canvas;
             }
 
-            protected override void DrawContent( object context )
+            protected override void RenderCore( object context )
             {
-                PointD position = this.GetOwner().@is( base.k() );
+                PointD position = this.GetOwner().GetPoint( this.ReferencePointId );
                 DrawingContext dc = (DrawingContext)context;
-                PointD offset = base.y();
+                PointD offset = this.ImageOffset;
                 if( this.image != null )
                 {
                     dc.DrawImage( this.image, new Rect( position.X + offset.X, position.Y + offset.Y, this.image.Width, this.image.Height ) );
@@ -2358,8 +2409,9 @@ namespace Magnifier
                 dc.DrawRectangle( this.imageBrush, null, new Rect( position.X + offset.X, position.Y + offset.Y, size.Width, size.Height ) );
             }
 
-            public override SizeD GetSize()
+            public override SizeD Size
             {
+                get {
                 if( this.image != null )
                 {
                     return new SizeD( this.image.Width, this.image.Height );
@@ -2367,6 +2419,7 @@ namespace Magnifier
 
                 Size size = this.imageBrush.Viewbox.Size;
                 return new SizeD( size.Width, size.Height );
+                }
             }
 
             bool IHitTestable.HitTest( Geometry hitGeometry )

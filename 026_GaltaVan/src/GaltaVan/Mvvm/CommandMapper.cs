@@ -558,6 +558,22 @@ namespace GaltaVan.Mvvm
             this.State = new UiCommandState(text);
         }
 
+        ///<summary>
+        /// Initializes a new <see cref="UiCommandData"/> instance with the display templates of a command;
+        /// the first one is the default.
+        ///</summary>
+        /// <param name="templates">The templates.</param>
+        public UiCommandData(params UiCommandDataTemplate[] templates)
+        {
+            this.Templates = templates;
+            this.State = new UiCommandState(templates.Length > 0 ? templates[0].Text : null);
+        }
+
+        /// <summary>
+        /// Gets the display templates of the command.
+        /// </summary>
+        public UiCommandDataTemplate[] Templates { get; private set; }
+
         /// <summary>
         /// Gets the underlying command.
         /// </summary>

@@ -17,5 +17,10 @@ namespace GaltaVan.Mvvm
         {
             return dialogServices.MessageBoxService.ShowMessage(text, caption, buttons, icon);
         }
+
+        public static MessageResult ShowMessage(this IDialogServices dialogServices, string text, MessageButton buttons, MessageIcon icon)
+        {
+            return dialogServices.ShowMessage(text, string.Empty, buttons, icon);
+        }
     }
 }

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraNavBar;
 using GaltaVan;
-using GaltaVan.Profiler.Controls;
 using GaltaVan.NetMemProfiler.Controls;
 using GaltaVan.UI;
 using GaltaVan.Diagnostics;

@@ -67,6 +67,11 @@ namespace GaltaVan.NetMemProfiler
             }
         }
 
+        /// <summary>
+        /// The help of the host, or null when it has none.
+        /// </summary>
+        public IHelpProvider HelpProvider { get; protected set; }
+
         public abstract bool CanCreateView { get; }
 
         public abstract bool CanShowSource { get; }
@@ -89,6 +94,26 @@ namespace GaltaVan.NetMemProfiler
         public abstract IMessageBoxService MessageBoxService { get; }
 
         public abstract UserPreferences Preferences { get; }
+
+        /// <summary>
+        /// The settings that a session started without a project gets.
+        /// </summary>
+        public abstract SessionSettings DefaultSettings { get; }
+
+        /// <summary>
+        /// The filters that apply to all sessions.
+        /// </summary>
+        public abstract FilterDefinitionCollection DefaultFilters { get; }
+
+        /// <summary>
+        /// Tells the session views that the stored filters have changed.
+        /// </summary>
+        public abstract void NotifyFiltersChanged();
+
+        /// <summary>
+        /// Lets the user edit the stored filters: the default ones, the session's and its projects'.
+        /// </summary>
+        public abstract void ManageFilters(ProfilerSession session);
 
         public abstract ProfilerApplicationViewModel ViewModel { get; }
 
@@ -191,7 +216,7 @@ namespace GaltaVan.NetMemProfiler
         /// Creates a session that profiles the processes started from startInfos on this machine;
         /// the session joins comparison.
         /// </summary>
-        public abstract ActiveSession CreateLocalSession(ProfilerProject project, ProfileProcessStartInfo[] startInfos,
+        public abstract ActiveSession CreateLocalSession(ProfilerProject project, IList<ProfileProcessStartInfo> startInfos,
             SessionSettings settings, RealTimeLayoutsStorage realTimeLayouts, DataCollectionRuleCollection dataCollectionRules,
             ProfilerComparison comparison, bool loadSymbols, IPropertiesProvider configProperties = null);
 
@@ -207,7 +232,7 @@ namespace GaltaVan.NetMemProfiler
         }
 
         public abstract Task<ActiveSession> CreateRemoteSessionAsync(RemoteAgentConnectionInfo connectionInfo,
-            IRemoteProfilingCredentialsProvider credentialsProvider, ProfilerProject project, ProfileProcessStartInfo[] startInfos,
+            IRemoteProfilingCredentialsProvider credentialsProvider, ProfilerProject project, IList<ProfileProcessStartInfo> startInfos,
             SessionSettings settings, RealTimeLayoutsStorage realTimeLayouts, DataCollectionRuleCollection dataCollectionRules,
             ProfilerComparison comparison, IPropertiesProvider configProperties, OpInfoToken opInfo);
 

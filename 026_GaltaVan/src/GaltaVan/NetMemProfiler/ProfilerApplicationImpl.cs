@@ -265,6 +265,17 @@ namespace GaltaVan.NetMemProfiler
         }
 
         /// <summary>
+        /// Shows the filters dialog for the session's filter storages; its Apply stores the edits.
+        /// </summary>
+        public override void ManageFilters(ProfilerSession session)
+        {
+            using (var presenter = new ManageFiltersPresenter(session))
+            {
+                this.DialogServices.ShowDialog("Manage Filters", presenter.ViewModel);
+            }
+        }
+
+        /// <summary>
         /// Forgets the snapshots collected while a debugger stopped the process; only hosts with a
         /// debugger keep any.
         /// </summary>
@@ -362,11 +373,11 @@ namespace GaltaVan.NetMemProfiler
         /// processes and reports to the session. This program holds no agent, so no local session
         /// can be created here.
         /// </summary>
-        public override ActiveSession CreateLocalSession(ProfilerProject project, ProfileProcessStartInfo[] startInfos,
+        public override ActiveSession CreateLocalSession(ProfilerProject project, IList<ProfileProcessStartInfo> startInfos,
             SessionSettings settings, RealTimeLayoutsStorage realTimeLayouts, DataCollectionRuleCollection dataCollectionRules,
             ProfilerComparison comparison, bool loadSymbols, IPropertiesProvider configProperties = null)
         {
-            if (startInfos == null || startInfos.Length == 0)
+            if (startInfos == null || startInfos.Count == 0)
                 throw new ArgumentException("No process to profile.", nameof(startInfos));
 
             throw new ProfilerException("The native profiler agent is not available, so the session cannot be started.");
@@ -377,7 +388,7 @@ namespace GaltaVan.NetMemProfiler
         /// the remote agent connector, which this program does not hold.
         /// </summary>
         public override Task<ActiveSession> CreateRemoteSessionAsync(RemoteAgentConnectionInfo connectionInfo,
-            IRemoteProfilingCredentialsProvider credentialsProvider, ProfilerProject project, ProfileProcessStartInfo[] startInfos,
+            IRemoteProfilingCredentialsProvider credentialsProvider, ProfilerProject project, IList<ProfileProcessStartInfo> startInfos,
             SessionSettings settings, RealTimeLayoutsStorage realTimeLayouts, DataCollectionRuleCollection dataCollectionRules,
             ProfilerComparison comparison, IPropertiesProvider configProperties, OpInfoToken opInfo)
         {

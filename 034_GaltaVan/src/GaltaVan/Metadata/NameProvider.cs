@@ -104,6 +104,17 @@ namespace GaltaVan.Metadata
         }
 
         /// <summary>
+        /// Whether the field is shown as a property: a pseudo field, or the backing field of an
+        /// auto-implemented property ("&lt;Name&gt;k__BackingField").
+        /// </summary>
+        public bool IsPropertyField(TypeField field)
+        {
+            string name = field.Name;
+            return field.IsPseudoField ||
+                (name != null && name.StartsWith("<") && name.EndsWith(">k__BackingField"));
+        }
+
+        /// <summary>
         /// The field path in this provider's language, e.g. "entries[3].key".
         /// </summary>
         public string GetFullName(StructuredField field)

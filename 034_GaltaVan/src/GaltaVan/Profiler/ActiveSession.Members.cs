@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -36,7 +37,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// The session's real-time data; null when the session doesn't collect real-time data.
         /// </summary>
-        public GaltaVan.Profiler.RealTime.SessionRealTimeData RealTimeData
+        public override GaltaVan.Profiler.RealTime.SessionRealTimeData RealTimeData
         {
             get
             {
@@ -72,22 +73,51 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Saves the session to fileName: the selected snapshots, or all when selections is null.
         /// </summary>
-        public AsyncOp SaveAsync(string fileName, SnapShotSaveSelection[] selections, bool saveAll)
+        public override AsyncOp SaveAsync(string fileName, SnapShotSaveSelection[] selections, bool saveAll)
         {
+            this.OnBeforeSave(EventArgs.Empty);
             return this.RunBusy(async token =>
             {
                 await this.SaveAsync(fileName, selections, saveAll, token);
                 this.SavedSessionFile = new SessionFileHeader(fileName);
+                this.ClearModified();
             });
         }
 
-        /// <summary>
-        /// Writing a session file is the engine's part, and no writer of the format is in the
-        /// program, so a session is saved only by a session type that writes its own file.
-        /// </summary>
-        public virtual Task SaveAsync(string fileName, SnapShotSaveSelection[] selections, bool saveAll, OpInfoToken opInfo)
+        public override bool HasRealTimeData
         {
-            return Task.FromException(new ProfilerException("The session cannot be saved to '" + fileName + "'."));
+            get { return this.RealTimeData?.HasRealTimeData ?? false; }
+        }
+
+        /// <summary>
+        /// The project the session was started from; null when it was started without one.
+        /// </summary>
+        public ProfilerProject Project { get; protected set; }
+
+        /// <summary>
+        /// How each process that the session starts is started.
+        /// </summary>
+        public IList<ProfileProcessStartInfo> StartProcesses { get; protected set; }
+
+        public GaltaVan.Profiler.RealTime.Presenters.RealTimeLayoutsStorage RealTimeLayouts { get; protected set; }
+
+        public DataCollectionRuleCollection InstanceDataCollectionRules { get; protected set; }
+
+        public bool LoadSymbols { get; protected set; }
+
+        /// <summary>
+        /// The agent that runs a remote session; null for a local session.
+        /// </summary>
+        public GaltaVan.NetMemProfiler.Core.Serialization.RemoteAgentConnectionInfo RemoteAgentConnectionInfo { get; protected set; }
+
+        public GaltaVan.Profiler.Remote.IRemoteProfilingCredentialsProvider CredentialsProvider { get; protected set; }
+
+        /// <summary>
+        /// The peak snapshot pending for the primary process, or null.
+        /// </summary>
+        public PeakSnapshotInfo PeakSnapshot
+        {
+            get { return this.ProfiledProcess?.PeakSnapshot; }
         }
     }
 }

@@ -154,7 +154,7 @@ namespace GaltaVan.Profiler
             get { return !this.HasPendingPeakSnapshot; }
         }
 
-        public ProfiledProcess[] GetProfiledProcesses()
+        public override ProfiledProcess[] GetProfiledProcesses()
         {
             lock (this.processes)
             {
@@ -182,7 +182,7 @@ namespace GaltaVan.Profiler
             this.OnProcessesChanged();
         }
 
-        public void AddRef()
+        public override void AddRef()
         {
             Interlocked.Increment(ref this.refCount);
         }
@@ -190,7 +190,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Drops a reference; the last one stops a session that still runs.
         /// </summary>
-        public void Release()
+        public override void Release()
         {
             if (Interlocked.Decrement(ref this.refCount) == 0
                 && this.State != ActiveSessionState.Stopped

@@ -61,6 +61,15 @@ namespace GaltaVan.Profiler
             get { return this.instances; }
         }
 
+        /// <summary>
+        /// An iterator of the references of the snapshot's instances, without those that the
+        /// filter hides.
+        /// </summary>
+        public InstanceSnapshot.InstanceReferencesIterator InstanceReferences(ReferencesFilter filter)
+        {
+            return new InstanceSnapshot.InstanceReferencesIterator(this.instances, filter);
+        }
+
         public long InstanceDataSize
         {
             get { return this.instances.TotalSize; }

@@ -59,6 +59,8 @@ namespace GaltaVan.Profiler
             }
         }
 
+        private readonly Dictionary<uint, ResourceDescriptor> processResourceDescriptors = new Dictionary<uint, ResourceDescriptor>();
+
         private readonly Dictionary<ManagedRuntime, Dictionary<uint, ResourceDescriptor>> resourceDescriptors =
             new Dictionary<ManagedRuntime, Dictionary<uint, ResourceDescriptor>>();
 
@@ -71,7 +73,12 @@ namespace GaltaVan.Profiler
             lock (this.resourceDescriptors)
             {
                 Dictionary<uint, ResourceDescriptor> kinds;
-                if (!this.resourceDescriptors.TryGetValue(runtime, out kinds))
+                if (runtime == null)
+                {
+                    // Kinds of the whole process (no runtime) can't be keyed by their runtime.
+                    kinds = this.processResourceDescriptors;
+                }
+                else if (!this.resourceDescriptors.TryGetValue(runtime, out kinds))
                 {
                     kinds = new Dictionary<uint, ResourceDescriptor>();
                     this.resourceDescriptors.Add(runtime, kinds);
@@ -112,6 +119,16 @@ namespace GaltaVan.Profiler
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// The managed type of the runtime type of the given id; null when none of the process'
+        /// types has loaded it.
+        /// </summary>
+        public ManagedType GetManagedType(RuntimeTypeId typeId)
+        {
+            RuntimeType runtimeType = this.GetRuntimeType(typeId);
+            return runtimeType != null ? runtimeType.ManagedType : null;
         }
 
         public RuntimeType[] GetRuntimeTypes()

@@ -50,6 +50,48 @@ namespace GaltaVan.Profiler
             this.IsPeakSnapshotCollected = false;
         }
 
+        private readonly List<GaltaVan.Profiler.Memory.MemoryLeak> memoryLeaks = new List<GaltaVan.Profiler.Memory.MemoryLeak>();
+
+        /// <summary>
+        /// The resource tracker follows the process when its session was started with it.
+        /// </summary>
+        public bool ResourceTrackerEnabled
+        {
+            get { return this.Session.ResourceTrackerEnabled; }
+        }
+
+        /// <summary>
+        /// True once the process has reported a failed memory leak assertion.
+        /// </summary>
+        public bool HasMemoryLeaks
+        {
+            get { lock (this.memoryLeaks) return this.memoryLeaks.Count > 0; }
+        }
+
+        /// <summary>
+        /// Keeps the failed memory leak assertions that the process reports.
+        /// </summary>
+        internal void AddMemoryLeaks(GaltaVan.Profiler.Memory.MemoryLeak[] leaks)
+        {
+            lock (this.memoryLeaks)
+                this.memoryLeaks.AddRange(leaks);
+        }
+
+        public GaltaVan.Profiler.Memory.MemoryLeak[] GetAllMemoryLeaks()
+        {
+            lock (this.memoryLeaks)
+                return this.memoryLeaks.ToArray();
+        }
+
+        /// <summary>
+        /// The failed assertions that name the instance.
+        /// </summary>
+        public GaltaVan.Profiler.Memory.MemoryLeak[] GetMemoryLeaksForInstance(GaltaVan.Profiler.Memory.TypeInstanceId instanceId)
+        {
+            lock (this.memoryLeaks)
+                return this.memoryLeaks.FindAll(leak => Array.Exists(leak.GetInstances(), p => p.InstanceId == instanceId)).ToArray();
+        }
+
         /// <summary>
         /// Set in the field index of a custom field: such an index is resolved through HJ instead of
         /// the field table of a type.

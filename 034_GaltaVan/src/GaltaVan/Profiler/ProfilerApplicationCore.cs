@@ -37,7 +37,7 @@ namespace GaltaVan.Profiler
 
         public event EventHandler FiltersChanged;
 
-        public SessionSettings DefaultSettings => this.defaultSettings;
+        public override SessionSettings DefaultSettings => this.defaultSettings;
 
         public DataCollectionRuleCollection DefaultInstanceDataCollectionRules => this.defaultInstanceDataCollectionRules;
 
@@ -58,7 +58,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// The filters that apply to all sessions: the user's saved ones, else the installed ones.
         /// </summary>
-        public FilterDefinitionCollection DefaultFilters
+        public override FilterDefinitionCollection DefaultFilters
         {
             get
             {
@@ -112,7 +112,7 @@ namespace GaltaVan.Profiler
             this.IgnoredIssuesChanged?.Invoke(this, EventArgs.Empty);
         }
 
-        public void NotifyFiltersChanged()
+        public override void NotifyFiltersChanged()
         {
             this.FiltersChanged?.Invoke(this, EventArgs.Empty);
         }

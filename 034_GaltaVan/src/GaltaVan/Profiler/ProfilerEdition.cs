@@ -14,5 +14,7 @@ namespace GaltaVan.Profiler
         Enterprise,
 
         Unrestricted,
+
+        TrialExpired,
     }
 }

@@ -36,6 +36,7 @@ namespace GaltaVan.Profiler
             this.instanceDataCollectionRules = this.data.InstanceDataCollectionRules != null
                 ? new Memory.DataCollectionRuleCollection(this.data.InstanceDataCollectionRules) : new Memory.DataCollectionRuleCollection(true);
             this.instanceDataCollectionRules.RulesChanged += (sender, e) => this.IsModified = true;
+            this.Filters.Changed += (sender, e) => this.IsModified = true;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -53,6 +54,19 @@ namespace GaltaVan.Profiler
         public SessionSettings Settings => this.settings;
 
         public Memory.DataCollectionRuleCollection InstanceDataCollectionRules => this.instanceDataCollectionRules;
+
+        /// <summary>
+        /// The filters stored with the project, offered in the sessions started from it.
+        /// </summary>
+        public Memory.FilterDefinitionCollection Filters { get; } = new Memory.FilterDefinitionCollection();
+
+        /// <summary>
+        /// Whether the session was started from this project.
+        /// </summary>
+        public bool Contains(ProfilerSession session)
+        {
+            return session is ActiveSession activeSession && activeSession.Project == this;
+        }
 
         public bool IsModified
         {

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Threading;
@@ -19,6 +21,7 @@ namespace GaltaVan.Profiler
         protected ProfilerSession()
         {
             this.SessionFile = new SessionFile(this, null);
+            this.TrackModifications();
         }
 
         /// <summary>
@@ -35,6 +38,112 @@ namespace GaltaVan.Profiler
             this.InstanceAddressesIncluded = settings.IncludeInstanceAddress;
             this.AppDomainThreadTracking = settings.AppDomainThreadTracking;
             this.SessionFile = new SessionFile(this, null);
+            this.TrackModifications();
+        }
+
+        /// <summary>
+        /// Raised before the session is written to a file, so that the views can store their
+        /// state in it.
+        /// </summary>
+        public event EventHandler BeforeSave;
+
+        /// <summary>
+        /// True when the session holds snapshots, filters or ignored issues not yet saved.
+        /// </summary>
+        public bool IsModified { get; protected set; }
+
+        /// <summary>
+        /// The filters stored with this session.
+        /// </summary>
+        public FilterDefinitionCollection Filters { get; } = new FilterDefinitionCollection();
+
+        public bool HasAnySnapshot
+        {
+            get { return this.SessionFile.GetSnapshotHeaders().Length > 0; }
+        }
+
+        public virtual bool HasRealTimeData
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// The session's real-time data; null when the session has none.
+        /// </summary>
+        public virtual GaltaVan.Profiler.RealTime.SessionRealTimeData RealTimeData
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// The processes of the session; of a session without a process list, its primary process.
+        /// </summary>
+        public virtual ProfiledProcess[] GetProfiledProcesses()
+        {
+            ProfiledProcess process = this.PrimaryProcess;
+            return process != null ? new[] { process } : new ProfiledProcess[0];
+        }
+
+        /// <summary>
+        /// Holds a reference to the session; a session that lives only while referenced overrides
+        /// this and Release.
+        /// </summary>
+        public virtual void AddRef()
+        {
+        }
+
+        public virtual void Release()
+        {
+        }
+
+        /// <summary>
+        /// Whether the session can be written back to its own file without asking for one. The
+        /// program holds no writer of the session file format, so only a session type that
+        /// writes its own file can.
+        /// </summary>
+        public virtual bool CanQuickSave
+        {
+            get { return false; }
+        }
+
+        public virtual void QuickSave()
+        {
+            throw new ProfilerException("The session cannot be saved to '" + this.SessionFile.FilePath + "'.");
+        }
+
+        public void ClearModified()
+        {
+            this.IsModified = false;
+        }
+
+        /// <summary>
+        /// Saves the session to fileName: the selected snapshots, or all when selections is null.
+        /// </summary>
+        public virtual AsyncOp SaveAsync(string fileName, SnapShotSaveSelection[] selections, bool saveAll)
+        {
+            this.OnBeforeSave(EventArgs.Empty);
+            return AsyncOp.Execute(token => this.SaveAsync(fileName, selections, saveAll, token));
+        }
+
+        /// <summary>
+        /// Writing a session file is the engine's part, and no writer of the format is in the
+        /// program, so a session is saved only by a session type that writes its own file.
+        /// </summary>
+        public virtual Task SaveAsync(string fileName, SnapShotSaveSelection[] selections, bool saveAll, OpInfoToken opInfo)
+        {
+            return Task.FromException(new ProfilerException("The session cannot be saved to '" + fileName + "'."));
+        }
+
+        protected virtual void OnBeforeSave(EventArgs e)
+        {
+            this.BeforeSave?.Invoke(this, e);
+        }
+
+        private void TrackModifications()
+        {
+            this.SessionFile.SnapshotsChanged += (sender, e) => this.IsModified = true;
+            this.Filters.Changed += (sender, e) => this.IsModified = true;
+            this.IgnoredIssues.Changed += (sender, e) => this.IsModified = true;
         }
 
         /// <summary>

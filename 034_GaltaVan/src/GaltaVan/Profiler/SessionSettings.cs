@@ -135,6 +135,11 @@ namespace GaltaVan.Profiler
         public bool EnableDisposeTracker { get => this.enableDisposeTracker; set => this.Set(ref this.enableDisposeTracker, value); }
         public bool TrackHeapUtilization { get => this.trackHeapUtilization; set => this.Set(ref this.trackHeapUtilization, value); }
         public bool EnableAllocationCallStacks { get => this.enableAllocationCallStacks; set => this.Set(ref this.enableAllocationCallStacks, value); }
+
+        /// <summary>
+        /// How the allocation call stacks are walked and reduced.
+        /// </summary>
+        public CallStacksSettings CallStacksSettings { get; } = new CallStacksSettings();
         public bool EnableRootIdentification { get => this.enableRootIdentification; set => this.Set(ref this.enableRootIdentification, value); }
         public bool DisableInlining { get => this.disableInlining; set => this.Set(ref this.disableInlining, value); }
         public bool EnableResourceTracker { get => this.enableResourceTracker; set => this.Set(ref this.enableResourceTracker, value); }
@@ -191,6 +196,7 @@ namespace GaltaVan.Profiler
             this.EnableDisposeTracker = other.EnableDisposeTracker;
             this.TrackHeapUtilization = other.TrackHeapUtilization;
             this.EnableAllocationCallStacks = other.EnableAllocationCallStacks;
+            this.CallStacksSettings.Assign(other.CallStacksSettings);
             this.EnableRootIdentification = other.EnableRootIdentification;
             this.DisableInlining = other.DisableInlining;
             this.EnableResourceTracker = other.EnableResourceTracker;

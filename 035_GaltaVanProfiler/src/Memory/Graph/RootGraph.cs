@@ -232,6 +232,20 @@ namespace GaltaVan.Profiler.Memory.Graph
         }
 
         /// <summary>
+        /// Returns true when a new root node was added; an existing one is returned as it is.
+        /// </summary>
+        internal bool AddRootNodeIfNotExists(RootReferrer root, int shortestPathLevel, out RootGraphNode<T> node)
+        {
+            EnsureNotFrozen();
+            if (this.rootNodes.TryGetValue(root, out node))
+                return false;
+
+            node = new RootGraphNode<T>(GetUniqueNodeId(), root, shortestPathLevel);
+            NodeAdded(node);
+            return true;
+        }
+
+        /// <summary>
         /// Adds the edge fromNode -> toNode with its data, linking both nodes; an edge that exists
         /// already is kept as it is. Returns true when the edge was added.
         /// </summary>

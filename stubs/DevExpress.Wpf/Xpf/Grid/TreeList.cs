@@ -230,6 +230,12 @@ namespace DevExpress.Xpf.Grid
             return AllNodes(Nodes).FirstOrDefault(n => n.Content != null && Equals(n.Content.GetType().GetProperty(keyField)?.GetValue(n.Content), key));
         }
 
+        /// <summary>The node that shows the item.</summary>
+        public TreeListNode GetNodeByContent(object content)
+        {
+            return AllNodes(Nodes).FirstOrDefault(n => Equals(n.Content, content));
+        }
+
         static IEnumerable<TreeListNode> AllNodes(IEnumerable<TreeListNode> nodes)
         {
             foreach (TreeListNode n in nodes)

@@ -18,7 +18,6 @@ using GaltaVan.Profiler.Memory.Analysis;
 
 using GaltaVan.Profiler.Presenters;
 using GaltaVan.IO;
-using GaltaVan.Profiler.Controls;
 #endregion //using directives
 
 namespace GaltaVan.NetMemProfiler.Presenters

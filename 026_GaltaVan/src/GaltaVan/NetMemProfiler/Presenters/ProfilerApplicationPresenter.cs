@@ -7,7 +7,6 @@ using GaltaVan.Diagnostics;
 using GaltaVan.NetMemProfiler.Core;
 using GaltaVan.NetMemProfiler.Core.UI;
 using GaltaVan.Presenters;
-using GaltaVan.Profiler.Controls;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Analysis;
 using GaltaVan.Profiler.Presenters;

@@ -22,7 +22,6 @@ using GaltaVan.Profiler.Memory;
 
 using GaltaVan.Profiler.Presenters;
 using GaltaVan.Profiler.Memory.Analysis;
-using GaltaVan.Profiler.Controls;
 
 using GaltaVan.Profiler.Settings.ViewModels;
 

@@ -250,7 +250,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
                     if (count == null || cci.AllocatedInstancesCount == null)
                         return null;
                     else
-                        return (double) count.Value / cci.AllocatedInstancesCount.Value;
+                        return (double) count.Value / cci.AllocatedInstancesCount;
                 }
             }
             else if (this.settings.ShowPerSec)

@@ -1,6 +1,8 @@
 using DevExpress.Mvvm.POCO;
 
 using GaltaVan.ComponentModel;
+using GaltaVan.Profiler;
+using GaltaVan.Profiler.Runtime;
 
 namespace GaltaVan.NetMemProfiler.ViewModels
 {
@@ -18,5 +20,22 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         protected SnapshotSelectorViewModel()
         {
         }
+
+        /// <summary>
+        /// The snapshot shown, the snapshot it is compared with (ProcessSnapshotHeader.Empty for
+        /// none), and the runtime and AppDomain the data is limited to (null for all).
+        /// </summary>
+        public virtual ProcessSnapshotHeader SelectedSnapshot { get; set; }
+
+        public virtual ProcessSnapshotHeader ComparisonSnapshot { get; set; }
+
+        public virtual ManagedRuntime SelectedRuntime { get; set; }
+
+        public virtual ManagedAppDomain SelectedAppDomain { get; set; }
+
+        /// <summary>
+        /// True while the selected snapshots are being compared.
+        /// </summary>
+        public virtual bool IsComparing { get; set; }
     }
 }

@@ -22,7 +22,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
 		/// Factory through ViewModelSource, so the instance is a generated subclass with the POCO
 		/// bindings; the protected constructor keeps callers from using new.
 		/// </summary>
-		public static readonly Func<TasksViewModel> Create = ViewModelSource.Factory<TasksViewModel>( x => new TasksViewModel() );
+		public static readonly Func<TasksViewModel> Create = ViewModelSource.Factory<TasksViewModel>( () => new TasksViewModel() );
 
 		protected TasksViewModel()
 		{ 

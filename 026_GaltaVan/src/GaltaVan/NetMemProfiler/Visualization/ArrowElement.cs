@@ -85,6 +85,26 @@ namespace GaltaVan.NetMemProfiler.Visualization
         }
 
         /// <summary>
+        /// The head drawn at the head point, turned away from the direction point.
+        /// </summary>
+        protected PointD[] GetArrowPoints()
+        {
+            PointD headPoint = this.Canvas.GetPoint(this.m_headPointId);
+            return GetRotatedArrowPoints(headPoint, headPoint, this.Canvas.GetPoint(this.m_directionPointId), this.m_appearance.GetArrowData(CanvasArrowType.Short, 4, 4));
+        }
+
+        protected override RectangleD BoundsCore
+        {
+            get
+            {
+                RectangleD bounds = RectangleD.Empty;
+                foreach (PointD point in this.GetArrowPoints())
+                    bounds.Union(point);
+                return bounds;
+            }
+        }
+
+        /// <summary>
         /// Scales the unit head shape by length along the line and width across it, rotates it to
         /// match the line from directionPoint toward angleHeadPoint, then moves it to headPoint.
         /// </summary>

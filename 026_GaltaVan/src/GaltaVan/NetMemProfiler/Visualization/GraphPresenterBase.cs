@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Forms;
 using GaltaVan.Collections;
 using GaltaVan.Diagnostics;
-using GaltaVan.NetMemProfiler.Core.UI.WPF;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.NetMemProfiler.Visualization.ViewModels;

@@ -3,7 +3,6 @@
 using MemoryGraph = GaltaVan.Profiler.Memory.Graph;
 
 using GaltaVan.Diagnostics;
-using GaltaVan.NetMemProfiler.Core.Visualization;
 using GaltaVan.Profiler.Memory;
 using System;
 

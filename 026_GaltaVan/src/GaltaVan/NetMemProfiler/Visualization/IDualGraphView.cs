@@ -1,10 +1,8 @@
-using GaltaVan.Rendering.Services.Visualization;
 
 namespace GaltaVan.NetMemProfiler.Visualization
 {
     using Controls;
     using GaltaVan.Presenters;
-    using GaltaVan.Rendering;
     using GaltaVan.UI;
 
     /// <summary>

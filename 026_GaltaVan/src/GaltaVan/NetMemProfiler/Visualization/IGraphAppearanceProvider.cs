@@ -1,5 +1,3 @@
-using GaltaVan.Rendering.Services.Visualization;
-using GaltaVan.Rendering.Visualization;
 using GaltaVan.Presenters;
 
 namespace GaltaVan.NetMemProfiler.Visualization

@@ -6,11 +6,9 @@ using System.Drawing;
 
 namespace GaltaVan.NetMemProfiler.Visualization
 {
-	using Rendering;
 
 	using GaltaVan.NetMemProfiler.Presenters;
 	using GaltaVan.Presenters;
-	using GaltaVan.Rendering;
 	using GaltaVan.UI;
 
 	/// <summary>

@@ -1,14 +1,11 @@
 using System;
 using System.Windows.Forms;
 
-using GaltaVan.Rendering.Services.Visualization;
 
 namespace GaltaVan.NetMemProfiler.Visualization
 {
     using Controls;
     using GaltaVan.Presenters;
-    using GaltaVan.Rendering;
-    using GaltaVan.Rendering.Presenters;
     using GaltaVan.UI;
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 
-using GaltaVan.Rendering.Services.Visualization;
 
 namespace GaltaVan.NetMemProfiler.Visualization
 {

@@ -1,5 +1,5 @@
 namespace GaltaVan.NetMemProfiler.Visualization {
-    public class InstanceEdgeInfoPage : GaltaVan.NetMemProfiler.GraphElementInfoPage {
+    public class InstanceEdgeInfoPage : GraphElementInfoPage {
         private GaltaVan.Threading.AsyncOp elementIssuesOp;
 
         private int m_maxEdgeFields = 50;

@@ -15,7 +15,7 @@ namespace GaltaVan.NetMemProfiler.Visualization {
         /// Only edges get a page, and only once a presenter is attached; for anything else, null
         /// means no pages.
         /// </summary>
-        public override System.Collections.Generic.ICollection<GaltaVan.NetMemProfiler.GraphElementPanelPage> GetPanelPages(VisualGraphElement graphElement) {
+        public override System.Collections.Generic.ICollection<GraphElementPanelPage> GetPanelPages(VisualGraphElement graphElement) {
             if (GraphPresenter != null && graphElement is VisualEdge) {
                 return new GraphElementPanelPage[] { EdgeInfoPage };
             }

@@ -4,11 +4,6 @@ using System.ComponentModel;
 
 namespace GaltaVan.NetMemProfiler.Visualization
 {
-    public enum MagnifierStyle
-    {
-        MagnifyingGlass,
-        Balloon
-    }
     /// <summary>
     /// Proxy interactor which allows the user to zoom in on the graph 
     /// with a rubbery cursor.

@@ -1,7 +1,10 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Profiler.RealTime.Memory;
+using GaltaVan.Profiler.Runtime;
 using GaltaVan.Threading;
 
 namespace GaltaVan.Profiler.RealTime
@@ -18,7 +21,14 @@ namespace GaltaVan.Profiler.RealTime
         {
             this.Process = process;
             this.ReportTimes = new TimeCollection(0);
+            if (process.Session.ResourceTrackerEnabled)
+            {
+                this.ResourceRealTimeData = new ResourceRealTimeData(this);
+            }
         }
+
+        /// <summary>The real-time data of the unmanaged resources; null when resources are not tracked.</summary>
+        public ResourceRealTimeData ResourceRealTimeData { get; }
 
         public ProfiledProcess Process { get; }
 
@@ -33,6 +43,49 @@ namespace GaltaVan.Profiler.RealTime
         public void LeaveRead()
         {
             this.dataLock.ReleaseReaderLock();
+        }
+
+        private readonly Dictionary<ManagedRuntime, RuntimeRealTimeData> runtimeData = new Dictionary<ManagedRuntime, RuntimeRealTimeData>();
+
+        /// <summary>Raised when a comment has been added to the real-time data.</summary>
+        public event EventHandler RealTimeCommentAdded;
+
+        /// <summary>The real-time data of a runtime of the process, created on first request.</summary>
+        public RuntimeRealTimeData GetRuntimeData(ManagedRuntime runtime)
+        {
+            lock (this.runtimeData)
+            {
+                RuntimeRealTimeData data;
+                if (!this.runtimeData.TryGetValue(runtime, out data))
+                {
+                    data = new RuntimeRealTimeData(this, runtime);
+                    this.runtimeData.Add(runtime, data);
+                }
+
+                return data;
+            }
+        }
+
+        /// <summary>The real-time data of the runtimes that have any.</summary>
+        public RuntimeRealTimeData[] GetRuntimes()
+        {
+            lock (this.runtimeData)
+            {
+                return this.runtimeData.Values.ToArray();
+            }
+        }
+
+        /// <summary>The managed types that real-time data has been collected for.</summary>
+        public ICollection<ManagedType> GetCollectedTypes()
+        {
+            var types = new HashSet<ManagedType>();
+            foreach (RealTimeInstanceSetEntry entry in this.instanceSetEntries)
+            {
+                if (entry is RealTimeTypeEntry typeEntry)
+                    types.Add(typeEntry.Type);
+            }
+
+            return types;
         }
 
         private readonly List<RealTimeInstanceSetEntry> instanceSetEntries = new List<RealTimeInstanceSetEntry>();
@@ -55,6 +108,16 @@ namespace GaltaVan.Profiler.RealTime
         internal void AddTypeSummaryEntry(RealTimeTypeSummaryEntry entry)
         {
             this.typeSummaryEntries.Add(entry);
+        }
+
+        private readonly List<RealTimeResourceSummaryEntry> resourceSummaryEntries = new List<RealTimeResourceSummaryEntry>();
+
+        /// <summary>The per-kind resource summaries, in the order they were created.</summary>
+        public IReadOnlyList<RealTimeResourceSummaryEntry> ResourceSummaryEntries => this.resourceSummaryEntries;
+
+        internal void AddResourceSummaryEntry(RealTimeResourceSummaryEntry entry)
+        {
+            this.resourceSummaryEntries.Add(entry);
         }
 
         /// <summary>

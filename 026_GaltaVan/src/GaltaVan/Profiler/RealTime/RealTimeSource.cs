@@ -4,6 +4,7 @@ using GaltaVan.Diagnostics;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.RealTime;
+using GaltaVan.Profiler.RealTime.Memory;
 using GaltaVan.Profiler.RealTime.Presenters;
 using GaltaVan.Profiler.RealTime.Series;
 using GaltaVan.Services;

@@ -27,6 +27,11 @@ namespace GaltaVan.Profiler.RealTime
         public event EventHandler RealTimeDataUpdated;
 
         /// <summary>
+        /// The performance counters collected in the session.
+        /// </summary>
+        public PerfCounters.PerfCountersRealTimeData PerfCountersRealTimeData { get; } = new PerfCounters.PerfCountersRealTimeData();
+
+        /// <summary>
         /// True once real-time data has arrived for any process of the session.
         /// </summary>
         public bool HasRealTimeData

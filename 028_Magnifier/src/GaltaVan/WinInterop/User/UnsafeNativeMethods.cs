@@ -13,6 +13,9 @@ namespace GaltaVan.WinInterop.User {
         internal static extern nint SendMessage(nint hWnd, int msg, int wParam, int lParam);
 
         [DllImport("user32.dll")]
+        internal static extern bool EnableWindow(System.IntPtr hWnd, bool bEnable);
+
+        [DllImport("user32.dll")]
         internal static extern System.IntPtr GetDC(System.IntPtr hWnd);
 
         [DllImport("user32.dll")]

@@ -21,6 +21,18 @@ namespace GaltaVan.Metadata.Native
             this.isMemoryResource = isMemoryResource;
         }
 
+        /// <summary>
+        /// A resource known only by the id the profiled process gives it, before its names are read.
+        /// </summary>
+        internal UnmanagedResource(uint id)
+            : this(Guid.Empty, null, null, false)
+        {
+            this.s = id;
+        }
+
+        /// <summary>The id of the resource in its profiled process.</summary>
+        internal uint s { get; }
+
         public Guid ResourceGuid
         {
             get { return this.resourceGuid; }

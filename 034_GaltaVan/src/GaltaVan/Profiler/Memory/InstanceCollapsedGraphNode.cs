@@ -16,7 +16,7 @@ namespace GaltaVan.Profiler.Memory
         /// Null until EnsureCollapsedTypes runs; while null, OnNodeAdded and OnNodeRemoved skip
         /// bookkeeping, since the full rebuild will count every node anyway.
         /// </summary>
-        Dictionary<ManagedType, CollapsedInstancesData>? collapsedTypes;
+        Dictionary<ManagedType, Graph.CollapsedInstancesData>? collapsedTypes;
         long bytesCount;
         /// <summary>
         /// Cached only while exactly one type is present; cleared whenever a second type appears.
@@ -24,43 +24,44 @@ namespace GaltaVan.Profiler.Memory
         ManagedType? commonType;
         readonly ProfilerComparison comparison;
 
-        internal InstanceCollapsedGraphNode(ProfilerComparison comparison)
+        internal InstanceCollapsedGraphNode(GraphNodeId id, CollapsedInstanceRootGraph collapsedGraph)
+            : base(id, collapsedGraph)
         {
-            this.comparison = comparison;
+            this.comparison = collapsedGraph.Comparison;
         }
 
         /// <summary>
-        /// Copy constructor: each CollapsedInstancesData is cloned, so later adds or removes on the
+        /// Copy constructor: each Graph.CollapsedInstancesData is cloned, so later adds or removes on the
         /// copy do not change this node's tallies.
         /// </summary>
-        InstanceCollapsedGraphNode(InstanceCollapsedGraphNode node, bool hasSubNodes) : base(node, hasSubNodes)
+        InstanceCollapsedGraphNode(InstanceCollapsedGraphNode node, CollapsedRootGraph<TypeInstanceId> collapsedGraph) : base(node, collapsedGraph)
         {
             this.comparison = node.comparison;
 
             if (node.collapsedTypes != null)
             {
-                this.collapsedTypes = new Dictionary<ManagedType, CollapsedInstancesData>();
+                this.collapsedTypes = new Dictionary<ManagedType, Graph.CollapsedInstancesData>();
                 foreach (var item in node.collapsedTypes)
                 {
-                    this.collapsedTypes.Add(item.Key, new CollapsedInstancesData(item.Value));
+                    this.collapsedTypes.Add(item.Key, new Graph.CollapsedInstancesData(item.Value));
                 }
             }
 
             this.commonType = node.commonType;
         }
 
-        internal override CollapsedGraphNode<TypeInstanceId> OB(bool hasSubNodes)
+        internal override CollapsedGraphNode<TypeInstanceId> CopyForRoot(CollapsedRootGraph<TypeInstanceId> collapsedGraph)
         {
-            return new InstanceCollapsedGraphNode(this, hasSubNodes);
+            return new InstanceCollapsedGraphNode(this, collapsedGraph);
         }
 
         /// <summary>
         /// Clears the per-type map but keeps it non-null, so later node additions are tallied
         /// incrementally rather than by a full rebuild.
         /// </summary>
-        internal override void OZ()
+        internal override void ClearInternal()
         {
-            base.OZ();
+            base.ClearInternal();
             if (this.collapsedTypes != null)
                 this.collapsedTypes.Clear();
             this.commonType = null;
@@ -87,7 +88,7 @@ namespace GaltaVan.Profiler.Memory
             }
         }
 
-        public IDictionary<ManagedType, CollapsedInstancesData> CollapsedTypes
+        public IDictionary<ManagedType, Graph.CollapsedInstancesData> CollapsedTypes
         {
             get
             {
@@ -115,22 +116,21 @@ namespace GaltaVan.Profiler.Memory
             if (this.collapsedTypes != null)
             {
                 var typeNode = ((ItemGraphNode<TypeInstanceId>) node);
-                var instance = this.comparison.GetTypeInstanceAccessor(typeNode.NodeId);
-                var session = this.comparison.PrimarySession;
-                var type = session.GetManagedType(instance.TypeId);
+                var instance = this.comparison.GetTypeInstanceAccessor(typeNode.ItemId);
+                var type = this.comparison.PrimaryProcess.GetManagedType(instance.TypeId);
 
                 // The first instance of a new type makes the type mixed once more than one key
                 // exists, so the cached common type is dropped.
                 if (!this.collapsedTypes.TryGetValue(type, out var data))
                 {
-                    data = new CollapsedInstancesData();
+                    data = new Graph.CollapsedInstancesData();
                     this.collapsedTypes.Add(type, data);
                     if (this.collapsedTypes.Count > 1)
                         this.commonType = null;
                 }
 
                 var size = instance.Size;
-                data.Add(size);
+                data.AddInstance(size);
             }
         }
 
@@ -140,15 +140,14 @@ namespace GaltaVan.Profiler.Memory
             if (this.collapsedTypes != null)
             {
                 var typeNode = ((ItemGraphNode<TypeInstanceId>)node);
-                var instance = this.comparison.GetTypeInstanceAccessor(typeNode.NodeId);
-                var session = this.comparison.PrimarySession;
-                var type = session.GetManagedType(instance.TypeId);
+                var instance = this.comparison.GetTypeInstanceAccessor(typeNode.ItemId);
+                var type = this.comparison.PrimaryProcess.GetManagedType(instance.TypeId);
 
                 // A type missing from the map is ignored; once a type's count reaches zero its
                 // entry is removed, so CollapsedTypes never lists empty types.
                 if (this.collapsedTypes.TryGetValue(type, out var data))
                 {
-                    data.Remove(instance.Size);
+                    data.RemoveInstance(instance.Size);
                     if (data.InstancesCount == 0)
                         this.collapsedTypes.Remove(type);
                 }
@@ -163,24 +162,23 @@ namespace GaltaVan.Profiler.Memory
         {
             if (this.collapsedTypes == null)
             {
-                this.collapsedTypes = new Dictionary<ManagedType, CollapsedInstancesData>();
+                this.collapsedTypes = new Dictionary<ManagedType, Graph.CollapsedInstancesData>();
                 this.bytesCount = 0;
-                var session = this.comparison.PrimarySession;
-                foreach (ItemGraphNode<TypeInstanceId> node in this.Nodes)
+                foreach (GraphNodeId nodeId in this.Nodes)
                 {
-                    var nodeID = node.NodeId;
-                    var instance = this.comparison.GetTypeInstanceAccessor(nodeID);
-                    var type = session.GetManagedType(instance.TypeId);
+                    var node = (ItemGraphNode<TypeInstanceId>)this.BaseGraph.GetNode(nodeId);
+                    var instance = this.comparison.GetTypeInstanceAccessor(node.ItemId);
+                    var type = this.comparison.PrimaryProcess.GetManagedType(instance.TypeId);
 
                     if (!this.collapsedTypes.TryGetValue(type, out var data))
                     {
-                        data = new CollapsedInstancesData();
+                        data = new Graph.CollapsedInstancesData();
                         this.collapsedTypes.Add(type, data);
                         if (this.collapsedTypes.Count > 1)
                             this.commonType = null;
                     }
 
-                    data.Add(instance.Size);
+                    data.AddInstance(instance.Size);
                     this.bytesCount += instance.Size;
                 }
             }
@@ -209,9 +207,9 @@ namespace GaltaVan.Profiler.Memory
         {
             get
             {
-                foreach (ItemGraphNode<TypeInstanceId> node in this.Nodes)
+                foreach (GraphNodeId nodeId in this.Nodes)
                 {
-                    yield return node.NodeId;
+                    yield return ((ItemGraphNode<TypeInstanceId>)this.BaseGraph.GetNode(nodeId)).ItemId;
                 }
             }
         }
@@ -222,6 +220,21 @@ namespace GaltaVan.Profiler.Memory
             {
                 return this.NodesCount;
             }
+        }
+
+        public bool ContainsInstance(TypeInstanceId instanceId)
+        {
+            return this.LookupSingleNode(instanceId) != null;
+        }
+
+        public ManagedType? GetSingleType(ProfilerComparison comparison)
+        {
+            return this.CommonType;
+        }
+
+        public IDictionary<ManagedType, Graph.CollapsedInstancesData> GetCollapsedTypes(ProfilerComparison comparison)
+        {
+            return this.CollapsedTypes;
         }
     }
 }

@@ -14,6 +14,7 @@ namespace GaltaVan.Profiler.Memory
         private readonly Dictionary<ManagedType, List<TypeInstance>> instancesByType = new Dictionary<ManagedType, List<TypeInstance>>();
         private readonly Dictionary<TypeInstanceId, List<TypeInstanceId>> referrers = new Dictionary<TypeInstanceId, List<TypeInstanceId>>();
         private long totalSize;
+        private readonly Dictionary<uint, List<RootReferrer>> rootReferrers = new Dictionary<uint, List<RootReferrer>>();
 
         public int InstancesCount
         {
@@ -67,6 +68,31 @@ namespace GaltaVan.Profiler.Memory
             return instance;
         }
 
+        /// <summary>
+        /// Records that <paramref name="referrer"/> is a root of the given instance.
+        /// </summary>
+        public void AddRoot(TypeInstanceId instanceId, RootReferrer referrer)
+        {
+            List<RootReferrer> referrers;
+            if (!this.rootReferrers.TryGetValue(instanceId.ToValue(), out referrers))
+            {
+                referrers = new List<RootReferrer>();
+                this.rootReferrers.Add(instanceId.ToValue(), referrers);
+            }
+            referrers.Add(referrer);
+        }
+
+        /// <summary>
+        /// The roots of the given instance; empty when it is not a root.
+        /// </summary>
+        internal IList<RootReferrer> GetRootReferrers(uint instanceId)
+        {
+            List<RootReferrer> referrers;
+            if (this.rootReferrers.TryGetValue(instanceId, out referrers))
+                return referrers.AsReadOnly();
+            return new RootReferrer[0];
+        }
+
         public bool Contains(TypeInstanceId instanceId)
         {
             return this.instances.ContainsKey(instanceId);
@@ -99,6 +125,51 @@ namespace GaltaVan.Profiler.Memory
             if (type != null && this.instancesByType.TryGetValue(type, out typeInstances))
                 return typeInstances.AsReadOnly();
             return new TypeInstance[0];
+        }
+
+        /// <summary>
+        /// Goes through the references of one instance at a time to reachable instances, each
+        /// with the index of its reference field, leaving out the references that the filter hides.
+        /// One iterator is used for instance after instance.
+        /// </summary>
+        public sealed class InstanceReferencesIterator
+        {
+            private readonly InstanceSnapshot snapshot;
+            private readonly ReferencesFilter filter;
+            private TypeInstanceId fromId;
+            private TypeInstanceId[] references = new TypeInstanceId[0];
+            private int index;
+
+            internal InstanceReferencesIterator(InstanceSnapshot snapshot, ReferencesFilter filter)
+            {
+                this.snapshot = snapshot;
+                this.filter = filter;
+            }
+
+            public void IterateReachable(TypeInstanceId instanceId)
+            {
+                TypeInstance instance = this.snapshot.GetTypeInstance(instanceId);
+                this.fromId = instanceId;
+                this.references = instance != null ? instance.GetReferences(ReferencesOption.IncludeUnreachable) : new TypeInstanceId[0];
+                this.index = -1;
+            }
+
+            public bool MoveNext()
+            {
+                while (++this.index < this.references.Length)
+                {
+                    TypeInstance target = this.snapshot.GetTypeInstance(this.references[this.index]);
+                    if (target != null && target.IsReachable
+                        && (this.filter == null || !this.filter.IsReferenceHidden(this.fromId, this.references[this.index])))
+                        return true;
+                }
+                return false;
+            }
+
+            public RelatedReference Current
+            {
+                get { return new RelatedReference(this.index, this.references[this.index]); }
+            }
         }
     }
 }

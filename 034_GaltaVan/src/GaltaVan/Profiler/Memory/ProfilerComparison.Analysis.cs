@@ -10,6 +10,38 @@ namespace GaltaVan.Profiler.Memory
     /// </summary>
     public partial class ProfilerComparison
     {
+        private readonly ComparisonIgnoredIssues ignoredIssues = new ComparisonIgnoredIssues();
+        private readonly TypeInspectorEngine typeInspector = new TypeInspectorEngine();
+
+        /// <summary>
+        /// The ignored issues that the comparison applies before those of its session.
+        /// </summary>
+        internal ComparisonIgnoredIssues PI
+        {
+            get { return this.ignoredIssues; }
+        }
+
+        /// <summary>
+        /// The instances of the primary snapshot, with their roots.
+        /// </summary>
+        internal InstanceSnapshot EI
+        {
+            get { return this.primarySnapshot.Instances; }
+        }
+
+        internal TypeInspectorEngine TypeInspector
+        {
+            get { return this.typeInspector; }
+        }
+
+        /// <summary>
+        /// An instance is large when both generation bits of its state are set (generation 3).
+        /// </summary>
+        internal bool IsLargeInstance(InstanceState state)
+        {
+            return TypeInstanceFilterSelector.GetGeneration(state) == 3;
+        }
+
         /// <summary>
         /// Runs the analysers over the comparison in the background, adding the issues found to
         /// <paramref name="analysisResult"/> (a new result when null), which the operation returns.

@@ -72,9 +72,10 @@ namespace GaltaVan.Profiler.Memory
                 using (this.EnterWrite())
                 {
                     this.primarySession = value;
-                    this.version = new object();
+                    this.NewVersion();
                 }
 
+                this.OnVersionChanged();
                 this.OnPrimarySessionChanged(EventArgs.Empty);
             }
         }
@@ -144,7 +145,7 @@ namespace GaltaVan.Profiler.Memory
             this.PrimarySession = null;
             using (this.EnterWrite())
             {
-                this.version = new object();
+                this.NewVersion();
                 this.isDisposed = true;
             }
         }

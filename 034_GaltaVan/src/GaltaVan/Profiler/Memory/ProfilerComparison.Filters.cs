@@ -15,8 +15,18 @@ namespace GaltaVan.Profiler.Memory
         public ManagedExecutionContextFilter ExecutionContextFilter
         {
             get { return this.executionContextFilter; }
-            private set { this.executionContextFilter = value ?? ManagedExecutionContextFilter.Empty; }
+            private set
+            {
+                value = value ?? ManagedExecutionContextFilter.Empty;
+                if (this.executionContextFilter != value)
+                {
+                    this.executionContextFilter = value;
+                    this.ExecutionContextFilterChanged?.Invoke(this, System.EventArgs.Empty);
+                }
+            }
         }
+
+        public event System.EventHandler ExecutionContextFilterChanged;
 
         /// <summary>
         /// The filter that the whole comparison is limited to, or null when it is not filtered.

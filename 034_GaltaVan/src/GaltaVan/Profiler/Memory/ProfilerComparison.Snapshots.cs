@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 
 using GaltaVan.Metadata.Managed;
@@ -94,19 +95,28 @@ namespace GaltaVan.Profiler.Memory
             token.Start("Comparing snapshots", true);
             var types = new Dictionary<ManagedType, ComparedTypeInfo>();
             var instances = new Dictionary<TypeInstanceId, TypeInstance>();
-            await Task.Run(() => CompareSnapshots(primarySnapshot.Instances, comparisonSnapshot.Instances, types, instances, token), token.CancellationToken).ConfigureAwait(false);
-
             bool processChanged;
-            using (this.EnterWrite())
+            Interlocked.Increment(ref this.modifyCount);
+            try
             {
-                processChanged = !primarySnapshot.SameProcess(this.primarySnapshot);
-                this.primarySnapshot = primarySnapshot;
-                this.comparisonSnapshot = comparisonSnapshot;
-                this.comparedTypes = types;
-                this.comparedInstances = instances;
-                this.version = new object();
+                await Task.Run(() => CompareSnapshots(primarySnapshot.Instances, comparisonSnapshot.Instances, types, instances, token), token.CancellationToken).ConfigureAwait(false);
+
+                using (this.EnterWrite())
+                {
+                    processChanged = !primarySnapshot.SameProcess(this.primarySnapshot);
+                    this.primarySnapshot = primarySnapshot;
+                    this.comparisonSnapshot = comparisonSnapshot;
+                    this.comparedTypes = types;
+                    this.comparedInstances = instances;
+                    this.NewVersion();
+                }
+            }
+            finally
+            {
+                Interlocked.Decrement(ref this.modifyCount);
             }
 
+            this.OnVersionChanged();
             if (processChanged)
                 this.eventInvoker.RaiseEvent(this.PrimaryProcessChanged, this, EventArgs.Empty);
             this.eventInvoker.RaiseEvent(this.ComparedSnapshotsChanged, this, EventArgs.Empty);

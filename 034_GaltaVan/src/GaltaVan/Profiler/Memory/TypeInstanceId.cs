@@ -22,6 +22,33 @@ namespace GaltaVan.Profiler.Memory
             get { return iid != 0; }
         }
 
+        /// <summary>
+        /// An id that stands for a graph's origin rather than for a heap instance: the empty id of a
+        /// graph built from several referrers, or a wrapped resource instance (see P).
+        /// </summary>
+        public bool IsOriginId
+        {
+            get { return iid == 0 || (iid & ResourceInstanceFlag) != 0; }
+        }
+
+        /// <summary>
+        /// Set on the ids that wrap a resource instance; heap instance ids never reach it.
+        /// </summary>
+        const uint ResourceInstanceFlag = 0x80000000;
+
+        /// <summary>
+        /// The id that stands for a resource instance, as the origin of a resource root graph.
+        /// </summary>
+        internal static TypeInstanceId P(ResourceTracker.ResourceInstanceId resourceInstanceId)
+        {
+            return new TypeInstanceId(resourceInstanceId.Value | ResourceInstanceFlag);
+        }
+
+        public static TypeInstanceId FromInstanceId(ResourceTracker.ResourceInstanceId resourceInstanceId)
+        {
+            return P(resourceInstanceId);
+        }
+
         public int FastHashCode
         {
             get { return (int)iid; }

@@ -2,8 +2,6 @@ namespace GaltaVan.NetMemProfiler.Visualization.Magnifier
 {
 	using System;
 
-	delegate double ScalarFunction( double x );
-
 	class SimpleNewtonRaphsonSolver
 	{
 		public SimpleNewtonRaphsonSolver()

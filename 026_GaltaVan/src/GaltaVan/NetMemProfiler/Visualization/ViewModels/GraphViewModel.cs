@@ -2,9 +2,7 @@ using DevExpress.Mvvm;
 
 using GaltaVan.Diagnostics;
 using GaltaVan.Mvvm;
-using GaltaVan.NetMemProfiler.Utility.Messaging;
 using GaltaVan.NetMemProfiler.ViewModels;
-using GaltaVan.NetMemProfiler.Visualization.Graph;
 using GaltaVan.NetMemProfiler.Visualization.Wpf;
 using GaltaVan.Presenters;
 using GaltaVan.Profiler.Memory.Graph;

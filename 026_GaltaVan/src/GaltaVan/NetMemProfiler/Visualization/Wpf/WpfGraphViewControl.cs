@@ -18,9 +18,6 @@ using System.Windows.Threading;
 
 namespace GaltaVan.NetMemProfiler.Visualization.Wpf
 {
-    using WpfAnimatedCanvas = GaltaVan.Visualization.Wpf.WpfAnimatedCanvas;
-    using ICanvasContainer = GaltaVan.Visualization.ICanvasContainer;
-    using IGraphElementPanelButtonView = GaltaVan.Visualization.IGraphElementPanelButtonView;
 
     /// <summary>
     /// Container for the WPF graph visualization.

@@ -52,7 +52,7 @@ namespace GaltaVan.Profiler.RealTime.Series
         }
 
         /// <summary>
-        /// A Cleared modification raises Cleared and any other change raises Appended. This always
+        /// A Changed modification raises Changed and any other change raises Appended. This always
         /// returns true.
         /// </summary>
         protected override bool UpdateCore( bool allowStopOnPendingWrite )
@@ -60,7 +60,7 @@ namespace GaltaVan.Profiler.RealTime.Series
             BufferModification modification = this.timedExpandedBuffer.UpdateExpansion();
             if( modification != BufferModification.None )
             {
-                this.RaiseDataChanged( modification == BufferModification.Cleared ? RealTimeSeriesChangeType.Cleared : RealTimeSeriesChangeType.Appended );
+                this.RaiseDataChanged( modification == BufferModification.Changed ? RealTimeSeriesChangeType.Changed : RealTimeSeriesChangeType.Appended );
             }
 
             return true;

@@ -12,25 +12,34 @@ namespace GaltaVan.Profiler.RealTime.Series
         /// Recursion is allowed so the same thread can nest EnterRead calls.
         /// </summary>
         private System.Threading.ReaderWriterLockSlim rwLock = new System.Threading.ReaderWriterLockSlim(System.Threading.LockRecursionPolicy.SupportsRecursion);
-        private readonly RealTimeDataBase realTimeData;
+        private readonly System.Action enterDataRead;
+        private readonly System.Action leaveDataRead;
 
         internal RealTimeSourceSeriesLock(RealTimeDataBase realTimeData)
             : base(null)
         {
-            this.realTimeData = realTimeData;
+            this.enterDataRead = () => realTimeData.EnterRead();
+            this.leaveDataRead = realTimeData.LeaveRead;
+        }
+
+        internal RealTimeSourceSeriesLock(PerfCounters.PerfCountersRealTimeData realTimeData)
+            : base(null)
+        {
+            this.enterDataRead = () => realTimeData.EnterRead();
+            this.leaveDataRead = realTimeData.LeaveRead;
         }
 
         protected override void EnterReadCore()
         {
             this.rwLock.EnterReadLock();
-            this.realTimeData.EnterRead();
+            this.enterDataRead();
         }
 
         protected override void LeaveReadCore()
         {
             // Released in the reverse order of EnterReadCore, so the data source is left before
             // the outer lock.
-            this.realTimeData.LeaveRead();
+            this.leaveDataRead();
             this.rwLock.ExitReadLock();
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace GaltaVan.Profiler.Memory.Analysis
 {
@@ -19,10 +20,22 @@ namespace GaltaVan.Profiler.Memory.Analysis
             {
                 if (analyserTypes == null)
                 {
-                    List<Type> types = new List<Type>();
-                    foreach (Type type in typeof(IssueAnalyser).Assembly.GetTypes())
+                    // Types that need a library which can't be loaded (the WPF assemblies where WPF
+                    // doesn't run) are left out.
+                    Type[] assemblyTypes;
+                    try
                     {
-                        if (!type.IsAbstract && typeof(IssueAnalyser).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
+                        assemblyTypes = typeof(IssueAnalyser).Assembly.GetTypes();
+                    }
+                    catch (ReflectionTypeLoadException e)
+                    {
+                        assemblyTypes = e.Types;
+                    }
+
+                    List<Type> types = new List<Type>();
+                    foreach (Type type in assemblyTypes)
+                    {
+                        if (type != null && !type.IsAbstract && typeof(IssueAnalyser).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
                             types.Add(type);
                     }
 

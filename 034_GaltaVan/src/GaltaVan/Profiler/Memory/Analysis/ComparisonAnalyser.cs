@@ -188,7 +188,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
             using (AcquiredSlimReadLock l = this._comparison.EnterRead())
             {
-                UR.C();
+                UpdateRegion.Begin();
 
                 try
                 {
@@ -329,7 +329,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                             analyser.Dispose();
                     }
 
-                    UR.Z();
+                    UpdateRegion.End();
                 }
             }
         }

@@ -65,6 +65,11 @@ namespace GaltaVan.Profiler.Memory.Graph
         /// <summary>
         /// The node is held by the finalizer; kept apart from Weak when contents are merged.
         /// </summary>
-        Finalizer = 0x400
+        Finalizer = 0x400,
+
+        /// <summary>
+        /// The node stands for a tracked resource instance, not a heap instance.
+        /// </summary>
+        ResourceInstance = 0x800
     }
 }

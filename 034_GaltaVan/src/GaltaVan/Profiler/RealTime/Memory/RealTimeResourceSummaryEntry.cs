@@ -1,7 +1,3 @@
-using System;
-using System.IO;
-
-using GaltaVan.Metadata.Native;
 
 namespace GaltaVan.Profiler.RealTime.Memory
 {
@@ -13,31 +9,52 @@ namespace GaltaVan.Profiler.RealTime.Memory
 	/// </remarks>
 	public class RealTimeResourceSummaryEntry : RealTimeResourceEntry
 	{
-		internal RealTimeResourceSummaryEntry(int customInitialCount, UnmanagedResourceEntry CurrentDataRef)
-			: base(null, customInitialCount, CurrentDataRef)
+		private int allocedInstances;
+		private long allocedBytes;
+		private int allocedAssociatedInstances;
+		private long allocedAssociatedBytes;
+		private int totalInstances;
+		private long totalBytes;
+		private int totalAssociatedInstances;
+		private long totalAssociatedBytes;
+
+		internal RealTimeResourceSummaryEntry(int analysisIndex, IRealTimeDataHandler handler)
+			: base(null, analysisIndex, handler)
 		{
 		}
 
-		internal RealTimeResourceSummaryEntry(UnmanagedResourceEntry CurrentDataRef, BinaryReader reader, int dataVersion)
-			: base(CurrentDataRef, null, reader, dataVersion)
+		internal RealTimeResourceSummaryEntry(IRealTimeDataHandler handler)
+			: base(handler, null)
 		{
 		}
 
-		internal void DeltaInUnused(RealTimeResourceEntry delta)
+		/// <summary>
+		/// Adds the last item of a resource entry to the running sums; call it for every entry of
+		/// the kind, then F once.
+		/// </summary>
+		internal void A(RealTimeResourceEntry entry)
 		{
-			RealTimeResourceDeltaBufferItem bufferItem = delta.DeltaBuffer.LastItem;
-			this.currentData.DeltaInUnused(bufferItem);
+			RealTimeResourceDeltaBufferItem item = entry.DeltaBuffer.LastItem;
+			this.allocedInstances += item.AllocedInstancesCount;
+			this.allocedBytes += item.AllocedBytesCount;
+			this.allocedAssociatedInstances += item.AllocedAssociatedInstancesCount;
+			this.allocedAssociatedBytes += item.AllocedAssociatedBytesCount;
+			this.totalInstances += item.TotalInstancesCount;
+			this.totalBytes += item.TotalBytesCount;
+			this.totalAssociatedInstances += item.TotalAssociatedInstancesCount;
+			this.totalAssociatedBytes += item.TotalAssociatedBytesCount;
 		}
 
-		internal void FlushDelta()
+		/// <summary>
+		/// Stores the sums as the next item and clears them, so each report starts from zero.
+		/// </summary>
+		internal void F()
 		{
-			// Folds the last buffered delta of currentRef into the unused part of the current data
-			// before the reference is cleared.
-			DeltaInUnused(currentRef);
-
-			// After the reset, the next flush works on the default value unless a new reference is
-			// assigned first.
-			currentRef = default(UnmanagedResourceEntry);
+			this.DeltaBuffer.VQ(this.DeltaBuffer.ExpandedTotalCount, new RealTimeResourceDeltaBufferItem(
+				this.allocedInstances, this.allocedBytes, this.allocedAssociatedInstances, this.allocedAssociatedBytes,
+				this.totalInstances, this.totalBytes, this.totalAssociatedInstances, this.totalAssociatedBytes));
+			this.allocedInstances = this.allocedAssociatedInstances = this.totalInstances = this.totalAssociatedInstances = 0;
+			this.allocedBytes = this.allocedAssociatedBytes = this.totalBytes = this.totalAssociatedBytes = 0L;
 		}
 	}
 }

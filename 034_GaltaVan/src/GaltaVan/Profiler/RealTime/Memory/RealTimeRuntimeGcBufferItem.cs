@@ -20,12 +20,14 @@ namespace GaltaVan.Profiler.RealTime.Memory
             this.BytesMoved = bytesMoved;
             this.RootReferencesCount = rootReferencesCount;
             this.NonNullRootReferencesCount = nonNullRootReferencesCount;
+            this.Generation = 0;
         }
 
         internal RealTimeRuntimeGcBufferItem(RuntimeStatsNotification notification)
             : this(notification.Gen0GcCount, notification.Gen1GcCount, notification.Gen2GcCount, notification.BytesMoved,
                 notification.RootReferencesCount, notification.NonNullRootReferencesCount)
         {
+            this.Generation = notification.Generation;
         }
 
         /// <summary>
@@ -39,6 +41,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             this.BytesMoved = reader.IQ();
             this.RootReferencesCount = reader.UQ();
             this.NonNullRootReferencesCount = reader.UQ();
+            this.Generation = 0;
             if (itemSize > ItemSize)
             {
                 reader.SkipBytes(itemSize - ItemSize);
@@ -57,6 +60,9 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
         public int NonNullRootReferencesCount { get; }
 
+        /// <summary>The generation of the GC; negative for a sample taken at no GC (the seed sample).</summary>
+        public int Generation { get; }
+
         internal void Write(BinaryWriter writer)
         {
             writer.Write(this.Gen0GcCount);
@@ -72,7 +78,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
             return this.Gen0GcCount == other.Gen0GcCount && this.Gen1GcCount == other.Gen1GcCount
                 && this.Gen2GcCount == other.Gen2GcCount && this.BytesMoved == other.BytesMoved
                 && this.RootReferencesCount == other.RootReferencesCount
-                && this.NonNullRootReferencesCount == other.NonNullRootReferencesCount;
+                && this.NonNullRootReferencesCount == other.NonNullRootReferencesCount
+                && this.Generation == other.Generation;
         }
     }
 }

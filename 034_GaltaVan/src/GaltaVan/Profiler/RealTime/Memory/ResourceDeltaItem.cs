@@ -7,5 +7,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
     {
         internal uint u;
         internal uint n;
+        // The resource's counts in the report.
+        internal RealTimeResourceDeltaBufferItem counts;
     }
 }

@@ -46,7 +46,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 uint resourceId = reader.DQ();
                 uint kindId = reader.DQ();
-                ResourceDescriptor kind = process.R((ManagedRuntime)null, kindId);
+                ResourceDescriptor kind = process.GetResourceDescriptor((ManagedRuntime)null, kindId);
                 ResourceKey key = new ResourceKey(resourceId, kindId);
                 RealTimeResourceEntry entry;
                 if (!this.resourceEntries.TryGetValue(key, out entry))
@@ -97,13 +97,13 @@ namespace GaltaVan.Profiler.RealTime.Memory
             for (int s = 0; s < summaryCount; s++)
             {
                 uint kindId = reader.DQ();
-                ResourceDescriptor kind = process.R((ManagedRuntime)null, kindId);
+                ResourceDescriptor kind = process.GetResourceDescriptor((ManagedRuntime)null, kindId);
                 RealTimeResourceSummaryEntry summaryEntry;
                 if (!this.summaryEntries.TryGetValue(kindId, out summaryEntry))
                 {
                     summaryEntry = new RealTimeResourceSummaryEntry(kind);
                     this.summaryEntries.Add(kindId, summaryEntry);
-                    this.Owner.F(summaryEntry);
+                    this.Owner.AddResourceSummaryEntry(summaryEntry);
                 }
 
                 summaryEntry.u(reader, initial, index);
@@ -160,7 +160,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 if (!this.resourceEntries.TryGetValue(key, out resourceEntry))
                 {
                     var unmanagedResource = process.GetUnmanagedResource(resourceId);
-                    var resourceKind = process.R((ManagedRuntime)null, kindId);
+                    var resourceKind = process.GetResourceDescriptor((ManagedRuntime)null, kindId);
                     resourceEntry = new RealTimeResourceEntry(unmanagedResource, index, resourceKind);
                     newEntries.Add(resourceEntry);
                     this.AddResourceEntry(resourceEntry);
@@ -219,7 +219,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 summaryEntry = new RealTimeResourceSummaryEntry(index, kind);
                 this.summaryEntries.Add(kindId, summaryEntry);
-                this.Owner.F(summaryEntry);
+                this.Owner.AddResourceSummaryEntry(summaryEntry);
             }
             return summaryEntry;
         }

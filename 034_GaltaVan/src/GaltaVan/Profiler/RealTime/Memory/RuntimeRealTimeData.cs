@@ -358,7 +358,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             if (this.gcReports.ExpandedCount == 0 && !this.gcReports.IsReduced)
             {
-                this.gcReports.AddRuntimeStatsNotification(this.gcReports.ExpandedTotalCount, new RuntimeStatsNotification());
+                this.gcReports.AddRuntimeStatsNotification(this.gcReports.ExpandedTotalCount, new RuntimeStatsNotification { Generation = -1 });
                 this.gcReportIndices.I(totalCount - 1);
             }
 

@@ -18,6 +18,9 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
         internal int NonNullRootReferencesCount;
 
+        /// <summary>The generation of the GC the report was taken at; negative when it was taken at no GC.</summary>
+        internal int Generation;
+
         /// <summary>The object references counted at a full GC.</summary>
         internal int ObjectReferencesCount;
     }

@@ -61,7 +61,7 @@ namespace GaltaVan.Profiler.RealTime.Series.Memory
 		public override double GetInterpolatedValue(double time,
 		  TimedSample<double> lowSample, TimedSample<double> highSample)
 		{
-			return time.GetInterpolatedValue(lowSample, highSample);
+			return TimedRealTimeSeriesExtensions.GetInterpolatedValue(time, lowSample, highSample);
 		}
 	}
 

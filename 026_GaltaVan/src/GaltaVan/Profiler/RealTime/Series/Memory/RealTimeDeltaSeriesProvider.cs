@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using GaltaVan.Collections;
 using GaltaVan.Diagnostics;
 using GaltaVan.Profiler.RealTime.Memory;
 using GaltaVan.Profiler.RealTime;

@@ -107,14 +107,15 @@ namespace GaltaVan.Profiler.RealTime.Series.Memory
 				value += GetValueFromItem( ref item );
 			}
 
-			int reportIndex = gcBuffers.GetReportIndexFromExpandedIndex( gcIndex );
+			// The GC sample's report comes from the report indices, which hold one report per GC sample.
+			int reportIndex = reportIndices[gcBuffers.GetReportIndexFromExpandedIndex( gcIndex )];
 			return new TimedSample<double>( reportTimes[reportIndex], value );
 		}
 
 		public override double GetUpdatedTimeStamp( int index )
 		{
 			var gcBuffers = GcBuffers;
-			int reportIndex = gcBuffers.GetReportIndexFromExpandedIndex( index + gcBuffers.MinExpandedIndex );
+			int reportIndex = reportIndices[gcBuffers.GetReportIndexFromExpandedIndex( index + gcBuffers.MinExpandedIndex )];
 			return reportTimes[reportIndex];
 		}
 

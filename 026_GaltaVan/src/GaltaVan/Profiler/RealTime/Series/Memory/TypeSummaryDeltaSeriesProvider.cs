@@ -1,4 +1,5 @@
 using System;
+using GaltaVan.Profiler.RealTime.Memory;
 
 namespace GaltaVan.Profiler.RealTime.Series.Memory
 {

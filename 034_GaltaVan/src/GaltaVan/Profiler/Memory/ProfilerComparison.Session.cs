@@ -1,0 +1,255 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+
+using GaltaVan.NetMemProfiler;
+using GaltaVan.Profiler.Memory.Analysis;
+using GaltaVan.Threading;
+
+namespace GaltaVan.Profiler.Memory
+{
+    /// <summary>
+    /// What the session views read from the comparison: whether it is being replaced, the read
+    /// tasks that end with its version, and the compared filters.
+    /// </summary>
+    public partial class ProfilerComparison
+    {
+        private readonly HashSet<AsyncOp> readOps = new HashSet<AsyncOp>();
+        private Dictionary<TypeInstancesFilterDefinition, ComparedFilterInfo> comparedFilters = new Dictionary<TypeInstancesFilterDefinition, ComparedFilterInfo>();
+        private ReadOnlyCollection<TypeInstancesFilterDefinition> activeTypeInstancesFilters = new ReadOnlyCollection<TypeInstancesFilterDefinition>(new TypeInstancesFilterDefinition[0]);
+        private ProfilerTaskScheduler taskScheduler;
+        private int modifyCount;
+
+        /// <summary>
+        /// Raised through the EventInvoker after Version has changed.
+        /// </summary>
+        public event EventHandler VersionChanged;
+
+        /// <summary>
+        /// True while the compared data is being replaced; readers wait for the change events.
+        /// </summary>
+        public bool IsModifying
+        {
+            get { return Volatile.Read(ref this.modifyCount) > 0; }
+        }
+
+        /// <summary>
+        /// True when the compared snapshots are taken from two different sessions.
+        /// </summary>
+        public bool DualSessions
+        {
+            get { return !this.comparisonSnapshot.IsEmpty && !this.primarySnapshot.Snapshot.SameSession(this.comparisonSnapshot.Snapshot); }
+        }
+
+        public long InstanceDataSize
+        {
+            get { return this.primarySnapshot.InstanceDataSize; }
+        }
+
+        /// <summary>
+        /// Whether the instances of the primary snapshot hold their allocation call stacks.
+        /// </summary>
+        public bool HasComparisonCallStacks
+        {
+            get { return this.primarySnapshot.Instances.Instances.Any(i => i.CallStack != null); }
+        }
+
+        /// <summary>
+        /// The analysis result that the filters needing one are compared with; null until an
+        /// analysis of the current Version is set.
+        /// </summary>
+        public AnalysisResult ActiveAnalysisResult { get; private set; }
+
+        /// <summary>
+        /// Sets the analysis result of the comparison; with <paramref name="updateFilters"/>, the
+        /// active filters that need an analysis result are compared again with it.
+        /// </summary>
+        public async Task SetActiveAnalysisResultAsync(AnalysisResult result, bool updateFilters, OpInfoToken opInfo)
+        {
+            this.ActiveAnalysisResult = result;
+            if (!updateFilters)
+                return;
+
+            List<TypeInstancesFilterDefinition> filters = this.activeTypeInstancesFilters.Where(f => f.RequiresAnalysisResult).ToList();
+            if (filters.Count > 0)
+                await this.CompareFiltersAsync(filters, opInfo).ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// Whether an instance of the primary snapshot is not reachable from a root.
+        /// </summary>
+        public bool HasUnreachableInstances
+        {
+            get { return this.primarySnapshot.Instances.Instances.Any(i => !i.IsReachable); }
+        }
+
+        /// <summary>
+        /// The filters that the session views show; the compared data of each is kept until the
+        /// comparison changes.
+        /// </summary>
+        public ReadOnlyCollection<TypeInstancesFilterDefinition> ActiveTypeInstancesFilters
+        {
+            get { return this.activeTypeInstancesFilters; }
+            set { this.activeTypeInstancesFilters = value ?? new ReadOnlyCollection<TypeInstancesFilterDefinition>(new TypeInstancesFilterDefinition[0]); }
+        }
+
+        /// <summary>
+        /// The scheduler whose tasks the comparison's changes wait for.
+        /// </summary>
+        public void SetTaskScheduler(ProfilerTaskScheduler taskScheduler)
+        {
+            if (taskScheduler != null && taskScheduler.EventInvoker != this.eventInvoker)
+                throw new InvalidOperationException("EventInvoker of the ProfilerComparison and TaskScheduler must be the same.");
+            this.taskScheduler = taskScheduler;
+        }
+
+        /// <summary>
+        /// Runs a task that reads the comparison as it stands now; it is cancelled as soon as
+        /// the comparison gets a new Version.
+        /// </summary>
+        public AsyncOp ExecuteReadTask(TaskMethodInvoker method)
+        {
+            return this.AddReadOp(AsyncOp.Execute(this.CheckedReadMethod(token => method(token))));
+        }
+
+        public AsyncOp<T> ExecuteReadTask<T>(TaskMethodInvoker<T> method)
+        {
+            return (AsyncOp<T>)this.AddReadOp(AsyncOp.Execute<T>(this.CheckedReadMethod(token => method(token))));
+        }
+
+        private TaskMethodInvoker<T> CheckedReadMethod<T>(Func<OpInfoToken, Task<T>> method)
+        {
+            object startVersion = this.version;
+            return token =>
+            {
+                if (this.version != startVersion)
+                    throw new OperationCanceledException("Comparison has changed since operation started.");
+                return method(token);
+            };
+        }
+
+        private TaskMethodInvoker CheckedReadMethod(Func<OpInfoToken, Task> method)
+        {
+            object startVersion = this.version;
+            return token =>
+            {
+                if (this.version != startVersion)
+                    throw new OperationCanceledException("Comparison has changed since operation started.");
+                return method(token);
+            };
+        }
+
+        private AsyncOp AddReadOp(AsyncOp op)
+        {
+            if (!op.IsCompleted)
+            {
+                lock (this.readOps)
+                    this.readOps.Add(op);
+                op.Task.ContinueWith(t => { lock (this.readOps) this.readOps.Remove(op); }, TaskScheduler.Default);
+            }
+            return op;
+        }
+
+        /// <summary>
+        /// Starts a new Version (called under the write lock): the compared filters and the
+        /// read tasks of the old one are dropped.
+        /// </summary>
+        private void NewVersion()
+        {
+            this.version = new object();
+            this.comparedFilters = new Dictionary<TypeInstancesFilterDefinition, ComparedFilterInfo>();
+            this.ActiveAnalysisResult = null;
+            AsyncOp[] ops;
+            lock (this.readOps)
+            {
+                ops = this.readOps.ToArray();
+                this.readOps.Clear();
+            }
+            foreach (AsyncOp op in ops)
+                op.Cancel();
+        }
+
+        private void OnVersionChanged()
+        {
+            this.eventInvoker.RaiseEvent(this.VersionChanged, this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The compared data of a filter, or null while it has not been compared.
+        /// </summary>
+        public ComparedFilterInfo GetComparedFilter(TypeInstancesFilterDefinition filter)
+        {
+            lock (this.SyncRoot)
+            {
+                ComparedFilterInfo info;
+                this.comparedFilters.TryGetValue(filter, out info);
+                return info;
+            }
+        }
+
+        /// <summary>
+        /// Compares the instances that each filter includes: the live instances of the primary
+        /// snapshot, and the delta against the comparison snapshot. The results are kept unless
+        /// the comparison has changed meanwhile.
+        /// </summary>
+        public async Task CompareFiltersAsync(IList<TypeInstancesFilterDefinition> filters, OpInfoToken opInfo)
+        {
+            object startVersion = this.version;
+            ProcessSnapshotHeader primary = this.primarySnapshot;
+            ProcessSnapshotHeader comparison = this.comparisonSnapshot;
+            List<ComparedFilterInfo> results = await Task.Run(
+                () => filters.Select(f => this.CompareFilter(f, primary, comparison, opInfo)).ToList(), opInfo.CancellationToken).ConfigureAwait(false);
+
+            lock (this.SyncRoot)
+            {
+                if (this.version != startVersion)
+                    return;
+                foreach (ComparedFilterInfo info in results)
+                    this.comparedFilters[info.ComparisonFilter] = info;
+            }
+        }
+
+        private ComparedFilterInfo CompareFilter(TypeInstancesFilterDefinition definition, ProcessSnapshotHeader primary, ProcessSnapshotHeader comparison, OpInfoToken opInfo)
+        {
+            ITypeInstancesFilter filter = definition.CreateFilter(this, opInfo);
+            var info = new ComparedFilterInfo(definition, filter, definition.Name, default(ComparedDataFlag));
+            foreach (TypeInstance instance in primary.Instances.Instances)
+            {
+                opInfo.CheckCancelled();
+                if (filter.IsInstanceIncluded(instance.InstanceId, instance.ManagedType, instance.CallStack, GetGeneration(instance)))
+                    info.AddResourceInstances(1, instance.Size);
+            }
+            foreach (TypeInstance instance in comparison.Instances.Instances)
+            {
+                opInfo.CheckCancelled();
+                if (filter.IsInstanceIncluded(instance.InstanceId, instance.ManagedType, instance.CallStack, GetGeneration(instance)))
+                    info.RemoveResourceInstances(1, instance.Size);
+            }
+            return info;
+        }
+
+        private static int GetGeneration(TypeInstance instance)
+        {
+            if ((instance.State & InstanceState.LargeOrGen2) != 0)
+                return 2;
+            return (instance.State & InstanceState.LargeOrGen1) != 0 ? 1 : 0;
+        }
+
+        /// <summary>
+        /// The failed memory leak assertions of the primary process whose instances are live in
+        /// the primary snapshot.
+        /// </summary>
+        public MemoryLeak[] GetMemoryLeaks()
+        {
+            ProfiledProcess process = this.PrimaryProcess;
+            if (process == null)
+                return new MemoryLeak[0];
+            return process.GetAllMemoryLeaks()
+                .Where(leak => leak.GetInstances().Any(p => this.GetTypeInstance(p.InstanceId) != null))
+                .ToArray();
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using System.IO;
+using A;
+
+namespace GaltaVan.Profiler.RealTime.PerfCounters
+{
+    /// <summary>
+    /// The values of one collected performance counter (of a process or an instance), one item
+    /// per report of the counters.
+    /// </summary>
+    public class PerfCounterBuffer : CompressedBuffer<double>, IPerfCounterBuffer
+    {
+        internal PerfCounterBuffer(BufferId bufferId, SessionProcessId processId, string instanceName, int linearIndexBase)
+            : base(linearIndexBase)
+        {
+            this.BufferId = bufferId;
+            this.ProcessId = processId;
+            this.InstanceName = instanceName;
+        }
+
+        public BufferId BufferId { get; }
+
+        public SessionProcessId ProcessId { get; }
+
+        public string InstanceName { get; }
+
+        internal override bool UQ
+        {
+            get { return true; }
+        }
+
+        internal override double B(BJ reader, int itemSize)
+        {
+            return reader.ZQ();
+        }
+
+        internal override void QQ(BinaryWriter writer, double item)
+        {
+            writer.Write(item);
+        }
+    }
+}

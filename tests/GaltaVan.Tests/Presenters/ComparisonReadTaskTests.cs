@@ -1,0 +1,58 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using GaltaVan.Metadata.Managed;
+using GaltaVan.Profiler;
+using GaltaVan.Profiler.Memory;
+using GaltaVan.Profiler.Runtime;
+using GaltaVan.Threading;
+using Xunit;
+
+namespace GaltaVan.Tests.Presenters
+{
+	/// <summary>
+	/// The main presenter compares snapshots through the comparison and reads it in read tasks:
+	/// a read task started on one comparison must end when the snapshots are compared again.
+	/// </summary>
+	public class ComparisonReadTaskTests
+	{
+		private sealed class LoadedSession : ProfilerSession
+		{
+		}
+
+		[Fact]
+		public async Task ComparingAgainCancelsTheReadTasksOfTheOldComparison()
+		{
+			var runtime = new ManagedRuntime(new Version(4, 0));
+			var type = new RuntimeType(runtime, new RuntimeTypeId(1), new ManagedType(new ManagedTypeId(1)), null);
+			var instances = new InstanceSnapshot();
+			instances.AddInstance(new TypeInstanceId(1), type, 100, InstanceState.Reachable, null, 0);
+			var session = new LoadedSession();
+			ProcessSnapshotHeader first = new SnapshotHeader(session, 1, "#1", SnapshotCollection.FullGC).AddProcess(ProfilerSession.MainProcessId, instances);
+			ProcessSnapshotHeader second = new SnapshotHeader(session, 2, "#2", SnapshotCollection.FullGC).AddProcess(ProfilerSession.MainProcessId, instances);
+			ProcessSnapshotHeader otherSession = new SnapshotHeader(new LoadedSession(), 1, "#1", SnapshotCollection.FullGC).AddProcess(ProfilerSession.MainProcessId, instances);
+
+			var comparison = new ProfilerComparison(new EventInvoker((SynchronizationContext)null));
+			int versionChanges = 0;
+			comparison.VersionChanged += (s, e) => versionChanges++;
+			await comparison.CompareSnapshotsAsync(second, first, new OpInfoToken(CancellationToken.None));
+			Assert.False(comparison.IsModifying);
+			Assert.False(comparison.DualSessions);
+			Assert.Equal(1, versionChanges);
+
+			var readStarted = new TaskCompletionSource<bool>();
+			AsyncOp readOp = comparison.ExecuteReadTask(async token =>
+			{
+				readStarted.SetResult(true);
+				await Task.Delay(Timeout.Infinite, token.CancellationToken);
+			});
+			await readStarted.Task;
+
+			await comparison.CompareSnapshotsAsync(second, otherSession, new OpInfoToken(CancellationToken.None));
+			Assert.Same(readOp.Task, await Task.WhenAny(readOp.Task, Task.Delay(10000)));
+			Assert.True(readOp.IsCancelled);
+			Assert.True(comparison.DualSessions);
+			Assert.Equal(2, versionChanges);
+		}
+	}
+}
