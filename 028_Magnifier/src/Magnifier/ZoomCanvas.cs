@@ -554,7 +554,7 @@ namespace GaltaVan.NetMemProfiler.Visualization.Wpf
 
             double sz = style.Size != null ? (float)style.Size.GetValueOrDefault() : AnimatedCanvas.DefaultFontSize;
             FormattedText formattedText = new FormattedText( text, CultureInfo.CurrentCulture,
-                FlowDirection.LeftToRight, typeface, sz, fontBrush );
+                System.Windows.FlowDirection.LeftToRight, typeface, sz, fontBrush );
 
             // Centered text with no MaxTextWidth is centered on the x of the draw point.
             // DrawContent lifts it by half its height, so the anchor point is the middle of the
@@ -582,7 +582,7 @@ namespace GaltaVan.NetMemProfiler.Visualization.Wpf
             double sz = style.Size != null ? (float)style.Size.GetValueOrDefault() : AnimatedCanvas.DefaultFontSize;
 
             FormattedText formattedText = new FormattedText( text, CultureInfo.CurrentCulture,
-                                 FlowDirection.LeftToRight, typeface, sz, fontBrush );
+                                 System.Windows.FlowDirection.LeftToRight, typeface, sz, fontBrush );
             formattedText.TextAlignment = TextAlignment.Center;
 
             SizeD size = new SizeD( formattedText.Width, formattedText.Height );
@@ -599,7 +599,7 @@ namespace GaltaVan.NetMemProfiler.Visualization.Wpf
 
             double size = sz;
             FormattedText formattedText = new FormattedText( text, CultureInfo.CurrentCulture,
-                FlowDirection.LeftToRight, typeface, size, Brushes.Black );
+                System.Windows.FlowDirection.LeftToRight, typeface, size, Brushes.Black );
 
             return new SizeD( formattedText.Width, formattedText.Height );
         }

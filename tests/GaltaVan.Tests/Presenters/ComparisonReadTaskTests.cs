@@ -6,6 +6,7 @@ using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Runtime;
 using GaltaVan.Threading;
+using Data = GaltaVan.NetMemProfiler.Core.Serialization;
 using Xunit;
 
 namespace GaltaVan.Tests.Presenters
@@ -18,6 +19,12 @@ namespace GaltaVan.Tests.Presenters
 	{
 		private sealed class LoadedSession : ProfilerSession
 		{
+			public ProfiledProcess Process;
+
+			public override ProfiledProcess PrimaryProcess
+			{
+				get { return this.Process; }
+			}
 		}
 
 		[Fact]
@@ -53,6 +60,28 @@ namespace GaltaVan.Tests.Presenters
 			Assert.True(readOp.IsCancelled);
 			Assert.True(comparison.DualSessions);
 			Assert.Equal(2, versionChanges);
+		}
+
+		[Fact]
+		public async Task FailedLeakAssertionsOfTheComparisonAreThoseWhoseInstancesAreLive()
+		{
+			var runtime = new ManagedRuntime(new Version(4, 0));
+			var type = new RuntimeType(runtime, new RuntimeTypeId(1), new ManagedType(new ManagedTypeId(1)), null);
+			var session = new LoadedSession();
+			session.Process = new ProfiledProcess(session, new ProcessHeader(new Data.ProcessHeader(), true));
+			var live = new MemoryLeak("live", "T", null, new[] { new InstanceAndClassPair(new TypeInstanceId(1), type.ManagedType) });
+			var gone = new MemoryLeak("gone", "T", null, new[] { new InstanceAndClassPair(new TypeInstanceId(2), type.ManagedType) });
+			session.Process.AddMemoryLeaks(new[] { live, gone });
+			var instances = new InstanceSnapshot();
+			instances.AddInstance(new TypeInstanceId(1), type, 10, InstanceState.Reachable, null, 0);
+			ProcessSnapshotHeader snapshot = new SnapshotHeader(session, 1, "#1", SnapshotCollection.FullGC).AddProcess(ProfilerSession.MainProcessId, instances);
+
+			var comparison = new ProfilerComparison(new EventInvoker((SynchronizationContext)null)) { PrimarySession = session };
+			await comparison.CompareSnapshotsAsync(snapshot, null, new OpInfoToken(CancellationToken.None));
+
+			Assert.True(session.Process.HasMemoryLeaks);
+			Assert.Equal(new[] { gone }, session.Process.GetMemoryLeaksForInstance(new TypeInstanceId(2)));
+			Assert.Equal(new[] { live }, comparison.GetMemoryLeaks());
 		}
 	}
 }

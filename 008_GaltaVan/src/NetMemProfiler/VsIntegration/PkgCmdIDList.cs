@@ -75,7 +75,8 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 
 		/// <summary>
 		/// The names MemProfilerVSPackage uses. Where an IDC_* command does the same, the cmdid is that
-		/// id; the others follow 0x2085.
+		/// id; the others are the ids the out-of-process command host (A.ProfilerCommandHost) binds,
+		/// and the duplicate-detection ids follow them.
 		/// </summary>
 		public const uint
             cmdidStartVsProject = IDC_START_PROJECT,
@@ -101,13 +102,13 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
             cmdidSilverlight = IDC_START_SILVERLIGHT,
             cmdidCollectPeakSnapshot = IDC_COLLECT_PEAK_SNAPSHOT,
             cmdidStartNewSession = IDC_NEW_SESSION,
-            cmdidClearSession = 0x2086,          /* 8326 */
-            cmdidDebugVsProject = 0x2087,        /* 8327 */
-            cmdidDebugSelectedVsProject = 0x2088,    /* 8328 */
-            cmdidDebugSelectedVsWebProject = 0x2089, /* 8329 */
-            cmdidWinStore = 0x208A,              /* 8330 */
-            cmdidTestRunner = 0x208B,            /* 8331 */
-            cmdidSettings = 0x208C,              /* 8332 */
+            cmdidDebugVsProject = 0x2086,        /* 8326 */
+            cmdidDebugSelectedVsProject = 0x2087,    /* 8327 */
+            cmdidDebugSelectedVsWebProject = 0x2088, /* 8328 */
+            cmdidWinStore = 0x2091,              /* 8337 */
+            cmdidSettings = 0x2099,              /* 8345 */
+            cmdidTestRunner = 0x2200,            /* 8704 */
+            cmdidClearSession = 0x2201,          /* 8705 */
             cmdidOnlyDetectTrivialDupes = 0x208D,    /* 8333 */
             cmdidAutoDetectAllDuplicates = 0x208E,   /* 8334 */
             cmdidNoAutoDetectTrivialDuplicates = 0x208F, /* 8335 */

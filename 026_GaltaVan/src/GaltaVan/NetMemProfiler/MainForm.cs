@@ -5,7 +5,6 @@ using GaltaVan.Profiler;
 
 namespace GaltaVan.NetMemProfiler
 {
-    using GaltaVan.Application;
     using GaltaVan.Diagnostics;
     using GaltaVan.NetMemProfiler.Controls;
     using GaltaVan.NetMemProfiler.Licensing;

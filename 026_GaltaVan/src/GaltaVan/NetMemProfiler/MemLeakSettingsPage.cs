@@ -35,7 +35,7 @@ namespace GaltaVan.NetMemProfiler
             askUserRadioButton.Properties.ValueChecked =
                 MemoryLeakAction.AskUser;
             performActionsRadioButton.Properties.ValueChecked = 
-                MemoryLeakAction.PerformSpecified;
+                MemoryLeakAction.PerformActions;
 
             InitBindings();
         }
@@ -75,7 +75,7 @@ namespace GaltaVan.NetMemProfiler
             if (EditSettings != null)
             {
                 bool performingActions = EditSettings.MemLeakAction == 
-                    MemoryLeakAction.PerformSpecified;
+                    MemoryLeakAction.PerformActions;
 
                 // The three action checkboxes only apply when actions are performed, so they are
                 // disabled while the user is asked instead.
@@ -99,7 +99,7 @@ namespace GaltaVan.NetMemProfiler
                     case MemoryLeakAction.AskUser:
                         askUserRadioButton.Checked = true;
                         break;
-                    case MemoryLeakAction.PerformSpecified:
+                    case MemoryLeakAction.PerformActions:
                         performActionsRadioButton.Checked = true;
                         break;
                     default:

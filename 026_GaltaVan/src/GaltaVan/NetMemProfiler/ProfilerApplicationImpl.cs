@@ -265,6 +265,25 @@ namespace GaltaVan.NetMemProfiler
         }
 
         /// <summary>
+        /// Before the host closes: each view whose session has not stopped stops it, and with
+        /// checkModified offers to save it; false when a view refuses.
+        /// </summary>
+        public bool PromptEndActiveSessions(bool checkModified = true)
+        {
+            foreach (ProfilerMainPresenter presenter in this.presenters.ToArray())
+            {
+                if (presenter.Session is ActiveSession session
+                    && session.State != ActiveSessionState.Stopped && session.State != ActiveSessionState.Idle
+                    && !presenter.PrepareClose(checkModified))
+                {
+                    return false;
+                }
+            }
+
+            return true;
+        }
+
+        /// <summary>
         /// Shows the filters dialog for the session's filter storages; its Apply stores the edits.
         /// </summary>
         public override void ManageFilters(ProfilerSession session)

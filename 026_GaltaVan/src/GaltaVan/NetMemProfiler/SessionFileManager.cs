@@ -11,7 +11,7 @@ namespace GaltaVan.NetMemProfiler
 	/// <summary>
 	/// The application's register of session files and of the sessions that are running.
 	/// </summary>
-	public class SessionFileManager : ISessionFileTracker
+	public class SessionFileManager : ISessionFileTracker, ISessionFileManager
 	{
 		private static SessionFileManager current;
 

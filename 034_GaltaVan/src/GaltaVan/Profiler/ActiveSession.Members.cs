@@ -106,11 +106,29 @@ namespace GaltaVan.Profiler
         public bool LoadSymbols { get; protected set; }
 
         /// <summary>
-        /// The agent that runs a remote session; null for a local session.
+        /// The agent that runs a remote session and the credentials it was reached with; null for
+        /// a local session.
         /// </summary>
-        public GaltaVan.NetMemProfiler.Core.Serialization.RemoteAgentConnectionInfo RemoteAgentConnectionInfo { get; protected set; }
+        public virtual GaltaVan.NetMemProfiler.Core.Serialization.RemoteAgentConnectionInfo RemoteAgentConnectionInfo
+        {
+            get { return null; }
+        }
 
-        public GaltaVan.Profiler.Remote.IRemoteProfilingCredentialsProvider CredentialsProvider { get; protected set; }
+        public virtual GaltaVan.Profiler.Remote.IRemoteProfilingCredentialsProvider CredentialsProvider
+        {
+            get { return null; }
+        }
+
+        /// <summary>
+        /// Where the data access library for the runtime of an imported memory dump is found.
+        /// </summary>
+        public abstract DataAccessLibrarySettings DataAccessLibrarySettings { get; set; }
+
+        /// <summary>
+        /// The operating system process of the session's process; null when the session can't
+        /// reach it.
+        /// </summary>
+        public abstract GaltaVan.Diagnostics.ProcessInfo GetProcessInfo(SessionProcessId processId);
 
         /// <summary>
         /// The peak snapshot pending for the primary process, or null.

@@ -15,6 +15,9 @@ namespace GaltaVan.Profiler
 
         Unrestricted,
 
-        TrialExpired,
+        /// <summary>
+        /// Below every edition, so that no edition check passes an expired trial.
+        /// </summary>
+        TrialExpired = -1,
     }
 }

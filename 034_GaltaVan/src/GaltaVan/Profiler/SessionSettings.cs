@@ -29,6 +29,9 @@ namespace GaltaVan.Profiler
         private bool memLeakCollectFullSnapshot = true;
         private bool memLeakStartUI = true;
         private bool memLeakStopSession;
+        private bool memLeakHaltThread = true;
+        private string autosaveFilePattern = "Autosaved session (%DATE% %TIME%)";
+        private string autosaveFolder = "";
         private SymbolLoad loadSymbols = SymbolLoad.Always;
         private bool automaticallySaveSnapShots = true;
         private bool includeInstanceData = true;
@@ -76,6 +79,9 @@ namespace GaltaVan.Profiler
             this.memLeakCollectFullSnapshot = data.CollectFullSnapshot ?? data.MemLeakCollectFullSnapshot;
             this.memLeakStartUI = data.StartUI ?? data.MemLeakStartUI;
             this.memLeakStopSession = data.StopSession ?? data.MemLeakStopSession;
+            this.memLeakHaltThread = data.HaltThread ?? data.MemLeakHaltThread;
+            this.autosaveFilePattern = data.AutosaveFilePattern;
+            this.autosaveFolder = data.AutosaveFolder;
             this.loadSymbols = (SymbolLoad)data.LoadSymbols;
             this.automaticallySaveSnapShots = data.AutomaticallySaveSnapShots;
             this.includeInstanceData = data.IncludeInstanceData;
@@ -114,6 +120,9 @@ namespace GaltaVan.Profiler
             data.CollectFullSnapshot = data.MemLeakCollectFullSnapshot = this.memLeakCollectFullSnapshot;
             data.StartUI = data.MemLeakStartUI = this.memLeakStartUI;
             data.StopSession = data.MemLeakStopSession = this.memLeakStopSession;
+            data.MemLeakHaltThread = this.memLeakHaltThread;
+            data.AutosaveFilePattern = this.autosaveFilePattern;
+            data.AutosaveFolder = this.autosaveFolder;
             data.LoadSymbols = (Data.SymbolLoad)this.loadSymbols;
             data.AutomaticallySaveSnapShots = this.automaticallySaveSnapShots;
             data.IncludeInstanceData = this.includeInstanceData;
@@ -152,6 +161,9 @@ namespace GaltaVan.Profiler
         public bool MemLeakCollectFullSnapshot { get => this.memLeakCollectFullSnapshot; set => this.Set(ref this.memLeakCollectFullSnapshot, value); }
         public bool MemLeakStartUI { get => this.memLeakStartUI; set => this.Set(ref this.memLeakStartUI, value); }
         public bool MemLeakStopSession { get => this.memLeakStopSession; set => this.Set(ref this.memLeakStopSession, value); }
+        public bool MemLeakHaltThread { get => this.memLeakHaltThread; set => this.Set(ref this.memLeakHaltThread, value); }
+        public string AutosaveFilePattern { get => this.autosaveFilePattern; set => this.Set(ref this.autosaveFilePattern, value); }
+        public string AutosaveFolder { get => this.autosaveFolder; set => this.Set(ref this.autosaveFolder, value); }
         public SymbolLoad LoadSymbols { get => this.loadSymbols; set => this.Set(ref this.loadSymbols, value); }
         public bool AutomaticallySaveSnapShots { get => this.automaticallySaveSnapShots; set => this.Set(ref this.automaticallySaveSnapShots, value); }
         public bool IncludeInstanceData { get => this.includeInstanceData; set => this.Set(ref this.includeInstanceData, value); }
@@ -209,6 +221,9 @@ namespace GaltaVan.Profiler
             this.MemLeakCollectFullSnapshot = other.MemLeakCollectFullSnapshot;
             this.MemLeakStartUI = other.MemLeakStartUI;
             this.MemLeakStopSession = other.MemLeakStopSession;
+            this.MemLeakHaltThread = other.MemLeakHaltThread;
+            this.AutosaveFilePattern = other.AutosaveFilePattern;
+            this.AutosaveFolder = other.AutosaveFolder;
             this.LoadSymbols = other.LoadSymbols;
             this.AutomaticallySaveSnapShots = other.AutomaticallySaveSnapShots;
             this.IncludeInstanceData = other.IncludeInstanceData;

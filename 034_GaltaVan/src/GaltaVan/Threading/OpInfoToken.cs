@@ -121,8 +121,9 @@ namespace GaltaVan.Threading
                         double done = this.finishedChildWeight;
                         if (this.activeChild != null)
                         {
-                            double weight;
-                            this.childWeights.TryGetValue(this.activeChildId, out weight);
+                            double weight = 0;
+                            if (this.activeChildId != null)
+                                this.childWeights.TryGetValue(this.activeChildId, out weight);
                             done += weight * this.activeChild.CompletedFraction;
                         }
                         return Math.Min(1.0, done / this.totalChildWeight);
@@ -278,7 +279,7 @@ namespace GaltaVan.Threading
             if (this.activeChild != null)
             {
                 double weight;
-                if (this.childWeights.TryGetValue(this.activeChildId, out weight))
+                if (this.activeChildId != null && this.childWeights.TryGetValue(this.activeChildId, out weight))
                     this.finishedChildWeight += weight;
                 this.activeChild.state = OpState.Finished;
                 this.activeChild = null;
@@ -302,6 +303,25 @@ namespace GaltaVan.Threading
                 {
                     if (this.parent.activeChild == this)
                         this.parent.FinishActiveChild();
+                }
+            }
+            this.OnChanged();
+        }
+
+        /// <summary>
+        /// Takes over the progress that a remote operation reported: its message and, when known,
+        /// its percentage.
+        /// </summary>
+        internal void N(OpProgress remoteProgress)
+        {
+            lock (this.syncLock)
+            {
+                this.text = remoteProgress.Message;
+                if (remoteProgress.ProgressPercentage.HasValue)
+                {
+                    this.progressType = ProgressType.Known;
+                    this.expectedTotalProgress = 100;
+                    this.progress = remoteProgress.ProgressPercentage.Value;
                 }
             }
             this.OnChanged();

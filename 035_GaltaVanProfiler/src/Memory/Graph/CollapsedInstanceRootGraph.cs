@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using GaltaVan.Collections;
 using GaltaVan.Metadata;
 
 namespace GaltaVan.Profiler.Memory.Graph
@@ -119,7 +120,7 @@ namespace GaltaVan.Profiler.Memory.Graph
             {
                 foreach (var relSet in relatedInstancesSets)
                 {
-                    var relatedInstancesNode = _relatedInstancesSetNodes?.FirstOrDefault(r => r.Set == relSet.Set);
+                    var relatedInstancesNode = _relatedInstancesSetNodes?.FirstOrDefault(r => r.InstancesSet == relSet.Set);
                     if (relatedInstancesNode != null)
                         newSetNodes.Add(relatedInstancesNode);
 
@@ -207,7 +208,7 @@ namespace GaltaVan.Profiler.Memory.Graph
             var referencesFilter = Comparison.ReferencesFilter;
             var rootGraph = RootGraph;
             var itemId = node.ItemId;
-            TypeInstanceAccessor itemInstance = snapshot.GetInstance(itemId);
+            TypeInstanceAccessor itemInstance = Comparison.GetTypeInstanceAccessor(itemId);
 
             using (var heldEnumerator = itemInstance.HeldInstances(referencesFilter).GetEnumerator())
             {
@@ -235,7 +236,7 @@ namespace GaltaVan.Profiler.Memory.Graph
                 }
             }
 
-            var rootReferrers = _comparison.RootReferrersIndex.GetReferrers(itemId.ToValue());
+            var rootReferrers = snapshot.Instances.GetRootReferrers(itemId.ToValue());
 
             if (rootReferrers.Count > 0)
             {
@@ -245,7 +246,7 @@ namespace GaltaVan.Profiler.Memory.Graph
                     if (refNode != null)
                     {
                         var edgeType = itemType;
-                        if ((entry.RootFlags & RootFlags.Weak) != 0)
+                        if ((entry.RootFlags & RootFlags.WeakRef) != 0)
                         {
                             edgeType = GraphElementType.Weak;
                         }
@@ -312,33 +313,36 @@ namespace GaltaVan.Profiler.Memory.Graph
         /// <summary>
         /// The GCHandle flags are tested in a fixed order: weak, then reference counted, then
         /// dependent. A handle with several flags therefore reports the first one that matches.
+        /// Pinning and unknown roots are kinds of root flags (of any root type) in RootFlags.
         /// </summary>
         internal static BackReferenceType GetReferenceType(RootReferrer rootReferrer)
         {
+            if ((rootReferrer.RootFlags & RootFlags.Pinning) != 0)
+                return BackReferenceType.Pinned;
+
+            if ((rootReferrer.RootFlags & RootFlags.Unknown) != 0)
+                return BackReferenceType.Unknown;
+
             switch (rootReferrer.RootType)
             {
-                case RootType.StackSlot:
-                case RootType.AppDomain:
-                case RootType.ExecutionEngine:
+                // Stack slots, and the roots of the runtime itself (app domains, execution engine)
+                case RootType.Argument:
+                case RootType.Local:
+                case RootType.Method:
+                case RootType.Other:
                     return BackReferenceType.Native;
 
-                case RootType.Pinning:
-                    return BackReferenceType.Pinned;
-
                 case RootType.GCHandle:
-                    if ((rootReferrer.RootFlags & RootFlags.Weak) != 0)
+                    if ((rootReferrer.RootFlags & RootFlags.WeakRef) != 0)
                         return BackReferenceType.Weak;
-                    if ((rootReferrer.RootFlags & RootFlags.ReferenceCounted) != 0)
+                    if ((rootReferrer.RootFlags & RootFlags.RefCounted) != 0)
                         return BackReferenceType.ReferenceCounted;
                     if ((rootReferrer.RootFlags & RootFlags.Dependent) != 0)
                         return BackReferenceType.Dependent;
                     return BackReferenceType.Strong;
 
-                case RootType.Finalization:
+                case RootType.Finalizer:
                     return BackReferenceType.Finalization;
-
-                case RootType.Unknown:
-                    return BackReferenceType.Unknown;
 
                 default:
                     return BackReferenceType.None;
@@ -416,6 +420,15 @@ namespace GaltaVan.Profiler.Memory.Graph
         internal override RootCollapsedGraphNode<TypeInstanceId> CreateCollapsedRootNode(GraphNodeId concreteNodeId)
         {
             return new RootCollapsedGraphNode<TypeInstanceId>(concreteNodeId, this);
+        }
+
+        /// <summary>
+        /// A member of a set node that has no node in the root graph gets a short-lived node of the
+        /// set's kind and the set node's id; it is added to no graph.
+        /// </summary>
+        internal SingleGraphNode<TypeInstanceId> LookupNode(RelatedInstancesNode node, TypeInstanceId itemId)
+        {
+            return new InstanceGraphNode(node.Id, node.NodeType, itemId, int.MaxValue);
         }
 
         internal override void UpdateForSearch()
@@ -796,7 +809,7 @@ namespace GaltaVan.Profiler.Memory.Graph
             for (var i = 0; i < _relatedInstancesSetNodes.Length; i++)
             {
                 var setNode = _relatedInstancesSetNodes[i];
-                if (setNode.Set.Contains(itemId))
+                if (setNode.InstancesSet.Contains(itemId))
                     return setNode;
             }
 

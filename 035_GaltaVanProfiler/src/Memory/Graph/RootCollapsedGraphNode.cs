@@ -327,6 +327,31 @@ namespace GaltaVan.Profiler.Memory.Graph
             this.finalizerQueuesCount = 0;
         }
 
+        /// <summary>
+        /// The kind of reference by which all the member roots hold their instances, as
+        /// CollapsedInstanceRootGraph.GetReferenceType gives it for one root; None when the
+        /// members differ or there are none.
+        /// </summary>
+        internal BackReferenceType BackReferenceType
+        {
+            get
+            {
+                BackReferenceType referenceType = BackReferenceType.None;
+                bool first = true;
+                foreach (GraphNodeId nodeId in this.Nodes)
+                {
+                    var rootNode = this.BaseGraph.GetNode(nodeId) as RootGraphNode<T>;
+                    BackReferenceType nodeType = rootNode != null ? CollapsedInstanceRootGraph.GetReferenceType(rootNode.Root) : BackReferenceType.None;
+                    if (first)
+                        referenceType = nodeType;
+                    else if (nodeType != referenceType)
+                        return BackReferenceType.None;
+                    first = false;
+                }
+                return referenceType;
+            }
+        }
+
         internal override CollapsedGraphNode<T> CopyForRoot(CollapsedRootGraph<T> graph)
         {
             return new RootCollapsedGraphNode<T>(this, graph);

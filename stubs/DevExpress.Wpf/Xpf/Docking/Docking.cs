@@ -41,6 +41,14 @@ namespace DevExpress.Xpf.Docking
             set { SetValue(AllowHideProperty, value); }
         }
 
+        /// <summary>What the user may do with the item and whether its caption shows.</summary>
+        public bool AllowDrag { get; set; } = true;
+        public bool AllowFloat { get; set; } = true;
+        public bool AllowMaximize { get; set; } = true;
+        public bool AllowMinimize { get; set; } = true;
+        public bool AllowRename { get; set; } = true;
+        public bool ShowCaption { get; set; } = true;
+
         /// <summary>The group that holds this item.</summary>
         public new LayoutGroup Parent { get; internal set; }
 

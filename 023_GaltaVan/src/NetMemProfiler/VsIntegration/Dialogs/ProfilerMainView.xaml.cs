@@ -20,54 +20,54 @@ namespace NetMemProfiler.VsIntegration.Dialogs
     /// Exposes the main view model's commands to the out-of-process host under the
     /// OutOfProcWindowCommands ids.
     /// </summary>
-    internal class ProfilerMainOutOfProcView : OutOfProcDialogHostViewModel
+    internal class ProfilerMainOutOfProcView : global::A.OutOfProcWindowBase
     {
         public ProfilerMainOutOfProcView(FrameworkElement content, IInputElement focusElement,
             ProfilerMainViewModel viewModel,
             OutOfProcWindowId outOfProcWindowId, IOutOfProcWindowHostService outOfProcWindowHost)
-            : base(OutOfProcViewHosts.Default, content, focusElement, outOfProcWindowId, outOfProcWindowHost, null)
+            : base(global::A.OutOfProcGuids.guidProjectToolWindowPackage, content, focusElement, outOfProcWindowId, outOfProcWindowHost, null)
         {
             this.InitializeCommands(viewModel);
         }
 
         private void InitializeCommands(ProfilerMainViewModel viewModel)
         {
-            this.SetCommand(OutOfProcWindowCommands.OnlyDetectTrivialDuplicates, viewModel.OnlyDetectTrivialDuplicatesCommandData);
-            this.SetCommand(OutOfProcWindowCommands.AutoDetectAllDuplicates, viewModel.AutoDetectAllDuplicatesCommandData);
-            this.SetCommand(OutOfProcWindowCommands.NoAutoDetectTrivialDuplicates, viewModel.NoAutoDetectTrivialDuplicatesCommandData);
-            this.SetCommand(OutOfProcWindowCommands.DetectDuplicates, viewModel.DetectDuplicatesCommand);
+            this.AddCommand(OutOfProcWindowCommands.OnlyDetectTrivialDuplicates, viewModel.OnlyDetectTrivialDuplicatesCommandData);
+            this.AddCommand(OutOfProcWindowCommands.AutoDetectAllDuplicates, viewModel.AutoDetectAllDuplicatesCommandData);
+            this.AddCommand(OutOfProcWindowCommands.NoAutoDetectTrivialDuplicates, viewModel.NoAutoDetectTrivialDuplicatesCommandData);
+            this.AddCommand(OutOfProcWindowCommands.DetectDuplicates, viewModel.DetectDuplicatesCommand);
 
-            this.SetCommand(OutOfProcWindowCommands.StartProfiling, viewModel.StartProfilerCommandData);
+            this.AddCommand(OutOfProcWindowCommands.StartProfiling, viewModel.StartProfilerCommandData);
 
-            this.SetCommand(OutOfProcWindowCommands.StopProfiling, viewModel.StopProfilerCommandData);
+            this.AddCommand(OutOfProcWindowCommands.StopProfiling, viewModel.StopProfilerCommandData);
 
-            this.SetCommand(OutOfProcWindowCommands.ManageSnapshots, viewModel.ManageSnapshotsCommand);
+            this.AddCommand(OutOfProcWindowCommands.ManageSnapshots, viewModel.ManageSnapshotsCommand);
 
-            this.SetCommand(OutOfProcWindowCommands.ShowMemoryLeaks, viewModel.ShowMemLeakCommandData);
+            this.AddCommand(OutOfProcWindowCommands.ShowMemoryLeaks, viewModel.ShowMemLeakCommandData);
 
             // Navigation, peak snapshot and filter entries map to routed commands, not view-model
             // commands. Their handling depends on command bindings in the element tree.
-            this.SetCommand(OutOfProcWindowCommands.BrowseBack, NavigationCommands.BrowseBack);
-            this.SetCommand(OutOfProcWindowCommands.BrowseForward, NavigationCommands.BrowseForward);
+            this.AddCommand(OutOfProcWindowCommands.BrowseBack, NavigationCommands.BrowseBack);
+            this.AddCommand(OutOfProcWindowCommands.BrowseForward, NavigationCommands.BrowseForward);
 
-            this.SetCommand(OutOfProcWindowCommands.CollectPeakSnapshot, ProfilerCommands.CollectPeakSnapshot);
+            this.AddCommand(OutOfProcWindowCommands.CollectPeakSnapshot, ProfilerCommands.CollectPeakSnapshot);
 
-            this.SetCommand(OutOfProcWindowCommands.ResetPeakSnapshot, ProfilerCommands.ResetPeakSnapshot);
+            this.AddCommand(OutOfProcWindowCommands.ResetPeakSnapshot, ProfilerCommands.ResetPeakSnapshot);
 
-            this.SetCommand(OutOfProcWindowCommands.TrackPeakSnapshot, viewModel.TrackPeakSnapshotCommandData);
+            this.AddCommand(OutOfProcWindowCommands.TrackPeakSnapshot, viewModel.TrackPeakSnapshotCommandData);
 
-            this.SetCommand(OutOfProcWindowCommands.IgnoreFrameworkIssues, viewModel.IgnoreFrameworkIssuesCommandData);
+            this.AddCommand(OutOfProcWindowCommands.IgnoreFrameworkIssues, viewModel.IgnoreFrameworkIssuesCommandData);
 
-            this.SetCommand(OutOfProcWindowCommands.OnlyNewIssues, viewModel.OnlyNewIssuesCommandData);
+            this.AddCommand(OutOfProcWindowCommands.OnlyNewIssues, viewModel.OnlyNewIssuesCommandData);
 
-            this.SetCommand(OutOfProcWindowCommands.ManageFilters, ProfilerCommands.ManageFilters);
+            this.AddCommand(OutOfProcWindowCommands.ManageFilters, ProfilerCommands.ManageFilters);
 
-            this.SetCommand(OutOfProcWindowCommands.CancelAnalysis, viewModel.CancelAnalysisCommandData);
-            this.SetCommand(OutOfProcWindowCommands.ShowPercent, viewModel.ShowPercentCommandData);
-            this.SetCommand(OutOfProcWindowCommands.ShowPerSec, viewModel.ShowPerSecCommandData);
+            this.AddCommand(OutOfProcWindowCommands.CancelAnalysis, viewModel.CancelAnalysisCommandData);
+            this.AddCommand(OutOfProcWindowCommands.ShowPercent, viewModel.ShowPercentCommandData);
+            this.AddCommand(OutOfProcWindowCommands.ShowPerSec, viewModel.ShowPerSecCommandData);
 
-            this.SetCommand(OutOfProcWindowCommands.ShowConditionalFormatting, viewModel.ShowConditionalFormattingCommandData);
-            this.SetCommand(OutOfProcWindowCommands.UseTotalsConditionalFormatting, viewModel.UseTotalsConditionalFormattingCommandData);
+            this.AddCommand(OutOfProcWindowCommands.ShowConditionalFormatting, viewModel.ShowConditionalFormattingCommandData);
+            this.AddCommand(OutOfProcWindowCommands.UseTotalsConditionalFormatting, viewModel.UseTotalsConditionalFormattingCommandData);
         }
     }
 

@@ -19,13 +19,13 @@ using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
 
-namespace App.Profiling.Ui
+namespace GaltaVan.NetMemProfiler.Settings
 {
     /// <summary>
     /// Options page for symbol sources. Edits go into m_data and m_additionalFolders;
-    /// ProfilerFolders is written only in SaveSettings.
+    /// ProfilerFolders is written only in DoApply.
     /// </summary>
-    public class SymbolLocationsPanel : OptionsPanelBase, IOptionsPage
+    public class DebugSymbolLocationPage : SettingsPage
     {
         private GaltaVan.NetMemProfiler.UserPreferences m_userPreferences;
         private BindingList<AdditionalFolder> m_additionalFolders;
@@ -39,10 +39,10 @@ namespace App.Profiling.Ui
         private LabelControl lblTitle;
         private SimpleButton ButtonBrowse;
         private LabelControl lblAdditionalLocations;
-        private GridHost locationsGridControl;
-        private GridViewBase locationsGridView;
+        private DevExpress.XtraGrid.GridControl locationsGridControl;
+        private GridView locationsGridView;
         private GridColumn pathGridColumn;
-        private GridViewBase gridView2;
+        private GridView gridView2;
         private BindingSource bindingSource1;
         private RepositoryItemButtonEdit locationsRepositoryItemButtonEdit;
 
@@ -50,7 +50,7 @@ namespace App.Profiling.Ui
         /// The grid is bound only after the stored folders are added. ListChanged is hooked before
         /// the adds, though, so loading them also sets m_additionalFoldersChanged.
         /// </summary>
-        public SymbolLocationsPanel()
+        public DebugSymbolLocationPage()
         {
             InitializeComponent();
 
@@ -78,7 +78,7 @@ namespace App.Profiling.Ui
         }
 
         /// <summary>
-        /// Any edit to a bound property goes through AM(). A toggle of the symbol store check box
+        /// Any edit to a bound property goes through SettingsFieldChanged(). A toggle of the symbol store check box
         /// also re-enables the cache controls to match.
         /// </summary>
         void OnDataPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -87,7 +87,7 @@ namespace App.Profiling.Ui
             {
                 updateUsingSymbolStore();
             }
-            AM();
+            SettingsFieldChanged();
         }
 
         /// <summary>
@@ -117,20 +117,20 @@ namespace App.Profiling.Ui
         }
 
         /// <summary>
-        /// Any add, remove or item change marks the folder list dirty, so SaveSettings rewrites it
+        /// Any add, remove or item change marks the folder list dirty, so DoApply rewrites it
         /// in full.
         /// </summary>
         void OnAdditionalFoldersListChanged(object sender, ListChangedEventArgs e)
         {
             m_additionalFoldersChanged = true;
-            AM();
+            SettingsFieldChanged();
         }
 
         /// <summary>
         /// The folder list is written only when dirty. Each path goes in list order; an empty list
         /// writes a zero-length array.
         /// </summary>
-        protected override void SaveSettings()
+        protected override void DoApply()
         {
             if (m_additionalFoldersChanged)
             {
@@ -199,13 +199,13 @@ namespace App.Profiling.Ui
                     {
                         using (FolderBrowserDialog folderBrowser = new FolderBrowserDialog())
                         {
-                            // The dialog starts at the current value only when PathChecks.Eo
+                            // The dialog starts at the current value only when FileUtilities.IsValidPath
                             // accepts it.
-                            if (PathChecks.Eo(comboBox.EditValue as string))
+                            if (GaltaVan.IO.FileUtilities.IsValidPath(comboBox.EditValue as string))
                             {
                                 folderBrowser.SelectedPath = comboBox.EditValue as string;
                             }
-                            if (folderBrowser.ShowDialog(AppServices.ApplicationBase.Al().TopLevelWindow) == DialogResult.OK)
+                            if (folderBrowser.ShowDialog(this) == DialogResult.OK)
                             {
                                 comboBox.EditValue = folderBrowser.SelectedPath;
                             }
@@ -255,11 +255,11 @@ namespace App.Profiling.Ui
             this.lblTitle = new LabelControl();
             this.ButtonBrowse = new SimpleButton();
             this.lblAdditionalLocations = new LabelControl();
-            this.locationsGridControl = new GridHost();
-            this.locationsGridView = new GridViewBase();
+            this.locationsGridControl = new DevExpress.XtraGrid.GridControl();
+            this.locationsGridView = new GridView();
             this.pathGridColumn = new GridColumn();
             this.locationsRepositoryItemButtonEdit = new RepositoryItemButtonEdit();
-            this.gridView2 = new GridViewBase();
+            this.gridView2 = new GridView();
             ((ISupportInitialize)(this.SymbolFileCacheTextBox.Properties)).BeginInit();
             ((ISupportInitialize)(this.bindingSource1)).BeginInit();
             ((ISupportInitialize)(this.UseMicrosoftSymbolStoreCheckBox.Properties)).BeginInit();
@@ -389,7 +389,7 @@ namespace App.Profiling.Ui
             // 
             this.AutoScaleDimensions = new SizeF(6F, 13F);
             this.AutoScaleMode = AutoScaleMode.Font;
-            this.W = "Symbol File Locations";
+            this.Caption = "Symbol File Locations";
             this.Controls.Add(this.locationsGridControl);
             this.Controls.Add(this.lblAdditionalLocations);
             this.Controls.Add(this.ButtonBrowse);
@@ -428,9 +428,9 @@ namespace App.Profiling.Ui
                 {
                     if(m_path != value)
                     {
-                        // A value that fails PathChecks.Eo throws and the old path is kept.
+                        // A value that fails FileUtilities.IsValidPath throws and the old path is kept.
                         // Setting the same value again skips the check.
-                        if(!PathChecks.Eo(value))
+                        if(!GaltaVan.IO.FileUtilities.IsValidPath(value))
                         {
                             throw new ArgumentException("The path is not valid.");
                         }

@@ -5,7 +5,7 @@ namespace GaltaVan.NetMemProfiler.Controls
     /// <summary>
     /// Base of the profiler's WinForms dialogs and windows: scales with the system font.
     /// </summary>
-    public class BaseForm : Form
+    public class BaseForm : DevExpress.XtraEditors.XtraForm
     {
         public BaseForm()
         {

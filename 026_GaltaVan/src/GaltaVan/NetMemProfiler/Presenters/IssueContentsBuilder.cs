@@ -69,7 +69,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 // Title links are left out only for OnlyFirstTitle, since that title stands for
                 // several issues.
                 this.AppendIssueTitle(issue, additionalIssues, layoutStyle != AnalysisIssueLayoutStyle.OnlyFirstTitle, first);
-                if (layoutStyle == AnalysisIssueLayoutStyle.All)
+                if (layoutStyle == AnalysisIssueLayoutStyle.Standard)
                     this.AppendIssueContents(issue);
 
                 // Stops after the first issue, so the remaining issues appear only through the

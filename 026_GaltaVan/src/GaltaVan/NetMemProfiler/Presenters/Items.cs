@@ -1,6 +1,7 @@
 using System;
 using GaltaVan.NetMemProfiler.Visualization;
 using GaltaVan.NetMemProfiler.ViewModels;
+using GaltaVan.NetMemProfiler.Properties;
 using PropertyGridSettings.Metadata;
 
 namespace GaltaVan.NetMemProfiler.Presenters
@@ -39,24 +40,24 @@ namespace GaltaVan.NetMemProfiler.Presenters
     /// </summary>
     internal enum IgnoreOption
     {
-        [LocalizedDescription("IgnoreOptionAlways", typeof(Strings))]
-        [EditorLabel("IgnoreOptionAlways", typeof(Strings))]
+        [LocalizedDescription("IgnoreOptionAlways", typeof(Resources))]
+        [EditorLabel("IgnoreOptionAlways", typeof(Resources))]
         Always,
         
-        [LocalizedDescription("IgnoreOptionInTypes", typeof(Strings))]
-        [EditorLabel("IgnoreOptionInTypes", typeof(Strings))]
+        [LocalizedDescription("IgnoreOptionInTypes", typeof(Resources))]
+        [EditorLabel("IgnoreOptionInTypes", typeof(Resources))]
         IgnoreForTypes,
         
-        [LocalizedDescription("IgnoreOptionInAllocations", typeof(Strings))]
-        [EditorLabel("IgnoreOptionInAllocations", typeof(Strings))]
+        [LocalizedDescription("IgnoreOptionInAllocations", typeof(Resources))]
+        [EditorLabel("IgnoreOptionInAllocations", typeof(Resources))]
         IgnoreForAllocations,
         
-        [LocalizedDescription("IgnoreOptionInTypesAndAllocations", typeof(Strings))]
-        [EditorLabel("IgnoreOptionInTypesAndAllocations", typeof(Strings))]
+        [LocalizedDescription("IgnoreOptionInTypesAndAllocations", typeof(Resources))]
+        [EditorLabel("IgnoreOptionInTypesAndAllocations", typeof(Resources))]
         IgnoreForTypesAndAllocations,
         
-        [LocalizedDescription("IgnoreOptionInInstances", typeof(Strings))]
-        [EditorLabel("IgnoreOptionInInstances", typeof(Strings))]
+        [LocalizedDescription("IgnoreOptionInInstances", typeof(Resources))]
+        [EditorLabel("IgnoreOptionInInstances", typeof(Resources))]
         IgnoreForInstances,
     }
 

@@ -23,7 +23,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
         private readonly IProfilerStorageProvider<TStorage, TStorable> storageProvider;
 
         private GaltaVan.Profiler.ProfilerStorageType defaultDestination =
-            GaltaVan.Profiler.ProfilerStorageType.CurrentSession;
+            GaltaVan.Profiler.ProfilerStorageType.Session;
 
         /// <summary>
         /// The item and provider must not be null; the view model is used at once without a check,
@@ -79,10 +79,10 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         // stored default changes with them.
                         if (Item.IsSessionSpecific)
                         {
-                            if (defaultDestination == GaltaVan.Profiler.ProfilerStorageType.DefaultProfiler ||
+                            if (defaultDestination == GaltaVan.Profiler.ProfilerStorageType.Default ||
                                 defaultDestination == GaltaVan.Profiler.ProfilerStorageType.Project)
                             {
-                                defaultDestination = GaltaVan.Profiler.ProfilerStorageType.CurrentSession;
+                                defaultDestination = GaltaVan.Profiler.ProfilerStorageType.Session;
                             }
                         }
 
@@ -92,7 +92,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         // validation reports it.
                         if (destItem == null && defaultDestination == GaltaVan.Profiler.ProfilerStorageType.Project)
                         {
-                            defaultDestination = GaltaVan.Profiler.ProfilerStorageType.DefaultProfiler;
+                            defaultDestination = GaltaVan.Profiler.ProfilerStorageType.Default;
                             destItem = ViewModel.AvailableDestinations.FirstOrDefault(d => d.Type == defaultDestination);
                         }
 

@@ -81,6 +81,7 @@ namespace GaltaVan.NetMemProfiler.Properties
         internal static Bitmap IndirectWarning_16 { get { return GetBitmap("IndirectWarning_16"); } }
         internal static Bitmap InformationImage { get { return GetBitmap("InformationImage"); } }
         internal static Bitmap InstanceGraphLegend { get { return GetBitmap("InstanceGraphLegend"); } }
+        internal static Bitmap Logo { get { return GetBitmap("Logo"); } }
         internal static Bitmap ManagedClass { get { return GetBitmap("ManagedClass"); } }
         internal static Bitmap ManagedFilter16 { get { return GetBitmap("ManagedFilter16"); } }
         internal static Bitmap ManagedFilter24 { get { return GetBitmap("ManagedFilter24"); } }

@@ -19,6 +19,7 @@ using GaltaVan;
 using GaltaVan.Collections;
 using GaltaVan.ApplicationFramework;
 using GaltaVan.Profiler.Memory;
+using InstanceDataCollection = GaltaVan.Profiler.Memory.InstanceDataCollection;
 
 using GaltaVan.Profiler.Presenters;
 using GaltaVan.Profiler.Memory.Analysis;

@@ -32,7 +32,7 @@ namespace GaltaVan.NetMemProfiler.Settings
 
             bool pro =
                 (GaltaVan.Profiler.ProfilerSettings.Edition >=
-                    GaltaVan.Profiler.Edition.Professional);
+                    GaltaVan.Profiler.ProfilerEdition.Professional);
 
             // OBS: Not Localizable
             if (!pro)
@@ -83,14 +83,14 @@ namespace GaltaVan.NetMemProfiler.Settings
             if (this.EditSettings != null)
             {
                 bool pro = (GaltaVan.Profiler.ProfilerSettings.Edition >=
-                    GaltaVan.Profiler.Edition.Professional);
+                    GaltaVan.Profiler.ProfilerEdition.Professional);
 
                 if (pro)
                 {
                     GaltaVan.Profiler.InstanceTracking rule =
                         this.EditSettings.InstanceTracking;
                     enablePeak =
-                        (rule == GaltaVan.Profiler.InstanceTracking.Tag);
+                        (rule == GaltaVan.Profiler.InstanceTracking.Full);
                 }
             }
 

@@ -161,8 +161,8 @@ namespace GaltaVan.NetMemProfiler.Visualization
                 double length = point.X * arrowLength;
                 double width = point.Y * arrowWidth;
                 transformedPoints[i] = new PointD(
-                    circleX: length * cosAngle - width * sinAngle + headPoint.X,
-                    circleY: headPoint.Y + (width * cosAngle + length * sinAngle));
+                    length * cosAngle - width * sinAngle + headPoint.X,
+                    headPoint.Y + (width * cosAngle + length * sinAngle));
             }
 
             return transformedPoints;

@@ -4,8 +4,6 @@ using System;
 using System.Windows.Input;
 
 using GaltaVan.UI;
-using GaltaVan.Yed;
-using GaltaVan.Yed.Graph;
 
 using MemoryGraph = GaltaVan.Profiler.Memory.Graph;
 

@@ -300,6 +300,9 @@ namespace GaltaVan.Profiler.RealTime
                 // indices.
                 int maxExpandedIndex = this.actualIncludedReports != null ? this.actualIncludedReports.Count - 1 : maxReportIndex;
                 bool modifiedReduced = false;
+                // Without a last report or included reports, the buffers keep their own maximum,
+                // and the range ends where the longest of them ends.
+                int bufferMaxExpandedIndex = -1;
 
                 for (int i = 0; i < this.m_expandedBuffers.Count; i++)
                 {
@@ -334,10 +337,16 @@ namespace GaltaVan.Profiler.RealTime
                     }
 
                     minExpandedIndex = Math.Min(minExpandedIndex, expandedBuffer.MinExpandedIndex);
+                    bufferMaxExpandedIndex = Math.Max(bufferMaxExpandedIndex, expandedBuffer.MinExpandedIndex + expandedBuffer.ExpandedCount - 1);
                     if (expandedBuffer.IsReduced)
                     {
                         modifiedReduced = true;
                     }
+                }
+
+                if (this.actualIncludedReports == null && maxReportIndex < 0)
+                {
+                    maxExpandedIndex = bufferMaxExpandedIndex;
                 }
 
                 // The range and the reduced flag are only recomputed when something changed.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using GaltaVan.Metadata.Managed;
+using GaltaVan.Metadata.Native;
 using GaltaVan.Profiler.RealTime.Memory;
 using GaltaVan.Profiler.RealTime.Series;
 using GaltaVan.Profiler.RealTime.Series.Memory;
@@ -21,12 +22,15 @@ namespace GaltaVan.Profiler.RealTime
         private readonly Action updateAction;
         private readonly RealTimeSeriesCache cache = new RealTimeSeriesCache();
         private readonly Dictionary<ManagedType, RealTimeTypeSource> typeSources = new Dictionary<ManagedType, RealTimeTypeSource>();
+        private readonly Dictionary<UnmanagedResource, RealTimeResourceSource> resourceSources = new Dictionary<UnmanagedResource, RealTimeResourceSource>();
+        private readonly CombinedRealTimeEntry<ResourceRealTimeData, RealTimeResourceEntry> combinedResourceSummaryEntry;
         private readonly HashSet<RuntimeRealTimeData> addedRuntimes = new HashSet<RuntimeRealTimeData>();
         private readonly CombinedRealTimeEntry<RuntimeRealTimeData, RealTimeTypeSummaryEntry> combinedSummaryEntry;
         private readonly CombinedRealTimeEntry<RuntimeRealTimeData, RealTimeRuntimeEntry> combinedRuntimeEntry;
         private ManagedExecutionContextFilter executionContextFilter;
         private int addedInstanceSetCount;
         private int addedSummaryCount;
+        private int addedResourceSummaryCount;
         private bool hasPendingUpdate;
         private bool disposed;
 
@@ -45,6 +49,8 @@ namespace GaltaVan.Profiler.RealTime
             this.SummaryFullGcSeriesProvider = new TypeSummaryFullGcSeriesProvider(this.combinedSummaryEntry, this.cache);
             this.RuntimeGcSeriesProvider = new RuntimeGcSeriesProvider(this.combinedRuntimeEntry, this.cache);
             this.RuntimeFullGcSeriesProvider = new RuntimeFullGcSeriesProvider(this.combinedRuntimeEntry, this.cache);
+            this.combinedResourceSummaryEntry = new CombinedRealTimeEntry<ResourceRealTimeData, RealTimeResourceEntry>(this);
+            this.ResourceSummarySeriesProvider = new ResourceDeltaSeriesProvider(null, this.combinedResourceSummaryEntry, this.cache);
 
             process.RealTimeDataChanged += this.Process_RealTimeDataChanged;
             this.Update();
@@ -74,11 +80,15 @@ namespace GaltaVan.Profiler.RealTime
                     this.executionContextFilter = value ?? ManagedExecutionContextFilter.Empty;
                     this.combinedSummaryEntry.Clear();
                     this.combinedRuntimeEntry.Clear();
+                    this.combinedResourceSummaryEntry.Clear();
                     foreach (RealTimeTypeSource typeSource in this.typeSources.Values)
                         typeSource.CombinedTypeEntry.Clear();
+                    foreach (RealTimeResourceSource resourceSource in this.resourceSources.Values)
+                        resourceSource.CombinedResourceEntry.Clear();
                     this.addedRuntimes.Clear();
                     this.addedInstanceSetCount = 0;
                     this.addedSummaryCount = 0;
+                    this.addedResourceSummaryCount = 0;
                 }
 
                 this.Update();
@@ -94,6 +104,9 @@ namespace GaltaVan.Profiler.RealTime
         internal RuntimeGcSeriesProvider RuntimeGcSeriesProvider { get; }
 
         internal RuntimeFullGcSeriesProvider RuntimeFullGcSeriesProvider { get; }
+
+        /// <summary>The series of the resource summaries (all kinds of resources together).</summary>
+        internal ResourceDeltaSeriesProvider ResourceSummarySeriesProvider { get; }
 
         /// <summary>
         /// The source of the series of a type, created on first request with the entries of the
@@ -129,12 +142,58 @@ namespace GaltaVan.Profiler.RealTime
         }
 
         /// <summary>
+        /// The source of the series of a resource, created on first request with the entries of
+        /// the resource already collected.
+        /// </summary>
+        internal RealTimeResourceSource GetResourceSource(UnmanagedResource resource)
+        {
+            RealTimeResourceSource resourceSource;
+            lock (this.syncRoot)
+            {
+                if (this.resourceSources.TryGetValue(resource, out resourceSource))
+                    return resourceSource;
+
+                resourceSource = new RealTimeResourceSource(this, resource, this.cache);
+                this.resourceSources.Add(resource, resourceSource);
+                if (this.ProcessRealTimeData != null)
+                {
+                    using (this.ProcessRealTimeData.EnterRead())
+                    {
+                        IReadOnlyList<RealTimeInstanceSetEntry> entries = this.ProcessRealTimeData.InstanceSetEntries;
+                        for (int i = 0; i < this.addedInstanceSetCount; i++)
+                        {
+                            if (entries[i] is RealTimeResourceEntry resourceEntry && resourceEntry.Resource == resource)
+                                this.AddEntry(resourceEntry);
+                        }
+
+                        resourceSource.DeltaSeriesProvider.Update();
+                    }
+                }
+            }
+
+            return resourceSource;
+        }
+
+        /// <summary>
         /// Adds an entry of the process to the combined entries, when its runtime is included.
         /// </summary>
         public void AddEntry(RealTimeDataEntry entry)
         {
             if (this.ProcessRealTimeData == null || !this.executionContextFilter.IsIncluded(entry.ExecutionContext))
                 return;
+
+            ResourceRealTimeData resourceData = this.ProcessRealTimeData.ResourceRealTimeData;
+            RealTimeResourceSource resourceSource;
+            switch (entry)
+            {
+                case RealTimeResourceSummaryEntry resourceSummaryEntry:
+                    this.combinedResourceSummaryEntry.Add(resourceSummaryEntry, resourceData);
+                    return;
+                case RealTimeResourceEntry resourceEntry:
+                    if (this.resourceSources.TryGetValue(resourceEntry.Resource, out resourceSource))
+                        resourceSource.CombinedResourceEntry.Add(resourceEntry, resourceData);
+                    return;
+            }
 
             RuntimeRealTimeData runtimeData = this.ProcessRealTimeData.GetRuntimeData(entry.ExecutionContext);
             RealTimeTypeSource typeSource;
@@ -182,13 +241,20 @@ namespace GaltaVan.Profiler.RealTime
                     for (; this.addedSummaryCount < summaries.Count; this.addedSummaryCount++)
                         this.AddEntry(summaries[this.addedSummaryCount]);
 
+                    IReadOnlyList<RealTimeResourceSummaryEntry> resourceSummaries = this.ProcessRealTimeData.ResourceSummaryEntries;
+                    for (; this.addedResourceSummaryCount < resourceSummaries.Count; this.addedResourceSummaryCount++)
+                        this.AddEntry(resourceSummaries[this.addedResourceSummaryCount]);
+
                     updated |= this.SummaryDeltaSeriesProvider.Update();
                     updated |= this.SummaryGcSeriesProvider.Update();
                     updated |= this.SummaryFullGcSeriesProvider.Update();
                     updated |= this.RuntimeGcSeriesProvider.Update();
                     updated |= this.RuntimeFullGcSeriesProvider.Update();
+                    updated |= this.ResourceSummarySeriesProvider.Update();
                     foreach (RealTimeTypeSource typeSource in this.typeSources.Values)
                         updated |= typeSource.Update();
+                    foreach (RealTimeResourceSource resourceSource in this.resourceSources.Values)
+                        updated |= resourceSource.DeltaSeriesProvider.Update();
                 }
             }
 

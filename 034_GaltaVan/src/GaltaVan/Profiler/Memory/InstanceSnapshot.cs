@@ -15,6 +15,7 @@ namespace GaltaVan.Profiler.Memory
         private readonly Dictionary<TypeInstanceId, List<TypeInstanceId>> referrers = new Dictionary<TypeInstanceId, List<TypeInstanceId>>();
         private long totalSize;
         private readonly Dictionary<uint, List<RootReferrer>> rootReferrers = new Dictionary<uint, List<RootReferrer>>();
+        private readonly Dictionary<ResourceTracker.ResourceInstanceId, ResourceTracker.ResourceInstanceBase> resourceInstances = new Dictionary<ResourceTracker.ResourceInstanceId, ResourceTracker.ResourceInstanceBase>();
 
         public int InstancesCount
         {
@@ -91,6 +92,24 @@ namespace GaltaVan.Profiler.Memory
             if (this.rootReferrers.TryGetValue(instanceId, out referrers))
                 return referrers.AsReadOnly();
             return new RootReferrer[0];
+        }
+
+        /// <summary>
+        /// Adds a tracked resource instance to the snapshot.
+        /// </summary>
+        public void AddResourceInstance(ResourceTracker.ResourceInstanceBase resourceInstance)
+        {
+            this.resourceInstances.Add(resourceInstance.InstanceId, resourceInstance);
+        }
+
+        /// <summary>
+        /// The resource instance of the given id; null when the snapshot holds no such instance.
+        /// </summary>
+        public ResourceTracker.ResourceInstanceBase GetResourceInstance(ResourceTracker.ResourceInstanceId instanceId)
+        {
+            ResourceTracker.ResourceInstanceBase resourceInstance;
+            this.resourceInstances.TryGetValue(instanceId, out resourceInstance);
+            return resourceInstance;
         }
 
         public bool Contains(TypeInstanceId instanceId)

@@ -64,6 +64,19 @@ namespace GaltaVan.Profiler.Memory
         public AnalysisResult ActiveAnalysisResult { get; private set; }
 
         /// <summary>
+        /// Whether the analysis of the comparison has found potential duplicate instances, which
+        /// a full duplicates analysis can look into.
+        /// </summary>
+        public bool HasAnyPotentialDuplicates
+        {
+            get
+            {
+                AnalysisResult result = this.ActiveAnalysisResult;
+                return result != null && result.HasInstanceIssue(TypeIssueIds.PotentialDuplicateInstance);
+            }
+        }
+
+        /// <summary>
         /// Sets the analysis result of the comparison; with <paramref name="updateFilters"/>, the
         /// active filters that need an analysis result are compared again with it.
         /// </summary>

@@ -199,6 +199,15 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
+        /// The resource instance of the primary snapshot with the given id; null when the primary
+        /// snapshot holds no such instance.
+        /// </summary>
+        public ResourceTracker.ResourceInstanceBase GetResourceInstance(ResourceTracker.ResourceInstanceId instanceId)
+        {
+            return this.primarySnapshot.Instances.GetResourceInstance(instanceId);
+        }
+
+        /// <summary>
         /// Access to the data of the instance of the primary snapshot with the given id.
         /// </summary>
         public TypeInstanceAccessor GetTypeInstanceAccessor(TypeInstanceId instanceId)

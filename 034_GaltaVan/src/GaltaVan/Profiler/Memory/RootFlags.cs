@@ -18,6 +18,12 @@ namespace GaltaVan.Profiler.Memory
 
         RefCounted = 0x08,
 
+        /// <summary>
+        /// A dependent GC handle: it keeps its secondary instance alive for as long as its primary
+        /// instance is alive.
+        /// </summary>
+        Dependent = 0x10,
+
         Unknown = 0x80
     }
 }

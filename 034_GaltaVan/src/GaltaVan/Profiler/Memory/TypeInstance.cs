@@ -43,6 +43,14 @@ namespace GaltaVan.Profiler.Memory
             get { return this.instanceId; }
         }
 
+        /// <summary>
+        /// The snapshot that holds the instance.
+        /// </summary>
+        internal InstanceSnapshot Snapshot
+        {
+            get { return this.snapshot; }
+        }
+
         public RuntimeType RuntimeType
         {
             get { return this.runtimeType; }

@@ -85,5 +85,85 @@ namespace GaltaVan.Profiler.Memory
             }
             return references;
         }
+
+        /// <summary>
+        /// The address of the instance in the heap; 0 when it is not known.
+        /// </summary>
+        public ulong GetAddress()
+        {
+            return this.instance != null ? this.instance.InstanceAddress : 0;
+        }
+
+        /// <summary>
+        /// Every instance reachable from this one (not the instance itself) through the references
+        /// that the filter doesn't hide.
+        /// </summary>
+        public IEnumerable<TypeInstanceId> ReachableInstances(ReferencesFilter filter)
+        {
+            var reachable = new HashSet<TypeInstanceId>();
+            if (this.instance == null)
+                return reachable;
+
+            var pending = new Stack<TypeInstanceId>();
+            pending.Push(this.instanceId);
+            while (pending.Count > 0)
+            {
+                TypeInstanceId fromId = pending.Pop();
+                TypeInstance from = this.instance.Snapshot.GetTypeInstance(fromId);
+                if (from == null)
+                    continue;
+                foreach (TypeInstanceId toId in new TypeInstanceAccessor(fromId, from).GetReferences(filter))
+                {
+                    if (toId != this.instanceId && reachable.Add(toId))
+                        pending.Push(toId);
+                }
+            }
+            return reachable;
+        }
+
+        /// <summary>
+        /// The instances held by this one: those reachable from it that can't be reached from a
+        /// strong root or from a reachable instance outside them without passing through it.
+        /// </summary>
+        public IEnumerable<TypeInstanceId> HeldInstances(ReferencesFilter filter)
+        {
+            var reachable = (HashSet<TypeInstanceId>)this.ReachableInstances(filter);
+            if (reachable.Count == 0)
+                return reachable;
+
+            // The instances also held from elsewhere: entered from outside, or rooted themselves,
+            // and all that they reach without passing through this instance.
+            InstanceSnapshot snapshot = this.instance.Snapshot;
+            var heldElsewhere = new HashSet<TypeInstanceId>();
+            var pending = new Stack<TypeInstanceId>();
+            foreach (TypeInstanceId id in reachable)
+            {
+                bool entered = false;
+                foreach (RootReferrer root in snapshot.GetRootReferrers(id.ToValue()))
+                    entered |= !root.IsWeak;
+                foreach (TypeInstanceId referrerId in snapshot.GetReferrers(id))
+                {
+                    TypeInstance referrer = snapshot.GetTypeInstance(referrerId);
+                    entered |= referrerId != this.instanceId && !reachable.Contains(referrerId)
+                        && referrer != null && referrer.IsReachable
+                        && (filter == null || !filter.IsReferenceHidden(referrerId, id));
+                }
+                if (entered && heldElsewhere.Add(id))
+                    pending.Push(id);
+            }
+
+            while (pending.Count > 0)
+            {
+                TypeInstanceId fromId = pending.Pop();
+                foreach (TypeInstanceId toId in new TypeInstanceAccessor(fromId, snapshot.GetTypeInstance(fromId)).GetReferences(filter))
+                {
+                    if (reachable.Contains(toId) && heldElsewhere.Add(toId))
+                        pending.Push(toId);
+                }
+            }
+
+            reachable.ExceptWith(heldElsewhere);
+            return reachable;
+        }
     }
 }

@@ -49,6 +49,22 @@ namespace GaltaVan.Profiler.Memory
             return P(resourceInstanceId);
         }
 
+        /// <summary>
+        /// Whether the id wraps a resource instance (see P).
+        /// </summary>
+        public bool IsResource
+        {
+            get { return (iid & ResourceInstanceFlag) != 0; }
+        }
+
+        /// <summary>
+        /// The resource instance that the id wraps (see P).
+        /// </summary>
+        public ResourceTracker.ResourceInstanceId GetResourceAddressId()
+        {
+            return new ResourceTracker.ResourceInstanceId(iid & ~ResourceInstanceFlag);
+        }
+
         public int FastHashCode
         {
             get { return (int)iid; }

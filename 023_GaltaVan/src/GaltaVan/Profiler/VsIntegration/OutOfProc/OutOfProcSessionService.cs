@@ -105,9 +105,9 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
             ProcessStarter.StartProcessContext processInfo;
 
             // Only the VS starter receives the debugger launch action. Other starters ignore it.
-            if (processStarter is VsProcessStarter vsProcessStarter)
+            if (processStarter is global::NetMemProfiler.VsIntegration.Dialogs.VsProfileProcessStarter vsProcessStarter)
             {
-                processInfo = vsProcessStarter.BeginStartProcess2(expectProcInfo, dbgLaunchAction);
+                processInfo = vsProcessStarter.BeginStartProcess(expectProcInfo, dbgLaunchAction);
             }
             else
             {
@@ -500,6 +500,39 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
                 }
 
                 return null;
+            });
+        }
+
+        /// <summary>
+        /// Applies the test runner's session-sending choices to the session of the window; returns
+        /// null when the window has no session.
+        /// </summary>
+        public Task<OutOfProcSessionInformation> SetTestRunnerConfig(OutOfProcWindowId windowId, NmpDataCollectorConfiguration config)
+        {
+            return _syncContext.InvokeAsync(() =>
+            {
+                var session = (_windowManager.GetPresenter(windowId) as ProfilerMainPresenter)?.Session;
+                if (session == null)
+                    return Task.FromResult<OutOfProcSessionInformation>(null);
+
+                if (config?.SendSessionForTestSession != null)
+                    session.Settings.SendSessionForTestSession = config.SendSessionForTestSession.Value;
+                if (config?.SendSessionForTestCase != null)
+                    session.Settings.SendSessionForTestCase = config.SendSessionForTestCase.Value;
+
+                var procEnv = session.GetProfilerEnvironment(session.StartInfo);
+                var procEnv2 = new Dictionary<string, string?>();
+                if (procEnv != null)
+                {
+                    foreach (string key in procEnv.Keys)
+                        procEnv2.Add(key, procEnv[key]);
+                }
+
+                return Task.FromResult(new OutOfProcSessionInformation()
+                {
+                    SessionId = session.Id.ToString(),
+                    EnvironmentVariables = new ReadOnlyDictionary<string, string?>(procEnv2)
+                });
             });
         }
 

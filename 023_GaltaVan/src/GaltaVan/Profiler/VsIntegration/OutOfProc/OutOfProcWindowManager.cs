@@ -423,7 +423,7 @@ namespace GaltaVan.NetMemProfiler
                         memWorkQueue.AsyncWaiter = waiterService;
                         dockedControl.DataContext = presenter.ViewModel;
 
-                        var commandHandler = new OutOfProcEditorCommandHandler(dockedControl, dockedControl.MainViewControl,
+                        var commandHandler = new global::NetMemProfiler.VsIntegration.Dialogs.ProfilerMainOutOfProcView(dockedControl, dockedControl.MainViewControl,
                             presenter.ViewModel, window.WindowId, this.toolWindowHostService);
 
                         window.SetContent(dockedControl, commandHandler, presenter);
@@ -481,7 +481,7 @@ namespace GaltaVan.NetMemProfiler
                         var presenter2 = new SettingsEditorPresenter(
                             this.profiler.SessionFileManager, this.profiler.RemoteProfilingManager, this.profiler.RealTimeSeriesFactoryManager);
                         var id = window.WindowId;
-                        var commandHandler = new global::A.ProjectEditorWindow(content1, content1.MainViewControl,
+                        var commandHandler = new global::A.ProjectEditorWindow(content1, content1.settingsView,
                             presenter2.ViewModel, id, this.toolWindowHostService);
 
                         content1.DataContext = presenter2.ViewModel;

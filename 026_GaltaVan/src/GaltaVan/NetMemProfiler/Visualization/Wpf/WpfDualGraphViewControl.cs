@@ -632,7 +632,7 @@ namespace GaltaVan.NetMemProfiler.Visualization.Wpf
                         Source = buttonImage
                     };
 
-                    b.VerticalAlignment = VerticalAlignment.Center;
+                    b.VerticalAlignment = System.Windows.VerticalAlignment.Center;
                     b.Content = image;
 
                     buttonPanel.Children.Add(b);

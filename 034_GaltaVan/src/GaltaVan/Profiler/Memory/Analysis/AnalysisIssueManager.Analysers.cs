@@ -35,8 +35,14 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     List<Type> types = new List<Type>();
                     foreach (Type type in assemblyTypes)
                     {
-                        if (type != null && !type.IsAbstract && typeof(IssueAnalyser).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
-                            types.Add(type);
+                        try
+                        {
+                            if (type != null && !type.IsAbstract && typeof(IssueAnalyser).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
+                                types.Add(type);
+                        }
+                        catch (TypeLoadException)
+                        {
+                        }
                     }
 
                     types.Sort((t1, t2) => string.CompareOrdinal(t1.FullName, t2.FullName));

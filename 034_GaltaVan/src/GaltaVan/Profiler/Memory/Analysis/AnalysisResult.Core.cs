@@ -2,6 +2,7 @@
 // IssueAnalyser, the main presenter and TypeInstanceDetailsPresenter.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Collections.ObjectModel;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Threading;
@@ -155,6 +156,18 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
                 this.hasNewResults = true;
                 return true;
+            }
+        }
+
+        /// <summary>
+        /// Whether an instance issue of the kind has been found.
+        /// </summary>
+        internal bool HasInstanceIssue(AnalysisIssueId issueId)
+        {
+            lock (this.syncRoot)
+            {
+                Dictionary<ManagedType, IssueGroupedInstances> typeLists;
+                return this.instanceIssues.TryGetValue(issueId, out typeLists) && typeLists.Values.Any(instances => instances.Count > 0);
             }
         }
 

@@ -99,6 +99,14 @@ namespace GaltaVan.Profiler.Memory.Analysis
         # region Constructors
 
         /// <summary>
+        /// Registers the instance issues that the scan itself reports.
+        /// </summary>
+        static ComparisonAnalyser()
+        {
+            AnalysisIssueManager.RegisterIssue(new PinnedHeapInstancesIssue());
+        }
+
+        /// <summary>
         /// A null settings argument falls back to default settings. The ignored collections are
         /// copied, so later changes to the caller's array have no effect. Passing existing results
         /// lets finished analysers be reported as such, but those results must belong to the same

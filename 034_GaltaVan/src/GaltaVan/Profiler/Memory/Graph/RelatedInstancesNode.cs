@@ -18,7 +18,7 @@ namespace GaltaVan.Profiler.Memory.Graph
         /// than copied, and removals are tracked separately, so the shared set is never changed.
         /// </summary>
         internal RelatedInstancesNode(CollapsedInstanceRootGraph root, GraphElementType type, InstanceSet instances)
-            : base(root.GetNextVersion(), type)
+            : base(root.AllocateCollapsedId(), type)
         {
             if (instances == null)
                 throw new ArgumentNullException();
@@ -241,7 +241,7 @@ namespace GaltaVan.Profiler.Memory.Graph
             if (!ReferenceEquals(_instancesSet, node._instancesSet))
                 throw new InvalidOperationException();
 
-            UnionNodes(node.NodeType, node.NonShortestRootPathLevel);
+            CloneIfModified(node.NodeType, node.NonShortestRootPathLevel);
             // After the merge, this node adopts the other node's caches and key, so both share one
             // identity.
             _cachedTypes = node._cachedTypes;
@@ -270,6 +270,23 @@ namespace GaltaVan.Profiler.Memory.Graph
         }
 
 
+        /// <summary>
+        /// An item of the set that has a node of its own in the root graph is shown by that node,
+        /// so it leaves this node's contents.
+        /// </summary>
+        internal void UpdateNode(ItemGraphNode<TypeInstanceId> node)
+        {
+            AddInternal(node);
+        }
+
+        /// <summary>
+        /// Works out the per-type data ahead, so that a search can read it.
+        /// </summary>
+        internal void UpdateForSearch()
+        {
+            CacheTypes();
+        }
+
         private void CacheTypes()
         {
             // This cache is rebuilt only when a membership change clears it. With no root, it
@@ -280,7 +297,7 @@ namespace GaltaVan.Profiler.Memory.Graph
                 _cachedTypes = new Dictionary<ManagedType, CollapsedInstancesData>();
                 _cachedInstanceCount = 0;
                 _cachedBytesCount = 0;
-                ProfilerSession session = comparison.PrimarySession;
+                ProfiledProcess session = comparison.PrimaryProcess;
                 
                 foreach (TypeInstanceId instance in _instancesSet)
                 {

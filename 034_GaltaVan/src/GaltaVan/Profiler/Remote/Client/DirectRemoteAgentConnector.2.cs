@@ -13,11 +13,11 @@ namespace GaltaVan.Profiler.Remote.Client
     /// </summary>
     class DirectRemoteAgentConnector : RemoteAgentConnector
     {
-        private readonly RemoteProfileTarget remoteTarget;
+        private readonly DirectRemoteProfilingConnection remoteTarget;
 
-        internal DirectRemoteAgentConnector(RemoteProfileTarget target, RemoteAgentConnectionInfo agentInfo,
+        internal DirectRemoteAgentConnector(DirectRemoteProfilingConnection target, Guid agentId,
             ISessionFileManager sessionFileManager)
-            : base(target, agentInfo, sessionFileManager)
+            : base(target, agentId, sessionFileManager)
         {
             remoteTarget = target;
         }
@@ -29,8 +29,8 @@ namespace GaltaVan.Profiler.Remote.Client
             {
                 // Missing credentials or a None login type abort without any channel being opened,
                 // and the state becomes Failed/Aborted with an empty message.
-                var creds = remoteTarget.GetProfilingCredentials();
-                if (creds == null || creds.Type == RemoteProfilingCredentials.LoginType.None)
+                var creds = remoteTarget.Credentials;
+                if (creds == null || creds.Type == RemoteCredentialsType.None)
                 {
                     ConnectionStateAndError = new RemoteConnectionStateAndError(RemoteConnectionState.Failed,
                         RemoteConnectionErrorType.Aborted, "");
@@ -49,10 +49,10 @@ namespace GaltaVan.Profiler.Remote.Client
                             // The session service is opened first and the only one given a
                             // callback, and ConnectToAgent must succeed before any other channel
                             // is opened, so a rejected agent stops the whole sequence.
-                            var profSessionService = remoteTarget.GetChannelProxy<IProfilerSessionServiceClient>(connectionId, creds, ProfilerSessionServiceName, CreateServiceCallback());
-                            profSessionService.ConnectToAgent(this.AgentInfo);
+                            var profSessionService = remoteTarget.CreateCallbackService<IProfilerSessionServiceClient>(connectionId, ProfilerSessionServiceName, CreateServiceCallback());
+                            profSessionService.ConnectToAgent(this.AgentId);
 
-                            remoteTarget.AddProxyFactory(connectionId, profSessionService, ProfilerSessionServiceName);
+                            remoteTarget.RegisterChannel(connectionId, profSessionService, ProfilerSessionServiceName);
 
                             channels.Add(ProfilerSessionServiceName, profSessionService);
 
@@ -114,7 +114,7 @@ namespace GaltaVan.Profiler.Remote.Client
 
                             // Services are initialised only after every channel succeeded; a
                             // failure on any channel skips this, leaving channels opened earlier
-                            // registered with AddProxyFactory but unused here.
+                            // registered with RegisterChannel but unused here.
                             InitializeServices(channels);
                             return;
                         }
@@ -135,7 +135,7 @@ namespace GaltaVan.Profiler.Remote.Client
                             // passing the credentials that were rejected.
                             if (this.ConnectionStateAndError.Error == RemoteConnectionErrorType.InvalidCredentials)
                             {
-                                this.remoteTarget.NotifyInvalidCredentials(creds);
+                                this.remoteTarget.InvalidateCredentials(creds);
                             }
                         }
                     }
@@ -154,8 +154,8 @@ namespace GaltaVan.Profiler.Remote.Client
             Func<TService, TClientService> factory,
             IDictionary<String, object> channels)
         {
-            var proxy = remoteTarget.GetChannelProxy<TService>(connectionId, creds, channelName);
-            remoteTarget.AddProxyFactory(connectionId, proxy, channelName);
+            var proxy = remoteTarget.CreateService<TService>(connectionId, channelName);
+            remoteTarget.RegisterChannel(connectionId, proxy, channelName);
             var service = factory(proxy);
             channels.Add(channelName, service);
         }
@@ -169,8 +169,8 @@ namespace GaltaVan.Profiler.Remote.Client
             String channelName,
             IDictionary<String,Object> channels)
         {
-            var proxy = remoteTarget.GetChannelProxy<TService>(connectionId, creds, channelName);
-            remoteTarget.AddProxyFactory(connectionId, proxy, channelName);
+            var proxy = remoteTarget.CreateService<TService>(connectionId, channelName);
+            remoteTarget.RegisterChannel(connectionId, proxy, channelName);
             channels.Add(channelName, proxy);
         }
 
@@ -183,8 +183,8 @@ namespace GaltaVan.Profiler.Remote.Client
             String channelName,
             IDictionary<String, Object> channels)
         {
-            var proxy = remoteTarget.GetFaultlessChannelProxy<TService>(connectionId, creds, channelName);
-            remoteTarget.AddProxyFactory(connectionId, proxy, channelName);
+            var proxy = remoteTarget.CreateStreamingService<TService>(connectionId, channelName);
+            remoteTarget.RegisterChannel(connectionId, proxy, channelName);
             channels.Add(channelName, proxy);
         }
 
@@ -198,8 +198,8 @@ namespace GaltaVan.Profiler.Remote.Client
             Func<TService, TClientService> factory,
             IDictionary<String, object> channels)
         {
-            var proxy = remoteTarget.GetFaultlessChannelProxy<TService>(connectionId, creds, channelName);
-            remoteTarget.AddProxyFactory(connectionId, proxy, channelName);
+            var proxy = remoteTarget.CreateStreamingService<TService>(connectionId, channelName);
+            remoteTarget.RegisterChannel(connectionId, proxy, channelName);
             var service = factory(proxy);
             channels.Add(channelName, service);
         }

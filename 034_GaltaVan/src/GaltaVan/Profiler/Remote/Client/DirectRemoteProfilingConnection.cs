@@ -36,15 +36,15 @@ namespace GaltaVan.Profiler.Remote.Client
 		/// Keyed by reference so each channel proxy counts once, whatever equality the proxy type
 		/// defines.
 		/// </summary>
-		private Dictionary<IClientChannel, string> activeChannels = new Dictionary<IClientChannel, string>(new ReferenceEqualityComparer<IClientChannel>());
+		private Dictionary<IClientChannel, string> activeChannels = new Dictionary<IClientChannel, string>(new GaltaVan.Util.ReferenceComparer<IClientChannel>());
 		private readonly Dictionary<Guid, WeakReference> remoteAgentConnectors = new Dictionary<Guid, WeakReference>();
 
 		internal DirectRemoteProfilingConnection(
 			DirectRemoteProfilingConnectionType connectionType,
 			DirectRemoteProfilingConnectionSettings settings,
-			RemoteProfilingCredentials credentials,
+			IRemoteProfilingCredentialsProvider credentialsProvider,
 			ISessionFileManager sessionFileManager)
-			: base(connectionType, credentials)
+			: base(connectionType, credentialsProvider)
 		{
 			if (settings == null)
 				throw new ArgumentNullException("settings");

@@ -24,8 +24,8 @@ namespace GaltaVan.Profiler.Remote.Client
 
 		internal DirectRemoteProfilingConnectionDiscoverer(DirectRemoteProfilingConnectionType connectionType, RemoteProfilingManager connectionManager)
 		{
-			Arguments.CheckNotNull(connectionType, "connectionType");
-			Arguments.CheckNotNull(connectionManager, "connectionManager");
+			Check.ArgumentNotNull(connectionType, "connectionType");
+			Check.ArgumentNotNull(connectionManager, "connectionManager");
 
 			this.connectionManager = connectionManager;
 			this.connectionType = connectionType;

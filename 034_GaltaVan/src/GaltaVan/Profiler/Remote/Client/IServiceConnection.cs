@@ -30,5 +30,6 @@ namespace GaltaVan.Profiler.Remote.Client
         AccessDenied,
         InvalidHost,
         Other,
+        Aborted,
     }
 }

@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using System.ServiceModel;
+
+using GaltaVan.Profiler.Client;
+using GaltaVan.Profiler.Remote.Services;
+using GaltaVan.Threading;
+
+namespace GaltaVan.Profiler.Remote.Client
+{
+    /// <summary>
+    /// Connects to one profiling agent through a remote profiling connection and holds the
+    /// services opened to it. Connect and Disconnect are counted; the services are opened again
+    /// whenever the connection comes back.
+    /// </summary>
+    public abstract class RemoteAgentConnector
+    {
+        protected const string ProfilerSessionServiceName = "ProfilerSessionService";
+        protected const string ProfilerRealTimeServiceName = "ProfilerRealTimeService";
+        protected const string FileDownloadServiceName = "FileDownloadService";
+        protected const string FileBrowserServiceName = "FileBrowserService";
+        protected const string ProcessRetrieverServiceName = "ProcessRetrieverService";
+        protected const string ServicesRetrieverServiceName = "ServicesRetrieverService";
+        protected const string WinStoreAppRetrieverServiceName = "WinStoreAppPackageRetrieverService";
+        protected const string IisProviderServiceName = "IisProviderService";
+        protected const string SilverlightProviderServiceName = "SilverlightProviderService";
+        protected const string PerfCountersServiceName = "PerfCountersService";
+
+        private readonly object syncRoot = new object();
+        private readonly RemoteProfilingConnection connection;
+        private readonly Guid agentId;
+        private readonly ISessionFileManager sessionFileManager;
+        private readonly RemoteAsyncOpTracker asyncOpTracker;
+        private IDictionary<string, object> services;
+        private int connectCount;
+        private RemoteConnectionStateAndError connectionStateAndError = new RemoteConnectionStateAndError(RemoteConnectionState.NotConnected);
+
+        protected RemoteAgentConnector(RemoteProfilingConnection connection, Guid agentId, ISessionFileManager sessionFileManager)
+        {
+            if (connection == null)
+                throw new ArgumentNullException(nameof(connection));
+
+            this.connection = connection;
+            this.agentId = agentId;
+            this.sessionFileManager = sessionFileManager;
+            this.asyncOpTracker = new RemoteAsyncOpTracker(this);
+        }
+
+        public event EventHandler ConnectionStateChanged;
+
+        public Guid AgentId
+        {
+            get { return this.agentId; }
+        }
+
+        public RemoteProfilingConnection Connection
+        {
+            get { return this.connection; }
+        }
+
+        public ISessionFileManager SessionFileManager
+        {
+            get { return this.sessionFileManager; }
+        }
+
+        public RemoteConnectionStateAndError ConnectionStateAndError
+        {
+            get { return this.connectionStateAndError; }
+            protected set
+            {
+                bool changed;
+                lock (this.syncRoot)
+                {
+                    changed = !object.Equals(this.connectionStateAndError, value);
+                    this.connectionStateAndError = value;
+                }
+
+                if (changed)
+                    this.ConnectionStateChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// The remote operations started through this agent that are still running.
+        /// </summary>
+        internal RemoteAsyncOpTracker SS
+        {
+            get { return this.asyncOpTracker; }
+        }
+
+        /// <summary>
+        /// The session service, through which remote operations are cancelled; null while not
+        /// connected.
+        /// </summary>
+        internal IRemoteAsyncServiceClient MN
+        {
+            get
+            {
+                lock (this.syncRoot)
+                {
+                    object service = null;
+                    if (this.services != null)
+                        this.services.TryGetValue(ProfilerSessionServiceName, out service);
+                    return service as IRemoteAsyncServiceClient;
+                }
+            }
+        }
+
+        public void Connect()
+        {
+            lock (this.syncRoot)
+            {
+                if (++this.connectCount != 1)
+                    return;
+            }
+
+            this.connection.ConnectionStateChanged += this.OnConnectionStateChanged;
+            this.connection.Connect();
+            this.TryConnect();
+        }
+
+        public void Disconnect()
+        {
+            lock (this.syncRoot)
+            {
+                if (--this.connectCount != 0)
+                    return;
+            }
+
+            this.connection.ConnectionStateChanged -= this.OnConnectionStateChanged;
+            this.CloseServices();
+            this.ConnectionStateAndError = new RemoteConnectionStateAndError(RemoteConnectionState.NotConnected);
+            this.connection.Disconnect();
+        }
+
+        /// <summary>
+        /// Opens the services to the agent over the connection, if it is connected, and hands them
+        /// to InitializeServices.
+        /// </summary>
+        protected abstract void TryConnect();
+
+        /// <summary>
+        /// The object that receives the calls that the agent makes back to this client.
+        /// </summary>
+        protected object CreateServiceCallback()
+        {
+            return new ServiceCallback(this);
+        }
+
+        protected void InitializeServices(IDictionary<string, object> connectedServices)
+        {
+            lock (this.syncRoot)
+            {
+                this.services = connectedServices;
+            }
+
+            this.ConnectionStateAndError = new RemoteConnectionStateAndError(RemoteConnectionState.Connected, this.connection.ConnectionId);
+        }
+
+        protected void SetConnectionError(Exception ex)
+        {
+            this.ConnectionStateAndError = new RemoteConnectionStateAndError(RemoteConnectionState.Failed, RemoteClientUtilities.GetErrorType(ex), ex.Message);
+        }
+
+        private void OnConnectionStateChanged(object sender, EventArgs e)
+        {
+            if (this.connection.IsConnected)
+            {
+                if (this.ConnectionStateAndError.State != RemoteConnectionState.Connected)
+                    this.TryConnect();
+            }
+            else if (this.ConnectionStateAndError.State == RemoteConnectionState.Connected)
+            {
+                this.CloseServices();
+                this.ConnectionStateAndError = new RemoteConnectionStateAndError(RemoteConnectionState.ConnectionLost, RemoteConnectionErrorType.None, "Connection lost, retrying...");
+            }
+        }
+
+        private void CloseServices()
+        {
+            IDictionary<string, object> closed;
+            lock (this.syncRoot)
+            {
+                closed = this.services;
+                this.services = null;
+            }
+
+            if (closed == null)
+                return;
+
+            foreach (object service in closed.Values)
+            {
+                var disposable = service as IDisposable;
+                if (disposable != null && !(service is ICommunicationObject))
+                    disposable.Dispose();
+            }
+
+            RemoteClientUtilities.CloseIClientChannels(new List<object>(closed.Values).ToArray());
+        }
+
+        /// <summary>
+        /// Hands the progress and results of remote operations to the operations waiting for them.
+        /// </summary>
+        [ServiceBehavior(ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
+        private sealed class ServiceCallback : IProfilerSessionCallback
+        {
+            private readonly RemoteAgentConnector connector;
+
+            internal ServiceCallback(RemoteAgentConnector connector)
+            {
+                this.connector = connector;
+            }
+
+            public void InitAgent(Guid agentId, string accessKey)
+            {
+            }
+
+            public void ProgressChanged(RemoteAsyncOp op, OpProgress progressState)
+            {
+                this.connector.asyncOpTracker.Progress(op, progressState);
+            }
+
+            public void Completed(RemoteAsyncOp op, RemoteAsyncResult result)
+            {
+                this.connector.asyncOpTracker.Completed(op, result);
+            }
+
+            public void PrepareForBackgroundWork(SessionId sessionId, RemoteAsyncOp asyncOp)
+            {
+            }
+
+            public void SessionSyncDataGenerated(SessionId sessionId, int syncDataChangeCount, int streamsChangeCount)
+            {
+            }
+
+            public void StreamUploaded(SessionId sessionId, Guid streamId)
+            {
+            }
+        }
+    }
+}
