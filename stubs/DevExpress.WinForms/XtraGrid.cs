@@ -50,6 +50,8 @@ namespace DevExpress.XtraGrid
 		public UserLookAndFeel LookAndFeel { get { return lookAndFeel; } }
 		public object DataSource { get { return dataSource; } set { dataSource = value; foreach (BaseView v in views) v.OnDataSourceChanged(); } }
 		public string DataMember { get; set; }
+		/// <summary>Whether a disabled grid is painted greyed out.</summary>
+		public bool UseDisabledStatePainter { get; set; } = true;
 		public BaseView MainView
 		{
 			get { return mainView; }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using GaltaVan.Metadata.Managed;
@@ -82,6 +83,31 @@ namespace GaltaVan.Tests.Presenters
 			Assert.True(session.Process.HasMemoryLeaks);
 			Assert.Equal(new[] { gone }, session.Process.GetMemoryLeaksForInstance(new TypeInstanceId(2)));
 			Assert.Equal(new[] { live }, comparison.GetMemoryLeaks());
+		}
+
+		[Fact]
+		public async Task InstancesHeldByAnInstanceAreThoseTheRootsNoLongerReachWithoutIt()
+		{
+			var runtime = new ManagedRuntime(new Version(4, 0));
+			var type = new RuntimeType(runtime, new RuntimeTypeId(1), new ManagedType(new ManagedTypeId(1)), null);
+			Func<uint, TypeInstanceId> id = n => new TypeInstanceId(n);
+			// root 1 -> 2 -> {3, 4}, root 1 -> 5 -> 4: instance 2 alone keeps 3 alive, not 4.
+			var instances = new InstanceSnapshot();
+			instances.AddInstance(id(1), type, 1, InstanceState.Reachable, null, 0, id(2), id(5));
+			instances.AddInstance(id(2), type, 10, InstanceState.Reachable, null, 0, id(3), id(4));
+			instances.AddInstance(id(3), type, 100, InstanceState.Reachable, null, 0);
+			instances.AddInstance(id(4), type, 1000, InstanceState.Reachable, null, 0);
+			instances.AddInstance(id(5), type, 1, InstanceState.Reachable, null, 0, id(4));
+			instances.AddRoot(id(1), new GCHandleRootReferrer(id(100), RootFlags.None, new TypeInstanceId[0]));
+			ProcessSnapshotHeader snapshot = new SnapshotHeader(new LoadedSession(), 1, "#1", SnapshotCollection.FullGC).AddProcess(ProfilerSession.MainProcessId, instances);
+			var comparison = new ProfilerComparison(new EventInvoker((SynchronizationContext)null));
+			await comparison.CompareSnapshotsAsync(snapshot, null, new OpInfoToken(CancellationToken.None));
+
+			var held = comparison.CreateInstanceSet();
+			long heldBytes = await comparison.CalculateHeldBytesAsync(id(2), held, new OpInfoToken(CancellationToken.None));
+
+			Assert.Equal(110, heldBytes);
+			Assert.Equal(new[] { id(2), id(3) }, held.OrderBy(i => i.ToValue()));
 		}
 	}
 }

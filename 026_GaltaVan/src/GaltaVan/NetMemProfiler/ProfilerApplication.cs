@@ -96,6 +96,11 @@ namespace GaltaVan.NetMemProfiler
         public abstract UserPreferences Preferences { get; }
 
         /// <summary>
+        /// The kinds of remote connection and the connections made through them.
+        /// </summary>
+        public abstract GaltaVan.Profiler.Remote.Client.RemoteProfilingManager RemoteProfilingManager { get; }
+
+        /// <summary>
         /// The settings that a session started without a project gets.
         /// </summary>
         public abstract SessionSettings DefaultSettings { get; }

@@ -40,6 +40,7 @@ namespace GaltaVan.NetMemProfiler
         private GaltaVan.Services.DialogServices dialogServices;
         private ProfilerApplicationViewModel viewModel;
         private SessionFileManager sessionFileManager;
+        private GaltaVan.Profiler.Remote.Client.RemoteProfilingManager remoteProfilingManager;
         private UserPreferences preferences;
         private ProjectsPresenter projectsPresenter;
 
@@ -52,6 +53,8 @@ namespace GaltaVan.NetMemProfiler
         public override UserPreferences Preferences => this.preferences;
 
         public SessionFileManager SessionFileManager => this.sessionFileManager;
+
+        public override GaltaVan.Profiler.Remote.Client.RemoteProfilingManager RemoteProfilingManager => this.remoteProfilingManager;
 
         /// <summary>
         /// The presenter of the loaded projects, shared by every window that shows them; made on
@@ -162,6 +165,9 @@ namespace GaltaVan.NetMemProfiler
             this.dialogServices = new GaltaVan.Services.DialogServices();
             this.preferences = new UserPreferences();
             this.sessionFileManager = new SessionFileManager();
+            // The connection kinds are the exported ones; the servers come from each connection's settings.
+            this.remoteProfilingManager = new GaltaVan.Profiler.Remote.Client.RemoteProfilingManager(this.sessionFileManager,
+                GaltaVan.ComponentModel.InstanceFactory.Current.GetList<GaltaVan.Profiler.Remote.Client.DirectRemoteProfilingConnectionType>());
             this.viewModel = this.CreateViewModel();
         }
 

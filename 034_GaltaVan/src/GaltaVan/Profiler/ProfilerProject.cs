@@ -37,6 +37,7 @@ namespace GaltaVan.Profiler
                 ? new Memory.DataCollectionRuleCollection(this.data.InstanceDataCollectionRules) : new Memory.DataCollectionRuleCollection(true);
             this.instanceDataCollectionRules.RulesChanged += (sender, e) => this.IsModified = true;
             this.Filters.Changed += (sender, e) => this.IsModified = true;
+            this.IgnoredIssues.Changed += (sender, e) => this.IsModified = true;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -59,6 +60,11 @@ namespace GaltaVan.Profiler
         /// The filters stored with the project, offered in the sessions started from it.
         /// </summary>
         public Memory.FilterDefinitionCollection Filters { get; } = new Memory.FilterDefinitionCollection();
+
+        /// <summary>
+        /// The analysis ignore rules kept with the project.
+        /// </summary>
+        public Memory.Analysis.IgnoredIssuesCollection IgnoredIssues { get; } = new Memory.Analysis.IgnoredIssuesCollection();
 
         /// <summary>
         /// Whether the session was started from this project.

@@ -92,7 +92,7 @@ namespace GaltaVan.NetMemProfiler.Settings
 
         /// <summary>
         /// The cache folder controls are enabled only in the Professional edition with the symbol
-        /// store on. In the Basic edition the whole panel is disabled.
+        /// store on. In the Standard edition the whole panel is disabled.
         /// </summary>
         private void updateUsingSymbolStore()
         {
@@ -109,7 +109,7 @@ namespace GaltaVan.NetMemProfiler.Settings
             lblCachedFiles.Enabled = symbolStoreUsed;
 
             if(ProfilerSettings.Edition ==
-                ProfilerEdition.Basic)
+                ProfilerEdition.Standard)
             {
                 Enabled = false;
             }

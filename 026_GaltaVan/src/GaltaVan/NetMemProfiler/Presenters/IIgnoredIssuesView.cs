@@ -3,6 +3,7 @@ using System.Windows.Forms;
 
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Analysis;
+using GaltaVan.NetMemProfiler.ViewModels;
 
 namespace GaltaVan.NetMemProfiler.Presenters
 {

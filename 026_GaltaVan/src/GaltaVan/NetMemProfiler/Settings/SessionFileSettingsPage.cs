@@ -38,7 +38,7 @@ namespace GaltaVan.NetMemProfiler.Settings
             // actionCtrl_EditValueChange reads.
             askUserRadioButton.Properties.ValueChecked = SessionEndAction.AskUser;
             saveSesssionRadioButton.Properties.ValueChecked = SessionEndAction.SaveSession;
-            discardSessionRadioButton.Properties.ValueChecked = SessionEndAction.Discard;
+            discardSessionRadioButton.Properties.ValueChecked = SessionEndAction.DiscardSession;
             InitBindings();
         }
 
@@ -94,7 +94,7 @@ namespace GaltaVan.NetMemProfiler.Settings
                 // Any value other than these three leaves all option buttons as they were.
                 switch (EditSettings.SessionEndAction)
                 {
-                    case SessionEndAction.Discard:
+                    case SessionEndAction.DiscardSession:
                         this.discardSessionRadioButton.Checked = true;
                         break;
                     case SessionEndAction.SaveSession:

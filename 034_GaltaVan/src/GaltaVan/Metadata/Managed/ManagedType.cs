@@ -268,5 +268,13 @@ namespace GaltaVan.Metadata.Managed
         {
             return FullName;
         }
+
+        /// <summary>
+        /// The type's name as written in the given language.
+        /// </summary>
+        public string ToString(SyntaxLanguage language, TypeNameOptions options)
+        {
+            return this.TypeName.ToString(language, options);
+        }
     }
 }

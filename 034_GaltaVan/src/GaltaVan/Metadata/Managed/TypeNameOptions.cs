@@ -62,6 +62,33 @@ namespace GaltaVan.Metadata.Managed
 		UseFriendlyNames = 4096,
 
 		/// <summary>
+		/// Generic arguments of generic arguments; the type name text always writes these along with
+		/// the outer arguments.
+		/// </summary>
+		InnerGenerics = 8192,
+
+		/// <summary>
+		/// Interface types are named like the other types.
+		/// </summary>
+		Interfaces = 16384,
+
+		/// <summary>
+		/// The presenters' name for <see cref="IncludeNamespaceAndName"/>.
+		/// </summary>
+		FullName = IncludeNamespaceAndName,
+
+		/// <summary>
+		/// The presenters' name for <see cref="IncludeGenericArguments"/>: without it their type names
+		/// carry no generic arguments.
+		/// </summary>
+		SquareBracketsForGenerics = IncludeGenericArguments,
+
+		/// <summary>
+		/// The presenters' name for <see cref="IncludeAssembly"/>.
+		/// </summary>
+		AssemblyName = IncludeAssembly,
+
+		/// <summary>
 		/// Specifies that all type name information should be included.
 		/// </summary>
 		All = IncludeNamespaceAndName | IncludeGenericArguments | IncludeInternalAssemblies | IncludeFullAssembly,

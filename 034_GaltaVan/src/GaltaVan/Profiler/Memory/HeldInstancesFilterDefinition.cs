@@ -97,7 +97,7 @@ namespace GaltaVan.Profiler.Memory
                 {
                     // Wait wraps failures in an AggregateException; this rethrows them in the form
                     // chosen by the exception manager.
-                    throw Diagnostics.ExceptionManager.GetTaskException(e);
+                    throw GaltaVan.Diagnostics.ExceptionManager.GetTaskException(e);
                 }
 
                 return new ProfilerComparison.HeldInstancesFilter(this, instances);

@@ -16,6 +16,7 @@ namespace GaltaVan.Profiler.Memory
         private long totalSize;
         private readonly Dictionary<uint, List<RootReferrer>> rootReferrers = new Dictionary<uint, List<RootReferrer>>();
         private readonly Dictionary<ResourceTracker.ResourceInstanceId, ResourceTracker.ResourceInstanceBase> resourceInstances = new Dictionary<ResourceTracker.ResourceInstanceId, ResourceTracker.ResourceInstanceBase>();
+        private readonly Dictionary<TypeInstanceId, object[]> fieldValues = new Dictionary<TypeInstanceId, object[]>();
 
         public int InstancesCount
         {
@@ -67,6 +68,25 @@ namespace GaltaVan.Profiler.Memory
                 referenceReferrers.Add(instanceId);
             }
             return instance;
+        }
+
+        /// <summary>
+        /// Stores the instance data of an instance: the values of its instance fields, base type fields
+        /// first, each type's fields in declaration order. A reference field holds a TypeInstanceId, a
+        /// value type field the object[] of its own fields, a primitive field its boxed value.
+        /// </summary>
+        public void SetFieldValues(TypeInstanceId instanceId, params object[] values)
+        {
+            this.fieldValues[instanceId] = values;
+        }
+
+        /// <summary>
+        /// The stored field values of an instance; null when no instance data was collected for it.
+        /// </summary>
+        internal object[] GetFieldValues(TypeInstanceId instanceId)
+        {
+            object[] values;
+            return this.fieldValues.TryGetValue(instanceId, out values) ? values : null;
         }
 
         /// <summary>

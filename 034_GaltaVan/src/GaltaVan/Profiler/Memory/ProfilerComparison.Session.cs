@@ -110,7 +110,8 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
-        /// The scheduler whose tasks the comparison's changes wait for.
+        /// Keeps the task scheduler of the view that shows the comparison; both must raise their
+        /// events through the same EventInvoker.
         /// </summary>
         public void SetTaskScheduler(ProfilerTaskScheduler taskScheduler)
         {
@@ -244,11 +245,79 @@ namespace GaltaVan.Profiler.Memory
             return info;
         }
 
-        private static int GetGeneration(TypeInstance instance)
+        internal static int GetGeneration(TypeInstance instance)
         {
             if ((instance.State & InstanceState.LargeOrGen2) != 0)
                 return 2;
             return (instance.State & InstanceState.LargeOrGen1) != 0 ? 1 : 0;
+        }
+
+        /// <summary>
+        /// Fills <paramref name="heldInstances"/> with the instances of the primary snapshot that
+        /// only <paramref name="instanceId"/> keeps alive, the instance itself included: those it
+        /// reaches that the roots no longer reach without it. Returns their total size.
+        /// </summary>
+        public Task<long> CalculateHeldBytesAsync(TypeInstanceId instanceId, InstanceSet heldInstances, OpInfoToken opInfo)
+        {
+            return this.CalculateHeldBytesAsync(new[] { instanceId }, heldInstances, opInfo);
+        }
+
+        public Task<long> CalculateHeldBytesAsync(ICollection<TypeInstanceId> instanceIds, InstanceSet heldInstances, OpInfoToken opInfo)
+        {
+            InstanceSnapshot snapshot = this.primarySnapshot.Instances;
+            return Task.Run(() => CalculateHeldInstances(snapshot, instanceIds, heldInstances, opInfo), opInfo.CancellationToken);
+        }
+
+        private static long CalculateHeldInstances(InstanceSnapshot snapshot, ICollection<TypeInstanceId> holders, InstanceSet heldInstances, OpInfoToken opInfo)
+        {
+            var holderSet = new HashSet<TypeInstanceId>(holders);
+            var rootReached = new HashSet<TypeInstanceId>();
+            var toVisit = new Stack<TypeInstanceId>();
+            foreach (TypeInstance instance in snapshot.Instances)
+            {
+                if (!holderSet.Contains(instance.InstanceId) && snapshot.GetRootReferrers(instance.InstanceId.ToValue()).Count > 0
+                    && rootReached.Add(instance.InstanceId))
+                {
+                    toVisit.Push(instance.InstanceId);
+                }
+            }
+            VisitReferences(snapshot, toVisit, rootReached, holderSet, opInfo);
+
+            var held = new HashSet<TypeInstanceId>(rootReached);
+            foreach (TypeInstanceId holder in holderSet)
+            {
+                if (snapshot.Contains(holder) && held.Add(holder))
+                    toVisit.Push(holder);
+            }
+            VisitReferences(snapshot, toVisit, held, null, opInfo);
+
+            long heldBytes = 0;
+            foreach (TypeInstanceId id in held)
+            {
+                if (!rootReached.Contains(id))
+                {
+                    heldInstances.Add(id);
+                    heldBytes += snapshot.GetTypeInstance(id).Size;
+                }
+            }
+            return heldBytes;
+        }
+
+        private static void VisitReferences(InstanceSnapshot snapshot, Stack<TypeInstanceId> toVisit, HashSet<TypeInstanceId> visited,
+            HashSet<TypeInstanceId> skipped, OpInfoToken opInfo)
+        {
+            while (toVisit.Count > 0)
+            {
+                opInfo.CheckCancelled();
+                TypeInstance instance = snapshot.GetTypeInstance(toVisit.Pop());
+                if (instance == null)
+                    continue;
+                foreach (TypeInstanceId reference in instance.GetReferences(ReferencesOption.Raw))
+                {
+                    if ((skipped == null || !skipped.Contains(reference)) && visited.Add(reference))
+                        toVisit.Push(reference);
+                }
+            }
         }
 
         /// <summary>

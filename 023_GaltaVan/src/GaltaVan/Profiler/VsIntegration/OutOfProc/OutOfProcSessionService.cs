@@ -511,9 +511,9 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
         {
             return _syncContext.InvokeAsync(() =>
             {
-                var session = (_windowManager.GetPresenter(windowId) as ProfilerMainPresenter)?.Session;
+                var session = (_windowManager.GetPresenter(windowId) as ProfilerMainPresenter)?.Session as ActiveSession;
                 if (session == null)
-                    return Task.FromResult<OutOfProcSessionInformation>(null);
+                    return null;
 
                 if (config?.SendSessionForTestSession != null)
                     session.Settings.SendSessionForTestSession = config.SendSessionForTestSession.Value;
@@ -528,11 +528,11 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
                         procEnv2.Add(key, procEnv[key]);
                 }
 
-                return Task.FromResult(new OutOfProcSessionInformation()
+                return new OutOfProcSessionInformation()
                 {
                     SessionId = session.Id.ToString(),
                     EnvironmentVariables = new ReadOnlyDictionary<string, string?>(procEnv2)
-                });
+                };
             });
         }
 

@@ -42,7 +42,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
         private Metadata.NameProvider nameProvider = new Metadata.NameProvider(Metadata.SyntaxLanguage.CSharp, true);
 
 
-        private FullRealTimeData m_realTimeData;
+        private ProcessRealTimeData m_realTimeData;
         private ManagedExecutionContextFilter m_ecFilter;
         private ProfiledProcess process;
 
@@ -248,7 +248,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
         /// <summary>
         /// Gets or sets the available real-time data.
         /// </summary>
-        public FullRealTimeData RealTimeData
+        public ProcessRealTimeData RealTimeData
         {
             get
             {
@@ -1176,7 +1176,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
 
         private void combinedEntry_CollectChanged(object sender, EventArgs e)
         {
-            FullRealTimeData realTimeData = this.RealTimeData;
+            ProcessRealTimeData realTimeData = this.RealTimeData;
             if (realTimeData != null)
             {
                 // Collect toggles on a combined entry are written back to the real-time data,

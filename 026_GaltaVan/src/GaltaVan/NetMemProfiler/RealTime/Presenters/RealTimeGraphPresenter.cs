@@ -982,7 +982,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
         /// </summary>
         private void UpdateSummaryPlots(bool forceUpdate)
         {
-            FullRealTimeData realTimeData = this.m_dataProvider.RealTimeData;
+            ProcessRealTimeData realTimeData = this.m_dataProvider.RealTimeData;
             if (realTimeData == null)
                 return;
 
@@ -1830,7 +1830,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
 
             try
             {
-                FullRealTimeData realTimeData = m_dataProvider.RealTimeData;
+                ProcessRealTimeData realTimeData = m_dataProvider.RealTimeData;
 
                 if (realTimeData != null)
                 {

@@ -70,7 +70,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
 
         internal void UpdateRealTimeData()
         {
-            FullRealTimeData realTimeData = this.m_dataProvider.RealTimeData;
+            ProcessRealTimeData realTimeData = this.m_dataProvider.RealTimeData;
             if (realTimeData != null)
             {
                 ManagedExecutionContextFilter filter = m_dataProvider.ExecutionContextFilter;

@@ -63,7 +63,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
 
         internal void UpdateRealTimeData()
         {
-            FullRealTimeData realTimeData = this.m_dataProvider.RealTimeData;
+            ProcessRealTimeData realTimeData = this.m_dataProvider.RealTimeData;
             // When the provider has no data yet, the entry stays empty.
             if (realTimeData != null)
             {

@@ -45,10 +45,10 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
         {
             get
             {
-                // With nothing selected, the type is reported as Settings.
+                // With nothing selected, the type is reported as None (settings only).
                 if (this.SelectedProfilingTypeItem == null)
                 {
-                    return ProfilingType.Settings;
+                    return ProfilingType.None;
                 }
 
                 return this.SelectedProfilingTypeItem.ProfilingType;
@@ -68,39 +68,39 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
 
             var types = new List<ProfilingTypeItem>();
 
-            if (this.AllowedTypes.HasFlag(AllowedProfilingType.VSStartup))
+            if (this.AllowedTypes.HasFlag(AllowedProfilingType.VisualStudio))
             {
-                types.Add(new ProfilingTypeItem(ProfilingType.VSStartup));
+                types.Add(new ProfilingTypeItem(ProfilingType.StartupSolutionTarget));
             }
 
-            if (this.AllowedTypes.HasFlag(AllowedProfilingType.ExeFile))
+            if (this.AllowedTypes.HasFlag(AllowedProfilingType.Application))
             {
-                types.Add(new ProfilingTypeItem(ProfilingType.SelfHostedApplication));
+                types.Add(new ProfilingTypeItem(ProfilingType.Application));
             }
 
-            if (this.AllowedTypes.HasFlag(AllowedProfilingType.WebApp))
+            if (this.AllowedTypes.HasFlag(AllowedProfilingType.ASP))
             {
-                types.Add(new ProfilingTypeItem(ProfilingType.WebApp));
+                types.Add(new ProfilingTypeItem(ProfilingType.IISExpress));
             }
 
-            if (this.AllowedTypes.HasFlag(AllowedProfilingType.WindowsStoreApp))
+            if (this.AllowedTypes.HasFlag(AllowedProfilingType.WinStoreApp))
             {
-                types.Add(new ProfilingTypeItem(ProfilingType.WindowsStoreApp));
+                types.Add(new ProfilingTypeItem(ProfilingType.WinStoreApp));
             }
 
-            if (this.AllowedTypes.HasFlag(AllowedProfilingType.SilverlightOOB))
+            if (this.AllowedTypes.HasFlag(AllowedProfilingType.Silverlight))
             {
-                types.Add(new ProfilingTypeItem(ProfilingType.SilverlightOOB));
+                types.Add(new ProfilingTypeItem(ProfilingType.Silverlight));
             }
 
-            if (this.AllowedTypes.HasFlag(AllowedProfilingType.Xbap))
+            if (this.AllowedTypes.HasFlag(AllowedProfilingType.WpfBrowserApp))
             {
-                types.Add(new ProfilingTypeItem(ProfilingType.Xbap));
+                types.Add(new ProfilingTypeItem(ProfilingType.WpfBrowserApplication));
             }
 
-            if (this.AllowedTypes.HasFlag(AllowedProfilingType.WindowsService))
+            if (this.AllowedTypes.HasFlag(AllowedProfilingType.Service))
             {
-                types.Add(new ProfilingTypeItem(ProfilingType.WindowsService));
+                types.Add(new ProfilingTypeItem(ProfilingType.Service));
             }
 
             if (this.AllowedTypes.HasFlag(AllowedProfilingType.UnitTest))
@@ -108,17 +108,17 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
                 types.Add(new ProfilingTypeItem(ProfilingType.UnitTest));
             }
 
-            // Either attach flag gives a single AttachTo entry; DbgAttachTo decides which variant
+            // Either attach flag gives a single Attach entry; DbgAttach decides which variant
             // it is.
-            if (this.AllowedTypes.HasFlag(AllowedProfilingType.AttachTo) ||
-                this.AllowedTypes.HasFlag(AllowedProfilingType.DbgAttachTo))
+            if (this.AllowedTypes.HasFlag(AllowedProfilingType.ApiAttach) ||
+                this.AllowedTypes.HasFlag(AllowedProfilingType.DbgAttach))
             {
-                types.Add(new ProfilingTypeItem(ProfilingType.AttachTo, this.AllowedTypes.HasFlag(AllowedProfilingType.DbgAttachTo)));
+                types.Add(new ProfilingTypeItem(ProfilingType.Attach, this.AllowedTypes.HasFlag(AllowedProfilingType.DbgAttach)));
             }
 
-            if (this.AllowedTypes.HasFlag(AllowedProfilingType.SettingsOnly))
+            if (this.AllowedTypes.HasFlag(AllowedProfilingType.None))
             {
-                types.Add(new ProfilingTypeItem(ProfilingType.Settings));
+                types.Add(new ProfilingTypeItem(ProfilingType.None));
             }
 
             this.ProfilingTypes = types.ToArray();
@@ -134,7 +134,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
     public class ProfilingTypeItem
     {
         /// <summary>
-        /// Set only for AttachTo entries made while DbgAttachTo is allowed; it changes only the
+        /// Set only for Attach entries made while DbgAttach is allowed; it changes only the
         /// display text.
         /// </summary>
         internal readonly bool AllowDbgAttach;
@@ -153,38 +153,38 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
         public ProfilingType ProfilingType { get; private set; }
 
         /// <summary>
-        /// The text is what the list shows. IISApp, WebApp and DevServerApp all read as ASP.NET,
+        /// The text is what the list shows. IIS, IISExpress and WebDevServer all read as ASP.NET,
         /// and a type without a case throws.
         /// </summary>
         public override string ToString()
         {
             switch (this.ProfilingType)
             {
-                case ProfilingType.SelfHostedApplication:
+                case ProfilingType.Application:
                     return "Standalone application (.exe)";
-                case ProfilingType.IISApp:
-                case ProfilingType.WebApp:
-                case ProfilingType.DevServerApp:
+                case ProfilingType.IIS:
+                case ProfilingType.IISExpress:
+                case ProfilingType.WebDevServer:
                     return "ASP.NET application";
-                case ProfilingType.Xbap:
+                case ProfilingType.WpfBrowserApplication:
                     return "WPF browser application (.xbap)";
-                case ProfilingType.SilverlightOOB:
+                case ProfilingType.Silverlight:
                     return "Silverlight application";
-                case ProfilingType.WindowsService:
+                case ProfilingType.Service:
                     return "Windows service";
-                case ProfilingType.VSStartup:
+                case ProfilingType.StartupSolutionTarget:
                     return "Visual Studio StartUp project";
-                case ProfilingType.AttachTo:
+                case ProfilingType.Attach:
                     // Without debugger attach, the label states the .NET 4.0 or later limit.
                     if (this.AllowDbgAttach)
                         return "Attached process";
                     else
                         return "Attached process (.NET 4.0 or later only)";
-                case ProfilingType.WindowsStoreApp:
+                case ProfilingType.WinStoreApp:
                     return "Windows Store application";
                 case ProfilingType.UnitTest:
                     return "Unit Tests";
-                case ProfilingType.Settings:
+                case ProfilingType.None:
                     return "None (settings only project)";
                 default:
                     throw new InvalidOperationException();

@@ -65,9 +65,9 @@ namespace GaltaVan.Profiler.Settings.ViewModels
         public bool IsCacheFolderEnabled => ProfilerSettings.Edition == ProfilerEdition.Professional && this.useMicrosoftSymbolStore;
 
         /// <summary>
-        /// The page is read-only in the Basic edition.
+        /// The page is read-only in the Standard (smallest) edition.
         /// </summary>
-        public bool IsEnabled => ProfilerSettings.Edition != ProfilerEdition.Basic;
+        public bool IsEnabled => ProfilerSettings.Edition != ProfilerEdition.Standard;
 
         public ObservableCollection<string> AdditionalFolders { get; }
 

@@ -22,6 +22,24 @@ namespace GaltaVan.Profiler.Memory.Analysis
         }
 
         /// <summary>
+        /// <paramref name="filter"/> limited to the instances of <paramref name="type"/>; all of
+        /// its instances when the type is null.
+        /// </summary>
+        protected static TypeInstancesFilterDefinition Create(TypeInstancesFilterDefinition filter, PersistableType type)
+        {
+            return type != null ? TypeInstancesFilterDefinition.Combine(filter, new SingleTypeInstancesFilterDefinition(type)) : filter;
+        }
+
+        /// <summary>
+        /// The issue's filter of <paramref name="type"/> built on <paramref name="filter"/>, as
+        /// <see cref="Create"/> builds it.
+        /// </summary>
+        protected static TypeInstancesFilterDefinition HookupEvents(TypeInstancesFilterDefinition filter, PersistableType type)
+        {
+            return Create(filter, type);
+        }
+
+        /// <summary>
         /// The summary: one link for each type that has the issue.
         /// </summary>
         internal virtual FoundAnalysisIssue CreateTypeSummary(CombinedIssueSource instanceIssueSource, IList<IssueData> issueData)

@@ -104,6 +104,14 @@ namespace GaltaVan.Profiler.Memory.Analysis
         static ComparisonAnalyser()
         {
             AnalysisIssueManager.RegisterIssue(new PinnedHeapInstancesIssue());
+            AnalysisIssueManager.RegisterIssue(new LargeInstancesIssue());
+            AnalysisIssueManager.RegisterIssue(new DisposedInstancesIssue());
+            AnalysisIssueManager.RegisterIssue(new AnalysisIssue(InstanceIssueIds.Pinned, AnalysisInfoLevel.Information, 50, new CountedText("Pinned instance", "Pinned instances"),
+                null, null, new AnalysisIssueDescription("This instance is pinned.", false), true));
+            AnalysisIssueManager.RegisterIssue(new AnalysisIssue(InstanceIssueIds.FixedValueType, AnalysisInfoLevel.Information, 50, new CountedText("Fixed value type instance", "Fixed value type instances"),
+                null, null, new AnalysisIssueDescription("This instance is the boxed value of a static value type field, and is pinned by the runtime.", false), true));
+            AnalysisIssueManager.RegisterIssue(new AnalysisIssue(InstanceIssueIds.MemoryLeak, AnalysisInfoLevel.SeriousWarning, 100, new CountedText("Memory leak", "Memory leaks"),
+                null, null, new AnalysisIssueDescription("This instance has failed a memory leak assertion.", false), true));
         }
 
         /// <summary>

@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+
+using GaltaVan.Metadata.Managed;
+
+namespace GaltaVan.Profiler.Memory
+{
+    /// <summary>
+    /// Reads the field values of instances from the instance data stored in the primary snapshot of a
+    /// comparison.
+    /// </summary>
+    public class InstanceDataRetriever
+    {
+        private readonly ProfilerComparison comparison;
+
+        public InstanceDataRetriever(ProfilerComparison comparison)
+        {
+            this.comparison = comparison;
+        }
+
+        /// <summary>
+        /// The instance with up to <paramref name="maxFields"/> of its fields.
+        /// </summary>
+        public RetrievedInstanceData RetrieveFields(TypeInstanceId instanceId, int maxFields)
+        {
+            TypeInstance instance = this.comparison.EI.GetTypeInstance(instanceId);
+            var data = new RetrievedInstanceData(instance?.RuntimeType, instanceId);
+            data.Init(this, maxFields);
+            return data;
+        }
+
+        /// <summary>
+        /// The fields of an instance, base type fields first; MissingFields when the snapshot holds no
+        /// (or too few) values for it.
+        /// </summary>
+        internal RetrievedFieldDataCollection GetFields(RuntimeType type, TypeInstanceId instanceId, int maxFields)
+        {
+            object[] values = this.comparison.EI.GetFieldValues(instanceId);
+            if (type == null || values == null)
+                return new RetrievedFieldDataCollection(new RetrievedFieldData[0], RetrievedFieldsState.MissingFields);
+
+            return this.CreateFields(type, values, maxFields);
+        }
+
+        private RetrievedFieldDataCollection CreateFields(RuntimeType type, object[] values, int maxFields)
+        {
+            var typeFields = new List<TypeField>();
+            for (RuntimeType t = type; t != null; t = t.BaseType)
+                typeFields.InsertRange(0, t.GetInstanceFields());
+
+            RetrievedFieldsState state = values.Length < typeFields.Count ? RetrievedFieldsState.MissingFields : RetrievedFieldsState.Normal;
+            int count = typeFields.Count;
+            if (count > maxFields)
+            {
+                count = maxFields;
+                state = RetrievedFieldsState.IsTruncated;
+            }
+
+            var result = new RetrievedFieldData[count];
+            for (int i = 0; i < count; i++)
+            {
+                result[i] = this.CreateField(typeFields[i], i < values.Length ? values[i] : RetrievedInstanceData.UnavailableValue);
+            }
+            return new RetrievedFieldDataCollection(result, state);
+        }
+
+        private RetrievedFieldData CreateField(TypeField field, object value)
+        {
+            if (value is TypeInstanceId)
+            {
+                var referenceId = (TypeInstanceId)value;
+                TypeInstance reference = referenceId.HasValue ? this.comparison.EI.GetTypeInstance(referenceId) : null;
+                return new RetrievedFieldData(field, reference?.RuntimeType, referenceId, null, null);
+            }
+
+            object[] structValues = value as object[];
+            if (structValues != null && field.FieldType != null)
+            {
+                return new RetrievedFieldData(field, field.FieldType, TypeInstanceId.Empty, null, this.CreateFields(field.FieldType, structValues, int.MaxValue));
+            }
+
+            return new RetrievedFieldData(field, value, null);
+        }
+    }
+}
