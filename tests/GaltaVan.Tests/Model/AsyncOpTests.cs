@@ -66,6 +66,23 @@ namespace GaltaVan.Tests.Model
 		}
 
 		[Fact]
+		public void StopEndsTheWorkButCompletesWithThePartialResult()
+		{
+			var partial = new System.Collections.Generic.List<int> { 1 };
+			var opInfo = new OpInfo();
+			var op = new AsyncOp<System.Collections.Generic.List<int>>(
+				Task.Run(async () => { await Task.Delay(Timeout.Infinite, opInfo.CancellationToken); return partial; }), opInfo, partial);
+
+			op.Stop();
+
+			var result = Await(op);
+			Assert.True(result.HasResult);
+			Assert.False(op.IsCancelled);
+			Assert.Same(partial, op.Result);
+			Assert.True(opInfo.IsCancelled);
+		}
+
+		[Fact]
 		public void OpInfoFollowsItsParentTokenAndReportsChildProgress()
 		{
 			var parent = new CancellationTokenSource();

@@ -507,7 +507,7 @@ namespace GaltaVan.NetMemProfiler
                 for (int i = 0; i < Math.Min(2, comparedTypes.Length); i++)
                 {
                     var type = comparedTypes[(i + 1) * comparedTypes.Length / 3].TypeInfo;
-                    presenter.ShowTypeDetails(type);
+                    presenter.ShowTypeDetails(type, true, true);
                     WaitForIdle(200);
                     var typeInstances = comparison.GetTypeInstances(type, true, 1000, TypeInstanceId.Empty, out var _);
 
@@ -515,7 +515,7 @@ namespace GaltaVan.NetMemProfiler
                     for (int j = 0; j < Math.Min(typeInstances.Length, 4); j++)
                     {
                         var typeInstance = typeInstances[j];
-                        presenter.ShowTypeInstanceDetails(typeInstance);
+                        presenter.ShowTypeInstanceDetails(typeInstance, true, true);
                         WaitForIdle(50);
                     }
                 }

@@ -96,6 +96,15 @@ namespace GaltaVan.NetMemProfiler
         public abstract UserPreferences Preferences { get; }
 
         /// <summary>
+        /// The settings of one part of the program (e.g. "Graph"), kept for the current user in
+        /// the registry under the profiler's key.
+        /// </summary>
+        public ProfilerSettingsProvider GetSettingsProvider(string name)
+        {
+            return new ProfilerRegistrySettingsProvider(false, name);
+        }
+
+        /// <summary>
         /// The kinds of remote connection and the connections made through them.
         /// </summary>
         public abstract GaltaVan.Profiler.Remote.Client.RemoteProfilingManager RemoteProfilingManager { get; }
@@ -254,6 +263,12 @@ namespace GaltaVan.NetMemProfiler
         public abstract bool CheckCanProfileProcess(ProfileProcessStartInfo startInfo);
 
         public abstract bool CanStartProfiling(IProfilerMainPresenter presenter, ProfilingType profilingType);
+
+        /// <summary>
+        /// Shows the profiling wizard, opened at <paramref name="profilingType"/> (None lets the
+        /// user choose it), and starts profiling what it defines in a view that can take it.
+        /// </summary>
+        public abstract Task StartProfilingWizardAsync(IProfilerMainPresenter presenter, ProfilingType profilingType, string title = null);
 
         public abstract bool CanCollectPeakSnapshot(IProfilerMainPresenter presenter);
 

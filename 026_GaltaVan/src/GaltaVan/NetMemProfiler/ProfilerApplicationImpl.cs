@@ -491,8 +491,9 @@ namespace GaltaVan.NetMemProfiler
                 return;
 
             ProfilerProject project = startInfo?.Project;
-            SessionSettings settings = project != null ? project.Settings.Clone() : this.DefaultSettings.Clone();
-            DataCollectionRuleCollection rules = this.DefaultInstanceDataCollectionRules;
+            SessionSettings settings = startInfo?.Settings ?? (project != null ? project.Settings.Clone() : this.DefaultSettings.Clone());
+            DataCollectionRuleCollection rules = startInfo?.DataCollectionRules ?? this.DefaultInstanceDataCollectionRules;
+            RealTimeLayoutsStorage realTimeLayouts = startInfo?.RealTimeLayouts;
             ProfileProcessStartInfo[] startInfos = processStartInfos.ToArray();
             foreach (ProfileProcessStartInfo processStartInfo in startInfos)
             {
@@ -507,7 +508,7 @@ namespace GaltaVan.NetMemProfiler
                 {
                     var opInfo = new OpInfo();
                     Task<ActiveSession> remoteSessionTask = this.CreateRemoteSessionAsync(agentConnectionInfo,
-                        new CredentialsProviderWithPrompt(credentials, this.DialogServices), project, startInfos, settings, null, rules, sessionPresenter.Comparison, null, opInfo.Token);
+                        new CredentialsProviderWithPrompt(credentials, this.DialogServices), project, startInfos, settings, realTimeLayouts, rules, sessionPresenter.Comparison, null, opInfo.Token);
                     task.WaitForFinished(new AsyncOp(remoteSessionTask, opInfo), ErrorAction.ShowMessage);
                     if (task.Error != null)
                         return;
@@ -516,7 +517,7 @@ namespace GaltaVan.NetMemProfiler
                 }
                 else
                 {
-                    session = this.CreateLocalSession(project, startInfos, settings, null, rules, sessionPresenter.Comparison,
+                    session = this.CreateLocalSession(project, startInfos, settings, realTimeLayouts, rules, sessionPresenter.Comparison,
                         startInfo != null && startInfo.LoadSymbols, null);
                 }
             }
@@ -529,6 +530,42 @@ namespace GaltaVan.NetMemProfiler
             {
                 session.Release();
             }
+        }
+
+        /// <summary>
+        /// Shows the profiling wizard; when it is finished, profiles the process it defines with
+        /// the settings, collection rules and real-time layouts chosen in it.
+        /// </summary>
+        public override async Task StartProfilingWizardAsync(IProfilerMainPresenter presenter, ProfilingType profilingType, string title = null)
+        {
+            ProfileProcessStartInfo processStartInfo;
+            RemoteAgentConnectionInfo connectionInfo;
+            RemoteProfilingCredentials credentials;
+            SessionStartSettings startSettings;
+            using (var wizard = new GaltaVan.NetMemProfiler.Wizards.Presenters.ProfilerWizardPresenter(this, profilingType))
+            {
+                if (title != null)
+                    wizard.Caption = title;
+                wizard.Start();
+                if (this.DialogServices.ShowDialog(wizard.ViewModel) != true)
+                    return;
+
+                processStartInfo = wizard.CreateStartInfo();
+                connectionInfo = wizard.ConnectionInfo;
+                credentials = wizard.Credentials;
+                SessionSettings settings = wizard.Settings;
+                startSettings = new SessionStartSettings
+                {
+                    Project = wizard.IsProject ? wizard.AssociatedProject : null,
+                    LoadSymbols = settings.LoadSymbols == SymbolLoad.Always,
+                    Settings = settings,
+                    DataCollectionRules = wizard.DataCollectionRules,
+                    RealTimeLayouts = wizard.RealTimeLayouts
+                };
+            }
+
+            if (processStartInfo != null)
+                await this.StartProfilerAsync(presenter, new[] { processStartInfo }, connectionInfo, credentials, startSettings);
         }
 
         /// <summary>

@@ -13,12 +13,16 @@ namespace GaltaVan.NetMemProfiler
         private const string SettingsKeyName = @"Software\GaltaVan\MemProfiler4";
 
         private readonly bool writeSettings;
+        private readonly string keyName;
 
         /// <param name="writeSettings">Whether the default value of a setting that has no stored
         /// value is written to the registry when the setting is registered.</param>
-        public ProfilerRegistrySettingsProvider(bool writeSettings)
+        /// <param name="groupName">The sub key of the profiler's key that holds the settings of
+        /// one part of the program; null for the profiler's key itself.</param>
+        public ProfilerRegistrySettingsProvider(bool writeSettings, string groupName = null)
         {
             this.writeSettings = writeSettings;
+            this.keyName = groupName == null ? SettingsKeyName : SettingsKeyName + @"\" + groupName;
         }
 
         /// <summary>
@@ -26,7 +30,12 @@ namespace GaltaVan.NetMemProfiler
         /// </summary>
         public static void SetValue(string name, object value)
         {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SettingsKeyName))
+            SetValue(SettingsKeyName, name, value);
+        }
+
+        private static void SetValue(string keyName, string name, object value)
+        {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(keyName))
             {
                 if (value == null)
                 {
@@ -46,7 +55,7 @@ namespace GaltaVan.NetMemProfiler
         protected override object LoadValue(string name, object defaultValue)
         {
             object value;
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(SettingsKeyName))
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(this.keyName))
             {
                 value = key?.GetValue(name);
             }
@@ -55,7 +64,7 @@ namespace GaltaVan.NetMemProfiler
             {
                 if (this.writeSettings && defaultValue != null)
                 {
-                    SetValue(name, defaultValue);
+                    SetValue(this.keyName, name, defaultValue);
                 }
                 return defaultValue;
             }
@@ -74,7 +83,7 @@ namespace GaltaVan.NetMemProfiler
 
         protected override void StoreValue(string name, object value)
         {
-            SetValue(name, value);
+            SetValue(this.keyName, name, value);
         }
     }
 }

@@ -17,5 +17,15 @@ namespace GaltaVan.NetMemProfiler
         /// for the profiler's own start.
         /// </summary>
         public ICustomProcessStarter ProcessStarter { get; set; }
+
+        /// <summary>
+        /// The session settings, collection rules and real-time layouts chosen for this start (in
+        /// the profiling wizard); null for those of the project, else the defaults.
+        /// </summary>
+        public SessionSettings Settings { get; set; }
+
+        public GaltaVan.Profiler.Memory.DataCollectionRuleCollection DataCollectionRules { get; set; }
+
+        public GaltaVan.Profiler.RealTime.Presenters.RealTimeLayoutsStorage RealTimeLayouts { get; set; }
     }
 }

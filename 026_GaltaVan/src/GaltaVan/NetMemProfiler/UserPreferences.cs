@@ -30,6 +30,7 @@ namespace GaltaVan.NetMemProfiler
         private string typeDetailsMaximizedPanel = "";
         private string typeInstanceDetailsMaximizedPanel = "";
         private NameProvider nameProvider = NameProvider.Default;
+        private InstanceGraphAnimation instanceGraphAnimation = InstanceGraphAnimation.DisabledInRemote;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -62,6 +63,8 @@ namespace GaltaVan.NetMemProfiler
         public ProfilerStorageType DefaultFilterStorage { get => this.defaultFilterStorage; set => this.Set(ref this.defaultFilterStorage, value); }
 
         public IgnoreRuleDestination DefaultIgnoreRuleDestination { get => this.defaultIgnoreRuleDestination; set => this.Set(ref this.defaultIgnoreRuleDestination, value); }
+
+        public InstanceGraphAnimation InstanceGraphAnimation { get => this.instanceGraphAnimation; set => this.Set(ref this.instanceGraphAnimation, value); }
 
         public string TypeDetails_MaximizedPanel { get => this.typeDetailsMaximizedPanel; set => this.Set(ref this.typeDetailsMaximizedPanel, value); }
 
@@ -113,6 +116,7 @@ namespace GaltaVan.NetMemProfiler
             this.TypeDetails_MaximizedPanel = other.TypeDetails_MaximizedPanel;
             this.TypeInstanceDetails_MaximizedPanel = other.TypeInstanceDetails_MaximizedPanel;
             this.SyntaxLanguage = other.SyntaxLanguage;
+            this.InstanceGraphAnimation = other.InstanceGraphAnimation;
         }
 
         private void Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)

@@ -98,6 +98,32 @@ namespace GaltaVan.Metadata
             return type.TypeName.ToString(language, options);
         }
 
+        /// <summary>
+        /// A field value of the given element type as written in C#: booleans as keywords,
+        /// chars and strings quoted, integers in decimal or, with <paramref name="showHex"/>, as 0x and
+        /// the hex digits of the type's width.
+        /// </summary>
+        public string ValueToString(CorElementType elementType, object value, bool showHex, System.IFormatProvider formatProvider)
+        {
+            if (value == null)
+                return "null";
+            if (value is bool)
+                return (bool)value ? "true" : "false";
+            if (value is char)
+                return "'" + value + "'";
+            if (value is string)
+                return "\"" + value + "\"";
+            if (showHex && ManagedType.IsElementTypeNumeric(elementType) && elementType != CorElementType.R4 && elementType != CorElementType.R8)
+            {
+                int digits = System.Runtime.InteropServices.Marshal.SizeOf(value.GetType()) * 2;
+                ulong bits = value is ulong ? (ulong)value : unchecked((ulong)System.Convert.ToInt64(value, formatProvider));
+                if (digits < 16)
+                    bits &= (1UL << (digits * 4)) - 1;
+                return "0x" + bits.ToString("X" + digits, formatProvider);
+            }
+            return System.Convert.ToString(value, formatProvider);
+        }
+
         public string GetName(TypeField field)
         {
             return field.Name;

@@ -23,6 +23,16 @@ namespace GaltaVan.Profiler
             this.UpdateProfilingName(name);
         }
 
+        /// <summary>
+        /// Starts the Windows Store app <paramref name="winStoreApp"/>, named by its display name.
+        /// </summary>
+        public ProfileProcessStartInfo(WinStoreApp winStoreApp)
+        {
+            this.ProfilingType = ProfilingType.WinStoreApp;
+            this.WinStoreApp = winStoreApp;
+            this.UpdateProfilingName(winStoreApp.DisplayName);
+        }
+
         public string ProfilingName { get; private set; } = "";
 
         public ProfilingType ProfilingType { get; set; }

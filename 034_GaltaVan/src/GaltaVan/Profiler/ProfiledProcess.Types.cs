@@ -122,6 +122,23 @@ namespace GaltaVan.Profiler
         }
 
         /// <summary>
+        /// The field of the given id (see TypeField.Id) of one of the process' runtime types, as a
+        /// structured field; null when none of them declares it.
+        /// </summary>
+        public StructuredField GetInternalField(uint fieldId)
+        {
+            foreach (RuntimeType runtimeType in this.GetRuntimeTypes())
+            {
+                foreach (TypeField field in runtimeType.EnumFields())
+                {
+                    if (field.Id == fieldId)
+                        return new StructuredField(field, null);
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// The managed type of the runtime type of the given id; null when none of the process'
         /// types has loaded it.
         /// </summary>

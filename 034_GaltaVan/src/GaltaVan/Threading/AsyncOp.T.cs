@@ -13,6 +13,16 @@ namespace GaltaVan.Threading
         {
         }
 
+        /// <summary>
+        /// Creates an operation whose task fills <paramref name="partialResult"/> as it goes, so
+        /// that <see cref="Stop"/> can end it with the result gathered so far.
+        /// </summary>
+        public AsyncOp(Task<T> task, OpInfo opInfo, T partialResult)
+            : base(task, opInfo)
+        {
+            this.partialResult = partialResult;
+        }
+
         protected AsyncOp(OpInfo opInfo, EventInvoker invoker, object userState)
             : base(opInfo, invoker, userState)
         {
@@ -26,7 +36,20 @@ namespace GaltaVan.Threading
             return new AsyncOp<T>(System.Threading.Tasks.Task.FromResult(result));
         }
 
+        private volatile bool stopped;
+        private T partialResult;
+
         public new event OperationCompletedEventHandler<T> Completed;
+
+        /// <summary>
+        /// Ends the operation early: its work is cancelled, but the operation completes with the
+        /// result gathered so far instead of as cancelled.
+        /// </summary>
+        public void Stop()
+        {
+            this.stopped = true;
+            Cancel();
+        }
 
         public new AsyncResult<T> AsyncResult => (AsyncResult<T>)base.AsyncResult;
 
@@ -66,6 +89,8 @@ namespace GaltaVan.Threading
         protected override AsyncResult CreateResult(Task task)
         {
             Exception error = GetTaskError(task);
+            if (error is OperationCanceledException && this.stopped)
+                return new AsyncResult<T>(this.partialResult);
             return error != null ? CreateErrorResult(error) : new AsyncResult<T>(((Task<T>)task).Result);
         }
 

@@ -699,9 +699,9 @@ namespace GaltaVan.NetMemProfiler.Visualization
 
                 if(wantedVisibleBounds != null)
                 { 
-                    this.Canvas.AdjustVisibleBounds(wantedVisibleBounds, ref origin);
+                    this.Canvas.AdjustVisibleBounds(wantedVisibleBounds.Bounds, ref origin);
                 }
-                this.Canvas.AdjustVisibleBounds(ref zoomFactor, wantedVisibleBounds, ref origin);
+                this.Canvas.AdjustVisibleBounds(ref zoomFactor, wantedVisibleBounds?.Bounds ?? RectangleD.Empty, ref origin);
                 return true;
             }
             return false;
@@ -769,7 +769,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
             }
             else
             {
-                this.Canvas.ValidateVisibleBounds(wantedVisibleBounds, animationDuration);
+                this.Canvas.ValidateVisibleBounds(wantedVisibleBounds?.Bounds, animationDuration);
             }
         }
 
@@ -982,7 +982,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
         {
             if (this.animationController != null)
             {
-                this.animationController.EndAnimations();
+                this.animationController.EndAnimations(null);
             }
         }
 
@@ -1094,7 +1094,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
             if (this.IsGraphUserModified)
             {
                 targetOrigin = this.Canvas.Origin;
-                this.Canvas.AdjustVisibleBounds(wantedVisibleBounds, ref targetOrigin);
+                this.Canvas.AdjustVisibleBounds(wantedVisibleBounds?.Bounds ?? RectangleD.Empty, ref targetOrigin);
             }
             else
             {
@@ -1253,7 +1253,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
             {
                 // With no assigned start positions there is nothing to move the view from, so the
                 // transform part of the animation is dropped.
-                if (newLayout.AssignedStartPositions == AssignedStartPositions.None)
+                if (newLayout.AssignedStartPositions == LayoutStartPositions.None)
                 {
                     animation &= ~GraphAnimation.Transform;
                 }
@@ -1376,7 +1376,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
         /// </summary>
         private void UpdateAnimationEnabled()
         {
-            switch (Preferences.InstanceGraphAnimation)
+            switch (this.Application.Preferences.InstanceGraphAnimation)
             {
                 case InstanceGraphAnimation.Enabled:
                     this.AnimationEnabled = true;

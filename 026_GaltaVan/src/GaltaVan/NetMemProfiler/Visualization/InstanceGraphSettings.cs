@@ -15,7 +15,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
         /// IncludedRoots lives only in this field and is never written to the provider, so it
         /// starts from this default in each new instance.
         /// </summary>
-        private InstanceGraphRoots includedRoots = InstanceGraphRoots.KeepAndPinned | InstanceGraphRoots.Unrooted | InstanceGraphRoots.SuppressedWeak;
+        private InstanceGraphRoots includedRoots = InstanceGraphRoots.All;
 
         public InstanceGraphSettings(
             ProfilerSettingsProvider settingsProvider)
@@ -105,10 +105,9 @@ namespace GaltaVan.NetMemProfiler.Visualization
         {
             settingsProvider.InitSettings(
                   new ProfilerSettingsProvider.SettingsEntry(nameof(IncludeGraphContents),
-                        GraphElementType.NativeNodes | GraphElementType.Node | GraphElementType.NodeGroup |
-                              GraphElementType.ManagedInterface |
-                              GraphElementType.Edge |
-                              GraphElementType.FakeFullEdge | GraphElementType.FakeReducedEdge | GraphElementType.FakeGroupEdge | GraphElementType.FakeGroupMemberEdge),
+                        (int)(GraphElementType.AnyRootPath | GraphElementType.HotPath | GraphElementType.Rooted | GraphElementType.Origin |
+                              GraphElementType.Held | GraphElementType.Reachable | GraphElementType.Referrer | GraphElementType.RootReferrer |
+                              GraphElementType.Weak | GraphElementType.Finalizer | GraphElementType.ResourceInstance)),
                   new ProfilerSettingsProvider.SettingsEntry(nameof(IncludeLevel), 2),
                   new ProfilerSettingsProvider.SettingsEntry(nameof(ReduceGraph), true),
                   new ProfilerSettingsProvider.SettingsEntry(nameof(OldCollapse), false),

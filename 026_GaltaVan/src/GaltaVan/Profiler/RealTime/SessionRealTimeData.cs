@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using GaltaVan.Metadata.Managed;
+using GaltaVan.Profiler.RealTime.Series;
 
 namespace GaltaVan.Profiler.RealTime
 {
@@ -37,6 +39,49 @@ namespace GaltaVan.Profiler.RealTime
         public bool HasRealTimeData
         {
             get { return this.hasRealTimeData; }
+        }
+
+        /// <summary>
+        /// Whether the series can have data in this session: the managed statistics that need full
+        /// instance tracking are there only when the session tracks instances fully.
+        /// </summary>
+        public bool IsRealTimeSeriesAvailable(FullRealTimeItemKey key)
+        {
+            if (key.FactoryId != KnownRealTimeSeriesFactories.ManagedSeries || this.session.InstanceTracking == InstanceTracking.Full)
+                return true;
+            lock (FullInstanceTrackingKeys)
+                return !FullInstanceTrackingKeys.Contains(key.ItemKey);
+        }
+
+        /// <summary>
+        /// The keys of the managed statistics series that need full instance tracking (filled by
+        /// their factory).
+        /// </summary>
+        internal static readonly HashSet<string> FullInstanceTrackingKeys = new HashSet<string>();
+
+        /// <summary>
+        /// The reflection names of the managed types that real-time data has been collected for, in
+        /// any process of the session.
+        /// </summary>
+        public ICollection<string> GetCollectedTypes()
+        {
+            var names = new HashSet<string>();
+            lock (this.syncRoot)
+            {
+                foreach (ProfiledProcess process in this.processes)
+                {
+                    ProcessRealTimeData data = process.RealTimeData;
+                    if (data == null)
+                        continue;
+                    using (data.EnterRead())
+                    {
+                        foreach (ManagedType type in data.GetCollectedTypes())
+                            names.Add(type.FullName);
+                    }
+                }
+            }
+
+            return names;
         }
 
         private void Session_ProcessesChanged(object sender, EventArgs e)

@@ -6,7 +6,6 @@ using GaltaVan.Profiler.RealTime.Presenters;
 using GaltaVan.Profiler.RealTime.Series;
 using GaltaVan.Profiler.Remote.Client;
 using RemoteAgentConnectionInfo = GaltaVan.NetMemProfiler.Core.Serialization.RemoteAgentConnectionInfo;
-using GaltaVan.Profiler.Settings.ComponentModel;
 using GaltaVan.Profiler.Settings.ViewModels;
 using GaltaVan.Profiler.Storage;
 using System;
@@ -369,7 +368,7 @@ namespace GaltaVan.Profiler.Settings
             {
                 pages.Add(this.CreatePage(() => PreferencesViewModel.Create()));
 
-                if (ProfilerSettings.Edition != ProfilerEdition.Basic)
+                if (ProfilerSettings.Edition != ProfilerEdition.Standard)
                     pages.Add(this.CreatePage(() => SymbolFileLocationsViewModel.Create()));
             }
 

@@ -122,6 +122,11 @@ namespace GaltaVan.Metadata.Managed
         /// <summary>
         /// A type whose base type is System.Enum.
         /// </summary>
+        public TypeSpecialType SpecialType
+        {
+            get { return managedType.IsInterface ? TypeSpecialType.Interface : managedType.IsValueType ? TypeSpecialType.ValueType : TypeSpecialType.Class; }
+        }
+
         public bool IsEnum
         {
             get { return baseType != null && baseType.MatchesMsCorLibType("System.Enum"); }

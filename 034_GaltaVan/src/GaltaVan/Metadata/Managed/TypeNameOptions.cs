@@ -89,6 +89,27 @@ namespace GaltaVan.Metadata.Managed
 		AssemblyName = IncludeAssembly,
 
 		/// <summary>
+		/// The method name writers' names for <see cref="IncludeName"/>, <see cref="IncludeNestedName"/>
+		/// (the declaring types), <see cref="IncludeNamespaceAndName"/>, <see cref="IncludeGenericArguments"/>
+		/// and <see cref="UseBuiltInTypeNames"/> (abbreviated built-in names).
+		/// </summary>
+		Name = IncludeName,
+		Declaring = IncludeNestedName,
+		Namespace = IncludeNamespaceAndName,
+		Arguments = IncludeGenericArguments,
+		Abbreviate = UseBuiltInTypeNames,
+
+		/// <summary>
+		/// The real-time series' names for <see cref="IncludeNestedName"/>, <see cref="IncludeNamespaceAndName"/>,
+		/// <see cref="IncludeGenericArguments"/> and <see cref="IncludeCulture"/>: Namespaces | QualifiedNames |
+		/// Names gives the reflection type name.
+		/// </summary>
+		Names = IncludeNestedName,
+		Namespaces = IncludeNamespaceAndName,
+		QualifiedNames = IncludeGenericArguments,
+		Culture = IncludeCulture,
+
+		/// <summary>
 		/// Specifies that all type name information should be included.
 		/// </summary>
 		All = IncludeNamespaceAndName | IncludeGenericArguments | IncludeInternalAssemblies | IncludeFullAssembly,

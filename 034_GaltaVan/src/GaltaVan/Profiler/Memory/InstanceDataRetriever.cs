@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 
+using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
 
 namespace GaltaVan.Profiler.Memory
@@ -22,10 +23,19 @@ namespace GaltaVan.Profiler.Memory
         /// </summary>
         public RetrievedInstanceData RetrieveFields(TypeInstanceId instanceId, int maxFields)
         {
-            TypeInstance instance = this.comparison.EI.GetTypeInstance(instanceId);
+            TypeInstance instance = this.comparison.PrimarySnapshot.Instances.GetTypeInstance(instanceId);
             var data = new RetrievedInstanceData(instance?.RuntimeType, instanceId);
             data.Init(this, maxFields);
             return data;
+        }
+
+        /// <summary>
+        /// The method a delegate instance calls; null when it is not known. The snapshot's instance
+        /// data holds the delegate's fields only, not the method they point at.
+        /// </summary>
+        public FunctionBase GetDelegateMethod(TypeInstanceId delegateId)
+        {
+            return null;
         }
 
         /// <summary>
@@ -34,7 +44,7 @@ namespace GaltaVan.Profiler.Memory
         /// </summary>
         internal RetrievedFieldDataCollection GetFields(RuntimeType type, TypeInstanceId instanceId, int maxFields)
         {
-            object[] values = this.comparison.EI.GetFieldValues(instanceId);
+            object[] values = this.comparison.PrimarySnapshot.Instances.GetFieldValues(instanceId);
             if (type == null || values == null)
                 return new RetrievedFieldDataCollection(new RetrievedFieldData[0], RetrievedFieldsState.MissingFields);
 
@@ -68,7 +78,7 @@ namespace GaltaVan.Profiler.Memory
             if (value is TypeInstanceId)
             {
                 var referenceId = (TypeInstanceId)value;
-                TypeInstance reference = referenceId.HasValue ? this.comparison.EI.GetTypeInstance(referenceId) : null;
+                TypeInstance reference = referenceId.HasValue ? this.comparison.PrimarySnapshot.Instances.GetTypeInstance(referenceId) : null;
                 return new RetrievedFieldData(field, reference?.RuntimeType, referenceId, null, null);
             }
 

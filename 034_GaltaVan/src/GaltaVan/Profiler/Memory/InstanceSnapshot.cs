@@ -123,6 +123,14 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
+        /// The tracked resource instances of the snapshot.
+        /// </summary>
+        public IEnumerable<ResourceTracker.ResourceInstanceBase> ResourceInstances
+        {
+            get { return this.resourceInstances.Values; }
+        }
+
+        /// <summary>
         /// The resource instance of the given id; null when the snapshot holds no such instance.
         /// </summary>
         public ResourceTracker.ResourceInstanceBase GetResourceInstance(ResourceTracker.ResourceInstanceId instanceId)

@@ -44,7 +44,8 @@ namespace GaltaVan.Profiler.Memory
 
         /// <summary>
         /// Runs the analysers over the comparison in the background, adding the issues found to
-        /// <paramref name="analysisResult"/> (a new result when null), which the operation returns.
+        /// <paramref name="analysisResult"/> (a new result when null), which the operation returns;
+        /// stopped early, it returns <paramref name="analysisResult"/> as filled so far.
         /// </summary>
         public AsyncOp<AnalysisResult> AnalyseComparisonAsync(AnalysisSettings settings, IgnoredIssuesCollection[] ignoredIssues, AnalysisResult analysisResult)
         {
@@ -53,7 +54,7 @@ namespace GaltaVan.Profiler.Memory
 
             return new AsyncOp<AnalysisResult>(
                 Task.Run(() => analyser.Analyse(AnalyserProfilerSessionType.Unmerged), opInfo.CancellationToken),
-                opInfo);
+                opInfo, analysisResult);
         }
     }
 }

@@ -4,6 +4,8 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using GaltaVan.Metadata.Managed;
+using GaltaVan.Metadata.Native;
+using GaltaVan.Profiler.Runtime;
 using GaltaVan.Threading;
 
 namespace GaltaVan.Profiler.Memory
@@ -19,6 +21,11 @@ namespace GaltaVan.Profiler.Memory
         private Dictionary<ManagedType, ComparedTypeInfo> comparedTypes = new Dictionary<ManagedType, ComparedTypeInfo>();
         private Dictionary<TypeInstanceId, TypeInstance> comparedInstances = new Dictionary<TypeInstanceId, TypeInstance>();
         private readonly ReferencesFilter referencesFilter = new ReferencesFilter();
+        private ManagedRuntime comparedRuntime;
+        private ManagedAppDomain comparedAppDomain;
+        private ManagedThread comparedThread;
+        private TypeInstancesFilterDefinition comparedFilter;
+        private bool hasCompared;
 
         /// <summary>
         /// Raised through the EventInvoker when a comparison has moved to the snapshots of another
@@ -122,6 +129,50 @@ namespace GaltaVan.Profiler.Memory
             this.eventInvoker.RaiseEvent(this.ComparedSnapshotsChanged, this, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// Compares <paramref name="primarySnapshot"/> with <paramref name="secondarySnapshot"/>
+        /// again, limited to the given runtime, AppDomain, thread and filter, unless the last
+        /// comparison was of the same snapshots with the same settings. (Generic, so that it does
+        /// not clash with the full comparer's overload in ProfilerComparison.cs, which is preferred
+        /// once that file is built.)
+        /// </summary>
+        public async Task UpdateComparisonAsync<TFilter>(
+            ProcessSnapshotHeader primarySnapshot,
+            ProcessSnapshotHeader secondarySnapshot,
+            ManagedRuntime comparisonRuntime,
+            ManagedAppDomain comparisonAppDomain,
+            ManagedThread comparisonThread,
+            TFilter filter,
+            OpInfoToken token)
+            where TFilter : TypeInstancesFilterDefinition
+        {
+            bool comparisonUpToDate;
+            lock (this.SyncRoot)
+            {
+                comparisonUpToDate = this.hasCompared
+                    && this.primarySnapshot == primarySnapshot
+                    && this.comparisonSnapshot == (secondarySnapshot ?? ProcessSnapshotHeader.Empty)
+                    && this.comparedRuntime == comparisonRuntime
+                    && this.comparedAppDomain == comparisonAppDomain
+                    && this.comparedThread == comparisonThread
+                    && object.Equals(this.comparedFilter, filter);
+            }
+            if (comparisonUpToDate)
+                return;
+
+            this.ComparisonTypeInstancesFilter = filter?.CreateFilter(this, token);
+            await this.CompareSnapshotsAsync(primarySnapshot, secondarySnapshot, token).ConfigureAwait(false);
+            lock (this.SyncRoot)
+            {
+                this.comparedRuntime = comparisonRuntime;
+                this.comparedAppDomain = comparisonAppDomain;
+                this.comparedThread = comparisonThread;
+                this.comparedFilter = filter;
+                this.hasCompared = true;
+            }
+            this.ExecutionContextFilter = new ManagedExecutionContextFilter(this.PrimarySession?.GetProcess(primarySnapshot.ProcessId), comparisonRuntime);
+        }
+
         private static void CompareSnapshots(InstanceSnapshot primary, InstanceSnapshot comparison,
             Dictionary<ManagedType, ComparedTypeInfo> types, Dictionary<TypeInstanceId, TypeInstance> instances, OpInfoToken token)
         {
@@ -184,6 +235,48 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
+        /// The ids of the instances of <paramref name="type"/>: its live instances in the primary
+        /// snapshot, or without <paramref name="liveInstances"/> its removed ones; at most
+        /// <paramref name="maxInstances"/>, <paramref name="includedInstanceId"/> kept among them
+        /// when it is one of them. <paramref name="retrievedInstances"/> is All unless the list
+        /// was cut at <paramref name="maxInstances"/>.
+        /// </summary>
+        public TypeInstanceId[] GetTypeInstances(ManagedType type, bool liveInstances, int maxInstances, TypeInstanceId includedInstanceId, out RetrievedInstances retrievedInstances)
+        {
+            List<TypeInstanceId> ids;
+            using (this.EnterRead())
+            {
+                if (liveInstances)
+                {
+                    ids = new List<TypeInstanceId>();
+                    foreach (TypeInstance instance in this.comparedInstances.Values)
+                    {
+                        if (instance.ManagedType == type)
+                            ids.Add(instance.InstanceId);
+                    }
+                }
+                else
+                {
+                    ComparedTypeInfo typeInfo;
+                    this.comparedTypes.TryGetValue(type, out typeInfo);
+                    ids = typeInfo != null ? new List<TypeInstanceId>(typeInfo.RemovedInstances) : new List<TypeInstanceId>();
+                }
+            }
+
+            if (ids.Count <= maxInstances)
+            {
+                retrievedInstances = RetrievedInstances.All;
+                return ids.ToArray();
+            }
+
+            retrievedInstances = RetrievedInstances.Missing;
+            List<TypeInstanceId> result = ids.GetRange(0, Math.Max(maxInstances, 0));
+            if (result.Count > 0 && ids.Contains(includedInstanceId) && !result.Contains(includedInstanceId))
+                result[result.Count - 1] = includedInstanceId;
+            return result.ToArray();
+        }
+
+        /// <summary>
         /// The instance of the primary snapshot with the given id, its New state set when the
         /// comparison snapshot does not hold it; null when the primary snapshot holds no such
         /// instance.
@@ -205,6 +298,40 @@ namespace GaltaVan.Profiler.Memory
         public ResourceTracker.ResourceInstanceBase GetResourceInstance(ResourceTracker.ResourceInstanceId instanceId)
         {
             return this.primarySnapshot.Instances.GetResourceInstance(instanceId);
+        }
+
+        /// <summary>
+        /// The compared data of one resource: its instances in the primary snapshot (new when the
+        /// comparison snapshot does not hold them), less those of the comparison snapshot; null
+        /// when neither snapshot holds an instance of it.
+        /// </summary>
+        public ResourceTracker.ComparedResourceInfo GetComparedResource(UnmanagedResource resource)
+        {
+            InstanceSnapshot primary = this.primarySnapshot.Instances;
+            InstanceSnapshot comparison = this.comparisonSnapshot.Instances;
+            ComparedDataFlag flags = this.HasNewAndRemovedData
+                ? ComparedDataFlagSets.LiveSizeDeltaData | ComparedDataFlag.NewLiveInstances | ComparedDataFlag.RemovedLiveInstances | ComparedDataFlag.NewLiveBytes | ComparedDataFlag.RemovedLiveBytes
+                : ComparedDataFlagSets.LiveSizeData;
+            var info = new ResourceTracker.ComparedResourceInfo(resource, flags);
+            bool found = false;
+            foreach (ResourceTracker.ResourceInstanceBase instance in primary.ResourceInstances)
+            {
+                if (instance.Resource != resource)
+                    continue;
+                found = true;
+                info.AddResourceInstances(1, instance.Size);
+                info.AddInstance(this.HasNewAndRemovedData && comparison.GetResourceInstance(instance.InstanceId) == null, instance.Size);
+            }
+            foreach (ResourceTracker.ResourceInstanceBase instance in comparison.ResourceInstances)
+            {
+                if (instance.Resource != resource)
+                    continue;
+                found = true;
+                info.RemoveResourceInstances(1, instance.Size);
+                if (primary.GetResourceInstance(instance.InstanceId) == null)
+                    info.RemoveResourceInstances(0, 0, 1, instance.Size);
+            }
+            return found ? info : null;
         }
 
         /// <summary>

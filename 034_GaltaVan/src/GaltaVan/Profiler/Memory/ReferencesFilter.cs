@@ -10,7 +10,7 @@ namespace GaltaVan.Profiler.Memory
     /// (e.g. a dependency property value seen as a field of its owner) and references to hide
     /// (e.g. the internal table that really holds such a value).
     /// </summary>
-    public class ReferencesFilter
+    public partial class ReferencesFilter
     {
         private readonly Dictionary<InstanceReference, StructuredField> additionalReferences = new Dictionary<InstanceReference, StructuredField>();
         private readonly HashSet<InstanceReference> hiddenReferences = new HashSet<InstanceReference>();
@@ -40,6 +40,20 @@ namespace GaltaVan.Profiler.Memory
         public bool IsReferenceHidden(TypeInstanceId fromId, TypeInstanceId toId)
         {
             return this.hiddenReferences.Contains(new InstanceReference(fromId, toId));
+        }
+
+        /// <summary>
+        /// The references added from <paramref name="instanceId"/>, each with the id of its field.
+        /// </summary>
+        public IReadOnlyList<AdditionalReference> GetAdditionalReferences(TypeInstanceId instanceId)
+        {
+            var result = new List<AdditionalReference>();
+            foreach (KeyValuePair<InstanceReference, StructuredField> reference in this.additionalReferences)
+            {
+                if (reference.Key.FromInstance == instanceId)
+                    result.Add(new AdditionalReference(reference.Value.Field.Id, reference.Key.ToInstance));
+            }
+            return result;
         }
     }
 }

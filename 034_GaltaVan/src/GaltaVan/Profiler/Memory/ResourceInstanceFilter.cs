@@ -24,8 +24,8 @@ namespace GaltaVan.Profiler.Memory
 
 		public SingleResourceInstancesFilter(ProfilerComparison comparison, UnmanagedResource resource)
 		{
-			ArgumentValidation.CheckNotNull(resource, "resource");
-			ArgumentValidation.CheckNotNull(comparison, "comparison");
+			GaltaVan.Diagnostics.ArgumentChecker.NotNull(resource, "resource");
+			GaltaVan.Diagnostics.ArgumentChecker.NotNull(comparison, "comparison");
 
 			this.comparison = comparison;
 			this.session = comparison.PrimarySession;
@@ -419,13 +419,13 @@ namespace GaltaVan.Profiler.Memory
         {
             private readonly RootedInstancesFilter definition;
 
-            private readonly InstanceRootsMap roots;
+            private readonly InstanceSnapshot roots;
 
             internal Filter(RootedInstancesFilter definition, ProfilerComparison comparison)
             {
                 this.definition = definition;
 
-                roots = comparison.InstanceRoots;
+                roots = comparison.EI;
             }
 
             public bool IsTypeIncluded(ManagedType type)
@@ -622,7 +622,7 @@ namespace GaltaVan.Profiler.Memory
 				hashBuilder.Append( m_types.Count );
 				foreach ( ManagedType curType in m_types )
 				{
-					hashBuilder.Append( curType.Id.ToValue() );
+					hashBuilder.Append( curType.Id.ToUInt32() );
 				}
 
 				return true;

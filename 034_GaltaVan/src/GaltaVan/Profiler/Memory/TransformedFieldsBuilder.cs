@@ -84,11 +84,12 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
-        /// A pseudo field whose type is known only by name (not loaded as a runtime type).
+        /// A pseudo field of a reference type known only by name (not loaded as a runtime type); its
+        /// value is shown as the object it holds (e.g. the method of a delegate).
         /// </summary>
         public void RegisterPseudoField(TypeName fieldType, string name)
         {
-            this.AddPseudoField(name, fieldType.ElementType != CorElementType.End ? fieldType.ElementType : CorElementType.Class, null);
+            this.AddPseudoField(name, CorElementType.Class, null);
         }
 
         public void RegisterPseudoField<T>(string name)

@@ -1,4 +1,5 @@
 using GaltaVan.Collections;
+using GaltaVan.Diagnostics;
 using GaltaVan.NetMemProfiler.Core.Serialization;
 using GaltaVan.Serialization;
 using System;
@@ -66,8 +67,8 @@ namespace GaltaVan.Profiler.Memory
         /// </summary>
         internal TypePresentationData(TypePresentationDataStorage storage, TypePresentationData other)
         {
-            AssertHelper.NotNull(storage, nameof(storage));
-            AssertHelper.NotNull(other, nameof(other));
+            ArgumentChecker.NotNull(storage, nameof(storage));
+            ArgumentChecker.NotNull(other, nameof(other));
             this.storage = storage;
             // typeName is taken over without the non-empty check the other constructor makes.
             this.typeName = other.typeName;
@@ -77,9 +78,9 @@ namespace GaltaVan.Profiler.Memory
 
         internal TypePresentationData(TypePresentationDataStorage storage, string typeName)
         {
-            AssertHelper.NotNull(storage, nameof(storage));
+            ArgumentChecker.NotNull(storage, nameof(storage));
 
-            AssertHelper.NotNullOrEmpty(typeName, nameof(typeName));
+            ArgumentChecker.NotNullOrEmpty(typeName, nameof(typeName));
             this.storage = storage;
             this.typeName = typeName;
             this.additionalFields = ArrayUtilities<AdditionalFieldPath>.Empty;
@@ -170,7 +171,7 @@ namespace GaltaVan.Profiler.Memory
             {
                 // Replaces the array with a longer one, so earlier readers of FieldPaths keep the
                 // old array.
-                EnumerableUtilities.Add<AdditionalFieldPath>(ref this.additionalFields, new AdditionalFieldPath(index, fieldPath));
+                this.additionalFields = ArrayHelper.NullAdd(this.additionalFields, new AdditionalFieldPath(index, fieldPath));
                 return true;
             }
 
@@ -188,7 +189,7 @@ namespace GaltaVan.Profiler.Memory
                 if (this.additionalFields[i].FieldPath == fieldPath)
                 {
                     int indexRemoved = this.additionalFields[i].FieldIndex;
-                    EnumerableUtilities.RemoveAt<AdditionalFieldPath>(ref this.additionalFields, i);
+                    ArrayHelper.RemoveAt<AdditionalFieldPath>(ref this.additionalFields, i);
                     return indexRemoved;
                 }
             }

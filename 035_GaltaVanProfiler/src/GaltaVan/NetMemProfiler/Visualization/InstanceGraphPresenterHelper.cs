@@ -6,7 +6,6 @@ using GaltaVan.Diagnostics;
 using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Profiler;
-using GaltaVan.Profiler.Managed;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Graph;
 using GaltaVan.Profiler.Memory.ResourceTracker;

@@ -20,7 +20,7 @@ namespace GaltaVan.NetMemProfiler.Visualization.ViewModels
     /// View model behind the graph view. It holds the main and overview canvases, the zoom factor,
     /// the selection of root kinds, the graph commands and the progress and hover panel models.
     /// </summary>
-    public class GraphViewModel : ScreenViewModel,  IDualCanvasModel
+    public class GraphViewModel : ProfilerViewModelBase,  IDualCanvasModel
     {
         private AnimatedCanvas canvas;
         private AnimatedCanvas overviewCanvas;
@@ -39,10 +39,10 @@ namespace GaltaVan.NetMemProfiler.Visualization.ViewModels
         public EnumItem<InstanceGraphRoots>[] AvailableRoots { get; } = new EnumItem<InstanceGraphRoots>[]
         {
                     new EnumItem<InstanceGraphRoots>(InstanceGraphRoots.Static, "Static fields"),
-                    new EnumItem<InstanceGraphRoots>(InstanceGraphRoots.GCHandles, "GC handles"),
-                    new EnumItem<InstanceGraphRoots>(InstanceGraphRoots.Finalizers, "Finalizers"),
+                    new EnumItem<InstanceGraphRoots>(InstanceGraphRoots.GCHandle, "GC handles"),
+                    new EnumItem<InstanceGraphRoots>(InstanceGraphRoots.Finalizer, "Finalizers"),
                     new EnumItem<InstanceGraphRoots>(InstanceGraphRoots.Stack, "Stack frames"),
-                    new EnumItem<InstanceGraphRoots>(InstanceGraphRoots.Others, "Other")
+                    new EnumItem<InstanceGraphRoots>(InstanceGraphRoots.Other, "Other")
         };
 
         public NavigatorViewModel OriginNavigator { get; } = new NavigatorViewModel();

@@ -118,30 +118,30 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
 
             switch (Settings.SessionEndAction)
             {
-                case GaltaVan.Profiler.SessionEndAction.Prompt:
+                case GaltaVan.Profiler.SessionEndAction.AskUser:
                     sb.Append("- Prompt about saving session\r\n");
                     break;
-                case GaltaVan.Profiler.SessionEndAction.DoNotSaveSession:
+                case GaltaVan.Profiler.SessionEndAction.DiscardSession:
                     sb.Append("- Do not save session\r\n");
                     break;
-                case GaltaVan.Profiler.SessionEndAction.AlwaysSaveSession:
+                case GaltaVan.Profiler.SessionEndAction.SaveSession:
                     sb.Append("- Automatically save session\r\n");
                     break;
             }
 
 
             // AppDomain and thread tracking is listed only for Professional and higher editions.
-            // NoTracking adds no line.
-            if (GaltaVan.Profiler.ProfilerSettings.Edition >= GaltaVan.Profiler.ProductEdition.Professional)
+            // None adds no line.
+            if (GaltaVan.Profiler.ProfilerSettings.Edition >= GaltaVan.Profiler.ProfilerEdition.Professional)
             {
                 switch (Settings.AppDomainThreadTracking)
                 {
-                    case GaltaVan.Profiler.AppDomainThreadTracking.NoTracking:
+                    case GaltaVan.Profiler.AppDomainThreadTracking.None:
                         break;
-                    case GaltaVan.Profiler.AppDomainThreadTracking.Tracking:
+                    case GaltaVan.Profiler.AppDomainThreadTracking.AppDomainsOnly:
                         sb.Append("- Track AppDomains\r\n");
                         break;
-                    case GaltaVan.Profiler.AppDomainThreadTracking.TrackingAndSupportMultipleThreads:
+                    case GaltaVan.Profiler.AppDomainThreadTracking.AppDomainsAndThreads:
                         sb.Append("- Track AppDomains and threads\r\n");
                         break;
                 }
@@ -152,10 +152,10 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
 
             switch (Settings.MemLeakAction)
             {
-                case GaltaVan.Profiler.MemoryLeakAction.Prompt:
+                case GaltaVan.Profiler.MemoryLeakAction.AskUser:
                     sb.Append("- Prompt when memory leaks are detected by assertions\r\n");
                     break;
-                case GaltaVan.Profiler.MemoryLeakAction.AutomaticResponse:
+                case GaltaVan.Profiler.MemoryLeakAction.PerformActions:
                     sb.Append("- Automatically perform actions when memory leaks are detected by assertions\r\n");
                     break;
             }

@@ -12,6 +12,7 @@ using GaltaVan.Profiler.Providers;
 using GaltaVan.Diagnostics;
 using GaltaVan.Collections;
 using GaltaVan.Threading;
+using GaltaVan.Metadata;
 
 namespace GaltaVan.Profiler.RealTime.Series
 {
@@ -531,7 +532,7 @@ namespace GaltaVan.Profiler.RealTime.Series
             return new ParsedName(name, knownUnit, matchIndex, matchIndex + matchLength);
         }
 
-        private bool UpdatPerfCounterItemDescription(PerformanceCounterInfoBase counterInfo, string categoryKey, string itemKey, RealTimeItemDescriptionData itemDescription)
+        private bool UpdatPerfCounterItemDescription(PerformanceCounterInfo counterInfo, string categoryKey, string itemKey, RealTimeItemDescriptionData itemDescription)
         {
             bool hasValue = true;
 
@@ -709,7 +710,7 @@ namespace GaltaVan.Profiler.RealTime.Series
         /// cumulative counter with 0x00010000 always maps to CumulativeLong, never Long, and
         /// everything unlisted falls back to Percentage.
         /// </summary>
-        private static SeriesValueType GetPerfCounterValueType(PerformanceCounterInfoBase counterInfo)
+        private static SeriesValueType GetPerfCounterValueType(PerformanceCounterInfo counterInfo)
         {
             // Type: Count/ Value
             switch ((int)counterInfo.CounterType & 0x00000C00)

@@ -39,6 +39,10 @@ namespace GaltaVan.Profiler.RealTime.Series
             }
         }
 
+        public FixedRealTimeColorPalette(params Color[] colors) : this((IEnumerable<Color>)colors)
+        {
+        }
+
         public override int ColorCount => this.colors.Count;
 
         public override Color GetColor(int index)

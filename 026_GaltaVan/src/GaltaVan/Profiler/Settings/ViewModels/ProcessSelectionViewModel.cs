@@ -1,7 +1,6 @@
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;
 using GaltaVan.ComponentModel;
-using GaltaVan.Profiler.Presenters.ViewModels;
 using GaltaVan.Profiler.Remote.Client;
 using GaltaVan.Threading;
 using GaltaVan.Collections;

@@ -1,4 +1,3 @@
-using GaltaVan.Collections.Generic;
 using System;
 using System.ComponentModel;
 using System.Linq;
@@ -13,7 +12,6 @@ using GaltaVan.ComponentModel;
 using GaltaVan.Diagnostics;
 #endif
 using GaltaVan.NetMemProfiler;
-using GaltaVan.NetMemProfiler.Contracts;
 using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Threading;
 

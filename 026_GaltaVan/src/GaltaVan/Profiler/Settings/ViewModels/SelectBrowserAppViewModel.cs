@@ -1,4 +1,3 @@
-using GaltaVan.Collections.Generic;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using DevExpress.Mvvm;
@@ -44,7 +43,7 @@ namespace GaltaVan.Profiler.Settings.ViewModels
             if (string.IsNullOrEmpty(this.BrowserAppPath))
                 return null;
 
-            return new ProfileProcessStartInfo(ProfilingType.WpfBrowserApp, this.BrowserAppPath);
+            return new ProfileProcessStartInfo(ProfilingType.WpfBrowserApplication, this.BrowserAppPath);
         }
 
         protected override void ValidateCore(ModelValidator validator, string changedProperty)
@@ -113,7 +112,7 @@ namespace GaltaVan.Profiler.Settings.ViewModels
 
         public override void InitFromStartInfo(ProfileProcessStartInfo startInfo)
         {
-            if (startInfo.ProfilingType == ProfilingType.WpfBrowserApp)
+            if (startInfo.ProfilingType == ProfilingType.WpfBrowserApplication)
             {
                 this.BrowserAppPath = startInfo.ProgramPath;
             }

@@ -66,7 +66,7 @@ namespace GaltaVan.Profiler.Settings.ViewModels
             else
             {
                 return new ProfileProcessStartInfo(
-                    ProfilingType.Executable,
+                    ProfilingType.Application,
                     this.ExecutablePath)
                 {
                     ProgramArguments = this.ProgramArguments ?? "",
@@ -80,7 +80,7 @@ namespace GaltaVan.Profiler.Settings.ViewModels
         public override void InitFromStartInfo(ProfileProcessStartInfo startInfo)
         {
             // Start info for any other profiling type is ignored and the current values are kept.
-            if (startInfo.ProfilingType == ProfilingType.Executable)
+            if (startInfo.ProfilingType == ProfilingType.Application)
             {
                 this.ExecutablePath = startInfo.ProgramPath;
                 this.WorkingDirectory = startInfo.WorkingDirectory;

@@ -13,7 +13,6 @@ using GaltaVan.Diagnostics;
 using GaltaVan.NetMemProfiler;
 using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler.Remote.Client;
-using GaltaVan.ProfilerFramework;
 using GaltaVan.Threading;
 
 namespace GaltaVan.Profiler.Settings.ViewModels

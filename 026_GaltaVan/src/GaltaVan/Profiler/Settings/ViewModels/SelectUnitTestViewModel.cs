@@ -315,10 +315,10 @@ namespace GaltaVan.Profiler.Settings.ViewModels
         {
             this.AvailableTestFrameworks = new Mvvm.ValueTextItem<UnitTestFramework>[]
             {
-                new Mvvm.ValueTextItem<UnitTestFramework>("VS Test", UnitTestFramework.VSTest),
+                new Mvvm.ValueTextItem<UnitTestFramework>("VS Test", UnitTestFramework.VsTest),
                 new Mvvm.ValueTextItem<UnitTestFramework>("NUnit", UnitTestFramework.NUnit),
                 new Mvvm.ValueTextItem<UnitTestFramework>("XUnit", UnitTestFramework.XUnit),
-                new Mvvm.ValueTextItem<UnitTestFramework>(".NET Core Test", UnitTestFramework.DotNetCoreTest),
+                new Mvvm.ValueTextItem<UnitTestFramework>(".NET Core Test", UnitTestFramework.DotNetCore),
             };
         }
     }

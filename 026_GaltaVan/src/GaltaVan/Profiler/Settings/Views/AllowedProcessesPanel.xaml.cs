@@ -1,6 +1,4 @@
-using GaltaVan.Profiler.Configuration;
 using GaltaVan.Profiler.Settings.ViewModels;
-using GaltaVan.Windows;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -133,7 +133,7 @@ namespace GaltaVan.Profiler.Memory.Filters
                 hashBuilder.Append(m_types.Count);
                 foreach (var mt in m_types)
                 {
-                    hashBuilder.Append(mt.Id.Value);
+                    hashBuilder.Append(mt.Id.RawValue);
                 }
                 return true;
             }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
+using System.Threading;
+using System.Threading.Tasks;
 
 using GaltaVan.Profiler.Client;
 using GaltaVan.Profiler.Remote.Services;
@@ -102,6 +104,81 @@ namespace GaltaVan.Profiler.Remote.Client
                     if (this.services != null)
                         this.services.TryGetValue(ProfilerSessionServiceName, out service);
                     return service as IRemoteAsyncServiceClient;
+                }
+            }
+        }
+
+        internal IClientFileBrowserService FileBrowserService
+        {
+            get { return this.GetService<IClientFileBrowserService>(FileBrowserServiceName); }
+        }
+
+        internal Task<IClientFileBrowserService> GetFileBrowserServiceAsync(CancellationToken cancellationToken)
+        {
+            return this.GetServiceAsync<IClientFileBrowserService>(FileBrowserServiceName, cancellationToken);
+        }
+
+        internal Task<IClientServicesRetrieverService> GetServicesRetrieverServiceAsync(CancellationToken cancellationToken)
+        {
+            return this.GetServiceAsync<IClientServicesRetrieverService>(ServicesRetrieverServiceName, cancellationToken);
+        }
+
+        internal Task<IClientSilverlightService> GetSilverlightServiceAsync(CancellationToken cancellationToken)
+        {
+            return this.GetServiceAsync<IClientSilverlightService>(SilverlightProviderServiceName, cancellationToken);
+        }
+
+        internal Task<IIisProviderWrapper> GetIisServiceAsync(CancellationToken cancellationToken)
+        {
+            return this.GetServiceAsync<IIisProviderWrapper>(IisProviderServiceName, cancellationToken);
+        }
+
+        private T GetService<T>(string serviceName) where T : class
+        {
+            lock (this.syncRoot)
+            {
+                object service = null;
+                if (this.services != null)
+                    this.services.TryGetValue(serviceName, out service);
+                return service as T;
+            }
+        }
+
+        /// <summary>
+        /// The opened service; while the agent is still being connected, it is waited for. Null
+        /// when the connector is not connecting or the connection failed.
+        /// </summary>
+        private async Task<T> GetServiceAsync<T>(string serviceName, CancellationToken cancellationToken) where T : class
+        {
+            while (true)
+            {
+                var changed = new TaskCompletionSource<bool>();
+                EventHandler handler = (s, e) => changed.TrySetResult(true);
+                this.ConnectionStateChanged += handler;
+                try
+                {
+                    RemoteConnectionState state;
+                    bool connecting;
+                    lock (this.syncRoot)
+                    {
+                        state = this.connectionStateAndError.State;
+                        connecting = this.connectCount > 0 &&
+                            (state == RemoteConnectionState.NotConnected || state == RemoteConnectionState.Connecting || state == RemoteConnectionState.ConnectionLost);
+                    }
+
+                    if (state == RemoteConnectionState.Connected)
+                        return this.GetService<T>(serviceName);
+                    if (!connecting)
+                        return null;
+
+                    using (cancellationToken.Register(() => changed.TrySetCanceled()))
+                    {
+                        await changed.Task.ConfigureAwait(false);
+                    }
+                }
+                finally
+                {
+                    this.ConnectionStateChanged -= handler;
                 }
             }
         }

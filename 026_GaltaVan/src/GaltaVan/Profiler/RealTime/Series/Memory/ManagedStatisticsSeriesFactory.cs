@@ -193,6 +193,8 @@ namespace GaltaVan.Profiler.RealTime.Series.Memory
 				InstanceReferencesDescription,
 				BytesMovedDescription
 			};
+			lock( SessionRealTimeData.FullInstanceTrackingKeys )
+				SessionRealTimeData.FullInstanceTrackingKeys.UnionWith( SummarySeries.Where( s => s.NeedFullInstanceTracking ).Select( s => s.ItemKey ) );
 		}
 
 		public override Task<RealTimeItemDescription[]> GetAvailableItemsAsync( RealTimeSource realTimeSource, string categoryKey, NameProvider nameProvider, CancellationToken cancellationToken )
