@@ -29,7 +29,7 @@ namespace GaltaVan.NetMemProfiler {
         public bool HasCredentials {
             get {
                 var cred = this.currentCredentials;
-                return cred != null && cred.Type == RemoteCredentialsType.User;
+                return cred != null && cred.Type == RemoteCredentialsType.UserName;
             }
         }
 
@@ -74,7 +74,7 @@ namespace GaltaVan.NetMemProfiler {
                     var remoteProfilingViewModel = RemoteCredentialsViewModel.Create();
                     if (credentials != null) {
                         remoteProfilingViewModel.CredentialsType = credentials.Type;
-                        if (credentials.Type == RemoteCredentialsType.User) {
+                        if (credentials.Type == RemoteCredentialsType.UserName) {
                             remoteProfilingViewModel.UserName = credentials.UserName;
                             remoteProfilingViewModel.Password = credentials.Password;
                         }

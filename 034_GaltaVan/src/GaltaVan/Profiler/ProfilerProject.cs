@@ -67,6 +67,11 @@ namespace GaltaVan.Profiler
         public Memory.Analysis.IgnoredIssuesCollection IgnoredIssues { get; } = new Memory.Analysis.IgnoredIssuesCollection();
 
         /// <summary>
+        /// The real-time layouts kept with the project, offered in the sessions started from it.
+        /// </summary>
+        public RealTime.Presenters.RealTimeLayoutsStorage RealTimeLayouts { get; } = new RealTime.Presenters.RealTimeLayoutsStorage();
+
+        /// <summary>
         /// Whether the session was started from this project.
         /// </summary>
         public bool Contains(ProfilerSession session)

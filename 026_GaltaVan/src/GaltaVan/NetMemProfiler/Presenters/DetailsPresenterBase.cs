@@ -101,7 +101,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         protected bool HasFullInstanceTracking => this.Comparison.HasFullInstanceTracking;
 
-        protected bool HasInstanceCallStacks => this.Comparison.HasInstanceCallStacks;
+        protected bool HasInstanceCallStacks => this.Comparison.HasComparisonCallStacks;
 
         protected bool IsPeakComparison => this.Comparison.IsPeakComparison;
 

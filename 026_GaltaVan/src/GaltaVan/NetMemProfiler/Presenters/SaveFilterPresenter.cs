@@ -205,9 +205,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         private static IList<ProfilerProject> RetrieveSessionProjects(ProfilerSession session)
         {
-            // The Basic edition never exposes projects, so Project destinations fall back to the
+            // The Standard edition never exposes projects, so Project destinations fall back to the
             // default filters there.
-            if (ProfilerSettings.Edition != ProfilerEdition.Basic)
+            if (ProfilerSettings.Edition != ProfilerEdition.Standard)
             {
                 var sessionProjects = new List<ProfilerProject>();
 

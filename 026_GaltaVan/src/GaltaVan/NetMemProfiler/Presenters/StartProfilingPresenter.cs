@@ -228,7 +228,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 		{
 			if (this.ViewModel != null)
 			{
-				if (ProfilerSettings.Edition == ProfilerEdition.Basic)
+				if (ProfilerSettings.Edition == ProfilerEdition.Standard)
 				{
 					this.ViewModel.ProductionCodeTitle = "Production code profiling (Professional edition only)";
 				}

@@ -54,15 +54,15 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         /// </summary>
         public RemoteProfilingCredentials CreateCredentials()
         {
-            // Only the User type carries the name and password; any type not listed falls back to
+            // Only the UserName type carries the name and password; any type not listed falls back to
             // no credentials rather than failing.
             switch ( this.CredentialsType )
             {
                 case RemoteCredentialsType.None:
                     return new RemoteProfilingCredentials( RemoteCredentialsType.None );
-                case RemoteCredentialsType.ServiceHostDefault:
-                    return new RemoteProfilingCredentials( RemoteCredentialsType.ServiceHostDefault );
-                case RemoteCredentialsType.User:
+                case RemoteCredentialsType.Windows:
+                    return new RemoteProfilingCredentials( RemoteCredentialsType.Windows );
+                case RemoteCredentialsType.UserName:
                     return new RemoteProfilingCredentials( this.UserName, this.Password );
                 default:
                     return new RemoteProfilingCredentials( RemoteCredentialsType.None );

@@ -88,6 +88,19 @@ namespace GaltaVan.Profiler.RealTime
             return types;
         }
 
+        /// <summary>The unmanaged resources that real-time data has been collected for.</summary>
+        public ICollection<GaltaVan.Metadata.Native.UnmanagedResource> GetCollectedResources()
+        {
+            var resources = new HashSet<GaltaVan.Metadata.Native.UnmanagedResource>();
+            foreach (RealTimeInstanceSetEntry entry in this.instanceSetEntries)
+            {
+                if (entry is RealTimeResourceEntry resourceEntry)
+                    resources.Add(resourceEntry.Resource);
+            }
+
+            return resources;
+        }
+
         private readonly List<RealTimeInstanceSetEntry> instanceSetEntries = new List<RealTimeInstanceSetEntry>();
         private readonly List<RealTimeTypeSummaryEntry> typeSummaryEntries = new List<RealTimeTypeSummaryEntry>();
         private readonly HashSet<RealTimeInstanceSetEntry> inactiveEntries = new HashSet<RealTimeInstanceSetEntry>();

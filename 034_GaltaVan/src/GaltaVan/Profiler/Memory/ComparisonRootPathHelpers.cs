@@ -114,9 +114,7 @@ namespace GaltaVan.Profiler.Memory
             try
             {
                 this.CheckCancelled();
-                RT instances = this.profiler.XS;
-                LJJ pathIndex = this.profiler.PS;
-                JJJ rootReferrers = this.profiler.NS;
+                InstanceSnapshot instances = this.profiler.PrimarySnapshot.Instances;
                 ProfiledProcess primaryProcess = this.profiler.PrimaryProcess;
                 this.progressToken.SetExpectedTotalProgress(this.instanceIds.Count);
                 Dictionary<RootPathKey, TypeRootPathInfo> pathInfos = new Dictionary<RootPathKey, TypeRootPathInfo>();
@@ -128,14 +126,13 @@ namespace GaltaVan.Profiler.Memory
                 int newInstanceCount = 0;
                 bool truncatedResult = false;
                 RootPathEntryPool entryPool = new RootPathEntryPool();
-                RT.VT referrersEnumerator = instances.AY(this.referencesFilter);
-                using (InstanceSet visitedInstances = new InstanceSet(this.profiler))
+                using (InstanceSet visitedInstances = new InstanceSet())
                 {
                     HashSet<uint> pendingInstances = new HashSet<uint>();
                     for (int i = 0; i < this.instanceIds.Count; i++)
                     {
                         uint pendingValue = this.instanceIds[i].ToValue();
-                        TypeInstanceAccessor pendingAccessor = instances.JI(pendingValue);
+                        TypeInstanceAccessor pendingAccessor = this.profiler.GetTypeInstanceAccessor(new TypeInstanceId(pendingValue));
                         if (pendingAccessor.IsReachable)
                         {
                             // A GC handle pseudo-instance is sought only when at least one
@@ -143,23 +140,20 @@ namespace GaltaVan.Profiler.Memory
                             // end there, so it is left out of the pending set.
                             if (primaryProcess.GetRuntimeType(pendingAccessor.TypeId).IsGCHandlePseudoType)
                             {
-                                int referrersCount = pendingAccessor.GetReferrersCount(null);
+                                IList<TypeInstanceId> referrers = instances.GetReferrers(new TypeInstanceId(pendingValue));
                                 bool hasReachableReferrer = false;
-                                if (referrersCount > 0)
+                                if (referrers.Count > 0)
                                 {
-                                    referrersEnumerator.C(new TypeInstanceId(pendingValue));
-                                    while (referrersEnumerator.MoveNext())
+                                    foreach (TypeInstanceId referrerId in referrers)
                                     {
-                                        TypeInstanceId referrerId = referrersEnumerator.Current;
-                                        TypeInstanceAccessor referrerAccessor = instances.JI(referrerId);
-                                        if (referrerAccessor.IsReachable)
+                                        TypeInstanceAccessor referrerAccessor = this.profiler.GetTypeInstanceAccessor(referrerId);
+                                        if (referrerAccessor.IsReachable && (this.referencesFilter == null || !this.referencesFilter.IsReferenceHidden(referrerId, new TypeInstanceId(pendingValue))))
                                         {
                                             hasReachableReferrer = true;
                                             break;
                                         }
                                     }
                                 }
-                                instances.QY(pendingValue);
                                 if (!hasReachableReferrer)
                                 {
                                     continue;
@@ -174,8 +168,15 @@ namespace GaltaVan.Profiler.Memory
                             primaryProcess.GetRuntimeType(pendingAccessor.TypeId);
                         }
                     }
-                    TypeInstanceId[] roots = rootReferrers.E(RootClassification.AllStrong, true);
-                    RT.KT referencesEnumerator = instances.DY(this.referencesFilter);
+                    List<TypeInstanceId> roots = new List<TypeInstanceId>();
+                    foreach (TypeInstance rootInstance in instances.Instances)
+                    {
+                        if (this.GetRootReferrer(rootInstance.InstanceId) != null)
+                        {
+                            roots.Add(rootInstance.InstanceId);
+                        }
+                    }
+                    InstanceSnapshot.InstanceReferencesIterator referencesEnumerator = this.profiler.PrimarySnapshot.InstanceReferences(this.referencesFilter);
                     bool includeStaticRoots = true;
                     // When static roots are preferred, the first pass seeds only static-field
                     // roots. The outer loop makes at most two passes: static roots first, then the
@@ -184,10 +185,9 @@ namespace GaltaVan.Profiler.Memory
                     while (true)
                     {
                         queue.Clear();
-                        for (int i = 0; i < roots.Length; i++)
+                        for (int i = 0; i < roots.Count; i++)
                         {
                             TypeInstanceId rootId = roots[i];
-                            instances.JI(rootId);
                             // Instances visited in the static pass stay marked as visited, so the
                             // second pass only explores parts of the graph the static roots could
                             // not reach.
@@ -205,7 +205,7 @@ namespace GaltaVan.Profiler.Memory
                                 if (includeRoot)
                                 {
                                     queue.Add(new QueueItem(rootId.ToValue(), -1, -1));
-                                    visitedInstances.B(rootId);
+                                    visitedInstances.B(rootId.ToValue());
                                 }
                             }
                         }
@@ -221,7 +221,7 @@ namespace GaltaVan.Profiler.Memory
                             QueueItem item = queue[queueIndex++];
                             uint instanceValue = item.InstanceId;
                             TypeInstanceId instanceId = new TypeInstanceId(instanceValue);
-                            TypeInstanceAccessor instanceAccessor = instances.JI(instanceValue);
+                            TypeInstanceAccessor instanceAccessor = this.profiler.GetTypeInstanceAccessor(instanceId);
                             if (pendingInstances.Contains(instanceValue))
                             {
                                 List<TypeRootPathEntry> path = pathEntries;
@@ -246,16 +246,16 @@ namespace GaltaVan.Profiler.Memory
                                         int fieldId = item.FieldId;
                                         item = queue[item.ParentIndex];
                                         uint parentValue = item.InstanceId;
-                                        TypeInstanceAccessor parentAccessor = instances.JI(parentValue);
+                                        TypeInstanceAccessor parentAccessor = this.profiler.GetTypeInstanceAccessor(new TypeInstanceId(parentValue));
                                         RuntimeType runtimeType = primaryProcess.GetRuntimeType(parentAccessor.TypeId);
-                                        var structuredFields = default(SPJ<StructuredField>);
+                                        var structuredFields = default(InlineValueCollection<StructuredField>);
                                         if (fieldId >= 0)
                                         {
                                             // The field id comes from the child's queue item. It
                                             // names the field of this parent that holds the child,
                                             // so it has to be resolved against the parent's
                                             // runtime type.
-                                            var structuredField = OFJ.L(fieldId, runtimeType, primaryProcess, null, false);
+                                            var structuredField = RelatedReference.GetField(fieldId, runtimeType, primaryProcess, 0, false);
                                             structuredFields.Add(structuredField);
                                         }
                                         TypeRootPathEntry entry = entryPool.Get();
@@ -290,7 +290,7 @@ namespace GaltaVan.Profiler.Memory
                                     // Instances that match paths already stored are still counted.
                                     if (totalEntries + path.Count < this.maxTotalEntries)
                                     {
-                                        TypeRootPathEntry[] entries = ZEJ.C(path);
+                                        TypeRootPathEntry[] entries = path.ToArray();
                                         pathInfo = new TypeRootPathInfo(new TypeRootPath(new ReadOnlyCollection<RootPathEntry<ManagedType>>(entries), rootReferrer, truncateType));
                                         pathInfos.Add(new RootPathKey(entries, rootReferrer, truncateType), pathInfo);
                                         totalEntries += path.Count;
@@ -306,7 +306,7 @@ namespace GaltaVan.Profiler.Memory
                                     // An existing path absorbs the new one before its entries are
                                     // given back to the pool, so the call must copy whatever it
                                     // keeps.
-                                    pathInfo.RootPath.S(path, this.maxPathInstances, entryPool.FieldsBuffer);
+                                    pathInfo.RootPath.SetTypeRootPathEntryMembers(path, this.maxPathInstances, entryPool.FieldsBuffer);
                                     entryPool.ReturnAll(path);
                                 }
                                 if (pathInfo != null)
@@ -328,18 +328,18 @@ namespace GaltaVan.Profiler.Memory
                                     break;
                                 }
                             }
-                            referencesEnumerator.B(instanceId);
+                            referencesEnumerator.IterateReachable(instanceId);
                             while (referencesEnumerator.MoveNext())
                             {
-                                OFJ reference = referencesEnumerator.Current;
-                                TypeInstanceId referencedId = reference.S;
+                                RelatedReference reference = referencesEnumerator.Current;
+                                TypeInstanceId referencedId = reference.TargetInstanceId;
                                 // Marking instances when they are queued, not when they are
                                 // dequeued, keeps every instance in the queue only once. That
                                 // keeps the first path found, which is the shortest.
                                 if (!visitedInstances.Q(referencedId.ToValue()))
                                 {
                                     visitedInstances.B(referencedId.ToValue());
-                                    queue.Add(new QueueItem(referencedId.ToValue(), parentIndex, reference.F));
+                                    queue.Add(new QueueItem(referencedId.ToValue(), parentIndex, reference.Index));
                                 }
                             }
                         }
@@ -376,7 +376,7 @@ namespace GaltaVan.Profiler.Memory
             RootPriority bestPriority = RootPriority.Other;
             if (instanceId != TypeInstanceId.Empty)
             {
-                SPJ<RootReferrer> referrers = this.profiler.NS.A(instanceId.ToValue());
+                IList<RootReferrer> referrers = this.profiler.PrimarySnapshot.Instances.GetRootReferrers(instanceId.ToValue());
                 int count = referrers.Count;
                 if (count > 0)
                 {
@@ -414,10 +414,10 @@ namespace GaltaVan.Profiler.Memory
                         GCHandleRootReferrer gcHandleReferrer = (GCHandleRootReferrer)referrer;
                         if (gcHandleReferrer.GcHandleInstanceId != TypeInstanceId.Empty)
                         {
-                            TypeInstanceAccessor handleAccessor = this.profiler.XS.JI(gcHandleReferrer.GcHandleInstanceId);
+                            TypeInstanceAccessor handleAccessor = this.profiler.GetTypeInstanceAccessor(gcHandleReferrer.GcHandleInstanceId);
                             // A GC handle ranks above Other only when its handle instance has
                             // referrers. Otherwise it falls to the lowest priority.
-                            if (handleAccessor.L && handleAccessor.GetReferrersCount(null) > 0)
+                            if (handleAccessor.HasInstanceData && this.profiler.PrimarySnapshot.Instances.GetReferrers(gcHandleReferrer.GcHandleInstanceId).Count > 0)
                             {
                                 return RootPriority.GCHandle;
                             }

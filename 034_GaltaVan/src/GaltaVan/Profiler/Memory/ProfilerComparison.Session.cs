@@ -58,6 +58,22 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
+        /// Whether the compared session tracked every instance (not only their types).
+        /// </summary>
+        public bool HasFullInstanceTracking
+        {
+            get { return this.primarySession != null && this.primarySession.InstanceTracking == InstanceTracking.Full; }
+        }
+
+        /// <summary>
+        /// Whether the primary snapshot is a peak snapshot.
+        /// </summary>
+        public bool IsPeakComparison
+        {
+            get { return this.primarySnapshot.SnapshotGC == SnapshotCollection.Peak; }
+        }
+
+        /// <summary>
         /// The analysis result that the filters needing one are compared with; null until an
         /// analysis of the current Version is set.
         /// </summary>
@@ -247,9 +263,8 @@ namespace GaltaVan.Profiler.Memory
 
         internal static int GetGeneration(TypeInstance instance)
         {
-            if ((instance.State & InstanceState.LargeOrGen2) != 0)
-                return 2;
-            return (instance.State & InstanceState.LargeOrGen1) != 0 ? 1 : 0;
+            // Numbered as the instance filters get it: 3 for the large object heap.
+            return TypeInstanceFilterSelector.GetGeneration(instance.State);
         }
 
         /// <summary>

@@ -202,7 +202,7 @@ namespace GaltaVan.Profiler.Memory
             ComparedTypeInfo typeInfo;
             if (!types.TryGetValue(type, out typeInfo))
             {
-                typeInfo = new ComparedTypeInfo(type);
+                typeInfo = new ComparedSingleTypeInfo(type);
                 types.Add(type, typeInfo);
             }
             return typeInfo;

@@ -13,7 +13,7 @@ namespace GaltaVan.Profiler.Memory
     /// </summary>
     public class RootPathEntry<T>
     {
-        private readonly T value;
+        private T value;
 
         public RootPathEntry(T value, IReadOnlyList<StructuredField> referenceFields, bool referenceFieldsTruncated)
             : this(value, referenceFields != null ? new InlineValueCollection<StructuredField>(new List<StructuredField>(referenceFields)) : InlineValueCollection<StructuredField>.Empty, referenceFieldsTruncated)
@@ -30,6 +30,7 @@ namespace GaltaVan.Profiler.Memory
         public T Value
         {
             get { return this.value; }
+            internal set { this.value = value; }
         }
 
         public IReadOnlyList<StructuredField> ReferenceFields

@@ -22,9 +22,20 @@ namespace GaltaVan.Profiler.Memory
         {
             // ReadObject resolves the element name of a stored definition to its class, so every
             // definition class is registered before the first one is read.
-            foreach (Type type in typeof(TypeInstancesFilterDefinition).Assembly.GetTypes())
+            // Types that need a library which can't be loaded (WPF where it doesn't run) are left out.
+            Type[] types;
+            try
             {
-                if (!type.IsAbstract && typeof(TypeInstancesFilterDefinition).IsAssignableFrom(type))
+                types = typeof(TypeInstancesFilterDefinition).Assembly.GetTypes();
+            }
+            catch (System.Reflection.ReflectionTypeLoadException e)
+            {
+                types = e.Types;
+            }
+
+            foreach (Type type in types)
+            {
+                if (type != null && !type.IsAbstract && typeof(TypeInstancesFilterDefinition).IsAssignableFrom(type))
                     SerializationTypeMapper.GetSerializationName(type);
             }
         }

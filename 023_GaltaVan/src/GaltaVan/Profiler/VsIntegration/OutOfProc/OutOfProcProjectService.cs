@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
 using MemProfiler;
+using DevExpress.Mvvm;
 using GaltaVan.Diagnostics;
 using GaltaVan.NetMemProfiler;
 using GaltaVan.Profiler.Settings;

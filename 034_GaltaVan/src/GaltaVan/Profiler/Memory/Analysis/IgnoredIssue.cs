@@ -65,6 +65,21 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
         public bool IsSessionSpecific => false;
 
+        /// <summary>
+        /// A one-line text of the criteria, joined by the culture's list separator; an issue
+        /// ignored without criteria is ignored for all instances.
+        /// </summary>
+        public string GetShortCriteriaText(System.Globalization.CultureInfo culture)
+        {
+            if (this.criterias.Count == 0)
+                return "All instances";
+
+            var texts = new List<string>();
+            foreach (IssueCriteria criteria in this.criterias)
+                texts.Add(criteria.ToString());
+            return string.Join(culture.TextInfo.ListSeparator + " ", texts);
+        }
+
         internal void Write(HierarchicalWriter writer)
         {
             writer.WriteStartElement(ElementName);
