@@ -384,8 +384,9 @@ namespace GaltaVan {
         {
             this.name = name;
             this.bindingInfo = bindingInfo;
-            this.ports = GaltaVan.Collections.ArrayUtilities.AsReadOnlyCopy<int>(ports);
-            this.baseUrls = GaltaVan.Collections.ArrayUtilities.AsReadOnlyCopy<string>(baseUrls);
+            // A site restored from settings by name alone has no ports or URLs yet.
+            this.ports = ports != null ? GaltaVan.Collections.ArrayUtilities.AsReadOnlyCopy<int>(ports) : GaltaVan.Collections.ArrayUtilities<int>.EmptyCollection;
+            this.baseUrls = baseUrls != null ? GaltaVan.Collections.ArrayUtilities.AsReadOnlyCopy<string>(baseUrls) : GaltaVan.Collections.ArrayUtilities<string>.EmptyCollection;
         }
 
         /// <summary>

@@ -146,8 +146,8 @@ namespace GaltaVan.NetMemProfiler.Controls
                         m_useIISExpressCheck.Checked = true;
 
                         // Updated selection
-                        IisExpressSite selectSite = null;
-                        foreach (IisExpressSite site in m_iisExpressSiteEdit.Properties.Items)
+                        IISExpressSite selectSite = null;
+                        foreach (IISExpressSite site in m_iisExpressSiteEdit.Properties.Items)
                         {
                             if (site.Name == m_startInfo.Site)
                             {
@@ -269,7 +269,7 @@ namespace GaltaVan.NetMemProfiler.Controls
 
         void Init()
         {
-            m_iisExpressInstalled = IisExpressHelper.IsIisExpressInstalled;
+            m_iisExpressInstalled = IISExpressHelper.IsIISExpressInstalled;
 
             // Raised before the controls are filled so the handlers attached below never see the
             // initial setup as user changes. The handlers are attached after the decrement.
@@ -343,7 +343,7 @@ namespace GaltaVan.NetMemProfiler.Controls
         {
             if (m_iisExpressSiteEdit != null)
             {
-                IisExpressSite[] sites = IisExpressHelper.GetSites();
+                IISExpressSite[] sites = IISExpressHelper.GetSites();
                 // Site editing is possible only when IIS Express has at least one site; the first
                 // site is preselected.
                 if (sites.Length > 0)
@@ -428,7 +428,7 @@ namespace GaltaVan.NetMemProfiler.Controls
                     if (this.m_useIISExpressCheck.Checked)
                     {
                         // IIS Express
-                        IisExpressSite site = m_iisExpressSiteEdit.SelectedItem as IisExpressSite;
+                        IISExpressSite site = m_iisExpressSiteEdit.SelectedItem as IISExpressSite;
                         if (site != null)
                         {
                             strings = this.GetIISExpressPages(site, requestFiles);
@@ -532,7 +532,7 @@ namespace GaltaVan.NetMemProfiler.Controls
             return strings;
         }
 
-        private string[] GetIISExpressPages(IisExpressSite site,
+        private string[] GetIISExpressPages(IISExpressSite site,
             ArrayList requestFiles)
         {
             string historyKey = site.Name;
@@ -795,7 +795,7 @@ namespace GaltaVan.NetMemProfiler.Controls
                 if (m_useIISExpressCheck.Checked)
                 {
                     this.m_startInfo.ProfilingType = ProfilingType.UseIISExpress;
-                    IisExpressSite site = m_iisExpressSiteEdit.SelectedItem as IisExpressSite;
+                    IISExpressSite site = m_iisExpressSiteEdit.SelectedItem as IISExpressSite;
                     if (site != null)
                     {
                         m_startInfo.Site = site.Name;

@@ -43,7 +43,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         private bool m_iisExpressInstalled;
         private IisState? m_iisState;
         private GaltaVan.Profiler.ProfilingType profilingType;
-        private IisExpressSite pendingIisExpressSite;
+        private IISExpressSite pendingIisExpressSite;
         private IList pendingAppPools;
         private AsyncOp updateConnectionOp;
 
@@ -286,15 +286,15 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         {
             try
             {
-                IisExpressSite selSite = null;
-                IisExpressSite[] sites;
+                IISExpressSite selSite = null;
+                IISExpressSite[] sites;
                 this.m_updatingUI++;
                 try
                 {
                     // The existing pending site is kept when nothing is selected, because a site
                     // restored from settings may still be waiting for a list.
                     this.pendingIisExpressSite = this.SelectedIisExpressItem ?? this.pendingIisExpressSite;
-                    this.IisExpressItems = new IisExpressSite[0];
+                    this.IisExpressItems = new IISExpressSite[0];
                     this.SelectedIisExpressItem = null;
 
                     IIisProviderWrapper iis = await this.GetIisServiceAsync(cancellationToken);
@@ -486,9 +486,9 @@ namespace GaltaVan.NetMemProfiler.ViewModels
             }
         }
 
-        public virtual IisExpressSite[] IisExpressItems { get; protected set; }
+        public virtual IISExpressSite[] IisExpressItems { get; protected set; }
 
-        public virtual IisExpressSite SelectedIisExpressItem { get; set; }
+        public virtual IISExpressSite SelectedIisExpressItem { get; set; }
 
         protected void OnSelectedIisExpressItemChanged()
         {
@@ -830,7 +830,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
                                 // This is a placeholder site that holds only the name.
                                 // InitIISExpressSitesAsync later swaps it for the listed site with
                                 // the same name.
-                                this.SelectedIisExpressItem = new IisExpressSite(startInfo.Site, null, null, null);
+                                this.SelectedIisExpressItem = new IISExpressSite(startInfo.Site, null, null, null);
                             }
                             this.IisExpressConfigFile = startInfo.IISExpressConfig;
                             this.UseIisExpress64 = startInfo.RunAs64Bit ?? false;
@@ -966,7 +966,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
 			}
 			else if (this.UseIISExpress)
 			{
-				IisExpressSite site = this.SelectedIisExpressItem;
+				IISExpressSite site = this.SelectedIisExpressItem;
 				if (site != null)
 				{
                     recentUrls = GetIISExpressPages(site, requestFiles);
@@ -1186,7 +1186,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         /// The site's bound base URLs become the first request entries. The history is stored per
         /// site name.
         /// </summary>
-        private string[] GetIISExpressPages(IisExpressSite site, List<string> requestFiles)
+        private string[] GetIISExpressPages(IISExpressSite site, List<string> requestFiles)
         {
             // If this is an IIS Express site, we should find the URIs bound to the site,
             // and add it as the first entries in the returned files.

@@ -28,7 +28,7 @@ namespace GaltaVan.Profiler.Memory
 			{
 				RootPathEntry<TypeInstanceId> entry = entries[i];
 				TypeInstanceAccessor instance = comparison.GetTypeInstanceAccessor(entry.Value);
-				if (!instance.K)
+				if (!instance.HasInstanceData)
 				{
 					// An id that the comparison cannot resolve means the path and the comparison
 					// are out of step, so conversion fails rather than producing a partial path.

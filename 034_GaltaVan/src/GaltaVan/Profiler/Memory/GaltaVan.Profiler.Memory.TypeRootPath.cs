@@ -141,8 +141,7 @@ namespace GaltaVan.Profiler.Memory
 
 		private static int CompareFields(StructuredField first, StructuredField second)
 		{
-			// Equality is checked first, so fields with the same full name but unequal values
-			// still get a nonzero order from CR.K.
+			// Equal fields are 0; others are ordered by their full names.
 			if (first.Equals(second))
 			{
 				return 0;
@@ -150,7 +149,7 @@ namespace GaltaVan.Profiler.Memory
 
 			string firstName = first.GetFullName();
 			string secondName = second.GetFullName();
-			return CR.K(firstName, secondName);
+			return string.CompareOrdinal(firstName, secondName);
 		}
 
 		public override bool Equals(ReferencesPath<ManagedType> other, bool ignoreFields)

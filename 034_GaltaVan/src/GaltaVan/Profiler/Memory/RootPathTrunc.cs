@@ -11,6 +11,16 @@ namespace GaltaVan.Profiler.Memory
 
         AtRoot, 
 
-        AtInstance
+        AtInstance,
+
+        // Paths cut short by their depth, their count or a reference cycle, or cut before their
+        // root referrer (read by the type root paths view).
+        DepthExceeded,
+
+        PathExceeded,
+
+        BreakCycles,
+
+        RefererExceeded
     }
 }
