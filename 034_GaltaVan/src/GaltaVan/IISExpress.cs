@@ -109,15 +109,25 @@ namespace GaltaVan {
         /// </summary>
         /// <returns>An enumeration of all defined sites in IIS Express.</returns>
         static IEnumerable<IISExpressSite> GetSitesEnumerable() {
+            if (IsIISExpressInstalled) {
+                string documentsFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+                if (!string.IsNullOrEmpty(documentsFolder)) {
+                    foreach (IISExpressSite site in GetSitesEnumerable(System.IO.Path.Combine(documentsFolder, "IISExpress\\config\\applicationhost.config")))
+                        yield return site;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Enumerates the IIS Express sites defined in an applicationhost.config file.
+        /// </summary>
+        static IEnumerable<IISExpressSite> GetSitesEnumerable(string configPath) {
             // Lazy iterator: nothing is read until enumeration starts, and each enumeration
             // reloads the config file from disk.
-            if (IsIISExpressInstalled) {
+            {
                 XPathNavigator navigator = null;
                 try {
-                    string documentsFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-                    if (!string.IsNullOrEmpty(documentsFolder)) {
-                        string configPath = System.IO.Path.Combine(documentsFolder, "IISExpress\\config\\applicationhost.config");
-
+                    {
                         if (File.Exists(configPath)) {
                             XPathDocument doc = new XPathDocument(configPath);
                             navigator = doc.CreateNavigator();
@@ -191,6 +201,13 @@ namespace GaltaVan {
                 bindingStrings.Add(bindings);
 
             return bindingStrings.ToArray();
+        }
+
+        /// <summary>
+        /// Gets the IIS Express sites defined in a specific config file.
+        /// </summary>
+        public static IISExpressSite[] GetSites(string configPath) {
+            return new List<IISExpressSite>(GetSitesEnumerable(configPath)).ToArray();
         }
 
         /// <summary>

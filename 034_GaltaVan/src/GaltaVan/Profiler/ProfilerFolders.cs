@@ -220,6 +220,29 @@ namespace GaltaVan.Profiler
             set { WriteString("DbgEng64Folder", value); }
         }
 
+        /// <summary>
+        /// The installed development web servers, at most one per version. They are installed
+        /// with Visual Studio under Common Files\Microsoft Shared\DevServer\&lt;VS version&gt;.
+        /// </summary>
+        public static WebDevServerLocation[] LocateWebDevServers()
+        {
+            string devServerFolder = Path.Combine(
+                Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFilesX86),
+                "Microsoft Shared\\DevServer");
+            var found = new List<WebDevServerLocation>();
+            if (FindFile(devServerFolder, "WebDev.WebServer20.exe") || FindFile(devServerFolder, "WebDev.WebServer.exe"))
+                found.Add(new WebDevServerLocation(WebDevVersion.Version2));
+            if (FindFile(devServerFolder, "WebDev.WebServer40.exe"))
+                found.Add(new WebDevServerLocation(WebDevVersion.Version4));
+            return found.ToArray();
+        }
+
+        private static bool FindFile(string folder, string fileName)
+        {
+            return Directory.Exists(folder)
+                && Directory.GetFiles(folder, fileName, SearchOption.AllDirectories).Length > 0;
+        }
+
         private static string EnsureFolder(string folder)
         {
             if (!Directory.Exists(folder))

@@ -74,7 +74,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
                 {
                     if (value != Profiler.ProfilingType.IIS
                         && value != Profiler.ProfilingType.IISExpress
-                        && value != Profiler.ProfilingType.WebDev)
+                        && value != Profiler.ProfilingType.WebDevServer)
                     {
                         throw new ArgumentException("Invalid ProfilingType");
                     }
@@ -106,12 +106,12 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         {
             get
             {
-                return this.profilingType == Profiler.ProfilingType.WebDev;
+                return this.profilingType == Profiler.ProfilingType.WebDevServer;
             }
             set
             {
                 if (value)
-                    this.ProfilingType = Profiler.ProfilingType.WebDev;
+                    this.ProfilingType = Profiler.ProfilingType.WebDevServer;
             }
         }
 
@@ -160,7 +160,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
 
         private void BeginUpdateRequestPages()
         {
-            this.AsyncUpdateRequestPages().Forget();
+            this.AsyncUpdateRequestPages().Task.Forget();
         }
 
         #region WebSiteDir
@@ -219,7 +219,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
 
             if (this.UseWebDev)
             {
-                this.AsyncUpdateWebSiteDirExists(false).Forget();
+                this.AsyncUpdateWebSiteDirExists(false).Task.Forget();
                 this.BeginUpdateRequestPages();
             }
 
@@ -273,8 +273,9 @@ namespace GaltaVan.NetMemProfiler.ViewModels
             asyncOp?.Cancel();
             OpInfo opInfo = new OpInfo(cancellationToken);
 
-            asyncOp = new AsyncOp<TResult>(func(opInfo.CancellationToken), opInfo);
-            return asyncOp.Task;
+            Task<TResult> task = func(opInfo.CancellationToken);
+            asyncOp = new AsyncOp<TResult>(task, opInfo);
+            return task;
         }
 
         /// <summary>
@@ -306,7 +307,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
                     cancellationToken.ThrowIfCancellationRequested();
 
                     this.m_iisExpressInstalled = installedExpress != InstalledIisExpress.None;
-                    this.IisExpress64Visible = (installedExpress & InstalledIisExpress.IIS_Express_64) != 0;
+                    this.IisExpress64Visible = (installedExpress & InstalledIisExpress.IisExpress64) != 0;
                     if (!string.IsNullOrEmpty(this.IisExpressConfigFile))
                     {
                         sites = await iis.GetIisExpressSites(this.IisExpressConfigFile);
@@ -382,7 +383,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
                         // disable the IIS option and change its label even when no pools are
                         // loaded.
                         this.m_iisState = iisState;
-                        if (iisState == IisState.Running)
+                        if (iisState == IisState.InstalledAndAdmin)
                         {
                             var appPools = await iis.GetIisAppPools();
                             cancellationToken.ThrowIfCancellationRequested();
@@ -482,7 +483,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
             if (UseIISExpress)
             {
                 this.AsyncInitIISExpressSites()
-                    .Forget();
+                    .Task.Forget();
             }
         }
 
@@ -692,7 +693,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
             ProfileProcessStartInfo info = new ProfileProcessStartInfo();
 
             if (isSilverlight)
-                info.ProfilingType = ProfilingType.SilverlightLegacy;
+                info.ProfilingType = ProfilingType.Silverlight;
 
             if (this.UseWebDev)
             {
@@ -702,9 +703,9 @@ namespace GaltaVan.NetMemProfiler.ViewModels
                     return null;
 
                 if (isSilverlight)
-                    info.SilverlightStartType = SilverlightStartType.WebDev;
+                    info.SilverlightStartType = SilverlightStartType.WebDevServer;
                 else
-                    info.ProfilingType = Profiler.ProfilingType.WebDev;
+                    info.ProfilingType = Profiler.ProfilingType.WebDevServer;
                 info.ProgramPath = this.WebSiteDir;
                 info.VirtualPath = this.VirtualPath;
                 // An empty port is stored as 0. RetrieveFromStartInfo maps it back to null.
@@ -714,7 +715,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
             else if (this.UseIIS)
             {
                 if (isSilverlight)
-                    info.SilverlightStartType = SilverlightStartType.IISOutOfProcess;
+                    info.SilverlightStartType = SilverlightStartType.IIS;
                 else
                     info.ProfilingType = Profiler.ProfilingType.IIS;
 
@@ -764,7 +765,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
 
             if (!string.IsNullOrEmpty(RequestPage))
             {
-                info.ConnectAction = Profiler.ProfilerConnectAction.Web;
+                info.ConnectAction = Profiler.ProfilerConnectAction.RequestUrl;
                 info.RequestUrl = RequestPage;
             }
             return info;
@@ -784,17 +785,17 @@ namespace GaltaVan.NetMemProfiler.ViewModels
             try
             {
                 var profilingType = startInfo.ProfilingType;
-                if (profilingType == Profiler.ProfilingType.SilverlightLegacy)
+                if (profilingType == Profiler.ProfilingType.Silverlight)
                 {
                     switch (startInfo.SilverlightStartType)
                     {
-                        case SilverlightStartType.WebDev:
-                            profilingType = Profiler.ProfilingType.WebDev;
+                        case SilverlightStartType.WebDevServer:
+                            profilingType = Profiler.ProfilingType.WebDevServer;
                             break;
                         case SilverlightStartType.IISExpress:
                             profilingType = Profiler.ProfilingType.IISExpress;
                             break;
-                        case SilverlightStartType.IISOutOfProcess:
+                        case SilverlightStartType.IIS:
                             profilingType = Profiler.ProfilingType.IIS;
                             break;
                     }
@@ -802,7 +803,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
 
                 if (profilingType == Profiler.ProfilingType.IISExpress
                     || profilingType == Profiler.ProfilingType.IIS
-                    || profilingType == Profiler.ProfilingType.WebDev)
+                    || profilingType == Profiler.ProfilingType.WebDevServer)
                 {
                     this.ProfilingType = profilingType;
                     // This switch uses the stored type, not the mapped one. A Silverlight entry
@@ -810,7 +811,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
                     // or site.
                     switch (startInfo.ProfilingType)
                     {
-                        case Profiler.ProfilingType.WebDev:
+                        case Profiler.ProfilingType.WebDevServer:
                             this.WebSiteDir = startInfo.ProgramPath;
                             this.VirtualPath = startInfo.VirtualPath;
                             // Port 0 is how CreateStartInfo stores an empty port, so it is
@@ -852,7 +853,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
                     }
                 }
 
-                if (startInfo.ConnectAction == Profiler.ProfilerConnectAction.Web
+                if (startInfo.ConnectAction == Profiler.ProfilerConnectAction.RequestUrl
                     && startInfo.RequestUrl.Length > 0)
                 {
                     this.RequestPage = startInfo.RequestUrl;
@@ -1203,7 +1204,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         /// <summary>
         /// Every input needs a connection and the Enabled flag. IIS additionally needs IIS to be
         /// running, and IIS Express needs an installation to be detected. The IIS label mentions
-        /// administrator rights when the IIS state is NotAvailable.
+        /// administrator rights when IIS is only Installed (no administrator rights).
         /// </summary>
         private void UpdateEnabled()
         {
@@ -1218,8 +1219,8 @@ namespace GaltaVan.NetMemProfiler.ViewModels
 
             bool isIIS = this.UseIIS;
 
-            this.UseIisEnabled = useConn && (this.m_iisState == IisState.Running);
-            this.IisLabel = (this.m_iisState == IisState.NotAvailable)
+            this.UseIisEnabled = useConn && (this.m_iisState == IisState.InstalledAndAdmin);
+            this.IisLabel = (this.m_iisState == IisState.Installed)
                 ? "Launch using Internet Information Services (requires administrator privileges)"
                 : "Launch using Internet Information Services";
             this.UseIisExpressEnabled = useConn && this.m_iisExpressInstalled;
@@ -1368,7 +1369,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
 
 		private void BeginUpdateConnection()
 		{
-            this.AsyncUpdateConnection().Forget();
+            this.AsyncUpdateConnection().Task.Forget();
 		}
 
         /// <summary>
@@ -1391,14 +1392,14 @@ namespace GaltaVan.NetMemProfiler.ViewModels
             {
                 // Passing true clears a folder that does not exist on the newly connected machine.
                 // This keeps a local path from being reused on a remote agent.
-                await this.AsyncUpdateWebSiteDirExists(true, cancellationToken).CompletedTask;
-                await this.AsyncInitIISExpressSites(cancellationToken).CompletedTask;
+                await this.AsyncUpdateWebSiteDirExists(true, cancellationToken).Task;
+                await this.AsyncInitIISExpressSites(cancellationToken).Task;
                 // App pools are loaded before the request pages because the IIS state stored here
                 // feeds UpdateEnabled. All steps share one token, so a new connection update stops
                 // the whole chain.
                 await this.InitIISAppPoolsAsync(cancellationToken);
 
-                await this.AsyncUpdateRequestPages(cancellationToken).CompletedTask;
+                await this.AsyncUpdateRequestPages(cancellationToken).Task;
                 cancellationToken.ThrowIfCancellationRequested();
                 // Re-read after the awaits because the agent connection may have changed while
                 // they were running.

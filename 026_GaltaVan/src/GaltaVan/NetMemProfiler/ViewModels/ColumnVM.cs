@@ -71,5 +71,10 @@ namespace GaltaVan.NetMemProfiler.ViewModels
                 }
             }
         }
+
+        /// <summary>
+        /// The band that lists this column (set when the band's columns are assigned).
+        /// </summary>
+        public BandVM ParentBand { get; internal set; }
     }
 }

@@ -24,7 +24,7 @@ namespace GaltaVan.Profiler.RealTime.Presenters
         private IProfilerStorageProvider<RealTimeLayoutsStorage, RealTimePresentationLayout>? layoutStorageProvider;
         private RealTimePresentationLayout? observedLayout;
 
-        public RealTimeSummaryPresenter(ProfilerMainPresenter mainPresenter,
+        public RealTimeSummaryPresenter(IProfilerMainPresenter mainPresenter,
             RealTimeSeriesFactoryManager seriesFactoryManager,
             RealTimeSummaryViewModel viewModel,
             RealTimeSeriesUpdater seriesUpdater)
@@ -156,6 +156,11 @@ namespace GaltaVan.Profiler.RealTime.Presenters
                     var original = item.OriginalLayout;
                     var storage = provider.AvailableStorages.FirstOrDefault(s => s.Storage.Collection.Contains(original))
                         ?? provider.DefaultStorage;
+                    if (storage == null)
+                    {
+                        continue;
+                    }
+
                     var stored = item.ActiveLayout.Clone(true);
                     storage.Remove(original);
                     storage.Add(stored);

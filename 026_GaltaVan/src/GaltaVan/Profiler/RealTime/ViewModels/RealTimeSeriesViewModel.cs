@@ -14,13 +14,9 @@ using GaltaVan.MemProfiler.RealTime.Series;
 using GaltaVan.Profiler.RealTime.Series;
 using GaltaVan.Profiler.ViewModels;
 using GaltaVan.Util;
-using GaltaVan.NetMemProfiler.Client.Presenters;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Presenters;
-using GaltaVan.Profiler.RealTime.Messages;
-using GaltaVan.Runtime;
 using GaltaVan.Threading;
-using Message = GaltaVan.Profiler.RealTime.Messages.Message;
 
 namespace GaltaVan.Profiler.RealTime.ViewModels
 {

@@ -1,7 +1,6 @@
 using DevExpress.Mvvm;
 using GaltaVan.ComponentModel;
 using GaltaVan.Diagnostics;
-using GaltaVan.Profiler.Collections;
 using GaltaVan.Profiler.RealTime.Presenters;
 using GaltaVan.Profiler.RealTime.Series;
 using System;
@@ -149,11 +148,11 @@ namespace GaltaVan.Profiler.RealTime.ViewModels
                 {
                     try
                     {
-                        name = System.IO.Path.GetFileNameWithoutExtension(sessionRef.Path);
+                        name = System.IO.Path.GetFileNameWithoutExtension(sessionRef.FilePath);
                     }
                     catch (Exception)
                     {
-                        name = sessionRef.Path;
+                        name = sessionRef.FilePath;
                     }
                 }
                 else

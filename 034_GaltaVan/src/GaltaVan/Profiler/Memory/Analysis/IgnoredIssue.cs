@@ -71,13 +71,26 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// </summary>
         public string GetShortCriteriaText(System.Globalization.CultureInfo culture)
         {
+            return this.GetCriteriaText(culture.TextInfo.ListSeparator + " ");
+        }
+
+        /// <summary>
+        /// The criteria, one to a line (the tooltip of an ignored issue).
+        /// </summary>
+        public string GetLongCriteriaText(System.Globalization.CultureInfo culture)
+        {
+            return this.GetCriteriaText(Environment.NewLine);
+        }
+
+        private string GetCriteriaText(string separator)
+        {
             if (this.criterias.Count == 0)
                 return "All instances";
 
             var texts = new List<string>();
             foreach (IssueCriteria criteria in this.criterias)
                 texts.Add(criteria.ToString());
-            return string.Join(culture.TextInfo.ListSeparator + " ", texts);
+            return string.Join(separator, texts);
         }
 
         internal void Write(HierarchicalWriter writer)
