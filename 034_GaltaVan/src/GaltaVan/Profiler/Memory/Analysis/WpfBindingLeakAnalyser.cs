@@ -45,15 +45,15 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// </summary>
         private class BindingSourceInfo
         {
-            internal JT recordIds;
+            internal InstanceSet recordIds = new InstanceSet();
 
-            internal JT bucketIds;
+            internal InstanceSet bucketIds = new InstanceSet();
 
-            internal JT bindingTargets;
+            internal InstanceSet bindingTargets = new InstanceSet();
 
-            internal JT reachableTargets;
+            internal InstanceSet reachableTargets = new InstanceSet();
 
-            internal JT unreachableTargets;
+            internal InstanceSet unreachableTargets = new InstanceSet();
             /// <summary>
             /// Set to true at the start of the leak pass and cleared once any route from a GC root
             /// is found, so it is only meaningful after that pass has run.
@@ -217,17 +217,17 @@ namespace GaltaVan.Profiler.Memory.Analysis
         protected override void Initialize()
         {
             base.Initialize();
-            var pdType = this.WM("System.ComponentModel.PropertyDescriptor,System");
-            var valueChangedRecordType = this.WM("MS.Internal.Data.ValueChangedEventManager+ValueChangedRecord,PresentationFramework");
-            var hashTableType = this.WM("System.Collections.Hashtable,mscorlib");
-            var listenerListType = this.WM("System.Windows.WeakEventManager+ListenerList,WindowsBase");
-            var propertyPathWorkerType = this.WM("MS.Internal.Data.PropertyPathWorker,PresentationFramework");
-            var propertyPathType = this.WM("System.Windows.PropertyPath,PresentationFramework");
-            var frugalListType = this.WM("MS.Utility.FrugalObjectList`1,WindowsBase");
-            var bindingWorkerType = this.WM("MS.Internal.Data.BindingWorker,PresentationFramework");
-            var bindingExpressionBaseType = this.WM("System.Windows.Data.BindingExpressionBase,PresentationFramework");
+            var pdType = this.MatchType("System.ComponentModel.PropertyDescriptor,System");
+            var valueChangedRecordType = this.MatchType("MS.Internal.Data.ValueChangedEventManager+ValueChangedRecord,PresentationFramework");
+            var hashTableType = this.MatchType("System.Collections.Hashtable,mscorlib");
+            var listenerListType = this.MatchType("System.Windows.WeakEventManager+ListenerList,WindowsBase");
+            var propertyPathWorkerType = this.MatchType("MS.Internal.Data.PropertyPathWorker,PresentationFramework");
+            var propertyPathType = this.MatchType("System.Windows.PropertyPath,PresentationFramework");
+            var frugalListType = this.MatchType("MS.Utility.FrugalObjectList`1,WindowsBase");
+            var bindingWorkerType = this.MatchType("MS.Internal.Data.BindingWorker,PresentationFramework");
+            var bindingExpressionBaseType = this.MatchType("System.Windows.Data.BindingExpressionBase,PresentationFramework");
 
-            var depPropType = this.WM("System.Windows.DependencyProperty,WindowsBase");
+            var depPropType = this.MatchType("System.Windows.DependencyProperty,WindowsBase");
 
             // Only these two types are checked; the other field lookups below go ahead even when
             // their own type could not be found.
@@ -272,12 +272,12 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 return;
             }
 
-            ICollection<TypeInstanceId> valueChangedRecords = FM.OJ(ValueChangedRecordsKey);
+            ICollection<TypeInstanceId> valueChangedRecords = this.GetInstances(ValueChangedRecordsKey);
 
-            var targetTypeMap = new InstanceDictionary<BindingSourceInfo>(Comparison);
-            var instanceTypeMap = new InstanceDictionary<List<BindingTargetInfo>>(Comparison);
+            var targetTypeMap = new InstanceDictionary<BindingSourceInfo>();
+            var instanceTypeMap = new InstanceDictionary<List<BindingTargetInfo>>();
 
-            RT.KT root = this.JM.DY((ReferencesFilter)null);
+            InstanceSnapshot.InstanceReferencesIterator root = this.Comparison.PrimarySnapshot.InstanceReferences((ReferencesFilter)null);
 
             var dataRetriver = new InstanceDataRetriever(Comparison);
             #region Find source + sink info            
@@ -311,8 +311,8 @@ namespace GaltaVan.Profiler.Memory.Analysis
                         // Records and buckets are kept so the referrer walk can step around them,
                         // because they are part of the binding machinery itself and say nothing
                         // about whether the source is rooted.
-                        targetInfo.recordIds.S(rootId);
-                        targetInfo.bucketIds.S(htable);
+                        targetInfo.recordIds.Add(rootId);
+                        targetInfo.bucketIds.Add(htable);
 
                         var mutableListId = GetReferencedInstance(rootId, recordListenersField);
                         var listStore = GetReferencedInstance(mutableListId, this.listenerListField);
@@ -332,10 +332,10 @@ namespace GaltaVan.Profiler.Memory.Analysis
                                         var typeName = this.GetSourcePath(elementTarget, dataRetriver);
                                         var propertyName = this.GetTargetPropertyName(elementTarget, dataRetriver);
 
-                                        targetInfo.bindingTargets.S(workerId);
+                                        targetInfo.bindingTargets.Add(workerId);
                                         // Every target starts out as unreachable and is moved to
                                         // reachableTargets by the outgoing walk below.
-                                        targetInfo.unreachableTargets.S(workerId);
+                                        targetInfo.unreachableTargets.Add(workerId);
 
                                         List<BindingTargetInfo> targets;
                                         if (!instanceTypeMap.TryGetValue(workerId, out targets))
@@ -360,7 +360,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
             #endregion
             
             var instanceWalker = new ReferenceWalker(Comparison, null, this.YM);
-            JJJ root2 = Comparison.NS;            
+            InstanceSnapshot root2 = Comparison.PrimarySnapshot.Instances;            
             #region Find leaks: find instances that are rooted and remove from possibles
             // A source counts as unrooted unless it is a root itself or a rooted referrer can be
             // reached from it without passing through its own records or buckets.
@@ -370,7 +370,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 var targetInfo = kvp.Value;
                 targetInfo.isUnrooted = true;
 
-                if (root2.Q(targetInstanceId))
+                if (root2.GetRootReferrers(targetInstanceId.ToValue()).Count > 0)
                 {
                     targetInfo.isUnrooted = false;
                 }
@@ -387,7 +387,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                                 return ReferenceWalkerAction.NoFollow;
                             }
 
-                            if (root2.Q(data))
+                            if (root2.GetRootReferrers(data.ToValue()).Count > 0)
                             {
                                 targetInfo.isUnrooted = false;
                                 return ReferenceWalkerAction.Stop;
@@ -402,7 +402,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 {
                     if (targetInfo.bindingTargets.Contains(data))
                     {
-                        targetInfo.reachableTargets.S(data);
+                        targetInfo.reachableTargets.Add(data);
                         targetInfo.unreachableTargets.Remove(data);
                         // Counting works because reachableTargets only ever receives members of
                         // bindingTargets, so equal counts mean every target has been found.
@@ -497,7 +497,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// Adds one target issue per sink that is not ignored, then one source issue linking to
         /// every sink. Ignored sinks still appear in the source's links.
         /// </summary>
-        private void AddBindingIssues(TypeInstanceId brokenRoot, JT sinks, AnalysisIssueId targetIssueId, AnalysisIssueId sourceIssueId, HashSet<ManagedType> targets, HEJ links, InstanceDictionary<List<BindingTargetInfo>> instanceTypeMap, bool generateInstanceSums)
+        private void AddBindingIssues(TypeInstanceId brokenRoot, InstanceSet sinks, AnalysisIssueId targetIssueId, AnalysisIssueId sourceIssueId, HashSet<ManagedType> targets, HEJ links, InstanceDictionary<List<BindingTargetInfo>> instanceTypeMap, bool generateInstanceSums)
         {
             IssueLink[] sinkLinks = new IssueLink[sinks.Count];
             int i = 0;
@@ -523,7 +523,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     // issues that are ignored or rejected do not drag their type into the summary.
                     if (this.AddInstanceIssue(targetIssueId, sink, dataLinks))
                     {
-                        TypeInstanceAccessor sinkTia = this.JM.JI(sink);
+                        TypeInstanceAccessor sinkTia = this.GetTypeInstanceAccessor(sink);
                         targets.Add(Process.GetManagedType(sinkTia.TypeId));
                         links.E(sink);
                     }
@@ -534,7 +534,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
             if (this.AddInstanceIssue(sourceIssueId, brokenRoot, sinkLinks))
             {
-                TypeInstanceAccessor sourceTia = this.JM.JI(brokenRoot);
+                TypeInstanceAccessor sourceTia = this.GetTypeInstanceAccessor(brokenRoot);
                 targets.Add(Process.GetManagedType(sourceTia.TypeId));
                 links.E(brokenRoot);
             }
@@ -559,7 +559,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// named "key"; otherwise Empty, which makes the caller drop the record. sourceId and
         /// recordId are not used in the search.
         /// </summary>
-        private TypeInstanceId FindPropertyDescriptorBuckets(TypeInstanceId sourceId, TypeInstanceId propertyDescriptorId, TypeInstanceId recordId, RT.KT root)
+        private TypeInstanceId FindPropertyDescriptorBuckets(TypeInstanceId sourceId, TypeInstanceId propertyDescriptorId, TypeInstanceId recordId, InstanceSnapshot.InstanceReferencesIterator root)
         {
             var proc = Process;
             TypeInstanceId hashTableId = this.GetReferencedInstance(propertyDescriptorId, this.valueChangedHandlersField);
@@ -569,14 +569,14 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 if (bucketId != TypeInstanceId.Empty)
                 {
 
-                    var bucketAcc = new TypeInstanceAccessor(JM, bucketId);
+                    var bucketAcc = this.GetTypeInstanceAccessor(bucketId);
                     RuntimeType bucketType = proc.GetRuntimeType(bucketAcc.TypeId);
 
-                    root.B(bucketId);
+                    root.IterateReachable(bucketId);
                     while (root.MoveNext())
                     {
-                        OFJ bucketSlotField = root.Current;
-                        var bucketField = bucketSlotField.L(bucketType, proc, null, false);
+                        RelatedReference bucketSlotField = root.Current;
+                        var bucketField = bucketSlotField.GetField(bucketType, proc, 0, false);
                         StructuredField bucketFieldValue = bucketField?.NestedStructuredField;
                         if (bucketFieldValue != null && bucketFieldValue.Field.Name == "key")
                         {
@@ -609,18 +609,18 @@ namespace GaltaVan.Profiler.Memory.Analysis
             var listenerInstance = GetReferencedInstance(listId, frugalListStoreField);
             if (listenerInstance != TypeInstanceId.Empty)
             {
-                var listenerTIA = new TypeInstanceAccessor(JM, listenerInstance);
+                var listenerTIA = this.GetTypeInstanceAccessor(listenerInstance);
                 RuntimeType listenerType = Process.GetRuntimeType(listenerTIA.TypeId);
                 StructuredField[] fields = listenerType.GetStructuredReferenceFields();
                 if (fields.Length == 1 && fields[0].Field.FieldType?.IsArray == true)
                 {
-                    listenerInstance = this.JM.CY(listenerInstance, 0);
+                    listenerInstance = this.GetTypeInstanceAccessor(listenerInstance).GetReferences(null).FirstOrDefault();
                 }
                 
                 if (listenerInstance != TypeInstanceId.Empty)
                 {
                     // The enumerator is disposed even when the caller stops enumerating early.
-                    using (RT.AT listData = JM.BY(listenerInstance, null).M())
+                    using (IEnumerator<TypeInstanceId> listData = this.GetTypeInstanceAccessor(listenerInstance).GetReferences(null).GetEnumerator())
                     {
                         while (listData.MoveNext())
                         {
