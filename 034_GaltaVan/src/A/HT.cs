@@ -472,11 +472,11 @@ namespace A
         protected override void Initialize() {
             AnalysisUserInfo userInfo = UserInfo;
 
-            doType = GetRuntimeType("System.Windows.DependencyObject,System.Windows");
+            doType = MatchType("System.Windows.DependencyObject,System.Windows");
             dovalueTable = GetField(doType, "_valueTable");
-            dpType = GetRuntimeType("System.Windows.DependencyProperty,System.Windows");
-            cdpType = GetRuntimeType("System.Windows.CustomDependencyProperty,System.Windows");
-            cadpType = GetRuntimeType("System.Windows.CustomAttachedDependencyProperty,System.Windows");
+            dpType = MatchType("System.Windows.DependencyProperty,System.Windows");
+            cdpType = MatchType("System.Windows.CustomDependencyProperty,System.Windows");
+            cadpType = MatchType("System.Windows.CustomAttachedDependencyProperty,System.Windows");
 
             dptypeInfo = new MatchedField[3];
             dptypeInfo[OwnerType] = GetField(cdpType, "_ownerType");
@@ -523,7 +523,7 @@ namespace A
 
             TypeInstanceId valueTableId = GetReferencedInstance(doId, dovalueTable);
             if (valueTableId != TypeInstanceId.Empty) {
-                TypeInstanceId unknownDataArrayId = FindReferencedInstance(valueTableId, "entries");
+                TypeInstanceId unknownDataArrayId = GetReferencedInstance(valueTableId, "entries");
                 if (unknownDataArrayId != TypeInstanceId.Empty) {
                     TypeInstanceAccessor daAccessor = GetTypeInstanceAccessor(unknownDataArrayId);
                     RuntimeType fedTi = prc.GetRuntimeType(daAccessor.TypeId);
@@ -610,7 +610,7 @@ namespace A
             // _readOnly Boolean
             // _ownerType TYPE, only set for the Custom*Types.
 
-            if (FindReferencedInstances(dpId, dptypeInfo, dptypeInfoId)) {
+            if (GetReferencedInstances(dpId, dptypeInfo, dptypeInfoId)) {
                 TypeInstanceId ownerTypeId = dptypeInfoId[OwnerType];
                 TypeInstanceId propTypeId = dptypeInfoId[PropertyType];
                 TypeInstanceId propNameId = dptypeInfoId[PropertyName];

@@ -84,6 +84,22 @@ namespace DevExpress.Xpf.Bars
         public FrameworkElement LinkControl { get; }
     }
 
+    /// <summary>A bar item that shows an editor.</summary>
+    public class BarEditItem : BarItem
+    {
+    }
+
+    /// <summary>Where an edit item is shown: the link and the editor that it shows.</summary>
+    public class BarEditItemLink : BarItemLink
+    {
+        public BarEditItemLink()
+            : base(null, null)
+        {
+        }
+
+        public DevExpress.Xpf.Editors.BaseEdit Editor { get; set; }
+    }
+
     public class ItemClickEventArgs : RoutedEventArgs
     {
         public ItemClickEventArgs(BarItem item, BarItemLink link)

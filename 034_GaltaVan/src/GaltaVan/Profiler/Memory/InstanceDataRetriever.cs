@@ -39,6 +39,16 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
+        /// The text of a string instance, stored as its one instance data value; null when the id is
+        /// Empty or no text was collected for it.
+        /// </summary>
+        public string GetString(TypeInstanceId instanceId)
+        {
+            object[] values = this.comparison.PrimarySnapshot.Instances.GetFieldValues(instanceId);
+            return values != null && values.Length == 1 ? values[0] as string : null;
+        }
+
+        /// <summary>
         /// The fields of an instance, base type fields first; MissingFields when the snapshot holds no
         /// (or too few) values for it.
         /// </summary>

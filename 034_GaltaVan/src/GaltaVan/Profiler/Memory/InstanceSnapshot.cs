@@ -73,7 +73,8 @@ namespace GaltaVan.Profiler.Memory
         /// <summary>
         /// Stores the instance data of an instance: the values of its instance fields, base type fields
         /// first, each type's fields in declaration order. A reference field holds a TypeInstanceId, a
-        /// value type field the object[] of its own fields, a primitive field its boxed value.
+        /// value type field the object[] of its own fields, a primitive field its boxed value; a string
+        /// instance stores its text as its one value.
         /// </summary>
         public void SetFieldValues(TypeInstanceId instanceId, params object[] values)
         {

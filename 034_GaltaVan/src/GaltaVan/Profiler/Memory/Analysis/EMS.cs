@@ -449,14 +449,14 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// </summary>
         private void detectTypes()
         {
-            inProcSessionStateType = GetType("System.Web.SessionState.InProcSessionState, System.Web");
-            cacheEntryType = GetType("System.Web.Caching.CacheEntry, System.Web");
-            MatchedType sessionStateItemCollectionType = GetType("System.Web.SessionState.ISessionStateItemCollection, System.Web");
+            inProcSessionStateType = MatchType("System.Web.SessionState.InProcSessionState, System.Web");
+            cacheEntryType = MatchType("System.Web.Caching.CacheEntry, System.Web");
+            MatchedType sessionStateItemCollectionType = MatchType("System.Web.SessionState.ISessionStateItemCollection, System.Web");
             
             // The result is discarded. Matching the type still lets the GetField lookup below find
             // NameObjectCollectionBase.
-            GetType(typeof(System.Collections.Specialized.NameObjectCollectionBase));
-            MatchedType arrayListType = GetType(typeof(System.Collections.ArrayList));
+            MatchType(typeof(System.Collections.Specialized.NameObjectCollectionBase));
+            MatchedType arrayListType = MatchType(typeof(System.Collections.ArrayList));
 
             if ((inProcSessionStateType != null) && (sessionStateItemCollectionType != null))
                 this.sessionSessionStateField = this.GetField(inProcSessionStateType, sessionStateItemCollectionType);
@@ -624,11 +624,11 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
                 foreach (TypeInstanceId soStorage in instanceAccessor.EnumerateInstances(null))
                 {
-                    TypeInstanceId key = this.QueryReferencedInstance(soStorage, "Key");
+                    TypeInstanceId key = this.GetReferencedInstance(soStorage, "Key");
                     if (key != TypeInstanceId.Empty)
                         this.refWalker.WalkReferences(key, true, new ReferenceWalkerCallback(soCallback.CallbackKey));
 
-                    TypeInstanceId value = this.QueryReferencedInstance(soStorage, "Value");
+                    TypeInstanceId value = this.GetReferencedInstance(soStorage, "Value");
                     this.refWalker.WalkReferences(value, true, new ReferenceWalkerCallback(soCallback.CallbackValue));
                 }
 

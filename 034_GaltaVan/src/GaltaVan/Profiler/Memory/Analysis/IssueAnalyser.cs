@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Threading;
 
@@ -214,6 +215,11 @@ namespace GaltaVan.Profiler.Memory.Analysis
             return types.Length > 0 ? new MatchedType(types) : null;
         }
 
+        protected MatchedType MatchType(Type systemType)
+        {
+            return this.MatchType(systemType.FullName + ", " + systemType.Assembly.GetName().Name);
+        }
+
         protected MatchedType RetrieveMatchedType(string assemblyQualifiedName)
         {
             return this.MatchType(assemblyQualifiedName);
@@ -250,6 +256,76 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
             return assembly.AssemblyName != null &&
                 string.Equals(assembly.AssemblyName.Name, assemblyName, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// The instance field <paramref name="name"/> of the first matched type that has it, declared
+        /// by the type or one of its base types; null when the type or the field is not there.
+        /// </summary>
+        protected MatchedField GetField(MatchedType type, string name)
+        {
+            if (type == null)
+                return null;
+
+            foreach (RuntimeType runtimeType in type.RuntimeTypes)
+            {
+                for (RuntimeType t = runtimeType; t != null; t = t.BaseType)
+                {
+                    TypeField field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    if (field != null)
+                        return new MatchedField(t, field);
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The instance that the reference <paramref name="field"/> of an instance points at, read from
+        /// the instance data of the primary snapshot; Empty when the instance, its data or the field is
+        /// missing, so that lookups can be chained.
+        /// </summary>
+        protected TypeInstanceId GetReferencedInstance(TypeInstanceId instanceId, MatchedField field)
+        {
+            if (field != null)
+            {
+                TypeInstance instance = this.Comparison.PrimarySnapshot.Instances.GetTypeInstance(instanceId);
+                foreach (RetrievedFieldData data in new InstanceDataRetriever(this.Comparison).GetFields(instance?.RuntimeType, instanceId, int.MaxValue))
+                {
+                    if (data.Field == field.Field)
+                        return data.InstanceId;
+                }
+            }
+            return TypeInstanceId.Empty;
+        }
+
+        /// <summary>
+        /// The instance that the reference field <paramref name="fieldName"/> of an instance (declared
+        /// by its type or a base type) points at; Empty when the instance, its data or the field is missing.
+        /// </summary>
+        protected TypeInstanceId GetReferencedInstance(TypeInstanceId instanceId, string fieldName)
+        {
+            TypeInstance instance = this.Comparison.PrimarySnapshot.Instances.GetTypeInstance(instanceId);
+            foreach (RetrievedFieldData data in new InstanceDataRetriever(this.Comparison).GetFields(instance?.RuntimeType, instanceId, int.MaxValue))
+            {
+                if (data.Field.Name == fieldName)
+                    return data.InstanceId;
+            }
+            return TypeInstanceId.Empty;
+        }
+
+        /// <summary>
+        /// Reads the instances that each of <paramref name="fields"/> points at into the same slot of
+        /// <paramref name="referencedIds"/> (Empty where missing); false when the snapshot holds no
+        /// instance data for the instance.
+        /// </summary>
+        protected bool GetReferencedInstances(TypeInstanceId instanceId, MatchedField[] fields, TypeInstanceId[] referencedIds)
+        {
+            if (this.Comparison.PrimarySnapshot.Instances.GetFieldValues(instanceId) == null)
+                return false;
+
+            for (int i = 0; i < fields.Length; i++)
+                referencedIds[i] = this.GetReferencedInstance(instanceId, fields[i]);
+            return true;
         }
 
         #endregion

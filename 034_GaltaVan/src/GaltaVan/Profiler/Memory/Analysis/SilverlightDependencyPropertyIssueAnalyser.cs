@@ -100,7 +100,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
             // Type and field names refer to internal members of the Silverlight System.Windows
             // assembly.
             this.dependencyObjectType = this.RetrieveMatchedType("System.Windows.DependencyObject,System.Windows");
-            this.valueTableField = this.RetrieveMatchedField(this.dependencyObjectType, "_valueTable");
+            this.valueTableField = this.GetField(this.dependencyObjectType, "_valueTable");
 
             this.dependencyPropertyType = this.RetrieveMatchedType("System.Windows.DependencyProperty,System.Windows");
             this.customDependencyPropertyType = this.RetrieveMatchedType("System.Windows.CustomDependencyProperty,System.Windows");
@@ -108,9 +108,9 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
             this.depPropertyFields = new MatchedField[]
             {
-                this.RetrieveMatchedField(this.customDependencyPropertyType, "_ownerType"),
-                this.RetrieveMatchedField(this.dependencyPropertyType, "_propertyType"),
-                this.RetrieveMatchedField(this.dependencyPropertyType, "_name")
+                this.GetField(this.customDependencyPropertyType, "_ownerType"),
+                this.GetField(this.dependencyPropertyType, "_propertyType"),
+                this.GetField(this.dependencyPropertyType, "_name")
             };
 
 
@@ -167,7 +167,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
             if (valueTableId != TypeInstanceId.Empty)
             {
-                TypeInstanceId entriesId = this.RetrieveReferencedInstance(valueTableId, "entries");
+                TypeInstanceId entriesId = this.GetReferencedInstance(valueTableId, "entries");
                 if (entriesId != TypeInstanceId.Empty)
                 {
                     TypeInstanceAccessor arrayAcc = this.GetTypeInstanceAccessor(entriesId);
@@ -278,7 +278,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 return null;
             }
             
-            if (this.RetrieveReferencedInstances(instId, this.depPropertyFields, this.depPropertyReferenceIds))
+            if (this.GetReferencedInstances(instId, this.depPropertyFields, this.depPropertyReferenceIds))
             {
                 TypeInstanceId ownerTypeId = this.depPropertyReferenceIds[ownerTypeIndex];
                 TypeInstanceId propertyTypeId = this.depPropertyReferenceIds[propertyTypeIndex];

@@ -102,15 +102,15 @@ namespace GaltaVan.Profiler.Memory.Analysis
         protected override void Initialize()
         {
             this.dependencyObjectType = this.RetrieveMatchedType("System.Windows.DependencyObject,WindowsBase");
-            this.effectiveValuesField = this.RetrieveMatchedField(dependencyObjectType, "_effectiveValues");
+            this.effectiveValuesField = this.GetField(dependencyObjectType, "_effectiveValues");
 
             this.dependencyPropertyType = this.RetrieveMatchedType("System.Windows.DependencyProperty,WindowsBase");
 
             this.depPropertyFields = new MatchedField[]
             {
-                this.RetrieveMatchedField(this.dependencyPropertyType, "_ownerType"),
-                this.RetrieveMatchedField(this.dependencyPropertyType, "_propertyType"),
-                this.RetrieveMatchedField(this.dependencyPropertyType, "_name")
+                this.GetField(this.dependencyPropertyType, "_ownerType"),
+                this.GetField(this.dependencyPropertyType, "_propertyType"),
+                this.GetField(this.dependencyPropertyType, "_name")
             };
 
             this.canAnalyse = dependencyObjectType != null && effectiveValuesField != null && this.dependencyPropertyType != null &&
@@ -261,7 +261,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                         if (fieldValue.Value is TypeInstanceId)
                         {
                             TypeInstanceId value = (TypeInstanceId)fieldValue.Value;
-                            TypeInstanceId listId = this.RetrieveReferencedInstance(value, "List");
+                            TypeInstanceId listId = this.GetReferencedInstance(value, "List");
                             if (listId != TypeInstanceId.Empty)
                             {
                                 TypeInstanceAccessor listAccessor = comparison.GetTypeInstanceAccessor(listId);
@@ -299,7 +299,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
         {
             ProfiledProcess process = this.Process;
 
-            if (this.RetrieveReferencedInstances(instanceId, this.depPropertyFields, this.depPropertyReferenceIds))
+            if (this.GetReferencedInstances(instanceId, this.depPropertyFields, this.depPropertyReferenceIds))
             {
                 TypeInstanceId ownerTypeId = this.depPropertyReferenceIds[ownerTypeIndex];
                 TypeInstanceId propertyTypeId = this.depPropertyReferenceIds[propertyTypeIndex];

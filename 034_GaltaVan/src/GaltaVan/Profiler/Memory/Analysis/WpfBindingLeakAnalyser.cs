@@ -233,25 +233,25 @@ namespace GaltaVan.Profiler.Memory.Analysis
             // their own type could not be found.
             if (pdType != null && valueChangedRecordType != null)
             {
-                this.valueChangedHandlersField = this.LM(pdType, "valueChangedHandlers");
+                this.valueChangedHandlersField = this.GetField(pdType, "valueChangedHandlers");
 
-                this.recordSourceField = this.LM(valueChangedRecordType, "_source");
-                this.recordPropertyDescriptorField = this.LM(valueChangedRecordType, "_pd");
-                this.recordListenersField = this.LM(valueChangedRecordType, "_listeners");
+                this.recordSourceField = this.GetField(valueChangedRecordType, "_source");
+                this.recordPropertyDescriptorField = this.GetField(valueChangedRecordType, "_pd");
+                this.recordListenersField = this.GetField(valueChangedRecordType, "_listeners");
 
-                listenerListField = this.LM(listenerListType, "_list");
-                this.hashtableBucketsField = this.LM(hashTableType, "buckets");
+                listenerListField = this.GetField(listenerListType, "_list");
+                this.hashtableBucketsField = this.GetField(hashTableType, "buckets");
 
-                this.workerTreeContextField = this.LM(propertyPathWorkerType, "_treeContext");
-                this.workerParentField = this.LM(propertyPathWorkerType, "_parent");
-                this.workerHostField = this.LM(propertyPathWorkerType, "_host");
+                this.workerTreeContextField = this.GetField(propertyPathWorkerType, "_treeContext");
+                this.workerParentField = this.GetField(propertyPathWorkerType, "_parent");
+                this.workerHostField = this.GetField(propertyPathWorkerType, "_host");
 
-                bindingExpressionField = this.LM(bindingWorkerType, "_bindingExpression");
-                propertyPathField = this.LM(propertyPathType, "_path");
-                frugalListStoreField = this.LM(frugalListType, "_listStore");
+                bindingExpressionField = this.GetField(bindingWorkerType, "_bindingExpression");
+                propertyPathField = this.GetField(propertyPathType, "_path");
+                frugalListStoreField = this.GetField(frugalListType, "_listStore");
 
-                targetPropertyField = this.LM(bindingExpressionBaseType, "_targetProperty");
-                dependencyPropertyNameField = this.LM(depPropType, "_name");
+                targetPropertyField = this.GetField(bindingExpressionBaseType, "_targetProperty");
+                dependencyPropertyNameField = this.GetField(depPropType, "_name");
                 // Asks for ValueChangedRecord instances to be gathered so that Analyse can fetch
                 // them through ValueChangedRecordsKey.
                 this.RegisterInstancesTypes(ValueChangedRecordsKey, valueChangedRecordType, false);

@@ -42,14 +42,14 @@ namespace GaltaVan.Profiler.Memory.Analysis.SessionIssueAnalysers
         protected override void Initialize()
         {
             this.dependencyObjectType = this.MatchType("System.Windows.DependencyObject,WindowsBase");
-            this.dependencyObjectEffectiveValues = this.MatchField(this.dependencyObjectType, "_effectiveValues");
+            this.dependencyObjectEffectiveValues = this.GetField(this.dependencyObjectType, "_effectiveValues");
 
             this.dependencyPropertyType = this.MatchType("System.Windows.DependencyProperty,WindowsBase");
 
             this.propertyFields = new MatchedField[3];
-            this.propertyFields[OwnerTypeIndex] = this.MatchField(this.dependencyPropertyType, "_ownerType");
-            this.propertyFields[PropertyTypeIndex] = this.MatchField(this.dependencyPropertyType, "_propertyType");
-            this.propertyFields[NameIndex] = this.MatchField(this.dependencyPropertyType, "_name");
+            this.propertyFields[OwnerTypeIndex] = this.GetField(this.dependencyPropertyType, "_ownerType");
+            this.propertyFields[PropertyTypeIndex] = this.GetField(this.dependencyPropertyType, "_propertyType");
+            this.propertyFields[NameIndex] = this.GetField(this.dependencyPropertyType, "_name");
 
             this.found = this.dependencyObjectType != null &&
                 this.dependencyObjectEffectiveValues != null &&
