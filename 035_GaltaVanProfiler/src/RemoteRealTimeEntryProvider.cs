@@ -21,7 +21,7 @@ namespace GaltaVan.Profiler
     {
         private const int CopyBufferSize = 2048;
 
-        private readonly RemoteProfilerSession session;
+        private readonly A.NNS session;
         private readonly ProfiledProcess process;
         private readonly ManagedExecutionContextFilter executionContextFilter;
 
@@ -29,7 +29,7 @@ namespace GaltaVan.Profiler
         {
             // Only a remote session has a real-time service client, so any other session type
             // fails here rather than on the first fetch.
-            this.session = process.Session as RemoteProfilerSession ?? throw new ArgumentException("A RemoteRealTimeEntryProvider can only be created for a remote session.");
+            this.session = process.Session as A.NNS ?? throw new ArgumentException("A RemoteRealTimeEntryProvider can only be created for a remote session.");
             this.process = process;
             this.executionContextFilter = executionContextFilter;
         }
@@ -38,7 +38,7 @@ namespace GaltaVan.Profiler
 
         public override async Task<RealTime.Memory.FullAggregatedRealTimeData> GetLastEntriesAsync(int lastKnownReportCount, double averagingTime, int lastAveragingReportCount, bool associateMemory, OpInfoToken opInfo)
         {
-            IProfilerRealTimeServiceClient client = await session.GetRealTimeServiceClientAsync(opInfo);
+            IProfilerRealTimeServiceClient client = await session.GetRealTimeServiceAsync(opInfo);
             // The client fetch can take a while, so a cancelled operation stops before the remote
             // call is issued.
             opInfo.CheckCancelled();
@@ -66,7 +66,7 @@ namespace GaltaVan.Profiler
 
         public override async Task<RealTime.Memory.FullAggregatedRealTimeData> GetEntriesAtAsync(double reportTime, double averagingTime, bool associateMemory, OpInfoToken opInfo)
         {
-            IProfilerRealTimeServiceClient client = await session.GetRealTimeServiceClientAsync(opInfo);
+            IProfilerRealTimeServiceClient client = await session.GetRealTimeServiceAsync(opInfo);
             opInfo.CheckCancelled();
             var threadId = AppDomainThreadId.Empty;
             // Unlike the latest-entries call, this one passes a concrete report time, and 0 for

@@ -34,6 +34,10 @@ namespace SciChart.Charting.Model.DataSeries
 
         public object SyncRoot { get; } = new object();
         public string SeriesName { get; set; }
+
+        /// <summary>The X and Y values, for subclasses that clear them in ClearColumns.</summary>
+        protected List<TX> _xColumn => xValues;
+        protected List<TY> _yColumn => yValues;
         public IList<TX> XValues => xValues;
         public IList<TY> YValues => yValues;
         public int Count => xValues.Count;

@@ -26,9 +26,9 @@ namespace S {
 		/// </summary>
 		static OptionalMessageForm()
 		{
-			InformationIcon = hgI.Ko;
-			WarningIcon = hgI.Kp;
-			ErrorIcon = hgI.KW;
+			InformationIcon = GaltaVan.UI.Properties.Resources.msg_info;
+			WarningIcon = GaltaVan.UI.Properties.Resources.msg_warning;
+			ErrorIcon = GaltaVan.UI.Properties.Resources.msg_critical;
 			InformationIcon.MakeTransparent();
 			WarningIcon.MakeTransparent();
 			ErrorIcon.MakeTransparent();
@@ -44,7 +44,7 @@ namespace S {
 
 			// Only Rich and Plain formats are accepted; any other format throws before the dialog
 			// is shown.
-			if(text.TextFormat == TextFormat.Rich)
+			if(text.TextFormat == TextFormat.Rtf)
 			{
 				messageLabel.RTF = text.Text;
 			}
@@ -268,12 +268,12 @@ namespace S {
 			// 
 			// messageLabel
 			// 
-			this.messageLabel.HorizontalVisible = GaltaVan.UI.ScrollBarVisible.Never;
+			this.messageLabel.HorizontalVisible = GaltaVan.UI.ScrollBarVisible.NEVER;
 			this.messageLabel.Location = new System.Drawing.Point(60, 16);
 			this.messageLabel.Name = "c";
 			this.messageLabel.Size = new System.Drawing.Size(392, 57);
 			this.messageLabel.TabIndex = 0;
-			this.messageLabel.VerticalVisible = GaltaVan.UI.ScrollBarVisible.Never;
+			this.messageLabel.VerticalVisible = GaltaVan.UI.ScrollBarVisible.NEVER;
 			this.messageLabel.WordWrap = true;
 			// 
 			// iconPictureBox

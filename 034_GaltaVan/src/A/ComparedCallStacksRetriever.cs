@@ -66,8 +66,8 @@ namespace A
             // the filter would now give a different answer.
             if (_callStacks != null) return;
 
-            var instancesFilter = _instancesFilter.O;
-            var resourcesFilter = _instancesFilter.E;
+            var instancesFilter = _instancesFilter.TypeFilter;
+            var resourcesFilter = _instancesFilter.ResourceFilter;
 
             // BeginFiltering is always paired with EndFiltering in the finally block, including
             // when the version check or cancellation throws.

@@ -91,7 +91,7 @@ namespace A {
                 opToken.Start("Retrieving method allocation details", true);
 
                 collector.TypeCallStacks = new System.Collections.Generic.Dictionary<GaltaVan.Metadata.Managed.ManagedTypeId, GaltaVan.Profiler.Memory.ComparedTypeCallStack>();
-                collector.TypeFilter = filter != null ? filter.Q : null;
+                collector.TypeFilter = filter != null ? filter.TypeFilter : null;
                 // A filter that includes no allocations skips the whole managed scan, leaving the
                 // type dictionary empty.
                 if (collector.TypeFilter == null || collector.TypeFilter.AllocationsIncluded != 0) {
@@ -100,7 +100,7 @@ namespace A {
 
                 collector.ResourceCallStacks = new System.Collections.Generic.Dictionary<uint, GaltaVan.Profiler.Memory.ResourceTracker.ComparedResourceCallStack>();
 
-                collector.ResourceFilter = filter != null ? filter.J : null;
+                collector.ResourceFilter = filter != null ? filter.ResourceFilter : null;
                 if (collector.ResourceFilter == null || collector.ResourceFilter.AllocationsIncluded) {
                     this.comparison.BQ(callStackPredicate, resourceOption, new GaltaVan.Profiler.Memory.ProfilerComparison.OUL(collector.AddResourceAllocation), opToken);
                 }

@@ -52,7 +52,7 @@ namespace GaltaVan.Profiler.Presenters
 				}
 			}
 
-			return Properties.Resources.UnknownAssemblyName;
+			return global::A.Strings.UnknownAssemblyName;
 		}
 
 		/// <summary>
@@ -227,7 +227,7 @@ namespace GaltaVan.Profiler.Presenters
 				}
 			}
 
-			return Properties.Resources.UnknownModuleName;
+			return global::A.Strings.UnknownModuleName;
 		}
 
 		public static string GetShortModuleName(UnmanagedModule module)
@@ -245,7 +245,7 @@ namespace GaltaVan.Profiler.Presenters
 				}
 			}
 
-			return Properties.Resources.UnknownModuleName;
+			return global::A.Strings.UnknownModuleName;
 		}
 
 		/// <summary>
@@ -281,15 +281,15 @@ namespace GaltaVan.Profiler.Presenters
 		{
 			switch (visibilityLevel)
 			{
-				// Both "All" levels share one label.
+				// The two widest levels share one label.
 				case FunctionVisibilityLevel.All:
-				case FunctionVisibilityLevel.AllAnonymous:
+				case FunctionVisibilityLevel.ExternalPrivate:
 					return "All";
-				case FunctionVisibilityLevel.ExternallyVisible:
+				case FunctionVisibilityLevel.ExternalPublic:
 					return "Source and externally visible";
 				case FunctionVisibilityLevel.JustMyCode:
 					return "\"Just my code\"";
-				case FunctionVisibilityLevel.SourceCode:
+				case FunctionVisibilityLevel.Source:
 					return "Source";
 				default:
 					// Any enum value not listed here throws, so a new level must be added here as
@@ -302,11 +302,11 @@ namespace GaltaVan.Profiler.Presenters
 		{
 			switch (includeAllocations)
 			{
-				case IncludeAllocations.All:
+				case IncludeAllocations.Child:
 					return "Direct and all child allocations";
-				case IncludeAllocations.Normal:
+				case IncludeAllocations.Direct:
 					return "Direct allocations";
-				case IncludeAllocations.SkippedFrames:
+				case IncludeAllocations.Indirect:
 					return "Direct and skipped frames allocations";
 				default:
 					throw new ArgumentException("Invalid include allocations value", "includeAllocations");
@@ -468,7 +468,7 @@ namespace GaltaVan.Profiler.Presenters
 		{
 			if (type == null)
 			{
-				return FormattedText.FromPlain(Properties.Resources.UnknownTypeName);
+				return FormattedText.FromPlain(global::A.Strings.UnknownTypeName);
 			}
 
 			StringBuilder sb = new StringBuilder();
@@ -483,7 +483,7 @@ namespace GaltaVan.Profiler.Presenters
 		{
 			if (type == null)
 			{
-				cb.AppendPlain(Properties.Resources.UnknownTypeName);
+				cb.AppendPlain(global::A.Strings.UnknownTypeName);
 				return;
 			}
 
@@ -621,7 +621,7 @@ namespace GaltaVan.Profiler.Presenters
                 FunctionBase function = ((MethodRootReferrer)root).Function;
                 ManagedMethod method = function as ManagedMethod;
                 string methodText = function.ToString(ProfilerCultureInfo.CurrentCulture,
-                    FunctionStringOptions.IncludeTypeAndMethodName, SyntaxLanguage.CSharp);
+                    FunctionStringOptions.None, SyntaxLanguage.CSharp);
 
                 if (rootFlags.Length > 0)
                     methodText = methodText + " " + rootFlags;
@@ -662,7 +662,7 @@ namespace GaltaVan.Profiler.Presenters
                         else
                         {
                             rootPathTexts = new RootPathItemTexts("",
-                            Properties.Resources.UnknownGCHandle, id);
+                            global::A.Strings.UnknownGCHandle, id);
                         }
                     }
                     else
@@ -675,7 +675,7 @@ namespace GaltaVan.Profiler.Presenters
                     rootPathTexts = new RootPathItemTexts("", string.Format(ProfilerCultureInfo.CurrentCulture, "<{0:N0} GCHandles>", count), rootFlags);
                 }
             }
-            else if (root.RootType == RootType.Unknown)
+            else if (root.RootType == RootType.Other)
             {
                 // Group unknown roots that don't identify the instance.
                 if (count > 1)

@@ -90,6 +90,19 @@ namespace GaltaVan.Collections
             AddRange(items, true);
         }
 
+        /// <summary>
+        /// Raises a reset for changes made inside the items, which the collection doesn't see.
+        /// </summary>
+        public void NotifyReset()
+        {
+            if (this.suspendCount > 0)
+            {
+                this.changedWhileSuspended = true;
+                return;
+            }
+            RaiseReset();
+        }
+
         public void RemoveRange(int index, int count)
         {
             SuspendNotifications();

@@ -8,6 +8,12 @@ namespace GaltaVan.Util
         Colon,
         Short,
         Medium,
-        Long
+        Long,
+        /// <summary>The name of a value as shown in a graph label.</summary>
+        Graph,
+        /// <summary>The name of a value as shown next to its current value.</summary>
+        CurrentValue,
+        /// <summary>The name with the sub type after it, as shown in the series settings.</summary>
+        SubTypeAfter
     }
 }

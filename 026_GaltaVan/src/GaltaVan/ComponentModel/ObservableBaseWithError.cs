@@ -37,6 +37,16 @@ namespace GaltaVan.ComponentModel
             return !this.validator.HasError;
         }
 
+        /// <summary>
+        /// Validates into the validator of a containing model, so that its errors become the
+        /// container's.
+        /// </summary>
+        public bool Validate(ModelValidator validator, string changedProperty)
+        {
+            ValidateCore(validator, changedProperty);
+            return !validator.HasError;
+        }
+
         protected virtual void ValidateCore(ModelValidator validator, string changedProperty)
         {
         }

@@ -224,6 +224,18 @@ namespace GaltaVan.NetMemProfiler
 
         public abstract void StartProfilerUI();
 
+        /// <summary>
+        /// Shows the profiler's options.
+        /// </summary>
+        public abstract void ShowOptions();
+
+        /// <summary>
+        /// Shows the settings editor for settings that are not yet part of a project or session (the
+        /// profiling wizard's); the edits are made in the given objects.
+        /// </summary>
+        public abstract void ShowPropertyPages(SessionSettings settings, GaltaVan.Profiler.Memory.DataCollectionRuleCollection collectionRules,
+            GaltaVan.Profiler.RealTime.Presenters.RealTimeLayoutsStorage realTimeLayouts);
+
         public abstract void UpdateUI();
 
         /// <summary>

@@ -99,9 +99,8 @@ namespace GaltaVan.NetMemProfiler
 		}
 
 		/// <summary>
-		/// The session loaded from sessionReference, or null when it is not loaded. Reading a
-		/// session file is the engine's part and no reader of the format is in the program yet,
-		/// so no session is loaded from a file.
+		/// The session loaded from sessionReference, or null when it is not loaded. Loaded
+		/// sessions are not kept here, so each LoadSession reads the file again.
 		/// </summary>
 		public ProfilerSession LookupSession(SessionFileHeader sessionReference)
 		{
@@ -110,7 +109,7 @@ namespace GaltaVan.NetMemProfiler
 
 		public ProfilerSession LoadSession(SessionFileHeader sessionFile)
 		{
-			throw new ProfilerException("The session file '" + sessionFile.FilePath + "' cannot be read.");
+			return SessionFileReader.Read(sessionFile);
 		}
 
 		public Task<ProfilerSession> LoadSessionAsync(SessionFileHeader sessionFile, OpInfoToken opInfo)

@@ -112,6 +112,15 @@ namespace GaltaVan.Threading
         }
 
         /// <summary>
+        /// Wraps an event handler so that the events it gets, from any thread, are handled on the
+        /// captured context (see BeginInvokeIfRequired).
+        /// </summary>
+        public EventHandler CreateEventHandler(EventHandler handler)
+        {
+            return (sender, e) => this.BeginInvokeIfRequired(() => handler(sender, e));
+        }
+
+        /// <summary>
         /// Shared static delegates avoid allocating a new callback on each post; the Action travels
         /// as the state object.
         /// </summary>

@@ -27,6 +27,11 @@ namespace GaltaVan.Metadata
             get { return fullyQualifiedName; }
         }
 
+        /// <summary>
+        /// True when source files (debug symbols) were found for the module.
+        /// </summary>
+        public bool HasSource { get; internal set; }
+
         public override string ToString()
         {
             return fullyQualifiedName;

@@ -125,7 +125,32 @@ namespace GaltaVan.Profiler
             return copy;
         }
 
-        private static bool IsVisible(FunctionBase function, FunctionVisibilityLevel level)
+        /// <summary>
+        /// Whether callStack, from its frame at startFrame on, holds the frames of this stack in
+        /// order; the frames that this stack left out (hidden at its level) may come between them.
+        /// </summary>
+        public bool Matches(CallStack callStack, int startFrame)
+        {
+            if (callStack == null)
+                return false;
+
+            ICallStackFrame[] allFrames = callStack.GetCallStackFrames();
+            int next = startFrame;
+            foreach (ICallStackFrame frame in frames)
+            {
+                if (frame.Function == SpecialFunction.SkippedFrames)
+                    continue;
+
+                while (next < allFrames.Length && !ReferenceEquals(allFrames[next].Function, frame.Function))
+                    next++;
+                if (next >= allFrames.Length)
+                    return false;
+                next++;
+            }
+            return true;
+        }
+
+        internal static bool IsVisible(FunctionBase function, FunctionVisibilityLevel level)
         {
             if (function == null)
                 return false;

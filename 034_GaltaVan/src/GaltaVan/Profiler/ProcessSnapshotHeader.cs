@@ -76,6 +76,11 @@ namespace GaltaVan.Profiler
         }
 
         /// <summary>
+        /// How long the process had run when the snapshot was collected, as the session stores it.
+        /// </summary>
+        public TimeSpan AccumulatedRuntime { get; internal set; }
+
+        /// <summary>
         /// Whether both headers hold data of the same process of the same session.
         /// </summary>
         public bool SameProcess(ProcessSnapshotHeader other)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using GaltaVan.Metadata;
 using GaltaVan.Metadata.Native;
 
 namespace GaltaVan.Profiler
@@ -37,6 +38,32 @@ namespace GaltaVan.Profiler
                     this.unmanagedResources.Add(resourceId, resource);
                 }
                 return resource;
+            }
+        }
+
+        private readonly Dictionary<UnmanagedResource, List<UnmanagedModule>> resourceModules = new Dictionary<UnmanagedResource, List<UnmanagedModule>>();
+
+        /// <summary>
+        /// The modules that create instances of the resource; empty when none are known.
+        /// </summary>
+        public UnmanagedModule[] GetResourceModules(UnmanagedResource resource)
+        {
+            lock (this.resourceModules)
+            {
+                List<UnmanagedModule> modules;
+                return this.resourceModules.TryGetValue(resource, out modules) ? modules.ToArray() : new UnmanagedModule[0];
+            }
+        }
+
+        internal void AddResourceModule(UnmanagedResource resource, UnmanagedModule module)
+        {
+            lock (this.resourceModules)
+            {
+                List<UnmanagedModule> modules;
+                if (!this.resourceModules.TryGetValue(resource, out modules))
+                    this.resourceModules.Add(resource, modules = new List<UnmanagedModule>());
+                if (!modules.Contains(module))
+                    modules.Add(module);
             }
         }
 

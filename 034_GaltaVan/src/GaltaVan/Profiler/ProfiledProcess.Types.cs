@@ -95,6 +95,32 @@ namespace GaltaVan.Profiler
             }
         }
 
+        private readonly Dictionary<ManagedType, EnumValueCollection> enumValues = new Dictionary<ManagedType, EnumValueCollection>();
+
+        /// <summary>
+        /// The named values of an enum type; null when none are known for it.
+        /// </summary>
+        public EnumValueCollection GetEnumValues(ManagedType enumType)
+        {
+            lock (this.enumValues)
+            {
+                EnumValueCollection values;
+                this.enumValues.TryGetValue(enumType, out values);
+                return values;
+            }
+        }
+
+        /// <summary>
+        /// Stores the named values of an enum type, as read with its metadata.
+        /// </summary>
+        internal void SetEnumValues(ManagedType enumType, EnumValueCollection values)
+        {
+            lock (this.enumValues)
+            {
+                this.enumValues[enumType] = values;
+            }
+        }
+
         public ManagedType[] GetManagedTypes()
         {
             lock (this.managedTypes)
@@ -103,6 +129,20 @@ namespace GaltaVan.Profiler
                 this.managedTypes.Values.CopyTo(types, 0);
                 return types;
             }
+        }
+
+        /// <summary>
+        /// The assembly of the process' types with the given full name; null when none of them
+        /// comes from such an assembly.
+        /// </summary>
+        public ManagedAssembly GetMatchingAssembly(string assemblyFullName)
+        {
+            foreach (ManagedType type in this.GetManagedTypes())
+            {
+                if (type.Assembly != null && type.Assembly.FullName == assemblyFullName)
+                    return type.Assembly;
+            }
+            return null;
         }
 
         /// <summary>

@@ -126,12 +126,15 @@ namespace GaltaVan.Profiler
         }
 
         /// <summary>
-        /// Writing a session file is the engine's part, and no writer of the format is in the
-        /// program, so a session is saved only by a session type that writes its own file.
+        /// Writes the session file (see SessionFileWriter).
         /// </summary>
         public virtual Task SaveAsync(string fileName, SnapShotSaveSelection[] selections, bool saveAll, OpInfoToken opInfo)
         {
-            return Task.FromException(new ProfilerException("The session cannot be saved to '" + fileName + "'."));
+            return Task.Run(() =>
+            {
+                using (this.EnterRead())
+                    SessionFileWriter.Write(this, fileName, selections, opInfo);
+            });
         }
 
         protected virtual void OnBeforeSave(EventArgs e)

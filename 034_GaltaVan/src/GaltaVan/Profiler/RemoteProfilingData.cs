@@ -54,7 +54,23 @@ namespace GaltaVan.Profiler
         /// A snapshot holding type data only. Numbered as in the serialized SnapshotCollection
         /// (where 6 is DebugSnapshot), since SerialConverters casts by value.
         /// </summary>
-        TypeOnly = 7
+        TypeOnly = 7,
+        /// <summary>
+        /// A debug snapshot of a session; the serialized SnapshotCollection's DebugSnapshot.
+        /// </summary>
+        SessionDebugSnapshot = 6,
+        /// <summary>
+        /// A snapshot the user asks for, of every process or of the managed memory; the
+        /// agent collects it after a full GC, so it shares FullGC's value.
+        /// </summary>
+        AllSnapshots = FullGC,
+        ManagedMemory = FullGC,
+        /// <summary>
+        /// Collect a snapshot, and collect and fetch it into the comparison; both are full GC
+        /// snapshots to the agent.
+        /// </summary>
+        Collect = FullGC,
+        CollectAndFetch = FullGC
     }
     /// <summary>
     /// Why the profiling stopped.

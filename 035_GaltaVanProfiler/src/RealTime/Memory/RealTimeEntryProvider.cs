@@ -64,11 +64,11 @@ namespace GaltaVan.Profiler.RealTime.Memory
         public static RealTimeEntryProvider Create(ProfiledProcess process, ManagedExecutionContextFilter executionContextFilter)
         {
             // Rejects a null process before the session is read.
-            Guard.ArgNotNull(process, nameof(process));
+            GaltaVan.Diagnostics.ArgumentChecker.NotNull(process, nameof(process));
 
-            ProfilerSession session = process.Session as ProfilerSession;
-            // A ProfilerSession without end sync gets the remote provider. Any other session,
-            // including one that is not a ProfilerSession, reads process.RealTimeData locally.
+            NNS session = process.Session as NNS;
+            // A remote session without end sync gets the remote provider. Any other session,
+            // including one that is not a remote session, reads process.RealTimeData locally.
             if (session != null && !session.HasEndSync)
             {
                 return new RemoteRealTimeEntryProvider(process: process, executionContextFilter: executionContextFilter);

@@ -139,7 +139,7 @@ namespace GaltaVan.NetMemProfiler.Controls
 
                     useIISButton.Checked = true;
 
-                    if (m_startInfo.ProfilingType == ProfilingType.UseIISExpress)
+                    if (m_startInfo.ProfilingType == ProfilingType.IISExpress)
                     {
                         // IIS Express is only reachable through the longer constructor, which also
                         // supplies m_useIISExpressCheck and m_iisExpressSiteEdit.
@@ -194,7 +194,7 @@ namespace GaltaVan.NetMemProfiler.Controls
                 UpdateRequestPages();
                 // The saved URL is shown only when a request is to be profiled. Otherwise "(none)"
                 // at index 0 is selected.
-                if (m_startInfo.ConnectAction == ProfilerConnectAction.ProfileRequest && m_startInfo.RequestUrl.Length > 0)
+                if (m_startInfo.ConnectAction == ProfilerConnectAction.RequestUrl && m_startInfo.RequestUrl.Length > 0)
                     requestPageEdit.Text = m_startInfo.RequestUrl;
                 else
                 {
@@ -224,7 +224,7 @@ namespace GaltaVan.NetMemProfiler.Controls
         {
             get
             {
-                return m_startInfo.ProfilingType == ProfilingType.UseWebDev || m_startInfo.ProfilingType == ProfilingType.UseWebDev4;
+                return m_startInfo.ProfilingType == ProfilingType.WebDevServer || m_startInfo.ProfilingType == ProfilingType.WebDevServer;
             }
         }
 
@@ -232,8 +232,8 @@ namespace GaltaVan.NetMemProfiler.Controls
         {
             get
             {
-                return m_startInfo.ProfilingType == ProfilingType.UseIIS
-                    || m_startInfo.ProfilingType == ProfilingType.UseIISExpress;
+                return m_startInfo.ProfilingType == ProfilingType.IIS
+                    || m_startInfo.ProfilingType == ProfilingType.IISExpress;
             }
         }
 
@@ -410,8 +410,8 @@ namespace GaltaVan.NetMemProfiler.Controls
 
                 string[] strings = new string[0];
 
-                if (this.m_startInfo.ProfilingType == ProfilingType.UseWebDev
-                    || this.m_startInfo.ProfilingType == ProfilingType.UseWebDev4)
+                if (this.m_startInfo.ProfilingType == ProfilingType.WebDevServer
+                    || this.m_startInfo.ProfilingType == ProfilingType.WebDevServer)
                 {
                     if (this.ValidateWebSiteDir(false))
                     {
@@ -547,8 +547,8 @@ namespace GaltaVan.NetMemProfiler.Controls
 
         private void UpdateEnabled()
         {
-            bool useWebDev = (this.m_startInfo.ProfilingType == ProfilingType.UseWebDev
-                              || this.m_startInfo.ProfilingType == ProfilingType.UseWebDev4);
+            bool useWebDev = (this.m_startInfo.ProfilingType == ProfilingType.WebDevServer
+                              || this.m_startInfo.ProfilingType == ProfilingType.WebDevServer);
             webSiteDirEdit.Enabled = useWebDev && this.m_enabled;
             m_portEdit.Enabled = useWebDev && this.m_enabled;
             m_virtualPathLabel.Enabled = useWebDev && this.m_enabled;
@@ -794,7 +794,7 @@ namespace GaltaVan.NetMemProfiler.Controls
             {
                 if (m_useIISExpressCheck.Checked)
                 {
-                    this.m_startInfo.ProfilingType = ProfilingType.UseIISExpress;
+                    this.m_startInfo.ProfilingType = ProfilingType.IISExpress;
                     IISExpressSite site = m_iisExpressSiteEdit.SelectedItem as IISExpressSite;
                     if (site != null)
                     {
@@ -806,7 +806,7 @@ namespace GaltaVan.NetMemProfiler.Controls
                 }
                 else
                 {
-                    this.m_startInfo.ProfilingType = ProfilingType.UseIIS;
+                    this.m_startInfo.ProfilingType = ProfilingType.IIS;
                 }
                 // The folder and arguments only apply to the development web server, so they are
                 // cleared when IIS is chosen.
@@ -824,7 +824,7 @@ namespace GaltaVan.NetMemProfiler.Controls
             {
                 if (this.m_startInfo != null)
                 {
-                    this.m_startInfo.ProfilingType = ProfilingType.UseWebDev;
+                    this.m_startInfo.ProfilingType = ProfilingType.WebDevServer;
                     UpdateRequestPages();
                     // The port is copied only after validation passes, so int.Parse here gets a
                     // checked value. An invalid port leaves the previous WebPort in place.

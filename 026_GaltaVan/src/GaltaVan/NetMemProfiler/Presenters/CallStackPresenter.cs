@@ -45,20 +45,20 @@ namespace GaltaVan.NetMemProfiler.Presenters
             this.viewModel.GotoFunctionCommand = new DelegateCommand(() =>
             {
                 var cs = this.viewModel.SelectedFrame;
-                if (cs != null && cs.Function != null && snapshotNavigator != null)
+                if (cs != null && cs.Frame?.Function != null && snapshotNavigator != null)
                 {
                     // This cast requires the navigator to be the ProfilerMainPresenter; any other
                     // implementation throws InvalidCastException.
                     ProfilerMainPresenter pb = (ProfilerMainPresenter)m_snapshotNavigator;
                     ((IDetailsPresenter)pb.CallStacksAndMethodsPresenter).Activate();
                     pb.CallStacksAndMethodsPresenter.ActiveSubView = CallStacksAndMethodsSubView.CallStacks;
-                    pb.CallStacksAndMethodsPresenter.GotoFunction(cs.Function);
+                    pb.CallStacksAndMethodsPresenter.GotoFunction(cs.Frame.Function);
                 }
             },
                     () =>
                     {
                         var cs = this.viewModel.SelectedFrame;
-                        return cs != null && cs.Function != null && snapshotNavigator != null;
+                        return cs != null && cs.Frame?.Function != null && snapshotNavigator != null;
                     });
 
             this.viewModel.ShowSourceCommand = new DelegateCommand<NewCommandData>(
@@ -67,16 +67,16 @@ namespace GaltaVan.NetMemProfiler.Presenters
                    var frame = this.viewModel.SelectedFrame;
                    if (frame != null && snapshotNavigator != null)
                    {
-                       var f = frame.Function;
+                       var f = frame.Frame?.Function;
                        if (f != null && f.SourceInfo != null)
                        {
                            string documentPath = f.SourceInfo.DocumentPath;
                            int lineNumber = f.SourceInfo.LineNumber;
                            // A frame line number of 0 means no frame-specific line, so the
                            // function's own source line is used.
-                           if (frame.LineNumber != 0)
+                           if (frame.Frame.LineNumber != 0)
                            {
-                               lineNumber = frame.LineNumber;
+                               lineNumber = frame.Frame.LineNumber;
                            }
 
                            this.m_snapshotNavigator.ShowSourceDocument(documentPath, lineNumber);
@@ -92,7 +92,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                    }
 
                    var frame = this.viewModel.SelectedFrame;
-                   return frame != null && frame.Function != null && frame.Function.SourceInfo != null
+                   return frame != null && frame.Frame?.Function != null && frame.Frame.Function.SourceInfo != null
 && snapshotNavigator != null && snapshotNavigator.CanShowSource;
                });
 
@@ -246,14 +246,14 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     }
 
                     string? assemblyName = null;
-                    ManagedAssembly? m = frame.Function.GetAssemblyFromFunction();
+                    ManagedAssembly? m = FunctionHelper.GetAssemblyFromFunction(frame.Function);
                     if (m != null)
                     {
-                        assemblyName = Metadata.Managed.TypeName.GetAssemblyName(m, SyntaxLanguage.CSharp, Metadata.Managed.TypeNameOptions.FullName | Metadata.Managed.TypeNameOptions.IncludeKeyTokenPublicKey);
+                        assemblyName = Metadata.Managed.TypeName.GetAssemblyName(m, SyntaxLanguage.CSharp, Metadata.Managed.TypeNameOptions.FullName | Metadata.Managed.TypeNameOptions.IncludePublicKey);
                     }
 
                     var stackFrame = new CallStackFrameItem(viewModel, frame, 
-                        frame.ToString(ProfilerCultureInfo.CurrentCulture, this.functionStringOptions, SyntaxLanguage.CSharp), assemblyName, false, false);
+                        frame.Function.ToString(ProfilerCultureInfo.CurrentCulture, this.functionStringOptions, SyntaxLanguage.CSharp), assemblyName, false, false);
                     frameList[i - skipItems] = stackFrame;
                 }
 

@@ -134,11 +134,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         private void mvm_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(MethodsViewModel.SelectedItem))
+            if (e.PropertyName == nameof(HierarchialMethodsViewModel.SelectedItem))
             {
                 this.UpdateSelectedMethodDetails();
             }
-            else if (e.PropertyName == nameof(MethodsViewModel.Visible) || e.PropertyName == nameof(MethodsViewModel.Active))
+            else if (e.PropertyName == nameof(HierarchialMethodsViewModel.Visible) || e.PropertyName == nameof(HierarchialMethodsViewModel.Active))
             {
                 this.UpdateActiveSubview();
             }
@@ -394,7 +394,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         if (csPredicate != null)
                         {
                             this.MainPresenter.ResourceDetailsPresenter.SelectInstances(
-                                ri => csPredicate(ri.GetCallStack(this.Process)));
+                                ri => csPredicate(ri.CallStack));
                         }
                     }
                 }
@@ -450,14 +450,14 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     {
                         // In the call stacks view, instances are matched against the selected
                         // stack from its first frame.
-                        instancePredicate = ri => selectedItem.CallStack.Matches(ri.GetCallStack(this.Process), 0);
+                        instancePredicate = ri => selectedItem.CallStack.Matches(ri.CallStack, 0);
                     }
                     else
                     {
                         var selectedItem2 = this.methodsViewModel.SelectedItem;
                         var callStackPredicate = GetCallStackPredicate(selectedItem2);
                         if (callStackPredicate != null)
-                        instancePredicate = ri => callStackPredicate(ri.GetCallStack(this.Process));
+                        instancePredicate = ri => callStackPredicate(ri.CallStack);
                     }
 
                     if (instancePredicate != null)
@@ -1270,7 +1270,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             {
                 FunctionBase topFunction = null;
 
-                flags = m_callStackViewSettings.IncludeChildDetails ? IncludeAllocations.Descendants : 0;
+                flags = m_callStackViewSettings.IncludeChildDetails ? IncludeAllocations.Child : 0;
                 var op = Comparison.GetFunctionDetailsAsync(m_currentFilter, this.PresenterSettings.AssociateMemory, stacks, mergedStacks,
                     topFunction,
                     flags,
@@ -1777,7 +1777,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 var toExpand = new HashSet<MethodsViewItem>();
                 if (this.methodsViewModel.ExpandedNodes != null)
                 {
-                    foreach (var node in this.methodsViewModel.ExpandedNodes)
+                    foreach (MethodsViewItem node in this.methodsViewModel.ExpandedNodes)
                         toExpand.Add(node);
                 }
 
@@ -1872,7 +1872,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         var toExpand = new HashSet<MethodsViewItem>();
                         if (this.methodsViewModel.ExpandedNodes != null)
                         {
-                            foreach (var node in this.methodsViewModel.ExpandedNodes)
+                            foreach (MethodsViewItem node in this.methodsViewModel.ExpandedNodes)
                                 toExpand.Add(node);
                         }
 

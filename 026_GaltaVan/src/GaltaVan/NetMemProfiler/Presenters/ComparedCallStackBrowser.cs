@@ -51,7 +51,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             get
             {
                 if (this.PresenterSettings == null)
-                    return FunctionVisibilityLevel.LeastImportant;
+                    return FunctionVisibilityLevel.All;
 
                 return this.PresenterSettings.FramesVisibilityLevel;
             }

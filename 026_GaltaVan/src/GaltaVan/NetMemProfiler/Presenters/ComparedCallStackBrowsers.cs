@@ -250,7 +250,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 if (m_type == null)
                     return base.HasAllocationInfo;
 
-                return m_type.AllocationsIncluded != IncludeMode.None;
+                return m_type.AllocationsIncluded != PartialTypeCallStackFlags.None;
             }
         }
 

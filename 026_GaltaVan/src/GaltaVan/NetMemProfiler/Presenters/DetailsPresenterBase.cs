@@ -101,7 +101,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         protected bool HasFullInstanceTracking => this.Comparison.HasFullInstanceTracking;
 
-        protected bool HasInstanceCallStacks => this.Comparison.HasComparisonCallStacks;
+        protected bool HasComparisonCallStacks => this.Comparison.HasComparisonCallStacks;
+
+        protected bool HasInstanceCallStacks => this.Comparison.HasInstanceCallStacks;
 
         protected bool IsPeakComparison => this.Comparison.IsPeakComparison;
 

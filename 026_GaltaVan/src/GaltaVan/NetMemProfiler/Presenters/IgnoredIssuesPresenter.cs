@@ -156,7 +156,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             ((ProfilerApplicationCore)ProfilerApplication.Current).SaveDefaultIgnoredIssues();
             // Saves before notifying, so any listener that reloads the defaults sees the stored
             // set.
-            ProfilerApplication.Current.NotifyIgnoredIssuesChanged();
+            ((ProfilerApplicationCore)ProfilerApplication.Current).NotifyIgnoredIssuesChanged();
         }
 
         protected override void ResetDefault()

@@ -46,7 +46,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             var viewModel = this.ViewModel;
             // A copy is stored so that later changes to the caller's list cannot shift indexes
             // under the navigator.
-            viewModel.MemoryLeaks = memoryLeaks.AsReadOnlyCopy();
+            viewModel.MemoryLeaks = new List<MemoryLeak>(memoryLeaks).AsReadOnly();
             viewModel.Navigator.Count = viewModel.MemoryLeaks.Count;
             viewModel.Navigator.Position = viewModel.MemoryLeaks.Count <= 0 ? (int?)null : 1;
             // The navigator is shown only when there is more than one leak to step through.

@@ -22,6 +22,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
             this.viewModel = viewModel;
         }
 
+        protected bool EnableGCHandleIdentification => this.Application.Preferences.EnableGCHandleIdentification;
+
         public Task ExpandPathAsync(TypeInstanceId fromInstance, TypeInstanceId rootInstance)
         {
             TNode? node = this.FindNodeForInstance(fromInstance);

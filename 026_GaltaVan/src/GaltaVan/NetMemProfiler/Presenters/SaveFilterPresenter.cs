@@ -86,7 +86,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 this.m_filterDefinition.Name = m_settings.FilterName;
                 destination.Add(m_filterDefinition);
                 // The default filters are saved whichever destination was chosen.
-                this.application.SaveDefaultFilters();
+                ((ProfilerApplicationCore)this.application).SaveDefaultFilters();
                 // The chosen storage type becomes the preselected destination next time.
                 this.m_preferences.DefaultFilterStorage = m_settings.DestinationItem.Type;
 

@@ -124,7 +124,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 				startItems.Add(
 					new StartProfilingItem
 					{
-						ProfilingType = ProfilingType.VisualStudioStartProject,
+						ProfilingType = ProfilingType.StartupSolutionTarget,
 						Text = "Profile Visual Studio startup project",
 						Image = WpfResources.GetSingleThemedBitmap("Toolbar24/VisualStudioProject24.png")
 					});
@@ -140,21 +140,21 @@ namespace GaltaVan.NetMemProfiler.Presenters
 			startItems.Add(
 				new StartProfilingItem
 				{
-					ProfilingType = ProfilingType.AspNet,
+					ProfilingType = ProfilingType.IIS,
 					Text = "Profile ASP.NET",
 					Image = WpfResources.GetSingleThemedBitmap("Toolbar24/ProfileASP.png")
 				});
 			startItems.Add(
 				new StartProfilingItem
 				{
-					ProfilingType = ProfilingType.WindowsStore,
+					ProfilingType = ProfilingType.WinStoreApp,
 					Text = "Profile Windows app",
 					Image = WpfResources.GetSingleThemedBitmap("Toolbar24/Store24.png")
 				});
 			startItems.Add(
 				new StartProfilingItem
 				{
-					ProfilingType = ProfilingType.WindowsService,
+					ProfilingType = ProfilingType.Service,
 					Text = "Profile Windows service",
 					Image = WpfResources.GetSingleThemedBitmap("Toolbar24/ProfileService.png")
 				});
@@ -171,7 +171,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 				},
 				new StartProfilingItem
 				{
-					ProfilingType = ProfilingType.ImportDump,
+					ProfilingType = ProfilingType.MemoryDumpImport,
 					Text = "Import memory dump",
 					Image = WpfResources.GetSingleThemedBitmap("Toolbar24/ImportMemoryDump.png")
 				},

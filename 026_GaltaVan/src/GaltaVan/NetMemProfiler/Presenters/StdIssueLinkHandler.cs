@@ -287,7 +287,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                             new ReferencesPathLink(
                                 sourceInstances[0],
                                 link.InstanceId,
-                                ReferencesPathDirection.FromDebuggerDisplayAttribute),
+                                ReferencesPathDirection.Reference),
                                                         null));
                     formattedTextBuilder.AppendPlain(")");
                 }
@@ -332,7 +332,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                             new ReferencesPathLink(
                                 currentInstances[0],
                                 link.SourceInstance,
-                                ReferencesPathDirection.ToDebuggerDisplayAttribute),
+                                ReferencesPathDirection.Referrer),
                                                         null));
                     formattedTextBuilder.AppendPlain(")");
                 }
@@ -540,7 +540,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             m_mainPresenter.ShowTypeInstanceDetails(fromInstance, true, true);
             var instDetails = m_mainPresenter.TypeInstanceDetailsPresenter;
 
-            if (referencesPathLink.Direction == ReferencesPathDirection.ToDebuggerDisplayAttribute)
+            if (referencesPathLink.Direction == ReferencesPathDirection.Referrer)
             {
                 var referrersPresenter = instDetails?.ReferrersPresenter;
                 if (referrersPresenter != null && instDetails.SelectedInstance?.InstanceId == fromInstance)
@@ -549,7 +549,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     _ = referrersPresenter.ExpandPathAsync(fromInstance, referencesPathLink.ToInstance);
                 }
             }
-            else if (referencesPathLink.Direction == ReferencesPathDirection.FromDebuggerDisplayAttribute)
+            else if (referencesPathLink.Direction == ReferencesPathDirection.Reference)
             {
                 var refPresenter = instDetails?.ReferencesPresenter;
                 if (refPresenter != null && instDetails.SelectedInstance?.InstanceId == fromInstance)

@@ -219,7 +219,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             {
                 foreach (var s in combinedStorages.Storages)
                 {
-                    items.AddRange(GetStorableItems(s));
+                    items.AddRange(GetStorableItems((StorableStorageItem<TStorable>)s));
                 }
             }
 

@@ -68,7 +68,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             commonGroup.Caption = "Common";
             commonGroup.IsExpanded = true;
             commonGroup.Items = new[] { collectSnapshotItem, stopProfilingItem, showRealTimeItem };
-            commonGroup.PropertyChanged += group_PropertyChanged;
+            ((INotifyPropertyChanged)commonGroup).PropertyChanged += group_PropertyChanged;
 
             UpdateVisibility();
         }
@@ -141,7 +141,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
             if (this.commonGroup != null)
             {
-                this.commonGroup.PropertyChanged -= this.group_PropertyChanged;
+                ((INotifyPropertyChanged)this.commonGroup).PropertyChanged -= this.group_PropertyChanged;
                 this.commonGroup = null; 
             }
 
@@ -242,7 +242,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             foreach (var group in this.ViewModel.TaskGroups)
             {
                 if (group != this.commonGroup)
-                    group.PropertyChanged -= guideGroup_PropertyChanged;
+                    ((INotifyPropertyChanged)group).PropertyChanged -= guideGroup_PropertyChanged;
             }
 
             this.ViewModel.TaskGroups.AddRange(groups, true);
@@ -250,7 +250,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             foreach (var group in this.ViewModel.TaskGroups)
             {
                 if (group != this.commonGroup)
-                    group.PropertyChanged += guideGroup_PropertyChanged;
+                    ((INotifyPropertyChanged)group).PropertyChanged += guideGroup_PropertyChanged;
             }
         }
 
@@ -341,9 +341,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         bool canCreateRunner = true;
                         string cannotCreateReason = null;
                         var session = this.Session as ActiveSession;
-                        // A runner needs a session that is still running. Viewing or stopped
+                        // A runner needs a session that is still running. Idle or stopped
                         // sessions are refused with a message.
-                        if (session == null || session.State == ActiveSessionState.Viewing || session.State == ActiveSessionState.Stopped)
+                        if (session == null || session.State == ActiveSessionState.Idle || session.State == ActiveSessionState.Stopped)
                         {
                             dbgLogger.Warn($"No active session");
                             canCreateRunner = false;
@@ -405,7 +405,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             {
                 // The pane is shown while the session is running. After a stop, it stays only if
                 // the current runner asks to be shown after stop.
-                if (session.State != ActiveSessionState.Viewing && session.State != ActiveSessionState.Stopped)
+                if (session.State != ActiveSessionState.Idle && session.State != ActiveSessionState.Stopped)
                     this.ViewModel.Visible = true;
                 else
                 {

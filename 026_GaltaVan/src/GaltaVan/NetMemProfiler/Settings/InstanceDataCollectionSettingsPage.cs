@@ -194,7 +194,7 @@ namespace GaltaVan.NetMemProfiler.Settings
 					{
 						return string.Format(ProfilerCultureInfo.CurrentCulture, "collect instance data if instance is of type {0}.", BuildClassesString(classes));
 					}
-				case InstanceDataCollection.DataLessThan:
+				case InstanceDataCollection.AlwaysIfSizeLess:
 					// Size-only wording names "bytes", while the typed variants below print the
 					// bare size.
 					if (isAny)
@@ -205,7 +205,7 @@ namespace GaltaVan.NetMemProfiler.Settings
 					{
 						return string.Format(ProfilerCultureInfo.CurrentCulture, "collect instance data if instance size is less than {0} and the type is {1}.", rule.Size, BuildClassesString(classes));
 					}
-				case InstanceDataCollection.OnlyClass:
+				case InstanceDataCollection.Never:
 					if (isAny)
 					{
 						return "collect instance data.";
@@ -214,7 +214,7 @@ namespace GaltaVan.NetMemProfiler.Settings
 					{
 						return string.Format(ProfilerCultureInfo.CurrentCulture, "collect instance data if instance is of type {0}.", BuildClassesString(classes));
 					}
-				case InstanceDataCollection.DataGreaterThan:
+				case InstanceDataCollection.NeverIfSizeGreater:
 					if (isAny)
 					{
 						return string.Format(ProfilerCultureInfo.CurrentCulture, "collect instance data if instance size is greater than {0} bytes", rule.Size);

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 using Microsoft.Win32;
+using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 using System.Collections;
 
 using DevExpress.XtraEditors.Controls;
@@ -113,10 +114,10 @@ namespace GaltaVan.NetMemProfiler.Settings
 				// item instead.
 				switch ( profilingType )
 				{
-					case ProfilingType.AspNet:
-					case ProfilingType.WebDev:
-					case ProfilingType.AspNetCore:
-						profilingType = ProfilingType.AspNet;
+					case ProfilingType.IIS:
+					case ProfilingType.WebDevServer:
+					case ProfilingType.IISExpress:
+						profilingType = ProfilingType.IIS;
 						break;
 				}
 
@@ -233,27 +234,27 @@ namespace GaltaVan.NetMemProfiler.Settings
 			// Project-based items are also offered when the edited settings already use a project
 			// type, so that an existing selection stays representable even when solution items are
 			// excluded.
-			if ( m_includeSolutionItems || ProfilingType == ProfilingType.CurrentProjectSelected || ProfilingType == ProfilingType.CurrentProject )
+			if ( m_includeSolutionItems || ProfilingType == ProfilingType.SelectedSolutionTarget || ProfilingType == ProfilingType.StartupSolutionTarget )
 			{
 				items = new object[]
 							{
-								new ProcessTypeItem(ProfilingType.CurrentProject),
-								new ProcessTypeItem(ProfilingType.Standalone),
-                                new ProcessTypeItem(ProfilingType.WindowsApp),
+								new ProcessTypeItem(ProfilingType.StartupSolutionTarget),
+								new ProcessTypeItem(ProfilingType.Application),
+                                new ProcessTypeItem(ProfilingType.WinStoreApp),
 								new ProcessTypeItem(ProfilingType.Silverlight),
-                                new ProcessTypeItem(ProfilingType.AspNet),
-								new ProcessTypeItem(ProfilingType.WpfBrowserApp),
+                                new ProcessTypeItem(ProfilingType.IIS),
+								new ProcessTypeItem(ProfilingType.WpfBrowserApplication),
 								new ProcessTypeItem(ProfilingType.Service),
 								new ProcessTypeItem(ProfilingType.None)
 							};
 			}
 			else
 			{
-				items = new object[] { new ProcessTypeItem(ProfilingType.Standalone),
-                                       new ProcessTypeItem(ProfilingType.WindowsApp),
+				items = new object[] { new ProcessTypeItem(ProfilingType.Application),
+                                       new ProcessTypeItem(ProfilingType.WinStoreApp),
                                        new ProcessTypeItem(ProfilingType.Silverlight),
-                                       new ProcessTypeItem(ProfilingType.AspNet),
-                                       new ProcessTypeItem(ProfilingType.WpfBrowserApp),
+                                       new ProcessTypeItem(ProfilingType.IIS),
+                                       new ProcessTypeItem(ProfilingType.WpfBrowserApplication),
                                        new ProcessTypeItem(ProfilingType.Service),
                                        new ProcessTypeItem(ProfilingType.None)
                                      };
@@ -279,16 +280,16 @@ namespace GaltaVan.NetMemProfiler.Settings
         {
             switch (ProfilingType)
             {
-                case ProfilingType.AspNet:
-                case ProfilingType.WebDev:
-                case ProfilingType.AspNetCore:
+                case ProfilingType.IIS:
+                case ProfilingType.WebDevServer:
+                case ProfilingType.IISExpress:
                     ActivePanel = aspPanel;
                     UpdateAspPanel();
                     break;
-                case ProfilingType.Standalone:
+                case ProfilingType.Application:
                     ActivePanel = standAlonePanel;
                     break;
-                case ProfilingType.WpfBrowserApp:
+                case ProfilingType.WpfBrowserApplication:
                     ActivePanel = wpfBrowserPanel;
                     break;
                 case ProfilingType.Service:
@@ -316,23 +317,23 @@ namespace GaltaVan.NetMemProfiler.Settings
 		    {
 		        switch (m_profilingType)
 		        {
-		            case ProfilingType.CurrentProject:
+		            case ProfilingType.StartupSolutionTarget:
 		                return "Startup target of current Visual Studio project";
-		            case ProfilingType.CurrentProjectSelected:
+		            case ProfilingType.SelectedSolutionTarget:
 		                return "Selected target of current Visual Studio project";
-		            case ProfilingType.Standalone:
+		            case ProfilingType.Application:
 		                return "Standalone application";
-                    case ProfilingType.AspNet:
-                    case ProfilingType.WebDev:
-                    case ProfilingType.AspNetCore:
+                    case ProfilingType.IIS:
+                    case ProfilingType.WebDevServer:
+                    case ProfilingType.IISExpress:
 		                return "ASP.NET application";
-		            case ProfilingType.WpfBrowserApp:
+		            case ProfilingType.WpfBrowserApplication:
 		                return "WPF Browser Application";
 		            case ProfilingType.Service:
 		                return "Windows Service";
 		            case ProfilingType.Silverlight:
 		                return "Silverlight application";
-		            case ProfilingType.WindowsApp:
+		            case ProfilingType.WinStoreApp:
 		                return "Windows app";
 		            case ProfilingType.None:
 		                return "None (settings only project)";
@@ -357,7 +358,7 @@ namespace GaltaVan.NetMemProfiler.Settings
 			{
 				switch ( m_editStartInfo.ProfilingType )
 				{
-					case ProfilingType.Standalone:
+					case ProfilingType.Application:
 						string path = exePathEdit.Text;
 						if ( path.Length == 0 )
 						{
@@ -391,7 +392,7 @@ namespace GaltaVan.NetMemProfiler.Settings
 							errorProvider.SetError( workingDirEdit, null );
 
 						break;
-					case ProfilingType.WpfBrowserApp:
+					case ProfilingType.WpfBrowserApplication:
 						path = browserAppEdit.Text;
 						if ( path.Length == 0 )
 						{
@@ -416,9 +417,9 @@ namespace GaltaVan.NetMemProfiler.Settings
 						}
 
 						break;
-					case ProfilingType.AspNet:
-					case ProfilingType.WebDev:
-					case ProfilingType.AspNetCore:
+					case ProfilingType.IIS:
+					case ProfilingType.WebDevServer:
+					case ProfilingType.IISExpress:
 						// ASP.NET validation, including error display, is left entirely to the
 						// helper.
 						valid = m_aspUIHelper.Validate(setError);
@@ -577,9 +578,9 @@ namespace GaltaVan.NetMemProfiler.Settings
 			{
 				// The program path is not data-bound; it is shown in whichever edit box matches
 				// the type, and the other box keeps its old text.
-				if ( m_editStartInfo.ProfilingType == ProfilingType.Standalone )
+				if ( m_editStartInfo.ProfilingType == ProfilingType.Application )
 					exePathEdit.Text = m_editStartInfo.ProgramPath;
-				else if ( m_editStartInfo.ProfilingType == ProfilingType.WpfBrowserApp )
+				else if ( m_editStartInfo.ProfilingType == ProfilingType.WpfBrowserApplication )
 					browserAppEdit.Text = m_editStartInfo.ProgramPath;
 			}
 

@@ -736,8 +736,8 @@ namespace GaltaVan.NetMemProfiler.ViewModels
                 }
 
                 info.AllowedProcesses = GaltaVan.Profiler.ProfilerSettings.Edition == ProfilerEdition.Professional
-                    ? AllowedProcess.AppPoolsPro
-                    : AllowedProcess.AppPoolsStd;
+                    ? AllowedProcess.All
+                    : AllowedProcess.FirstManaged;
                 info.AllowedAppPoolNames = appPoolNames;
             }
             else if (this.UseIISExpress)
@@ -753,8 +753,8 @@ namespace GaltaVan.NetMemProfiler.ViewModels
                 info.IISExpressConfig = this.IisExpressConfigFile;
 
                 info.AllowedProcesses = GaltaVan.Profiler.ProfilerSettings.Edition == ProfilerEdition.Professional
-                    ? AllowedProcess.ExpressPro
-                    : AllowedProcess.ExpressStd;
+                    ? AllowedProcess.All
+                    : AllowedProcess.FirstManaged;
 
                 info.Site = this.SelectedIisExpressItem?.Name;
             }

@@ -127,7 +127,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
             ManagedAssembly? assembly = FunctionHelper.GetAssemblyFromFunction(frame.Function);
             if (assembly != null)
             {
-                assemblyName = TypeName.GetAssemblyName(assembly, nameProvider.Language, TypeNameOptions.FullName | TypeNameOptions.IncludeKeyTokenPublicKey);
+                assemblyName = TypeName.GetAssemblyName(assembly, nameProvider.Language, TypeNameOptions.FullName | TypeNameOptions.IncludePublicKey);
             }
 
             string text = frame.Function.ToString(ProfilerCultureInfo.CurrentCulture, options, nameProvider.Language);

@@ -35,14 +35,14 @@ namespace GaltaVan.NetMemProfiler.ViewModels
 
          this.IncludeItems = new IncludeAllocationsItem[]
          {
-                new IncludeAllocationsItem(IncludeAllocations.Live),
-                new IncludeAllocationsItem(IncludeAllocations.New),
-                new IncludeAllocationsItem(IncludeAllocations.WhatIf)
+                new IncludeAllocationsItem(IncludeAllocations.Direct),
+                new IncludeAllocationsItem(IncludeAllocations.Indirect),
+                new IncludeAllocationsItem(IncludeAllocations.Child)
          };
          this.VisibilityItems = new FunctionVisibilityItem[] {
-              new FunctionVisibilityItem(FunctionVisibilityLevel.Low),
-              new FunctionVisibilityItem(FunctionVisibilityLevel.Medium),
-              new FunctionVisibilityItem(FunctionVisibilityLevel.High),
+              new FunctionVisibilityItem(FunctionVisibilityLevel.Source),
+              new FunctionVisibilityItem(FunctionVisibilityLevel.ExternalPublic),
+              new FunctionVisibilityItem(FunctionVisibilityLevel.All),
          };
 
          this.MethodValueItems = new MethodValueItem[] {

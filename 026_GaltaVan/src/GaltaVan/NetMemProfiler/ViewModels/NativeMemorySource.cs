@@ -1,3 +1,4 @@
+using GaltaVan.NetMemProfiler.Properties;
 using PropertyGridSettings.Metadata;
 
 namespace GaltaVan.NetMemProfiler.ViewModels

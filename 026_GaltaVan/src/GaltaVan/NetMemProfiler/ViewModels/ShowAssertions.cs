@@ -1,4 +1,5 @@
 using System.Runtime.CompilerServices;
+using GaltaVan.NetMemProfiler.Properties;
 using PropertyGridSettings.Metadata;
 
 namespace GaltaVan.NetMemProfiler.ViewModels

@@ -27,9 +27,9 @@ namespace GaltaVan.NetMemProfiler.Views
                 case ColumnType.Percentage:
                     switch (col.ProgressType)
                     {
-                        case NumericProgressType.SolidFill:
-                        case NumericProgressType.GradientFill:
-                        case NumericProgressType.RectangularMinMax:
+                        case NumericProgressType.None:
+                        case NumericProgressType.Summary:
+                        case NumericProgressType.Custom:
                             break;
 
                         default:

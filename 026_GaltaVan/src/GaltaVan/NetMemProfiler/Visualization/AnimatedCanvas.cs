@@ -387,6 +387,22 @@ namespace GaltaVan.NetMemProfiler.Visualization
             return this.m_interactors.AsReadOnly();
         }
 
+        /// <summary>
+        /// Adds an interactor and starts it on this canvas; the interactors get the mouse input in the
+        /// order they were added.
+        /// </summary>
+        public void AddInteractor(ICanvasInteractor interactor)
+        {
+            this.m_interactors.Add(interactor);
+            interactor.Start(this);
+        }
+
+        public void RemoveInteractor(ICanvasInteractor interactor)
+        {
+            if (this.m_interactors.Remove(interactor))
+                interactor.Stop();
+        }
+
         public abstract CanvasElement HitTest(PointD point);
 
         public abstract PointD ToContainer(PointD canvasPoint);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Input;
 
 using GaltaVan.Mvvm;
+using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Graph;
 using GaltaVan.UI;
 

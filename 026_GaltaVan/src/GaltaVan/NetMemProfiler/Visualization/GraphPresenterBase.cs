@@ -563,7 +563,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
         /// Runs a synchronous layout as a non-cancellable task, blocking on the provider's result
         /// inside the task.
         /// </summary>
-        public void PerformLayout(GraphAnimation animation, VisualNode stableNode, VisualGraphChanges graphChanges, bool[] fixedLayers)
+        public void PerformLayout(GraphAnimation animation, VisualNode stableNode, VisualGraphChanges graphChanges, bool[] fixedLayers = null)
         {
             this.ExecuteLayoutTask(
                 false,

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Graph;
 using System;
 using System.Linq;
@@ -351,7 +352,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
                 var edge = new GraphEdgeKey<T>(fromNode, toNode);
                 // Edges missing from the full graph are never reported as highlighted, even if the
                 // root-path graph lists them.
-                if (fullGraph.ContainsEdge(edge))
+                if (fullGraph.GetEdgeData(edge) != null)
                 {
                     return rootPathsGraph.Edges.Contains(edge);
                 }

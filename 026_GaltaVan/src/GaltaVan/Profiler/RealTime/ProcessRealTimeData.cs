@@ -50,6 +50,9 @@ namespace GaltaVan.Profiler.RealTime
         /// <summary>Raised when a comment has been added to the real-time data.</summary>
         public event EventHandler RealTimeCommentAdded;
 
+        /// <summary>The comments of the real-time data, in the order they were added; read under the read lock.</summary>
+        public IList<RealTimeComment> Comments { get; } = new List<RealTimeComment>();
+
         /// <summary>The real-time data of a runtime of the process, created on first request.</summary>
         public RuntimeRealTimeData GetRuntimeData(ManagedRuntime runtime)
         {

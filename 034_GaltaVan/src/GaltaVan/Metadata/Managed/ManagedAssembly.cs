@@ -17,6 +17,14 @@ namespace GaltaVan.Metadata.Managed
             this.uniqueId = uniqueId;
         }
 
+        /// <summary>
+        /// The id of the assembly, unique within the session.
+        /// </summary>
+        public int Uid
+        {
+            get { return uniqueId; }
+        }
+
         public AssemblyName AssemblyName
         {
             get { return assemblyName; }

@@ -55,6 +55,8 @@ namespace GaltaVan.Metadata.Managed
         /// <summary>False for a type known only by its id, whose metadata is not read yet.</summary>
         internal bool IsResolved => this.isResolved;
 
+        internal bool IsPublic => this.isPublic;
+
         public string Name
         {
             get { return name; }
@@ -71,6 +73,11 @@ namespace GaltaVan.Metadata.Managed
         public ManagedType DeclaringType { get; internal set; }
 
         public ManagedAssembly Assembly { get; internal set; }
+
+        /// <summary>
+        /// The module that declares the type; null while unknown.
+        /// </summary>
+        public ManagedModule Module { get; internal set; }
 
         public CorElementType CorElementType
         {

@@ -284,5 +284,10 @@ namespace GaltaVan.Metadata.Managed
         {
             return managedType.ToString();
         }
+
+        public string ToString(SyntaxLanguage language, TypeNameOptions options)
+        {
+            return managedType.ToString(language, options);
+        }
     }
 }

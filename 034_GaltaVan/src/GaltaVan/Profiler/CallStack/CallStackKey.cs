@@ -26,7 +26,7 @@ namespace GaltaVan.Profiler
             get { return this.functionId; }
         }
 
-        CallStackId ICallStackKey.FunctionId
+        CallStackId ICallStackKey.CallStackId
         {
             get { return this.functionId; }
         }

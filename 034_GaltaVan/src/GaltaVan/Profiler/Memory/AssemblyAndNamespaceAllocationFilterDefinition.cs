@@ -31,7 +31,7 @@ namespace GaltaVan.Profiler.Memory
 
             // The base constructor has already read assembly.FullName to build the display name,
             // so a null assembly fails there before this check runs.
-            ExceptionUtils.AssertArgumentNotNull(assembly, nameof(assembly));
+            ArgumentChecker.NotNull(assembly, nameof(assembly));
             m_assemblyName = assembly.FullName;
 
             m_namespace = @namespace;

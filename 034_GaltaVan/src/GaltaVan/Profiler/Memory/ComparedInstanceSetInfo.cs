@@ -60,12 +60,110 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
+        /// The live instances that are new to the compared snapshot, and the instances of the base
+        /// snapshot that it no longer holds.
+        /// </summary>
+        public virtual int NewLiveInstancesCount
+        {
+            get { return this.newLiveInstances; }
+        }
+
+        public virtual int RemovedLiveInstancesCount
+        {
+            get { return this.removedLiveInstances; }
+        }
+
+        public virtual long NewBytesCount
+        {
+            get { return this.newLiveBytes; }
+        }
+
+        public virtual long RemovedBytesCount
+        {
+            get { return this.removedLiveBytes; }
+        }
+
+        private int newLiveInstances;
+        private long newLiveBytes;
+        private int removedLiveInstances;
+        private long removedLiveBytes;
+
+        /// <summary>
+        /// Counts live instances (already added) that the base snapshot doesn't hold.
+        /// </summary>
+        internal void AddNewInstances(int nInstances, long instancesSize)
+        {
+            this.newLiveInstances += nInstances;
+            this.newLiveBytes += instancesSize;
+        }
+
+        /// <summary>
+        /// Counts base snapshot instances (already removed) that the compared snapshot doesn't hold.
+        /// </summary>
+        internal void AddRemovedInstances(int nInstances, long instancesSize)
+        {
+            this.removedLiveInstances += nInstances;
+            this.removedLiveBytes += instancesSize;
+        }
+
+        /// <summary>
+        /// The size of the largest and of the smallest live instance; null while the set has no
+        /// single instance counted.
+        /// </summary>
+        public long? MaxSize
+        {
+            get { return this.sizedInstances > 0 ? this.maxSize : (long?)null; }
+        }
+
+        public long? MinSize
+        {
+            get { return this.sizedInstances > 0 ? this.minSize : (long?)null; }
+        }
+
+        /// <summary>
+        /// The instances allocated between the two snapshots.
+        /// </summary>
+        public int AllocatedInstancesCount
+        {
+            get { return this.allocatedInstances; }
+        }
+
+        public long AllocatedBytesCount
+        {
+            get { return this.allocatedBytes; }
+        }
+
+        private int sizedInstances;
+        private long maxSize;
+        private long minSize;
+        private int allocatedInstances;
+        private long allocatedBytes;
+
+        /// <summary>
+        /// Counts the allocations made between the two snapshots.
+        /// </summary>
+        internal void AddAllocatedInstances(int nInstances, long instancesSize)
+        {
+            this.allocatedInstances += nInstances;
+            this.allocatedBytes += instancesSize;
+        }
+
+        /// <summary>
         /// Adds instances of the compared snapshot.
         /// </summary>
         internal void AddResourceInstances(int nInstances, long instancesSize)
         {
             this.liveInstances += nInstances;
             this.liveBytes += instancesSize;
+            // Single instances give the size range: one instance of 64 bytes sets min and max to 64.
+            if (nInstances == 1)
+            {
+                if (this.sizedInstances == 0 || instancesSize > this.maxSize)
+                    this.maxSize = instancesSize;
+                if (this.sizedInstances == 0 || instancesSize < this.minSize)
+                    this.minSize = instancesSize;
+                this.sizedInstances++;
+            }
             this.deltaLiveInstances += nInstances;
             this.deltaLiveBytes += instancesSize;
             this.ValidateFlags();

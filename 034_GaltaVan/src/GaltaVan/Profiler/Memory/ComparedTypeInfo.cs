@@ -33,7 +33,7 @@ namespace GaltaVan.Profiler.Memory
             get { return this.type; }
         }
 
-        public int NewLiveInstancesCount
+        public override int NewLiveInstancesCount
         {
             get { return this.newInstances.Count; }
         }
@@ -43,7 +43,7 @@ namespace GaltaVan.Profiler.Memory
             get { return this.newLiveBytes; }
         }
 
-        public int RemovedLiveInstancesCount
+        public override int RemovedLiveInstancesCount
         {
             get { return this.removedInstances.Count; }
         }
@@ -51,6 +51,92 @@ namespace GaltaVan.Profiler.Memory
         public long RemovedLiveBytesCount
         {
             get { return this.removedLiveBytes; }
+        }
+
+        public override long NewBytesCount
+        {
+            get { return this.newLiveBytes; }
+        }
+
+        public override long RemovedBytesCount
+        {
+            get { return this.removedLiveBytes; }
+        }
+
+        /// <summary>
+        /// Live disposed instances: all, the new ones, and the change from the base snapshot;
+        /// the removed ones are the disposed instances of the base snapshot no longer held.
+        /// </summary>
+        public int DisposedInstancesCount => this.disposed.Live;
+        public int NewDisposedInstancesCount => this.newDisposed;
+        public int RemovedDisposedInstancesCount => this.removedDisposed;
+        public int DeltaDisposedInstancesCount => this.disposed.Delta;
+
+        /// <summary>
+        /// Live instances of a disposable type that have not been disposed.
+        /// </summary>
+        public int UndisposedInstancesCount => this.undisposed.Live;
+        public int DeltaUndisposedInstancesCount => this.undisposed.Delta;
+
+        public int MemoryLeakInstancesCount => this.memoryLeaks.Live;
+        public int DeltaMemoryLeakInstancesCount => this.memoryLeaks.Delta;
+
+        /// <summary>
+        /// Live instances that no root reaches.
+        /// </summary>
+        public int UnreachableInstancesCount => this.unreachableInstances;
+        public long UnreachableBytesCount => this.unreachableBytes;
+
+        // Finalizations, allocations per generation, peaks, collections and held sizes are not
+        // in the snapshots that this comparison reads: null means not collected.
+        public int? FinalizedInstancesCount => null;
+        public int? DeltaFinalizedInstancesCount => null;
+        public int? Gen0AllocsCount => null;
+        public int? Gen1AllocsCount => null;
+        public int? Gen2AllocsCount => null;
+        public int? LargeAllocsCount => null;
+        public int? PeakInstancesCount => null;
+        public long? PeakBytesCount => null;
+        public int? CollectedInstancesCount => null;
+        public long? CollectedBytesCount => null;
+        public int? HeldInstancesCount => null;
+        public long? HeldBytesCount => null;
+
+        private struct StateCount
+        {
+            internal int Live;
+            internal int Delta;
+        }
+
+        private StateCount disposed;
+        private StateCount undisposed;
+        private StateCount memoryLeaks;
+        private int newDisposed;
+        private int removedDisposed;
+        private int unreachableInstances;
+        private long unreachableBytes;
+
+        /// <summary>
+        /// Counts the states of an instance of the primary snapshot (sign 1) or of the base
+        /// snapshot (sign -1, delta only).
+        /// </summary>
+        private void CountStates(TypeInstance instance, int sign)
+        {
+            bool undisposedInstance = this.type.IsDisposable && !instance.IsDisposed;
+            if (sign > 0)
+            {
+                if (instance.IsDisposed) this.disposed.Live++;
+                if (undisposedInstance) this.undisposed.Live++;
+                if (instance.IsMemoryLeak) this.memoryLeaks.Live++;
+                if (!instance.IsReachable)
+                {
+                    this.unreachableInstances++;
+                    this.unreachableBytes += instance.Size;
+                }
+            }
+            if (instance.IsDisposed) this.disposed.Delta += sign;
+            if (undisposedInstance) this.undisposed.Delta += sign;
+            if (instance.IsMemoryLeak) this.memoryLeaks.Delta += sign;
         }
 
         public ReadOnlyCollection<TypeInstanceId> NewInstances
@@ -69,10 +155,13 @@ namespace GaltaVan.Profiler.Memory
         internal void AddLiveInstance(TypeInstance instance)
         {
             this.AddResourceInstances(1, instance.Size);
+            this.CountStates(instance, 1);
             if (instance.IsNew)
             {
                 this.newInstances.Add(instance.InstanceId);
                 this.newLiveBytes += instance.Size;
+                if (instance.IsDisposed)
+                    this.newDisposed++;
             }
         }
 
@@ -85,6 +174,9 @@ namespace GaltaVan.Profiler.Memory
             this.RemoveResourceInstances(1, instance.Size);
             this.removedInstances.Add(instance.InstanceId);
             this.removedLiveBytes += instance.Size;
+            this.CountStates(instance, -1);
+            if (instance.IsDisposed)
+                this.removedDisposed++;
         }
 
         /// <summary>
@@ -94,6 +186,7 @@ namespace GaltaVan.Profiler.Memory
         internal void AddRetainedInstance(TypeInstance comparisonInstance)
         {
             this.RemoveResourceInstances(1, comparisonInstance.Size);
+            this.CountStates(comparisonInstance, -1);
         }
     }
 }

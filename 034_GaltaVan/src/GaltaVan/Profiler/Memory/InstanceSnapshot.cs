@@ -17,6 +17,25 @@ namespace GaltaVan.Profiler.Memory
         private readonly Dictionary<uint, List<RootReferrer>> rootReferrers = new Dictionary<uint, List<RootReferrer>>();
         private readonly Dictionary<ResourceTracker.ResourceInstanceId, ResourceTracker.ResourceInstanceBase> resourceInstances = new Dictionary<ResourceTracker.ResourceInstanceId, ResourceTracker.ResourceInstanceBase>();
         private readonly Dictionary<TypeInstanceId, object[]> fieldValues = new Dictionary<TypeInstanceId, object[]>();
+        private readonly Dictionary<Runtime.ManagedRuntime, int> gcCounts = new Dictionary<Runtime.ManagedRuntime, int>();
+
+        /// <summary>
+        /// Stores the number of garbage collections that a runtime had performed when the snapshot
+        /// was collected.
+        /// </summary>
+        public void SetGcCount(Runtime.ManagedRuntime runtime, int gcCount)
+        {
+            this.gcCounts[runtime] = gcCount;
+        }
+
+        /// <summary>
+        /// The number of garbage collections of the runtime at the snapshot; 0 when not known.
+        /// </summary>
+        public int GetGcCount(Runtime.ManagedRuntime runtime)
+        {
+            int gcCount;
+            return runtime != null && this.gcCounts.TryGetValue(runtime, out gcCount) ? gcCount : 0;
+        }
 
         public int InstancesCount
         {
@@ -74,7 +93,7 @@ namespace GaltaVan.Profiler.Memory
         /// Stores the instance data of an instance: the values of its instance fields, base type fields
         /// first, each type's fields in declaration order. A reference field holds a TypeInstanceId, a
         /// value type field the object[] of its own fields, a primitive field its boxed value; a string
-        /// instance stores its text as its one value.
+        /// instance stores its text as its one value, an array its components.
         /// </summary>
         public void SetFieldValues(TypeInstanceId instanceId, params object[] values)
         {

@@ -250,13 +250,21 @@ namespace GaltaVan.Profiler.Memory
             {
                 opInfo.CheckCancelled();
                 if (filter.IsInstanceIncluded(instance.InstanceId, instance.ManagedType, instance.CallStack, GetGeneration(instance)))
+                {
                     info.AddResourceInstances(1, instance.Size);
+                    if (!comparison.Instances.Contains(instance.InstanceId))
+                        info.AddNewInstances(1, instance.Size);
+                }
             }
             foreach (TypeInstance instance in comparison.Instances.Instances)
             {
                 opInfo.CheckCancelled();
                 if (filter.IsInstanceIncluded(instance.InstanceId, instance.ManagedType, instance.CallStack, GetGeneration(instance)))
+                {
                     info.RemoveResourceInstances(1, instance.Size);
+                    if (!primary.Instances.Contains(instance.InstanceId))
+                        info.AddRemovedInstances(1, instance.Size);
+                }
             }
             return info;
         }

@@ -132,9 +132,8 @@ namespace GaltaVan.Profiler.Memory
         /// <summary>
         /// Compares <paramref name="primarySnapshot"/> with <paramref name="secondarySnapshot"/>
         /// again, limited to the given runtime, AppDomain, thread and filter, unless the last
-        /// comparison was of the same snapshots with the same settings. (Generic, so that it does
-        /// not clash with the full comparer's overload in ProfilerComparison.cs, which is preferred
-        /// once that file is built.)
+        /// comparison was of the same snapshots with the same settings. (Generic, as the overload
+        /// of the other version of this class, ProfilerComparison.cs, is not built.)
         /// </summary>
         public async Task UpdateComparisonAsync<TFilter>(
             ProcessSnapshotHeader primarySnapshot,
@@ -289,6 +288,73 @@ namespace GaltaVan.Profiler.Memory
                 this.comparedInstances.TryGetValue(instanceId, out instance);
                 return instance;
             }
+        }
+
+        /// <summary>
+        /// The number of garbage collections that the runtime had performed when the primary
+        /// snapshot was collected.
+        /// </summary>
+        public int GetGcCount(ManagedRuntime runtime)
+        {
+            return this.primarySnapshot.Instances.GetGcCount(runtime);
+        }
+
+        /// <summary>
+        /// The root of a GCHandle pseudo-instance: the GCHandle root of the instance it refers to;
+        /// null when that target has no such root.
+        /// </summary>
+        public GCHandleRootReferrer GetRootFromGCHandle(TypeInstanceId gcHandleInstanceId)
+        {
+            InstanceSnapshot snapshot = this.primarySnapshot.Instances;
+            TypeInstance handle = snapshot.GetTypeInstance(gcHandleInstanceId);
+            if (handle != null)
+            {
+                foreach (TypeInstanceId targetId in handle.GetReferences(ReferencesOption.IncludeUnreachable))
+                {
+                    foreach (RootReferrer root in snapshot.GetRootReferrers(targetId.ToValue()))
+                    {
+                        var gcHandleRoot = root as GCHandleRootReferrer;
+                        if (gcHandleRoot != null && gcHandleRoot.GcHandleInstanceId == gcHandleInstanceId)
+                            return gcHandleRoot;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The instance that a GCHandle pseudo-instance refers to; TypeInstanceId.Empty when the
+        /// primary snapshot doesn't hold it (a weak handle whose target is no longer alive).
+        /// </summary>
+        public TypeInstanceId GetGCHandleTarget(TypeInstanceId gcHandleInstanceId)
+        {
+            InstanceSnapshot snapshot = this.primarySnapshot.Instances;
+            TypeInstance handle = snapshot.GetTypeInstance(gcHandleInstanceId);
+            if (handle != null)
+            {
+                foreach (TypeInstanceId targetId in handle.GetReferences(ReferencesOption.IncludeUnreachable))
+                {
+                    if (snapshot.Contains(targetId))
+                        return targetId;
+                }
+            }
+            return TypeInstanceId.Empty;
+        }
+
+        /// <summary>
+        /// The target of a weak reference instance, reached through its GCHandle; TypeInstanceId.Empty
+        /// when the instance holds no handle or the target is no longer alive.
+        /// </summary>
+        public TypeInstanceId GetWeakReferenceTarget(TypeInstanceId weakReferenceId)
+        {
+            TypeInstance instance = this.primarySnapshot.Instances.GetTypeInstance(weakReferenceId);
+            foreach (TypeInstanceId handleId in new TypeInstanceAccessor(weakReferenceId, instance).HandleReferences(null))
+            {
+                TypeInstanceId targetId = this.GetGCHandleTarget(handleId);
+                if (targetId != TypeInstanceId.Empty)
+                    return targetId;
+            }
+            return TypeInstanceId.Empty;
         }
 
         /// <summary>

@@ -41,6 +41,14 @@ namespace GaltaVan.Profiler.Memory
 
         public abstract ManagedType Type { get; }
 
+        /// <summary>
+        /// The instances that this root references.
+        /// </summary>
+        public TypeInstanceId[] GetReferences()
+        {
+            return this.linkRootIds;
+        }
+
         public abstract string Text { get; }
 
         internal abstract void WriteData(BinaryWriter writer);

@@ -10,7 +10,7 @@ namespace GaltaVan.Profiler.Memory
     /// A managed instance of a snapshot: its id, type, size, state, allocation call stack and the
     /// instances that it references.
     /// </summary>
-    public class TypeInstance
+    public partial class TypeInstance
     {
         private readonly InstanceSnapshot snapshot;
         private readonly TypeInstanceId instanceId;
@@ -85,6 +85,14 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
+        /// The number of garbage collections its runtime had performed when the instance was allocated.
+        /// </summary>
+        internal int AllocationGcCount
+        {
+            get { return this.allocationGcCount; }
+        }
+
+        /// <summary>
         /// The address of the instance in the heap, when the session included instance addresses.
         /// </summary>
         public ulong InstanceAddress { get; internal set; }
@@ -120,6 +128,30 @@ namespace GaltaVan.Profiler.Memory
         public int ReferencesCount
         {
             get { return this.references.Length; }
+        }
+
+        /// <summary>
+        /// How many components of an array instance are in use (not null, not zero); null for
+        /// other instances and for arrays whose components were not collected.
+        /// </summary>
+        public ArrayUsage? GetArrayUsage()
+        {
+            if (!this.ManagedType.IsArray)
+                return null;
+            object[] components = this.snapshot.GetFieldValues(this.instanceId);
+            if (components == null)
+                return null;
+
+            int used = 0;
+            foreach (object component in components)
+            {
+                if (component == null || (component is TypeInstanceId && (TypeInstanceId)component == TypeInstanceId.Empty))
+                    continue;
+                if (component.GetType().IsPrimitive && component.Equals(Activator.CreateInstance(component.GetType())))
+                    continue;
+                used++;
+            }
+            return new ArrayUsage(components.Length, used);
         }
 
         /// <summary>
@@ -174,6 +206,90 @@ namespace GaltaVan.Profiler.Memory
         public bool HasReachableReferrers
         {
             get { return this.GetReferrersCount(ReferencesOption.AllReachable) > 0; }
+        }
+
+        /// <summary>
+        /// At most <paramref name="maxCount"/> of the instances that reference this one; referrers
+        /// that are not reachable only with IncludeUnreachable. <paramref name="truncated"/> tells
+        /// whether more were left out.
+        /// </summary>
+        public TypeInstanceId[] GetReferrers(int maxCount, ReferencesOption option, out bool truncated)
+        {
+            var result = new List<TypeInstanceId>();
+            truncated = false;
+            foreach (TypeInstanceId referrerId in this.snapshot.GetReferrers(this.instanceId))
+            {
+                TypeInstance referrer = this.snapshot.GetTypeInstance(referrerId);
+                if ((option & ReferencesOption.IncludeUnreachable) == 0 && (referrer == null || !referrer.IsReachable))
+                    continue;
+                if (result.Count == maxCount)
+                {
+                    truncated = true;
+                    break;
+                }
+                result.Add(referrerId);
+            }
+            return result.ToArray();
+        }
+
+        /// <summary>
+        /// The roots that hold this instance.
+        /// </summary>
+        public RootReferrer[] GetRootReferrers()
+        {
+            var roots = new List<RootReferrer>(this.snapshot.GetRootReferrers(this.instanceId.ToValue()));
+            return roots.ToArray();
+        }
+
+        /// <summary>
+        /// The roots that hold this instance and tell what they are (all but the Other kind).
+        /// </summary>
+        public RootReferrer[] GetIdentifiedRootReferrers()
+        {
+            return Array.FindAll(this.GetRootReferrers(), r => r.RootType != RootType.Other);
+        }
+
+        public int IdentifiedRootReferrersCount
+        {
+            get { return this.GetIdentifiedRootReferrers().Length; }
+        }
+
+        /// <summary>
+        /// The fields of this instance (fields of its value type fields included) that hold a
+        /// reference to <paramref name="targetId"/>; empty when no field values were collected.
+        /// </summary>
+        public StructuredField[] GetReferenceFieldsTo(TypeInstanceId targetId)
+        {
+            var fields = new List<StructuredField>();
+            object[] values = this.snapshot.GetFieldValues(this.instanceId);
+            if (values != null && !this.ManagedType.IsArray)
+                AddReferenceFieldsTo(this.runtimeType, values, targetId, null, fields);
+            return fields.ToArray();
+        }
+
+        private static void AddReferenceFieldsTo(RuntimeType type, object[] values, TypeInstanceId targetId,
+            Func<StructuredField, StructuredField> outer, List<StructuredField> fields)
+        {
+            var typeFields = new List<TypeField>();
+            for (RuntimeType t = type; t != null; t = t.BaseType)
+                typeFields.InsertRange(0, t.GetInstanceFields());
+
+            for (int i = 0; i < typeFields.Count && i < values.Length; i++)
+            {
+                TypeField field = typeFields[i];
+                if (values[i] is TypeInstanceId && (TypeInstanceId)values[i] == targetId)
+                {
+                    var structuredField = new StructuredField(field, null);
+                    fields.Add(outer != null ? outer(structuredField) : structuredField);
+                }
+                else if (values[i] is object[] && field.FieldType != null)
+                {
+                    // A value type field: its own fields are reached through it.
+                    Func<StructuredField, StructuredField> nestedOuter = inner => new StructuredField(field, inner);
+                    AddReferenceFieldsTo(field.FieldType, (object[])values[i], targetId,
+                        outer != null ? (Func<StructuredField, StructuredField>)(inner => outer(nestedOuter(inner))) : nestedOuter, fields);
+                }
+            }
         }
 
         /// <summary>

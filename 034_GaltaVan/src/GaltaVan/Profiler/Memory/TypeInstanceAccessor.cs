@@ -87,6 +87,26 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
+        /// The GCHandle pseudo-instances referenced by this one (such as the handle of a weak
+        /// reference), whether their targets are alive or not, less those the filter hides.
+        /// </summary>
+        public IEnumerable<TypeInstanceId> HandleReferences(ReferencesFilter filter)
+        {
+            var handles = new List<TypeInstanceId>();
+            if (this.instance == null)
+                return handles;
+
+            foreach (TypeInstanceId toId in this.instance.GetReferences(ReferencesOption.All))
+            {
+                TypeInstance handle = this.instance.Snapshot.GetTypeInstance(toId);
+                if (handle != null && handle.RuntimeType.IsGCHandlePseudoType
+                    && (filter == null || !filter.IsReferenceHidden(this.instanceId, toId)))
+                    handles.Add(toId);
+            }
+            return handles;
+        }
+
+        /// <summary>
         /// The address of the instance in the heap; 0 when it is not known.
         /// </summary>
         public ulong GetAddress()

@@ -63,6 +63,7 @@ namespace GaltaVan.Profiler.Memory
         public string Name
         {
             get { return m_name; }
+            set { m_name = value ?? string.Empty; }
         }
 
         public abstract ITypeInstancesFilter CreateFilter(ProfilerComparison comparison, OpInfoToken opInfo);

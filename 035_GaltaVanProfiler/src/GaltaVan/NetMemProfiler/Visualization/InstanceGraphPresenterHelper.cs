@@ -48,11 +48,11 @@ namespace GaltaVan.NetMemProfiler.Visualization
             ItemGraphNode<TypeInstanceId> preciseNode = toNode as ItemGraphNode<TypeInstanceId>;
             if (fromInstancesNode != null
                 && preciseNode != null
-                && preciseNode.ItemId.IsResourceInstanceId)
+                && preciseNode.ItemId.IsResource)
             {
                 // nReferences counts every matching wrapped resource, so one source instance can
                 // add more than one.
-                return GetCommonReferenceField(fromInstancesNode.Instances, preciseNode.ItemId.GetResourceInstanceId(), out nReferences);
+                return GetCommonReferenceField(fromInstancesNode.Instances, preciseNode.ItemId.GetResourceAddressId(), out nReferences);
             }
 
             // Then not precise IInstancesNode -> not precise IInstancesNode

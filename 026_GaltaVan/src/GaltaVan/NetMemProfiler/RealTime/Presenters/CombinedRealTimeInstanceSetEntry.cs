@@ -12,7 +12,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
     /// <remarks>
     /// Supports multiple real-time session per combined entry.
     /// </remarks>
-    public abstract class CombinedRealTimeInstanceSetEntry : CombinedRealTimeEntry
+    public abstract class AggregatedRealTimeInstanceSetEntry : AggregatedRealTimeEntry
     {
         #region Fields
 
@@ -41,7 +41,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
         #endregion
 
 
-        protected CombinedRealTimeInstanceSetEntry(bool isCollected)
+        protected AggregatedRealTimeInstanceSetEntry(bool isCollected)
             : base()
         {
             m_collect = isCollected;
@@ -213,7 +213,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
         {
             RealTimeFieldFlags flags = data.ChangedFields;
 
-            if ((flags & RealTimeFieldFlags.Totals) != 0)
+            if ((flags & RealTimeFieldFlags.Delta) != 0)
             {
                 TotalInstancesCount = data.TotalInstancesCount;
                 TotalBytesCount = data.TotalBytesCount;
@@ -224,7 +224,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
                 TotalBytesCount = null;
             }
 
-            if ((flags & RealTimeFieldFlags.Rates) != 0)
+            if ((flags & RealTimeFieldFlags.Allocs) != 0)
             {
                 AllocsPerSec = data.AllocsPerSec;
                 BytesPerSec = data.BytesPerSec;
@@ -235,7 +235,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
                 BytesPerSec = null;
             }
 
-            if ((flags & RealTimeFieldFlags.FinalizedStats) != 0)
+            if ((flags & RealTimeFieldFlags.Gc) != 0)
             {
                 FinalizedInstancesCount = data.FinalizedInstancesCount;
                 UndisposedInstancesCount = data.UndisposedInstancesCount;
@@ -246,7 +246,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
                 UndisposedInstancesCount = null;
             }
 
-            if ((flags & RealTimeFieldFlags.LiveStats) != 0)
+            if ((flags & RealTimeFieldFlags.FullGc) != 0)
             {
                 LiveInstancesCount = data.LiveInstancesCount;
                 LiveBytesCount = data.LiveBytesCount;
@@ -262,7 +262,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
 
             // PropertiesUpdated is raised once per update, after all properties are set, and only
             // when something changed or a reset happened.
-            if (flags != RealTimeFieldFlags.None || reset)
+            if (flags != 0 || reset)
                 RaisePropertiesUpdated();
         }
 

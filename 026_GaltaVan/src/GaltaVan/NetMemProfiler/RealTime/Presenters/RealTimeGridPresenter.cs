@@ -10,6 +10,7 @@ using System.ComponentModel;
 using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.NetMemProfiler.RealTime.ViewModels;
 using GaltaVan.NetMemProfiler.Presenters;
+using GaltaVan.Profiler.RealTime.Presenters;
 
 
 namespace GaltaVan.NetMemProfiler.RealTime.Presenters

@@ -3,6 +3,7 @@ using GaltaVan.Profiler.Memory;
 using GaltaVan.NetMemProfiler.RealTime.Presenters;
 
 using GaltaVan.Profiler.RealTime.Memory;
+using GaltaVan.Profiler.RealTime.Series.Memory;
 using GaltaVan.Profiler.RealTime;
 
 namespace GaltaVan.NetMemProfiler.RealTime.ViewModels {

@@ -6,6 +6,7 @@ using GaltaVan.NetMemProfiler.Wizards.ViewModels;
 using GaltaVan.Profiler.Settings;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.RealTime.Presenters;
+using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;
 using GaltaVan.Profiler.Remote.Client;
 using System.Windows;
@@ -38,7 +39,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 		/// Only the target pages needed for initialProfilingType are created; None creates
 		/// all of them. Pages not created stay null, and every page-flow branch must handle that.
 		/// </summary>
-		public ProfilerWizardPresenter( ProfilerApplication application, ProfilingType initialProfilingType)
+		public ProfilerWizardPresenter( ProfilerApplicationCore application, ProfilingType initialProfilingType)
 		{
 			viewModel = ViewModelSource.Create<ProfilerWizardViewModel>();
 			UpdateFinishText();
@@ -104,7 +105,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 
 			// Resources, attach, import and app domain pages exist only above the basic edition;
 			// code that reads them checks for null.
-			if ( ProfilerSettings.Edition > ProductEdition.BasicEdition )
+			if ( ProfilerSettings.Edition > ProfilerEdition.Standard )
 			{
 				resourcePage = ViewModelSource.Create<DefineResourcesViewModel>();
 
@@ -361,9 +362,9 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 			return page != null ? page.CreateStartInfo() : null;
 		}
 
-		private ProfilerApplication m_application;
+		private ProfilerApplicationCore m_application;
 
-		public ProfilerApplication Application
+		public ProfilerApplicationCore Application
 		{
 			get { return m_application; }
 
@@ -383,13 +384,13 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 
 					if ( associatedProject != null )
 					{
-						m_settings.Assign( associatedProject.Settings, null );
+						m_settings.Assign( associatedProject.Settings );
 						m_dataCollectionRules.Assign( associatedProject.InstanceDataCollectionRules );
 						RealTimeLayouts.Assign( associatedProject.RealTimeLayouts );
 					}
 					else if (m_application != null)
 					{
-						m_settings.Assign( m_application.DefaultSettings, null );
+						m_settings.Assign( m_application.DefaultSettings );
 						m_dataCollectionRules.Assign( m_application.DefaultInstanceDataCollectionRules );
 						RealTimeLayouts.Assign( m_application.DefaultRealTimeLayouts );
 					}
@@ -479,11 +480,11 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 				if ( m_application != null && m_application.CanCreateView )
 				{
 					// Adds the flag to the types already allowed rather than replacing them.
-					this.AllowedProfilingTypes |= AllowedProfilingType.AttachToProcess;
+					this.AllowedProfilingTypes |= AllowedProfilingType.ApiAttach;
 				}
 				if (IsProject)
 				{
-					this.AllowedProfilingTypes |= AllowedProfilingType.ExecutableProject;
+					this.AllowedProfilingTypes |= AllowedProfilingType.None;
 				}
 
 				instanceTrackingPage.InstanceTracking = m_settings.InstanceTracking;
@@ -545,9 +546,9 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 				}
 				else
 				{
-					// Below Full, only the level is copied. The call stack, instance tracking,
+					// Below Custom, only the level is copied. The call stack, instance tracking,
 					// dispose, heap and real-time pages are ignored even if they hold values.
-					if (profilingLevelPage.ProfilingLevel != ProfilingLevel.Full)
+					if (profilingLevelPage.ProfilingLevel != ProfilingLevel.Custom)
 				    {
                         settings.ProfilingLevel = profilingLevelPage.ProfilingLevel;
                     }
@@ -582,7 +583,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 		private void AssignSettings(SessionSettings settings, DataCollectionRuleCollection collectionRules, RealTimeLayoutsStorage realTimeLayouts )
 		{
 			if ( settings != null )
-				m_settings.Assign( settings, null );
+				m_settings.Assign( settings );
 
 			if ( collectionRules != null )
 				m_dataCollectionRules.Assign( collectionRules );
@@ -728,12 +729,12 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 			}
 			else if ( page == profilingLevelPage )
 			{
-				// Full goes through the detailed pages. Any other level jumps to the app domain
-				// page (Limited and above), then resources, then data collection. Pages that were
+				// Custom goes through the detailed pages. Any other level jumps to the app domain
+				// page (Medium and above), then resources, then data collection. Pages that were
 				// not created are skipped.
-				if ( profilingLevelPage.ProfilingLevel == ProfilingLevel.Full )
+				if ( profilingLevelPage.ProfilingLevel == ProfilingLevel.Custom )
 					return instanceTrackingPage;
-				else if ( appDomainPage != null && profilingLevelPage.ProfilingLevel >= ProfilingLevel.Limited )
+				else if ( appDomainPage != null && profilingLevelPage.ProfilingLevel >= ProfilingLevel.Medium )
 					return appDomainPage;
 				else if ( resourcePage != null && SelectedProfilingType != ProfilingType.Silverlight)
 					return resourcePage;
@@ -750,7 +751,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 			}
 			else if ( page == callStacksPage )
 			{
-				if ( instanceTrackingPage.InstanceTracking == InstanceTracking.Disposable )
+				if ( instanceTrackingPage.InstanceTracking == InstanceTracking.Full )
 					return disposeTrackerPage;
 				else
 					return realTimePage;
@@ -759,18 +760,18 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 				return realTimePage;
 			else if ( page == realTimePage )
 			{
-				// The heap utilization page is shown only with Disposable tracking. Otherwise the
+				// The heap utilization page is shown only with Full tracking. Otherwise the
 				// walk continues from it as if it had been shown.
-				if ( instanceTrackingPage.InstanceTracking == InstanceTracking.Disposable )
+				if ( instanceTrackingPage.InstanceTracking == InstanceTracking.Full )
 					return heapUtilizationPage;
 				else
 					return GetNextPage( heapUtilizationPage );
 			}
 			else if ( page == heapUtilizationPage )
 			{
-				// After heap utilization, the app domain page is reached only with Disposable
+				// After heap utilization, the app domain page is reached only with Full
 				// tracking.
-				if ( appDomainPage != null && instanceTrackingPage.InstanceTracking == InstanceTracking.Disposable )
+				if ( appDomainPage != null && instanceTrackingPage.InstanceTracking == InstanceTracking.Full )
 					return appDomainPage;
 				else if ( resourcePage != null && SelectedProfilingType != ProfilingType.Silverlight )
 					return resourcePage;
@@ -982,12 +983,12 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 				associatedProject = pageWithProject.AssociatedProject;
 				if ( associatedProject != null )
 				{
-					m_settings.Assign( associatedProject.Settings, null );
+					m_settings.Assign( associatedProject.Settings );
 					m_dataCollectionRules.Assign( associatedProject.InstanceDataCollectionRules );
 				}
 				else
 				{
-					m_settings.Assign( this.Application.DefaultSettings, null );
+					m_settings.Assign( this.Application.DefaultSettings );
 					m_dataCollectionRules.Assign( this.Application.DefaultInstanceDataCollectionRules );
 				}
 

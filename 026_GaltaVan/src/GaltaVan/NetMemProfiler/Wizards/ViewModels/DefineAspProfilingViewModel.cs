@@ -54,7 +54,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
 
 			// The folder and virtual path from history are restored only for IIS Express, and only
 			// when the folder history holds at least one entry.
-			if (aspStartInfo.ProfilingType == ProfilingType.IisExpress)
+			if (aspStartInfo.ProfilingType == ProfilingType.IISExpress)
 			{
 				string[] folders = ProfilerHistories.WebDevFoldersHistory.GetStrings(false);
 				if (folders.Length > 0)

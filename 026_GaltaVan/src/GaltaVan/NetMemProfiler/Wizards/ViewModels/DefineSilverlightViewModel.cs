@@ -95,11 +95,11 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
             {
                 switch (this.StartType.Value)
                 {
-                    case SilverlightStartType.WebBrowser:
-                    case SilverlightStartType.StandAlone:
+                    case SilverlightStartType.ApplicationPackage:
+                    case SilverlightStartType.OutOfBrowserApplicationPackage:
                         xapPanelVisible = true;
                         break;
-                    case SilverlightStartType.WebPage:
+                    case SilverlightStartType.RequestUrl:
                         urlPanelVisible = true;
                         break;
                     case SilverlightStartType.WebDevServer:
@@ -127,8 +127,8 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
 
             switch (this.StartType.Value)
             {
-                case SilverlightStartType.WebBrowser:
-                case SilverlightStartType.StandAlone:
+                case SilverlightStartType.ApplicationPackage:
+                case SilverlightStartType.OutOfBrowserApplicationPackage:
                     // Only a completed check that found the package counts. Both null (still
                     // checking) and false give no start settings.
                     if (this.xapPathExists == true)
@@ -136,25 +136,25 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
                         startInfo = new ProfileProcessStartInfo(ProfilingType.Silverlight, this.XapPath);
                         if (this.OutOfBrowser)
                         {
-                            startInfo.SilverlightStartType = SilverlightStartType.StandAlone;
+                            startInfo.SilverlightStartType = SilverlightStartType.OutOfBrowserApplicationPackage;
                         }
                         else
                         {
-                            startInfo.SilverlightStartType = SilverlightStartType.WebBrowser;
+                            startInfo.SilverlightStartType = SilverlightStartType.ApplicationPackage;
                         }
                     }
                     break;
-                case SilverlightStartType.WebPage:
+                case SilverlightStartType.RequestUrl:
                     if (!String.IsNullOrEmpty(this.RequestUrl))
                     {
                         startInfo = new ProfileProcessStartInfo(ProfilingType.Silverlight, "");
-                        startInfo.SilverlightStartType = SilverlightStartType.WebPage;
+                        startInfo.SilverlightStartType = SilverlightStartType.RequestUrl;
                         startInfo.RequestUrl = RequestUrl;
                     }
                     break;
                 case SilverlightStartType.WebDevServer:
-                case SilverlightStartType.IisExpress:
-                case SilverlightStartType.Iis:
+                case SilverlightStartType.IISExpress:
+                case SilverlightStartType.IIS:
                     startInfo = 
                         this.Asp.CreateStartInfo(true);
                     break;
@@ -178,8 +178,8 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
             {
                 switch (this.StartType.Value)
                 {
-                    case SilverlightStartType.WebBrowser:
-                    case SilverlightStartType.StandAlone:
+                    case SilverlightStartType.ApplicationPackage:
+                    case SilverlightStartType.OutOfBrowserApplicationPackage:
                         validator.RemoveError(nameof(this.RequestUrl));
                         validator.RemoveError(nameof(this.Asp));
 
@@ -189,7 +189,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
                         else if (this.xapPathExists == false && !this.IsProject)
                             validator.AddError(nameof(this.XapPath), "Silverlight package cannot be found.");
                         break;
-                    case SilverlightStartType.WebPage:
+                    case SilverlightStartType.RequestUrl:
                         validator.RemoveError(nameof(this.XapPath));
                         validator.RemoveError(nameof(this.Asp));
 
@@ -244,18 +244,18 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
             // to WebBrowser. WebDevServer also falls back to WebBrowser when no development web
             // server is installed on this machine.
             SilverlightStartType startType = ProfilerHistories.LastSilverlightStartType;
-            if (startType == SilverlightStartType.Iis)
-                startType = SilverlightStartType.WebBrowser;
+            if (startType == SilverlightStartType.IIS)
+                startType = SilverlightStartType.ApplicationPackage;
 
             if (ProfilerFolders.LocateWebDevServers().Length == 0 && startType == SilverlightStartType.WebDevServer)
-                startType = SilverlightStartType.WebBrowser;
+                startType = SilverlightStartType.ApplicationPackage;
 
             bool outOfBrowser = false;
 
             // For backward compatibility, convert startType StandAlone to WebBrowser + outOfBrowser
-            if (startType == SilverlightStartType.StandAlone)
+            if (startType == SilverlightStartType.OutOfBrowserApplicationPackage)
             {
-                startType = SilverlightStartType.WebBrowser;
+                startType = SilverlightStartType.ApplicationPackage;
                 outOfBrowser = true;
             }
 
@@ -304,8 +304,8 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
             // The ASP operations are waited on only for server-based start types. The package
             // check is always included while it is pending.
             if (this.StartType == SilverlightStartType.WebDevServer ||
-                this.StartType == SilverlightStartType.IisExpress ||
-                this.StartType == SilverlightStartType.Iis)
+                this.StartType == SilverlightStartType.IISExpress ||
+                this.StartType == SilverlightStartType.IIS)
             {
                 IEnumerable<AsyncOp> aspAsyncOps = this.Asp.GetAsyncOps();
                 if (aspAsyncOps != null)

@@ -36,11 +36,11 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
             this.AllowedProcesses = ProfilerApplication.Current.Preferences.DefaultAllowedExecutableProcesses;
             this.SelectedTestFramework = ProfilerApplication.Current.Preferences.DefaultUnitTestFramework;
             this.SelectProcessesVisible = true;
-            // ProfilerSelected is kept only in the ProfessionalEdu edition. Other editions fall
-            // back to CurrentProcess.
-            if (ProfilerSettings.Edition != ProfilerEdition.ProfessionalEdu && this.AllowedProcesses == AllowedProcess.ProfilerSelected)
+            // All is kept only in the Professional edition. Other editions fall
+            // back to FirstManaged.
+            if (ProfilerSettings.Edition != ProfilerEdition.Professional && this.AllowedProcesses == AllowedProcess.All)
             {
-                this.AllowedProcesses = AllowedProcess.CurrentProcess;
+                this.AllowedProcesses = AllowedProcess.FirstManaged;
             }
             // Runs after the defaults above are set, so prefilled history values go through the
             // property setters.
@@ -324,7 +324,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
             this.AvailableTestFrameworks = new ValueTextItem<UnitTestFramework>[]
                 {
                     new ValueTextItem<UnitTestFramework>("VS Test", UnitTestFramework.VsTest),
-					new ValueTextItem<UnitTestFramework>(".NET Test", UnitTestFramework.DotNetTest),
+					new ValueTextItem<UnitTestFramework>(".NET Test", UnitTestFramework.DotNetCore),
                     new ValueTextItem<UnitTestFramework>("NUnit", UnitTestFramework.NUnit),
                     new ValueTextItem<UnitTestFramework>("XUnit", UnitTestFramework.XUnit)
                 };

@@ -88,9 +88,9 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
             PageTitle = "Decide on profiling level";
             HelpTopic = "GaltaVan.NetMemProfiler.ProfilingLevelsSettings";
 
-            // Sets Full as the starting level, which also fills in its name and message through
+            // Sets Custom as the starting level, which also fills in its name and message through
             // OnProfilingLevelChanged.
-            ProfilingLevel = GaltaVan.Profiler.ProfilingLevel.Full;
+            ProfilingLevel = GaltaVan.Profiler.ProfilingLevel.Custom;
         }
 
         public virtual ProfilingLevel ProfilingLevel { get; set; }
@@ -172,7 +172,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
             if (string.IsNullOrEmpty(BrowserAppPath))
                 return null;
 
-            return new ProfileProcessStartInfo(ProfilingType.WpfBrowserApp, BrowserAppPath);
+            return new ProfileProcessStartInfo(ProfilingType.WpfBrowserApplication, BrowserAppPath);
         }
 
         public override void ValidateCore(ModelValidator validator)

@@ -64,11 +64,11 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
             this.AllowedProcesses = ProfilerApplication.Current.Preferences.DefaultAllowedExecutableProcesses;
 
             this.SelectProcessesVisible = true;
-            // X64Only is kept as the default only in the ProEvaluation edition; every other
-            // edition widens it to Any.
-            if (ProfilerSettings.Edition != ProfilerEdition.ProEvaluation && this.AllowedProcesses == AllowedProcess.X64Only)
+            // All is kept as the default only in the Professional edition; every other
+            // edition falls back to FirstManaged.
+            if (ProfilerSettings.Edition != ProfilerEdition.Professional && this.AllowedProcesses == AllowedProcess.All)
             {
-                this.AllowedProcesses = AllowedProcess.Any;
+                this.AllowedProcesses = AllowedProcess.FirstManaged;
             }
 
             // Runs last so that the history values it assigns go through the change handlers after
@@ -97,7 +97,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
                 return null;
             }
 
-            return new ProfileProcessStartInfo(ProfilingType.SelfHostedApplication, this.ExecutablePath)
+            return new ProfileProcessStartInfo(ProfilingType.Application, this.ExecutablePath)
             {
                 ProgramArguments = this.ProgramArguments ?? "",
                 WorkingDirectory = this.WorkingDirectory ?? "",

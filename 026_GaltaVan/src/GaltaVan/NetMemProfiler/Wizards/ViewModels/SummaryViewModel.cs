@@ -72,7 +72,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
             StringBuilder detailsb = new StringBuilder();
             switch (Settings.InstanceTracking)
             {
-                case GaltaVan.Profiler.InstanceTracking.NoTracking:
+                case GaltaVan.Profiler.InstanceTracking.None:
                     Append("no instance tracking", detailsb);
                     break;
                 case GaltaVan.Profiler.InstanceTracking.Limited:

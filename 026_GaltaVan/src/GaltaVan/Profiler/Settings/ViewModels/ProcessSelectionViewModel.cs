@@ -24,17 +24,17 @@ namespace GaltaVan.Profiler.Settings.ViewModels
 		{
             RemoteAgentSelector = remoteAgentSelector;
 
-            // Only the Professional edition offers the Tests choice; other editions get the
-            // singular label and just None and Application.
+            // Only the Professional edition offers the All choice; other editions get the
+            // singular label and just OnlyStarted and FirstManaged.
             if (ProfilerSettings.Edition == ProfilerEdition.Professional)
             {
                 this.SelectProcessesLabel = "Select processes to profile:";
-                this.AvailableAllowedProcesses = new[] { AllowedProcess.None, AllowedProcess.Application, AllowedProcess.Tests };
+                this.AvailableAllowedProcesses = new[] { AllowedProcess.OnlyStarted, AllowedProcess.FirstManaged, AllowedProcess.All };
             }
             else
             {
                 this.SelectProcessesLabel = "Select process to profile:";
-                this.AvailableAllowedProcesses = new[] { AllowedProcess.None, AllowedProcess.Application };
+                this.AvailableAllowedProcesses = new[] { AllowedProcess.OnlyStarted, AllowedProcess.FirstManaged };
             }
         }
 

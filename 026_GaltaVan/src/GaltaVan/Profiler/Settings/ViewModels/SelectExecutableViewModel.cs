@@ -37,12 +37,12 @@ namespace GaltaVan.Profiler.Settings.ViewModels
 
             this.AllowedProcesses = ProfilerApplication.Current.Preferences.DefaultAllowedExecutableProcesses;
             this.SelectProcessesVisible = true;
-            // Only the Professional edition may profile both processes; other editions fall back
-            // from Both to Main.
+            // Only the Professional edition may profile all processes; other editions fall back
+            // from All to FirstManaged.
             if (ProfilerSettings.Edition != ProfilerEdition.Professional
-                && this.AllowedProcesses == AllowedProcess.Both)
+                && this.AllowedProcesses == AllowedProcess.All)
             {
-                this.AllowedProcesses = AllowedProcess.Main;
+                this.AllowedProcesses = AllowedProcess.FirstManaged;
             }
 
 

@@ -37,12 +37,12 @@ namespace GaltaVan.Profiler.Settings.ViewModels
             {
                 this.SelectProcessesVisible = true;
                 this.SelectProcessesLabel = "Select service processes to profile:";
-                this.AvailableAllowedProcesses = new AllowedProcess[] { AllowedProcess.Own, AllowedProcess.Both };
+                this.AvailableAllowedProcesses = new AllowedProcess[] { AllowedProcess.OnlyStarted, AllowedProcess.FirstManaged };
                 this.AllowedProcesses = ProfilerApplication.Current.Preferences.DefaultAllowedServiceProcesses;
             }
             else
             {
-                this.AllowedProcesses = AllowedProcess.Own;
+                this.AllowedProcesses = AllowedProcess.OnlyStarted;
             }
         }
 

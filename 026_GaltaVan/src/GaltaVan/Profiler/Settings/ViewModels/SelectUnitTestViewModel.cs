@@ -38,10 +38,10 @@ namespace GaltaVan.Profiler.Settings.ViewModels
 
             this.SelectProcessesVisible = true;
 
-            // Outside the Enterprise edition an IIS default is widened to all processes.
-            if(ProfilerSettings.Edition != ProfilerEdition.Enterprise && this.AllowedProcesses == AllowedProcess.Iis)
+            // Outside the Enterprise edition an All default falls back to FirstManaged.
+            if(ProfilerSettings.Edition != ProfilerEdition.Enterprise && this.AllowedProcesses == AllowedProcess.All)
             {
-                this.AllowedProcesses = AllowedProcess.All;
+                this.AllowedProcesses = AllowedProcess.FirstManaged;
             }
 
             // Runs after the preferences are applied, so the framework list is set before the view

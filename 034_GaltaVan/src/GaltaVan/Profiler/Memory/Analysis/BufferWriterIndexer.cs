@@ -49,7 +49,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
             // The walker and root set are built once and kept for later runs of this analyser.
             if (this.refWalker == null)
             {
-                this.refWalker = new ReferenceWalker(this.Comparison, this.AnalysisSession);
+                this.refWalker = new ReferenceWalker(this.Comparison, null, this.OpToken);
             }
 
             if (this.rootSet == null)
@@ -215,7 +215,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
             callback.FilteredOids = this.Comparison.CreateInstanceSet();
             // First pass fills FilteredOids with every non-root object reachable from the filter
             // instances.
-            this.refWalker!.Walk(instances, false, callback.FollowReferences);
+            this.refWalker!.WalkReferences(instances, false, callback.FollowReferences);
 
             // Find all the refences to the instances , which aren't held by the filter 
             callback.NonRetainedOids = this.Comparison.CreateInstanceSet();
@@ -249,7 +249,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     if (hasNonRetRef ?? false)
                     {
                         // The delegate is created once and reused for every walk.
-                        this.refWalker.Walk(new TypeInstanceId[] { id }, true, callback.FilterFollowReferencesCallback ?? (callback.FilterFollowReferencesCallback = callback.FilterFollowReferences));
+                        this.refWalker.WalkReferences(new TypeInstanceId[] { id }, true, callback.FilterFollowReferencesCallback ?? (callback.FilterFollowReferencesCallback = callback.FilterFollowReferences));
                     }
                 }
             }

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Text;
 using System.Xml;
 
+using GaltaVan.Collections;
 using GaltaVan.Serialization;
 
 namespace GaltaVan.Profiler.Memory.Analysis

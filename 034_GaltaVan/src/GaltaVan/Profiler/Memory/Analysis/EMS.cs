@@ -437,7 +437,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
             if (inProcSessionStateType != null)
                 this.RegisterInstancesTypes(SessionValue, inProcSessionStateType, false);
 
-            this.refWalker = new ReferenceWalker(this.Comparison, null, this.NodeFactory);
+            this.refWalker = new ReferenceWalker(this.Comparison, null, this.OpToken);
             this.dfs = new DepthFirstSearch(this.Comparison, this.NodeFactory);
             this.issueSource = new IssueSource(this.Process, this.Comparison);
         }

@@ -17,6 +17,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
         Type,
         Filter,
         Summary,
+        Stacks,
     }
 
     public enum ReferencesPathDirection

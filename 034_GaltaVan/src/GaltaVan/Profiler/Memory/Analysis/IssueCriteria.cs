@@ -14,9 +14,20 @@ namespace GaltaVan.Profiler.Memory.Analysis
         {
             // ReadObject resolves the element name of a stored criteria to its class, so every
             // criteria class is registered before the first one is read.
-            foreach (Type type in typeof(IssueCriteria).Assembly.GetTypes())
+            // The criteria classes stand in this namespace. Only its types are checked, since other
+            // types may fail to load (WPF ones under Mono).
+            Type[] types;
+            try
             {
-                if (!type.IsAbstract && typeof(IssueCriteria).IsAssignableFrom(type))
+                types = typeof(IssueCriteria).Assembly.GetTypes();
+            }
+            catch (System.Reflection.ReflectionTypeLoadException e)
+            {
+                types = e.Types;
+            }
+            foreach (Type type in types)
+            {
+                if (type != null && type.Namespace == typeof(IssueCriteria).Namespace && !type.IsAbstract && typeof(IssueCriteria).IsAssignableFrom(type))
                     SerializationTypeMapper.GetSerializationName(type);
             }
         }

@@ -36,7 +36,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 		{
 			if( this.referenceWalker == null )
 			{
-				this.referenceWalker = new ReferenceWalker( this.Comparison, this.ExceptionHandler );
+				this.referenceWalker = new ReferenceWalker( this.Comparison, null, this.OpToken );
 			}
 
 			if( this.rootInstances == null )
@@ -177,7 +177,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
 			InstanceSet reachedInstances = this.Comparison.CreateInstanceSet();
 			// Root instances stop the walk, so memory held by roots is not charged to the filter.
-			this.referenceWalker.Walk( filterInstances, false, instanceId =>
+			this.referenceWalker.WalkReferences( filterInstances, false, instanceId =>
 			{
 				if( !this.rootInstances.Contains( instanceId ) )
 				{
@@ -210,7 +210,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 						// Everything reached from an externally referenced instance is excluded
 						// too, but only inside reachedInstances. Add returning false stops repeat
 						// visits.
-						this.referenceWalker.Walk( new TypeInstanceId[] { instanceId }, true, heldId =>
+						this.referenceWalker.WalkReferences( new TypeInstanceId[] { instanceId }, true, heldId =>
 						{
 							if( reachedInstances.Contains( heldId ) && externallyHeldInstances.Add( heldId ) )
 							{

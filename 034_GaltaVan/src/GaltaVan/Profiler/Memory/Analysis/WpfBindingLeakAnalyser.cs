@@ -359,7 +359,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
             }
             #endregion
             
-            var instanceWalker = new ReferenceWalker(Comparison, null, this.YM);
+            var instanceWalker = new ReferenceWalker(Comparison, null, this.OpToken);
             InstanceSnapshot root2 = Comparison.PrimarySnapshot.Instances;            
             #region Find leaks: find instances that are rooted and remove from possibles
             // A source counts as unrooted unless it is a root itself or a rooted referrer can be
@@ -457,13 +457,13 @@ namespace GaltaVan.Profiler.Memory.Analysis
             var leakTargets = new HashSet<ManagedType>();
             // Each severity keeps its own type set and link collection, so each summary lists only
             // the instances of its own kind.
-            var leakLinks = new HEJ(Comparison, 100);
+            var leakLinks = new CombinedIssueSourceBuilder(Comparison, 100);
 
             var potentialLeakTargets = new HashSet<ManagedType>();
-            var potentialLeakLinks = new HEJ(Comparison, 100);
+            var potentialLeakLinks = new CombinedIssueSourceBuilder(Comparison, 100);
 
             var missingPropertyChangedTargets = new HashSet<ManagedType>();
-            var missingPropertyChangedLinks = new HEJ(Comparison, 100);
+            var missingPropertyChangedLinks = new CombinedIssueSourceBuilder(Comparison, 100);
 
             foreach (var targetKvp in targetTypeMap)
             {
@@ -497,7 +497,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// Adds one target issue per sink that is not ignored, then one source issue linking to
         /// every sink. Ignored sinks still appear in the source's links.
         /// </summary>
-        private void AddBindingIssues(TypeInstanceId brokenRoot, InstanceSet sinks, AnalysisIssueId targetIssueId, AnalysisIssueId sourceIssueId, HashSet<ManagedType> targets, HEJ links, InstanceDictionary<List<BindingTargetInfo>> instanceTypeMap, bool generateInstanceSums)
+        private void AddBindingIssues(TypeInstanceId brokenRoot, InstanceSet sinks, AnalysisIssueId targetIssueId, AnalysisIssueId sourceIssueId, HashSet<ManagedType> targets, CombinedIssueSourceBuilder links, InstanceDictionary<List<BindingTargetInfo>> instanceTypeMap, bool generateInstanceSums)
         {
             IssueLink[] sinkLinks = new IssueLink[sinks.Count];
             int i = 0;
@@ -525,7 +525,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     {
                         TypeInstanceAccessor sinkTia = this.GetTypeInstanceAccessor(sink);
                         targets.Add(Process.GetManagedType(sinkTia.TypeId));
-                        links.E(sink);
+                        links.Append(sink);
                     }
                 }
 
@@ -536,20 +536,20 @@ namespace GaltaVan.Profiler.Memory.Analysis
             {
                 TypeInstanceAccessor sourceTia = this.GetTypeInstanceAccessor(brokenRoot);
                 targets.Add(Process.GetManagedType(sourceTia.TypeId));
-                links.E(brokenRoot);
+                links.Append(brokenRoot);
             }
         }
 
         /// <summary>
         /// Nothing is reported for a kind with no affected types.
         /// </summary>
-        private void AddSummaryIssue(AnalysisIssueId results, HashSet<ManagedType> targetTypes, HEJ links)
+        private void AddSummaryIssue(AnalysisIssueId results, HashSet<ManagedType> targetTypes, CombinedIssueSourceBuilder links)
         {
             if (targetTypes.Count > 0)
             {
                 var rootIssueTypeIds = targetTypes.ToArray();
 
-                this.Result.GJ(results, links.V(), null, Array.ConvertAll(rootIssueTypeIds, t => new TypeIssueLink(t)));
+                this.Result.GJ(results, links.Build(), null, Array.ConvertAll(rootIssueTypeIds, t => new TypeIssueLink(t)));
             }
         }
 

@@ -187,6 +187,7 @@ namespace GaltaVan.Profiler.Memory.ResourceTracker
         internal void AddResourceInstances(int nInstances, long instancesSize, int nAllocatedInstances, long allocatedSize)
         {
             this.AddResourceInstances(nInstances, instancesSize);
+            this.AddAllocatedInstances(nAllocatedInstances, allocatedSize);
             this.allocatedInstances += nAllocatedInstances;
             this.allocatedSize += allocatedSize;
 

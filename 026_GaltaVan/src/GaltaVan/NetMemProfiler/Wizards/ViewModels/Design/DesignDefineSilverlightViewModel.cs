@@ -7,7 +7,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels.Design
         /// </summary>
         public DesignDefineSilverlightViewModel() : base(null)
         {
-            StartType = GaltaVan.Profiler.SilverlightStartType.File;
+            StartType = GaltaVan.Profiler.SilverlightStartType.ApplicationPackage;
             AspPanelVisible = true;
             UrlPanelVisible = true;
             // All panels are shown so every part of the layout can be seen in the designer.

@@ -47,7 +47,7 @@ namespace GaltaVan.Profiler.Memory.Analysis.SessionIssueAnalysers
             // The walker and the set of strong root instances are created once and then reused on
             // later runs of this analyser.
             if (this.refWalker == null)
-                this.refWalker = new ReferenceWalker(this.Comparison, this.VerboseLog);
+                this.refWalker = new ReferenceWalker(this.Comparison, null, this.OpToken);
 
             if (this.comparisonRootInstances == null)
                 this.comparisonRootInstances = this.Comparison.CreateInstanceSet(this.Comparison.GetRootInstances(RootClassification.AllStrong, false));
@@ -212,7 +212,7 @@ namespace GaltaVan.Profiler.Memory.Analysis.SessionIssueAnalysers
             ReferencesFilter referencesFilter = this.Comparison.ReferencesFilter;
 
             var heldInstances = this.Comparison.CreateInstanceSet();
-            this.refWalker.Go(
+            this.refWalker.WalkReferences(
                 filterInstances,
                 false,
                 (id) =>
@@ -286,7 +286,7 @@ namespace GaltaVan.Profiler.Memory.Analysis.SessionIssueAnalysers
                         // Everything reachable from an outside-held instance within the held
                         // region is also kept alive from outside, so it is removed from the
                         // filter's total.
-                        refWalker.Go(
+                        refWalker.WalkReferences(
                             new TypeInstanceId[] { instanceId },
                             true,
                             followHeldIfRefBy);

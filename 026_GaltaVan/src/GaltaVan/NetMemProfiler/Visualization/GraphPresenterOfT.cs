@@ -1,0 +1,398 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+using GaltaVan.NetMemProfiler.Presenters;
+using GaltaVan.NetMemProfiler.Visualization.ViewModels;
+using GaltaVan.Profiler.Memory.Graph;
+using GaltaVan.Threading;
+using GaltaVan.UI;
+
+namespace GaltaVan.NetMemProfiler.Visualization
+{
+    /// <summary>
+    /// Graph presenter for a root graph of items of type <typeparamref name="T"/>: the root graph of
+    /// the <see cref="OriginItem"/> is retrieved, collapsed and shown as a laid out visual graph.
+    /// </summary>
+    /// <typeparam name="T">The type of keys for the object instances.</typeparam>
+    public abstract class GraphPresenter<T> : GraphPresenterBase, IGraphPresenter<T> where T : IEquatable<T>
+    {
+        private static readonly SizeD MinNodeSize = new SizeD(80, 24);
+
+        private readonly RootPathHighlighter<T> rootPathHighlighter;
+        private readonly List<int> undoLevels = new List<int>();
+        private int undoIndex;
+
+        private T originItem;
+        private RootGraph<T> fullRootGraph;
+        private CollapsedRootGraph<T> collapsedRootGraph;
+        private int collapsedLevel;
+        private ICanvasInteractor[] interactors;
+
+        public event EventHandler<GraphContentsEventArgs> GraphContentsChanged;
+
+        public event EventHandler<RootGraphEventArgs<T>> RootGraphRetrieved;
+
+        internal GraphPresenter(ProfilerMainPresenter mainPresenter, DualGraphViewModel viewModel)
+            : base(mainPresenter, viewModel)
+        {
+            this.rootPathHighlighter = new RootPathHighlighter<T>(this);
+        }
+
+        /// <summary>
+        /// Setting the origin item retrieves and shows the root graph of the new item; an empty item
+        /// clears the graph.
+        /// </summary>
+        public T OriginItem
+        {
+            get { return this.originItem; }
+            set
+            {
+                if (!EqualityComparer<T>.Default.Equals(this.originItem, value))
+                {
+                    this.originItem = value;
+                    this.undoLevels.Clear();
+                    this.undoIndex = 0;
+                    this.collapsedLevel = this.Settings.IncludeLevel;
+                    this.RetrieveGraph(true);
+                }
+            }
+        }
+
+        public RootGraph<T> FullRootGraph => this.fullRootGraph;
+
+        public CollapsedRootGraph<T> CollapsedRootGraph => this.collapsedRootGraph;
+
+        internal RootPathHighlighter<T> RootPathHighlighter => this.rootPathHighlighter;
+
+        public bool CanUndoExpand => this.undoIndex > 0;
+
+        public bool CanRedoExpand => this.undoIndex < this.undoLevels.Count;
+
+        public override IVisualGraphAppearanceProvider AppearanceProvider => (IVisualGraphAppearanceProvider)this;
+
+        /// <summary>
+        /// The presenter's interactors (panning, element panels and magnifier) move with the canvas
+        /// that the view hands on.
+        /// </summary>
+        protected override void OnCanvasChanged(AnimatedCanvas canvas, AnimatedCanvas oldCanvas)
+        {
+            if (oldCanvas != null)
+            {
+                foreach (ICanvasInteractor interactor in this.interactors)
+                    oldCanvas.RemoveInteractor(interactor);
+            }
+
+            if (canvas != null)
+            {
+                if (this.interactors == null)
+                {
+                    this.interactors = new ICanvasInteractor[]
+                    {
+                        new GraphElementInteractor<T>(this, this.ElementPanel),
+                        new MagnifierInteractor(this, new MagnifierSettings()),
+                        new PanInteractor(),
+                    };
+                }
+
+                foreach (ICanvasInteractor interactor in this.interactors)
+                    canvas.AddInteractor(interactor);
+            }
+        }
+
+        protected abstract bool IsEmptyItem(T item);
+
+        /// <summary>
+        /// Builds the full root graph of the origin item (on a worker thread).
+        /// </summary>
+        protected abstract RootGraph<T> CreateRootGraph(T originItem, OpInfoToken opInfo);
+
+        /// <summary>
+        /// Collapses the full root graph, so that root paths deeper than <paramref name="level"/> are
+        /// combined.
+        /// </summary>
+        protected abstract CollapsedRootGraph<T> CreateCollapsedGraph(RootGraph<T> rootGraph, int level);
+
+        /// <summary>
+        /// Returns the size of the visual node that shows <paramref name="node"/>.
+        /// </summary>
+        protected virtual SizeD GetNodeSize(GraphNode<T> node)
+        {
+            return MinNodeSize;
+        }
+
+        public bool IsSelected(GraphNode<T> node)
+        {
+            return node != null && this.FullSelection.IsSelected(node.Id);
+        }
+
+        /// <summary>
+        /// A node is included when the shown collapsed graph has a node for it, itself or the
+        /// collapsed node that holds it.
+        /// </summary>
+        public bool IsNodeIncluded(GraphNode<T> node)
+        {
+            return this.collapsedRootGraph?.GetCollapsedGraphNode(node) != null;
+        }
+
+        public VisualNode GetVisualNode(GraphNode<T> node, bool strictIds)
+        {
+            return GetVisualNode(this.VisualGraph, node, strictIds);
+        }
+
+        /// <summary>
+        /// Returns the visual node of <paramref name="node"/>; unless <paramref name="strictIds"/> is set,
+        /// a node without a visual node of its own is looked up by the node data it holds.
+        /// </summary>
+        public static VisualNode GetVisualNode(VisualGraph visualGraph, GraphNode<T> node, bool strictIds)
+        {
+            if (visualGraph == null || node == null)
+            {
+                return null;
+            }
+
+            VisualNode visualNode = visualGraph.GetVisualNode(node.Id);
+            if (visualNode == null && !strictIds)
+            {
+                visualNode = visualGraph.Nodes.FirstOrDefault(vn => (vn.Data as GraphNode<T>)?.NodeKey?.Equals(node.NodeKey) == true);
+            }
+            return visualNode;
+        }
+
+        public static VisualNode GetVisualNode(VisualGraph visualGraph, GraphNodeId nodeId, bool strictIds)
+        {
+            return visualGraph?.GetVisualNode(nodeId);
+        }
+
+        /// <summary>
+        /// The node that should keep its place in a new layout: the first selected node that has a
+        /// visual node, else the origin node.
+        /// </summary>
+        internal VisualNode FindStableNode(VisualGraph visualGraph, VisualGraphChanges graphChanges, GraphSelection selection)
+        {
+            if (visualGraph == null)
+            {
+                return null;
+            }
+
+            if (selection != null)
+            {
+                foreach (GraphNodeId nodeId in selection.Primary)
+                {
+                    VisualNode selectedNode = visualGraph.GetVisualNode(nodeId);
+                    if (selectedNode != null && (graphChanges == null || !graphChanges.FadeOutNodes.Contains(selectedNode)))
+                    {
+                        return selectedNode;
+                    }
+                }
+            }
+
+            var origin = this.collapsedRootGraph?.OriginItem;
+            return origin != null ? visualGraph.GetVisualNode(origin.Id) : null;
+        }
+
+        public void SetVisibleSelection(GraphSelection selection)
+        {
+            this.FullSelection = selection;
+            this.UpdateLayoutTransform(this.GetAnimationDuration(this.ChangesAnimationDuration));
+        }
+
+        public void SetVisibleSelection(GraphNode<T>[] nodes, GraphNode<T>[] secondaryNodes, BoundsAlignment alignment)
+        {
+            this.SetVisibleSelection(new GraphSelection(
+                nodes?.Select(n => n.Id) ?? Enumerable.Empty<GraphNodeId>(),
+                secondaryNodes?.Select(n => n.Id) ?? Enumerable.Empty<GraphNodeId>(),
+                alignment));
+        }
+
+        public void ClearHighLights()
+        {
+            this.rootPathHighlighter.GroupRootPaths(null, null);
+        }
+
+        public void ResetCollapsedNodes()
+        {
+            this.SetCollapsedLevel(this.Settings.IncludeLevel, true);
+        }
+
+        /// <summary>
+        /// Expands the collapsed graph so that the given nodes are shown by themselves: the collapsed
+        /// level is raised to the deepest of them (or lowered back to the settings' level when
+        /// <paramref name="collapseExpandedNodes"/> is set).
+        /// </summary>
+        public void ExpandNodes(ICollection<GraphNode<T>> expandedNodes, bool collapseExpandedNodes)
+        {
+            if (expandedNodes == null || expandedNodes.Count == 0)
+            {
+                return;
+            }
+
+            int level = collapseExpandedNodes
+                ? this.Settings.IncludeLevel
+                : Math.Max(this.collapsedLevel, expandedNodes.Max(n => n.ShortestDistance) + 1);
+            this.SetCollapsedLevel(level, true);
+        }
+
+        public void UndoExpand()
+        {
+            if (this.CanUndoExpand)
+            {
+                this.undoIndex--;
+                int level = this.undoLevels[this.undoIndex];
+                this.undoLevels[this.undoIndex] = this.collapsedLevel;
+                this.SetCollapsedLevel(level, false);
+            }
+        }
+
+        public void RedoExpand()
+        {
+            if (this.CanRedoExpand)
+            {
+                int level = this.undoLevels[this.undoIndex];
+                this.undoLevels[this.undoIndex] = this.collapsedLevel;
+                this.undoIndex++;
+                this.SetCollapsedLevel(level, false);
+            }
+        }
+
+        /// <summary>
+        /// Highlights the root paths of the sub graph that <paramref name="getPathGraph"/> returns.
+        /// </summary>
+        public AsyncOp HighLightRootPathAsync(Func<OpInfoToken, SubRootGraph<T>> getPathGraph)
+        {
+            return this.ExecuteInteractiveTask(async opInfo =>
+            {
+                SubRootGraph<T> pathGraph = await Task.Run(() => getPathGraph(opInfo));
+                opInfo.CheckCancelled();
+                this.BeginModify(false);
+                try
+                {
+                    await this.rootPathHighlighter.GroupAndHighlightRootPaths(pathGraph, null, null, opInfo);
+                }
+                finally
+                {
+                    this.EndModify();
+                }
+            });
+        }
+
+        private void SetCollapsedLevel(int level, bool addUndo)
+        {
+            if (level == this.collapsedLevel || this.fullRootGraph == null)
+            {
+                return;
+            }
+
+            if (addUndo)
+            {
+                this.undoLevels.RemoveRange(this.undoIndex, this.undoLevels.Count - this.undoIndex);
+                this.undoLevels.Add(this.collapsedLevel);
+                this.undoIndex = this.undoLevels.Count;
+            }
+
+            this.collapsedLevel = level;
+            this.RetrieveGraph(false);
+        }
+
+        /// <summary>
+        /// Retrieves the root graph of the origin item (unless only the collapsing changed), collapses
+        /// it, and builds and lays out its visual graph.
+        /// </summary>
+        private void RetrieveGraph(bool newRootGraph)
+        {
+            T item = this.originItem;
+            if (this.IsEmptyItem(item))
+            {
+                this.fullRootGraph = null;
+                this.collapsedRootGraph = null;
+                this.VisualGraph = null;
+                this.FullSelection = GraphSelection.Empty;
+                return;
+            }
+
+            int level = this.collapsedLevel;
+            RootGraph<T> rootGraph = newRootGraph ? null : this.fullRootGraph;
+            this.ExecuteLayoutTask(true, async opInfo =>
+            {
+                if (rootGraph == null)
+                {
+                    rootGraph = await Task.Run(() => this.CreateRootGraph(item, opInfo));
+                    opInfo.CheckCancelled();
+                    this.fullRootGraph = rootGraph;
+                    this.RootGraphRetrieved?.Invoke(this, new RootGraphEventArgs<T>(rootGraph));
+                }
+
+                CollapsedRootGraph<T> collapsedGraph = await Task.Run(() => this.CreateCollapsedGraph(rootGraph, level));
+                opInfo.CheckCancelled();
+
+                var graphChanges = new VisualGraphChanges();
+                VisualGraph visualGraph = this.BuildVisualGraph(collapsedGraph, graphChanges);
+                this.collapsedRootGraph = collapsedGraph;
+
+                VisualNode originNode = collapsedGraph.OriginItem != null ? visualGraph.GetVisualNode(collapsedGraph.OriginItem.Id) : null;
+                GraphSelection selection = originNode != null
+                    ? new GraphSelection(new[] { collapsedGraph.OriginItem.Id }, BoundsAlignment.TopCenter)
+                    : GraphSelection.Empty;
+                await this.PerformLayoutAsync(visualGraph, originNode, GraphAnimation.All, graphChanges, null, null, selection, opInfo);
+
+                this.GraphContentsChanged?.Invoke(this, new GraphContentsEventArgs(rootGraph.Contents));
+            });
+        }
+
+        /// <summary>
+        /// Adds a visual node for each node of the collapsed graph and a visual edge for each of its
+        /// references.
+        /// </summary>
+        private VisualGraph BuildVisualGraph(CollapsedRootGraph<T> collapsedGraph, VisualGraphChanges graphChanges)
+        {
+            VisualGraph visualGraph = this.CreateVisualGraph(collapsedGraph);
+            foreach (GraphNode<T> node in collapsedGraph.AllNodes)
+            {
+                VisualNode visualNode = visualGraph.AddVisualNode(node.Id, node, null, this.GetNodeSize(node));
+                graphChanges.FadeInNodes.Add(visualNode);
+            }
+
+            foreach (GraphNode<T> node in collapsedGraph.AllNodes)
+            {
+                VisualNode toNode = visualGraph.GetVisualNode(node.Id);
+                foreach (GraphEdge<T> edge in collapsedGraph.GetReferrers(node))
+                {
+                    VisualNode fromNode = visualGraph.GetVisualNode(edge.FromNode.Id);
+                    if (fromNode != null && toNode != null && visualGraph.GetVisualEdge(fromNode, toNode) == null)
+                    {
+                        graphChanges.FadeInEdges.Add(visualGraph.AddVisualEdge(fromNode, toNode, edge.Data, SizeD.Empty));
+                    }
+                }
+            }
+            return visualGraph;
+        }
+
+        /// <summary>
+        /// One layer per shortest distance from the origin, the origin's layer first.
+        /// </summary>
+        protected override NodeLayer[] GetNodeLayers(VisualGraph visualGraph)
+        {
+            return visualGraph.Nodes
+                .GroupBy(vn => (vn.Data as GraphNode<T>)?.ShortestDistance ?? 0)
+                .OrderBy(g => g.Key)
+                .Select(g => new NodeLayer(g.ToList()))
+                .ToArray();
+        }
+
+        protected override ICollection<VisualNode> GetTopVisualOriginNodes()
+        {
+            VisualNode originNode = this.VisualOriginNode;
+            return originNode != null ? new[] { originNode } : new VisualNode[0];
+        }
+
+        protected override VisualNode VisualOriginNode
+        {
+            get
+            {
+                var origin = this.collapsedRootGraph?.OriginItem;
+                return origin != null ? this.VisualGraph?.GetVisualNode(origin.Id) : null;
+            }
+        }
+    }
+}

@@ -1,0 +1,262 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Reflection;
+using System.Text;
+using System.Xml;
+using System.Xml.Linq;
+
+using GaltaVan.Metadata.Managed;
+using GaltaVan.Profiler.Memory;
+using GaltaVan.Profiler.Runtime;
+
+namespace GaltaVan.Profiler
+{
+    /// <summary>
+    /// Reads a session file written by SessionFileWriter into a session that holds its snapshots:
+    /// each snapshot process's instances, roots and (when saved) field values are read into its
+    /// InstanceSnapshot.
+    /// </summary>
+    internal class SessionFileReader
+    {
+        private readonly List<ManagedRuntime> runtimes = new List<ManagedRuntime>();
+        private readonly List<ManagedAssembly> assemblies = new List<ManagedAssembly>();
+        private readonly List<ManagedType> managedTypes = new List<ManagedType>();
+        private readonly List<RuntimeType> runtimeTypes = new List<RuntimeType>();
+        private readonly List<TypeField> fields = new List<TypeField>();
+
+        /// <summary>
+        /// Reads the session kept in sessionFile.
+        /// </summary>
+        /// <exception cref="ProfilerException">The file is no session file, or it is damaged.</exception>
+        internal static ProfilerSession Read(SessionFileHeader sessionFile)
+        {
+            try
+            {
+                using (var archive = new ZipArchive(File.OpenRead(sessionFile.FilePath), ZipArchiveMode.Read))
+                {
+                    var reader = new SessionFileReader();
+                    XElement index;
+                    using (Stream stream = OpenEntry(archive, SessionFileWriter.IndexPath))
+                        index = XDocument.Load(stream).Root;
+                    using (Stream stream = OpenEntry(archive, SessionFileWriter.MetadataPath))
+                        reader.ReadMetadata(stream);
+
+                    var session = new StoredSession(sessionFile, index);
+                    foreach (XElement snapshotElement in index.Elements("Snapshot"))
+                    {
+                        int number = (int)snapshotElement.Attribute("Number");
+                        var snapshot = new SnapshotHeader(session, number, (string)snapshotElement.Attribute("Name"),
+                            (SnapshotCollection)(int)snapshotElement.Attribute("SnapshotGC"));
+                        snapshot.Comment = (string)snapshotElement.Attribute("Comment");
+                        snapshot.SnapshotTime = new DateTime((long)snapshotElement.Attribute("Time"));
+                        foreach (XElement processElement in snapshotElement.Elements("Process"))
+                        {
+                            var processId = new SessionProcessId((int)processElement.Attribute("Id"));
+                            string dir = SessionFileWriter.GetSnapshotDir(number, processId);
+                            var instances = new InstanceSnapshot();
+                            using (Stream stream = OpenEntry(archive, dir + SessionFileWriter.SnapshotDataPath))
+                                reader.ReadInstances(stream, instances);
+                            using (Stream stream = OpenEntry(archive, dir + SessionFileWriter.RootsAndReferencesPath))
+                                reader.ReadRoots(stream, instances);
+                            if ((bool)processElement.Attribute("InstanceData"))
+                            {
+                                using (Stream stream = OpenEntry(archive, dir + SessionFileWriter.InstanceDataPath))
+                                    ReadFieldValues(stream, instances);
+                            }
+                            snapshot.AddProcess(processId, instances).AccumulatedRuntime =
+                                new TimeSpan((long)processElement.Attribute("AccumulatedRuntime"));
+                        }
+                        session.SessionFile.AddSnapshot(snapshot);
+                    }
+                    session.ClearModified();
+                    return session;
+                }
+            }
+            catch (Exception ex) when (ex is IOException || ex is InvalidDataException || ex is XmlException
+                || ex is FormatException || ex is ArgumentException || ex is InvalidCastException)
+            {
+                throw new ProfilerException("The session file '" + sessionFile.FilePath + "' cannot be read.");
+            }
+        }
+
+        private static Stream OpenEntry(ZipArchive archive, string path)
+        {
+            ZipArchiveEntry entry = archive.GetEntry(path);
+            if (entry == null)
+                throw new InvalidDataException("The session file has no " + path + ".");
+            return entry.Open();
+        }
+
+        private static BinaryReader CreateReader(Stream stream)
+        {
+            return new BinaryReader(stream, Encoding.UTF8, true);
+        }
+
+        private T Get<T>(List<T> items, int index) where T : class
+        {
+            return index >= 0 ? items[index] : null;
+        }
+
+        private void ReadMetadata(Stream stream)
+        {
+            using (BinaryReader reader = CreateReader(stream))
+            {
+                for (int count = reader.ReadInt32(); count > 0; count--)
+                    this.runtimes.Add(new ManagedRuntime(new Version(reader.ReadString())));
+                for (int count = reader.ReadInt32(), i = 0; i < count; i++)
+                    this.assemblies.Add(new ManagedAssembly(new AssemblyName(reader.ReadString()), i));
+                for (int count = reader.ReadInt32(); count > 0; count--)
+                {
+                    var type = new StoredManagedType(new ManagedTypeId(reader.ReadUInt32()), reader.ReadString(), reader.ReadString(),
+                        reader.ReadBoolean(), (CorElementType)reader.ReadInt32(), reader.ReadBoolean());
+                    type.IsInterface = reader.ReadBoolean();
+                    type.SpecialType = (SpecialType)reader.ReadInt32();
+                    type.Assembly = this.Get(this.assemblies, reader.ReadInt32());
+                    type.DeclaringType = this.Get(this.managedTypes, reader.ReadInt32());
+                    this.managedTypes.Add(type);
+                }
+                for (int count = reader.ReadInt32(); count > 0; count--)
+                {
+                    ManagedRuntime runtime = this.runtimes[reader.ReadInt32()];
+                    var id = new RuntimeTypeId(reader.ReadUInt32());
+                    ManagedType managedType = this.managedTypes[reader.ReadInt32()];
+                    this.runtimeTypes.Add(new RuntimeType(runtime, id, managedType, this.Get(this.runtimeTypes, reader.ReadInt32())));
+                }
+                for (int count = reader.ReadInt32(); count > 0; count--)
+                {
+                    uint id = reader.ReadUInt32();
+                    RuntimeType declaringType = this.Get(this.runtimeTypes, reader.ReadInt32());
+                    bool declared = reader.ReadBoolean();
+                    var field = new TypeField(id, declaringType, reader.ReadString(), (FieldAttributes)reader.ReadInt32(), reader.ReadUInt32(),
+                        (CorElementType)reader.ReadInt32(), this.Get(this.runtimeTypes, reader.ReadInt32()), reader.ReadBoolean(), reader.ReadBoolean());
+                    if (declared)
+                        declaringType.AddField(field);
+                    this.fields.Add(field);
+                }
+            }
+        }
+
+        private void ReadInstances(Stream stream, InstanceSnapshot instances)
+        {
+            using (BinaryReader reader = CreateReader(stream))
+            {
+                for (int count = reader.ReadInt32(); count > 0; count--)
+                {
+                    var id = new TypeInstanceId(reader.ReadUInt32());
+                    RuntimeType type = this.runtimeTypes[reader.ReadInt32()];
+                    long size = reader.ReadInt64();
+                    var state = (InstanceState)reader.ReadUInt16();
+                    int allocationGcCount = reader.ReadInt32();
+                    ulong address = reader.ReadUInt64();
+                    var references = new TypeInstanceId[reader.ReadInt32()];
+                    for (int i = 0; i < references.Length; i++)
+                        references[i] = new TypeInstanceId(reader.ReadUInt32());
+                    instances.AddInstance(id, type, size, state, null, allocationGcCount, references).InstanceAddress = address;
+                }
+            }
+        }
+
+        private void ReadRoots(Stream stream, InstanceSnapshot instances)
+        {
+            using (BinaryReader reader = CreateReader(stream))
+            {
+                for (int count = reader.ReadInt32(); count > 0; count--)
+                {
+                    var id = new TypeInstanceId(reader.ReadUInt32());
+                    byte kind = reader.ReadByte();
+                    if (kind == SessionFileWriter.StaticFieldRoot)
+                        instances.AddRoot(id, new StaticRootReferrer(this.fields[reader.ReadInt32()], null));
+                    else if (kind == SessionFileWriter.GCHandleRoot)
+                    {
+                        var flags = (RootFlags)reader.ReadInt32();
+                        instances.AddRoot(id, new GCHandleRootReferrer(new TypeInstanceId(reader.ReadUInt32()), flags, null));
+                    }
+                    else
+                        throw new InvalidDataException("Unknown root kind " + kind + ".");
+                }
+            }
+        }
+
+        private static void ReadFieldValues(Stream stream, InstanceSnapshot instances)
+        {
+            using (BinaryReader reader = CreateReader(stream))
+            {
+                for (int count = reader.ReadInt32(); count > 0; count--)
+                {
+                    var id = new TypeInstanceId(reader.ReadUInt32());
+                    instances.SetFieldValues(id, ReadValues(reader));
+                }
+            }
+        }
+
+        private static object[] ReadValues(BinaryReader reader)
+        {
+            var values = new object[reader.ReadInt32()];
+            for (int i = 0; i < values.Length; i++)
+                values[i] = ReadValue(reader);
+            return values;
+        }
+
+        private static object ReadValue(BinaryReader reader)
+        {
+            byte tag = reader.ReadByte();
+            switch (tag)
+            {
+                case SessionFileWriter.NullValue: return null;
+                case SessionFileWriter.InstanceIdValue: return new TypeInstanceId(reader.ReadUInt32());
+                case SessionFileWriter.StructValue: return ReadValues(reader);
+                case SessionFileWriter.StringValue: return reader.ReadString();
+                case SessionFileWriter.BooleanValue: return reader.ReadBoolean();
+                case SessionFileWriter.CharValue: return (char)reader.ReadUInt16();
+                case SessionFileWriter.SByteValue: return reader.ReadSByte();
+                case SessionFileWriter.ByteValue: return reader.ReadByte();
+                case SessionFileWriter.Int16Value: return reader.ReadInt16();
+                case SessionFileWriter.UInt16Value: return reader.ReadUInt16();
+                case SessionFileWriter.Int32Value: return reader.ReadInt32();
+                case SessionFileWriter.UInt32Value: return reader.ReadUInt32();
+                case SessionFileWriter.Int64Value: return reader.ReadInt64();
+                case SessionFileWriter.UInt64Value: return reader.ReadUInt64();
+                case SessionFileWriter.SingleValue: return reader.ReadSingle();
+                case SessionFileWriter.DoubleValue: return reader.ReadDouble();
+                case SessionFileWriter.DecimalValue: return reader.ReadDecimal();
+                case SessionFileWriter.IntPtrValue: return new IntPtr(reader.ReadInt64());
+                case SessionFileWriter.UIntPtrValue: return new UIntPtr(reader.ReadUInt64());
+                default: throw new InvalidDataException("Unknown field value kind " + tag + ".");
+            }
+        }
+
+        /// <summary>
+        /// A managed type as stored in a session file.
+        /// </summary>
+        private sealed class StoredManagedType : ManagedType
+        {
+            internal StoredManagedType(ManagedTypeId id, string typeNamespace, string name, bool isPublic, CorElementType elementType, bool isResolved)
+                : base(id, typeNamespace, name, isPublic, elementType, isResolved)
+            {
+            }
+        }
+
+        /// <summary>
+        /// A session read from its session file, with the flags it was saved with.
+        /// </summary>
+        private sealed class StoredSession : ProfilerSession
+        {
+            internal StoredSession(SessionFileHeader sessionFile, XElement index)
+            {
+                this.SessionFile.FileHeader = sessionFile;
+                this.DisplayName = sessionFile.NameWithoutExtension;
+                this.IsAttached = (bool)index.Attribute("IsAttached");
+                this.InstanceTracking = (InstanceTracking)(int)index.Attribute("InstanceTracking");
+                this.TrackHeapUtilization = (bool)index.Attribute("TrackHeapUtilization");
+                this.DisposeTrackerEnabled = (bool)index.Attribute("DisposeTrackerEnabled");
+                this.ResourceTrackerEnabled = (bool)index.Attribute("ResourceTrackerEnabled");
+                this.CollectRealTime = (bool)index.Attribute("CollectRealTime");
+                this.InstanceAddressesIncluded = (bool)index.Attribute("InstanceAddressesIncluded");
+                this.AppDomainThreadTracking = (AppDomainThreadTracking)(int)index.Attribute("AppDomainThreadTracking");
+                this.SessionFile.SessionStartTime = (long?)index.Attribute("StartTime") is long ticks ? new DateTime(ticks) : (DateTime?)null;
+            }
+        }
+    }
+}
