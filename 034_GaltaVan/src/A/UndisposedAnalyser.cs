@@ -18,7 +18,7 @@ namespace A
     {
         private static readonly ILogger Logger;
 
-        private static readonly XPQ DisposableTypes;
+        private static readonly DisposableTypeCatalog DisposableTypes;
 
         /// <summary>
         /// Loads every definition file and registers the issue kinds once per process. A file that
@@ -29,7 +29,7 @@ namespace A
         {
             Logger = LoggerManager.GetLogger("A.RDQ");
             Logger.Info("static UndisposedAnalyser() enter");
-            DisposableTypes = new XPQ();
+            DisposableTypes = new DisposableTypeCatalog();
             foreach (string file in GaltaVan.Profiler.ProfilerFolders.QQ("*.disposedef", FT.R))
             {
                 Logger.Info("Reading disposable types definition files: " + file);
@@ -39,7 +39,7 @@ namespace A
                     {
                         // Definitions from all files are merged into the one shared
                         // DisposableTypes store. Files are read in the order QQ returns them.
-                        DisposableTypes.K(hierarchicalReader, false);
+                        DisposableTypes.Read(hierarchicalReader, false);
                     }
                 }
                 catch (Exception ex)
@@ -274,18 +274,18 @@ namespace A
                 // type.
                 if (current.Assembly != null)
                 {
-                    DisposableTypeInfo info = DisposableTypes.A(current.FullName, current.Assembly.FullName);
+                    DisposableTypeInfo info = DisposableTypes.Find(current.FullName, current.Assembly.FullName);
                     // Falls back to a generic mscorlib name so one definition fits the runtime's
                     // core library whatever its full assembly identity is.
                     if (info == null && current.Assembly.IsMsCorLib)
                     {
-                        info = DisposableTypes.A(current.FullName, "mscorlib, PublicKeyToken=b77a5c561934e089");
+                        info = DisposableTypes.Find(current.FullName, "mscorlib, PublicKeyToken=b77a5c561934e089");
                     }
                     // Last resort for System.* types: a lookup by type name alone, without the
                     // assembly.
                     if (info == null && current.FullName.StartsWith("System."))
                     {
-                        info = DisposableTypes.O(current.FullName);
+                        info = DisposableTypes.Find(current.FullName);
                     }
                     if (result == null)
                     {

@@ -259,6 +259,38 @@ namespace GaltaVan.NetMemProfiler
             CommandManager.InvalidateRequerySuggested();
         }
 
+        /// <summary>
+        /// Shows the preferences and the default settings in the settings dialog; OK applies them.
+        /// </summary>
+        public override void ShowOptions()
+        {
+            using (var editor = new SettingsEditorPresenter(this.SessionFileManager, this.RemoteProfilingManager, this.RealTimeSeriesFactoryManager))
+            {
+                editor.PagesSet = PropertyPagesSet.Default;
+                editor.SettingsName = "Default Settings";
+                editor.HelpProvider = this.HelpProvider;
+                editor.Preferences = this.Preferences;
+                editor.Settings = this.DefaultSettings;
+                editor.DataCollectionRules = this.DefaultInstanceDataCollectionRules;
+                editor.RealTimeLayoutsProvider = this.LayoutStorageProviderFactory.CreateStorageProvider(this.DefaultRealTimeLayouts, true);
+                this.DialogServices.ShowDialog(editor.ViewModel.Caption, editor.ViewModel);
+            }
+        }
+
+        public override void ShowPropertyPages(SessionSettings settings, DataCollectionRuleCollection collectionRules, RealTimeLayoutsStorage realTimeLayouts)
+        {
+            using (var editor = new SettingsEditorPresenter(this.SessionFileManager, this.RemoteProfilingManager, this.RealTimeSeriesFactoryManager))
+            {
+                editor.PagesSet = PropertyPagesSet.SessionSettings;
+                editor.SettingsName = "Session Settings";
+                editor.HelpProvider = this.HelpProvider;
+                editor.Settings = settings;
+                editor.DataCollectionRules = collectionRules;
+                editor.RealTimeLayoutsProvider = this.LayoutStorageProviderFactory.CreateStorageProvider(realTimeLayouts, true);
+                this.DialogServices.ShowDialog(editor.ViewModel.Caption, editor.ViewModel);
+            }
+        }
+
         protected override void Init()
         {
             base.Init();

@@ -230,6 +230,11 @@ namespace GaltaVan.NetMemProfiler
         public abstract void ShowOptions();
 
         /// <summary>
+        /// Asks for the process and settings of a new project in the wizard, saves it and loads it.
+        /// </summary>
+        public abstract void RunProjectWizard();
+
+        /// <summary>
         /// Shows the settings editor for settings that are not yet part of a project or session (the
         /// profiling wizard's); the edits are made in the given objects.
         /// </summary>
@@ -281,6 +286,12 @@ namespace GaltaVan.NetMemProfiler
         /// user choose it), and starts profiling what it defines in a view that can take it.
         /// </summary>
         public abstract Task StartProfilingWizardAsync(IProfilerMainPresenter presenter, ProfilingType profilingType, string title = null);
+
+        /// <summary>
+        /// Starts profiling a process chosen in the wizard with the settings the guide needs, and
+        /// runs the guide in the session's view.
+        /// </summary>
+        public abstract Task StartGuidedProfilingAsync(IProfilerMainPresenter presenter, GaltaVan.NetMemProfiler.Guides.IProfilerGuide guide);
 
         public abstract bool CanCollectPeakSnapshot(IProfilerMainPresenter presenter);
 

@@ -43,6 +43,7 @@ namespace GaltaVan.NetMemProfiler
         private GaltaVan.Profiler.Remote.Client.RemoteProfilingManager remoteProfilingManager;
         private UserPreferences preferences;
         private ProjectsPresenter projectsPresenter;
+        private GaltaVan.Profiler.Storage.StdRealTimeLayoutStorageProviderFactory layoutStorageProviderFactory;
 
         public override IDialogServices DialogServices => this.dialogServices;
 
@@ -74,6 +75,12 @@ namespace GaltaVan.NetMemProfiler
         /// The real-time series kinds that the session views can show.
         /// </summary>
         public RealTimeSeriesFactoryManager RealTimeSeriesFactoryManager { get; } = new RealTimeSeriesFactoryManager();
+
+        /// <summary>
+        /// Makes the real-time layout providers of the settings editors.
+        /// </summary>
+        public GaltaVan.Profiler.Storage.StdRealTimeLayoutStorageProviderFactory LayoutStorageProviderFactory =>
+            this.layoutStorageProviderFactory ?? (this.layoutStorageProviderFactory = new GaltaVan.Profiler.Storage.StdRealTimeLayoutStorageProviderFactory(this));
 
         /// <summary>
         /// The status messages of the running operations, shown in the status bar of the session
@@ -169,6 +176,90 @@ namespace GaltaVan.NetMemProfiler
             this.remoteProfilingManager = new GaltaVan.Profiler.Remote.Client.RemoteProfilingManager(this.sessionFileManager,
                 GaltaVan.ComponentModel.InstanceFactory.Current.GetList<GaltaVan.Profiler.Remote.Client.DirectRemoteProfilingConnectionType>());
             this.viewModel = this.CreateViewModel();
+            this.InitCommands();
+        }
+
+        /// <summary>
+        /// The application's commands that the host's menus are bound to.
+        /// </summary>
+        private void InitCommands()
+        {
+            this.viewModel.NewSessionCommand = new DelegateCommand(
+                () => this.StartProfilingWizardAsync(null, ProfilingType.None).Forget(this.HandleException),
+                () => this.CanCreateSession(null));
+            this.viewModel.ClearSessionCommand = new DelegateCommand(
+                () => this.FindActivePresenter(null).NewSession(),
+                () => this.FindActivePresenter(null)?.Session != null);
+            this.viewModel.ResetLayoutCommand = new DelegateCommand(this.ResetLayout);
+            this.viewModel.ShowIgnoredIssuesCommand = new DelegateCommand(this.ShowIgnoredIssues);
+            this.viewModel.OptionsCommand = new DelegateCommand(this.ShowOptions);
+            this.viewModel.OpenProjectCommand = new DelegateCommand(this.BrowseAndOpenProject);
+            this.viewModel.NewProjectCommand = new DelegateCommand(this.RunProjectWizard);
+            this.viewModel.SaveProjectCommand = new DelegateCommand(
+                () => this.ActiveProject.Save(this.ActiveProject.FilePath),
+                () => this.ActiveProject != null);
+            this.viewModel.SaveProjectAsCommand = new DelegateCommand(
+                () => this.SaveProjectAs(this.ActiveProject),
+                () => this.ActiveProject != null);
+            this.viewModel.ShowProjectsExplorer = new DelegateCommand(this.ShowProjectsWindow);
+        }
+
+        private static FileDialogSettings ProjectFileDialogSettings => new FileDialogSettings
+        {
+            Filter = "Profiler project files (*.prfproj)|*.prfproj",
+            DefaultExt = ".prfproj"
+        };
+
+        private void BrowseAndOpenProject()
+        {
+            string fileName = this.DialogServices.ShowFileOpenDialog(ProjectFileDialogSettings);
+            if (!string.IsNullOrEmpty(fileName))
+                this.ActiveProject = this.LoadProject(fileName);
+        }
+
+        private void SaveProjectAs(ProfilerProject project)
+        {
+            string fileName = this.DialogServices.ShowFileSaveDialog(project.FilePath, true, ProjectFileDialogSettings);
+            if (!string.IsNullOrEmpty(fileName))
+                project.Save(fileName);
+        }
+
+        /// <summary>
+        /// The ignored issues of the defaults, the projects and the current view's session.
+        /// </summary>
+        private void ShowIgnoredIssues()
+        {
+            using (var presenter = new IgnoredIssuesPresenter(this.FindActivePresenter(null)?.Session))
+            {
+                this.DialogServices.ShowDialog("Ignored Issues", presenter.ViewModel);
+            }
+        }
+
+        public override void RunProjectWizard()
+        {
+            ProfileProcessStartInfo startInfo;
+            SessionSettings settings;
+            DataCollectionRuleCollection dataCollectionRules;
+            using (var wizard = new GaltaVan.NetMemProfiler.Wizards.Presenters.ProfilerWizardPresenter(this, ProfilingType.None))
+            {
+                wizard.Caption = "New Profiler Project";
+                wizard.IsProject = true;
+                wizard.Start();
+                if (this.DialogServices.ShowDialog(wizard.ViewModel) != true)
+                    return;
+
+                startInfo = wizard.CreateStartInfo();
+                settings = wizard.Settings;
+                dataCollectionRules = wizard.DataCollectionRules;
+            }
+
+            string fileName = this.DialogServices.ShowFileSaveDialog("", true, ProjectFileDialogSettings);
+            if (string.IsNullOrEmpty(fileName))
+                return;
+
+            new ProfilerProject(startInfo, settings, dataCollectionRules).Save(fileName);
+            this.ActiveProject = this.LoadProject(fileName);
+            this.ShowProjectsWindow();
         }
 
         protected virtual ProfilerApplicationViewModel CreateViewModel()
@@ -566,6 +657,50 @@ namespace GaltaVan.NetMemProfiler
 
             if (processStartInfo != null)
                 await this.StartProfilerAsync(presenter, new[] { processStartInfo }, connectionInfo, credentials, startSettings);
+        }
+
+        /// <summary>
+        /// Guided start: the wizard only asks for the process (attach only when the guide allows
+        /// it); the session gets a copy of the defaults adjusted by the guide, so the defaults
+        /// themselves are not modified, and the guide then runs in the session's view.
+        /// </summary>
+        public override async Task StartGuidedProfilingAsync(IProfilerMainPresenter presenter, GaltaVan.NetMemProfiler.Guides.IProfilerGuide guide)
+        {
+            SessionSettings settings = this.DefaultSettings.Clone();
+            guide.InitSettings(settings);
+
+            ProfileProcessStartInfo processStartInfo;
+            RemoteAgentConnectionInfo connectionInfo;
+            RemoteProfilingCredentials credentials;
+            using (var wizard = new GaltaVan.NetMemProfiler.Wizards.Presenters.ProfilerWizardPresenter(this, ProfilingType.None))
+            {
+                wizard.Caption = "Start Profiling";
+                wizard.OnlyStartInfo = true;
+                wizard.Start();
+                if (!guide.AllowAttach)
+                    wizard.AllowedProfilingTypes &= ~(AllowedProfilingType.ApiAttach | AllowedProfilingType.DbgAttach);
+                if (this.DialogServices.ShowDialog(wizard.ViewModel) != true)
+                    return;
+
+                processStartInfo = wizard.CreateStartInfo();
+                connectionInfo = wizard.ConnectionInfo;
+                credentials = wizard.Credentials;
+            }
+
+            if (processStartInfo == null)
+                return;
+
+            var startSettings = new SessionStartSettings
+            {
+                LoadSymbols = settings.LoadSymbols == SymbolLoad.Always,
+                Settings = settings,
+                DataCollectionRules = this.DefaultInstanceDataCollectionRules
+            };
+            await this.StartProfilerAsync(presenter, new[] { processStartInfo }, connectionInfo, credentials, startSettings);
+
+            ProfilerMainPresenter sessionPresenter = this.FindActivePresenter(presenter);
+            if (sessionPresenter != null)
+                sessionPresenter.TasksPresenter.ActiveGuide = guide;
         }
 
         /// <summary>

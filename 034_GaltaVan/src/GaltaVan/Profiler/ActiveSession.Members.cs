@@ -99,8 +99,6 @@ namespace GaltaVan.Profiler
         /// </summary>
         public IList<ProfileProcessStartInfo> StartProcesses { get; protected set; }
 
-        public GaltaVan.Profiler.RealTime.Presenters.RealTimeLayoutsStorage RealTimeLayouts { get; protected set; }
-
         public DataCollectionRuleCollection InstanceDataCollectionRules { get; protected set; }
 
         public bool LoadSymbols { get; protected set; }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Xml.Serialization;
@@ -19,6 +20,7 @@ namespace GaltaVan.Profiler
         private readonly ProfileProcessStartInfo startInfo;
         private readonly SessionSettings settings;
         private readonly Memory.DataCollectionRuleCollection instanceDataCollectionRules;
+        private readonly List<SessionFileHeader> sessionFiles = new List<SessionFileHeader>();
         private string filePath;
         private bool isModified;
 
@@ -38,7 +40,34 @@ namespace GaltaVan.Profiler
             this.instanceDataCollectionRules.RulesChanged += (sender, e) => this.IsModified = true;
             this.Filters.Changed += (sender, e) => this.IsModified = true;
             this.IgnoredIssues.Changed += (sender, e) => this.IsModified = true;
+
+            // A session file is looked up where it was, else beside the project as it was then.
+            foreach (Data.SessionFileHeader sessionFile in this.data.SessionFileHeaders ?? new Data.SessionFileHeader[0])
+            {
+                string path = sessionFile.AbsolutePath;
+                if ((string.IsNullOrEmpty(path) || !File.Exists(path)) && !string.IsNullOrEmpty(sessionFile.RelativePath))
+                    path = Path.Combine(Path.GetDirectoryName(this.filePath), sessionFile.RelativePath);
+                if (!string.IsNullOrEmpty(path))
+                    this.sessionFiles.Add(new SessionFileHeader(path));
+            }
         }
+
+        /// <summary>
+        /// A new project of startInfo with settings and instanceDataCollectionRules; it has no path
+        /// until it is saved.
+        /// </summary>
+        public ProfilerProject(ProfileProcessStartInfo startInfo, SessionSettings settings, Memory.DataCollectionRuleCollection instanceDataCollectionRules)
+        {
+            this.data = new Data.ProfilerProject();
+            this.startInfo = startInfo;
+            this.settings = settings;
+            this.instanceDataCollectionRules = instanceDataCollectionRules;
+        }
+
+        /// <summary>
+        /// Raised when a session file is added to or removed from the project.
+        /// </summary>
+        public event EventHandler SessionFilesChanged;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -74,6 +103,34 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Whether the session was started from this project.
         /// </summary>
+        public SessionFileHeader[] GetSessionFiles()
+        {
+            return this.sessionFiles.ToArray();
+        }
+
+        /// <summary>
+        /// Adds the session file at <paramref name="sessionFilePath"/>, unless the project holds it already.
+        /// </summary>
+        public void AddSession(string sessionFilePath)
+        {
+            var sessionFile = new SessionFileHeader(sessionFilePath);
+            if (this.sessionFiles.Exists(f => string.Equals(f.FilePath, sessionFile.FilePath, StringComparison.OrdinalIgnoreCase)))
+                return;
+
+            this.sessionFiles.Add(sessionFile);
+            this.IsModified = true;
+            this.SessionFilesChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void RemoveSession(SessionFileHeader sessionFile)
+        {
+            if (this.sessionFiles.Remove(sessionFile))
+            {
+                this.IsModified = true;
+                this.SessionFilesChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
         public bool Contains(ProfilerSession session)
         {
             return session is ActiveSession activeSession && activeSession.Project == this;
@@ -100,6 +157,12 @@ namespace GaltaVan.Profiler
             this.data.StartInfo = ToData(this.startInfo);
             this.data.SessionSettings = this.settings.ToSerialized(this.data.SessionSettings ?? new Data.SessionSettings());
             this.data.InstanceDataCollectionRules = this.instanceDataCollectionRules.ToSerialized();
+            string projectFolder = Path.GetDirectoryName(Path.GetFullPath(filePath));
+            this.data.SessionFileHeaders = this.sessionFiles.ConvertAll(f => new Data.SessionFileHeader
+            {
+                AbsolutePath = f.FilePath,
+                RelativePath = GetRelativePath(projectFolder, f.FilePath)
+            }).ToArray();
             using (Stream stream = File.Create(filePath))
             {
                 serializer.Serialize(stream, this.data);
@@ -124,6 +187,12 @@ namespace GaltaVan.Profiler
         /// The enums of the two forms don't all order their members alike, so they are mapped by
         /// name.
         /// </summary>
+        private static string GetRelativePath(string folder, string path)
+        {
+            Uri folderUri = new Uri(folder.EndsWith(Path.DirectorySeparatorChar.ToString()) ? folder : folder + Path.DirectorySeparatorChar);
+            return Uri.UnescapeDataString(folderUri.MakeRelativeUri(new Uri(path)).ToString()).Replace('/', Path.DirectorySeparatorChar);
+        }
+
         private static T ByName<T>(Enum value)
         {
             return (T)Enum.Parse(typeof(T), value.ToString());

@@ -11,7 +11,7 @@ namespace GaltaVan.Profiler
     /// A profiler session: the processes, snapshots and settings of one profiling run, either
     /// running (ActiveSession) or read from a session file. Its data is read under EnterRead.
     /// </summary>
-    public class ProfilerSession : ReadWriteSynchronized
+    public class ProfilerSession : ReadWriteSynchronized, IDisposable
     {
         /// <summary>
         /// Number of the first profiled process; sessions older than version 1280 hold only it.
@@ -97,9 +97,15 @@ namespace GaltaVan.Profiler
         }
 
         /// <summary>
-        /// Whether the session can be written back to its own file without asking for one. The
-        /// program holds no writer of the session file format, so only a session type that
-        /// writes its own file can.
+        /// Lets go of a session read from a file; its data is read whole, so it keeps no file open.
+        /// </summary>
+        public virtual void Dispose()
+        {
+        }
+
+        /// <summary>
+        /// Whether the session can be written back to its own file without asking for one; only
+        /// a session type that keeps its own file can.
         /// </summary>
         public virtual bool CanQuickSave
         {
@@ -171,6 +177,8 @@ namespace GaltaVan.Profiler
         public bool ResourceTrackerEnabled { get; protected set; }
 
         public bool CollectRealTime { get; protected set; }
+
+        public GaltaVan.Profiler.RealTime.Presenters.RealTimeLayoutsStorage RealTimeLayouts { get; protected set; }
 
         public bool InstanceAddressesIncluded { get; protected set; }
 

@@ -12,6 +12,12 @@ namespace GaltaVan.Profiler
 
         Project,
 
-        Single
+        Single,
+
+        UserDefault,
+
+        Global,
+
+        LocalSession
     }
 }

@@ -204,6 +204,19 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 changedFields |= fieldsFlags;
             }
         }
+        /// <summary>
+        /// Lets derived summary classes flag their own value groups as reduced, with the same
+        /// rules as the reduced base groups.
+        /// </summary>
+        protected void AddReducedFields(RealTimeFieldFlags fieldsFlags, bool changed)
+        {
+            reducedFields |= fieldsFlags;
+            if (changed)
+            {
+                changedFields |= fieldsFlags;
+            }
+        }
+
         internal void AggregateReducedAllocsBase(bool hasChanged)
         {
             reducedFields |= RealTimeFieldFlags.Allocs;

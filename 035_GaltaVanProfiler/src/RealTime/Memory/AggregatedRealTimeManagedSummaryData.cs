@@ -68,6 +68,22 @@ namespace GaltaVan.Profiler.RealTime.Memory
         }
 
         /// <summary>
+        /// The GC reports were reduced, so the GC summary values are no longer known.
+        /// </summary>
+        internal void OnGcReportsReduced(bool hasChanged)
+        {
+            AddReducedFields(RealTimeFieldFlags.GcSummary, hasChanged);
+        }
+
+        /// <summary>
+        /// The full GC reports were reduced, so the full GC summary values are no longer known.
+        /// </summary>
+        internal void OnFullGcReportsReduced(bool hasChanged)
+        {
+            AddReducedFields(RealTimeFieldFlags.FullGcSummary, hasChanged);
+        }
+
+        /// <summary>
         /// Summary fields come after the base fields; the order must match Write.
         /// </summary>
         internal override void Read(BinaryReader reader)

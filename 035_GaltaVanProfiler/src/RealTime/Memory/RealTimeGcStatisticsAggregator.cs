@@ -49,7 +49,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 if (gcBuffer.ExpandedCount > 0)
                 {
                     var lastGc = gcBuffer.LastItem;
-                    aggregate.AddGlobalGcData(
+                    aggregate.AddGcSummary(
                         lastGc.Gen0GcCount, lastGc.Gen1GcCount, lastGc.Gen2GcCount,
                         lastGc.BytesMoved, lastGc.RootReferencesCount, lastGc.NonNullRootReferencesCount,
                         gcBuffer.LastChangeCount > lastGcChangeCountBase
@@ -59,7 +59,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 if (fullGcBuffer.ExpandedCount > 0)
                 {
                     var lastFullGc = fullGcBuffer.LastItem;
-                    aggregate.AddGlobalFullGcData(
+                    aggregate.AddFullGcSummary(
                         lastFullGc.ObjectReferencesCount,
                         fullGcBuffer.LastChangeCount > lastFullGcChangeCountBase
                     );
@@ -73,7 +73,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 if (lastGcBufferIndex >= gcBuffer.LinearIndexBase)
                 {
                     var gc = gcBuffer[this.lastGcBufferIndex];
-                    aggregate.AddGlobalGcData(
+                    aggregate.AddGcSummary(
                         gc.Gen0GcCount, gc.Gen1GcCount, gc.Gen2GcCount, gc.BytesMoved,
                         gc.RootReferencesCount, gc.NonNullRootReferencesCount,
                         gcBuffer.LastChangeCount > lastGcChangeCountBase
@@ -87,7 +87,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 if (lastFullGcBufferIndex >= fullGcBuffer.LinearIndexBase)
                 {
                     var fullGc = fullGcBuffer[this.lastFullGcBufferIndex];
-                    aggregate.AddGlobalFullGcData(
+                    aggregate.AddFullGcSummary(
                         fullGc.ObjectReferencesCount,
                         fullGcBuffer.LastChangeCount > lastFullGcChangeCountBase
                     );

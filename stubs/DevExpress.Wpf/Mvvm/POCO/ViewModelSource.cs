@@ -55,6 +55,11 @@ namespace DevExpress.Mvvm.POCO
             return Compile<Func<T1, T2, T3, T>>(constructorExpression);
         }
 
+        public static Func<T1, T2, T3, T4, T> Factory<T1, T2, T3, T4, T>(Expression<Func<T1, T2, T3, T4, T>> constructorExpression) where T : class
+        {
+            return Compile<Func<T1, T2, T3, T4, T>>(constructorExpression);
+        }
+
         /// <summary>
         /// Rewrites "new T(args)" (with an optional member-init list) into "new Proxy(args)" and compiles it.
         /// </summary>

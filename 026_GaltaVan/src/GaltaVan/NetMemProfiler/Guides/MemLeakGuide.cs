@@ -5,6 +5,7 @@ using System.Windows.Media;
 using WinFormsMessageBox = System.Windows.Forms.MessageBox;
 using WinFormsMessageBoxButtons = System.Windows.Forms.MessageBoxButtons;
 using WinFormsMessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
+using FormattedText = GaltaVan.Presenters.FormattedText;
 
 namespace GaltaVan.NetMemProfiler.Guides
 {
@@ -289,7 +290,7 @@ namespace GaltaVan.NetMemProfiler.Guides
                                 // The first new instance is shown, and the whole list is passed
                                 // with it so the user can browse the other new instances.
                                 MainPresenter.ShowTypeInstanceDetails(newInstances[0],
-                                    new TypeInstanceIdCollection(newInstances), true, true);
+                                    new Profiler.Memory.TypeInstanceIdCollection(newInstances), true, true);
                             }
                         }
                     }

@@ -38,7 +38,7 @@ namespace GaltaVan.NetMemProfiler.Guides
 
         public override void InitSettings(SessionSettings settings)
         {
-            settings.InstanceTracking = InstanceTracking.FullGraph;
+            settings.InstanceTracking = InstanceTracking.Full;
         }
 
         internal class Runner : ProfilerGuideRunner

@@ -31,7 +31,7 @@ namespace GaltaVan.NetMemProfiler.Guides
                 errorString = "Cannot investigate peak memory usage in an attached process.";
                 return false;
             }
-            else if (session.InstanceTracking != InstanceTracking.FullGraph)
+            else if (session.InstanceTracking != InstanceTracking.Full)
             {
                 errorString = "The peak memory usage investigation guide requires full instance tracking.";
                 return false;
@@ -47,7 +47,7 @@ namespace GaltaVan.NetMemProfiler.Guides
         {
             ArgumentChecker.NotNull(settings, "settings");
 
-            settings.InstanceTracking = InstanceTracking.FullGraph;
+            settings.InstanceTracking = InstanceTracking.Full;
             // Peak tracking starts off so that no peak is recorded before the operation is
             // prepared; step 3 turns it on.
             settings.TrackPeakMemory = false;

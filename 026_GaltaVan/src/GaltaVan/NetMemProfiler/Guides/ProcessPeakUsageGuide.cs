@@ -27,7 +27,7 @@ namespace GaltaVan.NetMemProfiler.Guides
                 errorString = "Cannot investigate peak memory usage in an attached process.";
                 return false;
             }
-            else if (session.InstanceTracking != InstanceTracking.FullGraph)
+            else if (session.InstanceTracking != InstanceTracking.Full)
             {
                 errorString = "The peak memory usage investigation guide requires full instance tracking.";
                 return false;
@@ -41,7 +41,7 @@ namespace GaltaVan.NetMemProfiler.Guides
 
         public override void InitSettings(SessionSettings settings)
         {
-            settings.InstanceTracking = InstanceTracking.FullGraph;
+            settings.InstanceTracking = InstanceTracking.Full;
             // Here tracking is on from the start, because the whole program run is the subject,
             // unlike the operation guide.
             settings.TrackPeakMemory = true;
@@ -167,7 +167,7 @@ namespace GaltaVan.NetMemProfiler.Guides
                         MainPresenter.TypesAndResourcesPresenter.Activate();
                     }
                     else if (object.ReferenceEquals(step, m_restartStep) &&
-                        this.Session.State == ActiveSessionState.Profiling)
+                        this.Session.State == ActiveSessionState.Running)
                     {
                         this.GotoStep(m_enablePeakTracking);
                     }

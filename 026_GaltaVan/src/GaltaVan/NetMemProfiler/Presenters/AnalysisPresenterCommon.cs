@@ -36,8 +36,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         internal static IList<ProfilerProject> RetrieveSessionProjects(ProfilerSession session)
         {
-            // The Free edition never looks up projects, so it always gets an empty list.
-            if (ProfilerSettings.Edition != ProfilerEdition.Free)
+            // Projects are a Professional feature; other editions always get an empty list.
+            if (ProfilerSettings.Edition >= ProfilerEdition.Professional)
             {
                 var projects = new List<ProfilerProject>();
                 foreach (ProfilerProject project in ProfilerApplication.Current.GetLoadedProjects())

@@ -12,7 +12,6 @@ using GaltaVan.Metadata.Managed;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Services;
 using GaltaVan.Profiler.Memory;
-using GaltaVan.Profiler.Memory.ComparisonHelpers;
 using GaltaVan.Threading;
 using GaltaVan.Diagnostics;
 using GaltaVan.Profiler.Memory.ResourceTracker;

@@ -57,7 +57,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             {
                 ProfilerProject selectedProject = GetSelectedProject(true);
                 if (selectedProject != null)
-                    this.application.ShowPropertyPages(selectedProject);
+                    this.application.ShowPropertyPages(selectedProject.Settings, selectedProject.InstanceDataCollectionRules, selectedProject.RealTimeLayouts);
             },
                 () => GetSelectedProject(true) != null);
 

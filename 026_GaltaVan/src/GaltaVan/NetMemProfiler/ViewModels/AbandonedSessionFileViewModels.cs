@@ -56,15 +56,15 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         /// Factory builds the POCO subclass so virtual properties notify, and it passes the
         /// constructor arguments through.
         /// </summary>
-        internal static readonly Func<ProfilerApplicationImpl, string[], TemporarySessionFilesManager, AbandonedSessionFilesViewModel> Create
+        internal static readonly Func<ProfilerApplicationImpl, string[], SessionFileManager, AbandonedSessionFilesViewModel> Create
             = ViewModelSource.Factory(
-                (ProfilerApplicationImpl application, string[] sessionFileNames, TemporarySessionFilesManager temporarySessionFilesManager) => new AbandonedSessionFilesViewModel(application, sessionFileNames, temporarySessionFilesManager));
+                (ProfilerApplicationImpl application, string[] sessionFileNames, SessionFileManager temporarySessionFilesManager) => new AbandonedSessionFilesViewModel(application, sessionFileNames, temporarySessionFilesManager));
 
         private ProfilerApplicationImpl application;
         private string[] sessionFileNames;
-        private TemporarySessionFilesManager temporarySessionFilesManager;
+        private SessionFileManager temporarySessionFilesManager;
         private AsyncWaiterService m_opWaiter = new AsyncWaiterService();
-        protected AbandonedSessionFilesViewModel(ProfilerApplicationImpl application, string[] sessionFileNames, TemporarySessionFilesManager temporarySessionFilesManager)
+        protected AbandonedSessionFilesViewModel(ProfilerApplicationImpl application, string[] sessionFileNames, SessionFileManager temporarySessionFilesManager)
         {
             if (application == null)
             {
@@ -136,7 +136,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
             bool success = false;
             try
             {
-                using (ProfilerSession session = this.application.LoadSession(sessionFileName))
+                using (ProfilerSession session = this.application.SessionFileManager.LoadSession(this.application.SessionFileManager.LookupSessionFile(sessionFileName)))
                 {
                     FileDialogSettings fileDialog = new FileDialogSettings
                     {

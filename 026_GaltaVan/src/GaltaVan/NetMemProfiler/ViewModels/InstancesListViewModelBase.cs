@@ -3,7 +3,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
     /// <summary>
     /// Base of the instance lists of the type details (flat or grouped).
     /// </summary>
-    public abstract class InstancesListViewModelBase : ProfilerViewModelBase
+    public abstract partial class InstancesListViewModelBase : ProfilerViewModelBase
     {
         protected InstancesListViewModelBase()
         {

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Windows.Input;
 
 using DevExpress.Mvvm.POCO;
 
@@ -24,6 +25,27 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         }
 
         public ObservableCollection<DocumentViewModel> Documents => this.documents;
+
+        // The application's commands, set by the application; the host's menus are bound to them.
+        public ICommand NewSessionCommand { get; internal set; }
+
+        public ICommand ClearSessionCommand { get; internal set; }
+
+        public ICommand ResetLayoutCommand { get; internal set; }
+
+        public ICommand ShowIgnoredIssuesCommand { get; internal set; }
+
+        public ICommand OptionsCommand { get; internal set; }
+
+        public ICommand OpenProjectCommand { get; internal set; }
+
+        public ICommand NewProjectCommand { get; internal set; }
+
+        public ICommand SaveProjectCommand { get; internal set; }
+
+        public ICommand SaveProjectAsCommand { get; internal set; }
+
+        public ICommand ShowProjectsExplorer { get; internal set; }
 
         public DocumentViewModel ActiveDocument
         {

@@ -20,6 +20,11 @@ namespace GaltaVan.NetMemProfiler.Visualization
     {
         private static readonly SizeD MinNodeSize = new SizeD(80, 24);
 
+        /// <summary>
+        /// Root paths are shown up to this distance from the origin before they are expanded.
+        /// </summary>
+        private const int InitialCollapsedHeight = 3;
+
         private readonly RootPathHighlighter<T> rootPathHighlighter;
         private readonly List<int> undoLevels = new List<int>();
         private int undoIndex;
@@ -54,7 +59,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
                     this.originItem = value;
                     this.undoLevels.Clear();
                     this.undoIndex = 0;
-                    this.collapsedLevel = this.Settings.IncludeLevel;
+                    this.collapsedLevel = InitialCollapsedHeight;
                     this.RetrieveGraph(true);
                 }
             }
@@ -109,8 +114,8 @@ namespace GaltaVan.NetMemProfiler.Visualization
         protected abstract RootGraph<T> CreateRootGraph(T originItem, OpInfoToken opInfo);
 
         /// <summary>
-        /// Collapses the full root graph, so that root paths deeper than <paramref name="level"/> are
-        /// combined.
+        /// Collapses the full root graph, so that the parts of the root paths farther than
+        /// <paramref name="level"/> from the origin are combined.
         /// </summary>
         protected abstract CollapsedRootGraph<T> CreateCollapsedGraph(RootGraph<T> rootGraph, int level);
 
@@ -213,12 +218,12 @@ namespace GaltaVan.NetMemProfiler.Visualization
 
         public void ResetCollapsedNodes()
         {
-            this.SetCollapsedLevel(this.Settings.IncludeLevel, true);
+            this.SetCollapsedLevel(InitialCollapsedHeight, true);
         }
 
         /// <summary>
         /// Expands the collapsed graph so that the given nodes are shown by themselves: the collapsed
-        /// level is raised to the deepest of them (or lowered back to the settings' level when
+        /// height is raised past the deepest of them (or set back to the initial height when
         /// <paramref name="collapseExpandedNodes"/> is set).
         /// </summary>
         public void ExpandNodes(ICollection<GraphNode<T>> expandedNodes, bool collapseExpandedNodes)
@@ -229,7 +234,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
             }
 
             int level = collapseExpandedNodes
-                ? this.Settings.IncludeLevel
+                ? InitialCollapsedHeight
                 : Math.Max(this.collapsedLevel, expandedNodes.Max(n => n.ShortestDistance) + 1);
             this.SetCollapsedLevel(level, true);
         }

@@ -49,8 +49,10 @@ namespace GaltaVan.NetMemProfiler.Visualization
 
         protected override CollapsedRootGraph<TypeInstanceId> CreateCollapsedGraph(RootGraph<TypeInstanceId> rootGraph, int level)
         {
-            return new CollapsedInstanceRootGraph(this.Comparison, (InstanceRootGraph)rootGraph,
+            var collapsedGraph = new CollapsedInstanceRootGraph(this.Comparison, (InstanceRootGraph)rootGraph,
                 new GaltaVan.Profiler.Memory.Graph.CollapseSettings { MaxShortestRootPathHeight = level, CollapseRootNodes = true });
+            collapsedGraph.Update(this.Settings.IncludeLevel, this.Settings.IncludeGraphContents);
+            return collapsedGraph;
         }
 
         /// <summary>

@@ -34,8 +34,8 @@ namespace GaltaVan.Profiler.Storage
 
         public IProfilerStorageProvider<TStorage, TStorable> CreateStorageProvider(ProfilerSession session, ProfilerStorages additionalStorages, bool cloneStorages)
         {
-            // session.Project is read here, so session must not be null.
-            return new LayoutStorageProvider(session, session.Project, application, additionalStorages, collectionRetriever, cloneStorages);
+            // Only an active session belongs to a project; session must not be null.
+            return new LayoutStorageProvider(session, (session as ActiveSession)?.Project, application, additionalStorages, collectionRetriever, cloneStorages);
         }
 
         public IProfilerStorageProvider<TStorage, TStorable> CreateStorageProvider(TStorage collection, bool cloneStorage)
@@ -179,7 +179,7 @@ namespace GaltaVan.Profiler.Storage
 
                 if (singleCollection != null)
                 {
-                    var item = this.GetStorageItem(currItems, "Real-time layouts", ProfilerStorageType.RealTime, singleCollection);
+                    var item = this.GetStorageItem(currItems, "Real-time layouts", ProfilerStorageType.Single, singleCollection);
                     defaultItem = item;
                     availableStorages.Add(item);
                 }
@@ -187,7 +187,7 @@ namespace GaltaVan.Profiler.Storage
                 if (session != null)
                 {
                     var item = GetStorageItem(currItems,
-                       "Current session", ProfilerStorageType.CurrentSession,
+                       "Current session", ProfilerStorageType.Session,
                        this.collectionRetriever.GetSessionCollection(session));
 
                     if (defaultItem == null)
@@ -200,7 +200,7 @@ namespace GaltaVan.Profiler.Storage
                     var destName = GetProjectDestinationName(project);
 
                     var item = this.GetStorageItem(currItems, destName,
-                       ProfilerStorageType.CurrentProject,
+                       ProfilerStorageType.Project,
                        this.collectionRetriever.GetProjectCollection(project));
 
                     if (defaultItem == null)
@@ -223,7 +223,7 @@ namespace GaltaVan.Profiler.Storage
                             var destName = GetSessionDestinationName(session);
 
                             var item = this.GetStorageItem(currItems, destName,
-                                ProfilerStorageType.CurrentSession,
+                                ProfilerStorageType.Session,
                                 this.collectionRetriever.GetSessionCollection(session));
                             availableStorages.Add(item);
                         }
@@ -241,7 +241,7 @@ namespace GaltaVan.Profiler.Storage
                                 var destName = GetProjectDestinationName(p);
 
                                 var item = this.GetStorageItem(currItems, destName,
-                                    ProfilerStorageType.CurrentProject,
+                                    ProfilerStorageType.Project,
                                     this.collectionRetriever.GetProjectCollection(p));
                                 availableStorages.Add(item);
                             }
@@ -251,7 +251,7 @@ namespace GaltaVan.Profiler.Storage
                     if ((additionalStorages & ProfilerStorages.Default) != 0)
                     {
                         var item = this.GetStorageItem(currItems, "Default layouts",
-                            ProfilerStorageType.DefaultStore,
+                            ProfilerStorageType.Default,
                             this.collectionRetriever.GetDefaultCollection(application));
                         if (defaultItem == null)
                             defaultItem = item;

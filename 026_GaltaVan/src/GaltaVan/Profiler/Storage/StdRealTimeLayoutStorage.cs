@@ -36,7 +36,8 @@ namespace GaltaVan.Profiler.Storage
 
         public RealTimeLayoutsStorage GetSessionCollection(ProfilerSession session)
         {
-            return session.RealTimeLayouts;
+            // Real-time layouts are kept by active sessions only.
+            return (session as ActiveSession)?.RealTimeLayouts;
         }
     }
 }

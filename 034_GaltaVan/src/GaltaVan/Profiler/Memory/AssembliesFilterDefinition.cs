@@ -20,7 +20,7 @@ namespace GaltaVan.Profiler.Memory
         public AssemblyInstancesFilterDefinition( ManagedAssembly assembly)
             :base( string.Format("Instances and allocations of types in assembly '{0}'", assembly.FullName))
         {
-            GaltaVan.ThrowHelper.AssertArgumenNotNull( assembly, nameof( assembly));
+            GaltaVan.Diagnostics.Check.ArgumentNotNull( assembly, nameof( assembly));
             m_assemblyName = assembly.FullName;
         }
 
@@ -111,10 +111,10 @@ namespace GaltaVan.Profiler.Memory
         public AssemblyAndNamespaceInstancesFilterDefinition( ManagedAssembly assembly, string @namespace)
             :base( string.Format("Instances and allocations of types in namespace '{0}, {1}'", @namespace, assembly.FullName))
         {
-            GaltaVan.ThrowHelper.AssertArgumenNotNull( assembly, nameof( assembly));
+            GaltaVan.Diagnostics.Check.ArgumentNotNull( assembly, nameof( assembly));
             // The namespace must not be null, because hashing and UTF-8 encoding both use it; an
             // empty string is accepted.
-            GaltaVan.ThrowHelper.AssertArgumenNotNull( @namespace, nameof( @namespace));
+            GaltaVan.Diagnostics.Check.ArgumentNotNull( @namespace, nameof( @namespace));
 
             m_assemblyName = assembly.FullName;
             m_namespace = @namespace;

@@ -1,5 +1,6 @@
 namespace GaltaVan.Profiler.Memory
 {
+    using A;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -108,7 +109,7 @@ namespace GaltaVan.Profiler.Memory
 
                     // Only instances flagged HasReference are looked at further, so a target
                     // without that flag is never reported.
-                    if ((accessor.State & InstanceState.HasReference) != 0)
+                    if (accessor.HasReferences)
                     {
                         // Instance actually references other instances
 
@@ -237,7 +238,7 @@ namespace GaltaVan.Profiler.Memory
 
                         TypeInstanceAccessor accessor = profilerData.GetTypeInstance(instance);
 
-                        if ((accessor.State & InstanceState.HasReference) != 0)
+                        if (accessor.HasReferences)
                         {
                             // Instance actually references other instances
 
@@ -309,7 +310,7 @@ namespace GaltaVan.Profiler.Memory
             for (int i = 0; i < len; i++)
             {
                 TypeInstanceId entryId = rootPath[i];
-                Optional<StructuredField> refField = default(Optional<StructuredField>);
+                InlineValueCollection<StructuredField> refField = default(InlineValueCollection<StructuredField>);
                 // When resolving is off, every entry carries an empty field, which saves a field
                 // lookup per step.
                 if (this.ResolveReferenceFields)
@@ -322,7 +323,9 @@ namespace GaltaVan.Profiler.Memory
                         TypeInstanceAccessor accessor = new TypeInstanceAccessor(profilerData, entryId.ToValue());
                         // Looks up the field of entryId that links it to the next instance in the
                         // list, using the same filter as the search.
-                        refField.Set(accessor.GetReferenceFieldAccessor(referenceId, true, ReferenceFilter));
+                        StructuredField field = accessor.GetReferenceFieldAccessor(referenceId, true, ReferenceFilter);
+                        if (field != null)
+                            refField.Add(field);
                     }
                 }
 

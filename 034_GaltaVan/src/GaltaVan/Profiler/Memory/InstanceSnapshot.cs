@@ -140,6 +140,7 @@ namespace GaltaVan.Profiler.Memory
         public void AddResourceInstance(ResourceTracker.ResourceInstanceBase resourceInstance)
         {
             this.resourceInstances.Add(resourceInstance.InstanceId, resourceInstance);
+            resourceInstance.SetSnapshot(this);
         }
 
         /// <summary>

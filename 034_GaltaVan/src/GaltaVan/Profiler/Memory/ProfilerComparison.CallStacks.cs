@@ -95,7 +95,7 @@ namespace GaltaVan.Profiler.Memory
         }
 
         private IList<ComparedInstanceSetCallStack> GetComparedCallStacks(TypeAndResourceFilter filter,
-            int maxDepth, FunctionVisibilityLevel visibilityLevel, OpInfoToken opInfo)
+            int maxDepth, FunctionVisibilityLevel visibilityLevel, OpInfoToken opInfo, Predicate<CallStack> callStackMatch = null)
         {
             ITypeInstancesFilter typeFilter = filter?.TypeFilter;
             IResourceInstancesFilter resourceFilter = filter?.ResourceFilter;
@@ -112,7 +112,7 @@ namespace GaltaVan.Profiler.Memory
                         foreach (TypeInstance instance in this.comparedInstances.Values)
                         {
                             opInfo.CancellationToken.ThrowIfCancellationRequested();
-                            if (instance.CallStack == null)
+                            if (instance.CallStack == null || (callStackMatch != null && !callStackMatch(instance.CallStack)))
                                 continue;
                             if (typeFilter != null && !typeFilter.IsInstanceIncluded(instance.InstanceId, instance.ManagedType, instance.CallStack, GetGeneration(instance)))
                                 continue;
@@ -130,7 +130,7 @@ namespace GaltaVan.Profiler.Memory
                     foreach (ResourceInstanceBase instance in this.primarySnapshot.Instances.ResourceInstances)
                     {
                         opInfo.CancellationToken.ThrowIfCancellationRequested();
-                        if (instance.CallStack == null)
+                        if (instance.CallStack == null || (callStackMatch != null && !callStackMatch(instance.CallStack)))
                             continue;
                         if (resourceFilter != null && !resourceFilter.IsInstanceIncluded(instance.InstanceId))
                             continue;

@@ -53,5 +53,30 @@ namespace GaltaVan.Profiler.Memory
             }
             return result.ToArray();
         }
+
+        /// <summary>
+        /// The references of this instance that <paramref name="option"/> includes, once for each
+        /// field that holds the reference, or once with a null field when no field is known.
+        /// </summary>
+        public IEnumerable<TypeInstanceAndField> EnumReferences(ReferencesOption option)
+        {
+            foreach (TypeInstanceId referenceId in this.GetReferences(option))
+            {
+                StructuredField[] fields = this.GetReferenceFieldsTo(referenceId);
+                foreach (StructuredField field in fields)
+                    yield return new TypeInstanceAndField(this.instanceId, referenceId, field);
+
+                if (fields.Length == 0)
+                    yield return new TypeInstanceAndField(this.instanceId, referenceId, null);
+            }
+        }
+
+        /// <summary>
+        /// The fields of this instance that hold the resource instance <paramref name="resourceInstanceId"/>.
+        /// </summary>
+        public StructuredField[] GetResourceWrapperFields(ResourceInstanceId resourceInstanceId)
+        {
+            return this.GetReferenceFieldsTo(TypeInstanceId.FromInstanceId(resourceInstanceId));
+        }
     }
 }

@@ -9,7 +9,7 @@ namespace GaltaVan.Profiler.Memory
     /// Read access to the data of an instance of the compared snapshot; an accessor of an id that
     /// the snapshot does not hold has no instance data.
     /// </summary>
-    public struct TypeInstanceAccessor
+    public partial struct TypeInstanceAccessor
     {
         private readonly TypeInstanceId instanceId;
         private readonly TypeInstance instance;

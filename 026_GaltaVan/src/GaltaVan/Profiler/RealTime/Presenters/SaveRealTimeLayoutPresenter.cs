@@ -453,7 +453,7 @@ namespace GaltaVan.Profiler.RealTime.Presenters
         {
             try
             {
-                var project = new ProfilerProject(fileName, this.sessionFileManager);
+                var project = new ProfilerProject(fileName);
                 this.LoadedProject = project;
             }
             catch (Exception ex)
@@ -475,7 +475,7 @@ namespace GaltaVan.Profiler.RealTime.Presenters
                     var op = new OpInfo();
                     this.loadSessionOp = op;
                     this.ViewModel.IsLoading = true;
-                    var loadSessionTask = this.sessionFileManager.LoadSessionAsync(fileName, op.Token);
+                    var loadSessionTask = this.sessionFileManager.LoadSessionAsync(this.sessionFileManager.LookupSessionFile(fileName), op.Token);
 
                     ProfilerSession session = null;
                     try

@@ -166,7 +166,7 @@ namespace GaltaVan.Profiler.RealTime.Series
                                     // One series per profiled process that has a buffer for this
                                     // counter. A process with no collected buffer is skipped, so
                                     // the array can be shorter than the process list or empty.
-                                    if (itemPath.InstanceType == PerfCounterInstanceType.ProfiledProcess)
+                                    if (itemPath.InstanceType == PerfCounterInstanceType.Process)
                                     {
                                         foreach (var process in realTimeSource.Session.GetProfiledProcesses())
                                         {
@@ -182,7 +182,7 @@ namespace GaltaVan.Profiler.RealTime.Series
                                         // For instanced counters, the buffer is chosen by the
                                         // instance in the key. Other counters use their single
                                         // buffer. A missing buffer adds no series.
-                                        if (perfCounter.CounterInfo.InstanceType == PerfCounterInstanceType.Instanced)
+                                        if (perfCounter.CounterInfo.InstanceType == PerfCounterInstanceType.Named)
                                         {
                                             counterBuffer = perfCounter.GetInstanceBuffer(itemPath.Instance);
                                         }
@@ -224,7 +224,7 @@ namespace GaltaVan.Profiler.RealTime.Series
                         // Instanced counters become groups whose instances are listed later by
                         // GetAvailableGroupSeries. Single-instance counters become plain series.
                         // Other instance types are left out.
-                        if (pcCounter.InstanceType == PerfCounterInstanceType.Instanced)
+                        if (pcCounter.InstanceType == PerfCounterInstanceType.Named)
                         {
                             bool hasProcessCounter = !string.IsNullOrEmpty(pcCounter.ProcessIdCounterName);
 
@@ -239,7 +239,7 @@ namespace GaltaVan.Profiler.RealTime.Series
                                 result.Add(group);
                             }
                         }
-                        else if (pcCounter.InstanceType == PerfCounterInstanceType.SingleInstance)
+                        else if (pcCounter.InstanceType == PerfCounterInstanceType.Single)
                         {
                             RealTimeSeriesDescription seriesDescription = new RealTimeSeriesDescription(
                                 this,
@@ -425,7 +425,7 @@ namespace GaltaVan.Profiler.RealTime.Series
                     var itemPath = PerfCounterPath.Parse(itemKey, true);
                     // An instanced key with no instance names the group itself, so a group
                     // description is returned. Any other key describes one series.
-                    if (itemPath.InstanceType == PerfCounterInstanceType.Instanced
+                    if (itemPath.InstanceType == PerfCounterInstanceType.Named
                         && string.IsNullOrEmpty(itemPath.Instance))
                     {
                         var info =
@@ -437,7 +437,7 @@ namespace GaltaVan.Profiler.RealTime.Series
 
                             // If the counter turns out not to be instanced, this branch returns
                             // nothing and the method ends with null.
-                            if (info.InstanceType == PerfCounterInstanceType.Instanced)
+                            if (info.InstanceType == PerfCounterInstanceType.Named)
                             {
                                 var groupData = this.CreateGroupDescriptionData(category.Key, info);
                                 var group = new PerfGroupDescription(groupData, info);
@@ -457,7 +457,7 @@ namespace GaltaVan.Profiler.RealTime.Series
 
                             RealTimeGroupDescription? parentGroup = null;
                             string itemName = info.Name;
-                            if (info.InstanceType == PerfCounterInstanceType.Instanced)
+                            if (info.InstanceType == PerfCounterInstanceType.Named)
                             {
                                 var groupData = this.CreateGroupDescriptionData(category.Key, info);
                                 parentGroup = new PerfGroupDescription(groupData, info);
@@ -465,7 +465,7 @@ namespace GaltaVan.Profiler.RealTime.Series
                                 // Series under a group are named after their instance, or
                                 // "[Profiled process]" for the profiled-process path, instead of
                                 // the counter name.
-                                if (itemPath.InstanceType == PerfCounterInstanceType.ProfiledProcess)
+                                if (itemPath.InstanceType == PerfCounterInstanceType.Process)
                                 {
                                     itemName = "[Profiled process]";
                                 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using GaltaVan.Profiler.RealTime.Presenters;
 
 namespace GaltaVan.Profiler.RealTime.Series
@@ -33,6 +35,114 @@ namespace GaltaVan.Profiler.RealTime.Series
             if (hasContinuousData)
                 return ValueSeriesPresentationStyle.Continuous;
             return hasDiscreteData ? ValueSeriesPresentationStyle.Discrete : ValueSeriesPresentationStyle.None;
+        }
+
+        public static ValueSeriesPresentationStyle GetDefaultStyle(SeriesPresentationType presentationType, RealTimeItemDescription description)
+        {
+            return GetDefaultStyle(presentationType, description.HasContinuousData, description.HasDiscreteData);
+        }
+
+        /// <summary>
+        /// The presentation types that SeriesPresentationSettings.CreatePresentationSeries builds for the
+        /// value type, the default type first. The TimeValue scatter, line and bar types are not
+        /// implemented there and are only listed when <paramref name="implementedOnly"/> is false.
+        /// </summary>
+        public static IReadOnlyList<SeriesPresentationType> GetAvailablePresentationTypes(SeriesValueType valueType, bool implementedOnly)
+        {
+            var types = new List<SeriesPresentationType> { GetDefaultPresentationType(valueType) };
+            switch (valueType)
+            {
+                case SeriesValueType.Text:
+                case SeriesValueType.Label:
+                    types.Add(SeriesPresentationType.TimeLine);
+                    break;
+                case SeriesValueType.Byte:
+                case SeriesValueType.Long:
+                case SeriesValueType.Double:
+                case SeriesValueType.TimeValue:
+                    types.Add(SeriesPresentationType.Discrete);
+                    types.Add(SeriesPresentationType.TimeDifference);
+                    types.Add(SeriesPresentationType.DeltaAccumulation);
+                    types.Add(SeriesPresentationType.Averaging);
+                    if (valueType != SeriesValueType.Byte)
+                        types.Add(SeriesPresentationType.IntervalCount);
+                    if (valueType == SeriesValueType.Double)
+                        types.Add(SeriesPresentationType.TimeLine);
+                    if (valueType == SeriesValueType.TimeValue && !implementedOnly)
+                    {
+                        types.Add(SeriesPresentationType.TimeValueScatter);
+                        types.Add(SeriesPresentationType.TimeValueLine);
+                        types.Add(SeriesPresentationType.TimeValueBar);
+                    }
+                    break;
+                case SeriesValueType.SnapshotReference:
+                case SeriesValueType.OperationValue:
+                    types.Add(SeriesPresentationType.Averaging);
+                    break;
+            }
+            return types;
+        }
+
+        public static bool IsValidPresentationType(SeriesValueType valueType, SeriesPresentationType presentationType)
+        {
+            return GetAvailablePresentationTypes(valueType, true).Contains(presentationType);
+        }
+
+        /// <summary>
+        /// Text is drawn only as event lines; values by the kinds of data the series has, the
+        /// default style first.
+        /// </summary>
+        public static IReadOnlyList<ValueSeriesPresentationStyle> GetAvailablePresentationStyles(SeriesPresentationType presentationType, bool hasContinuousData, bool hasDiscreteData)
+        {
+            var styles = new List<ValueSeriesPresentationStyle>();
+            if (presentationType == SeriesPresentationType.Text)
+            {
+                styles.Add(ValueSeriesPresentationStyle.EventLine);
+                return styles;
+            }
+            if (hasContinuousData)
+            {
+                styles.Add(ValueSeriesPresentationStyle.Continuous);
+                styles.Add(ValueSeriesPresentationStyle.Bar);
+                styles.Add(ValueSeriesPresentationStyle.Mountain);
+            }
+            if (hasDiscreteData)
+                styles.Add(ValueSeriesPresentationStyle.Discrete);
+            if (hasContinuousData && hasDiscreteData)
+                styles.Add(ValueSeriesPresentationStyle.ContinuousAndDiscrete);
+            return styles;
+        }
+
+        public static bool IsValidPresentationStyles(SeriesPresentationType presentationType, bool hasContinuousData, bool hasDiscreteData, ValueSeriesPresentationStyle style)
+        {
+            return GetAvailablePresentationStyles(presentationType, hasContinuousData, hasDiscreteData).Contains(style);
+        }
+
+        public static bool IsValidPresentationStyle(SeriesPresentationType presentationType, RealTimeItemDescription description, ValueSeriesPresentationStyle style)
+        {
+            return IsValidPresentationStyles(presentationType, description.HasContinuousData, description.HasDiscreteData, style);
+        }
+
+        /// <summary>
+        /// The display name of a presentation type is its enum name; no other text for it stands
+        /// in the project.
+        /// </summary>
+        public static string GetSeriesPresentationTypeName(SeriesPresentationType presentationType)
+        {
+            return presentationType.ToString();
+        }
+
+        /// <summary>
+        /// No description text for the presentation types stands in the project, so there is none.
+        /// </summary>
+        public static string GetSeriesPresentationTypeDescription(SeriesPresentationType presentationType)
+        {
+            return null;
+        }
+
+        public static string GetSeriesPresentationStyleName(ValueSeriesPresentationStyle style)
+        {
+            return style.ToString();
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using GaltaVan.Profiler.RealTime.Series;
 
 namespace GaltaVan.Profiler.RealTime.ViewModels
 {

@@ -1,3 +1,5 @@
+using GaltaVan.Profiler.RealTime.Series;
+
 namespace GaltaVan.Profiler.RealTime.ViewModels
 {
     /// <summary>

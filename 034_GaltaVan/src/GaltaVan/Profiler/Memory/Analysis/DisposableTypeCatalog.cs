@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml;
 
 using GaltaVan.Collections;
+using GaltaVan.Diagnostics;
 using GaltaVan.Serialization;
 
 namespace GaltaVan.Profiler.Memory.Analysis

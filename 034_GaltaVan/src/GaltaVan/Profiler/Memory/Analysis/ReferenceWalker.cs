@@ -46,6 +46,23 @@ namespace GaltaVan.Profiler.Memory.Analysis
             this.Walk(new TypeInstanceId[] { startId }, includeStart, callback, true);
         }
 
+        /// <summary>
+        /// Starts a new visit from the start instances, as WalkReferences does; the instances it
+        /// visited can be had from CreateVisitedSet until the next visit.
+        /// </summary>
+        public void BeginVisit(IEnumerable<TypeInstanceId> startIds, bool includeStart, ReferenceWalkerCallback callback)
+        {
+            this.Walk(startIds, includeStart, callback, false);
+        }
+
+        /// <summary>
+        /// The instances visited by the last walk, the start instances included.
+        /// </summary>
+        public InstanceSet CreateVisitedSet()
+        {
+            return new InstanceSet(this.visited);
+        }
+
         private void Walk(IEnumerable<TypeInstanceId> startIds, bool includeStart, ReferenceWalkerCallback callback, bool referrers)
         {
             this.visited.Clear();

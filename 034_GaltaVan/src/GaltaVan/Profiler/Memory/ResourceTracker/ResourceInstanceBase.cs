@@ -10,7 +10,7 @@ namespace GaltaVan.Profiler.Memory.ResourceTracker
     /// the resource tracker. An instance can be nested in an outer instance, e.g. a memory block
     /// of a heap.
     /// </summary>
-    public abstract class ResourceInstanceBase
+    public abstract partial class ResourceInstanceBase
     {
         private readonly ResourceInstanceId instanceId;
         private readonly UnmanagedResource resource;

@@ -28,6 +28,17 @@ namespace GaltaVan.Profiler.RealTime.Presenters
         Accumulated,
         TotalAccumulated,
         Text,
+        Discrete,
+        TimeDifference,
+        DeltaAccumulation,
+        Averaging,
+        IntervalCount,
+        TimeValueScatter,
+        TimeValueLine,
+        TimeValueBar,
+        TimeLine,
+        Plot,
+        Markers,
     }
 
     /// <summary>
