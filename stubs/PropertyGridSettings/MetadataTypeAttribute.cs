@@ -15,6 +15,13 @@ namespace PropertyGridSettings.Metadata
             this.resourceType = resourceType;
         }
 
+        public MetadataTypeAttribute(string key, Type resourceType, object icon) : this(key, resourceType)
+        {
+            this.Icon = icon;
+        }
+
+        public object Icon { get; }
+
         public string DisplayName => ResourceText.Get(key, resourceType);
     }
 }

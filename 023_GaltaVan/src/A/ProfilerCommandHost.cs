@@ -15,7 +15,7 @@ namespace A
         private readonly MP application;
 
         public ProfilerCommandHost(MP application, IOutOfProcWindowHostService windowHostService)
-            : base(PN.L, null, null, OutOfProcWindowId.Empty, windowHostService, new Func<bool>(application.DoInitialize))
+            : base(OutOfProcGuids.guidProjectToolWindowPackage, null, null, OutOfProcWindowId.Empty, windowHostService, new Func<bool>(application.DoInitialize))
         {
             this.application = application;
             // RegisterCommands dereferences application.ViewModel, so it must be non-null when

@@ -41,12 +41,12 @@ namespace A
                     // ResumePrimaryThread is called.
                     ProcessInfo processInfo = ProcessInfo.StartProcess(startInfo, true);
                     processInitializer(processInfo);
-                    startedProcess = this.application.VsService.AttachDebugger(EK.S(processInfo), processType);
+                    startedProcess = this.application.VsService.AttachDebugger(EK.S(processInfo), (GaltaVan.Profiler.VsIntegration.Serialization.ProcessType)processType);
                     processInfo.ResumePrimaryThread();
                 }
                 else
                 {
-                    Task<StartedProcessInfo> launchTask = this.application.VsService.LaunchDebuggerAsync(startInfo, processType, null, this.application.Preferences.AnyCPUAs32bit);
+                    Task<StartedProcessInfo> launchTask = this.application.VsService.LaunchDebuggerAsync(startInfo, (GaltaVan.Profiler.VsIntegration.Serialization.ProcessType)processType, null, this.application.Preferences.AnyCPUAs32bit);
                     // Blocks the caller until the debugger launch finishes.
                     startedProcess = GaltaVan.Threading.TaskExtensions.AwaiterResult(launchTask);
                 }
@@ -109,7 +109,7 @@ namespace A
             {
                 try
                 {
-                    startedProcess = this.application.VsService.AttachDebugger(EK.S(procInfo), processType);
+                    startedProcess = this.application.VsService.AttachDebugger(EK.S(procInfo), (GaltaVan.Profiler.VsIntegration.Serialization.ProcessType)processType);
                 }
                 catch (Exception ex)
                 {

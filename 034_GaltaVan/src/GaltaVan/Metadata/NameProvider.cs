@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using GaltaVan.Metadata.Managed;
 
 namespace GaltaVan.Metadata
@@ -146,6 +147,49 @@ namespace GaltaVan.Metadata
         public string GetFullName(StructuredField field)
         {
             return field.GetFullName(language);
+        }
+
+        /// <summary>
+        /// Separates the field names of a path, as GetFullName(StructuredField) joins them.
+        /// </summary>
+        public char FieldPathSeparator => '.';
+
+        /// <summary>
+        /// Splits a path written as GetFullName(StructuredField) writes it ("entries[3].key") into
+        /// its parts, each with its start in the path. An empty path, or one that ends in the
+        /// separator, ends in an empty name part.
+        /// </summary>
+        public IReadOnlyList<ParsedFieldPathPart> ParseFieldPath(string fieldPath)
+        {
+            var parts = new List<ParsedFieldPathPart>();
+            int start = 0;
+            for (int i = 0; i <= fieldPath.Length; i++)
+            {
+                if (i < fieldPath.Length && fieldPath[i] != this.FieldPathSeparator && fieldPath[i] != '[')
+                    continue;
+                if (i > start || i == fieldPath.Length || fieldPath[i] == this.FieldPathSeparator)
+                    parts.Add(new ParsedFieldPathPart(fieldPath.Substring(start, i - start), null, start));
+                if (i < fieldPath.Length && fieldPath[i] == '[')
+                {
+                    int end = fieldPath.IndexOf(']', i);
+                    if (end < 0)
+                        end = fieldPath.Length;
+                    var indices = new List<int>();
+                    foreach (string index in fieldPath.Substring(i + 1, end - i - 1).Split(','))
+                    {
+                        if (int.TryParse(index.Trim(), out int value))
+                            indices.Add(value);
+                    }
+                    parts.Add(new ParsedFieldPathPart(indices, null, i));
+                    i = end;
+                    if (i + 1 < fieldPath.Length && fieldPath[i + 1] == this.FieldPathSeparator)
+                        i++;
+                    else if (i + 1 >= fieldPath.Length)
+                        return parts;
+                }
+                start = i + 1;
+            }
+            return parts;
         }
     }
 }

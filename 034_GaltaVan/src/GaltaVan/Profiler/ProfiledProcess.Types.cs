@@ -59,6 +59,18 @@ namespace GaltaVan.Profiler
             }
         }
 
+        /// <summary>
+        /// Adds a type read with its metadata (from a session file); an id already stored is kept.
+        /// </summary>
+        internal void AddManagedType(ManagedType type)
+        {
+            lock (this.managedTypes)
+            {
+                if (!this.managedTypes.ContainsKey(type.Id))
+                    this.managedTypes.Add(type.Id, type);
+            }
+        }
+
         private readonly Dictionary<uint, ResourceDescriptor> processResourceDescriptors = new Dictionary<uint, ResourceDescriptor>();
 
         private readonly Dictionary<ManagedRuntime, Dictionary<uint, ResourceDescriptor>> resourceDescriptors =

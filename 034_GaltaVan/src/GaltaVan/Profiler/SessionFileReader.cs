@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Xml;
@@ -32,6 +33,19 @@ namespace GaltaVan.Profiler
         /// <exception cref="ProfilerException">The file is no session file, or it is damaged.</exception>
         internal static ProfilerSession Read(SessionFileHeader sessionFile)
         {
+            return Read(sessionFile, true);
+        }
+
+        /// <summary>
+        /// Reads only the index of sessionFile: its processes and snapshot headers, with no instances.
+        /// </summary>
+        internal static ProfilerSession ReadHeaders(SessionFileHeader sessionFile)
+        {
+            return Read(sessionFile, false);
+        }
+
+        private static ProfilerSession Read(SessionFileHeader sessionFile, bool withInstances)
+        {
             try
             {
                 using (var archive = new ZipArchive(File.OpenRead(sessionFile.FilePath), ZipArchiveMode.Read))
@@ -40,8 +54,11 @@ namespace GaltaVan.Profiler
                     XElement index;
                     using (Stream stream = OpenEntry(archive, SessionFileWriter.IndexPath))
                         index = XDocument.Load(stream).Root;
-                    using (Stream stream = OpenEntry(archive, SessionFileWriter.MetadataPath))
-                        reader.ReadMetadata(stream);
+                    if (withInstances)
+                    {
+                        using (Stream stream = OpenEntry(archive, SessionFileWriter.MetadataPath))
+                            reader.ReadMetadata(stream);
+                    }
 
                     var session = new StoredSession(sessionFile, index);
                     foreach (XElement snapshotElement in index.Elements("Snapshot"))
@@ -56,14 +73,18 @@ namespace GaltaVan.Profiler
                             var processId = new SessionProcessId((int)processElement.Attribute("Id"));
                             string dir = SessionFileWriter.GetSnapshotDir(number, processId);
                             var instances = new InstanceSnapshot();
-                            using (Stream stream = OpenEntry(archive, dir + SessionFileWriter.SnapshotDataPath))
-                                reader.ReadInstances(stream, instances);
-                            using (Stream stream = OpenEntry(archive, dir + SessionFileWriter.RootsAndReferencesPath))
-                                reader.ReadRoots(stream, instances);
-                            if ((bool)processElement.Attribute("InstanceData"))
+                            if (withInstances)
                             {
-                                using (Stream stream = OpenEntry(archive, dir + SessionFileWriter.InstanceDataPath))
-                                    ReadFieldValues(stream, instances);
+                                using (Stream stream = OpenEntry(archive, dir + SessionFileWriter.SnapshotDataPath))
+                                    reader.ReadInstances(stream, instances);
+                                using (Stream stream = OpenEntry(archive, dir + SessionFileWriter.RootsAndReferencesPath))
+                                    reader.ReadRoots(stream, instances);
+                                if ((bool)processElement.Attribute("InstanceData"))
+                                {
+                                    using (Stream stream = OpenEntry(archive, dir + SessionFileWriter.InstanceDataPath))
+                                        ReadFieldValues(stream, instances);
+                                }
+                                AddTypes(session.GetProcess(processId), instances);
                             }
                             snapshot.AddProcess(processId, instances).AccumulatedRuntime =
                                 new TimeSpan((long)processElement.Attribute("AccumulatedRuntime"));
@@ -78,6 +99,19 @@ namespace GaltaVan.Profiler
                 || ex is FormatException || ex is ArgumentException || ex is InvalidCastException)
             {
                 throw new ProfilerException("The session file '" + sessionFile.FilePath + "' cannot be read.");
+            }
+        }
+
+        /// <summary>
+        /// Puts the types of a process's instances, with their base types, in the process's type
+        /// list, where the analysers look for types.
+        /// </summary>
+        private static void AddTypes(ProfiledProcess process, InstanceSnapshot instances)
+        {
+            foreach (TypeInstance instance in instances.Instances)
+            {
+                for (RuntimeType type = instance.RuntimeType; type != null; type = type.BaseType)
+                    process.AddManagedType(type.ManagedType);
             }
         }
 
@@ -243,8 +277,20 @@ namespace GaltaVan.Profiler
         /// </summary>
         private sealed class StoredSession : ProfilerSession
         {
+            private readonly List<ProfiledProcess> processes = new List<ProfiledProcess>();
+
             internal StoredSession(SessionFileHeader sessionFile, XElement index)
             {
+                // A file written before the process headers were saved names its processes only
+                // in its snapshots; the first of them is then the primary process.
+                foreach (XElement header in index.Elements("ProcessHeader"))
+                    this.AddProcess((int)header.Attribute("Id"), (int)header.Attribute("Pid"), (string)header.Attribute("Name"), (bool)header.Attribute("Primary"));
+                foreach (XElement process in index.Elements("Snapshot").Elements("Process"))
+                {
+                    var processId = new SessionProcessId((int)process.Attribute("Id"));
+                    if (this.GetProcess(processId) == null)
+                        this.AddProcess(processId.ToValue(), 0, null, this.processes.Count == 0);
+                }
                 this.SessionFile.FileHeader = sessionFile;
                 this.DisplayName = sessionFile.NameWithoutExtension;
                 this.IsAttached = (bool)index.Attribute("IsAttached");
@@ -256,6 +302,27 @@ namespace GaltaVan.Profiler
                 this.InstanceAddressesIncluded = (bool)index.Attribute("InstanceAddressesIncluded");
                 this.AppDomainThreadTracking = (AppDomainThreadTracking)(int)index.Attribute("AppDomainThreadTracking");
                 this.SessionFile.SessionStartTime = (long?)index.Attribute("StartTime") is long ticks ? new DateTime(ticks) : (DateTime?)null;
+            }
+
+            private void AddProcess(int processNo, int pid, string name, bool isPrimary)
+            {
+                var header = new GaltaVan.NetMemProfiler.Core.Serialization.ProcessHeader { ProcessNo = processNo, Pid = pid, ProcessName = name, IsPrimaryProcess = isPrimary };
+                this.processes.Add(new ProfiledProcess(this, new ProcessHeader(header, false)));
+            }
+
+            public override ProfiledProcess PrimaryProcess
+            {
+                get { return this.processes.Find(p => p.Header.IsPrimaryProcess) ?? this.processes.FirstOrDefault(); }
+            }
+
+            public override ProfiledProcess GetProcess(SessionProcessId processId)
+            {
+                return this.processes.Find(p => p.Id.Equals(processId));
+            }
+
+            public override ProfiledProcess[] GetProfiledProcesses()
+            {
+                return this.processes.ToArray();
             }
         }
     }

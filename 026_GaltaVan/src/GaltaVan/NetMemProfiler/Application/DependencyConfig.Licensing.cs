@@ -231,7 +231,7 @@ namespace GaltaVan.NetMemProfiler.Application
             }
             else
             {
-                return StringUtils.AddSeparators(regKey, 10, 2, 0, Environment.NewLine);
+                return GaltaVan.Licensing.RegistrationTextHelper.FormatInChunks(regKey, 10, 2, 0, Environment.NewLine);
             }
         }
 

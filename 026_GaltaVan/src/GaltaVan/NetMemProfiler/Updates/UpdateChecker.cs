@@ -14,6 +14,7 @@ using GaltaVan.NetMemProfiler.Updates.Views;
 using GaltaVan.ComponentModel;
 using GaltaVan.Profiler;
 using GaltaVan.NetMemProfiler.Mvvm;
+using GaltaVan.NetMemProfiler.Licensing;
 
 namespace GaltaVan.NetMemProfiler.Updates
 {

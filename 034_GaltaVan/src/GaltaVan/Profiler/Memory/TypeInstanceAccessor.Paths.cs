@@ -16,11 +16,16 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
-        /// Whether the instance references other instances.
+        /// Whether the instance takes part in references: it references other instances or is
+        /// referenced by them.
         /// </summary>
         public bool HasReferences
         {
-            get { return this.instance != null && this.instance.GetReferencesCount(ReferencesOption.All) > 0; }
+            get
+            {
+                return this.instance != null && (this.instance.GetReferencesCount(ReferencesOption.All) > 0
+                    || this.instance.GetReferrersCount(ReferencesOption.All) > 0);
+            }
         }
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
         {
             return await m_SyncContext.InvokeAsync(() =>
             {
-                var window = m_WindowManager.GetWindow(windowId);
+                var window = m_WindowManager.GetWindowData(windowId);
                 if (window is SettingsEditorPresenter settingsWindow)
                 {
                     try
@@ -80,7 +80,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
 
         public bool IsProjectDirty(OutOfProcWindowId windowId)
         {
-            var window = m_WindowManager.GetWindow(windowId);
+            var window = m_WindowManager.GetWindowData(windowId);
             if (window is SettingsEditorPresenter settingsWindow)
             {
                 return settingsWindow.IsModified;
@@ -94,7 +94,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
             {
                 if (!string.IsNullOrEmpty(filePath))
                 {
-                    var window = m_WindowManager.GetWindow(windowId);
+                    var window = m_WindowManager.GetWindowData(windowId);
                     if (window is SettingsEditorPresenter settingsWindow)
                     {
                         var project = settingsWindow.Project;

@@ -63,7 +63,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
             _profilerApplication = profilerApplication;
             _windowManager = windowManager;
             _syncContext = syncContext;
-            _sessionFileManager = profilerApplication.SessionFileManager;
+            _sessionFileManager = ((ProfilerApplicationImpl)profilerApplication).SessionFileManager;
             _vsPackage = vsPackage;
         }
 
@@ -93,7 +93,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
             string sessionId, bool expectProcInfo,
             DbgLaunchAction dbgLaunchAction)
         {
-            ActiveSession activeSession = _sessionFileManager.GetActiveSession(new SessionId(sessionId));
+            ActiveSession activeSession = _sessionFileManager.GetActiveSession(new GaltaVan.Profiler.SessionId(sessionId));
             if (activeSession == null)
                 throw new ArgumentException("Unknown session: " + sessionId);
 
@@ -168,7 +168,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
         /// </summary>
         public bool IsSessionAvailable(string sessionId)
         {
-            var session = _sessionFileManager.GetActiveSession(new SessionId(sessionId.ToString()));
+            var session = _sessionFileManager.GetActiveSession(new GaltaVan.Profiler.SessionId(sessionId.ToString()));
             var startProcesses = session?.StartProcesses;
             if (startProcesses != null && session.State == ActiveSessionState.Running)
             {
@@ -268,7 +268,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
                 try
                 {
                     // A null startedProcessInfo is passed on as null to NotifyStarted.
-                    ProcessInfo? proc = startedProcessInfo != null ? startedProcessInfo.ProcessInfo.ToProcessInfo2() : null;
+                    ProcessInfo? proc = startedProcessInfo != null ? global::A.EK.P(startedProcessInfo.ProcessInfo) : null;
 
                     pending._processStart?.NotifyStarted(proc);
                 }
@@ -544,7 +544,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
         {
             return _syncContext.InvokeAsync(async () =>
             {
-                var session = _sessionFileManager.GetActiveSession(new SessionId(sessionId.ToString()));
+                var session = _sessionFileManager.GetActiveSession(new GaltaVan.Profiler.SessionId(sessionId.ToString()));
                 if (session != null)
                 {
                     try

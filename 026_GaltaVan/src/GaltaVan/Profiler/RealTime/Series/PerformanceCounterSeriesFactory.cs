@@ -247,7 +247,8 @@ namespace GaltaVan.Profiler.RealTime.Series
                                 categoryKey,
                                 pcCounter.Name,
                                 GetPerfCounterValueType(pcCounter),
-                                PerfCounterColorsKey);
+                                PerfCounterColorsKey,
+                                null);
                             baseList.Add(seriesDescription);
                         }
                     }
