@@ -22,6 +22,12 @@ namespace GaltaVan.Tests.Engine
 	{
 		private sealed class LoadedSession : ProfilerSession
 		{
+			internal ProfiledProcess Process;
+
+			public override ProfiledProcess PrimaryProcess
+			{
+				get { return this.Process; }
+			}
 		}
 
 		private readonly string fileName = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".prfsession");
@@ -102,6 +108,31 @@ namespace GaltaVan.Tests.Engine
 			InstanceSnapshot instances = loaded.Processes.Single().Instances;
 			Assert.Equal(2, instances.InstancesCount);
 			Assert.Null(instances.GetFieldValues(Id(1)));
+		}
+
+		[Fact]
+		public async Task TheTypesOfALoadedSessionAreInItsProcessTypeList()
+		{
+			await CreateSession().SaveAsync(this.fileName, null, true, new OpInfoToken(CancellationToken.None));
+
+			ProfilerSession loaded = new SessionFileManager().LoadSession(new SessionFileHeader(this.fileName));
+
+			Assert.Equal(new[] { new RuntimeTypeId(2) }, loaded.PrimaryProcess.GetRuntimeTypes().Select(t => t.Id));
+		}
+
+		[Fact]
+		public async Task TheHeadersOfASessionFileAreReadWithoutItsInstances()
+		{
+			var session = (LoadedSession)CreateSession();
+			var header = new NetMemProfiler.Core.Serialization.ProcessHeader { ProcessNo = 1, Pid = 42, ProcessName = "app", IsPrimaryProcess = true };
+			session.Process = new ProfiledProcess(session, new ProcessHeader(header, true));
+			await session.SaveAsync(this.fileName, null, true, new OpInfoToken(CancellationToken.None));
+
+			var file = new SessionFileHeader(this.fileName);
+
+			Assert.Equal(new object[] { 42, "app" }, new object[] { file.ProcessHeaders.Single().OsPid, file.ProcessHeaders.Single().ProcessName });
+			SnapshotHeader snapshot = file.GetSnapshotHeaders().Single();
+			Assert.Equal(new object[] { "#4", 0 }, new object[] { snapshot.Name, snapshot.Processes.Single().Instances.InstancesCount });
 		}
 
 		[Fact]

@@ -676,9 +676,9 @@ namespace GaltaVan.NetMemProfiler
             {
                 wizard.Caption = "Start Profiling";
                 wizard.OnlyStartInfo = true;
-                wizard.Start();
                 if (!guide.AllowAttach)
                     wizard.AllowedProfilingTypes &= ~(AllowedProfilingType.ApiAttach | AllowedProfilingType.DbgAttach);
+                wizard.Start();
                 if (this.DialogServices.ShowDialog(wizard.ViewModel) != true)
                     return;
 

@@ -88,6 +88,28 @@ namespace GaltaVan.NetMemProfiler
         }
 
         /// <summary>
+        /// QueueSessionActionIfNecessary for asynchronous work: the returned task ends when the
+        /// action's task has ended, with its exception if it failed.
+        /// </summary>
+        public System.Threading.Tasks.Task QueueSessionActionIfNecessaryAsync(Func<System.Threading.Tasks.Task> action)
+        {
+            var completion = new System.Threading.Tasks.TaskCompletionSource<bool>();
+            this.QueueSessionActionIfNecessary(async () =>
+            {
+                try
+                {
+                    await action();
+                    completion.SetResult(true);
+                }
+                catch (Exception e)
+                {
+                    completion.SetException(e);
+                }
+            });
+            return completion.Task;
+        }
+
+        /// <summary>
         /// Called by a session when work that a task waits for goes on in the background: the
         /// waiting task may then continue, and the background work is told to go on when the
         /// wait has finished.

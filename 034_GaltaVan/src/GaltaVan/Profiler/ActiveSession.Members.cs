@@ -53,6 +53,12 @@ namespace GaltaVan.Profiler
         }
 
         /// <summary>
+        /// The starter of the processes that the session is starting; null when the session
+        /// starts none.
+        /// </summary>
+        public ProcessStarter ActiveProcessStarter { get; protected set; }
+
+        /// <summary>
         /// The pipe that a process started with startInfo connects to.
         /// </summary>
         public virtual string GetConnectorPipeName(ProfileProcessStartInfo startInfo)

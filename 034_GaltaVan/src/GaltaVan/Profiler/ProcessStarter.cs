@@ -190,6 +190,40 @@ namespace GaltaVan.Profiler
 			return processInfo;
 		}
 
+		/// <summary>
+		/// Starts Internet Explorer on url with the profiler's environment of context, so that
+		/// the controls it hosts are profiled.
+		/// </summary>
+		internal static ProcessInfo LaunchIE(string url, bool resourceTrackerEnabled, StartProcessContext context)
+		{
+			string iePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Internet Explorer", "iexplore.exe");
+			var processStartInfo = new ProcessStartInfo(iePath, url ?? "");
+			logger.Info(string.Format("Starting '{0}' {1} (resource tracker {2})", iePath, url, resourceTrackerEnabled));
+			return StartProcessFromStartInfo(processStartInfo, ProcessType.Managed, context, null, null);
+		}
+
+		/// <summary>
+		/// A store app gets the profiler's environment through the native agent's package debug
+		/// settings, which this program does not hold.
+		/// </summary>
+		internal static void LaunchWinStoreApp(string appId, string userModelId, IDictionary<string, string> environment, StartProcessContext context)
+		{
+			throw new ProfilerException("The native profiler agent is not available, so the app '" + userModelId + "' cannot be launched.");
+		}
+
+		/// <summary>
+		/// Loads the profiler's callback into a process that a host started without it; the
+		/// callback is the native agent, which this program does not hold. False when the process
+		/// is gone.
+		/// </summary>
+		internal bool InjectCallback(ProcessInfo processInfo, IDictionary<string, string> environment)
+		{
+			if (processInfo == null)
+				return false;
+
+			throw new ProfilerException("The native profiler agent is not available, so it cannot be loaded into process " + processInfo.Id + ".");
+		}
+
 		internal IisStartOptions GetIisStartOptions()
 		{
 			return (string.IsNullOrEmpty(this.ConnectorPipeName) ? IisStartOptions.None : IisStartOptions.SetEnvironment) | IisStartOptions.Restart;
@@ -296,6 +330,14 @@ namespace GaltaVan.Profiler
 			{
 				this.StartedProcess.ProcessInfo = processInfo;
 				this.StartedProcess.IsStarted = true;
+			}
+
+			/// <summary>
+			/// Gives up the start: the process is forgotten.
+			/// </summary>
+			internal void Abort()
+			{
+				this.processStarter.RemoveStartedProcess(this.StartedProcess);
 			}
 
 			public void Dispose()

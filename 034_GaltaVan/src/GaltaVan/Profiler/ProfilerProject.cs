@@ -83,6 +83,23 @@ namespace GaltaVan.Profiler
 
         public SessionSettings Settings => this.settings;
 
+        /// <summary>
+        /// The remote agent that the project's sessions run on; null for local sessions. It is
+        /// kept in the project file.
+        /// </summary>
+        public Data.RemoteAgentConnectionInfo ConnectionInfo
+        {
+            get { return this.data.ConnectionInfo; }
+            set
+            {
+                if (this.data.ConnectionInfo != value)
+                {
+                    this.data.ConnectionInfo = value;
+                    this.IsModified = true;
+                }
+            }
+        }
+
         public Memory.DataCollectionRuleCollection InstanceDataCollectionRules => this.instanceDataCollectionRules;
 
         /// <summary>

@@ -482,7 +482,7 @@ namespace GaltaVan.Profiler.Memory.Presenters
                             // Interned so equal root kinds share one object across many rows. The
                             // cache is shared by all rows, hence the lock.
                             lock (this.dataProvider.cachedRootKindItems)
-                                return this.dataProvider.cachedRootKindItems.GetOrCreate(new RootKindItem(flags));
+                                return this.dataProvider.cachedRootKindItems.Intern(new RootKindItem(flags));
                         }
                     }
                     finally
@@ -632,7 +632,7 @@ namespace GaltaVan.Profiler.Memory.Presenters
 
             private readonly FieldTextProvider TextProvider;
 
-            internal readonly InterningCache<RootKindItem> cachedRootKindItems = new InterningCache<RootKindItem>(null);
+            internal readonly InterningPool<RootKindItem> cachedRootKindItems = new InterningPool<RootKindItem>(null);
 
             private readonly ReferencesFilter ReferencesReader;
 

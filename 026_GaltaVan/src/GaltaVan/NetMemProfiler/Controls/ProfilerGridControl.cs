@@ -23,6 +23,7 @@ using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using DevExpress.Utils.Menu;
 using GaltaVan.Profiler.Presenters;
+using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.NetMemProfiler.Mvvm;
 
 using GaltaVan.UI;

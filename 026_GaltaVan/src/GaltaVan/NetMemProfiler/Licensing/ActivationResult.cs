@@ -23,6 +23,8 @@ namespace GaltaVan.NetMemProfiler.Licensing
 
         InvalidRegistrationKey = 6,
 
-        Cancelled = 7
+        Cancelled = 7,
+
+        InProgress = 8
     }
 }

@@ -83,8 +83,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         internal IgnoredIssuesPresenter(object activeIssuesSource) : base(IgnoredIssuesViewModel.Create(), activeIssuesSource)
         {
-            // The field and the view model start out matching. A property change then only
-            // triggers a refresh and never writes back to m_includeRuntimeIssues.
+            // The field and the view model start out matching; a property change copies the
+            // view model's value back before the refresh.
             m_includeRuntimeIssues = false;
             ViewModel.IncludeRuntimeIssues = m_includeRuntimeIssues;
         }
@@ -147,6 +147,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             {
                 // Rebuilds the list so that runtime issues are shown or hidden. The filter itself
                 // comes from m_includeRuntimeIssues in GetStorableItems.
+                m_includeRuntimeIssues = ViewModel.IncludeRuntimeIssues;
                 UpdateStorableItems();
             }
         }

@@ -9,6 +9,8 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         private bool visible;
         private bool available = true;
         private FieldCaption format;
+        private int sortIndex = -1;
+        private int groupIndex = -1;
 
         public ColumnVM(string fieldName, ColumnType columnType)
         {
@@ -68,6 +70,38 @@ namespace GaltaVan.NetMemProfiler.ViewModels
                 {
                     this.format = value;
                     RaisePropertyChanged(nameof(Format));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The position of the column in the grid's sort order, or -1 when it doesn't sort.
+        /// </summary>
+        public int SortIndex
+        {
+            get { return this.sortIndex; }
+            set
+            {
+                if (this.sortIndex != value)
+                {
+                    this.sortIndex = value;
+                    RaisePropertyChanged(nameof(SortIndex));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The position of the column among the grid's group columns, or -1 when it doesn't group.
+        /// </summary>
+        public int GroupIndex
+        {
+            get { return this.groupIndex; }
+            set
+            {
+                if (this.groupIndex != value)
+                {
+                    this.groupIndex = value;
+                    RaisePropertyChanged(nameof(GroupIndex));
                 }
             }
         }

@@ -81,6 +81,21 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
+        /// False while the compared session is an active session that is starting, running or
+        /// stopping: it stays the primary session until it has stopped.
+        /// </summary>
+        public bool CanChangePrimarySession
+        {
+            get
+            {
+                var activeSession = this.primarySession as ActiveSession;
+                return activeSession == null
+                    || activeSession.State == ActiveSessionState.Idle
+                    || activeSession.State == ActiveSessionState.Stopped;
+            }
+        }
+
+        /// <summary>
         /// The primary process of the compared session, or null without one.
         /// </summary>
         public ProfiledProcess PrimaryProcess

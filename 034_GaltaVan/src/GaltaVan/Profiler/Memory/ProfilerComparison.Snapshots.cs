@@ -43,6 +43,22 @@ namespace GaltaVan.Profiler.Memory
             get { return this.primarySnapshot; }
         }
 
+        /// <summary>
+        /// The runtime that the last comparison was limited to; null for all runtimes.
+        /// </summary>
+        public ManagedRuntime ComparisonRuntime
+        {
+            get { return this.comparedRuntime; }
+        }
+
+        /// <summary>
+        /// The AppDomain that the last comparison was limited to; null for all AppDomains.
+        /// </summary>
+        public ManagedAppDomain ComparisonAppDomain
+        {
+            get { return this.comparedAppDomain; }
+        }
+
         public ProcessSnapshotHeader ComparisonSnapshot
         {
             get { return this.comparisonSnapshot; }

@@ -188,6 +188,15 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
 			return result;
 		}
 
+		/// <summary>
+		/// Called when a query could not run because the profiler is busy: as for a busy command
+		/// query, the IDE's UI is refreshed once the profiler is free.
+		/// </summary>
+		internal void ShowActivityIndicator()
+		{
+			this.UpdateStatus();
+		}
+
 		internal void UpdateStatus()
 		{
 			// The check and the write are not atomic, so two threads can both post. The extra post

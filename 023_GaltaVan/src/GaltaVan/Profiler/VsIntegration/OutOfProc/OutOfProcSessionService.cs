@@ -566,19 +566,19 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
                         }
 
                         bool closeSession = false;
-                        if (documentCloseAction != SessionCloseAction.None)
+                        if (documentCloseAction != SessionCloseAction.Never)
                         {
                             // None never closes and Close always closes. Any other action closes
                             // only when the session file has at least one snapshot header. For
                             // example, with 0 headers it stays open.
-                            closeSession = documentCloseAction == SessionCloseAction.Close ||
+                            closeSession = documentCloseAction == SessionCloseAction.Always ||
                                 session.SessionFile.GetSnapshotHeaders().Length > 0;
                         }
 
                         // Closing needs a presenter; a session stopped directly is never closed
                         // here.
                         if (closeSession && presenter != null)
-                            presenter.PrepareClose(cancelTask: true);
+                            presenter.PrepareClose(true);
 
                         return true;
                     }

@@ -1,28 +1,19 @@
 using DevExpress.Data;
 using GaltaVan.Collections;
-using GaltaVan.Collections.Sorting;
 using GaltaVan.Diagnostics;
 using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Metadata.Native;
 using GaltaVan.NetMemProfiler;
-using GaltaVan.NetMemProfiler.Application.Model;
-using GaltaVan.NetMemProfiler.Model;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.NetMemProfiler.RealTime.Presenters;
-using GaltaVan.NetMemProfiler.Services;
-using GaltaVan.NetMemProfiler.Services.Session;
 using GaltaVan.NetMemProfiler.ViewModels;
-using GaltaVan.ProfilerServices;
 using GaltaVan.MemProfiler.RealTime;
 using GaltaVan.MemProfiler.RealTime.Series;
-using GaltaVan.NetMemProfiler.RealTime.Model;
 using GaltaVan.Profiler.RealTime.Series;
 using GaltaVan.Profiler.RealTime.Series.Memory;
 using GaltaVan.Profiler.RealTime.Series.ResourceTracker;
 using GaltaVan.Profiler.RealTime.ViewModels;
-using GaltaVan.RpcContracts.Proxies;
-using GaltaVan.RpcContracts.Server;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -32,9 +23,6 @@ using System.Windows;
 using System.Windows.Markup;
 using GaltaVan.Profiler.Storage;
 using GaltaVan.Charts;
-using GaltaVan.Charts.Axes;
-using GaltaVan.NetMemProfiler.Extensions;
-using GaltaVan.NetMemProfiler.ViewModels.Memory;
 
 namespace GaltaVan.Profiler.RealTime.Presenters
 {

@@ -18,7 +18,6 @@ using GaltaVan.NetMemProfiler.Controls;
 using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler.RealTime.Presenters;
 using GaltaVan.Profiler.RealTime.Series;
-using GaltaVan.Profiler.RealTime.Services;
 using GaltaVan.Threading;
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,6 @@ using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler.RealTime;
 using GaltaVan.Profiler.RealTime.Presenters;
 using GaltaVan.Profiler.RealTime.Series;
-using GaltaVan.Profiler.RealTime.Services;
 
 namespace GaltaVan.Profiler.RealTime.ViewModels
 {

@@ -11,7 +11,11 @@ namespace GaltaVan.Profiler.RealTime.Presenters
         MaxLockedRange,
         LastPointLockedRange,
         Max,
-        None
+        None,
+        Scroll,
+        AutoscaleXRight,
+        LockXAxisRange,
+        AutoscaleXSettings
     }
 
 }

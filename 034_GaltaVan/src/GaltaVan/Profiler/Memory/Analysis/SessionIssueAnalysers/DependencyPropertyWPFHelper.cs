@@ -106,7 +106,7 @@ namespace GaltaVan.Profiler.Memory.Analysis.SessionIssueAnalysers
 
                 // When app domain tracking is off, 0 is passed and every lookup for the runtime
                 // can match.
-                IndexedMap<PropertyKind> runKindMapping = this.GetCachedRunKindMapping(
+                WeakTable<PropertyKind> runKindMapping = this.GetCachedRunKindMapping(
                     effectiveValuesType.Runtime,
                     (session.AppDomainTrackerEnabled ? effectiveValuesInstance.AppDomainId : 0));
 
@@ -145,13 +145,13 @@ namespace GaltaVan.Profiler.Memory.Analysis.SessionIssueAnalysers
         /// Returns the mapping only when exactly one lookup matches the runtime and app domain;
         /// none or several give null.
         /// </summary>
-        private IndexedMap<PropertyKind> GetCachedRunKindMapping(ManagedRuntime run, uint appDomainId)
+        private WeakTable<PropertyKind> GetCachedRunKindMapping(ManagedRuntime run, uint appDomainId)
         {
             uint actualAppDomainId = 0;
             if (this.Session.AppDomainTrackerEnabled)
                 actualAppDomainId = this.Process.GetAppDomainTypeId(appDomainId).TypeId;
 
-            IndexedMap<PropertyKind> runKindMapping = null;
+            WeakTable<PropertyKind> runKindMapping = null;
             for (int i = 0; i < this.runKindLookups.Count; i++)
             {
                 RunKindLookup lookup = this.runKindLookups[i];
@@ -201,7 +201,7 @@ namespace GaltaVan.Profiler.Memory.Analysis.SessionIssueAnalysers
                             {
                                 TypeInstanceAccessor listInstance = comparison.GetTypeInstanceAccessor(listInstanceId);
 
-                                IndexedMap<PropertyKind> lookup = new IndexedMap<PropertyKind>(false);
+                                WeakTable<PropertyKind> lookup = new WeakTable<PropertyKind>(false);
 
                                 foreach (MemberInstanceSize memberInstance in listInstance.EnumMembers(null))
                                 {
@@ -342,9 +342,9 @@ namespace GaltaVan.Profiler.Memory.Analysis.SessionIssueAnalysers
         {
             internal ManagedRuntime Run;
             internal uint AppDomainId;
-            internal IndexedMap<PropertyKind> Mapping;
+            internal WeakTable<PropertyKind> Mapping;
 
-            internal RunKindLookup(ManagedRuntime run, uint appDomainId, IndexedMap<PropertyKind> mapping)
+            internal RunKindLookup(ManagedRuntime run, uint appDomainId, WeakTable<PropertyKind> mapping)
             {
                 this.Run = run;
                 this.AppDomainId = appDomainId;
