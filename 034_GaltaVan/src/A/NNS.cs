@@ -12,6 +12,7 @@ namespace A {
     using GaltaVan.Metadata.Managed;
     using GaltaVan.Metadata.Native;
     using GaltaVan.Profiler;
+    using GaltaVan.Profiler.Client;
     using GaltaVan.Profiler.Memory;
     using GaltaVan.Profiler.RealTime;
     using GaltaVan.Profiler.RealTime.PerfCounters;
@@ -25,7 +26,7 @@ namespace A {
 
         RemoteAgentConnector connector;
 
-        DBS dataSync;
+        SessionSyncDownloader dataSync;
 
         ActiveSessionState sessionState;
 
@@ -46,7 +47,7 @@ namespace A {
         private bool syncing;
         private readonly OpId downloadOpId = new OpId();
         private readonly OpId importOpId = new OpId();
-        private readonly BQS asyncOpHandler;
+        private readonly RemoteAsyncOpTracker asyncOpHandler;
         private bool stopHandled;
 
         private TaskCompletionSource<bool> stopTask;
@@ -65,7 +66,7 @@ namespace A {
             this.credentialsProvider = this.connector.CredentialsProvider;
             this.asyncOpHandler = connector.SS;
 
-            this.dataSync = new DBS(this.Id, connector);
+            this.dataSync = new SessionSyncDownloader(this.Id, connector);
             this.connector.Connect();
             this.RealTimeData.CollectedCountersChanged += this.OnCollectedCountersChanged;
         }
@@ -278,7 +279,7 @@ namespace A {
                 // finally block still marks the session Stopped.
                 if(this.Settings.SessionEndAction == SessionEndAction.SaveSession || this.SessionFile.CollectRealTime) {
                     if(this.SessionFile.CollectRealTime) {
-                        var syncOptions = new QSS();
+                        var syncOptions = new QuerySessionOptions();
                         syncOptions.IncludeRealTime = true;
                         try {
                             await this.KB(syncOptions, opInfo);
@@ -330,17 +331,17 @@ namespace A {
                 }
             }
 
-            var syncOptions = new QSS() { IncludeSnapshots = snapshotNumbers };
+            var syncOptions = new QuerySessionOptions() { IncludeSnapshots = snapshotNumbers };
             await this.KB(syncOptions, opInfo);
         }
 
         /// <summary>
         /// Only one sync may run at a time; a second caller gets InvalidOperationException instead
         /// of waiting. Steps: download, check for cancellation, apply the session state, import the
-        /// snapshot data, then pass the result to dataSync.P. The syncing flag is cleared even on
+        /// snapshot data, then pass the result to dataSync.SyncDataAndStreamsApplied. The syncing flag is cleared even on
         /// failure.
         /// </summary>
-        internal override async Task KB(QSS syncOptions, OpInfoToken opInfo) {
+        internal override async Task KB(QuerySessionOptions syncOptions, OpInfoToken opInfo) {
             using(Logger.LogScope(Log, "SyncAsync")) {
                 using(this.GW()) {
                     if(this.syncing) {
@@ -350,20 +351,20 @@ namespace A {
                 }
                 try {
                     var downloadOp = opInfo.StartChildOp(this.downloadOpId, "Downloading session data", ProgressType.Unknown, false);
-                    VAS syncResult;
+                    VersionedAppliedSyncData syncResult;
                     using(this.WE()) {
-                        syncResult = await this.dataSync.Z(syncOptions, downloadOp);
+                        syncResult = await this.dataSync.DownloadSyncStreamsAsync(syncOptions, downloadOp);
                     }
                     // Cancellation is checked after the download and before anything is applied,
                     // so a cancelled sync leaves the local session unchanged.
                     opInfo.CheckCancelled();
 
-                    var syncData = syncResult.A;
+                    var syncData = syncResult.SyncData;
                     this.ApplySyncData(syncData);
 
                     var importOp = opInfo.StartChildOp(this.importOpId, "Processing downloaded session data", ProgressType.Unknown, false);
-                    this.ImportSyncedData(syncResult.S, syncResult.N, importOp);
-                    this.dataSync.P(syncResult);
+                    this.ImportSyncedData(syncResult.StreamProvider, syncResult.SnapshotStates, importOp);
+                    this.dataSync.SyncDataAndStreamsApplied(syncResult);
                 } finally {
                     this.syncing = false;
                 }
@@ -388,7 +389,7 @@ namespace A {
                             var startOp = await Task.Factory.FromAsync(
                                 sessionService.BeginStart(this.Id, connectTimeout, this.DW, null, null),
                                 sessionService.EndStart).ConfigureAwait(false);
-                            syncData = await this.asyncOpHandler.B<SessionSyncData>(startOp, opInfo).ConfigureAwait(false);
+                            syncData = await this.asyncOpHandler.BoomOp<SessionSyncData>(startOp, opInfo).ConfigureAwait(false);
                         }
 
                         Log.Info("StartAsync->ApplySyncData");
@@ -407,18 +408,18 @@ namespace A {
         /// the session data built here is disposed before the exception is rethrown. Snapshots with
         /// no downloaded contents are skipped.
         /// </summary>
-        private void ImportSyncedData(RK importData, IDictionary<int, UAS> snapshotContents, OpInfoToken opInfo) {
+        private void ImportSyncedData(ITempStreamProvider importData, IDictionary<int, SnapshotDownloadState> snapshotContents, OpInfoToken opInfo) {
             MU sessionData = null;
             CR.W();
             try {
                 sessionData = MU.E(importData);
                 this.JW(sessionData, this.stopHandled, true);
                 foreach(SnapshotHeader snapshotHeader in this.SessionFile.NX()) {
-                    UAS contents;
+                    SnapshotDownloadState contents;
                     // A missing entry leaves contents at its default, so the snapshot is skipped
                     // by the check below.
                     snapshotContents.TryGetValue(snapshotHeader.SnapShotNumber, out contents);
-                    if(contents != default(UAS)) {
+                    if(contents != default(SnapshotDownloadState)) {
                         foreach(ProcessSnapshotHeader processSnapshotHeader in snapshotHeader.Processes) {
                             this.TQ.W();
                             try {
@@ -452,7 +453,7 @@ namespace A {
             // finally block. Listeners then see only a fully updated state.
             EventInvoker.Suspend();
             try {
-                this.dataSync.D(sessionSync);
+                this.dataSync.UpdateSessionSyncData(sessionSync);
                 using(var l = this.GW()) {
                     // The data is applied only if its SyncChangeCount is newer than DW. A stale or
                     // duplicate reply, for example one with count 7 when DW is already 9, is
@@ -570,7 +571,7 @@ namespace A {
                             var sessionService = await this.GetSessionServiceAsync(opInfo);
                             var stopOp = await Task.Factory.FromAsync(sessionService.BeginStop, sessionService.EndStop,
                                 this.Id, this.DW, null);
-                            syncData = await this.asyncOpHandler.B<SessionSyncData>(stopOp, opInfo);
+                            syncData = await this.asyncOpHandler.BoomOp<SessionSyncData>(stopOp, opInfo);
                         }
 
                         using(this.GW()) {
@@ -630,7 +631,7 @@ namespace A {
                     using(this.WE()) {
                         var asyncResult = sessionService.BeginCollectSnapshot(this.Id, name, procIds, SerialConverters.Convert(snapshotGC), this.DW, null, null);
                         var startOp = await Task.Factory.FromAsync(asyncResult, sessionService.EndCollectSnapshot).ConfigureAwait(false);
-                        syncData = await this.asyncOpHandler.B<SessionSyncData>(startOp, opInfo).ConfigureAwait(false);
+                        syncData = await this.asyncOpHandler.BoomOp<SessionSyncData>(startOp, opInfo).ConfigureAwait(false);
                     }
 
                     int snapshotNo = 0;
@@ -756,7 +757,7 @@ namespace A {
                     using(this.WE()) {
                         var asyncResult = sessionService.BeginCollectPendingPeakSnapshot(this.Id, this.DW, null, null);
                         var startOp = await Task.Factory.FromAsync(asyncResult, sessionService.EndCollectPendingPeakSnapshot).ConfigureAwait(false);
-                        syncData = await this.asyncOpHandler.B<SessionSyncData>(startOp, opInfo).ConfigureAwait(false);
+                        syncData = await this.asyncOpHandler.BoomOp<SessionSyncData>(startOp, opInfo).ConfigureAwait(false);
                     }
 
                     int snapshotNo = 0;
@@ -835,7 +836,7 @@ namespace A {
         internal async void UpdateSessionChangeCount(int changeCount, int remoteChangeCount) {
             try {
                 Log.Info("HandleSessionSyncDataGenerated->GetSessionSyncDataAsync");
-                var data = await dataSync.L(changeCount, remoteChangeCount);
+                var data = await dataSync.GetSessionSyncDataAsync(changeCount, remoteChangeCount);
                 Log.Info("HandleSessionSyncDataGenerated->ApplySyncData");
                 this.ApplySyncData(data);
             } catch(Exception ex) {

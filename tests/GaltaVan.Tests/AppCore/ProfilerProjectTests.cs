@@ -39,8 +39,10 @@ namespace GaltaVan.Tests.AppCore
             Assert.Equal(SymbolLoad.WhenViewable, project.Settings.LoadSymbols);
             Assert.False(project.IsModified);
 
-            project.Settings.LoadSymbols = SymbolLoad.Always;
+            // The launch settings page's remote agent is kept in the project file.
+            project.ConnectionInfo = new Data.RemoteAgentConnectionInfo { ConnectionName = "lab" };
             Assert.True(project.IsModified);
+            project.Settings.LoadSymbols = SymbolLoad.Always;
             string copy = Path.Combine(folder, "Copy.prfproj");
             project.Save(copy);
 
@@ -48,6 +50,7 @@ namespace GaltaVan.Tests.AppCore
             Assert.False(project.IsModified);
             Assert.Equal(copy, project.FilePath);
             Assert.Equal(SymbolLoad.Always, saved.Settings.LoadSymbols);
+            Assert.Equal("lab", saved.ConnectionInfo.ConnectionName);
             Assert.Equal(AllowedProcess.OnlyStarted, saved.StartInfo.AllowedProcesses);
             Assert.Equal(@"C:\app\App.exe", saved.StartInfo.ProgramPath);
         }

@@ -86,6 +86,18 @@ namespace GaltaVan.Diagnostics
         }
 
         /// <summary>
+        /// A new handle to this process with only the given rights; the caller owns it.
+        /// </summary>
+        public GaltaVan.WinInterop.SafeProcessHandle GetHandle(ProcessRights rights)
+        {
+            IntPtr processHandle = NativeMethods.OpenProcess((int)rights, false, this.Id);
+            if (processHandle == IntPtr.Zero)
+                throw new Win32Exception();
+
+            return new GaltaVan.WinInterop.SafeProcessHandle(processHandle);
+        }
+
+        /// <summary>
         /// The processes of the given type that can be opened; others are left out.
         /// </summary>
         public static ProcessInfo[] GetProcesses(ProcessType processType)

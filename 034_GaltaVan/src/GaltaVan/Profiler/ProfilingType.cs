@@ -25,6 +25,7 @@ namespace GaltaVan.Profiler
 		UnitTest,
 		VisualStudioProject,
 		VisualStudioSolution,
+		ManualLogging,
 	}
 
 }

@@ -36,7 +36,7 @@ namespace GaltaVan.Profiler.Settings.ViewModels
 			startInfo.Site = ProfilerHistories.LastProfiledIISExpressSite;
 			startInfo.RunAs64Bit = ProfilerHistories.LastIISExpressRunAs64Bit;
 
-			if (startInfo.ProfilingType == ProfilingType.DevelopmentServer)
+			if (startInfo.ProfilingType == ProfilingType.WebDevServer)
 			{
 				var webDevHistory = ProfilerHistories.WebDevFoldersHistory.GetStrings(false);
 
@@ -137,9 +137,9 @@ namespace GaltaVan.Profiler.Settings.ViewModels
 
 		public override void InitFromStartInfo(ProfileProcessStartInfo startInfo)
 		{
-			if (startInfo.ProfilingType == ProfilingType.ForegroundIIS ||
-				startInfo.ProfilingType == ProfilingType.BackgroundIISExpress ||
-				startInfo.ProfilingType == ProfilingType.DevelopmentServer)
+			if (startInfo.ProfilingType == ProfilingType.IIS ||
+				startInfo.ProfilingType == ProfilingType.IISExpress ||
+				startInfo.ProfilingType == ProfilingType.WebDevServer)
 			{
 				this.Asp.RetrieveFromStartInfo(startInfo);
 

@@ -50,6 +50,11 @@ namespace GaltaVan.Profiler.Remote.Client
 
         public event EventHandler ConnectionStateChanged;
 
+        /// <summary>
+        /// Raised each time the services to the agent have been opened.
+        /// </summary>
+        public event EventHandler Connected;
+
         public Guid AgentId
         {
             get { return this.agentId; }
@@ -78,7 +83,11 @@ namespace GaltaVan.Profiler.Remote.Client
                 }
 
                 if (changed)
+                {
                     this.ConnectionStateChanged?.Invoke(this, EventArgs.Empty);
+                    if (value.State == RemoteConnectionState.Connected)
+                        this.Connected?.Invoke(this, EventArgs.Empty);
+                }
             }
         }
 
@@ -106,6 +115,27 @@ namespace GaltaVan.Profiler.Remote.Client
                     return service as IRemoteAsyncServiceClient;
                 }
             }
+        }
+
+        /// <summary>
+        /// The session service; null while not connected.
+        /// </summary>
+        internal IProfilerSessionServiceClient SessionService
+        {
+            get { return this.GetService<IProfilerSessionServiceClient>(ProfilerSessionServiceName); }
+        }
+
+        /// <summary>
+        /// The service that downloads the session's streams; null while not connected.
+        /// </summary>
+        internal IClientFileDownloadService DataStreamService
+        {
+            get { return this.GetService<IClientFileDownloadService>(FileDownloadServiceName); }
+        }
+
+        internal Task<IClientFileDownloadService> GetServiceClientAsync(CancellationToken cancellationToken)
+        {
+            return this.GetServiceAsync<IClientFileDownloadService>(FileDownloadServiceName, cancellationToken);
         }
 
         internal IClientFileBrowserService FileBrowserService

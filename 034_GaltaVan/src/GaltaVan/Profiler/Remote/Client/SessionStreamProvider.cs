@@ -65,7 +65,7 @@ namespace GaltaVan.Profiler.Remote.Client
                 Stream sessionStream = this.downloader.GetDownloadedStream(file.Id);
                 if (sessionStream != null)
                 {
-                    ZipFile zipFile = ZipFile.ReadRaw(sessionStream);
+                    ZipFile zipFile = ZipFile.Read(sessionStream);
                     return zipFile[streamType].OpenReader();
                 }
             }
@@ -80,7 +80,7 @@ namespace GaltaVan.Profiler.Remote.Client
                 Stream stream = this.downloader.GetDownloadedStream(file.Id);
                 if (stream != null)
                 {
-                    ZipFile zipFile = ZipFile.ReadRaw(stream);
+                    ZipFile zipFile = ZipFile.Read(stream);
                     ZipEntry entry = zipFile[streamType];
                     if (entry != null)
                     {

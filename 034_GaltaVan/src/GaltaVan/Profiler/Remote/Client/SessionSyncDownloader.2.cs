@@ -178,7 +178,7 @@ namespace GaltaVan.Profiler.Remote.Client
             // This is called after the caller has applied a finished download. Its snapshot states
             // are ORed into the persistent ones, and the temp files of the applied streams are
             // disposed, because their contents now live in the caller.
-            Verify.NotNull(appliedSyncData, "fullSyncData");
+            Check.ArgumentNotNull(appliedSyncData, "fullSyncData");
             SessionSyncData syncData = appliedSyncData.SyncData;
 
             lock (this.syncRoot)
@@ -466,7 +466,7 @@ namespace GaltaVan.Profiler.Remote.Client
                 download.State = StreamDownload.DownloadState.Ongoing;
 
                 this.downloadStopwatch.Start();
-                await service.DownloadStreamAsync(download.Info.Id, writer, download.Position, opToken).ConfigureAwait(false);
+                await service.DownloadStream(download.Info.Id, writer, download.Position, opToken).ConfigureAwait(false);
                 this.downloadStopwatch.Stop();
                 lock (this.syncRoot)
                 {
@@ -562,7 +562,7 @@ namespace GaltaVan.Profiler.Remote.Client
                 {
 
                     int maxSnapshotNo = opts.IncludeSnapshots.Max();
-                    IList<SnapshotStreamsInfo> snapshots = queryInfo.SnapshotStreams ?? ArrayUtilities<SnapshotStreamsInfo>.Empty;
+                    IList<SnapshotStreamsInfo> snapshots = (IList<SnapshotStreamsInfo>)queryInfo.SnapshotStreams ?? ArrayUtilities<SnapshotStreamsInfo>.Empty;
 
                     // Delta streams are needed for every snapshot up to the highest requested one.
                     // If the highest requested snapshot has no streams yet, it takes only what
