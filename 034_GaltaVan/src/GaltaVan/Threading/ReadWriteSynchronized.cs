@@ -26,6 +26,14 @@ namespace GaltaVan.Threading
             return this.rwLock.EnterRead();
         }
 
+        /// <summary>
+        /// Enters the read lock only if that needs no wait; true when it was entered.
+        /// </summary>
+        public bool TryEnterRead()
+        {
+            return this.rwLock.TryEnterReadLock(0);
+        }
+
         public void LeaveRead()
         {
             this.rwLock.ExitReadLock();

@@ -10,7 +10,6 @@ using GaltaVan.ComponentModel;
 using GaltaVan.Diagnostics;
 using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
-using GaltaVan.Profiler.Data;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Analysis;
 using GaltaVan.Profiler.Memory.Presenters;
@@ -78,16 +77,14 @@ namespace GaltaVan.Profiler.Memory.Presenters
                 {
                     try
                     {
-                        AggregatingMemoryGraph instanceGraph = this.dataProvider.InstanceGraph;
-                        RuntimeInstanceId runtimeInstanceId = instanceGraph.GetInstance(instanceId.ToValue());
-                        RuntimeType type = this.dataProvider.Runtime.GetRuntimeType(instanceGraph.GetTypeId(runtimeInstanceId));
-                        int gcCount = instanceGraph.GetGCCount(runtimeInstanceId);
+                        ProfilerComparison instanceGraph = this.dataProvider.InstanceGraph;
+                        TypeInstance instance = instanceGraph.GetTypeInstance(instanceId);
 
-                        return this.dataProvider.Session.GetGcCount(type.Runtime) - gcCount;
+                        return instance != null ? instance.GetAge(this.dataProvider.Session.GetGcCount(instance.Runtime)) : 0;
                     }
                     finally
                     {
-                        dataProvider.Lock.ExitRead();
+                        dataProvider.Lock.LeaveRead();
                     }
                 }
                 else
@@ -124,14 +121,14 @@ namespace GaltaVan.Profiler.Memory.Presenters
                 {
                     try
                     {
-                        AggregatingMemoryGraph instanceGraph = this.dataProvider.InstanceGraph;
-                        RuntimeInstanceId runtimeInstanceId = instanceGraph.GetInstance(instanceId.ToValue());
-                        ArrayUsage? usage = instanceGraph.GetArrayUsage(runtimeInstanceId);
+                        ProfilerComparison instanceGraph = this.dataProvider.InstanceGraph;
+                        TypeInstanceAccessor runtimeInstanceId = instanceGraph.GetTypeInstanceAccessor(instanceId);
+                        ArrayUsage? usage = runtimeInstanceId.GetArrayUsage();
                         return usage;
                     }
                     finally
                     {
-                        dataProvider.Lock.ExitRead();
+                        dataProvider.Lock.LeaveRead();
                     }
                 }
                 else
@@ -186,13 +183,13 @@ namespace GaltaVan.Profiler.Memory.Presenters
                 {
                     try
                     {
-                        AggregatingMemoryGraph instanceGraph = this.dataProvider.InstanceGraph;
-                        RuntimeInstanceId runtimeInstanceId = instanceGraph.GetInstance(instanceId.ToValue());
-                        return instanceGraph.GetInstanceAddress(runtimeInstanceId);
+                        ProfilerComparison instanceGraph = this.dataProvider.InstanceGraph;
+                        TypeInstanceAccessor runtimeInstanceId = instanceGraph.GetTypeInstanceAccessor(instanceId);
+                        return runtimeInstanceId.GetAddress();
                     }
                     finally
                     {
-                        dataProvider.Lock.ExitRead();
+                        dataProvider.Lock.LeaveRead();
                     }
                 }
                 else
@@ -226,13 +223,13 @@ namespace GaltaVan.Profiler.Memory.Presenters
                 {
                     try
                     {
-                        AggregatingMemoryGraph instanceGraph = this.dataProvider.InstanceGraph;
-                        RuntimeInstanceId runtimeInstanceId = instanceGraph.GetInstance(instanceId.ToValue());
-                        return (instanceGraph.GetInstanceState(runtimeInstanceId) & InstanceState.Disposed) != 0;
+                        ProfilerComparison instanceGraph = this.dataProvider.InstanceGraph;
+                        TypeInstanceAccessor runtimeInstanceId = instanceGraph.GetTypeInstanceAccessor(instanceId);
+                        return (runtimeInstanceId.State & InstanceState.Disposed) != 0;
                     }
                     finally
                     {
-                        dataProvider.Lock.ExitRead();
+                        dataProvider.Lock.LeaveRead();
                     }
                 }
                 else
@@ -265,13 +262,13 @@ namespace GaltaVan.Profiler.Memory.Presenters
                 {
                     try
                     {
-                        AggregatingMemoryGraph instanceGraph = this.dataProvider.InstanceGraph;
-                        RuntimeInstanceId runtimeInstanceId = instanceGraph.GetInstance(instanceId.ToValue());
-                        return (instanceGraph.GetInstanceState(runtimeInstanceId) & InstanceState.MemoryLeak) != 0;
+                        ProfilerComparison instanceGraph = this.dataProvider.InstanceGraph;
+                        TypeInstanceAccessor runtimeInstanceId = instanceGraph.GetTypeInstanceAccessor(instanceId);
+                        return (runtimeInstanceId.State & InstanceState.MemoryLeak) != 0;
                     }
                     finally
                     {
-                        dataProvider.Lock.ExitRead();
+                        dataProvider.Lock.LeaveRead();
                     }
                 }
                 else
@@ -304,13 +301,13 @@ namespace GaltaVan.Profiler.Memory.Presenters
                 {
                     try
                     {
-                        AggregatingMemoryGraph instanceGraph = this.dataProvider.InstanceGraph;
-                        RuntimeInstanceId runtimeInstanceId = instanceGraph.GetInstance(instanceId.ToValue());
-                        return (instanceGraph.GetInstanceState(runtimeInstanceId) & InstanceState.New) != 0;
+                        ProfilerComparison instanceGraph = this.dataProvider.InstanceGraph;
+                        TypeInstanceAccessor runtimeInstanceId = instanceGraph.GetTypeInstanceAccessor(instanceId);
+                        return (runtimeInstanceId.State & InstanceState.New) != 0;
                     }
                     finally
                     {
-                        dataProvider.Lock.ExitRead();
+                        dataProvider.Lock.LeaveRead();
                     }
                 }
                 else
@@ -343,13 +340,13 @@ namespace GaltaVan.Profiler.Memory.Presenters
                 {
                     try
                     {
-                        AggregatingMemoryGraph instanceGraph = this.dataProvider.InstanceGraph;
-                        RuntimeInstanceId runtimeInstanceId = instanceGraph.GetInstance(instanceId.ToValue());
-                        return (instanceGraph.GetInstanceState(runtimeInstanceId) & InstanceState.Reachable) != 0;
+                        ProfilerComparison instanceGraph = this.dataProvider.InstanceGraph;
+                        TypeInstanceAccessor runtimeInstanceId = instanceGraph.GetTypeInstanceAccessor(instanceId);
+                        return (runtimeInstanceId.State & InstanceState.Reachable) != 0;
                     }
                     finally
                     {
-                        dataProvider.Lock.ExitRead();
+                        dataProvider.Lock.LeaveRead();
                     }
                 }
                 else
@@ -442,15 +439,15 @@ namespace GaltaVan.Profiler.Memory.Presenters
                 {
                     try
                     {
-                        AggregatingMemoryGraph instanceGraph = this.dataProvider.InstanceGraph;
-                        int branchesCount = instanceGraph.GetOutReferencesCount(instanceId.ToValue(),
-                            this.dataProvider.ReferencesFilter);
+                        ProfilerComparison instanceGraph = this.dataProvider.InstanceGraph;
+                        int branchesCount = instanceGraph.GetTypeInstanceAccessor(this.instanceId)
+                            .GetReferrers(this.dataProvider.ReferencesFilter).Count();
 
                         return branchesCount + this.dataProvider.OtherReferences.GetOtherReferencesCount(instanceId.ToValue());
                     }
                     finally
                     {
-                        dataProvider.Lock.ExitRead();
+                        dataProvider.Lock.LeaveRead();
                     }
                 }
                 else
@@ -487,7 +484,7 @@ namespace GaltaVan.Profiler.Memory.Presenters
                     }
                     finally
                     {
-                        dataProvider.Lock.ExitRead();
+                        dataProvider.Lock.LeaveRead();
                     }
                 }
                 return null;
@@ -513,13 +510,13 @@ namespace GaltaVan.Profiler.Memory.Presenters
                 {
                     try
                     {
-                        AggregatingMemoryGraph instanceGraph = this.dataProvider.InstanceGraph;
-                        RuntimeInstanceId runtimeInstanceId = instanceGraph.GetInstance(instanceId.ToValue());
-                        return instanceGraph.GetInstanceSize(this.instanceId.ToValue(), runtimeInstanceId);
+                        ProfilerComparison instanceGraph = this.dataProvider.InstanceGraph;
+                        TypeInstanceAccessor runtimeInstanceId = instanceGraph.GetTypeInstanceAccessor(instanceId);
+                        return runtimeInstanceId.Size;
                     }
                     finally
                     {
-                        dataProvider.Lock.ExitRead();
+                        dataProvider.Lock.LeaveRead();
                     }
                 }
                 else
@@ -537,13 +534,13 @@ namespace GaltaVan.Profiler.Memory.Presenters
                 {
                     try
                     {
-                        AggregatingMemoryGraph instanceGraph = this.dataProvider.InstanceGraph;
-                        RuntimeInstanceId runtimeInstanceId = instanceGraph.GetInstance(instanceId.ToValue());
-                        return instanceGraph.GetInstanceState(runtimeInstanceId);
+                        ProfilerComparison instanceGraph = this.dataProvider.InstanceGraph;
+                        TypeInstanceAccessor runtimeInstanceId = instanceGraph.GetTypeInstanceAccessor(instanceId);
+                        return runtimeInstanceId.State;
                     }
                     finally
                     {
-                        dataProvider.Lock.ExitRead();
+                        dataProvider.Lock.LeaveRead();
                     }
                 }
                 else
@@ -563,14 +560,14 @@ namespace GaltaVan.Profiler.Memory.Presenters
                 {
                     try
                     {
-                        AggregatingMemoryGraph instanceGraph = this.dataProvider.InstanceGraph;
+                        ProfilerComparison instanceGraph = this.dataProvider.InstanceGraph;
 
-                        RuntimeInstanceId runtimeInstanceId = instanceGraph.GetInstance(instanceId.ToValue());
-                        return instanceGraph.GetTypeId(runtimeInstanceId);
+                        TypeInstanceAccessor runtimeInstanceId = instanceGraph.GetTypeInstanceAccessor(instanceId);
+                        return runtimeInstanceId.TypeId;
                     }
                     finally
                     {
-                        dataProvider.Lock.ExitRead();
+                        dataProvider.Lock.LeaveRead();
                     }
                 }
                 else
@@ -606,11 +603,11 @@ namespace GaltaVan.Profiler.Memory.Presenters
         {
             internal readonly ProfilerComparison Session;
 
-            internal readonly SessionLock Lock;
+            internal readonly ProfilerComparison Lock;
 
             internal readonly bool AddressesIncluded;
 
-            internal readonly AggregatingMemoryGraph InstanceGraph;
+            internal readonly ProfilerComparison InstanceGraph;
 
             internal readonly CachedCountDictionary HeldInstances;
 
@@ -654,10 +651,10 @@ namespace GaltaVan.Profiler.Memory.Presenters
                 FieldTextProvider textProvider,
                 IDictionary<TypeInstanceId, AnalysisInfoLevel> instanceIssues)
             {
-                this.InstanceGraph = session.AggregatingMemoryGraph;
+                this.InstanceGraph = session;
                 this.Session = session;
                 this.ReferencesReader = session.ReferencesFilter;
-                this.Lock = session.Lock;
+                this.Lock = session;
                 this.Version = session.Version;
                 this.PrimarySession = session.PrimarySession;
                 this.Runtime = session.PrimaryProcess;
@@ -768,7 +765,7 @@ namespace GaltaVan.Profiler.Memory.Presenters
                     }
                     finally
                     {
-                        this.Lock.ExitRead();
+                        this.Lock.LeaveRead();
                     }
                 }
                 else
@@ -823,7 +820,7 @@ namespace GaltaVan.Profiler.Memory.Presenters
                     }
                     finally
                     {
-                        this.Lock.ExitRead();
+                        this.Lock.LeaveRead();
                     }
                 }
                 else
@@ -855,7 +852,7 @@ namespace GaltaVan.Profiler.Memory.Presenters
                         if (referencedItems[i].ReferenceIndex == fieldMD)
                         {
                             TypeInstanceId referencedInstanceId = referencedItems[i].ReferencedInstanceId;
-                            var i1 = this.InstanceGraph.ResolveInstanceType(referencedInstanceId);
+                            var i1 = this.GetRuntimeType(referencedInstanceId);
                             return new RetrievedFieldData(field, i1, referencedInstanceId, null, null);
                         }
                     }
@@ -878,8 +875,7 @@ namespace GaltaVan.Profiler.Memory.Presenters
 
             internal RuntimeType GetRuntimeType(TypeInstanceId typeInstanceId)
             {
-                RuntimeInstanceId instanceId = this.InstanceGraph.GetInstance(typeInstanceId.ToValue());
-                return this.Runtime.GetRuntimeType(this.InstanceGraph.GetTypeId(instanceId));
+                return this.Runtime.GetRuntimeType(this.InstanceGraph.GetTypeInstanceAccessor(typeInstanceId).TypeId);
             }
 
             /// <summary>
@@ -916,7 +912,7 @@ namespace GaltaVan.Profiler.Memory.Presenters
                     }
                     finally
                     {
-                        this.Lock.ExitRead();
+                        this.Lock.LeaveRead();
                     }
                 }
 
@@ -971,7 +967,7 @@ namespace GaltaVan.Profiler.Memory.Presenters
                     }
                     finally
                     {
-                        this.Lock.ExitRead();
+                        this.Lock.LeaveRead();
                     }
                 }
                 else

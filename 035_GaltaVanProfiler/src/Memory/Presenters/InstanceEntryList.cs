@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 
 using AM = GaltaVan.Profiler.Memory.Presenters;
-using AMF = GaltaVan.Profiler.Memory.Presenters.FieldListItems;
 
 using GaltaVan;
-using GaltaVan.Text;
 using GaltaVan.Threading;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -26,12 +24,12 @@ namespace GaltaVan.Profiler.Memory.Presenters
 
         readonly ProfilerSession? session;
         readonly ProfiledProcess? process;
-        readonly ResultSetHandle handle;
+        readonly ProfilerComparison comparison;
 
         readonly int MaxInstances;
 
         bool truncated;
-        InstanceEntry.MemoryContext? memoryContext;
+        InstanceEntry.DataProvider? memoryContext;
 
         /// <summary>
         /// With the default maxInstances there is effectively no cap. Once the cap is reached,
@@ -43,11 +41,11 @@ namespace GaltaVan.Profiler.Memory.Presenters
             GaltaVan.Profiler.Presenters.FieldTextProvider? fieldTextProvider,
             int maxInstances = int.MaxValue) : base(new List<InstanceEntry>())
         {
-            this.memoryContext = new InstanceEntry.MemoryContext(comparison, refOption, fieldTextProvider);
+            this.memoryContext = new InstanceEntry.DataProvider(comparison, refOption, fieldTextProvider!, null!);
 
-            this.session = this.memoryContext.Session!;
-            this.process = this.memoryContext.Process!;
-            this.handle = this.memoryContext.ResultSetHandle;
+            this.session = this.memoryContext.PrimarySession;
+            this.process = this.memoryContext.Runtime;
+            this.comparison = comparison;
 
             this.summaryFlags = new InstancesSummaryFlags();
             this.summaryFlags.HasNewRemoved = comparison.HasNewAndRemovedData;
@@ -68,14 +66,14 @@ namespace GaltaVan.Profiler.Memory.Presenters
 
         public void AssignInstanceIssues(IDictionary<TypeInstanceId, AnalysisInfoLevel> instanceIssues)
         {
-            this.memoryContext!.AssignInstanceIssues(instanceIssues);
+            this.memoryContext!.ApplyAnalysisResult(instanceIssues);
         }
 
         public IReadOnlyList<AdditionalFieldColumnInfo> InitAdditionalFields(
-            Metadata.ManagedType type,
+            GaltaVan.Metadata.Managed.ManagedType type,
             IEnumerable<AdditionalFieldPath>? additionalFieldPaths)
         {
-            return this.memoryContext!.InitAdditionalFields(type, additionalFieldPaths);
+            return this.memoryContext!.GetAdditionalFieldColumns(type, additionalFieldPaths ?? System.Linq.Enumerable.Empty<AdditionalFieldPath>());
         }
 
         public void Add(TypeInstanceId instanceId)
@@ -84,9 +82,9 @@ namespace GaltaVan.Profiler.Memory.Presenters
             // check and the insert need to be atomic.
             InstanceEntry entry = new InstanceEntry(instanceId, this.memoryContext!);
 
-            var instanceAccessor = new TypeInstanceAccessor(handle, instanceId.ToValue());
+            var instanceAccessor = this.comparison.GetTypeInstanceAccessor(instanceId);
 
-            Metadata.RuntimeType typeInfo = process!.GetRuntimeType(instanceAccessor.TypeId);
+            GaltaVan.Metadata.Managed.RuntimeType typeInfo = process!.GetRuntimeType(instanceAccessor.TypeId);
 
             // The count check and Items.Add happen under one lock, so concurrent callers cannot
             // push the list past MaxInstances.

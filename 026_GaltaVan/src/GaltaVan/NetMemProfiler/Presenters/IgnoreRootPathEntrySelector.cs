@@ -71,7 +71,7 @@ namespace GaltaVan.NetMemProfiler.Presenters {
 
                         // Without IncludeAllInstantiations, type arguments are dropped, so the
                         // entry matches every instantiation of a generic type.
-                        string canonicalName = type.ToString(SyntaxLanguage.CSharp, this.IncludeAllInstantiations ? TypeNameOptions.Default : TypeNameOptions.Default | TypeNameOptions.ExcludeArguments);
+                        string canonicalName = type.ToString(SyntaxLanguage.CSharp, this.IncludeAllInstantiations ? TypeNameOptions.IncludeNamespaceAndName | TypeNameOptions.IncludeGenericArguments : TypeNameOptions.IncludeNamespaceAndName);
 
                         string[] fieldNames = new string[fields.Count];
                         int j = 0;

@@ -128,7 +128,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             // MaxLayerWidth of int.MaxValue puts no limit on layer width. Path height is capped at
             // 100, and root nodes are collapsed.
             return new CollapsedInstanceRootGraph(this.Comparison, (InstanceRootGraph)rootGraph,
-                new CollapseSettings { MaxLayerWidth = int.MaxValue,
+                new GaltaVan.Profiler.Memory.Graph.CollapseSettings { MaxLayerWidth = int.MaxValue,
                     MaxShortestRootPathHeight = 100, CollapseRootNodes = true});
         }
 

@@ -169,7 +169,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 var node = rootGraph.OriginItem as SP::Graph.InstanceGraphNode;
                 if (node?.SingleInstance == this.SelectedInstanceId)
                 {
-                    if (rootGraph.Contents.HasFlag(SP::Graph.RootGraphContents.ShortestRootPaths))
+                    if (rootGraph.Contents.HasFlag(SP::Graph.GraphElementType.ShortestPath))
                     {
                         if (this.m_rootPathBrowser.IsWaitingForRootGraph)
                         {
@@ -182,7 +182,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         private void instanceGraphPresenter_GraphContentsChanged(object sender, SV::GraphContentsEventArgs e)
         {
-            if (e.NewContents.HasFlag(SP::Graph.RootGraphContents.ShortestRootPaths))
+            if (e.NewContents.HasFlag(SP::Graph.GraphElementType.ShortestPath))
             {
                 this.SyncGraphRootPath();
             }
@@ -282,7 +282,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     // Highlighting needs the shortest paths in the full graph. Without them the
                     // request is dropped rather than left pending; GraphContentsChanged calls back
                     // in once the paths arrive.
-                    if (collapsedRootGraph == null || !fullRootGraph.Contents.HasFlag(SP::Graph.RootGraphContents.ShortestRootPaths))
+                    if (collapsedRootGraph == null || !fullRootGraph.Contents.HasFlag(SP::Graph.GraphElementType.ShortestPath))
                     {
                         DbgLogger.Info("Shortest paths not available in graph");
                         return;

@@ -124,6 +124,14 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
+        /// The ids of the instances that have at least one root.
+        /// </summary>
+        internal ICollection<uint> RootInstanceIds
+        {
+            get { return this.rootReferrers.Keys; }
+        }
+
+        /// <summary>
         /// The roots of the given instance; empty when it is not a root.
         /// </summary>
         internal IList<RootReferrer> GetRootReferrers(uint instanceId)

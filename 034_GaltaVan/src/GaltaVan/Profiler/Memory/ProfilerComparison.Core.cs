@@ -126,6 +126,23 @@ namespace GaltaVan.Profiler.Memory
             }
         }
 
+        /// <summary>
+        /// Enters the read lock without waiting, for a reader that started on
+        /// <paramref name="comparisonVersion"/>; false when the lock is taken by a writer or the
+        /// comparison has changed since. Left by LeaveRead.
+        /// </summary>
+        public bool TryEnterRead(object comparisonVersion)
+        {
+            if (!this.TryEnterRead())
+                return false;
+            if (this.version != comparisonVersion)
+            {
+                this.LeaveRead();
+                return false;
+            }
+            return true;
+        }
+
         public InstanceSet CreateInstanceSet()
         {
             return new InstanceSet();

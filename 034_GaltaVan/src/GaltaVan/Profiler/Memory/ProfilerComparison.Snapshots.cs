@@ -102,6 +102,15 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
+        /// The filter that hides references under <paramref name="option"/>: none when the option
+        /// includes the hidden references.
+        /// </summary>
+        public ReferencesFilter GetReferencesFilter(ReferencesOption option)
+        {
+            return (option & ReferencesOption.IncludeHidden) != 0 ? null : this.referencesFilter;
+        }
+
+        /// <summary>
         /// Compares <paramref name="primarySnapshot"/> with <paramref name="comparisonSnapshot"/>
         /// (ProcessSnapshotHeader.Empty to show a single snapshot): the instances of the primary
         /// snapshot that the comparison snapshot does not hold are new, the instances of the
@@ -336,6 +345,34 @@ namespace GaltaVan.Profiler.Memory
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// The root instances of the primary snapshot whose roots fall in one of the given
+        /// classifications. GCHandle roots count as identified only with includePinnedHandles.
+        /// </summary>
+        public TypeInstanceId[] GetRootInstances(RootClassification rootClassification, bool includePinnedHandles)
+        {
+            InstanceSnapshot snapshot = this.primarySnapshot.Instances;
+            List<TypeInstanceId> roots = new List<TypeInstanceId>();
+            foreach (uint instanceId in snapshot.RootInstanceIds)
+            {
+                RootClassification classification = 0;
+                foreach (RootReferrer rootReferrer in snapshot.GetRootReferrers(instanceId))
+                {
+                    bool identified = rootReferrer.RootType == RootType.GCHandle ? includePinnedHandles : rootReferrer.RootType != RootType.Other;
+                    bool weak = (rootReferrer.RootFlags & RootFlags.WeakRef) != 0;
+                    if (identified)
+                        classification |= weak ? RootClassification.WeakIdentified : RootClassification.StrongIdentified;
+                    else if (rootReferrer.RootFlags == RootFlags.Unknown)
+                        classification |= RootClassification.StrongUnidentified | RootClassification.WeakUnidentified;
+                    else
+                        classification |= weak ? RootClassification.WeakUnidentified : RootClassification.StrongUnidentified;
+                }
+                if ((classification & rootClassification) != 0)
+                    roots.Add(new TypeInstanceId(instanceId));
+            }
+            return roots.ToArray();
         }
 
         /// <summary>

@@ -125,6 +125,14 @@ namespace GaltaVan.Profiler.Memory
             get { return (this.state & InstanceState.MemoryLeak) != 0; }
         }
 
+        /// <summary>
+        /// The instance was brought back after finalization (ReRegisterForFinalize).
+        /// </summary>
+        public bool IsResurrected
+        {
+            get { return (this.state & InstanceState.Resurrected) != 0; }
+        }
+
         public int ReferencesCount
         {
             get { return this.references.Length; }

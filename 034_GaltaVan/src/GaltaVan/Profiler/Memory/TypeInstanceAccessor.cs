@@ -60,6 +60,19 @@ namespace GaltaVan.Profiler.Memory
             get { return (this.State & InstanceState.Reachable) != 0; }
         }
 
+        public bool IsMemoryLeak
+        {
+            get { return (this.State & InstanceState.MemoryLeak) != 0; }
+        }
+
+        /// <summary>
+        /// The array usage of the instance; null without instance data or for other instances.
+        /// </summary>
+        public ArrayUsage? GetArrayUsage()
+        {
+            return this.instance != null ? this.instance.GetArrayUsage() : null;
+        }
+
         /// <summary>
         /// The id of the call stack that allocated the instance; the default id when it is not known.
         /// </summary>

@@ -124,7 +124,7 @@ namespace GaltaVan.Profiler.Settings.ViewModels
             this.UpdateStartTypePanels();
             // The web development host is a variant of the ASP panel, so Asp is told which one is
             // in use.
-            this.Asp.UseWebDev = this.StartType == SilverlightStartType.WebDevHost;
+            this.Asp.UseWebDev = this.StartType == SilverlightStartType.WebDevServer;
         }
 
         protected void OnXapPathChanged()
@@ -133,8 +133,8 @@ namespace GaltaVan.Profiler.Settings.ViewModels
         }
 
         /// <summary>
-        /// Exactly one panel is visible for a chosen type. With no StartType, or with AspNetCassini
-        /// or InProcess, all three are hidden.
+        /// Exactly one panel is visible for a chosen type. With no StartType, or with IISExpress
+        /// or IIS, all three are hidden.
         /// </summary>
         private void UpdateStartTypePanels()
         {
@@ -145,14 +145,14 @@ namespace GaltaVan.Profiler.Settings.ViewModels
             {
                 switch( StartType.Value )
                 {
-                    case SilverlightStartType.AutoDetectStartType:
-                    case SilverlightStartType.DirectStart:
+                    case SilverlightStartType.ApplicationPackage:
+                    case SilverlightStartType.OutOfBrowserApplicationPackage:
                         xapVisible = true;
                         break;
-                    case SilverlightStartType.WebPage:
+                    case SilverlightStartType.RequestUrl:
                         urlVisible = true;
                         break;
-                    case SilverlightStartType.WebDevHost:
+                    case SilverlightStartType.WebDevServer:
                         aspVisible = true;
                         break;
                 }
@@ -171,8 +171,8 @@ namespace GaltaVan.Profiler.Settings.ViewModels
             ProfileProcessStartInfo startInfo = null;
             switch( this.StartType.Value )
             {
-                case SilverlightStartType.AutoDetectStartType:
-                case SilverlightStartType.DirectStart:
+                case SilverlightStartType.ApplicationPackage:
+                case SilverlightStartType.OutOfBrowserApplicationPackage:
                     // Auto-detect and direct start both show the package panel. OutOfBrowser, not
                     // StartType, decides which of the two is stored.
                     if (this.xapPathExists == true)
@@ -180,29 +180,29 @@ namespace GaltaVan.Profiler.Settings.ViewModels
                         startInfo = new ProfileProcessStartInfo(ProfilingType.Silverlight, this.XapPath);
                         if (this.OutOfBrowser)
                         {
-                            startInfo.SilverlightStartType = SilverlightStartType.DirectStart;
+                            startInfo.SilverlightStartType = SilverlightStartType.OutOfBrowserApplicationPackage;
                         }
                         else
                         {
-                            startInfo.SilverlightStartType = SilverlightStartType.AutoDetectStartType;
+                            startInfo.SilverlightStartType = SilverlightStartType.ApplicationPackage;
                         }
                     }
 
                     break;
-                case SilverlightStartType.WebPage:
+                case SilverlightStartType.RequestUrl:
                     if( !string.IsNullOrEmpty( this.RequestUrl ) )
                     {
                         // A web page start needs no package path, so an empty path is passed and
                         // the page address goes in RequestUrl.
                         startInfo = new ProfileProcessStartInfo( ProfilingType.Silverlight, "" );
-                        startInfo.SilverlightStartType = SilverlightStartType.WebPage;
+                        startInfo.SilverlightStartType = SilverlightStartType.RequestUrl;
                         startInfo.RequestUrl = this.RequestUrl;
                     }
 
                     break;
-                case SilverlightStartType.AspNetCassini:
-                case SilverlightStartType.WebDevHost:
-                case SilverlightStartType.InProcess:
+                case SilverlightStartType.IISExpress:
+                case SilverlightStartType.WebDevServer:
+                case SilverlightStartType.IIS:
                     // All web server start types are delegated to the ASP view model.
                     startInfo = this.Asp.CreateStartInfo(true);
                     break;
@@ -228,8 +228,8 @@ namespace GaltaVan.Profiler.Settings.ViewModels
             {
                 switch (this.StartType.Value)
                 {
-                    case SilverlightStartType.AutoDetectStartType:
-                    case SilverlightStartType.DirectStart:
+                    case SilverlightStartType.ApplicationPackage:
+                    case SilverlightStartType.OutOfBrowserApplicationPackage:
                         validator.UpdateError("XapPath",
                             (!string.IsNullOrEmpty(this.XapPath)|| this.IsProject),
                             "Silverlight package must be specified.");
@@ -246,7 +246,7 @@ namespace GaltaVan.Profiler.Settings.ViewModels
                         validator.UpdateError("Asp", true, null);
 
                         break;
-                    case SilverlightStartType.WebPage:
+                    case SilverlightStartType.RequestUrl:
                         validator.UpdateError("RequestUrl",
                             !string.IsNullOrEmpty(this.RequestUrl),
                             "Web page must be specified.");
@@ -254,9 +254,9 @@ namespace GaltaVan.Profiler.Settings.ViewModels
                         validator.UpdateError("XapPath", true, null);
                         validator.UpdateError("Asp", true, null);
                         break;
-                    case SilverlightStartType.AspNetCassini:
-                    case SilverlightStartType.WebDevHost:
-                    case SilverlightStartType.InProcess:
+                    case SilverlightStartType.IISExpress:
+                    case SilverlightStartType.WebDevServer:
+                    case SilverlightStartType.IIS:
                         // Asp.Validate is passed validator.IsCommitting, so the ASP panel can
                         // check more strictly when the settings are being committed.
                         validator.UpdateError("Asp",
@@ -298,21 +298,21 @@ namespace GaltaVan.Profiler.Settings.ViewModels
 
         private void Init()
         {
-            // The remembered start type is adjusted before use. InProcess is never restored
-            // directly, and WebDevHost is dropped when no web development server is installed.
+            // The remembered start type is adjusted before use. IIS is never restored
+            // directly, and WebDevServer is dropped when no web development server is installed.
             SilverlightStartType startType = ProfilerHistories.LastSilverlightStartType;
-            if (startType == SilverlightStartType.InProcess)
-                startType = SilverlightStartType.AutoDetectStartType;
+            if (startType == SilverlightStartType.IIS)
+                startType = SilverlightStartType.ApplicationPackage;
 
-            if (ProfilerFolders.LocateWebDevServers().Length == 0 && startType == SilverlightStartType.WebDevHost)
-                startType = SilverlightStartType.AutoDetectStartType;
+            if (ProfilerFolders.LocateWebDevServers().Length == 0 && startType == SilverlightStartType.WebDevServer)
+                startType = SilverlightStartType.ApplicationPackage;
 
             bool outOfBrowser = false;
-            // DirectStart is not shown as its own choice. It becomes AutoDetectStartType with
+            // OutOfBrowserApplicationPackage is not shown as its own choice. It becomes ApplicationPackage with
             // OutOfBrowser set, and CreateStartInfo maps it back the same way.
-            if (startType == SilverlightStartType.DirectStart)
+            if (startType == SilverlightStartType.OutOfBrowserApplicationPackage)
             {
-                startType = SilverlightStartType.AutoDetectStartType;
+                startType = SilverlightStartType.ApplicationPackage;
                 outOfBrowser = true;
             }
 
@@ -356,9 +356,9 @@ namespace GaltaVan.Profiler.Settings.ViewModels
         /// </summary>
         protected override void AppendAsyncOps(IList<AsyncOp> asyncOps)
         {
-            if (this.StartType == SilverlightStartType.WebDevHost
-                || this.StartType == SilverlightStartType.AspNetCassini
-                || this.StartType == SilverlightStartType.InProcess
+            if (this.StartType == SilverlightStartType.WebDevServer
+                || this.StartType == SilverlightStartType.IISExpress
+                || this.StartType == SilverlightStartType.IIS
                 )
             {
                 IEnumerable<AsyncOp> aspOps = this.Asp.GetAsyncOps();

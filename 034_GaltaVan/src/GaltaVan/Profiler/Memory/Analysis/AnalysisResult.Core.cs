@@ -128,6 +128,14 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// </summary>
         internal bool AddInstanceIssue(AnalysisIssueId issueId, TypeInstanceId instanceId, params IssueLink[] links)
         {
+            return this.BH(issueId, instanceId, null, links, 0, null);
+        }
+
+        /// <summary>
+        /// Adds an instance issue with its source, links, count and tag, as AddInstanceIssue does.
+        /// </summary>
+        internal bool BH(AnalysisIssueId issueId, TypeInstanceId instanceId, CombinedIssueSource issueSource, IssueLink[] links, int count, object tag)
+        {
             TypeInstance instance = this.comparison.GetTypeInstance(instanceId);
             if (instance == null || (this.onlyNewIssues && !instance.IsNew))
                 return false;
@@ -151,7 +159,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     typeLists.Add(instance.ManagedType, instances);
                 }
 
-                if (!instances.TryAdd(instanceId, null, links, 0, null))
+                if (!instances.TryAdd(instanceId, issueSource, links, count, tag))
                     return false;
 
                 this.hasNewResults = true;

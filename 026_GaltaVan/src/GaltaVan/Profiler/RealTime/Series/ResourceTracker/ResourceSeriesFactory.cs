@@ -351,11 +351,9 @@ namespace GaltaVan.Profiler.RealTime.Series.ResourceTracker
             {
                 var resourceName = TypeName.FromReflectionTypeName( resourceKey );
                 string resourceFullName = resourceName.ToString( nameProvider.Language,
-                    TypeNameOptions.ProcessAlias | TypeNameOptions.AnyForNamespace | TypeNameOptions.ShortNameOfNested |
-                    TypeNameOptions.DoubleColonNestedSeparator | TypeNameOptions.AbbreviateBuiltIns );
+                    TypeNameOptions.IncludeNamespaceAndName | TypeNameOptions.IncludeNestedName | TypeNameOptions.UseBuiltInTypeNames );
                 string resourceShortName = resourceName.ToString( nameProvider.Language,
-                    TypeNameOptions.ProcessAlias | TypeNameOptions.ShortName | TypeNameOptions.ShortNameOfNested |
-                    TypeNameOptions.DoubleColonNestedSeparator | TypeNameOptions.AbbreviateBuiltIns );
+                    TypeNameOptions.IncludeName | TypeNameOptions.IncludeNestedName | TypeNameOptions.UseBuiltInTypeNames );
 
                 return new RealTimeGroupDescription( this, GetResourceSeriesKey( resourceKey, GroupKey ),
                     CategoryKey, resourceFullName, resourceShortName, PlotColorsKey, true, NumericScaling.Normal, SeriesValueType.Int32, true, false );
