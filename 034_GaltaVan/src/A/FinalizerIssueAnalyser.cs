@@ -194,10 +194,7 @@ namespace A
                     {
                         // Ensure that we only show the limit
                         directSize = IndirectFinalizerInstanceLimit;
-                        // When the limit is exceeded, the array gets one slot more than the links
-                        // filled in. For example, 1500 finalizable instances give an array of 1001
-                        // where only indexes 0 to 999 are set.
-                        directLinks = new IssueLink[directSize + 1];
+                        directLinks = new IssueLink[directSize];
                     }
                     else
                     {

@@ -48,6 +48,12 @@ namespace GaltaVan.Profiler
             get { return this.snapshot.SnapshotGC; }
         }
 
+        /// <summary>
+        /// The state of the finalizer thread when the snapshot was collected; null when the
+        /// collector did not record it.
+        /// </summary>
+        public FinalizersInfo FinalizersInfo { get; internal set; }
+
         public bool IsEmpty
         {
             get { return object.ReferenceEquals(this, Empty); }
