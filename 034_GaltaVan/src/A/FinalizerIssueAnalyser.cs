@@ -217,7 +217,8 @@ namespace A
 
                 // With an empty set, directLinks stays null and the rooted-through query is given
                 // an empty set.
-                GaltaVan.Profiler.Memory.TypeInstanceId[] indirectFinalizableInstances = this.Comparison.GetInstancesRootedThrough(finalizable);
+                GaltaVan.Profiler.Memory.InstanceSet indirectFinalizableInstances = this.CreateInstanceSet();
+                this.Comparison.CalculateHeldBytesAsync(finalizable, indirectFinalizableInstances, this.OpToken).GetAwaiter().GetResult();
 
                 CheckCancelled();
 

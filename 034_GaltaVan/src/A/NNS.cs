@@ -20,6 +20,7 @@ namespace A {
     using GaltaVan.Profiler.Remote.Client;
     using GaltaVan.Profiler.Remote.Services;
     using GaltaVan.Threading;
+    using RemoteAgentConnectionInfo = GaltaVan.NetMemProfiler.Core.Serialization.RemoteAgentConnectionInfo;
 
     internal class NNS : ActiveSession {
         static readonly ILogger Log = LoggerManager.GetLogger(typeof(NNS));
@@ -60,7 +61,7 @@ namespace A {
             ISessionFileTracker fileTracker,
             IPropertiesProvider sessionPropertyProvider)
             : base(sessionId, sessionCompare, sessionPlayback, false, MK.S, fileTracker, sessionPropertyProvider) {
-            VD.A(connector, "connector");
+            Check.ArgumentNotNull(connector, "connector");
             this.connector = connector;
             this.remoteAgentConnectionInfo = connector.ConnectionInfo;
             this.credentialsProvider = this.connector.CredentialsProvider;
@@ -139,8 +140,8 @@ namespace A {
             throw new NotImplementedException("Cannot save a remote session synchronously.");
         }
 
-        internal override void NQ(SessionStateEventArgs e) {
-            base.NQ(e);
+        internal override void OnSessionStateChanged(SessionStateEventArgs e) {
+            base.OnSessionStateChanged(e);
             if(e.State == ActiveSessionState.Running) {
                 if(this.CollectRealTime) {
                     this.UpdateRealTimeData();
@@ -177,7 +178,7 @@ namespace A {
         }
 
         private void UpdateRealTimeData() {
-            using(var l = this.GW()) {
+            using(var l = this.EnterWrite()) {
                 if(this.entryRealTimeUpdater == null) {
                     this.entryRealTimeUpdater = new EntryRealTimeUpdater(this);
                     this.entryRealTimeUpdater?.Start();
@@ -214,7 +215,7 @@ namespace A {
 
         private async Task StopSessionAsync(AsyncOp stopOp) {
             try {
-                using(this.GW()) {
+                using(this.EnterWrite()) {
                     // StopSessionAsync is queued from ApplySyncData when the remote state turns
                     // Stopped. It returns early if StopAsync or another call has already taken
                     // over the stop, so the stop work runs only once.
@@ -240,7 +241,7 @@ namespace A {
         /// </summary>
         private async Task HandleStoppedAsync(OpInfoToken opInfo) {
             bool waitForStop = false;
-            using(this.GW()) {
+            using(this.EnterWrite()) {
                 if(this.sessionState == ActiveSessionState.Stopped)
                     return;
                 // A caller that arrives while the state is not Stopping, or after the stop was
@@ -309,7 +310,7 @@ namespace A {
                 // stopTask is read before Stopped is raised, so a waiter that registered before
                 // this point is still completed.
                 var pendingStop = this.stopTask;
-                this.NQ(new SessionStateEventArgs(ActiveSessionState.Stopped));
+                this.OnSessionStateChanged(new SessionStateEventArgs(ActiveSessionState.Stopped));
                 if(pendingStop != null)
                     pendingStop.SetResult(true);
             }
@@ -343,7 +344,7 @@ namespace A {
         /// </summary>
         internal override async Task KB(QuerySessionOptions syncOptions, OpInfoToken opInfo) {
             using(Logger.LogScope(Log, "SyncAsync")) {
-                using(this.GW()) {
+                using(this.EnterWrite()) {
                     if(this.syncing) {
                         throw new InvalidOperationException("Session is already being synchronized");
                     }
@@ -454,7 +455,7 @@ namespace A {
             EventInvoker.Suspend();
             try {
                 this.dataSync.UpdateSessionSyncData(sessionSync);
-                using(var l = this.GW()) {
+                using(var l = this.EnterWrite()) {
                     // The data is applied only if its SyncChangeCount is newer than DW. A stale or
                     // duplicate reply, for example one with count 7 when DW is already 9, is
                     // ignored, and DW never moves backward.
@@ -467,7 +468,7 @@ namespace A {
                         }
 
                         if(sessionSync.StartInfos != null) {
-                            this.PQ(Array.ConvertAll(sessionSync.StartInfos, si => new ProfileProcessStartInfo(si)));
+                            this.PQ(Array.ConvertAll(sessionSync.StartInfos, ProfilerProject.ToStartInfo));
                         }
 
                         var stateChanged = false;
@@ -491,7 +492,7 @@ namespace A {
                         // Peak snapshots are replaced only when the change count is non-zero and
                         // the list actually differs. Each process then gets its matching peak, or
                         // null when none matches.
-                        if(sessionSync.PeakSnapshotChangeCount != 0 && !JMS.D(this.peakSnapshots, sessionSync.PeakSnapshots)) {
+                        if(sessionSync.PeakSnapshotChangeCount != 0 && !ArrayHelpers.ArrayEquals(this.peakSnapshots, sessionSync.PeakSnapshots)) {
                             this.peakSnapshots = sessionSync.PeakSnapshots != null ? sessionSync.PeakSnapshots.ToArray() : null;
                             var processes = this.GetProfiledProcesses();
                             for(int i = 0; i < processes.Length; i++) {
@@ -514,7 +515,7 @@ namespace A {
                         this.DW = sessionSync.SyncChangeCount;
 
                         if(stateChanged) {
-                            this.NQ(new SessionStateEventArgs(this.sessionState));
+                            this.OnSessionStateChanged(new SessionStateEventArgs(this.sessionState));
                         }
                     }
                 }
@@ -574,7 +575,7 @@ namespace A {
                             syncData = await this.asyncOpHandler.BoomOp<SessionSyncData>(stopOp, opInfo);
                         }
 
-                        using(this.GW()) {
+                        using(this.EnterWrite()) {
                             if(this.sessionState != ActiveSessionState.Stopped)
                                 stoppedTask = this.stopTask.Task;
                         }
@@ -583,7 +584,7 @@ namespace A {
                         this.ApplySyncData(syncData);
 
                         bool stopping = false;
-                        using(this.GW()) {
+                        using(this.EnterWrite()) {
                             stopping = this.sessionState == ActiveSessionState.Stopping;
                         }
                         // If the applied sync left the state at Stopping, this call does the stop
@@ -635,7 +636,7 @@ namespace A {
                     }
 
                     int snapshotNo = 0;
-                    using(this.GW()) {
+                    using(this.EnterWrite()) {
                         Log.Info("CollectSnapshotAsync->ApplySyncData");
                         this.ApplySyncData(syncData);
 
@@ -732,7 +733,7 @@ namespace A {
                     var sessionService = await this.GetSessionServiceAsync(resetOp.Token);
                     var asyncResult = sessionService.BeginResetPeakSnapshot(this.Id, this.DW, null, null);
                     var syncData = await Task.Factory.FromAsync(asyncResult, sessionService.EndResetPeakSnapshot);
-                    using(this.GW()) {
+                    using(this.EnterWrite()) {
                         Log.Info("ResetPeakSnapshot->ApplySyncData");
                         this.ApplySyncData(syncData);
                     }
@@ -761,7 +762,7 @@ namespace A {
                     }
 
                     int snapshotNo = 0;
-                    using(this.GW()) {
+                    using(this.EnterWrite()) {
                         Log.Info("CollectPendingPeakSnapshotAsync->ApplySyncData");
                         this.ApplySyncData(syncData);
 
@@ -847,7 +848,7 @@ namespace A {
 
         internal void DiscardSessionSyncData(Guid token) {
             try {
-                this.dataSync.H(token);
+                this.dataSync.UpdateStreamAvailable(token);
             } catch(Exception ex) {
                 if(!ExceptionManager.IsRemotingException(ex)) {
                     ExceptionManager.UnexpectedException(ex);
@@ -875,7 +876,7 @@ namespace A {
             private readonly NNS owner;
 
             internal UpdateRealTimeDataTask(NNS session) {
-                VD.A(session, "session");
+                Check.ArgumentNotNull(session, "session");
                 this.owner = session;
             }
 
@@ -976,7 +977,7 @@ namespace A {
                                 // The remote stream is copied into memory before it is applied, so
                                 // the WCF stream is closed before work moves to the UI context.
                                 downloadedData = new MemoryStream();
-                                await UF.MS(remoteData, downloadedData, opInfo.Token);
+                                await StreamHelper.CopyToAsync(remoteData, downloadedData, opInfo.Token);
                                 timeBetweenUpdates = DateTime.UtcNow - updateStart;
                             }
                         } catch(Exception ex) {
@@ -1060,7 +1061,7 @@ namespace A {
                 try {
                     string[] collectedTypes;
                     string[] collectedResources;
-                    using(this.session.KW()) {
+                    using(this.session.EnterRead()) {
                         collectedTypes = this.data.CollectedTypes.ToArray();
                         collectedResources = this.data.CollectedResources.ToArray();
                     }
@@ -1141,12 +1142,12 @@ namespace A {
                     entryTimesCount = this.data.ReportTimes.TotalCount;
 
                     foreach(ManagedType type in this.data.GetCollectedTypes()) {
-                        collectedTypes.Add(type.Id.E());
+                        collectedTypes.Add(type.Id.ToUInt32());
                         collectedTypesMask.Add(this.data.ZS(type));
                     }
 
                     foreach(UnmanagedResource resource in this.data.GetCollectedResources()) {
-                        collectedResources.Add(resource.J);
+                        collectedResources.Add(resource.ResourceId);
                         collectedResourcesMask.Add(this.data.HS(resource));
                     }
 

@@ -66,6 +66,32 @@ namespace GaltaVan.Collections
         }
 
         /// <summary>
+        /// Appends the item, replacing the array (null for none) with a copy one item longer.
+        /// </summary>
+        public static void Add<T>(ref T[] array, T item)
+        {
+            int length = array == null ? 0 : array.Length;
+            System.Array.Resize(ref array, length + 1);
+            array[length] = item;
+        }
+
+        /// <summary>
+        /// Removes the first item equal to the given one, replacing the array with a copy one item
+        /// shorter; false, with the array left as it is, when it (null for none) holds no such item.
+        /// </summary>
+        public static bool Remove<T>(ref T[] array, T item)
+        {
+            int index = array == null ? -1 : System.Array.IndexOf(array, item);
+            if (index < 0)
+                return false;
+            T[] result = new T[array.Length - 1];
+            System.Array.Copy(array, 0, result, 0, index);
+            System.Array.Copy(array, index + 1, result, index, array.Length - index - 1);
+            array = result;
+            return true;
+        }
+
+        /// <summary>
         /// As ToArray above, for a sequence whose items are all of type T.
         /// </summary>
         public static T[] ToArray<T>(System.Collections.IEnumerable items)

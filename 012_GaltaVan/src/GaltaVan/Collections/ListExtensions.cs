@@ -17,5 +17,18 @@ namespace GaltaVan.Collections
                 return (ImmutableArray<T>)items;
             return ImmutableArray.CreateRange(items);
         }
+
+        /// <summary>
+        /// The index of the first item that matches <paramref name="match"/>; -1 when none does.
+        /// </summary>
+        public static int FindIndex<T>(this IList<T> list, System.Predicate<T> match)
+        {
+            for (int i = 0; i < list.Count; i++)
+            {
+                if (match(list[i]))
+                    return i;
+            }
+            return -1;
+        }
     }
 }

@@ -38,7 +38,7 @@ namespace GaltaVan.NetMemProfiler {
             sb.Append(name.Trim().ToLowerInvariant());
             sb.Append("<separator>");
             sb.Append(licenseType.ToString(System.Globalization.CultureInfo.InvariantCulture));
-            iPrivateKey = MemProfilerCrypto.GetSha1Hash(sb.ToString());
+            iPrivateKey = GaltaVan.Licensing.CryptoHelper.ComputeHash(sb.ToString());
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace GaltaVan.NetMemProfiler {
         }
 
         public bool VerifySignature(byte[] signature, byte[] keyAsBytes) {
-            return MemProfilerCrypto.VerifySignature(iPrivateKey, signature, keyAsBytes);
+            return GaltaVan.Licensing.CryptoHelper.VerifyHash(iPrivateKey, signature, keyAsBytes);
         }
     }
 

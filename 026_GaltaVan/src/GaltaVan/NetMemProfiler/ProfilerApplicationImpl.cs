@@ -210,14 +210,14 @@ namespace GaltaVan.NetMemProfiler
             DefaultExt = ".prfproj"
         };
 
-        private void BrowseAndOpenProject()
+        internal void BrowseAndOpenProject()
         {
             string fileName = this.DialogServices.ShowFileOpenDialog(ProjectFileDialogSettings);
             if (!string.IsNullOrEmpty(fileName))
                 this.ActiveProject = this.LoadProject(fileName);
         }
 
-        private void SaveProjectAs(ProfilerProject project)
+        internal void SaveProjectAs(ProfilerProject project)
         {
             string fileName = this.DialogServices.ShowFileSaveDialog(project.FilePath, true, ProjectFileDialogSettings);
             if (!string.IsNullOrEmpty(fileName))

@@ -25,6 +25,14 @@ namespace GaltaVan.Threading
         }
 
         /// <summary>
+        /// The SynchronizationContext captured for this thread; null when there was none.
+        /// </summary>
+        internal SynchronizationContext InternalSyncContext
+        {
+            get { return this.syncContext; }
+        }
+
+        /// <summary>
         /// Gets the default <see cref="SyncContextEx"/> instance for the current thread.
         /// </summary>
         public static SyncContextEx Current

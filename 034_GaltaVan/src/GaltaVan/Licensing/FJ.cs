@@ -3,4 +3,8 @@
 /// </summary>
 internal enum FJ : short
 {
+    /// <summary>
+    /// A single-user licence, the only type whose renewal can be ordered online.
+    /// </summary>
+    Single = 0
 }

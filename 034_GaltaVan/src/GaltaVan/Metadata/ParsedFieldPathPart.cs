@@ -24,5 +24,11 @@ namespace GaltaVan.Metadata
         }
 
         public int FieldPathIndex => this.index;
+
+        /// <summary>
+        /// Whether the part names a field as the compiler wrote it (e.g. the backing field
+        /// "&lt;Name&gt;k__BackingField"), which only a real field, never a pseudo field, carries.
+        /// </summary>
+        public bool IsRawName => this.FieldName != null && this.FieldName.StartsWith("<");
     }
 }

@@ -188,15 +188,15 @@ namespace GaltaVan.Profiler
         }
 
         /// <summary>
-        /// Drops a reference; the last one stops a session that still runs.
+        /// Drops a reference; the last one stops a session that still runs and closes it.
         /// </summary>
         public override void Release()
         {
-            if (Interlocked.Decrement(ref this.refCount) == 0
-                && this.State != ActiveSessionState.Stopped
-                && this.State != ActiveSessionState.Idle)
+            if (Interlocked.Decrement(ref this.refCount) == 0)
             {
-                this.QuickStop();
+                if (this.State != ActiveSessionState.Stopped && this.State != ActiveSessionState.Idle)
+                    this.QuickStop();
+                this.UB();
             }
         }
 
@@ -226,6 +226,7 @@ namespace GaltaVan.Profiler
 
         public AsyncOp StartAsync(TimeSpan connectTimeout)
         {
+            this.ZB();
             return this.RunBusy(token => this.StartAsync(connectTimeout, token));
         }
 

@@ -36,6 +36,15 @@ namespace GaltaVan.Profiler
         }
 
         /// <summary>
+        /// The context the innermost frame of this call stack was called in (e.g. unmanaged
+        /// interop for a resource created through P/Invoke).
+        /// </summary>
+        public CallContext CallContext
+        {
+            get { return this.process.GetCallContext(this.callStackId); }
+        }
+
+        /// <summary>
         /// The node of the innermost frame of this call stack.
         /// </summary>
         public CallTreeNode TopNode

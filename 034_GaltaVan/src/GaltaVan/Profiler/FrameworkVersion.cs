@@ -14,5 +14,6 @@ namespace GaltaVan.Profiler
 		Fx30,
 
 		Fx35,
+		Fx40,
 	}
 }

@@ -13,11 +13,13 @@ namespace GaltaVan.Profiler
         private readonly Dictionary<CallStackId, CallTreeNode> callTree = new Dictionary<CallStackId, CallTreeNode>();
         private readonly List<CallStackFrame> frames = new List<CallStackFrame>();
 
+        private readonly Dictionary<CallStackId, CallContext> callContexts = new Dictionary<CallStackId, CallContext>();
+
         /// <summary>
         /// Adds the call stack of the given id: frame called from the call stack parentId (Empty
-        /// for the outermost frame).
+        /// for the outermost frame), in the given call context.
         /// </summary>
-        public void AddCallStack(CallStackId callStackId, CallStackFrame frame, CallStackId parentId)
+        public void AddCallStack(CallStackId callStackId, CallStackFrame frame, CallStackId parentId, CallContext callContext = CallContext.Unknown)
         {
             if (frame == null)
                 throw new ArgumentNullException(nameof(frame));
@@ -26,6 +28,20 @@ namespace GaltaVan.Profiler
             {
                 this.frames.Add(frame);
                 this.callTree[callStackId] = new CallTreeNode(this.frames.Count - 1, parentId);
+                this.callContexts[callStackId] = callContext;
+            }
+        }
+
+        /// <summary>
+        /// The call context of the call stack id; Unknown for the empty or an unknown id.
+        /// </summary>
+        internal CallContext GetCallContext(CallStackId callStackId)
+        {
+            lock (this.callTree)
+            {
+                CallContext callContext;
+                this.callContexts.TryGetValue(callStackId, out callContext);
+                return callContext;
             }
         }
 

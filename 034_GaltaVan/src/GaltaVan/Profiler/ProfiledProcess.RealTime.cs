@@ -13,7 +13,7 @@ namespace GaltaVan.Profiler
 
         /// <summary>
         /// The process' real-time data, created on first request; null when the session doesn't
-        /// collect real-time data.
+        /// collect real-time data. Each update applied to it is told as RealTimeDataChanged.
         /// </summary>
         public ProcessRealTimeData RealTimeData
         {
@@ -23,7 +23,12 @@ namespace GaltaVan.Profiler
                     return null;
                 lock (this.managedTypes)
                 {
-                    return this.realTimeData ?? (this.realTimeData = new ProcessRealTimeData(this));
+                    if (this.realTimeData == null)
+                    {
+                        this.realTimeData = new ProcessRealTimeData(this);
+                        this.realTimeData.RealTimeDataUpdated += (sender, e) => this.OnRealTimeDataChanged();
+                    }
+                    return this.realTimeData;
                 }
             }
         }

@@ -67,6 +67,15 @@ namespace GaltaVan.Profiler
             }
         }
 
+        /// <summary>The resource with the given guid, or null.</summary>
+        public UnmanagedResource GetResource(System.Guid resourceGuid)
+        {
+            lock (this.unmanagedResources)
+            {
+                return this.unmanagedResources.Values.FirstOrDefault(r => r.ResourceGuid == resourceGuid);
+            }
+        }
+
         /// <summary>The resource with the given name (as the series keys hold it), or null.</summary>
         public UnmanagedResource GetResource(string resourceName)
         {

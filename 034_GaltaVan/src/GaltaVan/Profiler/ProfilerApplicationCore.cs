@@ -24,9 +24,10 @@ namespace GaltaVan.Profiler
         private const string DefaultIgnoredIssuesFileName = "DefaultIgnoredIssues.xml";
         private const string DefaultFiltersFileName = "DefaultFilters.xml";
         private const string InstalledFiltersFileName = "DefaultFilters.xml";
+        private const string DefaultCollectionRulesFileName = "DefaultInstanceDataCollectionRules.xml";
 
         private readonly SessionSettings defaultSettings = new SessionSettings();
-        private readonly DataCollectionRuleCollection defaultInstanceDataCollectionRules = new DataCollectionRuleCollection(true);
+        private DataCollectionRuleCollection defaultInstanceDataCollectionRules;
         private IgnoredIssuesCollection defaultIgnoredIssues;
         private FilterDefinitionCollection defaultFilters;
         private readonly RealTimeLayoutsStorage defaultRealTimeLayouts = new RealTimeLayoutsStorage();
@@ -39,7 +40,23 @@ namespace GaltaVan.Profiler
 
         public override SessionSettings DefaultSettings => this.defaultSettings;
 
-        public DataCollectionRuleCollection DefaultInstanceDataCollectionRules => this.defaultInstanceDataCollectionRules;
+        /// <summary>
+        /// The instance data collection rules of new sessions: the user's saved ones, read on first
+        /// use, else the standard rules.
+        /// </summary>
+        public DataCollectionRuleCollection DefaultInstanceDataCollectionRules
+        {
+            get
+            {
+                if (this.defaultInstanceDataCollectionRules == null)
+                {
+                    var saved = Load<GaltaVan.NetMemProfiler.Core.Serialization.InstanceDataCollectionRulesCollection>(UserFile(DefaultCollectionRulesFileName));
+                    this.defaultInstanceDataCollectionRules = saved != null ? new DataCollectionRuleCollection(saved) : new DataCollectionRuleCollection(true);
+                }
+
+                return this.defaultInstanceDataCollectionRules;
+            }
+        }
 
         /// <summary>
         /// The ignored issues that apply to all sessions, read from the user's application data
@@ -100,6 +117,11 @@ namespace GaltaVan.Profiler
         public void SaveDefaultIgnoredIssues()
         {
             Save(UserFile(DefaultIgnoredIssuesFileName), this.DefaultIgnoredIssues);
+        }
+
+        public void SaveDefaultCollectionRules()
+        {
+            Save(UserFile(DefaultCollectionRulesFileName), this.DefaultInstanceDataCollectionRules.ToSerialized());
         }
 
         public void SaveDefaultFilters()

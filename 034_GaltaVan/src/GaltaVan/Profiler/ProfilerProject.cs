@@ -215,7 +215,7 @@ namespace GaltaVan.Profiler
             return (T)Enum.Parse(typeof(T), value.ToString());
         }
 
-        private static ProfileProcessStartInfo ToStartInfo(Data.ProfileProcessStartInfo d)
+        internal static ProfileProcessStartInfo ToStartInfo(Data.ProfileProcessStartInfo d)
         {
             var info = new ProfileProcessStartInfo();
             info.BeginInit();

@@ -69,6 +69,88 @@ namespace GaltaVan.Profiler
             }
         }
 
+        /// <summary>
+        /// The id of the session the file belongs to: the one its header names, else the running
+        /// session's own.
+        /// </summary>
+        public SessionId SessionId
+        {
+            get
+            {
+                if (this.headerSessionId != SessionId.Empty)
+                    return this.headerSessionId;
+                var activeSession = this.session as ActiveSession;
+                return activeSession != null ? activeSession.Id : SessionId.Empty;
+            }
+        }
+
+        private SessionId headerSessionId;
+
+        /// <summary>
+        /// The headers of the session's processes.
+        /// </summary>
+        public IEnumerable<ProcessHeader> ProcessHeaders
+        {
+            get { return this.session.GetProfiledProcesses().Select(p => p.Header).ToArray(); }
+        }
+
+        /// <summary>
+        /// All the snapshots, also those whose data hasn't arrived yet.
+        /// </summary>
+        internal SnapshotHeader[] NX()
+        {
+            return this.GetSnapshotHeaders(true);
+        }
+
+        /// <summary>
+        /// Takes the session id and start time of the header that the profiling run reports.
+        /// </summary>
+        internal void SX(GaltaVan.NetMemProfiler.Core.Serialization.SessionFileHeader header)
+        {
+            if (!string.IsNullOrEmpty(header.SessionId))
+                this.headerSessionId = new SessionId(header.SessionId);
+            DateTime startTime;
+            if (DateTime.TryParse(header.SessionStartTime, System.Globalization.CultureInfo.InvariantCulture,
+                System.Globalization.DateTimeStyles.RoundtripKind, out startTime))
+                this.SessionStartTime = startTime;
+        }
+
+        /// <summary>
+        /// Adds the snapshots of headers that the file doesn't hold yet and takes the names and
+        /// comments of the others; true when a snapshot was added or changed.
+        /// </summary>
+        internal bool XX(GaltaVan.NetMemProfiler.Core.Serialization.SnapshotHeader[] headers)
+        {
+            if (headers == null)
+                return false;
+
+            bool changed = false;
+            foreach (var header in headers)
+            {
+                SnapshotHeader snapshotHeader;
+                lock (this.snapshotHeaders)
+                    snapshotHeader = this.snapshotHeaders.FirstOrDefault(h => h.SnapShotNumber == header.SnapshotNo);
+                if (snapshotHeader == null)
+                {
+                    snapshotHeader = new SnapshotHeader(this.session, header.SnapshotNo, header.Name, (SnapshotCollection)header.SnapshotCollection);
+                    DateTime snapshotTime;
+                    if (DateTime.TryParse(header.SnapshotTime, System.Globalization.CultureInfo.InvariantCulture,
+                        System.Globalization.DateTimeStyles.RoundtripKind, out snapshotTime))
+                        snapshotHeader.SnapshotTime = snapshotTime;
+                    snapshotHeader.Comment = header.Comment;
+                    this.AddSnapshot(snapshotHeader);
+                    changed = true;
+                }
+                else if (snapshotHeader.Name != header.Name || snapshotHeader.Comment != header.Comment)
+                {
+                    snapshotHeader.Name = header.Name;
+                    snapshotHeader.Comment = header.Comment;
+                    changed = true;
+                }
+            }
+            return changed;
+        }
+
         public bool ContainsSnapshot(SnapshotHeader snapshotHeader)
         {
             lock (this.snapshotHeaders)

@@ -148,7 +148,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// How the allocation call stacks are walked and reduced.
         /// </summary>
-        public CallStacksSettings CallStacksSettings { get; } = new CallStacksSettings();
+        public CallStacksSettings CallStacksSettings { get; private set; } = new CallStacksSettings();
         public bool EnableRootIdentification { get => this.enableRootIdentification; set => this.Set(ref this.enableRootIdentification, value); }
         public bool DisableInlining { get => this.disableInlining; set => this.Set(ref this.disableInlining, value); }
         public bool EnableResourceTracker { get => this.enableResourceTracker; set => this.Set(ref this.enableResourceTracker, value); }
@@ -194,6 +194,9 @@ namespace GaltaVan.Profiler
             SessionSettings clone = (SessionSettings)this.MemberwiseClone();
             clone.PropertyChanged = null;
             clone.SettingsChanged = null;
+            // The member-wise copy would share the call stack settings with this instance.
+            clone.CallStacksSettings = new CallStacksSettings();
+            clone.CallStacksSettings.Assign(this.CallStacksSettings);
             return clone;
         }
 

@@ -209,6 +209,18 @@ namespace GaltaVan.Profiler.Memory.Graph
                 return GetCombinedItem(itemId);
             }
         }
+
+        /// <summary>
+        /// The node that shows the root: its combined node or the root node itself; else null.
+        /// </summary>
+        public GraphNode<T> this[RootReferrer root]
+        {
+            get
+            {
+                GraphNode<T> node = this.rootGraph[root];
+                return node != null ? this.GetCollapsedGraphNode(node) : null;
+            }
+        }
         #endregion
 
         #region Nodes and edges

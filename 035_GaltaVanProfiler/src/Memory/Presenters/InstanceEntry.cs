@@ -642,7 +642,7 @@ namespace GaltaVan.Profiler.Memory.Presenters
             private readonly Dictionary<NumericKey, string> otherValueCache = new Dictionary<NumericKey, string>();
             private readonly Dictionary<TypeInstanceId, string> typeInstanceValuesCache = new Dictionary<TypeInstanceId, string>();
             private readonly Dictionary<TypeInstanceId, double?> typeInstanceNumericCache = new Dictionary<TypeInstanceId, double?>();
-            private readonly Dictionary<NestedFieldKey, PreviousReferencedInstance> nestedFieldsCache = new Dictionary<NestedFieldKey, PreviousReferencedInstance>();
+            private readonly Dictionary<NestedFieldKey, TypeField> nestedFieldsCache = new Dictionary<NestedFieldKey, TypeField>();
             private readonly Dictionary<NestedFieldKey, TypeField> nestedStructuredFieldsCache = new Dictionary<NestedFieldKey, TypeField>();
             private ReaderWriterLockSlim rwLock = new ReaderWriterLockSlim(LockRecursionPolicy.NoRecursion);
 
@@ -829,7 +829,7 @@ namespace GaltaVan.Profiler.Memory.Presenters
 
             /// <summary>
             /// Finds one field of parentData. Reference fields are first looked up among the
-            /// graph's stored references, matched by metadata token. Otherwise the transformed
+            /// references that the references filter holds for it, matched by metadata token. Otherwise the transformed
             /// fields are fetched from the process, which is slower. Returns null if neither source
             /// has the token.
             /// </summary>
@@ -841,7 +841,7 @@ namespace GaltaVan.Profiler.Memory.Presenters
                 // transformed fields).
                 if (parentData.InstanceId != TypeInstanceId.Empty)
                 {
-                    var referencedItems = this.ReferencesReader.ReadReferences(parentData.InstanceId);
+                    var referencedItems = this.ReferencesReader.GetAdditionalReferences(parentData.InstanceId);
 
                     int childCount = referencedItems.Count;
                     for (int i = 0; i < childCount; i++)
@@ -849,9 +849,9 @@ namespace GaltaVan.Profiler.Memory.Presenters
                         // The reference index of a graph edge is compared to the field's
                         // definition token, so this match works only for edges that carry a field
                         // token as their index.
-                        if (referencedItems[i].ReferenceIndex == fieldMD)
+                        if (referencedItems[i].InternalId == fieldMD)
                         {
-                            TypeInstanceId referencedInstanceId = referencedItems[i].ReferencedInstanceId;
+                            TypeInstanceId referencedInstanceId = referencedItems[i].ReferencingInstanceId;
                             var i1 = this.GetRuntimeType(referencedInstanceId);
                             return new RetrievedFieldData(field, i1, referencedInstanceId, null, null);
                         }
@@ -1004,7 +1004,7 @@ namespace GaltaVan.Profiler.Memory.Presenters
                         {
                             using (this.PrimarySession.EnterRead())
                             {
-                                foreach (var t in type.GetRuntimeTypes())
+                                foreach (var t in type.RuntimeTypes)
                                 {
                                     if (this.IsNumericFieldPath(t, parsedPath, this.NameRetriever))
                                     {
@@ -1128,13 +1128,13 @@ namespace GaltaVan.Profiler.Memory.Presenters
                 return data;
             }
 
-            private PreviousReferencedInstance FindField(RuntimeType type, string name)
+            private TypeField FindField(RuntimeType type, string name)
             {
                 NestedFieldKey key = new NestedFieldKey(type, name);
-                if (this.nestedFieldsCache.TryGetValue(key, out PreviousReferencedInstance field))
+                if (this.nestedFieldsCache.TryGetValue(key, out TypeField field))
                     return field;
 
-                PreviousReferencedInstance newField = this.dataRetriever.RetrieveNestedField(type, name, this.NameRetriever);
+                TypeField newField = this.dataRetriever.RetrieveNestedField(type, name, this.NameRetriever);
 
                 // Misses are cached as null too, so an unknown name is looked up only once until
                 // the columns are reset. Runs under the write lock, as Add would throw on a key

@@ -50,7 +50,7 @@ namespace GaltaVan.Profiler.Memory.Presenters
             this.summaryFlags = new InstancesSummaryFlags();
             this.summaryFlags.HasNewRemoved = comparison.HasNewAndRemovedData;
             this.summaryFlags.HasInstanceAddress = this.session != null && this.session.InstanceAddressesIncluded;
-            this.summaryFlags.HasUnreachable = (refOption & ReferencesOption.Unreachable) != 0;
+            this.summaryFlags.HasUnreachable = (refOption & ReferencesOption.IncludeUnreachable) != 0;
 
             MaxInstances = maxInstances;
         }

@@ -159,17 +159,17 @@ namespace GaltaVan.Profiler.RealTime.Memory
                         opInfo);
                 }
 
-                // The result reports the furthest report any aggregator reached, so a caller can
-                // pass it back as the next lastKnownReportCount.
+                // The result reports the longest averaging window (in reports) of any aggregator,
+                // so a caller can pass it back as the next lastAveragingReportCount.
                 int processedCount = 0;
                 foreach (var data in runtimes)
                 {
-                    processedCount = Math.Max(processedCount, data.DeltaAggregator.ProcessedCount);
+                    processedCount = Math.Max(processedCount, data.DeltaAggregator.AveragingIndexCount);
                 }
 
                 if (resourceAggregator != null)
                 {
-                    processedCount = Math.Max(processedCount, resourceAggregator.ProcessedCount);
+                    processedCount = Math.Max(processedCount, resourceAggregator.AveragingIndexCount);
                 }
 
                 return new FullAggregatedRealTimeData(
@@ -205,7 +205,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                         var typeId = entry.Type.Id;
                         if (typeDict.TryGetValue(typeId, out var data))
                         {
-                            aggregator.AggregateSummaries(data, entry);
+                            aggregator.UpdateAggregatedList(data, entry);
                             averageAggregator.AggregateAverageGc(data, entry);
                         }
                     }
@@ -259,14 +259,14 @@ namespace GaltaVan.Profiler.RealTime.Memory
             Dictionary<uint, AggregatedRealTimeResourceData> resourceDict,
             OpInfoToken opInfo)
         {
-            var data = resourceAggregator.Data;
+            var data = resourceAggregator.RealTimeData;
 
             foreach (var entry in data.ResourceEntries)
             {
                 opInfo.CheckCancelled();
 
                 if (executionContextFilter.IsIncluded(entry.ExecutionContext) &&
-                    resourceAggregator.HasNewEntries(entry))
+                    resourceAggregator.IsTotalReduceLevelChanged(entry))
                 {
                     var resourceId = entry.Resource.ResourceId;
                     if (!resourceDict.ContainsKey(resourceId))
@@ -288,7 +288,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 var resourceId = entry.Resource.ResourceId;
                 if (resourceDict.TryGetValue(resourceId, out var resourceData))
                 {
-                    resourceAggregator.AggregateAverageGc(resourceData, entry);
+                    resourceAggregator.UpdateAggregatedList(resourceData, entry);
                 }
             }
 
@@ -296,7 +296,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 if (executionContextFilter.IsIncluded(entry.ExecutionContext))
                 {
-                    resourceAggregator.AggregateAverageGc(resourceSummary, entry);
+                    resourceAggregator.UpdateAggregatedList(resourceSummary, entry);
                 }
             }
         }
@@ -330,7 +330,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             internal bool HasNewEntries(RealTimeTypeEntry entry)
             {
-                return DeltaAggregator.HasNewEntries(entry) || GcAggregator.HasNewEntries(entry);
+                return DeltaAggregator.IsTotalReduceLevelChanged(entry) || GcAggregator.HasNewEntries(entry);
             }
         }
 

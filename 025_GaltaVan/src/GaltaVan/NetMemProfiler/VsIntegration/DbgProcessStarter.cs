@@ -396,7 +396,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
         {
             [DllImport("ProfilerDbgEngine", EntryPoint = "AddProfiledProcess")]
             internal static extern int AddProfiledProcess(
-                GaltaVan.WinInterop.SafeProcessHandle hProcess,
+                IntPtr hProcess,
                 int procId,
                 long fnDebuggerExchangeEntryPoint);
 

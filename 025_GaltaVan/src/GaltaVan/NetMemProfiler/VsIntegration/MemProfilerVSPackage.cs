@@ -31,6 +31,7 @@ using GaltaVan.Profiler.VsIntegration;
 using GaltaVan.Profiler.VsIntegration.OutOfProc;
 using GaltaVan.NetMemProfiler.Controls;
 using GaltaVan.Collections;
+using GaltaVan.Threading;
 
 using TPL = System.Threading.Tasks;
 
@@ -210,10 +211,8 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
             cmds.AssociateCommand( (int)PkgCmdIDList.cmdidStartSelectedVsWebProject, vm.StartSelectedVsWebProjectCommandData );
             cmds.AssociateCommand( (int)PkgCmdIDList.cmdidDebugSelectedVsWebProject, vm.DebugSelectedVsWebProjectCommandData );
 
-            this.AssociateCommand(PkgCmdIDList.cmdidOnlyDetectTrivialDupes, ProfilerCommands.OnlyDetectTrivialDuplicates);
-            this.AssociateCommand(PkgCmdIDList.cmdidAutoDetectAllDuplicates, ProfilerCommands.AutoDetectAllDuplicates);
-            this.AssociateCommand(PkgCmdIDList.cmdidNoAutoDetectTrivialDuplicates, ProfilerCommands.NoAutoDetectTrivialDuplicates);
-            this.AssociateCommand(PkgCmdIDList.cmdidDetectAllDuplicates, ProfilerCommands.DetectAllDuplicates);
+            // The duplicate detection commands belong to each session view: its EditorPane2 answers
+            // them.
 
             this.AssociateCommand(PkgCmdIDList.cmdidCopyAll, ProfilerCommands.CopyAll);
             this.AssociateCommand(PkgCmdIDList.cmdidColumnChooser, ProfilerCommands.ColumnChooser);
@@ -231,10 +230,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 
         private void ExceptionManager_UnhandledException(object sender, System.Threading.ThreadExceptionEventArgs e)
         {
-            using( ExceptionForm form = new ExceptionForm( e.Exception ) )
-            {
-                form.ShowDialog();
-            }
+            new ExceptionWindow( e.Exception, null ).ShowDialog();
         }
 
         #region IOleCommandTarget Members
@@ -286,7 +282,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                 bool? queryAssociatedCmd = associatedCommands.UpdateCommand(cmdID, out cmdData);
                 if (queryAssociatedCmd != null)
                 {
-                    olecmdf = this.UpdateCommandFlags(queryAssociatedCmd.Value, cmdData);
+                    olecmdf = UpdateCommandFlags(queryAssociatedCmd.Value, cmdData);
                     prgCmds[0].cmdf = (uint)olecmdf;
                     return VSConstants.S_OK;
                 }
@@ -514,7 +510,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
             return UpdateCommandFlags(canExecute, cmdData);
         }
 
-        private OLECMDF UpdateCommandFlags( bool canExecute, GaltaVan.Mvvm.NewCommandData cmdData )
+        internal static OLECMDF UpdateCommandFlags( bool canExecute, GaltaVan.Mvvm.NewCommandData cmdData )
         {
             OLECMDF olecmdf = OLECMDF.OLECMDF_SUPPORTED;
 
@@ -587,7 +583,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                                 {
                                     break;
                                 }
-                                m_application.BrowseApplication(null);
+                                m_application.StartProfilingWizardAsync(null, ProfilingType.Application, "Profile Application").Forget();
                                 break;
                             }
                             case PkgCmdIDList.cmdidAspLauncher:
@@ -596,7 +592,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                                 {
                                     break;
                                 }
-                                m_application.StartASPProfiling(null);
+                                m_application.StartProfilingWizardAsync(null, ProfilingType.IIS, "Profile ASP.NET").Forget();
                                 break;
                             }
                             case PkgCmdIDList.cmdidServiceLauncher:
@@ -605,7 +601,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                                 {
                                     break;
                                 }
-                                m_application.StartServiceProfiling(null);
+                                m_application.StartProfilingWizardAsync(null, ProfilingType.Service, "Profile Windows Service").Forget();
                                 break;
                             }
                             case PkgCmdIDList.cmdidWpfBrowserLauncher:
@@ -616,7 +612,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                                 }
                                 if( WpfBrowserHelper.RetrieveWpfPresentationHost().Length > 0 )
                                 {
-                                    m_application.StartWpfBrowserAppProfiling(null);
+                                    m_application.StartProfilingWizardAsync(null, ProfilingType.WpfBrowserApplication, "Profile WPF Browser Application").Forget();
                                 }
                                 break;
                             }
@@ -634,7 +630,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                                 }
                                 else
                                 {
-                                    m_application.DialogService.ShowMessage(
+                                    m_application.DialogServices.ShowMessage(
                                         "Tests cannot be run under the profiler in Visual Studio 2010.", ".NET Memory Profiler",
                                         System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning
                                         );
@@ -647,7 +643,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                                 {
                                     break;
                                 }
-                                m_application.ClearSession(null);
+                                m_application.StartProfilingWizardAsync(null, ProfilingType.None).Forget();
                                 break;
                             }
                             case PkgCmdIDList.cmdidSilverlight:
@@ -656,7 +652,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                                 {
                                     break;
                                 }
-                                m_application.StartSilverlightProfiling(null);
+                                m_application.StartProfilingWizardAsync(null, ProfilingType.Silverlight, "Profile Silverlight Application").Forget();
                                 break;
                             }
                             case PkgCmdIDList.cmdidWinStore:
@@ -667,11 +663,11 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                                 }
                                 if( m_application.CanProfileWinStore )
                                 {
-                                    m_application.StartWinStoreProfiling(null);
+                                    m_application.StartProfilingWizardAsync(null, ProfilingType.WinStoreApp, "Profile Windows App").Forget();
                                 }
                                 else
                                 {
-                                    m_application.DialogService.ShowMessage( "Windows Store app profiling is not available.", ".NET Memory Profiler",
+                                    m_application.DialogServices.ShowMessage( "Windows Store app profiling is not available.", ".NET Memory Profiler",
                                         System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information );
                                 }
                                 break;
@@ -682,7 +678,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                                 {
                                     break;
                                 }
-                                m_application.AttachToProcess(null);
+                                m_application.StartProfilingWizardAsync(null, ProfilingType.Attach).Forget();
                                 break;
                             }
                             case PkgCmdIDList.cmdidImportMemoryDump:
@@ -691,7 +687,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                                 {
                                     break;
                                 }
-                                m_application.BeginImportMemoryDump(null, true);
+                                m_application.StartProfilingWizardAsync(null, ProfilingType.MemoryDumpImport).Forget();
                                 break;
                             }
                             case PkgCmdIDList.cmdidOpenProject:
@@ -723,7 +719,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                                 {
                                     break;
                                 }
-                                m_application.SaveProject(project);
+                                project.Save(project.FilePath);
                                 break;
                             }
                             case PkgCmdIDList.cmdidSaveProjectAs:
@@ -954,18 +950,18 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                 // marshalled.
                 dbgInfo.cbSize = (uint)Marshal.SizeOf(dbgInfo);
 
-                dbgInfo.dlo = (uint)_DEBUG_LAUNCH_OPERATION.DLO_CreateProcess;
+                dbgInfo.dlo = (uint)DEBUG_LAUNCH_OPERATION.DLO_CreateProcess;
                 dbgInfo.dwDebugEngineCount = (uint)debugEngineGuids.Length;
                 dbgInfo.dwProcessId = 0;
 
                 dbgInfo.dwReserved = 0;
 
-                dbgInfo.fSendToOutputWindow = (dbgLaunchInfo.AssemblyDetails.SubSystem == PESubSystem.Windows) ? 1 : 0;
+                dbgInfo.fSendToOutputWindow = dbgLaunchInfo.AssemblyDetails.SubSystem == PESubSystem.Windows;
                 dbgInfo.guidLaunchDebugEngine = debugEngineGuid;
                 dbgInfo.guidPortSupplier = Guid.Empty;
                 dbgInfo.guidProcessLanguage = GuidCSharp;
-                dbgInfo.hStdError = 0;
-                dbgInfo.hStdInput = 0;
+                dbgInfo.hStdError = IntPtr.Zero;
+                dbgInfo.hStdInput = IntPtr.Zero;
                 dbgInfo.LaunchFlags = 0;
                 dbgInfo.pDebugEngines = new IntPtr(debugEnginePtr);
                 dbgInfo.pUnknown = null;
@@ -1068,7 +1064,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                 DbgLaunchInfo dbgLaunchInfo = this.GetLaunchAction( app.ExecutablePath, false );
 
                 Guid debugEngineGuid = this.GetDbgEngineGuid(
-                    ProcessType.DotNET,
+                    ProcessType.Managed,
                     dbgLaunchInfo.Action
                     );
 
@@ -1077,7 +1073,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                 {
                     VsDebugTargetInfo4 dbgInfo = new VsDebugTargetInfo4();
 
-                    dbgInfo.dlo = (uint)_DEBUG_LAUNCH_OPERATION2.DLO_ActivateCoreAppPackage;
+                    dbgInfo.dlo = (uint)_DEBUG_LAUNCH_OPERATION4.DLO_AppPackageDebug;
                     dbgInfo.bstrExe = app.ExecutablePath;
                     dbgInfo.bstrArg = "";
                     dbgInfo.bstrCurDir = Path.GetDirectoryName( app.ExecutablePath );
@@ -1099,8 +1095,9 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                     dbgInfo.guidLaunchDebugEngine = debugEngineGuid;
                     dbgInfo.guidPortSupplier = Guid.Empty;
                     dbgInfo.guidProcessLanguage = GuidCSharp;
-                    // The app package is created suspended.
-                    dbgInfo.LaunchFlags = (uint)_DBGLAUNCH3.DBGLAUNCH3_CreateSuspended;
+                    // The served interop has no flag to create the app package suspended, so it is
+                    // launched with none.
+                    dbgInfo.LaunchFlags = 0;
                     dbgInfo.pDebugEngines = new IntPtr( debugEnginePtr );
                     dbgInfo.pUnknown = null;
 
@@ -1221,19 +1218,18 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                 dbgInfo.bstrPortName = null;
                 dbgInfo.bstrRemoteMachine = null;
                 dbgInfo.cbSize = (uint)Marshal.SizeOf(dbgInfo);
-                dbgInfo.dbgLaunchFlags = 0;
-                dbgInfo.dlo = (uint)_DEBUG_LAUNCH_OPERATION.DLO_AttachToProcess;
+                dbgInfo.dlo = (uint)DEBUG_LAUNCH_OPERATION.DLO_AlreadyRunning;
                 dbgInfo.dwDebugEngineCount = (uint)debugEngineGuids.Length;
                 // The same process id is passed numerically in dwProcessId, as well as inside
                 // bstrExe.
                 dbgInfo.dwProcessId = procId;
                 dbgInfo.dwReserved = 0;
-                dbgInfo.fSendToOutputWindow = 1;
+                dbgInfo.fSendToOutputWindow = true;
                 dbgInfo.guidLaunchDebugEngine = debugEngineGuid;
                 dbgInfo.guidPortSupplier = Guid.Empty;
                 dbgInfo.guidProcessLanguage = GuidCSharp;
-                dbgInfo.hStdError = 0;
-                dbgInfo.hStdInput = 0;
+                dbgInfo.hStdError = IntPtr.Zero;
+                dbgInfo.hStdInput = IntPtr.Zero;
                 dbgInfo.LaunchFlags = 0;
                 dbgInfo.pDebugEngines = new IntPtr( debugEnginePtr );
                 dbgInfo.pUnknown = null;
@@ -1300,7 +1296,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                     case ProcessType.Silverlight:
                         debugEngineGuid = GuidSilverlightDbgEngine;
                         break;
-                    case ProcessType.DotNET:
+                    case ProcessType.Managed:
                         debugEngineGuid = GuidComPlusDbgEngine;
                         break;
                     default:
@@ -1314,7 +1310,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                     case ProcessType.Silverlight:
                         debugEngineGuid = GuidSilverlightDbgEngineWrapper;
                         break;
-                    case ProcessType.DotNET:
+                    case ProcessType.Managed:
                         debugEngineGuid = GuidComPlusDbgEngineWrapper;
                         break;
                     default:
@@ -1336,7 +1332,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                 string hostProgram;
                 // Assemblies built for framework V2 need the V2 creator tool. All other versions
                 // use the default one.
-                if ( asmDetails.FrameworkVersion == FrameworkVersion.V2 )
+                if ( asmDetails.FrameworkVersion == FrameworkVersion.Fx20 )
                 {
                     hostProgram = "NmpHostCreatorV2.exe";
                 }
@@ -1592,7 +1588,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                         var process = session.GetProcessFromOsPid((int) procId);
                         if (process != null)
                         {
-                            var procSnapshot = session.GetDebugSnapshot((int) procId);
+                            var procSnapshot = m_package.m_application.GetDebugSnapshot(session, (int) procId);
                             // A fresh snapshot is collected when none exists for the process, when
                             // it is not the comparison's primary snapshot, or when the instance is
                             // missing from it.
@@ -1605,7 +1601,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                                 // CollectSnapshot method here, since it will display the snapshot collection progress
                                 // bar.
                                 await this.m_package.m_application.CollectSnapshotAsync(presenter, null, new[] { process },
-                                    SnapshotCollection.ReadObjects | SnapshotCollection.GC);
+                                    SnapshotCollection.SessionDebugSnapshot, true);
                             }
                             if (session.HasDebugSnapshot((int)procId))
                             {
@@ -1647,9 +1643,11 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
             public void OnContinue(uint procId)
             {
                 // Invalidate any snapshots associated with the profiled process.
-                foreach (ActiveSession session in this.m_package.m_application.GetActiveSessions())
+                foreach (GaltaVan.NetMemProfiler.Presenters.ProfilerMainPresenter presenter in this.m_package.m_application.GetAllPresenters())
                 {
-                    session.InvalidateDebugSnapshot((int)procId);
+                    ActiveSession session = presenter.Session as ActiveSession;
+                    if (session != null)
+                        session.InvalidateDebugSnapshot((int)procId);
                 }
             }
 
@@ -2039,6 +2037,33 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
             return new Guid[0];
         }
 
+        /// <summary>
+        /// Attaches the build event handlers on first use. The events object is kept in a field,
+        /// so that its handlers stay attached; false when the events cannot be had.
+        /// </summary>
+        private bool HookBuildEvents()
+        {
+            if (this.dteBuildEvents == null)
+            {
+                try
+                {
+                    EnvDTE.BuildEvents buildEvents = this.dte.Events.BuildEvents;
+                    buildEvents.OnBuildDone += dteBuildEvents_OnBuildDone;
+                    buildEvents.OnBuildProjConfigDone += BuildEvents_OnBuildProjConfigDone;
+                    this.dteBuildEvents = buildEvents;
+                }
+                catch (Exception ex)
+                {
+                    if (ExceptionManager.IsFatalException(ex))
+                        throw;
+
+                    dbgLogger.Error("Failed to hook build events", ex);
+                    return false;
+                }
+            }
+            return true;
+        }
+
         internal TPL.Task<BuildProjectResult> BuildSolutionAsync( bool deploy )
         {
             if( !HookBuildEvents() )
@@ -2380,8 +2405,8 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
             }
             catch( Exception ex )
             {
-                using( ExceptionForm form = new ExceptionForm( ex ) )
                 {
+                    var form = new ExceptionWindow( ex, null );
                     form.ErrorMessage = ".NET Memory Profiler has failed to initialize Visual Studio integration, possibly due to a conflict with another Visual Studio package. We are very sorry for the inconvenience.\r\n\r\nIf this problem persists, reinstall .NET Memory Profiler without Visual Studio integration and report this issue to GaltaVan Software AB.";
                     form.ShowDialog();
                 }
@@ -2599,7 +2624,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
             {
                 try
                 {
-                    using (var stream = new DataStreamFromComStream(pOptionsStream))
+                    using (var stream = new Microsoft.Internal.VisualStudio.Shell.DataStreamFromComStream(pOptionsStream))
                     using (BinaryReader reader = new BinaryReader(stream, System.Text.Encoding.UTF8))
                     {
                         // The version is read first. Only version 0x110 or higher carries the
@@ -2679,7 +2704,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
             {
                 try
                 {
-                    using (var stream = new DataStreamFromComStream(pOptionsStream))
+                    using (var stream = new Microsoft.Internal.VisualStudio.Shell.DataStreamFromComStream(pOptionsStream))
                     using (BinaryWriter writer = new BinaryWriter(stream, System.Text.Encoding.UTF8))
                     {
                         // Use a version that is larger than 0x100 to avoid any conflict

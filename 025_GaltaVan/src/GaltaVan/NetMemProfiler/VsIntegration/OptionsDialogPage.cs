@@ -17,7 +17,11 @@ using System.Collections.Generic;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Settings;
 using System.Windows.Forms;
-using GaltaVan.Windows.Forms;
+using ISessionSettingsEditor = GaltaVan.NetMemProfiler.Settings.ISessionSettingsEditor;
+using IProcessStartInfoEditor = GaltaVan.NetMemProfiler.Settings.IProcessStartInfoEditor;
+using IInstanceDataCollectionEditor = GaltaVan.NetMemProfiler.Settings.IInstanceDataCollectionEditor;
+using ISessionPropertiesEditor = GaltaVan.NetMemProfiler.Settings.ISessionPropertiesEditor;
+using IPreferencesEditor = GaltaVan.NetMemProfiler.Settings.IPreferencesEditor;
 
 namespace GaltaVan.NetMemProfiler.VsIntegration
 {
@@ -31,7 +35,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
         private SettingsPage m_page;
         private IntPtr m_handle;
 
-        private ProfilerApplication m_application;
+        private ProfilerApplicationCore m_application;
         private ProfilerProject m_project;
         private ActiveSession m_session;
 
@@ -124,7 +128,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
         /// other two and reloads settings, rules and start info from its own source. Null and the
         /// current value are ignored, so the page is only refreshed on a real switch.
         /// </summary>
-        private ProfilerApplication Application
+        private ProfilerApplicationCore Application
         {
             get { return m_application; }
             set
@@ -228,7 +232,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
         /// whose source or copy has been collected are pruned on the way, and when two live entries
         /// match, the one nearest the front of the list wins because the scan runs backwards.
         /// </summary>
-        private static object GetClonedData(ICloneable src)
+        private static object GetClonedData(SessionSettings src)
         {
             object res = null;
             for (int i = s_editDatas.Count - 1; i >= 0; i--)
@@ -370,7 +374,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                     SessionSettings settings = settingsEditor.Settings;
                     SessionSettings orgSettings = (SessionSettings)GetCloneSource(settings);
                     if(settings != null && orgSettings != null)
-                        orgSettings.Assign(settings, null);
+                        orgSettings.Assign(settings);
                 }
                 
                 // Default collection rules are saved only in the application mode; project and
@@ -467,7 +471,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
         void MsVsShellInterop.IPropertyPage.Activate(IntPtr hWndParent, MsVsShellInterop.RECT[] pRect, int bModal)
         {
             Page.Bounds = Rectangle.FromLTRB(pRect[0].left, pRect[0].top, pRect[0].right, pRect[0].bottom);
-            UnsafeNativeMethods.SetParent(m_handle, hWndParent);
+            GaltaVan.WinInterop.User.UnsafeNativeMethods.SetParent(m_handle, hWndParent);
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                 {
                     var session = v.Session;
                     if (session != null)
-                        return session.SessionFile.Name;
+                        return System.IO.Path.GetFileName(session.SessionFile.FilePath);
                 }
 
                 // Shown when the view is gone or has no session, so the Properties window always

@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows.Forms;
 using GaltaVan.NetMemProfiler.VsIntegration.NmpTestRunner;
-using GaltaVan.NetMemProfiler.Controllers;
 using System.Text.RegularExpressions;
 using System.Runtime.InteropServices;
 using Microsoft.VisualStudio;
@@ -29,6 +28,10 @@ using GaltaVan.Profiler.Remote.Client;
 using GaltaVan.Diagnostics;
 using GaltaVan.Services;
 using GaltaVan.Threading;
+using System.Threading;
+using GaltaVan.Metadata;
+using BuildProjectResult = GaltaVan.Profiler.VsIntegration.OutOfProc.BuildProjectResult;
+using RemoteAgentConnectionInfo = GaltaVan.NetMemProfiler.Core.Serialization.RemoteAgentConnectionInfo;
 
 namespace GaltaVan.NetMemProfiler.VsIntegration
 {
@@ -54,6 +57,10 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 
 			// Instance always returns the most recently constructed application.
 			s_instance = this;
+
+			// The services and the view model are made before the command bindings that use them.
+			Init();
+			HelpProvider = new HelpProviderImpl(this);
 
 			InitCommandBindings();
 
@@ -229,7 +236,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 				}
 
 				// The active profiler project's symbol setting overrides the default. Symbols are
-				// loaded unless the setting is ExternalOnly.
+				// loaded unless the setting is WhenViewable.
 				SymbolLoad symbolLoad = DefaultSettings.LoadSymbols;
 				ProfilerProject project = ActiveProject;
 				if (project != null)
@@ -240,7 +247,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 
 				var startSettings = new SessionStartSettings
 				{
-					LoadSymbols = symbolLoad != SymbolLoad.ExternalOnly,
+					LoadSymbols = symbolLoad != SymbolLoad.WhenViewable,
 					Project = project
 				};
 
@@ -266,16 +273,16 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 					var symbolLoad = project.Settings.LoadSymbols;
 					switch (project.StartInfo.ProfilingType)
 					{
-						case ProfilingType.External: 
-						case ProfilingType.Azure:
+						case ProfilingType.None: 
+						case ProfilingType.VisualStudioProject:
 							return;
-						case ProfilingType.CustomStartInfo:
+						case ProfilingType.VisualStudioSolution:
 						{
 							BeginProfileProjects( m_package.GetStartupProject(), null, 
 									new SessionStartSettings
 									{
 										Project = project, 
-										LoadSymbols = symbolLoad != SymbolLoad.ExternalOnly
+										LoadSymbols = symbolLoad != SymbolLoad.WhenViewable
 									}, ProjectStartType.Normal);
 							return;
 						}
@@ -363,8 +370,8 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			var project = ActiveProject;
 			if (project != null)
 			{
-				if (project.StartInfo.ProfilingType == ProfilingType.Azure ||
-					project.StartInfo.ProfilingType == ProfilingType.CustomStartInfo)
+				if (project.StartInfo.ProfilingType == ProfilingType.VisualStudioProject ||
+					project.StartInfo.ProfilingType == ProfilingType.VisualStudioSolution)
 				{
 					updateEnabled = vsProjects != null && vsProjects.Length > 0;
 				}
@@ -422,11 +429,11 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 
 			switch (ActiveProject.StartInfo.ProfilingType)
 			{
-				case ProfilingType.External:
+				case ProfilingType.None:
 					return;
 
-				case ProfilingType.CustomStartInfo:
-				case ProfilingType.Azure:
+				case ProfilingType.VisualStudioSolution:
+				case ProfilingType.VisualStudioProject:
 					UpdateStartProject(project, ProjectStartType.Normal, updateArgs);
 					return;
 				default:
@@ -436,11 +443,6 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 		}
 
 		public override event EventHandler CurrentViewChanged;
-
-		public override IDialogService CreateDialogService()
-		{
-			return new VsDialogService(m_package, ViewLocator.Default);
-		}
 
 		internal static VsProfilerApplication Instance
 		{
@@ -470,7 +472,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 		{
 			// These types launch through the Visual Studio startup project, so they need one and
 			// no build in progress.
-			if (profilingType == ProfilingType.Azure || profilingType == ProfilingType.CustomStartInfo)
+			if (profilingType == ProfilingType.VisualStudioProject || profilingType == ProfilingType.VisualStudioSolution)
 			{
 				return !m_package.IsBuilding && m_package.GetStartupProject() != null;
 			}
@@ -512,7 +514,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 		/// Only rooted paths to existing files are opened, and sourceLine is 1-based as in EnvDTE.
 		/// The edit point centres the line in view, then the selection moves the caret there.
 		/// </summary>
-		public override void ShowSource(string documentName, int sourceLine)
+		public override void ShowSourceDocument(string documentName, int sourceLine)
 		{
 			try
 			{
@@ -671,7 +673,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			foreach (ProfilerMainPresenter viewPresenter in GetAllPresenters())
 			{
 				ActiveSession session = viewPresenter.Session as ActiveSession;
-				if (session != null && session.State == ActiveSessionState.DataFlowRunning)
+				if (session != null && session.State == ActiveSessionState.Running)
 				{
 					foreach (ProfiledProcess p in session.GetProfiledProcesses())
 					{
@@ -704,7 +706,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                     throw new InvalidOperationException( "Can only specify a single process when profiling Visual Studio target.");
                 }
 
-                if (processStartInfo.ProfilingType == ProfilingType.Azure || processStartInfo.ProfilingType == ProfilingType.CustomStartInfo)
+                if (processStartInfo.ProfilingType == ProfilingType.VisualStudioProject || processStartInfo.ProfilingType == ProfilingType.VisualStudioSolution)
                 {
                     projectProfilingType = processStartInfo.ProfilingType;
                 }
@@ -766,7 +768,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 				{
 					// Registering the editor as the frame's view helper ties the frame to this
 					// EditorPane2.
-					frame.SetProperty((int)__VSFPROPID2.VSFPROPID_ViewHelper, new UnknownWrapper(editor));
+					frame.SetProperty((int)__VSFPROPID.VSFPROPID_ViewHelper, new UnknownWrapper(editor));
 				}
 
 				// With activate false the frame is shown without taking focus. The test session
@@ -846,7 +848,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			UpdateUI();
 		}
 
-		public override string BrowseFolder(string initialFolder)
+		public string BrowseFolder(string initialFolder)
 		{
 			var shell = m_package.GetService(typeof(SVsUIShell)) as IVsUIShell;
 
@@ -893,14 +895,76 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			return String.Empty;
 		}
 
-		public override DialogResult ShowDialog(IWin32Window topLevelWindow, Form form)
+		public DialogResult ShowDialog(IWin32Window topLevelWindow, Form form)
 		{
 			return form.ShowDialog(topLevelWindow);
 		}
 
-		public override DialogResult ShowMessageBox(IWin32Window topLevelWindow, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+		public DialogResult ShowMessageBox(IWin32Window topLevelWindow, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
 		{
 			return MessageBox.Show(topLevelWindow, text, caption, buttons, icon);
+		}
+
+		internal DialogResult ShowMessageBox(string text, MessageBoxButtons buttons, MessageBoxIcon icon)
+		{
+			return ShowMessageBox(TopLevelWindow, text, ".NET Memory Profiler", buttons, icon);
+		}
+
+		/// <summary>
+		/// The window that Visual Studio names as the owner of dialogs.
+		/// </summary>
+		internal IWin32Window TopLevelWindow
+		{
+			get
+			{
+				IntPtr hwndOwner = IntPtr.Zero;
+				var shell = m_package.GetService(typeof(SVsUIShell)) as IVsUIShell;
+				if (shell != null)
+				{
+					shell.GetDialogOwnerHwnd(out hwndOwner);
+				}
+				return new Win32Window(hwndOwner);
+			}
+		}
+
+		/// <summary>
+		/// The options are Visual Studio's own option pages.
+		/// </summary>
+		public override void ShowOptions()
+		{
+			m_package.DTE.ExecuteCommand("Tools.Options", "");
+		}
+
+		public override void ShowPropertyPages(SessionSettings settings, GaltaVan.Profiler.Memory.DataCollectionRuleCollection collectionRules,
+			GaltaVan.Profiler.RealTime.Presenters.RealTimeLayoutsStorage realTimeLayouts)
+		{
+			using (var editor = new GaltaVan.Profiler.Settings.SettingsEditorPresenter(SessionFileManager, RemoteProfilingManager, RealTimeSeriesFactoryManager))
+			{
+				editor.PagesSet = GaltaVan.Profiler.Settings.PropertyPagesSet.SessionSettings;
+				editor.SettingsName = "Session Settings";
+				editor.HelpProvider = HelpProvider;
+				editor.Settings = settings;
+				editor.DataCollectionRules = collectionRules;
+				editor.RealTimeLayoutsProvider = LayoutStorageProviderFactory.CreateStorageProvider(realTimeLayouts, true);
+				DialogServices.ShowDialog(editor.ViewModel.Caption, editor.ViewModel);
+			}
+		}
+
+		/// <summary>
+		/// Visual Studio opens documents from files, so the source is written to a temporary file
+		/// named for its language.
+		/// </summary>
+		public override void ShowSource(string sourceCode, SyntaxLanguage language)
+		{
+			string extension = language == SyntaxLanguage.IL ? ".il" : language == SyntaxLanguage.FSharp ? ".fs" : ".cs";
+			string fileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension);
+			File.WriteAllText(fileName, sourceCode);
+			ShowSourceDocument(fileName, 1);
+		}
+
+		public override Task<IProfilerMainPresenter> CreateSessionPresenterAsync(CancellationToken cancellationToken)
+		{
+			return Task.FromResult(CreateView(true));
 		}
 
 		public override void ResetLayout()
@@ -910,7 +974,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			// Also reset the internal docking layout of each document window
 			try
 			{
-				Documents documents = m_package.DTE.Documents;
+				EnvDTE.Documents documents = m_package.DTE.Documents;
 
 				if (documents != null)
 				{
@@ -957,8 +1021,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			}
 
 			/// <summary>
-			/// The topic id is passed as an F1 keyword. A new provider instance is created on every
-			/// HelpProvider get.
+			/// The topic id is passed as an F1 keyword.
 			/// </summary>
 			public void ShowHelpTopic(string topicId)
 			{
@@ -975,13 +1038,13 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 		{
 			// CustomStartInfo projects are built and launched from the Visual Studio startup
 			// projects. Every other type uses the base launch.
-			if (project != null && project.StartInfo.ProfilingType == ProfilingType.CustomStartInfo)
+			if (project != null && project.StartInfo.ProfilingType == ProfilingType.VisualStudioSolution)
 			{
 			    BeginProfileProjects( m_package.GetStartupProject(), null, 
 				    new SessionStartSettings 
 				    {
 					    Project = project, 
-					    LoadSymbols = project.Settings.LoadSymbols != SymbolLoad.ExternalOnly
+					    LoadSymbols = project.Settings.LoadSymbols != SymbolLoad.WhenViewable
 				    },
 				    ProjectStartType.Normal);
 			    
@@ -994,20 +1057,12 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 		{
 		}
 
-        public override IHelpProvider HelpProvider
-        {
-			get
-			{
-				return new HelpProviderImpl(this);
-			}
-        }
-
 		internal bool IsInitialized
 		{
 			get { return initialized; }
 		}
 
-		internal bool DoInitialize()
+		public override bool DoInitialize()
 		{
 			// This runs at most once. initialized is set before the evaluation check, so a failed
 			// check is not repeated and canRun keeps returning false.
@@ -1015,10 +1070,10 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			{
 				initialized = true;
 				canRun = true;
-				if (!new GaltaVan.NetMemProfiler.Application.DependencyConfig(DialogService).EnsureLicenseValid(false, false,
+				if (!new GaltaVan.NetMemProfiler.Application.DependencyConfig(DialogServices).EnsureLicenseValid(false, false,
 					delegate()
 					{
-						UpdateChecker.CheckForUpdates();
+						UpdateChecker.CheckForUpdates(DialogServices);
 					}))
 				{
 					canRun = false;
@@ -1037,10 +1092,10 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 
 		internal bool ValidateProfessional()
 		{
-			// Only the StandAlone edition is rejected; every other edition passes.
-			if (ProfilerSettings.Edition == ProfilerEdition.StandAlone)
+			// Only the Individual edition is rejected; every other edition passes.
+			if (ProfilerSettings.Edition == ProfilerEdition.Individual)
 			{
-				DialogService.ShowMessage("This feature is only available in the Professional and Enterprise edition of .NET Memory Profiler.", ".NET Memory Profiler",
+				DialogServices.ShowMessage("This feature is only available in the Professional and Enterprise edition of .NET Memory Profiler.", ".NET Memory Profiler",
 					System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Exclamation);
 				return false;
 			}
@@ -1053,7 +1108,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			// Every edition except Enterprise is rejected.
 			if (ProfilerSettings.Edition != ProfilerEdition.Enterprise)
 			{
-				DialogService.ShowMessage("This feature is only available in the Enterprise edition of .NET Memory Profiler.", ".NET Memory Profiler",
+				DialogServices.ShowMessage("This feature is only available in the Enterprise edition of .NET Memory Profiler.", ".NET Memory Profiler",
 					System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Exclamation);
 				return false;
 			}
@@ -1061,7 +1116,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			return true;
 		}
 
-		public override Task CollectSnapshotAsync(IProfilerMainPresenter presenter, string name, ICollection<ProfiledProcess> snapshotProcesses, SnapshotCollection snapshotCollection)
+		public override Task CollectSnapshotAsync(IProfilerMainPresenter presenter, string name, ICollection<ProfiledProcess> snapshotProcesses, SnapshotCollection snapshotCollection, bool isDebugSnapshot)
 		{
 			ProfilerMainPresenter mainPresenter = FindActivePresenter( presenter );
 			// A completed false task is returned when there is no presenter, the session is not
@@ -1070,31 +1125,19 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 				return Task.FromResult( false );
 
 			var activeSession = mainPresenter.Comparison.PrimarySession as ActiveSession;
-			if ( activeSession == null || activeSession.State != ActiveSessionState.DataFlowRunning || activeSession.Comparison.IsModifying)
+			if ( activeSession == null || activeSession.State != ActiveSessionState.Running || activeSession.Comparison.IsModifying)
 			{
 				return Task.FromResult( false );
 			}
 
 			bool sapshotAtDbgBreak = IsStoppedAtDbgBreak(activeSession);
-			// When a profiled process is the one stopped at a debugger break, the snapshot is
-			// issued with NoWait, and a Complete request is lowered to CompleteLowPriority.
-			if (sapshotAtDbgBreak)
+			// When a profiled process is the one stopped at a debugger break, a CollectAndFetch
+			// request is lowered to Collect. The base does not wait for the snapshot.
+			if (sapshotAtDbgBreak && snapshotCollection == SnapshotCollection.CollectAndFetch)
 			{
-				if (snapshotCollection == SnapshotCollection.Complete)
-				{
-					snapshotCollection = SnapshotCollection.CompleteLowPriority;
-				}
-				return base.CollectSnapshotImplAsync( 
-					mainPresenter, 
-					name, 
-					snapshotProcesses, 
-					snapshotCollection,
-					ProfilerTaskBehaviour.NoWait );
+				snapshotCollection = SnapshotCollection.Collect;
 			}
-			else
-			{
-				return base.CollectSnapshotAsync( mainPresenter, name, snapshotProcesses, snapshotCollection );
-			}
+			return base.CollectSnapshotAsync( mainPresenter, name, snapshotProcesses, snapshotCollection, isDebugSnapshot );
 		}
 
 		/// <summary>
@@ -1130,15 +1173,16 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 				return;
 
 			var activeSession = mainPresenter.Comparison.PrimarySession as ActiveSession;
-			if (activeSession == null || activeSession.State != ActiveSessionState.DataFlowRunning || activeSession.Comparison.IsModifying)
+			if (activeSession == null || activeSession.State != ActiveSessionState.Running || activeSession.Comparison.IsModifying)
 			{
 				return;
 			}
 
-			// At a debugger break the peak snapshot uses NoWait, as CollectSnapshotAsync does.
+			// At a debugger break the peak snapshot is issued without waiting for it.
 			if (IsStoppedAtDbgBreak(activeSession))
 			{
-				base.CollectPeakSnapshotImpl( mainPresenter, ProfilerTaskBehaviour.NoWait );
+				if (activeSession.HasPendingPeakSnapshot)
+					activeSession.CollectPendingPeakSnapshotAsync();
 			}
 			else
 			{
@@ -1180,13 +1224,13 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 					{
 						this.ShowMessageBox(TopLevelWindow, ex.Message, ".NET Memory Profiler", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 					}
-					if( processStartInfo != null && processStartInfo.ProfilingType != ProfilingType.External )
+					if( processStartInfo != null && processStartInfo.ProfilingType != ProfilingType.None )
 					{
 						// Debug starts of compute emulator projects are refused per project. Other
 						// projects in the batch still start.
 						if( processStartInfo.ProfilingType == ProfilingType.AzureComputeEmulator && startType == ProjectStartType.Debug )
 						{
-							DialogService.ShowMessage("Debug profiling is not supported for Azure compute emulator projects.", ".NET Memory Profiler",
+							DialogServices.ShowMessage("Debug profiling is not supported for Azure compute emulator projects.", ".NET Memory Profiler",
 									System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
 						} else
 							startInfos.Add(Tuple.Create(project, processStartInfo));
@@ -1308,7 +1352,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			if( processStartInfo == null )
 				return false;
 
-			if (processStartInfo.ProfilingType == ProfilingType.WinStore)
+			if (processStartInfo.ProfilingType == ProfilingType.WinStoreApp)
 				return true;
 			return false;
 
@@ -1324,11 +1368,11 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			SessionStartSettings startInfo,
 			ProjectStartType startType)
 		{
-			if (profilingType == ProfilingType.CustomStartInfo)
+			if (profilingType == ProfilingType.VisualStudioSolution)
 			{
 				BeginProfileProjects(m_package.GetStartupProject(), presenter, startInfo, startType);
 			}
-			else if (profilingType == ProfilingType.Azure)
+			else if (profilingType == ProfilingType.VisualStudioProject)
 			{
 				BeginProfileProjects(m_package.GetStartupProject(), presenter, startInfo, startType);
 			}
@@ -1363,7 +1407,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 
 						if (newInfo != null)
 						{
-							if (newInfo.ProfilingType != ProfilingType.External)
+							if (newInfo.ProfilingType != ProfilingType.None)
 							{
 								finalStartInfos.Add(newInfo);
 							}
@@ -1390,7 +1434,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 						{
 							startSettings = new SessionStartSettings
 							{
-								LoadSymbols = DefaultSettings.LoadSymbols != SymbolLoad.ExternalOnly
+								LoadSymbols = DefaultSettings.LoadSymbols != SymbolLoad.WhenViewable
 							};
 						}
 						startSettings.ProcessStarter = new DbgProcessStarter(this, presenter.Comparison.EventInvoker);
@@ -1466,12 +1510,12 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			{
 				switch (startInfo.ProfilingType)
 				{
-					case ProfilingType.WinStore:
+					case ProfilingType.WinStoreApp:
 						// Start info built from an uninstalled app folder is resolved here. It
 						// throws if the folder still maps to no installed app.
 						if (startInfo.WinStoreApp == null)
 						{
-							var app = WinStoreHelper.GetAppFromFolder(startInfo.ProgramPath);
+							var app = WinStoreHelper.Default.GetAppFromFolder(startInfo.ProgramPath);
 							if (app != null)
 							{
 								return new ProfileProcessStartInfo(app);
@@ -1706,7 +1750,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			string startUrl = GetPropertyValue(buildProperties, "StartURL") as string;
 			if (!string.IsNullOrEmpty(startUrl))
 			{
-				return new ProfileProcessStartInfo(ProfilingType.BrowserApp, startUrl);
+				return new ProfileProcessStartInfo(ProfilingType.WpfBrowserApplication, startUrl);
 			}
 			return null;
 		}
@@ -1716,7 +1760,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			string startProgram = GetPropertyValue(buildProperties, "StartProgram") as string;
 			if (!string.IsNullOrEmpty(startProgram))
 			{
-				var result = new ProfileProcessStartInfo(ProfilingType.ExternalProgram, startProgram)
+				var result = new ProfileProcessStartInfo(ProfilingType.Application, startProgram)
 				{
 					ProgramArguments = GetPropertyValue(buildProperties, "StartArguments") as string,
 					WorkingDirectory = GetPropertyValue(buildProperties, "StartWorkingDirectory") as string
@@ -1741,7 +1785,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 
 			if (fullUrl != null)
 			{
-				return new ProfileProcessStartInfo( ProfilingType.ExternalWeb, "ASP.NET")
+				return new ProfileProcessStartInfo( ProfilingType.IIS, "ASP.NET")
 				{
 					RequestUrl = fullUrl
 				};
@@ -1831,20 +1875,20 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 								baseUrl += resource;
 							}
 
-							Profiler.WebDevVersion webDev = Profiler.WebDevVersion.V2;
+							Profiler.WebDevVersion webDev = Profiler.WebDevVersion.Version2;
 							object targetFrameworkObj = GetPropertyValue(projProps, "TargetFramework");
 							if (targetFrameworkObj is uint)
 							{
 								if ((uint)targetFrameworkObj >= 0x000040000)
 								{
-									webDev = Profiler.WebDevVersion.V4;
+									webDev = Profiler.WebDevVersion.Version4;
 								}
 							}
 							else if (targetFrameworkObj is int && (int)targetFrameworkObj >= 0x000040000)
 							{
-								webDev = Profiler.WebDevVersion.V4;
+								webDev = Profiler.WebDevVersion.Version4;
 							}
-							processStartInfo.ProfilingType = ProfilingType.ExternalFile;
+							processStartInfo.ProfilingType = ProfilingType.WebDevServer;
 							processStartInfo.WebDevVersion = webDev;
 							processStartInfo.ProgramPath = GetPropertyValue(projProps, webSiteProps.FullPath) as string;
 							processStartInfo.VirtualPath = resource;
@@ -1854,9 +1898,9 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 					case VsWebSiteType.RemoteHost:
 					case VsWebSiteType.LocalHost:
 						{
-							processStartInfo.ProfilingType = ProfilingType.ExternalWeb;
+							processStartInfo.ProfilingType = ProfilingType.IIS;
 							processStartInfo.AllowedProcesses = GaltaVan.Profiler.ProfilerSettings.Edition == GaltaVan.Profiler.ProfilerEdition.Enterprise ?
-								AllowedProcess.All : AllowedProcess.Legacy;
+								AllowedProcess.All : AllowedProcess.FirstManaged;
 
 							baseUrl = browseUrl;
 							break;
@@ -1942,7 +1986,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 				}
 
 				// A start info whose type is still External yields null.
-				if (processStartInfo.ProfilingType != ProfilingType.External)
+				if (processStartInfo.ProfilingType != ProfilingType.None)
 				{
 					return processStartInfo;
 				}
@@ -1994,8 +2038,11 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 
 				if (!string.IsNullOrEmpty(siteName))
 				{
-					processStartInfo.ProfilingType = ProfilingType.ExternalIISExpress;
-					processStartInfo.ProgramPath = IisExpressHelper.GetIisExpressPath(use64bit);
+					processStartInfo.ProfilingType = ProfilingType.IISExpress;
+					// The 64-bit IIS Express is installed under the 64-bit Program Files folder.
+					processStartInfo.ProgramPath = use64bit
+						? Path.Combine(Environment.GetEnvironmentVariable("ProgramW6432") ?? "", "IIS Express\\iisexpress.exe")
+						: IISExpressHelper.GetIISExpressPath();
 					processStartInfo.WebPort = webPort;
 					processStartInfo.IISExpressConfig = iisConfig;
 					processStartInfo.IISExpressAppPool = appPool;
@@ -2004,7 +2051,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			}
 
 			processStartInfo.AllowedProcesses = GaltaVan.Profiler.ProfilerSettings.Edition == GaltaVan.Profiler.ProfilerEdition.Enterprise ?
-				AllowedProcess.All : AllowedProcess.Legacy;
+				AllowedProcess.All : AllowedProcess.FirstManaged;
 		}
 
 		/// <summary>
@@ -2118,7 +2165,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 			string startUrl = GetPropertyValue(buildProperties, "StartURL") as string;
 			if (startUrl != null && startUrl.Length > 0)
 			{
-				return new ProfileProcessStartInfo(ProfilingType.ExternalWeb, "ASP.NET")
+				return new ProfileProcessStartInfo(ProfilingType.IIS, "ASP.NET")
 				{
 					RequestUrl = startUrl
 				};
@@ -2143,7 +2190,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 				string programPath = Path.Combine(fullPath, outputPath);
 				programPath = Path.Combine(programPath, outputFileName);
 
-				return new ProfileProcessStartInfo(ProfilingType.ExternalProgram, programPath)
+				return new ProfileProcessStartInfo(ProfilingType.Application, programPath)
 				{
 					ProgramArguments = GetPropertyValue(buildProperties, "StartArguments") as string,
 					WorkingDirectory = GetPropertyValue(buildProperties, "StartWorkingDirectory") as string
@@ -2190,12 +2237,12 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 				// folder path is returned instead and resolved after deployment.
 				var appxRootPath = Path.Combine(
 										Path.Combine(fullPath, outputPath), "AppX");
-				var app = WinStoreHelper.GetAppFromFolder(appxRootPath);
+				var app = WinStoreHelper.Default.GetAppFromFolder(appxRootPath);
 				if (app != null)
 				{
 					return new ProfileProcessStartInfo(app);
 				} else if( allowUninstalled )
-					return new ProfileProcessStartInfo(ProfilingType.WinStore, appxRootPath);
+					return new ProfileProcessStartInfo(ProfilingType.WinStoreApp, appxRootPath);
 			}
 
 			return null;
@@ -2231,7 +2278,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 							// FullPath is combined with the start page into a local file path, not
 							// an HTTP URL.
 							string requestUrl = Path.Combine(fullPath, startPageUrl);
-							startInfo.SilverlightStartType = SilverlightStartType.SpecificPage;
+							startInfo.SilverlightStartType = SilverlightStartType.RequestUrl;
 							startInfo.RequestUrl = requestUrl;
 							ok = true;
 						}
@@ -2247,7 +2294,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 						{
 							string programPath = Path.Combine(fullPath, Path.Combine(outputPath, xapName));
 							startInfo.SilverlightStartType = startAction == VsSilverlightStartAction.DynamicPage ?
-								SilverlightStartType.DynamicPage : SilverlightStartType.OutOfBrowser;
+								SilverlightStartType.ApplicationPackage : SilverlightStartType.OutOfBrowserApplicationPackage;
 							startInfo.ProgramPath = programPath;
 							ok = true;
 						}
@@ -2325,7 +2372,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 		{
 			// IIS Express is used only when it is installed and the server command line contains
 			// "IISExpress" in any case. Non-fatal errors give false.
-			if (IisExpressHelper.IsIisExpressInstalled)
+			if (IISExpressHelper.IsIISExpressInstalled)
 			{
 				try
 				{
@@ -2511,7 +2558,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 				// A live test session is reused. A new one is created only when there is none or
 				// the previous one has terminated.
 				ActiveSession activeSession = activeTestSession;
-				if (activeSession == null || activeSession.State == ActiveSessionState.Terminated)
+				if (activeSession == null || activeSession.State == ActiveSessionState.Stopped)
 				{
 					testSessionPresenter = (ProfilerMainPresenter)CreateView(false);
 
@@ -2519,18 +2566,18 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 					ActiveSession session = null;
 					try
 					{
-						using (testSessionPresenter.TaskScheduler.BeginTask())
+						using (ProfilerAsyncTask task = testSessionPresenter.TaskScheduler.BeginTask())
 						{
 							ProfilerProject project = ActiveProject;
 
-							session = CreateSession( project, profileStartInfo, null, null, null, testSessionPresenter.Comparison, true);
+							session = CreateLocalSession( project, profileStartInfo, null, null, null, testSessionPresenter.Comparison, true);
 							session.SessionCallbacks = testSessionPresenter.CreateSessionCallbacks();
 							session.StateChanged += new SessionStateEventHandler(testSession_StateChanged);
 
 							// With AutoStop off and a TimeSpan.MaxValue duration, the session
 							// keeps running until it terminates.
 							session.AutoStop = false;
-							session.Start(TimeSpan.MaxValue);
+							task.WaitForFinished(session.StartAsync(TimeSpan.MaxValue), ErrorAction.Throw);
 
 							// activeTestSession is set only after Start returns. The local
 							// reference is released in finally even if Start throws.
@@ -2565,7 +2612,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 		{
 			// On termination the environment is cleared and the references dropped before the flag
 			// is turned off. Turning the flag off clears the environment again.
-			if (e.State == ActiveSessionState.Terminated)
+			if (e.State == ActiveSessionState.Stopped)
 			{
 				ClearTestEnvironment();
 				testSessionPresenter = null;
@@ -2644,7 +2691,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 				shutdownInfo.FileName = @"C:\Program Files\Microsoft SDKs\Windows Azure\Emulator\csrun.exe";
 				shutdownInfo.Arguments = "/devfabric:shutdown";
 				// The shutdown is awaited before the start command runs.
-				using (Process shutdown = Process.Start(shutdownInfo))
+				using (System.Diagnostics.Process shutdown = System.Diagnostics.Process.Start(shutdownInfo))
 				{
 					shutdown.WaitForExit();
 				}
@@ -2668,11 +2715,11 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 						processStartInfo.EnvironmentVariables.Remove(varKey);
 					}
 				}
-				using (Process proc = Process.Start(processStartInfo))
+				using (System.Diagnostics.Process proc = System.Diagnostics.Process.Start(processStartInfo))
 				{
 				}
 
-				app.Package.SolutionBuilderManager.DebugLaunch((uint)DeployFlags.MSBuildControl);
+				app.Package.SolutionBuilderManager.DebugLaunch((uint)__VSDBGLAUNCHFLAGS.DBGLAUNCH_NoDebug);
 				// The start process is not awaited and no ProcessInfo is returned. The launch
 				// itself goes through DebugLaunch.
 				return null;

@@ -14,10 +14,12 @@ using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.NetMemProfiler.Licensing;
 using GaltaVan.NetMemProfiler.Licensing.ViewModels;
 using GaltaVan.NetMemProfiler.Licensing.Views;
+using Debug = System.Diagnostics.Debug;
+using RenewSelection = GaltaVan.NetMemProfiler.Licensing.ViewModels.RenewSelection;
 
 namespace GaltaVan.NetMemProfiler.Application
 {
-    public class DependencyConfig
+    public class DependencyConfig : LicensingHelper
     {
         private IDialogServices dialogServices;
         private readonly ProfilerSettingsProvider appSettings = new ProfilerRegistrySettingsProvider(false);
@@ -259,6 +261,15 @@ namespace GaltaVan.NetMemProfiler.Application
             var task = Task.Run(() => { licenseInfo = LicenseService.UpdateLicenseInfo(noTrial); });
             this.updateCheckWaiter.WaitForOperation(new AsyncOp(task));
             return licenseInfo;
+        }
+
+        /// <summary>
+        /// Refreshes the licence behind the progress dialog, then reads the registration state.
+        /// </summary>
+        internal override GaltaVan.Licensing.LicensingState RefreshRegState(bool noTrial)
+        {
+            this.UpdateLicenseInfo(noTrial);
+            return NetMemLicensing.GetRegState(true);
         }
 
         private bool ShowDialogForRegisteredClient(IDialogServices dialogServices, LicenseInfo licenseInfo, bool showInTaskbar)

@@ -22,7 +22,7 @@ namespace GaltaVan.NetMemProfiler.Licensing
 
         public EvaluationViewModel()
         {
-            A.XF licenseManager = A.AF.FE();
+            GaltaVan.Licensing.LicensingState licenseManager = NetMemLicensing.GetRegState();
 
             string evaluationTextLabel = "You are running a time limited evaluation version of .NET Memory Profiler. To activate the full version you need to purchase a license. A license comes with a registration key that can be entered by pressing the Enter registration key button.";
 
@@ -42,7 +42,7 @@ namespace GaltaVan.NetMemProfiler.Licensing
                 // Selection at its default value.
                 switch (licenseManager.State)
                 {
-                    case A.SV.L:
+                    case HJ.J:
                         // License expired.
                         EnableEvaluation = false;
                         DaysLeftLabel = "Evaluation period has expired. A registration key has to be entered in order to run .NET Memory Profiler.";
@@ -50,12 +50,12 @@ namespace GaltaVan.NetMemProfiler.Licensing
 
                         break;
 
-                    case A.SV.S:
-                    case A.SV.P:
-                    case A.SV.K:
+                    case HJ.Q:
+                    case HJ.R:
+                    case HJ.W:
                         EnableEvaluation = true;
 
-                        if (licenseManager.EvaluationType == A.QU.U)
+                        if (licenseManager.EvaluationType == XJ.Q)
                         {
                             DaysLeftLabel = String.Format("Usage days left: {0}", licenseManager.UsageDaysLeft);
                         }
@@ -73,13 +73,13 @@ namespace GaltaVan.NetMemProfiler.Licensing
                         // dialog.
                         switch (licenseManager.State)
                         {
-                            case A.SV.S:
+                            case HJ.Q:
                                 Selection = EvaluationSelection.EvaluateProfessional;
                                 break;
-                            case A.SV.P:
+                            case HJ.R:
                                 Selection = EvaluationSelection.EvaluateStandard;
                                 break;
-                            case A.SV.K:
+                            case HJ.W:
                                 Selection = EvaluationSelection.EvaluateEnterprise;
                                 break;
                         }

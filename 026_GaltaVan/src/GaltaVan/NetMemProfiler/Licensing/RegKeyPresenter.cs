@@ -1,4 +1,5 @@
 using DevExpress.Mvvm;
+using GaltaVan.Licensing;
 using GaltaVan.NetMemProfiler.Licensing.ViewModels;
 using GaltaVan.NetMemProfiler.LicensingService;
 using GaltaVan.Profiler.Presenters;
@@ -75,7 +76,7 @@ namespace GaltaVan.NetMemProfiler.Licensing
             // branch shows the error.
             m_opWaiter.WaitForOperation(new AsyncOp(task));
 
-            RegistrationService regInfo = RegistrationUtil.GetRegistrationService();
+            LicensingState regInfo = RegistrationUtil.GetRegistrationService();
 
             switch (status)
             {
@@ -89,7 +90,7 @@ namespace GaltaVan.NetMemProfiler.Licensing
                 case RegistrationKeyResult.EvaluationExtensionIgnored:
                     // The first message applies while evaluating, unregistered or expired. Any
                     // other state is taken to be a registered license.
-                    if (regInfo.State == RegistrationState.Evaluating || regInfo.State == RegistrationState.Unregistered || regInfo.State == RegistrationState.EvaluationExpired)
+                    if (regInfo.IsEvaluating || regInfo.State == HJ.J)
                     {
                         ShowMessage($".NET Memory Profiler evaluation extension ignored, since the extension is shorter than the current evaluation.");
                     }
@@ -147,7 +148,7 @@ namespace GaltaVan.NetMemProfiler.Licensing
                 {
                     switch (key.Result)
                     {
-                        case UpgradeResult.OK:
+                        case UpgradeResult.Success:
                             m_upgradeKeys.Add(new FullRegistrationKey
                             {
                                 Name = key.RegistrationName,
@@ -248,7 +249,7 @@ namespace GaltaVan.NetMemProfiler.Licensing
             // The online check below passes the raw key.
             RegistrationKeyInfo keyInfo =
                 RegistrationUtil.GetRegistrationKeyInfo(
-                    new FullRegistrationKey { Name = m_view.RegName, Key = RegistrationKeyUtil.NormalizeKey(m_view.RegKey) },
+                    new FullRegistrationKey { Name = m_view.RegName, Key = RegistrationTextHelper.Normalize(m_view.RegKey) },
                     m_upgradeKeys.ToArray(), false);
 
             if (keyInfo.RequiredUpdateLicensesCount > 0)

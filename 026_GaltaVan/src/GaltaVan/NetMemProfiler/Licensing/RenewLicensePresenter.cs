@@ -6,10 +6,13 @@ using System.Threading.Tasks;
 using DevExpress.Mvvm;
 using GaltaVan;
 using GaltaVan.Diagnostics;
+using GaltaVan.Licensing;
 using GaltaVan.NetMemProfiler.Licensing.ViewModels;
 using GaltaVan.NetMemProfiler.LicensingService;
 using GaltaVan.Profiler;
 using GaltaVan.Threading;
+using NetMemProfilerBase.Licensing;
+using Debug = System.Diagnostics.Debug;
 
 namespace GaltaVan.NetMemProfiler.Licensing
 {
@@ -33,13 +36,13 @@ namespace GaltaVan.NetMemProfiler.Licensing
             m_view = view;
             m_opWaiter = opWaiter;
 
-            RegState regStatus = NetMemLicensing.GetRegState();
+            LicensingState regStatus = NetMemLicensing.GetRegState();
             m_currExpiration = regStatus.ExpirationDate;
-            Version currentVersion = ProfilerInfo.Instance.CurrentVersion;
+            Version currentVersion = LicensingRegistry.DefaultData.CurrentVersion;
             // Evaluation is allowed when the recorded evaluation version is older than the running
             // one, or when a usage-time evaluation still has days left.
             bool evaluationExpired = regStatus.EvaluationVersion < currentVersion;
-            view.EnableEvaluation = evaluationExpired || (regStatus.EvaluationType == EvaluationType.UsageTime && regStatus.UsageDaysLeft > 0);
+            view.EnableEvaluation = evaluationExpired || (regStatus.EvaluationType == XJ.Q && regStatus.UsageDaysLeft > 0);
             view.EnableEnterExtension = NetMemLicensing.LicenseRenewal;
 
             // m_currExpiration must be set before this, since UppdateExpiration compares against
@@ -61,13 +64,13 @@ namespace GaltaVan.NetMemProfiler.Licensing
                     if (!string.IsNullOrEmpty(m_view.ExtensionKey))
                     {
                         anyExtensionKeyEntered = true;
-                        m_view.Selection = RenewSelection.EnterExtension;
+                        m_view.Selection = ViewModels.RenewSelection.EnterExtension;
                     }
                 }
             }
         }
 
-        private void UppdateExpiration(RegState regStatus )
+        private void UppdateExpiration(LicensingState regStatus )
         {
             m_view.ExpirationDate = regStatus.ExpirationDate;
 
@@ -80,18 +83,18 @@ namespace GaltaVan.NetMemProfiler.Licensing
                 m_view.IncludePurchaseUpgrade = true;
                 // Only None or the opposite purchase option is overridden, so an extension or
                 // evaluation choice survives a refresh.
-                if (m_view.Selection == RenewSelection.None
-                    || m_view.Selection == RenewSelection.PurchaseRenewal)
+                if (m_view.Selection == ViewModels.RenewSelection.None
+                    || m_view.Selection == ViewModels.RenewSelection.PurchaseRenewal)
                 {
-                    m_view.Selection = RenewSelection.PurchaseUpgrade;
+                    m_view.Selection = ViewModels.RenewSelection.PurchaseUpgrade;
                 }
             }
             else
             {
                 m_view.IncludePurchaseRenewal = true;
                 m_view.IncludePurchaseUpgrade = false;
-                if (m_view.Selection == RenewSelection.None
-                    || m_view.Selection == RenewSelection.PurchaseUpgrade)
+                if (m_view.Selection == ViewModels.RenewSelection.None
+                    || m_view.Selection == ViewModels.RenewSelection.PurchaseUpgrade)
                 {
                     // Auto select two year option if the subscription expired more than three months ago
                     if (m_currExpiration < (DateTime.Now - TimeSpan.FromDays(30 * 3)))
@@ -99,7 +102,7 @@ namespace GaltaVan.NetMemProfiler.Licensing
                         m_view.PurchaseTwoYearRenewal = true;
                     }
 
-                    m_view.Selection = RenewSelection.PurchaseRenewal;
+                    m_view.Selection = ViewModels.RenewSelection.PurchaseRenewal;
                 }
             }
         }
@@ -108,36 +111,36 @@ namespace GaltaVan.NetMemProfiler.Licensing
         {
             switch (m_view.Selection)
             {
-                case RenewSelection.PurchaseRenewal:
+                case ViewModels.RenewSelection.PurchaseRenewal:
                     OpenRenewalPage(m_view.PurchaseTwoYearRenewal);
                     // The dialog closes with true whether or not the order page could be opened.
                     m_view.DialogResult = true;
                     break;
-                case RenewSelection.PurchaseUpgrade:
+                case ViewModels.RenewSelection.PurchaseUpgrade:
                     OpenUpgradePage();
                     m_view.DialogResult = true;
                     break;
-                case RenewSelection.EnterExtension:
+                case ViewModels.RenewSelection.EnterExtension:
                     // On failure the dialog stays open so the key can be corrected.
                     if (AddExtensionKey())
                         m_view.DialogResult = true;
                     break;
-                case RenewSelection.EvaluateEnterprise:
+                case ViewModels.RenewSelection.EvaluateEnterprise:
                     NetMemLicensing.SetLicenseCookie(ProfilerEdition.Enterprise);
                     NetMemLicensing.ReRegister();
                     m_view.DialogResult = true;
                     break;
-                case RenewSelection.EvaluateProfessional:
+                case ViewModels.RenewSelection.EvaluateProfessional:
                     NetMemLicensing.SetLicenseCookie(ProfilerEdition.Professional);
                     NetMemLicensing.ReRegister();
                     m_view.DialogResult = true;
                     break;
-                case RenewSelection.EvaluateStandard:
+                case ViewModels.RenewSelection.EvaluateStandard:
                     NetMemLicensing.SetLicenseCookie(ProfilerEdition.Standard);
                     NetMemLicensing.ReRegister();
                     m_view.DialogResult = true;
                     break;
-                case RenewSelection.EnterRegistrationKey:
+                case ViewModels.RenewSelection.EnterRegistrationKey:
                     m_view.DialogResult = true;
                     break;
                 default:
@@ -161,7 +164,7 @@ namespace GaltaVan.NetMemProfiler.Licensing
             // mismatch the user accepts; every other outcome returns.
             while( true)
             {
-                RegState regStatus = NetMemLicensing.GetRegState();
+                LicensingState regStatus = NetMemLicensing.GetRegState();
                 LicensePackInfo newLicenseInfo = null;
 
                 var task = Task.Run(() => newLicenseInfo = NetMemLicensing.RegisterLicenseExtension(
@@ -213,7 +216,7 @@ namespace GaltaVan.NetMemProfiler.Licensing
 
         }
 
-        private bool ReportExtension(RegState regStatus )
+        private bool ReportExtension(LicensingState regStatus )
         {
             // m_currExpiration still holds the previous expiry during this call and is only
             // replaced on the next lines.
@@ -262,35 +265,35 @@ namespace GaltaVan.NetMemProfiler.Licensing
 
         bool OpenRenewalPage(bool twoYear)
         {
-            RegState regStatus = NetMemLicensing.GetRegState();
+            LicensingState regStatus = NetMemLicensing.GetRegState();
             uint productId;
             if( twoYear)
             {
                 // Only these three states map to an order product; any other state returns false
                 // with no message and no browser.
-                if( regStatus.State == ProfilerState.FullProduct )
+                if( regStatus.State == HJ.D )
                     productId = 4642337;
-                else if( regStatus.State == ProfilerState.TrialExpired )
+                else if( regStatus.State == HJ.P )
                     productId = 4642339;
-                else if (regStatus.State == ProfilerState.Reduced)
+                else if (regStatus.State == HJ.K)
                     productId = 4642340;
                 else
                     return false;
             }
             else
             {
-                if (regStatus.State == ProfilerState.FullProduct)
+                if (regStatus.State == HJ.D)
                     productId = 4641072;
-                else if (regStatus.State == ProfilerState.TrialExpired)
+                else if (regStatus.State == HJ.P)
                     productId = 4543407;
-                else if( regStatus.State == ProfilerState.Reduced )
+                else if( regStatus.State == HJ.K )
                     productId = 4538032;
                 else
                     return false;
             }
 
             // Non-single licenses get a message and no order page.
-            if( regStatus.LicenseType != LicenseType.Single )
+            if( regStatus.LicenseType != FJ.Single )
             {
                 this.ShowMessage("It is not possible to automatically renew site and enterprise licenses, please contact GaltaVan Software AB at sales@vendor.example to renew the subscription.");
                 return false;
@@ -301,7 +304,7 @@ namespace GaltaVan.NetMemProfiler.Licensing
             // goes into the REF field.
             ProcessStartInfo info = new ProcessStartInfo(string.Format(CultureInfo.InvariantCulture,
                 "https://secure.avangate.com/order/checkout.php?PRODS={0}&QTY={1}&CART=1@LANG=en&REF={2}",
-                productId, regStatus.Quantity, Uri.EscapeDataString("\r\n"+RegistrationCode.Encode(regStatus.RegistrationKey, 10, 2, 0, Environment.NewLine))), "");
+                productId, regStatus.Quantity, Uri.EscapeDataString("\r\n"+RegistrationTextHelper.FormatInChunks(regStatus.RegistrationKey, 10, 2, 0, Environment.NewLine))), "");
 
             info.UseShellExecute = true;
             try
@@ -328,18 +331,18 @@ namespace GaltaVan.NetMemProfiler.Licensing
         /// </summary>
         bool OpenUpgradePage()
         {
-            RegState regStatus = NetMemLicensing.GetRegState();
+            LicensingState regStatus = NetMemLicensing.GetRegState();
             uint productId;
-            if (regStatus.State == ProfilerState.FullProduct)
+            if (regStatus.State == HJ.D)
                 productId = 4641069;
-            else if (regStatus.State == ProfilerState.TrialExpired)
+            else if (regStatus.State == HJ.P)
                 productId = 4541264;
-            else if (regStatus.State == ProfilerState.Reduced)
+            else if (regStatus.State == HJ.K)
                 productId = 4543713;
             else
                 return false;
 
-            if (regStatus.LicenseType != LicenseType.Single)
+            if (regStatus.LicenseType != FJ.Single)
             {
                 this.ShowMessage("It is not possible to automatically renew site and enterprise licenses, please contact GaltaVan Software AB at sales@vendor.example to renew the subscription.");
                 return false;
@@ -347,7 +350,7 @@ namespace GaltaVan.NetMemProfiler.Licensing
 
             ProcessStartInfo info = new ProcessStartInfo(string.Format(CultureInfo.InvariantCulture,
                 "https://secure.avangate.com/order/checkout.php?PRODS={0}&QTY={1}&CART=1@LANG=en&REF={2}",
-                productId, regStatus.Quantity, Uri.EscapeDataString("\r\n" + RegistrationCode.Encode(regStatus.RegistrationKey, 10, 2, 0, Environment.NewLine))), "");
+                productId, regStatus.Quantity, Uri.EscapeDataString("\r\n" + RegistrationTextHelper.FormatInChunks(regStatus.RegistrationKey, 10, 2, 0, Environment.NewLine))), "");
 
             info.UseShellExecute = true;
             try

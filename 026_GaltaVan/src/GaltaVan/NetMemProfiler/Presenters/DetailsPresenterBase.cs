@@ -107,6 +107,12 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         protected bool IsPeakComparison => this.Comparison.IsPeakComparison;
 
+        protected bool DualSessions => this.Comparison.DualSessions;
+
+        protected bool ShowPerSec => this.PresenterSettings.ShowPerSec;
+
+        protected bool ShowUtilPercent => this.PresenterSettings.ShowUtilPercent;
+
         public bool IsActive => this.Parent != null
             ? this.Parent.IsActive
             : this.viewModel != null && this.mainPresenter.ViewModel.SelectedPage == this.viewModel;

@@ -69,7 +69,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
             DetailsToolTipView.Title = title;
 
-            ProfilerProcess primaryProcess = comparison.PrimaryProcess;
+            ProfiledProcess primaryProcess = comparison.PrimaryProcess;
             
             // Int32.MaxValue keeps every frame, so the stack is never cut short.
             m_callStackPresenter.CallStack = ConstructedCallStack.Create(typeInstance.CallStack, Int32.MaxValue);

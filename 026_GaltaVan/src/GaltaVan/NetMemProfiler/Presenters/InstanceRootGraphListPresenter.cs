@@ -474,10 +474,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
                         switch (root.RootType)
                         {
-                            case RootType.System:
-                            case RootType.FrozenSegment:
-                            case RootType.FinalizerQueue:
-                            case RootType.HandleStrong:
+                            case RootType.Other:
+                            case RootType.Finalizer:
+                            case RootType.GCHandle:
                                 hashCode += root.GetHashCode();
                                 break;
                         }
@@ -526,10 +525,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     // match on type and flags alone.
                     switch (root.RootType)
                     {
-                        case RootType.System:
-                        case RootType.FrozenSegment:
-                        case RootType.FinalizerQueue:
-                        case RootType.HandleStrong:
+                        case RootType.Other:
+                        case RootType.Finalizer:
+                        case RootType.GCHandle:
                             if (!root.Matches(otherRoot))
                                 return false;
                             break;
@@ -577,10 +575,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
                     switch (root.RootType)
                     {
-                        case RootType.System:
-                        case RootType.FrozenSegment:
-                        case RootType.FinalizerQueue:
-                        case RootType.HandleStrong:
+                        case RootType.Other:
+                        case RootType.Finalizer:
+                        case RootType.GCHandle:
                             this.m_hashCode += root.GetHashCode();
                             break;
                     }

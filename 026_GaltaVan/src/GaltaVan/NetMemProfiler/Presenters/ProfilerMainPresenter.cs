@@ -119,7 +119,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
         private ResourceInstanceDetailsPresenter? m_resourceInstanceDetailsPresenter;
         private CallStacksAndMethodsPresenter? m_callStacksPresenter;
         private NativeMemoryPresenter? m_nativeMemoryView;
-        private RealTimePresenter? realTimePresenter2;
+        private GaltaVan.Profiler.RealTime.Presenters.RealTimePresenter? realTimePresenter2;
 
         private ActiveSession? m_activeSession;
 
@@ -225,7 +225,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
             m_callStacksPresenter = new CallStacksAndMethodsPresenter(this, Application.DecompilerService);
             m_nativeMemoryView = new NativeMemoryPresenter(this);
-            realTimePresenter2 = new RealTimePresenter(this, m_application.RealTimeSeriesFactoryManager);
+            realTimePresenter2 = new GaltaVan.Profiler.RealTime.Presenters.RealTimePresenter(this, m_application.RealTimeSeriesFactoryManager);
 
             // Set before the details presenters are hooked, so the first activation is treated as
             // a change.

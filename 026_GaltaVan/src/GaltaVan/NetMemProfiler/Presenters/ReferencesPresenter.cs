@@ -207,7 +207,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                             bool handledInstanceExists = importantInstance == TypeInstanceId.Empty;
 
                             foreach (TypeInstanceAndField refTypeId in instance.EnumReferences(
-                                ReferencesOption.IncludeHardRefs | ReferencesOption.IncludeWeakRefs))
+                                ReferencesOption.Default))
                             {
                                 TypeInstance? refInstance = this.Comparison.GetTypeInstance(refTypeId.ToInstanceId);
                                 StructuredField? referenceField = refTypeId.Field;
@@ -376,8 +376,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         return false;
 
                     foreach (TypeInstanceId refInstanceId in instance.GetReferences(
-                        ReferencesOption.IncludeHardRefs | ReferencesOption.IncludeWeakRefs
-                        | ReferencesOption.IncludeResources))
+                        ReferencesOption.Default))
                     {
                         if (m_heldInstances!.Contains(refInstanceId))
                             return true;
@@ -388,8 +387,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 else
                 {
                     return instance.GetReferencesCount(
-                        ReferencesOption.IncludeHardRefs | ReferencesOption.IncludeWeakRefs
-                        | ReferencesOption.IncludeResources) > 0;
+                        ReferencesOption.Default) > 0;
                 }
             }
 

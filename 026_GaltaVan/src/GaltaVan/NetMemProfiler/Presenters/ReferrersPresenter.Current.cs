@@ -36,7 +36,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
         public ReferrersPresenter(ProfilerMainPresenter mainPresenter, ReferrersViewModel referrersViewModel)
             : base(mainPresenter, referrersViewModel)
         {
-            ArgumentChecker.NotNull(referrersViewModel, nameof(referrersViewModel));
+            GaltaVan.Diagnostics.ArgumentChecker.NotNull(referrersViewModel, nameof(referrersViewModel));
             this.referrersViewModel = referrersViewModel;
 
             this.referrersViewModel.PropertyChanged += referrersViewModel_PropertyChanged;
@@ -230,7 +230,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 foreach (RootReferrer rootReferrer in onlyIdentifiedRoots ? instance.GetIdentifiedRootReferrers() : instance.GetRootReferrers())
                 {
                     RootPathItemTexts texts = PresentersCommon.GetRootPathItemTexts(this.NameProvider, rootReferrer, this.Comparison, gcHandleIdentificationEnabled);
-                    childNodes.Add(new ReferrersNode(this, parentNode, rootReferrer, texts.GetFullName(SyntaxLanguage.CSharp)));
+                    childNodes.Add(new ReferrersNode(this, parentNode, rootReferrer, texts.GetFullName(GaltaVan.Metadata.SyntaxLanguage.CSharp)));
                 }
 
                 if (truncated)

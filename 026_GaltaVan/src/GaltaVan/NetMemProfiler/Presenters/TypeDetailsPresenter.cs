@@ -57,6 +57,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
         public TypeCallStacksBrowser CallStacksBrowser => this.callStacksBrowser;
 
         /// <summary>
+        /// The list of the shown instances.
+        /// </summary>
+        public TypeInstancesListViewModel InstancesPresenter => this.viewModel.TypeInstancesList;
+
+        /// <summary>
         /// The shown type; null while a filter or nothing is shown.
         /// </summary>
         public ManagedType? SelectedType => this.m_selectedType;
@@ -78,11 +83,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
             {
                 if (this.m_selectedFilter != null)
                 {
-                    return string.Format(ProfilerCultureInfo.CurrentCulture, "Filter details - {0}", this.m_selectedFilter.Name);
+                    return string.Format(GaltaVan.Profiler.Presenters.ProfilerCultureInfo.CurrentCulture, "Filter details - {0}", this.m_selectedFilter.Name);
                 }
                 if (this.m_selectedType != null)
                 {
-                    return string.Format(ProfilerCultureInfo.CurrentCulture, "Type details - {0}", this.NameProvider.GetNestedName(this.m_selectedType));
+                    return string.Format(GaltaVan.Profiler.Presenters.ProfilerCultureInfo.CurrentCulture, "Type details - {0}", this.NameProvider.GetNestedName(this.m_selectedType));
                 }
                 return "Type details";
             }
@@ -188,7 +193,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
             this.rootPathsBrowser.SetInstances(this.m_selectedFilter, null);
             if (this.m_selectedType != null && this.Session != null)
             {
-                var instancesOp = this.Comparison.GetTypeInstancesAsync(this.m_selectedType, true, int.MaxValue, TypeInstanceId.Empty);
+                ManagedType type = this.m_selectedType;
+                var instancesOp = this.Comparison.GetTypeInstancesAsync(type, true, int.MaxValue, TypeInstanceId.Empty);
                 this.activeInstancesOp = instancesOp;
                 instancesOp.GetResult(res =>
                 {
@@ -199,10 +205,28 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         if (res.HasResult)
                         {
                             this.rootPathsBrowser.SetInstances(null, res.Result);
+                            this.ShowInstances(type, res.Result);
                         }
                     }
                 });
             }
+        }
+
+        /// <summary>
+        /// Lists the instances in the instances grid, with the columns that their data calls for.
+        /// </summary>
+        private void ShowInstances(ManagedType type, TypeInstanceId[] instanceIds)
+        {
+            ReferencesOption referencesOption = this.viewModel.IncludeUnreachable
+                ? ReferencesOption.Default | ReferencesOption.IncludeUnreachable
+                : ReferencesOption.Default;
+            var instances = new GaltaVan.Profiler.Memory.Presenters.InstanceEntryList(this.Comparison, referencesOption,
+                new GaltaVan.Profiler.Presenters.FieldTextProvider(this.Comparison, this.Process, this.NameProvider));
+            foreach (TypeInstanceId instanceId in instanceIds)
+            {
+                instances.Add(instanceId);
+            }
+            this.viewModel.TypeInstancesList.SetInstances(type, instances, instances.SummaryFlags, TypeDetailsKind.Type, null);
         }
 
         private void CancelInstancesOp()

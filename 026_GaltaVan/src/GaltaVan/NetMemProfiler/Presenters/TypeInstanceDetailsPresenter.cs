@@ -365,7 +365,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         // there.
                         if (origNodes != null)
                         {
-                            foreach (GaltaVan.Profiler.Memory.Graph.GraphNodeId referenceId in instanceMatchingNode.References)
+                            foreach (GaltaVan.Profiler.Memory.Graph.GraphNodeId referenceId in ((SP::Graph.SingleGraphNode<TypeInstanceId>)instanceMatchingNode).References)
                             {
                                 opInfo.CheckCancelled();
                                 var reference = collapsedRootGraph.GetNode(referenceId);
@@ -377,7 +377,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                                     // is a shortest path reference in the instance graph, we use
                                     // info from the collapsed/instance graph.
                                     var edgeKey = new SP::Graph.GraphEdgeKey<TypeInstanceId>(instanceMatchingNode, reference);
-                                    SP::Graph.GraphEdgeData<TypeInstanceId> edgeData = fullRootGraph.GetEdgeData(edgeKey);
+                                    SP::GraphEdgeData<TypeInstanceId> edgeData = fullRootGraph.GetEdgeData(edgeKey);
                                     // An edge is only kept when the full graph marks it as a
                                     // shortest root path edge; other references between adjacent
                                     // items are left out.
@@ -889,7 +889,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     m_selectedInstance = null;
                     if (m_selectedType != null)
                     {
-                        if (this.Process == null || TypeNameCache.GetMatchingType(m_selectedType, true) != m_selectedType)
+                        if (this.Process == null || Comparison.TypeNameCache.GetMatchingType(m_selectedType, true) != m_selectedType)
                         {
                             typeChanged = true;
                             m_selectedType = null;
@@ -899,7 +899,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             }
             else if (m_selectedType != null)
             {
-                if (this.Process == null || TypeNameCache.GetMatchingType(m_selectedType, true) != m_selectedType)
+                if (this.Process == null || Comparison.TypeNameCache.GetMatchingType(m_selectedType, true) != m_selectedType)
                 {
                     typeChanged = true;
                     m_selectedType = null;
@@ -1142,7 +1142,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 }
                 else if (this.m_selectedType != null)
                 {
-                    ManagedType matchingType = this.Process != null ? this.TypeNameCache.GetMatchingType(this.m_selectedType, true) : null;
+                    ManagedType matchingType = this.Process != null ? this.Comparison.TypeNameCache.GetMatchingType(this.m_selectedType, true) : null;
                     if (matchingType != this.m_selectedType)
                     {
                         typeChanged = true;
@@ -1195,7 +1195,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 {
                     if (value != null)
                     {
-                        if (this.Process == null || TypeNameCache.GetMatchingType(value, true) != value)
+                        if (this.Process == null || Comparison.TypeNameCache.GetMatchingType(value, true) != value)
                         {
                             throw new ArgumentException("The specified type does not exist in the current process.");
                         }

@@ -25,7 +25,7 @@ namespace GaltaVan.NetMemProfiler.ResourceTracker
         {
             this.IssuesAndInfo = new AnalysisIssueAndInfoViewModel();
             this.Referrers = new ReferrersViewModel();
-            this.RootGraphList = new RootGraphListViewModel<ResourceInstanceId>();
+            this.RootGraphList = new RootGraphListViewModel<GaltaVan.Profiler.Memory.TypeInstanceId>();
             this.CallStackFrames = new CallStackFramesViewModel();
         }
 
@@ -38,7 +38,7 @@ namespace GaltaVan.NetMemProfiler.ResourceTracker
 
         public ReferrersViewModel Referrers { get; private set; }
 
-        public RootGraphListViewModel<ResourceInstanceId> RootGraphList { get; private set; }
+        public RootGraphListViewModel<GaltaVan.Profiler.Memory.TypeInstanceId> RootGraphList { get; private set; }
 
         public CallStackFramesViewModel CallStackFrames { get; private set; }
 

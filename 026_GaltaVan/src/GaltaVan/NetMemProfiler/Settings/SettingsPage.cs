@@ -23,6 +23,16 @@ namespace GaltaVan.NetMemProfiler.Settings
         public string Caption { get; set; }
 
         /// <summary>
+        /// Shows the help topics of the page.
+        /// </summary>
+        public IHelpProvider HelpProvider { get; set; }
+
+        /// <summary>
+        /// True once the user has changed a setting, until the changes are applied.
+        /// </summary>
+        public bool IsModified { get; private set; }
+
+        /// <summary>
         /// True while the page fills its controls from the settings, so the controls' change
         /// events are not taken as edits.
         /// </summary>
@@ -56,6 +66,7 @@ namespace GaltaVan.NetMemProfiler.Settings
         public void ApplyChanges()
         {
             DoApply();
+            this.IsModified = false;
         }
 
         protected virtual void DoApply()
@@ -83,6 +94,7 @@ namespace GaltaVan.NetMemProfiler.Settings
 
         protected void RaiseChanged()
         {
+            this.IsModified = true;
             this.Changed?.Invoke(this, EventArgs.Empty);
         }
     }

@@ -146,7 +146,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
                     };
 
                     // Starts the dialog from the temporary file's path.
-                    string fileName = this.application.DialogServices.ShowFileSaveDialog(sessionFileName, checkFileExists: true, fileDialog: fileDialog);
+                    string fileName = this.application.DialogServices.ShowFileSaveDialog(sessionFileName, true, fileDialog);
                     if (!string.IsNullOrEmpty(fileName))
                     {
                         // The comparison supplies the event invoker for the task scheduler and is

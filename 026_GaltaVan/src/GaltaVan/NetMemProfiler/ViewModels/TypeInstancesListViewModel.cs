@@ -1,4 +1,5 @@
 using DevExpress.Mvvm;
+using DevExpress.Mvvm.POCO;
 using DevExpress.Xpf.Core.ServerMode;
 using GaltaVan.Collections;
 using GaltaVan.ComponentModel;
@@ -105,6 +106,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         private GaltaVan.NetMemProfiler.Presenters.TypeDetailsKind detailsKind;
         private InstancesSummaryFlags flags = new InstancesSummaryFlags();
         private DevExpress.Data.Filtering.CriteriaOperator filter;
+        private bool? includeNewInstances;
 
         private InstanceEntryList? instanceEntries;
         private bool isDisposed;
@@ -156,7 +158,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         {
             get
             {
-                return this.ServiceContainer?.GetService<IFlyoutService>("dialogFlyoutService");
+                return this.GetService<IFlyoutService>("dialogFlyoutService");
             }
         }
 
@@ -173,6 +175,28 @@ namespace GaltaVan.NetMemProfiler.ViewModels
                 {
                     this.filter = value;
                     this.RaisePropertyChanged("Filter");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Lists only the new instances (true) or only the other ones (false), through the grid
+        /// filter on the New column; null lists them all.
+        /// </summary>
+        public bool? IncludeNewInstances
+        {
+            get
+            {
+                return this.includeNewInstances;
+            }
+
+            set
+            {
+                if (this.includeNewInstances != value)
+                {
+                    this.includeNewInstances = value;
+                    this.Filter = value.HasValue ? new DevExpress.Data.Filtering.BinaryOperator(this.IsNewColumn.FieldName, value.Value) : null;
+                    this.RaisePropertyChanged("IncludeNewInstances");
                 }
             }
         }

@@ -352,17 +352,17 @@ namespace GaltaVan.NetMemProfiler.Visualization
                     // Roots of any RootType not listed here are not added to any list.
                     switch (root.RootType)
                     {
-                        case RootType.Local:
+                        case RootType.StaticField:
                             AppendRootText(root, staticFields, ref nStaticFieldItems);
                             break;
-                        case RootType.ThreadStack:
-                        case RootType.Finalizer:
-                        case RootType.HandleTable:
+                        case RootType.Argument:
+                        case RootType.Local:
+                        case RootType.Method:
                             AppendRootText(root, stackFrames, ref nStackFrameItems);
                             break;
-                        case RootType.GcHandle:
+                        case RootType.GCHandle:
                             // Weak GC handles are listed separately from strong ones.
-                            if ((root.RootFlags & GCRootFlags.Weak) == GCRootFlags.Weak)
+                            if ((root.RootFlags & RootFlags.WeakRef) == RootFlags.WeakRef)
                             {
                                 AppendRootText(root, weakGcHandles, ref nWeakGcHandleItems);
                             }

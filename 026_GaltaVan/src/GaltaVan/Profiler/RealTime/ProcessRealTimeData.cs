@@ -32,6 +32,39 @@ namespace GaltaVan.Profiler.RealTime
 
         public ProfiledProcess Process { get; }
 
+        public ProfilerSession Session => this.Process.Session;
+
+        /// <summary>Raised after real-time data has been applied, with the entries it added.</summary>
+        public event RealTimeDataChangedEventHandler RealTimeDataUpdated;
+
+        internal void OnRealTimeDataUpdated(ICollection<RealTimeInstanceSetEntry> newEntries)
+        {
+            this.RealTimeDataUpdated?.Invoke(this, new RealTimeDataChangedEventArgs(newEntries));
+        }
+
+        /// <summary>The type and resource entries that the filter includes.</summary>
+        public ICollection<RealTimeInstanceSetEntry> GetCurrentEntries(ManagedExecutionContextFilter filter)
+        {
+            using (this.EnterRead())
+            {
+                return this.instanceSetEntries.Where(entry => filter.IsIncluded(entry.ExecutionContext)).ToList();
+            }
+        }
+
+        /// <summary>Whether the session collects the detailed real-time data of the type (chosen by name).</summary>
+        public bool IsCollectedType(ManagedType type)
+        {
+            SessionRealTimeData data = this.Session.RealTimeData;
+            return data != null && data.CollectedTypes.Contains(type.TypeName.FullName);
+        }
+
+        /// <summary>Whether the session collects the detailed real-time data of the resource (chosen by full name).</summary>
+        public bool IsCollectedResource(GaltaVan.Metadata.Native.UnmanagedResource resource)
+        {
+            SessionRealTimeData data = this.Session.RealTimeData;
+            return data != null && data.CollectedResources.Contains(resource.FullName);
+        }
+
         public TimeCollection ReportTimes { get; }
 
         public AcquiredReadLock EnterRead()

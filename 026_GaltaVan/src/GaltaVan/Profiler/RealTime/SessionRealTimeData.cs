@@ -28,10 +28,67 @@ namespace GaltaVan.Profiler.RealTime
 
         public event EventHandler RealTimeDataUpdated;
 
+        private readonly HashSet<string> collectedTypes = new HashSet<string>();
+        private readonly HashSet<string> collectedResources = new HashSet<string>();
+
+        /// <summary>
+        /// Raised when a type or resource has been added to or removed from the collected ones.
+        /// </summary>
+        public event EventHandler CollectedEntriesChanged;
+
+        /// <summary>
+        /// The names of the managed types whose detailed real-time data the user has chosen to
+        /// collect (a copy).
+        /// </summary>
+        public ICollection<string> CollectedTypes
+        {
+            get { lock (this.syncRoot) return new List<string>(this.collectedTypes); }
+        }
+
+        /// <summary>
+        /// The full names of the unmanaged resources whose detailed real-time data the user has
+        /// chosen to collect (a copy).
+        /// </summary>
+        public ICollection<string> CollectedResources
+        {
+            get { lock (this.syncRoot) return new List<string>(this.collectedResources); }
+        }
+
+        /// <summary>Returns whether the collected types changed; types are kept by reflection name.</summary>
+        public bool AddCollectedType(TypeName typeName) => this.ChangeCollected(this.collectedTypes, typeName.FullName, true);
+
+        public bool RemoveCollectedType(TypeName typeName) => this.ChangeCollected(this.collectedTypes, typeName.FullName, false);
+
+        public bool AddCollectedResource(string resourceName) => this.ChangeCollected(this.collectedResources, resourceName, true);
+
+        public bool RemoveCollectedResource(string resourceName) => this.ChangeCollected(this.collectedResources, resourceName, false);
+
+        private bool ChangeCollected(HashSet<string> names, string name, bool add)
+        {
+            bool changed;
+            lock (this.syncRoot)
+            {
+                changed = add ? names.Add(name) : names.Remove(name);
+            }
+
+            if (changed)
+                this.CollectedEntriesChanged?.Invoke(this, EventArgs.Empty);
+            return changed;
+        }
+
         /// <summary>
         /// The performance counters collected in the session.
         /// </summary>
         public PerfCounters.PerfCountersRealTimeData PerfCountersRealTimeData { get; } = new PerfCounters.PerfCountersRealTimeData();
+
+        /// <summary>
+        /// Raised when performance counters have been added to or removed from the collected ones.
+        /// </summary>
+        public event EventHandler CollectedCountersChanged
+        {
+            add { this.PerfCountersRealTimeData.CollectedCountersChanged += value; }
+            remove { this.PerfCountersRealTimeData.CollectedCountersChanged -= value; }
+        }
 
         /// <summary>
         /// True once real-time data has arrived for any process of the session.

@@ -105,5 +105,8 @@ namespace GaltaVan.WinInterop.User {
 
         [DllImport("user32.dll")]
         internal static extern int ScrollWindowEx(System.IntPtr hWnd, int dx, int dy, GaltaVan.WinInterop.Gdi.CRECT prcScroll, GaltaVan.WinInterop.Gdi.CRECT prcClip, System.IntPtr hrgnUpdate, GaltaVan.WinInterop.Gdi.CRECT prcUpdate, int flags);
+
+        [DllImport("user32.dll")]
+        internal static extern System.IntPtr SetParent(System.IntPtr hWndChild, System.IntPtr hWndNewParent);
     }
 }

@@ -94,6 +94,12 @@ namespace GaltaVan.Metadata.Managed
             get { return managedType.IsArray; }
         }
 
+        /// <summary>
+        /// The runtime type of the components of an array type; null for other types, and where
+        /// the session data holds no component type.
+        /// </summary>
+        public RuntimeType ElementType { get; internal set; }
+
         public bool IsValueType
         {
             get { return managedType.IsValueType; }

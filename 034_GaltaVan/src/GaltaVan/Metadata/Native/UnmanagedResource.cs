@@ -33,6 +33,11 @@ namespace GaltaVan.Metadata.Native
         /// <summary>The id of the resource in its profiled process.</summary>
         internal uint s { get; }
 
+        public uint ResourceId
+        {
+            get { return this.s; }
+        }
+
         public Guid ResourceGuid
         {
             get { return this.resourceGuid; }

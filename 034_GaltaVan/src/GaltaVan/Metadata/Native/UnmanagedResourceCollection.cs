@@ -16,5 +16,10 @@ namespace GaltaVan.Metadata.Native
             : base(new List<UnmanagedResource>(resources))
         {
         }
+
+        public UnmanagedResourceCollection Clone()
+        {
+            return new UnmanagedResourceCollection(this);
+        }
     }
 }

@@ -87,8 +87,9 @@ namespace GaltaVan.Profiler.Memory
         public int UnreachableInstancesCount => this.unreachableInstances;
         public long UnreachableBytesCount => this.unreachableBytes;
 
-        // Finalizations, allocations per generation, peaks, collections and held sizes are not
-        // in the snapshots that this comparison reads: null means not collected.
+        // Finalizations, allocations per generation, peaks and collections are not in the
+        // snapshots that this comparison reads: null means not collected. The held sizes are
+        // null until the analysis has calculated them.
         public int? FinalizedInstancesCount => null;
         public int? DeltaFinalizedInstancesCount => null;
         public int? Gen0AllocsCount => null;
@@ -99,8 +100,15 @@ namespace GaltaVan.Profiler.Memory
         public long? PeakBytesCount => null;
         public int? CollectedInstancesCount => null;
         public long? CollectedBytesCount => null;
-        public int? HeldInstancesCount => null;
-        public long? HeldBytesCount => null;
+        public int? HeldInstancesCount => this.heldSize?.InstancesCount;
+        public long? HeldBytesCount => this.heldSize?.BytesCount;
+
+        private ExtendedSize? heldSize;
+
+        internal void SetHeldSize(ExtendedSize? size)
+        {
+            this.heldSize = size;
+        }
 
         private struct StateCount
         {

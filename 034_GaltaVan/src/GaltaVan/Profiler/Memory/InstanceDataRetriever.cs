@@ -61,6 +61,51 @@ namespace GaltaVan.Profiler.Memory
             return this.CreateFields(type, values, maxFields);
         }
 
+        /// <summary>
+        /// The instance field of <paramref name="type"/> or of its base types that the name provider
+        /// names <paramref name="name"/>; null when it has none.
+        /// </summary>
+        public TypeField RetrieveNestedField(RuntimeType type, string name, NameProvider nameProvider)
+        {
+            for (RuntimeType t = type; t != null; t = t.BaseType)
+            {
+                foreach (TypeField field in t.GetInstanceFields())
+                {
+                    if (nameProvider.GetName(field) == name)
+                        return field;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// One field of an instance of <paramref name="parentType"/>; null when the snapshot holds no
+        /// value for it.
+        /// </summary>
+        public RetrievedFieldData RetrieveField(TypeField field, RuntimeType parentType, TypeInstanceId instanceId)
+        {
+            RetrievedFieldDataCollection fields = this.GetFields(parentType, instanceId, int.MaxValue);
+            for (int i = 0; i < fields.Count; i++)
+            {
+                if (fields[i].Field == field)
+                    return fields[i];
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The array component at <paramref name="indices"/> (one flat index, as the snapshot stores
+        /// the components in a row); null when the snapshot holds no such component.
+        /// </summary>
+        public RetrievedFieldData RetrieveArrayComponents(RuntimeType arrayType, TypeInstanceId instanceId, int[] indices)
+        {
+            object[] values = this.comparison.PrimarySnapshot.Instances.GetFieldValues(instanceId);
+            if (values == null || indices == null || indices.Length != 1 || indices[0] < 0 || indices[0] >= values.Length)
+                return null;
+
+            return this.CreateField(new ArrayIndexField(arrayType, arrayType.ElementType?.CorElementType ?? CorElementType.CLASS, arrayType.ElementType, indices), values[indices[0]]);
+        }
+
         private RetrievedFieldDataCollection CreateFields(RuntimeType type, object[] values, int maxFields)
         {
             var typeFields = new List<TypeField>();

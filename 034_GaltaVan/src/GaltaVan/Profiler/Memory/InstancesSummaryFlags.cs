@@ -14,7 +14,7 @@ namespace GaltaVan.Profiler.Memory
 
         public bool HasDisposed { get; set; }
 
-        public bool HasMemLeak { get; set; }
+        public bool? HasMemLeak { get; set; }
 
         public bool HasUnreachable { get; set; }
 
@@ -22,9 +22,9 @@ namespace GaltaVan.Profiler.Memory
 
         public bool HasInstanceAddress { get; set; }
 
-        public bool HasAnyArrayUsage { get; set; }
+        public bool? HasAnyArrayUsage { get; set; }
 
-        public bool HasAllArrayUsage { get; set; }
+        public bool? HasAllArrayUsage { get; set; }
 
         public bool HasAnyInstanceValue { get; set; }
 

@@ -43,6 +43,16 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
+        /// True when the instance is in the primary snapshot and its runtime is included by the
+        /// execution context filter: the instances that the analysers look at.
+        /// </summary>
+        internal bool UB(TypeInstanceId instanceId)
+        {
+            TypeInstance instance = this.GetTypeInstance(instanceId);
+            return instance != null && this.ExecutionContextFilter.IsIncluded(instance.Runtime);
+        }
+
+        /// <summary>
         /// Runs the analysers over the comparison in the background, adding the issues found to
         /// <paramref name="analysisResult"/> (a new result when null), which the operation returns;
         /// stopped early, it returns <paramref name="analysisResult"/> as filled so far.

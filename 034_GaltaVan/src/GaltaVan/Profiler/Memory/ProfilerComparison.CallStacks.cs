@@ -140,8 +140,7 @@ namespace GaltaVan.Profiler.Memory
                         ComparedResourceCallStack comparedCallStack;
                         if (!resourceCallStacks.TryGetValue(key, out comparedCallStack))
                         {
-                            // The resource instances don't record the call context of their allocation.
-                            comparedCallStack = new ComparedResourceCallStack(callStack, instance.Resource, CallContext.Unknown, ComparedDataFlagSets.BasicSnapshotData);
+                            comparedCallStack = new ComparedResourceCallStack(callStack, instance.Resource, instance.CallStack.CallContext, ComparedDataFlagSets.BasicSnapshotData);
                             resourceCallStacks.Add(key, comparedCallStack);
                         }
                         comparedCallStack.AddInstance(InstanceState.Reachable, instance.Size);

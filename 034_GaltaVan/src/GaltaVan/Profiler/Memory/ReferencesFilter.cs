@@ -55,5 +55,19 @@ namespace GaltaVan.Profiler.Memory
             }
             return result;
         }
+
+        /// <summary>
+        /// The number of references added to <paramref name="toId"/>.
+        /// </summary>
+        internal int GetAdditionalReferrersCount(TypeInstanceId toId)
+        {
+            int count = 0;
+            foreach (InstanceReference reference in this.additionalReferences.Keys)
+            {
+                if (reference.ToInstance == toId)
+                    count++;
+            }
+            return count;
+        }
     }
 }

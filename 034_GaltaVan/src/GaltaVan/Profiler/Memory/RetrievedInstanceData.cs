@@ -70,11 +70,12 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
-        /// The fields retrieved so far; empty before <see cref="Init"/>.
+        /// The fields retrieved so far; null until they are retrieved (see <see cref="Init"/>),
+        /// unless the data was given its own fields.
         /// </summary>
         public RetrievedFieldDataCollection Fields
         {
-            get { return this.fields ?? RetrievedFieldDataCollection.Empty; }
+            get { return this.fields; }
         }
 
         public RetrievedFieldDataCollection InstanceFields
@@ -109,7 +110,7 @@ namespace GaltaVan.Profiler.Memory
             }
 
             if (!this.instanceId.HasValue)
-                return RetrievedFieldDataCollection.Empty;
+                return this.fields = RetrievedFieldDataCollection.Empty;
 
             this.fields = retriever.GetFields(this.type, this.instanceId, maxFields);
             return this.fields;

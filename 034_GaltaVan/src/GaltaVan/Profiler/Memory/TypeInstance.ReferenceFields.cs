@@ -55,6 +55,23 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
+        /// The number of resource instances that this instance references.
+        /// </summary>
+        public int WrappedResourceInstancesCount
+        {
+            get
+            {
+                int count = 0;
+                foreach (TypeInstanceId referenceId in this.references)
+                {
+                    if (referenceId.IsResource)
+                        count++;
+                }
+                return count;
+            }
+        }
+
+        /// <summary>
         /// The references of this instance that <paramref name="option"/> includes, once for each
         /// field that holds the reference, or once with a null field when no field is known.
         /// </summary>

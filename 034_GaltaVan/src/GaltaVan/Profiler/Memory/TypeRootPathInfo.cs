@@ -38,6 +38,16 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
+        /// The instances whose shortest root path this is.
+        /// </summary>
+        public TypeInstanceId[] GetInstances()
+        {
+            var result = new TypeInstanceId[this.instances.Count];
+            this.instances.CopyTo(result);
+            return result;
+        }
+
+        /// <summary>
         /// Counts an instance whose shortest root path this is.
         /// </summary>
         internal void E(TypeInstanceAccessor instance, bool isNew)

@@ -17,6 +17,26 @@ namespace GaltaVan.Profiler.RealTime
         {
         }
 
+        /// <summary>
+        /// The linear index of the last time at or before <paramref name="time"/> (the times rise),
+        /// or LinearIndexBase - 1 when every time held is later.
+        /// </summary>
+        public int FindLastLowerOrEqual( double time )
+        {
+            int low = LinearIndexBase;
+            int high = TotalCount - 1;
+            while( low <= high )
+            {
+                int mid = low + (high - low) / 2;
+                if( this[mid] <= time )
+                    low = mid + 1;
+                else
+                    high = mid - 1;
+            }
+
+            return high;
+        }
+
         internal override double[] FillBuffer( BJ data, int dataCount, int index )
         {
             var buffer = new double[dataCount];

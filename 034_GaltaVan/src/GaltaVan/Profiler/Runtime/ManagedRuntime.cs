@@ -24,6 +24,12 @@ namespace GaltaVan.Profiler.Runtime
         }
 
         /// <summary>
+        /// The id that the profiled process gives the runtime's app domain, which the remote
+        /// real-time service filters by; 0 (all of them) until the session sets it.
+        /// </summary>
+        public uint AppDomainId { get; internal set; }
+
+        /// <summary>
         /// Records a runtime type of this runtime; the core library's types of the primitive
         /// element types are kept for <see cref="GetPrimitiveType"/>.
         /// </summary>

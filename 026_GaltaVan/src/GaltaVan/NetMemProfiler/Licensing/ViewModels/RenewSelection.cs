@@ -21,6 +21,12 @@ namespace GaltaVan.NetMemProfiler.Licensing.ViewModels
 
         EnterRegistrationKey = 7,
 
-        NoRenewal = 8
+        NoRenewal = 8,
+
+        NeedExtensionLetter = 9,
+
+        PendingPurchase = 10,
+
+        EnterConfirmationId = 11
     }
 }

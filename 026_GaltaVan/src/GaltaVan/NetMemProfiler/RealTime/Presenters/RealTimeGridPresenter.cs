@@ -29,7 +29,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
         /// The constructor subscribes four handlers to the provider. Dispose must remove the same
         /// four, or the provider keeps this presenter alive and calls into a disposed view model.
         /// </summary>
-        internal RealTimeGridPresenter(RealTimePresenter realTimePresenter, RealTimeGridViewModel viewModel)
+        internal RealTimeGridPresenter(GaltaVan.Profiler.RealTime.Presenters.RealTimePresenter realTimePresenter, RealTimeGridViewModel viewModel)
             :base( realTimePresenter, viewModel)
         {
             this.m_realTimeDataProvider = realTimePresenter.BufferProvider;

@@ -1,3 +1,4 @@
+using GaltaVan.Charts;
 using GaltaVan.Profiler.RealTime.Series;
 using GaltaVan.Profiler.RealTime.ViewModels;
 using System;
@@ -32,13 +33,13 @@ namespace GaltaVan.NetMemProfiler.RealTime.Views
                 var axisInfo = (ChartAxisInfo)item;
 
                 // Negative order hides the axis, taking precedence over unit checks.
-                if( axisInfo.Order < 0)
+                if( axisInfo.AxisOrder < 0)
                 {
                     templateName = "hiddenAxisTemplate";
-                } else if (axisInfo.AllowedPrefix == NumericScaling.Byte)
+                } else if (axisInfo.Scaling == NumericScaling.Byte)
                 {
                     templateName = "bytesAxisTemplate";
-                } else if (axisInfo.AllowedPrefix == NumericScaling.Time)
+                } else if (axisInfo.Scaling == NumericScaling.Time)
                 {
                     templateName = "timeAxisTemplate";
                 } else

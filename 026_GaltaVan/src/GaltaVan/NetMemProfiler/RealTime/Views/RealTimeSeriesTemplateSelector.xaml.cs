@@ -1,9 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
-using ViewModels = GaltaVan.Profiler.RealTime.ViewModels;
 
 namespace GaltaVan.NetMemProfiler.RealTime.Views
 {
+    using ViewModels = GaltaVan.Profiler.RealTime.ViewModels;
+
     public class RealTimeSeriesTemplateSelector : DataTemplateSelector
     {
         public RealTimeSeriesTemplateSelector()
@@ -20,7 +21,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Views
                 string templateKey = null;
                 // The item must be a ChartSeriesInfo; any other type throws an
                 // InvalidCastException here, and a null item fails on the next line.
-                ViewModels.ChartSeriesInfo seriesInfo = (ViewModels.ChartSeriesInfo)item;
+                GaltaVan.Charts.ChartSeriesInfo seriesInfo = (GaltaVan.Charts.ChartSeriesInfo)item;
                 if (seriesInfo.ChartSeriesType == ViewModels.ChartSeriesType.Scatter)
                 {
                     templateKey = seriesInfo.IsSecondary ? "secondaryMarkerTemplate" : "markerTemplate";

@@ -343,7 +343,7 @@ namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
         public void SelectCallStackInstances(ConstructedCallStack? callStack)
         {
             var pred = new CallStackPredicate(callStack, this.PresenterSettings.FramesVisibilityLevel,
-            IncludeAllocations.None, this.Process);
+            IncludeAllocations.Direct, this.Process);
 
             this.SelectInstances(pred.PredicateFunction);
         }
@@ -591,7 +591,7 @@ namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
                                     this.resourceCallStackBrowser.StackDepth,
                                     this.resourceCallStackBrowser.FunctionVisibilityLevel, false);
                             }
-                            else if (!matchingCallStack.Matches(callStack, IncludeAllocations.None))
+                            else if (!matchingCallStack.Matches(callStack, 0))
                             {
                                 result = BrowserFindResult.MultipleEntries;
                                 matchingCallStack = null;
@@ -923,7 +923,7 @@ namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
                 // A null call stack on either side never matches, so passing null clears the
                 // instance selection.
                 return instanceCallStack is not null && this.m_callStack is not null
-                        && this.m_callStack.Matches(instanceCallStack, this.includeAllocations);
+                        && this.m_callStack.Matches(instanceCallStack, 0);
             }
         }
 

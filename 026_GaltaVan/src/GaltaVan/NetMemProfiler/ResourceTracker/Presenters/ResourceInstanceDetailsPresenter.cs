@@ -353,19 +353,19 @@ namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
             {
                 case NativeBaseType.Bool:
                     return argReader.ReadBoolean().ToString( ProfilerCultureInfo.CurrentCulture );
-                case NativeBaseType.VariantBool:
+                case NativeBaseType.VARIANT_BOOL:
                     return ( argReader.ReadInt16() != 0 ).ToString( ProfilerCultureInfo.CurrentCulture );
                 case NativeBaseType.Byte:
                     return argReader.ReadByte().ToString( ProfilerCultureInfo.CurrentCulture );
-                case NativeBaseType.SByte:
+                case NativeBaseType.Sbyte:
                     return argReader.ReadSByte().ToString( ProfilerCultureInfo.CurrentCulture );
-                case NativeBaseType.Short:
+                case NativeBaseType.Int16:
                     return argReader.ReadInt16().ToString( ProfilerCultureInfo.CurrentCulture );
-                case NativeBaseType.UShort:
+                case NativeBaseType.UInt16:
                     return argReader.ReadUInt16().ToString( ProfilerCultureInfo.CurrentCulture );
-                case NativeBaseType.Int:
+                case NativeBaseType.Int32:
                     return argReader.ReadInt32().ToString( ProfilerCultureInfo.CurrentCulture );
-                case NativeBaseType.UInt:
+                case NativeBaseType.UInt32:
                     return argReader.ReadUInt32().ToString( ProfilerCultureInfo.CurrentCulture );
                 case NativeBaseType.Int64:
                     return argReader.ReadInt64().ToString( ProfilerCultureInfo.CurrentCulture );
@@ -380,14 +380,14 @@ namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
                 // at the wrong offset.
                 case NativeBaseType.Pointer:
                     return argReader.ReadInt32().ToString( ProfilerCultureInfo.CurrentCulture );
-                case NativeBaseType.FuncPointer:
+                case NativeBaseType.UIntPtr:
                     return "0x" + argReader.ReadInt32().ToString( "x", ProfilerCultureInfo.CurrentCulture );
-                case NativeBaseType.Char:
-                case NativeBaseType.WChar_t:
+                case NativeBaseType.AnsiChar:
+                case NativeBaseType.UnicodeChar:
                     return "'" + argReader.ReadChar().ToString() + "'";
                 case NativeBaseType.Bstr:
-                case NativeBaseType.LPStr:
-                    // Bstr and LPStr values are stored as a signed 16-bit character count followed
+                case NativeBaseType.AnsiString:
+                    // Bstr and AnsiString values are stored as a signed 16-bit character count followed
                     // by the characters, read with the reader's UTF-16 encoding. A negative count
                     // marks a null string and is shown as NULL, so no characters follow it.
                     short length = argReader.ReadInt16();

@@ -9,7 +9,7 @@ namespace GaltaVan.Profiler.Memory.ViewModels
     /// nodes and the saved view state, each raising change notification only when the reference
     /// differs.
     /// </summary>
-    public class RefsViewModel<TNode> : GaltaVan.NetMemProfiler.ViewModels.ScreenViewModel
+    public class RefsViewModel<TNode> : GaltaVan.NetMemProfiler.ViewModels.ProfilerViewModelBase
         where TNode : NetMemProfiler.ViewModels.RefsNodeBase<TNode>
     {
         private TNode topNode;

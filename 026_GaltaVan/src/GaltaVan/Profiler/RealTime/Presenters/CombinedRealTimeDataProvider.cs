@@ -304,7 +304,7 @@ namespace GaltaVan.Profiler.RealTime.Presenters
 
             // With no data, full instance tracking is assumed. New type entries are created with
             // this flag.
-            m_hasFullInstanceTracking = (m_realTimeData == null) ? true : (m_realTimeData.Session.InstanceTracking == InstanceTracking.Instance);
+            m_hasFullInstanceTracking = (m_realTimeData == null) ? true : (m_realTimeData.Session.InstanceTracking == InstanceTracking.Full);
             this.BeginRetrieveEntries(false, true);
         }
 
@@ -1042,13 +1042,13 @@ namespace GaltaVan.Profiler.RealTime.Presenters
             {
                 foreach (var item in entries)
                 {
-                    if (filter.IsIncluded(item.Runtime, item.AppDomain, item.Thread))
+                    if (filter.IsIncluded(item.ExecutionContext))
                     {
                         RealTimeTypeEntry typeEntry = item as RealTimeTypeEntry;
 
                         if (typeEntry != null)
                         {
-                            var runtime = GetRuntimeBufferData(typeEntry.Runtime);
+                            var runtime = GetRuntimeBufferData(typeEntry.ExecutionContext);
                             AggregatedRealTimeTypeEntry combEntry;
 
                             if (!m_combinedTypeEntries.TryGetValue(typeEntry.Type, out combEntry))

@@ -9,9 +9,9 @@ namespace GaltaVan.Profiler.RealTime.Series
 
         protected override QueueValue GetSampleData(ref TimedSample<OperationValue> sample, ref QueueValue prevValue)
         {
-            // Passes the operation's own sample count through unchanged; the value type and the
-            // previous value are not used.
-            return new QueueValue(sample.TimeStamp, sample.Value.Value, sample.Value.SampleCount);
+            // The weight runs on with the operations counted, so the average is per operation;
+            // the value type is not used.
+            return new QueueValue(sample.TimeStamp, sample.Value.Value, prevValue.Weight + sample.Value.SampleCount);
         }
     }
 }

@@ -575,10 +575,10 @@ namespace GaltaVan.Profiler.RealTime.Series
                     }
                     else if (parsedName.KnownUnit == KnownUnit.PerSec)
                     {
-                        // A bare "/sec" is dropped from Name and becomes "{0}" in NamePerTimeUnit.
-                        // For example, "Pages/sec" gives "Pages" and "Pages{0}".
+                        // A bare "/sec" is dropped from Name and becomes "/{0}" in NamePerTimeUnit.
+                        // For example, "Pages/sec" gives "Pages" and "Pages/{0}".
                         data.Name = parsedName.ReplaceUnit("");
-                        data.NamePerTimeUnit = parsedName.ReplaceUnit("{0}");
+                        data.NamePerTimeUnit = parsedName.ReplaceUnit("/{0}");
                     }
                     break;
                 case 0x00000000:
@@ -592,7 +592,7 @@ namespace GaltaVan.Profiler.RealTime.Series
                     else if (parsedName.KnownUnit == KnownUnit.PerSec)
                     {
                         data.Name = parsedName.ReplaceUnit("");
-                        data.NamePerTimeUnit = parsedName.ReplaceUnit("{0}");
+                        data.NamePerTimeUnit = parsedName.ReplaceUnit("/{0}");
                     }
                     break;
                 default:

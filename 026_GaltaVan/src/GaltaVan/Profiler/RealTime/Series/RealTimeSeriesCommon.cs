@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using GaltaVan.Profiler.RealTime.Presenters;
+using GaltaVan.Util;
 
 namespace GaltaVan.Profiler.RealTime.Series
 {
@@ -143,6 +144,38 @@ namespace GaltaVan.Profiler.RealTime.Series
         public static string GetSeriesPresentationStyleName(ValueSeriesPresentationStyle style)
         {
             return style.ToString();
+        }
+
+        /// <summary>
+        /// The name of an item as its presentation shows it. Averages are per second and interval
+        /// counts per accumulation interval (of the recent data when isRecent): these use
+        /// namePerTimeUnit with the time unit in its {0} placeholder, "Allocations/{0}" giving
+        /// "Allocations/sec" or "Allocations/10 sec" ("s" next to a current value). Averages of
+        /// operations, the other presentations and items without a per-time name use the name.
+        /// </summary>
+        public static string GetTimeUnitText(string name, string namePerTimeUnit, RelateTimeNameType nameType,
+            SeriesPresentationType presentationType, SeriesValueType valueType, AccumulationSettings accumulationSettings, bool isRecent = false)
+        {
+            if (string.IsNullOrEmpty(namePerTimeUnit))
+                return name;
+
+            string unit = nameType == RelateTimeNameType.CurrentValue
+                ? TimeConvert.GetShortRelativeTimeName(TimeBase.SECONDS)
+                : TimeConvert.GetMediumRelativeTimeName(TimeBase.SECONDS);
+            switch (presentationType)
+            {
+                case SeriesPresentationType.Averaging:
+                    if (valueType == SeriesValueType.OperationValue)
+                        return name;
+                    return string.Format(namePerTimeUnit, unit);
+                case SeriesPresentationType.IntervalCount:
+                    double interval = accumulationSettings != null
+                        ? accumulationSettings.GetAccumulationIntervalProvider(isRecent).AccumulationInterval
+                        : 1;
+                    return string.Format(namePerTimeUnit, interval == 1 ? unit : interval.ToString("0.###") + " " + unit);
+                default:
+                    return name;
+            }
         }
     }
 }

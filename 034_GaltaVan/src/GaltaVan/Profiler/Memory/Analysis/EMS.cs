@@ -348,7 +348,6 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
         private IssueSource issueSource;
 
-        private DepthFirstSearch dfs;
         private ReferenceWalker refWalker;
 
         #endregion
@@ -366,7 +365,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// </summary>
         static EMS()
         {
-            AnalysisIssueManager.RegisterIssue(new CMS(
+            AnalysisIssueManager.RegisterIssue(new TypeInstancesAnalysisIssue(
                 InstanceIssueIds.SessionKey,
                 AnalysisInfoLevel.Information,
                 99,
@@ -377,7 +376,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                         "This {0} has {1} instances that are part of a key in an ASP.NET session.",
                         false),
                 new AnalysisIssueDescription("This instance is used as part of a key in an ASP.NET session.", true)));
-            AnalysisIssueManager.RegisterIssue(new CMS(
+            AnalysisIssueManager.RegisterIssue(new TypeInstancesAnalysisIssue(
                 InstanceIssueIds.SessionValue,
                 AnalysisInfoLevel.Information,
                 98,
@@ -392,7 +391,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
             AnalysisIssueManager.RegisterIssue(new SessionStateSummaryIssue());
             AnalysisIssueManager.RegisterIssue(new SessionStateInstanceIssue());
 
-            AnalysisIssueManager.RegisterIssue( new CMS(
+            AnalysisIssueManager.RegisterIssue( new TypeInstancesAnalysisIssue(
                 InstanceIssueIds.CacheKey,
                 AnalysisInfoLevel.Information,
                 89,
@@ -403,7 +402,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                         "This {0} has {1:N0} instances that are part of a key in the ASP.NET cache.",
                         false),
                 new AnalysisIssueDescription("This instance is used as part of a key in the ASP.NET cache.", true)));
-            AnalysisIssueManager.RegisterIssue( new CMS(
+            AnalysisIssueManager.RegisterIssue( new TypeInstancesAnalysisIssue(
                 InstanceIssueIds.CacheValue,
                 AnalysisInfoLevel.Information,
                 88,
@@ -438,7 +437,6 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 this.RegisterInstancesTypes(SessionValue, inProcSessionStateType, false);
 
             this.refWalker = new ReferenceWalker(this.Comparison, null, this.OpToken);
-            this.dfs = new DepthFirstSearch(this.Comparison, this.NodeFactory);
             this.issueSource = new IssueSource(this.Process, this.Comparison);
         }
 
@@ -511,14 +509,14 @@ namespace GaltaVan.Profiler.Memory.Analysis
             // snapshot it also needs at least one new instance.
             if( this.sessionCount.InstanceCount > 0 )
             {
-            if ((!this.Snapshot.IsDifference) || 
+            if ((!this.Analyser.OnlyNew) || 
                     (this.sessionNewCount.InstanceCount > 0))
             {
                 if (!this.IsIssueIgnored(SummaryIssueIds.SessionState, null))
                 {
                         // Session state types sort first, and the remaining types follow by
                         // descending hit count.
-                        ManagedType[] typeIds = JMS.CreateArray(sessionTypes.Keys);
+                        ManagedType[] typeIds = new List<ManagedType>(sessionTypes.Keys).ToArray();
                         Array.Sort(typeIds, this.compareSessionTypesById);
 
                         List<IssueLink> links = new List<IssueLink>();
@@ -536,12 +534,12 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
             if( this.cacheCount.InstanceCount > 0 )
             {
-            if ((!this.Snapshot.IsDifference) || 
+            if ((!this.Analyser.OnlyNew) || 
                     (this.cacheNewCount.InstanceCount > 0))
             {
                 if (!this.IsIssueIgnored(SummaryIssueIds.CacheSummary, null))
                 {
-                        ManagedType[] typeIds = JMS.CreateArray(cacheTypes.Keys);
+                        ManagedType[] typeIds = new List<ManagedType>(cacheTypes.Keys).ToArray();
                         Array.Sort(typeIds, this.compareCacheTypesById);
 
                     CacheSummaryData sms = new CacheSummaryData( this.cacheCount.InstanceCount, this.cacheNewCount.InstanceCount,
@@ -577,7 +575,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                         using( InstanceSet cacheEntryIgnore = this.Comparison.CreateInstanceSet() )
                 {
 
-                            this.dfs.Walk(childrenIgnore, this.inProcSessionStateInstances);
+                            this.walkReachable(childrenIgnore, this.inProcSessionStateInstances);
 
                             foreach (TypeInstanceId instance in typeInstances)
                     {
@@ -598,6 +596,16 @@ namespace GaltaVan.Profiler.Memory.Analysis
         }
 
         /// <summary>
+        /// Fills <paramref name="reached"/> with the instances reachable from the start instances,
+        /// the start instances included.
+        /// </summary>
+        private void walkReachable(IEnumerable<TypeInstanceId> startIds, InstanceSet reached)
+        {
+            this.refWalker.BeginVisit(startIds, true, id => ReferenceWalkerAction.Follow);
+            reached.UnionWith(this.refWalker.CreateVisitedSet());
+        }
+
+        /// <summary>
         /// Walks the key and the value of each stored session item and records one SessionState
         /// instance issue with that root's totals. A root whose item storage cannot be resolved
         /// gets no issue.
@@ -613,7 +621,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
             TypeInstanceAccessor instanceAccessor = this.GetInProcSession(instance);
 
-            if( instanceAccessor.IsValid )
+            if( instanceAccessor.HasInstanceData )
             {
                 // The totals only include instances that are counted for the first time. An object
                 // already counted through an earlier root adds nothing here.
@@ -622,7 +630,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 soCallback.TotalSize = 0;
                 soCallback.NewSize = 0;
 
-                foreach (TypeInstanceId soStorage in instanceAccessor.EnumerateInstances(null))
+                foreach (TypeInstanceId soStorage in instanceAccessor.GetReferences(null))
                 {
                     TypeInstanceId key = this.GetReferencedInstance(soStorage, "Key");
                     if (key != TypeInstanceId.Empty)
@@ -632,10 +640,12 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     this.refWalker.WalkReferences(value, true, new ReferenceWalkerCallback(soCallback.CallbackValue));
                 }
 
-                this.Result.AddInstanceIssue(
+                this.Result.BH(
                     InstanceIssueIds.SessionState,
                     instance,
                     null,
+                    null,
+                    0,
                     new SessionStateData(
                         soCallback.TotalCount, soCallback.NewCount,
                         soCallback.TotalSize, soCallback.NewSize,
@@ -652,7 +662,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
             ICollection<TypeInstanceId> typeInstances = this.GetInstances(SessionKey);
 
             // Limits the callbacks to instances reachable from cache entries.
-            this.dfs.Walk(this.Comparison.CreateInstanceSet(typeInstances), this.cacheEntryTypeInstances);
+            this.walkReachable(this.Comparison.CreateInstanceSet(typeInstances), this.cacheEntryTypeInstances);
 
             using (InstanceSet generalSessionIgnore = this.Comparison.CreateInstanceSet())
             {
@@ -707,7 +717,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 }
             }
 
-            return TypeInstanceAccessor.Empty;
+            return default(TypeInstanceAccessor);
         }
 
         /// <summary>

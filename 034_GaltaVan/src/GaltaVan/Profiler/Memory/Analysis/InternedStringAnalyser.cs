@@ -63,10 +63,8 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
         protected override void Initialize()
         {
-            // Reads TypeMatcher before types are matched; the result is discarded.
-            _ = this.TypeMatcher;
-            var stringType = GetMatchedType("System.String,mscorlib");
-            mStringArrayType = GetMatchedType("System.Object[],mscorlib");
+            var stringType = MatchType("System.String,mscorlib");
+            mStringArrayType = MatchType("System.Object[],mscorlib");
 
             // Both types are required; when either is missing, no instances are registered and
             // Analyse returns at once.
@@ -81,30 +79,14 @@ namespace GaltaVan.Profiler.Memory.Analysis
             if (!mHasStringArrayType)
                 return; // Can't proceed without a string[] type
 
-            TypeInstancesAnalyzer analyser = Comparison.TypeInstancesAnalyzer;
-
-            ReferencesFilter referencesFilter = null;
-            if (analyser != null)
-            {
-                referencesFilter = analyser.ReferencesFilter;
-            }
-
-            var referenceTo = Comparison.ReferenceTo;
-
-            // The enumerators are made once and retargeted for each item, not created anew per
-            // string.
-            var internedReferrers = referenceTo.Referrers(referencesFilter);
-            var internedRootedAsReferrers = referenceTo.RootedAsReferrers(referencesFilter);
+            ReferencesFilter referencesFilter = Comparison.ReferencesFilter;
 
             foreach (var item in GetInstances(mInternedStringMatcherId))
             {
-                internedReferrers.SetTargetTypeInstance(item);
-                while (internedReferrers.MoveNext())
+                foreach (TypeInstanceId internedRootId in GetTypeInstanceAccessor(item).GetReferrers(referencesFilter))
                 {
-                    TypeInstanceId internedRootId = internedReferrers.Current;
-
                     // It could be a GC static which is contained in a array which is then referenced by a actual root.
-                    if (IsPinnedInternedStringArray(internedRootId, internedRootedAsReferrers))
+                    if (IsPinnedInternedStringArray(internedRootId, referencesFilter))
                         AddInstanceIssue(InstanceIssueIds.InternedString, item);
                 }
             }
@@ -114,7 +96,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// True only for a pinned, live instance assignable to the object array type whose single
         /// root is a GC handle and whose rooted-as referrers are all strings.
         /// </summary>
-        bool IsPinnedInternedStringArray(TypeInstanceId typeInstance, ReferenceTo.RootedAsReferrersEnumerator internedRootedAsReferrer)
+        bool IsPinnedInternedStringArray(TypeInstanceId typeInstance, ReferencesFilter referencesFilter)
         {
             bool result;
             // Cached entries hold both true and false results, so a referrer is fully evaluated at
@@ -127,15 +109,15 @@ namespace GaltaVan.Profiler.Memory.Analysis
             var itemState = item.State;
             var compState = Comparison;
 
-            // Check if instance is pinned and live (i.e. it was created after calling Start tracing)
-            if ((itemState & InstanceState.Pinned) != 0 && compState.IsItemLive(itemState))
+            // Check if instance is pinned and live (reachable)
+            if ((itemState & InstanceState.Pinned) != 0 && item.IsReachable)
             {
                 var manProcess = Process;
                 var manType = manProcess.GetManagedType(item.TypeId);
 
                 if (mStringArrayType.IsAssignableFrom(manType))
                 {
-                    var referrers = compState.RootReferrersIndex.GetReferrers(typeInstance.ToValue());
+                    var referrers = compState.EI.GetRootReferrers(typeInstance.ToValue());
 
                     // Exactly one root, and it must be a GC handle; several roots or any other
                     // root type leave result false.
@@ -143,13 +125,8 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     {
                         result = true;
 
-                        // The enumerator passed in is shared with Analyse, so retargeting it here
-                        // resets its earlier state.
-                        internedRootedAsReferrer.SetTargetTypeInstance(typeInstance);
-
-                        while (internedRootedAsReferrer.MoveNext())
+                        foreach (TypeInstanceId internedRootId in item.GetReferences(referencesFilter))
                         {
-                            var internedRootId = internedRootedAsReferrer.Current;
 
                             var internedRootInfo = GetTypeInstanceAccessor(internedRootId);
                             var internedRootManType = manProcess.GetRuntimeType(internedRootInfo.TypeId);

@@ -280,6 +280,45 @@ namespace GaltaVan.Profiler.Memory.Analysis
         }
 
         /// <summary>
+        /// The first instance field of the matched type (declared by it or a base type) that
+        /// <paramref name="match"/> accepts; null when there is none.
+        /// </summary>
+        protected MatchedField GetField(MatchedType type, Predicate<StructuredField> match)
+        {
+            if (type == null)
+                return null;
+
+            foreach (RuntimeType runtimeType in type.RuntimeTypes)
+            {
+                for (RuntimeType t = runtimeType; t != null; t = t.BaseType)
+                {
+                    foreach (TypeField field in t.GetInstanceFields())
+                    {
+                        if (field.FieldType != null && match(new StructuredField(field, null)))
+                            return new MatchedField(t, field);
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The first instance field of <paramref name="type"/> whose declared type is
+        /// <paramref name="fieldType"/> or derives from it.
+        /// </summary>
+        protected MatchedField GetField(MatchedType type, MatchedType fieldType)
+        {
+            if (fieldType == null)
+                return null;
+            return this.GetField(type, f => fieldType.IsMatch(f.Field.FieldType));
+        }
+
+        protected MatchedField GetField(Type type, Type fieldType)
+        {
+            return this.GetField(this.MatchType(type), this.MatchType(fieldType));
+        }
+
+        /// <summary>
         /// The instance that the reference <paramref name="field"/> of an instance points at, read from
         /// the instance data of the primary snapshot; Empty when the instance, its data or the field is
         /// missing, so that lookups can be chained.

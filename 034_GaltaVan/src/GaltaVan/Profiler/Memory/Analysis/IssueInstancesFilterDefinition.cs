@@ -17,7 +17,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
     /// </summary>
     internal class IssueInstancesFilterDefinition : AnalysisInstancesFilterDefinition
     {
-        internal IssueInstancesFilterDefinition(InternalAnalysisIssue issue, PersistableType persistableType)
+        internal IssueInstancesFilterDefinition(AnalysisIssue issue, PersistableType persistableType)
             : base(issue, persistableType)
         {
         }

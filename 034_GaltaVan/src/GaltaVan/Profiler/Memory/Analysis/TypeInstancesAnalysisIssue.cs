@@ -23,7 +23,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
         public override TypeInstancesFilterDefinition CreateFilter(PersistableType type)
         {
-            return new EDQ(this, type);
+            return new IssueInstancesFilterDefinition(this, type);
         }
     }
 }

@@ -20,6 +20,7 @@ namespace GaltaVan.Profiler.Memory.ResourceTracker
         private readonly ResourceInstanceId outerInstanceId;
         private List<ResourceInstanceId> innerInstances;
         private bool isNew;
+        private byte[] argumentData;
 
         protected ResourceInstanceBase(ResourceInstanceId instanceId, UnmanagedResource resource, ulong unmanagedInstanceId,
             long size, CallStack callStack, ResourceInstanceId outerInstanceId)
@@ -62,6 +63,32 @@ namespace GaltaVan.Profiler.Memory.ResourceTracker
         public CallStack CallStack
         {
             get { return this.callStack; }
+        }
+
+        /// <summary>
+        /// The call stack that allocated the instance, in the given process; null when it is not known.
+        /// </summary>
+        public CallStack GetCallStack(ProfiledProcess process)
+        {
+            if (this.callStack == null || process == null)
+                return this.callStack;
+            CallStack processCallStack = new CallStack(process);
+            processCallStack.SetCallStackId(this.callStack.B);
+            return processCallStack;
+        }
+
+        /// <summary>
+        /// The stored values of the creation function's parameters that are marked
+        /// StoreWithResource, in declaration order; empty when none were stored.
+        /// </summary>
+        public byte[] GetArgumentData()
+        {
+            return this.argumentData ?? new byte[0];
+        }
+
+        internal void SetArgumentData(byte[] argumentData)
+        {
+            this.argumentData = argumentData;
         }
 
         /// <summary>

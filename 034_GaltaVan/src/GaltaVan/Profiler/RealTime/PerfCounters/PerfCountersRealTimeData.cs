@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using GaltaVan.Threading;
 
@@ -27,6 +28,17 @@ namespace GaltaVan.Profiler.RealTime.PerfCounters
         public event EventHandler AvailableBuffersChanged;
 
         public TimeCollection ReportTimes { get; }
+
+        private readonly List<CollectedPerformanceCounter> collectedCounters = new List<CollectedPerformanceCounter>();
+
+        /// <summary>The counters collected in the session, in the order they were added; read under the read lock.</summary>
+        public ICollection<CollectedPerformanceCounter> CollectedCounters => this.collectedCounters;
+
+        internal void AddCollectedCounter(CollectedPerformanceCounter counter)
+        {
+            this.collectedCounters.Add(counter);
+            this.CollectedCountersChanged?.Invoke(this, EventArgs.Empty);
+        }
 
         public AcquiredReadLock EnterRead()
         {

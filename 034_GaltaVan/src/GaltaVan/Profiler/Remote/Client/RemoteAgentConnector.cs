@@ -133,6 +133,53 @@ namespace GaltaVan.Profiler.Remote.Client
             get { return this.GetService<IClientFileDownloadService>(FileDownloadServiceName); }
         }
 
+        /// <summary>
+        /// The credentials that the connection to the agent is made with.
+        /// </summary>
+        public IRemoteProfilingCredentialsProvider CredentialsProvider
+        {
+            get { return this.connection.CredentialsProvider; }
+        }
+
+        /// <summary>
+        /// The connection and the agent as a project stores them.
+        /// </summary>
+        public GaltaVan.NetMemProfiler.Core.Serialization.RemoteAgentConnectionInfo ConnectionInfo
+        {
+            get
+            {
+                var info = new GaltaVan.NetMemProfiler.Core.Serialization.RemoteAgentConnectionInfo
+                {
+                    ConnectionName = this.connection.Name,
+                    ConnectionType = this.connection.ConnectionType?.Name,
+                    AgentId = this.agentId.ToString()
+                };
+                var directSettings = this.connection.Settings as DirectRemoteProfilingConnectionSettings;
+                if (directSettings != null)
+                {
+                    info.Settings = new GaltaVan.NetMemProfiler.Core.Serialization.DirectRemoteProfilingConnectionSettings
+                    {
+                        ServerName = directSettings.ServerName,
+                        ServerPort = directSettings.ServerPort
+                    };
+                }
+                return info;
+            }
+        }
+
+        /// <summary>
+        /// The session service, once the agent is connected; null when it is not being connected.
+        /// </summary>
+        internal Task<IProfilerSessionServiceClient> GetSessionServiceAsync(CancellationToken cancellationToken)
+        {
+            return this.GetServiceAsync<IProfilerSessionServiceClient>(ProfilerSessionServiceName, cancellationToken);
+        }
+
+        internal Task<IProfilerRealTimeServiceClient> GetRealTimeServiceAsync(CancellationToken cancellationToken)
+        {
+            return this.GetServiceAsync<IProfilerRealTimeServiceClient>(ProfilerRealTimeServiceName, cancellationToken);
+        }
+
         internal Task<IClientFileDownloadService> GetServiceClientAsync(CancellationToken cancellationToken)
         {
             return this.GetServiceAsync<IClientFileDownloadService>(FileDownloadServiceName, cancellationToken);

@@ -21,8 +21,8 @@ namespace GaltaVan.Profiler.RealTime.ViewModels.Design
     public class DesignRealTimeSeriesSettingsViewModel : RealTimeSeriesSettingsViewModel
     {
         /// <summary>
-        /// Uses a managed statistics category and the current-session flag so the settings view
-        /// shows its live-session layout.
+        /// Uses a managed statistics category and the full settings (not only the layout), as for
+        /// a live session.
         /// </summary>
         public DesignRealTimeSeriesSettingsViewModel()
             : base(RealTimeSummaryViewModel.Create(new FieldCaptions(), true),
@@ -30,7 +30,7 @@ namespace GaltaVan.Profiler.RealTime.ViewModels.Design
                   new RealTimeSeriesCategorySettings(ManagedStatisticsSeriesFactory.FactoryId,
                                                      ManagedStatisticsSeriesFactory.CategoryKey,
                                                      "Managed statistics"),
-                  isCurrentSession: true)
+                  onlyLayout: false)
         {
         }
     }
