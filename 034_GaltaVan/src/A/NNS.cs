@@ -464,7 +464,7 @@ namespace A {
                             this.SetSessionFileHeader(sessionSync.Header);
                         }
                         if(sessionSync.Settings != null) {
-                            this.Settings.Assign(new SessionSettings(sessionSync.Settings), null);
+                            this.Settings.Assign(new SessionSettings(sessionSync.Settings));
                         }
 
                         if(sessionSync.StartInfos != null) {

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -83,6 +84,12 @@ namespace GaltaVan.Tests.Analysers
 			Assert.Equal(InstanceIssueIds.CacheValue, IssueOf(result, 6));
 			Assert.Equal(InstanceIssueIds.CacheValue, IssueOf(result, 7));
 			Assert.Empty(result.GetInstanceIssues(Id(8)));
+
+			// The issue's filter lists the instances that have it in the active analysis result.
+			await comparison.SetActiveAnalysisResultAsync(result, false, new OpInfo().Token);
+			ITypeInstancesFilter filter = Assert.Single(result.GetInstanceIssues(Id(7))).Issue.CreateFilter(null).CreateFilter(comparison, new OpInfo().Token);
+			Assert.Equal(new object[] { 6u, 7u }, new TypeInstanceFilterSelector(comparison).PerformActionIf<object>(
+				filter, true, true, false, null, (record, state) => record.TypeInstanceId, null, new OpInfo().Token).OrderBy(id => id));
 		}
 	}
 }

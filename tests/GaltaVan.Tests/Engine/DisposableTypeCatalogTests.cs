@@ -44,6 +44,21 @@ namespace GaltaVan.Tests.Engine
 		}
 
 		[Fact]
+		public void AScannedTypeTakesTheDisposeMethodsOfItsCataloguedBaseType()
+		{
+			DisposableTypeCatalog catalog = Read(
+				"<DisposableTypes><DisposableAssemblyInfo AssemblyName='System'>" +
+				"<DisposableTypeInfo TypeName='System.ComponentModel.Component' AdditionalDisposeMethods='Close()' />" +
+				"<DisposableTypeInfo TypeName='System.Timers.Timer' />" +
+				"</DisposableAssemblyInfo></DisposableTypes>");
+			catalog.ProcessAssembly(typeof(System.Timers.Timer).Assembly);
+
+			// Timer's own Close() is found through the base type's entry.
+			Assert.Equal(new[] { "Close()", "Dispose(bool)" },
+				catalog.GetDisposabilityDetectionInfo(catalog.Find("System.Timers.Timer", "System")).InvokedMethods);
+		}
+
+		[Fact]
 		public void AWrittenCatalogReadsBackTheSameFacts()
 		{
 			var text = new StringWriter();

@@ -151,6 +151,14 @@ namespace GaltaVan.Profiler
             return changed;
         }
 
+        /// <summary>
+        /// Tells the listeners that the snapshots' data has changed.
+        /// </summary>
+        internal void OnSnapshotsChanged()
+        {
+            this.SnapshotsChanged?.Invoke(this, EventArgs.Empty);
+        }
+
         public bool ContainsSnapshot(SnapshotHeader snapshotHeader)
         {
             lock (this.snapshotHeaders)

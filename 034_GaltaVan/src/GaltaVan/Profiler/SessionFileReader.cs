@@ -106,7 +106,7 @@ namespace GaltaVan.Profiler
         /// Puts the types of a process's instances, with their base types, in the process's type
         /// list, where the analysers look for types.
         /// </summary>
-        private static void AddTypes(ProfiledProcess process, InstanceSnapshot instances)
+        internal static void AddTypes(ProfiledProcess process, InstanceSnapshot instances)
         {
             foreach (TypeInstance instance in instances.Instances)
             {
@@ -133,7 +133,7 @@ namespace GaltaVan.Profiler
             return index >= 0 ? items[index] : null;
         }
 
-        private void ReadMetadata(Stream stream)
+        internal void ReadMetadata(Stream stream)
         {
             using (BinaryReader reader = CreateReader(stream))
             {
@@ -172,7 +172,7 @@ namespace GaltaVan.Profiler
             }
         }
 
-        private void ReadInstances(Stream stream, InstanceSnapshot instances)
+        internal void ReadInstances(Stream stream, InstanceSnapshot instances)
         {
             using (BinaryReader reader = CreateReader(stream))
             {
@@ -192,7 +192,7 @@ namespace GaltaVan.Profiler
             }
         }
 
-        private void ReadRoots(Stream stream, InstanceSnapshot instances)
+        internal void ReadRoots(Stream stream, InstanceSnapshot instances)
         {
             using (BinaryReader reader = CreateReader(stream))
             {
@@ -213,7 +213,7 @@ namespace GaltaVan.Profiler
             }
         }
 
-        private static void ReadFieldValues(Stream stream, InstanceSnapshot instances)
+        internal static void ReadFieldValues(Stream stream, InstanceSnapshot instances)
         {
             using (BinaryReader reader = CreateReader(stream))
             {

@@ -66,8 +66,6 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         public System.Windows.Media.ImageSource FieldsImage { get; }
 
-        public bool IsTruncated { get; }
-
         /// <summary>
         /// The nodes referenced by this one: the children, filled in place once retrieved.
         /// </summary>

@@ -68,8 +68,6 @@ namespace GaltaVan.NetMemProfiler.ViewModels
 
         public ReadOnlyCollection<StructuredField> Fields { get; }
 
-        public bool IsTruncated { get; }
-
         public bool IsRootReference => this.RootReferer != null;
 
         /// <summary>

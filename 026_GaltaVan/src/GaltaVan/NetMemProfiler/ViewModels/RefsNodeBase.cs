@@ -46,7 +46,10 @@ namespace GaltaVan.NetMemProfiler.ViewModels
             }
         }
 
-        private bool IsTruncated { get; }
+        /// <summary>
+        /// Set by the derived node on the text row that stands for the children left out.
+        /// </summary>
+        public bool IsTruncated { get; protected set; }
 
         private void InitChildren()
         {

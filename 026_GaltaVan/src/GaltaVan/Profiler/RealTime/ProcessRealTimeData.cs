@@ -13,7 +13,7 @@ namespace GaltaVan.Profiler.RealTime
     /// The real-time data of a profiled process: the report times that the real-time data of its
     /// runtimes and resources index by. Readers hold the read lock while they read.
     /// </summary>
-    public class ProcessRealTimeData
+    public partial class ProcessRealTimeData
     {
         private readonly ReaderWriterLock dataLock = new ReaderWriterLock();
 

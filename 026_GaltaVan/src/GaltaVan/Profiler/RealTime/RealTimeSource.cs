@@ -215,7 +215,7 @@ namespace GaltaVan.Profiler.RealTime
                         this.seriesCache.Clear();
 
                         // Update real time data in case it has changed...
-                        this.PerfCounters = this.resolvedSession?.RealTimeData.PerfCountersRealTimeData;
+                        this.PerfCounters = this.resolvedSession?.RealTimeData?.PerfCountersRealTimeData;
 
                         this.UpdateProcesses();
                         this.NotifyTimeOffsetsChanged();

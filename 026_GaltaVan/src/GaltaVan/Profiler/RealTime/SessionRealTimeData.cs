@@ -16,12 +16,14 @@ namespace GaltaVan.Profiler.RealTime
         private readonly HashSet<ProfiledProcess> processes = new HashSet<ProfiledProcess>();
         private readonly ActiveSession session;
         private volatile bool hasRealTimeData;
+        private InstanceTracking instanceTracking;
 
         internal SessionRealTimeData(ActiveSession session)
         {
             if (session == null)
                 throw new ArgumentNullException(nameof(session));
             this.session = session;
+            this.instanceTracking = session.InstanceTracking;
             session.ProcessesChanged += this.Session_ProcessesChanged;
             this.Session_ProcessesChanged(session, EventArgs.Empty);
         }
@@ -104,10 +106,19 @@ namespace GaltaVan.Profiler.RealTime
         /// </summary>
         public bool IsRealTimeSeriesAvailable(FullRealTimeItemKey key)
         {
-            if (key.FactoryId != KnownRealTimeSeriesFactories.ManagedSeries || this.session.InstanceTracking == InstanceTracking.Full)
+            if (key.FactoryId != KnownRealTimeSeriesFactories.ManagedSeries || this.instanceTracking == InstanceTracking.Full)
                 return true;
             lock (FullInstanceTrackingKeys)
                 return !FullInstanceTrackingKeys.Contains(key.ItemKey);
+        }
+
+        /// <summary>
+        /// Takes the instance tracking of the session once the profiling run has reported it (a
+        /// remote session); it decides which series are available.
+        /// </summary>
+        internal void NS(InstanceTracking instanceTracking)
+        {
+            this.instanceTracking = instanceTracking;
         }
 
         /// <summary>

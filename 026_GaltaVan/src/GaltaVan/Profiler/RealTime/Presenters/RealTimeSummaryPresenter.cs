@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using GaltaVan.Diagnostics;
@@ -7,6 +8,8 @@ using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.Profiler.RealTime.Series;
 using GaltaVan.Profiler.RealTime.ViewModels;
 using GaltaVan.Profiler.Storage;
+using GaltaVan.Services;
+using GaltaVan.Threading;
 
 namespace GaltaVan.Profiler.RealTime.Presenters
 {
@@ -23,6 +26,10 @@ namespace GaltaVan.Profiler.RealTime.Presenters
         private readonly ISessionFileManager? sessionFileManager;
         private IProfilerStorageProvider<RealTimeLayoutsStorage, RealTimePresentationLayout>? layoutStorageProvider;
         private RealTimePresentationLayout? observedLayout;
+        private readonly IProfilerMainPresenter? mainPresenter;
+        private readonly ThrottledUpdater? updateScheduler;
+        private readonly EventHandler sourceChangedHandler;
+        private int itemsVersion;
 
         public RealTimeSummaryPresenter(IProfilerMainPresenter mainPresenter,
             RealTimeSeriesFactoryManager seriesFactoryManager,
@@ -32,6 +39,8 @@ namespace GaltaVan.Profiler.RealTime.Presenters
         {
             ArgumentChecker.NotNull(mainPresenter, nameof(mainPresenter));
             this.seriesUpdater = seriesUpdater;
+            this.mainPresenter = mainPresenter;
+            this.updateScheduler = new ThrottledUpdater();
         }
 
         public RealTimeSummaryPresenter(ISessionFileManager sessionFileManager,
@@ -51,6 +60,8 @@ namespace GaltaVan.Profiler.RealTime.Presenters
             this.seriesFactoryManager = seriesFactoryManager;
             this.viewModel = viewModel;
             this.viewModel.PropertyChanged += this.ViewModel_PropertyChanged;
+            // Sources raise SourceChanged on the threads that report their data.
+            this.sourceChangedHandler = SyncContextEx.Current.CreateEventHandler(this.Source_SourceChanged);
         }
 
         /// <summary>
@@ -215,7 +226,7 @@ namespace GaltaVan.Profiler.RealTime.Presenters
             if (this.observedLayout != null)
             {
                 this.observedLayout.ItemChanged -= this.SelectedLayout_Changed;
-                this.observedLayout.ItemsChanged -= this.SelectedLayout_Changed;
+                this.observedLayout.ItemsChanged -= this.SelectedLayout_ItemsChanged;
             }
 
             this.observedLayout = this.SelectedLayout;
@@ -223,16 +234,19 @@ namespace GaltaVan.Profiler.RealTime.Presenters
             if (this.observedLayout != null)
             {
                 this.observedLayout.ItemChanged += this.SelectedLayout_Changed;
-                this.observedLayout.ItemsChanged += this.SelectedLayout_Changed;
+                this.observedLayout.ItemsChanged += this.SelectedLayout_ItemsChanged;
             }
 
             this.UpdateCategories();
+            this.UpdateSources();
+            this.UpdateItems();
             this.SelectedLayoutChanged?.Invoke(this, EventArgs.Empty);
             this.SeriesUpdated?.Invoke(this, EventArgs.Empty);
         }
 
         private void UpdateCategories()
         {
+            this.DisposeItems();
             this.viewModel.SeriesCategories.Clear();
             if (this.observedLayout != null)
             {
@@ -253,8 +267,153 @@ namespace GaltaVan.Profiler.RealTime.Presenters
                 this.UpdateCategories();
             }
 
+            this.UpdateIncludedSources();
             this.LayoutModified?.Invoke(this, EventArgs.Empty);
             this.SeriesUpdated?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// A source, series or group added to the layout or removed from it gets its view models.
+        /// </summary>
+        private void SelectedLayout_ItemsChanged(object sender, EventArgs e)
+        {
+            if (this.observedLayout != null
+                && !this.viewModel.Sources.Select(s => s.SourceItem).SequenceEqual(this.observedLayout.Sources))
+            {
+                this.UpdateSources();
+            }
+
+            this.SelectedLayout_Changed(sender, e);
+            this.UpdateItems();
+        }
+
+        /// <summary>
+        /// One source view model for each source of the selected layout: a source without a
+        /// session follows the primary session of the comparison, a recorded session is looked up
+        /// among the open ones, else loaded (its SourceChanged then brings its series).
+        /// </summary>
+        private void UpdateSources()
+        {
+            this.ReleaseSources();
+            var sourceVms = new List<RealTimeSourceViewModel>();
+            if (this.observedLayout != null)
+            {
+                var comparison = this.mainPresenter?.Comparison;
+                var fileManager = this.sessionFileManager ?? GaltaVan.NetMemProfiler.SessionFileManager.Current;
+                foreach (var item in this.observedLayout.Sources)
+                {
+                    var source = new RealTimeSource(item.SourceReference, comparison, this.updateScheduler);
+                    source.SourceChanged += this.sourceChangedHandler;
+                    if (item.SourceReference.Session != null && fileManager != null && !source.QuickResolve(fileManager, comparison))
+                    {
+                        _ = source.ResolveAsync(fileManager, comparison, new OpInfo().Token);
+                    }
+
+                    sourceVms.Add(new RealTimeSourceViewModel(item, source));
+                }
+            }
+
+            this.viewModel.Sources.Update(sourceVms);
+            this.UpdateIncludedSources();
+        }
+
+        private void UpdateIncludedSources()
+        {
+            var included = this.viewModel.Sources.Where(s => s.IsIncluded).ToArray();
+            if (!included.SequenceEqual(this.viewModel.IncludedSources))
+            {
+                this.viewModel.IncludedSources.Update(included);
+            }
+        }
+
+        private void ReleaseSources()
+        {
+            foreach (var sourceVm in this.viewModel.Sources)
+            {
+                sourceVm.Source.SourceChanged -= this.sourceChangedHandler;
+                sourceVm.Source.Release();
+            }
+        }
+
+        /// <summary>
+        /// Fills each category with the view models of its series and groups (a group followed by
+        /// its series), described by the first source that knows them; an item that no source
+        /// knows yet is left out until its source changes. A later update discards the result of
+        /// an earlier one still running.
+        /// </summary>
+        private async void UpdateItems()
+        {
+            int version = ++this.itemsVersion;
+            var sources = this.viewModel.Sources.Select(s => s.Source).ToArray();
+            var nameProvider = this.mainPresenter?.NameProvider;
+            var built = new List<KeyValuePair<RealTimeSeriesCategoryViewModel, List<RealTimeItemViewModel>>>();
+            try
+            {
+                foreach (var categoryVm in this.viewModel.SeriesCategories.ToArray())
+                {
+                    var items = new List<RealTimeItemViewModel>();
+                    built.Add(new KeyValuePair<RealTimeSeriesCategoryViewModel, List<RealTimeItemViewModel>>(categoryVm, items));
+                    foreach (var settings in categoryVm.Settings.Items.ToArray())
+                    {
+                        var description = await this.seriesFactoryManager.GetDescriptionAsync(sources, settings, nameProvider);
+                        if (description is RealTimeGroupDescription groupDescription && settings is RealTimeSeriesGroup groupSettings)
+                        {
+                            var groupVm = RealTimeGroupViewModel.Create(groupDescription, groupSettings, categoryVm.Settings);
+                            items.Add(groupVm);
+                            foreach (var seriesSettings in groupSettings.Series.ToArray())
+                            {
+                                if (await this.seriesFactoryManager.GetDescriptionAsync(sources, seriesSettings, nameProvider) is RealTimeSeriesDescription groupedDescription)
+                                {
+                                    var seriesVm = RealTimeSeriesViewModel.Create(groupedDescription, seriesSettings, categoryVm.Settings);
+                                    seriesVm.Group = groupVm;
+                                    seriesVm.UseGroupAsParent = true;
+                                    groupVm.ChildItems.Add(seriesVm);
+                                    items.Add(seriesVm);
+                                }
+                            }
+                        }
+                        else if (description is RealTimeSeriesDescription seriesDescription && settings is RealTimeSeriesSettings seriesSettings)
+                        {
+                            items.Add(RealTimeSeriesViewModel.Create(seriesDescription, seriesSettings, categoryVm.Settings));
+                        }
+                    }
+                }
+            }
+            catch (Exception ex) when (!ExceptionManager.IsFatalException(ex))
+            {
+                ExceptionManager.UnexpectedException(ex);
+                version = -1;
+            }
+
+            if (version != this.itemsVersion)
+            {
+                built.SelectMany(b => b.Value).ToList().ForEach(i => i.Dispose());
+                return;
+            }
+
+            this.DisposeItems();
+            foreach (var categoryItems in built)
+            {
+                categoryItems.Key.VisibleItems.Update(categoryItems.Value);
+            }
+
+            this.SeriesUpdated?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void DisposeItems()
+        {
+            foreach (var item in this.viewModel.EnumItems().ToArray())
+            {
+                item.Dispose();
+            }
+        }
+
+        private void Source_SourceChanged(object sender, EventArgs e)
+        {
+            if (this.viewModel.Sources.Any(s => s.Source == sender))
+            {
+                this.UpdateItems();
+            }
         }
 
         private void LayoutItem_ModifiedChanged(object sender, EventArgs e)
@@ -278,9 +437,13 @@ namespace GaltaVan.Profiler.RealTime.Presenters
             if (this.observedLayout != null)
             {
                 this.observedLayout.ItemChanged -= this.SelectedLayout_Changed;
-                this.observedLayout.ItemsChanged -= this.SelectedLayout_Changed;
+                this.observedLayout.ItemsChanged -= this.SelectedLayout_ItemsChanged;
                 this.observedLayout = null;
             }
+
+            this.itemsVersion++;
+            this.DisposeItems();
+            this.ReleaseSources();
         }
     }
 }

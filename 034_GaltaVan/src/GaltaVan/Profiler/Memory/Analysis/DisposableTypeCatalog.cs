@@ -317,7 +317,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
         private static string TypeName(Type type)
         {
-            string assemblyName = LowerAssemblyName(new AssemblyName(type.Assembly.FullName), true);
+            string assemblyName = LowerAssemblyName(new AssemblyName(type.Assembly.FullName), false);
             return TypeName(type, assemblyName);
         }
 
@@ -419,8 +419,8 @@ namespace GaltaVan.Profiler.Memory.Analysis
         }
 
         /// <summary>
-        /// Returns an info only when exactly one is stored under the versioned key from
-        /// TypeName(Type). An ambiguous or missing key gives null rather than an exception.
+        /// Returns an info only when exactly one is stored under the key from TypeName(Type), which
+        /// like the stored keys has no version. An ambiguous or missing key gives null rather than an exception.
         /// </summary>
         internal DisposableTypeInfo FindByType(Type type)
         {

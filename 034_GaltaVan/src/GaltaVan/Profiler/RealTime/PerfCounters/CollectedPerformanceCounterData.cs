@@ -9,5 +9,11 @@ namespace GaltaVan.Profiler.RealTime.PerfCounters
     [DataContract]
     public class CollectedPerformanceCounterData
     {
+        /// <summary>
+        /// The counters the session collects (all of them with a session sync, the added one after
+        /// adding a counter).
+        /// </summary>
+        [DataMember]
+        public PerformanceCounterInfo[] Counters { get; set; }
     }
 }

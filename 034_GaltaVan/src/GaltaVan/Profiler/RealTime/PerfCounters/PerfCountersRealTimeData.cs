@@ -9,7 +9,7 @@ namespace GaltaVan.Profiler.RealTime.PerfCounters
     /// The performance counters collected in a session: the times of their reports and the buffers
     /// of the counters. Readers hold the read lock while they read.
     /// </summary>
-    public class PerfCountersRealTimeData
+    public partial class PerfCountersRealTimeData
     {
         private readonly ReaderWriterLock dataLock = new ReaderWriterLock();
 

@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using A;
+using GaltaVan.Metadata.Managed;
+using GaltaVan.Metadata.Native;
+using GaltaVan.Profiler.RealTime.Memory;
+using GaltaVan.Profiler.Runtime;
+
+namespace GaltaVan.Profiler.RealTime
+{
+    /// <summary>
+    /// The real-time data of a process of a remote session (NNS): what the session asks the agent
+    /// for (the reports held per collected type and resource) and the reading of the increment
+    /// the agent sends. The agent's wire format is not in the tree: the increment has a plain
+    /// layout of ours, read by SX: the report times (TimeCollection layout); a comment count and
+    /// per comment its time in ticks and text; a runtime count and per runtime its version, app
+    /// domain id and reports (RuntimeRealTimeData.ReadReports); then whether resource data
+    /// follows and, if so, the resources (ResourceRealTimeData.ReadResources).
+    /// </summary>
+    public partial class ProcessRealTimeData
+    {
+        /// <summary>
+        /// The number of reports held for the type: the fewest of its entries', 0 when it has none.
+        /// Called under the read lock.
+        /// </summary>
+        internal int ZS(ManagedType type)
+        {
+            var counts = this.instanceSetEntries.OfType<RealTimeTypeEntry>().Where(e => e.Type == type).Select(e => e.DeltaBuffer.ExpandedTotalCount);
+            return counts.Any() ? counts.Min() : 0;
+        }
+
+        /// <summary>
+        /// The number of reports held for the resource: the fewest of its entries', 0 when it has
+        /// none. Called under the read lock.
+        /// </summary>
+        internal int HS(UnmanagedResource resource)
+        {
+            var counts = this.instanceSetEntries.OfType<RealTimeResourceEntry>().Where(e => e.Resource == resource).Select(e => e.DeltaBuffer.ExpandedTotalCount);
+            return counts.Any() ? counts.Min() : 0;
+        }
+
+        /// <summary>
+        /// Reads an increment (the layout above) into the data under the write lock. Types and
+        /// resources met for the first time are added unresolved, to be named later.
+        /// </summary>
+        internal ProcessRealTimeUpdate SX(MF reader)
+        {
+            var changes = new ReportChanges();
+            int reportCount;
+            int commentCount;
+            this.dataLock.AcquireWriterLock(Timeout.Infinite);
+            try
+            {
+                reportCount = this.ReportTimes.TotalCount;
+                commentCount = this.Comments.Count;
+                this.ReportTimes.L(reader, true, reportCount);
+                for (int count = reader.UQ(); count > 0; count--)
+                {
+                    this.Comments.Add(new RealTimeComment(new TimeSpan(reader.IQ()), reader.RQ()));
+                }
+
+                for (int count = reader.UQ(); count > 0; count--)
+                {
+                    var version = new Version(reader.RQ());
+                    uint appDomainId = reader.DQ();
+                    ManagedRuntime runtime = this.GetRuntimes().Select(r => r.Runtime).FirstOrDefault(r => r.Version == version && r.AppDomainId == appDomainId)
+                        ?? new ManagedRuntime(version) { AppDomainId = appDomainId };
+                    this.GetRuntimeData(runtime).ReadReports(reader, true, reportCount, changes);
+                }
+
+                if (reader.NQ())
+                {
+                    if (this.ResourceRealTimeData == null)
+                        throw new IOException("Resource real-time data of a process that doesn't track resources.");
+                    this.ResourceRealTimeData.ReadResources(reader, true, reportCount, changes);
+                }
+            }
+            finally
+            {
+                this.dataLock.ReleaseWriterLock();
+            }
+
+            return new ProcessRealTimeUpdate(this.ReportTimes.TotalCount - reportCount, this.Comments.Count - commentCount, changes.n);
+        }
+
+        /// <summary>
+        /// Tells what SX added: RealTimeCommentAdded when comments came, RealTimeDataUpdated (with
+        /// the new entries) when reports or entries came.
+        /// </summary>
+        internal void VS(int newReports, int newComments, System.Collections.Generic.ICollection<RealTimeInstanceSetEntry> newEntries)
+        {
+            if (newComments > 0)
+                this.RealTimeCommentAdded?.Invoke(this, EventArgs.Empty);
+            if (newReports > 0 || newEntries.Count > 0)
+                this.OnRealTimeDataUpdated(newEntries);
+        }
+    }
+}
