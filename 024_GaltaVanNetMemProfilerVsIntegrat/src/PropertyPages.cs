@@ -9,7 +9,6 @@ using Microsoft.VisualStudio.Shell;
 using VSConstants = Microsoft.VisualStudio.VSConstants;
 
 using GaltaVan.Profiler;
-using GaltaVan.Profiler.Controls;
 using GaltaVan.NetMemProfiler.Application;
 
 namespace GaltaVan.NetMemProfiler.VsIntegration

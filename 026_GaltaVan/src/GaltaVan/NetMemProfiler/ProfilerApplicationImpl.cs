@@ -500,15 +500,71 @@ namespace GaltaVan.NetMemProfiler
         }
 
         /// <summary>
-        /// A remote session is run by the profiling agent on the other machine, reached through
-        /// the remote agent connector, which this program does not hold.
+        /// A remote session is run by the profiling agent on the other machine: the agent creates
+        /// it from the settings and start infos, and the session that follows it here (NNS) is
+        /// shown in comparison. It is returned with a reference for the caller and one for the
+        /// comparison that shows it.
         /// </summary>
-        public override Task<ActiveSession> CreateRemoteSessionAsync(RemoteAgentConnectionInfo connectionInfo,
+        public override async Task<ActiveSession> CreateRemoteSessionAsync(RemoteAgentConnectionInfo connectionInfo,
             IRemoteProfilingCredentialsProvider credentialsProvider, ProfilerProject project, IList<ProfileProcessStartInfo> startInfos,
             SessionSettings settings, RealTimeLayoutsStorage realTimeLayouts, DataCollectionRuleCollection dataCollectionRules,
             ProfilerComparison comparison, IPropertiesProvider configProperties, OpInfoToken opInfo)
         {
-            return Task.FromException<ActiveSession>(new ProfilerException("The remote profiling agent connector is not available, so the session cannot be started."));
+            GaltaVan.Profiler.Remote.Client.RemoteAgentConnector connector = this.GetRemoteAgentConnector(connectionInfo, credentialsProvider);
+            // The connection is held while the session is created; the session holds its own.
+            connector.Connect();
+            try
+            {
+                GaltaVan.Profiler.Remote.Services.IProfilerSessionServiceClient service = await connector.GetSessionServiceAsync(opInfo.CancellationToken);
+                if (service == null)
+                    throw new ProfilerException("Remote agent is not available.");
+
+                var createParams = new RemoteSessionCreateParams
+                {
+                    Settings = settings.ToSerialized(new GaltaVan.NetMemProfiler.Core.Serialization.SessionSettings()),
+                    StartInfos = startInfos.Select(ProfilerProject.ToData).ToArray()
+                };
+                SessionSyncData created;
+                try
+                {
+                    created = await Task.Factory.FromAsync(service.BeginCreateSession(createParams, null, null), service.EndCreateSession);
+                }
+                catch (Exception ex)
+                {
+                    // Remote faults and communication errors come out as a ProfilerException.
+                    A.NNS.HandleRemoteException(ex);
+                    throw;
+                }
+
+                var session = new A.NNS(created.SessionId, connector, comparison, false, this.sessionFileManager, configProperties);
+                session.Project = project;
+                session.RealTimeLayouts = realTimeLayouts;
+                session.ApplySyncData(created);
+                session.AddRef();
+                session.AddRef();
+                comparison.PrimarySession = session;
+                return session;
+            }
+            finally
+            {
+                connector.Disconnect();
+            }
+        }
+
+        /// <summary>
+        /// The connector of the agent that connectionInfo names, over a direct connection to its server.
+        /// </summary>
+        private GaltaVan.Profiler.Remote.Client.RemoteAgentConnector GetRemoteAgentConnector(RemoteAgentConnectionInfo connectionInfo,
+            IRemoteProfilingCredentialsProvider credentialsProvider)
+        {
+            var connectionType = this.remoteProfilingManager.ConnectionTypes.FirstOrDefault(t => t.Name == connectionInfo.ConnectionType);
+            var serverSettings = connectionInfo.Settings as GaltaVan.NetMemProfiler.Core.Serialization.DirectRemoteProfilingConnectionSettings;
+            Guid agentId;
+            if (connectionType == null || serverSettings == null || !Guid.TryParse(connectionInfo.AgentId, out agentId))
+                throw new ProfilerException("The remote agent '" + connectionInfo.AgentName + "' cannot be reached.");
+
+            var clientSettings = new GaltaVan.Profiler.Remote.Client.DirectRemoteProfilingConnectionSettings(serverSettings.ServerName, serverSettings.ServerPort);
+            return this.remoteProfilingManager.CreateConnection(connectionType, clientSettings, credentialsProvider).GetRemoteAgentConnector(agentId);
         }
 
         public override Task OpenSessionAsync(IProfilerMainPresenter presenter, string fileName)
@@ -584,7 +640,8 @@ namespace GaltaVan.NetMemProfiler
             ProfilerProject project = startInfo?.Project;
             SessionSettings settings = startInfo?.Settings ?? (project != null ? project.Settings.Clone() : this.DefaultSettings.Clone());
             DataCollectionRuleCollection rules = startInfo?.DataCollectionRules ?? this.DefaultInstanceDataCollectionRules;
-            RealTimeLayoutsStorage realTimeLayouts = startInfo?.RealTimeLayouts;
+            RealTimeLayoutsStorage realTimeLayouts = startInfo?.RealTimeLayouts
+                ?? (project != null ? project.RealTimeLayouts.Clone() : this.DefaultRealTimeLayouts.Clone());
             ProfileProcessStartInfo[] startInfos = processStartInfos.ToArray();
             foreach (ProfileProcessStartInfo processStartInfo in startInfos)
             {

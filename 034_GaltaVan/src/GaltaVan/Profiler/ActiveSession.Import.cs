@@ -79,8 +79,7 @@ namespace GaltaVan.Profiler
 
         /// <summary>
         /// Takes the session flags from the settings that the profiling run reported (a remote
-        /// session is created before it knows them); returns the instance tracking. Whether the
-        /// session collects real-time data was fixed when it was created.
+        /// session is created before it knows them); returns the instance tracking.
         /// </summary>
         internal InstanceTracking YB()
         {
@@ -89,6 +88,7 @@ namespace GaltaVan.Profiler
             this.TrackHeapUtilization = settings.TrackHeapUtilization;
             this.DisposeTrackerEnabled = settings.EnableDisposeTracker;
             this.ResourceTrackerEnabled = settings.EnableResourceTracker;
+            this.CollectRealTime = settings.CollectRealTime;
             this.InstanceAddressesIncluded = settings.IncludeInstanceAddress;
             this.AppDomainThreadTracking = settings.AppDomainThreadTracking;
             return this.InstanceTracking;

@@ -24,7 +24,9 @@ namespace GaltaVan.Profiler
 
         /// <summary>
         /// A session shown in comparison and known to fileTracker until it is closed (UB). The
-        /// properties expand the name of the file the session is saved to when it ends.
+        /// properties expand the name of the file the session is saved to when it ends. A session
+        /// that follows a remote run (MK.S) holds real-time data until the run reports its settings
+        /// (YB).
         /// </summary>
         internal ActiveSession(SessionId sessionId, ProfilerComparison comparison, bool sessionPlayback, bool isAttached,
             MK command, ISessionFileTracker fileTracker, IPropertiesProvider configProperties)
@@ -34,6 +36,7 @@ namespace GaltaVan.Profiler
             this.IsAttached = isAttached;
             this.fileTracker = fileTracker;
             this.configProperties = configProperties;
+            this.CollectRealTime = command == MK.S;
             fileTracker?.AddActiveSession(this);
         }
 

@@ -100,7 +100,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// The project the session was started from; null when it was started without one.
         /// </summary>
-        public ProfilerProject Project { get; protected set; }
+        public ProfilerProject Project { get; protected internal set; }
 
         /// <summary>
         /// How each process that the session starts is started.

@@ -20,6 +20,22 @@ namespace GaltaVan.Profiler
         public ProfileProcessStartInfo(ProfilingType profilingType, string name)
         {
             this.ProfilingType = profilingType;
+            // The name is also the program path or the service name, by type (as callers pass it).
+            switch (profilingType)
+            {
+                case ProfilingType.Application:
+                case ProfilingType.WebDevServer:
+                case ProfilingType.WpfBrowserApplication:
+                case ProfilingType.Silverlight:
+                case ProfilingType.WinStoreApp:
+                case ProfilingType.MemoryDumpImport:
+                case ProfilingType.UnitTest:
+                    this.ProgramPath = name ?? "";
+                    break;
+                case ProfilingType.Service:
+                    this.ServiceName = name ?? "";
+                    break;
+            }
             this.UpdateProfilingName(name);
         }
 

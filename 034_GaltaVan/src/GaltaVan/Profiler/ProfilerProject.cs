@@ -2,8 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Xml.Serialization;
+using GaltaVan.Profiler.RealTime.Presenters;
+using GaltaVan.Profiler.RealTime.Series;
 using Data = GaltaVan.NetMemProfiler.Core.Serialization;
+using DataSeries = GaltaVan.NetMemProfiler.Core.Serialization.RealTime.Series;
 
 namespace GaltaVan.Profiler
 {
@@ -44,12 +48,15 @@ namespace GaltaVan.Profiler
             // A session file is looked up where it was, else beside the project as it was then.
             foreach (Data.SessionFileHeader sessionFile in this.data.SessionFileHeaders ?? new Data.SessionFileHeader[0])
             {
-                string path = sessionFile.AbsolutePath;
-                if ((string.IsNullOrEmpty(path) || !File.Exists(path)) && !string.IsNullOrEmpty(sessionFile.RelativePath))
-                    path = Path.Combine(Path.GetDirectoryName(this.filePath), sessionFile.RelativePath);
+                string path = this.ResolvePath(sessionFile.AbsolutePath, sessionFile.RelativePath);
                 if (!string.IsNullOrEmpty(path))
                     this.sessionFiles.Add(new SessionFileHeader(path));
             }
+
+            foreach (Data.RealTime.RealTimePresentationLayout layout in this.data.RealTimeLayouts?.Layouts ?? new Data.RealTime.RealTimePresentationLayout[0])
+                this.RealTimeLayouts.Collection.Add(this.ToLayout(layout));
+            this.RealTimeLayouts.SelectedLayout = this.RealTimeLayouts.Collection.FirstOrDefault(l => l.Name == this.data.RealTimeLayouts?.SelectedLayout);
+            this.RealTimeLayouts.Changed += (sender, e) => this.IsModified = true;
         }
 
         /// <summary>
@@ -180,6 +187,11 @@ namespace GaltaVan.Profiler
                 AbsolutePath = f.FilePath,
                 RelativePath = GetRelativePath(projectFolder, f.FilePath)
             }).ToArray();
+            this.data.RealTimeLayouts = new Data.RealTime.RealTimePresentationLayouts
+            {
+                SelectedLayout = this.RealTimeLayouts.SelectedLayout?.Name,
+                Layouts = this.RealTimeLayouts.Collection.Select(l => ToData(l, projectFolder)).ToArray()
+            };
             using (Stream stream = File.Create(filePath))
             {
                 serializer.Serialize(stream, this.data);
@@ -208,6 +220,173 @@ namespace GaltaVan.Profiler
         {
             Uri folderUri = new Uri(folder.EndsWith(Path.DirectorySeparatorChar.ToString()) ? folder : folder + Path.DirectorySeparatorChar);
             return Uri.UnescapeDataString(folderUri.MakeRelativeUri(new Uri(path)).ToString()).Replace('/', Path.DirectorySeparatorChar);
+        }
+
+        private string ResolvePath(string absolutePath, string relativePath)
+        {
+            if ((string.IsNullOrEmpty(absolutePath) || !File.Exists(absolutePath)) && !string.IsNullOrEmpty(relativePath))
+                return Path.Combine(Path.GetDirectoryName(this.filePath), relativePath);
+            return absolutePath;
+        }
+
+        /// <summary>
+        /// A saved real-time layout as the real-time view edits it; a source without a session
+        /// shows the current session.
+        /// </summary>
+        private RealTimePresentationLayout ToLayout(Data.RealTime.RealTimePresentationLayout d)
+        {
+            var layout = new RealTimePresentationLayout(d.Name) { SourcesExpanded = d.SourcesExpanded, SettingsExpanded = d.SettingsExpanded };
+            layout.Settings.UseEndTimes = d.Settings?.UseEndTimes ?? false;
+            CopyAccumulation(d.Settings?.AccumulationSettings, layout.Settings.AccumulationSettings);
+            foreach (Data.RealTime.RealTimeSourceItem s in d.Sources ?? new Data.RealTime.RealTimeSourceItem[0])
+            {
+                Data.SessionReference session = s.SourceReference?.Session;
+                string path = session != null ? this.ResolvePath(session.AbsolutePath, session.RelativePath) : null;
+                Data.RealTime.SessionExecutionContextFilterDefinition filter = s.SourceReference?.Filter;
+                var reference = new RealTimeSourceReference(!string.IsNullOrEmpty(path) ? new SessionFileHeader(path) : null,
+                    filter != null ? new SessionExecutionContextFilterDefinition(filter) : null);
+                layout.Sources.Add(new RealTimeSourceItem(reference, s.IsIncluded)
+                {
+                    IsPrimary = s.IsPrimary,
+                    OriginTime = ToTimeOffset(s.OriginTime),
+                    EndTime = ToTimeOffset(s.EndTime)
+                });
+            }
+
+            foreach (Data.RealTime.RealTimeSeriesCategorySettings c in d.Categories ?? new Data.RealTime.RealTimeSeriesCategorySettings[0])
+            {
+                var category = new RealTimeSeriesCategorySettings(new RealTimeSeriesFactoryId(c.FactoryId), c.CategoryKey, c.Name) { IsExpanded = c.IsExpanded };
+                foreach (DataSeries.RealTimeItemSettings item in c.Items ?? new DataSeries.RealTimeItemSettings[0])
+                    category.Items.Add(ToItem(item));
+                layout.Categories.Add(category);
+            }
+
+            return layout;
+        }
+
+        private static RealTimeItemSettings ToItem(DataSeries.RealTimeItemSettings d)
+        {
+            var factoryId = new RealTimeSeriesFactoryId(d.FactoryId);
+            SeriesPresentationType presentationType = d.PresentationType.HasValue ? ByName<SeriesPresentationType>(d.PresentationType.Value) : SeriesPresentationType.None;
+            RealTimeItemSettings item;
+            if (d is DataSeries.RealTimeGroupSettings g)
+            {
+                var group = new RealTimeSeriesGroup(factoryId, d.SeriesKey) { IsIncluded = g.IsIncluded, PresentationType = presentationType };
+                foreach (DataSeries.RealTimeSeriesSettings series in g.Series ?? new DataSeries.RealTimeSeriesSettings[0])
+                    group.AddSeries((RealTimeSeriesSettings)ToItem(series));
+                item = group;
+            }
+            else
+            {
+                var s = d as DataSeries.RealTimeSeriesSettings;
+                item = new RealTimeSeriesSettings(factoryId, d.SeriesKey, presentationType)
+                {
+                    IsIncluded = s?.IsIncluded,
+                    HideIfMatchingSeriesAvailable = s?.HideIfMatchingSeriesAvailable ?? true
+                };
+            }
+
+            item.Color = d.Color;
+            item.ColorIndex = d.ColorIndex;
+            if (d.ValueSeriesPresentationStyle.HasValue)
+                item.ValueSeriesPresentationStyle = ByName<ValueSeriesPresentationStyle>(d.ValueSeriesPresentationStyle.Value);
+            item.AxisOrder = d.AxisOrder;
+            item.OverrideAccumulationSettings = d.OverrideAccumulationSettings;
+            CopyAccumulation(d.AccumulationSettings, item.AccumulationSettings);
+            item.DisplayFormat = d.DisplayFormat;
+            return item;
+        }
+
+        private static Data.RealTime.RealTimePresentationLayout ToData(RealTimePresentationLayout layout, string projectFolder)
+        {
+            return new Data.RealTime.RealTimePresentationLayout
+            {
+                Name = layout.Name,
+                SourcesExpanded = layout.SourcesExpanded,
+                SettingsExpanded = layout.SettingsExpanded,
+                Settings = new Data.RealTime.RealTimePresentationSettings
+                {
+                    UseEndTimes = layout.Settings.UseEndTimes,
+                    AccumulationSettings = ToData(layout.Settings.AccumulationSettings)
+                },
+                Sources = layout.Sources.Select(s => new Data.RealTime.RealTimeSourceItem
+                {
+                    IsIncluded = s.IsIncluded,
+                    IsPrimary = s.IsPrimary,
+                    SourceReference = new Data.RealTime.RealTimeSourceReference
+                    {
+                        Session = s.SourceReference.Session != null
+                            ? new Data.SessionReference { AbsolutePath = s.SourceReference.Session.FilePath, RelativePath = GetRelativePath(projectFolder, s.SourceReference.Session.FilePath) }
+                            : null,
+                        Filter = s.SourceReference.Filter?.ToSerializationDefinition()
+                    },
+                    OriginTime = ToData(s.OriginTime),
+                    EndTime = ToData(s.EndTime)
+                }).ToArray(),
+                Categories = layout.Categories.Select(c => new Data.RealTime.RealTimeSeriesCategorySettings
+                {
+                    FactoryId = c.FactoryId.ToString(),
+                    CategoryKey = c.CategoryKey,
+                    Name = c.Name,
+                    IsExpanded = c.IsExpanded,
+                    Items = c.Items.Select(ToData).ToArray()
+                }).ToArray()
+            };
+        }
+
+        private static DataSeries.RealTimeItemSettings ToData(RealTimeItemSettings item)
+        {
+            DataSeries.RealTimeItemSettings d;
+            if (item is RealTimeSeriesGroup group)
+                d = new DataSeries.RealTimeGroupSettings { IsIncluded = group.IsIncluded, Series = group.Series.Select(s => (DataSeries.RealTimeSeriesSettings)ToData(s)).ToArray() };
+            else
+                d = new DataSeries.RealTimeSeriesSettings
+                {
+                    IsIncluded = ((RealTimeSeriesSettings)item).IsIncluded,
+                    HideIfMatchingSeriesAvailable = ((RealTimeSeriesSettings)item).HideIfMatchingSeriesAvailable
+                };
+            d.FactoryId = item.FactoryId.ToString();
+            d.SeriesKey = item.ItemKey;
+            d.Color = item.Color;
+            d.ColorIndex = item.ColorIndex;
+            // The file form names fewer presentation types; the others are left unset.
+            d.PresentationType = Enum.TryParse(item.PresentationType.ToString(), out DataSeries.SeriesPresentationType presentationType)
+                ? presentationType : (DataSeries.SeriesPresentationType?)null;
+            d.ValueSeriesPresentationStyle = ByName<DataSeries.ValueSeriesPresentationStyle>(item.ValueSeriesPresentationStyle);
+            d.AxisOrder = item.AxisOrder;
+            d.OverrideAccumulationSettings = item.OverrideAccumulationSettings;
+            d.AccumulationSettings = ToData(item.AccumulationSettings);
+            d.DisplayFormat = item.DisplayFormat;
+            return d;
+        }
+
+        private static void CopyAccumulation(DataSeries.AccumulationSettings d, AccumulationSettings settings)
+        {
+            if (d == null)
+                return;
+            settings.AveragingWindow = d.AveragingWindow;
+            settings.AccumulationInterval = d.AccumulationInterval;
+            settings.RecentDataAccumulationInterval = d.RecentDataAccumulationInterval;
+        }
+
+        private static DataSeries.AccumulationSettings ToData(AccumulationSettings settings)
+        {
+            return new DataSeries.AccumulationSettings
+            {
+                AveragingWindow = settings.AveragingWindow,
+                AccumulationInterval = settings.AccumulationInterval,
+                RecentDataAccumulationInterval = settings.RecentDataAccumulationInterval
+            };
+        }
+
+        private static TimeOffsetInfo ToTimeOffset(Data.RealTime.TimeOffsetInfo d)
+        {
+            return d == null ? null : new TimeOffsetInfo { Category = d.Category, CategoryIndex = d.CategoryIndex, Text = d.Text, TextIndex = d.TextIndex };
+        }
+
+        private static Data.RealTime.TimeOffsetInfo ToData(TimeOffsetInfo t)
+        {
+            return t == null ? null : new Data.RealTime.TimeOffsetInfo { Category = t.Category, CategoryIndex = t.CategoryIndex, Text = t.Text, TextIndex = t.TextIndex };
         }
 
         private static T ByName<T>(Enum value)
@@ -257,7 +436,7 @@ namespace GaltaVan.Profiler
             return info;
         }
 
-        private static Data.ProfileProcessStartInfo ToData(ProfileProcessStartInfo info)
+        internal static Data.ProfileProcessStartInfo ToData(ProfileProcessStartInfo info)
         {
             var d = new Data.ProfileProcessStartInfo();
             d.ProfilingType = ByName<Data.ProfilingType>(info.ProfilingType);

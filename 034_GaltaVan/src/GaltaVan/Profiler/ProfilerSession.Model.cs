@@ -178,7 +178,7 @@ namespace GaltaVan.Profiler
 
         public bool CollectRealTime { get; protected set; }
 
-        public GaltaVan.Profiler.RealTime.Presenters.RealTimeLayoutsStorage RealTimeLayouts { get; protected set; }
+        public GaltaVan.Profiler.RealTime.Presenters.RealTimeLayoutsStorage RealTimeLayouts { get; protected internal set; }
 
         public bool InstanceAddressesIncluded { get; protected set; }
 

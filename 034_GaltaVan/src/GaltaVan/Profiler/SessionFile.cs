@@ -116,8 +116,8 @@ namespace GaltaVan.Profiler
         }
 
         /// <summary>
-        /// Adds the snapshots of headers that the file doesn't hold yet and takes the names and
-        /// comments of the others; true when a snapshot was added or changed.
+        /// Adds the snapshots of headers that the file doesn't hold yet and takes the names,
+        /// comments and new processes of the others; true when a snapshot was added or changed.
         /// </summary>
         internal bool XX(GaltaVan.NetMemProfiler.Core.Serialization.SnapshotHeader[] headers)
         {
@@ -138,17 +138,42 @@ namespace GaltaVan.Profiler
                         System.Globalization.DateTimeStyles.RoundtripKind, out snapshotTime))
                         snapshotHeader.SnapshotTime = snapshotTime;
                     snapshotHeader.Comment = header.Comment;
+                    AddProcesses(snapshotHeader, header.Processes);
                     this.AddSnapshot(snapshotHeader);
                     changed = true;
                 }
-                else if (snapshotHeader.Name != header.Name || snapshotHeader.Comment != header.Comment)
+                else
                 {
-                    snapshotHeader.Name = header.Name;
-                    snapshotHeader.Comment = header.Comment;
-                    changed = true;
+                    if (snapshotHeader.Name != header.Name || snapshotHeader.Comment != header.Comment)
+                    {
+                        snapshotHeader.Name = header.Name;
+                        snapshotHeader.Comment = header.Comment;
+                        changed = true;
+                    }
+                    changed |= AddProcesses(snapshotHeader, header.Processes);
                 }
             }
             return changed;
+        }
+
+        /// <summary>
+        /// Adds the processes that the snapshot holds data of, with no instances yet (they are read
+        /// when the snapshot's data is downloaded); true when a process was added.
+        /// </summary>
+        private static bool AddProcesses(SnapshotHeader snapshotHeader, GaltaVan.NetMemProfiler.Core.Serialization.ProcessSnapshotHeader[] processes)
+        {
+            bool added = false;
+            foreach (var process in processes ?? new GaltaVan.NetMemProfiler.Core.Serialization.ProcessSnapshotHeader[0])
+            {
+                var processId = new SessionProcessId(process.ProcessId);
+                if (snapshotHeader.Processes.Any(p => p.ProcessId.Equals(processId)))
+                    continue;
+                TimeSpan runtime;
+                TimeSpan.TryParse(process.AccumulatedRuntime, System.Globalization.CultureInfo.InvariantCulture, out runtime);
+                snapshotHeader.AddProcess(processId, new GaltaVan.Profiler.Memory.InstanceSnapshot()).AccumulatedRuntime = runtime;
+                added = true;
+            }
+            return added;
         }
 
         /// <summary>

@@ -5,5 +5,6 @@ namespace GaltaVan.NetMemProfiler.Presenters
     /// </summary>
     public interface ITypeDetailsPresenter : IDetailsPresenter
     {
+        TypeCallStacksBrowser CallStacksBrowser { get; }
     }
 }

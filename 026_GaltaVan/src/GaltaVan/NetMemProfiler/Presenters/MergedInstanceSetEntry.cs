@@ -814,7 +814,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     return type.HeldInstancesCount;
                 }
                 else
-                    return null;
+                    return (this.component as ComparedFilterInfo)?.HeldInstancesCount;
             }
         }
 
@@ -829,7 +829,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     return type.HeldBytesCount;
                 }
                 else
-                    return null;
+                    return (this.component as ComparedFilterInfo)?.HeldBytesCount;
             }
         }
 

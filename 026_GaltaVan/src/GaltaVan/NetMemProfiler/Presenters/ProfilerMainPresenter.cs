@@ -1243,7 +1243,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                             DuplicatesLevel = m_presenterSettings.AutoDetectDuplicates
                         };
 
-                        m_analysisOperation = Comparison.AnalyseComparisonAsync(settings, ignoredIssues, m_analysisResult);
+                        m_analysisOperation = Comparison.AnalyseComparisonAsync(settings, ignoredIssues, m_analysisResult, GetAvailableComparedFilters());
 
                         // The completion callback is registered before the event handlers are
                         // attached, so a fast completion still goes through
@@ -1710,7 +1710,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     };
                 }
 
-                var asyncOp = Comparison.AnalyseComparisonAsync(settings, ignoredIssues, m_analysisResult);
+                var asyncOp = Comparison.AnalyseComparisonAsync(settings, ignoredIssues, m_analysisResult, GetAvailableComparedFilters());
                 m_analysisOperation = asyncOp;
 
                 asyncOp.PendingChanged += analysisOperation_PendingChanged;

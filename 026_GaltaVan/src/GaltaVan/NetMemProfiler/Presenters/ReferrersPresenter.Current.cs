@@ -205,8 +205,12 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 if (instance == null)
                     return childNodes;
 
-                // At most MaxReferrers referrers are listed.
+                // At most MaxReferrers referrers are listed, and the wanted instance past the cap
+                // too (as the references tree does), so that a reload for it can find it.
                 TypeInstanceId[] referrerIds = instance.GetReferrers(MaxReferrers, ReferencesOption.AllReachable, out bool truncated);
+                if (truncated && importantInstance != TypeInstanceId.Empty && Array.IndexOf(referrerIds, importantInstance) < 0
+                    && Array.IndexOf(instance.GetReferrers(int.MaxValue, ReferencesOption.AllReachable, out _), importantInstance) >= 0)
+                    ArrayUtilities.Add(ref referrerIds, importantInstance);
                 var addedReferrers = new HashSet<TypeInstanceId>();
                 foreach (TypeInstanceId referrerId in referrerIds)
                 {

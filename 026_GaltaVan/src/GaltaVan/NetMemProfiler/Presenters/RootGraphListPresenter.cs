@@ -76,6 +76,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
             if (this.CollapsedRootGraph == null)
                 return null;
 
+            // A new collapsed graph holds no nodes until it is updated; the shortest paths are listed.
+            this.CollapsedRootGraph.Update(0, GraphElementType.ShortestPath);
+
             // Paths with the same key are listed once; the first path found stands for its group.
             var paths = new List<MergedRootGraphPath<T>>();
             var keys = new HashSet<object>();

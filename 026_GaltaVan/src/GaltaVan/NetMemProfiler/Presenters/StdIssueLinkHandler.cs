@@ -419,7 +419,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     var callStackLink = e.IssueLink as UndisposedTypeIssueLink;
                     if (callStackLink != null)
                     {
-                        var callStacksBrowser = ((TypeDetailsPresenter)m_mainPresenter.TypeDetailsPresenter).CallStacksBrowser;
+                        var callStacksBrowser = m_mainPresenter.TypeDetailsPresenter.CallStacksBrowser;
                         if (op != null)
                         {
                             op.GetResult(res =>
@@ -484,7 +484,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         var callStackLink = detailsIsse as UndisposedDetailsLink;
                         if (callStackLink != null)
                         {
-                            var callStacksBrowser = ((TypeDetailsPresenter)m_mainPresenter.TypeDetailsPresenter).CallStacksBrowser;
+                            var callStacksBrowser = m_mainPresenter.TypeDetailsPresenter.CallStacksBrowser;
                             if (op != null)
                             {
                                 op.GetResult(res =>

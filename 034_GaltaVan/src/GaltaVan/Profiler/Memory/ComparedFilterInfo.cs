@@ -10,6 +10,7 @@ namespace GaltaVan.Profiler.Memory
     {
         private readonly TypeInstancesFilterDefinition comparisonFilter;
         private readonly ITypeInstancesFilter filter;
+        private ExtendedSize? heldSize;
 
         public ComparedFilterInfo(TypeInstancesFilterDefinition comparisonFilter, ITypeInstancesFilter filter, string name, ComparedDataFlag infoFlags)
             : base(name, infoFlags)
@@ -37,6 +38,18 @@ namespace GaltaVan.Profiler.Memory
         public bool IsEmpty
         {
             get { return this.LiveInstancesCount == 0 && this.DeltaLiveInstancesCount == 0; }
+        }
+
+        /// <summary>
+        /// What the live instances of the filter keep alive, themselves included; null until the
+        /// automatic analysis has worked it out.
+        /// </summary>
+        public int? HeldInstancesCount => this.heldSize?.InstancesCount;
+        public long? HeldBytesCount => this.heldSize?.BytesCount;
+
+        internal void SetHeldSize(ExtendedSize? size)
+        {
+            this.heldSize = size;
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using GaltaVan.Profiler.Memory.Analysis;
@@ -56,11 +57,12 @@ namespace GaltaVan.Profiler.Memory
         /// Runs the analysers over the comparison in the background, adding the issues found to
         /// <paramref name="analysisResult"/> (a new result when null), which the operation returns;
         /// stopped early, it returns <paramref name="analysisResult"/> as filled so far.
+        /// <paramref name="comparedFilters"/> are the active filters that the analysers work on.
         /// </summary>
-        public AsyncOp<AnalysisResult> AnalyseComparisonAsync(AnalysisSettings settings, IgnoredIssuesCollection[] ignoredIssues, AnalysisResult analysisResult)
+        public AsyncOp<AnalysisResult> AnalyseComparisonAsync(AnalysisSettings settings, IgnoredIssuesCollection[] ignoredIssues, AnalysisResult analysisResult, IList<ComparedFilterInfo> comparedFilters = null)
         {
             var opInfo = new OpInfo();
-            var analyser = new ComparisonAnalyser(this, null, analysisResult, settings, ignoredIssues, opInfo.Token);
+            var analyser = new ComparisonAnalyser(this, comparedFilters, analysisResult, settings, ignoredIssues, opInfo.Token);
 
             return new AsyncOp<AnalysisResult>(
                 Task.Run(() => analyser.Analyse(AnalyserProfilerSessionType.Unmerged), opInfo.CancellationToken),

@@ -55,5 +55,43 @@ namespace GaltaVan.Profiler.Memory
                 typeInfo.SetHeldSize(heldTypes.TryGetValue(typeInfo.TypeInfo, out size) ? size : (ExtendedSize?)null);
             }
         }
+
+        /// <summary>
+        /// True when the compared filter already has its held size.
+        /// </summary>
+        internal bool HasHeldBytes(TypeInstancesFilterDefinition filter)
+        {
+            ComparedFilterInfo info = this.GetComparedFilter(filter);
+            return info != null && info.HeldBytesCount.HasValue;
+        }
+
+        internal void SetHeldBytes(TypeInstancesFilterDefinition filter, ExtendedSize heldSize)
+        {
+            this.GetComparedFilter(filter)?.SetHeldSize(heldSize);
+        }
+
+        /// <summary>
+        /// The instances of the primary snapshot that the filter includes; only the reachable ones
+        /// when <paramref name="reachableOnly"/> is set.
+        /// </summary>
+        internal IEnumerable<TypeInstanceId> EnumInstances(ITypeInstancesFilter filter, bool reachableOnly)
+        {
+            foreach (TypeInstance instance in this.primarySnapshot.Instances.Instances)
+            {
+                if ((!reachableOnly || instance.IsReachable) &&
+                    filter.IsInstanceIncluded(instance.InstanceId, instance.ManagedType, instance.CallStack, GetGeneration(instance)))
+                    yield return instance.InstanceId;
+            }
+        }
+
+        /// <summary>
+        /// Fills <paramref name="heldInstances"/> (cleared first) with what only
+        /// <paramref name="holders"/> keep alive, themselves included; returns their total size.
+        /// </summary>
+        internal long CalculateHeldInstances(ICollection<TypeInstanceId> holders, InstanceSet heldInstances, OpInfoToken opInfo)
+        {
+            heldInstances.Clear();
+            return CalculateHeldInstances(this.primarySnapshot.Instances, holders, heldInstances, opInfo);
+        }
     }
 }

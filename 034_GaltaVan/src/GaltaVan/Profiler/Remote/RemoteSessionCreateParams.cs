@@ -8,5 +8,16 @@ namespace GaltaVan.Profiler.Remote
     [DataContract]
     public class RemoteSessionCreateParams
     {
+        /// <summary>
+        /// The settings the session is to profile with.
+        /// </summary>
+        [DataMember]
+        public GaltaVan.NetMemProfiler.Core.Serialization.SessionSettings Settings { get; set; }
+
+        /// <summary>
+        /// How the processes the session profiles are started; the first is the primary one.
+        /// </summary>
+        [DataMember]
+        public GaltaVan.NetMemProfiler.Core.Serialization.ProfileProcessStartInfo[] StartInfos { get; set; }
     }
 }

@@ -8,13 +8,11 @@ namespace GaltaVan.Profiler.Memory.Analysis
 	using System.Globalization;
 
 	/// <summary>
-	/// Works out held instance counts and bytes for each filter that has live instances. Results
-	/// are cached per filter hash so later runs can skip recalculating them.
+	/// Works out held instance counts and bytes for each active filter (handed on by the
+	/// presenter that starts the analysis) that has live instances.
 	/// </summary>
 	class RootsFilterHeldBytesIssueAnalyser : IssueAnalyser
 	{
-		private Dictionary<Hash128, ExtendedSize> heldSizesCache;
-
 		private ReferenceWalker referenceWalker;
 
 		private InstanceSet rootInstances;
@@ -26,10 +24,10 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
 		public override void Analyse()
 		{
-			// Filter infos are refreshed first because the loop below reads their live instance
-			// counts.
-			this.FilterInfoCollector.Update( true );
-			this.FillAnalysis();
+			// The filter infos are compared before they are handed on, so their live instance
+			// counts are current; without filters there is nothing to do.
+			if( this.Analyser.ComparedFilterInfos != null )
+				this.FillAnalysis();
 		}
 
 		private void FillAnalysis()
@@ -45,16 +43,13 @@ namespace GaltaVan.Profiler.Memory.Analysis
 			}
 
 			ProfilerComparison comparison = this.Comparison;
-			BitStream bitStream = comparison.BitStream;
-			HeldInstancesCalculator calculator = new HeldInstancesCalculator( this.Comparison, this.ExceptionHandler );
 			InstanceSet filterInstances = comparison.CreateInstanceSet();
 			InstanceSet heldInstances = comparison.CreateInstanceSet();
 
-			int filterCount = this.FilterInfoCollector.FilterInfos.Count;
+			int filterCount = this.Analyser.ComparedFilterInfos.Count;
 			int filterIndex = 0;
-			bool isCacheModified = false;
 
-			foreach( ComparedFilterInfo filterInfo in this.FilterInfoCollector.FilterInfos )
+			foreach( ComparedFilterInfo filterInfo in this.Analyser.ComparedFilterInfos )
 			{
 				this.CheckCancelled();
 
@@ -66,101 +61,34 @@ namespace GaltaVan.Profiler.Memory.Analysis
 					// repeated within one comparison.
 					if( !comparison.HasHeldBytes( definition ) )
 					{
-						this.EnsureHeldSizesCache();
 						// filterIndex only increases for filters that are actually processed.
 						OpInfoToken opInfo = this.CreateOpInfo( definition, filterIndex++, filterCount );
 
-						Hash128 filterHash;
-						bool hasFilterHash = comparison.TryGetFilterHash( filterInfo.Filter, out filterHash );
-						ExtendedSize heldSize;
-						// A filter with no hash can be neither looked up nor stored, so it is
-						// always recalculated.
-						if( hasFilterHash && this.heldSizesCache.TryGetValue( filterHash, out heldSize ) )
-						{
-							comparison.SetHeldBytes( definition, heldSize );
-						}
-						else
-						{
-							// The two instance sets are reused across filters, so filterInstances
-							// is cleared before each fill.
-							filterInstances.Clear();
-							comparison.FillFilterInstances( filterInfo.Filter, true, filterInstances, opInfo.AddChildOp() );
-							calculator.CalculateHeldInstances( filterInstances, heldInstances );
+						// The two instance sets are reused across filters, so filterInstances
+						// is cleared before each fill.
+						filterInstances.Clear();
+						foreach( TypeInstanceId instanceId in comparison.EnumInstances( filterInfo.Filter, true ) )
+							filterInstances.Add( instanceId );
+						comparison.CalculateHeldInstances( filterInstances, heldInstances, opInfo );
 
-							int heldCount = heldInstances.Count;
-							long heldBytes = 0;
-							foreach( TypeInstanceId instanceId in heldInstances )
-							{
-								TypeInstanceAccessor instance = new TypeInstanceAccessor( bitStream, instanceId.ToValue() );
-								heldBytes += instance.Size;
-							}
-
-							heldSize = new ExtendedSize( heldCount, heldBytes );
-							comparison.SetHeldBytes( definition, heldSize );
-							// Only results with a hash are cached, and the cache is saved once
-							// after the loop rather than once per filter.
-							if( hasFilterHash )
-							{
-								this.heldSizesCache[filterHash] = heldSize;
-								isCacheModified = true;
-							}
+						int heldCount = heldInstances.Count;
+						long heldBytes = 0;
+						foreach( TypeInstanceId instanceId in heldInstances )
+						{
+							TypeInstanceAccessor instance = this.GetTypeInstanceAccessor( instanceId );
+							heldBytes += instance.Size;
 						}
+
+						comparison.SetHeldBytes( definition, new ExtendedSize( heldCount, heldBytes ) );
 					}
 				}
-			}
-
-			if( isCacheModified )
-			{
-				this.SaveHeldSizesCache();
-			}
-		}
-
-		/// <summary>
-		/// Loads the cache lazily. A failed load that is not fatal falls back to an empty
-		/// dictionary, so the cache is never null after this call.
-		/// </summary>
-		private void EnsureHeldSizesCache()
-		{
-			if( this.heldSizesCache == null )
-			{
-				try
-				{
-					this.heldSizesCache = this.Comparison.BitStreamsCache.GetHeldFilterInfo( this.Comparison.ExecutionContextFilter, this.Session.CacheOptions.OldAccessibility );
-				}
-				catch( Exception ex )
-				{
-					if( GaltaVan.Diagnostics.ExceptionManager.IsFatalException( ex ) )
-						throw;
-				}
-			}
-
-			if( this.heldSizesCache == null )
-			{
-				this.heldSizesCache = new Dictionary<Hash128, ExtendedSize>();
-			}
-		}
-
-		/// <summary>
-		/// Save failures that are not fatal are swallowed, and the held sizes already set on the
-		/// comparison stay in place.
-		/// </summary>
-		private void SaveHeldSizesCache()
-		{
-			try
-			{
-				this.Comparison.BitStreamsCache.SetHeldFilterInfo( this.heldSizesCache, this.Comparison.ExecutionContextFilter, this.Session.CacheOptions.OldAccessibility );
-			}
-			catch( Exception ex )
-			{
-				if( GaltaVan.Diagnostics.ExceptionManager.IsFatalException( ex ) )
-					throw;
 			}
 		}
 
 		private OpInfoToken CreateOpInfo( TypeInstancesFilterDefinition definition, int filterIndex, int filterCount )
 		{
 			string text = string.Format( CultureInfo.CurrentCulture, "Held bytes for filter '{0}'", definition.Name );
-			return this.BeginOperation( text, false );
+			return this.CreateOp( text, false );
 		}
 
 		/// <summary>
@@ -172,8 +100,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 		private ExtendedSize ComputeHeldSize( ITypeInstancesFilter filter )
 		{
 			IEnumerable<TypeInstanceId> filterInstances = this.Comparison.EnumInstances( filter, true );
-			BitStream bitStream = this.Comparison.BitStream;
-			ReferencesFilter referencesFilter = this.Comparison.ReferencesFilter;
+			InstanceSnapshot snapshot = this.Comparison.EI;
 
 			InstanceSet reachedInstances = this.Comparison.CreateInstanceSet();
 			// Root instances stop the walk, so memory held by roots is not charged to the filter.
@@ -195,9 +122,9 @@ namespace GaltaVan.Profiler.Memory.Analysis
 				if( !externallyHeldInstances.Contains( instanceId ) )
 				{
 					bool isReferencedExternally = false;
-					foreach( TypeInstanceId referrerId in bitStream.GetReferrers( instanceId, referencesFilter ) )
+					foreach( TypeInstanceId referrerId in snapshot.GetReferrers( instanceId ) )
 					{
-						TypeInstanceAccessor referrer = new TypeInstanceAccessor( bitStream, referrerId.ToValue() );
+						TypeInstanceAccessor referrer = this.GetTypeInstanceAccessor( referrerId );
 						if( referrer.IsReachable && !filterInstanceSet.Contains( referrerId ) && !reachedInstances.Contains( referrerId ) )
 						{
 							isReferencedExternally = true;
@@ -228,7 +155,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 			{
 				if( !externallyHeldInstances.Contains( instanceId ) )
 				{
-					TypeInstanceAccessor instance = new TypeInstanceAccessor( bitStream, instanceId.ToValue() );
+					TypeInstanceAccessor instance = this.GetTypeInstanceAccessor( instanceId );
 					heldCount++;
 					heldBytes += instance.Size;
 				}
@@ -240,7 +167,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 			{
 				if( !externallyHeldInstances.Contains( instanceId ) )
 				{
-					TypeInstanceAccessor instance = new TypeInstanceAccessor( bitStream, instanceId.ToValue() );
+					TypeInstanceAccessor instance = this.GetTypeInstanceAccessor( instanceId );
 					heldCount++;
 					heldBytes += instance.Size;
 				}

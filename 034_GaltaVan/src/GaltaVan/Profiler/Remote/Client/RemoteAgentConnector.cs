@@ -383,12 +383,25 @@ namespace GaltaVan.Profiler.Remote.Client
             {
             }
 
+            /// <summary>
+            /// The agent has new sync data of a session: the session following it fetches it.
+            /// </summary>
             public void SessionSyncDataGenerated(SessionId sessionId, int syncDataChangeCount, int streamsChangeCount)
             {
+                this.GetSession(sessionId)?.UpdateSessionChangeCount(syncDataChangeCount, streamsChangeCount);
             }
 
+            /// <summary>
+            /// A stream of a session has been uploaded: the session's downloader may take it.
+            /// </summary>
             public void StreamUploaded(SessionId sessionId, Guid streamId)
             {
+                this.GetSession(sessionId)?.DiscardSessionSyncData(streamId);
+            }
+
+            private A.NNS GetSession(SessionId sessionId)
+            {
+                return this.connector.SessionFileManager?.GetActiveSession(sessionId) as A.NNS;
             }
         }
     }

@@ -8,14 +8,16 @@ namespace GaltaVan.NetMemProfiler.Core.Serialization.RealTime.Series
 {
     /// <summary>
     /// Every type here shares this namespace, and saved layouts are matched against it, so changing
-    /// it stops existing files from loading. The KnownType attributes let the data contract
-    /// serializer rebuild series and group entries held in RealTimeItemSettings arrays. Without
+    /// it stops existing files from loading. The KnownType and XmlInclude attributes let the data
+    /// contract and XML serializers rebuild series and group entries held in RealTimeItemSettings arrays. Without
     /// them, those entries fail to deserialize.
     /// </summary>
     [DataContract(Namespace = "http://schemas.profiler.example/memprofiler")]
     [XmlType(Namespace = "http://schemas.profiler.example/memprofiler")]
     [KnownType(typeof(RealTimeSeriesSettings))]
     [KnownType(typeof(RealTimeGroupSettings))]
+    [XmlInclude(typeof(RealTimeSeriesSettings))]
+    [XmlInclude(typeof(RealTimeGroupSettings))]
     [Serializable]
     public class RealTimeItemSettings
     {
