@@ -40,6 +40,37 @@ namespace GaltaVan.Tests.AppCore
             Assert.Equal(new[] { string.Empty }, callbacks.Errors);
         }
 
+        [Fact]
+        public void ProgramGetsASessionWithTheCommandLineOptionsAndFailsWhenItCannotStart()
+        {
+            ProfileProcessStartInfo started = null;
+            SessionSettings used = null;
+            var settings = new SessionSettings { EnableDisposeTracker = true };
+            var launch = new OutOfProcServiceLaunchSession(new SessionFileManager(), new Callbacks(), new Args(new[] { "/it:limited", "/pl:low", "/wd:work", "app.exe", "/x" }), LoggerManager.GetLogger("test"), false);
+
+            var result = launch.LaunchSession((p, s, st, r, c) => { started = s; used = st; return null; }, settings, null, true);
+
+            Assert.Equal(SessionLaunchResult.Failed, result);
+            Assert.Equal(1, launch.ExitCode);
+            Assert.Equal(new[] { "app.exe", "/x", "work" }, new[] { started.ProgramPath, started.ProgramArguments, started.WorkingDirectory });
+            Assert.Equal(InstanceTracking.Limited, used.InstanceTracking);
+            Assert.Equal(ProfilingLevel.Low, used.ProfilingLevel);
+            Assert.False(used.EnableDisposeTracker);
+        }
+
+        [Fact]
+        public void TrackersBelowFullInstanceTrackingAreAnArgumentError()
+        {
+            var callbacks = new Callbacks();
+            var launch = new OutOfProcServiceLaunchSession(new SessionFileManager(), callbacks, new Args(new[] { "/it:limited", "/dt", "app.exe" }), LoggerManager.GetLogger("test"), true);
+
+            var result = launch.LaunchSession((p, s, st, r, c) => throw new InvalidOperationException(), new SessionSettings(), null, true);
+
+            Assert.Equal(SessionLaunchResult.Aborted, result);
+            Assert.Equal(2, launch.ExitCode);
+            Assert.Equal(new[] { "The dispose tracker, heap utilization tracker and peak memory tracker require full instance tracking." }, callbacks.Errors);
+        }
+
         private sealed class Callbacks : ILaunchSessionCallbacks
         {
             public readonly List<string> Errors = new List<string>();

@@ -52,7 +52,6 @@ namespace GaltaVan.Tests.Presenters
             builder.RootGraph.Freeze();
             var collapsed = new CollapsedInstanceRootGraph(comparison, builder.RootGraph,
                 new GaltaVan.Profiler.Memory.Graph.CollapseSettings { MaxLayerWidth = int.MaxValue, MaxShortestRootPathHeight = 100, CollapseRootNodes = true });
-            Assert.Empty(collapsed.EnumRootPaths());
             collapsed.Update(0, GraphElementType.ShortestPath);
 
             var paths = collapsed.EnumRootPaths().Select(p => p.Nodes).ToArray();

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 
 namespace GaltaVan.Collections
 {
@@ -14,6 +15,19 @@ namespace GaltaVan.Collections
         public static HashSet<T> AsSet<T>(IEnumerable<T> items)
         {
             return new HashSet<T>(items);
+        }
+
+        public static T[] ToArray<T>(IEnumerable<T> items)
+        {
+            return new List<T>(items).ToArray();
+        }
+
+        /// <summary>
+        /// A read-only view of the list; null for a null list.
+        /// </summary>
+        public static ReadOnlyCollection<T> ToReadOnly<T>(IList<T> items)
+        {
+            return items != null ? new ReadOnlyCollection<T>(items) : null;
         }
     }
 }

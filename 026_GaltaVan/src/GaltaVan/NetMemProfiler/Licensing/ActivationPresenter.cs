@@ -96,7 +96,7 @@ namespace GaltaVan.NetMemProfiler.Licensing
             }
 
             dialogServices.ShowMessage("The license could not be activated, since the license service cannot be reached.",
-                ".NET Memory Profiler Licensing Error", MessageBoxButton.OK, MessageBoxImage.Warning);
+                LicensingHelper.ProductName + " Licensing Error", MessageBoxButton.OK, MessageBoxImage.Warning);
         }
 
         void Close(ActivationResult result)

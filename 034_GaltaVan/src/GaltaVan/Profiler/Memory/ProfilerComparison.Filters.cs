@@ -32,5 +32,15 @@ namespace GaltaVan.Profiler.Memory
         /// The filter that the whole comparison is limited to, or null when it is not filtered.
         /// </summary>
         public ITypeInstancesFilter ComparisonTypeInstancesFilter { get; private set; }
+
+        /// <summary>
+        /// Whether <paramref name="filter"/> includes the instance of the primary snapshot; false
+        /// when the snapshot has no such instance.
+        /// </summary>
+        internal bool IsInstanceIncluded(ITypeInstancesFilter filter, TypeInstanceId instanceId)
+        {
+            TypeInstance instance = this.GetTypeInstance(instanceId);
+            return instance != null && filter.IsInstanceIncluded(instance.InstanceId, instance.ManagedType, instance.CallStack, GetGeneration(instance));
+        }
     }
 }

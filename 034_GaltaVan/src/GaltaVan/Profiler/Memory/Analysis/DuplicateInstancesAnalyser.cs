@@ -60,7 +60,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
         private TypeInstanceId[][] hashLookup;
 
-        private RuntimeDataReader.ReferenceEnumerator referencesEnumerator;
+        private InstanceSnapshot.InstanceReferencesIterator referencesEnumerator;
 
         private DuplicatesAnalysisState state;
 
@@ -134,15 +134,15 @@ namespace GaltaVan.Profiler.Memory.Analysis
                         issueDataCreated = true;
                     }
 
-                    if( !this.StopPending )
-                        this.QueueWork.ReportProgress( true );
+                    if( !this.OpToken.IsCancelled )
+                        this.Analyser.OnProgress( true );
                 }
 
                 using( StopwatchEx.ActiveStopwatch stopwatch = stopWatchDuplicates.Start() )
                 {
                     // The loop ends when a stop is requested, when no instance is left pending, or
                     // when ProcessGroups returns false.
-                    while( !this.StopPending && this.pendingInstanceGroups.Count > 0 )
+                    while( !this.OpToken.IsCancelled && this.pendingInstanceGroups.Count > 0 )
                     {
                         DuplicatePhase phaseAnalysisLevel = this.GetPhaseAnalysisLevel( minDepth, trivialDepth );
 
@@ -153,12 +153,12 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
                         this.CheckCancelled();
 
-                        if( !this.StopPending )
+                        if( !this.OpToken.IsCancelled )
                         {
                             // The saved depth advances only after a completed All pass. A trivial
                             // pass only advances trivialDepth, which keeps a later run from
                             // repeating the trivial phase at depth 1.
-                            if( phaseAnalysisLevel == DuplicatePhase.All && !this.StopPending )
+                            if( phaseAnalysisLevel == DuplicatePhase.All && !this.OpToken.IsCancelled )
                             {
                                 maxDepth = minDepth;
                                 trivialDepth = minDepth;
@@ -205,7 +205,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
             // The holder search runs once per saved state. HeldDuplicatesIdentified in the state
             // keeps a later run from repeating it.
-            if( !this.state.HeldDuplicatesIdentified && !this.StopPending )
+            if( !this.state.HeldDuplicatesIdentified && !this.OpToken.IsCancelled )
             {
                 // GatherOwners reads duplicateSets. Issue data is brought up to date first, unless
                 // it was already created in this run.
@@ -213,11 +213,11 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 {
                     this.UpdateIssueData();
 
-                    if( !this.StopPending )
-                        this.QueueWork.ReportProgress( false );
+                    if( !this.OpToken.IsCancelled )
+                        this.Analyser.OnProgress( false );
                 }
 
-                if( !this.StopPending )
+                if( !this.OpToken.IsCancelled )
                 {
                     this.SetStatusText( "Identifying held duplicates", true );
                     this.GatherOwners();
@@ -238,15 +238,15 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
             // The issue data is rebuilt after the holder search, so sets now held by others move
             // from the duplicate issue to the held duplicate issue.
-            if( !this.StopPending && needsUpdate )
+            if( !this.OpToken.IsCancelled && needsUpdate )
             {
                 this.UpdateIssueData( out duplicatesData, out heldDuplicatesData );
                 issueDataCreated = true;
             }
 
-            if( !this.StopPending )
+            if( !this.OpToken.IsCancelled )
             {
-                this.QueueWork.ReportProgress( true );
+                this.Analyser.OnProgress( true );
 
                 // CalculateDuplicateSizes returns true only when it has computed new sizes. Only
                 // then are the cached sizes saved again.
@@ -275,7 +275,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
         {
             base.Initialize();
 
-            AnalysisSettings settings = this.QueueWork.Settings;
+            AnalysisSettings settings = this.Settings;
             switch( settings.DuplicatesLevel )
             {
                 case DuplicateAnalysisLevel.OnlyTrivial:
@@ -314,7 +314,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
             // The single enumerator is shared by every walk in VisitReferences, so walks must not
             // overlap.
-            this.referencesEnumerator = this.DataReader.CreateReferenceEnumerator( (ReferencesFilter)null );
+            this.referencesEnumerator = this.Comparison.PrimarySnapshot.InstanceReferences( (ReferencesFilter)null );
         }
 
         /// <summary>
@@ -337,7 +337,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 HashGroup group = pair.Value;
                 CompactList<TypeInstanceId> groupInstances = group.Instances;
 
-                if (!this.StopPending && groupInstances.Count > 1 && group.IsUnique)
+                if (!this.OpToken.IsCancelled && groupInstances.Count > 1 && group.IsUnique)
                 {
                     TypeInstanceId firstInstanceId = groupInstances[0];
 
@@ -389,9 +389,9 @@ namespace GaltaVan.Profiler.Memory.Analysis
                         {
                             if (level >= depth)
                             {
-                                if (uniqueInstances.Contains(reference.Target))
+                                if (uniqueInstances.Contains(reference.TargetInstanceId))
                                 {
-                                    uniqueInstances.Remove(reference.Target);
+                                    uniqueInstances.Remove(reference.TargetInstanceId);
                                     // Once no more than one member is left, the set cannot be
                                     // reported, so the walk stops early.
                                     if (uniqueInstances.Count <= 1)
@@ -404,7 +404,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                             // Above the depth, the walk does not follow targets that were already
                             // visited or that already belong to a set. This keeps the walk from
                             // passing through other duplicate sets.
-                            if (hasVisited || setIndices.ContainsKey(reference.Target))
+                            if (hasVisited || setIndices.ContainsKey(reference.TargetInstanceId))
                                 return ReferenceWalkerAction.NoFollow;
 
                             return ReferenceWalkerAction.Follow;
@@ -517,7 +517,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
                         foreach (DuplicateInstancesSet instancesSet in data.DuplicateSets)
                         {
-                            if (this.StopPending)
+                            if (this.OpToken.IsCancelled)
                                 break;
 
                             Hash128 setHash = instancesSet.SetHash;
@@ -589,7 +589,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
                         // On a stop, the loop is left before an incomplete type total is stored.
                         // The overall total below is skipped for the same reason.
-                        if (this.StopPending)
+                        if (this.OpToken.IsCancelled)
                             break;
 
                         Hash128 typeHash = typeHashBuilder.GetHash128Code();
@@ -604,7 +604,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     }
                 }
 
-                if (!this.StopPending)
+                if (!this.OpToken.IsCancelled)
                 {
                     Hash128 allHash = allHashBuilder.GetHash128Code();
                     summary.DuplicatedSize = new ExtendedSize(allInstanceCount, allSize);
@@ -636,7 +636,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
             for (int i = 0; i < this.duplicateSets.Count; i++)
             {
-                if (this.StopPending)
+                if (this.OpToken.IsCancelled)
                     break;
 
                 DuplicateSetData entry = this.duplicateSets[i];
@@ -650,8 +650,6 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     ManagedType type = null;
 
                     List<TypeInstanceId> instances = new List<TypeInstanceId>(entry.Instances.Length);
-
-                    IssueSource filterScope = new IssueSource(process, ownerComparison.MinTimeIndex);
 
                     bool fullyHeld = entry.IndexFullyHeldBy >= 0;
 
@@ -680,15 +678,13 @@ namespace GaltaVan.Profiler.Memory.Analysis
                         // whose issue kind is not ignored for their scope, are shown. Held sets
                         // are checked against the indirect duplicate issue, other sets against the
                         // direct one.
-                        if (prevFilter.Match(runtimeType.Runtime, instance.ExecutionContextIndex))
+                        if (prevFilter.IsIncluded(runtimeType.Runtime))
                         {
                             if (instance.IsNew)
                                 newInstanceCount++;
 
-                            filterScope.AppendType(process, instance);
-
-                            if( !fullyHeld && !IsIssueIgnored( InstanceIssueIds.DuplicateInstance, filterScope ) ||
-                                fullyHeld && !IsIssueIgnored( InstanceIssueIds.IndirectDuplicateInstance, filterScope ) )
+                            if( !fullyHeld && !IsIssueIgnored( InstanceIssueIds.DuplicateInstance, instanceId ) ||
+                                fullyHeld && !IsIssueIgnored( InstanceIssueIds.IndirectDuplicateInstance, instanceId ) )
                             {
                                 instances.Add(instanceId);
                                 duplicatedButNotHeldHash.Append(instanceId.ToValue());
@@ -757,16 +753,16 @@ namespace GaltaVan.Profiler.Memory.Analysis
             Dictionary<IssueDataKey, DuplicateInstancesIssueData> duplicatesByType = new Dictionary<IssueDataKey, DuplicateInstancesIssueData>();
             Dictionary<IssueDataKey, DuplicateInstancesIssueData> heldDuplicatesByType = new Dictionary<IssueDataKey, DuplicateInstancesIssueData>();
 
-            if (!this.StopPending)
+            if (!this.OpToken.IsCancelled)
             {
                 int setCount = 0;
                 int heldSetCount = 0;
                 // While the process is still running, only sets with new instances are reported.
-                bool newOnly = this.QueueWork.ProcessRunning;
+                bool newOnly = this.Analyser.OnlyNew;
 
                 for (int i = 0; i < this.duplicateSets.Count; i++)
                 {
-                    if (this.StopPending)
+                    if (this.OpToken.IsCancelled)
                         break;
 
                     DuplicateSetData entry = this.duplicateSets[i];
@@ -851,7 +847,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
             this.Result.InvalidateIssueData(TypeIssueIds.PotentialDuplicateInstance);
 
             Dictionary<ManagedType, DuplicatesSummary> sets = new Dictionary<ManagedType, DuplicatesSummary>();
-            bool fastMode = this.QueueWork.ProcessRunning;
+            bool fastMode = this.Analyser.OnlyNew;
 
             // Find unique duplicate types with new instances
             foreach (TypeInstanceId[] group in this.hashLookup)
@@ -971,7 +967,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
             // created.
             if (this.UpdateIssueData())
             {
-                this.QueueWork.ReportProgress(!issueDataCreated);
+                this.Analyser.OnProgress(!issueDataCreated);
                 issueDataCreated = true;
             }
 
@@ -984,7 +980,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
                 if (this.UpdateIssueData())
                 {
-                    this.QueueWork.ReportProgress(!issueDataCreated);
+                    this.Analyser.OnProgress(!issueDataCreated);
                     issueDataCreated = true;
                 }
             }
@@ -1100,7 +1096,6 @@ namespace GaltaVan.Profiler.Memory.Analysis
             HashBuilder deepHashBuilder = this.deepReferencesHashBuilder;
             InstanceDictionary<int> instanceGroups = this.pendingInstanceGroups;
             InstanceDictionary<int> setIndices = this.duplicateSetIndexByInstance;
-            RuntimeDataReader dataReader = this.DataReader;
 
             int? groupIndex = null;
 
@@ -1110,14 +1105,14 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 uint instanceValue = instanceId.ToValue();
 
                 this.CheckCancelled();
-                if (this.StopPending)
+                if (this.OpToken.IsCancelled)
                     return false;
 
                 // A zero value stands for no instance and is skipped. Unreachable instances are
                 // skipped as well, so they never form part of a set.
                 if (instanceValue != 0)
                 {
-                    TypeInstanceAccessor instance = new TypeInstanceAccessor(dataReader, instanceValue);
+                    TypeInstanceAccessor instance = this.GetTypeInstanceAccessor(instanceId);
                     if (instance.IsReachable)
                     {
                         hashBuilder.Clear();
@@ -1162,7 +1157,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                                 if (hasVisited)
                                 {
                                     hashBuilder.Append(3);
-                                    hashBuilder.Append(reference.FieldIndex);
+                                    hashBuilder.Append(reference.Index);
                                     hashBuilder.Append(visitedIndex);
                                     return ReferenceWalkerAction.NoFollow;
                                 }
@@ -1173,10 +1168,10 @@ namespace GaltaVan.Profiler.Memory.Analysis
                                 // to different members of the same set therefore count as equal.
                                 // This is why smaller sets must be found in earlier, shallower
                                 // passes.
-                                if (setIndices.TryGetValue(reference.Target, out setIndex))
+                                if (setIndices.TryGetValue(reference.TargetInstanceId, out setIndex))
                                 {
                                     hashBuilder.Append(0);
-                                    hashBuilder.Append(reference.FieldIndex);
+                                    hashBuilder.Append(reference.Index);
                                     hashBuilder.Append(setIndex);
                                     return ReferenceWalkerAction.Follow;
                                 }
@@ -1186,17 +1181,17 @@ namespace GaltaVan.Profiler.Memory.Analysis
                                 // group's index, so candidates that may become duplicates can
                                 // match each other. Any other target is encoded by its own id,
                                 // which means it must be the very same object.
-                                if (instanceGroups.TryGetValue(reference.Target, out targetGroupIndex))
+                                if (instanceGroups.TryGetValue(reference.TargetInstanceId, out targetGroupIndex))
                                 {
                                     hashBuilder.Append(1);
-                                    hashBuilder.Append(reference.FieldIndex);
+                                    hashBuilder.Append(reference.Index);
                                     hashBuilder.Append(targetGroupIndex);
                                 }
                                 else
                                 {
                                     hashBuilder.Append(2);
-                                    hashBuilder.Append(reference.FieldIndex);
-                                    hashBuilder.Append(reference.Target.ToValue());
+                                    hashBuilder.Append(reference.Index);
+                                    hashBuilder.Append(reference.TargetInstanceId.ToValue());
                                 }
 
                                 return ReferenceWalkerAction.Follow;
@@ -1208,8 +1203,8 @@ namespace GaltaVan.Profiler.Memory.Analysis
                             // still differ below the depth, which IsUnique and DeepHash keep track
                             // of.
                             hasDeepReferences = true;
-                            deepHashBuilder.Append(reference.FieldIndex);
-                            deepHashBuilder.Append(reference.Target.ToValue());
+                            deepHashBuilder.Append(reference.Index);
+                            deepHashBuilder.Append(reference.TargetInstanceId.ToValue());
                             return ReferenceWalkerAction.NoFollow;
                         });
 
@@ -1276,7 +1271,6 @@ namespace GaltaVan.Profiler.Memory.Analysis
             this.pendingInstanceGroups = comparison.CreateInstanceDictionary<int>();
             this.duplicateSetIndexByInstance = comparison.CreateInstanceDictionary<int>();
 
-            RuntimeDataReader dataReader = this.DataReader;
             bool hasUnreachableInstances = comparison.HasUnreachableInstances;
 
             for (int i = 0; i < this.hashLookup.Length; i++)
@@ -1292,7 +1286,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     // Unreachable instances are left out of pendingInstanceGroups.
                     if (hasUnreachableInstances)
                     {
-                        TypeInstanceAccessor instance = new TypeInstanceAccessor(dataReader, instanceId.ToValue());
+                        TypeInstanceAccessor instance = this.GetTypeInstanceAccessor(instanceId);
                         if (!instance.IsReachable)
                             continue;
                     }
@@ -1446,7 +1440,6 @@ namespace GaltaVan.Profiler.Memory.Analysis
         {
             InstanceDictionary<int> visited = this.visitedInstances;
             ProfilerComparison comparison = this.Comparison;
-            RuntimeDataReader dataReader = this.DataReader;
             ProfiledProcess process = this.Process;
 
             visited.Clear();
@@ -1470,7 +1463,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     this.CheckCancelled();
 
                     TypeInstanceId currentId = this.currentLevelInstances[i];
-                    TypeInstanceAccessor instance = new TypeInstanceAccessor(dataReader, currentId.ToValue());
+                    TypeInstanceAccessor instance = this.GetTypeInstanceAccessor(currentId);
                     RuntimeType runtimeType = process.GetRuntimeType(instance.TypeId);
 
                     // For a GC handle pseudo instance, the handle's target is reported as a
@@ -1480,16 +1473,16 @@ namespace GaltaVan.Profiler.Memory.Analysis
                         TypeInstanceId targetId = comparison.GetGCHandleTarget(currentId);
                         if (targetId != TypeInstanceId.Empty)
                         {
-                            if (!this.VisitReference(new InstanceReference(0, targetId), level, visitor, ref nextVisitedIndex))
+                            if (!this.VisitReference(new RelatedReference(0, targetId), level, visitor, ref nextVisitedIndex))
                                 return;
                         }
                     }
 
-                    this.referencesEnumerator.Reset(currentId);
+                    this.referencesEnumerator.IterateReachable(currentId);
                     while (this.referencesEnumerator.MoveNext())
                     {
-                        InstanceReference reference = this.referencesEnumerator.Current;
-                        if (reference.Target != TypeInstanceId.Empty)
+                        RelatedReference reference = this.referencesEnumerator.Current;
+                        if (reference.TargetInstanceId != TypeInstanceId.Empty)
                         {
                             if (!this.VisitReference(reference, level, visitor, ref nextVisitedIndex))
                                 return;
@@ -1515,9 +1508,9 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// Reports one reference to the visitor. It returns false only on Stop. A target that was
         /// already seen is never queued again, whatever the visitor answers.
         /// </summary>
-        private bool VisitReference(InstanceReference reference, int level, InstanceVisitor visitor, ref int nextVisitedIndex)
+        private bool VisitReference(RelatedReference reference, int level, InstanceVisitor visitor, ref int nextVisitedIndex)
         {
-            TypeInstanceId targetId = reference.Target;
+            TypeInstanceId targetId = reference.TargetInstanceId;
 
             int visitedIndex;
             if (this.visitedInstances.TryGetValue(targetId, out visitedIndex))
@@ -1963,7 +1956,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                             if (comparison.IsInstanceIncluded(baseFilter, instanceId))
                             {
                                 instanceSetCount++;
-                                duplicateInstances.AddInstance(instanceId);
+                                duplicateInstances.Append(instanceId);
                             }
                         }
 
@@ -1981,7 +1974,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
                     if (isDupSetFilter && duplicateInstanceSets.Count == 1 && ((DuplicateSetIssueLink)duplicateInstanceSets[0]).InstancesSet == dupFilter.InstancesSet)
                     {
-                        return this.CreateSetFilterIssue(filter, dupFilter, duplicateInstances.CreateSource());
+                        return this.CreateSetFilterIssue(filter, dupFilter, duplicateInstances.Build());
                     }
 
                     int linkCount;
@@ -1990,7 +1983,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     IssueLink filterLink = CreateFilterLink(baseFilter, filter);
 
                     return new FoundAnalysisIssue(IssueDetailsLevel.Filter, filter, this,
-                        duplicateInstances.CreateSource(), filterLink, filteredInstanceSet, linkCount,
+                        duplicateInstances.Build(), filterLink, filteredInstanceSet, linkCount,
                         new DuplicatesFilterData { InstanceCount = instanceCount, TrivialOnly = trivialOnly });
                 }
 
@@ -2246,7 +2239,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                             totalSetCount += summary.SetCount;
                             totalPotentialDuplicatesCount += summary.InstanceCount;
                             duplicateTypes.Add(data.Type);
-                            combinedTypeFilter.AddType(data.Type);
+                            combinedTypeFilter.Append(data.Type);
                         }
                     }
                 }
@@ -2267,7 +2260,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
                     return new FoundAnalysisIssue(IssueDetailsLevel.Filter,
                         (TypeInstancesFilterDefinition)null, this,
-                        combinedTypeFilter.CreateSource(),
+                        combinedTypeFilter.Build(),
                         filterLink, readonlyDuplicateInstances, linkCount,
                         new DuplicatesSummary(false) { InstanceCount = totalPotentialDuplicatesCount, SetCount = totalSetCount });
                 }
@@ -2319,6 +2312,6 @@ namespace GaltaVan.Profiler.Memory.Analysis
             All = 4,
         }
 
-        private delegate ReferenceWalkerAction InstanceVisitor(InstanceReference reference, int visitedInstanceIndex, bool hasVisited, int currLevel);
+        private delegate ReferenceWalkerAction InstanceVisitor(RelatedReference reference, int visitedInstanceIndex, bool hasVisited, int currLevel);
     }
 }

@@ -14,7 +14,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
     public class DuplicateInstancesSet
     {
         private readonly ManagedType type;
-        private readonly ReadOnlyCollection<TypeInstanceId> instances;
+        private ReadOnlyCollection<TypeInstanceId> instances;
         private readonly int newInstancesCount;
         private readonly Hash128 setHash;
         private readonly int index;
@@ -38,6 +38,14 @@ namespace GaltaVan.Profiler.Memory.Analysis
         public IList<TypeInstanceId> Instances
         {
             get { return this.instances; }
+        }
+
+        /// <summary>
+        /// Replaces the instances shown, as when some of them are no longer to be reported.
+        /// </summary>
+        internal void SetInstances(TypeInstanceId[] instances)
+        {
+            this.instances = new ReadOnlyCollection<TypeInstanceId>(instances);
         }
 
         public int NewInstancesCount
