@@ -35,8 +35,14 @@ namespace GaltaVan.Profiler.Memory
 
             foreach (Type type in types)
             {
-                if (type != null && !type.IsAbstract && typeof(TypeInstancesFilterDefinition).IsAssignableFrom(type))
-                    SerializationTypeMapper.GetSerializationName(type);
+                try
+                {
+                    if (type != null && !type.IsAbstract && typeof(TypeInstancesFilterDefinition).IsAssignableFrom(type))
+                        SerializationTypeMapper.GetSerializationName(type);
+                }
+                catch (TypeLoadException)
+                {
+                }
             }
         }
 

@@ -175,7 +175,8 @@ namespace GaltaVan.Profiler.Memory.Analysis
             lock (this.syncRoot)
             {
                 Dictionary<ManagedType, IssueGroupedInstances> typeLists;
-                return this.instanceIssues.TryGetValue(issueId, out typeLists) && typeLists.Values.Any(instances => instances.Count > 0);
+                return (this.instanceIssues.TryGetValue(issueId, out typeLists) && typeLists.Values.Any(instances => instances.Count > 0))
+                    || this.HasIssueData(issueId);
             }
         }
 
@@ -199,6 +200,8 @@ namespace GaltaVan.Profiler.Memory.Analysis
                         instances.RemoveWhere(entry => this.IsIgnored(issueId, this.comparison.GetTypeInstance(entry.TypeInstanceId)));
                     }
                 }
+
+                this.RemoveIgnoredIssueData();
             }
         }
 
@@ -235,6 +238,8 @@ namespace GaltaVan.Profiler.Memory.Analysis
                             entry.Info));
                     }
                 }
+
+                this.AddIssueDataInstanceIssues(instance, result);
             }
 
             return result.ToArray();
