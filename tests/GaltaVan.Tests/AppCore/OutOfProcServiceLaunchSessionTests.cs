@@ -59,6 +59,19 @@ namespace GaltaVan.Tests.AppCore
         }
 
         [Fact]
+        public void ConsoleStartWithoutAValidLicenceStartsNoSession()
+        {
+            var callbacks = new Callbacks();
+            var launch = new OutOfProcServiceLaunchSession(new SessionFileManager(), callbacks, new Args(new[] { "app.exe" }), LoggerManager.GetLogger("test"), true);
+
+            var result = launch.LaunchSession((p, s, st, r, c) => throw new InvalidOperationException(), new SessionSettings(), null, true);
+
+            Assert.Equal(SessionLaunchResult.Aborted, result);
+            Assert.Equal(1, launch.ExitCode);
+            Assert.Equal(new[] { "The profiler has no valid licence, so no session can be started." }, callbacks.Errors);
+        }
+
+        [Fact]
         public void TrackersBelowFullInstanceTrackingAreAnArgumentError()
         {
             var callbacks = new Callbacks();

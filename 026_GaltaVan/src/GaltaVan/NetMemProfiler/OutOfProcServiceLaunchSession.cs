@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using GaltaVan.Collections;
 using GaltaVan.Diagnostics;
+using GaltaVan.NetMemProfiler.Licensing;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Threading;
@@ -136,6 +137,19 @@ namespace GaltaVan.NetMemProfiler
 
             if (!this.RetrieveSessionArguments(settings))
                 return failed;
+
+            // Without the window no startup check has run (the window checks the licence before it
+            // launches), so a start without the window checks it here, before a session starts.
+            if (this.IsOutOfProcStartup)
+            {
+                LicenseInfo licence = LicenseService.GetCachedLicense();
+                if (licence.ClientRegistered ? licence.RegistrationExpired || licence.RegistrationRevoked : !licence.EvalTimeLeft)
+                {
+                    this.callbacks.ShowError("The profiler has no valid licence, so no session can be started.");
+                    this.exitCode = 1;
+                    return SessionLaunchResult.Aborted;
+                }
+            }
 
             ActiveSession session = sessionCreator(project, startInfo, settings, collectionRules, null);
             if (this.IsOutOfProcStartup)

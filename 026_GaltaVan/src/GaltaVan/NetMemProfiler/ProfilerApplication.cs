@@ -181,7 +181,7 @@ namespace GaltaVan.NetMemProfiler
 
             MessageResult result = this.MessageBoxService.ShowMessage(
                 string.Format("Do you want to save the changes to the project '{0}'?", project.Name),
-                ".NET Memory Profiler", MessageButton.YesNoCancel, MessageIcon.Question);
+                global::GaltaVan.NetMemProfiler.Application.DependencyConfig.MainWindowTitle, MessageButton.YesNoCancel, MessageIcon.Question);
             if (result == MessageResult.Cancel)
                 return false;
 

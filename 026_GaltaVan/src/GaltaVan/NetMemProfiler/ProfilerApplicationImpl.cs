@@ -158,7 +158,7 @@ namespace GaltaVan.NetMemProfiler
             {
                 MessageBox.Show(
                     "An unexpected error has occurred:" + Environment.NewLine + exception.Message,
-                    ".NET Memory Profiler", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    global::GaltaVan.NetMemProfiler.Application.DependencyConfig.MainWindowTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
             return true;
@@ -820,8 +820,8 @@ namespace GaltaVan.NetMemProfiler
                 return true;
 
             this.MessageBoxService.ShowMessage(
-                "To profile " + target + ", you must run .NET Memory Profiler in the context of an administrator account.",
-                ".NET Memory Profiler", MessageButton.OK, MessageIcon.Warning);
+                "To profile " + target + ", you must run the profiler in the context of an administrator account.",
+                global::GaltaVan.NetMemProfiler.Application.DependencyConfig.MainWindowTitle, MessageButton.OK, MessageIcon.Warning);
             return false;
         }
 

@@ -200,6 +200,11 @@ namespace GaltaVan.Profiler
         public GaltaVan.Profiler.Memory.Analysis.IgnoredIssuesCollection IgnoredIssues { get; } = new GaltaVan.Profiler.Memory.Analysis.IgnoredIssuesCollection();
 
         /// <summary>
+        /// The analysis progress kept in memory for the comparisons of the session's snapshots.
+        /// </summary>
+        internal GaltaVan.Profiler.Memory.Analysis.CachedIssueSource CachedIssueSource { get; } = new GaltaVan.Profiler.Memory.Analysis.CachedIssueSource();
+
+        /// <summary>
         /// The process the session profiles first; null while the session holds no process.
         /// </summary>
         public virtual ProfiledProcess PrimaryProcess

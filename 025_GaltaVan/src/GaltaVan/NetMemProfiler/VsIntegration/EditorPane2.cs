@@ -249,7 +249,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
         {
             // Pairs of description and filter, each ended by a newline, and an extra newline at
             // the end.
-            ppszFormatList = String.Format(".NET Memory Profiler Session (*{0}){1}*{0}{1}{1}", myExtension, '\n');
+            ppszFormatList = String.Format("Profiler Session (*{0}){1}*{0}{1}{1}", myExtension, '\n');
             return VSConstants.S_OK;
         }
 

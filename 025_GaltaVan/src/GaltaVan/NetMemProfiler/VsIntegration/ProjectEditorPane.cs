@@ -114,7 +114,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
         {
             // Pairs of description and filter, each ended by a newline, and an extra newline at
             // the end.
-            ppszFormatList = String.Format(".NET Memory Profiler Project (*{0}){1}*{0}{1}{1}", myExtension, '\n');
+            ppszFormatList = String.Format("Profiler Project (*{0}){1}*{0}{1}{1}", myExtension, '\n');
             return VSConstants.S_OK;
         }
 

@@ -907,7 +907,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 
 		internal DialogResult ShowMessageBox(string text, MessageBoxButtons buttons, MessageBoxIcon icon)
 		{
-			return ShowMessageBox(TopLevelWindow, text, ".NET Memory Profiler", buttons, icon);
+			return ShowMessageBox(TopLevelWindow, text, global::GaltaVan.NetMemProfiler.Application.DependencyConfig.MainWindowTitle, buttons, icon);
 		}
 
 		/// <summary>
