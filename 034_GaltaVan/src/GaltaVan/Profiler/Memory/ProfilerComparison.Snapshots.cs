@@ -102,6 +102,15 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
+        /// Adds the references that an analyser found (<paramref name="filter"/>) to the references
+        /// filter of the comparison.
+        /// </summary>
+        internal void ConstructReferences(ReferencesFilter filter)
+        {
+            this.referencesFilter.Add(filter);
+        }
+
+        /// <summary>
         /// The filter that hides references under <paramref name="option"/>: none when the option
         /// includes the hidden references.
         /// </summary>

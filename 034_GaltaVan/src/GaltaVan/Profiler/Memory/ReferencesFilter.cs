@@ -32,6 +32,16 @@ namespace GaltaVan.Profiler.Memory
             this.hiddenReferences.Add(new InstanceReference(fromId, toId));
         }
 
+        /// <summary>
+        /// Takes in the references that <paramref name="other"/> adds and hides.
+        /// </summary>
+        internal void Add(ReferencesFilter other)
+        {
+            foreach (KeyValuePair<InstanceReference, StructuredField> reference in other.additionalReferences)
+                this.additionalReferences[reference.Key] = reference.Value;
+            this.hiddenReferences.UnionWith(other.hiddenReferences);
+        }
+
         public bool IsAdditionalReference(TypeInstanceId fromId, TypeInstanceId toId)
         {
             return this.additionalReferences.ContainsKey(new InstanceReference(fromId, toId));

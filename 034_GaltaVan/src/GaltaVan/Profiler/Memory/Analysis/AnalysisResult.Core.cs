@@ -132,6 +132,18 @@ namespace GaltaVan.Profiler.Memory.Analysis
         }
 
         /// <summary>
+        /// Adds an instance issue with a link to each of the instances that cause it (such as the
+        /// delegates that root it), as AddInstanceIssue does.
+        /// </summary>
+        internal bool Add(AnalysisIssueId issueId, TypeInstanceId instanceId, IEnumerable<TypeInstanceId> causes)
+        {
+            var links = new List<IssueLink>();
+            foreach (TypeInstanceId cause in causes)
+                links.Add(new InstanceIssueLink(cause, true));
+            return this.AddInstanceIssue(issueId, instanceId, links.ToArray());
+        }
+
+        /// <summary>
         /// Adds an instance issue with its source, links, count and tag, as AddInstanceIssue does.
         /// </summary>
         internal bool BH(AnalysisIssueId issueId, TypeInstanceId instanceId, CombinedIssueSource issueSource, IssueLink[] links, int count, object tag)

@@ -3,6 +3,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
     using System;
     using System.Collections.Generic;
 
+    using GaltaVan.Collections;
     using GaltaVan.Metadata;
     using GaltaVan.Metadata.Managed;
 
@@ -12,8 +13,6 @@ namespace GaltaVan.Profiler.Memory.Analysis
     internal class DelegateRootsAnalyser : IssueAnalyser
     {
         private static readonly object EventHandlerIssuesKey = new object();
-
-        private UnsafeInstanceAccessor.ReferencesAnalyser referencesAnalyser;
 
         private Queue<TypeInstanceId> toProcess;
 
@@ -353,10 +352,6 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// </summary>
         public override void Analyse()
         {
-            // A null filter is passed, so the references analyser reports every reference.
-            // TraceToRoot relies on this and filters by field itself.
-            this.referencesAnalyser = this.UnsafeInstanceAccessor.GetReferencesAnalyser((ReferencesFilter)null);
-
             // collectedInstances and toProcess are scratch state that TraceToRoot clears and
             // reuses on every call, so it needs them allocated here before ProcessDelegateIssues
             // runs.
@@ -372,8 +367,6 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
             // The per-run state is dropped after analysis so the snapshot data it references is
             // not held until the next run.
-            this.referencesAnalyser = null;
-
             this.toProcess = null;
 
             this.collectedInstances = null;
@@ -389,22 +382,22 @@ namespace GaltaVan.Profiler.Memory.Analysis
             // These arrays are searched by position further down, so delegateTypes[i] and
             // delegates[i] must stay index-aligned, and so must eventHandlerTypes[i] and
             // eventHandlers[i].
-            RuntimeType[] delegateTypes = this.ExpandTypeNames(typeof(Delegate), false);
+            RuntimeType[] delegateTypes = this.FindSystemTypes(typeof(Delegate));
             // Types that derive from a MulticastDelegate expansion get an artificial type that
             // also knows the invocation-list or _prev field, not just _target.
-            RuntimeType[] eventHandlerTypes = this.ExpandTypeNames(typeof(MulticastDelegate), false);
+            RuntimeType[] eventHandlerTypes = this.FindSystemTypes(typeof(MulticastDelegate));
 
             // Every object[] runtime type is recorded in clrEventHandlerTypes.
             // CollectEventHandlerInfo only accepts a referenced instance as an invocation list
             // when its type is one of these.
-            RuntimeType[] arrays = this.ExpandTypeNames(typeof(Object[]), false);
+            RuntimeType[] arrays = this.FindSystemTypes(typeof(Object[]));
 
             // An entry is null when the base type has no _target reference field. Such a null is
             // still stored in the map below for every derived type.
             var eventHandlers = Array.ConvertAll(eventHandlerTypes, t => CreateDataClosureDelegateArtificialType(t));
             var delegates = Array.ConvertAll(delegateTypes, t => CreateDelegateType(t));
 
-            // clrEventHandlerTypes.Add throws on a repeated type id, so ExpandTypeNames must not
+            // clrEventHandlerTypes.Add throws on a repeated type id, so FindSystemTypes must not
             // yield the same id twice.
             Array.ForEach(arrays, this.AddEventHandlerType);
             
@@ -472,11 +465,6 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
                 if (fields != null)
                 {
-                    if (baseType != null)
-                    {
-                        _ = baseType.Private.Value;
-                    }
-
                     for(int i = 0;i<fields.Length;i++)
                     {
                         StructuredField field = fields[i];
@@ -508,11 +496,6 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
                     if (fields != null)
                     {
-                        // This uses type.BaseType without a null check. That holds here because
-                        // dcType is non-null only when CreateDelegateType received a non-null base
-                        // type.
-                        _ = type.BaseType.Private.Value;
-
                         // The scan stops at whichever of "_invocationList" or "_prev" comes first,
                         // so at most one of InvocationList and NextHandler is set.
                         for (int i = 0; i < fields.Length; i++)
@@ -545,11 +528,11 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// These are "&lt;&gt;4__this", and fields starting with "CS$&lt;&gt;8" whose declared type
         /// is itself a closure. TraceToRoot follows only these fields.
         /// </summary>
-        private static WriteOnceList<StructuredField> GetClosureThisFields(RuntimeType type)
+        private static List<StructuredField> GetClosureThisFields(RuntimeType type)
         {
-            // The default WriteOnceList starts empty, so a type with no matching fields makes
+            // The list starts empty, so a type with no matching fields makes
             // TraceToRoot skip every reference of that instance.
-            WriteOnceList<StructuredField> result = default(WriteOnceList<StructuredField>);
+            List<StructuredField> result = new List<StructuredField>();
             StructuredField[] fields = type.GetStructuredReferenceFields();
             if (fields != null)
             {
@@ -580,12 +563,10 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// </summary>
         private void ProcessDelegateIssues(ICollection<TypeInstanceId> cachedInstances)
         {
-            UnsafeInstanceAccessor iir = this.UnsafeInstanceAccessor;
-
             InstanceSet cachedInstanceSet = this.CreateInstanceSet();
             InstanceSet delegateSet = this.CreateInstanceSet();
 
-            DelegateRootReferenceWalker rootWalker = new DelegateRootReferenceWalker(this.Comparison, this.ReferenceFilter);
+            DelegateRootReferenceWalker rootWalker = new DelegateRootReferenceWalker(this.Comparison, this.Comparison.ReferencesFilter);
             // The walker fills two sets from the cached delegate instances. cachedInstanceSet
             // holds the instances it reached, and delegateSet holds the delegates to decompose
             // below.
@@ -598,10 +579,9 @@ namespace GaltaVan.Profiler.Memory.Analysis
             List<EventHandlerData> connections = new List<EventHandlerData>();
             List<TypeInstanceId> delegateRoots = new List<TypeInstanceId>();
             
-            ManagedExecutionContextFilter contextFilter = this.Comparison.ExecutionContextFilter;
             foreach (TypeInstanceId delegateId in delegateSet)
             {
-                TypeInstanceAccessor delegateInstance = new TypeInstanceAccessor(iir, delegateId.ToValue());
+                TypeInstanceAccessor delegateInstance = this.GetTypeInstanceAccessor(delegateId);
                 
                 // The list is reused for each delegate, so it must be cleared here or connections
                 // would carry over from the previous delegate.
@@ -624,7 +604,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     if (cachedInstanceSet.Contains(targetInstanceId))
                     {
                         TypeInstanceAccessor target = this.GetTypeInstanceAccessor(targetInstanceId);
-                        bool add = contextFilter.IsIncluded(target.ExecutionContextId);
+                        bool add = this.Comparison.UB(targetInstanceId);
                         if (add)
                         {
                             // A closure target is reported only if every captured-outer field path
@@ -689,11 +669,11 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
                             if (isEventHandler)
                             {
-                                ArrayUtility.Add(ref temp.Handlers, connection.EventHandler);
+                                ArrayUtilities.Add(ref temp.Handlers, connection.EventHandler);
                             }
                             else
                             {
-                                ArrayUtility.Add(ref temp.Delegates, connection.EventHandler);
+                                ArrayUtilities.Add(ref temp.Delegates, connection.EventHandler);
                             }
                         }
                     }
@@ -702,8 +682,8 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
             // Direct issues run first. Their reference walk skips sources already recorded as
             // reached through a closure, so that map must be complete before this call.
-            this.ProcessDirectDelegateRootIssues(iir, instanceToEventHandlerIssue, instanceToEventHandlerViaClosureInstance, cachedInstanceSet);
-            this.ProcessViaClosureRootIssues(iir, instanceToEventHandlerViaClosureInstance);
+            this.ProcessDirectDelegateRootIssues(instanceToEventHandlerIssue, instanceToEventHandlerViaClosureInstance, cachedInstanceSet);
+            this.ProcessViaClosureRootIssues(instanceToEventHandlerViaClosureInstance);
         }
 
         /// <summary>
@@ -712,13 +692,11 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// indirect roots. Each indirect source keeps the direct targets that lead to it.
         /// </summary>
         private void ProcessDirectDelegateRootIssues(
-            UnsafeInstanceAccessor iir, 
             Dictionary<TypeInstanceId, EventHandlerTemp> instanceToEventHandlerIssue, 
             Dictionary<TypeInstanceId, EventHandlerViaClosureTemp> instanceToEventHandlerViaClosureInstance,
             ICollection<TypeInstanceId> ignoredSourceInstances)
         {
             Dictionary<TypeInstanceId, EventHandlerTemp> instanceToIndirectIssue = new Dictionary<TypeInstanceId, EventHandlerTemp>();
-            ManagedExecutionContextFilter contextFilter = this.Comparison.ExecutionContextFilter;
 
             foreach (var kvp in instanceToEventHandlerIssue)
             {
@@ -733,7 +711,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     bool addViaDirectDelegates = false;
                     if (temp.Handlers != null)
                     {
-                        TypeInstanceAccessor target = new TypeInstanceAccessor(iir, targetInstanceId.ToValue());
+                        TypeInstanceAccessor target = this.GetTypeInstanceAccessor(targetInstanceId);
 
                         // Disposed targets use the Disposed* issue id. The exception is closure
                         // targets, which keep the DirectClosure* id whether or not they are
@@ -763,13 +741,13 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
                             // The target is marked disposed even when the issue was not newly
                             // added.
-                            this.RetainedMemoryAnalyser.SetDisposed(targetInstanceId);
+                            this.Analyser.Remove(targetInstanceId);
                         }
                     }
 
                     if (temp.Delegates != null)
                     {
-                        TypeInstanceAccessor target = new TypeInstanceAccessor(iir, targetInstanceId.ToValue());
+                        TypeInstanceAccessor target = this.GetTypeInstanceAccessor(targetInstanceId);
 
                         if (!target.IsDisposed)
                         {
@@ -791,14 +769,14 @@ namespace GaltaVan.Profiler.Memory.Analysis
                                 addViaDirectDelegates = true;
                             }
 
-                            this.RetainedMemoryAnalyser.SetDisposed(targetInstanceId);
+                            this.Analyser.Remove(targetInstanceId);
                         }
                     }
 
                     if (addViaDirectDelegates || addViaDirectEventHandlers)
                     {
                         // This one-element array is shared as the initial Handlers or Delegates of
-                        // every indirect entry created in this walk, and ArrayUtility.Add is
+                        // every indirect entry created in this walk, and ArrayUtilities.Add is
                         // handed it by ref for later additions.
                         TypeInstanceId[] targetInstances = new TypeInstanceId[] { targetInstanceId };
 
@@ -806,7 +784,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                         // with false passed as the second argument. Only sources in
                         // ignoredSourceInstances are followed, so the walk stays inside the set
                         // produced by the root walker.
-                        this.Comparison.WalkReferences(
+                        new ReferenceWalker(this.Comparison, this.Comparison.ReferencesFilter, this.OpToken).WalkReferences(
                             targetInstanceId,
                             false,
                             sourceId =>
@@ -820,11 +798,11 @@ namespace GaltaVan.Profiler.Memory.Analysis
                                     // being reported twice.
                                     if (!instanceToEventHandlerViaClosureInstance.ContainsKey(sourceId))
                                     {
-                                        TypeInstanceAccessor sourceAccessor = new TypeInstanceAccessor(iir, sourceId.ToValue());
+                                        TypeInstanceAccessor sourceAccessor = this.GetTypeInstanceAccessor(sourceId);
 
                                         // Sources from excluded execution contexts are still
                                         // followed but not recorded.
-                                        if (contextFilter.IsIncluded(sourceAccessor.ExecutionContextId))
+                                        if (this.Comparison.UB(sourceId))
                                         {
                                             // Found an ignored source in the current reference path.
                                             EventHandlerTemp temp2;
@@ -842,7 +820,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                                                 // target may appear more than once in its list.
                                                 if (temp2.Delegates != null)
                                                 {
-                                                    ArrayUtility.Add(ref temp2.Delegates, targetInstanceId);
+                                                    ArrayUtilities.Add(ref temp2.Delegates, targetInstanceId);
                                                 }
                                                 else
                                                 {
@@ -854,7 +832,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                                             {
                                                 if (temp2.Handlers != null)
                                                 {
-                                                    ArrayUtility.Add(ref temp2.Handlers, targetInstanceId);
+                                                    ArrayUtilities.Add(ref temp2.Handlers, targetInstanceId);
                                                 }
                                                 else
                                                 {
@@ -886,7 +864,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 // changes, and the instance is marked disposed for the retained-memory analysis.
                 if (temp.Delegates != null)
                 {
-                    TypeInstanceAccessor source = new TypeInstanceAccessor(iir, sourceInstanceId.ToValue());
+                    TypeInstanceAccessor source = this.GetTypeInstanceAccessor(sourceInstanceId);
                     if (!source.IsDisposed)
                     {
                         this.Result.Add(
@@ -900,12 +878,12 @@ namespace GaltaVan.Profiler.Memory.Analysis
                             InstanceIssueIds.DisposedIndirectDelegate,
                             sourceInstanceId,
                             temp.Delegates);
-                        this.RetainedMemoryAnalyser.SetDisposed(sourceInstanceId);
+                        this.Analyser.Remove(sourceInstanceId);
                     }
                 }
                 else if (temp.Handlers != null)
                 {
-                    TypeInstanceAccessor source = new TypeInstanceAccessor(iir, sourceInstanceId.ToValue());
+                    TypeInstanceAccessor source = this.GetTypeInstanceAccessor(sourceInstanceId);
                     if (!source.IsDisposed)
                     {
                         this.Result.Add(
@@ -919,7 +897,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                             InstanceIssueIds.DisposedIndirectEventHandler,
                             sourceInstanceId,
                             temp.Handlers);
-                        this.RetainedMemoryAnalyser.SetDisposed(sourceInstanceId);
+                        this.Analyser.Remove(sourceInstanceId);
                     }
                 }
             }
@@ -930,7 +908,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// roots are checked separately, so one source can receive both an EventHandler and a
         /// delegate issue.
         /// </summary>
-        private void ProcessViaClosureRootIssues(UnsafeInstanceAccessor iir, Dictionary<TypeInstanceId, EventHandlerViaClosureTemp> instanceToEventHandlerViaClosureInstance)
+        private void ProcessViaClosureRootIssues(Dictionary<TypeInstanceId, EventHandlerViaClosureTemp> instanceToEventHandlerViaClosureInstance)
         {
             // Compute View Root Closure
             foreach (var kvp in instanceToEventHandlerViaClosureInstance)
@@ -942,7 +920,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 {
                     // The accessor is rebuilt for the delegate branch below, so each branch checks
                     // disposal on its own.
-                    TypeInstanceAccessor source = new TypeInstanceAccessor(iir, closureInstanceId.ToValue());
+                    TypeInstanceAccessor source = this.GetTypeInstanceAccessor(closureInstanceId);
                     if (!source.IsDisposed)
                     {
                         this.Result.Add(
@@ -956,13 +934,13 @@ namespace GaltaVan.Profiler.Memory.Analysis
                             InstanceIssueIds.DisposedEventHandlerViaClosure,
                             closureInstanceId,
                             temp.Handlers);
-                        this.RetainedMemoryAnalyser.SetDisposed(closureInstanceId);
+                        this.Analyser.Remove(closureInstanceId);
                     }
                 }
 
                 if (temp.Delegates.Count > 0)
                 {
-                    TypeInstanceAccessor source = new TypeInstanceAccessor(iir, closureInstanceId.ToValue());
+                    TypeInstanceAccessor source = this.GetTypeInstanceAccessor(closureInstanceId);
                     if (!source.IsDisposed)
                     {
                         this.Result.Add(
@@ -976,7 +954,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                             InstanceIssueIds.DisposedDelegateViaClosure,
                             closureInstanceId,
                             temp.Delegates);
-                        this.RetainedMemoryAnalyser.SetDisposed(closureInstanceId);
+                        this.Analyser.Remove(closureInstanceId);
                     }
                 }
             }
@@ -1003,6 +981,16 @@ namespace GaltaVan.Profiler.Memory.Analysis
             return this.runtimeTypeToEventHandlerType.ContainsKey(typeId);
         }
 
+        /// <summary>
+        /// The references of an instance, once for each field that holds them, with a null field
+        /// where no field is known.
+        /// </summary>
+        private IEnumerable<TypeInstanceAndField> GetReferences(TypeInstanceId instanceId)
+        {
+            TypeInstance instance = this.Comparison.GetTypeInstance(instanceId);
+            return instance != null ? instance.EnumReferences(ReferencesOption.AllReachable) : new TypeInstanceAndField[0];
+        }
+
         private struct EventHandlerInfo
         {
             internal TypeInstanceId Target;
@@ -1019,32 +1007,30 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// </summary>
         private void GetEventHandlerData(TypeInstanceAccessor instance, List<EventHandlerData> EventHandlerData)
         {
-            UnsafeInstanceAccessor iir = this.UnsafeInstanceAccessor;
-
             this.CollectEventHandlerInfo(instance,out EventHandlerInfo EHI);
 
             // A delegate with no target, such as a static method delegate or a pure
             // invocation-list holder, contributes only through its links.
             if (EHI.Target != TypeInstanceId.Empty)
             {
-                EventHandlerData.Add(new EventHandlerData(new TypeInstanceId(instance.InstanceId), EHI.Target));
+                EventHandlerData.Add(new EventHandlerData(instance.InstanceId, EHI.Target));
             }
 
             if (EHI.NextHandler != TypeInstanceId.Empty)
             {
-                TypeInstanceAccessor next = new TypeInstanceAccessor(iir, EHI.NextHandler.ToValue());
+                TypeInstanceAccessor next = this.GetTypeInstanceAccessor(EHI.NextHandler);
                 this.GetEventHandlerData(next, EventHandlerData);
             }
 
             if (EHI.InvocationList != TypeInstanceId.Empty)
             {
-                TypeInstanceAccessor list = new TypeInstanceAccessor(iir, EHI.InvocationList.ToValue());
+                TypeInstanceAccessor list = this.GetTypeInstanceAccessor(EHI.InvocationList);
                 // -1 means the count field was not read, and then every element is visited.
                 // Otherwise only the first invocationCount elements are used, because a multicast
                 // invocation list array can be longer than its live entry count.
                 int invocationCount = EHI.InvocationCount;
                 int i = 0;
-                foreach (TypeInstanceId child in list.GetReferenceFieldValues(null))
+                foreach (TypeInstanceId child in list.GetReferences(null))
                 {
                     if (invocationCount >= 0 && i >= invocationCount)
                     {
@@ -1055,7 +1041,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     // positions, not to non-empty entries.
                     if (child != TypeInstanceId.Empty)
                     {
-                        TypeInstanceAccessor instance2 = new TypeInstanceAccessor(iir, child.ToValue());
+                        TypeInstanceAccessor instance2 = this.GetTypeInstanceAccessor(child);
                         // Elements of a type that is not a known delegate are skipped, so they
                         // never become targets through this path.
                         if (this.IsEventHandler(instance2.TypeId))
@@ -1080,27 +1066,23 @@ namespace GaltaVan.Profiler.Memory.Analysis
             EventHandlerInfo.NextHandler = TypeInstanceId.Empty;
             EventHandlerInfo.Target = TypeInstanceId.Empty;
 
-            UnsafeInstanceAccessor iir = this.UnsafeInstanceAccessor;
-
             RuntimeTypeId eventHandlerTypeId = instance.TypeId;
             // The TryGetValue result is not checked. ehvc is null when the type has no entry, or
             // when it mapped to a null artificial type.
             this.runtimeTypeToEventHandlerType.TryGetValue(eventHandlerTypeId, out DelegateArtificialType ehvc);
-            ProfiledProcess process = this.Process;
-            RuntimeType eventHandlerType = process.GetRuntimeType(eventHandlerTypeId);
 
-            foreach (ReferenceData singleRefData in instance.GetReferences(null))
+            foreach (TypeInstanceAndField singleRefData in this.GetReferences(instance.InstanceId))
             {
-                TypeInstanceId id = singleRefData.TargetId;
-                // A negative Index is a reference not tied to a structured field. Such references
+                TypeInstanceId id = singleRefData.ToInstanceId;
+                // A null Field is a reference not tied to a structured field. Such references
                 // are classified by the target's type instead of by field identity.
-                if (singleRefData.Index >= 0)
+                if (singleRefData.Field != null)
                 {
-                    StructuredField structuredField = singleRefData.GetStructuredField(eventHandlerType, process, null, false);
+                    StructuredField structuredField = singleRefData.Field;
 
-                    if (structuredField == ehvc.Target)
+                    if (structuredField.Equals(ehvc?.Target))
                     {
-                        TypeInstanceAccessor target = new TypeInstanceAccessor(iir, id.ToValue());
+                        TypeInstanceAccessor target = this.GetTypeInstanceAccessor(id);
                         RuntimeTypeId runtimeTypeId = target.TypeId;
 
                         // A _target that is itself a delegate is not recorded as the target, so a
@@ -1112,25 +1094,25 @@ namespace GaltaVan.Profiler.Memory.Analysis
                         }
                         
                     }
-                    else if (structuredField == ehvc.NextHandler)
+                    else if (structuredField.Equals(ehvc?.NextHandler))
                     {
                         // Self-references are dropped, because following them would make
                         // GetEventHandlerData recurse on the same instance forever.
-                        if (id.ToValue() != instance.InstanceId)
+                        if (id != instance.InstanceId)
                         {
                             EventHandlerInfo.NextHandler = id;
                         }
                     }
-                    else if (structuredField == ehvc.InvocationList)
+                    else if (structuredField.Equals(ehvc?.InvocationList))
                     {
-                        TypeInstanceAccessor target = new TypeInstanceAccessor(iir, id.ToValue());
+                        TypeInstanceAccessor target = this.GetTypeInstanceAccessor(id);
                         RuntimeTypeId runtimeTypeId = target.TypeId;
 
                         // When _invocationList holds a single delegate instead of an array, it is
                         // followed like a _prev link.
                         if (this.IsEventHandler(runtimeTypeId))
                         {
-                            if (id.ToValue() != instance.InstanceId)
+                            if (id != instance.InstanceId)
                             {
                                 EventHandlerInfo.NextHandler = id;
                             }
@@ -1148,12 +1130,12 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 }
                 else
                 {
-                    TypeInstanceAccessor target = new TypeInstanceAccessor(iir, id.ToValue());
+                    TypeInstanceAccessor target = this.GetTypeInstanceAccessor(id);
                     RuntimeTypeId runtimeTypeId = target.TypeId;
                     if (this.IsEventHandler(runtimeTypeId))
                     {
                         // It's an Event handler field
-                        if (id.ToValue() != instance.InstanceId)
+                        if (id != instance.InstanceId)
                         {
                             // For unnamed references the first delegate seen becomes the link, and
                             // later ones are ignored.
@@ -1187,7 +1169,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 {
                     InstanceDataRetriever retriever = new InstanceDataRetriever(this.Comparison);
                     // int.MaxValue is passed as the limit of the field retrieval.
-                    var data = retriever.RetrieveFields(new TypeInstanceId(instance.InstanceId), int.MaxValue);
+                    var data = retriever.RetrieveFields(instance.InstanceId, int.MaxValue);
 
                     foreach (RetrievedFieldData field in data.InstanceFields)
                     {
@@ -1265,18 +1247,16 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
                 // Only the captured-outer fields of each closure are followed. Every other
                 // reference, including references to other captured variables, is skipped.
-                WriteOnceList<StructuredField> fields = GetClosureThisFields(type);
+                List<StructuredField> fields = GetClosureThisFields(type);
                 
-                this.referencesAnalyser.Initialize(currTypeId);
-                while (this.referencesAnalyser.MoveNext())
+                foreach (TypeInstanceAndField referenceData in this.GetReferences(currTypeId))
                 {
-                    ReferenceData referenceData = this.referencesAnalyser.Current;
-                    TypeInstanceId targetInstanceId = referenceData.TargetId;  
+                    TypeInstanceId targetInstanceId = referenceData.ToInstanceId;  
                     // Targets already visited are skipped before the field test, which also stops
                     // closure cycles.
                     if (!this.collectedInstances.Contains(targetInstanceId))
                     {
-                        StructuredField field = referenceData.GetStructuredField(type, process, null, false);
+                        StructuredField field = referenceData.Field;
 
                         if (!fields.Contains(field))
                         {
@@ -1345,8 +1325,8 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// </summary>
         private sealed class EventHandlerViaClosureTemp
         {
-            internal WriteOnceList<TypeInstanceId> Handlers;
-            internal WriteOnceList<TypeInstanceId> Delegates;
+            internal List<TypeInstanceId> Handlers = new List<TypeInstanceId>();
+            internal List<TypeInstanceId> Delegates = new List<TypeInstanceId>();
         }
     }
 }

@@ -143,10 +143,10 @@ namespace GaltaVan.Profiler.Memory.Analysis
             }
 
 
-            RetrieveContext retData = this.Analyser;
+            ComparisonAnalyser retData = this.Analyser;
             ReferencesFilter refFilter = new ReferencesFilter();
 
-            foreach (TypeInstanceId instId in retData.RetrieveTypeInstances(depPropKey))
+            foreach (TypeInstanceId instId in retData.GetFilterResult(depPropKey))
             {
                 this.AnalyseDependencyPropertyOwner(instId, refFilter);
             }
@@ -233,8 +233,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                             {
                                 string propertyOwnerName = depProperty.ownerType.ToString(SyntaxLanguage.CSharp,
                                     TypeNameOptions.IncludeNestedName | TypeNameOptions.IncludeGenericArguments | TypeNameOptions.UseBuiltInInternalTypeNames) + "." + depProperty.name;
-                                StructuredField field = process.RetrieveStructuredField(ownerType, depProperty.propertyType,
-                                    true, propertyOwnerName, FieldAttributes.Public);
+                                StructuredField field = process.GetOrAddCustomField(ownerType, depProperty.propertyType, propertyOwnerName, FieldAttributes.Public);
 
                                 referencesFilter.AddReference(instId, info.valueId, field);
 
@@ -244,8 +243,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                             }
                             else
                             {
-                                StructuredField field = process.RetrieveStructuredField(depProperty.ownerType, depProperty.propertyType,
-                                    true, depProperty.name, FieldAttributes.Public);
+                                StructuredField field = process.GetOrAddCustomField(depProperty.ownerType, depProperty.propertyType, depProperty.name, FieldAttributes.Public);
 
                                 referencesFilter.AddReference(instId, info.valueId, field);
 

@@ -141,17 +141,16 @@ namespace GaltaVan.Profiler.Memory.Analysis
             // Property tables must be built before the lookups below.
             this.RetrieveDependencyProperties();
 
-            RetrieveContext retData = this.Analyser;
+            ComparisonAnalyser retData = this.Analyser;
 
             bool useAppDomain = this.Session.AppDomainTrackerEnabled;
             ProfiledProcess process = this.Process;
-            ReferenceBuffer refBuffer = this.CacheRefBuffer;
 
             ReferencesFilter refFilter = new ReferencesFilter();
 
-            foreach (TypeInstanceId instId in retData.RetrieveTypeInstances(depPropKey))
+            foreach (TypeInstanceId instId in retData.GetFilterResult(depPropKey))
             {
-                TypeInstanceAccessor depObjectAccessor = new TypeInstanceAccessor(refBuffer, instId);
+                TypeInstanceAccessor depObjectAccessor = this.GetTypeInstanceAccessor(instId);
 
                 RuntimeType ownerType = process.GetRuntimeType(depObjectAccessor.TypeId);
 
@@ -160,7 +159,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 TypeInstanceId effectiveValuesId = this.GetReferencedInstance(instId, this.effectiveValuesField);
                 if (effectiveValuesId != TypeInstanceId.Empty)
                 {
-                    TypeInstanceAccessor arrayAccessor = new TypeInstanceAccessor(refBuffer, effectiveValuesId);
+                    TypeInstanceAccessor arrayAccessor = this.GetTypeInstanceAccessor(effectiveValuesId);
                     RuntimeType arrayType = process.GetRuntimeType(arrayAccessor.TypeId);
 
                     // With the AppDomain tracker off, domain 0 is passed and only the runtime is
@@ -179,8 +178,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                                 // and qualified with its owner.
                                 if (depPropInfo.ownerType.IsAssignableFrom(ownerType))
                                 {
-                                    StructuredField field = process.RetrieveStructuredField(depPropInfo.ownerType, depPropInfo.propertyType,
-                                        true, depPropInfo.name, FieldAttributes.Public);
+                                    StructuredField field = process.GetOrAddCustomField(depPropInfo.ownerType, depPropInfo.propertyType, depPropInfo.name, FieldAttributes.Public);
 
                                     refFilter.AddReference(instId, entry.valueObject, field);
 
@@ -190,8 +188,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                                 {
                                     string propertyOwnerName = depPropInfo.ownerType.ToString(SyntaxLanguage.CSharp,
                                         TypeNameOptions.IncludeNestedName | TypeNameOptions.IncludeGenericArguments | TypeNameOptions.UseBuiltInInternalTypeNames) + "." + depPropInfo.name;
-                                    StructuredField field = process.RetrieveStructuredField(ownerType, depPropInfo.propertyType,
-                                        true, propertyOwnerName, FieldAttributes.Public);
+                                    StructuredField field = process.GetOrAddCustomField(ownerType, depPropInfo.propertyType, propertyOwnerName, FieldAttributes.Public);
 
                                     refFilter.AddReference(instId, entry.valueObject, field);
 
@@ -323,7 +320,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                         if (name != null)
                         {
                             return new DependencyPropertyInfo(
-                                PeristentIds.Intern(name),
+                                string.Intern(name),
                                 ownerType,
                                 propertyType,
                                 index);
