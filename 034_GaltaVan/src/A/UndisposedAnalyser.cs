@@ -3,7 +3,6 @@ namespace A
     using GaltaVan.Diagnostics;
     using GaltaVan.Profiler.Memory;
     using GaltaVan.Profiler.Memory.Analysis;
-    using GaltaVan.Profiler.Memory.ComparisonHelpers;
     using System;
     using System.Collections.Generic;
     using System.Reflection;
@@ -48,7 +47,7 @@ namespace A
                     {
                         throw;
                     }
-                    Logger.Error(string.Format(YQ.InvalidDisposableTypesFile, file), ex);
+                    Logger.Error(string.Format(AnalysisResources.InvalidDisposableTypesFile, file), ex);
                 }
             }
             // Registration has to run here, after the definitions are loaded, so that every issue
@@ -68,24 +67,25 @@ namespace A
         /// </summary>
         public override void Analyse()
         {
-            var profilerInfos = Comparison.DI;
+            var profilerInfos = Comparison.GetComparedTypes();
             var issueSource = new IssueSource(Process, Comparison);
             var dictionary = new Dictionary<TypeIssueKey, HashSet<GaltaVan.Profiler.CallStackId>>();
             // Chooses between the delta count and the total undisposed count. A type only counts
             // when the chosen count is above zero.
-            bool useDelta = QK.YQ;
-            foreach (var keyValuePair in profilerInfos)
+            bool useDelta = Settings.OnlyNewIssues;
+            foreach (GaltaVan.Profiler.Memory.ComparedTypeInfo info in profilerInfos)
             {
-                GaltaVan.Profiler.Memory.CompactComparedInfo info = keyValuePair.Value;
                 if (useDelta && info.DeltaUndisposedInstancesCount > 0 || !useDelta && info.UndisposedInstancesCount > 0)
                 {
-                    GaltaVan.Metadata.Managed.ManagedType type = Process.GetManagedType(keyValuePair.Key.W);
+                    GaltaVan.Metadata.Managed.ManagedType type = info.TypeInfo;
                     AnalysisIssueId issueId = GetIssueId(type, Process);
                     // Empty means the type has substitute dispose methods and must not be
                     // reported.
                     if (issueId != AnalysisIssueId.Empty)
                     {
-                        GaltaVan.Profiler.CallStackId callStackId = keyValuePair.Key.P;
+                        // The comparison counts undisposed instances by type, without their
+                        // allocation call stacks.
+                        GaltaVan.Profiler.CallStackId callStackId = GaltaVan.Profiler.CallStackId.Empty;
                         issueSource.Init(type, callStackId);
                         if (!IsIssueIgnored(issueId, issueSource))
                         {

@@ -23,10 +23,10 @@ namespace A
         /// <summary>
         /// Summary level. Returns null when no type is affected, so that no empty finding is shown.
         /// </summary>
-        internal override FoundAnalysisIssue T(CombinedIssueSource source, IList<IssueData> issueData)
+        internal override FoundAnalysisIssue CreateTypeSummary(CombinedIssueSource source, IList<IssueData> issueData)
         {
             int count;
-            var issueLinks = M(issueData, out count);
+            var issueLinks = CreateTypeIssueLinks(issueData, out count);
             if (count > 0)
             {
                 var definition = CreateFilter(null);
@@ -36,18 +36,18 @@ namespace A
             return null;
         }
 
-        internal override FoundAnalysisIssue O(ITypeInstancesFilter filter, GaltaVan.Metadata.Managed.ManagedType type, IList<IssueData> issueData, ProfilerComparison comparison, GaltaVan.Threading.OpInfoToken opInfo)
+        internal override FoundAnalysisIssue CreateTypeFilter(ITypeInstancesFilter filter, GaltaVan.Metadata.Managed.ManagedType type, IList<IssueData> issueData, ProfilerComparison comparison, GaltaVan.Threading.OpInfoToken opInfo)
         {
             // Handled here only for an undisposed-instances filter that has no issue id or whose
             // id matches this kind. Any other filter goes to the base handling.
             if (filter.Definition is UndisposedInstancesFilterDefinition undisposedInstancesFilterDefinition && (undisposedInstancesFilterDefinition.IssueId == AnalysisIssueId.Empty || undisposedInstancesFilterDefinition.IssueId == IssueId))
             {
                 // The 100 is passed straight to YDQ; its meaning is not shown here.
-                YDQ collector = new YDQ(comparison, 100);
+                CombinedIssueSourceBuilder collector = new CombinedIssueSourceBuilder(comparison, 100);
                 IEnumerable<IssueLink> enumerable = CollectIssueLinks(issueData, filter, comparison, collector);
                 if (enumerable != null)
                 {
-                    TypeInstancesFilterDefinition definition = TypeInstancesFilterDefinition.Combine(CreateFilter(PersistableType.W(comparison, type)), filter.Definition);
+                    TypeInstancesFilterDefinition definition = TypeInstancesFilterDefinition.Combine(CreateFilter(new PersistableType(comparison, type)), filter.Definition);
                     ReadOnlyCollection<IssueLink> issueLinks;
                     int count;
                     // A filter on one type has no sub-types to link to, so it is reported as a
@@ -59,16 +59,16 @@ namespace A
                     }
                     else
                     {
-                        issueLinks = F(enumerable, out count);
+                        issueLinks = MergeDuplicateSets(new List<IssueLink>(enumerable), out count);
                     }
                     if (count > 0)
                     {
-                        return new FoundAnalysisIssue(IssueDetailsLevel.Filter, definition, this, collector.O(), E(filter, definition), issueLinks, count, null);
+                        return new FoundAnalysisIssue(IssueDetailsLevel.Filter, definition, this, collector.Build(), CreateFilterLink(filter, definition), issueLinks, count, null);
                     }
                 }
                 return null;
             }
-            return base.O(filter, type, issueData, comparison, opInfo);
+            return base.CreateTypeFilter(filter, type, issueData, comparison, opInfo);
         }
 
         /// <summary>
@@ -76,22 +76,22 @@ namespace A
         /// type and its O value to the collector. The dictionary only serves as a set; the bool
         /// values are never read.
         /// </summary>
-        private IEnumerable<IssueLink> CollectIssueLinks(IEnumerable<IssueData> issueData, ITypeInstancesFilter filter, ProfilerComparison comparison, YDQ collector)
+        private IEnumerable<IssueLink> CollectIssueLinks(IEnumerable<IssueData> issueData, ITypeInstancesFilter filter, ProfilerComparison comparison, CombinedIssueSourceBuilder collector)
         {
             Dictionary<IssueLink, bool> dictionary = new Dictionary<IssueLink, bool>();
-            foreach (FKQ current in issueData)
+            foreach (FilterAnalysisIssueData current in issueData)
             {
-                if (!filter.IsTypeExcluded(current.A))
+                if (!filter.IsTypeExcluded(current.Type))
                 {
-                    if (current.V != null)
+                    if (current.Links != null)
                     {
-                        foreach (IssueLink link in current.V)
+                        foreach (IssueLink link in current.Links)
                         {
                             dictionary[link] = true;
                         }
                     }
-                    collector.S(current.A);
-                    collector.N(current.O);
+                    collector.Append(current.Type);
+                    collector.Append(current.Source);
                 }
             }
             return dictionary.Keys;

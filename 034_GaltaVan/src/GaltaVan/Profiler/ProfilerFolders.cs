@@ -237,6 +237,21 @@ namespace GaltaVan.Profiler
             return found.ToArray();
         }
 
+        /// <summary>
+        /// The definition files matching <paramref name="searchPattern"/> (FT.R): those shipped
+        /// in the profiler's folder, then the user's in the application data folder.
+        /// </summary>
+        internal static string[] QQ(string searchPattern, FT folders)
+        {
+            var files = new List<string>();
+            foreach (string folder in new[] { GetProfilerBasePath(), ApplicationDataFolder })
+            {
+                if (Directory.Exists(folder))
+                    files.AddRange(Directory.GetFiles(folder, searchPattern));
+            }
+            return files.ToArray();
+        }
+
         private static bool FindFile(string folder, string fileName)
         {
             return Directory.Exists(folder)

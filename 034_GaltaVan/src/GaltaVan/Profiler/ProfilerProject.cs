@@ -42,6 +42,8 @@ namespace GaltaVan.Profiler
             this.instanceDataCollectionRules = this.data.InstanceDataCollectionRules != null
                 ? new Memory.DataCollectionRuleCollection(this.data.InstanceDataCollectionRules) : new Memory.DataCollectionRuleCollection(true);
             this.instanceDataCollectionRules.RulesChanged += (sender, e) => this.IsModified = true;
+            foreach (Memory.TypeInstancesFilterDefinition filter in (this.data.FilterDefinitions?.Filters ?? new object[0]).OfType<Memory.TypeInstancesFilterDefinition>())
+                this.Filters.Add(filter);
             this.Filters.Changed += (sender, e) => this.IsModified = true;
             this.IgnoredIssues.Changed += (sender, e) => this.IsModified = true;
 
@@ -181,6 +183,7 @@ namespace GaltaVan.Profiler
             this.data.StartInfo = ToData(this.startInfo);
             this.data.SessionSettings = this.settings.ToSerialized(this.data.SessionSettings ?? new Data.SessionSettings());
             this.data.InstanceDataCollectionRules = this.instanceDataCollectionRules.ToSerialized();
+            this.data.FilterDefinitions = new Data.FilterDefinitions { Filters = this.Filters.ToArray<object>() };
             string projectFolder = Path.GetDirectoryName(Path.GetFullPath(filePath));
             this.data.SessionFileHeaders = this.sessionFiles.ConvertAll(f => new Data.SessionFileHeader
             {

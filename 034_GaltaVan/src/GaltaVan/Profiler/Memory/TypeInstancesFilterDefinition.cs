@@ -12,7 +12,7 @@ namespace GaltaVan.Profiler.Memory
     /// and later turned into an <see cref="ITypeInstancesFilter"/> for a comparison.
     /// Two definitions are equal when they are of the same class and EqualsNoBase says so.
     /// </summary>
-    public abstract class TypeInstancesFilterDefinition : ISessionStorableItem
+    public abstract class TypeInstancesFilterDefinition : ISessionStorableItem, System.Xml.Serialization.IXmlSerializable
     {
         private const string NameAttribute = "Name";
 
@@ -162,6 +162,18 @@ namespace GaltaVan.Profiler.Memory
 
         internal virtual void WriteCore(HierarchicalWriter writer)
         {
+        }
+
+        // A project file's FilterDefinitions writes the element and reads it back through ReadObject.
+        System.Xml.Schema.XmlSchema System.Xml.Serialization.IXmlSerializable.GetSchema() => null;
+
+        void System.Xml.Serialization.IXmlSerializable.ReadXml(System.Xml.XmlReader reader) => throw new NotSupportedException();
+
+        void System.Xml.Serialization.IXmlSerializable.WriteXml(System.Xml.XmlWriter writer)
+        {
+            var hierarchicalWriter = new HierarchicalWriter(writer);
+            hierarchicalWriter.WriteAttribute(NameAttribute, m_name);
+            WriteCore(hierarchicalWriter);
         }
 
         internal virtual void ReadCore(HierarchicalReader reader)

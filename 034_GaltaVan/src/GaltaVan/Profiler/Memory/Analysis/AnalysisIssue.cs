@@ -128,6 +128,14 @@ namespace GaltaVan.Profiler.Memory.Analysis
             return this.Title;
         }
 
+        /// <summary>
+        /// The description of the type and filter levels.
+        /// </summary>
+        protected AnalysisIssueDescription TypeIssueDescription
+        {
+            get { return this.typeDescription; }
+        }
+
         private AnalysisIssueDescription GetDescription(IssueDetailsLevel detailsLevel)
         {
             switch (detailsLevel)

@@ -41,6 +41,14 @@ namespace GaltaVan.Profiler.Memory.Analysis
         }
 
         /// <summary>
+        /// The text for several instances or types.
+        /// </summary>
+        public string PluralText
+        {
+            get { return this.pluralText; }
+        }
+
+        /// <summary>
         /// Picks the form for <paramref name="count"/> and fills in its placeholders.
         /// </summary>
         public string Format(IFormatProvider formatProvider, int count, params object[] args)

@@ -110,5 +110,10 @@ namespace GaltaVan.Profiler.Memory.Analysis
         {
             get { return "This instance is disposed and still indirectly rooted by a delegate. This often indicates that a delegate has not been properly removed, which can cause a memory leak."; }
         }
+
+        internal static string InvalidDisposableTypesFile
+        {
+            get { return "Invalid disposable types definition file: {0}"; }
+        }
     }
 }

@@ -393,6 +393,14 @@ namespace GaltaVan.Profiler.Memory.Analysis
             return this.Result.AddInstanceIssue(issueId, instanceId, links);
         }
 
+        /// <summary>
+        /// Adds a type issue, counted once for the type; false when it is ignored for the type.
+        /// </summary>
+        protected bool AddTypeIssue(AnalysisIssueId issueId, ManagedType type, CombinedIssueSource issueSource, params IssueLink[] links)
+        {
+            return this.Result.AddIssue(issueId, type, issueSource, links, 1, null);
+        }
+
         #endregion
 
         #region Instances
