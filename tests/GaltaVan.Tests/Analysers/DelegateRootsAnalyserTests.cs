@@ -50,15 +50,19 @@ namespace GaltaVan.Tests.Analysers
 			return new RuntimeType(runtime, new RuntimeTypeId(id), type, baseType);
 		}
 
-		[Fact]
-		public async Task TheTargetOfASubscribedDelegateIsReportedWithTheDelegate()
+		// A multicast delegate type named like an event handler (as its metadata name stands) is
+		// reported as an EventHandler root; any other as a plain delegate root.
+		[Theory]
+		[InlineData("EventHandler", "Instance.DirectEventHandler")]
+		[InlineData("Action", "Instance.DirectDelegate")]
+		public async Task TheTargetOfASubscribedDelegateIsReportedWithTheDelegate(string handlerName, string issueId)
 		{
 			var session = new Session();
 			var runtime = new ManagedRuntime(new Version(4, 0));
 			RuntimeType obj = AddType(session, runtime, 1, "System", "Object", "mscorlib", null);
 			RuntimeType dlg = AddType(session, runtime, 2, "System", "Delegate", "mscorlib", obj);
 			RuntimeType multicast = AddType(session, runtime, 3, "System", "MulticastDelegate", "mscorlib", dlg);
-			RuntimeType handler = AddType(session, runtime, 4, "System", "EventHandler", "mscorlib", multicast);
+			RuntimeType handler = AddType(session, runtime, 4, "System", handlerName, "mscorlib", multicast);
 			RuntimeType form = AddType(session, runtime, 5, "App", "Form", "App", obj);
 			RuntimeType button = AddType(session, runtime, 6, "App", "Button", "App", obj);
 			dlg.AddField(new TypeField(1, dlg, "_target", FieldAttributes.Private, 0, CorElementType.CLASS, obj, false, false));
@@ -85,9 +89,8 @@ namespace GaltaVan.Tests.Analysers
 
 			AnalysisResult result = new ComparisonAnalyser(comparison, null, null, null, null, new OpInfo().Token).Analyse(AnalyserProfilerSessionType.Unmerged);
 
-			// A DirectEventHandler issue needs a raw type name, which no ManagedType has here.
 			var issue = Assert.Single(result.GetInstanceIssues(Id(6)));
-			Assert.Equal(InstanceIssueIds.DirectDelegate, issue.Issue.IssueId);
+			Assert.Equal(new AnalysisIssueId(issueId), issue.Issue.IssueId);
 			Assert.Equal(Id(5), ((InstanceIssueLink)Assert.Single(issue.IssueLinks)).InstanceId);
 			Assert.Empty(result.GetInstanceIssues(Id(8)));
 		}

@@ -36,7 +36,10 @@ namespace GaltaVan.Metadata.Managed
         private readonly string mName;
         private readonly CorElementType mElementType;
         private readonly ReadOnlyCollection<TypeName> mGenericArguments;
+        // Plain text kept whole (not split into parts); ToString writes it as it stands.
         private readonly bool mIsRawName;
+        // Set for names parsed from reflection text; metadata and Type names stand as given.
+        private bool mParsedFromText;
         // The array rank ("[]", "[,]", ...) written after the generic arguments of an array of a generic type.
         private string mArraySuffix = string.Empty;
 
@@ -77,9 +80,10 @@ namespace GaltaVan.Metadata.Managed
         public ReadOnlyCollection<TypeName> GenericArguments { get { return mGenericArguments; } }
 
         /// <summary>
-        /// True when the name is plain text that was not parsed into namespace, name and arguments.
+        /// True when the name stands as given (built from metadata, a Type, or kept as plain text),
+        /// not parsed from a reflection name.
         /// </summary>
-        public bool IsRawName { get { return mIsRawName; } }
+        public bool IsRawName { get { return !mParsedFromText; } }
 
         public string FullName
         {
@@ -150,6 +154,7 @@ namespace GaltaVan.Metadata.Managed
 
             var typeName = new TypeName(assemblyName, declaringType, typeNamespace, text, CorElementType.End, genericArguments, true);
             typeName.mArraySuffix = arraySuffix;
+            typeName.mParsedFromText = true;
             return typeName;
         }
 
