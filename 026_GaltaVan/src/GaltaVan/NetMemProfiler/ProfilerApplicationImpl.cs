@@ -177,6 +177,9 @@ namespace GaltaVan.NetMemProfiler
                 GaltaVan.ComponentModel.InstanceFactory.Current.GetList<GaltaVan.Profiler.Remote.Client.DirectRemoteProfilingConnectionType>());
             this.viewModel = this.CreateViewModel();
             this.InitCommands();
+            var standardLayout = CreateStandardLayout(this.RealTimeSeriesFactoryManager.GetFactory(KnownRealTimeSeriesFactories.ManagedSeries));
+            this.FactoryRealTimeLayouts.Collection.Add(standardLayout);
+            this.FactoryRealTimeLayouts.SelectedLayout = standardLayout;
         }
 
         /// <summary>
@@ -300,6 +303,7 @@ namespace GaltaVan.NetMemProfiler
         {
             this.SaveDefaultFilters();
             this.SaveDefaultIgnoredIssues();
+            this.SaveDefaultRealTimeLayouts();
         }
 
         /// <summary>
@@ -309,6 +313,7 @@ namespace GaltaVan.NetMemProfiler
         {
             _ = this.DefaultFilters;
             _ = this.DefaultIgnoredIssues;
+            _ = this.DefaultRealTimeLayouts;
         }
 
         /// <summary>
@@ -539,6 +544,7 @@ namespace GaltaVan.NetMemProfiler
                 var session = new A.NNS(created.SessionId, connector, comparison, false, this.sessionFileManager, configProperties);
                 session.Project = project;
                 session.RealTimeLayouts = realTimeLayouts;
+                session.InstanceDataCollectionRules = dataCollectionRules;
                 session.ApplySyncData(created);
                 session.AddRef();
                 session.AddRef();

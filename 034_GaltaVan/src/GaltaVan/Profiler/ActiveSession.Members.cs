@@ -107,7 +107,7 @@ namespace GaltaVan.Profiler
         /// </summary>
         public IList<ProfileProcessStartInfo> StartProcesses { get; protected set; }
 
-        public DataCollectionRuleCollection InstanceDataCollectionRules { get; protected set; }
+        public DataCollectionRuleCollection InstanceDataCollectionRules { get; protected internal set; }
 
         public bool LoadSymbols { get; protected set; }
 

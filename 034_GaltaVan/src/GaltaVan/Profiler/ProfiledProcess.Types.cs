@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using GaltaVan.Metadata.Managed;
+using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.RealTime.Memory;
 using GaltaVan.Profiler.Runtime;
 
@@ -168,6 +169,38 @@ namespace GaltaVan.Profiler
                 {
                     if (runtimeType.Id == typeId)
                         return runtimeType;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The runtime type that a System.Type instance of the process's snapshots stands for: the
+        /// one whose handle its m_handle field holds. Null when no snapshot holds the instance's
+        /// field values or no runtime type has that handle.
+        /// </summary>
+        public RuntimeType GetRuntimeTypeFromTypeInstance(TypeInstanceId typeInstanceId)
+        {
+            foreach (SnapshotHeader snapshot in this.Session.SessionFile.GetSnapshotHeaders())
+            {
+                foreach (ProcessSnapshotHeader processSnapshot in snapshot.Processes)
+                {
+                    TypeInstance instance = processSnapshot.ProcessId.Equals(this.Id) ? processSnapshot.Instances.GetTypeInstance(typeInstanceId) : null;
+                    object[] values = instance != null ? processSnapshot.Instances.GetFieldValues(typeInstanceId) : null;
+                    if (values == null)
+                        continue;
+
+                    // The values are stored base type fields first.
+                    var fields = new List<TypeField>();
+                    for (RuntimeType t = instance.RuntimeType; t != null; t = t.BaseType)
+                        fields.InsertRange(0, t.GetInstanceFields());
+                    int index = fields.FindIndex(field => field.Name == "m_handle");
+                    if (index < 0 || index >= values.Length || !(values[index] is IntPtr))
+                        return null;
+
+                    ulong handle = (ulong)((IntPtr)values[index]).ToInt64();
+                    RuntimeType[] types = this.GetRuntimeTypes(type => type.TypeHandle == handle);
+                    return handle != 0 && types.Length > 0 ? types[0] : null;
                 }
             }
             return null;

@@ -50,6 +50,26 @@ namespace GaltaVan.Profiler
             this.IsPeakSnapshotCollected = false;
         }
 
+        private readonly Dictionary<uint, GaltaVan.Profiler.Runtime.ManagedAppDomain> appDomains = new Dictionary<uint, GaltaVan.Profiler.Runtime.ManagedAppDomain>();
+
+        /// <summary>
+        /// The AppDomain of the process that an instance's AppDomain id stands for; one not met
+        /// before is added, known only by its id, so that the same id always gives the same AppDomain.
+        /// </summary>
+        internal GaltaVan.Profiler.Runtime.ManagedAppDomain RetrieveAppDomainIndex(uint appDomainId)
+        {
+            lock (this.appDomains)
+            {
+                GaltaVan.Profiler.Runtime.ManagedAppDomain appDomain;
+                if (!this.appDomains.TryGetValue(appDomainId, out appDomain))
+                {
+                    appDomain = new GaltaVan.Profiler.Runtime.ManagedAppDomain(appDomainId, null);
+                    this.appDomains.Add(appDomainId, appDomain);
+                }
+                return appDomain;
+            }
+        }
+
         private readonly List<GaltaVan.Profiler.Memory.MemoryLeak> memoryLeaks = new List<GaltaVan.Profiler.Memory.MemoryLeak>();
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml.Serialization;
 
 using GaltaVan.Diagnostics;
@@ -8,6 +9,7 @@ using GaltaVan.NetMemProfiler;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Analysis;
 using GaltaVan.Profiler.RealTime.Presenters;
+using GaltaVan.Profiler.RealTime.Series;
 using GaltaVan.Threading;
 
 namespace GaltaVan.Profiler
@@ -25,6 +27,7 @@ namespace GaltaVan.Profiler
         private const string DefaultFiltersFileName = "DefaultFilters.xml";
         private const string InstalledFiltersFileName = "DefaultFilters.xml";
         private const string DefaultCollectionRulesFileName = "DefaultInstanceDataCollectionRules.xml";
+        private const string DefaultRealTimeLayoutsFileName = "DefaultRealTimeLayouts.xml";
 
         private readonly SessionSettings defaultSettings = new SessionSettings();
         private DataCollectionRuleCollection defaultInstanceDataCollectionRules;
@@ -32,6 +35,7 @@ namespace GaltaVan.Profiler
         private FilterDefinitionCollection defaultFilters;
         private readonly RealTimeLayoutsStorage defaultRealTimeLayouts = new RealTimeLayoutsStorage();
         private readonly RealTimeLayoutsStorage factoryRealTimeLayouts = new RealTimeLayoutsStorage();
+        private bool defaultRealTimeLayoutsRead;
         private readonly List<TypeInstancesFilterDefinition> predefinedFilters = new List<TypeInstancesFilterDefinition>();
 
         public event EventHandler IgnoredIssuesChanged;
@@ -92,9 +96,75 @@ namespace GaltaVan.Profiler
 
         public ICollection<TypeInstancesFilterDefinition> PredefinedFilters => this.predefinedFilters;
 
-        public RealTimeLayoutsStorage DefaultRealTimeLayouts => this.defaultRealTimeLayouts;
+        /// <summary>
+        /// The real-time layouts of new sessions: the user's saved ones, read on first use, else a
+        /// copy of the factory layouts.
+        /// </summary>
+        public RealTimeLayoutsStorage DefaultRealTimeLayouts
+        {
+            get
+            {
+                if (!this.defaultRealTimeLayoutsRead)
+                {
+                    this.defaultRealTimeLayoutsRead = true;
+                    if (!LoadRealTimeLayouts(UserFile(DefaultRealTimeLayoutsFileName), this.defaultRealTimeLayouts))
+                        this.defaultRealTimeLayouts.Assign(this.factoryRealTimeLayouts);
+                }
 
+                return this.defaultRealTimeLayouts;
+            }
+        }
+
+        /// <summary>
+        /// The layouts the profiler comes with, filled by the application from its series
+        /// factories (CreateStandardLayout).
+        /// </summary>
         public RealTimeLayoutsStorage FactoryRealTimeLayouts => this.factoryRealTimeLayouts;
+
+        /// <summary>
+        /// The "Standard" layout: the current session as the primary source, and every series
+        /// that the factory lists without a session, each shown or not as its description says.
+        /// </summary>
+        public static RealTimePresentationLayout CreateStandardLayout(RealTimeSeriesFactory factory)
+        {
+            var layout = new RealTimePresentationLayout("Standard");
+            layout.Sources.Add(new RealTimeSourceItem(new RealTimeSourceReference(null, null), true) { IsPrimary = true });
+            foreach (RealTimeSeriesCategory category in factory?.GetAvailableCategoriesAsync(null, default).Result ?? new RealTimeSeriesCategory[0])
+            {
+                var settings = new RealTimeSeriesCategorySettings(category.FactoryId, category.Key, category.Name);
+                foreach (RealTimeSeriesDescription series in factory.GetAvailableItemsAsync(null, category.Key, null, default).Result.OfType<RealTimeSeriesDescription>())
+                    settings.Items.Add(new RealTimeSeriesSettings(factory.Id, series.ItemKey, series.DefaultPresentationType));
+                layout.Categories.Add(settings);
+            }
+
+            return layout;
+        }
+
+        /// <summary>
+        /// Reads a layouts file (a RealTimeLayouts document) into storage; false when there is
+        /// none or it can't be read.
+        /// </summary>
+        public static bool LoadRealTimeLayouts(string path, RealTimeLayoutsStorage storage)
+        {
+            var saved = Load<GaltaVan.NetMemProfiler.Core.Serialization.RealTime.RealTimePresentationLayouts>(path);
+            if (saved == null)
+                return false;
+
+            foreach (var layout in saved.Layouts ?? new GaltaVan.NetMemProfiler.Core.Serialization.RealTime.RealTimePresentationLayout[0])
+                storage.Collection.Add(ProfilerProject.ToLayout(layout, Path.GetDirectoryName(path)));
+            storage.SelectedLayout = storage.Collection.FirstOrDefault(l => l.Name == saved.SelectedLayout);
+            return true;
+        }
+
+        public static void SaveRealTimeLayouts(string path, RealTimeLayoutsStorage storage)
+        {
+            string folder = Path.GetDirectoryName(Path.GetFullPath(path));
+            Save(path, new GaltaVan.NetMemProfiler.Core.Serialization.RealTime.RealTimePresentationLayouts
+            {
+                SelectedLayout = storage.SelectedLayout?.Name,
+                Layouts = storage.Collection.Select(l => ProfilerProject.ToData(l, folder)).ToArray()
+            });
+        }
 
         public ProfilerComparison CreateComparison()
         {
@@ -127,6 +197,11 @@ namespace GaltaVan.Profiler
         public void SaveDefaultFilters()
         {
             Save(UserFile(DefaultFiltersFileName), this.DefaultFilters);
+        }
+
+        public void SaveDefaultRealTimeLayouts()
+        {
+            SaveRealTimeLayouts(UserFile(DefaultRealTimeLayoutsFileName), this.DefaultRealTimeLayouts);
         }
 
         public void NotifyIgnoredIssuesChanged()

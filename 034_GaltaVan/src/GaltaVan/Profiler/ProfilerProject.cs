@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Xml;
 using System.Xml.Serialization;
 using GaltaVan.Profiler.RealTime.Presenters;
 using GaltaVan.Profiler.RealTime.Series;
@@ -19,12 +21,14 @@ namespace GaltaVan.Profiler
     public class ProfilerProject : INotifyPropertyChanged
     {
         private static readonly XmlSerializer serializer = new XmlSerializer(typeof(Data.ProfilerProject));
+        private static readonly XmlSerializer ignoredIssuesSerializer = new XmlSerializer(typeof(Data.IgnoredIssuesCollection));
 
         private readonly Data.ProfilerProject data;
         private readonly ProfileProcessStartInfo startInfo;
         private readonly SessionSettings settings;
         private readonly Memory.DataCollectionRuleCollection instanceDataCollectionRules;
         private readonly List<SessionFileHeader> sessionFiles = new List<SessionFileHeader>();
+        private readonly List<Data.IgnoredIssue> unreadIgnoredIssues = new List<Data.IgnoredIssue>();
         private string filePath;
         private bool isModified;
 
@@ -45,18 +49,26 @@ namespace GaltaVan.Profiler
             foreach (Memory.TypeInstancesFilterDefinition filter in (this.data.FilterDefinitions?.Filters ?? new object[0]).OfType<Memory.TypeInstancesFilterDefinition>())
                 this.Filters.Add(filter);
             this.Filters.Changed += (sender, e) => this.IsModified = true;
+            foreach (Data.IgnoredIssue issue in this.data.IgnoredIssues?.IgnoredIssues ?? new Data.IgnoredIssue[0])
+            {
+                Memory.Analysis.IgnoredIssue rule = ToIgnoredIssue(issue);
+                if (rule != null)
+                    this.IgnoredIssues.Add(rule);
+                else
+                    this.unreadIgnoredIssues.Add(issue);
+            }
             this.IgnoredIssues.Changed += (sender, e) => this.IsModified = true;
 
             // A session file is looked up where it was, else beside the project as it was then.
             foreach (Data.SessionFileHeader sessionFile in this.data.SessionFileHeaders ?? new Data.SessionFileHeader[0])
             {
-                string path = this.ResolvePath(sessionFile.AbsolutePath, sessionFile.RelativePath);
+                string path = ResolvePath(Path.GetDirectoryName(this.filePath), sessionFile.AbsolutePath, sessionFile.RelativePath);
                 if (!string.IsNullOrEmpty(path))
                     this.sessionFiles.Add(new SessionFileHeader(path));
             }
 
             foreach (Data.RealTime.RealTimePresentationLayout layout in this.data.RealTimeLayouts?.Layouts ?? new Data.RealTime.RealTimePresentationLayout[0])
-                this.RealTimeLayouts.Collection.Add(this.ToLayout(layout));
+                this.RealTimeLayouts.Collection.Add(ToLayout(layout, Path.GetDirectoryName(this.filePath)));
             this.RealTimeLayouts.SelectedLayout = this.RealTimeLayouts.Collection.FirstOrDefault(l => l.Name == this.data.RealTimeLayouts?.SelectedLayout);
             this.RealTimeLayouts.Changed += (sender, e) => this.IsModified = true;
         }
@@ -184,6 +196,7 @@ namespace GaltaVan.Profiler
             this.data.SessionSettings = this.settings.ToSerialized(this.data.SessionSettings ?? new Data.SessionSettings());
             this.data.InstanceDataCollectionRules = this.instanceDataCollectionRules.ToSerialized();
             this.data.FilterDefinitions = new Data.FilterDefinitions { Filters = this.Filters.ToArray<object>() };
+            this.data.IgnoredIssues = this.ToData(this.IgnoredIssues);
             string projectFolder = Path.GetDirectoryName(Path.GetFullPath(filePath));
             this.data.SessionFileHeaders = this.sessionFiles.ConvertAll(f => new Data.SessionFileHeader
             {
@@ -225,18 +238,62 @@ namespace GaltaVan.Profiler
             return Uri.UnescapeDataString(folderUri.MakeRelativeUri(new Uri(path)).ToString()).Replace('/', Path.DirectorySeparatorChar);
         }
 
-        private string ResolvePath(string absolutePath, string relativePath)
+        private static string ResolvePath(string folder, string absolutePath, string relativePath)
         {
             if ((string.IsNullOrEmpty(absolutePath) || !File.Exists(absolutePath)) && !string.IsNullOrEmpty(relativePath))
-                return Path.Combine(Path.GetDirectoryName(this.filePath), relativePath);
+                return Path.Combine(folder, relativePath);
             return absolutePath;
         }
 
         /// <summary>
-        /// A saved real-time layout as the real-time view edits it; a source without a session
-        /// shows the current session.
+        /// A rule of the file form as the rule's own reader reads it; null where it uses what the
+        /// model has no class or setting for (RootPathsIssueCriteria, TypesAndCallStacksIssueCriteria,
+        /// TypesIssueCriteria.IncludeDerived, NamedCallStack.IsTruncated and FunctionVisibilityLevel):
+        /// such a rule is kept as it was read and written back.
         /// </summary>
-        private RealTimePresentationLayout ToLayout(Data.RealTime.RealTimePresentationLayout d)
+        private static Memory.Analysis.IgnoredIssue ToIgnoredIssue(Data.IgnoredIssue d)
+        {
+            var text = new StringWriter();
+            ignoredIssuesSerializer.Serialize(text, new Data.IgnoredIssuesCollection { IgnoredIssues = new[] { d } });
+            var issues = new Memory.Analysis.IgnoredIssuesCollection();
+            using (XmlReader reader = XmlReader.Create(new StringReader(text.ToString())))
+            {
+                reader.MoveToContent();
+                try
+                {
+                    ((IXmlSerializable)issues).ReadXml(reader);
+                }
+                catch (Exception e) when (e.GetBaseException() is XmlException)
+                {
+                    return null;
+                }
+            }
+            return issues[0];
+        }
+
+        /// <summary>
+        /// The rules in the file form, as the rules' own writer writes them, then the rules kept as
+        /// they were read.
+        /// </summary>
+        private Data.IgnoredIssuesCollection ToData(Memory.Analysis.IgnoredIssuesCollection issues)
+        {
+            var text = new StringBuilder();
+            using (XmlWriter writer = XmlWriter.Create(text))
+            {
+                writer.WriteStartElement("IgnoredIssues", Data.ProfilerProject.Namespace);
+                ((IXmlSerializable)issues).WriteXml(writer);
+                writer.WriteEndElement();
+            }
+            var d = (Data.IgnoredIssuesCollection)ignoredIssuesSerializer.Deserialize(new StringReader(text.ToString()));
+            d.IgnoredIssues = (d.IgnoredIssues ?? new Data.IgnoredIssue[0]).Concat(this.unreadIgnoredIssues).ToArray();
+            return d;
+        }
+
+        /// <summary>
+        /// A saved real-time layout as the real-time view edits it; a source without a session
+        /// shows the current session, a session's relative path is taken from folder.
+        /// </summary>
+        internal static RealTimePresentationLayout ToLayout(Data.RealTime.RealTimePresentationLayout d, string folder)
         {
             var layout = new RealTimePresentationLayout(d.Name) { SourcesExpanded = d.SourcesExpanded, SettingsExpanded = d.SettingsExpanded };
             layout.Settings.UseEndTimes = d.Settings?.UseEndTimes ?? false;
@@ -244,7 +301,7 @@ namespace GaltaVan.Profiler
             foreach (Data.RealTime.RealTimeSourceItem s in d.Sources ?? new Data.RealTime.RealTimeSourceItem[0])
             {
                 Data.SessionReference session = s.SourceReference?.Session;
-                string path = session != null ? this.ResolvePath(session.AbsolutePath, session.RelativePath) : null;
+                string path = session != null ? ResolvePath(folder, session.AbsolutePath, session.RelativePath) : null;
                 Data.RealTime.SessionExecutionContextFilterDefinition filter = s.SourceReference?.Filter;
                 var reference = new RealTimeSourceReference(!string.IsNullOrEmpty(path) ? new SessionFileHeader(path) : null,
                     filter != null ? new SessionExecutionContextFilterDefinition(filter) : null);
@@ -300,7 +357,7 @@ namespace GaltaVan.Profiler
             return item;
         }
 
-        private static Data.RealTime.RealTimePresentationLayout ToData(RealTimePresentationLayout layout, string projectFolder)
+        internal static Data.RealTime.RealTimePresentationLayout ToData(RealTimePresentationLayout layout, string projectFolder)
         {
             return new Data.RealTime.RealTimePresentationLayout
             {

@@ -156,7 +156,7 @@ namespace GaltaVan.Profiler
                     ManagedRuntime runtime = this.runtimes[reader.ReadInt32()];
                     var id = new RuntimeTypeId(reader.ReadUInt32());
                     ManagedType managedType = this.managedTypes[reader.ReadInt32()];
-                    this.runtimeTypes.Add(new RuntimeType(runtime, id, managedType, this.Get(this.runtimeTypes, reader.ReadInt32())));
+                    this.runtimeTypes.Add(new RuntimeType(runtime, id, managedType, this.Get(this.runtimeTypes, reader.ReadInt32())) { TypeHandle = reader.ReadUInt64() });
                 }
                 for (int count = reader.ReadInt32(); count > 0; count--)
                 {
@@ -184,10 +184,13 @@ namespace GaltaVan.Profiler
                     var state = (InstanceState)reader.ReadUInt16();
                     int allocationGcCount = reader.ReadInt32();
                     ulong address = reader.ReadUInt64();
+                    uint appDomainId = reader.ReadUInt32();
                     var references = new TypeInstanceId[reader.ReadInt32()];
                     for (int i = 0; i < references.Length; i++)
                         references[i] = new TypeInstanceId(reader.ReadUInt32());
-                    instances.AddInstance(id, type, size, state, null, allocationGcCount, references).InstanceAddress = address;
+                    TypeInstance instance = instances.AddInstance(id, type, size, state, null, allocationGcCount, references);
+                    instance.InstanceAddress = address;
+                    instance.AppDomainId = appDomainId;
                 }
             }
         }

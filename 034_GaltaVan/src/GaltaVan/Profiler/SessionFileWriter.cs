@@ -225,6 +225,7 @@ namespace GaltaVan.Profiler
                     writer.Write(type.Id.ToUInt32());
                     writer.Write(this.IndexOf(type.ManagedType));
                     writer.Write(this.IndexOf(type.BaseType));
+                    writer.Write(type.TypeHandle);
                 }
                 writer.Write(this.fields.Count);
                 foreach (TypeField field in this.fields)
@@ -256,6 +257,7 @@ namespace GaltaVan.Profiler
                     writer.Write((ushort)instance.State);
                     writer.Write(instance.AllocationGcCount);
                     writer.Write(instance.InstanceAddress);
+                    writer.Write(instance.AppDomainId);
                     TypeInstanceId[] references = instance.GetReferences(ReferencesOption.IncludeUnreachable);
                     writer.Write(references.Length);
                     foreach (TypeInstanceId reference in references)

@@ -36,6 +36,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
             this.rootPathsBrowser = new TypeRootPathsBrowser(owner, this.viewModel.RootPathsBrowser);
             this.callStacksBrowser = new TypeCallStacksBrowser(owner, this.viewModel.CallStacksBrowser);
+            // Saves the shown filter to the project or the default filters.
+            this.viewModel.SaveFilterCommand = new DevExpress.Mvvm.DelegateCommand(
+                () => owner.SaveFilter(this.m_selectedFilter!), () => this.m_selectedFilter != null);
 
             this.UpdateSelection();
         }

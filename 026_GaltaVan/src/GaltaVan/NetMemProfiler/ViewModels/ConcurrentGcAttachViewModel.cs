@@ -34,6 +34,14 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         public virtual bool? DialogResult { get; protected set; }
 
         /// <summary>
+        /// Accepts the dialog: the caller then retries the start with an API-only attach.
+        /// </summary>
+        public void Ok()
+        {
+            this.DialogResult = true;
+        }
+
+        /// <summary>
         /// Does nothing when no help provider is set, so the command is harmless in hosts without
         /// help.
         /// </summary>

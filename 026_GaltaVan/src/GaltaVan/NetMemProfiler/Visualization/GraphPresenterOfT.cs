@@ -43,6 +43,9 @@ namespace GaltaVan.NetMemProfiler.Visualization
             : base(mainPresenter, viewModel)
         {
             this.rootPathHighlighter = new RootPathHighlighter<T>(this);
+            viewModel.UndoExpandCommand = new DevExpress.Mvvm.DelegateCommand(this.UndoExpand, () => this.CanUndoExpand);
+            viewModel.RedoExpandCommand = new DevExpress.Mvvm.DelegateCommand(this.RedoExpand, () => this.CanRedoExpand);
+            viewModel.ClearHighlightCommand = new DevExpress.Mvvm.DelegateCommand(this.ClearHighLights);
         }
 
         /// <summary>

@@ -69,6 +69,12 @@ namespace GaltaVan.Metadata.Managed
             get { return baseType; }
         }
 
+        /// <summary>
+        /// The runtime's handle of the type, which the m_handle field of its System.Type instances
+        /// holds; 0 when it is not known.
+        /// </summary>
+        public ulong TypeHandle { get; internal set; }
+
         public TypeName TypeName
         {
             get { return managedType.TypeName; }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 using GaltaVan.Metadata;
@@ -58,7 +59,25 @@ namespace GaltaVan.Profiler.Memory
             if (type == null || values == null)
                 return new RetrievedFieldDataCollection(new RetrievedFieldData[0], RetrievedFieldsState.MissingFields);
 
+            if (type.IsArray || type.CorElementType == CorElementType.STRING)
+                return this.CreateComponents(type, values, maxFields);
             return this.CreateFields(type, values, maxFields);
+        }
+
+        /// <summary>
+        /// The stored components of an array (a string stores its text as its one component), each
+        /// under its element slot.
+        /// </summary>
+        private RetrievedFieldDataCollection CreateComponents(RuntimeType type, object[] values, int maxFields)
+        {
+            int count = Math.Min(values.Length, maxFields);
+            var result = new RetrievedFieldData[count];
+            for (int i = 0; i < count; i++)
+            {
+                RuntimeType elementType = type.IsArray ? type.ElementType : type;
+                result[i] = this.CreateField(new ArrayIndexField(type, elementType?.CorElementType ?? CorElementType.CLASS, elementType, new[] { i }), values[i]);
+            }
+            return new RetrievedFieldDataCollection(result, count < values.Length ? RetrievedFieldsState.IsTruncated : RetrievedFieldsState.Normal);
         }
 
         /// <summary>

@@ -469,5 +469,26 @@ namespace GaltaVan.Profiler.Memory
         {
             return new TypeInstanceAccessor(instanceId, this.GetTypeInstance(instanceId));
         }
+
+        /// <summary>
+        /// The values of a static field in the primary snapshot, one for each AppDomain: the instances
+        /// that the field roots. The snapshot records a static field's value only as such a root, so
+        /// fields of primitive types have none.
+        /// </summary>
+        internal IEnumerable<StaticFieldValue> GetStaticFieldValues(TypeField staticField)
+        {
+            var values = new List<StaticFieldValue>();
+            InstanceSnapshot instances = this.primarySnapshot.Instances;
+            foreach (uint instanceId in instances.RootInstanceIds)
+            {
+                foreach (RootReferrer root in instances.GetRootReferrers(instanceId))
+                {
+                    var staticRoot = root as StaticRootReferrer;
+                    if (staticRoot != null && staticRoot.Field == staticField)
+                        values.Add(new StaticFieldValue(new TypeInstanceId(instanceId)));
+                }
+            }
+            return values;
+        }
     }
 }

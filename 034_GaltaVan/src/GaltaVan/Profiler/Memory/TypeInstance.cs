@@ -97,6 +97,11 @@ namespace GaltaVan.Profiler.Memory
         /// </summary>
         public ulong InstanceAddress { get; internal set; }
 
+        /// <summary>
+        /// The id of the AppDomain that holds the instance, when the session tracks AppDomains; 0 otherwise.
+        /// </summary>
+        public uint AppDomainId { get; internal set; }
+
         public bool IsValid
         {
             get { return this.instanceId.HasValue; }

@@ -35,6 +35,14 @@ namespace GaltaVan.Profiler.Memory
             get { return this.instance != null ? this.instance.RuntimeType.Id : default(RuntimeTypeId); }
         }
 
+        /// <summary>
+        /// The id of the AppDomain that holds the instance; 0 when AppDomains are not tracked.
+        /// </summary>
+        public uint AppDomainId
+        {
+            get { return this.instance != null ? this.instance.AppDomainId : 0; }
+        }
+
         public long Size
         {
             get { return this.instance != null ? this.instance.Size : 0; }

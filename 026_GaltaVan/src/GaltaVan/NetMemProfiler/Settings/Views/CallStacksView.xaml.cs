@@ -2,6 +2,7 @@ namespace GaltaVan.NetMemProfiler.Settings.Views
 {
     using System.Windows.Controls;
 
+    [GaltaVan.Mvvm.ViewFor(typeof(GaltaVan.Profiler.Settings.ViewModels.CallStacksSettingsViewModel))]
     public partial class CallStacksView : UserControl
     {
         #region Constructors 

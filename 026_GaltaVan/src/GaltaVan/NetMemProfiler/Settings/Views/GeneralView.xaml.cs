@@ -7,6 +7,7 @@ namespace GaltaVan.NetMemProfiler.Settings.Views
     /// <summary>
     /// Interaction logic for GeneralView.xaml
     /// </summary>
+    [GaltaVan.Mvvm.ViewFor(typeof(GaltaVan.Profiler.Settings.ViewModels.GeneralSettingsViewModel))]
     public partial class GeneralView : UserControl
     {
         #region Constructors 

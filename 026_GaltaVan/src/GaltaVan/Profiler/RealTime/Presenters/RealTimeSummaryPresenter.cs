@@ -309,7 +309,11 @@ namespace GaltaVan.Profiler.RealTime.Presenters
                         _ = source.ResolveAsync(fileManager, comparison, new OpInfo().Token);
                     }
 
-                    sourceVms.Add(new RealTimeSourceViewModel(item, source));
+                    // With several sources each is shown with its position ("[1] ...").
+                    sourceVms.Add(new RealTimeSourceViewModel(item, source)
+                    {
+                        SessionIndex = this.observedLayout.Sources.Count > 1 ? sourceVms.Count : (int?)null
+                    });
                 }
             }
 

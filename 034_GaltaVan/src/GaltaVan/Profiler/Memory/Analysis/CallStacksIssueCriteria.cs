@@ -55,8 +55,9 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 reader.ReadEndElement();
             }
             this.callStacks = stacks.ToArray();
-            this.includeAllInstantiations = reader.ReadBoolean("IncludeAllInstantiations");
-            this.includeChildAllocations = reader.ReadBoolean("IncludeChildAllocations");
+            // The project file's form leaves a false flag out (DefaultValue(false)).
+            this.includeAllInstantiations = reader.IsStartElement("IncludeAllInstantiations") && reader.ReadBoolean("IncludeAllInstantiations");
+            this.includeChildAllocations = reader.IsStartElement("IncludeChildAllocations") && reader.ReadBoolean("IncludeChildAllocations");
         }
 
         public override string ToString()

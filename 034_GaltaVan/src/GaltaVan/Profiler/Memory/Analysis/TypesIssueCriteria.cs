@@ -47,7 +47,8 @@ namespace GaltaVan.Profiler.Memory.Analysis
         internal override void ReadCore(HierarchicalReader reader)
         {
             this.types = reader.ReadStringArray("Types", "Type");
-            this.includeAllInstantiations = reader.ReadBoolean("IncludeAllInstantiations");
+            // The project file's form leaves a false flag out (DefaultValue(false)).
+            this.includeAllInstantiations = reader.IsStartElement("IncludeAllInstantiations") && reader.ReadBoolean("IncludeAllInstantiations");
         }
 
         public override string ToString()

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace GaltaVan.Profiler.Settings.Views
+{
+    /// <summary>
+    /// Interaction logic for SelectServiceView.xaml
+    /// </summary>
+    public partial class SelectServiceView : UserControl
+    {
+        public SelectServiceView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,104 @@
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using GaltaVan.Metadata.Managed;
+using GaltaVan.Profiler;
+using GaltaVan.Profiler.Memory.Analysis;
+using Xunit;
+using Data = GaltaVan.NetMemProfiler.Core.Serialization;
+
+namespace GaltaVan.Tests.AppCore
+{
+    /// <summary>
+    /// The ignore rules a project keeps (IgnoredIssuesPresenter's project storage) are saved in the
+    /// project file and applied again when it is opened.
+    /// </summary>
+    public class ProjectIgnoredIssuesTests
+    {
+        private sealed class Session : ProfilerSession
+        {
+            internal ProfiledProcess Process;
+
+            public override ProfiledProcess PrimaryProcess => Process;
+        }
+
+        private sealed class TestType : ManagedType
+        {
+            internal TestType(uint id, string ns, string name)
+                : base(new ManagedTypeId(id), ns, name, true, CorElementType.CLASS, true)
+            {
+            }
+        }
+
+        private static readonly XmlSerializer serializer = new XmlSerializer(typeof(Data.ProfilerProject));
+
+        private static string NewProjectFile(string name, Data.ProfilerProject data)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "appcore-project-ignored");
+            Directory.CreateDirectory(folder);
+            string path = Path.Combine(folder, name);
+            using (var stream = File.Create(path))
+                serializer.Serialize(stream, data);
+            return path;
+        }
+
+        [Fact]
+        public void SavedProjectRuleIsReadBackAndStillMatches()
+        {
+            string path = NewProjectFile("Rules.prfproj", new Data.ProfilerProject());
+            var form = new TestType(1, "App", "Form");
+            var project = new ProfilerProject(path);
+            project.IgnoredIssues.Add(new IgnoredIssue(new AnalysisIssueId("Test.Types"),
+                new IssueCriteria[] { new TypesIssueCriteria(new[] { form.TypeName }, false) }, false));
+            Assert.True(project.IsModified);
+            project.Save(path);
+
+            var saved = new ProfilerProject(path);
+            IgnoredIssue rule = saved.IgnoredIssues.Single();
+            Assert.Equal(new AnalysisIssueId("Test.Types"), rule.IssueId);
+            ICriteriaEvaluator evaluator = rule.Criterias.Single().CreateCriteriaEvaluator(null);
+            var session = new Session();
+            session.Process = new ProfiledProcess(session, new ProcessHeader(new Data.ProcessHeader(), true));
+            var source = new IssueSource(session.Process, null);
+            source.Init(form, CallStackId.Empty);
+            Assert.True(evaluator.IsCriteriaMet(source));
+            source.Init(new TestType(2, "App", "Button"), CallStackId.Empty);
+            Assert.False(evaluator.IsCriteriaMet(source));
+            Assert.False(saved.IsModified);
+        }
+
+        // The model has no root path criteria: such a rule is not applied as one without criteria
+        // (which would ignore every instance), and the project writes it back as it was read.
+        [Fact]
+        public void RuleTheModelCannotHoldIsWrittenBackAsRead()
+        {
+            var root = new Data.StaticFieldRoot { Type = "App.Cache", Field = "items" };
+            string path = NewProjectFile("RootPaths.prfproj", new Data.ProfilerProject
+            {
+                IgnoredIssues = new Data.IgnoredIssuesCollection
+                {
+                    IgnoredIssues = new[]
+                    {
+                        new Data.IgnoredIssue
+                        {
+                            IssueId = "Test.RootPaths",
+                            Criterias = new Data.IssueCriteria[] { new Data.RootPathsIssueCriteria { RootPaths = new[] { new Data.IgnoreRootPath { Root = root } } } }
+                        }
+                    }
+                }
+            });
+
+            var project = new ProfilerProject(path);
+            Assert.Empty(project.IgnoredIssues);
+            project.Save(path);
+
+            Data.ProfilerProject data;
+            using (var stream = File.OpenRead(path))
+                data = (Data.ProfilerProject)serializer.Deserialize(stream);
+            Data.IgnoredIssue rule = data.IgnoredIssues.IgnoredIssues.Single();
+            Assert.Equal("Test.RootPaths", rule.IssueId);
+            var criteria = Assert.IsType<Data.RootPathsIssueCriteria>(rule.Criterias.Single());
+            Assert.Equal("items", Assert.IsType<Data.StaticFieldRoot>(criteria.RootPaths.Single().Root).Field);
+        }
+    }
+}
