@@ -59,6 +59,21 @@ namespace GaltaVan.Tests.AppCore
         }
 
         [Fact]
+        public void UsageOptionsReachTheSessionSettings()
+        {
+            SessionSettings used = null;
+            var launch = new OutOfProcServiceLaunchSession(new SessionFileManager(), new Callbacks(),
+                new Args(new[] { "/ac:5000", "/cs:3", "/sf:run.prfsession", "/mlp-", "/mlsu-", "/ms:7", "/tt", "app.exe" }), LoggerManager.GetLogger("test"), false);
+
+            launch.LaunchSession((p, s, st, r, c) => { used = st; return null; }, new SessionSettings(), null, true);
+
+            Assert.Equal((true, 5000, 3), (used.AutoCollectSnapshots, used.AutoCollectInterval, used.AutoCollectStopCount));
+            Assert.Equal(("run.prfsession", SessionEndAction.SaveSession), (used.AutosaveFilePattern, used.SessionEndAction));
+            Assert.Equal((MemoryLeakAction.PerformActions, false, 7), (used.MemLeakAction, used.MemLeakHaltThread, used.MaxTriggeredSnapShots));
+            Assert.Equal(AppDomainThreadTracking.AppDomainsAndThreads, used.AppDomainThreadTracking);
+        }
+
+        [Fact]
         public void ConsoleStartWithoutAValidLicenceStartsNoSession()
         {
             var callbacks = new Callbacks();

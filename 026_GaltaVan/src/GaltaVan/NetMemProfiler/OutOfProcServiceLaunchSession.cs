@@ -261,10 +261,81 @@ namespace GaltaVan.NetMemProfiler
                 settings.EnableNativeProfiling = value.Value;
             if ((value = this.GetBool(ProfilerArgument.PeakSnapshot)) != null)
                 settings.TrackPeakMemory = value.Value;
+            if ((value = this.GetBool(ProfilerArgument.RootIdentification)) != null)
+                settings.EnableRootIdentification = value.Value;
+            if ((value = this.GetBool(ProfilerArgument.DisableInlining)) != null)
+                settings.DisableInlining = value.Value;
+            if ((value = this.GetBool(ProfilerArgument.CollectCallStacks)) != null)
+                settings.EnableAllocationCallStacks = value.Value;
+            if ((value = this.GetBool(ProfilerArgument.MemLeakPrompt)) != null)
+                settings.MemLeakAction = value.Value ? MemoryLeakAction.AskUser : MemoryLeakAction.PerformActions;
+            if ((value = this.GetBool(ProfilerArgument.MemLeakCollect)) != null)
+                settings.MemLeakCollectFullSnapshot = value.Value;
+            if ((value = this.GetBool(ProfilerArgument.MemLeakStartUI)) != null)
+                settings.MemLeakStartUI = value.Value;
+            if ((value = this.GetBool(ProfilerArgument.MemLeakStopSession)) != null)
+                settings.MemLeakStopSession = value.Value;
+            if ((value = this.GetBool(ProfilerArgument.MemLeakSuspend)) != null)
+                settings.MemLeakHaltThread = value.Value;
+            if ((value = this.GetBool(ProfilerArgument.AutoSaveSnapshots)) != null)
+                settings.AutomaticallySaveSnapShots = value.Value;
+            if ((value = this.GetBool(ProfilerArgument.AllowSessionSelect)) != null)
+                settings.SelectSaveSnapShots = value.Value;
+            if ((value = this.GetBool(ProfilerArgument.IncludeInstanceData)) != null)
+                settings.IncludeInstanceData = value.Value;
+            if (this.args.IsSet(ProfilerArgument.MaxSoftwareSnapshots))
+                settings.MaxTriggeredSnapShots = (int)this.args.GetValue(ProfilerArgument.MaxSoftwareSnapshots);
+            if (this.args.IsSet(ProfilerArgument.PeakSnapshotTreshold))
+                settings.PeakMemoryTreshold = (int)this.args.GetValue(ProfilerArgument.PeakSnapshotTreshold);
+
+            // An autosave folder or file name saves the session when it ends; a session prompt
+            // given after them asks instead.
+            if (this.args.IsSet(ProfilerArgument.SessionFolder))
+            {
+                settings.AutosaveFolder = (string)this.args.GetValue(ProfilerArgument.SessionFolder);
+                settings.SessionEndAction = SessionEndAction.SaveSession;
+            }
+            if (this.args.IsSet(ProfilerArgument.SessionFile))
+            {
+                settings.AutosaveFilePattern = (string)this.args.GetValue(ProfilerArgument.SessionFile);
+                settings.SessionEndAction = SessionEndAction.SaveSession;
+            }
+            if ((value = this.GetBool(ProfilerArgument.SessionPrompt)) != null)
+            {
+                if (value.Value)
+                    settings.SessionEndAction = SessionEndAction.AskUser;
+                else if (settings.SessionEndAction == SessionEndAction.AskUser)
+                    settings.SessionEndAction = SessionEndAction.DiscardSession;
+            }
             if (this.args.IsSet(ProfilerArgument.SessionEnd))
                 settings.SessionEndAction = (SessionEndAction)this.args.GetValue(ProfilerArgument.SessionEnd);
+
+            // An interval of 0 turns the collection off; collect-and-stop turns it on.
+            if (this.args.IsSet(ProfilerArgument.AutoCollect))
+            {
+                int interval = (int)this.args.GetValue(ProfilerArgument.AutoCollect);
+                settings.AutoCollectSnapshots = interval > 0;
+                if (interval > 0)
+                    settings.AutoCollectInterval = interval;
+            }
             if (this.args.IsSet(ProfilerArgument.CollectAndExit))
+            {
+                settings.AutoCollectSnapshots = true;
                 settings.AutoCollectStopCount = (int)this.args.GetValue(ProfilerArgument.CollectAndExit);
+            }
+
+            // The thread tracker needs the AppDomain tracker; without the AppDomain tracker the
+            // thread tracker alone turns both on or off.
+            bool? appDomains = this.GetBool(ProfilerArgument.AppDomainTracker);
+            bool? threads = this.GetBool(ProfilerArgument.ThreadTracker);
+            if (appDomains == false)
+                settings.AppDomainThreadTracking = AppDomainThreadTracking.None;
+            else if (threads == true)
+                settings.AppDomainThreadTracking = AppDomainThreadTracking.AppDomainsAndThreads;
+            else if (appDomains == true && (threads == false || settings.AppDomainThreadTracking == AppDomainThreadTracking.None))
+                settings.AppDomainThreadTracking = AppDomainThreadTracking.AppDomainsOnly;
+            else if (threads == false && settings.AppDomainThreadTracking == AppDomainThreadTracking.AppDomainsAndThreads)
+                settings.AppDomainThreadTracking = AppDomainThreadTracking.AppDomainsOnly;
 
             bool needsFull = (settings.EnableDisposeTracker || settings.TrackPeakMemory || settings.TrackHeapUtilization);
             if (needsFull && instanceTracking != null && instanceTracking.Value != InstanceTracking.Full)

@@ -12,6 +12,7 @@ namespace GaltaVan.NetMemProfiler.Views
     /// <summary>
     /// Interaction logic for InstanceGraphView.xaml
     /// </summary>
+    [GaltaVan.Mvvm.ViewFor(typeof(Visualization.ViewModels.DualGraphViewModel))]
     public partial class InstanceGraphView : UserControl
     {
         /// <summary>

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 
 namespace GaltaVan.NetMemProfiler.RealTime.Views
 {
+    [GaltaVan.Mvvm.ViewFor(typeof(GaltaVan.Profiler.RealTime.ViewModels.RealTimeViewModel))]
     public partial class RealTimeView : UserControl
     {
         /// <summary>

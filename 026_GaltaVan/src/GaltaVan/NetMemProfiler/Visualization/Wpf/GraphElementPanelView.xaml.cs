@@ -3,6 +3,7 @@ using GaltaVan.Mvvm;
 
 namespace GaltaVan.NetMemProfiler.Visualization.Wpf
 {
+    [ViewFor(typeof(GraphElementPanelViewModel))]
     public partial class GraphElementPanelView : UserControl
     {
         public GraphElementPanelView()
