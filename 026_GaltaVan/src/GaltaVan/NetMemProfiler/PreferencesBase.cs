@@ -13,10 +13,19 @@ namespace GaltaVan.NetMemProfiler
 
         public event PropertyChangedEventHandler PropertyChanged;
 
+        /// <param name="settingsProvider">The provider that keeps the values; without one they are
+        /// kept in memory only.</param>
         protected PreferencesBase(ProfilerSettingsProvider settingsProvider)
         {
-            this.settingsProvider = settingsProvider;
-            this.InitCore(settingsProvider);
+            this.settingsProvider = settingsProvider ?? new MemorySettingsProvider();
+            this.InitCore(this.settingsProvider);
+        }
+
+        private sealed class MemorySettingsProvider : ProfilerSettingsProvider
+        {
+            protected override object LoadValue(string name, object defaultValue) => defaultValue;
+
+            protected override void StoreValue(string name, object value) { }
         }
 
         /// <summary>

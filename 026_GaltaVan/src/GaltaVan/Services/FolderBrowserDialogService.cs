@@ -1,16 +1,19 @@
 using System;
 using System.Windows;
 using DevExpress.Mvvm;
+using DevExpress.Mvvm.UI;
 using Forms = System.Windows.Forms;
 
 namespace GaltaVan.Services
 {
     /// <summary>
     /// Shows the Windows Forms folder browser, owned by the window that the dialog services find
-    /// (FallbackOwner when nothing better is found).
+    /// (the view it is attached to, else FallbackOwner).
     /// </summary>
-    public class FolderBrowserDialogService : IFolderBrowserDialogService
+    public class FolderBrowserDialogService : ServiceBase, IFolderBrowserDialogService
     {
+        public FolderBrowserDialogService() { }
+
         public FolderBrowserDialogService(Window fallbackOwner = null)
         {
             FallbackOwner = fallbackOwner;
@@ -32,7 +35,7 @@ namespace GaltaVan.Services
                 try
                 {
                     bool releaseHwnd;
-                    IntPtr hWnd = DialogServices.GetOwnerHwnd(null, null, FallbackOwner, out releaseHwnd);
+                    IntPtr hWnd = DialogServices.GetOwnerHwnd(null, AssociatedObject, FallbackOwner, out releaseHwnd);
                     try
                     {
                         if (dialog.ShowDialog(new Win32Window(hWnd)) != Forms.DialogResult.OK)

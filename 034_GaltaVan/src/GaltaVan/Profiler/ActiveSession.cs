@@ -281,6 +281,18 @@ namespace GaltaVan.Profiler
         }
 
         /// <summary>
+        /// A process of the session has real-time data of a runtime it had none of before.
+        /// </summary>
+        internal void OnRuntimesChanged()
+        {
+            EventHandler handler = this.RuntimesChanged;
+            if (handler != null)
+            {
+                this.EventInvoker.BeginInvokeAlways(() => handler(this, EventArgs.Empty));
+            }
+        }
+
+        /// <summary>
         /// Raised synchronously, since the caller reads the handlers' answer from e.Cancel.
         /// </summary>
         internal void OnSosHackFailed(CancelEventArgs e)

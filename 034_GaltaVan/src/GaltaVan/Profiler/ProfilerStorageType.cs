@@ -14,8 +14,6 @@ namespace GaltaVan.Profiler
 
         Single,
 
-        UserDefault,
-
         Global,
 
         LocalSession

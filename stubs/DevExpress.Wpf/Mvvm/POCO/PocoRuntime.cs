@@ -53,7 +53,8 @@ namespace DevExpress.Mvvm.POCO
                 MethodInfo get = p.GetGetMethod(true), set = p.GetSetMethod(true);
                 if (!Overridable(get) || !p.PropertyType.IsInterface || set != null && !set.IsPrivate)
                     return false;
-                return p.IsDefined(typeof(ServicePropertyAttribute), true) || p.Name.EndsWith("Service", StringComparison.Ordinal);
+                return p.IsDefined(typeof(ServicePropertyAttribute), true) || p.Name.EndsWith("Service", StringComparison.Ordinal)
+                    || p.PropertyType.Name.EndsWith("Service", StringComparison.Ordinal);
             }).ToArray();
             var names = new HashSet<string>(type.GetMembers(all).Select(m => m.Name));
             CommandMethods = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)

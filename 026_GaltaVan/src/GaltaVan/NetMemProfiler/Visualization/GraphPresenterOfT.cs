@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 
+using GaltaVan.Mvvm;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.NetMemProfiler.Visualization.ViewModels;
 using GaltaVan.Profiler.Memory.Graph;
@@ -34,6 +36,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
         private CollapsedRootGraph<T> collapsedRootGraph;
         private int collapsedLevel;
         private ICanvasInteractor[] interactors;
+        private MagnifierInteractor magnifier;
 
         public event EventHandler<GraphContentsEventArgs> GraphContentsChanged;
 
@@ -45,7 +48,38 @@ namespace GaltaVan.NetMemProfiler.Visualization
             this.rootPathHighlighter = new RootPathHighlighter<T>(this);
             viewModel.UndoExpandCommand = new DevExpress.Mvvm.DelegateCommand(this.UndoExpand, () => this.CanUndoExpand);
             viewModel.RedoExpandCommand = new DevExpress.Mvvm.DelegateCommand(this.RedoExpand, () => this.CanRedoExpand);
-            viewModel.ClearHighlightCommand = new DevExpress.Mvvm.DelegateCommand(this.ClearHighLights);
+            viewModel.ClearHighlightCommand = new DevExpress.Mvvm.DelegateCommand(this.ClearHighLights, () => this.rootPathHighlighter.HasHighLight);
+            viewModel.ResetLayoutCommand = new DevExpress.Mvvm.DelegateCommand(this.ResetCollapsedNodes);
+            viewModel.RefreshLayoutCommand = new DevExpress.Mvvm.DelegateCommand(
+                () => this.PerformLayout(GraphAnimation.All, this.FindStableNode(this.VisualGraph, null, this.FullSelection), null),
+                () => this.VisualGraph != null && this.AllowLayout);
+            // Aligning groups the highlighted root paths and centers the view on them.
+            viewModel.AlignPathCommand = new DevExpress.Mvvm.DelegateCommand(() => this.rootPathHighlighter.GroupRootPaths(null, null), () => this.rootPathHighlighter.HasHighLight);
+            viewModel.ExpandHighlightedCommand = new DevExpress.Mvvm.DelegateCommand(
+                () => this.ExpandNodes(this.rootPathHighlighter.RootPathsGraph?.Nodes, false), () => this.rootPathHighlighter.HasHighLight);
+
+            viewModel.MagnifierCommandData = CreateOption(() => this.ToggleMagnifier(MagnifierStyle.MagnifyingGlass), () => this.IsMagnifierShown(MagnifierStyle.MagnifyingGlass));
+            viewModel.BalloonMagnifierCommandData = CreateOption(() => this.ToggleMagnifier(MagnifierStyle.Balloon), () => this.IsMagnifierShown(MagnifierStyle.Balloon));
+            viewModel.HeldInstancesCommandData = CreateOption(() => this.Settings.IncludeGraphContents ^= GraphElementType.Held, () => (this.Settings.IncludeGraphContents & GraphElementType.Held) != 0);
+            viewModel.ReachableInstancesCommandData = CreateOption(() => this.Settings.IncludeGraphContents ^= GraphElementType.Reachable, () => (this.Settings.IncludeGraphContents & GraphElementType.Reachable) != 0);
+            viewModel.ReferrerInstancesCommandData = CreateOption(() => this.Settings.IncludeGraphContents ^= GraphElementType.Referrer, () => (this.Settings.IncludeGraphContents & GraphElementType.Referrer) != 0);
+            viewModel.NoFieldNamesCommandData = CreateOption(() => this.Settings.IncludeFieldNames = GraphFieldNames.None, () => this.Settings.IncludeFieldNames == GraphFieldNames.None);
+            viewModel.NodeFieldNamesCommandData = CreateOption(() => this.Settings.IncludeFieldNames = GraphFieldNames.InNode, () => this.Settings.IncludeFieldNames == GraphFieldNames.InNode);
+            viewModel.EdgeFieldNamesCommandData = CreateOption(() => this.Settings.IncludeFieldNames = GraphFieldNames.AtEdge, () => this.Settings.IncludeFieldNames == GraphFieldNames.AtEdge);
+            viewModel.ReduceEdgesCommandData = CreateOption(() => this.Settings.ReduceGraph = !this.Settings.ReduceGraph, () => this.Settings.ReduceGraph);
+            // Level 0 leaves out the non-shortest root paths; int.MaxValue includes all of them.
+            viewModel.NonShortestCommands = new[] { 0, 1, 2, 3, 4, 5, int.MaxValue }
+                .Select(level => new NonShortestCommandData(level, cmd => this.Settings.IncludeLevel = cmd.Level, cmd => { cmd.IsChecked = this.Settings.IncludeLevel == cmd.Level; return true; }))
+                .ToArray();
+        }
+
+        /// <summary>
+        /// The option's command flips or sets the option; querying the command reads the state
+        /// back into IsChecked.
+        /// </summary>
+        private static CheckCommandData CreateOption(Action execute, Func<bool> isChecked)
+        {
+            return new CheckCommandData(cmd => execute(), cmd => { cmd.IsChecked = isChecked(); return true; });
         }
 
         /// <summary>
@@ -99,13 +133,65 @@ namespace GaltaVan.NetMemProfiler.Visualization
                     this.interactors = new ICanvasInteractor[]
                     {
                         new GraphElementInteractor<T>(this, this.ElementPanel),
-                        new MagnifierInteractor(this, new MagnifierSettings()),
+                        this.magnifier = new MagnifierInteractor(this, new MagnifierSettings()),
                         new PanInteractor(),
                     };
                 }
 
                 foreach (ICanvasInteractor interactor in this.interactors)
                     canvas.AddInteractor(interactor);
+            }
+        }
+
+        private bool IsMagnifierShown(MagnifierStyle style)
+        {
+            return this.Canvas != null && this.Canvas.GetInteractors().Contains(this.magnifier) && this.magnifier.MagnifierStyle == style;
+        }
+
+        /// <summary>
+        /// Choosing the shown magnifier hides it; choosing the other style, or a hidden magnifier,
+        /// shows the magnifier in that style.
+        /// </summary>
+        private void ToggleMagnifier(MagnifierStyle style)
+        {
+            if (this.Canvas == null)
+            {
+                return;
+            }
+
+            bool shown = this.Canvas.GetInteractors().Contains(this.magnifier);
+            if (shown && this.magnifier.MagnifierStyle == style)
+            {
+                this.Canvas.RemoveInteractor(this.magnifier);
+            }
+            else
+            {
+                this.magnifier.MagnifierStyle = style;
+                if (!shown)
+                {
+                    this.Canvas.AddInteractor(this.magnifier);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Other included roots need a new root graph; another level or other contents only a new
+        /// collapsed graph.
+        /// </summary>
+        protected override void OnSettingsChanged(PropertyChangedEventArgs e)
+        {
+            if (this.fullRootGraph == null)
+            {
+                return;
+            }
+
+            if (e.PropertyName == nameof(InstanceGraphSettings.IncludedRoots))
+            {
+                this.RetrieveGraph(true);
+            }
+            else if (e.PropertyName == nameof(InstanceGraphSettings.IncludeLevel) || e.PropertyName == nameof(InstanceGraphSettings.IncludeGraphContents))
+            {
+                this.RetrieveGraph(false);
             }
         }
 
@@ -216,7 +302,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
 
         public void ClearHighLights()
         {
-            this.rootPathHighlighter.GroupRootPaths(null, null);
+            this.rootPathHighlighter.RemoveHighLights();
         }
 
         public void ResetCollapsedNodes()

@@ -96,6 +96,7 @@ namespace GaltaVan.Profiler.RealTime
                 {
                     data = new RuntimeRealTimeData(this, runtime);
                     this.runtimeData.Add(runtime, data);
+                    (this.Session as ActiveSession)?.OnRuntimesChanged();
                 }
 
                 return data;

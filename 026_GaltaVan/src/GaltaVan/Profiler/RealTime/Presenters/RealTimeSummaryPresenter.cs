@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using DevExpress.Mvvm;
 using GaltaVan.Diagnostics;
 using GaltaVan.MemProfiler.RealTime.Series;
 using GaltaVan.NetMemProfiler.Presenters;
@@ -62,6 +63,9 @@ namespace GaltaVan.Profiler.RealTime.Presenters
             this.viewModel.PropertyChanged += this.ViewModel_PropertyChanged;
             // Sources raise SourceChanged on the threads that report their data.
             this.sourceChangedHandler = SyncContextEx.Current.CreateEventHandler(this.Source_SourceChanged);
+            // The command parameter is the element the flyout is placed at.
+            this.viewModel.SaveLayoutCommand = new DelegateCommand<object>(this.ShowSaveLayout);
+            this.viewModel.AddSeriesCommand = new DelegateCommand<object>(target => this.ShowAddSeries(target, null));
         }
 
         /// <summary>
@@ -182,6 +186,51 @@ namespace GaltaVan.Profiler.RealTime.Presenters
             provider.ApplyChanges();
         }
 
+        /// <summary>
+        /// Shows the panel that saves, deletes or retrieves layouts, for the selected layout.
+        /// </summary>
+        private void ShowSaveLayout(object target)
+        {
+            var layoutItem = this.viewModel.SelectedLayoutItem;
+            if (layoutItem == null || this.layoutStorageProvider == null)
+            {
+                return;
+            }
+
+            var savePresenter = new SaveRealTimeLayoutPresenter(layoutItem, this.layoutStorageProvider, this.IsDefaultLayout,
+                this.sessionFileManager ?? GaltaVan.NetMemProfiler.SessionFileManager.Current);
+            savePresenter.Closed += (s, e) => savePresenter.Dispose();
+            this.viewModel.DialogFlyoutService?.Show(target, savePresenter.ViewModel);
+        }
+
+        /// <summary>
+        /// Shows the panel that picks a series or group of the sources; Add puts it into the given
+        /// category, or into the one picked in the panel, of the selected layout.
+        /// </summary>
+        private void ShowAddSeries(object target, RealTimeSeriesCategorySettings? category)
+        {
+            var addVm = AddRealTimeSeriesViewModel.Create(this.viewModel, this.seriesFactoryManager, category!, this.viewModel.OnlyLayout);
+            if (this.mainPresenter != null)
+            {
+                addVm.NameProvider = this.mainPresenter.NameProvider;
+            }
+
+            addVm.SeriesSources = this.viewModel.Sources.Select(s => s.Source).ToArray();
+            addVm.AddCommand = new DelegateCommand(() =>
+            {
+                var categorySettings = addVm.Category != null ? this.LookupCategory(addVm.Category) : addVm.CategorySettings;
+                foreach (var item in addVm.Series ?? new RealTimeItemViewModel[0])
+                {
+                    // A grouped series is added with the group made for it.
+                    categorySettings?.Items.Add(item.Group?.Settings ?? item.Settings);
+                }
+
+                addVm.DialogResult = true;
+            });
+            addVm.CancelCommand = new DelegateCommand(() => addVm.DialogResult = false);
+            this.viewModel.SettingsFlyoutService?.Show(target, addVm);
+        }
+
         private void LoadLayouts()
         {
             string? selectedName = this.SelectedLayout?.Name;
@@ -254,6 +303,7 @@ namespace GaltaVan.Profiler.RealTime.Presenters
                 {
                     var categoryVm = RealTimeSeriesCategoryViewModel.Create(category);
                     categoryVm.ParentViewModel = this.viewModel;
+                    categoryVm.AddCommand = new DelegateCommand<object>(target => this.ShowAddSeries(target, category));
                     this.viewModel.SeriesCategories.Add(categoryVm);
                 }
             }

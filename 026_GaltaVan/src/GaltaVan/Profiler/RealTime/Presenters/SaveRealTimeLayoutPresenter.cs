@@ -99,7 +99,7 @@ namespace GaltaVan.Profiler.RealTime.Presenters
             // An extra location is offered only when it exists and is not already the destination,
             // so a layout is never written twice to the same storage.
             viewModel.ProjectAvailable = projectStorage != null && projectStorage != viewModel.Destination;
-            var defaultStorage = this.layoutStorageProvider.AvailableStorages.SingleOrDefault(s => s.Type == ProfilerStorageType.UserDefault);
+            var defaultStorage = this.layoutStorageProvider.AvailableStorages.SingleOrDefault(s => s.Type == ProfilerStorageType.Default);
             viewModel.DefaultAvailable = defaultStorage != null && defaultStorage != viewModel.Destination;
 
             viewModel.HasAdditionSaveLocations =
@@ -260,7 +260,7 @@ namespace GaltaVan.Profiler.RealTime.Presenters
 
                     if (this.ViewModel.SaveToDefault)
                     {
-                        var defaultLayouts = this.layoutStorageProvider.AvailableStorages.SingleOrDefault(s => s.Type == ProfilerStorageType.UserDefault)?.Storage;
+                        var defaultLayouts = this.layoutStorageProvider.AvailableStorages.SingleOrDefault(s => s.Type == ProfilerStorageType.Default)?.Storage;
                         SaveLayoutToCollection(defaultLayouts, clonedCopy, deleteOrgName);
                     }
 
@@ -275,7 +275,7 @@ namespace GaltaVan.Profiler.RealTime.Presenters
 
                     if (this.ViewModel.DeleteFromDefault)
                     {
-                        var defaultLayouts = this.layoutStorageProvider.AvailableStorages.SingleOrDefault(s => s.Type == ProfilerStorageType.UserDefault)?.Storage;
+                        var defaultLayouts = this.layoutStorageProvider.AvailableStorages.SingleOrDefault(s => s.Type == ProfilerStorageType.Default)?.Storage;
                         DeleteLayoutFromCollection(defaultLayouts, this.Item.Name);
                     }
 
