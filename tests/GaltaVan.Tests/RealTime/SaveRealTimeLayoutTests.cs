@@ -1,0 +1,63 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using GaltaVan.Profiler;
+using GaltaVan.Profiler.RealTime.Presenters;
+using GaltaVan.Profiler.RealTime.ViewModels;
+using GaltaVan.Profiler.Storage;
+using Xunit;
+
+namespace GaltaVan.Tests.RealTime
+{
+    // What the real-time summary's "Save layout..." opens (the summary view model itself needs WPF):
+    // saving the selected layout under a new name stores a copy in the session's layouts and, when
+    // asked, also in the default layouts that the storage provider offers.
+    public class SaveRealTimeLayoutTests
+    {
+        private sealed class Provider : IProfilerStorageProvider<RealTimeLayoutsStorage, RealTimePresentationLayout>
+        {
+            public Provider(params StorableStorageItem<RealTimeLayoutsStorage, RealTimePresentationLayout>[] storages)
+            {
+                this.AvailableStorages = Array.AsReadOnly(storages);
+                this.DefaultStorage = storages[0];
+            }
+
+            public event EventHandler AvailableStoragesChanged { add { } remove { } }
+            public event EventHandler CombinedItemsChanged { add { } remove { } }
+            public ProfilerStorageType SourceStorageType => ProfilerStorageType.Session;
+            public StorableStorageItem<RealTimeLayoutsStorage, RealTimePresentationLayout> DefaultStorage { get; }
+            public ReadOnlyCollection<StorableStorageItem<RealTimeLayoutsStorage, RealTimePresentationLayout>> AvailableStorages { get; }
+            public ReadOnlyCollection<RealTimePresentationLayout> CombinedItems => this.DefaultStorage.Storage.Collection.ToList().AsReadOnly();
+            public void ApplyChanges() { }
+            public void Dispose() { }
+        }
+
+        [Fact]
+        public void SavedLayout_GoesToTheSessionAndToTheDefaultLayouts()
+        {
+            var sessionLayouts = new RealTimeLayoutsStorage();
+            var standard = new RealTimePresentationLayout("Standard");
+            sessionLayouts.Collection.Add(standard);
+            var defaultLayouts = new RealTimeLayoutsStorage();
+            var provider = new Provider(
+                new StorableStorageItem<RealTimeLayoutsStorage, RealTimePresentationLayout>("Current session", ProfilerStorageType.Session, sessionLayouts, false),
+                new StorableStorageItem<RealTimeLayoutsStorage, RealTimePresentationLayout>("Default layouts", ProfilerStorageType.Default, defaultLayouts, false));
+            var presenter = new SaveRealTimeLayoutPresenter(new RealTimeLayoutItem(standard, false), provider, false, null);
+            bool closed = false;
+            presenter.Closed += (s, e) => closed = true;
+
+            var saveVm = presenter.ViewModel;
+            saveVm.IsOpen = true;
+            saveVm.ItemName = "Mine";
+            saveVm.SaveAsNew = true;
+            Assert.True(saveVm.DefaultAvailable);
+            saveVm.SaveToDefault = true;
+            saveVm.ApplyCommand.Execute(null);
+
+            Assert.Equal(new[] { "Standard", "Mine" }, sessionLayouts.Collection.Select(l => l.Name));
+            Assert.Equal("Mine", sessionLayouts.SelectedLayout.Name);
+            Assert.Same(sessionLayouts.SelectedLayout, defaultLayouts.Collection.Single());
+            Assert.True(closed);
+        }
+    }
+}
