@@ -1,5 +1,6 @@
-// Stand-in for DevExpress MVVM: DelegateCommand and AsyncCommand, commands that run their delegates and report CanExecute (no WPF types).
+// Stand-in for DevExpress MVVM: DelegateCommand and AsyncCommand, commands that run their delegates and report CanExecute (WPF's CommandManager only for requeries, where it exists).
 using System;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -26,14 +27,35 @@ namespace DevExpress.Mvvm
         Task ExecuteAsync(object parameter);
     }
 
-    /// <summary>Holds the CanExecuteChanged handlers and raises them on demand.</summary>
+    /// <summary>
+    /// Holds the CanExecuteChanged handlers and raises them on demand; unless made with
+    /// useCommandManager false, the handlers also run when WPF's CommandManager suggests a requery
+    /// (focus or input changes), so bound buttons follow CanExecute.
+    /// </summary>
     public abstract class CommandBase : ICommand
     {
-        public event EventHandler CanExecuteChanged;
+        EventHandler canExecuteChanged;
+        protected bool useCommandManager = true;
+
+        public event EventHandler CanExecuteChanged
+        {
+            add
+            {
+                canExecuteChanged += value;
+                if (useCommandManager)
+                    CommandManagerRequery.Add(value);
+            }
+            remove
+            {
+                canExecuteChanged -= value;
+                if (useCommandManager)
+                    CommandManagerRequery.Remove(value);
+            }
+        }
 
         public virtual void RaiseCanExecuteChanged()
         {
-            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+            canExecuteChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public abstract bool CanExecute(object parameter);
@@ -87,6 +109,7 @@ namespace DevExpress.Mvvm
             if (executeMethod == null)
                 throw new ArgumentNullException(nameof(executeMethod));
             this.executeMethod = executeMethod;
+            this.useCommandManager = useCommandManager ?? true;
         }
 
         public virtual void Execute(T parameter)
@@ -134,6 +157,7 @@ namespace DevExpress.Mvvm
             if (executeMethod == null)
                 throw new ArgumentNullException(nameof(executeMethod));
             this.executeMethod = executeMethod;
+            this.useCommandManager = useCommandManager ?? true;
         }
 
         public CancellationTokenSource CancellationTokenSource { get; private set; }
@@ -201,6 +225,52 @@ namespace DevExpress.Mvvm
                    canExecuteMethod == null ? null : new Func<object, bool>(p => canExecuteMethod()),
                    useCommandManager)
         {
+        }
+    }
+
+    /// <summary>
+    /// Hooks handlers to CommandManager.RequerySuggested, which holds them weakly (the command
+    /// keeps them); where WPF is not there (tests under Mono) commands are requeried only on
+    /// RaiseCanExecuteChanged.
+    /// </summary>
+    static class CommandManagerRequery
+    {
+        static bool unavailable;
+
+        public static void Add(EventHandler handler)
+        {
+            Run(() => AddCore(handler));
+        }
+
+        public static void Remove(EventHandler handler)
+        {
+            Run(() => RemoveCore(handler));
+        }
+
+        static void Run(Action action)
+        {
+            if (unavailable)
+                return;
+            try
+            {
+                action();
+            }
+            catch (Exception e) when (e is System.IO.FileNotFoundException || e is TypeLoadException || e is System.IO.FileLoadException)
+            {
+                unavailable = true;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void AddCore(EventHandler handler)
+        {
+            CommandManager.RequerySuggested += handler;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void RemoveCore(EventHandler handler)
+        {
+            CommandManager.RequerySuggested -= handler;
         }
     }
 }

@@ -74,6 +74,20 @@ namespace GaltaVan.Tests.AppCore
         }
 
         [Fact]
+        public void AttachAndImportArgumentsGiveTheSessionItsTarget()
+        {
+            int self = System.Diagnostics.Process.GetCurrentProcess().Id;
+            ProfileProcessStartInfo attached = null, imported = null;
+            new OutOfProcServiceLaunchSession(new SessionFileManager(), new Callbacks(), new Args(new[] { "/da", self.ToString() }), LoggerManager.GetLogger("test"), false)
+                .LaunchSession((p, s, st, r, c) => { attached = s; return null; }, new SessionSettings(), null, true);
+            new OutOfProcServiceLaunchSession(new SessionFileManager(), new Callbacks(), new Args(new[] { "/i", "app.dmp" }), LoggerManager.GetLogger("test"), false)
+                .LaunchSession((p, s, st, r, c) => { imported = s; return null; }, new SessionSettings(), null, true);
+
+            Assert.Equal((ProfilingType.Attach, self, AttachType.NoAPI), (attached.ProfilingType, attached.ProcessId, attached.AttachType));
+            Assert.Equal((ProfilingType.MemoryDumpImport, "app.dmp"), (imported.ProfilingType, imported.ProgramPath));
+        }
+
+        [Fact]
         public void ConsoleStartWithoutAValidLicenceStartsNoSession()
         {
             var callbacks = new Callbacks();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using GaltaVan.Collections;
 using GaltaVan.Diagnostics;
 using GaltaVan.NetMemProfiler.Licensing;
@@ -105,6 +106,8 @@ namespace GaltaVan.NetMemProfiler
 
             ProfilerProject project = null;
             ProfileProcessStartInfo startInfo = this.GetStartInfo();
+            if (startInfo == null && this.exitCode != 0)
+                return failed;
             if (this.args.ProjectFile.Length > 0)
             {
                 try
@@ -220,11 +223,55 @@ namespace GaltaVan.NetMemProfiler
             {
                 startInfo = new ProfileProcessStartInfo(ProfilingType.IIS, "ASP.NET");
             }
+            else if (this.args.IsSet(ProfilerArgument.Attach) || this.args.IsSet(ProfilerArgument.DbgAttach))
+            {
+                startInfo = this.GetAttachStartInfo();
+            }
+            else if (this.args.GetValue(ProfilerArgument.Import) is string dumpFile && dumpFile.Length > 0)
+            {
+                startInfo = new ProfileProcessStartInfo(ProfilingType.MemoryDumpImport, dumpFile);
+            }
 
             if (startInfo != null && this.args.IsSet(ProfilerArgument.ProcessSelection))
                 startInfo.AllowedProcesses = (AllowedProcess)this.args.GetValue(ProfilerArgument.ProcessSelection);
 
             return startInfo;
+        }
+
+        /// <summary>
+        /// The running process that /attach (through the profiling API) or /dbgattach (through the
+        /// debugging tools) names by id or by name; null, with an argument error, when none runs.
+        /// </summary>
+        private ProfileProcessStartInfo GetAttachStartInfo()
+        {
+            bool dbgAttach = !this.args.IsSet(ProfilerArgument.Attach);
+            object target = this.args.GetValue(dbgAttach ? ProfilerArgument.DbgAttach : ProfilerArgument.Attach);
+            System.Diagnostics.Process process = null;
+            try
+            {
+                process = target is int processId
+                    ? System.Diagnostics.Process.GetProcessById(processId)
+                    : System.Diagnostics.Process.GetProcessesByName(target as string).FirstOrDefault();
+            }
+            catch (ArgumentException)
+            {
+            }
+
+            if (process == null)
+            {
+                this.ShowArgumentError(string.Format("Cannot find process '{0}'.", target));
+                return null;
+            }
+
+            using (process)
+            {
+                return new ProfileProcessStartInfo(ProfilingType.Attach, process.ProcessName)
+                {
+                    ProcessId = process.Id,
+                    ProcessName = process.ProcessName,
+                    AttachType = dbgAttach ? AttachType.NoAPI : AttachType.UsingAPI
+                };
+            }
         }
 
         /// <summary>

@@ -1,5 +1,8 @@
 using System.Windows.Controls;
 
+using GaltaVan.NetMemProfiler.ViewModels;
+using GaltaVan.Profiler.Memory.Analysis;
+
 namespace GaltaVan.NetMemProfiler.Views
 {
     /// <summary>
@@ -10,6 +13,19 @@ namespace GaltaVan.NetMemProfiler.Views
         public IgnoredIssuesView()
         {
             this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// The selected rows are the items that the view model's remove command removes.
+        /// </summary>
+        private void IssuesList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (this.DataContext is IgnoredIssuesViewModel viewModel)
+            {
+                viewModel.SelectedItems.Clear();
+                foreach (StorableItem<IgnoredIssue> item in this.issuesList.SelectedItems)
+                    viewModel.SelectedItems.Add(item);
+            }
         }
     }
 }

@@ -1,7 +1,11 @@
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Core.Serialization;
+using System.Collections;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+
+using GaltaVan.NetMemProfiler.ViewModels;
 
 namespace GaltaVan.NetMemProfiler.Views
 {
@@ -10,9 +14,59 @@ namespace GaltaVan.NetMemProfiler.Views
     /// </summary>
     public partial class ResourceInstancesListView : System.Windows.Controls.UserControl
     {
+        private bool updatingSelection;
+
         public ResourceInstancesListView()
         {
             InitializeComponent();
+            this.DataContextChanged += (s, e) =>
+            {
+                if (e.OldValue is INotifyPropertyChanged oldViewModel)
+                    oldViewModel.PropertyChanged -= this.ViewModel_PropertyChanged;
+                if (e.NewValue is INotifyPropertyChanged newViewModel)
+                    newViewModel.PropertyChanged += this.ViewModel_PropertyChanged;
+            };
+        }
+
+        /// <summary>
+        /// The instances the presenter selects are shown selected in the list.
+        /// </summary>
+        private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(ResourceInstancesListViewModel.Selection) && !this.updatingSelection)
+            {
+                this.updatingSelection = true;
+                try
+                {
+                    this.instancesList.SelectedItems.Clear();
+                    foreach (object entry in ((ResourceInstancesListViewModel)sender).Selection ?? new ArrayList())
+                        this.instancesList.SelectedItems.Add(entry);
+                }
+                finally
+                {
+                    this.updatingSelection = false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The selected rows are the instances that "Show instance details" and the call stacks
+        /// follow.
+        /// </summary>
+        private void InstancesList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (!this.updatingSelection && this.DataContext is ResourceInstancesListViewModel viewModel)
+            {
+                this.updatingSelection = true;
+                try
+                {
+                    viewModel.Selection = new ArrayList(this.instancesList.SelectedItems);
+                }
+                finally
+                {
+                    this.updatingSelection = false;
+                }
+            }
         }
 
         private void instancesView_AllowProperty(object sender, AllowPropertyEventArgs e)

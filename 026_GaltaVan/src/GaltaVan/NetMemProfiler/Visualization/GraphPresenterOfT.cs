@@ -46,6 +46,8 @@ namespace GaltaVan.NetMemProfiler.Visualization
             : base(mainPresenter, viewModel)
         {
             this.rootPathHighlighter = new RootPathHighlighter<T>(this);
+            // The view hands its themed appearance on to the presenter through the view model.
+            viewModel.AppearanceProvider = this.AppearanceProvider;
             viewModel.UndoExpandCommand = new DevExpress.Mvvm.DelegateCommand(this.UndoExpand, () => this.CanUndoExpand);
             viewModel.RedoExpandCommand = new DevExpress.Mvvm.DelegateCommand(this.RedoExpand, () => this.CanRedoExpand);
             viewModel.ClearHighlightCommand = new DevExpress.Mvvm.DelegateCommand(this.ClearHighLights, () => this.rootPathHighlighter.HasHighLight);
@@ -192,6 +194,17 @@ namespace GaltaVan.NetMemProfiler.Visualization
             else if (e.PropertyName == nameof(InstanceGraphSettings.IncludeLevel) || e.PropertyName == nameof(InstanceGraphSettings.IncludeGraphContents))
             {
                 this.RetrieveGraph(false);
+            }
+        }
+
+        /// <summary>
+        /// The highlighter draws the highlight that it keeps for the shown visual graph.
+        /// </summary>
+        protected override void OnVisualGraphChanged()
+        {
+            if (this.VisualGraph != null)
+            {
+                this.rootPathHighlighter.VisualGraphChanged();
             }
         }
 

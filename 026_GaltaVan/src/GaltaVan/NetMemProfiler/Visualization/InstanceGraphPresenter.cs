@@ -31,6 +31,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
         public InstanceGraphPresenter(ProfilerMainPresenter owner, DualGraphViewModel viewModel)
             : base(owner, viewModel)
         {
+            viewModel.IsInstanceGraph = true;
         }
 
         public new CollapsedInstanceRootGraph CollapsedRootGraph => (CollapsedInstanceRootGraph)base.CollapsedRootGraph;
@@ -139,11 +140,12 @@ namespace GaltaVan.NetMemProfiler.Visualization
             else
                 color = appearance.BaseNodeColor;
 
-            return new NodeAppearance
+            // The highlighted root paths are drawn over the node's own appearance.
+            return ((IGraphHighlightProvider)this.RootPathHighlighter).GetNodeAppearance(node, new NodeAppearance
             {
                 Fill = new FillAppearance(color),
                 Outline = new PenAppearance(appearance.NodeOutlineColor),
-            };
+            });
         }
 
         public EdgeAppearance GetEdgeApperance(VisualEdge edge)
@@ -157,7 +159,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
                 else if (graphEdge.IsShortestRootPathEdge)
                     color = appearance.ShortestPathEdgeColor;
             }
-            return new EdgeAppearance(new LineAppearance(new PenAppearance(color)));
+            return ((IGraphHighlightProvider)this.RootPathHighlighter).GetEdgeAppearance(edge, new EdgeAppearance(new LineAppearance(new PenAppearance(color))));
         }
 
         public GroupAppearance GetGroupAppearance(VisualGroup group)

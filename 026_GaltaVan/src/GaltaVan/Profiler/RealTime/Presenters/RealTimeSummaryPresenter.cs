@@ -66,6 +66,7 @@ namespace GaltaVan.Profiler.RealTime.Presenters
             // The command parameter is the element the flyout is placed at.
             this.viewModel.SaveLayoutCommand = new DelegateCommand<object>(this.ShowSaveLayout);
             this.viewModel.AddSeriesCommand = new DelegateCommand<object>(target => this.ShowAddSeries(target, null));
+            this.viewModel.SourcesGroup.AddCommand = new DelegateCommand<object>(target => this.ShowSourceSettings(target, null));
         }
 
         /// <summary>
@@ -231,6 +232,134 @@ namespace GaltaVan.Profiler.RealTime.Presenters
             this.viewModel.SettingsFlyoutService?.Show(target, addVm);
         }
 
+        /// <summary>
+        /// Shows the settings panel of a series or group, together with the other selected items of
+        /// its category when it is one of them. The panel writes its values straight into their
+        /// settings in the layout; Delete removes them from the layout.
+        /// </summary>
+        private void ShowSeriesSettings(object target, RealTimeSeriesCategoryViewModel categoryVm, RealTimeItemViewModel item)
+        {
+            var settingsVm = RealTimeSeriesSettingsViewModel.Create(this.viewModel, this.seriesFactoryManager, item.Category, this.viewModel.OnlyLayout);
+            if (this.mainPresenter != null)
+            {
+                settingsVm.NameProvider = this.mainPresenter.NameProvider;
+            }
+
+            var items = categoryVm.SelectedItems.Contains(item) ? categoryVm.SelectedItems.ToArray() : new[] { item };
+            settingsVm.SetSeries(items);
+            settingsVm.DeleteCommand = new DelegateCommand(() =>
+            {
+                foreach (var i in items)
+                {
+                    // A grouped series is removed from its group, anything else from its category.
+                    if (i.Group != null && i.Settings is RealTimeSeriesSettings seriesSettings)
+                    {
+                        i.Group.GroupSettings.Series.Remove(seriesSettings);
+                    }
+                    else
+                    {
+                        i.Category.Items.Remove(i.Settings);
+                    }
+                }
+
+                settingsVm.DialogResult = true;
+            });
+            settingsVm.AddCommand = new DelegateCommand(() => settingsVm.DialogResult = true);
+            settingsVm.CancelCommand = new DelegateCommand(() => settingsVm.DialogResult = false);
+            this.viewModel.SettingsFlyoutService?.Show(target, settingsVm);
+        }
+
+        /// <summary>
+        /// Shows the dialog of a source of the selected layout, or of a new source when sourceVm is
+        /// null. The processes offered are those of the source's session, else of the current one.
+        /// </summary>
+        private void ShowSourceSettings(object target, RealTimeSourceViewModel? sourceVm)
+        {
+            var layout = this.SelectedLayout;
+            if (layout == null)
+            {
+                return;
+            }
+
+            var settingsVm = CreateSourceSettings(layout, sourceVm, sourceVm?.Source.Session ?? this.mainPresenter?.Comparison?.PrimarySession);
+            settingsVm.BrowseCommand = new DelegateCommand(() =>
+            {
+                var dlgService = this.viewModel.OpenFileDialogService;
+                if (dlgService != null)
+                {
+                    dlgService.Filter = "Profiler session files|*.prfsession";
+                    if (dlgService.ShowDialog())
+                    {
+                        settingsVm.SessionPath = dlgService.File.GetFullName();
+                    }
+                }
+            });
+            this.viewModel.DialogFlyoutService?.Show(target, settingsVm);
+        }
+
+        /// <summary>
+        /// The dialog of a source: the current session (following the comparison's context or the
+        /// process picked) or a session file. Apply writes the source into the layout in place of
+        /// the edited one, or adds it.
+        /// </summary>
+        internal static RealTimeSourceSettingsViewModel CreateSourceSettings(RealTimePresentationLayout layout, RealTimeSourceViewModel? sourceVm, ProfilerSession? session)
+        {
+            var reference = sourceVm?.SourceItem.SourceReference;
+            var settingsVm = RealTimeSourceSettingsViewModel.Create();
+            settingsVm.Title = sourceVm == null ? "Add source" : "Source settings";
+            settingsVm.ApplyText = sourceVm == null ? "Add" : "Apply";
+            settingsVm.AllowDelete = sourceVm != null;
+            settingsVm.UseCurrentSession = reference?.Session == null;
+            settingsVm.UseExternalSession = reference?.Session != null;
+            settingsVm.SessionPath = reference?.Session?.FilePath;
+            settingsVm.UseComparisonContext = reference?.Filter == null;
+
+            var processes = Array.ConvertAll(session?.GetProfiledProcesses() ?? new ProfiledProcess[0], p => new GaltaVan.Profiler.ViewModels.SelectorProcessItem(p));
+            var selector = settingsVm.ContextSelector;
+            selector.Processes = Array.AsReadOnly(processes);
+            selector.SelectedProcess = processes.FirstOrDefault(p => p.Process == sourceVm?.Source.ExecutionContextFilter?.Process)
+                ?? processes.FirstOrDefault(p => p.Process == session?.PrimaryProcess);
+            selector.ProcessSelectorVisible = true;
+
+            // Only the current session can follow the comparison's context.
+            void UpdateVisibility()
+            {
+                settingsVm.ContextSelectionVisible = settingsVm.UseCurrentSession;
+                settingsVm.ContextSelectorVisible = processes.Length > 0 && !(settingsVm.UseCurrentSession && settingsVm.UseComparisonContext);
+            }
+
+            UpdateVisibility();
+            settingsVm.PropertyChanged += (s, e) => UpdateVisibility();
+            settingsVm.ApplyCommand = new DelegateCommand(() =>
+            {
+                var sessionFile = settingsVm.UseExternalSession ? new SessionFileHeader(settingsVm.SessionPath) : null;
+                // A session file resolves its filter itself; without one the comparison's is used.
+                var filter = sessionFile == null && settingsVm.UseComparisonContext
+                    ? null
+                    : new SessionExecutionContextFilterDefinition(new ManagedExecutionContextFilter(selector.SelectedProcess?.Process, null));
+                var sourceItem = new RealTimeSourceItem(new RealTimeSourceReference(sessionFile, filter), sourceVm?.IsIncluded ?? true);
+                int index = sourceVm != null ? layout.Sources.IndexOf(sourceVm.SourceItem) : -1;
+                if (index >= 0)
+                {
+                    sourceItem.IsPrimary = sourceVm!.SourceItem.IsPrimary;
+                    layout.Sources[index] = sourceItem;
+                }
+                else
+                {
+                    layout.Sources.Add(sourceItem);
+                }
+
+                settingsVm.DialogResult = true;
+            }, () => !settingsVm.UseExternalSession || !string.IsNullOrEmpty(settingsVm.SessionPath));
+            settingsVm.DeleteCommand = new DelegateCommand(() =>
+            {
+                layout.Sources.Remove(sourceVm!.SourceItem);
+                settingsVm.DialogResult = true;
+            });
+            settingsVm.CancelCommand = new DelegateCommand(() => settingsVm.DialogResult = false);
+            return settingsVm;
+        }
+
         private void LoadLayouts()
         {
             string? selectedName = this.SelectedLayout?.Name;
@@ -360,10 +489,12 @@ namespace GaltaVan.Profiler.RealTime.Presenters
                     }
 
                     // With several sources each is shown with its position ("[1] ...").
-                    sourceVms.Add(new RealTimeSourceViewModel(item, source)
+                    var sourceVm = new RealTimeSourceViewModel(item, source)
                     {
                         SessionIndex = this.observedLayout.Sources.Count > 1 ? sourceVms.Count : (int?)null
-                    });
+                    };
+                    sourceVm.ShowSettingsCommand = new DelegateCommand<object>(target => this.ShowSourceSettings(target, sourceVm));
+                    sourceVms.Add(sourceVm);
                 }
             }
 
@@ -448,6 +579,11 @@ namespace GaltaVan.Profiler.RealTime.Presenters
             this.DisposeItems();
             foreach (var categoryItems in built)
             {
+                foreach (var item in categoryItems.Value)
+                {
+                    item.ShowSettingsCommand = new DelegateCommand<object>(target => this.ShowSeriesSettings(target, categoryItems.Key, item));
+                }
+
                 categoryItems.Key.VisibleItems.Update(categoryItems.Value);
             }
 
