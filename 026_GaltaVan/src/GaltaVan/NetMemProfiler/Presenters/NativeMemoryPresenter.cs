@@ -162,7 +162,30 @@ namespace GaltaVan.NetMemProfiler.Presenters
             // Refresh reloads only the process list. It does not rebuild the snapshot trees.
             this.ViewModel.RefreshCommand = new DevExpress.Mvvm.DelegateCommand(
                 () => this.UpdateUnmanagedProcessList());
+            this.ViewModel.PhysicalMemory.TrimCommand = new DevExpress.Mvvm.DelegateCommand(
+                () => this.TrimWorkingSet());
         }
+
+        /// <summary>
+        /// Trims the selected process's working set, then reloads its figures so the drop is
+        /// visible. The return value is ignored, so a failed trim only shows unchanged numbers.
+        /// </summary>
+        private void TrimWorkingSet()
+        {
+            ProcessEntry? processInfo = this.ViewModel.SelectedProcess;
+            if (processInfo != null)
+            {
+                // Passing -1 as both minimum and maximum asks Windows to remove as many pages as
+                // possible from the working set.
+                using (SafeProcessHandle handle = processInfo.ProcessInfo.GetHandle(ProcessRights.SetQuota))
+                    SetProcessWorkingSetSize(handle, new IntPtr(-1), new IntPtr(-1));
+
+                this.UpdateSelectedProcess();
+            }
+        }
+
+        [System.Runtime.InteropServices.DllImport("kernel32.dll")]
+        private static extern bool SetProcessWorkingSetSize(SafeProcessHandle process, IntPtr minimumWorkingSetSize, IntPtr maximumWorkingSetSize);
 
         protected internal override void ComparedSnapshotsChanged()
         {
@@ -249,6 +272,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             // again whenever another source is chosen.
             this.ViewModel.ProcessEnabled = enabledProcess;
             this.ViewModel.PhysicalMemory.ProcessEnabled = enabledProcess;
+            this.ViewModel.PhysicalMemory.TrimVisible = enabledProcess;
         }
 
 

@@ -29,6 +29,13 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 this.ActiveGuide = guide;
             });
 
+            // Deactivating a guide other than the running one leaves the running guide alone.
+            this.ViewModel.GuideDeactivatedCommand = new DelegateCommand<IProfilerGuide>(guide =>
+            {
+                if (ReferenceEquals(guide, this.ActiveGuide))
+                    this.ActiveGuide = null;
+            });
+
             this.ViewModel.StepClickCommand = new DelegateCommand<ProfilerGuideStep>(step =>
             {
                 this.m_guideRunner.HandleStepAction(step);

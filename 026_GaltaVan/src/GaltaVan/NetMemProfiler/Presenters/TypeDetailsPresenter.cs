@@ -39,6 +39,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
             // Saves the shown filter to the project or the default filters.
             this.viewModel.SaveFilterCommand = new DevExpress.Mvvm.DelegateCommand(
                 () => owner.SaveFilter(this.m_selectedFilter!), () => this.m_selectedFilter != null);
+            // Shows the instances of the shown type and the types derived from it, as a filter.
+            this.viewModel.ShowDerivedCommand = new DevExpress.Mvvm.DelegateCommand(
+                () => owner.ShowFilterDetails(new DerivedFromInstancesFilter(this.m_selectedType!, true), true, true), () => this.m_selectedType != null);
 
             this.UpdateSelection();
         }
