@@ -1,7 +1,10 @@
+using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 
 using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler.Memory;
+using GaltaVan.Profiler.Memory.ResourceTracker;
 
 namespace GaltaVan.NetMemProfiler.Presenters
 {
@@ -11,10 +14,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
     /// </summary>
     internal sealed class TypesAndResourcesPresenter : DetailsPresenterBase, ITypesAndResourcesPresenter
     {
-        private ComparedInstanceSetInfo[] selectedItems = new ComparedInstanceSetInfo[0];
-
         internal TypesAndResourcesPresenter(ProfilerMainPresenter mainPresenter)
-            : base(mainPresenter, new TypesAndResourcesViewModel())
+            : base(mainPresenter, new TypesAndResourcesViewModel(new TypesAndResourcesListViewModel(mainPresenter.FieldCaptions)))
         {
         }
 
@@ -35,17 +36,35 @@ namespace GaltaVan.NetMemProfiler.Presenters
         }
 
         /// <summary>
-        /// Gets or sets the type or resource of the list's focused row, as the list's view sets it.
+        /// Gets the type or resource of the list's focused row, as the list's view sets it.
         /// </summary>
-        internal ComparedInstanceSetInfo ActiveItem { get; set; }
+        internal ComparedInstanceSetInfo ActiveItem
+        {
+            get { return this.ViewModel.ListViewModel.ActiveItem?.InstanceSetInfo; }
+        }
 
         /// <summary>
-        /// Gets or sets the types and resources of the list's selected rows, in selection order.
+        /// Gets the types and resources of the list's selected rows, in selection order, as the
+        /// list's view sets them.
         /// </summary>
         internal ComparedInstanceSetInfo[] SelectedItems
         {
-            get { return this.selectedItems; }
-            set { this.selectedItems = value ?? new ComparedInstanceSetInfo[0]; }
+            get
+            {
+                List<ComparedInstanceSetInfo> infos = new List<ComparedInstanceSetInfo>();
+                if (this.ViewModel.ListViewModel.SelectedItems != null)
+                {
+                    foreach (object item in this.ViewModel.ListViewModel.SelectedItems)
+                    {
+                        MergedInstanceSetEntry entry = item as MergedInstanceSetEntry;
+                        if (entry != null)
+                        {
+                            infos.Add(entry.InstanceSetInfo);
+                        }
+                    }
+                }
+                return infos.ToArray();
+            }
         }
 
         /// <summary>
@@ -55,7 +74,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
         internal ComparedSingleTypeInfo[] GetSelectedTypes()
         {
             List<ComparedSingleTypeInfo> typeInfos = new List<ComparedSingleTypeInfo>();
-            foreach (ComparedInstanceSetInfo info in this.selectedItems)
+            foreach (ComparedInstanceSetInfo info in this.SelectedItems)
             {
                 ComparedSingleTypeInfo typeInfo = info as ComparedSingleTypeInfo;
                 if (typeInfo != null)
@@ -71,8 +90,72 @@ namespace GaltaVan.NetMemProfiler.Presenters
         /// </summary>
         protected internal override void SessionChanged()
         {
-            this.ActiveItem = null;
-            this.selectedItems = new ComparedInstanceSetInfo[0];
+            TypesAndResourcesListViewModel listViewModel = this.ViewModel.ListViewModel;
+            listViewModel.ActiveItem = null;
+            listViewModel.SelectedItems = null;
+            listViewModel.Entries = new MergedInstanceSetEntry[0];
+        }
+
+        protected internal override void ComparedSnapshotsChanged()
+        {
+            this.RefreshEntries();
+        }
+
+        protected internal override void ComparisonVersionChanged()
+        {
+            this.RefreshEntries();
+        }
+
+        protected internal override void PresenterSettingsChanged(PropertyChangedEventArgs e)
+        {
+            base.PresenterSettingsChanged(e);
+            if (e.PropertyName == nameof(ProfilerPresenterSettings.UseClassFilter)
+                || e.PropertyName == nameof(ProfilerPresenterSettings.ClassFilterSetting))
+            {
+                this.RefreshEntries();
+            }
+        }
+
+        /// <summary>
+        /// Lists a row for each compared type and, with the resource tracker, each compared
+        /// resource of the comparison that passes the class filter.
+        /// </summary>
+        internal void RefreshEntries()
+        {
+            ProfilerComparison comparison = this.Comparison;
+            TimeSpan timeBetweenSnapshots = comparison.PrimarySnapshot.AccumulatedRuntime - comparison.ComparisonSnapshot.AccumulatedRuntime;
+            MergedInstanceSetEntry.DataProvider dataProvider = new MergedInstanceSetEntry.DataProvider(
+                this.PresenterSettings, this.NameProvider, this.Process, timeBetweenSnapshots.TotalSeconds, this.DualSessions);
+
+            List<MergedInstanceSetEntry> entries = new List<MergedInstanceSetEntry>();
+            foreach (ComparedTypeInfo typeInfo in comparison.GetComparedTypes())
+            {
+                if (this.IsIncluded(typeInfo))
+                {
+                    entries.Add(new MergedInstanceSetEntry(typeInfo, dataProvider));
+                }
+            }
+            if (this.ResourceTrackerEnabled)
+            {
+                foreach (ComparedResourceInfo resourceInfo in comparison.GetComparedResources())
+                {
+                    if (this.IsIncluded(resourceInfo))
+                    {
+                        entries.Add(new MergedInstanceSetEntry(resourceInfo, dataProvider));
+                    }
+                }
+            }
+            this.ViewModel.ListViewModel.Entries = entries;
+        }
+
+        /// <summary>
+        /// With the NewInstances class filter in use, only sets with new live instances are listed.
+        /// </summary>
+        private bool IsIncluded(ComparedInstanceSetInfo info)
+        {
+            return !this.PresenterSettings.UseClassFilter
+                || this.PresenterSettings.ClassFilterSetting != ClassFilter.NewInstances
+                || info.NewLiveInstancesCount > 0;
         }
     }
 }

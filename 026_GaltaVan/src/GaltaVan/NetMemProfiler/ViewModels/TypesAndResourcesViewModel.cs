@@ -5,9 +5,15 @@ namespace GaltaVan.NetMemProfiler.ViewModels
     /// </summary>
     public class TypesAndResourcesViewModel : ProfilerViewModelBase
     {
-        public TypesAndResourcesViewModel()
+        public TypesAndResourcesViewModel(TypesAndResourcesListViewModel listViewModel)
         {
             this.Header = "Types/Resources";
+            this.ListViewModel = listViewModel;
         }
+
+        /// <summary>
+        /// The data context of the page's list.
+        /// </summary>
+        public TypesAndResourcesListViewModel ListViewModel { get; private set; }
     }
 }

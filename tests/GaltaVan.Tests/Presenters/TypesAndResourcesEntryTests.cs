@@ -1,0 +1,65 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using GaltaVan.Metadata;
+using GaltaVan.Metadata.Managed;
+using GaltaVan.NetMemProfiler.Presenters;
+using GaltaVan.Profiler;
+using GaltaVan.Profiler.Memory;
+using GaltaVan.Profiler.Runtime;
+using GaltaVan.Threading;
+using Xunit;
+using Data = GaltaVan.NetMemProfiler.Core.Serialization;
+
+namespace GaltaVan.Tests.Presenters
+{
+    /// <summary>
+    /// The rows of the "Types/Resources" list are built from the comparison's compared types.
+    /// </summary>
+    public class TypesAndResourcesEntryTests
+    {
+        private sealed class LoadedSession : ProfilerSession
+        {
+            internal ProfiledProcess Process;
+
+            public override ProfiledProcess PrimaryProcess => this.Process;
+        }
+
+        private sealed class NodeType : ManagedType
+        {
+            internal NodeType() : base(new ManagedTypeId(1), "App", "Node", true, CorElementType.CLASS, true)
+            {
+                Assembly = new ManagedAssembly(new AssemblyName("App, Version=1.2.0.0"), 1);
+            }
+        }
+
+        [Fact]
+        public async Task AComparedTypeRowShowsItsNameAndCounts()
+        {
+            var session = new LoadedSession();
+            session.Process = new ProfiledProcess(session, new ProcessHeader(new Data.ProcessHeader(), true));
+            var type = new RuntimeType(new ManagedRuntime(new Version(4, 0)), new RuntimeTypeId(1), new NodeType(), null);
+            var older = new InstanceSnapshot();
+            older.AddInstance(new TypeInstanceId(1), type, 16, InstanceState.Reachable, null, 0);
+            var newer = new InstanceSnapshot();
+            newer.AddInstance(new TypeInstanceId(1), type, 16, InstanceState.Reachable, null, 0);
+            newer.AddInstance(new TypeInstanceId(2), type, 24, InstanceState.Reachable, null, 0);
+            newer.AddInstance(new TypeInstanceId(3), type, 32, InstanceState.Reachable, null, 0);
+            var comparison = new ProfilerComparison(new EventInvoker((SynchronizationContext)null));
+            comparison.PrimarySession = session;
+            await comparison.CompareSnapshotsAsync(
+                new SnapshotHeader(session, 2, "#2", SnapshotCollection.FullGC).AddProcess(ProfilerSession.MainProcessId, newer),
+                new SnapshotHeader(session, 1, "#1", SnapshotCollection.FullGC).AddProcess(ProfilerSession.MainProcessId, older),
+                new OpInfoToken(CancellationToken.None));
+
+            var settings = new ProfilerPresenterSettings(new EventInvoker((SynchronizationContext)null), null);
+            var dataProvider = new MergedInstanceSetEntry.DataProvider(settings, NameProvider.Default, session.Process, 1, false);
+            var entry = new MergedInstanceSetEntry(Assert.Single(comparison.GetComparedTypes()), dataProvider);
+
+            Assert.Equal(("App", "Node", "App, Version 1.2.0.0"), (entry.NamespaceOrSystem, entry.TypeOrResourceName, entry.AssemblyOrModule));
+            Assert.Equal(new int?[] { 3, 2 }, new[] { entry.LiveInstancesCount, entry.DeltaLiveInstancesCount });
+            Assert.Equal(new long?[] { 72, 56 }, new[] { entry.LiveBytesCount, entry.DeltaLiveBytesCount });
+        }
+    }
+}
