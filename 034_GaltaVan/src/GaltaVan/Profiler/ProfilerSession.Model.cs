@@ -57,6 +57,11 @@ namespace GaltaVan.Profiler
         /// </summary>
         public FilterDefinitionCollection Filters { get; } = new FilterDefinitionCollection();
 
+        /// <summary>
+        /// The per-type presentation (extra field columns and grid layout) of the instance lists.
+        /// </summary>
+        public TypePresentationDataStorage TypesPresentationData { get; } = new TypePresentationDataStorage();
+
         public bool HasAnySnapshot
         {
             get { return this.SessionFile.GetSnapshotHeaders().Length > 0; }

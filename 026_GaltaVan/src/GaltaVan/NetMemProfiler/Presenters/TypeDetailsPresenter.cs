@@ -28,6 +28,12 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         private AsyncOp? activeInstancesOp;
 
+        /// <summary>
+        /// The extra field paths and layout of the shown type; null while a filter or nothing is
+        /// shown.
+        /// </summary>
+        private TypePresentationData? presentationData;
+
         internal TypeDetailsPresenter(ProfilerMainPresenter owner)
             : base(owner, new TypeDetailsViewModel())
         {
@@ -42,6 +48,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
             // Shows the instances of the shown type and the types derived from it, as a filter.
             this.viewModel.ShowDerivedCommand = new DevExpress.Mvvm.DelegateCommand(
                 () => owner.ShowFilterDetails(new DerivedFromInstancesFilter(this.m_selectedType!, true), true, true), () => this.m_selectedType != null);
+            // Set before the first UpdateSelection, since the removable field items take the
+            // command when they are made.
+            this.viewModel.TypeInstancesList.RemoveFieldCommand = new DevExpress.Mvvm.DelegateCommand<string>(this.RemoveField);
+            // Lets the field path be typed in the add field flyout.
+            this.viewModel.TypeInstancesList.AddFieldCommand = new DevExpress.Mvvm.DelegateCommand<object>(this.ShowAddField, target => this.m_selectedType != null);
 
             this.UpdateSelection();
         }
@@ -185,6 +196,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
             this.viewModel.SelectedType = this.m_selectedType;
             this.viewModel.Clear();
 
+            this.presentationData = this.m_selectedType != null && this.Session != null
+                ? this.Session.TypesPresentationData.GetOrAddPresentationData(this.m_selectedType.ToString(TypePresentationDataStorage.TypeTextLanguage, TypePresentationDataStorage.TypeTextOptions))
+                : null;
+            this.viewModel.TypeInstancesList.UpdateAdditionalFields(this.m_selectedType, this.presentationData);
+
             ITypeInstancesFilter? filter = null;
             if (this.m_selectedType != null && this.Session != null)
             {
@@ -232,7 +248,47 @@ namespace GaltaVan.NetMemProfiler.Presenters
             {
                 instances.Add(instanceId);
             }
-            this.viewModel.TypeInstancesList.SetInstances(type, instances, instances.SummaryFlags, TypeDetailsKind.Type, null);
+            this.viewModel.TypeInstancesList.SetInstances(type, instances, instances.SummaryFlags, TypeDetailsKind.Type, this.presentationData);
+        }
+
+        /// <summary>
+        /// Adds an extra field column for the field path to the instance list of the type, and
+        /// shows it at once when the type is the shown one. False when the type has no free
+        /// column left (or the path is empty).
+        /// </summary>
+        internal bool AddField(ManagedType? type, string fieldPath)
+        {
+            if (type == null || this.Session == null)
+                return false;
+
+            TypePresentationData data = this.Session.TypesPresentationData.GetOrAddPresentationData(type.ToString(TypePresentationDataStorage.TypeTextLanguage, TypePresentationDataStorage.TypeTextOptions));
+            if (!data.AddFieldPath(fieldPath))
+                return false;
+
+            if (data == this.presentationData)
+                this.viewModel.TypeInstancesList.UpdateAdditionalFields(this.m_selectedType, data);
+            return true;
+        }
+
+        private void RemoveField(string fieldPath)
+        {
+            if (this.presentationData != null && this.presentationData.RemoveFieldPath(fieldPath) >= 0)
+                this.viewModel.TypeInstancesList.UpdateAdditionalFields(this.m_selectedType, this.presentationData);
+        }
+
+        /// <summary>
+        /// Shows the add field flyout by the target; the flyout stays open while the typed path
+        /// can't be added.
+        /// </summary>
+        private void ShowAddField(object target)
+        {
+            ManagedType? type = this.m_selectedType;
+            if (type == null)
+                return;
+
+            var addFieldVm = AddFieldViewModel.Create(this.Process, type.RuntimeTypes, this.NameProvider);
+            addFieldVm.Apply += (s, e) => e.Cancel = !this.AddField(type, addFieldVm.FieldPath);
+            this.viewModel.TypeInstancesList.DialogFlyoutService?.Show(target, addFieldVm);
         }
 
         private void CancelInstancesOp()

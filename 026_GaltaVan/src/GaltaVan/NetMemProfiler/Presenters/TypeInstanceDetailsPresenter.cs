@@ -86,6 +86,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
             this.m_rootPathBrowser = new InstanceRootGraphListPresenter(owner, viewModel.RootGraphList);
             this.m_callStackPresenter = new CallStackPresenter(Comparison, (ISnapshotNavigator)owner, this.viewModel.CallStackFrames, this.Application?.DecompilerService);
             this.m_fieldsPresenter = new FieldsPresenter(owner, ViewModel.Fields, false, formatters);
+            // Adds the field as an extra column of the instance list of the shown instance's type.
+            this.m_fieldsPresenter.ViewModel.AddFieldCommand = new DelegateCommand<FieldsTreeNode>(
+                node => owner.TypeDetailsPresenter.AddField(this.m_selectedType, this.NameProvider.GetName(node.Field.Field)), node => node != null && this.m_selectedType != null);
             this.m_analysisIssuePresenter = new AnalysisIssueStdPresenter(owner, new StdIssueLinkHandler(owner), viewModel.IssuesAndInfo);
             m_instanceGraphPresenter = new GaltaVan.NetMemProfiler.Visualization.InstanceGraphPresenter(owner, this.viewModel.InstanceGraph);
             // Graph settings come from the "Graph" settings provider.

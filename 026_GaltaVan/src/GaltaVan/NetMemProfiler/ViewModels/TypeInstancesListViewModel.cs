@@ -270,6 +270,11 @@ namespace GaltaVan.NetMemProfiler.ViewModels
 
         public ICommand<string>? RemoveFieldCommand { get; internal set; }
 
+        /// <summary>
+        /// Shows the add field flyout; its parameter is the element the flyout is placed by.
+        /// </summary>
+        public ICommand? AddFieldCommand { get; internal set; }
+
         public ICommand ResetItemsCommand { get; private set; }
 
         public ICommand GridLoadedCommand { get; private set; }
