@@ -7,6 +7,7 @@ using GaltaVan.Metadata.Managed;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
+using GaltaVan.Profiler.Memory.Analysis;
 using GaltaVan.Profiler.Runtime;
 using GaltaVan.Threading;
 using Xunit;
@@ -34,8 +35,14 @@ namespace GaltaVan.Tests.Presenters
             }
         }
 
-        [Fact]
-        public async Task AComparedTypeRowShowsItsNameAndCounts()
+        private static readonly AnalysisIssueId IssueId = new AnalysisIssueId("Test.TypesAndResources");
+
+        static TypesAndResourcesEntryTests()
+        {
+            AnalysisIssueManager.RegisterIssue(new AnalysisIssue(IssueId, AnalysisInfoLevel.SeriousWarning, 1, "Test issue", null, null, null, true));
+        }
+
+        private static async Task<(ProfilerComparison, MergedInstanceSetEntry.DataProvider)> CompareAsync()
         {
             var session = new LoadedSession();
             session.Process = new ProfiledProcess(session, new ProcessHeader(new Data.ProcessHeader(), true));
@@ -54,12 +61,38 @@ namespace GaltaVan.Tests.Presenters
                 new OpInfoToken(CancellationToken.None));
 
             var settings = new ProfilerPresenterSettings(new EventInvoker((SynchronizationContext)null), null);
-            var dataProvider = new MergedInstanceSetEntry.DataProvider(settings, NameProvider.Default, session.Process, 1, false);
+            return (comparison, new MergedInstanceSetEntry.DataProvider(settings, NameProvider.Default, session.Process, 1, false));
+        }
+
+        [Fact]
+        public async Task AComparedTypeRowShowsItsNameAndCounts()
+        {
+            (ProfilerComparison comparison, MergedInstanceSetEntry.DataProvider dataProvider) = await CompareAsync();
             var entry = new MergedInstanceSetEntry(Assert.Single(comparison.GetComparedTypes()), dataProvider);
 
             Assert.Equal(("App", "Node", "App, Version 1.2.0.0"), (entry.NamespaceOrSystem, entry.TypeOrResourceName, entry.AssemblyOrModule));
             Assert.Equal(new int?[] { 3, 2 }, new[] { entry.LiveInstancesCount, entry.DeltaLiveInstancesCount });
             Assert.Equal(new long?[] { 72, 56 }, new[] { entry.LiveBytesCount, entry.DeltaLiveBytesCount });
+        }
+
+        /// <summary>
+        /// The presenter fills the rows' issue cache from the analysis result's type issues (as
+        /// RefreshEntries does), and the row shows the highest level.
+        /// </summary>
+        [Fact]
+        public async Task ATypeWithAnInstanceIssueIsMarkedWithItsLevel()
+        {
+            (ProfilerComparison comparison, MergedInstanceSetEntry.DataProvider dataProvider) = await CompareAsync();
+            var result = new AnalysisResult(comparison);
+            Assert.True(result.AddInstanceIssue(IssueId, new TypeInstanceId(3)));
+            var typeInfo = (ComparedSingleTypeInfo)Assert.Single(comparison.GetComparedTypes());
+            var entry = new MergedInstanceSetEntry(typeInfo, dataProvider);
+            Assert.Null(entry.AnalysisIssue);
+
+            FoundAnalysisIssue found = Assert.Single(result.GetTypeIssues(typeInfo.TypeInfo));
+            Assert.Equal((IssueDetailsLevel.Type, 1), (found.DetailsLevel, found.Count));
+            dataProvider.m_cachedTypeIssues.Add(typeInfo.TypeInfo, new CachedAnalysisIssues(new[] { found }));
+            Assert.Equal(AnalysisInfoLevel.SeriousWarning, entry.AnalysisIssue);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.ComponentModel;
 
 using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler.Memory;
+using GaltaVan.Profiler.Memory.Analysis;
 using GaltaVan.Profiler.Memory.ResourceTracker;
 
 namespace GaltaVan.NetMemProfiler.Presenters
@@ -106,6 +107,14 @@ namespace GaltaVan.NetMemProfiler.Presenters
             this.RefreshEntries();
         }
 
+        /// <summary>
+        /// The rows are built again, so that their analysis issues come from the new result.
+        /// </summary>
+        protected internal override void AnalysisResultsChanged()
+        {
+            this.RefreshEntries();
+        }
+
         protected internal override void PresenterSettingsChanged(PropertyChangedEventArgs e)
         {
             base.PresenterSettingsChanged(e);
@@ -118,7 +127,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         /// <summary>
         /// Lists a row for each compared type and, with the resource tracker, each compared
-        /// resource of the comparison that passes the class filter.
+        /// resource of the comparison that passes the class filter; the types with issues in the
+        /// current analysis result are marked.
         /// </summary>
         internal void RefreshEntries()
         {
@@ -127,11 +137,19 @@ namespace GaltaVan.NetMemProfiler.Presenters
             MergedInstanceSetEntry.DataProvider dataProvider = new MergedInstanceSetEntry.DataProvider(
                 this.PresenterSettings, this.NameProvider, this.Process, timeBetweenSnapshots.TotalSeconds, this.DualSessions);
 
+            AnalysisResult analysisResult = this.MainPresenter.AnalysisResult;
+
             List<MergedInstanceSetEntry> entries = new List<MergedInstanceSetEntry>();
             foreach (ComparedTypeInfo typeInfo in comparison.GetComparedTypes())
             {
                 if (this.IsIncluded(typeInfo))
                 {
+                    ComparedSingleTypeInfo singleTypeInfo = typeInfo as ComparedSingleTypeInfo;
+                    FoundAnalysisIssue[] issues = singleTypeInfo != null ? analysisResult?.GetTypeIssues(singleTypeInfo.TypeInfo) : null;
+                    if (issues != null && issues.Length > 0)
+                    {
+                        dataProvider.m_cachedTypeIssues[singleTypeInfo.TypeInfo] = new CachedAnalysisIssues(issues);
+                    }
                     entries.Add(new MergedInstanceSetEntry(typeInfo, dataProvider));
                 }
             }

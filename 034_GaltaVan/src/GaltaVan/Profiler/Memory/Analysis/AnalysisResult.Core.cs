@@ -1,5 +1,5 @@
 // The main body of AnalysisResult (no file held it), written from its callers: ComparisonAnalyser,
-// IssueAnalyser, the main presenter and TypeInstanceDetailsPresenter.
+// IssueAnalyser, the main presenter, TypeInstanceDetailsPresenter and the types list.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -252,6 +252,42 @@ namespace GaltaVan.Profiler.Memory.Analysis
                 }
 
                 this.AddIssueDataInstanceIssues(instance, result);
+            }
+
+            return result.ToArray();
+        }
+
+        /// <summary>
+        /// The issues found on <paramref name="type"/>: each instance issue with the count of the
+        /// type's instances that have it, and each issue kept as issue data for the type.
+        /// </summary>
+        public FoundAnalysisIssue[] GetTypeIssues(ManagedType type)
+        {
+            var result = new List<FoundAnalysisIssue>();
+            lock (this.syncRoot)
+            {
+                foreach (var issuePair in this.instanceIssues)
+                {
+                    IssueGroupedInstances instances;
+                    if (issuePair.Value.TryGetValue(type, out instances) && instances.Count > 0)
+                        result.Add(new FoundAnalysisIssue(IssueDetailsLevel.Type, null, AnalysisIssueManager.GetIssue(issuePair.Key), null, null, instances.Count, null));
+                }
+
+                foreach (var issuePair in this.issueDataMap)
+                {
+                    IssueData data;
+                    if (!issuePair.Value.TryGetValue(type, out data))
+                        continue;
+
+                    AnalysisIssue issue = AnalysisIssueManager.GetIssue(issuePair.Key);
+                    FilterAnalysisIssueData typeData = data as FilterAnalysisIssueData;
+                    InstanceIssueData instanceData = data as InstanceIssueData;
+                    if (typeData != null)
+                        result.Add(new FoundAnalysisIssue(IssueDetailsLevel.Type, null, issue, typeData.Source,
+                            typeData.Links != null ? new ReadOnlyCollection<IssueLink>(typeData.Links) : null, typeData.Count, typeData.Data));
+                    else if (instanceData != null && instanceData.InstanceCount > 0)
+                        result.Add(new FoundAnalysisIssue(IssueDetailsLevel.Type, null, issue, instanceData.Source, null, instanceData.InstanceCount, null));
+                }
             }
 
             return result.ToArray();
