@@ -76,6 +76,15 @@ namespace GaltaVan.Tests.Presenters
         }
 
         /// <summary>
+        /// A row whose type has no assembly names it by the placeholder text of A.Strings.
+        /// </summary>
+        [Fact]
+        public void AnAssemblyThatIsNotKnownGetsThePlaceholderText()
+        {
+            Assert.Equal("Unknown assembly", GaltaVan.Profiler.Presenters.PresentersCommon.GetAssemblyNameFromAssembly(null));
+        }
+
+        /// <summary>
         /// The presenter fills the rows' issue cache from the analysis result's type issues (as
         /// RefreshEntries does), and the row shows the highest level.
         /// </summary>
