@@ -15,7 +15,7 @@ namespace GaltaVan.Tests.Graph
 {
     /// <summary>
     /// An edge of the instance graph is labelled with the field that holds its references, found in
-    /// the snapshot's field values; references through different fields give no label.
+    /// the snapshot's field values; references through different fields give only their count.
     /// </summary>
     public class InstanceGraphEdgeFieldTests
     {
@@ -65,11 +65,10 @@ namespace GaltaVan.Tests.Graph
             var token = new OpInfoToken(CancellationToken.None);
 
             StructuredField field = helper.GetCommonReferenceField(graph[Id(2)], graph[Id(1)], false, out int? count, token);
-            Assert.Equal("first", field?.GetFullName());
-            Assert.Equal(1, count);
+            Assert.Equal("first", InstanceGraphPresenter.GetFieldText(field, count, null));
 
-            Assert.Null(helper.GetCommonReferenceField(graph[Id(3)], graph[Id(1)], false, out count, token));
-            Assert.Equal(2, count);
+            field = helper.GetCommonReferenceField(graph[Id(3)], graph[Id(1)], false, out count, token);
+            Assert.Equal("(2 references)", InstanceGraphPresenter.GetFieldText(field, count, null));
         }
     }
 }

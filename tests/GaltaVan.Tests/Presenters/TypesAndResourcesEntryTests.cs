@@ -76,6 +76,23 @@ namespace GaltaVan.Tests.Presenters
         }
 
         /// <summary>
+        /// An active filter compared between the snapshots gets a row of its own (as RefreshEntries
+        /// lists the main presenter's compared filters), named by the filter.
+        /// </summary>
+        [Fact]
+        public async Task AComparedFilterRowShowsTheCountsOfItsInstances()
+        {
+            (ProfilerComparison comparison, MergedInstanceSetEntry.DataProvider dataProvider) = await CompareAsync();
+            var filter = new InstanceSetFilterDefinition(new[] { new TypeInstanceId(1), new TypeInstanceId(2) }, "1 and 2", null);
+            await comparison.CompareFiltersAsync(new[] { filter }, new OpInfoToken(CancellationToken.None));
+            var entry = new MergedInstanceSetEntry(comparison.GetComparedFilter(filter), dataProvider);
+
+            Assert.Equal((true, "1 and 2"), (entry.IsFilter, entry.FullName));
+            Assert.Equal(new int?[] { 2, 1 }, new[] { entry.LiveInstancesCount, entry.DeltaLiveInstancesCount });
+            Assert.Equal(new long?[] { 40, 24 }, new[] { entry.LiveBytesCount, entry.DeltaLiveBytesCount });
+        }
+
+        /// <summary>
         /// A row whose type has no assembly names it by the placeholder text of A.Strings.
         /// </summary>
         [Fact]

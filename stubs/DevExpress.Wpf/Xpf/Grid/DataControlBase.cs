@@ -404,6 +404,8 @@ namespace DevExpress.Xpf.Grid
         public event RowEventHandler MasterRowExpanded;
         public event RowAllowEventHandler MasterRowCollapsing;
         public event RowEventHandler MasterRowCollapsed;
+        /// <summary>Raised by the real grid while it totals a Custom summary item; the stand-in draws no totals.</summary>
+        public event CustomSummaryEventHandler CustomSummary;
 
         public GridControl() { }
 

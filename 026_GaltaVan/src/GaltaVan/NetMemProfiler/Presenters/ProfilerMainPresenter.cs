@@ -118,6 +118,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
         private TypeInstanceDetailsPresenter? m_typeInstanceDetailsPresenter;
         private ResourceInstanceDetailsPresenter? m_resourceInstanceDetailsPresenter;
         private CallStacksAndMethodsPresenter? m_callStacksPresenter;
+        private GridInstanceDetailsToolTipPresenter? gridInstanceDetailsToolTipPresenter;
         private NativeMemoryPresenter? m_nativeMemoryView;
         private GaltaVan.Profiler.RealTime.Presenters.RealTimePresenter? realTimePresenter2;
 
@@ -224,6 +225,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             typeAndResourceInstanceDetailsPresenter = new TypeAndResourceInstanceDetailsPresenter(this, m_typeInstanceDetailsPresenter, m_resourceInstanceDetailsPresenter);
 
             m_callStacksPresenter = new CallStacksAndMethodsPresenter(this, Application.DecompilerService);
+            gridInstanceDetailsToolTipPresenter = new GridInstanceDetailsToolTipPresenter(this, issueLinkHandler);
             m_nativeMemoryView = new NativeMemoryPresenter(this);
             realTimePresenter2 = new GaltaVan.Profiler.RealTime.Presenters.RealTimePresenter(this, m_application.RealTimeSeriesFactoryManager);
 
@@ -676,6 +678,10 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 {
                     issueLinkHandler.HandleIssueLinkClick(tag as IssueLinkTag);
                 }, (tag) => !HasActiveTask);
+
+            // Instance rows' dynamic tooltips (DynamicToolTipControl's default command).
+            commandMappings.Add(new CommandMapping(GaltaVan.NetMemProfiler.WpfControls.DynamicToolTipControl.GetToolTipCommand,
+                gridInstanceDetailsToolTipPresenter!.DynamicToolTipCommand));
 
             commandMappings.Add(NavigationCommands.BrowseBack,
                 DetailsBack, () => !HasActiveTask && HasBackEntry);
@@ -2463,6 +2469,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             snapshotSelector!.Dispose();
             m_startProfilingPresenter!.Dispose();
             m_callStacksPresenter!.Dispose();
+            gridInstanceDetailsToolTipPresenter!.Dispose();
             m_typesAndResourcesPresenter!.Dispose();
             m_typeDetailsPresenter!.Dispose();
             m_resourceDetailsView!.Dispose();

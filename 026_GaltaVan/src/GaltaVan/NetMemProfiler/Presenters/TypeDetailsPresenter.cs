@@ -45,6 +45,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
             // Saves the shown filter to the project or the default filters.
             this.viewModel.SaveFilterCommand = new DevExpress.Mvvm.DelegateCommand(
                 () => owner.SaveFilter(this.m_selectedFilter!), () => this.m_selectedFilter != null);
+            // Compares the current snapshots again, limited to the shown filter.
+            this.viewModel.ComparisonFilterCommand = new DevExpress.Mvvm.DelegateCommand(
+                () => owner.BeginCompareSnapshots(this.Comparison.PrimarySnapshot, this.Comparison.ComparisonSnapshot, this.Comparison.ComparisonRuntime, this.Comparison.ComparisonAppDomain, this.m_selectedFilter), () => this.m_selectedFilter != null);
             // Shows the instances of the shown type and the types derived from it, as a filter.
             this.viewModel.ShowDerivedCommand = new DevExpress.Mvvm.DelegateCommand(
                 () => owner.ShowFilterDetails(new DerivedFromInstancesFilter(this.m_selectedType!, true), true, true), () => this.m_selectedType != null);

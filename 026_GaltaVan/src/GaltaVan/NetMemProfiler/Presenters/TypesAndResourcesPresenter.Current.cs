@@ -115,6 +115,14 @@ namespace GaltaVan.NetMemProfiler.Presenters
             this.RefreshEntries();
         }
 
+        /// <summary>
+        /// The filter rows follow the active filters, which are compared after the snapshots.
+        /// </summary>
+        protected internal override void ActiveFiltersChanged()
+        {
+            this.RefreshEntries();
+        }
+
         protected internal override void PresenterSettingsChanged(PropertyChangedEventArgs e)
         {
             base.PresenterSettingsChanged(e);
@@ -126,9 +134,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
         }
 
         /// <summary>
-        /// Lists a row for each compared type and, with the resource tracker, each compared
-        /// resource of the comparison that passes the class filter; the types with issues in the
-        /// current analysis result are marked.
+        /// Lists a row for each compared type, each compared active filter and, with the resource
+        /// tracker, each compared resource of the comparison that passes the class filter; the
+        /// types with issues in the current analysis result are marked.
         /// </summary>
         internal void RefreshEntries()
         {
@@ -151,6 +159,13 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         dataProvider.m_cachedTypeIssues[singleTypeInfo.TypeInfo] = new CachedAnalysisIssues(issues);
                     }
                     entries.Add(new MergedInstanceSetEntry(typeInfo, dataProvider));
+                }
+            }
+            foreach (ComparedFilterInfo filterInfo in this.MainPresenter.GetAvailableComparedFilters())
+            {
+                if (this.IsIncluded(filterInfo))
+                {
+                    entries.Add(new MergedInstanceSetEntry(filterInfo, dataProvider));
                 }
             }
             if (this.ResourceTrackerEnabled)

@@ -17,7 +17,8 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         public TypeDetailsViewModel()
         {
             this.groupedInstancesList = new GroupedInstancesListViewModel();
-            this.typeInstancesList = new TypeInstancesListViewModel();
+            // Made through ViewModelSource, so its DialogFlyoutService finds the view's flyout service.
+            this.typeInstancesList = DevExpress.Mvvm.POCO.ViewModelSource.Create(() => new TypeInstancesListViewModel());
             this.RootPathsBrowser = new TypeRootPathsBrowserViewModel();
             this.RootPathsProgress = new ProgressViewModel();
             this.CallStacksBrowser = new CallStacksBrowserViewModel();

@@ -46,6 +46,8 @@ namespace GaltaVan.NetMemProfiler.Visualization
             : base(mainPresenter, viewModel)
         {
             this.rootPathHighlighter = new RootPathHighlighter<T>(this);
+            // Keeps the view model's origin navigator (count and position) in step with the origin nodes.
+            new GraphOriginNavigator<T>(this, viewModel.OriginNavigator);
             // The view hands its themed appearance on to the presenter through the view model.
             viewModel.AppearanceProvider = this.AppearanceProvider;
             viewModel.UndoExpandCommand = new DevExpress.Mvvm.DelegateCommand(this.UndoExpand, () => this.CanUndoExpand);
@@ -194,6 +196,11 @@ namespace GaltaVan.NetMemProfiler.Visualization
             else if (e.PropertyName == nameof(InstanceGraphSettings.IncludeLevel) || e.PropertyName == nameof(InstanceGraphSettings.IncludeGraphContents))
             {
                 this.RetrieveGraph(false);
+            }
+            else if (e.PropertyName == nameof(InstanceGraphSettings.IncludeFieldNames) && this.VisualGraph != null)
+            {
+                // Only the labels change: the graph is drawn again.
+                this.UpdateChanges(GraphAnimation.None, null);
             }
         }
 
@@ -435,6 +442,11 @@ namespace GaltaVan.NetMemProfiler.Visualization
 
                 var graphChanges = new VisualGraphChanges();
                 VisualGraph visualGraph = this.BuildVisualGraph(collapsedGraph, graphChanges);
+                if (!newRootGraph)
+                {
+                    // The highlighted root paths of the same root graph carry over to the rebuilt graph.
+                    await this.rootPathHighlighter.UpdateStateAsync(visualGraph, graphChanges, opInfo);
+                }
                 this.collapsedRootGraph = collapsedGraph;
 
                 VisualNode originNode = collapsedGraph.OriginItem != null ? visualGraph.GetVisualNode(collapsedGraph.OriginItem.Id) : null;

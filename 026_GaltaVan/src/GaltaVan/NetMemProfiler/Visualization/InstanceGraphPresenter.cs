@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -27,6 +29,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
         private InstanceSet reachableInstances;
         private TypeInstanceId heldOrigin;
         private InstanceSet heldInstances;
+        private readonly ConditionalWeakTable<VisualGraphElement, string> fieldTexts = new ConditionalWeakTable<VisualGraphElement, string>();
 
         public InstanceGraphPresenter(ProfilerMainPresenter owner, DualGraphViewModel viewModel)
             : base(owner, viewModel)
@@ -193,7 +196,9 @@ namespace GaltaVan.NetMemProfiler.Visualization
             {
                 case InstanceGraphNode instanceNode:
                     ManagedType type = this.Comparison.GetTypeInstance(instanceNode.SingleInstance)?.ManagedType;
-                    return FormattedText.FromPlain(GetShortTypeName(type, nameProvider) + "\n" + instanceNode.SingleInstance.ToString());
+                    string fieldText = labelPlacement == GraphLabelPlacement.InGraph && this.Settings.IncludeFieldNames == GraphFieldNames.InNode
+                        ? this.fieldTexts.GetValue(node, n => this.GetNodeFieldText(node, instanceNode)) : "";
+                    return FormattedText.FromPlain(GetShortTypeName(type, nameProvider) + "\n" + instanceNode.SingleInstance.ToString() + fieldText);
                 case RootGraphNode<TypeInstanceId> rootNode:
                     return FormattedText.FromPlain(GetRootText(rootNode.Root, labelPlacement, nameProvider));
                 case RootCollapsedGraphNode<TypeInstanceId> rootCollapsedNode:
@@ -201,13 +206,55 @@ namespace GaltaVan.NetMemProfiler.Visualization
                 case CollapsedGraphNode<TypeInstanceId> collapsedNode:
                     return FormattedText.FromPlain(string.Format("{0:N0} instances", collapsedNode.NodesCount));
                 default:
-                    return null;
+                    return FormattedText.Empty;
             }
         }
 
+        /// <summary>
+        /// The field through which the edge's references pass (with their count when more than one);
+        /// shown at the edge when field names are placed there, and always in the element panel's header.
+        /// </summary>
         public FormattedText GetEdgeLabel(VisualEdge edge, GraphLabelPlacement labelPlacement)
         {
-            return null;
+            if (labelPlacement == GraphLabelPlacement.InGraph && this.Settings.IncludeFieldNames != GraphFieldNames.AtEdge)
+                return FormattedText.Empty;
+            return FormattedText.FromPlain(this.fieldTexts.GetValue(edge, e =>
+            {
+                StructuredField field = this.GetCommonReferenceField(edge.FromNode.Data as GraphNode<TypeInstanceId>, edge.ToNode.Data as GraphNode<TypeInstanceId>, out int? count);
+                return GetFieldText(field, count, this.NameProvider);
+            }));
+        }
+
+        /// <summary>
+        /// In a node, the field through which its instance references the one node that it is shown
+        /// referencing, written after the instance as the root path list writes it ("#12.items").
+        /// </summary>
+        private string GetNodeFieldText(VisualNode node, GraphNode<TypeInstanceId> graphNode)
+        {
+            VisualNode[] toNodes = this.VisualGraph?.Edges.Where(e => e.FromNode == node).Select(e => e.ToNode).ToArray();
+            StructuredField field = toNodes?.Length == 1 ? this.GetCommonReferenceField(graphNode, toNodes[0].Data as GraphNode<TypeInstanceId>, out int? count) : null;
+            return field == null ? "" : (field.IsArray ? "" : ".") + GetFieldText(field, null, this.NameProvider);
+        }
+
+        private StructuredField GetCommonReferenceField(GraphNode<TypeInstanceId> fromNode, GraphNode<TypeInstanceId> toNode, out int? count)
+        {
+            count = null;
+            CollapsedRootGraph<TypeInstanceId> collapsedGraph = base.CollapsedRootGraph;
+            if (collapsedGraph == null || fromNode == null || toNode == null)
+                return null;
+            return new InstanceGraphPresenterHelper(this.Comparison, collapsedGraph).GetCommonReferenceField(fromNode, toNode, false, out count);
+        }
+
+        /// <summary>
+        /// The field's name, followed by the number of references when there are several, e.g.
+        /// "items (3 references)"; only the number when the references pass through different fields.
+        /// </summary>
+        internal static string GetFieldText(StructuredField field, int? referencesCount, NameProvider nameProvider)
+        {
+            string name = field == null ? "" : nameProvider != null ? nameProvider.GetFullName(field) : field.GetFullName(SyntaxLanguage.CSharp);
+            if (referencesCount > 1)
+                return string.Format(GaltaVan.Profiler.Presenters.ProfilerCultureInfo.CurrentCulture, field != null ? "{0} ({1:N0} references)" : "({1:N0} references)", name, referencesCount);
+            return name;
         }
 
         #endregion

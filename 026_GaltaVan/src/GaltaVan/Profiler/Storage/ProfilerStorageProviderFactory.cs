@@ -142,7 +142,7 @@ namespace GaltaVan.Profiler.Storage
 
             protected bool IsSessionIncluded(ProfilerSession session)
             {
-                if ((additionalStorages & ProfilerStorages.None) != 0)
+                if ((additionalStorages & ProfilerStorages.AllSessions) != 0)
                     return true;
 
                 if (session == this.session)

@@ -13,9 +13,11 @@ namespace GaltaVan.Profiler.Storage
         SessionProjects=1<<1,
         AllProjects=1<<2,
 
+        AllSessions=1<<3,
+
         /// <summary>
-        /// AllSessions is 0, which is the same value as None.
+        /// The default layouts and the layouts of every open session.
         /// </summary>
-        AllSessions=0
+        Sessions=Default|AllSessions
     }
 }

@@ -108,7 +108,7 @@ namespace GaltaVan.Profiler.RealTime.Presenters
             {
                 // A storage provider is made only when there is a session; without one, layouts
                 // have no storage.
-                summaryPresenter!.LayoutStorageProvider = layoutStorageProviderFactory.CreateStorageProvider(Session, ProfilerStorages.AllSessions, false);
+                summaryPresenter!.LayoutStorageProvider = layoutStorageProviderFactory.CreateStorageProvider(Session, ProfilerStorages.Sessions, false);
             }
             else
             {
