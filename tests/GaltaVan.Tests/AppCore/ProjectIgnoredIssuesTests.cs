@@ -67,12 +67,14 @@ namespace GaltaVan.Tests.AppCore
             Assert.False(saved.IsModified);
         }
 
-        // The model has no root path criteria: such a rule is not applied as one without criteria
-        // (which would ignore every instance), and the project writes it back as it was read.
+        // A rule with root path criteria loads into the project's rules and is saved as it was
+        // read. A rule with criteria the model lacks (types and call stacks) is not applied as one
+        // without criteria (which would ignore every instance), and is written back as it was read.
         [Fact]
-        public void RuleTheModelCannotHoldIsWrittenBackAsRead()
+        public void RootPathRuleLoadsAndARuleTheModelCannotHoldIsWrittenBackAsRead()
         {
-            var root = new Data.StaticFieldRoot { Type = "App.Cache", Field = "items" };
+            var root = new Data.StaticFieldRoot { Type = "App.Cache", Field = "items", Flags = 0 };
+            var entry = new Data.IgnoreRootPathEntry { Type = "App.Cache", Fields = new[] { "items" } };
             string path = NewProjectFile("RootPaths.prfproj", new Data.ProfilerProject
             {
                 IgnoredIssues = new Data.IgnoredIssuesCollection
@@ -82,23 +84,31 @@ namespace GaltaVan.Tests.AppCore
                         new Data.IgnoredIssue
                         {
                             IssueId = "Test.RootPaths",
-                            Criterias = new Data.IssueCriteria[] { new Data.RootPathsIssueCriteria { RootPaths = new[] { new Data.IgnoreRootPath { Root = root } } } }
+                            Criterias = new Data.IssueCriteria[] { new Data.RootPathsIssueCriteria { RootPaths = new[] { new Data.IgnoreRootPath { Entries = new[] { entry }, Root = root } }, IncludeAllInstantiations = true } }
+                        },
+                        new Data.IgnoredIssue
+                        {
+                            IssueId = "Test.Unknown",
+                            Criterias = new Data.IssueCriteria[] { new Data.TypesAndCallStacksIssueCriteria { Types = new[] { "App.Cache" } } }
                         }
                     }
                 }
             });
 
             var project = new ProfilerProject(path);
-            Assert.Empty(project.IgnoredIssues);
+            Assert.IsType<RootPathsIssueCriteria>(project.IgnoredIssues.Single().Criterias.Single());
             project.Save(path);
 
             Data.ProfilerProject data;
             using (var stream = File.OpenRead(path))
                 data = (Data.ProfilerProject)serializer.Deserialize(stream);
-            Data.IgnoredIssue rule = data.IgnoredIssues.IgnoredIssues.Single();
-            Assert.Equal("Test.RootPaths", rule.IssueId);
-            var criteria = Assert.IsType<Data.RootPathsIssueCriteria>(rule.Criterias.Single());
-            Assert.Equal("items", Assert.IsType<Data.StaticFieldRoot>(criteria.RootPaths.Single().Root).Field);
+            Assert.Equal(new[] { "Test.RootPaths", "Test.Unknown" }, data.IgnoredIssues.IgnoredIssues.Select(i => i.IssueId));
+            var criteria = Assert.IsType<Data.RootPathsIssueCriteria>(data.IgnoredIssues.IgnoredIssues[0].Criterias.Single());
+            Assert.True(criteria.IncludeAllInstantiations);
+            Data.IgnoreRootPath rootPath = criteria.RootPaths.Single();
+            Assert.Equal("items", rootPath.Entries.Single().Fields.Single());
+            Assert.Equal("items", Assert.IsType<Data.StaticFieldRoot>(rootPath.Root).Field);
+            Assert.IsType<Data.TypesAndCallStacksIssueCriteria>(data.IgnoredIssues.IgnoredIssues[1].Criterias.Single());
         }
     }
 }

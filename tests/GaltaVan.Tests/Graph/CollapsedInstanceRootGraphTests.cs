@@ -22,13 +22,13 @@ namespace GaltaVan.Tests.Graph
             public override ProfiledProcess PrimaryProcess => this.Process;
         }
 
-        private static TypeInstanceId Id(uint id) => new TypeInstanceId(id);
+        internal static TypeInstanceId Id(uint id) => new TypeInstanceId(id);
 
         /// <summary>
         /// A chain #5 -> #4 -> #3 -> #2 -> #1, #5 under a strong GC handle; #6, under a weak handle
         /// only, references #2 too.
         /// </summary>
-        private static async Task<ProfilerComparison> CompareAsync()
+        internal static async Task<ProfilerComparison> CompareAsync()
         {
             var session = new LoadedSession();
             session.Process = new ProfiledProcess(session, new ProcessHeader(new Data.ProcessHeader(), true));

@@ -93,6 +93,22 @@ namespace GaltaVan.Tests.Presenters
         }
 
         /// <summary>
+        /// The "Show details" command of the list opens a type or filter row, and names the page
+        /// it opens; without a focused row it is disabled.
+        /// </summary>
+        [Fact]
+        public async Task TypeAndFilterRowsOpenTheirDetails()
+        {
+            (ProfilerComparison comparison, _) = await CompareAsync();
+            var filter = new InstanceSetFilterDefinition(new[] { new TypeInstanceId(1) }, "1", null);
+            await comparison.CompareFiltersAsync(new[] { filter }, new OpInfoToken(CancellationToken.None));
+
+            Assert.Equal("Show Type Details", TypesAndResourcesPresenter.GetShowDetailsText(Assert.Single(comparison.GetComparedTypes())));
+            Assert.Equal("Show Filter Details", TypesAndResourcesPresenter.GetShowDetailsText(comparison.GetComparedFilter(filter)));
+            Assert.Null(TypesAndResourcesPresenter.GetShowDetailsText(null));
+        }
+
+        /// <summary>
         /// A row whose type has no assembly names it by the placeholder text of A.Strings.
         /// </summary>
         [Fact]

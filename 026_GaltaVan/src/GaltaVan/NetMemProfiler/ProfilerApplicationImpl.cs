@@ -40,6 +40,7 @@ namespace GaltaVan.NetMemProfiler
         private GaltaVan.Services.DialogServices dialogServices;
         private ProfilerApplicationViewModel viewModel;
         private SessionFileManager sessionFileManager;
+        private TemporarySessionFilesManager temporarySessionFilesManager;
         private GaltaVan.Profiler.Remote.Client.RemoteProfilingManager remoteProfilingManager;
         private UserPreferences preferences;
         private ProjectsPresenter projectsPresenter;
@@ -171,7 +172,8 @@ namespace GaltaVan.NetMemProfiler
         {
             this.dialogServices = new GaltaVan.Services.DialogServices();
             this.preferences = new UserPreferences();
-            this.sessionFileManager = new SessionFileManager();
+            this.temporarySessionFilesManager = new TemporarySessionFilesManager();
+            this.sessionFileManager = new SessionFileManager(this.temporarySessionFilesManager);
             // The connection kinds are the exported ones; the servers come from each connection's settings.
             this.remoteProfilingManager = new GaltaVan.Profiler.Remote.Client.RemoteProfilingManager(this.sessionFileManager,
                 GaltaVan.ComponentModel.InstanceFactory.Current.GetList<GaltaVan.Profiler.Remote.Client.DirectRemoteProfilingConnectionType>());
@@ -283,6 +285,15 @@ namespace GaltaVan.NetMemProfiler
         protected virtual void ApplicationStarted(bool uiStarted)
         {
             logger.Info(uiStarted ? "Application started" : "Application started without UI");
+
+            // Session files left by a run that ended abnormally are offered to be saved or
+            // deleted; the dialog rejects an empty list.
+            string[] abandonedFiles = uiStarted ? this.temporarySessionFilesManager.GetAbandonedSessionFiles() : new string[0];
+            if (abandonedFiles.Length > 0)
+            {
+                this.DialogServices.ShowDialog("Abandoned Session Files",
+                    AbandonedSessionFilesViewModel.Create(this, abandonedFiles, this.temporarySessionFilesManager));
+            }
         }
 
         /// <summary>

@@ -18,6 +18,7 @@ namespace GaltaVan.NetMemProfiler
 		private readonly object syncRoot = new object();
 		private readonly List<ActiveSession> activeSessions = new List<ActiveSession>();
 		private readonly Dictionary<string, SessionFileHeader> sessionFiles = new Dictionary<string, SessionFileHeader>(StringComparer.OrdinalIgnoreCase);
+		private readonly TemporarySessionFilesManager temporarySessionFiles;
 
 		/// <summary>
 		/// The manager created last is the application's, reached through Current.
@@ -25,6 +26,16 @@ namespace GaltaVan.NetMemProfiler
 		public SessionFileManager()
 		{
 			current = this;
+		}
+
+		/// <summary>
+		/// Temporary session files are also recorded in temporarySessionFiles, so that a run that
+		/// ends abnormally leaves them to be offered to the next run.
+		/// </summary>
+		public SessionFileManager(TemporarySessionFilesManager temporarySessionFiles)
+			: this()
+		{
+			this.temporarySessionFiles = temporarySessionFiles;
 		}
 
 		public static SessionFileManager Current => current;
@@ -91,11 +102,13 @@ namespace GaltaVan.NetMemProfiler
 		public void AddTemporarySessionFile(string fileName)
 		{
 			this.LookupSessionFile(fileName).IsTemporaryFile = true;
+			this.temporarySessionFiles?.AddTemporarySessionFile(fileName);
 		}
 
 		public void RemoveTemporarySessionFile(string fileName)
 		{
 			this.LookupSessionFile(fileName).IsTemporaryFile = false;
+			this.temporarySessionFiles?.RemoveTemporarySessionFile(fileName);
 		}
 
 		/// <summary>

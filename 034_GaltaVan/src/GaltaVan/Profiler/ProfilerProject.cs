@@ -247,7 +247,7 @@ namespace GaltaVan.Profiler
 
         /// <summary>
         /// A rule of the file form as the rule's own reader reads it; null where it uses what the
-        /// model has no class or setting for (RootPathsIssueCriteria, TypesAndCallStacksIssueCriteria,
+        /// model has no class or setting for (TypesAndCallStacksIssueCriteria,
         /// TypesIssueCriteria.IncludeDerived, NamedCallStack.IsTruncated and FunctionVisibilityLevel):
         /// such a rule is kept as it was read and written back.
         /// </summary>

@@ -199,6 +199,34 @@ namespace GaltaVan.Profiler.Memory.Graph
         }
 
         /// <summary>
+        /// Gets the sub graph of the shortest root paths (origin to root) that pass through
+        /// <paramref name="throughNode"/>, with their edges; empty for a node of another graph.
+        /// </summary>
+        public SubRootGraph<T> GetRootPathInstances(GraphNode<T> throughNode)
+        {
+            var subgraph = new SubRootGraph<T>();
+            foreach (RootGraphPath<T> path in this.EnumRootPaths())
+            {
+                if (throughNode == null || !path.Nodes.Contains(throughNode))
+                    continue;
+
+                for (int i = 0; i < path.Nodes.Count; i++)
+                {
+                    subgraph.AddNode(path.Nodes[i]);
+                    if (i > 0)
+                    {
+                        // Each node of the path is referenced by the one after it.
+                        var edgeKey = new GraphEdgeKey<T>(path.Nodes[i], path.Nodes[i - 1]);
+                        GraphEdgeData<T> edgeData = this.GetEdgeData(edgeKey);
+                        if (edgeData != null)
+                            subgraph.AddEdge(edgeKey, edgeData);
+                    }
+                }
+            }
+            return subgraph;
+        }
+
+        /// <summary>
         /// A frozen node is replaced by a writeable clone under the same id; callers must use the
         /// returned node.
         /// </summary>

@@ -1,4 +1,5 @@
-// Stand-in for DevExpress WPF Grid: columns, bands, sort infos and summary items, as dependency objects that the grid and its layout code read.
+// Stand-in for DevExpress WPF Grid: columns, bands, sort infos and summary items, as dependency objects that the grid and its layout code read;
+// a column's sort order is kept in its grid's SortInfo, which the view sorts its rows by.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -70,7 +71,7 @@ namespace DevExpress.Xpf.Grid
 
         protected virtual void OnVisibleChanged()
         {
-            DataControl?.OnColumnLayoutChanged();
+            DataControl?.NotifyColumnLayout();
         }
 
         protected internal virtual bool OnDeserializeAllowProperty(AllowPropertyEventArgs e)
@@ -84,7 +85,8 @@ namespace DevExpress.Xpf.Grid
         public static readonly DependencyProperty FieldNameProperty =
             DependencyProperty.Register("FieldName", typeof(string), typeof(ColumnBase), new PropertyMetadata(null));
         public static readonly DependencyProperty SortOrderProperty =
-            DependencyProperty.Register("SortOrder", typeof(ColumnSortOrder), typeof(ColumnBase), new PropertyMetadata(ColumnSortOrder.None));
+            DependencyProperty.Register("SortOrder", typeof(ColumnSortOrder), typeof(ColumnBase),
+                new PropertyMetadata(ColumnSortOrder.None, (d, e) => ((ColumnBase)d).OnSortOrderChanged()));
         public static readonly DependencyProperty AllowSortingProperty =
             DependencyProperty.Register("AllowSorting", typeof(DevExpress.Utils.DefaultBoolean), typeof(ColumnBase), new PropertyMetadata(DevExpress.Utils.DefaultBoolean.Default));
         public static readonly DependencyProperty ColumnFilterModeProperty =
@@ -94,6 +96,16 @@ namespace DevExpress.Xpf.Grid
         {
             get { return (string)GetValue(FieldNameProperty); }
             set { SetValue(FieldNameProperty, value); }
+        }
+
+        public static readonly DependencyProperty CellTemplateProperty =
+            DependencyProperty.Register("CellTemplate", typeof(DataTemplate), typeof(ColumnBase), new PropertyMetadata(null));
+
+        /// <summary>The template of the column's cells, in place of the field's text; a cell's DataContext is its row.</summary>
+        public DataTemplate CellTemplate
+        {
+            get { return (DataTemplate)GetValue(CellTemplateProperty); }
+            set { SetValue(CellTemplateProperty, value); }
         }
 
         public ColumnSortOrder SortOrder
@@ -106,6 +118,26 @@ namespace DevExpress.Xpf.Grid
         {
             get { return (DevExpress.Utils.DefaultBoolean)GetValue(AllowSortingProperty); }
             set { SetValue(AllowSortingProperty, value); }
+        }
+
+        /// <summary>A column's sort order is its entry in the grid's SortInfo: set, changed (in place) or removed with it.</summary>
+        void OnSortOrderChanged()
+        {
+            GridSortInfoCollection sortInfo = DataControl?.SortInfo;
+            if (sortInfo == null || string.IsNullOrEmpty(FieldName))
+                return;
+            GridSortInfo existing = sortInfo.FirstOrDefault(s => s.FieldName == FieldName);
+            if (SortOrder == ColumnSortOrder.None)
+            {
+                if (existing != null)
+                    sortInfo.Remove(existing);
+                return;
+            }
+            var direction = SortOrder == ColumnSortOrder.Ascending ? System.ComponentModel.ListSortDirection.Ascending : System.ComponentModel.ListSortDirection.Descending;
+            if (existing == null)
+                sortInfo.Add(new GridSortInfo(FieldName, direction));
+            else if (existing.SortOrder != direction)
+                sortInfo[sortInfo.IndexOf(existing)] = new GridSortInfo(FieldName, direction);
         }
 
         /// <summary>Sorting is allowed unless the column says False.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for DevExpress WPF Grid: the data controls (grid, tree list). Rows are the items of ItemsSource, row handles their
-// indexes; selection, current item, sorting info, summaries and layout callbacks are kept as the callers use them. Nothing is drawn.
+// indexes (a tree list's: its visible nodes); selection, current item, sorting info, summaries and layout callbacks are kept as the
+// callers use them. The control shows its view, which shows the rows (see GridViewPresenter).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -77,7 +78,7 @@ namespace DevExpress.Xpf.Grid
                     foreach (GridColumn bc in b.Columns)
                         bc.DataControl = this;
             }
-            OnColumnLayoutChanged();
+            NotifyColumnLayout();
         }
 
         public event ItemsSourceChangedEventHandler ItemsSourceChanged;
@@ -169,7 +170,42 @@ namespace DevExpress.Xpf.Grid
         /// <summary>The selected items, in the order of their row handles.</summary>
         public IList SelectedItems => dataController.Selection.GetSelectedRows().Select(GetRow).ToList();
 
-        public int VisibleRowCount => dataController.VisibleCount;
+        public int VisibleRowCount => VisibleRowCountCore;
+
+        internal virtual int VisibleRowCountCore => dataController.VisibleCount;
+
+        /// <summary>Raised when the rows are read anew (new ItemsSource, RefreshData).</summary>
+        internal event EventHandler RowsRefreshed;
+
+        /// <summary>Raised when columns are added, removed, shown or hidden.</summary>
+        internal event EventHandler ColumnsLayoutChanged;
+
+        internal void NotifyColumnLayout()
+        {
+            ColumnsLayoutChanged?.Invoke(this, EventArgs.Empty);
+            OnColumnLayoutChanged();
+        }
+
+        // The view is the control's only visual child: it shows the rows.
+        protected override int VisualChildrenCount => GetValue(ViewProperty) != null ? 1 : 0;
+
+        protected override System.Windows.Media.Visual GetVisualChild(int index)
+        {
+            return (DataViewBase)GetValue(ViewProperty);
+        }
+
+        protected override Size MeasureOverride(Size constraint)
+        {
+            DataViewBase view = View;
+            view.Measure(constraint);
+            return view.DesiredSize;
+        }
+
+        protected override Size ArrangeOverride(Size arrangeBounds)
+        {
+            View.Arrange(new Rect(arrangeBounds));
+            return arrangeBounds;
+        }
 
         public bool IsAsyncOperationInProgress { get; private set; }
 
@@ -178,9 +214,16 @@ namespace DevExpress.Xpf.Grid
         void OnViewChanged(DataViewBase oldView, DataViewBase newView)
         {
             if (oldView != null)
+            {
                 oldView.DataControl = null;
+                RemoveVisualChild(oldView);
+            }
             if (newView != null)
+            {
                 newView.DataControl = this;
+                AddVisualChild(newView);
+            }
+            InvalidateMeasure();
         }
 
         protected virtual void OnItemsSourceChanged(object oldValue, object newValue)
@@ -192,6 +235,7 @@ namespace DevExpress.Xpf.Grid
                 newNotify.CollectionChanged += OnSourceCollectionChanged;
             dataController.ListSource = list;
             dataController.Selection.Clear();
+            RowsRefreshed?.Invoke(this, EventArgs.Empty);
             ItemsSourceChanged?.Invoke(this, new ItemsSourceChangedEventArgs(oldValue, newValue));
         }
 
@@ -207,8 +251,9 @@ namespace DevExpress.Xpf.Grid
             if (!(source is IList) && source is IEnumerable enumerable)
                 dataController.ListSource = enumerable.Cast<object>().ToList();
             foreach (int h in dataController.Selection.GetSelectedRows())
-                if (!dataController.IsValidRowHandle(h))
+                if (!IsValidRowHandle(h))
                     dataController.Selection.SetSelected(h, false);
+            RowsRefreshed?.Invoke(this, EventArgs.Empty);
         }
 
         void OnSelectedItemChanged(object oldValue, object newValue)
@@ -232,6 +277,11 @@ namespace DevExpress.Xpf.Grid
 
         public object GetRow(int rowHandle)
         {
+            return GetRowCore(rowHandle);
+        }
+
+        internal virtual object GetRowCore(int rowHandle)
+        {
             return dataController.GetRow(rowHandle);
         }
 
@@ -243,7 +293,7 @@ namespace DevExpress.Xpf.Grid
 
         public bool IsValidRowHandle(int rowHandle)
         {
-            return dataController.IsValidRowHandle(rowHandle);
+            return rowHandle >= 0 && rowHandle < VisibleRowCount;
         }
 
         /// <summary>Group rows have negative handles; rows here are never grouped.</summary>
@@ -254,10 +304,15 @@ namespace DevExpress.Xpf.Grid
 
         public int GetRowHandleByVisibleIndex(int visibleIndex)
         {
-            return dataController.IsValidRowHandle(visibleIndex) ? visibleIndex : InvalidRowHandle;
+            return IsValidRowHandle(visibleIndex) ? visibleIndex : InvalidRowHandle;
         }
 
         public int FindRow(object row)
+        {
+            return FindRowCore(row);
+        }
+
+        internal virtual int FindRowCore(object row)
         {
             IList list = dataController.ListSource;
             int index = list == null || row == null ? -1 : list.IndexOf(row);
@@ -386,6 +441,7 @@ namespace DevExpress.Xpf.Grid
             OnDeserializeStart(new StartDeserializingEventArgs());
             GridLayoutSerializer.Restore(this, stream, (name, dp) => OnDeserializeAllowProperty(new AllowPropertyEventArgs(name, dp)));
             OnDeserializeEnd(new EndDeserializingEventArgs());
+            NotifyColumnLayout();
         }
 
         public void RestoreLayoutFromXml(string path)
@@ -541,6 +597,19 @@ namespace DevExpress.Xpf.Grid
         protected override DataViewBase CreateDefaultView()
         {
             return new TreeListView();
+        }
+
+        // Row handles of a tree list number its visible (expanded) nodes; a row is a node's content.
+        internal override int VisibleRowCountCore => View?.VisibleNodes().Count() ?? 0;
+
+        internal override object GetRowCore(int rowHandle)
+        {
+            return View?.GetNodeByRowHandle(rowHandle)?.Content;
+        }
+
+        internal override int FindRowCore(object row)
+        {
+            return row == null ? InvalidRowHandle : View?.GetNodeByContent(row)?.RowHandle ?? InvalidRowHandle;
         }
     }
 

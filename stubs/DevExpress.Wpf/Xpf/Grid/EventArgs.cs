@@ -124,7 +124,9 @@ namespace DevExpress.Xpf.Grid
         public MouseButton ChangedButton { get; }
 
         /// <summary>The view that raised the event.</summary>
-        public new DataViewBase Source => base.Source as DataViewBase;
+        public new DataViewBase Source => base.Source as DataViewBase ?? View;
+
+        internal DataViewBase View { get; set; }
     }
 
     public delegate void RowDoubleClickEventHandler(object sender, RowDoubleClickEventArgs e);

@@ -1,5 +1,6 @@
 // Stand-in for DevExpress WPF Grid: the tree list view and its nodes. Root nodes are the items of ItemsSource; children come
-// from ChildNodesPath (a property of each item holding its children); row handles number the visible nodes in order.
+// from ChildNodesPath (a property of each item holding its children); row handles number the visible nodes in order, and the
+// view shows those nodes, indented, with an expander (GridViewPresenter).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -199,7 +200,7 @@ namespace DevExpress.Xpf.Grid
             return node;
         }
 
-        IEnumerable<TreeListNode> VisibleNodes()
+        internal IEnumerable<TreeListNode> VisibleNodes()
         {
             return Nodes.SelectMany(n => n.VisibleSubtree());
         }

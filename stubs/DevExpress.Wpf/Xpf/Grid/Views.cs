@@ -1,5 +1,6 @@
 // Stand-in for DevExpress WPF Grid: the views of a data control (table view, tree list view), holding focus, scrolling position,
 // sorting on header clicks, conditional formats and the hooks (behaviors, selection strategy, data provider) the project overrides.
+// A view is its control's visual child and shows the rows in a plain list (GridViewPresenter), raising RowDoubleClick from it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,6 +38,7 @@ namespace DevExpress.Xpf.Grid
         DataViewBehavior viewBehavior;
         SelectionStrategyBase selectionStrategy;
         DataProviderBase dataProvider;
+        GridViewPresenter presenter;
 
         public event RowDoubleClickEventHandler RowDoubleClick;
         public event GridMenuEventHandler ShowGridMenu;
@@ -50,7 +52,46 @@ namespace DevExpress.Xpf.Grid
             {
                 dataControl = value;
                 dataProvider = null;
+                presenter?.Attach(value);
             }
+        }
+
+        // The presenter showing the rows is the view's only visual child, made when first measured.
+        protected override int VisualChildrenCount => presenter != null ? 1 : 0;
+
+        protected override System.Windows.Media.Visual GetVisualChild(int index)
+        {
+            return presenter;
+        }
+
+        protected override Size MeasureOverride(Size constraint)
+        {
+            if (presenter == null)
+            {
+                presenter = new GridViewPresenter(this);
+                AddVisualChild(presenter);
+                presenter.Attach(dataControl);
+            }
+            presenter.Measure(constraint);
+            return presenter.DesiredSize;
+        }
+
+        protected override Size ArrangeOverride(Size arrangeBounds)
+        {
+            presenter?.Arrange(new Rect(arrangeBounds));
+            return arrangeBounds;
+        }
+
+        internal void ClickColumnHeader(ColumnBase column, bool isShift, bool isCtrl)
+        {
+            OnColumnHeaderClick(column, isShift, isCtrl);
+        }
+
+        /// <summary>Raises RowDoubleClick for a double-click on the row of the handle.</summary>
+        internal void RaiseRowDoubleClick(int rowHandle, System.Windows.Input.MouseButton button)
+        {
+            GridViewHitInfoBase hitInfo = this is TreeListView ? new TreeListViewHitInfo(rowHandle, null) : (GridViewHitInfoBase)new TableViewHitInfo(rowHandle, null);
+            RaiseRowDoubleClick(new RowDoubleClickEventArgs(hitInfo, button) { View = this });
         }
 
         public int FocusedRowHandle

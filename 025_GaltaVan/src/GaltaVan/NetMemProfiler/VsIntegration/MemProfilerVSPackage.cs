@@ -2316,6 +2316,10 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
             {
                 base.Initialize();
 
+                // Host files registered by a launch of an earlier run that crashed are deleted
+                // now, before this run launches anything.
+                TemporaryFileManager.CleanupLeftOverFiles();
+
                 try
                 {
                     // VsAccess is registered for the native debug engine. If that fails, it is

@@ -123,6 +123,12 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     if (item != null)
                         this.HandleShowDetailsCommand(item.CallStack);
             });
+
+            // The call stacks sub view's "Call stack details": the instances allocated at the
+            // selected type call stack.
+            this.callStacksViewModel.CallStackDetailsCommand = new DelegateCommand(
+                () => this.HandleShowDetailsCommand(m_callStacksBrowser.SelectedEntry),
+                () => this.callStacksViewModel.EnableCallStackDetails);
         }
 
         private void callStacksViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)

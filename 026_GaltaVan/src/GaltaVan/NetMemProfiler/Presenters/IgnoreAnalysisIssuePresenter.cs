@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Windows;
 using DevExpress.Mvvm;
 using GaltaVan.Diagnostics;
@@ -12,12 +13,13 @@ using GaltaVan.Presenters;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Analysis;
+using GaltaVan.Threading;
 
 namespace GaltaVan.NetMemProfiler.Presenters
 {
     /// <summary>
     /// Drives the ignore analysis issue dialog (<see cref="IgnoreAnalysisIssueViewModel"/>): offers
-    /// the types, allocation methods and instances of a found issue, and on Ignore stores an
+    /// the types, allocation methods, instances and root paths of a found issue, and on Ignore stores an
     /// <see cref="IgnoredIssue"/> built from the chosen settings at the chosen destination.
     /// </summary>
     internal sealed class IgnoreAnalysisIssuePresenter : IDisposable
@@ -32,6 +34,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
         private readonly IList<TypeName> containingTypes;
         private readonly IList<TypeInstanceId> instances;
         private readonly IList<FunctionBase> callStackMethods;
+        private readonly IgnoreRootPathEntrySelector rootPathSelector;
+        private bool disposed;
 
         internal IgnoreAnalysisIssuePresenter(ProfilerMainPresenter mainPresenter, IgnoreAnalysisIssueViewModel model,
             ProfilerComparison comparison, FoundAnalysisIssue foundIssue, UserPreferences userPreferences)
@@ -56,6 +60,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 .Select(g => g.First()).ToList();
             this.instances = issueSource.TypeInstanceIds;
             this.callStackMethods = GetTopFrameMethods(mainPresenter.Process, issueSource.CallStacks);
+            this.rootPathSelector = new IgnoreRootPathEntrySelector(mainPresenter, model.RootPathSelectorView);
 
             // A stored Project default falls back to all sessions when no loaded project holds
             // this session.
@@ -85,11 +90,31 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
             this.settings.SettingsChanged += this.OnSettingsChanged;
             this.UpdateControlStates();
+            this.LoadRootPaths(comparison);
         }
 
         public void Dispose()
         {
+            this.disposed = true;
             this.settings.SettingsChanged -= this.OnSettingsChanged;
+            this.rootPathSelector.Dispose();
+        }
+
+        /// <summary>
+        /// Offers the shortest root paths of the issue's instances (as the root paths browser finds
+        /// them by default), for the user to select the part to ignore.
+        /// </summary>
+        private async void LoadRootPaths(ProfilerComparison comparison)
+        {
+            if (this.instances.Count == 0)
+                return;
+            RetrievedTypeRootPaths retrieved = await comparison.GetShortestTypeRootPathsAsync(this.instances, false, 0, RootPathTrunc.None,
+                int.MaxValue, 10, new OpInfoToken(CancellationToken.None));
+            if (this.disposed)
+                return;
+            IList<TypeRootPath> rootPaths = retrieved.GetTypeRootPaths().Select(p => p.RootPath).ToList();
+            this.rootPathSelector.UpdateRootPaths(rootPaths);
+            this.model.RootPathOptionEnable = rootPaths.Count > 0;
         }
 
         private static IList<FunctionBase> GetTopFrameMethods(ProfiledProcess process, ICollection<CallStackId> callStacks)
@@ -141,6 +166,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             this.model.MethodsVisible = this.settings.IgnoreForAllocation && this.callStackMethods.Count > 1;
             this.model.InstancesVisible = this.settings.IgnoreForInstances && this.instances.Count > 1;
             this.model.MarkAsRuntimeEnabled = this.settings.RuleDestination.Destination == IgnoreRuleDestination.AllSessions;
+            this.rootPathSelector.IncludeAllInstantiations = this.settings.IncludeAllInstantiations;
         }
 
         private void OnSettingsChanged(object sender, EventArgs e)
@@ -157,7 +183,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
         private string CheckCriteria()
         {
             var errors = new StringBuilder();
-            if (!this.settings.AlwaysIgnore && !this.settings.IgnoreForAllocation && !this.settings.IgnoreForInstances && !this.settings.IgnoreForTypes)
+            if (!this.settings.AlwaysIgnore && !this.settings.IgnoreForAllocation && !this.settings.IgnoreForInstances && !this.settings.IgnoreForTypes && !this.settings.IgnoreForRootPath)
                 return "You must specify when the issue should be ignored.";
             if (this.settings.IgnoreForAllocation && GetSelected(this.callStackMethods, this.settings.IgnoreAllocationMethods).Count == 0)
                 errors.AppendLine("Allocation methods must be selected");
@@ -165,6 +191,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 errors.AppendLine("Instances must be selected");
             if (this.settings.IgnoreForTypes && GetSelected(this.containingTypes, this.settings.IgnoreTypes).Count == 0)
                 errors.AppendLine("Types must be selected");
+            if (this.settings.IgnoreForRootPath && this.rootPathSelector.GetIgnoreRootPath() == null)
+                errors.AppendLine("Root path entries must be selected");
             return errors.ToString().TrimEnd();
         }
 
@@ -193,10 +221,14 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         callStacksCriteria = new CallStacksIssueCriteria(callStacks, allInstantiations,
                             this.settings.IgnoreAllocationOption == IgnoreAllocationOption.IgnoreForContainedMethods);
                     }
-                    if (typesCriteria != null && callStacksCriteria != null)
-                        ignoreCriteria = new CombinedIssueCriteria(typesCriteria, callStacksCriteria, null);
+                    RootPathsIssueCriteria rootPathsCriteria = null;
+                    if (this.settings.IgnoreForRootPath)
+                        rootPathsCriteria = new RootPathsIssueCriteria(new[] { this.rootPathSelector.GetIgnoreRootPath() }, allInstantiations);
+                    IssueCriteria[] parts = new IssueCriteria[] { typesCriteria, callStacksCriteria, rootPathsCriteria }.Where(c => c != null).ToArray();
+                    if (parts.Length > 1)
+                        ignoreCriteria = new CombinedIssueCriteria(typesCriteria, callStacksCriteria, rootPathsCriteria);
                     else
-                        ignoreCriteria = (IssueCriteria)typesCriteria ?? callStacksCriteria;
+                        ignoreCriteria = parts.FirstOrDefault();
                 }
             }
 

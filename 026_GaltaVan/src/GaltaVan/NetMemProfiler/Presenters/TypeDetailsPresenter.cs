@@ -56,6 +56,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
             this.viewModel.TypeInstancesList.RemoveFieldCommand = new DevExpress.Mvvm.DelegateCommand<string>(this.RemoveField);
             // Lets the field path be typed in the add field flyout.
             this.viewModel.TypeInstancesList.AddFieldCommand = new DevExpress.Mvvm.DelegateCommand<object>(this.ShowAddField, target => this.m_selectedType != null);
+            // Opens the instance that the list's "Show instance details" is given.
+            this.viewModel.TypeInstancesList.ActivateCommand = new DevExpress.Mvvm.DelegateCommand<GaltaVan.Profiler.Memory.Presenters.InstanceEntry>(
+                this.ShowInstanceDetails, entry => entry != null);
 
             this.UpdateSelection();
         }
@@ -80,6 +83,26 @@ namespace GaltaVan.NetMemProfiler.Presenters
         /// The list of the shown instances.
         /// </summary>
         public TypeInstancesListViewModel InstancesPresenter => this.viewModel.TypeInstancesList;
+
+        /// <summary>
+        /// Opens the details of an instance of the list; the listed instances are the navigation
+        /// list.
+        /// </summary>
+        private void ShowInstanceDetails(GaltaVan.Profiler.Memory.Presenters.InstanceEntry entry)
+        {
+            List<TypeInstanceId> instanceIds = new List<TypeInstanceId>();
+            if (this.viewModel.TypeInstancesList.Instances != null)
+            {
+                foreach (var listed in this.viewModel.TypeInstancesList.Instances)
+                {
+                    if (listed.InstanceId != TypeInstanceId.Empty)
+                    {
+                        instanceIds.Add(listed.InstanceId);
+                    }
+                }
+            }
+            this.MainPresenter.ShowTypeInstanceDetails(entry.InstanceId, new TypeInstanceIdCollection(instanceIds), true, true);
+        }
 
         /// <summary>
         /// The shown type; null while a filter or nothing is shown.

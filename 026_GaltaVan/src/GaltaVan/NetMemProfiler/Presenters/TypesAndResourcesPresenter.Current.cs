@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 
+using DevExpress.Mvvm;
+using GaltaVan.Metadata.Native;
+using GaltaVan.Mvvm;
 using GaltaVan.NetMemProfiler.ViewModels;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Analysis;
@@ -18,6 +22,26 @@ namespace GaltaVan.NetMemProfiler.Presenters
         internal TypesAndResourcesPresenter(ProfilerMainPresenter mainPresenter)
             : base(mainPresenter, new TypesAndResourcesViewModel(new TypesAndResourcesListViewModel(mainPresenter.FieldCaptions)))
         {
+            // A double-clicked row opens its details page.
+            this.ViewModel.ListViewModel.ActivateCommand = new DelegateCommand<MergedInstanceSetEntry>(
+                entry => this.ShowDetails(entry.InstanceSetInfo), entry => entry != null);
+            // The analysis issue cell's tooltip lists the issues that the analysis found for the row's type.
+            this.ViewModel.ListViewModel.AnalysisIssueToolTipCommand = new AnalysisIssueToolTipPresenter(mainPresenter,
+                row => (row as MergedInstanceSetEntry)?.InstanceSetInfo is ComparedSingleTypeInfo type
+                    ? mainPresenter.AnalysisResult?.GetTypeIssues(type.TypeInfo) : null).DynamicToolTipCommand;
+            // The main view's "Show details" (ShowDetailsCommandData) opens the focused row while
+            // this page is shown.
+            mainPresenter.ViewModel.CommandMappings.Add<NewCommandData>(ProfilerCommands.ShowDetails,
+                cd => this.ShowDetails(this.ActiveItem),
+                cd =>
+                {
+                    string text = GetShowDetailsText(this.ActiveItem);
+                    if (cd != null)
+                    {
+                        cd.Text = text ?? "Show Type Details";
+                    }
+                    return text != null && this.IsActive;
+                });
         }
 
         public new TypesAndResourcesViewModel ViewModel => (TypesAndResourcesViewModel)base.ViewModel;
@@ -84,6 +108,46 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 }
             }
             return typeInfos.ToArray();
+        }
+
+        /// <summary>
+        /// The text of the "Show details" command for the focused row; null when the row opens no
+        /// details page.
+        /// </summary>
+        internal static string GetShowDetailsText(ComparedInstanceSetInfo info)
+        {
+            if (info is ComparedSingleTypeInfo)
+            {
+                return "Show Type Details";
+            }
+            if (info is ComparedFilterInfo)
+            {
+                return "Show Filter Details";
+            }
+            return info is ComparedResourceInfo ? "Show Resource Details" : null;
+        }
+
+        /// <summary>
+        /// Opens the details page of a type, filter or resource row; the selected rows of the
+        /// same kind are the page's navigation list.
+        /// </summary>
+        private void ShowDetails(ComparedInstanceSetInfo info)
+        {
+            ComparedInstanceSetInfo[] selection = this.SelectedItems;
+            if (info is ComparedSingleTypeInfo typeInfo)
+            {
+                this.MainPresenter.ShowTypeDetails(typeInfo.TypeInfo, Array.ConvertAll(this.GetSelectedTypes(), t => t.TypeInfo), true, true);
+            }
+            else if (info is ComparedFilterInfo filterInfo)
+            {
+                this.MainPresenter.ShowFilterDetails(filterInfo.ComparisonFilter,
+                    selection.OfType<ComparedFilterInfo>().Select(f => f.ComparisonFilter).ToArray(), true, true);
+            }
+            else if (info is ComparedResourceInfo resourceInfo)
+            {
+                this.MainPresenter.ShowResourceDetails(resourceInfo.Resource,
+                    new UnmanagedResourceCollection(selection.OfType<ComparedResourceInfo>().Select(r => r.Resource)), true, true);
+            }
         }
 
         /// <summary>

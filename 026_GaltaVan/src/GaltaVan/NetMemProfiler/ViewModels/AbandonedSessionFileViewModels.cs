@@ -56,15 +56,15 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         /// Factory builds the POCO subclass so virtual properties notify, and it passes the
         /// constructor arguments through.
         /// </summary>
-        internal static readonly Func<ProfilerApplicationImpl, string[], SessionFileManager, AbandonedSessionFilesViewModel> Create
+        internal static readonly Func<ProfilerApplicationImpl, string[], TemporarySessionFilesManager, AbandonedSessionFilesViewModel> Create
             = ViewModelSource.Factory(
-                (ProfilerApplicationImpl application, string[] sessionFileNames, SessionFileManager temporarySessionFilesManager) => new AbandonedSessionFilesViewModel(application, sessionFileNames, temporarySessionFilesManager));
+                (ProfilerApplicationImpl application, string[] sessionFileNames, TemporarySessionFilesManager temporarySessionFilesManager) => new AbandonedSessionFilesViewModel(application, sessionFileNames, temporarySessionFilesManager));
 
         private ProfilerApplicationImpl application;
         private string[] sessionFileNames;
-        private SessionFileManager temporarySessionFilesManager;
+        private TemporarySessionFilesManager temporarySessionFilesManager;
         private AsyncWaiterService m_opWaiter = new AsyncWaiterService();
-        protected AbandonedSessionFilesViewModel(ProfilerApplicationImpl application, string[] sessionFileNames, SessionFileManager temporarySessionFilesManager)
+        protected AbandonedSessionFilesViewModel(ProfilerApplicationImpl application, string[] sessionFileNames, TemporarySessionFilesManager temporarySessionFilesManager)
         {
             if (application == null)
             {
@@ -91,7 +91,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
             UpdateSessionFilesList();
         }
 
-        public IReadOnlyList<AbandonedSessionFileItem> AbandonedFiles { get; set; }
+        public virtual IReadOnlyList<AbandonedSessionFileItem> AbandonedFiles { get; set; }
 
         public virtual AbandonedSessionFileItem SelectedFile { get; set; }
 

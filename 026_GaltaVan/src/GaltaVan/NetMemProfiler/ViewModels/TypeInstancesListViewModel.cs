@@ -275,6 +275,11 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         /// </summary>
         public ICommand? AddFieldCommand { get; internal set; }
 
+        /// <summary>
+        /// Opens the details of an instance of the list.
+        /// </summary>
+        public ICommand? ActivateCommand { get; internal set; }
+
         public ICommand ResetItemsCommand { get; private set; }
 
         public ICommand GridLoadedCommand { get; private set; }

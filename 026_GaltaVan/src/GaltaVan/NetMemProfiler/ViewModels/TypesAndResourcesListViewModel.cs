@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Windows.Input;
 
 using GaltaVan.ComponentModel;
 using GaltaVan.NetMemProfiler.Presenters;
@@ -45,5 +46,15 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         /// The selected rows, as the grid sets them.
         /// </summary>
         public IList SelectedItems { get; set; }
+
+        /// <summary>
+        /// Opens the details of an activated (double-clicked) row.
+        /// </summary>
+        public ICommand ActivateCommand { get; internal set; }
+
+        /// <summary>
+        /// Fetches the tooltip of a row's analysis issue cell.
+        /// </summary>
+        public ICommand AnalysisIssueToolTipCommand { get; internal set; }
     }
 }

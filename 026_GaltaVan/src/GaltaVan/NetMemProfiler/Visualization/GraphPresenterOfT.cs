@@ -30,6 +30,8 @@ namespace GaltaVan.NetMemProfiler.Visualization
         private readonly RootPathHighlighter<T> rootPathHighlighter;
         private readonly List<int> undoLevels = new List<int>();
         private int undoIndex;
+        private int navigationLayer = -1;
+        private int navigationIndex;
 
         private T originItem;
         private RootGraph<T> fullRootGraph;
@@ -61,6 +63,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
             viewModel.AlignPathCommand = new DevExpress.Mvvm.DelegateCommand(() => this.rootPathHighlighter.GroupRootPaths(null, null), () => this.rootPathHighlighter.HasHighLight);
             viewModel.ExpandHighlightedCommand = new DevExpress.Mvvm.DelegateCommand(
                 () => this.ExpandNodes(this.rootPathHighlighter.RootPathsGraph?.Nodes, false), () => this.rootPathHighlighter.HasHighLight);
+            viewModel.LayerButtonClick = new DevExpress.Mvvm.DelegateCommand<LayerButtonArgs>(args => this.NavigateLayer(args.LayerIndex, args.Direction));
 
             viewModel.MagnifierCommandData = CreateOption(() => this.ToggleMagnifier(MagnifierStyle.MagnifyingGlass), () => this.IsMagnifierShown(MagnifierStyle.MagnifyingGlass));
             viewModel.BalloonMagnifierCommandData = CreateOption(() => this.ToggleMagnifier(MagnifierStyle.Balloon), () => this.IsMagnifierShown(MagnifierStyle.Balloon));
@@ -98,6 +101,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
                 if (!EqualityComparer<T>.Default.Equals(this.originItem, value))
                 {
                     this.originItem = value;
+                    this.navigationLayer = -1;
                     this.undoLevels.Clear();
                     this.undoIndex = 0;
                     this.collapsedLevel = InitialCollapsedHeight;
@@ -320,6 +324,23 @@ namespace GaltaVan.NetMemProfiler.Visualization
                 alignment));
         }
 
+        /// <summary>
+        /// The bounds of the selected nodes (where <paramref name="finalLayout"/> puts them, when
+        /// given) are scrolled into view; null when no selected node is shown.
+        /// </summary>
+        protected override VisibleBounds GetWantedVisibleBounds(VisualGraphLayout finalLayout)
+        {
+            GraphSelection selection = this.FullSelection;
+            RectangleD bounds = RectangleD.Empty;
+            foreach (GraphNodeId nodeId in selection.Primary)
+            {
+                VisualNode node = this.VisualGraph?.GetVisualNode(nodeId);
+                if (node != null)
+                    bounds.Union(finalLayout?.GetNodeBounds(node) ?? node.Bounds);
+            }
+            return bounds.IsEmpty ? null : new VisibleBounds(bounds, selection.Alignment);
+        }
+
         public void ClearHighLights()
         {
             this.rootPathHighlighter.RemoveHighLights();
@@ -371,9 +392,10 @@ namespace GaltaVan.NetMemProfiler.Visualization
         }
 
         /// <summary>
-        /// Highlights the root paths of the sub graph that <paramref name="getPathGraph"/> returns.
+        /// Highlights the root paths of the sub graph that <paramref name="getPathGraph"/> returns; the
+        /// <paramref name="fixedLayers"/> keep their node order when the paths are grouped.
         /// </summary>
-        public AsyncOp HighLightRootPathAsync(Func<OpInfoToken, SubRootGraph<T>> getPathGraph)
+        public AsyncOp HighLightRootPathAsync(Func<OpInfoToken, SubRootGraph<T>> getPathGraph, GraphNode<T> stableItem = null, bool[] fixedLayers = null)
         {
             return this.ExecuteInteractiveTask(async opInfo =>
             {
@@ -382,13 +404,67 @@ namespace GaltaVan.NetMemProfiler.Visualization
                 this.BeginModify(false);
                 try
                 {
-                    await this.rootPathHighlighter.GroupAndHighlightRootPaths(pathGraph, null, null, opInfo);
+                    await this.rootPathHighlighter.GroupAndHighlightRootPaths(pathGraph, stableItem, fixedLayers, opInfo);
                 }
                 finally
                 {
                     this.EndModify();
                 }
             });
+        }
+
+        /// <summary>
+        /// Each layer of more than one node gets a pair of buttons at the height of its nodes.
+        /// </summary>
+        protected override void OnLayoutChanged(EventArgs e)
+        {
+            base.OnLayoutChanged(e);
+            this.UpdateLayerButtons();
+        }
+
+        private void UpdateLayerButtons()
+        {
+            var states = new List<NavigationButtonState>();
+            NodeLayer[] layers = this.VisualGraph != null ? this.GetNodeLayers(this.VisualGraph) : new NodeLayer[0];
+            for (int layer = 0; layer < layers.Length; layer++)
+            {
+                VisualNode[] nodes = this.GetOrderedNodes(layers[layer]);
+                if (nodes.Length > 1)
+                {
+                    int index = layer == this.navigationLayer ? this.navigationIndex : -1;
+                    RectangleD bounds = this.GetTargetNodeBounds(nodes[0]) ?? nodes[0].Bounds;
+                    states.Add(new NavigationButtonState(layer, bounds.CenterPoint.Y, index != 0, index < nodes.Length - 1));
+                }
+            }
+            this.ViewModel.LayerButtonState = states.ToArray();
+        }
+
+        private VisualNode[] GetOrderedNodes(NodeLayer layer)
+        {
+            return layer.Nodes.OrderBy(n => (this.GetTargetNodeBounds(n) ?? n.Bounds).X).ToArray();
+        }
+
+        /// <summary>
+        /// Steps to the node left or right of the last one navigated to in the layer (a first step
+        /// starts at the layer's far end) and highlights the root paths through it, keeping the
+        /// layer's node order.
+        /// </summary>
+        private void NavigateLayer(int layer, LayerButtonDirection direction)
+        {
+            NodeLayer[] layers = this.VisualGraph != null ? this.GetNodeLayers(this.VisualGraph) : new NodeLayer[0];
+            VisualNode[] nodes = layer < layers.Length ? this.GetOrderedNodes(layers[layer]) : new VisualNode[0];
+            int step = direction == LayerButtonDirection.Left ? -1 : 1;
+            int index = layer == this.navigationLayer ? this.navigationIndex + step : (step < 0 ? nodes.Length - 1 : 0);
+            RootGraph<T> fullGraph = this.fullRootGraph;
+            if (index < 0 || index >= nodes.Length || !(nodes[index].Data is GraphNode<T> node) || fullGraph == null)
+                return;
+
+            this.navigationLayer = layer;
+            this.navigationIndex = index;
+            var fixedLayers = new bool[layers.Length];
+            fixedLayers[layer] = true;
+            this.HighLightRootPathAsync(opInfo => fullGraph.GetRootPathInstances(fullGraph.GetMatchingNode(node)), node, fixedLayers);
+            this.UpdateLayerButtons();
         }
 
         private void SetCollapsedLevel(int level, bool addUndo)

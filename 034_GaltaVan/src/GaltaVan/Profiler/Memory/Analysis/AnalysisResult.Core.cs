@@ -295,13 +295,15 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
         private bool IsIgnored(AnalysisIssueId issueId, TypeInstance instance)
         {
-            if (instance == null)
+            if (instance == null || this.ignoredEvaluator == null)
                 return false;
 
-            return this.IsIgnored(
-                issueId,
-                instance.ManagedType,
-                instance.CallStack != null ? instance.CallStack.B : default(CallStackId));
+            if (this.issueSource == null)
+                this.issueSource = new IssueSource(this.comparison.PrimaryProcess, this.comparison);
+
+            // The instance itself, so that rules for instances and root paths can match it.
+            this.issueSource.Init(instance);
+            return this.ignoredEvaluator.IsIgnored(issueId, this.issueSource);
         }
 
         private bool IsIgnored(AnalysisIssueId issueId, ManagedType type, CallStackId callStackId)

@@ -55,5 +55,15 @@ namespace GaltaVan.Profiler.Memory.Analysis
             this.CallStack = this.callStack;
             this.Generation = -1;
         }
+
+        /// <summary>
+        /// Points the source at one instance: its type, allocation call stack and generation.
+        /// </summary>
+        internal void Init(TypeInstance instance)
+        {
+            this.Init(instance.ManagedType, instance.CallStack != null ? instance.CallStack.B : default(CallStackId));
+            this.TypeInstanceId = instance.InstanceId;
+            this.Generation = ProfilerComparison.GetGeneration(instance);
+        }
     }
 }
