@@ -31,7 +31,7 @@ namespace GaltaVan.Tests.Graph
         /// #1 is held by #2, held by #3 under a strong GC handle; #4 holds #1 too, under a weak
         /// handle only.
         /// </summary>
-        private static async Task<ProfilerComparison> CompareAsync(Action<ProfilerComparison> filter = null)
+        private static async Task<ProfilerComparison> CompareAsync(Action<ProfilerComparison> filter = null, Action<InstanceSnapshot, RuntimeType> more = null)
         {
             var session = new LoadedSession();
             session.Process = new ProfiledProcess(session, new ProcessHeader(new Data.ProcessHeader(), true));
@@ -44,6 +44,7 @@ namespace GaltaVan.Tests.Graph
             snapshot.AddInstance(Id(4), type, 10, InstanceState.Reachable, null, 0, Id(1));
             snapshot.AddRoot(Id(3), StrongHandle);
             snapshot.AddRoot(Id(4), WeakHandle);
+            more?.Invoke(snapshot, type);
             var primary = new SnapshotHeader(session, 1, "#1", SnapshotCollection.FullGC).AddProcess(ProfilerSession.MainProcessId, snapshot);
 
             var comparison = new ProfilerComparison(new EventInvoker((SynchronizationContext)null));
@@ -73,6 +74,28 @@ namespace GaltaVan.Tests.Graph
             Assert.Equal(new[] { 0, 1, 2 }, new[] { 1u, 2u, 3u }.Select(i => graph[Id(i)].ShortestDistance));
             Assert.Null(graph[Id(4)]);
             Assert.NotEqual(GraphElementType.None, graph.Contents & GraphElementType.ShortestPath);
+        }
+
+        [Fact]
+        public async Task TheGraphOfSeveralInstancesHoldsTheRootPathsOfEach()
+        {
+            // #5, of the same type as #1, is held at once by another strong handle: nearer than #1's root.
+            var otherHandle = new GCHandleRootReferrer(Id(102), RootFlags.None, new TypeInstanceId[0]);
+            var comparison = await CompareAsync(null, (snapshot, type) =>
+            {
+                snapshot.AddInstance(Id(5), type, 10, InstanceState.Reachable, null, 0);
+                snapshot.AddRoot(Id(5), otherHandle);
+            });
+            var instances = new[] { Id(1), Id(5) };
+            var builder = new RootGraphBuilder(comparison, instances, InstanceGraphRoots.All);
+
+            builder.AddShortestPathsOfEach(instances, false, new OpInfoToken(CancellationToken.None));
+
+            InstanceRootGraph graph = builder.RootGraph;
+            Assert.Equal(new RootReferrer[] { StrongHandle, otherHandle }, graph.RootNodes.Select(n => n.Root).OrderBy(r => r == otherHandle));
+            Assert.Equal(new[] { graph[Id(2)].Id }, graph[Id(3)].References);
+            Assert.Equal(new[] { graph[Id(1)].Id }, graph[Id(2)].References);
+            Assert.All(instances, id => Assert.Equal(new[] { graph.OriginItem.Id }, graph[id].References));
         }
 
         [Fact]

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection.Metadata;
+using System.Reflection.PortableExecutable;
 using System.Runtime.InteropServices;
 using GaltaVan.NetMemProfiler.VsIntegration;
 using Microsoft.VisualStudio.OLE.Interop;
@@ -37,6 +41,46 @@ namespace GaltaVan.Tests.VsIntegration
             {
                 Marshal.FreeCoTaskMem(pages[0].pElems);
             }
+        }
+
+        // Visual Studio creates each page by its class id, which only the package's ProvideObject
+        // registration gives it: an offered page without one can't be shown.
+        [Fact]
+        public void EveryOfferedPageIsRegisteredByThePackage()
+        {
+            var pages = new CAUUID[1];
+            ((ISpecifyPropertyPages)new ProjectProperties(null)).GetPages(pages);
+            try
+            {
+                var registered = RegisteredObjects().Select(n => typeof(ProjectProperties).Assembly.GetType(n.Split(',')[0]).GUID).ToList();
+                for (int i = 0; i < pages[0].cElems; i++)
+                    Assert.Contains((Guid)Marshal.PtrToStructure(new IntPtr(pages[0].pElems.ToInt64() + 16 * i), typeof(Guid)), registered);
+            }
+            finally
+            {
+                Marshal.FreeCoTaskMem(pages[0].pElems);
+            }
+        }
+
+        // Read from the metadata: under Mono the package type itself can't load (its fields hold WPF types).
+        private static List<string> RegisteredObjects()
+        {
+            var names = new List<string>();
+            using (var pe = new PEReader(File.OpenRead(typeof(ProjectProperties).Assembly.Location)))
+            {
+                var md = pe.GetMetadataReader();
+                var package = md.TypeDefinitions.Select(md.GetTypeDefinition).Single(t => md.GetString(t.Name) == "MemProfilerVSPackage");
+                foreach (var a in package.GetCustomAttributes().Select(md.GetCustomAttribute))
+                {
+                    var ctor = md.GetMemberReference((MemberReferenceHandle)a.Constructor);
+                    if (md.GetString(md.GetTypeReference((TypeReferenceHandle)ctor.Parent).Name) != "ProvideObjectAttribute")
+                        continue;
+                    var blob = md.GetBlobReader(a.Value);
+                    blob.ReadUInt16();
+                    names.Add(blob.ReadSerializedString());
+                }
+            }
+            return names;
         }
     }
 }

@@ -310,7 +310,7 @@ namespace GaltaVan.NetMemProfiler
         /// <summary>
         /// Keeps the user's defaults that outlive the run.
         /// </summary>
-        protected void SaveUserState()
+        protected internal void SaveUserState()
         {
             this.SaveDefaultFilters();
             this.SaveDefaultIgnoredIssues();

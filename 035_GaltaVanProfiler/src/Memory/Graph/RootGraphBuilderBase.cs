@@ -162,6 +162,23 @@ namespace GaltaVan.Profiler.Memory.Graph
             maxDepth = rootDistance - baseDepth;
         }
 
+        /// <summary>
+        /// Adds the shortest root paths of each instance, one search an instance (the graph of a set
+        /// of instances). An instance already on the graph lies on another's shortest path, whose
+        /// rest is its own.
+        /// </summary>
+        internal void AddShortestPathsOfEach(IEnumerable<TypeInstanceId> instances, bool includeWeakRoots, OpInfoToken opInfo)
+        {
+            using (this.SnapshotsLock.EnterRead())
+            {
+                foreach (TypeInstanceId id in instances)
+                {
+                    if (!this.rootGraph.ContainsItemNode(id))
+                        AddShortestPaths(new[] { id }, this.rootGraph, includeWeakRoots, null, 0, opInfo, out int maxDepth);
+                }
+            }
+        }
+
         private static ItemGraphNode<TypeInstanceId> AddPathNode(InstanceRootGraph graph, TypeInstanceId id, int distance,
             Dictionary<TypeInstanceId, ItemGraphNode<TypeInstanceId>> pathNodes, InstanceSet instanceSet)
         {

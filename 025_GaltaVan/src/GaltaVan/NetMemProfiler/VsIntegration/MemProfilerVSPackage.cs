@@ -78,6 +78,11 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
     [ProvideObject(typeof(GaltaVan.NetMemProfiler.VsIntegration.InstanceTrackingOptionsDialogPage))]
 
     [ProvideObject(typeof(GaltaVan.NetMemProfiler.VsIntegration.LaunchOptionsDialogPage))]
+    [ProvideObject(typeof(GaltaVan.NetMemProfiler.VsIntegration.SnapshotOptionsDialogPage))]
+    [ProvideObject(typeof(GaltaVan.NetMemProfiler.VsIntegration.SessionFileOptionsDialogPage))]
+    [ProvideObject(typeof(GaltaVan.NetMemProfiler.VsIntegration.RealTimeOptionsDialogPage))]
+    [ProvideObject(typeof(GaltaVan.NetMemProfiler.VsIntegration.MemLeakOptionsDialogPage))]
+    [ProvideObject(typeof(GaltaVan.NetMemProfiler.VsIntegration.InstanceDataCollectionOptionsDialogPage))]
     [ProvideObject(typeof(GaltaVan.NetMemProfiler.VsIntegration.ProjectProperties))]
 
     [ProvideAutoLoad("F1536EF8-92EC-443C-9ED7-FDADF150DA82")]
@@ -461,6 +466,20 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                             }
                             break;
                         }
+                        case PkgCmdIDList.IDC_START_PROJECT_ACTICE:
+                        {
+                            // Starting the active profiler project is the UICommand that the
+                            // application binds at the top level.
+                            using( GaltaVan.UI.CommandUpdater updater = GaltaVan.UI.UICommandManager.UpdateCommand( VsUiCommand.StartProjectActive, null, null ) )
+                            {
+                                olecmdf = UpdateCommandFlags( updater.Enabled, null );
+                                if( !updater.Visible )
+                                {
+                                    olecmdf |= OLECMDF.OLECMDF_INVISIBLE;
+                                }
+                            }
+                            break;
+                        }
                         case ((uint)PkgCmdIDList.cmdidShowProjectsWindow):
                         {
                             olecmdf |= OLECMDF.OLECMDF_SUPPORTED;
@@ -734,6 +753,11 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                                     break;
                                 }
                                 m_application.SaveProjectAs(project);
+                                break;
+                            }
+                            case PkgCmdIDList.IDC_START_PROJECT_ACTICE:
+                            {
+                                GaltaVan.UI.UICommandManager.InvokeCommand( VsUiCommand.StartProjectActive, null, null, null );
                                 break;
                             }
                             case PkgCmdIDList.cmdidShowProjectsWindow:
@@ -2464,6 +2488,19 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
             // You can close whenever you like. 
             canClose = true;
             return VSConstants.S_OK;
+        }
+
+        /// <summary>
+        /// Visual Studio closes the package on shutdown: the user's defaults are kept here, as the
+        /// standalone profiler keeps them when its main window closes.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if( disposing && m_application != null )
+            {
+                m_application.SaveUserState();
+            }
+            base.Dispose(disposing);
         }
 
         #endregion

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 
 using GaltaVan.Collections;
 using GaltaVan.Metadata.Managed;
@@ -20,6 +22,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
         private readonly TypeDetailsViewModel viewModel;
         private readonly TypeRootPathsBrowser rootPathsBrowser;
         private readonly TypeCallStacksBrowser callStacksBrowser;
+        private readonly GaltaVan.NetMemProfiler.Visualization.InstanceGraphPresenter instancesGraphPresenter;
 
         private ManagedType? m_selectedType;
         private TypeInstancesFilterDefinition? m_selectedFilter;
@@ -42,6 +45,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
             this.rootPathsBrowser = new TypeRootPathsBrowser(owner, this.viewModel.RootPathsBrowser);
             this.callStacksBrowser = new TypeCallStacksBrowser(owner, this.viewModel.CallStacksBrowser);
+            // The instances graph: the root paths of the shown instances combined.
+            this.instancesGraphPresenter = new GaltaVan.NetMemProfiler.Visualization.InstanceGraphPresenter(owner, this.viewModel.InstancesGraph);
+            this.instancesGraphPresenter.Settings = new GaltaVan.NetMemProfiler.Visualization.InstanceGraphSettings(this.Application.GetSettingsProvider("Graph"));
             // Saves the shown filter to the project or the default filters.
             this.viewModel.SaveFilterCommand = new DevExpress.Mvvm.DelegateCommand(
                 () => owner.SaveFilter(this.m_selectedFilter!), () => this.m_selectedFilter != null);
@@ -239,6 +245,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             this.callStacksBrowser.Type = filter;
 
             this.rootPathsBrowser.SetInstances(this.m_selectedFilter, null);
+            this.instancesGraphPresenter.SetOriginInstances(null);
             if (this.m_selectedType != null && this.Session != null)
             {
                 ManagedType type = this.m_selectedType;
@@ -253,8 +260,29 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         if (res.HasResult)
                         {
                             this.rootPathsBrowser.SetInstances(null, res.Result);
+                            this.instancesGraphPresenter.SetOriginInstances(res.Result);
                             this.ShowInstances(type, res.Result);
                         }
+                    }
+                });
+            }
+            else if (filter != null)
+            {
+                // The filter's instances in the primary snapshot, as the filter comparison counts
+                // them, for the instances graph.
+                ITypeInstancesFilter shownFilter = filter;
+                ProfilerComparison comparison = this.Comparison;
+                var filterOp = comparison.ExecuteReadTask(token => Task.Run(() => comparison.PrimarySnapshot.Instances.Instances
+                    .Where(instance => comparison.IsInstanceIncluded(shownFilter, instance.InstanceId))
+                    .Select(instance => instance.InstanceId).ToArray(), token.CancellationToken));
+                this.activeInstancesOp = filterOp;
+                filterOp.GetResult(res =>
+                {
+                    if (this.activeInstancesOp == filterOp)
+                    {
+                        this.activeInstancesOp = null;
+                        if (res.HasResult)
+                            this.instancesGraphPresenter.SetOriginInstances(res.Result);
                     }
                 });
             }

@@ -101,13 +101,21 @@ namespace GaltaVan.NetMemProfiler.Visualization
                 if (!EqualityComparer<T>.Default.Equals(this.originItem, value))
                 {
                     this.originItem = value;
-                    this.navigationLayer = -1;
-                    this.undoLevels.Clear();
-                    this.undoIndex = 0;
-                    this.collapsedLevel = InitialCollapsedHeight;
-                    this.RetrieveGraph(true);
+                    this.RetrieveOriginGraph();
                 }
             }
+        }
+
+        /// <summary>
+        /// Retrieves and shows the root graph of the origin anew, from the first collapsed level.
+        /// </summary>
+        protected void RetrieveOriginGraph()
+        {
+            this.navigationLayer = -1;
+            this.undoLevels.Clear();
+            this.undoIndex = 0;
+            this.collapsedLevel = InitialCollapsedHeight;
+            this.RetrieveGraph(true);
         }
 
         public RootGraph<T> FullRootGraph => this.fullRootGraph;
@@ -494,6 +502,8 @@ namespace GaltaVan.NetMemProfiler.Visualization
             T item = this.originItem;
             if (this.IsEmptyItem(item))
             {
+                // A graph still being built for the previous origin is not shown.
+                this.CancelLayout();
                 this.fullRootGraph = null;
                 this.collapsedRootGraph = null;
                 this.VisualGraph = null;

@@ -21,7 +21,8 @@ namespace GaltaVan.NetMemProfiler.Visualization
 {
     /// <summary>
     /// The instance graph of the type instance details: the root paths of the selected instance,
-    /// collapsed, with the reachable and held instances of the selected instance marked.
+    /// collapsed, with the reachable and held instances of the selected instance marked. It also
+    /// shows the instances graph of the type details (<see cref="SetOriginInstances"/>).
     /// </summary>
     public partial class InstanceGraphPresenter : GraphPresenter<TypeInstanceId>, IVisualGraphAppearanceProvider
     {
@@ -29,23 +30,41 @@ namespace GaltaVan.NetMemProfiler.Visualization
         private InstanceSet reachableInstances;
         private TypeInstanceId heldOrigin;
         private InstanceSet heldInstances;
+        private TypeInstanceId[] originInstances;
         private readonly ConditionalWeakTable<VisualGraphElement, string> fieldTexts = new ConditionalWeakTable<VisualGraphElement, string>();
 
         public InstanceGraphPresenter(ProfilerMainPresenter owner, DualGraphViewModel viewModel)
             : base(owner, viewModel)
         {
-            viewModel.IsInstanceGraph = true;
         }
 
         public new CollapsedInstanceRootGraph CollapsedRootGraph => (CollapsedInstanceRootGraph)base.CollapsedRootGraph;
 
+        /// <summary>
+        /// Shows the root paths of the instances combined (the instances graph of the type
+        /// details), above an empty origin; null or none shows the graph of the origin item.
+        /// </summary>
+        internal void SetOriginInstances(TypeInstanceId[] instances)
+        {
+            this.originInstances = instances != null && instances.Length > 0 ? instances : null;
+            this.RetrieveOriginGraph();
+        }
+
         protected override bool IsEmptyItem(TypeInstanceId item)
         {
-            return item == TypeInstanceId.Empty;
+            return item == TypeInstanceId.Empty && this.originInstances == null;
         }
 
         protected override RootGraph<TypeInstanceId> CreateRootGraph(TypeInstanceId originItem, OpInfoToken opInfo)
         {
+            TypeInstanceId[] instances = this.originInstances;
+            if (originItem == TypeInstanceId.Empty && instances != null)
+            {
+                var setBuilder = new RootGraphBuilder(this.Comparison, instances, this.Settings.IncludedRoots);
+                setBuilder.AddShortestPathsOfEach(instances, false, opInfo);
+                return setBuilder.RootGraph;
+            }
+
             var builder = new RootGraphBuilder(this.Comparison, originItem, this.Settings.IncludedRoots);
             builder.AddShortestRootPaths(false, opInfo);
             return builder.RootGraph;
@@ -194,6 +213,8 @@ namespace GaltaVan.NetMemProfiler.Visualization
             NameProvider nameProvider = this.NameProvider;
             switch (node.Data)
             {
+                case InstanceGraphNode originNode when originNode.SingleInstance == TypeInstanceId.Empty:
+                    return FormattedText.FromPlain(string.Format("{0:N0} instances", this.originInstances?.Length ?? 0));
                 case InstanceGraphNode instanceNode:
                     ManagedType type = this.Comparison.GetTypeInstance(instanceNode.SingleInstance)?.ManagedType;
                     string fieldText = labelPlacement == GraphLabelPlacement.InGraph && this.Settings.IncludeFieldNames == GraphFieldNames.InNode
