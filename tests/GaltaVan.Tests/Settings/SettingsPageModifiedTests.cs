@@ -5,7 +5,8 @@ using Xunit;
 namespace GaltaVan.Tests.Settings
 {
     // The settings dialog enables Apply from the pages' Changed event: loading settings into a
-    // page must not count as an edit, an edit of a field must.
+    // page must not count as an edit, an edit of a field must (and updates what the page derives
+    // from it).
     public class SettingsPageModifiedTests
     {
         [Fact]
@@ -22,6 +23,8 @@ namespace GaltaVan.Tests.Settings
             page.Settings.MemLeakAction = MemoryLeakAction.PerformActions;
             Assert.Equal(1, changed);
             Assert.True(page.IsModified);
+            // What the page derives from the settings follows the edit.
+            Assert.True(page.AreActionsEnabled);
         }
     }
 }

@@ -67,6 +67,7 @@ namespace GaltaVan.NetMemProfiler
             this.args = args;
             this.isConsole = isConsole;
             this.isOutOfProcServer = args.HasFlag(ArgFlags.OutOfProcServer);
+            this.HelpProvider = new ProfilerHelpViewer();
         }
 
         public override event EventHandler CurrentViewChanged
@@ -875,6 +876,72 @@ namespace GaltaVan.NetMemProfiler
 
                 // Null when the dialog is not confirmed.
                 return null;
+            }
+        }
+
+        /// <summary>
+        /// The standalone program's help: the topics of the help file beside the program.
+        /// </summary>
+        private sealed class ProfilerHelpViewer : IHelpProvider
+        {
+            private static string HelpFilePath => System.IO.Path.Combine(ProfilerFolders.GetProfilerBasePath(), "MemProfiler.chm");
+
+            public void ShowHelpContents()
+            {
+                System.Windows.Forms.Help.ShowHelp(null, HelpFilePath, HelpNavigator.TableOfContents);
+            }
+
+            public void ShowHelpTopic(string topicId)
+            {
+                try
+                {
+                    System.Windows.Forms.Help.ShowHelp(null, HelpFilePath, HelpNavigator.TopicId,
+                        GetHelpTopicIdFromName(topicId).ToString(System.Globalization.CultureInfo.InvariantCulture));
+                }
+                catch (Exception exc)
+                {
+                    if (ExceptionManager.IsFatalException(exc))
+                        throw;
+
+                    logger.Warn(string.Format("Failed to show Profiler help topic '{0}'", topicId), exc);
+                }
+            }
+
+            /// <summary>
+            /// Maps known topic names to help ids. An unknown name throws ArgumentException, which
+            /// ShowHelpTopic catches and logs.
+            /// </summary>
+            private static int GetHelpTopicIdFromName(string topicId)
+            {
+                switch (topicId)
+                {
+                    case "GaltaVan.NetMemProfiler.ApiAttach":
+                        return 2488;
+                    case "GaltaVan.NetMemProfiler.DisposeTracker":
+                        return 1594;
+                    case "GaltaVan.NetMemProfiler.HeapUtilizationTracker":
+                        return 1597;
+                    case "GaltaVan.NetMemProfiler.InstanceDateCollectionForm":
+                        return 1551;
+                    case "GaltaVan.NetMemProfiler.RealTimePage":
+                        return 1583;
+                    case "GaltaVan.NetMemProfiler.UnmanagedResourcesTracker":
+                        return 1599;
+                    case "GaltaVan.NetMemProfiler.InstanceFilters":
+                        return 2461;
+                    case "GaltaVan.NetMemProfiler.DisposableTypesClassification":
+                        return 1679;
+                    case "GaltaVan.NetMemProfiler.ProfilingLevelsSettings":
+                        return 2463;
+                    case "GaltaVan.NetMemProfiler.AppDomainsTracker":
+                        return 2502;
+                    case "GaltaVan.NetMemProfiler.InstanceTrackingSettings":
+                        return 2464;
+                    case "GaltaVan.NetMemProfiler.NmpCore":
+                        return 2485;
+                    default:
+                        throw new ArgumentException("Unknown topic id", "topicId");
+                }
             }
         }
     }

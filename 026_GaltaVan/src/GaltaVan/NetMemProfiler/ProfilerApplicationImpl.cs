@@ -314,6 +314,7 @@ namespace GaltaVan.NetMemProfiler
         {
             this.SaveDefaultFilters();
             this.SaveDefaultIgnoredIssues();
+            this.SaveDefaultCollectionRules();
             this.SaveDefaultRealTimeLayouts();
         }
 
@@ -605,7 +606,11 @@ namespace GaltaVan.NetMemProfiler
             {
                 await task.WaitForFinishedAsync(new AsyncOp(loadTask, opInfo), WaitBehavior.AlwaysEnableCancel, ErrorAction.ShowMessage);
                 if (task.Error == null && loadTask.Status == TaskStatus.RanToCompletion)
+                {
                     sessionPresenter.Comparison.PrimarySession = loadTask.Result;
+                    // An opened file joins the recent sessions that the start page lists.
+                    ProfilerHistories.SessionsHistory.AddString(sessionFile.FilePath);
+                }
             }
         }
 

@@ -127,7 +127,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             // The call stacks sub view's "Call stack details": the instances allocated at the
             // selected type call stack.
             this.callStacksViewModel.CallStackDetailsCommand = new DelegateCommand(
-                () => this.HandleShowDetailsCommand(m_callStacksBrowser.SelectedEntry),
+                () => this.callStacksView_CallStackDetailsClick(this, EventArgs.Empty),
                 () => this.callStacksViewModel.EnableCallStackDetails);
         }
 

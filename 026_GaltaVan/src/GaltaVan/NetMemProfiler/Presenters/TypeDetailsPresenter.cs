@@ -269,7 +269,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             else if (filter != null)
             {
                 // The filter's instances in the primary snapshot, as the filter comparison counts
-                // them, for the instances graph.
+                // them, for the root paths, the instances graph and the instances list.
                 ITypeInstancesFilter shownFilter = filter;
                 ProfilerComparison comparison = this.Comparison;
                 var filterOp = comparison.ExecuteReadTask(token => Task.Run(() => comparison.PrimarySnapshot.Instances.Instances
@@ -282,16 +282,21 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     {
                         this.activeInstancesOp = null;
                         if (res.HasResult)
+                        {
+                            this.rootPathsBrowser.SetInstances(this.m_selectedFilter, res.Result);
                             this.instancesGraphPresenter.SetOriginInstances(res.Result);
+                            this.ShowInstances(null, res.Result);
+                        }
                     }
                 });
             }
         }
 
         /// <summary>
-        /// Lists the instances in the instances grid, with the columns that their data calls for.
+        /// Lists the instances in the instances grid, with the columns that their data calls for;
+        /// a null type lists the instances of the shown filter.
         /// </summary>
-        private void ShowInstances(ManagedType type, TypeInstanceId[] instanceIds)
+        private void ShowInstances(ManagedType? type, TypeInstanceId[] instanceIds)
         {
             ReferencesOption referencesOption = this.viewModel.IncludeUnreachable
                 ? ReferencesOption.Default | ReferencesOption.IncludeUnreachable
@@ -302,7 +307,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             {
                 instances.Add(instanceId);
             }
-            this.viewModel.TypeInstancesList.SetInstances(type, instances, instances.SummaryFlags, TypeDetailsKind.Type, this.presentationData);
+            this.viewModel.TypeInstancesList.SetInstances(type, instances, instances.SummaryFlags, type != null ? TypeDetailsKind.Type : TypeDetailsKind.Filter, this.presentationData);
         }
 
         /// <summary>
@@ -407,6 +412,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             this.CancelInstancesOp();
             this.rootPathsBrowser.Dispose();
             this.callStacksBrowser.Dispose();
+            this.instancesGraphPresenter.Dispose();
             base.Dispose();
         }
     }

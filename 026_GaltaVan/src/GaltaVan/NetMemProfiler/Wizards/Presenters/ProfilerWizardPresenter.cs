@@ -395,6 +395,8 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
 						RealTimeLayouts.Assign( m_application.DefaultRealTimeLayouts );
 					}
 
+					// The pages' Help buttons show their topics through the host's help.
+					HelpProvider = m_application?.HelpProvider;
 					UpdateSettingsPages();
 				}
 			}

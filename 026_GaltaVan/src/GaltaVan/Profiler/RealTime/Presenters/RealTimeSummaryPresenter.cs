@@ -184,6 +184,14 @@ namespace GaltaVan.Profiler.RealTime.Presenters
                 }
             }
 
+            // The chosen layout is the one LoadLayouts selects next time (and the one a new
+            // session's copy of these layouts starts with).
+            var selected = this.viewModel.SelectedLayoutItem?.OriginalLayout;
+            if (selected != null && provider.DefaultStorage?.Storage.Collection.Contains(selected) == true)
+            {
+                provider.DefaultStorage.Storage.SelectedLayout = selected;
+            }
+
             provider.ApplyChanges();
         }
 

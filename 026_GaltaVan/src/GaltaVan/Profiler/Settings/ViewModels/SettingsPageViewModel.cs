@@ -37,7 +37,8 @@ namespace GaltaVan.Profiler.Settings.ViewModels
 
         /// <summary>
         /// Called when a field of the edited data has changed; marks the page modified and
-        /// refreshes its state, unless the change comes from a UI update.
+        /// refreshes what the page derives from the settings (OnSettingsChanged) and its state,
+        /// unless the change comes from a UI update.
         /// </summary>
         protected void SettingsFieldChanged()
         {
@@ -46,6 +47,7 @@ namespace GaltaVan.Profiler.Settings.ViewModels
 
             this.IsModified = true;
             this.Changed?.Invoke(this, EventArgs.Empty);
+            this.OnSettingsChanged();
             this.UpdateState();
         }
 
