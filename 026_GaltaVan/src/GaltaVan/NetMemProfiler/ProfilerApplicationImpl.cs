@@ -172,6 +172,7 @@ namespace GaltaVan.NetMemProfiler
         {
             this.dialogServices = new GaltaVan.Services.DialogServices();
             this.preferences = new UserPreferences();
+            this.LoadUserPreferences(this.preferences);
             this.temporarySessionFilesManager = new TemporarySessionFilesManager();
             this.sessionFileManager = new SessionFileManager(this.temporarySessionFilesManager);
             // The connection kinds are the exported ones; the servers come from each connection's settings.
@@ -316,6 +317,8 @@ namespace GaltaVan.NetMemProfiler
             this.SaveDefaultIgnoredIssues();
             this.SaveDefaultCollectionRules();
             this.SaveDefaultRealTimeLayouts();
+            this.SaveDefaultSettings();
+            this.SaveUserPreferences();
         }
 
         /// <summary>
@@ -326,6 +329,7 @@ namespace GaltaVan.NetMemProfiler
             _ = this.DefaultFilters;
             _ = this.DefaultIgnoredIssues;
             _ = this.DefaultRealTimeLayouts;
+            _ = this.DefaultSettings;
         }
 
         /// <summary>

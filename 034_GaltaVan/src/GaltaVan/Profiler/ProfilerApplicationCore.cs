@@ -28,8 +28,11 @@ namespace GaltaVan.Profiler
         private const string InstalledFiltersFileName = "DefaultFilters.xml";
         private const string DefaultCollectionRulesFileName = "DefaultInstanceDataCollectionRules.xml";
         private const string DefaultRealTimeLayoutsFileName = "DefaultRealTimeLayouts.xml";
+        private const string DefaultSettingsFileName = "DefaultSessionSettings.xml";
+        private const string PreferencesFileName = "UserPreferences.xml";
 
         private readonly SessionSettings defaultSettings = new SessionSettings();
+        private bool defaultSettingsRead;
         private DataCollectionRuleCollection defaultInstanceDataCollectionRules;
         private IgnoredIssuesCollection defaultIgnoredIssues;
         private FilterDefinitionCollection defaultFilters;
@@ -42,7 +45,23 @@ namespace GaltaVan.Profiler
 
         public event EventHandler FiltersChanged;
 
-        public override SessionSettings DefaultSettings => this.defaultSettings;
+        /// <summary>
+        /// The settings of new sessions: the user's saved ones, read on first use, else the
+        /// defaults of SessionSettings.
+        /// </summary>
+        public override SessionSettings DefaultSettings
+        {
+            get
+            {
+                if (!this.defaultSettingsRead)
+                {
+                    this.defaultSettingsRead = true;
+                    LoadSettings(UserFile(DefaultSettingsFileName), this.defaultSettings);
+                }
+
+                return this.defaultSettings;
+            }
+        }
 
         /// <summary>
         /// The instance data collection rules of new sessions: the user's saved ones, read on first
@@ -166,6 +185,44 @@ namespace GaltaVan.Profiler
             });
         }
 
+        /// <summary>
+        /// Reads settings written by SaveSettings (a SessionSettings element, as in project files)
+        /// into settings; false, leaving them as they are, when there is none or it can't be read.
+        /// </summary>
+        public static bool LoadSettings(string path, SessionSettings settings)
+        {
+            var saved = Load<GaltaVan.NetMemProfiler.Core.Serialization.SessionSettings>(path);
+            if (saved == null)
+                return false;
+
+            settings.Assign(new SessionSettings(saved));
+            return true;
+        }
+
+        public static void SaveSettings(string path, SessionSettings settings)
+        {
+            Save(path, settings.ToSerialized(new GaltaVan.NetMemProfiler.Core.Serialization.SessionSettings()));
+        }
+
+        /// <summary>
+        /// Reads preferences written by SavePreferences into preferences; false, leaving them as
+        /// they are, when there is none or it can't be read.
+        /// </summary>
+        public static bool LoadPreferences(string path, UserPreferences preferences)
+        {
+            var saved = Load<UserPreferences>(path);
+            if (saved == null)
+                return false;
+
+            preferences.Assign(saved);
+            return true;
+        }
+
+        public static void SavePreferences(string path, UserPreferences preferences)
+        {
+            Save(path, preferences);
+        }
+
         public ProfilerComparison CreateComparison()
         {
             return this.CreateComparison(new EventInvoker());
@@ -202,6 +259,24 @@ namespace GaltaVan.Profiler
         public void SaveDefaultRealTimeLayouts()
         {
             SaveRealTimeLayouts(UserFile(DefaultRealTimeLayoutsFileName), this.DefaultRealTimeLayouts);
+        }
+
+        public void SaveDefaultSettings()
+        {
+            SaveSettings(UserFile(DefaultSettingsFileName), this.DefaultSettings);
+        }
+
+        public void SaveUserPreferences()
+        {
+            SavePreferences(UserFile(PreferencesFileName), this.Preferences);
+        }
+
+        /// <summary>
+        /// Reads the user's saved preferences into preferences, the application's own.
+        /// </summary>
+        protected void LoadUserPreferences(UserPreferences preferences)
+        {
+            LoadPreferences(UserFile(PreferencesFileName), preferences);
         }
 
         public void NotifyIgnoredIssuesChanged()

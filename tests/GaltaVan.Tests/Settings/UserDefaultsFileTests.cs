@@ -1,0 +1,64 @@
+using System.IO;
+using GaltaVan.Metadata;
+using GaltaVan.NetMemProfiler;
+using GaltaVan.Profiler;
+using Xunit;
+
+namespace GaltaVan.Tests.Settings
+{
+    // The default session settings and the preferences edited in Options are kept in files beside
+    // the other user-state files; without a readable file they stay at their defaults.
+    public class UserDefaultsFileTests
+    {
+        private static string FreshPath(string name)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "user-defaults");
+            Directory.CreateDirectory(folder);
+            string path = Path.Combine(folder, name);
+            if (File.Exists(path))
+                File.Delete(path);
+            return path;
+        }
+
+        [Fact]
+        public void EditedDefaultSettingsReadBack_MissingFileKeepsDefaults()
+        {
+            string path = FreshPath("DefaultSessionSettings.xml");
+            var settings = new SessionSettings();
+            Assert.False(ProfilerApplicationCore.LoadSettings(path, settings));
+            Assert.Equal(new SessionSettings().InstanceTracking, settings.InstanceTracking);
+
+            settings.InstanceTracking = InstanceTracking.None;
+            settings.CollectRealTime = false;
+            settings.AutosaveFolder = @"C:\Sessions";
+            ProfilerApplicationCore.SaveSettings(path, settings);
+
+            var read = new SessionSettings();
+            Assert.True(ProfilerApplicationCore.LoadSettings(path, read));
+            Assert.Equal(InstanceTracking.None, read.InstanceTracking);
+            Assert.False(read.CollectRealTime);
+            Assert.Equal(@"C:\Sessions", read.AutosaveFolder);
+        }
+
+        [Fact]
+        public void EditedPreferencesReadBack_UnreadableFileKeepsDefaults()
+        {
+            string path = FreshPath("UserPreferences.xml");
+            File.WriteAllText(path, "not xml");
+            var preferences = new UserPreferences();
+            Assert.False(ProfilerApplicationCore.LoadPreferences(path, preferences));
+            Assert.True(preferences.MatchVsTheme);
+
+            preferences.MatchVsTheme = false;
+            preferences.Theme = "Dark";
+            preferences.SyntaxLanguage = SyntaxLanguage.FSharp;
+            ProfilerApplicationCore.SavePreferences(path, preferences);
+
+            var read = new UserPreferences();
+            Assert.True(ProfilerApplicationCore.LoadPreferences(path, read));
+            Assert.False(read.MatchVsTheme);
+            Assert.Equal("Dark", read.Theme);
+            Assert.Equal(SyntaxLanguage.FSharp, read.NameProvider.Language);
+        }
+    }
+}
