@@ -649,7 +649,7 @@ namespace GaltaVan.NetMemProfiler
                 Project = project,
                 LoadSymbols = project.Settings.LoadSymbols == SymbolLoad.Always
             };
-            this.StartProfilerAsync(presenter, new[] { project.StartInfo }, null, null, startSettings).Forget(this.HandleException);
+            this.StartProfilerAsync(presenter, new[] { project.StartInfo }, project.ConnectionInfo, null, startSettings).Forget(this.HandleException);
         }
 
         /// <summary>

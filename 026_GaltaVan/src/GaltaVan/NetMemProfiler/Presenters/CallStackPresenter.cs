@@ -51,7 +51,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     // implementation throws InvalidCastException.
                     ProfilerMainPresenter pb = (ProfilerMainPresenter)m_snapshotNavigator;
                     ((IDetailsPresenter)pb.CallStacksAndMethodsPresenter).Activate();
-                    pb.CallStacksAndMethodsPresenter.ActiveSubView = CallStacksAndMethodsSubView.CallStacks;
+                    pb.CallStacksAndMethodsPresenter.ActiveSubView = CallStacksAndMethodsSubView.Methods;
                     pb.CallStacksAndMethodsPresenter.GotoFunction(cs.Frame.Function);
                 }
             },

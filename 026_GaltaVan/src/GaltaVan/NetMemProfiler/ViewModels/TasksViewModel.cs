@@ -29,7 +29,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
             this.TaskGroups = new BulkObservableCollection<TasksGroup>(); 
 		}
 
-        public IProfilerGuide[] AvailableGuides { get; set; }
+        public virtual IProfilerGuide[] AvailableGuides { get; set; }
 
         public DelegateCommand<IProfilerGuide> GuideActivatedCommand { get; set; }
 

@@ -51,7 +51,7 @@ namespace GaltaVan.NetMemProfiler.Views
 
         /// <summary>
         /// The selected rows are the instances that "Show instance details" and the call stacks
-        /// follow.
+        /// follow; the listed rows (the list has no filter) are the ones it navigates through.
         /// </summary>
         private void InstancesList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -60,6 +60,7 @@ namespace GaltaVan.NetMemProfiler.Views
                 this.updatingSelection = true;
                 try
                 {
+                    viewModel.FilteredItems = this.instancesList.Items;
                     viewModel.Selection = new ArrayList(this.instancesList.SelectedItems);
                 }
                 finally

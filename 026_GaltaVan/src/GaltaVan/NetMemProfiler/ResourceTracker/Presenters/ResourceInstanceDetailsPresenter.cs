@@ -33,6 +33,12 @@ namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
             rootPathBrowser = new ResourceInstanceRootGraphListPresenter( owner, ViewModel.RootGraphList );
             callStackPresenter = new CallStackPresenter( this.Comparison, owner, ViewModel.CallStackFrames, this.Application?.DecompilerService);
             InitCommandBindings();
+            // The "Only include identified roots" box rebuilds the referrers of the shown instance.
+            ViewModel.PropertyChanged += ( s, e ) =>
+            {
+                if( e.PropertyName == nameof( ResourceInstanceDetailsViewModel.OnlyIncludeIdentifiedRoots ) )
+                    referrersPresenter.SetSelectedInstance( SelectedInstance, ViewModel.OnlyIncludeIdentifiedRoots );
+            };
         }
 
         public event EventHandler SelectedResourceChanged;

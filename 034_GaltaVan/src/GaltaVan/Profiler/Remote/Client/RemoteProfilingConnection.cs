@@ -55,7 +55,7 @@ namespace GaltaVan.Profiler.Remote.Client
             {
                 lock (this.syncRoot)
                 {
-                    if (!this.credentialsRequested && this.credentialsProvider != null && this.credentialsProvider.HasCredentials)
+                    if (!this.credentialsRequested && this.credentialsProvider != null)
                     {
                         this.credentialsRequested = true;
                         this.credentials = this.credentialsProvider.GetCredentials(null, RemoteConnectionErrorType.None);

@@ -7,7 +7,8 @@ namespace GaltaVan.Profiler.Remote.Client
 {
     /// <summary>
     /// The kinds of remote connection the profiler knows and the connections made through them;
-    /// a connection to the same server through the same kind is made once and shared.
+    /// a connection to the same server through the same kind and credentials provider is made
+    /// once and shared.
     /// </summary>
     public class RemoteProfilingManager
     {
@@ -31,7 +32,8 @@ namespace GaltaVan.Profiler.Remote.Client
 
         /// <summary>
         /// The connection of the given type to the server that the settings name; an existing one
-        /// when a connection of that type already reaches the same server.
+        /// when a connection of that type already reaches the same server with the same
+        /// credentials provider.
         /// </summary>
         public RemoteProfilingConnection CreateConnection(RemoteProfilingConnectionType connectionType, RemoteProfilingConnectionSettings settings, IRemoteProfilingCredentialsProvider credentialsProvider)
         {
@@ -42,7 +44,7 @@ namespace GaltaVan.Profiler.Remote.Client
             lock (this.connections)
             {
                 RemoteProfilingConnection existing = this.connections.FirstOrDefault(
-                    c => c.ConnectionType == connectionType && c.Name == connection.Name);
+                    c => c.ConnectionType == connectionType && c.Name == connection.Name && c.CredentialsProvider == credentialsProvider);
                 if (existing != null)
                     return existing;
 
