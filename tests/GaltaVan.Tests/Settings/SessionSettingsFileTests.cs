@@ -1,3 +1,4 @@
+using System.IO;
 using GaltaVan.Profiler;
 using Xunit;
 using Data = GaltaVan.NetMemProfiler.Core.Serialization;
@@ -30,6 +31,39 @@ namespace GaltaVan.Tests.Settings
             var settings = new SessionSettings(new Data.SessionSettings { HaltThread = false });
 
             Assert.False(settings.MemLeakHaltThread);
+        }
+
+        [Fact]
+        public void PeakThresholdAndCallStackOptionsSurviveTheSettingsFile()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "session-settings-peak.xml");
+            var settings = new SessionSettings { PeakMemoryTreshold = 42 };
+            settings.CallStacksSettings.PerformNativeStackWalk = true;
+            settings.CallStacksSettings.MaxStackDepth = 64;
+            ProfilerApplicationCore.SaveSettings(path, settings);
+
+            var read = new SessionSettings();
+            Assert.True(ProfilerApplicationCore.LoadSettings(path, read));
+            Assert.Equal(42, read.PeakMemoryTreshold);
+            Assert.True(read.CallStacksSettings.PerformNativeStackWalk);
+            Assert.Equal(64, read.CallStacksSettings.MaxStackDepth);
+
+            settings.CallStacksSettings.MaxStackDepth = null;
+            ProfilerApplicationCore.SaveSettings(path, settings);
+            Assert.True(ProfilerApplicationCore.LoadSettings(path, read));
+            Assert.Null(read.CallStacksSettings.MaxStackDepth);
+        }
+
+        [Fact]
+        public void ProjectWithNoCollectionRulesReadsBack()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "no-rules.prfproj");
+            var rules = new GaltaVan.Profiler.Memory.DataCollectionRuleCollection(false) { CollectInstances = false };
+            new ProfilerProject(new ProfileProcessStartInfo(), new SessionSettings(), rules).Save(path);
+
+            var read = new ProfilerProject(path);
+            Assert.Empty(read.InstanceDataCollectionRules);
+            Assert.False(read.InstanceDataCollectionRules.CollectInstances);
         }
     }
 }

@@ -72,7 +72,7 @@ namespace GaltaVan.Profiler
             this.enableResourceTracker = data.EnableResourceTracker;
             this.enableNativeProfiling = data.EnableNativeProfiling;
             this.trackPeakMemory = data.TrackPeakMemory;
-            this.peakMemoryTreshold = data.PeakMemoryTreshold;
+            this.peakMemoryTreshold = data.PeakMemoryTreshold ?? data.PeakMemoryThreshold;
             this.appDomainThreadTracking = (AppDomainThreadTracking)data.AppDomainThreadTracking;
             this.sessionEndAction = (SessionEndAction)data.SessionEndAction;
             this.memLeakAction = (MemoryLeakAction)data.MemoryLeakAction;
@@ -94,6 +94,8 @@ namespace GaltaVan.Profiler
             this.sendSessionForTestSession = (SendProfilerSession)data.SendSessionForTestSession;
             this.sendSessionForTestCase = (SendProfilerSession)data.SendSessionForTestCase;
             this.testCaseSessionFilePath = data.TestCaseSessionFilePath;
+            this.CallStacksSettings.PerformNativeStackWalk = data.PerformNativeStackWalk;
+            this.CallStacksSettings.MaxStackDepth = data.MaxStackWalkDepth != int.MaxValue ? data.MaxStackWalkDepth : (int?)null;
         }
 
         /// <summary>
@@ -114,6 +116,7 @@ namespace GaltaVan.Profiler
             data.EnableNativeProfiling = this.enableNativeProfiling;
             data.TrackPeakMemory = this.trackPeakMemory;
             data.PeakMemoryTreshold = this.peakMemoryTreshold;
+            data.PeakMemoryThreshold = this.peakMemoryTreshold ?? data.PeakMemoryThreshold;
             data.AppDomainThreadTracking = (Data.AppDomainThreadTracking)this.appDomainThreadTracking;
             data.SessionEndAction = (Data.SessionEndAction)this.sessionEndAction;
             data.MemoryLeakAction = (Data.MemoryLeakAction)this.memLeakAction;
@@ -135,6 +138,8 @@ namespace GaltaVan.Profiler
             data.SendSessionForTestSession = (Data.SendProfilerSession)this.sendSessionForTestSession;
             data.SendSessionForTestCase = (Data.SendProfilerSession)this.sendSessionForTestCase;
             data.TestCaseSessionFilePath = this.testCaseSessionFilePath;
+            data.PerformNativeStackWalk = this.CallStacksSettings.PerformNativeStackWalk;
+            data.MaxStackWalkDepth = this.CallStacksSettings.MaxStackDepth ?? int.MaxValue;
             return data;
         }
 

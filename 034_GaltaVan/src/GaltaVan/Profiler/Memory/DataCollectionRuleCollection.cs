@@ -75,7 +75,7 @@ namespace GaltaVan.Profiler.Memory
         internal DataCollectionRuleCollection(InstanceDataCollectionRulesCollection serData)
         {
             this.collectInstanceData = serData.CollectInstanceData;
-            foreach (InstanceDataCollectionRule serRule in serData.InstanceDataCollectionRules)
+            foreach (InstanceDataCollectionRule serRule in serData.InstanceDataCollectionRules ?? new InstanceDataCollectionRule[0])
             {
                 this.Add(new DataCollectionRule(serRule));
             }
