@@ -626,6 +626,14 @@ namespace DevExpress.XtraBars.Docking
 	}
 
 	/// <summary>A dock panel: a Panel docked on its form's side, holding a ControlContainer (or child panels as tabs).</summary>
+	/// <summary>The layout of a dock panel: its size while docked.</summary>
+	public class DockLayout
+	{
+		readonly DockPanel panel;
+		internal DockLayout(DockPanel panel) { this.panel = panel; }
+		public Size Size { get { return panel.Size; } set { panel.Size = value; } }
+	}
+
 	public class DockPanel : Panel
 	{
 		DockingStyle dock = DockingStyle.Float;
@@ -640,6 +648,8 @@ namespace DevExpress.XtraBars.Docking
 		}
 		public Guid ID { get; set; }
 		public DockManager DockManager { get; internal set; }
+		/// <summary>The panel's layout: its docked size.</summary>
+		public DockLayout DockLayout { get { return new DockLayout(this); } }
 		public new DockingStyle Dock
 		{
 			get { return dock; }

@@ -37,6 +37,9 @@ namespace DevExpress.XtraEditors
 		public XtraForm() { lookAndFeel = new UserLookAndFeel(this); }
 		public UserLookAndFeel LookAndFeel { get { return lookAndFeel; } }
 		public AppearanceObject Appearance { get; } = new AppearanceObject();
+		/// <summary>The form's background image and its layout, as the designer stores them.</summary>
+		public ImageLayout BackgroundImageLayoutStore { get { return BackgroundImageLayout; } set { BackgroundImageLayout = value; } }
+		public Image BackgroundImageStore { get { return BackgroundImage; } set { BackgroundImage = value; } }
 	}
 
 	public class XtraScrollableControl : Panel
@@ -1304,7 +1307,7 @@ namespace DevExpress.XtraEditors.DXErrorProvider
 	public enum ErrorType { None, Default, Information, Warning, Critical, User1, User2, User3, User4, User5, User6, User7, User8, User9 }
 
 	/// <summary>Shows error icons beside controls through a WinForms ErrorProvider.</summary>
-	public class DXErrorProvider : Component
+	public class DXErrorProvider : Component, ISupportInitialize
 	{
 		readonly ErrorProvider provider = new ErrorProvider();
 		public DXErrorProvider() { }
@@ -1326,6 +1329,8 @@ namespace DevExpress.XtraEditors.DXErrorProvider
 		}
 		public bool HasErrors { get { return false; } }
 		public void ClearErrors() { provider.Clear(); }
+		public void BeginInit() { }
+		public void EndInit() { }
 		protected override void Dispose(bool disposing) { if (disposing) provider.Dispose(); base.Dispose(disposing); }
 	}
 }

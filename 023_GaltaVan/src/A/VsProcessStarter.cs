@@ -134,5 +134,17 @@ namespace A
 
             return EK.P(startedProcess.ProcessInfo);
         }
+
+        /// <summary>
+        /// The debugger of the development environment is told of a snapshot through the session's
+        /// snapshot callback (VsSnapshotCallback), so nothing is done here.
+        /// </summary>
+        public void BeginCollectSnapshot(int processId)
+        {
+        }
+
+        public void EndCollectSnapshot()
+        {
+        }
     }
 }

@@ -1,6 +1,6 @@
-namespace MemProfilerStandalone {
+namespace GaltaVan.Profiler {
     
-    internal class ProfilerException : System.ApplicationException {
+    public partial class ProfilerException : System.ApplicationException {
         
         internal ProfilerException() {
         }

@@ -43,9 +43,9 @@ namespace NetMemProfilerNS
             for( int i = 0 ; i < snapHeaders.Length ; ++i )
             {
                 SnapshotHeader snapHeader = snapHeaders[i];
-                // GC snapshots start out selected for saving, and all other header types start out
-                // unselected.
-                selControls[i] = new SnapShotSelectionControl( this, snapHeader, snapHeader.HeaderType == SnapShotHeaderType.GCSnapshot );
+                // The session's file snapshots start out selected for saving, and the Empty header
+                // starts out unselected.
+                selControls[i] = new SnapShotSelectionControl( this, snapHeader, snapHeader.HeaderType == SnapShotHeaderType.File );
                 selControls[i].Location = new Point( 0, totalHeight );
                 totalHeight += selControls[i].Height - SystemInformation.BorderSize.Height;
             }

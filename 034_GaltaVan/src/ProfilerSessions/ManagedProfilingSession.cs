@@ -67,7 +67,7 @@ namespace ProfilerSessions
 
         public override async Task StartAsync(TimeSpan timeout, OpInfoToken token)
         {
-            using (AcquireModifyLock()) {
+            using (CE()) {
                 token.Start("Starting session", ProgressType.Unknown, false);
                 var operations = OperationTracker;
                 using (operations.BeginOperation()) {
@@ -82,7 +82,7 @@ namespace ProfilerSessions
 
         public override async Task StopAsync(OpInfoToken token)
         {
-            using (SessionStateLock.AcquireModifyLock()) {
+            using (UQ.NS()) {
                 token.Start("Stopping session", ProgressType.Unknown, false);
                 // The registrations are made before the background stop starts, so a cancel during
                 // the stop reaches every process session.
@@ -132,7 +132,7 @@ namespace ProfilerSessions
             OpInfoToken token)
         {
             token.Start("Collecting snapshot", true);
-            using (AcquireModifyLock()) {
+            using (CE()) {
                 // A null or empty process list means all processes currently profiled.
                 if (processes == null || processes.Count == 0) {
                     processes = GetProfiledProcesses();
@@ -155,7 +155,7 @@ namespace ProfilerSessions
 
         public override Task CollectPendingPeakSnapshotAsync(OpInfoToken token)
         {
-            using (AcquireModifyLock()) {
+            using (CE()) {
                 token.Start("Collecting peak snapshot", ProgressType.Unknown, false);
                 ProfiledProcess[] processes = GetProfiledProcesses();
                 // The lock covers only the gathering of processes. The returned task runs after
@@ -202,7 +202,7 @@ namespace ProfilerSessions
         public override bool HasDebugSnapshot(int snapshotId)
         {
             bool hasSnapshot;
-            using (AcquireSlimReadLock()) {
+            using (EnterRead()) {
                 // An unknown id leaves hasSnapshot at its default of false.
                 debugSnapshots.TryGetValue(snapshotId, out hasSnapshot);
             }
@@ -234,7 +234,7 @@ namespace ProfilerSessions
         public override ProcessInfo GetProcessInfo(SessionProcessId sessionProcessId)
         {
             ProcessInfo processInfo;
-            using (AcquireSlimReadLock()) {
+            using (EnterRead()) {
                 ProcessSession session = FindProcessData(sessionProcessId);
                 processInfo = session != null ? session.ProcessInfo : null;
             }
@@ -274,7 +274,7 @@ namespace ProfilerSessions
 
         public override void InvalidateDebugSnapshot(int snapshotId)
         {
-            using (AcquireSessionLock()) {
+            using (EnterWrite()) {
                 // Debug snapshots are dropped only while the session is running.
                 if (State == ActiveSessionState.Running) {
                     debugSnapshots.Remove(snapshotId);
@@ -284,7 +284,7 @@ namespace ProfilerSessions
 
         public override void QuickStop()
         {
-            using (AcquireModifyLock()) {
+            using (CE()) {
                 QuickStopCore();
             }
         }
@@ -299,7 +299,7 @@ namespace ProfilerSessions
                 ProcessSession[] sessions;
                 // The sessions are copied under the read lock, so PrepareStop and the stop run
                 // without holding it.
-                using (AcquireSlimReadLock()) {
+                using (EnterRead()) {
                     sessions = activeSessions.ToArray();
                 }
                 foreach (ProcessSession session in sessions) {
@@ -311,14 +311,14 @@ namespace ProfilerSessions
 
         public override void ResetPeakSnapshot()
         {
-            using (AcquireSessionLock()) {
+            using (EnterWrite()) {
                 foreach (ProfiledProcess process in GetProfiledProcesses()) {
                     process.ResetPeakSnapshot(null);
                 }
             }
 
             ProcessSession[] sessions;
-            using (AcquireSlimReadLock()) {
+            using (EnterRead()) {
                 sessions = activeSessions.ToArray();
             }
             foreach (ProcessSession session in sessions) {
@@ -426,8 +426,8 @@ namespace ProfilerSessions
                 }
             }
 
-            RuntimeVersionMismatchEventArgs e = new RuntimeVersionMismatchEventArgs(this,
-                                                         MemoryDumpInfo,
+            RuntimeVersionMismatchEventArgs e = new RuntimeVersionMismatchEventArgs(MemoryDumpInfo,
+                                                         dataAccessLibraryName,
                                                          canRetry);
 
             OnRuntimeVersionMismatch(e);
@@ -481,12 +481,12 @@ namespace ProfilerSessions
         /// </summary>
         internal bool HandleMemoryLeaks(ProfiledProcess process, MemoryLeak[] leaks)
         {
-            process.SetMemoryLeaks(leaks);
+            process.AddMemoryLeaks(leaks);
 
             switch (Settings.MemLeakAction) {
                 case MemoryLeakAction.AskUser:
                     if (SessionCallbacks != null) {
-                        AsyncContext.BeginInvokeAlways(new Action(() => SessionCallbacks.MemoryLeaksDetected(process, leaks)));
+                        EventInvoker.BeginInvokeAlways(new Action(() => SessionCallbacks.MemoryLeaksDetected(process, leaks)));
                         return false;
                     }
                     return true;
@@ -512,7 +512,7 @@ namespace ProfilerSessions
         internal override void DisposeProcesses()
         {
             bool needsStop = false;
-            using (AcquireSlimReadLock()) {
+            using (EnterRead()) {
                 if (state == ActiveSessionState.Running || state == ActiveSessionState.Starting) {
                     needsStop = true;
                 }
@@ -523,7 +523,7 @@ namespace ProfilerSessions
             }
 
             ProcessSession[] sessions;
-            using (AcquireSessionLock()) {
+            using (EnterWrite()) {
                 if (activeSessions != null) {
                     sessions = activeSessions.ToArray();
                     activeSessions.Clear();
@@ -545,7 +545,7 @@ namespace ProfilerSessions
         {
             base.ApplyPeakMemorySettings();
 
-            using (AcquireSessionLock()) {
+            using (EnterWrite()) {
                 foreach (ProcessSession process in activeSessions) {
                     if (process != null) {
                         process.ResetMemThresholds(Settings.TrackPeakMemory, Settings.PeakMemoryTreshold);
@@ -565,7 +565,7 @@ namespace ProfilerSessions
         /// Blocks the calling thread until the callback sets the event. Without callbacks, it
         /// returns at once.
         /// </summary>
-        internal override void WaitForBackgroundWork(AsyncOp asyncOp)
+        internal override void BQ(AsyncOp asyncOp)
         {
             if (SessionCallbacks != null) {
                 using (ManualResetEvent resetEvent = new ManualResetEvent(false)) {
@@ -606,7 +606,7 @@ namespace ProfilerSessions
                 bool cancelled = false;
                 // A session can be started only once; a second call fails here and, through the
                 // catch below, quick-stops the session.
-                if (state != ActiveSessionState.NotStarted) {
+                if (state != ActiveSessionState.Idle) {
                     throw new InvalidOperationException("Session already started.");
                 }
 
@@ -946,7 +946,7 @@ namespace ProfilerSessions
                 }
             }
 
-            using (AcquireSessionLock()) {
+            using (EnterWrite()) {
                 if (state != ActiveSessionState.Running && state != ActiveSessionState.Starting) {
                     return null;
                 }
@@ -1061,7 +1061,7 @@ namespace ProfilerSessions
                 if (collecting) {
                     OnSnapshotCollecting(token);
                     OnPeakSnapshotChanged(EventArgs.Empty);
-                    NotifySnapshotsChanged();
+                    TB();
                 }
             }
         }
@@ -1121,7 +1121,7 @@ namespace ProfilerSessions
         private void SetState(ActiveSessionState newState)
         {
             bool changed = false;
-            using (AcquireSessionLock()) {
+            using (EnterWrite()) {
                 if (state != newState) {
                     state = newState;
                     OnStateChanged(state);
@@ -1153,7 +1153,7 @@ namespace ProfilerSessions
                     }
                 } else {
                     DateTime now = DateTime.Now;
-                    if (gcType == SnapshotCollection.DebugSnapshot) {
+                    if (gcType == SnapshotCollection.SessionDebugSnapshot) {
                         name = string.Format("Debug snapshot at {0:d} {1:t}", now, now);
                     } else {
                         name = string.Format("Snapshot {0} at {1:d} {2:t}", snapshotCounter, now, now);
@@ -1171,7 +1171,7 @@ namespace ProfilerSessions
         private void AutoCollectCallback()
         {
             Log.Info("autoCollect_Callback enter");
-            using (AcquireSlimReadLock()) {
+            using (EnterRead()) {
                 if (State != ActiveSessionState.Running || autoCollectTimer == null) {
                     Log.Info("Session no longer running, aborting auto collect.");
                     return;
@@ -1179,7 +1179,7 @@ namespace ProfilerSessions
             }
 
             bool collect = false;
-            using (AcquireSessionLock()) {
+            using (EnterWrite()) {
                 Log.Info("Disposing autocollect timer.");
                 if (autoCollectTimer != null) {
                     collect = true;
@@ -1232,7 +1232,7 @@ namespace ProfilerSessions
                             token.Start(string.Format(CultureInfo.CurrentCulture, "Collecting automatic snapshot #{0}", autoCollectCount), false);
 
                             ProfiledProcess[] processes;
-                            using (AcquireSlimReadLock()) {
+                            using (EnterRead()) {
                                 processes = GetProfiledProcesses();
                             }
 
@@ -1240,7 +1240,7 @@ namespace ProfilerSessions
                             Log.Info("Snapshot auto collected asynchronously.");
 
                             bool continueCollecting;
-                            using (AcquireSlimReadLock()) {
+                            using (EnterRead()) {
                                 // Dump imports never re-arm the timer, because the dump cannot
                                 // change.
                                 continueCollecting = State == ActiveSessionState.Running
@@ -1304,7 +1304,7 @@ namespace ProfilerSessions
                     }
                 }
                 if (Settings.MemLeakStartUI && SessionCallbacks != null) {
-                    AsyncContext.BeginInvokeAlways(new Action(SessionCallbacks.StartUIRequested));
+                    EventInvoker.BeginInvokeAlways(new Action(SessionCallbacks.StartUIRequested));
                 }
             } catch (Exception ex) {
                 if (ExceptionManager.UnexpectedException(ex)) {
@@ -1324,7 +1324,7 @@ namespace ProfilerSessions
 
             List<SnapshotHeader> removedSnapshots = new List<SnapshotHeader>();
             foreach (SnapshotHeader header in SessionFile.GetSnapshotHeaders()) {
-                if (header.SnapshotGC == SnapshotCollection.DebugSnapshot) {
+                if (header.SnapshotGC == SnapshotCollection.SessionDebugSnapshot) {
                     SessionFile.RemoveSnapshot(header);
                     removedSnapshots.Add(header);
                 }
@@ -1357,7 +1357,7 @@ namespace ProfilerSessions
         /// </summary>
         private void UpdateAutoCollectTimer()
         {
-            using (AcquireSessionLock()) {
+            using (EnterWrite()) {
                 if (Settings.AutoCollectSnapshots) {
                     if (autoCollectTimer == null || autoCollectInterval != TimeSpan.FromMinutes(Settings.AutoCollectInterval)) {
                         if (autoCollectTimer != null) {
@@ -1398,7 +1398,7 @@ namespace ProfilerSessions
 
         private void ApplyInstanceDataCollectionRules()
         {
-            using (AcquireSessionLock()) {
+            using (EnterWrite()) {
                 // The flag is cleared even when nothing was applied. Each session receives its own
                 // clone of the rules.
                 if (instanceRulesChanged) {
@@ -1417,12 +1417,12 @@ namespace ProfilerSessions
         private void UpdateDebugLibraryPath()
         {
             if (!string.IsNullOrEmpty(tempLibraryFile)) {
-                TempFileFactory.DeleteFile(tempLibraryFile);
+                TemporaryFileManager.RemoveTemporaryFile(tempLibraryFile);
                 tempLibraryFile = null;
             }
 
             if (!string.IsNullOrEmpty(tempLibraryFolder)) {
-                TempFileFactory.DeleteFolder(tempLibraryFolder);
+                TemporaryFileManager.RemoveTemporaryFolder(tempLibraryFolder);
                 tempLibraryFolder = null;
             }
 
@@ -1430,7 +1430,7 @@ namespace ProfilerSessions
             if (dataAccessLibrarySettings != null) {
                 switch (dataAccessLibrarySettings.Location) {
                     case DataAccessLibraryLocation.MicrosoftSymbolStore:
-                        debugLibraryPath = SymbolLocationSettings.GetDebugLibraryFolder(dataAccessLibrarySettings.SymbolStoreCacheFolder);
+                        debugLibraryPath = dataAccessLibrarySettings.SymbolStoreCacheFolder;
                         break;
                     case DataAccessLibraryLocation.SpecifiedFile:
                         string specifiedFile = dataAccessLibrarySettings.SpecifiedFile;
@@ -1438,7 +1438,7 @@ namespace ProfilerSessions
                             try {
                                 System.Diagnostics.FileVersionInfo versionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(specifiedFile);
                                 bool is64Bit = DebuggingTools.Is64BitImage(specifiedFile);
-                                tempLibraryFolder = TempFileFactory.CreateFolder();
+                                tempLibraryFolder = TemporaryFileManager.CreateTemporaryFolder();
                                 string fileName;
                                 if (string.IsNullOrEmpty(dataAccessLibraryName)) {
                                     // The file name is built from the image architecture and the
@@ -1456,7 +1456,7 @@ namespace ProfilerSessions
                                 tempLibraryFile = Path.Combine(tempLibraryFolder, fileName);
                                 // The file is registered before the copy, so the temporary file
                                 // factory knows about a partly written file.
-                                TempFileFactory.RegisterFile(tempLibraryFile);
+                                TemporaryFileManager.AddTemporaryFile(tempLibraryFile);
                                 File.Copy(specifiedFile, tempLibraryFile, true);
                                 debugLibraryPath = tempLibraryFolder;
                             } catch (Exception ex) {
@@ -1473,7 +1473,7 @@ namespace ProfilerSessions
 
         private void UpdateProfilingIndicator()
         {
-            using (AcquireSessionLock()) {
+            using (EnterWrite()) {
                 bool active = State == ActiveSessionState.Starting || State == ActiveSessionState.Running;
                 // Activate and Deactivate are called only on a transition, so the calls stay
                 // paired.

@@ -1,38 +1,38 @@
-namespace Plots
+namespace GaltaVan.UI.Plots
 {
     /// <summary>
     /// Outer edges of an axis plus its inner low and high extents and the widths of the lines at
     /// each end.
     /// </summary>
-    public sealed class AxisBounds
+    public sealed class ExtraAxisSize
     {
         public override string ToString()
         {
-            return "left=" + Left + ", right=" + Right + ", top=" + Top + ", bottom=" + Bottom + ", inLow=" + InLow + ", inHigh=" + InHigh
-			+ ", lowAxisLineWidth=" + LowAxisLineWidth + ", highAxisLineWidth=" + HighAxisLineWidth;
+            return "left=" + left + ", right=" + right + ", top=" + top + ", bottom=" + bottom + ", inLow=" + inLow + ", inHigh=" + inHigh
+			+ ", lowAxisLineWidth=" + lowAxisLineWidth + ", highAxisLineWidth=" + highAxisLineWidth;
 		}
-        internal AxisBounds( float left, float top, float right, float bottom, float inLow, float inHigh, int lowAxisLineWidth, int highAxisLineWidth )
+        internal ExtraAxisSize( float left, float top, float right, float bottom, float inLow, float inHigh, int lowAxisLineWidth, int highAxisLineWidth )
         {
-			Left = left;
-			Top = top;
-			Right = right;
-			Bottom = bottom;
-			InLow = inLow;
-			InHigh = inHigh;
-			LowAxisLineWidth = lowAxisLineWidth;
-			HighAxisLineWidth = highAxisLineWidth;
+			this.left = left;
+			this.top = top;
+			this.right = right;
+			this.bottom = bottom;
+			this.inLow = inLow;
+			this.inHigh = inHigh;
+			this.lowAxisLineWidth = lowAxisLineWidth;
+			this.highAxisLineWidth = highAxisLineWidth;
 		}
 
-        internal AxisBounds()
+        internal ExtraAxisSize()
         {
         }
-        internal float Left;
-        internal float Right;
-        internal float Top;
-        internal float Bottom;
-        internal float InLow;
-        internal float InHigh;
-        internal float LowAxisLineWidth;
-        internal float HighAxisLineWidth;
+        internal float left;
+        internal float right;
+        internal float top;
+        internal float bottom;
+        internal float inLow;
+        internal float inHigh;
+        internal float lowAxisLineWidth;
+        internal float highAxisLineWidth;
     }
 }

@@ -1,26 +1,26 @@
 using System.Drawing.Drawing2D;
-using PlotCore;
+using GaltaVan.Drawing;
 
 using D=System.Drawing;
 
-namespace Plots
+namespace GaltaVan.UI
 {
     /// <summary>
     /// Pen description that caches one GDI+ pen. Changing any property disposes the cached pen, so
     /// the next Get call rebuilds it.
     /// </summary>
-    public sealed class LinePen
+    public sealed partial class PenDescr
     {
         private D.Color color;
         private float width;
         private D.GraphicsUnit unit;
         private DashStyle dashStyle;
 
-        public LinePen()
+        public PenDescr()
         {
         }
 
-        public LinePen(LinePen linePen)
+        public PenDescr(PenDescr linePen)
         {
             color = linePen.color;
             dashStyle = linePen.dashStyle;
@@ -30,19 +30,19 @@ namespace Plots
             // The copy gets its own clone of the pen, so disposing one LinePen never disposes the
             // other's pen.
             if (linePen.pen != null)
-                pen = (DrawPen) linePen.pen.Clone();
+                pen = (HybridPen) linePen.pen.Clone();
         }
 
-        public LinePen(D.Color color, float width, D.GraphicsUnit unit)
+        public PenDescr(D.Color color, float width, D.GraphicsUnit unit)
         {
             this.color = color;
             this.width = width;
             this.unit = unit;
         }
 
-        private DrawPen pen = null;
+        private HybridPen pen = null;
 
-        public D.Color LineColor
+        public D.Color Color
         {
             get { return color; }
             set
@@ -59,12 +59,12 @@ namespace Plots
             }
         }
 
-        public float LineWidth
+        public float Width
         {
             get { return width; }
             set
             {
-                if (this.LineWidth != value)
+                if (this.Width != value)
                 {
                     if (pen != null)
                     {
@@ -110,49 +110,49 @@ namespace Plots
             }
         }
 
-        public float ToPixels(PlotContext gc)
+        public float GetWidth(GraphicsScale gc)
         {
-            return gc.yF(width, unit);
+            return gc.Convert(width, unit);
         }
 
-        public DrawPen GetPen(PlotContext gc)
+        public HybridPen GetPen(GraphicsScale gc)
         {
-            float wd = gc.yF(width, unit);
+            float wd = gc.Convert(width, unit);
             // The cached pen is reused only if its width matches the device width for this
             // context; otherwise it is disposed and rebuilt.
-            if (pen != null && pen.Sf() == wd)
+            if (pen != null && pen.Width == wd)
                 return pen;
 
             if (pen != null)
                 pen.Dispose();
 
-            pen = new DrawPen(color, wd);
-            pen.yQ(dashStyle);
-            pen.yC(LineCap.Round);
-            pen.ym(LineJoin.Bevel);
+            pen = new HybridPen(color, wd);
+            pen.DashStyle = dashStyle;
+            pen.StartCap = LineCap.Round;
+            pen.LineJoin = LineJoin.Bevel;
             return pen;
         }
 
-        public DrawPen GetUnscaledPen()
+        public HybridPen GetSinglePixelPen()
         {
-            // Width -1 marks the unscaled pen, so it and the scaled pen replace each other in the
+            // Width 1 marks the single-pixel pen, so it and the scaled pen replace each other in the
             // single cache slot.
-            if (pen != null && pen.Sf() == -1)
+            if (pen != null && pen.Width == 1)
                 return pen;
 
             if (pen != null)
                 pen.Dispose();
 
-            pen = new DrawPen(color, -1);
-            pen.yQ(dashStyle);
+            pen = new HybridPen(color);
+            pen.DashStyle = dashStyle;
             return pen;
         }
 
-        public DrawPen ClonePen(PlotContext gc)
+        public HybridPen ClonePen(GraphicsScale gc)
         {
             // Returns a copy that the caller owns and must dispose; the cached pen remains held
             // here.
-            return (DrawPen) GetPen(gc).Clone();
+            return (HybridPen) GetPen(gc).Clone();
         }
 
         public void ReleasePen()

@@ -6,102 +6,103 @@ using GaltaVan.Util;
 using GaltaVan.UI;
 using GaltaVan.Drawing;
 using GaltaVan.Diagnostics;
+using GaltaVan.Collections;
 
-using PlotCore;
-
-namespace Plots
+namespace GaltaVan.UI.Plots
 {
 	/// <summary>
-	/// PlotControl is a class containing all of the definitions that "make up
+	/// Plot is a class containing all of the definitions that "make up
 	/// a plot" (data from the user, current scaling, actual pixel
-	/// values, etc).  Once a plot is made, the PlotControl contains all
+	/// values, etc).  Once a plot is made, the Plot contains all
 	/// pertinent information about the plot, except the size of the
-	/// client area in which it resides.  The PlotControl does contain the
+	/// client area in which it resides.  The Plot does contain the
 	/// normalized size of the plot area.
 	/// </summary>
-	public class PlotControl : IDisposable
+	public partial class Plot : IDisposable
 	{
 		private static readonly ILogger log = LoggerManager.GetLogger("GaltaVan.UI.Plots.Plot");
 
 		/// <summary>
-		/// Index 0 and 1 are the two label layers; DrawLabels and AddLabelToList take the layer as
+		/// Index 0 and 1 are the two label layers; DrawLabels and addPlotText take the layer as
 		/// this index, so any other value throws.
 		/// </summary>
-		private LabelList[] labelLists = new LabelList[2];
+		private FastPlotTextVector[] labelLists = new FastPlotTextVector[2];
 		/// <summary>
 		/// Filled in parallel with labelLists by DrawLabels; each placed label adds one entry to
 		/// the list of the same layer.
 		/// </summary>
-		private SeriesList[] seriesLists = new SeriesList[2];
+		private FastDrawnPlotTextVector[] seriesLists = new FastDrawnPlotTextVector[2];
 		/// <summary>
 		/// Built once on first call to GetCombinedSeries and then reused; nothing here clears it,
 		/// so later series are not included.
 		/// </summary>
-		private SeriesEntry[] combinedSeries;
+		private DrawnPlotText[] combinedSeries;
 		private RectangleF plotArea;
 		private RectangleF bounds;
 		private RectangleF contentArea;
-		private PlotContext renderer;
-		private CurveHost[] selectedItems;
-		protected PlotHost Host;
+		private GraphicsScale renderer;
+		private PlotPart[] selectedItems;
+		protected IPlotListener Host;
 		private CultureInfo culture;
 		/// <summary>
-		/// Per-axis start and end offsets computed in LayoutEntries, parallel to entries by index;
+		/// Per-axis start and end offsets computed in LayoutGraph, parallel to entries by index;
 		/// reallocated only when the axis count changes.
 		/// </summary>
-		private ItemOffset[] itemOffsets;
+		private AxisPosition[] itemOffsets;
 		/// <summary>
 		/// Scratch buffer for collision tests in DrawLabels; it grows to the largest label count
 		/// seen and is never shrunk.
 		/// </summary>
 		private RectangleF[] labelRects;
-		public event PlotPartEventHandler ItemsChanged;
+		public event PlotPartEventHandler PlotPartRemoved;
 		private ArrayList entries = new ArrayList(5);
 		private ArrayList items = new ArrayList(5);
 		protected Point Origin = new Point(0, 0);
-		internal bool ShowGrid = true;
-		internal LinePen GridPen = new LinePen(Color.LightGray, 0.75f,
+		internal bool drawPlotPartRect = true;
+		internal PenDescr plotPartRectPen = new PenDescr(Color.LightGray, 0.75f,
 			GraphicsUnit.Point);
-		private FillStyle background = Defaults.CreateBackground();
-		private FillStyle foreground = new ColorBrush(Color.FromArgb(0, 0, 128));
-		internal bool ShowBorder = true;
+		private HybridBrush background = HybridBrushes.Black;
+		private HybridBrush foreground = new HybridSolidBrush(Color.FromArgb(0, 0, 128));
+		internal bool optimizeDrawing = true;
 		private float scale = 1f;
 		/// <summary>
-		/// Maximum distance, in the units GetDistance returns, for FindNearestItem to report a hit.
+		/// Maximum distance, in the units distanceFromPoint returns, for getPlotPartAt to report a hit.
 		/// </summary>
 		internal int HitTolerance = 2;
 		/// <summary>
 		/// 1 at default scale, 100 otherwise; rich text sizes are multiplied by it before measuring
 		/// and divided after, so non-default scales keep two extra digits.
 		/// </summary>
-		private float resolution = 1f;
+		internal float RichTextScaler = 1f;
 		private ArrayList overlays = new ArrayList();
-		private RichText richText = new RichText();
+		/// <summary>
+		/// Made on the first label measured, as it holds a native formatter (NativeGaltaVanUI.dll).
+		/// </summary>
+		private RichText richText;
 		private ArrayList links = new ArrayList();
 		private bool isActive;
 		private bool isSuspended;
 
-		public PlotControl(PlotHost host, CultureInfo culture)
+		public Plot(IPlotListener host, CultureInfo culture)
 		{
 			Host = host;
 			this.culture = culture;
 			for (int i = 0; i < 2; i++)
 			{
-				labelLists[i] = new LabelList();
-				seriesLists[i] = new SeriesList();
+				labelLists[i] = new FastPlotTextVector();
+				seriesLists[i] = new FastDrawnPlotTextVector();
 			}
-			richText.BackColor = Color.Transparent;
 		}
-		public PlotControl(CultureInfo culture) : this(null, culture)
+		public Plot(CultureInfo culture) : this(null, culture)
 		{
 		}
-		public PlotControl(PlotHost host) : this(host, CultureInfo.CurrentUICulture)
+		public Plot(IPlotListener host) : this(host, CultureInfo.CurrentUICulture)
 		{
 		}
-		public PlotControl() : this(null, CultureInfo.CurrentUICulture)
+		public Plot() : this(null, CultureInfo.CurrentUICulture)
 		{
 		}
-		public bool IsActive
+		public bool Active
 		{
 			get
 			{
@@ -114,23 +115,23 @@ namespace Plots
 				if (isActive != value)
 				{
 					isActive = value;
-					foreach (CurveHost curData in items)
+					foreach (PlotPart curData in items)
 					{
-						curData.SetActive(value);
+						curData.Active = value;
 					}
 				}
 			}
 		}
-		protected void OnItemsChanged(ItemEventArgs E)
+		protected void OnItemsChanged(PlotPartEventArgs E)
 		{
-			if (null != ItemsChanged)
-				ItemsChanged(this, E);
+			if (null != PlotPartRemoved)
+				PlotPartRemoved(this, E);
 		}
 		/// <summary>
 		/// Transparent clears the fill so nothing is painted; a brush of the same colour is kept
 		/// rather than replaced.
 		/// </summary>
-		public void SetBackground(Color c)
+		public void setBkColor(Color c)
 		{
 			if (c == Color.Transparent)
 			{
@@ -138,9 +139,9 @@ namespace Plots
 				return;
 			}
 
-			if (!(background is ColorBrush) ||
-				((ColorBrush)background).GetColor() != c)
-				background = new ColorBrush(c);
+			if (!(background is HybridSolidBrush) ||
+				((HybridSolidBrush)background).Color != c)
+				background = new HybridSolidBrush(c);
 		}
 		/// <summary>
 		/// Reports Transparent both when there is no fill and when the fill is not a plain colour
@@ -148,12 +149,12 @@ namespace Plots
 		/// </summary>
 		public Color GetBackground()
 		{
-			if (background is ColorBrush)
-				return ((ColorBrush)background).GetColor();
+			if (background is HybridSolidBrush)
+				return ((HybridSolidBrush)background).Color;
 			else
 				return Color.Transparent;
 		}
-		public void SetForeground(Color c)
+		public void setPlotPartBkColor(Color c)
 		{
 			if (c == Color.Transparent)
 			{
@@ -161,36 +162,36 @@ namespace Plots
 				return;
 			}
 
-			if (!(foreground is ColorBrush) ||
-				((ColorBrush)foreground).GetColor() != c)
-				foreground = new ColorBrush(c);
+			if (!(foreground is HybridSolidBrush) ||
+				((HybridSolidBrush)foreground).Color != c)
+				foreground = new HybridSolidBrush(c);
 		}
-		public Color GetForeground()
+		public Color getPlotPartBkColor()
 		{
-			if (foreground is ColorBrush)
-				return ((ColorBrush)foreground).GetColor();
+			if (foreground is HybridSolidBrush)
+				return ((HybridSolidBrush)foreground).Color;
 			else
 				return Color.Transparent;
 		}
 		public bool GetBorderVisible()
 		{
-			return ShowBorder;
+			return optimizeDrawing;
 		}
 		/// <summary>
-		/// Despite the parameter name this only toggles the border.
+		/// Despite its name and the parameter name this sets optimizeDrawing.
 		/// </summary>
 		public void SetBorderVisible(bool showLegend)
 		{
-			ShowBorder = showLegend;
+			optimizeDrawing = showLegend;
 		}
-		public bool IsDefaultScale
+		public bool OneToOneResolution
 		{
 			get
 			{
 				return scale == 1f;
 			}
 		}
-		public float Scale
+		public float DeviceUnitSize
 		{
 			get
 			{
@@ -206,25 +207,26 @@ namespace Plots
 			get { return isSuspended; }
 			internal set { isSuspended = value; }
 		}
-		public PlotContext Renderer
+		public GraphicsScale GraphicsScale
 		{
 			get
 			{
 				return renderer;
 			}
-			// Setting a renderer also resets the text resolution; a null value throws because the
-			// pixels-per-point call is made on it.
+			// Setting a scale also resets the rich text scaler and the resolution of the rich-text
+			// formatter, once there is one.
 			set
 			{
 				renderer = value;
-				float f = renderer.GetPixelsPerPoint();
-				resolution = IsDefaultScale ? 1 : 100;
-				// Twips are 1/1440 inch, so at 1.333 pixels per point and non-default scale the
-				// device ratio is 133 per 1440 twips.
-				richText.setTwipsResolution(new ScaleXY((int)(f * resolution), 1440, (int)(f * resolution), 1440));
+				float f = renderer.Dpi;
+				RichTextScaler = OneToOneResolution ? 1 : 100;
+				// Twips are 1/1440 inch, so at 96 dpi and a scale other than 1:1 the device ratio
+				// is 9600 per 1440 twips.
+				if (richText != null)
+					richText.setTwipsResolution(new ScaleXY((int)(f * RichTextScaler), 1440, (int)(f * RichTextScaler), 1440));
 			}
 		}
-		public CultureInfo Culture
+		public CultureInfo PlotCulture
 		{
 			get 
 			{
@@ -239,25 +241,28 @@ namespace Plots
 					culture = value;
 			}
 		}
-		public RectangleF PlotArea
+		public RectangleF PlotPartArea
 		{
 			get
 			{
 				return plotArea;
 			}
 		}
-		public RectangleF Bounds
+		public RectangleF GraphBounds
 		{
 			get
 			{
 				return bounds;
 			}
 		}
-		internal PointF GetPlotLocation()
+		internal PointF PlotOrigin
 		{
-			return new PointF(plotArea.Left, plotArea.Top);
+			get
+			{
+				return new PointF(plotArea.Left, plotArea.Top);
+			}
 		}
-		public RectangleF ContentArea
+		public RectangleF InnerRect
 		{
 			get
 			{
@@ -268,20 +273,20 @@ namespace Plots
 		/// Returns the closest item only when it lies within HitTolerance; with no items, or all
 		/// too far, returns null. On ties the earlier item wins.
 		/// </summary>
-		public CurveHost FindNearestItem(Point A)
+		public PlotPart getPlotPartAt(Point A)
 		{
-			CurveHost dataMatch = null;
+			PlotPart dataMatch = null;
 			float dataDistance = 0;
 
 			for (int i = 0; i < items.Count; i++)
 			{
 				// The first item always becomes the candidate so dataDistance starts from a real
 				// distance.
-				float distance = ((CurveHost)items[i]).GetDistance(A);
+				float distance = ((PlotPart)items[i]).distanceFromPoint(A);
 				if (dataMatch == null || distance < dataDistance)
 				{
 					dataDistance = distance;
-					dataMatch = (CurveHost)items[i];
+					dataMatch = (PlotPart)items[i];
 				}
 			}
 
@@ -291,16 +296,16 @@ namespace Plots
 				return null;
 		}
 
-		public CurveHost GetItemAt(int i)
+		public PlotPart GetItemAt(int i)
 		{
 			if (i < 0 || i >= items.Count)
 				return null;
-			return (CurveHost)items[i];
+			return (PlotPart)items[i];
 		}
 
-		public CurveHost[] GetItems()
+		public PlotPart[] getPlotParts()
 		{
-			CurveHost[] dataInfo = new CurveHost[items.Count];
+			PlotPart[] dataInfo = new PlotPart[items.Count];
 			items.CopyTo(dataInfo);
 			return dataInfo;
 		}
@@ -308,13 +313,13 @@ namespace Plots
 		/// <summary>
 		/// The element learns its host before it is listed, so it can reach the plot from then on.
 		/// </summary>
-		public void AddEntry(PlotElement A)
+		public void addAxis(Axis A)
 		{
-			A.AttachHost(this);
-			entries.Add(new PlotEntry(A));
+			A.setPlot(this);
+			entries.Add(new AxisData(A));
 		}
 
-		public void RemoveEntry(PlotElement A)
+		public void removeAxis(Axis A)
 		{
 			if (A != null)
 			{
@@ -322,78 +327,78 @@ namespace Plots
 				int iCount = entries.Count;
 				// Linear scan for reference equality; only the first matching entry is disposed
 				// and removed.
-				for (i = 0; i < iCount && ((PlotEntry)entries[i]).Entry != A; i++)
+				for (i = 0; i < iCount && ((AxisData)entries[i]).axis != A; i++)
 					;
 				if (i < iCount)
 				{
-					((PlotEntry)entries[i]).Entry.Dispose();
+					((AxisData)entries[i]).axis.Dispose();
 					entries.RemoveAt(i);
 				}
 			}
 		}
 
-		public void RemoveEntriesOfKind(AxisOrientation axisType)
+		public void removeAllAxes(AxisType axisType)
 		{
 			// Walks backwards so RemoveAt does not shift entries still to be visited.
 			int i = entries.Count;
 			while (--i >= 0)
 			{
-				PlotEntry axis = (PlotEntry)entries[i];
-				if (axis.Entry.Kind == axisType)
+				AxisData axis = (AxisData)entries[i];
+				if (axis.axis.AxisType == axisType)
 				{
-					axis.Entry.Dispose();
+					axis.axis.Dispose();
 					entries.RemoveAt(i);
 				}
 			}
 		}
-		public PlotElement[] GetEntries()
+		public Axis[] getAxes()
 		{
-			PlotElement[] A = new PlotElement[entries.Count];
+			Axis[] A = new Axis[entries.Count];
 			for (int i = 0; i < entries.Count; i++)
 			{
-				A[i] = ((PlotEntry)entries[i]).Entry;
+				A[i] = ((AxisData)entries[i]).axis;
 			}
 			return A;
 		}
 		/// <summary>
-		/// Returns the first entry whose RestoreState accepts the state, or null when none does.
+		/// Returns the first entry whose sameInfo accepts the state, or null when none does.
 		/// </summary>
-		public PlotElement FindEntry(ElementState aPos)
+		public Axis findAxis(AxisInfo aPos)
 		{
 			for (int i = 0; i < entries.Count; i++)
 			{
-				PlotEntry axis = (PlotEntry)entries[i];
-				if (axis.Entry.RestoreState(aPos))
-					return axis.Entry;
+				AxisData axis = (AxisData)entries[i];
+				if (axis.axis.sameInfo(aPos))
+					return axis.axis;
 			}
 			return null;
 		}
-		public void AddItem(CurveHost data)
+		public void addPlotPart(PlotPart data)
 		{
 			items.Add(data);
-			data.Owner = this;
-			data.SetActive(isActive);
+			data.setPlot(this);
+			data.Active = isActive;
 		}
 		/// <summary>
 		/// An unknown or null 'before' item appends at the end instead of failing.
 		/// </summary>
-		public void InsertItemBefore(CurveHost data, CurveHost before)
+		public void InsertItemBefore(PlotPart data, PlotPart before)
 		{
 			int i = items.IndexOf(before);
 			if (i < 0)
 				items.Add(data);
 			else
 				items.Insert(i, data);
-			data.Owner = this;
-			data.SetActive(isActive);
+			data.setPlot(this);
+			data.Active = isActive;
 		}
-		public void InsertItemAt(CurveHost data, int index)
+		public void InsertItemAt(PlotPart data, int index)
 		{
 			items.Insert(index, data);
-			data.Owner = this;
-			data.SetActive(isActive);
+			data.setPlot(this);
+			data.Active = isActive;
 		}
-		public void AddLink(CurveHost data1, CurveHost data2)
+		public void AddLink(PlotPart data1, PlotPart data2)
 		{
 			// Links are unordered: (a,b) and (b,a) are the same pair, so a duplicate in either
 			// order is ignored.
@@ -406,7 +411,7 @@ namespace Plots
 
 			links.Add(new Link(data1, data2));
 		}
-		public void RemoveLink(CurveHost data1, CurveHost data2)
+		public void RemoveLink(PlotPart data1, PlotPart data2)
 		{
 			int count = links.Count;
 
@@ -422,7 +427,7 @@ namespace Plots
 				}
 			}
 		}
-		public void RemoveLinksOf(CurveHost data)
+		public void RemoveLinksOf(PlotPart data)
 		{
 			int count = links.Count;
 
@@ -438,7 +443,7 @@ namespace Plots
 		/// <summary>
 		/// Each partner is returned once even when linked through several pairs.
 		/// </summary>
-		public CurveHost[] GetLinkedItems(CurveHost data)
+		public PlotPart[] GetPlotPartAssociations(PlotPart data)
 		{
 			ArrayList pairedData = new ArrayList();
 			foreach (Link pair in links)
@@ -454,72 +459,72 @@ namespace Plots
 						pairedData.Add(pair.First);
 				}
 			}
-			return (CurveHost[])pairedData.ToArray(typeof(CurveHost));
+			return (PlotPart[])pairedData.ToArray(typeof(PlotPart));
 		}
 		/// <summary>
 		/// Order matters: selection and links are cleared and listeners notified before the item is
 		/// disposed, so handlers still see a live item.
 		/// </summary>
-		public bool RemoveItem(CurveHost data)
+		public bool removePlotPart(PlotPart data)
 		{
 			if (items.Contains(data))
 			{
 				items.Remove(data);
 
 				if (selectedItems != null)
-					ArrayHelper.Remove<CurveHost>(ref selectedItems, data);
+					ArrayHelper.NullRemove<PlotPart>(ref selectedItems, data);
 
 				RemoveLinksOf(data);
-				OnItemsChanged(new ItemEventArgs(data));
+				OnItemsChanged(new PlotPartEventArgs(data));
 				data.Dispose();
 				return true;
 			}
 			else
 				return false;
 		}
-		public void RemoveAllItems()
+		public void removeAllPlotParts()
 		{
-			// Iterates from the end because RemoveItem shrinks the list on each call.
+			// Iterates from the end because removePlotPart shrinks the list on each call.
 			int index = items.Count;
 			while (--index >= 0)
-				RemoveItem((CurveHost)items[index]);
+				removePlotPart((PlotPart)items[index]);
 		}
-		public void AddOverlay(CurveHost data)
+		public void AddOverlay(PlotPart data)
 		{
 			overlays.Add(data);
 		}
-		public void RemoveOverlay(CurveHost data)
+		public void RemoveOverlay(PlotPart data)
 		{
 			overlays.Remove(data);
 		}
-		public void SetSelectedItem(CurveHost data)
+		public void SetSelectedItem(PlotPart data)
 		{
-			selectedItems = new CurveHost[] { data };
+			selectedItems = new PlotPart[] { data };
 		}
-		public void SetSelectedItems(CurveHost[] data)
+		public void SetTopMostPlotParts(PlotPart[] data)
 		{
 			selectedItems = data;
 		}
-		public int ValidateEntryIndex(AxisOrientation AX, int i)
+		public int scrollRange(AxisType AX, int i)
 		{
 			bool found = false;
 
 			for (int j = 0; j < entries.Count; j++)
 			{
-				PlotEntry axis = (PlotEntry)entries[j];
-				if (axis.Entry != null)
+				AxisData axis = (AxisData)entries[j];
+				if (axis.axis != null)
 				{
-					if (axis.Entry.Kind == AX)
+					if (axis.axis.AxisType == AX)
 					{
 						// Every entry of a horizontal or vertical kind is assumed to be a
-						// ScalarAxisBase; other element types of those kinds would throw here.
-						ScalarAxisBase scaled = (ScalarAxisBase)axis.Entry;
-						if (!scaled.ShiftLabels(i))
+						// ScalarAxis; other element types of those kinds would throw here.
+						ScalarAxis scaled = (ScalarAxis)axis.axis;
+						if (!scaled.scrollRange(i))
 						{
 							found = true;
 						}
 					}
-					if (axis.Entry.Kind != AxisOrientation.Horizontal && axis.Entry.Kind != AxisOrientation.Vertical)
+					if (axis.axis.AxisType != AxisType.X && axis.axis.AxisType != AxisType.Y)
 						found = true;
 				}
 			}
@@ -529,34 +534,34 @@ namespace Plots
 			if (!found)
 			{
 				for (int j = 0; j < items.Count; j++)
-					if (!((CurveHost)items[j]).CheckAxis(AX))
+					if (!((PlotPart)items[j]).canScroll(AX))
 						break;
 			}
 
 			// The index is returned unchanged whatever the checks found.
 			return i;
 		}
-		public void CommitEntries(AxisOrientation AX)
+		public void resetRelativeRange(AxisType AX)
 		{
 			for (int i = 0; i < entries.Count; i++)
 			{
-				PlotEntry axis = (PlotEntry)entries[i];
-				if (axis.Entry != null)
+				AxisData axis = (AxisData)entries[i];
+				if (axis.axis != null)
 				{
-					if (axis.Entry.Kind == AX)
-						((ScalarAxisBase)axis.Entry).CopyRangeToDefault();
+					if (axis.axis.AxisType == AX)
+						((ScalarAxis)axis.axis).resetRelativeRange();
 				}
 			}
 		}
-		public void ApplyEntryOption(AxisOrientation AX, AxisRange tickType)
+		public void setRelativeRange(AxisType AX, Range tickType)
 		{
 			for (int i = 0; i < entries.Count; i++)
 			{
-				PlotEntry axis = (PlotEntry)entries[i];
-				if (axis.Entry != null)
+				AxisData axis = (AxisData)entries[i];
+				if (axis.axis != null)
 				{
-					if (axis.Entry.Kind == AX)
-						((ScalarAxisBase)axis.Entry).ApplyRange(tickType);
+					if (axis.axis.AxisType == AX)
+						((ScalarAxis)axis.axis).setRelativeRange(tickType);
 				}
 			}
 		}
@@ -564,7 +569,7 @@ namespace Plots
 		/// Empty when inactive or before layout has given the plot a positive size; otherwise the
 		/// union of every non-empty item bound.
 		/// </summary>
-		public RectangleF GetDataBounds()
+		public RectangleF Update()
 		{
 			if (!isActive)
 				return RectangleF.Empty;
@@ -576,7 +581,7 @@ namespace Plots
 
 				for (int i = 0; i < items.Count; i++)
 				{
-					RectangleF curRect = ((CurveHost)items[i]).GetBounds();
+					RectangleF curRect = ((PlotPart)items[i]).Update();
 					if (!curRect.IsEmpty)
 					{
 						if (rect.IsEmpty)
@@ -593,35 +598,35 @@ namespace Plots
 		/// Ranges and bins must be cleared before autoscaling, or stale counts would feed the new
 		/// range.
 		/// </summary>
-		public bool RefreshEntry(ScalarAxisBase AW, bool recalcData)
+		public bool AutoScale(ScalarAxis AW, bool recalcData)
 		{
 			// Reset NiceNumber info
-			AW.ResetRanges();
+			AW.resetAutoScaleData();
 
 			// Reset bin counts
 			for (int i = 0; i < items.Count; i++)
-				if (items[i] is PlotElement2)
-					((PlotElement2)items[i]).ResetBins(AW.Kind);
+				if (items[i] is ScalarPlotPart)
+					((ScalarPlotPart)items[i]).informAxisAboutBounds(AW.AxisType);
 
 			// True when the autoscale asked for the data to be recalculated.
-			bool result = AW.TryAutoScale(recalcData);
+			bool result = AW.AutoScaleRange(recalcData);
 			return result;
 		}
 
-		public bool RefreshEntriesOfKind(AxisOrientation AZ)
+		public bool AutoScale(AxisType AZ)
 		{
 			// Reset NiceNumber info
 			for (int i = 0; i < entries.Count; i++)
 			{
-				PlotEntry axis = (PlotEntry)entries[i];
-				if (axis.Entry.Kind == AZ)
-					((ScalarAxisBase)axis.Entry).ResetRanges();
+				AxisData axis = (AxisData)entries[i];
+				if (axis.axis.AxisType == AZ)
+					((ScalarAxis)axis.axis).resetAutoScaleData();
 			}
 
 			// Reset bin counts
 			for (int i = 0; i < items.Count; i++)
-				if (items[i] is PlotElement2)
-					((PlotElement2)items[i]).ResetBins(AZ);
+				if (items[i] is ScalarPlotPart)
+					((ScalarPlotPart)items[i]).informAxisAboutBounds(AZ);
 
 			// See if any axis needs to recalc ranges
 			bool recalcRanges = false;
@@ -629,8 +634,8 @@ namespace Plots
 			// recalculation.
 			for (int i = 0; i < entries.Count; i++)
 			{
-				PlotElement axis = ((PlotEntry)entries[i]).Entry;
-				if (axis.Kind == AZ && ((ScalarAxisBase)axis).TryAutoScale(true))
+				Axis axis = ((AxisData)entries[i]).axis;
+				if (axis.AxisType == AZ && ((ScalarAxis)axis).AutoScaleRange(true))
 					recalcRanges = true;
 			}
 
@@ -641,80 +646,79 @@ namespace Plots
 		/// Recalculates all ranges for a given AXIS Type.
 		/// </summary>
 		/// <param name="AZ">AXIS Type which needs to recalc ranges</param>
-		public void ResetEntryKind(AxisOrientation AZ)
+		public void scaleToShowAll(AxisType AZ)
 		{
 			// Reset NiceNumber info
 			for (int i = 0; i < entries.Count; i++)
 			{
-				PlotEntry axis = (PlotEntry)entries[i];
-				if (axis.Entry.Kind == AZ)
-					((ScalarAxisBase)axis.Entry).ResetRanges();
+				AxisData axis = (AxisData)entries[i];
+				if (axis.axis.AxisType == AZ)
+					((ScalarAxis)axis.axis).resetAutoScaleData();
 			}
 
 			// Reset bin counts
 			for (int i = 0; i < items.Count; i++)
-				if (items[i] is PlotElement2)
-					((PlotElement2)items[i]).ResetBins(AZ);
+				if (items[i] is ScalarPlotPart)
+					((ScalarPlotPart)items[i]).informAxisAboutBounds(AZ);
 
 			// Runs only after all ranges and bins for the kind are reset, so each axis pans
 			// against fresh state.
 			for (int i = 0; i < entries.Count; i++)
 			{
-				PlotEntry axis = (PlotEntry)entries[i];
-				if (axis.Entry.Kind == AZ)
-					((ScalarAxisBase)axis.Entry).PanToSelection();
+				AxisData axis = (AxisData)entries[i];
+				if (axis.axis.AxisType == AZ)
+					((ScalarAxis)axis.axis).scaleToShowAll();
 			}
 		}
-		public void TranslateEntries(Point iZ)
+		public void zoomIn(Point iZ)
 		{
 			for (int i = 0; i < entries.Count; i++)
 			{
-				((PlotEntry)entries[i]).Entry.OnPressed(iZ);
+				((AxisData)entries[i]).axis.zoomIn(iZ);
 			}
 		}
-		public void ScaleEntries(Point sA)
+		public void zoomOut(Point sA)
 		{
 			for (int i = 0; i < entries.Count; i++)
 			{
-				((PlotEntry)entries[i]).Entry.OnReleased(sA);
+				((AxisData)entries[i]).axis.zoomOut(sA);
 			}
 		}
-		public void UpdateEntryBounds(RectangleF rect, LayoutArea draggingPart)
+		public void zoomRect(RectangleF rect, ZoomDirection draggingPart)
 		{
 			for (int i = 0; i < entries.Count; i++)
 			{
-				((PlotEntry)entries[i]).Entry.Layout(rect, draggingPart);
+				((AxisData)entries[i]).axis.zoomRect(rect, draggingPart);
 			}
 		}
-		public void UpdateEntryBoundsDefault(RectangleF Z)
+		public void zoomRect(RectangleF Z)
 		{
 			for (int i = 0; i < entries.Count; i++)
 			{
-				((PlotEntry)entries[i]).Entry.Layout(Z, LayoutArea.None);
+				((AxisData)entries[i]).axis.zoomRect(Z, ZoomDirection.BOTH);
 			}
 		}
-		public void AddLabelToList(TextBlock Info, int layer)
+		public void addPlotText(PlotText Info, int layer)
 		{
-			labelLists[layer].CopyFrom(Info);
+			labelLists[layer].addPlotText(Info);
 		}
 
 		/// <summary>
 		/// Returns true when the plot area or any axis position changed relative to the window,
 		/// telling the caller to lay out again.
 		/// </summary>
-		public bool LayoutEntries(DrawContext graph, RectangleF WindowSize, RectangleF maximumBounds)
+		public bool LayoutGraph(HybridGraphics graph, RectangleF WindowSize, RectangleF maximumBounds)
 		{
-			// A renderer must already be set; when it is not user scaled it is rebuilt from the
-			// current graphics each layout.
-			if (!renderer.IsUserScaled())
-				Renderer = PlotContext.CreateScale(graph.GetGraphics());
+			// The scale is taken from the graphics of the first layout unless one was set.
+			if (!renderer.IsDefined)
+				GraphicsScale = GraphicsScale.FromSource(graph);
 
 			int axisCount = entries.Count;
 			if (itemOffsets == null || itemOffsets.Length != axisCount)
 			{
-				itemOffsets = new ItemOffset[axisCount];
+				itemOffsets = new AxisPosition[axisCount];
 				for (int i = 0; i < axisCount; i++)
-					itemOffsets[i] = new ItemOffset();
+					itemOffsets[i] = new AxisPosition();
 			}
 
 			// contentArea holds the total extents of all axes
@@ -730,71 +734,71 @@ namespace Plots
 
 			for (int i = 0; i < axisCount; i++)
 			{
-				PlotEntry curAxis = (PlotEntry)entries[i];
-				AxisBounds plotSize = curAxis.Entry.CreateMetrics(graph);
+				AxisData curAxis = (AxisData)entries[i];
+				ExtraAxisSize plotSize = curAxis.axis.GetExtraAxisSize(graph);
 
-				AxisOrientation AX = curAxis.Entry.Kind;
+				AxisType AX = curAxis.axis.AxisType;
 				switch (AX)
 				{
 					// Bottom and top are handled symmetrically: the outer size, then the inner
 					// size, are taken from contentArea. E.g. an axis with Bottom 20 and InHigh 5
 					// lowers contentArea.Bottom by 25 while extent moves up only by 20.
-					case AxisOrientation.Horizontal:
+					case AxisType.X:
 						// For X1 & X2 only subtract the total of each axis.
 						// Overlapping should be handled automatically
-						RectangleUtil.MoveBottom(ref ascentOffset, plotSize.InHigh);
-						itemOffsets[i].End = ascentOffset.Bottom;
-						RectangleUtil.MoveBottom(ref ascentOffset, plotSize.Bottom);
-						RectangleUtil.MoveBottom(ref contentArea, -plotSize.Bottom);
-						if (plotSize.Bottom != 0)
+						RectangleUtil.MoveBottom(ref ascentOffset, plotSize.inHigh);
+						itemOffsets[i].high = ascentOffset.Bottom;
+						RectangleUtil.MoveBottom(ref ascentOffset, plotSize.bottom);
+						RectangleUtil.MoveBottom(ref contentArea, -plotSize.bottom);
+						if (plotSize.bottom != 0)
 							RectangleUtil.SetBottom(ref extent, contentArea.Bottom);
-						RectangleUtil.MoveBottom(ref contentArea, -plotSize.InHigh);
+						RectangleUtil.MoveBottom(ref contentArea, -plotSize.inHigh);
 
-						RectangleUtil.MoveTop(ref ascentOffset, -plotSize.InLow);
-						itemOffsets[i].Start = ascentOffset.Top;
-						RectangleUtil.MoveTop(ref ascentOffset, -plotSize.Top);
-						RectangleUtil.MoveTop(ref contentArea, plotSize.Top);
-						if (plotSize.Top != 0)
+						RectangleUtil.MoveTop(ref ascentOffset, -plotSize.inLow);
+						itemOffsets[i].low = ascentOffset.Top;
+						RectangleUtil.MoveTop(ref ascentOffset, -plotSize.top);
+						RectangleUtil.MoveTop(ref contentArea, plotSize.top);
+						if (plotSize.top != 0)
 							RectangleUtil.SetTop(ref extent, contentArea.Top);
-						RectangleUtil.MoveTop(ref contentArea, plotSize.InLow);
+						RectangleUtil.MoveTop(ref contentArea, plotSize.inLow);
 
 						// Range for X axis is independant of Y axis
-						RectangleUtil.SetLeft(ref maxOffset, Math.Max(maxOffset.Left, WindowSize.Left + plotSize.Left));
-						RectangleUtil.SetRight(ref maxOffset, Math.Min(maxOffset.Right, WindowSize.Right - plotSize.Right));
+						RectangleUtil.SetLeft(ref maxOffset, Math.Max(maxOffset.Left, WindowSize.Left + plotSize.left));
+						RectangleUtil.SetRight(ref maxOffset, Math.Min(maxOffset.Right, WindowSize.Right - plotSize.right));
 
-						curAxis.Width = plotSize.LowAxisLineWidth;
-						curAxis.Height = plotSize.HighAxisLineWidth;
+						curAxis.lowAxisLineWidth = plotSize.lowAxisLineWidth;
+						curAxis.highAxisLineWidth = plotSize.highAxisLineWidth;
 						break;
-					case AxisOrientation.Vertical:
+					case AxisType.Y:
 						// For Y1 & Y2 only subtract the total of each axis.
 						// Overlapping should be handled automatically
-						RectangleUtil.MoveLeft(ref ascentOffset, -plotSize.InLow);
-						itemOffsets[i].Start = ascentOffset.Left;
-						RectangleUtil.MoveLeft(ref ascentOffset, -plotSize.Left);
-						RectangleUtil.MoveLeft(ref contentArea, plotSize.Left);
-						if (plotSize.Left != 0)
+						RectangleUtil.MoveLeft(ref ascentOffset, -plotSize.inLow);
+						itemOffsets[i].low = ascentOffset.Left;
+						RectangleUtil.MoveLeft(ref ascentOffset, -plotSize.left);
+						RectangleUtil.MoveLeft(ref contentArea, plotSize.left);
+						if (plotSize.left != 0)
 							RectangleUtil.SetLeft(ref extent, contentArea.Left);
-						RectangleUtil.MoveLeft(ref contentArea, plotSize.InLow);
+						RectangleUtil.MoveLeft(ref contentArea, plotSize.inLow);
 
-						RectangleUtil.MoveRight(ref ascentOffset, plotSize.InHigh);
-						itemOffsets[i].End = ascentOffset.Right;
-						RectangleUtil.MoveRight(ref ascentOffset, plotSize.Right);
-						RectangleUtil.MoveRight(ref contentArea, -plotSize.Right);
-						if (plotSize.Right != 0)
+						RectangleUtil.MoveRight(ref ascentOffset, plotSize.inHigh);
+						itemOffsets[i].high = ascentOffset.Right;
+						RectangleUtil.MoveRight(ref ascentOffset, plotSize.right);
+						RectangleUtil.MoveRight(ref contentArea, -plotSize.right);
+						if (plotSize.right != 0)
 							RectangleUtil.SetRight(ref extent, contentArea.Right);
-						RectangleUtil.MoveRight(ref contentArea, -plotSize.InHigh);
+						RectangleUtil.MoveRight(ref contentArea, -plotSize.inHigh);
 
 						// Range for Y axis is independant of X axis
-						RectangleUtil.SetTop(ref maxOffset, Math.Max(maxOffset.Top, WindowSize.Top + plotSize.Top));
-						RectangleUtil.SetBottom(ref maxOffset, Math.Min(maxOffset.Bottom, WindowSize.Bottom - plotSize.Bottom));
+						RectangleUtil.SetTop(ref maxOffset, Math.Max(maxOffset.Top, WindowSize.Top + plotSize.top));
+						RectangleUtil.SetBottom(ref maxOffset, Math.Min(maxOffset.Bottom, WindowSize.Bottom - plotSize.bottom));
 
-						curAxis.Width = plotSize.LowAxisLineWidth;
-						curAxis.Height = plotSize.HighAxisLineWidth;
+						curAxis.lowAxisLineWidth = plotSize.lowAxisLineWidth;
+						curAxis.highAxisLineWidth = plotSize.highAxisLineWidth;
 						break;
 					// Elements other than axes take no space and are placed at zero.
 					default:
-						itemOffsets[i].Start = itemOffsets[i].End = 0;
-						curAxis.Width = curAxis.Height = 0;
+						itemOffsets[i].low = itemOffsets[i].high = 0;
+						curAxis.lowAxisLineWidth = curAxis.highAxisLineWidth = 0;
 						break;
 				}
 			}
@@ -824,18 +828,18 @@ namespace Plots
 			// Apply the offset to the axes for the axes to be shown in the designated range
 			for (int i = 0; i < axisCount; i++)
 			{
-				PlotEntry curAxis = (PlotEntry)entries[i];
-				switch (curAxis.Entry.Kind)
+				AxisData curAxis = (AxisData)entries[i];
+				switch (curAxis.axis.AxisType)
 				{
-					case AxisOrientation.Horizontal:
+					case AxisType.X:
 						// Offsets were relative; they become absolute only now that contentArea is
 						// final.
-						itemOffsets[i].Start += contentArea.Top;
-						itemOffsets[i].End += contentArea.Bottom;
+						itemOffsets[i].low += contentArea.Top;
+						itemOffsets[i].high += contentArea.Bottom;
 						break;
-					case AxisOrientation.Vertical:
-						itemOffsets[i].Start += contentArea.Left;
-						itemOffsets[i].End += contentArea.Right;
+					case AxisType.Y:
+						itemOffsets[i].low += contentArea.Left;
+						itemOffsets[i].high += contentArea.Right;
 						break;
 				}
 			}
@@ -845,10 +849,10 @@ namespace Plots
 			bool bStable = bounds.Size == WindowSize.Size;
 			for (int i = 0; i < axisCount; i++)
 			{
-				PlotEntry curAxis = (PlotEntry)entries[i];
+				AxisData curAxis = (AxisData)entries[i];
 				float WindowPos;
 				float curPos;
-				if (curAxis.Entry.Kind == AxisOrientation.Horizontal)
+				if (curAxis.axis.AxisType == AxisType.X)
 				{
 					WindowPos = WindowSize.Top;
 					curPos = bounds.Top;
@@ -860,12 +864,12 @@ namespace Plots
 				}
 				// Positions are compared relative to the old and new window origins, so a pure
 				// move of the window is not a change.
-				if (curAxis.Start - curPos != itemOffsets[i].Start - WindowPos)
+				if (curAxis.low - curPos != itemOffsets[i].low - WindowPos)
 					bStable = false;
-				curAxis.Start = itemOffsets[i].Start;
-				if (curAxis.End - curPos != itemOffsets[i].End - WindowPos)
+				curAxis.low = itemOffsets[i].low;
+				if (curAxis.high - curPos != itemOffsets[i].high - WindowPos)
 					bStable = false;
-				curAxis.End = itemOffsets[i].End;
+				curAxis.high = itemOffsets[i].high;
 			}
 
 			// If we only have code which can calculate a minimal
@@ -883,41 +887,48 @@ namespace Plots
 
 			for (int i = 0; i < entries.Count; i++)
 			{
-				PlotEntry curAxis = (PlotEntry)entries[i];
-				curAxis.Entry.ArrangeAxis(plotArea, curAxis.Start, curAxis.End);
+				AxisData curAxis = (AxisData)entries[i];
+				curAxis.axis.SetAxisPosition(plotArea, curAxis.low, curAxis.high);
 			}
 
 			return !bStable;
 		}
-		private SizeF MeasureLabel(DrawContext graph, TextBlock dip, out RectangleF rect, out PointF drawPoint)
+		private SizeF MeasureLabel(HybridGraphics graph, PlotText dip, out RectangleF rect, out PointF drawPoint)
 		{
+			if (richText == null)
+			{
+				richText = new RichText();
+				richText.BackColor = Color.Transparent;
+				// Setting the scale again gives the formatter its resolution.
+				GraphicsScale = renderer;
+			}
 			SizeF txtSize;
 			// Rich text is used for visible labels or any rotation; only unrotated, non-rich
 			// labels use plain string measuring.
-			if (dip.isVisible || dip.y != 0)
+			if (dip.isRichText || dip.orientation != 0)
 			{
 				richText.clear();
 				richText.setDefaultFont(dip.font);
-				richText.setOrientation(dip.y);
-				richText.setText(dip.text);
+				richText.setOrientation(dip.orientation);
+				richText.setText(dip.str);
 
-				IntPtr hDC = graph.GetDevice().GetHdc();
-				Size twipSize = richText.CalculateSize(hDC, (int)(dip.spacing * resolution));
+				IntPtr hDC = graph.GdiGraphics.GetHdc();
+				Size twipSize = richText.CalculateSize(hDC, (int)(dip.width * RichTextScaler));
 				// Measured at the scaled resolution and divided back, e.g. 2400 at resolution 100
 				// gives 24.
-				txtSize = new SizeF(twipSize.Width / resolution, twipSize.Height / resolution);
-				graph.GetDevice().ReleaseHdc(hDC);
+				txtSize = new SizeF(twipSize.Width / RichTextScaler, twipSize.Height / RichTextScaler);
+				graph.GdiGraphics.ReleaseHdc(hDC);
 			}
 			else
 			{
-				PlotFont font = dip.font.GetFont(Renderer);
-				txtSize = graph.MeasureString(dip.text, font);
+				HybridFont font = dip.font.GetFont(renderer);
+				txtSize = graph.MeasureString(dip.str, font);
 			}
 
 			PointF offset = new PointF();
 
 			// Low two bits choose horizontal anchoring: 1 right edge, 2 centre, else left.
-			switch (dip.width & 3)
+			switch (dip.align & 3)
 			{
 				case 1:
 					offset.X = -txtSize.Width;
@@ -928,7 +939,7 @@ namespace Plots
 			}
 
 			// Bits 2 and 3 choose vertical anchoring: 4 bottom, 8 middle, else top.
-			switch (dip.width & 12)
+			switch (dip.align & 12)
 			{
 				case 4:
 					offset.Y = -txtSize.Height;
@@ -938,11 +949,11 @@ namespace Plots
 					break;
 			}
 
-			int orientation = dip.y;
+			int orientation = dip.orientation;
 			richText.setOrientation(orientation);
 			if (orientation == 0)
 			{
-				drawPoint = new PointF(dip.origin.X + offset.X, dip.origin.Y + offset.Y);
+				drawPoint = new PointF(dip.pos.X + offset.X, dip.pos.Y + offset.Y);
 				rect = new RectangleF(drawPoint, txtSize);
 			}
 			else
@@ -950,31 +961,31 @@ namespace Plots
 				// Orientation is in tenths of a degree, so 900 is 90 degrees.
 				double angle = orientation / 10.0;
 				RichText.Rotate(ref offset, angle);
-				drawPoint = new PointF(dip.origin.X + offset.X, dip.origin.Y + offset.Y);
+				drawPoint = new PointF(dip.pos.X + offset.X, dip.pos.Y + offset.Y);
 				rect = RichText.GetRotatedSizeExtent(txtSize, angle);
 				rect.Offset(drawPoint.X, drawPoint.Y);
 			}
 
 			return txtSize;
 		}
-		public void DrawLabel(DrawContext graph, TextBlock dip, int orientation)
+		public void DrawLabel(HybridGraphics graph, PlotText dip, int orientation)
 		{
 			PointF drawPoint;
 			RectangleF zap;
 
 			MeasureLabel(graph, dip, out zap, out drawPoint);
 
-			if (dip.isVisible)
+			if (dip.isRichText)
 			{
-				richText.TextColor = ((ColorBrush)dip.layoutSettings).GetColor();
+				richText.TextColor = ((HybridSolidBrush)dip.textBrush).Color;
 
-				IntPtr hDC = graph.GetDevice().GetScaledHdc(resolution, true);
-				richText.draw(hDC, (int)drawPoint.X, (int)drawPoint.Y, (int)dip.spacing, (int)dip.spacing);
-				graph.GetDevice().ReleaseHdc(hDC);
+				IntPtr hDC = graph.GdiGraphics.GetHdc(RichTextScaler, true);
+				richText.draw(hDC, (int)drawPoint.X, (int)drawPoint.Y, (int)dip.width, (int)dip.width);
+				graph.GdiGraphics.ReleaseHdc(hDC);
 			}
 			else
 			{
-				graph.DrawString(dip.text, dip.font.GetFont(Renderer), dip.layoutSettings, drawPoint);
+				graph.DrawString(dip.str, dip.font.GetFont(renderer), dip.textBrush, drawPoint);
 			}
 		}
 
@@ -982,15 +993,15 @@ namespace Plots
 		/// Labels with a higher index are placed first, so they win collisions against lower ones;
 		/// index 0 is never drawn.
 		/// </summary>
-		private void DrawLabels(DrawContext graph, RectangleF WindowSize, int layer)
+		private void DrawLabels(HybridGraphics graph, RectangleF WindowSize, int layer)
 		{
-			int count = labelLists[layer].Position;
+			int count = labelLists[layer].Count;
 			if (labelRects == null || labelRects.Length < count)
 				labelRects = new RectangleF[count];
 
 			int arrayCount = 0;
-			SeriesList unsortedUCDipInfo = seriesLists[layer];
-			unsortedUCDipInfo.Rewind();
+			FastDrawnPlotTextVector unsortedUCDipInfo = seriesLists[layer];
+			unsortedUCDipInfo.ClearEntries();
 
 			// Each pass selects the largest index below the previous pass's, so every distinct
 			// level is handled once.
@@ -1002,9 +1013,9 @@ namespace Plots
 				curLayer = 0;
 				for (int index = 0; index < count; index++)
 				{
-					TextBlock dip = labelLists[layer].GetLabel(index);
-					if (dip.index > curLayer && dip.index < maxLayer)
-						curLayer = dip.index;
+					PlotText dip = labelLists[layer].plotTextAt(index);
+					if (dip.priority > curLayer && dip.priority < maxLayer)
+						curLayer = dip.priority;
 				}
 
 				if (curLayer == 0)
@@ -1014,8 +1025,8 @@ namespace Plots
 				// (eliminate collision: collision criteria)
 				for (int index = 0; index < count; index++)
 				{
-					TextBlock dip = labelLists[layer].GetLabel(index);
-					if (dip.index == curLayer)
+					PlotText dip = labelLists[layer].plotTextAt(index);
+					if (dip.priority == curLayer)
 					{
 						RectangleF drawRect;
 						PointF drawPoint;
@@ -1034,12 +1045,12 @@ namespace Plots
 								RectangleF sort = labelRects[i];
 								if (sort.IntersectsWith(drawRect))
 								{
-									if (disableCollision || dip.height == 0)
+									if (disableCollision || dip.moveDirection == 0)
 										bColl = true;
 									else
 									{
 										// Try another location for the text
-										switch (dip.height)
+										switch (dip.moveDirection)
 										{
 											case 4:
 												drawPoint.Y = sort.Bottom;
@@ -1070,19 +1081,19 @@ namespace Plots
 							labelRects[arrayCount++] = drawRect;
 							if (drawRect.IntersectsWith(WindowSize))
 							{
-								if (dip.isVisible)
+								if (dip.isRichText)
 								{
-									richText.TextColor = ((ColorBrush)dip.layoutSettings).GetColor();
+									richText.TextColor = ((HybridSolidBrush)dip.textBrush).Color;
 
-									IntPtr hDC = graph.GetDevice().GetScaledHdc(resolution, true);
-									richText.draw(hDC, new Point((int)(drawPoint.X * resolution), (int)(drawPoint.Y * resolution)),
-										(int)(dip.spacing * resolution), (int)(dip.spacing * resolution));
-									graph.GetDevice().ReleaseHdc(hDC);
+									IntPtr hDC = graph.GdiGraphics.GetHdc(RichTextScaler, true);
+									richText.draw(hDC, new Point((int)(drawPoint.X * RichTextScaler), (int)(drawPoint.Y * RichTextScaler)),
+										(int)(dip.width * RichTextScaler), (int)(dip.width * RichTextScaler));
+									graph.GdiGraphics.ReleaseHdc(hDC);
 								}
 								else
-									graph.DrawString(dip.text, dip.font.GetFont(Renderer), dip.layoutSettings, drawPoint);
+									graph.DrawString(dip.str, dip.font.GetFont(renderer), dip.textBrush, drawPoint);
 							}
-							unsortedUCDipInfo.AddSeries(this, dip.metrics, drawRect, dip.x);
+							unsortedUCDipInfo.addDrawnPlotText(this, dip.id, drawRect, dip.scrollDirection);
 						}
 					}
 				}
@@ -1090,39 +1101,39 @@ namespace Plots
 			} while (curLayer != 0);
 		}
 
-		public SeriesEntry[] GetCombinedSeries()
+		public DrawnPlotText[] GetCombinedSeries()
 		{
 			if (combinedSeries == null)
 			{
-				combinedSeries = new SeriesEntry[seriesLists[0].Position + seriesLists[1].Position];
+				combinedSeries = new DrawnPlotText[seriesLists[0].Count + seriesLists[1].Count];
 				int index = 0;
 				for (int array = 0; array < 2; array++)
 				{
-					for (int i = 0; i < seriesLists[array].Position; i++)
+					for (int i = 0; i < seriesLists[array].Count; i++)
 					{
-						combinedSeries[index++] = (SeriesEntry)seriesLists[array][i];
+						combinedSeries[index++] = (DrawnPlotText)seriesLists[array][i];
 					}
 				}
 			}
 			return combinedSeries;
 		}
 
-		internal void NotifyEntryBegin(PlotElement sender, AxisRange draggingPart)
+		internal void axisRangeChanged(Axis sender, Range draggingPart)
 		{
 			if (null != Host)
-				Host.EntryBegin(sender, draggingPart);
+				Host.axisRangeChanged(sender, draggingPart);
 		}
-		internal void NotifyEntryEnd(PlotElement sender, AxisRange draggingPart)
+		internal void axisRangeSet(Axis sender, Range draggingPart)
 		{
 			if (null != Host)
-				Host.EntryEnd(sender, draggingPart);
+				Host.axisRangeSet(sender, draggingPart);
 
 		}
-		public PlotHost GetHost()
+		public IPlotListener GetHost()
 		{
 			return Host;
 		}
-		public void SetHost(PlotHost tool)
+		public void SetHost(IPlotListener tool)
 		{
 			Host = tool;
 		}
@@ -1135,15 +1146,16 @@ namespace Plots
 		{
 			if( disposing )
 			{
-				foreach (CurveHost curValues in items)
+				foreach (PlotPart curValues in items)
 				{
 					curValues.Dispose();
 				}
 
-				foreach (PlotEntry axis in entries)
-					axis.Entry.Dispose();
+				foreach (AxisData axis in entries)
+					axis.axis.Dispose();
 
-				richText.Dispose();
+				if (richText != null)
+					richText.Dispose();
 			}
 		}
 
@@ -1157,16 +1169,16 @@ namespace Plots
 			GC.SuppressFinalize(this);
 		}
 
-		~PlotControl()
+		~Plot()
 		{
 			Dispose2(false);
 		}
 
 		private sealed class Link
 		{
-			internal CurveHost First;
-			internal CurveHost Second;
-			internal Link(CurveHost first, CurveHost second)
+			internal PlotPart First;
+			internal PlotPart Second;
+			internal Link(PlotPart first, PlotPart second)
 			{
 				First = first;
 				Second = second;

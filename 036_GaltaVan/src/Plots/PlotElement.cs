@@ -1,37 +1,42 @@
-namespace Plots
+using System.Drawing;
+using GaltaVan.Drawing;
+
+namespace GaltaVan.UI.Plots
 {
 
 	/// <summary>
-	/// Base type for plot elements. An element starts enabled, and a saved ElementState carries
-	/// only its kind and tag into a new instance.
+	/// Base type for the axes of a plot. An axis starts with scaling enabled, and an AxisInfo carries
+	/// only its type and custom data into a new instance.
 	/// </summary>
-	public abstract class PlotElement
+	public abstract class Axis
 	{
 		public const int Unassigned = -1;
-		private global::AxisOrientation kind;
-		private global::Plots.PlotControl host;
+		private AxisType kind;
+		private Plot host;
 		private bool enabled;
 		private object tag;
-		public abstract global::Plots.ElementState CreateState();
+		public abstract AxisInfo getAxisInfo();
 
-		public abstract bool RestoreState(global::Plots.ElementState state);
+		public abstract bool sameInfo(AxisInfo state);
 
-		protected internal abstract void RenderTo(global::PlotCore.DrawContext context, int pass);
+		protected internal abstract void Draw(HybridGraphics context, int pass);
 
-		protected PlotElement(global::AxisOrientation kind)
+		protected internal abstract void SetAxisPosition(RectangleF plotPartArea, float lowPos, float highPos);
+
+		protected Axis(AxisType kind)
 		{
 			this.kind = kind;
 			this.enabled = true;
 		}
 
-		protected PlotElement(global::Plots.ElementState state)
+		protected Axis(AxisInfo state)
 		{
-			this.kind = state.Kind;
+			this.kind = state.axisType;
 			this.enabled = true;
-			this.tag = state.Tag;
+			this.tag = state.customData;
 		}
 
-		public global::AxisOrientation Kind
+		public AxisType AxisType
 		{
 			get
 			{
@@ -44,19 +49,19 @@ namespace Plots
 			this.enabled = enabled;
 		}
 
-		public virtual void Layout(global::System.Drawing.RectangleF bounds, global::LayoutArea area)
+		public virtual void zoomRect(global::System.Drawing.RectangleF bounds, ZoomDirection area)
 		{
 		}
 
-		public virtual void OnPressed(global::System.Drawing.PointF point)
+		public virtual void zoomIn(global::System.Drawing.PointF point)
 		{
 		}
 
-		public virtual void OnReleased(global::System.Drawing.PointF point)
+		public virtual void zoomOut(global::System.Drawing.PointF point)
 		{
 		}
 
-		public global::Plots.PlotControl Host
+		public Plot Plot
 		{
 			get
 			{
@@ -64,19 +69,19 @@ namespace Plots
 			}
 		}
 
-		internal void AttachHost(global::Plots.PlotControl host)
+		internal void setPlot(Plot host)
 		{
 			this.host = host;
-			this.OnAttached();
+			this.OnPlotChanged();
 		}
 
-		protected virtual void OnAttached()
+		protected virtual void OnPlotChanged()
 		{
 		}
 
-		protected internal virtual global::Plots.AxisBounds CreateMetrics(global::PlotCore.DrawContext context)
+		protected internal virtual ExtraAxisSize GetExtraAxisSize(HybridGraphics context)
 		{
-			return new global::Plots.AxisBounds(0.0f, 0.0f, 0.0f, 0.0f, 0.0f, 0.0f, 0, 0);
+			return new ExtraAxisSize(0.0f, 0.0f, 0.0f, 0.0f, 0.0f, 0.0f, 0, 0);
 		}
 
 		protected virtual bool IsDraggable
@@ -88,17 +93,17 @@ namespace Plots
 
 		}
 
-		public void SetTag(object tag)
+		public void setCustomData(object tag)
 		{
 			this.tag = tag;
 		}
 
-		public object GetTag()
+		public object getCustomData()
 		{
 			return this.tag;
 		}
 
-		public bool IsEnabled
+		public bool ScalingEnabled
 		{
 			get
 			{
@@ -106,23 +111,23 @@ namespace Plots
 			}
 		}
 
-		protected virtual void OnDisposing(bool disposing)
+		protected virtual void Dispose(bool disposing)
 		{
 		}
 
 		/// <summary>
-		/// Suppresses finalization once cleanup has run. The finalizer calls OnDisposing(false), so
+		/// Suppresses finalization once cleanup has run. The finalizer calls Dispose(false), so
 		/// overrides must not touch other managed objects in that case.
 		/// </summary>
 		public void Dispose()
 		{
-			this.OnDisposing(true);
+			this.Dispose(true);
 			global::System.GC.SuppressFinalize(this);
 		}
 
-		~PlotElement()
+		~Axis()
 		{
-			this.OnDisposing(false);
+			this.Dispose(false);
 		}
 	}
 }

@@ -1,22 +1,22 @@
-namespace Plots
+namespace GaltaVan.UI.Plots
 {
-	public class ViewContext : RenderBase
+	public partial class XYCurveInfo : PlotPartInfo
 	{
-		internal ViewContext(XyCurve original) : base(original)
+		internal XYCurveInfo(XYCurve original) : base(original)
 		{
-			xValues = (ItemList)original.GetXAxis().GetValues();
-			yValues = (ItemList)original.GetYAxis().GetValues();
-			dataSource = original.GetDataSource();
-			mode = original.Mode;
-			// Style is cloned so later edits to the source curve's style do not change the rebuilt
-			// curve.
-			style = (PlotStyle)original.Style.Clone();
+			xAxisInfo = (ScalarAxisInfo)original.getXAxis().getAxisInfo();
+			yAxisInfo = (ScalarAxisInfo)original.getYAxis().getAxisInfo();
+			plotDataArray = original.getPlotDataArray();
+			addHorizontalLineWhenOutside = original.addHorizontalLineWhenOutside;
+			// The appearance is cloned so later edits to the source curve's appearance do not change
+			// the rebuilt curve.
+			curveAppearance = (CurveAppearance)original.curveAppearance.Clone();
 		}
 
-		public override RenderResult CreateContext(IPlotHost host)
+		public override PlotPart create(Plot host)
 		{
-			// Rebuilds a curve in the given host from this snapshot.
-			XyCurve newVal = new XyCurve(host, this);
+			// Rebuilds a curve on the given plot from this snapshot.
+			XYCurve newVal = new XYCurve(host, this);
 			return newVal;
 		}
 	}

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using GaltaVan.Diagnostics;
 using GaltaVan.NetMemProfiler;
 using GaltaVan.Profiler;
@@ -111,6 +113,31 @@ namespace GaltaVan.Tests.AppCore
             Assert.Equal(SessionLaunchResult.Aborted, result);
             Assert.Equal(2, launch.ExitCode);
             Assert.Equal(new[] { "The dispose tracker, heap utilization tracker and peak memory tracker require full instance tracking." }, callbacks.Errors);
+        }
+
+        [Fact]
+        public void ProjectGivenWithSaveProjectIsSavedOnShutdownWhenChanged()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "appcore-sprj");
+            Directory.CreateDirectory(folder);
+            string projectFile = Path.Combine(folder, "App.prfproj");
+            string sessionFile = Path.Combine(folder, "Run.prfsession");
+            File.WriteAllText(sessionFile, "");
+            new ProfilerProject(new ProfileProcessStartInfo(ProfilingType.Application, "app.exe"), new SessionSettings(), new DataCollectionRuleCollection(false)).Save(projectFile);
+            try
+            {
+                var launch = new OutOfProcServiceLaunchSession(new SessionFileManager(), new Callbacks(), new Args(new[] { "/sprj", "/prj:" + projectFile }), LoggerManager.GetLogger("test"), false);
+
+                // The session adds its saved file to the project.
+                launch.LaunchSession((p, s, st, r, c) => { p.AddSession(sessionFile); return null; }, new SessionSettings(), null, true);
+                launch.ShutdownService();
+
+                Assert.Equal(sessionFile, new ProfilerProject(projectFile).GetSessionFiles().Single().FilePath);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
         private sealed class Callbacks : ILaunchSessionCallbacks

@@ -4,10 +4,13 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.NetMemProfiler;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
+using GaltaVan.Profiler.Memory.Analysis;
+using GaltaVan.Profiler.Memory.Filters;
 using GaltaVan.Profiler.Runtime;
 using GaltaVan.Threading;
 using Xunit;
@@ -35,6 +38,13 @@ namespace GaltaVan.Tests.Engine
 		public void Dispose()
 		{
 			File.Delete(this.fileName);
+			File.Delete(this.fileName + ".2.prfsession");
+		}
+
+		private ProfilerSession SaveAndOpen(ProfilerSession session)
+		{
+			session.SaveAsync(this.fileName, null, true, new OpInfoToken(CancellationToken.None)).Wait();
+			return new SessionFileManager().LoadSession(new SessionFileHeader(this.fileName));
 		}
 
 		private static TypeInstanceId Id(uint id)
@@ -133,6 +143,80 @@ namespace GaltaVan.Tests.Engine
 			Assert.Equal(new object[] { 42, "app" }, new object[] { file.ProcessHeaders.Single().OsPid, file.ProcessHeaders.Single().ProcessName });
 			SnapshotHeader snapshot = file.GetSnapshotHeaders().Single();
 			Assert.Equal(new object[] { "#4", 0 }, new object[] { snapshot.Name, snapshot.Processes.Single().Instances.InstancesCount });
+		}
+
+		[Fact]
+		public async Task InstanceCallStacksAreSavedWithTheSnapshotAndReadBackForTheCallStacksPage()
+		{
+			var session = (LoadedSession)CreateSession();
+			session.Process = new ProfiledProcess(session, new ProcessHeader(new NetMemProfiler.Core.Serialization.ProcessHeader { ProcessNo = 1, IsPrimaryProcess = true }, true));
+			InstanceSnapshot saved = session.SessionFile.GetSnapshotHeaders().Single().Processes.Single().Instances;
+			RuntimeType node = saved.GetTypeInstance(Id(1)).RuntimeType;
+			var add = new ManagedMethod(2, null, 0x06000002, node.ManagedType, "Add",
+				new[] { new ManagedParameter("next", node.ManagedType) }, null, true, null);
+			// Stack 2 allocates in Add, called from a cut-off caller (stack 1).
+			session.Process.AddCallStack(new CallStackId(1), new CallStackFrame(SpecialFunction.TruncatedFunction, 0), CallStackId.Empty);
+			session.Process.AddCallStack(new CallStackId(2), new CallStackFrame(add, 12), new CallStackId(1));
+			var stack = new CallStack(session.Process);
+			stack.SetCallStackId(new CallStackId(2));
+			saved.AddInstance(Id(3), node, 24, InstanceState.Reachable, stack, 5);
+
+			ProfilerSession loaded = SaveAndOpen(session);
+
+			ProcessSnapshotHeader snapshot = loaded.SessionFile.GetSnapshotHeaders().Single().Processes.Single();
+			Assert.Null(snapshot.Instances.GetTypeInstance(Id(1)).CallStack);
+			CallStackFrame[] frames = snapshot.Instances.GetTypeInstance(Id(3)).CallStack.GetCallStackFrames().Cast<CallStackFrame>().ToArray();
+			var readAdd = (ManagedMethod)frames[0].Function;
+			Assert.Equal(new object[] { "Add", 12, 0x06000002, node.ManagedType.Id }, new object[] { readAdd.Name, frames[0].LineNumber, readAdd.MethodToken, readAdd.DeclaringType.Id });
+			Assert.Same(readAdd.DeclaringType, readAdd.Parameters.Single().ParameterType);
+			Assert.Same(SpecialFunction.TruncatedFunction, frames[1].Function);
+			var comparison = new ProfilerComparison(new EventInvoker((SynchronizationContext)null)) { PrimarySession = loaded };
+			await comparison.UpdateComparisonAsync(snapshot, null, null, null, null, null, new OpInfoToken(CancellationToken.None));
+			Assert.True(comparison.HasComparisonCallStacks);
+		}
+
+		[Fact]
+		public void TheSessionFiltersAndIgnoredIssuesAreSavedAndReadBack()
+		{
+			ProfilerSession session = CreateSession();
+			session.Filters.Add(new GenerationFilterDefinition(2) { Name = "Old nodes" });
+			session.IgnoredIssues.Add(new IgnoredIssue(InstanceIssueIds.Pinned, new IssueCriteria[0], false));
+
+			ProfilerSession loaded = SaveAndOpen(session);
+
+			TypeInstancesFilterDefinition filter = loaded.Filters.Single();
+			Assert.Equal(new object[] { new GenerationFilterDefinition(2), "Old nodes" }, new object[] { filter, filter.Name });
+			Assert.Equal(InstanceIssueIds.Pinned, loaded.IgnoredIssues.Single().IssueId);
+			Assert.False(loaded.IsModified);
+		}
+
+		[Fact]
+		public async Task SavingAnOpenedSessionClearsItsModifiedMarkAndTheNewFileBecomesItsFile()
+		{
+			ProfilerSession loaded = SaveAndOpen(CreateSession());
+			loaded.Filters.Add(new GenerationFilterDefinition(2));
+			Assert.True(loaded.IsModified);
+			string other = this.fileName + ".2.prfsession";
+
+			AsyncResult result = await loaded.SaveAsync(other, null, true).GetResultAsync();
+
+			Assert.Null(result.Error);
+			Assert.False(loaded.IsModified);
+			Assert.Equal(other, loaded.SessionFile.FilePath);
+			Assert.Single(new SessionFileManager().LoadSession(new SessionFileHeader(other)).Filters);
+		}
+
+		[Fact]
+		public void RenamingOrCommentingASnapshotOfAnOpenedSessionMarksItModified()
+		{
+			ProfilerSession loaded = SaveAndOpen(CreateSession());
+			SnapshotHeader snapshot = loaded.SessionFile.GetSnapshotHeaders().Single();
+
+			snapshot.Name = "Loaded";
+			Assert.True(loaded.IsModified);
+			loaded.ClearModified();
+			snapshot.Comment = "three nodes";
+			Assert.True(loaded.IsModified);
 		}
 
 		[Fact]

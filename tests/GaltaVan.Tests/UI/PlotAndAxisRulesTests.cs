@@ -62,9 +62,69 @@ namespace GaltaVan.Tests.UI
 				Assert.Equal(plot.PlotPartArea, y.Area);
 
 				Assert.False(plot.LayoutGraph(g, bounds, bounds));
-				plot.axisRangeChanged(x, new Range(0, 1));
-				Assert.True(plot.LayoutGraph(g, bounds, bounds));
+				// A pure move of the bounds is no change to lay out again for; a new size is.
+				var moved = new RectangleF(10, 10, 200, 100);
+				Assert.False(plot.LayoutGraph(g, moved, moved));
+				var wider = new RectangleF(10, 10, 300, 100);
+				Assert.True(plot.LayoutGraph(g, wider, wider));
 			}
+		}
+
+		// Removing a part: listeners hear of it while it is still live, and it leaves the top-most
+		// parts and the associations that the data reader highlights with it.
+		[Fact]
+		public void RemovedPartsLeaveAssociationsAndTopMostPartsAndAreDisposedAfterTheEvent()
+		{
+			var plot = new Plot(CultureInfo.InvariantCulture);
+			var a = new Part(1);
+			var b = new Part(5);
+			plot.addPlotPart(a);
+			plot.addPlotPart(b);
+			plot.AddLink(a, b);
+			plot.AddLink(b, a);
+			plot.SetTopMostPlotParts(new PlotPart[] { a, b });
+			Assert.Equal(new PlotPart[] { a }, plot.GetPlotPartAssociations(b));
+
+			bool disposedWhenTold = true;
+			plot.PlotPartRemoved += (sender, e) => disposedWhenTold = ((Part)e.PlotPart).Disposed;
+			Assert.True(plot.removePlotPart(a));
+			Assert.False(disposedWhenTold);
+			Assert.True(a.Disposed);
+			Assert.Empty(plot.GetPlotPartAssociations(b));
+			Assert.False(plot.removePlotPart(a));
+			Assert.Equal(new PlotPart[] { b }, plot.getPlotParts());
+		}
+
+		// The part under the mouse is the nearest one within two pixels; an inactive plot brings
+		// no part up to date.
+		[Fact]
+		public void ThePartUnderTheMouseIsTheNearestWithinTwoPixels_AndAnInactivePlotUpdatesNothing()
+		{
+			var plot = new Plot(CultureInfo.InvariantCulture);
+			var far = new Part(3);
+			var near = new Part(1.5f);
+			plot.addPlotPart(far);
+			plot.addPlotPart(near);
+			Assert.Same(near, plot.getPlotPartAt(new Point(0, 0)));
+			plot.removePlotPart(near);
+			Assert.Null(plot.getPlotPartAt(new Point(0, 0)));
+
+			Assert.Equal(RectangleF.Empty, plot.Update());
+			Assert.Equal(0, far.Updates);
+		}
+
+		sealed class Part : PlotPart
+		{
+			readonly float distance;
+			public bool Disposed;
+			public int Updates;
+			public Part(float distance) { this.distance = distance; }
+			public override float distanceFromPoint(Point pt) { return distance; }
+			public override RectangleF Update() { Updates++; return new RectangleF(0, 0, 1, 1); }
+			public override void Draw(HybridGraphics g, RectangleF paintRect) { }
+			public override void DrawSelected(HybridGraphics outlineGraphics, HybridGraphics filledGraphics, RectangleF paintRect) { }
+			public override PlotPartInfo getPlotPartInfo() { return null; }
+			protected override void Dispose(bool disposing) { Disposed = true; }
 		}
 
 		[Fact]

@@ -38,6 +38,30 @@ namespace GaltaVan.Diagnostics
             this.primaryThread = primaryThread;
         }
 
+        /// <summary>
+        /// A process that this program started in folder, whose handle (opened with desiredAccess)
+        /// the instance takes over; its primary thread, when given, is held until
+        /// ResumePrimaryThread if the process was started suspended, else let go.
+        /// </summary>
+        internal ProcessInfo(int id, string folder, GaltaVan.WinInterop.SafeProcessHandle processHandle,
+            GaltaVan.WinInterop.SafeThreadHandle primaryThread, int desiredAccess, bool suspended)
+            : this(id, processHandle.DangerousGetHandle(), IntPtr.Zero)
+        {
+            processHandle.SetHandleAsInvalid();
+            if (primaryThread != null)
+            {
+                if (suspended)
+                {
+                    this.primaryThread = primaryThread.DangerousGetHandle();
+                    primaryThread.SetHandleAsInvalid();
+                }
+                else
+                {
+                    primaryThread.Dispose();
+                }
+            }
+        }
+
         public static bool Is64BitOS => Environment.Is64BitOperatingSystem;
 
         public static bool IsCurrent64BitProcess => Environment.Is64BitProcess;
@@ -53,7 +77,11 @@ namespace GaltaVan.Diagnostics
         {
             get
             {
-                if (this.processName == null)
+                if (this.processName == null && this.handle == IntPtr.Zero)
+                {
+                    this.processName = GetUnixProcessName(this.Id);
+                }
+                else if (this.processName == null)
                 {
                     var path = new StringBuilder(1024);
                     int size = path.Capacity;
@@ -70,6 +98,8 @@ namespace GaltaVan.Diagnostics
             get
             {
                 bool isWow64;
+                if (this.handle == IntPtr.Zero)
+                    return Is64BitOS;
                 return Is64BitOS && NativeMethods.IsWow64Process(this.handle, out isWow64) && !isWow64;
             }
         }
@@ -78,6 +108,13 @@ namespace GaltaVan.Diagnostics
 
         public static ProcessInfo FromProcessId(int processId)
         {
+            // Without the Windows API (Mono on Unix) a process is known by its id alone; it must run.
+            if (Environment.OSVersion.Platform == PlatformID.Unix || Environment.OSVersion.Platform == PlatformID.MacOSX)
+            {
+                Process.GetProcessById(processId).Dispose();
+                return new ProcessInfo(processId, IntPtr.Zero, IntPtr.Zero);
+            }
+
             IntPtr handle = NativeMethods.OpenProcess(ProcessQueryInformation | ProcessVmRead | Synchronize, false, processId);
             if (handle == IntPtr.Zero)
                 throw new Win32Exception();
@@ -224,6 +261,28 @@ namespace GaltaVan.Diagnostics
                 NativeMethods.CloseHandle(this.handle);
                 this.handle = IntPtr.Zero;
             }
+        }
+
+        /// <summary>
+        /// The name of a process known by its id alone: of a program that a mono runtime runs, the
+        /// program's file name (the first argument of its command line that names an .exe).
+        /// </summary>
+        private static string GetUnixProcessName(int processId)
+        {
+            string name;
+            using (Process process = Process.GetProcessById(processId))
+                name = process.ProcessName;
+            string commandLine = "/proc/" + processId + "/cmdline";
+            if (name.StartsWith("mono", StringComparison.Ordinal) && File.Exists(commandLine))
+            {
+                foreach (string argument in File.ReadAllText(commandLine).Split('\0'))
+                {
+                    if (argument.EndsWith(".exe", StringComparison.OrdinalIgnoreCase))
+                        return Path.GetFileName(argument);
+                }
+            }
+
+            return name;
         }
 
         /// <summary>

@@ -27,6 +27,7 @@ namespace GaltaVan.NetMemProfiler
         private readonly bool isConsole;
         private readonly ProfilerTaskScheduler scheduler;
         private ActiveSession activeSession;
+        private ProfilerProject autoSaveProject;
         private bool isUIStarted;
         private int exitCode;
 
@@ -67,12 +68,17 @@ namespace GaltaVan.NetMemProfiler
         }
 
         /// <summary>
-        /// Set once a view shows the session; the view then answers for it.
+        /// Set once a view shows the session; the view then answers for it and for its project.
         /// </summary>
         public bool IsUIStarted
         {
             get { return this.isUIStarted; }
-            set { this.isUIStarted = value; }
+            set
+            {
+                this.isUIStarted = value;
+                if (value)
+                    this.autoSaveProject = null;
+            }
         }
 
         /// <summary>
@@ -117,6 +123,9 @@ namespace GaltaVan.NetMemProfiler
                     collectionRules = project.InstanceDataCollectionRules;
                     if (startInfo == null)
                         startInfo = project.StartInfo;
+                    // Without a view, /sprj saves the project when the profiler exits.
+                    if (!this.isUIStarted && this.GetBool(ProfilerArgument.SaveProject) == true)
+                        this.autoSaveProject = project;
                 }
                 catch (Exception ex)
                 {
@@ -172,7 +181,8 @@ namespace GaltaVan.NetMemProfiler
         }
 
         /// <summary>
-        /// Stops the session started from the command line, if it still runs.
+        /// Stops the session started from the command line, if it still runs, and saves the
+        /// project given with /sprj if it has been modified.
         /// </summary>
         public void ShutdownService()
         {
@@ -183,6 +193,29 @@ namespace GaltaVan.NetMemProfiler
                 {
                     task.WaitForFinished(session.StopAsync(), ErrorAction.Report);
                 }
+            }
+
+            ProfilerProject project = this.autoSaveProject;
+            if (project != null && project.IsModified && project.FilePath.Length > 0)
+                this.SaveProject(project);
+        }
+
+        /// <summary>
+        /// Save failures are shown and logged, not thrown.
+        /// </summary>
+        private void SaveProject(ProfilerProject project)
+        {
+            try
+            {
+                project.Save(project.FilePath);
+            }
+            catch (Exception ex)
+            {
+                if (ExceptionManager.IsFatalException(ex))
+                    throw;
+
+                dbgLogger.Warn(string.Format("Failed to save project '{0}'", project.FilePath), ex);
+                this.callbacks.ShowError(string.Format("Failed to save project: {0}", ex.Message));
             }
         }
 

@@ -1,6 +1,6 @@
 using System;
 
-namespace GaltaVan.NetMemProfiler
+namespace GaltaVan.Threading
 {
     /// <summary>
     /// Flags can be combined. For example, ShowAvailableCancel | SynchronousWait gives 0x21.
@@ -11,6 +11,7 @@ namespace GaltaVan.NetMemProfiler
     {
         Default = 0,
         ShowAvailableCancel = 0x0001,
+        Modal = 0x0002,
         AlwaysShowCancel = 0x0004,
         AlwaysEnableCancel = 0x0008,
         AllowLimitedUi = 0x0010,

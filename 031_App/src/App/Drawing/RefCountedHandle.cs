@@ -1,27 +1,27 @@
 using System;
 using System.Threading;
+using Gdi = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods;
 
 
-
-namespace App.Drawing
+namespace GaltaVan.Drawing
 {
     /// <summary>
     /// Shares one native handle among several holders; the count starts at 1 for the creator, and
-    /// the handle is passed to NativeGdi.bN when the count falls to zero.
+    /// the GDI object is deleted when the count falls to zero.
     /// </summary>
-    internal sealed class RefCountedHandle
+    internal sealed class GdiHandle
     {
         private int refCount;
 
         private IntPtr handle;
 
-        internal RefCountedHandle(IntPtr nativeHandle)
+        internal GdiHandle(IntPtr nativeHandle)
 		{
 			handle = nativeHandle;
 			refCount = 1;
 		}
 
-        internal void AddRef()
+        internal void AddReference()
 		{
 			object lockTarget;
 			Monitor.Enter(lockTarget = this);
@@ -35,7 +35,7 @@ namespace App.Drawing
 			}
 		}
 
-        internal void Release()
+        internal void RemoveReference()
 		{
 			object lockTarget;
 			Monitor.Enter(lockTarget = this);
@@ -43,10 +43,10 @@ namespace App.Drawing
 			{
 				refCount--;
 				// Only the holder whose release brings the count to zero frees the handle, so
-				// every AddRef needs exactly one matching Release.
+				// every AddReference needs exactly one matching RemoveReference.
 				if (refCount == 0)
 				{
-					NativeGdi.bN(handle);
+					Gdi.DeleteObject(handle);
 				}
 			}
 			finally
@@ -55,9 +55,9 @@ namespace App.Drawing
 			}
 		}
 
-        internal IntPtr Handle()
+        internal IntPtr Handle
 		{
-			return handle;
+			get { return handle; }
 		}
     }
 }

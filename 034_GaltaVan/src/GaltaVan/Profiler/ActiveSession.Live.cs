@@ -94,6 +94,7 @@ namespace GaltaVan.Profiler
         internal virtual void UB()
         {
             this.HW = true;
+            this.DisposeProcesses();
             this.fileTracker?.RemoveActiveSession(this);
         }
 

@@ -30,6 +30,14 @@ namespace GaltaVan.Profiler
             get { return this.callStackId; }
         }
 
+        /// <summary>
+        /// The process whose call tree holds this call stack.
+        /// </summary>
+        internal ProfiledProcess Process
+        {
+            get { return this.process; }
+        }
+
         public void SetCallStackId(CallStackId callStackId)
         {
             this.callStackId = callStackId;

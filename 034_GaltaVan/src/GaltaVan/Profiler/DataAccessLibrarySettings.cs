@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace GaltaVan.Profiler
 {
@@ -20,6 +21,27 @@ namespace GaltaVan.Profiler
         {
             get { return this.specifiedFiles; }
         }
+
+        /// <summary>
+        /// A specified file is tried first; without one, the symbol store.
+        /// </summary>
+        public DataAccessLibraryLocation Location
+        {
+            get { return this.specifiedFiles.Count > 0 || !this.AllowMicrosoftSymbolStore ? DataAccessLibraryLocation.SpecifiedFile : DataAccessLibraryLocation.MicrosoftSymbolStore; }
+        }
+
+        /// <summary>
+        /// The file specified last; null when none is.
+        /// </summary>
+        public string SpecifiedFile
+        {
+            get { return this.specifiedFiles.Values.LastOrDefault(); }
+        }
+
+        /// <summary>
+        /// The debugger extension (SOS) that goes with the library; null when none is given.
+        /// </summary>
+        public string SosFile { get; set; }
 
         /// <summary>
         /// An empty path removes the file specified for the library.

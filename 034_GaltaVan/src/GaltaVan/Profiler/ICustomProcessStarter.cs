@@ -28,5 +28,13 @@ namespace GaltaVan.Profiler
         /// Starts a process from startInfo. processInitializer receives the new process's info.
         /// </summary>
         ProcessInfo StartProcess(ProcessStartInfo startInfo, GaltaVan.Diagnostics.ProcessType processType, ProcessInitializer processInitializer);
+
+        /// <summary>
+        /// Called before a snapshot of the process is collected; the host lets the process run
+        /// (e.g. one that its debugger holds) until EndCollectSnapshot.
+        /// </summary>
+        void BeginCollectSnapshot(int processId);
+
+        void EndCollectSnapshot();
     }
 }

@@ -19,6 +19,25 @@ namespace GaltaVan.Profiler
             this.IsPrimaryProcess |= isPrimaryProcess;
         }
 
+        /// <summary>
+        /// The header of a process that a running session profiles: pid is its OS process id,
+        /// machineName "." this machine.
+        /// </summary>
+        public ProcessHeader(SessionProcessId processId, int pid, bool is64Bit, bool isDotNet, string machineName,
+            string processName, string processPath, bool isPrimaryProcess)
+            : this(new Data.ProcessHeader { ProcessNo = processId.ToValue(), Pid = pid, Is64Bit = is64Bit, IsDotNet = isDotNet,
+                MachineName = machineName, ProcessName = processName, ProcessPath = processPath, IsPrimaryProcess = isPrimaryProcess }, isPrimaryProcess)
+        {
+        }
+
+        /// <summary>
+        /// The header of a running process of this machine that a session profiles.
+        /// </summary>
+        public ProcessHeader(SessionProcessId processId, GaltaVan.Diagnostics.ProcessInfo processInfo, bool isPrimaryProcess)
+            : this(processId, processInfo.Id, processInfo.Is64Bit, true, ".", processInfo.ProcessName, processInfo.ProcessName, isPrimaryProcess)
+        {
+        }
+
         public SessionProcessId ProcessId { get; }
 
         public int OsPid { get; private set; }

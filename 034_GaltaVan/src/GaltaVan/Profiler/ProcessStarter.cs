@@ -72,6 +72,45 @@ namespace GaltaVan.Profiler
 			return new StartProcessContext(this, startedProcess);
 		}
 
+		/// <summary>
+		/// Starts what the start info names (StartProcessAsync) and returns the first process that
+		/// was started for it; null when the start gives none (e.g. a store app).
+		/// </summary>
+		internal async Task<ProcessInfo> StartAsync(bool resourceTrackerEnabled, OpInfoToken opInfo)
+		{
+			await this.StartProcessAsync(resourceTrackerEnabled, opInfo).ConfigureAwait(false);
+			lock (this.startedProcesses)
+			{
+				foreach (StartedProcess startedProcess in this.startedProcesses)
+				{
+					if (startedProcess.ProcessInfo != null)
+						return startedProcess.ProcessInfo;
+				}
+			}
+
+			return null;
+		}
+
+		/// <summary>
+		/// The agent of processInfo has connected to the session: the process that this starter
+		/// started with that id is told so.
+		/// </summary>
+		internal void ProcessConnected(ProcessInfo processInfo)
+		{
+			StartedProcess connected = null;
+			lock (this.startedProcesses)
+			{
+				foreach (StartedProcess startedProcess in this.startedProcesses)
+				{
+					if (startedProcess.ProcessInfo != null && startedProcess.ProcessInfo.Id == processInfo.Id)
+						connected = startedProcess;
+				}
+			}
+
+			if (connected != null)
+				this.NotifyProcessConnected(connected, processInfo);
+		}
+
 		internal virtual void CreateStartProgress(OpInfoToken progress)
 		{
 		}

@@ -51,6 +51,11 @@ namespace GaltaVan.Profiler
 
         public string ProfilingName { get; private set; } = "";
 
+        /// <summary>
+        /// Raised when Assign has changed a value (an edit of the launch settings page).
+        /// </summary>
+        public event EventHandler Changed;
+
         public ProfilingType ProfilingType { get; set; }
 
         public ProfilerConnectAction ConnectAction { get; set; }
@@ -105,6 +110,11 @@ namespace GaltaVan.Profiler
         public AllowedProcess AllowedProcesses { get; set; }
 
         public string AllowedAppPoolNames { get; set; }
+
+        /// <summary>
+        /// Which of the processes that are allowed are profiled, by name; null profiles all of them.
+        /// </summary>
+        public ProcessFilter ProcessFilter { get; set; }
 
         public UnitTestFramework TestFramework { get; set; }
 
@@ -180,8 +190,11 @@ namespace GaltaVan.Profiler
             Set(this.ConnectStartInfo, other.ConnectStartInfo, v => this.ConnectStartInfo = v, ref isChanged);
             Set(this.AllowedProcesses, other.AllowedProcesses, v => this.AllowedProcesses = v, ref isChanged);
             Set(this.AllowedAppPoolNames, other.AllowedAppPoolNames, v => this.AllowedAppPoolNames = v, ref isChanged);
+            Set(this.ProcessFilter, other.ProcessFilter, v => this.ProcessFilter = v, ref isChanged);
             Set(this.TestFramework, other.TestFramework, v => this.TestFramework = v, ref isChanged);
             Set(this.SilverlightStartType, other.SilverlightStartType, v => this.SilverlightStartType = v, ref isChanged);
+            if (isChanged)
+                this.Changed?.Invoke(this, EventArgs.Empty);
             return isChanged;
         }
 

@@ -9,18 +9,8 @@ namespace GaltaVan.Profiler
     /// it travels as a <see cref="ProfilerFault"/>.
     /// </summary>
     [Serializable]
-    public class ProfilerException : Exception
+    public partial class ProfilerException
     {
-        public ProfilerException(string message)
-            : base(message)
-        {
-        }
-
-        public ProfilerException(string message, Exception innerException)
-            : base(message, innerException)
-        {
-        }
-
         protected ProfilerException(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {

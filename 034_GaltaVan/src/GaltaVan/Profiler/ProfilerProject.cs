@@ -42,6 +42,7 @@ namespace GaltaVan.Profiler
             this.filePath = Path.GetFullPath(filePath);
             this.settings = this.data.SessionSettings != null ? new SessionSettings(this.data.SessionSettings) : new SessionSettings();
             this.startInfo = this.data.StartInfo != null ? ToStartInfo(this.data.StartInfo) : new ProfileProcessStartInfo();
+            this.startInfo.Changed += (sender, e) => this.IsModified = true;
             this.settings.SettingsChanged += (sender, e) => this.IsModified = true;
             this.instanceDataCollectionRules = this.data.InstanceDataCollectionRules != null
                 ? new Memory.DataCollectionRuleCollection(this.data.InstanceDataCollectionRules) : new Memory.DataCollectionRuleCollection(true);
@@ -490,6 +491,8 @@ namespace GaltaVan.Profiler
 
             info.AllowedProcesses = ByName<AllowedProcess>(d.AllowedProcesses);
             info.AllowedAppPoolNames = d.AllowedAppPoolNames;
+            if (d.ProcessFilter != null)
+                info.ProcessFilter = new ProcessFilter { ProcessNames = d.ProcessFilter.ProcessNames, FilterType = ByName<ProcessFilterType>(d.ProcessFilter.FilterType) };
             info.TestFramework = ByName<UnitTestFramework>(d.TestFramework);
             info.SilverlightStartType = ByName<SilverlightStartType>(d.SilverlightStartType);
             info.EndInit();
@@ -537,6 +540,8 @@ namespace GaltaVan.Profiler
 
             d.AllowedProcesses = ByName<Data.AllowedProcess>(info.AllowedProcesses);
             d.AllowedAppPoolNames = info.AllowedAppPoolNames;
+            if (info.ProcessFilter != null)
+                d.ProcessFilter = new Data.ProcessFilter { ProcessNames = info.ProcessFilter.ProcessNames, FilterType = ByName<Data.ProcessFilterType>(info.ProcessFilter.FilterType) };
             d.TestFramework = ByName<Data.UnitTestFramework>(info.TestFramework);
             d.SilverlightStartType = ByName<Data.SilverlightStartType>(info.SilverlightStartType);
             return d;

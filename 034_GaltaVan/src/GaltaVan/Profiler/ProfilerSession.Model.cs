@@ -129,11 +129,17 @@ namespace GaltaVan.Profiler
 
         /// <summary>
         /// Saves the session to fileName: the selected snapshots, or all when selections is null.
+        /// The file becomes the session's file, and the session is no longer modified.
         /// </summary>
         public virtual AsyncOp SaveAsync(string fileName, SnapShotSaveSelection[] selections, bool saveAll)
         {
             this.OnBeforeSave(EventArgs.Empty);
-            return AsyncOp.Execute(token => this.SaveAsync(fileName, selections, saveAll, token));
+            return AsyncOp.Execute(async token =>
+            {
+                await this.SaveAsync(fileName, selections, saveAll, token);
+                this.SessionFile.FileHeader = new SessionFileHeader(fileName);
+                this.ClearModified();
+            });
         }
 
         /// <summary>

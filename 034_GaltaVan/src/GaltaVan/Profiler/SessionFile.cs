@@ -193,7 +193,53 @@ namespace GaltaVan.Profiler
         }
 
         /// <summary>
-        /// Adds a snapshot collected in the session.
+        /// Removes a snapshot, e.g. a debug snapshot of a temporary session file.
+        /// </summary>
+        internal void RemoveSnapshot(SnapshotHeader snapshotHeader)
+        {
+            bool removed;
+            lock (this.snapshotHeaders)
+            {
+                removed = this.snapshotHeaders.Remove(snapshotHeader);
+            }
+            if (removed)
+                this.SnapshotsChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Makes room for the snapshot of the given number before its data is collected: a snapshot
+        /// of that number that the file already holds (left by an earlier try) is removed, so the
+        /// snapshot collected under it is added once.
+        /// </summary>
+        internal void PrepareSnapshot(int snapshotNumber)
+        {
+            SnapshotHeader earlier;
+            lock (this.snapshotHeaders)
+            {
+                earlier = this.snapshotHeaders.FirstOrDefault(h => h.SnapShotNumber == snapshotNumber);
+            }
+            if (earlier != null)
+                this.RemoveSnapshot(earlier);
+        }
+
+        /// <summary>
+        /// The process snapshot that processSnapshot is compared with by default: the same process's
+        /// data in the latest earlier snapshot; ProcessSnapshotHeader.Empty when there is none.
+        /// </summary>
+        internal ProcessSnapshotHeader FindDefaultComparisonSnapshot(ProcessSnapshotHeader processSnapshot)
+        {
+            lock (this.snapshotHeaders)
+            {
+                return this.snapshotHeaders
+                    .Where(h => h.SnapShotNumber < processSnapshot.Snapshot.SnapShotNumber)
+                    .SelectMany(h => h.Processes)
+                    .LastOrDefault(p => p.ProcessId.Equals(processSnapshot.ProcessId)) ?? ProcessSnapshotHeader.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Adds a snapshot collected in the session. Renaming or commenting it later changes the
+        /// snapshots too.
         /// </summary>
         internal void AddSnapshot(SnapshotHeader snapshotHeader)
         {
@@ -203,6 +249,7 @@ namespace GaltaVan.Profiler
             {
                 this.snapshotHeaders.Add(snapshotHeader);
             }
+            snapshotHeader.PropertyChanged += (sender, e) => this.OnSnapshotsChanged();
             this.SnapshotsChanged?.Invoke(this, EventArgs.Empty);
         }
     }

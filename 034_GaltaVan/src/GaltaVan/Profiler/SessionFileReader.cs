@@ -8,16 +8,20 @@ using System.Text;
 using System.Xml;
 using System.Xml.Linq;
 
+using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
+using GaltaVan.Metadata.Native;
 using GaltaVan.Profiler.Memory;
+using GaltaVan.Profiler.Memory.Analysis;
 using GaltaVan.Profiler.Runtime;
 
 namespace GaltaVan.Profiler
 {
     /// <summary>
     /// Reads a session file written by SessionFileWriter into a session that holds its snapshots:
-    /// each snapshot process's instances, roots and (when saved) field values are read into its
-    /// InstanceSnapshot.
+    /// each snapshot process's instances, roots and (when saved) field values and call stacks are
+    /// read into its InstanceSnapshot, the call stacks' frames into the process's call tree; the
+    /// session's filters and ignored issues are read back with them.
     /// </summary>
     internal class SessionFileReader
     {
@@ -26,6 +30,9 @@ namespace GaltaVan.Profiler
         private readonly List<ManagedType> managedTypes = new List<ManagedType>();
         private readonly List<RuntimeType> runtimeTypes = new List<RuntimeType>();
         private readonly List<TypeField> fields = new List<TypeField>();
+        private readonly List<ModuleBase> modules = new List<ModuleBase>();
+        private readonly List<FunctionBase> functions = new List<FunctionBase>();
+        private readonly Dictionary<ProfiledProcess, Dictionary<uint, CallStack>> callStacks = new Dictionary<ProfiledProcess, Dictionary<uint, CallStack>>();
 
         /// <summary>
         /// Reads the session kept in sessionFile.
@@ -61,6 +68,11 @@ namespace GaltaVan.Profiler
                     }
 
                     var session = new StoredSession(sessionFile, index);
+                    if (withInstances && archive.GetEntry(SessionFileWriter.CallStacksPath) != null)
+                    {
+                        using (Stream stream = OpenEntry(archive, SessionFileWriter.CallStacksPath))
+                            reader.ReadFunctions(stream);
+                    }
                     foreach (XElement snapshotElement in index.Elements("Snapshot"))
                     {
                         int number = (int)snapshotElement.Attribute("Number");
@@ -75,8 +87,14 @@ namespace GaltaVan.Profiler
                             var instances = new InstanceSnapshot();
                             if (withInstances)
                             {
+                                Dictionary<uint, CallStack> instanceCallStacks = null;
+                                if (archive.GetEntry(dir + SessionFileWriter.InstanceCallStacksPath) != null)
+                                {
+                                    using (Stream stream = OpenEntry(archive, dir + SessionFileWriter.InstanceCallStacksPath))
+                                        instanceCallStacks = reader.ReadCallStacks(stream, session.GetProcess(processId));
+                                }
                                 using (Stream stream = OpenEntry(archive, dir + SessionFileWriter.SnapshotDataPath))
-                                    reader.ReadInstances(stream, instances);
+                                    reader.ReadInstances(stream, instances, instanceCallStacks);
                                 using (Stream stream = OpenEntry(archive, dir + SessionFileWriter.RootsAndReferencesPath))
                                     reader.ReadRoots(stream, instances);
                                 if ((bool)processElement.Attribute("InstanceData"))
@@ -172,7 +190,11 @@ namespace GaltaVan.Profiler
             }
         }
 
-        internal void ReadInstances(Stream stream, InstanceSnapshot instances)
+        /// <summary>
+        /// Reads the instances of a snapshot process; instanceCallStacks (null when none were saved)
+        /// gives the call stack of each instance id that has one.
+        /// </summary>
+        internal void ReadInstances(Stream stream, InstanceSnapshot instances, IDictionary<uint, CallStack> instanceCallStacks = null)
         {
             using (BinaryReader reader = CreateReader(stream))
             {
@@ -188,11 +210,117 @@ namespace GaltaVan.Profiler
                     var references = new TypeInstanceId[reader.ReadInt32()];
                     for (int i = 0; i < references.Length; i++)
                         references[i] = new TypeInstanceId(reader.ReadUInt32());
-                    TypeInstance instance = instances.AddInstance(id, type, size, state, null, allocationGcCount, references);
+                    CallStack callStack = null;
+                    instanceCallStacks?.TryGetValue(id.ToValue(), out callStack);
+                    TypeInstance instance = instances.AddInstance(id, type, size, state, callStack, allocationGcCount, references);
                     instance.InstanceAddress = address;
                     instance.AppDomainId = appDomainId;
                 }
             }
+        }
+
+        /// <summary>
+        /// Reads the modules and functions of the call stacks (see SessionFileWriter.WriteFunctions).
+        /// </summary>
+        internal void ReadFunctions(Stream stream)
+        {
+            using (BinaryReader reader = CreateReader(stream))
+            {
+                for (int count = reader.ReadInt32(); count > 0; count--)
+                {
+                    byte kind = reader.ReadByte();
+                    uint id = reader.ReadUInt32();
+                    string name = reader.ReadString();
+                    bool hasSource = reader.ReadBoolean();
+                    ManagedAssembly assembly = this.Get(this.assemblies, reader.ReadInt32());
+                    ModuleBase module = kind == SessionFileWriter.ManagedModuleKind ? new ManagedModule(id, name, assembly)
+                        : kind == SessionFileWriter.UnmanagedModuleKind ? new UnmanagedModule(id, name) : new ModuleBase(id, name);
+                    module.HasSource = hasSource;
+                    this.modules.Add(module);
+                }
+                for (int count = reader.ReadInt32(); count > 0; count--)
+                {
+                    byte kind = reader.ReadByte();
+                    uint id = reader.ReadUInt32();
+                    ModuleBase module = this.Get(this.modules, reader.ReadInt32());
+                    switch (kind)
+                    {
+                        case SessionFileWriter.ManagedMethodKind:
+                            int token = reader.ReadInt32();
+                            ManagedType declaringType = this.Get(this.managedTypes, reader.ReadInt32());
+                            string name = reader.ReadString();
+                            bool isExternallyVisible = reader.ReadBoolean();
+                            bool hasArgumentInfo = reader.ReadBoolean();
+                            var parameters = new ManagedParameter[reader.ReadInt32()];
+                            for (int i = 0; i < parameters.Length; i++)
+                                parameters[i] = new ManagedParameter(reader.ReadString(), this.Get(this.managedTypes, reader.ReadInt32()));
+                            var genericArguments = new ManagedType[reader.ReadInt32()];
+                            for (int i = 0; i < genericArguments.Length; i++)
+                                genericArguments[i] = this.Get(this.managedTypes, reader.ReadInt32());
+                            this.functions.Add(new ManagedMethod(id, module, token, declaringType, name,
+                                hasArgumentInfo ? parameters : null, genericArguments, isExternallyVisible, null));
+                            break;
+                        case SessionFileWriter.SpecialFunctionKind:
+                            this.functions.Add(new[] { SpecialFunction.SkippedFrames, SpecialFunction.TruncatedFunction, SpecialFunction.MergedFunction }.FirstOrDefault(f => f.QL == id)
+                                ?? throw new InvalidDataException("Unknown special function " + id + "."));
+                            break;
+                        case SessionFileWriter.NativeFunctionKind:
+                            string functionName = reader.ReadString();
+                            var nativeParameters = new NativeParameterInfo[reader.ReadInt32()];
+                            for (int i = 0; i < nativeParameters.Length; i++)
+                                nativeParameters[i] = new NativeParameterInfo(reader.ReadString(), new NativeType((NativeBaseType)reader.ReadInt32()), reader.ReadBoolean());
+                            this.functions.Add(new NativeFunction(id, (UnmanagedModule)module, functionName, nativeParameters));
+                            break;
+                        case SessionFileWriter.TypeFunctionKind:
+                            this.functions.Add(new TypeFunction(id, module, this.Get(this.managedTypes, reader.ReadInt32())));
+                            break;
+                        case SessionFileWriter.ModuleFunctionKind:
+                            this.functions.Add(new ModuleFunction(null, module, (int)id));
+                            break;
+                        default:
+                            throw new InvalidDataException("Unknown call stack function kind " + kind + ".");
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads the call tree nodes of a snapshot process into the process's call tree (where it
+        /// doesn't hold them yet) and returns the call stack of each instance id that has one.
+        /// </summary>
+        internal Dictionary<uint, CallStack> ReadCallStacks(Stream stream, ProfiledProcess process)
+        {
+            Dictionary<uint, CallStack> processCallStacks;
+            if (!this.callStacks.TryGetValue(process, out processCallStacks))
+                this.callStacks.Add(process, processCallStacks = new Dictionary<uint, CallStack>());
+
+            var instanceCallStacks = new Dictionary<uint, CallStack>();
+            using (BinaryReader reader = CreateReader(stream))
+            {
+                for (int count = reader.ReadInt32(); count > 0; count--)
+                {
+                    var id = new CallStackId(reader.ReadUInt32());
+                    var frame = new CallStackFrame(this.Get(this.functions, reader.ReadInt32()), reader.ReadInt32());
+                    var parentId = new CallStackId(reader.ReadUInt32());
+                    var callContext = (CallContext)reader.ReadByte();
+                    if (!process.ZT(id).HasFrame)
+                        process.AddCallStack(id, frame, parentId, callContext);
+                }
+                for (int count = reader.ReadInt32(); count > 0; count--)
+                {
+                    uint instanceId = reader.ReadUInt32();
+                    uint callStackId = reader.ReadUInt32();
+                    CallStack callStack;
+                    if (!processCallStacks.TryGetValue(callStackId, out callStack))
+                    {
+                        callStack = new CallStack(process);
+                        callStack.SetCallStackId(new CallStackId(callStackId));
+                        processCallStacks.Add(callStackId, callStack);
+                    }
+                    instanceCallStacks.Add(instanceId, callStack);
+                }
+            }
+            return instanceCallStacks;
         }
 
         internal void ReadRoots(Stream stream, InstanceSnapshot instances)
@@ -305,6 +433,20 @@ namespace GaltaVan.Profiler
                 this.InstanceAddressesIncluded = (bool)index.Attribute("InstanceAddressesIncluded");
                 this.AppDomainThreadTracking = (AppDomainThreadTracking)(int)index.Attribute("AppDomainThreadTracking");
                 this.SessionFile.SessionStartTime = (long?)index.Attribute("StartTime") is long ticks ? new DateTime(ticks) : (DateTime?)null;
+                // A file written before filters and ignored issues were saved holds neither.
+                XElement filters = index.Elements().FirstOrDefault(e => e.Name.LocalName == "FilterDefinitions");
+                if (filters != null)
+                {
+                    var data = (GaltaVan.NetMemProfiler.Core.Serialization.FilterDefinitions)SessionFileWriter.FiltersSerializer.Deserialize(filters.CreateReader());
+                    foreach (TypeInstancesFilterDefinition filter in data.Filters.OfType<TypeInstancesFilterDefinition>())
+                        this.Filters.Add(filter);
+                }
+                XElement ignoredIssues = index.Element("IgnoredIssues");
+                if (ignoredIssues != null)
+                {
+                    foreach (IgnoredIssue issue in (IgnoredIssuesCollection)SessionFileWriter.IgnoredIssuesSerializer.Deserialize(ignoredIssues.CreateReader()))
+                        this.IgnoredIssues.Add(issue);
+                }
             }
 
             private void AddProcess(int processNo, int pid, string name, bool isPrimary)

@@ -5,10 +5,15 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using System.Xml;
 using System.Xml.Linq;
+using System.Xml.Serialization;
 
+using GaltaVan.Metadata;
 using GaltaVan.Metadata.Managed;
+using GaltaVan.Metadata.Native;
 using GaltaVan.Profiler.Memory;
+using GaltaVan.Profiler.Memory.Analysis;
 using GaltaVan.Profiler.Runtime;
 using GaltaVan.Threading;
 
@@ -16,10 +21,15 @@ namespace GaltaVan.Profiler
 {
     /// <summary>
     /// Writes a session file: a zip archive of the session's parts, named as in a live session
-    /// (index.xml with the session flags and snapshot headers, metadata.bin with the types, and
-    /// per snapshot process "snapshot_{n}\process_{p}\" with snapshotdata.bin (the instances),
-    /// rootsandreferences.bin (the roots) and instancedata.bin (the field values, only when the
-    /// snapshot is saved with its instance data)). SessionFileReader reads it back.
+    /// (index.xml with the session flags, snapshot headers, filters and ignored issues,
+    /// metadata.bin with the types, callstacks.bin with the modules and functions of the
+    /// instances' allocation call stacks (only when an instance has one), and per snapshot process
+    /// "snapshot_{n}\process_{p}\" with snapshotdata.bin (the instances), rootsandreferences.bin
+    /// (the roots), instancedata.bin (the field values, only when the snapshot is saved with its
+    /// instance data) and instancecallstacks.bin (the call tree of the instances' call stacks and
+    /// each instance's call stack, only when an instance has one)). The filters and ignored issues
+    /// are written as the project file writes them (FilterDefinitions, and the ignored issues'
+    /// own XML). SessionFileReader reads it back.
     /// </summary>
     internal class SessionFileWriter
     {
@@ -28,6 +38,8 @@ namespace GaltaVan.Profiler
         internal const string SnapshotDataPath = "snapshotdata.bin";
         internal const string RootsAndReferencesPath = "rootsandreferences.bin";
         internal const string InstanceDataPath = "instancedata.bin";
+        internal const string CallStacksPath = "callstacks.bin";
+        internal const string InstanceCallStacksPath = "instancecallstacks.bin";
 
         // Tags of the stored field values (see InstanceSnapshot.SetFieldValues).
         internal const byte NullValue = 0, InstanceIdValue = 1, StructValue = 2, StringValue = 3, BooleanValue = 4,
@@ -38,11 +50,20 @@ namespace GaltaVan.Profiler
         // Tags of the stored root referrers.
         internal const byte StaticFieldRoot = 1, GCHandleRoot = 2;
 
+        // Kinds of the stored modules and call stack functions.
+        internal const byte OtherModule = 0, ManagedModuleKind = 1, UnmanagedModuleKind = 2;
+        internal const byte ManagedMethodKind = 1, SpecialFunctionKind = 2, NativeFunctionKind = 3, TypeFunctionKind = 4, ModuleFunctionKind = 5;
+
+        internal static readonly XmlSerializer FiltersSerializer = new XmlSerializer(typeof(GaltaVan.NetMemProfiler.Core.Serialization.FilterDefinitions));
+        internal static readonly XmlSerializer IgnoredIssuesSerializer = new XmlSerializer(typeof(IgnoredIssuesCollection));
+
         private readonly List<ManagedRuntime> runtimes = new List<ManagedRuntime>();
         private readonly List<ManagedAssembly> assemblies = new List<ManagedAssembly>();
         private readonly List<ManagedType> managedTypes = new List<ManagedType>();
         private readonly List<RuntimeType> runtimeTypes = new List<RuntimeType>();
         private readonly List<TypeField> fields = new List<TypeField>();
+        private readonly List<ModuleBase> modules = new List<ModuleBase>();
+        private readonly List<FunctionBase> functions = new List<FunctionBase>();
         private readonly Dictionary<object, int> indices = new Dictionary<object, int>();
 
         /// <summary>
@@ -69,6 +90,8 @@ namespace GaltaVan.Profiler
             {
                 WriteEntry(archive, IndexPath, stream => GetIndex(session, selections).Save(stream));
                 WriteEntry(archive, MetadataPath, stream => writer.WriteMetadata(stream));
+                if (writer.functions.Count > 0)
+                    WriteEntry(archive, CallStacksPath, stream => writer.WriteFunctions(stream));
                 foreach (SnapShotSaveSelection selection in selections)
                 {
                     opInfo.CheckCancelled();
@@ -80,6 +103,8 @@ namespace GaltaVan.Profiler
                         WriteEntry(archive, dir + RootsAndReferencesPath, stream => writer.WriteRoots(stream, instances));
                         if (selection.IncludeInstanceData)
                             WriteEntry(archive, dir + InstanceDataPath, stream => writer.WriteFieldValues(stream, instances));
+                        if (instances.Instances.Any(i => i.CallStack != null))
+                            WriteEntry(archive, dir + InstanceCallStacksPath, stream => writer.WriteCallStacks(stream, instances));
                     }
                 }
             }
@@ -125,7 +150,17 @@ namespace GaltaVan.Profiler
                     selection.SnapshotHeader.Processes.Select(process => new XElement("Process",
                         new XAttribute("Id", process.ProcessId.ToValue()),
                         new XAttribute("AccumulatedRuntime", process.AccumulatedRuntime.Ticks),
-                        new XAttribute("InstanceData", selection.IncludeInstanceData)))))));
+                        new XAttribute("InstanceData", selection.IncludeInstanceData))))),
+                ToElement(FiltersSerializer, new GaltaVan.NetMemProfiler.Core.Serialization.FilterDefinitions { Filters = session.Filters.ToArray<object>() }),
+                ToElement(IgnoredIssuesSerializer, session.IgnoredIssues)));
+        }
+
+        private static XElement ToElement(XmlSerializer serializer, object value)
+        {
+            var document = new XDocument();
+            using (XmlWriter writer = document.CreateWriter())
+                serializer.Serialize(writer, value);
+            return document.Root;
         }
 
         private void AddTypes(InstanceSnapshot instances)
@@ -133,6 +168,7 @@ namespace GaltaVan.Profiler
             foreach (TypeInstance instance in instances.Instances)
             {
                 this.AddType(instance.RuntimeType);
+                this.AddCallStack(instance.CallStack);
                 foreach (RootReferrer root in instances.GetRootReferrers(instance.InstanceId.ToValue()))
                 {
                     if (root is StaticRootReferrer staticRoot)
@@ -169,13 +205,71 @@ namespace GaltaVan.Profiler
                 return;
             this.indices.Add(type, -1);
             this.AddManagedType(type.DeclaringType);
-            if (type.Assembly != null && !this.indices.ContainsKey(type.Assembly))
-            {
-                this.indices.Add(type.Assembly, this.assemblies.Count);
-                this.assemblies.Add(type.Assembly);
-            }
+            this.AddAssembly(type.Assembly);
             this.indices[type] = this.managedTypes.Count;
             this.managedTypes.Add(type);
+        }
+
+        private void AddAssembly(ManagedAssembly assembly)
+        {
+            if (assembly != null && !this.indices.ContainsKey(assembly))
+            {
+                this.indices.Add(assembly, this.assemblies.Count);
+                this.assemblies.Add(assembly);
+            }
+        }
+
+        /// <summary>
+        /// Adds the functions of the frames of a call stack, with the types they name.
+        /// </summary>
+        private void AddCallStack(CallStack callStack)
+        {
+            if (callStack == null)
+                return;
+            foreach (KeyValuePair<CallStackId, CallTreeNode> node in GetCallTree(callStack))
+                this.AddFunction(callStack.Process.GetFrame(node.Value.T).Function);
+        }
+
+        /// <summary>
+        /// The nodes of a call stack in its process's call tree, from the call stack's own up to
+        /// the outermost frame.
+        /// </summary>
+        private static IEnumerable<KeyValuePair<CallStackId, CallTreeNode>> GetCallTree(CallStack callStack)
+        {
+            ProfiledProcess process = callStack.Process;
+            for (CallStackId id = callStack.B; ; )
+            {
+                CallTreeNode node = process.ZT(id);
+                if (!node.HasFrame)
+                    yield break;
+                yield return new KeyValuePair<CallStackId, CallTreeNode>(id, node);
+                id = node.R;
+            }
+        }
+
+        private void AddFunction(FunctionBase function)
+        {
+            if (function == null || this.indices.ContainsKey(function))
+                return;
+            this.indices.Add(function, -1);
+            if (function.Module != null && !this.indices.ContainsKey(function.Module))
+            {
+                this.AddAssembly((function.Module as ManagedModule)?.Assembly);
+                this.indices.Add(function.Module, this.modules.Count);
+                this.modules.Add(function.Module);
+            }
+            if (function is ManagedMethod method)
+            {
+                this.AddManagedType(method.DeclaringType);
+                foreach (ManagedParameter parameter in method.Parameters)
+                    this.AddManagedType(parameter.ParameterType);
+                foreach (ManagedType type in method.GenericTypeArguments)
+                    this.AddManagedType(type);
+            }
+            else if (function is TypeFunction typeFunction)
+                this.AddManagedType(typeFunction.Type);
+            this.indices[function] = this.functions.Count;
+            this.functions.Add(function);
         }
 
         private void AddField(TypeField field)
@@ -293,6 +387,121 @@ namespace GaltaVan.Profiler
                         writer.Write((int)handleRoot.RootFlags);
                         writer.Write(handleRoot.GcHandleInstanceId.ToValue());
                     }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes the modules and the functions of the call stacks; their source information is not
+        /// kept.
+        /// </summary>
+        private void WriteFunctions(Stream stream)
+        {
+            using (var writer = new BinaryWriter(stream, Encoding.UTF8, true))
+            {
+                writer.Write(this.modules.Count);
+                foreach (ModuleBase module in this.modules)
+                {
+                    writer.Write(module is ManagedModule ? ManagedModuleKind : module is UnmanagedModule ? UnmanagedModuleKind : OtherModule);
+                    writer.Write(module.Id);
+                    writer.Write(module.FullyQualifiedName);
+                    writer.Write(module.HasSource);
+                    writer.Write(this.IndexOf((module as ManagedModule)?.Assembly));
+                }
+                writer.Write(this.functions.Count);
+                foreach (FunctionBase function in this.functions)
+                {
+                    switch (function)
+                    {
+                        case ManagedMethod method:
+                            WriteFunctionHeader(writer, ManagedMethodKind, function);
+                            writer.Write(method.MethodToken);
+                            writer.Write(this.IndexOf(method.DeclaringType));
+                            writer.Write(method.Name);
+                            writer.Write(method.IsExternallyVisible);
+                            writer.Write(method.HasArgumentInfo);
+                            writer.Write(method.Parameters.Count);
+                            foreach (ManagedParameter parameter in method.Parameters)
+                            {
+                                writer.Write(parameter.Name);
+                                writer.Write(this.IndexOf(parameter.ParameterType));
+                            }
+                            writer.Write(method.GenericTypeArguments.Count);
+                            foreach (ManagedType type in method.GenericTypeArguments)
+                                writer.Write(this.IndexOf(type));
+                            break;
+                        case SpecialFunction _:
+                            WriteFunctionHeader(writer, SpecialFunctionKind, function);
+                            break;
+                        case NativeFunction native:
+                            WriteFunctionHeader(writer, NativeFunctionKind, function);
+                            writer.Write(native.Name ?? string.Empty);
+                            NativeParameterInfo[] parameters = native.GetParameters();
+                            writer.Write(parameters.Length);
+                            foreach (NativeParameterInfo parameter in parameters)
+                            {
+                                writer.Write(parameter.Name ?? string.Empty);
+                                writer.Write((int)parameter.ParameterType.BaseType);
+                                writer.Write(parameter.StoreWithResource);
+                            }
+                            break;
+                        case TypeFunction typeFunction:
+                            WriteFunctionHeader(writer, TypeFunctionKind, function);
+                            writer.Write(this.IndexOf(typeFunction.Type));
+                            break;
+                        case ModuleFunction _:
+                            WriteFunctionHeader(writer, ModuleFunctionKind, function);
+                            break;
+                        default:
+                            throw new NotSupportedException("A call stack function of type " + function.GetType() + " cannot be saved.");
+                    }
+                }
+            }
+        }
+
+        private void WriteFunctionHeader(BinaryWriter writer, byte kind, FunctionBase function)
+        {
+            writer.Write(kind);
+            writer.Write(function.QL);
+            writer.Write(this.IndexOf(function.Module));
+        }
+
+        /// <summary>
+        /// Writes the call tree nodes of the instances' call stacks (each node once), then the call
+        /// stack of each instance that has one.
+        /// </summary>
+        private void WriteCallStacks(Stream stream, InstanceSnapshot instances)
+        {
+            var nodes = new Dictionary<CallStackId, KeyValuePair<ProfiledProcess, CallTreeNode>>();
+            var stacks = instances.Instances.Where(i => i.CallStack != null).ToList();
+            foreach (TypeInstance instance in stacks)
+            {
+                foreach (KeyValuePair<CallStackId, CallTreeNode> node in GetCallTree(instance.CallStack))
+                {
+                    if (nodes.ContainsKey(node.Key))
+                        break;
+                    nodes.Add(node.Key, new KeyValuePair<ProfiledProcess, CallTreeNode>(instance.CallStack.Process, node.Value));
+                }
+            }
+
+            using (var writer = new BinaryWriter(stream, Encoding.UTF8, true))
+            {
+                writer.Write(nodes.Count);
+                foreach (KeyValuePair<CallStackId, KeyValuePair<ProfiledProcess, CallTreeNode>> node in nodes)
+                {
+                    ProfiledProcess process = node.Value.Key;
+                    CallStackFrame frame = process.GetFrame(node.Value.Value.T);
+                    writer.Write(node.Key.Value);
+                    writer.Write(this.IndexOf(frame.Function));
+                    writer.Write(frame.LineNumber);
+                    writer.Write(node.Value.Value.R.Value);
+                    writer.Write((byte)process.GetCallContext(node.Key));
+                }
+                writer.Write(stacks.Count);
+                foreach (TypeInstance instance in stacks)
+                {
+                    writer.Write(instance.InstanceId.ToValue());
+                    writer.Write(instance.CallStack.B.Value);
                 }
             }
         }

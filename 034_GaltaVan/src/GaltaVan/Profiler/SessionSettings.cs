@@ -40,6 +40,7 @@ namespace GaltaVan.Profiler
         private bool autoCollectSnapshots;
         private int autoCollectInterval = 10;
         private int autoCollectStopCount = 1;
+        private bool autoStopSession;
         private int maxTriggeredSnapShots = 10;
         private SendProfilerSession sendSessionForTestSession;
         private SendProfilerSession sendSessionForTestCase = SendProfilerSession.WhenFailed;
@@ -90,6 +91,7 @@ namespace GaltaVan.Profiler
             this.autoCollectSnapshots = data.AutoCollectSnapshots;
             this.autoCollectInterval = data.AutoCollectInterval;
             this.autoCollectStopCount = data.AutoCollectStopCount;
+            this.autoStopSession = data.AutoStopSession;
             this.maxTriggeredSnapShots = data.MaxTriggeredSnapShots;
             this.sendSessionForTestSession = (SendProfilerSession)data.SendSessionForTestSession;
             this.sendSessionForTestCase = (SendProfilerSession)data.SendSessionForTestCase;
@@ -134,6 +136,7 @@ namespace GaltaVan.Profiler
             data.AutoCollectSnapshots = this.autoCollectSnapshots;
             data.AutoCollectInterval = this.autoCollectInterval;
             data.AutoCollectStopCount = this.autoCollectStopCount;
+            data.AutoStopSession = this.autoStopSession;
             data.MaxTriggeredSnapShots = this.maxTriggeredSnapShots;
             data.SendSessionForTestSession = (Data.SendProfilerSession)this.sendSessionForTestSession;
             data.SendSessionForTestCase = (Data.SendProfilerSession)this.sendSessionForTestCase;
@@ -177,6 +180,11 @@ namespace GaltaVan.Profiler
         public bool AutoCollectSnapshots { get => this.autoCollectSnapshots; set => this.Set(ref this.autoCollectSnapshots, value); }
         public int AutoCollectInterval { get => this.autoCollectInterval; set => this.Set(ref this.autoCollectInterval, value); }
         public int AutoCollectStopCount { get => this.autoCollectStopCount; set => this.Set(ref this.autoCollectStopCount, value); }
+
+        /// <summary>
+        /// Whether the session stops once AutoCollectStopCount snapshots have been auto-collected.
+        /// </summary>
+        public bool AutoStopSession { get => this.autoStopSession; set => this.Set(ref this.autoStopSession, value); }
         public int MaxTriggeredSnapShots { get => this.maxTriggeredSnapShots; set => this.Set(ref this.maxTriggeredSnapShots, value); }
         public SendProfilerSession SendSessionForTestSession { get => this.sendSessionForTestSession; set => this.Set(ref this.sendSessionForTestSession, value); }
         public SendProfilerSession SendSessionForTestCase { get => this.sendSessionForTestCase; set => this.Set(ref this.sendSessionForTestCase, value); }
@@ -240,6 +248,7 @@ namespace GaltaVan.Profiler
             this.AutoCollectSnapshots = other.AutoCollectSnapshots;
             this.AutoCollectInterval = other.AutoCollectInterval;
             this.AutoCollectStopCount = other.AutoCollectStopCount;
+            this.AutoStopSession = other.AutoStopSession;
             this.MaxTriggeredSnapShots = other.MaxTriggeredSnapShots;
             this.SendSessionForTestSession = other.SendSessionForTestSession;
             this.SendSessionForTestCase = other.SendSessionForTestCase;

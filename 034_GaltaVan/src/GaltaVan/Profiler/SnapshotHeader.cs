@@ -53,6 +53,11 @@ namespace GaltaVan.Profiler
         }
 
         /// <summary>
+        /// Empty for the Empty header, else File: a snapshot of the session's file.
+        /// </summary>
+        public SnapShotHeaderType HeaderType => this == Empty ? SnapShotHeaderType.Empty : SnapShotHeaderType.File;
+
+        /// <summary>
         /// When the snapshot was collected; a header is made as its snapshot is collected.
         /// </summary>
         public DateTime SnapshotTime { get; internal set; }

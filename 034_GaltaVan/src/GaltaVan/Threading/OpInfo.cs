@@ -47,5 +47,20 @@ namespace GaltaVan.Threading
         }
 
         public OpProgress GetProgress() => token.GetProgress();
+
+        private static readonly System.Collections.Generic.Dictionary<OpId, double> operationWeights = new System.Collections.Generic.Dictionary<OpId, double>();
+
+        /// <summary>
+        /// Registers the weights of operations, once per program; a weight registered again replaces
+        /// the earlier one.
+        /// </summary>
+        public static void RegisterOperationWeights(OperationWeight[] weights)
+        {
+            lock (operationWeights)
+            {
+                foreach (OperationWeight weight in weights)
+                    operationWeights[weight.OpId] = weight.Weight;
+            }
+        }
     }
 }

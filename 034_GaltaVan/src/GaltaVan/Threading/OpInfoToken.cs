@@ -181,6 +181,19 @@ namespace GaltaVan.Threading
             this.OnChanged();
         }
 
+        /// <summary>
+        /// Starts the operation with the given kind of progress (e.g. Unknown when its length can't
+        /// be told).
+        /// </summary>
+        public void Start(string text, ProgressType progressType, bool allowCancel)
+        {
+            lock (this.syncLock)
+            {
+                this.progressType = progressType;
+            }
+            this.Start(text, allowCancel);
+        }
+
         public void SetText(string text)
         {
             lock (this.syncLock)

@@ -286,7 +286,7 @@ namespace GaltaVan.Profiler.Memory.Graph
             var from = (SingleGraphNode<T>)EnsureNotFrozen(fromNode);
             var to = (ItemGraphNode<T>)EnsureNotFrozen(toNode);
             from.AddReference(to);
-            to.AddReferrer(from);
+            to.AddReferenceBy(from);
             this.edges.Add(edgeKey, data);
             return true;
         }

@@ -54,7 +54,7 @@ namespace GaltaVan.NetMemProfiler.Controls
             {
                 // Preferences settings pages
                 types.Add(typeof(PreferencesSettingsPage));
-                if (GaltaVan.Profiler.ProfilerSettings.Edition != ProfilerEdition.Trial)
+                if (GaltaVan.Profiler.ProfilerSettings.Edition != ProfilerEdition.Standard)
                     types.Add(typeof(DebugSymbolLocationPage));
             }
 

@@ -53,9 +53,9 @@ namespace GaltaVan.NetMemProfiler.Controls
 			int y = 0;
 			for(int i = 0; i < snapShotHeaders.Length; i++)
 			{
-				// Only session-type snapshots start out checked for saving. All other snapshots
-				// start unchecked, with their name and data controls disabled.
-				this.panels[i] = new SnapshotPanel(this, snapShotHeaders[i], snapShotHeaders[i].HeaderType == SnapShotHeaderType.Session);
+				// Only the session's file snapshots start out checked for saving. The Empty header
+				// starts unchecked, with its name and data controls disabled.
+				this.panels[i] = new SnapshotPanel(this, snapShotHeaders[i], snapShotHeaders[i].HeaderType == SnapShotHeaderType.File);
 				this.panels[i].Location = new Point(0, y);
 				// Consecutive panels overlap by one border width so their single-pixel borders
 				// share a line instead of doubling. With a 30-pixel template and a 1-pixel border,

@@ -575,7 +575,7 @@ namespace GaltaVan.Profiler.Settings
 
             // Layouts are committed before the pages apply their own changes.
             this.realTimeLayoutsPresenter.Commit();
-            this.RealTimeLayoutsProvider.ApplyChanges();
+            this.RealTimeLayoutsProvider?.ApplyChanges();
 
             foreach (var page in this.currPages)
             {

@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 
-namespace GaltaVan.Internal.Collections
+namespace GaltaVan.Collections
 {
     /// <summary>
     /// One shared empty array and read-only wrapper per element type, so callers can return empty

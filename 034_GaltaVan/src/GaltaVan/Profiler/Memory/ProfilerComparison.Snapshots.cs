@@ -20,6 +20,8 @@ namespace GaltaVan.Profiler.Memory
         private ProcessSnapshotHeader comparisonSnapshot = ProcessSnapshotHeader.Empty;
         private Dictionary<ManagedType, ComparedTypeInfo> comparedTypes = new Dictionary<ManagedType, ComparedTypeInfo>();
         private Dictionary<TypeInstanceId, TypeInstance> comparedInstances = new Dictionary<TypeInstanceId, TypeInstance>();
+        // The instances of the primary snapshot that the comparison's limits leave out; still found by GetTypeInstance.
+        private Dictionary<TypeInstanceId, TypeInstance> excludedInstances = new Dictionary<TypeInstanceId, TypeInstance>();
         private readonly ReferencesFilter referencesFilter = new ReferencesFilter();
         private ManagedRuntime comparedRuntime;
         private ManagedAppDomain comparedAppDomain;
@@ -126,7 +128,16 @@ namespace GaltaVan.Profiler.Memory
         /// comparison snapshot that the primary snapshot does not hold are removed. Types are
         /// matched by their managed type. The compared data is replaced when the comparison is done.
         /// </summary>
-        public async Task CompareSnapshotsAsync(ProcessSnapshotHeader primarySnapshot, ProcessSnapshotHeader comparisonSnapshot, OpInfoToken token)
+        public Task CompareSnapshotsAsync(ProcessSnapshotHeader primarySnapshot, ProcessSnapshotHeader comparisonSnapshot, OpInfoToken token)
+        {
+            return this.CompareSnapshotsAsync(primarySnapshot, comparisonSnapshot, null, token);
+        }
+
+        /// <summary>
+        /// Compares the snapshots as above, limited to the instances that <paramref name="included"/>
+        /// accepts (all when null): the others count in no compared type and are listed by no type.
+        /// </summary>
+        private async Task CompareSnapshotsAsync(ProcessSnapshotHeader primarySnapshot, ProcessSnapshotHeader comparisonSnapshot, Func<TypeInstance, bool> included, OpInfoToken token)
         {
             if (primarySnapshot == null)
                 throw new ArgumentNullException(nameof(primarySnapshot));
@@ -136,11 +147,12 @@ namespace GaltaVan.Profiler.Memory
             token.Start("Comparing snapshots", true);
             var types = new Dictionary<ManagedType, ComparedTypeInfo>();
             var instances = new Dictionary<TypeInstanceId, TypeInstance>();
+            var excluded = new Dictionary<TypeInstanceId, TypeInstance>();
             bool processChanged;
             Interlocked.Increment(ref this.modifyCount);
             try
             {
-                await Task.Run(() => CompareSnapshots(primarySnapshot.Instances, comparisonSnapshot.Instances, types, instances, token), token.CancellationToken).ConfigureAwait(false);
+                await Task.Run(() => CompareSnapshots(primarySnapshot.Instances, comparisonSnapshot.Instances, types, instances, excluded, included, token), token.CancellationToken).ConfigureAwait(false);
 
                 using (this.EnterWrite())
                 {
@@ -149,6 +161,7 @@ namespace GaltaVan.Profiler.Memory
                     this.comparisonSnapshot = comparisonSnapshot;
                     this.comparedTypes = types;
                     this.comparedInstances = instances;
+                    this.excludedInstances = excluded;
                     this.NewVersion();
                 }
             }
@@ -165,19 +178,20 @@ namespace GaltaVan.Profiler.Memory
 
         /// <summary>
         /// Compares <paramref name="primarySnapshot"/> with <paramref name="secondarySnapshot"/>
-        /// again, limited to the given runtime, AppDomain, thread and filter, unless the last
-        /// comparison was of the same snapshots with the same settings. (Generic, as the overload
-        /// of the other version of this class, ProfilerComparison.cs, is not built.)
+        /// again, limited to the instances of the given runtime and AppDomain that the filter
+        /// includes (null for no limit), unless the last comparison was of the same snapshots with
+        /// the same settings. The filter is made on the comparison as it stands (the shown
+        /// snapshots, which "compare again limited to the filter" compares again). No instance
+        /// records the thread that allocated it, so the thread is only kept with the settings.
         /// </summary>
-        public async Task UpdateComparisonAsync<TFilter>(
+        public async Task UpdateComparisonAsync(
             ProcessSnapshotHeader primarySnapshot,
             ProcessSnapshotHeader secondarySnapshot,
             ManagedRuntime comparisonRuntime,
             ManagedAppDomain comparisonAppDomain,
             ManagedThread comparisonThread,
-            TFilter filter,
+            TypeInstancesFilterDefinition filter,
             OpInfoToken token)
-            where TFilter : TypeInstancesFilterDefinition
         {
             bool comparisonUpToDate;
             lock (this.SyncRoot)
@@ -193,8 +207,24 @@ namespace GaltaVan.Profiler.Memory
             if (comparisonUpToDate)
                 return;
 
-            this.ComparisonTypeInstancesFilter = filter?.CreateFilter(this, token);
-            await this.CompareSnapshotsAsync(primarySnapshot, secondarySnapshot, token).ConfigureAwait(false);
+            ITypeInstancesFilter typeFilter = filter?.CreateFilter(this, token);
+            this.ComparisonTypeInstancesFilter = typeFilter;
+            Func<TypeInstance, bool> included = null;
+            if (comparisonRuntime != null || comparisonAppDomain != null || typeFilter != null)
+            {
+                included = instance => (comparisonRuntime == null || instance.Runtime == comparisonRuntime)
+                    && (comparisonAppDomain == null || instance.AppDomainId == comparisonAppDomain.Id)
+                    && (typeFilter == null || typeFilter.IsInstanceIncluded(instance.InstanceId, instance.ManagedType, instance.CallStack, GetGeneration(instance)));
+            }
+            typeFilter?.BeginFiltering();
+            try
+            {
+                await this.CompareSnapshotsAsync(primarySnapshot, secondarySnapshot, included, token).ConfigureAwait(false);
+            }
+            finally
+            {
+                typeFilter?.EndFiltering();
+            }
             lock (this.SyncRoot)
             {
                 this.comparedRuntime = comparisonRuntime;
@@ -207,7 +237,8 @@ namespace GaltaVan.Profiler.Memory
         }
 
         private static void CompareSnapshots(InstanceSnapshot primary, InstanceSnapshot comparison,
-            Dictionary<ManagedType, ComparedTypeInfo> types, Dictionary<TypeInstanceId, TypeInstance> instances, OpInfoToken token)
+            Dictionary<ManagedType, ComparedTypeInfo> types, Dictionary<TypeInstanceId, TypeInstance> instances,
+            Dictionary<TypeInstanceId, TypeInstance> excluded, Func<TypeInstance, bool> included, OpInfoToken token)
         {
             foreach (TypeInstance instance in primary.Instances)
             {
@@ -215,6 +246,11 @@ namespace GaltaVan.Profiler.Memory
                 TypeInstance comparedInstance = comparison.Contains(instance.InstanceId)
                     ? instance.WithState(instance.State & ~InstanceState.New)
                     : instance.WithState(instance.State | InstanceState.New);
+                if (included != null && !included(instance))
+                {
+                    excluded.Add(comparedInstance.InstanceId, comparedInstance);
+                    continue;
+                }
                 instances.Add(comparedInstance.InstanceId, comparedInstance);
                 GetComparedType(types, instance.ManagedType).AddLiveInstance(comparedInstance);
             }
@@ -222,6 +258,8 @@ namespace GaltaVan.Profiler.Memory
             foreach (TypeInstance instance in comparison.Instances)
             {
                 token.CheckCancelled();
+                if (included != null && !included(instance))
+                    continue;
                 ComparedTypeInfo typeInfo = GetComparedType(types, instance.ManagedType);
                 if (primary.Contains(instance.InstanceId))
                     typeInfo.AddRetainedInstance(instance);
@@ -311,15 +349,16 @@ namespace GaltaVan.Profiler.Memory
 
         /// <summary>
         /// The instance of the primary snapshot with the given id, its New state set when the
-        /// comparison snapshot does not hold it; null when the primary snapshot holds no such
-        /// instance.
+        /// comparison snapshot does not hold it (also when the comparison's limits leave it out);
+        /// null when the primary snapshot holds no such instance.
         /// </summary>
         public TypeInstance GetTypeInstance(TypeInstanceId instanceId)
         {
             using (this.EnterRead())
             {
                 TypeInstance instance;
-                this.comparedInstances.TryGetValue(instanceId, out instance);
+                if (!this.comparedInstances.TryGetValue(instanceId, out instance))
+                    this.excludedInstances.TryGetValue(instanceId, out instance);
                 return instance;
             }
         }

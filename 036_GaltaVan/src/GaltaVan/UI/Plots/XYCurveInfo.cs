@@ -3,10 +3,11 @@ using GaltaVan.Util.StdMath.Function;
 namespace GaltaVan.UI.Plots
 {
 	/// <summary>
-	/// Snapshot of an XY-curve's axes, data, function and appearance, taken from an XYCurve and
-	/// able to rebuild one through create.
+	/// The fields of XYCurveInfo, which is built from 036_GaltaVan/src/Plots/ViewContext.cs (its
+	/// constructor and create): the snapshot of an XY-curve's axes, data, function and appearance
+	/// that the XYCurve(Plot, XYCurveInfo) constructor reads.
 	/// </summary>
-	public class XYCurveInfo : PlotPartInfo
+	public partial class XYCurveInfo
 	{
 		public ScalarAxisInfo xAxisInfo;
 		public ScalarAxisInfo yAxisInfo;
@@ -14,22 +15,5 @@ namespace GaltaVan.UI.Plots
 		public SimpleFunction plotFunction;
 		public bool addHorizontalLineWhenOutside;
 		public CurveAppearance curveAppearance;
-
-		internal XYCurveInfo(XYCurve plotPart) : base(plotPart)
-		{
-			this.xAxisInfo = (ScalarAxisInfo)plotPart.getXAxis().getAxisInfo();
-			this.yAxisInfo = (ScalarAxisInfo)plotPart.getYAxis().getAxisInfo();
-			// The data array and function are shared; the appearance is cloned so later changes
-			// to the source curve leave the snapshot as it was.
-			this.plotDataArray = plotPart.getPlotDataArray();
-			this.plotFunction = plotPart.GetPlotFunction();
-			this.addHorizontalLineWhenOutside = plotPart.addHorizontalLineWhenOutside;
-			this.curveAppearance = (CurveAppearance)plotPart.curveAppearance.Clone();
-		}
-
-		public override PlotPart create(Plot plot)
-		{
-			return new XYCurve(plot, this);
-		}
 	}
 }

@@ -50,7 +50,7 @@ namespace GaltaVan.Profiler.Memory.Graph
 
             // A root node with any unknown distance (int.MaxValue) is marked outside, and IsInside
             // is false.
-            if( ( type & ( GraphElementType.AssemblyRoot | GraphElementType.Root ) ) != 0 )
+            if( ( type & GraphElementType.RootReferrer ) != 0 )
             {
                 if( shortestDistance == int.MaxValue || maxShortestDistance == int.MaxValue )
                     _outside = true;
@@ -105,7 +105,7 @@ namespace GaltaVan.Profiler.Memory.Graph
             get { return _references.List; }
             internal set
             {
-                ThrowOnReadOnlyGraph();
+                OnCacheInvalidate();
                 _references = new ArrayList<GraphNodeId>( value );
             }
         }
@@ -119,7 +119,7 @@ namespace GaltaVan.Profiler.Memory.Graph
             get { return _referencesBy.List; }
             internal set
             {
-                ThrowOnReadOnlyGraph();
+                OnCacheInvalidate();
                 _referencesBy = new ArrayList<GraphNodeId>( value );
             }
         }
@@ -156,14 +156,14 @@ namespace GaltaVan.Profiler.Memory.Graph
 
         internal override void AddReference( ItemGraphNode<T> reference )
         {
-            ThrowOnReadOnlyGraph();
+            OnCacheInvalidate();
             _references.Add( reference.Id );
         }
 
 
         internal void AddReferenceBy( SingleGraphNode<T> reference )
         {
-            ThrowOnReadOnlyGraph();
+            OnCacheInvalidate();
             _referencesBy.Add( reference.Id );
         }
 
@@ -175,14 +175,14 @@ namespace GaltaVan.Profiler.Memory.Graph
         internal ItemGraphNode<T> UnionWith( GraphElementType newType, int newShortestDistance, int newMaxShortestDistance, int newNonShortestRootPathLevel )
         {
             GraphElementType thisType = NodeType;
-            ItemGraphNode<T> res = (ItemGraphNode<T>)UnionNodes( newType, newNonShortestRootPathLevel );
+            ItemGraphNode<T> res = (ItemGraphNode<T>)CloneIfModified( newType, newNonShortestRootPathLevel );
 
             // For a node without a fixed type, distances only change when the new type is a root.
             // If either new distance is unknown, both are set to unknown and the node is marked
             // outside.
-            if( ( thisType & GraphElementType.FixedNodeType ) == 0 )
+            if( ( thisType & ( GraphElementType.Origin | GraphElementType.RootReferrer ) ) == 0 )
             {
-                if( ( newType & ( GraphElementType.AssemblyRoot | GraphElementType.Root ) ) != 0 )
+                if( ( newType & GraphElementType.RootReferrer ) != 0 )
                 {
                     if( newShortestDistance == int.MaxValue ||
                         newMaxShortestDistance == int.MaxValue )
@@ -191,29 +191,29 @@ namespace GaltaVan.Profiler.Memory.Graph
                         newMaxShortestDistance = int.MaxValue;
                         if( !_outside )
                         {
-                            res = res ?? (ItemGraphNode<T>)CreateCopy();
+                            res = res ?? (ItemGraphNode<T>)Clone();
                             res._outside = true;
                         }
                     }
 
                     if( _shortestDistance != newShortestDistance )
                     {
-                        res = res ?? (ItemGraphNode<T>)CreateCopy();
+                        res = res ?? (ItemGraphNode<T>)Clone();
                         res._shortestDistance = newShortestDistance;
                     }
 
                     if( _maxShortestDistance != newMaxShortestDistance )
                     {
-                        res = res ?? (ItemGraphNode<T>)CreateCopy();
+                        res = res ?? (ItemGraphNode<T>)Clone();
                         res._maxShortestDistance = newMaxShortestDistance;
                     }
                 }
             }
-            else if( ( newType & GraphElementType.FixedNodeType ) != 0 )
+            else if( ( newType & ( GraphElementType.Origin | GraphElementType.RootReferrer ) ) != 0 )
             {
                 if( _shortestDistance != newShortestDistance || _maxShortestDistance != newMaxShortestDistance )
                 {
-                    res = res ?? (ItemGraphNode<T>)CreateCopy();
+                    res = res ?? (ItemGraphNode<T>)Clone();
                     res._shortestDistance = newShortestDistance;
                     res._maxShortestDistance = newMaxShortestDistance;
                 }
@@ -225,15 +225,15 @@ namespace GaltaVan.Profiler.Memory.Graph
 
         internal override void RemoveReference( ItemGraphNode<T> reference )
         {
-            ThrowOnReadOnlyGraph();
+            OnCacheInvalidate();
             _references.Remove( reference.Id );
         }
 
 
         internal void RemoveReferenceBy( SingleGraphNode<T> reference )
         {
-            // This skips ThrowOnReadOnlyGraph, unlike RemoveReference, so referrers can be removed
-            // even from a read-only graph.
+            // This skips OnCacheInvalidate, unlike RemoveReference, so referrers can be removed
+            // even from a frozen node.
             _referencesBy.Remove( reference.Id );
         }
 
@@ -244,7 +244,7 @@ namespace GaltaVan.Profiler.Memory.Graph
         /// </summary>
         internal void SetDistance( int shortestDistance, int maxShortestDistance )
         {
-            ThrowOnReadOnlyGraph();
+            OnCacheInvalidate();
             _outside = false;
             _shortestDistance = shortestDistance;
             _maxShortestDistance = maxShortestDistance;

@@ -1,0 +1,239 @@
+// Stand-in for the native profiler agent (a CLR profiler that the profiled process loads; it is not in the
+// tree), its part in the profiler's own process: for one program that runs under Mono's log profiler it plays the
+// agent. It connects to the session's connector pipe with its start request and the process id, and answers the
+// session's requests: a snapshot is a heap shot of the log profiler (MonoSnapshotWriter), a held-back peak
+// snapshot is one taken as the managed heap grew past its peak, leak reports have nothing to resume, native
+// resources are refused, and a stop ends the process when the session asks. The end of the process is reported.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Pipes;
+using System.Threading;
+using ProfilerSessions;
+
+namespace GaltaVan.ProfilerAgent
+{
+	internal sealed class MonoAgent
+	{
+		static readonly TimeSpan PeakPollInterval = TimeSpan.FromMilliseconds(500);
+
+		readonly MonoProfiledProcess profiled;
+		readonly string pipeName;
+		readonly TimeSpan connectTimeout;
+		readonly TimeSpan heapShotTimeout;
+		readonly MonoSnapshotWriter snapshotWriter;
+		readonly object peakLock = new object();
+		AgentChannel channel;
+		volatile bool stopped;
+		bool trackPeak;
+		bool watchingPeak;
+		long peakThresholdPercent;
+		long peakHeapSize;
+		MonoHeapShot heldPeak;
+
+		/// <param name="programName">The file name of the program, which the methods of the call stacks are told to be in.</param>
+		public MonoAgent(MonoProfiledProcess profiled, string programName, string pipeName, TimeSpan connectTimeout, TimeSpan heapShotTimeout)
+		{
+			this.profiled = profiled;
+			this.pipeName = pipeName;
+			this.connectTimeout = connectTimeout;
+			this.heapShotTimeout = heapShotTimeout;
+			this.snapshotWriter = new MonoSnapshotWriter(RuntimeVersion.ToString(), programName);
+		}
+
+		/// <summary>The version of the mono runtime that runs the profiler (the profiled program's is the same installation).</summary>
+		static Version RuntimeVersion
+		{
+			get
+			{
+				Type mono = Type.GetType("Mono.Runtime");
+				var displayName = mono?.GetMethod("GetDisplayName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.Invoke(null, null) as string;
+				Version version;
+				if (displayName != null && Version.TryParse(displayName.Split(' ')[0], out version))
+					return version;
+				return Environment.Version;
+			}
+		}
+
+		/// <summary>Connects and serves the session on a thread of its own; the log is closed when the process has ended.</summary>
+		public void Start()
+		{
+			new Thread(this.Run) { IsBackground = true, Name = "Mono agent of process " + this.profiled.Process.Id }.Start();
+		}
+
+		void Run()
+		{
+			try
+			{
+				var pipe = new NamedPipeClientStream(".", this.pipeName, PipeDirection.InOut);
+				pipe.Connect((int)this.connectTimeout.TotalMilliseconds);
+				this.channel = new AgentChannel(pipe);
+				this.channel.Send(AgentMessage.Connect, writer =>
+				{
+					new ProcessStartRequest("Mono " + RuntimeVersion).Write(writer);
+					writer.Write(this.profiled.Process.Id);
+				});
+
+				AgentMessage message;
+				byte[] payload;
+				if (!this.channel.TryReceive(out message, out payload) || message != AgentMessage.Accepted)
+				{
+					// Not profiled: the program runs on without a session.
+					this.channel.Dispose();
+					this.WaitForExit();
+					return;
+				}
+
+				new Thread(this.WatchProcess) { IsBackground = true, Name = "Mono agent exit of process " + this.profiled.Process.Id }.Start();
+				while (!this.stopped && this.channel.TryReceive(out message, out payload))
+					this.Answer(message, payload);
+			}
+			catch (Exception ex) when (ex is IOException || ex is TimeoutException || ex is ObjectDisposedException || ex is InvalidOperationException)
+			{
+				Trace.WriteLine("Mono agent of process " + this.profiled.Process.Id + ": " + ex.Message);
+			}
+			finally
+			{
+				this.stopped = true;
+				this.channel?.Dispose();
+			}
+		}
+
+		void Answer(AgentMessage request, byte[] payload)
+		{
+			var reader = new BinaryReader(new MemoryStream(payload));
+			try
+			{
+				switch (request)
+				{
+				case AgentMessage.CollectSnapshot:
+					reader.ReadInt32(); // the GC kind: a heap shot always runs a full collection
+					MonoHeapShot shot = this.profiled.TakeHeapShot(this.heapShotTimeout);
+					this.channel.Send(AgentMessage.SnapshotData, writer => this.snapshotWriter.Write(writer, shot, this.profiled.Profiler.Allocations));
+					break;
+				case AgentMessage.CollectPeakSnapshot:
+					MonoHeapShot peak;
+					lock (this.peakLock)
+					{
+						peak = this.heldPeak;
+						this.heldPeak = null;
+					}
+					if (peak == null)
+						this.SendError("No peak snapshot is held back.");
+					else
+						this.channel.Send(AgentMessage.SnapshotData, writer => this.snapshotWriter.Write(writer, peak, this.profiled.Profiler.Allocations));
+					break;
+				case AgentMessage.SetPeakMemoryThreshold:
+					bool startWatching;
+					lock (this.peakLock)
+					{
+						this.trackPeak = reader.ReadBoolean();
+						this.peakThresholdPercent = reader.ReadInt64();
+						startWatching = this.trackPeak && !this.watchingPeak;
+						this.watchingPeak |= startWatching;
+					}
+					if (startWatching)
+						new Thread(this.WatchPeak) { IsBackground = true, Name = "Mono agent peak of process " + this.profiled.Process.Id }.Start();
+					this.channel.Send(AgentMessage.Ok, null);
+					break;
+				case AgentMessage.ResetPeak:
+					lock (this.peakLock)
+					{
+						this.peakHeapSize = 0;
+						this.heldPeak = null;
+					}
+					this.channel.Send(AgentMessage.Ok, null);
+					break;
+				case AgentMessage.ResumeLeakReports:
+					// Mono's log profiler reports no memory leaks, so none wait to be reported.
+					this.channel.Send(AgentMessage.Ok, null);
+					break;
+				case AgentMessage.TrackResources:
+					this.SendError(MonoProfilerUnsupported.NativeResources);
+					break;
+				case AgentMessage.EndCollectInstances:
+					break;
+				case AgentMessage.Stop:
+					this.stopped = true;
+					if (reader.ReadBoolean() && !this.profiled.HasExited)
+					{
+						this.profiled.Kill();
+						this.profiled.Process.WaitForExit(5000);
+					}
+					this.channel.Send(AgentMessage.Ok, null);
+					break;
+				default:
+					this.SendError("The agent has no answer to " + request + ".");
+					break;
+				}
+			}
+			catch (Exception ex) when (ex is TimeoutException || ex is InvalidOperationException || ex is NotSupportedException)
+			{
+				this.SendError(ex.Message);
+			}
+		}
+
+		void SendError(string message)
+		{
+			this.channel.Send(AgentMessage.Error, writer => writer.Write(message));
+		}
+
+		/// <summary>Reports the end of the process, then closes the connection and the log.</summary>
+		void WatchProcess()
+		{
+			this.WaitForExit();
+			if (this.stopped)
+				return;
+			this.stopped = true;
+			try
+			{
+				this.channel.Send(AgentMessage.ProcessExited, writer => writer.Write(this.profiled.Process.ExitCode));
+			}
+			catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException)
+			{
+			}
+			this.channel.Dispose();
+		}
+
+		void WaitForExit()
+		{
+			this.profiled.Process.WaitForExit();
+			this.profiled.Update();
+			this.profiled.Dispose();
+		}
+
+		/// <summary>
+		/// While the session tracks the peak memory: when the managed heap grows past the last peak by more than the
+		/// threshold (in percent), a heap shot is held back as the peak snapshot and the new peak is reported.
+		/// </summary>
+		void WatchPeak()
+		{
+			while (!this.stopped && !this.profiled.HasExited)
+			{
+				Thread.Sleep(PeakPollInterval);
+				try
+				{
+					long heapSize = this.profiled.HeapSize;
+					bool newPeak;
+					lock (this.peakLock)
+					{
+						newPeak = this.trackPeak && heapSize > this.peakHeapSize + this.peakHeapSize * this.peakThresholdPercent / 100;
+						if (newPeak)
+							this.peakHeapSize = heapSize;
+					}
+					if (!newPeak)
+						continue;
+
+					MonoHeapShot shot = this.profiled.TakeHeapShot(this.heapShotTimeout);
+					lock (this.peakLock)
+						this.heldPeak = shot;
+					this.channel.Send(AgentMessage.PeakReached, writer => writer.Write(heapSize));
+				}
+				catch (Exception ex) when (ex is IOException || ex is TimeoutException || ex is ObjectDisposedException || ex is InvalidOperationException)
+				{
+					return;
+				}
+			}
+		}
+	}
+}
