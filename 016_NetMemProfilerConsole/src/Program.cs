@@ -16,6 +16,8 @@ namespace NetMemProfilerConsole
 		[STAThread]
 		private static int Main(string[] args)
 		{
+			// Under Mono, the programs of a local session run under Mono's log profiler (stubs/ProfilerAgent).
+			GaltaVan.ProfilerAgent.MonoProcessStarter.UseUnderMono();
 			// Passing true starts the standalone profiler in console mode rather than its window.
 			return StandaloneProfilerApplication.Start(args, true);
 		}

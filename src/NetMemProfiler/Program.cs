@@ -11,6 +11,8 @@ namespace NetMemProfiler
 		[STAThread]
 		private static int Main(string[] args)
 		{
+			// Under Mono, the programs of a local session run under Mono's log profiler (stubs/ProfilerAgent).
+			GaltaVan.ProfilerAgent.MonoProcessStarter.UseUnderMono();
 			return StandaloneProfilerApplication.Start(args, false);
 		}
 	}

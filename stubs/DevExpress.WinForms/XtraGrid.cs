@@ -540,7 +540,7 @@ namespace DevExpress.XtraGrid.Views.Base
 	public class ViewOptionsBase { }
 
 	/// <summary>Base of the views: knows its grid control and reads the rows of its data source.</summary>
-	public class BaseView : Component
+	public class BaseView : Component, ISupportInitialize
 	{
 		GridControl gridControl;
 		BaseGridController dataController;

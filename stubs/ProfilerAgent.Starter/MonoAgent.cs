@@ -5,6 +5,7 @@
 // snapshot is one taken as the managed heap grew past its peak, leak reports have nothing to resume, native
 // resources are refused, and a stop ends the process when the session asks. The end of the process is reported.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
@@ -22,6 +23,9 @@ namespace GaltaVan.ProfilerAgent
 		readonly TimeSpan connectTimeout;
 		readonly TimeSpan heapShotTimeout;
 		readonly MonoSnapshotWriter snapshotWriter;
+		readonly MonoMoveLog moveLog;
+		readonly object shotLock = new object();
+		bool withCallStacks;
 		readonly object peakLock = new object();
 		AgentChannel channel;
 		volatile bool stopped;
@@ -29,7 +33,7 @@ namespace GaltaVan.ProfilerAgent
 		bool watchingPeak;
 		long peakThresholdPercent;
 		long peakHeapSize;
-		MonoHeapShot heldPeak;
+		IList<KeyValuePair<string, byte[]>> heldPeak;
 
 		/// <param name="programName">The file name of the program, which the methods of the call stacks are told to be in.</param>
 		public MonoAgent(MonoProfiledProcess profiled, string programName, string pipeName, TimeSpan connectTimeout, TimeSpan heapShotTimeout)
@@ -39,6 +43,7 @@ namespace GaltaVan.ProfilerAgent
 			this.connectTimeout = connectTimeout;
 			this.heapShotTimeout = heapShotTimeout;
 			this.snapshotWriter = new MonoSnapshotWriter(RuntimeVersion.ToString(), programName);
+			this.moveLog = new MonoMoveLog(profiled.Profiler.OutputFile);
 		}
 
 		/// <summary>The version of the mono runtime that runs the profiler (the profiled program's is the same installation).</summary>
@@ -63,6 +68,7 @@ namespace GaltaVan.ProfilerAgent
 
 		void Run()
 		{
+			bool accepted = false;
 			try
 			{
 				var pipe = new NamedPipeClientStream(".", this.pipeName, PipeDirection.InOut);
@@ -76,13 +82,10 @@ namespace GaltaVan.ProfilerAgent
 
 				AgentMessage message;
 				byte[] payload;
-				if (!this.channel.TryReceive(out message, out payload) || message != AgentMessage.Accepted)
-				{
-					// Not profiled: the program runs on without a session.
-					this.channel.Dispose();
-					this.WaitForExit();
+				accepted = this.channel.TryReceive(out message, out payload) && message == AgentMessage.Accepted;
+				if (!accepted)
 					return;
-				}
+				this.withCallStacks = new BinaryReader(new MemoryStream(payload)).ReadBoolean();
 
 				new Thread(this.WatchProcess) { IsBackground = true, Name = "Mono agent exit of process " + this.profiled.Process.Id }.Start();
 				while (!this.stopped && this.channel.TryReceive(out message, out payload))
@@ -97,6 +100,10 @@ namespace GaltaVan.ProfilerAgent
 				this.stopped = true;
 				this.channel?.Dispose();
 			}
+
+			// Not profiled (refused, or no session to connect to): the program runs on without a session.
+			if (!accepted)
+				this.WaitForExit();
 		}
 
 		void Answer(AgentMessage request, byte[] payload)
@@ -108,11 +115,11 @@ namespace GaltaVan.ProfilerAgent
 				{
 				case AgentMessage.CollectSnapshot:
 					reader.ReadInt32(); // the GC kind: a heap shot always runs a full collection
-					MonoHeapShot shot = this.profiled.TakeHeapShot(this.heapShotTimeout);
-					this.channel.Send(AgentMessage.SnapshotData, writer => this.snapshotWriter.Write(writer, shot, this.profiled.Profiler.Allocations));
+					IList<KeyValuePair<string, byte[]>> snapshot = this.TakeSnapshot();
+					this.channel.Send(AgentMessage.SnapshotData, writer => this.snapshotWriter.Write(writer, snapshot));
 					break;
 				case AgentMessage.CollectPeakSnapshot:
-					MonoHeapShot peak;
+					IList<KeyValuePair<string, byte[]>> peak;
 					lock (this.peakLock)
 					{
 						peak = this.heldPeak;
@@ -121,7 +128,7 @@ namespace GaltaVan.ProfilerAgent
 					if (peak == null)
 						this.SendError("No peak snapshot is held back.");
 					else
-						this.channel.Send(AgentMessage.SnapshotData, writer => this.snapshotWriter.Write(writer, peak, this.profiled.Profiler.Allocations));
+						this.channel.Send(AgentMessage.SnapshotData, writer => this.snapshotWriter.Write(writer, peak));
 					break;
 				case AgentMessage.SetPeakMemoryThreshold:
 					bool startWatching;
@@ -173,6 +180,21 @@ namespace GaltaVan.ProfilerAgent
 			}
 		}
 
+		/// <summary>
+		/// A heap shot, prepared as a snapshot after the moves that the runtime made before the shot ended (the moves
+		/// of the shot's own collection come after its start; the shot shows the objects where they were moved to).
+		/// </summary>
+		IList<KeyValuePair<string, byte[]>> TakeSnapshot()
+		{
+			lock (this.shotLock)
+			{
+				MonoHeapShot shot = this.profiled.TakeHeapShot(this.heapShotTimeout);
+				foreach (long[] moves in this.moveLog.TakeMovesBefore(shot.EndTime))
+					this.snapshotWriter.ApplyMoves(moves);
+				return this.snapshotWriter.Prepare(shot, this.withCallStacks);
+			}
+		}
+
 		void SendError(string message)
 		{
 			this.channel.Send(AgentMessage.Error, writer => writer.Write(message));
@@ -181,13 +203,13 @@ namespace GaltaVan.ProfilerAgent
 		/// <summary>Reports the end of the process, then closes the connection and the log.</summary>
 		void WatchProcess()
 		{
-			this.WaitForExit();
+			int exitCode = this.WaitForExit();
 			if (this.stopped)
 				return;
 			this.stopped = true;
 			try
 			{
-				this.channel.Send(AgentMessage.ProcessExited, writer => writer.Write(this.profiled.Process.ExitCode));
+				this.channel.Send(AgentMessage.ProcessExited, writer => writer.Write(exitCode));
 			}
 			catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException)
 			{
@@ -195,11 +217,18 @@ namespace GaltaVan.ProfilerAgent
 			this.channel.Dispose();
 		}
 
-		void WaitForExit()
+		/// <summary>Waits for the end of the process, then closes the log; returns the exit code.</summary>
+		int WaitForExit()
 		{
 			this.profiled.Process.WaitForExit();
-			this.profiled.Update();
-			this.profiled.Dispose();
+			int exitCode = this.profiled.Process.ExitCode;
+			lock (this.shotLock)
+			{
+				this.moveLog.Dispose();
+				this.profiled.Update();
+				this.profiled.Dispose();
+			}
+			return exitCode;
 		}
 
 		/// <summary>
@@ -224,9 +253,9 @@ namespace GaltaVan.ProfilerAgent
 					if (!newPeak)
 						continue;
 
-					MonoHeapShot shot = this.profiled.TakeHeapShot(this.heapShotTimeout);
+					IList<KeyValuePair<string, byte[]>> snapshot = this.TakeSnapshot();
 					lock (this.peakLock)
-						this.heldPeak = shot;
+						this.heldPeak = snapshot;
 					this.channel.Send(AgentMessage.PeakReached, writer => writer.Write(heapSize));
 				}
 				catch (Exception ex) when (ex is IOException || ex is TimeoutException || ex is ObjectDisposedException || ex is InvalidOperationException)

@@ -21,18 +21,21 @@ namespace GaltaVan.ProfilerAgent
 		/// <summary>The mono runtime that starts the programs; found on the PATH by default.</summary>
 		public string MonoPath { get; set; } = "mono";
 
-		/// <summary>
-		/// Whether allocations are logged with their call stacks (on by default, as the sessions' default
-		/// settings collect them): the log profiler takes its options as the program starts, before the agent
-		/// learns the session's settings; a snapshot holds the call stacks that the log holds.
-		/// </summary>
-		public bool AllocationCallStacks { get; set; } = true;
-
 		/// <summary>How long the agent waits for the session's connector pipe.</summary>
 		public TimeSpan ConnectTimeout { get; set; } = TimeSpan.FromSeconds(30);
 
 		/// <summary>How long a snapshot waits for the log profiler's heap shot.</summary>
 		public TimeSpan HeapShotTimeout { get; set; } = TimeSpan.FromMinutes(2);
+
+		/// <summary>
+		/// Makes a new starter the host's process starter of the local sessions (ActiveSession.HostProcessStarter)
+		/// when this program runs on Mono; elsewhere it leaves the sessions as they are.
+		/// </summary>
+		public static void UseUnderMono()
+		{
+			if (Type.GetType("Mono.Runtime") != null)
+				ActiveSession.HostProcessStarter = new MonoProcessStarter();
+		}
 
 		public bool AllowDeclarativeAssertions => false;
 
@@ -44,7 +47,10 @@ namespace GaltaVan.ProfilerAgent
 		{
 			string pipeName = startInfo.EnvironmentVariables[ConnectorPipeVariable];
 			string programName = Path.GetFileName(startInfo.FileName);
-			var profiled = new MonoProfiledProcess(new MonoLogProfiler { MonoPath = this.MonoPath, Allocations = this.AllocationCallStacks });
+			// Allocations are logged with their call stacks and the GC's moves from the start (the log profiler takes
+			// its options as the program starts, before the agent learns the session's settings): the moves keep an
+			// object's identity from one snapshot to the next, and the call stacks go to the sessions that collect them.
+			var profiled = new MonoProfiledProcess(new MonoLogProfiler { MonoPath = this.MonoPath, Allocations = true });
 			ProcessInfo processInfo;
 			try
 			{

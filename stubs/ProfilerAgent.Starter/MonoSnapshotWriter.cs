@@ -43,8 +43,32 @@ namespace GaltaVan.ProfilerAgent
 			this.moduleName = moduleName;
 		}
 
-		/// <summary>Writes the streams of a snapshot: per stream its entry name and bytes (AgentMessage.SnapshotData).</summary>
-		public void Write(BinaryWriter writer, MonoHeapShot shot, bool withCallStacks)
+		/// <summary>
+		/// The runtime moved objects (old and new address pairs, one batch as the log tells it): each keeps its
+		/// instance id at its new address.
+		/// </summary>
+		public void ApplyMoves(long[] pairs)
+		{
+			var moved = new List<KeyValuePair<long, uint>>();
+			for (int i = 0; i + 1 < pairs.Length; i += 2)
+			{
+				uint id;
+				if (this.instanceIds.TryGetValue(pairs[i], out id))
+				{
+					this.instanceIds.Remove(pairs[i]);
+					moved.Add(new KeyValuePair<long, uint>(pairs[i + 1], id));
+				}
+			}
+			foreach (KeyValuePair<long, uint> pair in moved)
+				this.instanceIds[pair.Key] = pair.Value;
+		}
+
+		/// <summary>
+		/// The snapshot's own streams of a heap shot (its instances, roots and instance call stacks); the types and
+		/// functions that they name are written with the next snapshot sent (Write). Heap shots are prepared in
+		/// the order they were taken, after the moves before them.
+		/// </summary>
+		public IList<KeyValuePair<string, byte[]>> Prepare(MonoHeapShot shot, bool withCallStacks)
 		{
 			var instances = new List<KeyValuePair<uint, MonoHeapObject>>(shot.Objects.Count);
 			var ids = new Dictionary<long, uint>(shot.Objects.Count);
@@ -101,13 +125,24 @@ namespace GaltaVan.ProfilerAgent
 			}
 
 			var streams = new List<KeyValuePair<string, byte[]>>();
-			streams.Add(new KeyValuePair<string, byte[]>(SessionFileWriter.MetadataPath, Build(this.WriteMetadata)));
-			if (this.newFunctions.Count > 0)
-				streams.Add(new KeyValuePair<string, byte[]>(SessionFileWriter.CallStacksPath, Build(this.WriteFunctions)));
 			if (stacks.Count > 0)
 				streams.Add(new KeyValuePair<string, byte[]>(SessionFileWriter.InstanceCallStacksPath, Build(w => WriteCallStacks(w, nodes, stacks))));
 			streams.Add(new KeyValuePair<string, byte[]>(SessionFileWriter.SnapshotDataPath, Build(w => WriteInstances(w, instances, typeIndices, ids))));
 			streams.Add(new KeyValuePair<string, byte[]>(SessionFileWriter.RootsAndReferencesPath, Build(w => WriteRoots(w, shot, ids))));
+			return streams;
+		}
+
+		/// <summary>
+		/// Writes a snapshot as AgentMessage.SnapshotData: per stream its entry name and bytes, first the types and
+		/// functions not written before, then the snapshot's own streams (Prepare).
+		/// </summary>
+		public void Write(BinaryWriter writer, IList<KeyValuePair<string, byte[]>> snapshotStreams)
+		{
+			var streams = new List<KeyValuePair<string, byte[]>>();
+			streams.Add(new KeyValuePair<string, byte[]>(SessionFileWriter.MetadataPath, Build(this.WriteMetadata)));
+			if (this.newFunctions.Count > 0)
+				streams.Add(new KeyValuePair<string, byte[]>(SessionFileWriter.CallStacksPath, Build(this.WriteFunctions)));
+			streams.AddRange(snapshotStreams);
 
 			writer.Write(streams.Count);
 			foreach (KeyValuePair<string, byte[]> stream in streams)

@@ -29,6 +29,11 @@ namespace S
 		private System.Windows.Forms.Label aboutRegisteredLicensesData;
 		private System.Windows.Forms.Label aboutActiveUserData;
 		private System.ComponentModel.Container components = null;
+
+		public AboutForm()
+		{
+			InitializeComponent();
+		}
 	
 		protected override void Dispose( bool disposing )
 		{

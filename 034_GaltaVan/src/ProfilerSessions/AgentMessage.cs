@@ -12,6 +12,10 @@ namespace ProfilerSessions
         /// Agent: its ProcessStartRequest and the process id.
         /// </summary>
         Connect = 1,
+
+        /// <summary>
+        /// Session: the process is profiled; whether the session collects allocation call stacks (bool).
+        /// </summary>
         Accepted = 2,
         Refused = 3,
 

@@ -141,6 +141,8 @@ namespace ProfilerSessions
         internal override void UB()
         {
             base.UB();
+            if (this.InstanceDataCollectionRules != null)
+                this.InstanceDataCollectionRules.RulesChanged -= this.OnInstanceDataCollectionRulesChanged;
             this.SnapshotLoader.Dispose();
         }
 

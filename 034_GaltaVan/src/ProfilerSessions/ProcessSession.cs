@@ -25,13 +25,15 @@ namespace ProfilerSessions
         private readonly object syncRoot = new object();
         private readonly Queue<KeyValuePair<AgentMessage, byte[]>> reports = new Queue<KeyValuePair<AgentMessage, byte[]>>();
         private readonly DateTime startTime = DateTime.Now;
+        private readonly string runtimeVersion;
         private AgentChannel channel;
         private TaskCompletionSource<KeyValuePair<AgentMessage, byte[]>> pendingReply;
         private int repliesToDiscard;
         private int suspendCount;
         private bool handlingReports;
         private bool stopping;
-        private bool processExited;
+        private volatile bool processExited;
+        // The rules of the instance data to collect; the agent is given none of its own.
         private DataCollectionRuleCollection instanceDataCollectionRules;
 
         internal ProcessSession(ProfiledProcess process, ProcessInfo processInfo, ProcessLauncher launcher, ProcessStartRequest request)
@@ -39,7 +41,7 @@ namespace ProfilerSessions
             this.Process = process;
             this.ProcessInfo = processInfo;
             this.Launcher = launcher;
-            this.Request = request;
+            this.runtimeVersion = request.RuntimeVersion;
             this.State = ActiveSessionState.Starting;
         }
 
@@ -52,22 +54,12 @@ namespace ProfilerSessions
         /// </summary>
         internal ProcessLauncher Launcher { get; }
 
-        internal ProcessStartRequest Request { get; }
-
         internal ActiveSessionState State { get; private set; }
 
         /// <summary>
         /// Whether the agent holds back a peak snapshot as the process's memory reaches a new peak.
         /// </summary>
         internal bool TracksPeakSnapshot { get; private set; }
-
-        /// <summary>
-        /// The instance data collection rules of the session as they were when given to the process.
-        /// </summary>
-        internal DataCollectionRuleCollection InstanceDataCollectionRules
-        {
-            get { return this.instanceDataCollectionRules; }
-        }
 
         private ManagedProfilingSession Session
         {
@@ -84,14 +76,15 @@ namespace ProfilerSessions
             {
                 this.channel = agentChannel;
             }
-            agentChannel.Send(AgentMessage.Accepted, null);
+            ManagedProfilingSession session = this.Session;
+            agentChannel.Send(AgentMessage.Accepted, writer => writer.Write(session.Settings.EnableAllocationCallStacks));
             if (this.Launcher != null)
                 this.Launcher.ProcessConnected(this.ProcessInfo);
+            Log.Info("Process " + this.ProcessInfo.Id + " (" + this.runtimeVersion + ") is profiled.");
 
             var receiver = new Thread(this.ReceiveMessages) { IsBackground = true, Name = "Agent of process " + this.ProcessInfo.Id };
             receiver.Start();
 
-            ManagedProfilingSession session = this.Session;
             if (session.SessionFile.SessionStartTime == null)
                 session.SessionFile.SessionStartTime = DateTime.Now;
             session.XC(this.Process);
@@ -121,8 +114,16 @@ namespace ProfilerSessions
                 }
             }
 
-            this.State = ActiveSessionState.Running;
-            session.OnProcessStateChanged(this, ActiveSessionState.Running);
+            bool running;
+            lock (this.syncRoot)
+            {
+                // A connection that has ended already leaves the process stopped.
+                running = this.State == ActiveSessionState.Starting;
+                if (running)
+                    this.State = ActiveSessionState.Running;
+            }
+            if (running)
+                session.OnProcessStateChanged(this, ActiveSessionState.Running);
         }
 
         internal void SetInstanceDataCollectionRules(DataCollectionRuleCollection rules)
@@ -437,6 +438,10 @@ namespace ProfilerSessions
                         case AgentMessage.PeakReached:
                         case AgentMessage.CollectSnapshotRequested:
                         case AgentMessage.ProcessExited:
+                            // Known at once, so that the end of the connection that follows is told as the
+                            // process's end.
+                            if (message == AgentMessage.ProcessExited)
+                                this.processExited = true;
                             lock (this.syncRoot)
                             {
                                 this.reports.Enqueue(new KeyValuePair<AgentMessage, byte[]>(message, payload));
@@ -552,7 +557,6 @@ namespace ProfilerSessions
                         this.Session.CollectTriggeredSnapshot(this, string.IsNullOrEmpty(name) ? null : name);
                         break;
                     case AgentMessage.ProcessExited:
-                        this.processExited = true;
                         this.Session.OnProcessExited(this, reader.ReadInt32());
                         break;
                 }

@@ -7,6 +7,7 @@ namespace GaltaVan.UI.Plots
 			xAxisInfo = (ScalarAxisInfo)original.getXAxis().getAxisInfo();
 			yAxisInfo = (ScalarAxisInfo)original.getYAxis().getAxisInfo();
 			plotDataArray = original.getPlotDataArray();
+			plotFunction = original.GetPlotFunction();
 			addHorizontalLineWhenOutside = original.addHorizontalLineWhenOutside;
 			// The appearance is cloned so later edits to the source curve's appearance do not change
 			// the rebuilt curve.

@@ -69,7 +69,7 @@ namespace GaltaVan.Tests.AppCore
 
             launch.LaunchSession((p, s, st, r, c) => { used = st; return null; }, new SessionSettings(), null, true);
 
-            Assert.Equal((true, 5000, 3), (used.AutoCollectSnapshots, used.AutoCollectInterval, used.AutoCollectStopCount));
+            Assert.Equal((true, 5000, 3, true), (used.AutoCollectSnapshots, used.AutoCollectInterval, used.AutoCollectStopCount, used.AutoStopSession));
             Assert.Equal(("run.prfsession", SessionEndAction.SaveSession), (used.AutosaveFilePattern, used.SessionEndAction));
             Assert.Equal((MemoryLeakAction.PerformActions, false, 7), (used.MemLeakAction, used.MemLeakHaltThread, used.MaxTriggeredSnapShots));
             Assert.Equal(AppDomainThreadTracking.AppDomainsAndThreads, used.AppDomainThreadTracking);

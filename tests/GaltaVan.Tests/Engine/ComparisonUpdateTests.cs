@@ -78,6 +78,13 @@ namespace GaltaVan.Tests.Engine
 			Assert.Equal(new[] { new TypeInstanceId(4) }, comparison.GetTypeInstances(TypeA.ManagedType, false, 10, TypeInstanceId.Empty, out retrieved));
 			Assert.True(comparison.GetTypeInstance(new TypeInstanceId(2)).IsNew);
 
+			// A comparison without limits (as of a new live snapshot) keeps none, so the same
+			// limited update compares again.
+			await comparison.CompareSnapshotsAsync(newerHeader, olderHeader, token);
+			Assert.Null(comparison.ComparisonTypeInstancesFilter);
+			await comparison.UpdateComparisonAsync(newerHeader, olderHeader, null, null, null, new GenerationFilterDefinition(2), token);
+			Assert.Equal(1, comparison.GetComparedType(TypeA.ManagedType).LiveInstancesCount);
+
 			await comparison.UpdateComparisonAsync(newerHeader, olderHeader, otherRuntime, null, null, null, token);
 			Assert.Equal(new[] { typeB.ManagedType }, comparison.GetComparedTypes().Select(t => t.TypeInfo));
 

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using GaltaVan.Diagnostics;
+using GaltaVan.Metadata.Managed;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.ProfilerAgent;
@@ -72,7 +73,7 @@ static class Program
 		[Fact]
 		public void TwoSnapshotsOfAGrowingListShowItsNewInstancesAndTheSessionStopsWithTheProgram()
 		{
-			ManagedProfilingSession session = this.CreateSession(this.Compile(), new MonoProcessStarter { AllocationCallStacks = false });
+			ManagedProfilingSession session = this.CreateSession(this.Compile(), new MonoProcessStarter());
 			var op = new OpInfo();
 
 			session.StartAsync(TimeSpan.FromSeconds(30), op.Token).Wait();
@@ -95,6 +96,10 @@ static class Program
 			Assert.Equal(100, items.NewLiveInstancesCount);
 			Assert.Equal(0, items.RemovedLiveInstancesCount);
 			Assert.Equal(200, comparison.PrimarySnapshot.Instances.GetInstances(items.TypeInfo).Count);
+			// The new instances' allocation call stacks, innermost frame first, from the log.
+			Assert.All(comparison.PrimarySnapshot.Instances.GetInstances(items.TypeInfo), item =>
+				Assert.Equal(new[] { "Program.Main (string[])" }, item.CallStack.GetCallStackFrames()
+					.Select(f => ((ManagedMethod)f.Function).DeclaringType.FullName + "." + ((ManagedMethod)f.Function).Name)));
 
 			session.StopAsync(op.Token).Wait();
 			Assert.Equal(ActiveSessionState.Stopped, session.State);

@@ -1,5 +1,7 @@
 using System;
 using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
 using GaltaVan.NetMemProfiler.Controls;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.Profiler.Memory.Analysis;
@@ -10,6 +12,29 @@ namespace GaltaVan.Tests.WinForms
 	// Screens and presenters that read their texts and images from the shipped resources.
 	public class ScreenResourcesTests
 	{
+		[Fact]
+		public void AboutWindowOpensWithItsLabelsAndClosesWithOk()
+		{
+			// As the About command shows it: modal, closed here by its OK button.
+			using (var about = new S.AboutForm())
+			using (var timer = new Timer { Interval = 50 })
+			{
+				string[] texts = null;
+				timer.Tick += (sender, e) =>
+				{
+					timer.Stop();
+					texts = about.Controls.Cast<Control>().Select(c => c.Text).ToArray();
+					((Button)about.AcceptButton).PerformClick();
+				};
+				timer.Start();
+
+				Assert.Equal(DialogResult.OK, about.ShowDialog());
+				Assert.Contains("All rights reserved.", texts);
+				Assert.Contains("Registered to:", texts);
+				Assert.NotNull(about.BackgroundImage);
+			}
+		}
+
 		[Fact]
 		public void ConcurrentGcAttachMessageNamesTheProcessAndItsId()
 		{

@@ -401,6 +401,7 @@ namespace GaltaVan.NetMemProfiler
             if (this.args.IsSet(ProfilerArgument.CollectAndExit))
             {
                 settings.AutoCollectSnapshots = true;
+                settings.AutoStopSession = true;
                 settings.AutoCollectStopCount = (int)this.args.GetValue(ProfilerArgument.CollectAndExit);
             }
 

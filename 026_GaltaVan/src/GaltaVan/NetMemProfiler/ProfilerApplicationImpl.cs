@@ -46,9 +46,14 @@ namespace GaltaVan.NetMemProfiler
         private ProjectsPresenter projectsPresenter;
         private GaltaVan.Profiler.Storage.StdRealTimeLayoutStorageProviderFactory layoutStorageProviderFactory;
 
-        public override IDialogServices DialogServices => this.dialogServices;
+        /// <summary>
+        /// Made on first use: the dialog services keep the view locator of the moment they are made,
+        /// and the start sets the program's locator (ViewLocator.Default, which also finds the views
+        /// marked ViewFor) after Init.
+        /// </summary>
+        public override IDialogServices DialogServices => this.dialogServices ?? (this.dialogServices = new GaltaVan.Services.DialogServices());
 
-        public override IMessageBoxService MessageBoxService => this.dialogServices.MessageBoxService;
+        public override IMessageBoxService MessageBoxService => ((GaltaVan.Services.DialogServices)this.DialogServices).MessageBoxService;
 
         public override ProfilerApplicationViewModel ViewModel => this.viewModel;
 
@@ -170,7 +175,6 @@ namespace GaltaVan.NetMemProfiler
         /// </summary>
         protected virtual void Init()
         {
-            this.dialogServices = new GaltaVan.Services.DialogServices();
             this.preferences = new UserPreferences();
             this.LoadUserPreferences(this.preferences);
             this.temporarySessionFilesManager = new TemporarySessionFilesManager();
@@ -208,6 +212,40 @@ namespace GaltaVan.NetMemProfiler
                 () => this.SaveProjectAs(this.ActiveProject),
                 () => this.ActiveProject != null);
             this.viewModel.ShowProjectsExplorer = new DelegateCommand(this.ShowProjectsWindow);
+            this.BindDirectCommands();
+        }
+
+        /// <summary>
+        /// The application's direct commands (ProfilerCommands), run on what the application holds
+        /// for their work. ShowManual stays unbound: the program holds no manual to open.
+        /// </summary>
+        private void BindDirectCommands()
+        {
+            DirectCommandBindingCollection bindings = DirectCommandManager.CommandBindings;
+            bindings.Add(new DirectCommandBinding(ProfilerCommands.HelpContents,
+                (sender, e) => this.HelpProvider.ShowHelpContents(),
+                (sender, e) => e.CanExecute = this.HelpProvider != null));
+            bindings.Add(new DirectCommandBinding(ProfilerCommands.About, (sender, e) =>
+            {
+                using (var about = new S.AboutForm())
+                    about.ShowDialog();
+            }));
+            bindings.Add(new DirectCommandBinding(ProfilerCommands.LicenseInformation,
+                (sender, e) => new global::GaltaVan.NetMemProfiler.Application.DependencyConfig(this.DialogServices).OpenRenewWindow(this.DialogServices)));
+            // Closing the standalone profiler's main window ends it; a host's window is not the
+            // profiler's to close.
+            bindings.Add(new DirectCommandBinding(ProfilerCommands.Exit,
+                (sender, e) => System.Windows.Application.Current.MainWindow.Close(),
+                (sender, e) => e.CanExecute = !this.IsVisualStudio && System.Windows.Application.Current?.MainWindow != null));
+            bindings.Add(new DirectCommandBinding(ProfilerCommands.ShowPropertiesWindow,
+                (sender, e) => this.ShowPropertyPages(this.ActiveProject.Settings, this.ActiveProject.InstanceDataCollectionRules, this.ActiveProject.RealTimeLayouts),
+                (sender, e) => e.CanExecute = this.ActiveProject != null));
+            bindings.Add(new DirectCommandBinding(ProfilerCommands.StartProfiling,
+                (sender, e) => this.viewModel.NewSessionCommand.Execute(null),
+                (sender, e) => e.CanExecute = this.viewModel.NewSessionCommand.CanExecute(null)));
+            bindings.Add(new DirectCommandBinding(ProfilerCommands.StartGuidedProfiling,
+                (sender, e) => this.StartGuidedProfilingAsync(null, (GaltaVan.NetMemProfiler.Guides.IProfilerGuide)e.Parameter).Forget(this.HandleException),
+                (sender, e) => e.CanExecute = e.Parameter is GaltaVan.NetMemProfiler.Guides.IProfilerGuide && this.CanCreateSession(null)));
         }
 
         private static FileDialogSettings ProjectFileDialogSettings => new FileDialogSettings
@@ -506,9 +544,10 @@ namespace GaltaVan.NetMemProfiler
         }
 
         /// <summary>
-        /// A local session is run by the native profiler agent, which is loaded into the profiled
-        /// processes and reports to the session. This program holds no agent, so no local session
-        /// can be created here.
+        /// A local session (ManagedProfilingSession) starts the processes through the starters of
+        /// this application's starter factory, and the agents loaded into them connect to it; without
+        /// settings it takes the defaults. It is returned with a reference for the caller and one for
+        /// the comparison that shows it.
         /// </summary>
         public override ActiveSession CreateLocalSession(ProfilerProject project, IList<ProfileProcessStartInfo> startInfos,
             SessionSettings settings, RealTimeLayoutsStorage realTimeLayouts, DataCollectionRuleCollection dataCollectionRules,
@@ -517,7 +556,15 @@ namespace GaltaVan.NetMemProfiler
             if (startInfos == null || startInfos.Count == 0)
                 throw new ArgumentException("No process to profile.", nameof(startInfos));
 
-            throw new ProfilerException("The native profiler agent is not available, so the session cannot be started.");
+            var session = new ProfilerSessions.ManagedProfilingSession(comparison, project, startInfos, settings ?? this.DefaultSettings,
+                dataCollectionRules, loadSymbols, this.sessionFileManager, configProperties, this.CreateProcessStarterFactory());
+            session.RealTimeLayouts = realTimeLayouts;
+            session.SnapshotCallback = this.SnapshotCallback;
+            session.StatusTracker = this.StatusMessageTracker;
+            session.AddRef();
+            session.AddRef();
+            comparison.PrimarySession = session;
+            return session;
         }
 
         /// <summary>

@@ -86,6 +86,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
     [ProvideObject(typeof(GaltaVan.NetMemProfiler.VsIntegration.ProjectProperties))]
 
     [ProvideAutoLoad("F1536EF8-92EC-443C-9ED7-FDADF150DA82")]
+    [ProvideService(typeof(IProfilerService))]
 
     [ProvideEditorLogicalView("1C42B1DD-B7C3-4FC4-A89C-3620B89F7A35", "{BD32B2F9-9A5B-4B52-81F2-679E3EFF2BF4}")]
     [ProvideEditorExtension("1C42B1DD-B7C3-4FC4-A89C-3620B89F7A35", ".prfsession", 100,
@@ -2417,6 +2418,9 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 
                 this.projectFactory = new ProjectEditorFactory( this.m_application );
                 this.RegisterEditorFactory( this.projectFactory );
+
+                // Other extensions create and stop sessions through the profiler service.
+                ((IServiceContainer)this).AddService( typeof( IProfilerService ), new ProfilerService( this.m_application, this.m_application.SessionFileManager ), true );
 
                 AssociateCommands();
 

@@ -707,6 +707,35 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     cd.IsChecked = (FunctionVisibilityLevel)cd.CommandParameter == PresenterSettings.FramesVisibilityLevel;
                     return true;
                 });
+            commandMappings.Add<CheckCommandData>(ProfilerCommands.TopFunctionVisibilityLevel,
+                cd => m_callStacksPresenter!.Settings.TopFunctionVisibility = (FunctionVisibilityLevel)cd.CommandParameter,
+                cd =>
+                {
+                    cd.IsChecked = (FunctionVisibilityLevel)cd.CommandParameter == m_callStacksPresenter!.Settings.TopFunctionVisibility;
+                    return true;
+                });
+
+            // The application's and the view's own commands for the profiler commands that the menus raise.
+            commandMappings.Add(new CommandMapping(ProfilerCommands.SaveProject, Application.ViewModel.SaveProjectCommand));
+            commandMappings.Add(new CommandMapping(ProfilerCommands.SaveProjectAs, Application.ViewModel.SaveProjectAsCommand));
+            commandMappings.Add(new CommandMapping(ProfilerCommands.ResetLayout, Application.ViewModel.ResetLayoutCommand));
+            commandMappings.Add(ProfilerCommands.Stop, () => mainViewModel.StopProfilerCommandData.Command.Execute(mainViewModel.StopProfilerCommandData),
+                () => mainViewModel.StopProfilerCommandData.Command.CanExecute(mainViewModel.StopProfilerCommandData));
+            commandMappings.Add(ProfilerCommands.ShowMemLeaks, () => mainViewModel.ShowMemLeakCommandData.Command.Execute(mainViewModel.ShowMemLeakCommandData),
+                () => mainViewModel.ShowMemLeakCommandData.Command.CanExecute(mainViewModel.ShowMemLeakCommandData));
+            commandMappings.Add(ProfilerCommands.ShowPerSec, () => mainViewModel.ShowPerSecCommandData.Command.Execute(mainViewModel.ShowPerSecCommandData),
+                () => mainViewModel.ShowPerSecCommandData.Command.CanExecute(mainViewModel.ShowPerSecCommandData));
+            commandMappings.Add(ProfilerCommands.ShowPercent, () => mainViewModel.ShowPercentCommandData.Command.Execute(mainViewModel.ShowPercentCommandData),
+                () => mainViewModel.ShowPercentCommandData.Command.CanExecute(mainViewModel.ShowPercentCommandData));
+            commandMappings.Add(ProfilerCommands.AssociateMemory, () => PresenterSettings.AssociateMemory = !PresenterSettings.AssociateMemory,
+                () => !HasActiveTask);
+            commandMappings.Add<object>(ProfilerCommands.FieldSets, fieldSet => mainViewModel.FieldSetsCommandData.SelectedItem = fieldSet,
+                fieldSet => fieldSet is FieldSet && !HasActiveTask);
+            commandMappings.Add<object>(ProfilerCommands.GotoFunction, function => m_callStacksPresenter!.GotoFunction((FunctionBase)function),
+                function => function is FunctionBase && !HasActiveTask);
+            commandMappings.Add(ProfilerCommands.ProfileSilverlight,
+                () => Application.StartProfilingWizardAsync(this, ProfilingType.Silverlight).Forget(),
+                () => m_application.CanProfileSilverlight && Application.CanStartProfiling(this, ProfilingType.Silverlight));
         }
 
 

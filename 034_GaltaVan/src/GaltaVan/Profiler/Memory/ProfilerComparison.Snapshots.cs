@@ -128,9 +128,18 @@ namespace GaltaVan.Profiler.Memory
         /// comparison snapshot that the primary snapshot does not hold are removed. Types are
         /// matched by their managed type. The compared data is replaced when the comparison is done.
         /// </summary>
-        public Task CompareSnapshotsAsync(ProcessSnapshotHeader primarySnapshot, ProcessSnapshotHeader comparisonSnapshot, OpInfoToken token)
+        public async Task CompareSnapshotsAsync(ProcessSnapshotHeader primarySnapshot, ProcessSnapshotHeader comparisonSnapshot, OpInfoToken token)
         {
-            return this.CompareSnapshotsAsync(primarySnapshot, comparisonSnapshot, null, token);
+            await this.CompareSnapshotsAsync(primarySnapshot, comparisonSnapshot, null, token).ConfigureAwait(false);
+            // Not limited: a later update limited as before compares again.
+            lock (this.SyncRoot)
+            {
+                this.comparedRuntime = null;
+                this.comparedAppDomain = null;
+                this.comparedThread = null;
+                this.comparedFilter = null;
+            }
+            this.ComparisonTypeInstancesFilter = null;
         }
 
         /// <summary>
