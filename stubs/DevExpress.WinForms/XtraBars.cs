@@ -625,7 +625,6 @@ namespace DevExpress.XtraBars.Docking
 		public bool FloatOnDblClick { get; set; } = true;
 	}
 
-	/// <summary>A dock panel: a Panel docked on its form's side, holding a ControlContainer (or child panels as tabs).</summary>
 	/// <summary>The layout of a dock panel: its size while docked.</summary>
 	public class DockLayout
 	{
@@ -634,6 +633,7 @@ namespace DevExpress.XtraBars.Docking
 		public Size Size { get { return panel.Size; } set { panel.Size = value; } }
 	}
 
+	/// <summary>A dock panel: a Panel docked on its form's side, holding a ControlContainer (or child panels as tabs).</summary>
 	public class DockPanel : Panel
 	{
 		DockingStyle dock = DockingStyle.Float;

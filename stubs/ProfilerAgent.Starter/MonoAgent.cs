@@ -2,8 +2,9 @@
 // tree), its part in the profiler's own process: for one program that runs under Mono's log profiler it plays the
 // agent. It connects to the session's connector pipe with its start request and the process id, and answers the
 // session's requests: a snapshot is a heap shot of the log profiler (MonoSnapshotWriter), a held-back peak
-// snapshot is one taken as the managed heap grew past its peak, leak reports have nothing to resume, native
-// resources are refused, and a stop ends the process when the session asks. The end of the process is reported.
+// snapshot is one taken as the managed heap grew past its peak, real-time figures are the log's (MonoRealTimeWriter),
+// leak reports have nothing to resume, native resources are refused, and a stop ends the process when the session
+// asks. The end of the process is reported.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -23,7 +24,7 @@ namespace GaltaVan.ProfilerAgent
 		readonly TimeSpan connectTimeout;
 		readonly TimeSpan heapShotTimeout;
 		readonly MonoSnapshotWriter snapshotWriter;
-		readonly MonoMoveLog moveLog;
+		readonly MonoRealTimeWriter realTimeWriter;
 		readonly object shotLock = new object();
 		bool withCallStacks;
 		readonly object peakLock = new object();
@@ -43,7 +44,7 @@ namespace GaltaVan.ProfilerAgent
 			this.connectTimeout = connectTimeout;
 			this.heapShotTimeout = heapShotTimeout;
 			this.snapshotWriter = new MonoSnapshotWriter(RuntimeVersion.ToString(), programName);
-			this.moveLog = new MonoMoveLog(profiled.Profiler.OutputFile);
+			this.realTimeWriter = new MonoRealTimeWriter(RuntimeVersion.ToString());
 		}
 
 		/// <summary>The version of the mono runtime that runs the profiler (the profiled program's is the same installation).</summary>
@@ -155,6 +156,12 @@ namespace GaltaVan.ProfilerAgent
 					// Mono's log profiler reports no memory leaks, so none wait to be reported.
 					this.channel.Send(AgentMessage.Ok, null);
 					break;
+				case AgentMessage.GetRealTimeData:
+					int heldReports = reader.ReadInt32();
+					double reportTime = reader.ReadDouble();
+					this.profiled.ReadLog(log => this.realTimeWriter.AddReport(reportTime, log));
+					this.channel.Send(AgentMessage.RealTimeData, writer => this.realTimeWriter.Write(writer, heldReports));
+					break;
 				case AgentMessage.TrackResources:
 					this.SendError(MonoProfilerUnsupported.NativeResources);
 					break;
@@ -189,7 +196,9 @@ namespace GaltaVan.ProfilerAgent
 			lock (this.shotLock)
 			{
 				MonoHeapShot shot = this.profiled.TakeHeapShot(this.heapShotTimeout);
-				foreach (long[] moves in this.moveLog.TakeMovesBefore(shot.EndTime))
+				IList<long[]> movesBefore = null;
+				this.profiled.ReadLog(log => movesBefore = log.TakeMovesBefore(shot.EndTime));
+				foreach (long[] moves in movesBefore)
 					this.snapshotWriter.ApplyMoves(moves);
 				return this.snapshotWriter.Prepare(shot, this.withCallStacks);
 			}
@@ -224,7 +233,6 @@ namespace GaltaVan.ProfilerAgent
 			int exitCode = this.profiled.Process.ExitCode;
 			lock (this.shotLock)
 			{
-				this.moveLog.Dispose();
 				this.profiled.Update();
 				this.profiled.Dispose();
 			}

@@ -2,12 +2,13 @@
 // tree): the agent's heap walk is handed to Mono's log profiler. This reads the profiler's log file (data
 // format 17, Debian's mono 6.8) while the process is still writing it: complete buffers only, from where the
 // last read stopped. It keeps the classes (through their vtables), the jitted method names, the allocations
-// with their call stacks (followed through the GC's moves), the GC events and heap resizes, the registered
-// roots and, per heap shot, the objects with their references and the roots.
+// with their call stacks (followed through the GC's moves) and their count, the GC events, moves and heap resizes,
+// the registered roots and, per heap shot, the objects with their references and the roots.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 
@@ -43,6 +44,7 @@ namespace GaltaVan.ProfilerAgent
 		readonly Dictionary<long, HeapShotBuilder> openHeapShots = new Dictionary<long, HeapShotBuilder>();
 		readonly List<MonoHeapShot> heapShots = new List<MonoHeapShot>();
 		readonly List<int> gcCounts = new List<int> { 0, 0 };
+		List<KeyValuePair<long, long[]>> gcMoves = new List<KeyValuePair<long, long[]>>();
 
 		public MonoLogReader(string path)
 		{
@@ -98,6 +100,24 @@ namespace GaltaVan.ProfilerAgent
 
 		/// <summary>The time of the last GC event (ns on the log's clock; 0 before one).</summary>
 		public long LastGcTime { get; private set; }
+
+		/// <summary>The allocations read so far.</summary>
+		public long AllocationCount { get; private set; }
+
+		/// <summary>The bytes of the allocations read so far.</summary>
+		public long AllocatedBytes { get; private set; }
+
+		/// <summary>
+		/// The GC's moves of objects (old and new address pairs, one batch per event) logged before
+		/// <paramref name="time"/> (ns on the log's clock) and not taken before, in the order they happened.
+		/// </summary>
+		public IList<long[]> TakeMovesBefore(long time)
+		{
+			// Buffers of different threads interleave: the batches are put in time order (a stable sort).
+			List<KeyValuePair<long, long[]>> ordered = gcMoves.OrderBy(move => move.Key).ToList();
+			gcMoves = ordered.SkipWhile(move => move.Key < time).ToList();
+			return ordered.TakeWhile(move => move.Key < time).Select(move => move.Value).ToList();
+		}
 
 		public int GetGcCount(int generation)
 		{
@@ -254,7 +274,8 @@ namespace GaltaVan.ProfilerAgent
 					break;
 				c.Pointer(); // vtable
 				long obj = c.Object();
-				c.ULeb(); // size
+				AllocatedBytes += (long)c.ULeb();
+				AllocationCount++;
 				long[] stack = ext == 0x10 ? Backtrace(c) : null;
 				if (stack != null)
 				{
@@ -291,6 +312,7 @@ namespace GaltaVan.ProfilerAgent
 					var moves = new long[count];
 					for (long i = 0; i < count; i++)
 						moves[i] = c.Object();
+					gcMoves.Add(new KeyValuePair<long, long[]>(c.Time, moves));
 					Move(moves);
 					return;
 				}

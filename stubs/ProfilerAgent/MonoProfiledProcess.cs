@@ -70,6 +70,16 @@ namespace GaltaVan.ProfilerAgent
 				return Log.Update();
 		}
 
+		/// <summary>Reads what the log gained and hands the log to <paramref name="read"/>, under the lock of the log's readers.</summary>
+		public void ReadLog(Action<MonoLogReader> read)
+		{
+			lock (sync)
+			{
+				Log.Update();
+				read(Log);
+			}
+		}
+
 		/// <summary>
 		/// Asks the profiler for a heap shot and waits until the log holds one more complete heap shot, which it
 		/// returns. Throws TimeoutException when none comes within the timeout, InvalidOperationException when the

@@ -60,6 +60,13 @@ namespace ProfilerSessions
         /// </summary>
         TrackResources = 18,
 
+        /// <summary>
+        /// Session: the real-time data of the process after the reports it holds (int), with a new
+        /// report at the time given (double, seconds since the session started); answered with
+        /// RealTimeData.
+        /// </summary>
+        GetRealTimeData = 19,
+
         Ok = 30,
 
         /// <summary>
@@ -72,6 +79,12 @@ namespace ProfilerSessions
         /// session files (SessionFileWriter).
         /// </summary>
         SnapshotData = 32,
+
+        /// <summary>
+        /// Agent: the increment of the process's real-time data, in the layout that remote
+        /// sessions read (ProcessRealTimeData.SX).
+        /// </summary>
+        RealTimeData = 33,
 
         /// <summary>
         /// Agent event: the memory in use passed the peak (bytes); a peak snapshot is held back.

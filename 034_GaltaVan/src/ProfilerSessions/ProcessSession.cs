@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
+using A;
 using GaltaVan.Diagnostics;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
+using GaltaVan.Profiler.RealTime;
 using GaltaVan.Threading;
 
 namespace ProfilerSessions
@@ -13,13 +15,15 @@ namespace ProfilerSessions
     /// <summary>
     /// The part of a running session that follows one profiled process: its connection to the
     /// process's agent (AgentChannel, from the session's connector pipe), the requests the session
-    /// sends over it (snapshots, peak and leak settings, stop) and the agent's own reports (a new
-    /// peak, a snapshot that the program asks for, its end). Requests go one at a time; the reports
-    /// are handled in order on a worker, and held back while the session suspends processing.
+    /// sends over it (snapshots, real-time data, peak and leak settings, stop) and the agent's own
+    /// reports (a new peak, a snapshot that the program asks for, its end). Requests go one at a
+    /// time; the reports are handled in order on a worker, and held back while the session
+    /// suspends processing.
     /// </summary>
     internal sealed class ProcessSession : IDisposable
     {
         private static readonly ILogger Log = LoggerManager.GetLogger(typeof(ProcessSession));
+        private static readonly TimeSpan RealTimeInterval = TimeSpan.FromSeconds(1);
 
         private readonly object requestLock = new object();
         private readonly object syncRoot = new object();
@@ -124,6 +128,8 @@ namespace ProfilerSessions
             }
             if (running)
                 session.OnProcessStateChanged(this, ActiveSessionState.Running);
+            if (running && session.CollectRealTime)
+                new Thread(this.CollectRealTimeData) { IsBackground = true, Name = "Real-time data of process " + this.ProcessInfo.Id }.Start();
         }
 
         internal void SetInstanceDataCollectionRules(DataCollectionRuleCollection rules)
@@ -142,6 +148,53 @@ namespace ProfilerSessions
                 writer.Write(header.Snapshot.SnapShotNumber);
             }, AgentMessage.SnapshotData, token);
             this.ReadSnapshot(header, data, token);
+        }
+
+        /// <summary>
+        /// While the process is profiled, asks its agent for its real-time data every RealTimeInterval
+        /// and reads the increment into the process's real-time data; a failed request or a read
+        /// error ends it.
+        /// </summary>
+        private void CollectRealTimeData()
+        {
+            ProcessRealTimeData data = this.Process.RealTimeData;
+            while (data != null)
+            {
+                Thread.Sleep(RealTimeInterval);
+                lock (this.syncRoot)
+                {
+                    if (this.channel == null || this.stopping)
+                        return;
+                }
+
+                int reportCount;
+                using (data.EnterRead())
+                    reportCount = data.ReportTimes.TotalCount;
+                double reportTime = (DateTime.Now - (this.Session.SessionFile.SessionStartTime ?? this.startTime)).TotalSeconds;
+                try
+                {
+                    byte[] increment = this.SendRequest(AgentMessage.GetRealTimeData, writer =>
+                    {
+                        writer.Write(reportCount);
+                        writer.Write(reportTime);
+                    }, AgentMessage.RealTimeData, OpInfoToken.Empty);
+                    using (var reader = new MF(new MemoryStream(increment), true))
+                    {
+                        ProcessRealTimeUpdate update = data.SX(reader);
+                        data.VS(update.N, update.Q, update.E);
+                    }
+                }
+                catch (Exception ex) when (ex is ProfilerException || ex is OperationCanceledException)
+                {
+                    Log.Info("Real-time data of process " + this.ProcessInfo.Id + " ended: " + ex.Message);
+                    return;
+                }
+                catch (Exception ex) when (!ExceptionManager.IsFatalException(ex))
+                {
+                    Log.Error("Failed to read the real-time data of process " + this.ProcessInfo.Id + ".", ex);
+                    return;
+                }
+            }
         }
 
         /// <summary>

@@ -9,6 +9,9 @@ using GaltaVan.Diagnostics;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
+using GaltaVan.Profiler.RealTime;
+using GaltaVan.Profiler.RealTime.Series;
+using GaltaVan.Profiler.RealTime.Series.Memory;
 using GaltaVan.ProfilerAgent;
 using GaltaVan.Threading;
 using ProfilerSessions;
@@ -19,8 +22,9 @@ namespace GaltaVan.Tests.ProfilerSessions
 	/// <summary>
 	/// The local session (ManagedProfilingSession) profiles a program of the test's own under the native agent's
 	/// stand-in (Mono's log profiler, started through the host's process starter): the session starts, its
-	/// snapshots show what the program allocated between them, and it stops with the program. A start that
-	/// fails ends the session as its own code says. The test starts at the session, below the licence checks.
+	/// snapshots show what the program allocated between them, its real-time data follows the program's GCs, and it
+	/// stops with the program. A start that fails ends the session as its own code says. The test starts at the
+	/// session, below the licence checks.
 	/// </summary>
 	public class ManagedProfilingSessionTests : IDisposable
 	{
@@ -47,6 +51,22 @@ static class Program
 					return 0;
 				Thread.Sleep(20);
 			}
+		}
+	}
+}";
+
+		const string AllocatingProgram = @"
+using System.IO;
+using System.Threading;
+static class Program
+{
+	static void Main(string[] args)
+	{
+		while (!File.Exists(Path.Combine(args[0], ""end"")))
+		{
+			for (int i = 0; i < 1000; i++)
+				new byte[1000].GetHashCode();
+			Thread.Sleep(20);
 		}
 	}
 }";
@@ -109,6 +129,47 @@ static class Program
 		}
 
 		[Fact]
+		public void TheRealTimeDataOfALiveSessionFollowsTheGcsOfItsAllocatingProgram()
+		{
+			ManagedProfilingSession session = this.CreateSession(this.Compile(AllocatingProgram, "Allocating"), new MonoProcessStarter(), true);
+			var op = new OpInfo();
+			int updates = 0;
+			session.RealTimeData.RealTimeDataUpdated += (sender, e) => updates++;
+
+			session.StartAsync(TimeSpan.FromSeconds(30), op.Token).Wait();
+			ProfiledProcess process = Assert.Single(session.GetProfiledProcesses());
+			// As the real-time graph reads it: the process' source takes in the new data, its series are updated.
+			var source = new RealTimeProcessSource(process, ManagedExecutionContextFilter.Empty, null);
+			double[] gen0Gcs = new double[0];
+			var watch = Stopwatch.StartNew();
+			while (gen0Gcs.Length < 2 || gen0Gcs.Last() <= gen0Gcs.First())
+			{
+				Assert.True(watch.Elapsed < TimeSpan.FromSeconds(30), "No GCs came with the real-time data.");
+				Thread.Sleep(200);
+				source.Update();
+				IReadOnlyList<RealTimeSeries> series = source.RuntimeGcSeriesProvider.CreateDataSeries(RealTimePlotType.Gen0Gcs, true);
+				if (series.Count > 0)
+					gen0Gcs = Values(series);
+			}
+
+			Assert.True(updates > 1);
+			Assert.True(Values(source.SummaryDeltaSeriesProvider.CreateDataSeries(RealTimePlotType.TotalBytes)).Last() > 0);
+			var allocations = (TimedRealTimeSeries<TimeValue>)Assert.Single(source.SummaryDeltaSeriesProvider.CreateDataSeries(RealTimePlotType.AllocsPerSec));
+			allocations.Update(false);
+			Assert.Contains(allocations, sample => sample.Value.Y >= 1000);
+			session.StopAsync(op.Token).Wait();
+			Assert.Equal(ActiveSessionState.Stopped, session.State);
+			session.Release();
+		}
+
+		static double[] Values(IReadOnlyList<RealTimeSeries> series)
+		{
+			var values = (TimedRealTimeSeries<double>)Assert.Single(series);
+			values.Update(false);
+			return values.Select(value => value.Value).ToArray();
+		}
+
+		[Fact]
 		public void AProgramThatDoesNotExistFailsTheStartAndQuickStopsTheSession()
 		{
 			ManagedProfilingSession session = this.CreateSession(Path.Combine(this.folder, "Missing.exe"), new MonoProcessStarter());
@@ -137,7 +198,7 @@ static class Program
 			session.Release();
 		}
 
-		ManagedProfilingSession CreateSession(string program, ICustomProcessStarter starter)
+		ManagedProfilingSession CreateSession(string program, ICustomProcessStarter starter, bool collectRealTime = false)
 		{
 			var startInfo = new ProfileProcessStartInfo(ProfilingType.Application, null)
 			{
@@ -145,7 +206,7 @@ static class Program
 				ProgramArguments = "\"" + this.folder + "\"",
 				WorkingDirectory = this.folder
 			};
-			var settings = new SessionSettings { CollectRealTime = false, SessionEndAction = SessionEndAction.DiscardSession };
+			var settings = new SessionSettings { CollectRealTime = collectRealTime, SessionEndAction = SessionEndAction.DiscardSession };
 			var comparison = new ProfilerComparison(new EventInvoker((SynchronizationContext)null));
 			var session = new ManagedProfilingSession(comparison, null, new[] { startInfo }, settings, null, false, null, null, null);
 			session.CustomProcessStarter = new RecordingStarter(starter, this.started);
@@ -163,11 +224,11 @@ static class Program
 			}
 		}
 
-		string Compile()
+		string Compile(string code = GrowingProgram, string name = "Growing")
 		{
-			string source = Path.Combine(this.folder, "Growing.cs");
-			string program = Path.Combine(this.folder, "Growing.exe");
-			File.WriteAllText(source, GrowingProgram);
+			string source = Path.Combine(this.folder, name + ".cs");
+			string program = Path.Combine(this.folder, name + ".exe");
+			File.WriteAllText(source, code);
 			using (Process mcs = Process.Start(new ProcessStartInfo("mcs", $"-out:\"{program}\" \"{source}\"")
 			{
 				UseShellExecute = false,

@@ -1,12 +1,15 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using GaltaVan.Collections;
 using GaltaVan.Diagnostics;
 using GaltaVan.NetMemProfiler.Licensing;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Threading;
+using GaltaVan.WinInterop.Kernel;
+using KernelNativeMethods = GaltaVan.WinInterop.Kernel.UnsafeNativeMethods;
 
 namespace GaltaVan.NetMemProfiler
 {
@@ -30,6 +33,7 @@ namespace GaltaVan.NetMemProfiler
         private ProfilerProject autoSaveProject;
         private bool isUIStarted;
         private int exitCode;
+        private HandlerRoutine handlerRoutine;
 
         internal OutOfProcServiceLaunchSession(SessionFileManager sessionFileManager, ILaunchSessionCallbacks callbacks, Args args, ILogger stdLogger, bool isConsole)
         {
@@ -39,14 +43,30 @@ namespace GaltaVan.NetMemProfiler
             this.stdLogger = stdLogger;
             this.isConsole = isConsole;
             this.scheduler = new ProfilerTaskScheduler(new EventInvoker(), callbacks.AsyncOpWaiter, isConsole);
+
+            // The delegate is kept in a field for as long as it is registered, so that the console
+            // never calls a collected delegate. The console handler is Windows's: elsewhere (Mono on
+            // Unix) the runtime's own Ctrl+C handling stays.
+            if (isConsole && Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                this.handlerRoutine = new HandlerRoutine(this.ConsoleCtrlCheck);
+                KernelNativeMethods.SetConsoleCtrlHandler(this.handlerRoutine, true);
+            }
         }
 
         /// <summary>
-        /// The session started from the command line, until it has stopped.
+        /// The session started from the command line, until it has stopped. Without a view its
+        /// leak reports and requests for the window are answered here.
         /// </summary>
         public ActiveSession ActiveSession
         {
             get { return this.activeSession; }
+            internal set
+            {
+                this.activeSession = value;
+                value.StateChanged += this.ActiveSession_StateChanged;
+                value.SessionCallbacks = new NonUISessionCallbacks(this);
+            }
         }
 
         public ProfilerTaskScheduler Scheduler
@@ -165,10 +185,7 @@ namespace GaltaVan.NetMemProfiler
 
             ActiveSession session = sessionCreator(project, startInfo, settings, collectionRules, null);
             if (this.IsOutOfProcStartup)
-            {
-                this.activeSession = session;
-                session.StateChanged += this.ActiveSession_StateChanged;
-            }
+                this.ActiveSession = session;
 
             if (!this.callbacks.StartSession())
             {
@@ -188,12 +205,7 @@ namespace GaltaVan.NetMemProfiler
         {
             ActiveSession session = this.activeSession;
             if (session != null && session.State != ActiveSessionState.Stopped)
-            {
-                using (ProfilerAsyncTask task = this.scheduler.BeginTask())
-                {
-                    task.WaitForFinished(session.StopAsync(), ErrorAction.Report);
-                }
-            }
+                this.StopSession(session);
 
             ProfilerProject project = this.autoSaveProject;
             if (project != null && project.IsModified && project.FilePath.Length > 0)
@@ -219,8 +231,22 @@ namespace GaltaVan.NetMemProfiler
             }
         }
 
+        private void StopSession(ActiveSession session)
+        {
+            using (ProfilerAsyncTask task = this.scheduler.BeginTask())
+            {
+                task.WaitForFinished(session.StopAsync(), ErrorAction.Report);
+            }
+        }
+
         public void Dispose()
         {
+            if (this.handlerRoutine != null)
+            {
+                KernelNativeMethods.SetConsoleCtrlHandler(this.handlerRoutine, false);
+                this.handlerRoutine = null;
+            }
+
             if (this.activeSession != null)
             {
                 this.activeSession.StateChanged -= this.ActiveSession_StateChanged;
@@ -451,20 +477,156 @@ namespace GaltaVan.NetMemProfiler
             {
                 ActiveSession session = (ActiveSession)sender;
                 string message = string.IsNullOrEmpty(session.StopMessage) ? "The profiling session has been stopped." : session.StopMessage;
-                if (session.SavedSessionFile == null && session.Settings.SessionEndAction == SessionEndAction.AskUser && this.callbacks.AskSaveSession(message))
-                {
-                    string fileName = this.callbacks.BrowseSessionFile();
-                    if (!string.IsNullOrEmpty(fileName))
-                    {
-                        using (ProfilerAsyncTask task = this.scheduler.BeginTask())
-                        {
-                            task.WaitForFinished(session.SaveAsync(fileName, null, true), ErrorAction.Report);
-                        }
-                    }
-                }
+                if (session.SavedSessionFile == null && session.Settings.SessionEndAction == SessionEndAction.AskUser
+                    && (session.SessionFile.GetSnapshotHeaders().Length > 0 || session.HasRealTimeData) && this.callbacks.AskSaveSession(message))
+                    this.SaveSession(session);
 
                 this.callbacks.Shutdown();
             });
+        }
+
+        /// <summary>
+        /// With SelectSaveSnapShots the snapshots to save are asked for; a cancelled selection saves
+        /// nothing, and neither does a selection of none in a session without real-time data.
+        /// </summary>
+        private void SaveSession(ActiveSession session)
+        {
+            SnapshotHeader[] snapshots = session.SessionFile.GetSnapshotHeaders();
+            SnapShotSaveSelection[] selections = null;
+            bool saveSomething = snapshots.Length > 0;
+            if (session.Settings.SelectSaveSnapShots && snapshots.Length > 0)
+            {
+                selections = this.callbacks.SelectSnapshotsToSave(session, snapshots);
+                if (selections == null)
+                    return;
+
+                saveSomething = selections.Length > 0;
+            }
+
+            if (!saveSomething && !session.CollectRealTime)
+            {
+                this.callbacks.ShowInformation("There are no snapshots to save.");
+                return;
+            }
+
+            string fileName = this.callbacks.BrowseSessionFile();
+            if (!string.IsNullOrEmpty(fileName))
+            {
+                using (ProfilerAsyncTask task = this.scheduler.BeginTask())
+                {
+                    task.WaitForFinished(session.SaveAsync(fileName, selections, true), ErrorAction.Report);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Leaks of a session that asks the user go to the leak assertions dialog; the snapshot it
+        /// asks for is collected before a possible stop. Leak reports resume unless the session
+        /// was stopped.
+        /// </summary>
+        private void HandleMemoryLeaks(ProfiledProcess process, MemoryLeak[] memoryLeaks)
+        {
+            ActiveSession session = process.Session as ActiveSession;
+            if (session == null)
+                return;
+
+            bool reportMemLeaks = true;
+            if (session.Settings.MemLeakAction == MemoryLeakAction.AskUser)
+            {
+                LeakAssertionOptions actions = this.callbacks.ShowLeakAssertions(process, memoryLeaks);
+                if (actions != null)
+                {
+                    if (actions.CollectFullSnapshot)
+                    {
+                        using (ProfilerAsyncTask task = this.scheduler.BeginTask())
+                        {
+                            task.WaitForFinished(session.CollectSnapshotAsync(SnapshotCollection.FullGC), ErrorAction.Report);
+                        }
+                    }
+
+                    if (actions.StopSession)
+                    {
+                        this.StopSession(session);
+                        reportMemLeaks = false;
+                    }
+                    if (actions.StartUI)
+                        this.callbacks.StartUI();
+                }
+            }
+            if (reportMemLeaks)
+                session.ResumeMemoryLeaksReports(process);
+        }
+
+        /// <summary>
+        /// Ctrl+C and Ctrl+Break stop the sessions; closing the console, logoff and shutdown
+        /// quick-stop them.
+        /// </summary>
+        private bool ConsoleCtrlCheck(CtrlTypes ctrlType)
+        {
+            return this.StopAllSessions(ctrlType != CtrlTypes.CTRL_BREAK_EVENT && ctrlType != CtrlTypes.CTRL_C_EVENT);
+        }
+
+        /// <summary>
+        /// A normal stop returns true at once, so the console event counts as handled and the
+        /// profiler ends once the sessions have stopped. A quick stop returns false once every
+        /// session has quick-stopped, so the next console handler ends the process.
+        /// </summary>
+        internal bool StopAllSessions(bool quickStop)
+        {
+            ActiveSession[] sessions = this.sessionFileManager.GetActiveSessions();
+            CountdownEvent stopped = new CountdownEvent(sessions.Length);
+            foreach (ActiveSession session in sessions)
+            {
+                // Async invoke used instead of queue session action to prevent dead lock.
+                session.EventInvoker.BeginInvokeAlways(() =>
+                {
+                    try
+                    {
+                        if (quickStop)
+                            session.QuickStop();
+                        else
+                            this.StopSession(session);
+                    }
+                    catch (Exception ex)
+                    {
+                        dbgLogger.Error("Error when stopping session in StopAllSessions", ex);
+                    }
+                    stopped.Signal();
+                });
+            }
+
+            if (quickStop)
+                stopped.Wait();
+            return !quickStop;
+        }
+
+        /// <summary>
+        /// Forwards the session's callbacks: leak reports and requests for the window are queued
+        /// as session actions, background work goes to the scheduler.
+        /// </summary>
+        private sealed class NonUISessionCallbacks : ISessionCallbacks
+        {
+            private readonly OutOfProcServiceLaunchSession owner;
+
+            internal NonUISessionCallbacks(OutOfProcServiceLaunchSession owner)
+            {
+                this.owner = owner;
+            }
+
+            public void MemoryLeaksDetected(ProfiledProcess process, MemoryLeak[] memoryLeaks)
+            {
+                this.owner.scheduler.QueueSessionAction(() => this.owner.HandleMemoryLeaks(process, memoryLeaks));
+            }
+
+            public void BackgroundWorkBegin(AsyncOp asyncOperation, ManualResetEvent continueEvent)
+            {
+                this.owner.scheduler.BackgroundWorkBegin(asyncOperation, continueEvent);
+            }
+
+            public void StartUIRequested()
+            {
+                this.owner.scheduler.QueueSessionAction(this.owner.callbacks.StartUI);
+            }
         }
     }
 }

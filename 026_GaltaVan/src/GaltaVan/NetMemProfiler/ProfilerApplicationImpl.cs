@@ -740,6 +740,7 @@ namespace GaltaVan.NetMemProfiler
                 {
                     session = this.CreateLocalSession(project, startInfos, settings, realTimeLayouts, rules, sessionPresenter.Comparison,
                         startInfo != null && startInfo.LoadSymbols, null);
+                    session.CustomProcessStarter = startInfo?.ProcessStarter ?? session.CustomProcessStarter;
                 }
             }
 

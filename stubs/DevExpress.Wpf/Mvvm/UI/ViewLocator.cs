@@ -28,7 +28,8 @@ namespace DevExpress.Mvvm.UI
 
         public ViewLocator(IEnumerable<Assembly> assemblies)
         {
-            this.assemblies = assemblies ?? Enumerable.Empty<Assembly>();
+            // Distinct: the program's views and windows are built into one assembly here, which a start may name twice.
+            this.assemblies = (assemblies ?? Enumerable.Empty<Assembly>()).Distinct().ToArray();
         }
 
         public ViewLocator(Application application)

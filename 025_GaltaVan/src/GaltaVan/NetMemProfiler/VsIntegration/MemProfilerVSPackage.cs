@@ -2406,6 +2406,9 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                 dbgLogger.Info( "Look and feel Initialized." );
 
                 InitializeProfiler();
+                // The program's view locator, as the standalone start sets it, so the dialogs also
+                // find the views marked ViewFor. One assembly: the views and the package build into one.
+                DevExpress.Mvvm.UI.ViewLocator.Default = new GaltaVan.Mvvm.ViewFromViewModelLocator( typeof( GaltaVan.NetMemProfiler.Views.ProfilerMainViewControl ).Assembly );
                 dbgLogger.Info( "Creating VsProfilerApplication" );
                 // The application is created before the editor factories and the command links,
                 // which all take it or its view model.

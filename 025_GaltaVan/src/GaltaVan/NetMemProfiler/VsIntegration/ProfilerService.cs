@@ -101,8 +101,9 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
         {
             ProfilerMainPresenter presenter = this.application.GetAllPresenters().OfType<ProfilerMainPresenter>()
                 .FirstOrDefault(p => p.Session == session);
+            // Through the view's scheduler, as its own Stop: after the view's active task, on its thread.
             if (presenter != null)
-                await presenter.StopProfilerAsync(ProfilerStop.Default);
+                await presenter.TaskScheduler.QueueSessionActionIfNecessaryAsync(() => presenter.StopProfilerAsync(ProfilerStop.Default));
             else
                 await session.StopAsync().Task;
 

@@ -731,7 +731,13 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 () => !HasActiveTask);
             commandMappings.Add<object>(ProfilerCommands.FieldSets, fieldSet => mainViewModel.FieldSetsCommandData.SelectedItem = fieldSet,
                 fieldSet => fieldSet is FieldSet && !HasActiveTask);
-            commandMappings.Add<object>(ProfilerCommands.GotoFunction, function => m_callStacksPresenter!.GotoFunction((FunctionBase)function),
+            commandMappings.Add<object>(ProfilerCommands.GotoFunction, function =>
+                {
+                    // As the call stack page's own go-to-function: the methods tree is shown, then goes to the function.
+                    ((IDetailsPresenter)m_callStacksPresenter!).Activate();
+                    m_callStacksPresenter.ActiveSubView = CallStacksAndMethodsSubView.Methods;
+                    m_callStacksPresenter.GotoFunction((FunctionBase)function);
+                },
                 function => function is FunctionBase && !HasActiveTask);
             commandMappings.Add(ProfilerCommands.ProfileSilverlight,
                 () => Application.StartProfilingWizardAsync(this, ProfilingType.Silverlight).Forget(),

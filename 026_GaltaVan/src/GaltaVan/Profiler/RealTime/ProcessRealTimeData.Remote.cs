@@ -13,7 +13,7 @@ namespace GaltaVan.Profiler.RealTime
     /// <summary>
     /// The real-time data of a process of a remote session (NNS): what the session asks the agent
     /// for (the reports held per collected type and resource) and the reading of the increment
-    /// the agent sends. The agent's wire format is not in the tree: the increment has a plain
+    /// the agent sends (a local session's agent sends the same, ProcessSession). The agent's wire format is not in the tree: the increment has a plain
     /// layout of ours, read by SX: the report times (TimeCollection layout); a comment count and
     /// per comment its time in ticks and text; a runtime count and per runtime its version, app
     /// domain id and reports (RuntimeRealTimeData.ReadReports); then whether resource data

@@ -568,11 +568,10 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
                         bool closeSession = false;
                         if (documentCloseAction != SessionCloseAction.Never)
                         {
-                            // None never closes and Close always closes. Any other action closes
-                            // only when the session file has at least one snapshot header. For
-                            // example, with 0 headers it stays open.
+                            // Always closes; WhenEmpty closes only when the session file has no
+                            // snapshot header.
                             closeSession = documentCloseAction == SessionCloseAction.Always ||
-                                session.SessionFile.GetSnapshotHeaders().Length > 0;
+                                session.SessionFile.GetSnapshotHeaders().Length == 0;
                         }
 
                         // Closing needs a presenter; a session stopped directly is never closed
