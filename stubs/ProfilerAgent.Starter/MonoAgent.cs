@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
+using System.Linq;
 using System.Threading;
 using ProfilerSessions;
 
@@ -20,6 +21,7 @@ namespace GaltaVan.ProfilerAgent
 		static readonly TimeSpan PeakPollInterval = TimeSpan.FromMilliseconds(500);
 
 		readonly MonoProfiledProcess profiled;
+		readonly string programName;
 		readonly string pipeName;
 		readonly TimeSpan connectTimeout;
 		readonly TimeSpan heapShotTimeout;
@@ -40,6 +42,7 @@ namespace GaltaVan.ProfilerAgent
 		public MonoAgent(MonoProfiledProcess profiled, string programName, string pipeName, TimeSpan connectTimeout, TimeSpan heapShotTimeout)
 		{
 			this.profiled = profiled;
+			this.programName = programName;
 			this.pipeName = pipeName;
 			this.connectTimeout = connectTimeout;
 			this.heapShotTimeout = heapShotTimeout;
@@ -72,6 +75,24 @@ namespace GaltaVan.ProfilerAgent
 			bool accepted = false;
 			try
 			{
+				// Like the native agent, which the runtime loads, it connects once the runtime runs the program (the log names
+				// the program's image): before, the process may still be its starter's fork, and a heap shot asked for as
+				// mono starts can stall its start. A log that can't be read is told of by the requests.
+				var waited = Stopwatch.StartNew();
+				bool running = false;
+				while (!running && !this.profiled.HasExited && waited.Elapsed < this.connectTimeout)
+				{
+					try
+					{
+						this.profiled.ReadLog(log => running = log.LoadedImages.Any(image => Path.GetFileName(image) == this.programName));
+					}
+					catch (InvalidDataException)
+					{
+						break;
+					}
+					if (!running)
+						Thread.Sleep(10);
+				}
 				var pipe = new NamedPipeClientStream(".", this.pipeName, PipeDirection.InOut);
 				pipe.Connect((int)this.connectTimeout.TotalMilliseconds);
 				this.channel = new AgentChannel(pipe);
@@ -117,7 +138,7 @@ namespace GaltaVan.ProfilerAgent
 				case AgentMessage.CollectSnapshot:
 					reader.ReadInt32(); // the GC kind: a heap shot always runs a full collection
 					IList<KeyValuePair<string, byte[]>> snapshot = this.TakeSnapshot();
-					this.channel.Send(AgentMessage.SnapshotData, writer => this.snapshotWriter.Write(writer, snapshot));
+					this.channel.Send(AgentMessage.SnapshotData, writer => { lock (this.shotLock) this.snapshotWriter.Write(writer, snapshot); });
 					break;
 				case AgentMessage.CollectPeakSnapshot:
 					IList<KeyValuePair<string, byte[]>> peak;
@@ -129,7 +150,7 @@ namespace GaltaVan.ProfilerAgent
 					if (peak == null)
 						this.SendError("No peak snapshot is held back.");
 					else
-						this.channel.Send(AgentMessage.SnapshotData, writer => this.snapshotWriter.Write(writer, peak));
+						this.channel.Send(AgentMessage.SnapshotData, writer => { lock (this.shotLock) this.snapshotWriter.Write(writer, peak); });
 					break;
 				case AgentMessage.SetPeakMemoryThreshold:
 					bool startWatching;
@@ -181,7 +202,7 @@ namespace GaltaVan.ProfilerAgent
 					break;
 				}
 			}
-			catch (Exception ex) when (ex is TimeoutException || ex is InvalidOperationException || ex is NotSupportedException)
+			catch (Exception ex) when (ex is TimeoutException || ex is InvalidOperationException || ex is NotSupportedException || ex is InvalidDataException)
 			{
 				this.SendError(ex.Message);
 			}
@@ -233,7 +254,6 @@ namespace GaltaVan.ProfilerAgent
 			int exitCode = this.profiled.Process.ExitCode;
 			lock (this.shotLock)
 			{
-				this.profiled.Update();
 				this.profiled.Dispose();
 			}
 			return exitCode;
@@ -266,7 +286,7 @@ namespace GaltaVan.ProfilerAgent
 						this.heldPeak = snapshot;
 					this.channel.Send(AgentMessage.PeakReached, writer => writer.Write(heapSize));
 				}
-				catch (Exception ex) when (ex is IOException || ex is TimeoutException || ex is ObjectDisposedException || ex is InvalidOperationException)
+				catch (Exception ex) when (ex is IOException || ex is TimeoutException || ex is ObjectDisposedException || ex is InvalidOperationException || ex is InvalidDataException)
 				{
 					return;
 				}

@@ -59,6 +59,9 @@ namespace GaltaVan.ProfilerAgent
 					moved.Add(new KeyValuePair<long, uint>(pairs[i + 1], id));
 				}
 			}
+			// No live object stays where one is moved to: an id found there is of one gone since the last shot.
+			for (int i = 0; i + 1 < pairs.Length; i += 2)
+				this.instanceIds.Remove(pairs[i + 1]);
 			foreach (KeyValuePair<long, uint> pair in moved)
 				this.instanceIds[pair.Key] = pair.Value;
 		}

@@ -18,9 +18,9 @@ namespace GaltaVan.ProfilerAgent
 		/// <summary>
 		/// Sends the heap shot command to 127.0.0.1:<paramref name="port"/>, on a connection of its own (the server
 		/// reads a command per read, so two on one connection could run together). Tries again until the server
-		/// listens (it starts with the runtime) or the timeout passes.
+		/// listens (it starts with the runtime), the timeout passes or <paramref name="ended"/> tells that the program has ended.
 		/// </summary>
-		public static void SendHeapShotRequest(int port, TimeSpan timeout)
+		public static void SendHeapShotRequest(int port, TimeSpan timeout, Func<bool> ended = null)
 		{
 			byte[] command = Encoding.ASCII.GetBytes(HeapShotCommand);
 			var watch = Stopwatch.StartNew();
@@ -37,6 +37,8 @@ namespace GaltaVan.ProfilerAgent
 				}
 				catch (SocketException e)
 				{
+					if (ended != null && ended())
+						throw new InvalidOperationException($"The program ended before its log profiler took the heap shot command: {e.Message}", e);
 					if (watch.Elapsed >= timeout)
 						throw new TimeoutException($"The log profiler's command server on port {port} didn't take the heap shot command: {e.Message}", e);
 				}

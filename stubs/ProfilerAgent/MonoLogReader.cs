@@ -1,7 +1,7 @@
 // Stand-in for the native profiler agent (a CLR profiler that the profiled process loads; it is not in the
 // tree): the agent's heap walk is handed to Mono's log profiler. This reads the profiler's log file (data
 // format 17, Debian's mono 6.8) while the process is still writing it: complete buffers only, from where the
-// last read stopped. It keeps the classes (through their vtables), the jitted method names, the allocations
+// last read stopped. It keeps the images, the classes (through their vtables), the jitted method names, the allocations
 // with their call stacks (followed through the GC's moves) and their count, the GC events, moves and heap resizes,
 // the registered roots and, per heap shot, the objects with their references and the roots.
 using System;
@@ -44,6 +44,7 @@ namespace GaltaVan.ProfilerAgent
 		readonly Dictionary<long, HeapShotBuilder> openHeapShots = new Dictionary<long, HeapShotBuilder>();
 		readonly List<MonoHeapShot> heapShots = new List<MonoHeapShot>();
 		readonly List<int> gcCounts = new List<int> { 0, 0 };
+		readonly List<string> images = new List<string>();
 		List<KeyValuePair<long, long[]>> gcMoves = new List<KeyValuePair<long, long[]>>();
 
 		public MonoLogReader(string path)
@@ -106,6 +107,9 @@ namespace GaltaVan.ProfilerAgent
 
 		/// <summary>The bytes of the allocations read so far.</summary>
 		public long AllocatedBytes { get; private set; }
+
+		/// <summary>The file names of the images that the log has told of (as it first names a class or method of one).</summary>
+		public IList<string> LoadedImages => images.AsReadOnly();
 
 		/// <summary>
 		/// The GC's moves of objects (old and new address pairs, one batch per event) logged before
@@ -357,9 +361,13 @@ namespace GaltaVan.ProfilerAgent
 					return;
 				}
 				case 2: // image: file name, mvid
-					c.String();
+				{
+					string image = c.String();
+					if (ext == 0x20)
+						images.Add(image);
 					c.String();
 					return;
+				}
 				case 3: // assembly: image, name
 					c.Pointer();
 					c.String();
@@ -611,6 +619,9 @@ namespace GaltaVan.ProfilerAgent
 					moved.Add(new KeyValuePair<long, long[]>(moves[i + 1], stack));
 				}
 			}
+			// A stack left where an object is moved to was of an object that is gone.
+			for (int i = 0; i + 1 < moves.Length; i += 2)
+				allocationStacks.Remove(moves[i + 1]);
 			foreach (KeyValuePair<long, long[]> pair in moved)
 				allocationStacks[pair.Key] = pair.Value;
 		}

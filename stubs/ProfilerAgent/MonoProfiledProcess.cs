@@ -92,7 +92,7 @@ namespace GaltaVan.ProfilerAgent
 				var watch = Stopwatch.StartNew();
 				Log.Update();
 				int count = Log.HeapShots.Count;
-				MonoCommandPort.SendHeapShotRequest(Port, timeout);
+				MonoCommandPort.SendHeapShotRequest(Port, timeout, () => HasExited);
 				while (true)
 				{
 					Log.Update();

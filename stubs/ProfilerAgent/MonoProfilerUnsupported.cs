@@ -11,8 +11,6 @@ namespace GaltaVan.ProfilerAgent
 
 		public const string NativeResources = "Native resources (unmanaged memory, handles, native heaps) are not tracked: Mono's log profiler sees only the managed heap.";
 
-		public const string DumpImport = "A memory dump can't be imported: Mono's log profiler reads the heap of a program that it runs, not a Windows dump.";
-
 		/// <summary>The exception that refuses with one of the messages above.</summary>
 		public static NotSupportedException Refuse(string message) => new NotSupportedException(message);
 	}

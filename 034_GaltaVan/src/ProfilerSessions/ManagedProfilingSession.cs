@@ -962,7 +962,7 @@ namespace ProfilerSessions
                     bool isPrimaryProcess = processId == singleProcessId;
                     ProcessHeader header = null;
                     ProcessLauncher launcher = null;
-                    foreach (ProcessEntry entry in processEntries) {
+                    foreach (ProcessEntry entry in entries) {
                         ProcessInfo launchedInfo = entry.Launcher.ProcessInfo;
                         ProfileProcessStartInfo startInfo = entry.StartInfo;
                         if (launchedInfo != null && launchedInfo.Id == processId) {

@@ -142,12 +142,16 @@ namespace ProfilerSessions
         /// </summary>
         internal void CollectSnapshot(ProcessSnapshotHeader header, SnapshotCollection gcType, OpInfoToken token)
         {
-            byte[] data = this.SendRequest(AgentMessage.CollectSnapshot, writer =>
+            // Read before another request's answer: a snapshot's types follow those of the one sent before it.
+            lock (this.requestLock)
             {
-                writer.Write((int)gcType);
-                writer.Write(header.Snapshot.SnapShotNumber);
-            }, AgentMessage.SnapshotData, token);
-            this.ReadSnapshot(header, data, token);
+                byte[] data = this.SendRequest(AgentMessage.CollectSnapshot, writer =>
+                {
+                    writer.Write((int)gcType);
+                    writer.Write(header.Snapshot.SnapShotNumber);
+                }, AgentMessage.SnapshotData, token);
+                this.ReadSnapshot(header, data, token);
+            }
         }
 
         /// <summary>
@@ -198,14 +202,11 @@ namespace ProfilerSessions
         }
 
         /// <summary>
-        /// The session is about to stop: from now on the end of the connection is no failure.
+        /// Called before an operation that may be given up through CancelPending: a stop, but also
+        /// each snapshot, so the process profiles on; only Stop (and Dispose) end it.
         /// </summary>
         internal void PrepareStop()
         {
-            lock (this.syncRoot)
-            {
-                this.stopping = true;
-            }
         }
 
         /// <summary>
@@ -651,9 +652,12 @@ namespace ProfilerSessions
 
             public override void Collect(OpInfoToken token)
             {
-                byte[] data = this.owner.SendRequest(AgentMessage.CollectPeakSnapshot, writer => writer.Write(this.Snapshot.HeaderId),
-                    AgentMessage.SnapshotData, token);
-                this.owner.ReadSnapshot(this.Snapshot.Header, data, token);
+                lock (this.owner.requestLock)
+                {
+                    byte[] data = this.owner.SendRequest(AgentMessage.CollectPeakSnapshot, writer => writer.Write(this.Snapshot.HeaderId),
+                        AgentMessage.SnapshotData, token);
+                    this.owner.ReadSnapshot(this.Snapshot.Header, data, token);
+                }
             }
         }
     }

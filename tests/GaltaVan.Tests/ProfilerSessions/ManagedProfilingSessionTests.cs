@@ -129,6 +129,28 @@ static class Program
 		}
 
 		[Fact]
+		public void AProgramThatEndsAfterASnapshotStopsTheSession()
+		{
+			ManagedProfilingSession session = this.CreateSession(this.Compile(), new MonoProcessStarter());
+			var op = new OpInfo();
+			var stopped = new ManualResetEventSlim();
+			session.StateChanged += (sender, e) =>
+			{
+				if (session.State == ActiveSessionState.Stopped)
+					stopped.Set();
+			};
+			session.StartAsync(TimeSpan.FromSeconds(30), op.Token).Wait();
+			this.WaitForFile("grown1");
+			session.CollectSnapshotAsync(null, null, SnapshotCollection.FullGC, op.Token).Wait();
+
+			File.WriteAllText(Path.Combine(this.folder, "end"), "");
+
+			Assert.True(stopped.Wait(TimeSpan.FromSeconds(60)), "The session went on after its program ended.");
+			Assert.Equal(ProfilerStopReason.ApplicationTerminated, session.StopReason);
+			session.Release();
+		}
+
+		[Fact]
 		public void TheRealTimeDataOfALiveSessionFollowsTheGcsOfItsAllocatingProgram()
 		{
 			ManagedProfilingSession session = this.CreateSession(this.Compile(AllocatingProgram, "Allocating"), new MonoProcessStarter(), true);
