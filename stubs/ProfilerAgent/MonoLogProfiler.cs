@@ -14,8 +14,6 @@ namespace GaltaVan.ProfilerAgent
 {
 	public sealed class MonoLogProfiler
 	{
-		public const string EnvironmentVariable = "MONO_ENV_OPTIONS";
-
 		/// <summary>Options for a log written to <paramref name="outputFile"/> (null: a new temporary file) with the command server on <paramref name="port"/> (0: a free loopback port).</summary>
 		public MonoLogProfiler(string outputFile = null, int port = 0)
 		{
@@ -67,12 +65,6 @@ namespace GaltaVan.ProfilerAgent
 
 		/// <summary>The runtime argument that loads the log profiler: "--profile=" and the options.</summary>
 		public string ProfileArgument => "--profile=" + ProfilerOptions;
-
-		/// <summary>
-		/// The value of MONO_ENV_OPTIONS that loads the log profiler into a mono started without it on its command
-		/// line (the processes that the program starts inherit it; the command line doesn't pass on).
-		/// </summary>
-		public string EnvironmentOptions => Quote(ProfileArgument);
 
 		/// <summary>The mono arguments that start <paramref name="program"/> with <paramref name="arguments"/> under the log profiler.</summary>
 		public string GetMonoArguments(string program, string arguments)

@@ -1,7 +1,7 @@
 // Stand-in for the native profiler agent (a CLR profiler that the profiled process loads; it is not in the
 // tree): the agent's heap walk is handed to Mono's log profiler. One program run under the log profiler: its
 // start options, its log (read as it grows) and the profiler's command port, for heap shots on demand and the
-// real-time figures (GC counts and heap size from the log, the process' memory from the OS).
+// real-time figures (GC counts and heap size from the log).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -137,14 +137,6 @@ namespace GaltaVan.ProfilerAgent
 					return Log.HeapSize;
 				}
 			}
-		}
-
-		/// <summary>The process' memory, from the OS.</summary>
-		public MonoProcessMemory GetProcessMemory()
-		{
-			if (Process == null)
-				throw new InvalidOperationException("The process hasn't started.");
-			return MonoProcessMemory.Read(Process);
 		}
 
 		/// <summary>Ends the profiled process if it still runs.</summary>

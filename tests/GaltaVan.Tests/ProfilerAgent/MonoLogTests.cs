@@ -77,7 +77,6 @@ static class Program
 						});
 						Assert.Contains(second.Roots, r => r.Kind == "Static" && second.Objects.Any(o => o.Address == r.Object && o.ClassName.StartsWith("System.Collections.Generic.List")));
 						Assert.True(run.Log.GetGcCount(1) >= 2);
-						Assert.True(run.GetProcessMemory().WorkingSet > 0);
 
 						run.Process.StandardInput.WriteLine("quit");
 						Assert.True(run.Process.WaitForExit(10000));
