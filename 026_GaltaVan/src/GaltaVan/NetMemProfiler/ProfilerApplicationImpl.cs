@@ -175,6 +175,9 @@ namespace GaltaVan.NetMemProfiler
         /// </summary>
         protected virtual void Init()
         {
+            // Sessions raise their events through the global invoker: on the host's UI thread, as the
+            // older VS application set it up (the standalone start installs the dispatcher's context first).
+            EventInvoker.Init(SynchronizationContext.Current);
             this.preferences = new UserPreferences();
             this.LoadUserPreferences(this.preferences);
             this.temporarySessionFilesManager = new TemporarySessionFilesManager();
