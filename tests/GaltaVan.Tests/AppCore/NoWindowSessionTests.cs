@@ -107,6 +107,22 @@ static class Program
 		}
 
 		[Fact]
+		public void ASaveThatFailsIsShownAsAnError()
+		{
+			this.Start(new SessionSettings { SessionEndAction = SessionEndAction.AskUser, SelectSaveSnapShots = true });
+			this.CollectSnapshots(1);
+			string notAFolder = Path.Combine(this.folder, "file");
+			File.WriteAllText(notAFolder, "");
+			this.callbacks.SessionFile = Path.Combine(notAFolder, "Run.prfsession");
+			this.callbacks.Selection = headers => new[] { new SnapShotSaveSelection(headers[0], "First", false) };
+
+			this.session.StopAsync(new OpInfo().Token).Wait();
+
+			Assert.True(this.callbacks.ShutDown.Wait(TimeSpan.FromSeconds(30)));
+			Assert.StartsWith("Failed to save session file: ", Assert.Single(this.callbacks.Errors));
+		}
+
+		[Fact]
 		public void ASelectionOfNoSnapshotsIsToldThatThereIsNothingToSave()
 		{
 			this.Start(new SessionSettings { SessionEndAction = SessionEndAction.AskUser, SelectSaveSnapShots = true });
@@ -202,6 +218,7 @@ static class Program
 			public readonly ManualResetEventSlim ShutDown = new ManualResetEventSlim();
 			public readonly ManualResetEventSlim UIStarted = new ManualResetEventSlim();
 			public readonly List<string> Information = new List<string>();
+			public readonly List<string> Errors = new List<string>();
 			public LeakAssertionOptions LeakAnswer;
 			public Tuple<ProfiledProcess, MemoryLeak[]> ShownLeaks;
 			public Func<SnapshotHeader[], SnapShotSaveSelection[]> Selection;
@@ -219,7 +236,7 @@ static class Program
 			}
 			public void ShowArgumentError(string message) { }
 			public LaunchMessageResult AskQuestion(string message, string consoleMessage, LaunchMessageButtons buttons, LaunchMessageResult defaultResult) => defaultResult;
-			public void ShowError(string message) { }
+			public void ShowError(string message) => this.Errors.Add(message);
 			public void ShowInformation(string message) => this.Information.Add(message);
 			public bool StartSession() => true;
 			public void StartUI() => this.UIStarted.Set();

@@ -515,6 +515,8 @@ namespace GaltaVan.NetMemProfiler
                 using (ProfilerAsyncTask task = this.scheduler.BeginTask())
                 {
                     task.WaitForFinished(session.SaveAsync(fileName, selections, true), ErrorAction.Report);
+                    if (task.Error != null)
+                        this.callbacks.ShowError(string.Format("Failed to save session file: {0}", task.Error.Message));
                 }
             }
         }
