@@ -191,6 +191,24 @@ namespace GaltaVan.Tests.Engine
 		}
 
 		[Fact]
+		public void ASessionSavedWithFiltersLedByOneWithNoSettingsOpensInANewRunWithEachFilter()
+		{
+			ProfilerSession session = CreateSession();
+			session.Filters.Add(new DisposedInstancesFilterDefinition());
+			session.Filters.Add(new GenerationFilterDefinition(2) { Name = "Old nodes" });
+			session.SaveAsync(this.fileName, null, true, new OpInfoToken(CancellationToken.None)).Wait();
+
+			Assert.Equal(new[] { "Disposed instances", "Old nodes" }, NewRun.Call(OpenSessionFilters, this.fileName));
+		}
+
+		private static void OpenSessionFilters()
+		{
+			var header = new SessionFileHeader((string)AppDomain.CurrentDomain.GetData("path"));
+			ProfilerSession session = new SessionFileManager().LoadSessionAsync(header, new OpInfoToken(CancellationToken.None)).Result;
+			AppDomain.CurrentDomain.SetData("result", session.Filters.Select(f => f.Name).ToArray());
+		}
+
+		[Fact]
 		public async Task SavingAnOpenedSessionClearsItsModifiedMarkAndTheNewFileBecomesItsFile()
 		{
 			ProfilerSession loaded = SaveAndOpen(CreateSession());

@@ -436,6 +436,9 @@ namespace GaltaVan.NetMemProfiler.Core.Serialization
         /// </summary>
         void IXmlSerializable.ReadXml(XmlReader reader)
         {
+            // ReadObject finds a filter's class by its element name, which the filter definitions'
+            // static constructor registers; a run that reads a file before it made a filter must run it.
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GaltaVan.Profiler.Memory.TypeInstancesFilterDefinition).TypeHandle);
             using (var hr = new GaltaVan.Serialization.HierarchicalReader(reader))
             {
                 var filters = new List<object>();
@@ -450,7 +453,7 @@ namespace GaltaVan.NetMemProfiler.Core.Serialization
 
                     // An empty element has no end tag, so the end element is read only when
                     // children may follow.
-                    if (!isEmptyElement && !hr.IsEmptyElement)
+                    if (!isEmptyElement)
                     {
                         while (hr.IsStartElement())
                         {

@@ -108,6 +108,7 @@ namespace GaltaVan.Profiler.Memory
             try
             {
                 this.Clear();
+                System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TypeInstancesFilterDefinition).TypeHandle);
                 bool isEmpty = reader.IsEmptyElement;
                 reader.ReadStartElement();
                 if (!isEmpty)
