@@ -1,7 +1,12 @@
+using System;
 using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
 using GaltaVan.Metadata;
 using GaltaVan.NetMemProfiler;
 using GaltaVan.Profiler;
+using GaltaVan.Profiler.Memory;
+using GaltaVan.Profiler.Memory.Filters;
 using Xunit;
 
 namespace GaltaVan.Tests.Settings
@@ -38,6 +43,39 @@ namespace GaltaVan.Tests.Settings
             Assert.Equal(InstanceTracking.None, read.InstanceTracking);
             Assert.False(read.CollectRealTime);
             Assert.Equal(@"C:\Sessions", read.AutosaveFolder);
+        }
+
+        [Fact]
+        public void UneditedDefaultSettingsReadBackAsSaved()
+        {
+            string path = FreshPath("DefaultSessionSettings.xml");
+            var settings = new SessionSettings();
+            ProfilerApplicationCore.SaveSettings(path, settings);
+
+            var read = new SessionSettings();
+            Assert.True(ProfilerApplicationCore.LoadSettings(path, read));
+            Assert.Equal(settings.PeakMemoryTreshold, read.PeakMemoryTreshold);
+        }
+
+        [Fact]
+        public void DefaultFiltersLedByOneWithNoSettingsReadInANewRun()
+        {
+            string path = FreshPath("DefaultFilters.xml");
+            var filters = new FilterDefinitionCollection { new DisposedInstancesFilterDefinition(), new GenerationFilterDefinition(2) { Name = "Old" } };
+            using (var stream = File.Create(path))
+                new XmlSerializer(typeof(FilterDefinitionCollection)).Serialize(stream, filters);
+
+            Assert.Equal(new[] { "Disposed instances", "Old" }, NewRun.Call(ReadDefaultFilters, path));
+        }
+
+        // As ProfilerApplicationCore.DefaultFilters reads the user's DefaultFilters.xml.
+        private static void ReadDefaultFilters()
+        {
+            using (var stream = File.OpenRead((string)AppDomain.CurrentDomain.GetData("path")))
+            {
+                var filters = (FilterDefinitionCollection)new XmlSerializer(typeof(FilterDefinitionCollection)).Deserialize(stream);
+                AppDomain.CurrentDomain.SetData("result", filters.Select(f => f.Name).ToArray());
+            }
         }
 
         [Fact]

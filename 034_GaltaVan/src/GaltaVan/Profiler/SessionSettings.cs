@@ -22,7 +22,7 @@ namespace GaltaVan.Profiler
         private bool enableResourceTracker;
         private bool enableNativeProfiling;
         private bool trackPeakMemory;
-        private int? peakMemoryTreshold;
+        private int? peakMemoryTreshold = 10;
         private AppDomainThreadTracking appDomainThreadTracking = AppDomainThreadTracking.None;
         private SessionEndAction sessionEndAction = SessionEndAction.AskUser;
         private MemoryLeakAction memLeakAction;

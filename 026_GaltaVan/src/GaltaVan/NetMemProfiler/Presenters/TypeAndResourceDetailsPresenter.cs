@@ -293,7 +293,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
             this.ViewModel.ShowDerivedVisible = this.activeSubPresenter == DetailsSubView.Types;
             this.ViewModel.ShowDerivedEnabled = this.activeSubPresenter == DetailsSubView.Types && this.typeDetailsPresenter.SelectedType != null;
             this.ViewModel.SaveFilterVisible = this.activeSubPresenter == DetailsSubView.Filters;
-            this.ViewModel.SaveFilterEnabled = this.activeSubPresenter == DetailsSubView.Filters && this.typeDetailsPresenter.SelectedFilter != null;
+            this.ViewModel.SaveFilterEnabled = this.activeSubPresenter == DetailsSubView.Filters && this.typeDetailsPresenter.SelectedFilter != null
+                && this.typeDetailsPresenter.SelectedFilter.IsPersistable;
         }
 
         private void InitNavigator()

@@ -48,9 +48,10 @@ namespace GaltaVan.NetMemProfiler.Presenters
             // The instances graph: the root paths of the shown instances combined.
             this.instancesGraphPresenter = new GaltaVan.NetMemProfiler.Visualization.InstanceGraphPresenter(owner, this.viewModel.InstancesGraph);
             this.instancesGraphPresenter.Settings = new GaltaVan.NetMemProfiler.Visualization.InstanceGraphSettings(this.Application.GetSettingsProvider("Graph"));
-            // Saves the shown filter to the project or the default filters.
+            // Saves the shown filter to the project or the default filters; only one that can be stored
+            // (a file holding any other can't be read back).
             this.viewModel.SaveFilterCommand = new DevExpress.Mvvm.DelegateCommand(
-                () => owner.SaveFilter(this.m_selectedFilter!), () => this.m_selectedFilter != null);
+                () => owner.SaveFilter(this.m_selectedFilter!), () => this.m_selectedFilter != null && this.m_selectedFilter.IsPersistable);
             // Compares the current snapshots again, limited to the shown filter.
             this.viewModel.ComparisonFilterCommand = new DevExpress.Mvvm.DelegateCommand(
                 () => owner.BeginCompareSnapshots(this.Comparison.PrimarySnapshot, this.Comparison.ComparisonSnapshot, this.Comparison.ComparisonRuntime, this.Comparison.ComparisonAppDomain, this.m_selectedFilter), () => this.m_selectedFilter != null);

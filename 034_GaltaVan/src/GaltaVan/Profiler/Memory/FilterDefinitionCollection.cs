@@ -108,6 +108,7 @@ namespace GaltaVan.Profiler.Memory
             try
             {
                 this.Clear();
+                // The filter classes are registered for ReadObject by their base's static constructor.
                 System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TypeInstancesFilterDefinition).TypeHandle);
                 bool isEmpty = reader.IsEmptyElement;
                 reader.ReadStartElement();
