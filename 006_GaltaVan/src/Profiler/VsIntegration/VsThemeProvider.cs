@@ -35,9 +35,9 @@ namespace GaltaVan.Profiler.VsIntegration
                 if (uiColors != null)
                 {
                     var colorsGuid = EnvironmentColorsGuid;
-                    // GetThemedColor returns a packed uint, and FromArgb reads its top byte as
-                    // alpha.
-                    return System.Drawing.Color.FromArgb((Int32)uiColors.GetThemedColor(ref colorsGuid, "ToolWindowBackground", BackgroundColorType));
+                    // GetThemedColor returns a packed uint in Win32 byte order, so it is read as a
+                    // COLORREF.
+                    return ColorTranslator.FromWin32((Int32)uiColors.GetThemedColor(ref colorsGuid, "ToolWindowBackground", BackgroundColorType));
                 }
 
                 return System.Drawing.Color.White;
@@ -58,7 +58,7 @@ namespace GaltaVan.Profiler.VsIntegration
                     var colorsGuid = EnvironmentColorsGuid;
                     // This fetches the text colour with the same colour type constant that is used
                     // for backgrounds.
-                    return System.Drawing.Color.FromArgb((Int32)uiColors.GetThemedColor(ref colorsGuid, "ToolWindowText", BackgroundColorType));
+                    return ColorTranslator.FromWin32((Int32)uiColors.GetThemedColor(ref colorsGuid, "ToolWindowText", BackgroundColorType));
                 }
 
                 return System.Drawing.Color.Black;
@@ -76,9 +76,8 @@ namespace GaltaVan.Profiler.VsIntegration
                 if (uiShell != null)
                 {
                     var colorsGuid = EnvironmentColorsGuid;
-                    // Here the value is read as a Win32 COLORREF through ColorTranslator, unlike
-                    // FromArgb in the two properties above, so the byte order differs between the
-                    // two paths.
+                    // Here the value is read as a Win32 COLORREF through ColorTranslator, as in the
+                    // two properties above.
                     var docColor = ColorTranslator.FromWin32((Int32)uiShell.GetThemedColor(ref colorsGuid, "ToolWindowBackground", BackgroundColorType));
                     // The GUID is reset before each call because it is passed by ref, and the
                     // callee may write to it.
