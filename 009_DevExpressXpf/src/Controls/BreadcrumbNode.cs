@@ -80,7 +80,9 @@ namespace DevExpress.Xpf.Controls {
 			return Controller.DataAdapter.GetDisplayText(Item);
 		}
 		private void UpdateChildNodes() {
+			ChildNodes?.DetachFromChildrenList();
 			ChildNodes = InitializeChildNodes();
+			RaisePropertyChanged(nameof(ChildNodes));
 		}
 		protected virtual BreadcrumbNodesCollection InitializeChildNodes() {
 			return new BreadcrumbNodesCollection(this, () => Controller.DataProvider.GetChildren(Item), (child) => Controller.CreateNode(this, child));

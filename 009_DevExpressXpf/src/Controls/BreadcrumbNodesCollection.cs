@@ -42,6 +42,10 @@ namespace DevExpress.Xpf.Controls {
 			IsChildNodesCreated = true;
 			UpdateParentCollectionProperty();
 		}
+		internal void DetachFromChildrenList() {
+			if(ChildrenList != null)
+				ChildrenList.ListChanged -= OnChildrenListChanged;
+		}
 		private void UpdateParentCollectionProperty() {
 			Parent?.UpdateProperty(BreadcrumbDataController.UpdateNodeProperty.HasChildren);
 		}
