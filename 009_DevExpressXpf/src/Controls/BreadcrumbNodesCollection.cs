@@ -66,9 +66,10 @@ namespace DevExpress.Xpf.Controls {
 				return;
 			switch(e.ListChangedType) {
 				case ListChangedType.Reset: {
-					// Reset only clears nodes; the collection stays marked created, so nodes are
-					// not rebuilt from the source.
+					// Reset clears nodes; the collection stays marked created, so nodes are
+					// rebuilt from the source list.
 					ChildNodesCollection.Clear();
+					ChildNodesCollection.AddRange(ChildrenList.Cast<object>().Select(NodesFactory));
 					UpdateParentCollectionProperty();
 					RaiseCollectionChanged(new System.Collections.Specialized.NotifyCollectionChangedEventArgs(System.Collections.Specialized.NotifyCollectionChangedAction.Reset));
 					break;
