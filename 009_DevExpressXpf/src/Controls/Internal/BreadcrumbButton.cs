@@ -77,6 +77,8 @@ namespace DevExpress.Xpf.Controls.Internal {
         }
         protected override void OnEditCoreAssigned() {
             base.OnEditCoreAssigned();
+            if(DependencyPropertyHelper.GetValueSource(this, EditorLeftIndentProperty).BaseValueSource != BaseValueSource.Default)
+                OnEditorLeftIndentChanged();
             RaiseEvent(new RoutedEventArgs(EditCoreAssignedEvent));
         }
         protected override void OnMouseLeftButtonDown(System.Windows.Input.MouseButtonEventArgs e) {
@@ -85,8 +87,10 @@ namespace DevExpress.Xpf.Controls.Internal {
             e.Handled = true;
         }
         void OnEditorLeftIndentChanged() {
-            // Only the left margin changes; the others keep their values. EditCore must already be
-            // assigned when the indent changes.
+            // Only the left margin changes; the others keep their values. If EditCore is not yet
+            // assigned, the indent is applied once it is.
+            if(EditCore == null)
+                return;
             EditCore.Margin = new Thickness(EditorLeftIndent, EditCore.Margin.Top, EditCore.Margin.Right, EditCore.Margin.Bottom);
         }
     }
