@@ -214,7 +214,7 @@ namespace DevExpress.Xpf.Controls {
                     Current.Do(x => x.SetContent(entry.Content));
                     // Content of the page being left is dropped unless it is KeepAlive, so its
                     // element is not held by the old entry.
-                    if(oldCurrent != null && !oldCurrent.KeepAlive)
+                    if(oldCurrent != null && oldCurrent != Current && !oldCurrent.KeepAlive)
                         oldCurrent.ClearContent();
                     UpdateProperties();
                     // Read again after Current changed, so this is the new page's content despite
