@@ -46,7 +46,7 @@ namespace DevExpress.Xpf.Navigation.UIAutomation
         /// </summary>
         double ScrollPercent
         {
-            get { return Owner.Offset * 100 / (Owner.Extent - Owner.Viewport); }
+            get { return IsScrollable ? Owner.Offset * 100 / (Owner.Extent - Owner.Viewport) : -1; }
         }
         /// <summary>
         /// Visible share of the content. Example: Viewport 100 of Extent 300 gives about 33.3.
@@ -143,7 +143,7 @@ namespace DevExpress.Xpf.Navigation.UIAutomation
             if (!VerticallyScrollable && !HorizontallyScrollable) return;
             var oldOffset = HorizontallyScrollable ? HorizontalScrollPercent : VerticalScrollPercent;
             var newOffset = HorizontallyScrollable ? horizontalPercent : verticalPercent;
-            Owner.SetScrollOffset(new Point(horizontalPercent / 100 * Owner.Extent, verticalPercent / 100 * Owner.Extent));
+            Owner.SetScrollOffset(new Point(horizontalPercent / 100 * (Owner.Extent - Owner.Viewport), verticalPercent / 100 * (Owner.Extent - Owner.Viewport)));
             // Unlike Scroll, this raises the change event even when the old and new percentages
             // are equal.
             RaisePropertyChangedEvent(HorizontallyScrollable ? ScrollPatternIdentifiers.HorizontalScrollPercentProperty : ScrollPatternIdentifiers.VerticalScrollPercentProperty, oldOffset, newOffset);
