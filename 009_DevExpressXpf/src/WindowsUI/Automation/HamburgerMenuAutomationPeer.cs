@@ -193,7 +193,7 @@ namespace DevExpress.Xpf.WindowsUI.Automation {
 		protected override void FillChildrenOverride() {
 			AddAutomationChild(Owner.Button);
 			// Preview items are exposed only outside compact mode.
-			if (!Menu.IsCompact) 
+			if (Menu == null || !Menu.IsCompact) 
 				foreach (var item in Owner.PreviewItems) AddAutomationChild(item);
 			// The flyout pane is a child only while the flyout is open.
 			if (ExpandCollapseState == ExpandCollapseState.Expanded) AddAutomationChild(Owner.FlyoutPane);
