@@ -42,7 +42,7 @@ namespace DevExpress.Xpf.WindowsUI {
 			dProp.Register(x => x.GlyphColor, out GlyphColorProperty, null, (d, e) => d.UpdateActualGlyphColor());
 			// Read-only to callers; only UpdateActualGlyphColor and subclasses set it through the
 			// key.
-			dProp.RegisterReadOnly(x => x.ActualGlyphColor, out ActualGlyphColorPropertyKey, out ActualGlyphColorProperty, Colors.Transparent, (d, e) => d.UpdateActualGlyphColor());
+			dProp.RegisterReadOnly(x => x.ActualGlyphColor, out ActualGlyphColorPropertyKey, out ActualGlyphColorProperty, Colors.Transparent, (d, e) => { });
 			dProp.Register(x => x.AllowGlyphTheming, out AllowGlyphThemingProperty, false);
 		}
 		public HamburgerMenuItemPlacement Placement {
