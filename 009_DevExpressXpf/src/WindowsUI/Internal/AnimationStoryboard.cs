@@ -43,7 +43,7 @@ namespace DevExpress.Xpf.WindowsUI.Internal {
                 return;
             }
             Storyboards.Dequeue();
-            if(Storyboards.Count == 1) {
+            if(Storyboards.Count <= 1) {
                 Storyboard.Stop(Target);
                 Storyboard.Completed -= OnCompleted;
             }
@@ -98,14 +98,13 @@ namespace DevExpress.Xpf.WindowsUI.Internal {
             Storyboard.SetTargetProperty(currentAnimation, new PropertyPath(property));
         }
         /// <summary>
-        /// Removes the finished head. The next storyboard starts only when exactly one entry
-        /// remains.
+        /// Removes the finished head. The next storyboard starts when any entry remains.
         /// </summary>
         void OnCompleted(object sender, EventArgs e) {
             if(Storyboards.Count == 0)
                 return;
             Storyboards.Dequeue();
-            if(Storyboards.Count == 1)
+            if(Storyboards.Count > 0)
                 Storyboards.Peek().BeginCore();
         }
         void BeginCore() {
