@@ -69,10 +69,10 @@ namespace DevExpress.Xpf.WindowsUI.Internal {
 		}
 		public override int GetHashCode() {
 			unchecked {
-				// Throws when TargetType is null, as it is for a null journal entry. Equal points
+				// A null TargetType, as for a null journal entry, hashes as zero. Equal points
 				// can still hash differently, because Equals treats null and an empty-string
 				// parameter as equal.
-				int result = TargetType.GetHashCode();
+				int result = TargetType != null ? TargetType.GetHashCode() : 0;
 				result = (result * 397) ^ (Parameter != null ? Parameter.GetHashCode() : 0);
 				return result;
 			}
