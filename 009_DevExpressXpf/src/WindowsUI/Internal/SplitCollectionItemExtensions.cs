@@ -30,10 +30,10 @@ namespace DevExpress.Xpf.WindowsUI.Internal {
         public static int GetCollectionIndex(DependencyObject obj) {
             return (int)obj.GetValue(CollectionIndexProperty);
         }
-        internal static void SetContainerItem(object container, object item) {
+        internal static void SetContainerItem(this object container, object item) {
             container.SetWeakRefObject(ContainerItemProperty, item);
         }
-        internal static object GetContainerItem(object container) {
+        internal static object GetContainerItem(this object container) {
             return container.GetWeakRefObject<object>(ContainerItemProperty);
         }
         /// <summary>
@@ -77,7 +77,7 @@ namespace DevExpress.Xpf.WindowsUI.Internal {
             }
         }
 
-        internal static void AssignItemSplitter(object item, ICollectionSplitter splitter) {
+        internal static void AssignItemSplitter(this object item, ICollectionSplitter splitter) {
             if(item is ISplitCollectionItem) {
                 ((ISplitCollectionItem)item).Splitter = splitter;
                 return;
@@ -89,7 +89,7 @@ namespace DevExpress.Xpf.WindowsUI.Internal {
             // Any other object cannot carry a splitter, so it is rejected outright.
             throw new InvalidOperationException("Invalid item container");
         }
-        internal static int GetItemCollectionIndex(object item) {
+        internal static int GetItemCollectionIndex(this object item) {
             if(item is ISplitCollectionItem) {
                 return ((ISplitCollectionItem)item).CollectionIndex;
             }
@@ -98,7 +98,7 @@ namespace DevExpress.Xpf.WindowsUI.Internal {
             }
             throw new InvalidOperationException("Invalid item container");
         }
-        internal static int GetItemCollectionIndex(object item, ICollectionSplitter splitter) {
+        internal static int GetItemCollectionIndex(this object item, ICollectionSplitter splitter) {
             if(item is ISplitCollectionItem) {
                 return ((ISplitCollectionItem)item).CollectionIndex;
             }
