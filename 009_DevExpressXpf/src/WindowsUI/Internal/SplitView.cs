@@ -195,7 +195,7 @@ namespace DevExpress.Xpf.WindowsUI.Internal {
 			if(CurrentAnimation != null) {
 				return;
 			}
-			SetCurrentValue(ActualOpenPaneWidthProperty, OpenPaneWidth);
+			SetCurrentValue(ActualOpenPaneWidthProperty, TemplateSettings.OpenPaneWidth);
 		}
 		void EnsurePaneClip() {
 			if(CurrentAnimation == null) {
