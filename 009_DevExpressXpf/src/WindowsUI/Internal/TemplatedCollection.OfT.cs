@@ -315,6 +315,8 @@ namespace DevExpress.Xpf.WindowsUI.Internal {
 		}
 		void InsertItem(int index, object item, bool useSet) {
 			TItem container = CreateContainerForItem(item);
+			if (index > -1)
+				index = GetGeneratedIndex(index);
 			// An index out of range, such as -1, appends instead of inserting.
 			bool canInsert = index < Count && index > -1;
 			if (useSet)
@@ -323,6 +325,17 @@ namespace DevExpress.Xpf.WindowsUI.Internal {
 				generatedItems.Insert(index, container);
 			else
 				generatedItems.Add(container);
+		}
+		int GetGeneratedIndex(int sourceIndex) {
+			int generatedIndex = 0;
+			int i = 0;
+			foreach (object sourceItem in mediateSource) {
+				if (i++ >= sourceIndex)
+					break;
+				if (sourceItem != null)
+					generatedIndex++;
+			}
+			return generatedIndex;
 		}
 		void RemoveItem(object item, bool removeFromSource) {
 			TItem container = ContainerFromItem(item);
