@@ -610,7 +610,8 @@ namespace DevExpress.Xpf.WindowsUI.Navigation {
         protected class NoneJournalEntry : JournalEntry {
             protected internal override void SetContent(object content) {
                 // A none entry cannot hold content.
-                throw new NotSupportedException();
+                if(content != null)
+                    throw new NotSupportedException();
             }
         }
     }
