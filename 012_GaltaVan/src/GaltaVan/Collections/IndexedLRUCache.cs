@@ -29,10 +29,12 @@ namespace GaltaVan.Collections {
 		}
 
 		/// <summary>
-		/// The removal does not take lockObject, unlike the indexer.
+		/// The removal takes lockObject, like the indexer.
 		/// </summary>
 		public void Untrack(object key) {
-			map.Remove(key);
+			lock (lockObject) {
+				map.Remove(key);
+			}
 		}
 	}
 }
