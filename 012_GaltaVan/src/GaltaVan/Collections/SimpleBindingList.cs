@@ -24,7 +24,7 @@ namespace GaltaVan.Collections
 		}
 
 		public virtual bool AllowNew {
-			get { return true; }
+			get { return false; }
 		}
 
 		public virtual bool AllowRemove {
@@ -51,7 +51,7 @@ namespace GaltaVan.Collections
 		}
 
 		/// <summary>
-		/// Reports true for AllowNew but rejects AddNew; binding code that calls AddNew will throw.
+		/// AddNew is unsupported and AllowNew reports false, so binding code does not offer new rows.
 		/// </summary>
 		object System.ComponentModel.IBindingList.AddNew() {
 			throw new NotSupportedException();
