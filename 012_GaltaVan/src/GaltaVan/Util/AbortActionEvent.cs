@@ -245,7 +245,10 @@ namespace GaltaVan.Util
 
                 res = Monitor.Wait(monitor, millisecTimeout);
 
-                ReleaseMonitorWaiter(monitor);
+                // An aborted waiter has already been taken out of the shared list, so releasing by
+                // monitor would count down a newer entry instead.
+                if (!waiter.IsAborted)
+                    ReleaseMonitorWaiter(monitor);
 
                 if (abortEvent != null)
                 {
