@@ -14,11 +14,13 @@ namespace GaltaVan.Util
 		Delegate method;
 		TimeSpan delayDuration;
 		object externalSyncRoot;
+		object[] args;
 
 		public DelayCaller(TimeSpan delayDuration, object externalSyncRoot, Delegate method, object[] args) {
 			this.method = method;
 			this.externalSyncRoot = externalSyncRoot;
 			this.delayDuration = delayDuration;
+			this.args = args;
 		}
 
 		public DelayCaller(TimeSpan delayDuration, object externalSyncRoot, Delegate method) : 
@@ -83,7 +85,7 @@ namespace GaltaVan.Util
 				if (!disposed) {
 					// Checking disposed here still lets a callback already past this point run
 					// after Dispose.
-					this.method.DynamicInvoke(null);
+					this.method.DynamicInvoke(this.args);
 				}
 			}
 			finally {
