@@ -26,11 +26,9 @@ namespace GaltaVan.Util
 		private IWaitableEvent eventNoneInside = new FastAutoResetEvent(true);
 
 		/// <summary>
-		/// ThreadStatic gives every thread its own depth; a ThreadData created on one thread is
-		/// never seen by another.
+		/// Per-thread depth kept separately for each instance.
 		/// </summary>
-		[ThreadStatic]
-		static ThreadData threadData;
+		private readonly System.Threading.ThreadLocal<ThreadData> instanceThreadData = new System.Threading.ThreadLocal<ThreadData>();
 
         public void Dispose()
         {
@@ -39,9 +37,9 @@ namespace GaltaVan.Util
 
 		public void Enter()
 		{
-			ThreadData threadData = EventBasedCriticalSection.threadData;
+			ThreadData threadData = instanceThreadData.Value;
 			if(threadData == null)
-				threadData = EventBasedCriticalSection.threadData = new ThreadData();
+				threadData = instanceThreadData.Value = new ThreadData();
 
 			if(threadData.recursionDepth == 0)
 				eventNoneInside.WaitOne();
@@ -50,7 +48,7 @@ namespace GaltaVan.Util
 
 		public void Leave()
 		{
-			ThreadData threadData = EventBasedCriticalSection.threadData;
+			ThreadData threadData = instanceThreadData.Value;
 
 			// Leave without a matching Enter on the same thread throws, so the event cannot be set
 			// twice.
