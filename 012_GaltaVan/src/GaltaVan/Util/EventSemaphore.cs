@@ -66,10 +66,9 @@ namespace GaltaVan.Util
 		{
 			lock (this)
 			{
-				if(!isSet)
+				while(!isSet)
 				{
-					// Waits once without rechecking isSet, so this can return after a spurious
-					// wakeup even though Set was never called.
+					// Rechecks isSet after every wakeup, so only an actual signal ends the wait.
 					Monitor.Wait(this);
 				}
 
