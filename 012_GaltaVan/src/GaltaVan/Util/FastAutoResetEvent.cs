@@ -92,7 +92,13 @@ namespace GaltaVan.Util
 					// count stays raised and it waits again on eventSet below.
 					if( ! wasSyncAborted )
 					{
+						// Set clears isSyncWaiting when it hands its signal to this waiter,
+						// even if the timed wait has already expired.
+						res = ! isSyncWaiting;
+						isSyncWaiting = false;
 						nWaiters--;
+						if( nWaiters == 0 )
+							isSet = eventSet.WaitOne(0,false);
 						return res;
 					}
 				}
