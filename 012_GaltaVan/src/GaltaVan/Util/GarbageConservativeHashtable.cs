@@ -80,10 +80,15 @@ namespace GaltaVan.Util
 					// Starts at 1, so compacted links keep slot 0 free and unused slots still map
 					// to 0 ("no link").
 					int nUsedIndices = 1;
-					// Create link index map and addd used links to the new linkList
-					for (int i = 0; i < linkArray.Length; i++)
+					bool[] isFreeLink = new bool[linkArray.Length];
+					for (int i = 0; i < nFreeLinks; i++)
 					{
-						if (linkArray[i]._object != null)
+						isFreeLink[freeLinkIndices[i]] = true;
+					}
+					// Create link index map and addd used links to the new linkList
+					for (int i = 1; i < linkArray.Length; i++)
+					{
+						if (!isFreeLink[i])
 						{
 							newLinks[nUsedIndices] = linkArray[i];
 							linkIndexMap[i] = nUsedIndices++;
