@@ -38,7 +38,7 @@ namespace GaltaVan.Util {
     /// </summary>
     public void returnId(int id) {
       // Check range
-      if (id < firstId || id > firstId+nIds)
+      if (id < firstId || (long)id > (long)firstId+nIds)
         throw new ArgumentException("Trying to return an illegal id");
       // Ok, put it in bag
       if (nFreeIds >= freeIds.Length)
