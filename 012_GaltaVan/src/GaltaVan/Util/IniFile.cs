@@ -455,14 +455,23 @@ namespace GaltaVan.Util {
 				switch (eUnit) {
 					case TimeUnits.eHours:
 						double? hVal = ConvertTimeToHours(sTime, sUnit);
+						if (hVal == null) {
+							return null;
+						}
 						val = (double)hVal;
 						break;
 					case TimeUnits.eMinutes:
 						double? mVal = ConvertTimeToMinutes(sTime, sUnit);
+						if (mVal == null) {
+							return null;
+						}
 						val = (double)mVal;
 						break;
 					case TimeUnits.eSeconds:
 						double? sVal = ConvertTimeToSeconds(sTime, sUnit);
+						if (sVal == null) {
+							return null;
+						}
 						val = (double)sVal;
 						break;
 					default:
@@ -923,7 +932,7 @@ namespace GaltaVan.Util {
 
 				//section
 				pos = line.IndexOf('[');
-				if (pos > -1 && line.IndexOf(']') > pos) {
+				if (pos == 0 && line.IndexOf(']') > pos) {
 					_currentSection = line.Substring(pos + 1, line.IndexOf(']') - 1).Trim();
 
 					//error if [sec=tion]
