@@ -25,7 +25,7 @@ namespace GaltaVan.Util {
 		private IObjectCreator objectCreator;
 		/// <summary>
 		/// Keyed by Thread objects, which are never removed, so instances stay alive after their
-		/// threads end. Hashtable writes are not locked here.
+		/// threads end. Hashtable writes are locked on the table itself.
 		/// </summary>
 		private Hashtable instanceHashtable = new Hashtable();
 
@@ -58,7 +58,9 @@ namespace GaltaVan.Util {
 			// A creator that returns null is called again on every getObject.
 			if(ret==null) {
 				ret = createObject();
-				instanceHashtable[ct] = ret;
+				lock(instanceHashtable) {
+					instanceHashtable[ct] = ret;
+				}
 			}
 			return ret;
 		}
