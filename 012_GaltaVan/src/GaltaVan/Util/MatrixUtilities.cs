@@ -210,6 +210,8 @@ namespace GaltaVan.Util
 				double pivval=matrix[rowPivot[i]][i];
 				if(pivval==0 && !ignoreSingularities)
 					return false;
+				if(pivval==0)
+					continue;
 					
 				for(int irow=i+1;irow<n;irow++)
 				{
