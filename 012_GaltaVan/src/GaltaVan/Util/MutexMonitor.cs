@@ -144,9 +144,13 @@ namespace GaltaVan.Util
             using (CritSecMonitorLock l = critSecMonitor.Lock())
             {
                 numWaitingForPulse--;
+                // A pulse sent just as the wait timed out is taken here, so it does not stay set.
+                if (!signaled)
+                    signaled = eventPulse.WaitOne(0, false);
                 // Tells the pulsing thread that this waiter has taken the pulse, so its next pulse
                 // cannot run into this one.
-                eventPulseHandled.Set();
+                if (signaled)
+                    eventPulseHandled.Set();
             }
 
             this.AcquireLock();
@@ -196,11 +200,16 @@ namespace GaltaVan.Util
                 numToPulse = numWaitingForPulse;
             }
 
-            // Pulses one at a time. Each pulse is confirmed before the next Set, so the count
-            // taken earlier matches the number of wakes.
+            // Pulses one at a time. Each Set is made while a waiter is still counted, since a
+            // waiter that timed out meanwhile confirms nothing, and is confirmed before the next.
             for (int i = 0; i < numToPulse; i++)
             {
-                eventPulse.Set();
+                using (CritSecMonitorLock l = critSecMonitor.Lock())
+                {
+                    if (numWaitingForPulse == 0)
+                        break;
+                    eventPulse.Set();
+                }
                 eventPulseHandled.WaitOne();
             }
         }
