@@ -70,6 +70,7 @@ namespace GaltaVan.Util.NonLinear {
 			try {
 				while (true) {
 					optimiser.iterate(x);
+					Thread.Sleep(0);
 				}
 			}
 			catch (ThreadInterruptedException) {
