@@ -372,8 +372,9 @@ namespace GaltaVan.Util
         }
 
         /// <summary>
-        /// One length byte followed by each character through BinaryWriter.Write(char), so the
-        /// bytes per character depend on the writer's encoding.
+        /// One length byte (255 itself as 0xFF and a UInt16, as ReadCString reads it) followed by
+        /// each character through BinaryWriter.Write(char), so the bytes per character depend on
+        /// the writer's encoding.
         /// </summary>
         public static bool WriteCString(BinaryWriter writer, String str)
         {
@@ -384,7 +385,13 @@ namespace GaltaVan.Util
                 if (len > 255)
                     return false;
 
-                writer.Write((Byte)len);
+                if (len < 255)
+                    writer.Write((Byte)len);
+                else
+                {
+                    writer.Write((Byte)255);
+                    writer.Write((UInt16)len);
+                }
                 for (int i = 0; i < len; i++)
                     writer.Write(str[i]);
             }
