@@ -74,9 +74,7 @@ namespace GaltaVan.Util.Parser.ContextFree
 
 			// After a full match, tries to extend it with a left-recursive alternative of this
 			// concept.
-			unfoldImmediateRecursions(result, input);
-
-			return result;
+			return unfoldImmediateRecursions(result, input);
 		}
 
 		private object unfoldImmediateRecursions(object firstMatch, SourceInput input)
