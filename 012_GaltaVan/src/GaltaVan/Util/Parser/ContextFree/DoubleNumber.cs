@@ -19,9 +19,9 @@ namespace GaltaVan.Util.Parser.ContextFree {
       if ("0123456789".IndexOf(c) < 0)
         return null;
       try {
-        // Parsing uses the current culture. The token is consumed only after a successful parse,
+        // Parsing uses the invariant culture. The token is consumed only after a successful parse,
         // and a failed parse returns null with the input left unchanged.
-        double d = double.Parse(headerToken);
+        double d = double.Parse(headerToken, System.Globalization.CultureInfo.InvariantCulture);
         CDouble result = new CDouble(d);
         input.readToken();
         return result;
