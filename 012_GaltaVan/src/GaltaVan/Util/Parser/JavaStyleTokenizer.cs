@@ -46,6 +46,7 @@ namespace GaltaVan.Util.Parser {
 			int signExpState = addState(expState,"+-");
 			int expNumsState = addState(expState,this.numerics);
 			this.linkState(signExpState,this.numerics,expNumsState);
+			this.linkState(expNumsState,this.numerics,expNumsState);
 			
 			// Detect singles
 			// defaultState -(singles)->
