@@ -135,10 +135,10 @@ namespace GaltaVan.Util
 
 		public virtual bool[] ToArray()
 		{
-			// Replaces the wrapped array with one trimmed to Count, so later calls return that
-			// trimmed array.
-			m_elements = MemUtilities.realloc(m_elements, m_nElements);
-			return(m_elements);
+			// Returns a copy trimmed to Count; the wrapped array stays in place.
+			bool[] result = new bool[m_nElements];
+			System.Array.Copy(m_elements, 0, result, 0, m_nElements);
+			return(result);
 		}
 
 		public void CopyTo(bool[] dest, int index)
