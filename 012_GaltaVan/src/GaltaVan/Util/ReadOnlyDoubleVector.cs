@@ -163,12 +163,10 @@ namespace GaltaVan.Util {
         /// <summary> Copies the elements of the vector to a new array.</summary>
         /// <returns> An array containing copies of the list items</returns>
         public virtual double[] ToArray() {
-            // When the array is longer than Count, the field is replaced by a trimmed array; the
-            // array returned is the field itself, so the caller shares it with the vector.
-            if (m_elements.Length != m_nElements) {
-                m_elements = MemUtilities.realloc(m_elements, m_nElements);
-            }
-            return m_elements;
+            // Returns a new array holding the first Count elements; the vector keeps its array.
+            double[] result = new double[m_nElements];
+            Array.Copy(m_elements, 0, result, 0, m_nElements);
+            return result;
         }
 
         /// <summary> Copies the entire vector to a compatible one-dimensional array, starting at the specified
