@@ -292,18 +292,21 @@ namespace GaltaVan.Util
 		private void OnLockStateChanged(LockStateEventArgs e)
 		{
 			// isAdded keeps the instance in allLocks exactly once while any lock is held.
-			bool shouldBeAdded = (e.LockState != ReaderWriterLockState.NoLock);
-			if (shouldBeAdded != isAdded)
+			lock(syncRoot)
 			{
-				if (shouldBeAdded)
+				bool shouldBeAdded = (LockState != ReaderWriterLockState.NoLock);
+				if (shouldBeAdded != isAdded)
 				{
-					Add(this);
+					if (shouldBeAdded)
+					{
+						Add(this);
+					}
+					else
+					{
+						Remove(this);
+					}
+					isAdded = shouldBeAdded;
 				}
-				else
-				{
-					Remove(this);
-				}
-				isAdded = shouldBeAdded;
 			}
 
 			LockStateEventHandler temp = lockStateChanged; // multiple thread issues
@@ -445,9 +448,14 @@ namespace GaltaVan.Util
 			{
 				ReaderWriterLockState prevLockState = LockState;
 				TickCount currTime = TickCount.Now;
-				// An expired writer is released here, but its lock data is not added to
+				// An expired writer is released here, and its lock data is added to
 				// removedLocks.
-				ReleaseLeftOver(writerLock, currTime);
+				LockData expiredWriter = writerLock;
+				if (ReleaseLeftOver(expiredWriter, currTime))
+				{
+					removedLocks = new ArrayList();
+					removedLocks.Add(expiredWriter.additionalLockData);
+				}
 				int i = readerLocks.Count;
 				// Iterates backwards so removing an entry does not shift the ones still to be
 				// visited.
