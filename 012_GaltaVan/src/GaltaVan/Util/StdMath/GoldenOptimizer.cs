@@ -53,9 +53,11 @@ namespace GaltaVan.Util.StdMath
 			double c2 = min + d * goldenSection;
 			double f1 = this.evaluate(c1);
 			double f2 = this.evaluate(c2);
+			double prevD;
 
 			do
 			{
+				prevD = d;
                 // The minimum lies left of c2, so c2 becomes the new upper bound and c1 is reused
                 // as the new c2.
                 if (f1 < f2)  
@@ -77,7 +79,9 @@ namespace GaltaVan.Util.StdMath
 					f2  = this.evaluate(c2);
 				}
 			}
-			while (d > stepLengths[0]);
+			// Also ends once rounding stops the interval from shrinking, as it does far out
+			// in the double range.
+			while (d > stepLengths[0] && d < prevD);
 			// Returns the midpoint of the two final interior points.
 			return 0.5 * (c1 + c2);
 		}
@@ -88,7 +92,7 @@ namespace GaltaVan.Util.StdMath
 			double f0 = this.evaluate(start);
 			double h = stepLengths[0];
 			// Both searches start 1000 steps out and double each time; a function that never rises
-			// above f0 in a direction keeps this loop running forever.
+			// above f0 in a direction is searched until a further step would overflow.
 			double lowerStep = h*1000.0;
 			double lowerF;
 			double t;
@@ -96,7 +100,7 @@ namespace GaltaVan.Util.StdMath
 			while (true) {
 				t = start - lowerStep;
 				lowerF = evaluate(t);
-				if (lowerF > f0)
+				if (lowerF > f0 || double.IsInfinity(start - lowerStep*4.0))
 					break;
 				lowerStep*=2.0;
 			}
@@ -105,7 +109,7 @@ namespace GaltaVan.Util.StdMath
 			while (true) {
 				t = start + upperStep;
 				upperF = evaluate(t);
-				if (upperF > f0)
+				if (upperF > f0 || double.IsInfinity(start + upperStep*4.0))
 					break;
 				upperStep*=2.0;
 			}
