@@ -282,6 +282,7 @@ namespace GaltaVan.Util.StdMath {
 							continue;
 						}
 					}
+					validPrevIndex=testPrev;
 				}
 				
 				double prevX=xVector[validPrevIndex];
@@ -294,7 +295,7 @@ namespace GaltaVan.Util.StdMath {
 						return;
 					bool valid=true;
 					
-					if (ignoreVector!=null && !ignoreVector[index])
+					if (ignoreVector!=null && ignoreVector[index])
 						valid=false;
 
 					if (valid) {
