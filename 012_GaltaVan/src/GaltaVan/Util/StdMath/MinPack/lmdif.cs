@@ -6,7 +6,7 @@ namespace GaltaVan.Util.StdMath.MinPack {
 	/// arrays info, nfev and iflag act as out parameters.
 	/// </summary>
 	public class lmdif {
-		private const double MACHEP = Double.NaN;
+		private const double MACHEP = 2.220446049250313e-16;
 
 		public static void Lmdif(int m, int n, double[] x, double[] fvec, double ftol, double xtol, double gtol, int maxfev, double epsfcn, double[] diag, int mode, double factor, int nprint, int[] info, int[] nfev, double[] fjac, int ldfjac, int[] ipvt, double[] qtf, double[] wa1, double[] wa2, double[] wa3, double[] wa4, fcn function) {
 			int i, iter, j, k, l, pj;
