@@ -281,7 +281,8 @@ namespace GaltaVan.Util.StdMath
 				// midEval is re-evaluated at lastGuess so the stored error matches the returned
 				// point.
 				if( !reduced ) {
-					// we couldn't get anywhere. 
+					// we couldn't get anywhere: no scale of the correction lowers the error.
+					reachedOptimum = true;
 					evaluate( lastGuess, midEval );
 					return lastGuess;
 				}
