@@ -42,6 +42,7 @@ namespace GaltaVan.Util.StdMath
 					// The evaluation of the accepted point is reused as the next starting point,
 					// so each point is evaluated once.
 					ev = evaluator.evaluate(bestValue);
+					bestRes = System.Math.Abs(ev.fn);
 				}
 				double delta = -ev.fn / ev.dFndX;
 				double factor = 1;
