@@ -80,7 +80,7 @@ namespace GaltaVan.Util.StdMath.Optimizer {
 				this.linearEquationSet = linearEquationSet;
 				nEquations = linearEquationSet.getNumEquations();
 				equationWidth = linearEquationSet.getEquationWidth();
-				tmpEval = new double[nEquations];
+				tmpEval = new double[equationWidth];
 			}
 
 			public int getNumEquations() {
