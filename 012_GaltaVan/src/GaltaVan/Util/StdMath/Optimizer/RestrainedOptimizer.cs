@@ -44,6 +44,7 @@ namespace GaltaVan.Util.StdMath.Optimizer
 		/// </summary>
 		private double[][][] squareMatrixPool;
 		private HitRestraint tmpHitRestraint = new HitRestraint();
+		private ArrayList tangentSubscriptions = new ArrayList();
 
 		public RestrainedOptimizer(LinearOptimizer linearOptimizer, ParameterSetter[] parameters, Restraint[] restraints)
 		{
@@ -197,7 +198,7 @@ namespace GaltaVan.Util.StdMath.Optimizer
 
 		/// <summary>
 		/// Solves the linearised restraint for the chosen parameter. The other parameters get
-		/// coefficients otherDiff/diff, and offset holds the chosen value minus their current
+		/// coefficients -otherDiff/diff, and offset holds the chosen value minus their current
 		/// weighted sum.
 		/// </summary>
 		private TangentPlaneSetter calculateTangentPlane(Restraint restraint, ActiveSet activeSet, int indexParameter)
@@ -215,7 +216,7 @@ namespace GaltaVan.Util.StdMath.Optimizer
 					double otherDiff = lastRestraintDiff[i];
 					if (otherDiff != 0)
 					{
-						double constant = otherDiff * ooDiff;
+						double constant = -otherDiff * ooDiff;
 						tmpPlaneConstants[nPlaneParameters] = constant;
 						tmpPlaneParameters[nPlaneParameters] = activeSet.freeParameterSetters[i];
 						nPlaneParameters++;
@@ -223,7 +224,22 @@ namespace GaltaVan.Util.StdMath.Optimizer
 					}
 				}
 			}
-			return new TangentPlaneSetter(this, activeSet.freeParameterSetters[indexParameter], tmpPlaneParameters, tmpPlaneConstants, offset, nPlaneParameters);
+			TangentPlaneSetter tangentPlane = new TangentPlaneSetter(this, activeSet.freeParameterSetters[indexParameter], tmpPlaneParameters, tmpPlaneConstants, offset, nPlaneParameters);
+			for (int i = 0; i < nPlaneParameters; i++)
+			{
+				tangentSubscriptions.Add(tangentPlane);
+				tangentSubscriptions.Add(tmpPlaneParameters[i]);
+			}
+			return tangentPlane;
+		}
+
+		private void releaseTangentPlanes()
+		{
+			for (int i = 0; i < tangentSubscriptions.Count; i += 2)
+			{
+				((BroadcastingParameter)tangentSubscriptions[i + 1]).removeSubscriber((TangentPlaneSetter)tangentSubscriptions[i]);
+			}
+			tangentSubscriptions.Clear();
 		}
 
 		private ActiveSet applyRestraint(Restraint restraint, ActiveSet activeSet)
@@ -248,6 +264,7 @@ namespace GaltaVan.Util.StdMath.Optimizer
 
 		private ActiveSet applyRestraints(Restraint[] restraints, int nRestraints)
 		{
+			releaseTangentPlanes();
 			ActiveSet activeSet = rootActiveSet;
 			for (int i = 0; i < nRestraints; i++)
 			{
@@ -394,12 +411,14 @@ namespace GaltaVan.Util.StdMath.Optimizer
 			// The step is added to the current values. The scan above only read the state, because
 			// calculateDiff restores every parameter it probes.
 			double[] step = calculateCornerStep();
+			double[] pushOrigin = new double[nViolatedRestraints];
 			for (int i = 0; i < nViolatedRestraints; i++)
 			{
 				BroadcastingParameter parameter = pushParameters[i];
-				parameter.Set(parameter.Value + step[i]);
+				pushOrigin[i] = parameter.Value;
+				parameter.Set(pushOrigin[i] + step[i]);
 			}
-			if (tryExtension && extendVector(tmpOrigin, step))
+			if (tryExtension && extendVector(pushOrigin, step))
 			{
 				return PUSH_INSIDE;
 			}
@@ -465,6 +484,7 @@ namespace GaltaVan.Util.StdMath.Optimizer
 				inactiveRestraints[nInactiveRestraints++] = activeRestraints[i];
 			}
 			nActiveRestraints = 0;
+			releaseTangentPlanes();
 			pushInside(false);
 		}
 
@@ -547,7 +567,8 @@ namespace GaltaVan.Util.StdMath.Optimizer
 
 		/// <summary>
 		/// Walks the step from origin toward origin+vector. Each violated inactive restraint
-		/// shrinks the fraction, and the walk repeats until a full pass finds everything inside.
+		/// shrinks the fraction, and the walk repeats until a full pass finds everything inside,
+		/// or the fraction reaches 0.
 		/// Only the last restraint shrunk is reported. The returned object is shared, so it is
 		/// overwritten by the next call.
 		/// </summary>
@@ -575,7 +596,11 @@ namespace GaltaVan.Util.StdMath.Optimizer
 					}
 				}
 			}
-			while (!inside);
+			while (!inside && fraction > 0);
+			if (!inside)
+			{
+				setRelativeState(activeSet, origin, vector, fraction);
+			}
 			if (indexHit < 0)
 			{
 				return null;
@@ -612,6 +637,7 @@ namespace GaltaVan.Util.StdMath.Optimizer
 				activateRestraint(restraint);
 				response = ParameterIteratorResponse.RESULT_RESTRAINT_ADDED;
 			}
+			releaseTangentPlanes();
 			pushInside(true);
 			return response;
 		}
