@@ -13,7 +13,7 @@ namespace GaltaVan.Util.Trees {
 		
 		/// <summary>
 		/// The index counts nodes in depth-first pre-order, with node itself at 0. After each
-		/// child, the index is reduced by that child's direct child count plus one.
+		/// child, the index is reduced by the number of nodes in that child's subtree.
 		/// </summary>
 		private ITreeNode getChildAt(SimpleTreeNode node, int treeIndex) {
 			if (treeIndex == 0) {
@@ -26,12 +26,20 @@ namespace GaltaVan.Util.Trees {
 				SimpleTreeNode child = (SimpleTreeNode)e.nextElement();
 				childAt=getChildAt(child, treeIndex - 1);
 				if (childAt==null) {
-					treeIndex -= (child.getNumChildren() + 1);
-					childAt=getChildAt(child, treeIndex);
+					treeIndex -= getSubtreeSize(child);
 				}
 			}
 	
 			return childAt;
+		}
+
+		private static int getSubtreeSize(SimpleTreeNode node) {
+			int size = 1;
+			IEnumeration e = node.getChildren();
+			while (e.hasMoreElements()) {
+				size += getSubtreeSize((SimpleTreeNode)e.nextElement());
+			}
+			return size;
 		}
 		
 		public override ITreeNode getChildAt(int treeIndex) {
