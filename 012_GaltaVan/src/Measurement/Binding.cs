@@ -21,7 +21,8 @@ namespace Measurement
                     i = null;
                     System.Collections.Generic.IEnumerator<T> enumerator = items.GetEnumerator();
                     enumerator.MoveNext();
-                    i = enumerator.Current;
+                    T item = enumerator.Current;
+                    i = item != null ? (object) item : new T[]{item};
                 } else
                     i = CollectionHelpers.T<T>(items);
             }
