@@ -128,7 +128,7 @@ namespace Units
 				}
 				// The leading positive term gets no prefix symbol here, since GetName and
 				// GetPluralName add the unit's own prefix in front.
-				if (i > 0 || pow < 0)
+				if (i > 0 || f.factor < 0)
 				{
 					ur = Prefix.NONE;
 					if (f.definedPrefix != Prefix.UNDEFINED)
@@ -184,7 +184,7 @@ namespace Units
 				symbol = makeSymbol(true, p);
 				symbolconv = p;
 			}
-			if (useprefixes && definedPrefix != Prefix.NONE)
+			if (useprefixes && Magnitude() > 0.0 && definedPrefix != Prefix.NONE)
 			{
 				return Prefix.GetSymbol(definedPrefix) + symbol;
 			}
@@ -204,7 +204,7 @@ namespace Units
 				nameconv = p;
 			}
 			// Tests UNDEFINED rather than NONE, unlike GetName.
-			if (useprefixes && definedPrefix != Prefix.UNDEFINED)
+			if (useprefixes && Magnitude() > 0.0 && definedPrefix != Prefix.UNDEFINED)
 			{
 				return Prefix.GetSymbol(definedPrefix) + name;
 			}
@@ -319,7 +319,7 @@ namespace Units
 			{
 				if (factors[i].unit.SIFactor() != 1.0)
 				{
-					fv.Add(factors[i]);
+					fv.Add(new UnitTerm(factors[i].unit, factors[i].factor, factors[i].definedPrefix));
 					// Divides out each non-unit SI factor raised to its power, and subtracts its
 					// dimensions from ds. The remainder is what the collected terms fv do not
 					// account for.
@@ -764,7 +764,8 @@ namespace Units
 					// stay separate.
 					if (a.unit == b.unit && a.definedPrefix == b.definedPrefix)
 					{
-						a.factor += b.factor;
+						a = new UnitTerm(a.unit, a.factor + b.factor, a.definedPrefix);
+						fv[i] = a;
 						fv.RemoveAt(j);
 						j--;
 					}
