@@ -139,7 +139,7 @@ namespace Units
 
         // The first term gets no prefix here when positive, since the prefix of the whole unit is
         // added by the caller when fancy output is asked for.
-        if (i > 0 || usep < 0)
+        if (i > 0 || tmp.F < 0)
         {
           lastdiv = Prefix.NONE;
           if (tmp.q != Prefix.Undefined)
@@ -185,7 +185,7 @@ namespace Units
         h = BuildString(true, df);
         ao = df;
       }
-      if (fancy && l != Prefix.NONE)
+      if (fancy && Magnitude() > 0 && l != Prefix.NONE)
         return Prefix.C(l) + h;
       else return h;
     }
@@ -197,7 +197,7 @@ namespace Units
         G = BuildString(false, df);
         an = df;
       }
-      if (fancy && l != Prefix.Undefined)
+      if (fancy && Magnitude() > 0 && l != Prefix.Undefined)
         return Prefix.C(l) + G;
       else return G;
     }
