@@ -7,7 +7,7 @@ namespace Units
     {
         /// <summary>
         /// Storage in u has three shapes: null when empty, the bare item when there is one non-null
-        /// item, a T[] for up to five items, and a Dictionary&lt;T, bool&gt; beyond that.
+        /// item, a T[] for up to five items or for any set holding null, and a Dictionary&lt;T, bool&gt; beyond that.
         /// </summary>
         public void Add(T item)
         {
@@ -27,7 +27,16 @@ namespace Units
             }
             else if ((lookup = u as System.Collections.Generic.Dictionary<T, bool>) != null)
             {
-                lookup[item] = true;
+                if ((object)item != null)
+                {
+                    lookup[item] = true;
+                }
+                else
+                {
+                    T[] keys = new T[lookup.Count];
+                    lookup.Keys.CopyTo(keys, 0);
+                    u = cS.B(keys, item);
+                }
             }
             else
             {
@@ -35,8 +44,8 @@ namespace Units
                 if (array != null)
                 {
                     // An array that already holds five items is moved into a dictionary, so the
-                    // sixth distinct item makes the set hash-based.
-                    if (array.Length >= 5)
+                    // sixth distinct item makes the set hash-based, unless null is involved.
+                    if (array.Length >= 5 && (object)item != null && !System.Array.Exists(array, x => (object)x == null))
                     {
                         // Duplicate keys cannot reach this Add, because the array branch only
                         // appends items it does not already hold.
@@ -75,7 +84,7 @@ namespace Units
                 System.Collections.Generic.Dictionary<T, bool> dictionary = u as System.Collections.Generic.Dictionary<T, bool>;
                 if (dictionary != null)
                 {
-                    return dictionary.ContainsKey(item);
+                    return (object)item != null && dictionary.ContainsKey(item);
                 }
                 T[] array = u as T[];
                 if (array != null)
@@ -144,7 +153,7 @@ namespace Units
                 System.Collections.Generic.Dictionary<T, bool> dictionary = u as System.Collections.Generic.Dictionary<T, bool>;
                 if (dictionary != null)
                 {
-                    return dictionary.Remove(item);
+                    return (object)item != null && dictionary.Remove(item);
                 }
                 T[] array = u as T[];
                 if (array != null)
