@@ -133,8 +133,8 @@ sealed class ProductUnit : Unit {
          pow = -f_.Power;
       }
 
-      // the prefix of a leading factor is added by the caller
-      if(i > 0 || pow < 0) {
+      // the prefix of a leading factor with positive power is added by the caller
+      if(i > 0 || f_.Power < 0) {
          Prefix pref;
          if(f_.Prefix != Prefix.Undefined) {
             pref = f_.Prefix;
@@ -179,7 +179,7 @@ sealed class ProductUnit : Unit {
         m_CachedString = getNameCommon(true, units);
         m_eUnits = units;
     }
-    if(addPrefix && DefaultPrefix != Prefix.NONE) 
+    if(addPrefix && BaseValue > 0 && DefaultPrefix != Prefix.NONE) 
       return Prefix.UnicodeSymbol(DefaultPrefix) + m_CachedString;
     else 
       return m_CachedString;
@@ -192,7 +192,7 @@ sealed class ProductUnit : Unit {
         m_CachedSymbol = getNameCommon(false, units);
         m_eSymbolUnits = units;
     }
-    if(addPrefix && DefaultPrefix != Prefix.Undefined) {
+    if(addPrefix && BaseValue > 0 && DefaultPrefix != Prefix.Undefined) {
       return Prefix.UnicodeSymbol(DefaultPrefix) + m_CachedSymbol;
    }
     else {
@@ -297,7 +297,8 @@ sealed class ProductUnit : Unit {
       for(int k = v + 1; k < scaled.Count; k++) {
         UnitFactor other = (UnitFactor)scaled[k];
         if(object.ReferenceEquals(first.U, other.U)) {
-          first.Power += other.Power;
+          first = new UnitFactor(first.U, first.Power + other.Power, first.Prefix);
+          scaled[v] = first;
           scaled.RemoveAt(k);
           k--;
         }
@@ -624,7 +625,8 @@ sealed class ProductUnit : Unit {
       for(int k = i + 1; k < list.Count; k++) {
         UnitFactor other = (UnitFactor)list[k];
         if(object.ReferenceEquals(first.U, other.U) && first.Prefix == other.Prefix) {
-          first.Power += other.Power;
+          first = new UnitFactor(first.U, first.Power + other.Power, first.Prefix);
+          list[i] = first;
           list.RemoveAt(k);
           k--;
         }
