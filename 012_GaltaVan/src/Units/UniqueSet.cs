@@ -123,19 +123,24 @@ namespace Units
             // Reuses the other set's dictionary only when both sets use the same comparer;
             // otherwise membership could disagree. The comparer references are compared, not their
             // behaviour.
+            bool otherHasNull = false;
             if (otherAsSet == null || otherAsSet._comparer != this._comparer)
             {
                 otherDict = new Dictionary<T, bool>(_comparer);
                 foreach (T item in other)
                 {
                     // The indexer is used so that duplicates in other are harmless. A null item in
-                    // other would throw here.
-                    otherDict[item] = true;
+                    // other is tracked in otherHasNull.
+                    if (item == null)
+                        otherHasNull = true;
+                    else
+                        otherDict[item] = true;
                 }
             }
             else
             {
                 otherDict = otherAsSet._dict;
+                otherHasNull = otherAsSet._hasNull;
             }
 
             // Removals are collected first, because removing keys while enumerating the dictionary
@@ -151,9 +156,12 @@ namespace Units
 
             foreach (T item in toRemove)
             {
-                // _hasNull is left untouched, so a null member survives the intersection.
                 _dict.Remove(item);
             }
+
+            // A null member survives only if the other collection also contains null.
+            if (!otherHasNull)
+                _hasNull = false;
         }
 
 
@@ -178,9 +186,12 @@ namespace Units
 
         public IEnumerator<T> GetEnumerator()
         {
-            // Enumerates only dictionary keys, so a stored null is not yielded even though Count
-            // includes it.
-            return _dict.Keys.GetEnumerator();
+            // A stored null is yielded first, and the dictionary keys follow it.
+            if (_hasNull)
+                yield return default(T);
+
+            foreach (T key in _dict.Keys)
+                yield return key;
         }
 
         #endregion
@@ -192,7 +203,7 @@ namespace Units
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return _dict.Keys.GetEnumerator();
+            return GetEnumerator();
         }
 
         #endregion
