@@ -313,10 +313,9 @@ namespace Units
 					p = -val.K;
 				}
 
-				// Only the first term leaves its prefix out, because a prefix on the whole unit is
-				// put in front of the cached string by ToLatex/ToText. The first term gets its own
-				// prefix again when it is written after a "/".
-				if (i > 0 || p < 0)
+				// Only a first term with positive exponent leaves its prefix out, because ToLatex
+				// and ToText put the unit's prefix in front of the cached string for it.
+				if (i > 0 || val.K < 0.0)
 				{
 					lpf = Prefix.NONE;
 					if (val.X != Prefix.Undefined)
@@ -373,7 +372,7 @@ namespace Units
 				ao = pref;
 			}
 
-			if (tex && this.Prefix != Prefix.NONE)
+			if (tex && Factor > 0.0 && this.Prefix != Prefix.NONE)
 				return Prefix.h(this.Prefix) + T;
 			return T;
 		}
@@ -385,7 +384,7 @@ namespace Units
 				k = pref;
 			}
 
-			if (tex && this.Prefix != Prefix.Undefined)
+			if (tex && Factor > 0.0 && this.Prefix != Prefix.Undefined)
 				return Prefix.h(this.Prefix) + q;
 
 			return q;
@@ -475,7 +474,7 @@ namespace Units
 			{
 				if (M[i].O.a() != 1)
 				{
-					arList.Add(M[i]);
+					arList.Add(new UnitTerm(M[i].O, M[i].K, M[i].X));
 					valOut /= Math.Pow(M[i].O.a(), M[i].K);
 					for (int k = 0; k < 9; k++) { bOut[k] -= M[i].O.t()[k] * M[i].K; }
 				}
@@ -932,7 +931,8 @@ namespace Units
 					if ((object)od1.O == (object)od2.O &&
 						od1.X == od2.X)
 					{
-						od1.K += od2.K;
+						od1 = new UnitTerm(od1.O, od1.K + od2.K, od1.X);
+						ars[i] = od1;
 						ars.RemoveAt(j);
 						j--;
 					}
