@@ -240,25 +240,25 @@ namespace k{
 		public static double x(DateTime date,IIn precision,System.Globalization.Calendar calendar){
 			switch(precision){
 				case IIn.n:
-					// Only the year, month and day come from the given calendar. The DateTime
-					// constructor without a calendar argument reads them back as Gregorian values.
+					// The year, month and day come from the given calendar, and the DateTime
+					// constructor reads them back in that same calendar.
 					return Qg(new DateTime(calendar.GetYear(date),calendar.GetMonth(date),calendar.GetDayOfMonth(date),
 						calendar.GetHour(date),
 						calendar.GetMinute(date),
-						calendar.GetSecond(date),0));
+						calendar.GetSecond(date),0,calendar));
 				case IIn.M:
 					return Qg(new DateTime(calendar.GetYear(date),calendar.GetMonth(date),calendar.GetDayOfMonth(date),
 						calendar.GetHour(date),
-						calendar.GetMinute(date),0,0));
+						calendar.GetMinute(date),0,0,calendar));
 				case IIn.V:
 					return Qg(new DateTime(calendar.GetYear(date),calendar.GetMonth(date),calendar.GetDayOfMonth(date),
-						calendar.GetHour(date),0,0,0));
+						calendar.GetHour(date),0,0,0,calendar));
 				case IIn.e:
-					return Qg(new DateTime(calendar.GetYear(date),calendar.GetMonth(date),calendar.GetDayOfMonth(date)));
+					return Qg(new DateTime(calendar.GetYear(date),calendar.GetMonth(date),calendar.GetDayOfMonth(date),calendar));
 				case IIn.d:
-					return Qg(new DateTime(calendar.GetYear(date),calendar.GetMonth(date),1));
+					return Qg(new DateTime(calendar.GetYear(date),calendar.GetMonth(date),1,calendar));
 				case IIn.R:
-					return Qg(new DateTime(calendar.GetYear(date),1,1));
+					return Qg(new DateTime(calendar.GetYear(date),1,1,calendar));
 			}
 			throw new ArgumentOutOfRangeException("precision","Illegal TimeBase supplied");
 		}
