@@ -626,6 +626,7 @@ namespace k
 									index--;
 								}
 							}
+							first = index;
 						}
 
 
@@ -648,15 +649,15 @@ namespace k
 							// Running out of samples before reaching upper yields the partial area
 							// when extrapolating, and NaN otherwise.
 							if (next >= x.s)
-								return extrapolate ? area : double.NaN;
+								return extrapolate ? (reversed ? -area : area) : double.NaN;
 
 
 							bool include	= true;
 
 
-							// Here a sample counts only when mask[next] is true, which is the
-							// opposite of the mask test in the unsorted path.
-							if (mask != null &&!mask[next])
+							// Here a sample counts only when mask[next] is false, which matches
+							// the mask test in the unsorted path.
+							if (mask != null && mask[next])
 								include		= false;
 
 
@@ -1858,9 +1859,9 @@ namespace k
 
                 for (int i = 0; i < count; i++)
                 {
-                    // On this unsorted path include starts false, so when mask is null no sample
-                    // is included and nothing is added.
-                    bool include	= false;
+                    // On this unsorted path include starts true, so when mask is null every sample
+                    // is included.
+                    bool include	= true;
 
 
                     if (mask != null)
@@ -1943,6 +1944,7 @@ namespace k
                         index--;
                     }
                 }
+                first = index;
             }
 
 
@@ -1963,7 +1965,7 @@ namespace k
             {
                 bool	include	= true;
 
-                if (mask != null && !mask[next])
+                if (mask != null && mask[next])
                     include		= false;
 
 
