@@ -286,7 +286,9 @@ namespace k {
                 }
             }
             for (int first=0; first < weighted.Count - 1; first++) {
-                uH.rwx merged = (uH.rwx)weighted[first];
+                uH.rwx original = (uH.rwx)weighted[first];
+                uH.rwx merged = new uH.rwx(original.L, original.F, original.x);
+                weighted[first] = merged;
                 for (int other=first + 1; other < weighted.Count; other++) {
                     uH.rwx candidate = (uH.rwx)weighted[other];
                     if (object.ReferenceEquals(merged.L, candidate.L)) {
@@ -641,7 +643,8 @@ namespace k {
                     // Components merge only when both the unit instance and the prefix match, so
                     // differently prefixed uses of one unit stay separate.
                     if (object.ReferenceEquals(merged.L, candidate.L) && merged.x == candidate.x) {
-                        merged.F = merged.F + candidate.F;
+                        merged = new uH.rwx(merged.L, merged.F + candidate.F, merged.x);
+                        list[first] = merged;
                         list.RemoveAt(other);
                         other--;
                     }
