@@ -282,9 +282,9 @@ namespace GaltaVan.Profiler.VsIntegration
                 var envVars = fullEnvString.Split(new char[1], StringSplitOptions.RemoveEmptyEntries);
                 foreach (var envVar in envVars)
                 {
-                    var parts = envVar.Split(new char[] { '=' });
-                    // An entry whose value itself contains '=' splits into more than two parts and
-                    // is dropped, as is an entry with an empty name.
+                    var parts = envVar.Split(new char[] { '=' }, 2);
+                    // Only the first '=' separates name from value; an entry with no '=' or an
+                    // empty name is dropped.
                     if (parts.Length == 2 && !String.IsNullOrEmpty(parts[0]))
                     {
                         env[parts[0]] = parts[1];
