@@ -1294,7 +1294,7 @@ namespace GaltaVan.UI
 		// returns true for zero- or negative-width rects
 		public static bool isAreaZeroOrNegative(Rectangle rectangle)
 		{
-			return (rectangle.Width <= 0 || rectangle.Height < 0);
+			return (rectangle.Width <= 0 || rectangle.Height <= 0);
 		}
 
 		// returns true for zero non-canonical rectangles
