@@ -1815,7 +1815,7 @@ namespace GaltaVan.UI {
 
 			if ( hWnd != hTemplateDialog && GetParent( hWnd ) == hFileDialog ) {
 				// We don't want child windows of the template window to be moved
-				for ( int i = 0; i < children.Length; i++) {
+				for ( int i = 0; children != null && i < children.Length; i++) {
 					if ( children[i] == hWnd )
 						return true;
 				}
