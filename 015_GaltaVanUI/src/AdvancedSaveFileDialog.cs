@@ -129,8 +129,9 @@ namespace GaltaVan.UI
             {
                 // Checks only run after the base validation succeeds. Existing files trigger the
                 // overwrite prompt and missing files the create prompt, each only when its option
-                // flag is set.
-                if ( ( options & OFN_OVERWRITEPROMPT ) != 0 &&
+                // flag is set, except that existing files are always refused when overwriting is
+                // not allowed.
+                if ( ( ( options & OFN_OVERWRITEPROMPT ) != 0 || !allowOverwrite ) &&
                      System.IO.File.Exists( fileName ) &&
                      !PromptFileOverwrite( fileName ) )
                     return false;
