@@ -79,9 +79,7 @@ namespace GaltaVan.UI {
         }
 
         /// <summary>
-        /// The array is rebuilt only after SetLastUsed changes the command. The add methods do not
-        /// clear isRetVecValid, so entries added after an earlier call are not included until that
-        /// happens.
+        /// The array is rebuilt after SetLastUsed changes the command or after entries are added.
         /// </summary>
         public override CommandData[] GetEntries() {
             if (!isRetVecValid) {
@@ -109,6 +107,7 @@ namespace GaltaVan.UI {
 
         public void add(CommandData[] newEntries) {
             srcEntries.AddRange(newEntries);
+            isRetVecValid = false;
         }
 
         /// <summary>
@@ -116,6 +115,7 @@ namespace GaltaVan.UI {
         /// before it stay added.
         /// </summary>
         public void add(String[] newEntries) {
+            isRetVecValid = false;
             for (int i = 0; i < newEntries.Length; i++) {
                 CommandData cmdData = UICommandManager.GetCommandData(newEntries[i]);
                 if (cmdData == null) {
@@ -126,6 +126,7 @@ namespace GaltaVan.UI {
         }
 
         public void add(UICommand[] newEntries) {
+            isRetVecValid = false;
             for (int i = 0; i < newEntries.Length; i++) {
                 CommandData cmdData = UICommandManager.GetCommandData(newEntries[i].getId());
                 if (cmdData == null) {
@@ -137,6 +138,7 @@ namespace GaltaVan.UI {
 
         public void add(CommandData newEntry) {
             srcEntries.Add(newEntry);
+            isRetVecValid = false;
         }
 
         public void add(String newEntry) {
