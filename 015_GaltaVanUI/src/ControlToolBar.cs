@@ -325,8 +325,12 @@ namespace GaltaVan.UI
 				ControlToolBarButton data = (ControlToolBarButton) de.Data.GetData(typeof(ControlToolBarButton));
 				if (data != null) 
 				{
-					// Only the TabIndex changes; layout below walks Controls in collection order,
-					// not TabIndex order.
+					// Layout below walks Controls in collection order, so the button is moved
+					// in the collection as well as in TabIndex order; taking it out first shifts
+					// the later slots down by one.
+					int index = Controls.GetChildIndex(data, false);
+					if (index >= 0)
+						Controls.SetChildIndex(data, index < moveBarPosition ? moveBarPosition - 1 : moveBarPosition);
 					data.TabIndex = moveBarPosition;
 					PerformLayout();
 				}
@@ -413,7 +417,10 @@ namespace GaltaVan.UI
 				if ((m_AutoResize & AutoResize.HORIZONTAL) != 0) 
 				{
 					//We need to change width to match the largest buttonwidth
-					Width = x;
+					if (m_FlowDirection == FlowDirection.VERTICAL && Controls.Count > 0)
+						Width = x + buttonAt(Controls.Count - 1).Width + m_HorizontalMargin;
+					else
+						Width = x;
 				}
 
 				if ((m_AutoResize & AutoResize.VERTICAL) != 0) 
