@@ -11,7 +11,7 @@ namespace GaltaVan.UI
 	public class ControlToolBarButton : System.Windows.Forms.Control
 	{
 		/// <summary>
-		/// Invisible control covering the whole button that catches the mouse; the ButtonPanel
+		/// Invisible control covering the button (only the caption band when open) that catches the mouse; the ButtonPanel
 		/// below it does the drawing.
 		/// </summary>
 		private sealed class TransparentButton : System.Windows.Forms.Control
@@ -64,6 +64,7 @@ namespace GaltaVan.UI
 
 			protected override void OnClick(EventArgs e)
 			{
+				base.OnClick (e);
 				Control parent = outer.Parent;
 				if(parent is ControlToolBar)
 					((ControlToolBar) parent).buttonClicked(outer);
@@ -728,9 +729,9 @@ namespace GaltaVan.UI
 			}
 
 			buttonPanel.SetBounds(0, 0, width, height);
-			// The covering button and the panel always share the same bounds, so all clicks land
-			// on the covering button.
-			button.SetBounds(0, 0, width, height);
+			// The covering button spans the panel when minimized and only the caption band when
+			// open, so the hosted contents receive their own mouse input.
+			button.SetBounds(0, 0, width, m_Minimized ? height : 2 + captionHeight + 2);
 			Height = height;
 
 			ResumeLayout();
