@@ -163,11 +163,11 @@ namespace GaltaVan.UI {
                             | StringFormatFlags.NoWrap
                             | StringFormatFlags.NoWrap);
                         if (lab.FlatStyle != FlatStyle.System) {
-                            SizeF s2 = g.MeasureString(s, lab.Font, warea, strFormat);
+                            SizeF s2 = g.MeasureString(s, lab.Font, warea.Width, strFormat);
                             sText = new Size((int)Math.Ceiling(s2.Width),
                                 (int)Math.Ceiling(s2.Height));
                         } else {
-                            SizeF s2 = gdi_tr.MeasureString(s, gdiFnt, warea, strFormat);
+                            SizeF s2 = gdi_tr.MeasureString(s, gdiFnt, warea.Width, strFormat);
                             sText = new Size((int)Math.Ceiling(s2.Width),
                                 (int)Math.Ceiling(s2.Height));
                         }
