@@ -357,6 +357,7 @@ namespace GaltaVan.UI
 				}
 				else
 				{
+					CloseDropDown();
 					DropDownControlData ddData = (DropDownControlData)this.dropDownControls[page];
 					Control dropDownControl = ddData.dropDownControl; 
 					currentContainer = new DropDownContainer( this );
