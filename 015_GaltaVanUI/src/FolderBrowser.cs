@@ -226,7 +226,8 @@ namespace GaltaVan.UI
 			{
 				// If the caller lacks path-discovery permission for the path, this throws a
 				// SecurityException instead of returning it.
-				new FileIOPermission( FileIOPermissionAccess.PathDiscovery, this.directoryPath ).Demand();
+				if( this.directoryPath.Length != 0 )
+					new FileIOPermission( FileIOPermissionAccess.PathDiscovery, this.directoryPath ).Demand();
 
 				return this.directoryPath;
 			}
