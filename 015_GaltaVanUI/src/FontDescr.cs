@@ -283,6 +283,7 @@ namespace GaltaVan.UI
             gdiPitchAndFamily = 0;
             gdiCharSet = font.GdiCharSet;
             name = font.Name;
+            ClearCachedFonts();
 		}
 		#endregion
 
