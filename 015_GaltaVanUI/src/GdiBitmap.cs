@@ -181,7 +181,7 @@ namespace GaltaVan.UI
 			// deselect the ugly mem-stuff from the old GDI system
 			UnsafeNativeMethods.SelectObject(this.hMemDC, this.hOrgGraphicsBitmap);
 			// release memdc
-			UnsafeNativeMethods.DeleteObject(this.hMemDC);
+			DeleteDC(this.hMemDC);
 			// Clearing the handle lets Dispose and GetHdc see that nothing is held any more.
 			this.hMemDC = IntPtr.Zero;
 			this.graphics = null;
@@ -198,6 +198,10 @@ namespace GaltaVan.UI
 											IntPtr lpvBits,
 											GaltaVan.WinInterop.Gdi.BITMAPINFO256 lpbi,
 											int uUsage);
+
+		// P/Invoke for DeleteDC
+		[System.Runtime.InteropServices.DllImport("Gdi32")]
+		private static extern bool DeleteDC(IntPtr hdc);
 		/// <remarks>
 		/// LockBits work in .Net only for GDI+ bitmaps, not old-style GDI-bitmaps such as this.
 		/// This method is thus not inspired from .NET, instead it allocates 
@@ -311,7 +315,7 @@ namespace GaltaVan.UI
 			// deselect the ugly mem-stuff from the old GDI system
 			UnsafeNativeMethods.SelectObject(hMemDC, this.hOrgGraphicsBitmap);
 			// release memdc
-			UnsafeNativeMethods.DeleteObject(hMemDC);
+			DeleteDC(hMemDC);
 			hMemDC = IntPtr.Zero;
 		}
 		
@@ -323,9 +327,9 @@ namespace GaltaVan.UI
 		/// </remarks>
 		private void Dispose(bool disposing)
 		{
-			// Throwing here also happens when called from the finalizer if a Graphics or DC was
-			// never released.
-			if ( hMemDC!=IntPtr.Zero )
+			// Throwing here happens only on an explicit Dispose; the finalizer does not throw if a
+			// Graphics or DC was never released.
+			if ( disposing && hMemDC!=IntPtr.Zero )
 			{ throw new InvalidOperationException("A Graphics or device context was not released."); }
 
 			// Dispose of the underlying Win32-object
