@@ -230,12 +230,8 @@ namespace GaltaVan.UI.Grid {
 				if (y >= cellsBounds.Height) {
 					overlap = y - cellsBounds.Height;
 
-					// An exact fit leaves no partial row, so the row just added is not needed and
-					// is dropped again.
-					if (overlap != 0)
-						break;
-
-					row++;
+					// The row that reaches the area height becomes the top row, with no offset
+					// on an exact fit.
 					break;
 				}
 			}
@@ -253,9 +249,9 @@ namespace GaltaVan.UI.Grid {
 					return 0;
 
 				int		column = topLeftCell.Column;
-				// This sum starts from the absolute areaOrigin, unlike BottomRow, which starts
-				// from the cellOrigin alone.
-				float	x = areaOrigin.X + cellOrigin.X + GetCachedColumn(column, false).columnWidth;
+				// This sum starts from the cells area's left edge in layout coordinates, unlike
+				// BottomRow, which starts from the cellOrigin alone.
+				float	x = GetCellsBounds().X + cellOrigin.X + GetCachedColumn(column, false).columnWidth;
 
 				while (column < columnCount - 1 && x < layoutRectangle.Right)
 					x += GetCachedColumn(++column, false).columnWidth;
@@ -1149,7 +1145,7 @@ namespace GaltaVan.UI.Grid {
 		/// band.
 		/// </summary>
 		private void InvalidateColumns (int startColumn, int columnCount, bool invalidateHeaders, bool invalidateCells) {
-			if (!invalidateCells && !gridCore.ShowRowHeader)
+			if (!invalidateCells && !gridCore.ShowColumnHeader)
 				return;
 
 			if (this.screenInterface == null)
@@ -1229,14 +1225,19 @@ namespace GaltaVan.UI.Grid {
 		}
 
 		private void gridContents_CellsChanged (object sender, CellRangeEventArgs e) {
-			// Any change to cells repaints the whole area, and the cached appearance of existing
-			// cells is kept.
+			// Any change to cells repaints the whole area, and the cached cells are rebuilt on
+			// their next use.
+			for (int col = 0; col < cachedCells.Length; col++)
+				cachedCells[col] =
+					new CachedCell [gridContents.RowCount];
+
 			screenInterface.Invalidate();
 		}
 
 
 		private void gridContents_CellValuesChanged (object sender, CellRangeEventArgs e) {
-			screenInterface.Invalidate();
+			if (screenInterface != null)
+				screenInterface.Invalidate();
 		}
 
 		private void gridContents_GridPropertyChanged(object sender, GridPropertyEventArgs e) {
