@@ -1122,9 +1122,8 @@ namespace GaltaVan.UI.Grid {
 
                 RangeProperties o = (RangeProperties)other;
 
-                // Value is compared by reference, so two equal boxed numbers count as different,
-                // and the flag is cleared.
-                if(HasProperty(diff, (int)GridElementProperty.Value) && value != o.value) {
+                // Value is compared with Equals, so two equal boxed numbers count as the same.
+                if(HasProperty(diff, (int)GridElementProperty.Value) && !object.Equals(value, o.value)) {
                     SetHasProperty((int)GridElementProperty.Value, false);
                 }
                 if(HasProperty(diff, (int)GridElementProperty.CellType) && cellType != o.cellType) {
@@ -1581,9 +1580,8 @@ namespace GaltaVan.UI.Grid {
             }
 
             /// <summary>
-            /// Header settings are not copied here. GetFullRowProperties creates and fills a header
-            /// on the copy afterwards, so row header reads see defaults plus the style rather than
-            /// stored header settings.
+            /// Same first-set-wins rule as other AddProperties methods. The header is merged only
+            /// when other has one. The whole-row cell record is not copied.
             /// </summary>
             internal void AddProperties(RowProperties other) {
                 int diff = MergeFlags(other);
@@ -1595,6 +1593,12 @@ namespace GaltaVan.UI.Grid {
                 }
                 if(HasProperty(diff, (int)GridRowProperty.RowHeaderText)) {
                     HeaderText = other.headerText;
+                }
+
+                HeaderProperties headerOther = other.GetHeader();
+                if(headerOther != null) {
+                    HeaderProperties myHeaderProperties = CreateHeader();
+                    myHeaderProperties.AddProperties(headerOther);
                 }
             }
 
@@ -2223,9 +2227,8 @@ namespace GaltaVan.UI.Grid {
             }
 
             /// <summary>
-            /// Rebuilds only when the model's changeCount has moved since the last build. Writes
-            /// made through this accessor that raise no event do not move it, so a later read on
-            /// the same accessor can still return the older resolved view.
+            /// Rebuilds when the model's changeCount has moved since the last build, or when a
+            /// write through this accessor has dropped the cached resolved view.
             /// </summary>
             internal override ElementProperties GetFullProperties() {
                 if(fullCellProperties == null || fullCellChangeCount != Owner.changeCount) {
@@ -2237,6 +2240,7 @@ namespace GaltaVan.UI.Grid {
             }
 
             internal override ElementProperties CreateProperties() {
+                fullCellProperties = null;
                 if(cellProperties == null) {
                     cellProperties = Owner.CreateCellProperties(column, row);
                 }
@@ -2402,11 +2406,14 @@ namespace GaltaVan.UI.Grid {
             }
 
             /// <summary>
-            /// Adds nothing beyond the base list: AllowEdit, Value and CellType are already allowed
-            /// there.
+            /// Adds FormatString and Viewer to the base list: AllowEdit, Value and CellType are
+            /// already allowed there.
             /// </summary>
             public override bool CanChange(GridElementProperty property) {
                 switch(property) {
+                    case GridElementProperty.FormatString:
+                    case GridElementProperty.Viewer:
+                        return true;
                     case GridElementProperty.AllowEdit:
                         return true;
                     case GridElementProperty.Value:
@@ -3914,8 +3921,8 @@ namespace GaltaVan.UI.Grid {
             }
 
             /// <summary>
-            /// Rebuilt when changeCount moves. For rows the resolved header holds only defaults and
-            /// style, because row AddProperties does not copy header settings.
+            /// Rebuilt when changeCount moves. The resolved header holds stored header settings,
+            /// then defaults and style.
             /// </summary>
             internal override ElementProperties GetFullProperties() {
                 if(fullHeaderProperties == null || fullHeaderChangeCount != Owner.changeCount) {
