@@ -531,8 +531,8 @@ namespace GaltaVan.UI.Grid
         /// <summary>
         /// Only one cell is edited at a time; starting on another cell commits the current edit
         /// through EndEdit. The cell's own BeginEdit can refuse, and then nothing happens. Editors
-        /// that are not in-place are cancelled straight away; the reference to them stays in
-        /// currentEditor until EndEdit or CancelEdit.
+        /// that are not in-place are cancelled straight away and are not kept in
+        /// currentEditor.
         /// </summary>
         public void BeginEdit( GridArea gridArea, IGridCell cell, FloatMouseEventArgs e )
         {
@@ -579,6 +579,8 @@ namespace GaltaVan.UI.Grid
                     {
                         editCell.CancelEdit();
                         editCell = null;
+                        currentEditor.ValueChanged -= new EventHandler( this.currentEditor_ValueChanged );
+                        currentEditor = null;
                     }
                 }
             }
