@@ -1416,7 +1416,7 @@ namespace GaltaVan.UI
 			int right = total + columnWidthAt( column );
 			int bottom = sum + rowHeightAt( row );
 
-			ICellFormat format = gridFormatProvider.cellFormatAt( column, row );
+			ICellFormat format = gridFormatProvider != null ? gridFormatProvider.cellFormatAt( column, row ) : null;
 
 			if( format != null )
 			{
@@ -2000,7 +2000,9 @@ namespace GaltaVan.UI
 					}
 					else if( nCols == 0 && nRows == 1 )
 					{
-						if( selectedCell.Y < matrixSize.Height )
+						if( selectedCell.Y < matrixSize.Height-1 )
+							movePossible = true;
+						else if( allowWrap && selectedCell.X < matrixSize.Width-1 )
 							movePossible = true;
 					}
 					else if( nCols == 0 && nRows == -1 )
@@ -2204,6 +2206,7 @@ namespace GaltaVan.UI
 								sum += delta;
 							}
 							m_TopRow = newTop;
+							top = true;
 							return -sum;
 						}
 						default:
