@@ -229,7 +229,7 @@ namespace GaltaVan.UI
 				if( f != 0 )
 					sb.Append('.');
 
-				if( fields[f].Text.Length > 0 )
+				if( IsValidField( fields[f].Text ) )
 					sb.Append( fields[f].Text );
 				else
 				{
@@ -241,6 +241,15 @@ namespace GaltaVan.UI
 			}
 
 			m_ipAddress = sb.ToString();
+		}
+
+		private static bool IsValidField( string text )
+		{
+			if( text.Length == 0 || text.Length > 3 )
+				return false;
+			int pos = 0;
+			int val = NumberEx.ParseInt( text, ref pos, 10 );
+			return pos == text.Length && val >= 0 && val <= 255;
 		}
 
 		/// <summary>
