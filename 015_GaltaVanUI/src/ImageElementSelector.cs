@@ -1023,6 +1023,9 @@ using WinInterop = GaltaVan.WinInterop;
 					Rectangle clientRectangle = ClientRectangle;
 					if (!(clientRectangle.Contains(e.X, e.Y)))
 					{
+						clearHighlightedElements(LEAVE_SELECTION);
+						isLeftButtonDown = false;
+						updateSelection(false);
 						return;
 					}
 
@@ -1535,7 +1538,7 @@ using WinInterop = GaltaVan.WinInterop;
 		{
 			get
 			{
-				return true;
+				return showToolTips;
 			}
 		}
 
