@@ -414,9 +414,9 @@ namespace GaltaVan.UI.Layouts {
 
                 totalWidth = 0;
 
-                // Sums the first nColumns entries with the same trailing-gap handling as the
+                // Sums the first nRows entries with the same trailing-gap handling as the
                 // height, e.g. widths 40 and 60 with gap 4 give 40 + 4 + 60 = 104.
-                for (c = 0; c < nColumns && c < nControls; c++) {
+                for (c = 0; c < nRows && c < nControls; c++) {
                     totalWidth += columnWidths[c] + HorizontalGap;
                 }
 
