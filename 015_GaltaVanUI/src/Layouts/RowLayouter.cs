@@ -344,7 +344,7 @@ namespace GaltaVan.UI.Layouts {
 
                         int startIndex = row.FindFirstCellInColumn(c);
                         int width = 0;
-                        while (startIndex >= 0) {
+                        while ((startIndex >= 0) && (startIndex < cells.Length)) {
                             LayoutCell cell = cells[startIndex];
                             // A fill cell or a multi-column cell gives this row no width for the
                             // column. If such a cell has span 1, the column can still fail to get
@@ -492,7 +492,8 @@ namespace GaltaVan.UI.Layouts {
 
                     int x = left;
                     if (cellFillTotal == 0) {
-                        HorizontalAlignment halign = HorizontalAlignment.Left;
+                        HorizontalAlignment halign = columns[columnIndex].HasAlignment ?
+                            columns[columnIndex].Alignment : HorizontalAlignment.Left;
                         switch (halign) {
                             case HorizontalAlignment.Center:
                                 x += (unusedWidth / 2);
@@ -506,7 +507,8 @@ namespace GaltaVan.UI.Layouts {
                     c = cellIndex;
                     do {
                         LayoutCell cell = cells[c];
-                        VerticalAlignment valign = VerticalAlignment.Center;
+                        VerticalAlignment valign = row.HasAlignment ?
+                            row.Alignment : VerticalAlignment.Center;
                         Size size = cell.Control.Size;
                         Margins m = cell.Margins;
                         size.Height += m.Vertical;
