@@ -90,6 +90,18 @@ namespace GaltaVan.UI
         }
 
         /// <summary>
+        /// Returns the MDI child whose list holds a pair for the object, or null when none does.
+        /// </summary>
+        private Form findTrackingMDIChild(object obj)
+        {
+            foreach (DictionaryEntry entry in mdiChildObjects)
+                foreach (ObjectAndListener ol in (ArrayList)entry.Value)
+                    if (ol._object == obj)
+                        return (Form)entry.Key;
+            return null;
+        }
+
+        /// <summary>
         /// For each object that now sits in an MDI child, raises viewCreated, and also
         /// viewActivated when that child is already active. The pair then moves from the pending
         /// list to that child's list.
@@ -189,8 +201,14 @@ namespace GaltaVan.UI
             Control ctrl = (Control)source;
             ctrl.Disposed -= control_DisposedHandler;
 
+            for (int i = pendingObjects.Count; --i >= 0;)
+                if (((ObjectAndListener)pendingObjects[i])._object == source)
+                    pendingObjects.RemoveAt(i);
+
             // Find the mdi child window of the control
             Form mdiChild = findMDIChild(ctrl);
+            if (mdiChild == null)
+                mdiChild = findTrackingMDIChild(source);
 
             if (mdiChild != null)
             {
