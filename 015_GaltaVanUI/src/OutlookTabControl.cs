@@ -331,6 +331,8 @@ namespace GaltaVan.UI
 			protected override bool GetHitTest( System.Drawing.Point pt )
 			{
 				OutlookTabControl tabControl = (OutlookTabControl)Control;
+				if( tabControl.selectedIndex < 0 || tabControl.selectedIndex >= tabControl.tabs.Count )
+					return false;
 				// Clicks inside the selected page go to the page's own controls at design time;
 				// clicks elsewhere, such as on headers, go to this designer.
 				return !tabControl.getWantedPageBounds(tabControl.getTab(tabControl.selectedIndex)).Contains( pt );
@@ -526,7 +528,7 @@ namespace GaltaVan.UI
 					addEmptyTab();
 					// With no header below the selected page, the filler tab takes the bottom
 					// tabHeight and the page is shortened to make room.
-					olSelTabCtrl.getPage().Height = olSelTabCtrl.Height - tabHeight;
+					olSelTabCtrl.getPage().Height = olSelTabCtrl.getPage().Height - tabHeight;
 				}
 			}
 
