@@ -139,6 +139,7 @@ namespace GaltaVan.UI
 		Font defaultFont;
 		FontDescr defaultFontDescr;
 		string text;
+		bool textUsesDefaultTables = true;
 		ScaleXY currentResolution;
 		/// <summary>
 		/// The orientation is cached because the native engine offers no getter for it.
@@ -413,8 +414,8 @@ namespace GaltaVan.UI
 				defaultFontDescr = null;
 				// The stored text is set again after the font changes, so text that was already
 				// set picks up the new default font. The remarks above ask callers to do this
-				// themselves, but this method does it too. It always uses the default tables.
-				RichText_SetText (hRichTextInstance, text, true);
+				// themselves, but this method does it too. It keeps the table choice of the last setText.
+				RichText_SetText (hRichTextInstance, text, textUsesDefaultTables);
 			}
 		}
 
@@ -441,7 +442,7 @@ namespace GaltaVan.UI
 				RichText_SetDefaultFont (hRichTextInstance, ToLogFont (fontDescr));
 				defaultFontDescr = fontDescr;
 				defaultFont = null;
-				RichText_SetText (hRichTextInstance, text, true);
+				RichText_SetText (hRichTextInstance, text, textUsesDefaultTables);
 			}
 		}
 
@@ -508,6 +509,7 @@ namespace GaltaVan.UI
 		{
 			CheckDisposed ();
 			this.text = str;
+			this.textUsesDefaultTables = useDefaultTables;
 			RichText_SetText (hRichTextInstance, str, useDefaultTables);
 		}
 
@@ -549,6 +551,7 @@ namespace GaltaVan.UI
 		{
 			CheckDisposed ();
 			this.text = str;
+			this.textUsesDefaultTables = true;
 			RichText_SetText (hRichTextInstance, str, true);
 		}
 
@@ -595,9 +598,9 @@ namespace GaltaVan.UI
 				else if (defaultFont != null && fontDescr != null) {
 					RichText_SetDefaultFont (hRichTextInstance, ToLogFont (fontDescr));
 				}
-				// This always passes true for useDefaultTables. A text that was set with the
-				// default tables turned off gets them back after a resolution change.
-				RichText_SetText (hRichTextInstance, text, true);
+				// This passes the useDefaultTables choice of the last setText, so the text keeps
+				// its table mode after a resolution change.
+				RichText_SetText (hRichTextInstance, text, textUsesDefaultTables);
 			}
 		}
 
