@@ -569,8 +569,8 @@ namespace GaltaVan.UI.RichTexts
                         RichTextArea area = areas[i];
                         int areaStartIndex = GetAreaStartIndex(area, false);
                         // Only the area holding the index is told. An index at or past the last
-                        // area's end reaches no area.
-                        if (index >= areaStartIndex && index < areaStartIndex + area.AreaCharCount)
+                        // area's end goes to the last area.
+                        if (index >= areaStartIndex && (index < areaStartIndex + area.AreaCharCount || i == nAreas - 1))
                         {
                             area.OnCharsInserted(index, nChars);
                             firstInvalidLayoutArea = Math.Min(i, firstInvalidLayoutArea);
@@ -886,7 +886,7 @@ namespace GaltaVan.UI.RichTexts
             // that starts exactly at the insertion point.
             if (plainBlock != null && plainBlock.nChars != 0 && !ReferenceEquals(mergedCharProps, plainBlock.charProperties))
             {
-                if (srcData.nPlainBlocks == 1 && (plainBlock == null || plainBlockStrIndex + plainBlock.nChars == strIndex))
+                if (srcData.nPlainBlocks == 1 && strIndex < richTextData.plainText.Length && (plainBlock == null || plainBlockStrIndex + plainBlock.nChars == strIndex))
                 {
                     // If only one plainblock here and the char properties are equal to the supplied to the right
                     plainBlock = GetPlainBlockAt(strIndex, BlockEnd.First, out plainBlockStrIndex, out plainBlockIndex);
