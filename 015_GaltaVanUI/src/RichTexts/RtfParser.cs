@@ -361,7 +361,7 @@ namespace GaltaVan.UI.RichTexts
             int fontIndex = -1;
             RtfFont font = new RtfFont();
             font.family = null;
-            for (; ch != ';'; ch = str[index])
+            for (; (ch != ';') && (ch != '}'); ch = str[index])
             {
                 int num2;
                 char ch2 = ch;
@@ -421,7 +421,7 @@ namespace GaltaVan.UI.RichTexts
             }
             if (ch == ';')
             {
-                ch = str[++index];
+                index = this.SkipDummyChars(str, index + 1);
             }
             if (str[index] == '}')
             {
@@ -605,6 +605,10 @@ namespace GaltaVan.UI.RichTexts
             {
                 flag2 = false;
                 ParsedControlWord cwInfo;
+                if (num3 >= str.Length)
+                {
+                    return str.Length;
+                }
                 char ch = str[num3];
                 switch (ch)
                 {
