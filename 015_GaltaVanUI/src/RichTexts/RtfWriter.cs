@@ -317,10 +317,14 @@ namespace GaltaVan.UI.RichTexts
                             break;
                         default:
                             // Write out a normal character.
-                            if (nextChar >= 0x80) {
+                            if (nextChar > 0xFF) {
+                                builder.Append("\\u");
+                                builder.Append((int)(short)nextChar);
+                                builder.Append("?");
+                            } else if (nextChar >= 0x80) {
                                 builder.Append("\\'");
                                 // Lowercase hex with no padding is still two digits here, because
-                                // the test above keeps the value at 0x80 or more.
+                                // the tests above keep the value between 0x80 and 0xFF.
                                 builder.Append(((int)nextChar).ToString("x"));
                             } else {
                                 builder.Append(nextChar);
