@@ -244,9 +244,9 @@ namespace GaltaVan.UI
 					displayOrigin.X = 0;
 				}
 
-				if (displayOrigin.X > contentsSize.Width)
+				if (displayOrigin.X > dx)
 				{
-					displayOrigin.X = contentsSize.Width;
+					displayOrigin.X = dx;
 				}
 
 				if (displayOrigin.Y < 0)
@@ -254,9 +254,9 @@ namespace GaltaVan.UI
 					displayOrigin.Y = 0;
 				}
 
-				if (displayOrigin.Y > contentsSize.Height)
+				if (displayOrigin.Y > dy)
 				{
-					displayOrigin.Y = contentsSize.Height;
+					displayOrigin.Y = dy;
 				}
 
 				// Adjust vertical scrollbar.
