@@ -350,6 +350,9 @@ namespace GaltaVan.UI
 			
 			bool needsUpdate = false;
 
+			Point clamped = new Point( Math.Min( Math.Max( displayOrigin.X, 0 ), maxX ), Math.Min( Math.Max( displayOrigin.Y, 0 ), maxY ) );
+			if( clamped != displayOrigin ) { displayOrigin = clamped; needsUpdate = true; }
+
 			SCROLLINFO si = new SCROLLINFO();
 			// DISABLENOSCROLL greys a bar out rather than hiding it when its range fits inside the
 			// page.
@@ -376,8 +379,8 @@ namespace GaltaVan.UI
 				UnsafeNativeMethods.SetScrollInfo( Handle, (int)ScrollBar.HORZ, si, redraw );
 			}
 
-			// needsUpdate is never set to true, so this method never raises the event and always
-			// returns false.
+			// needsUpdate is set only when the origin had to be clamped; then the event is raised
+			// and true is returned.
 			if( needsUpdate )
 				OnDisplayOriginChanged( EventArgs.Empty );
 
@@ -426,12 +429,11 @@ namespace GaltaVan.UI
 			bool hasVVisible = verticalVisible == ScrollBarVisible.ALWAYS ||
 				(verticalVisible == ScrollBarVisible.AS_NEEDED && pageSize.Height < contentsSize.Height);
 
-			// A second pass runs only in this one case: the vertical bar is ALWAYS, the horizontal
-			// is not, and exactly one bar was found needed. It takes the needed bar's space off
-			// and decides again.
+			// A second pass runs only when neither bar is ALWAYS and exactly one bar was found
+			// needed. It takes the needed bar's space off and decides again.
 			if( hasHVisible != hasVVisible && 
 				horizontalVisible != ScrollBarVisible.ALWAYS && 
-				verticalVisible == ScrollBarVisible.ALWAYS ) 
+				verticalVisible != ScrollBarVisible.ALWAYS ) 
 			{
 				if( hasHVisible )
 					clientRect.Height -= scrollBarHeight;
@@ -442,10 +444,10 @@ namespace GaltaVan.UI
 				contentsSize = GetContentsSize( clientRect );
 				pageSize = GetPageSize( clientRect );
 				
-				// In the second pass a bar set to ALWAYS comes out false, so SetVisibleScrollbars
-				// receives only the AS_NEEDED result.
-				hasHVisible = horizontalVisible == ScrollBarVisible.AS_NEEDED && pageSize.Width < contentsSize.Width;
-				hasVVisible = verticalVisible == ScrollBarVisible.AS_NEEDED && pageSize.Height < contentsSize.Height;
+				// In the second pass a bar set to ALWAYS stays true, and an AS_NEEDED bar is
+				// decided again against the reduced area.
+				hasHVisible = horizontalVisible == ScrollBarVisible.ALWAYS || (horizontalVisible == ScrollBarVisible.AS_NEEDED && pageSize.Width < contentsSize.Width);
+				hasVVisible = verticalVisible == ScrollBarVisible.ALWAYS || (verticalVisible == ScrollBarVisible.AS_NEEDED && pageSize.Height < contentsSize.Height);
 			}
 
 			SetVisibleScrollbars( hasHVisible, hasVVisible );
@@ -687,12 +689,12 @@ namespace GaltaVan.UI
 					newPos += DeltaScroll( ScrollDirection.Vertical, ScrollAction.LineUp, -7 );
 					break;
 				case (int)ScrollEvent.PAGEDOWN: // Bottom bar
-					// The page step is nPage, which is in scaled units, but it is added to a pixel
-					// position without being multiplied by the scale.
-					newPos += DeltaScroll( ScrollDirection.Vertical, ScrollAction.PageDown, si.nPage );
+					// The page step is nPage, which is in scaled units, so it is multiplied by the
+					// scale before being added to the pixel position.
+					newPos += DeltaScroll( ScrollDirection.Vertical, ScrollAction.PageDown, si.nPage * yScale );
 					break;
 				case (int)ScrollEvent.PAGEUP: // Top bar
-					newPos += DeltaScroll( ScrollDirection.Vertical, ScrollAction.PageUp, -si.nPage );
+					newPos += DeltaScroll( ScrollDirection.Vertical, ScrollAction.PageUp, -si.nPage * yScale );
 					break;
 			}
 			
@@ -732,10 +734,10 @@ namespace GaltaVan.UI
 					newPos += DeltaScroll( ScrollDirection.Horizontal, ScrollAction.LineUp, -20 );
 					break;
 				case (int)ScrollEvent.PAGEDOWN: // Right bar
-					newPos += DeltaScroll( ScrollDirection.Horizontal, ScrollAction.PageDown, si.nPage );
+					newPos += DeltaScroll( ScrollDirection.Horizontal, ScrollAction.PageDown, si.nPage * xScale );
 					break;
 				case (int)ScrollEvent.PAGEUP: // Left bar
-					newPos += DeltaScroll( ScrollDirection.Horizontal, ScrollAction.PageUp, -si.nPage );
+					newPos += DeltaScroll( ScrollDirection.Horizontal, ScrollAction.PageUp, -si.nPage * xScale );
 					break;
 			}
 			
