@@ -80,8 +80,8 @@ namespace GaltaVan.UI
 			pattern = format.getPattern();
 			font = format.getFont();
 			formatStr = format.getFormatStr();
-			// textColor and defaultPrefix are not copied; the copy keeps Transparent and
-			// UNDEFINED.
+			textColor = format.getTextColor();
+			defaultPrefix = format.getDefaultPrefix();
 			timeFormat = format.getTimeFormat();
 			stringDrawFormat = format.StringDrawFormat;
 		}
