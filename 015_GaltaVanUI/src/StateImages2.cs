@@ -311,9 +311,9 @@ namespace GaltaVan.UI
                 return;
 
             int scanLineBytes = ((usedWidth + 3) / 4) * 4;
-            // The cut width is rounded up to whole 4-byte rows, so the copy may read a few pixels
-            // past the changed area.
-            usedWidth = scanLineBytes;
+            // The cut width is rounded up to whole 4-byte rows where the frame row allows, so the
+            // copy may read a few pixels past the changed area.
+            usedWidth = Math.Min(scanLineBytes, scanBytes - startX);
 
             // Calculate mask
             int maskLineBytes = ((usedWidth + 31) / 32) * 32;
