@@ -27,6 +27,17 @@ namespace GaltaVan.UI
 				return;
 			}
 			this.Checked = true;
+			if (this.Parent != null)
+			{
+				foreach (Control control in this.Parent.Controls)
+				{
+					RadioButton sibling = control as RadioButton;
+					if (sibling != null && sibling != this)
+					{
+						sibling.Checked = false;
+					}
+				}
+			}
 			base.OnClick(e);
 		}
 	}
