@@ -157,10 +157,10 @@ namespace GaltaVan.UI
 			if (rgnHandle == IntPtr.Zero)
 				return rgn;
 
-			// Combine mode 3 intersects the theme region with the bounds, clipping it to the
+			// Combine mode 1 intersects the theme region with the bounds, clipping it to the
 			// rectangle.
 			IntPtr hWndRgn = GaltaVan.WinInterop.Gdi.UnsafeNativeMethods.CreateRectRgn(rect.left, rect.top, rect.right, rect.bottom);
-			GaltaVan.WinInterop.Gdi.UnsafeNativeMethods.CombineRgn(rgnHandle, rgnHandle, hWndRgn, 3);
+			GaltaVan.WinInterop.Gdi.UnsafeNativeMethods.CombineRgn(rgnHandle, rgnHandle, hWndRgn, 1);
 
 			rgn = GaltaVan.Drawing.HybridRegion.FromHrgn(rgnHandle);
 
