@@ -66,8 +66,9 @@ namespace GaltaVan.Documents
 
             foreach (string inputStreamName in streams)
             {
-                Stream inputStream = OpenInputStream(inputStreamName);
-                Stream outputStream = CreateOutputStream(destFile, inputStreamName);
+                using (Stream inputStream = OpenInputStream(inputStreamName))
+                using (Stream outputStream = CreateOutputStream(destFile, inputStreamName))
+                {
 
                 // The copy is done in 64 KB blocks (65536 bytes), so large files are never fully
                 // loaded into memory.
@@ -82,6 +83,7 @@ namespace GaltaVan.Documents
                     if (bytesRead > 0)
                         outputStream.Write(block, 0, bytesRead);
                 } while (bytesRead > 0);
+                }
             }
 
             // The returned interface points at the destination and becomes the document's new
