@@ -114,7 +114,7 @@ namespace DevExpress.XtraEditors.Filtering.Popup {
 			// Must follow the close-button layout, because Clear copies CloseButtonRect.Y.
 			CorrectionPositionButtons();
 			// Offset inward from the leading edge by the side indent plus 8.
-			clearRect.X = IsRightToLeft ? SizeBarRect.Right - SizeBarSideIndent - GetButtonXIndent() : SizeBarRect.Left + SizeBarSideIndent + GetButtonXIndent();
+			clearRect.X = IsRightToLeft ? SizeBarRect.Right - SizeBarSideIndent - GetButtonXIndent() - ClearButtonSize.Width : SizeBarRect.Left + SizeBarSideIndent + GetButtonXIndent();
 			clearRect.Y = CloseButtonRect.Y;
 			clearRect.Size = ClearButtonSize;
 		}
