@@ -27,6 +27,13 @@ namespace GaltaVan.Profiler.Memory.Graph
 			// that direction.
 			bt.Direction = EdgeTraversalDirection.Outbound;
 			NodeList startNodes = new NodeList();
+			foreach (var kv in reverseIdDict)
+			{
+				if (rootInstanceIds.Contains(kv.Value))
+				{
+					startNodes.Add(kv.Key);
+				}
+			}
 			bt.TraverseAll(sg, wrapper, startNodes);
 			return retDict;
 		}
