@@ -406,10 +406,10 @@ namespace GaltaVan.NetMemProfiler
 					snapShot = MemProfiler.FastInternalSnapShot();
 				}
 
-				// The caller's raw string is used both as the native name list and as the display
-				// text. No '\0' terminator is appended here, unlike the string[] overload.
-				if (!UnsafeNativeMethods.AssertNoInstancesOfTypes(snapShot.SnapShotId, typesText,
-					false, false, 0, callStackId, assertionsText, typesText, true))
+				// The caller's name is built into a '\0'-terminated native name and a labelled
+				// display text, as in the string[] overload.
+				if (!UnsafeNativeMethods.AssertNoInstancesOfTypes(snapShot.SnapShotId, CreateTypeString(typesText, true),
+					false, false, 0, callStackId, assertionsText, CreateTypeString(typesText, false), true))
 				{
 					SetMemoryLeakDetected();
 					return false;
