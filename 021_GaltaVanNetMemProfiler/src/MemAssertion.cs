@@ -411,9 +411,8 @@ namespace GaltaVan.NetMemProfiler
         }
 
         /// <summary>
-        /// The caller's string is passed as it stands, both as the native name and as the display
-        /// text. No "\0" is appended here. The final true tells the native side the name is user
-        /// text.
+        /// The caller's string is labelled for the display text and followed by "\0" for the native
+        /// name. The final true tells the native side the name is user text.
         /// </summary>
         private static bool NoInstancesCore(string typesText, int callStackId)
         {
@@ -428,13 +427,13 @@ namespace GaltaVan.NetMemProfiler
 
                 if (!UnsafeNativeMethods.AssertNoInstancesOfTypes(
                     memSnapshot.SnapShotId,
-                    typesText,
+                    CreateTypeString(typesText, true),
                     false,
                     false,
                     0,
                     callStackId,
                     assertionsText,
-                    typesText,
+                    CreateTypeString(typesText, false),
                     true))
                 {
                     SetMemoryLeakDetected();
