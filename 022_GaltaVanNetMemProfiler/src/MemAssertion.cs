@@ -4303,7 +4303,7 @@ namespace GaltaVan.NetMemProfiler
 
         /// <summary>
         /// The given type is excluded and all other new instances since comparisonSnapshot are
-        /// violations. A snapshot taken on demand here is not disposed by this method.
+        /// violations. A snapshot taken on demand here is disposed by this method.
         /// </summary>
         static bool NoNewInstancesExceptCore(MemSnapshot comparisonSnapshot, Type type, bool thisThreadOnly,
             bool includeSubclasses,
@@ -4315,20 +4315,31 @@ namespace GaltaVan.NetMemProfiler
             {
                 MemSnapshot currSnapshot =
                     MemAssertion.CurrAssertionsSnapShot;
-
-                if (currSnapshot == null)
-                    currSnapshot = MemProfiler.FastInternalSnapshot(true);
-
-                if (!UnsafeNativeMethods.AssertNoInstancesExceptOfTypes(currSnapshot.SnapshotId,
-                    MemAssertion.CreateTypeString(type, true), thisThreadOnly, includeSubclasses, comparisonSnapshot.SnapshotId, callStackId,
-                    assertionsText, typeText, false))
+                bool createdSnapshot = false;
+                try
                 {
-                    SetMemoryLeakDetected();
-                    return false;
+                    if (currSnapshot == null)
+                    {
+                        currSnapshot = MemProfiler.FastInternalSnapshot(true);
+                        createdSnapshot = true;
+                    }
+
+                    if (!UnsafeNativeMethods.AssertNoInstancesExceptOfTypes(currSnapshot.SnapshotId,
+                        MemAssertion.CreateTypeString(type, true), thisThreadOnly, includeSubclasses, comparisonSnapshot.SnapshotId, callStackId,
+                        assertionsText, typeText, false))
+                    {
+                        SetMemoryLeakDetected();
+                        return false;
+                    }
+                    // This keeps the snapshot reachable until the native call that uses its id has
+                    // returned.
+                    GC.KeepAlive(currSnapshot);
                 }
-                // This keeps the snapshot reachable until the native call that uses its id has
-                // returned.
-                GC.KeepAlive(currSnapshot);
+                finally
+                {
+                    if (createdSnapshot)
+                        currSnapshot.Dispose();
+                }
 
                 return true;
             }
@@ -4347,18 +4358,29 @@ namespace GaltaVan.NetMemProfiler
             {
                 MemSnapshot currSnapshot =
                     MemAssertion.CurrAssertionsSnapShot;
-
-                if (currSnapshot == null)
-                    currSnapshot = MemProfiler.FastInternalSnapshot(true);
-
-                if (!UnsafeNativeMethods.AssertNoInstancesExceptOfTypes(currSnapshot.SnapshotId,
-                    MemAssertion.CreateTypeString(type, true), thisThreadOnly, false, comparisonSnapshot.SnapshotId, callStackId,
-                    assertionsText, MemAssertion.CreateTypeString(type, false), true))
+                bool createdSnapshot = false;
+                try
                 {
-                    SetMemoryLeakDetected();
-                    return false;
+                    if (currSnapshot == null)
+                    {
+                        currSnapshot = MemProfiler.FastInternalSnapshot(true);
+                        createdSnapshot = true;
+                    }
+
+                    if (!UnsafeNativeMethods.AssertNoInstancesExceptOfTypes(currSnapshot.SnapshotId,
+                        MemAssertion.CreateTypeString(type, true), thisThreadOnly, false, comparisonSnapshot.SnapshotId, callStackId,
+                        assertionsText, MemAssertion.CreateTypeString(type, false), true))
+                    {
+                        SetMemoryLeakDetected();
+                        return false;
+                    }
+                    GC.KeepAlive(currSnapshot);
                 }
-                GC.KeepAlive(currSnapshot);
+                finally
+                {
+                    if (createdSnapshot)
+                        currSnapshot.Dispose();
+                }
 
                 return true;
             }
@@ -4379,18 +4401,29 @@ namespace GaltaVan.NetMemProfiler
             {
                 MemSnapshot currSnapshot =
                     MemAssertion.CurrAssertionsSnapShot;
-
-                if (currSnapshot == null)
-                    currSnapshot = MemProfiler.FastInternalSnapshot(true);
-
-                if (!UnsafeNativeMethods.AssertNoInstancesExceptOfTypes(currSnapshot.SnapshotId,
-                    MemAssertion.CreateTypesString(types, true), thisThreadOnly, includeSubclasses,
-                    comparisonSnapshot.SnapshotId, callStackId, assertionsText, typesText, false))
+                bool createdSnapshot = false;
+                try
                 {
-                    SetMemoryLeakDetected();
-                    return false;
+                    if (currSnapshot == null)
+                    {
+                        currSnapshot = MemProfiler.FastInternalSnapshot(true);
+                        createdSnapshot = true;
+                    }
+
+                    if (!UnsafeNativeMethods.AssertNoInstancesExceptOfTypes(currSnapshot.SnapshotId,
+                        MemAssertion.CreateTypesString(types, true), thisThreadOnly, includeSubclasses,
+                        comparisonSnapshot.SnapshotId, callStackId, assertionsText, typesText, false))
+                    {
+                        SetMemoryLeakDetected();
+                        return false;
+                    }
+                    GC.KeepAlive(currSnapshot);
                 }
-                GC.KeepAlive(currSnapshot);
+                finally
+                {
+                    if (createdSnapshot)
+                        currSnapshot.Dispose();
+                }
 
                 return true;
             }
@@ -4408,18 +4441,29 @@ namespace GaltaVan.NetMemProfiler
             {
                 MemSnapshot currSnapshot =
                     MemAssertion.CurrAssertionsSnapShot;
-
-                if (currSnapshot == null)
-                    currSnapshot = MemProfiler.FastInternalSnapshot(true);
-
-                if (!UnsafeNativeMethods.AssertNoInstancesExceptOfTypes(currSnapshot.SnapshotId,
-                    MemAssertion.CreateTypesString(types, true), thisThreadOnly, false,
-                    comparisonSnapshot.SnapshotId, callStackId, assertionsText, typesText, true))
+                bool createdSnapshot = false;
+                try
                 {
-                    SetMemoryLeakDetected();
-                    return false;
+                    if (currSnapshot == null)
+                    {
+                        currSnapshot = MemProfiler.FastInternalSnapshot(true);
+                        createdSnapshot = true;
+                    }
+
+                    if (!UnsafeNativeMethods.AssertNoInstancesExceptOfTypes(currSnapshot.SnapshotId,
+                        MemAssertion.CreateTypesString(types, true), thisThreadOnly, false,
+                        comparisonSnapshot.SnapshotId, callStackId, assertionsText, typesText, true))
+                    {
+                        SetMemoryLeakDetected();
+                        return false;
+                    }
+                    GC.KeepAlive(currSnapshot);
                 }
-                GC.KeepAlive(currSnapshot);
+                finally
+                {
+                    if (createdSnapshot)
+                        currSnapshot.Dispose();
+                }
 
                 return true;
             }
@@ -4447,9 +4491,13 @@ namespace GaltaVan.NetMemProfiler
             // A snapshot is taken on demand only outside an assertions session and only when not
             // initializing. During Init it stays null, which is why the evaluation step below is
             // skipped in that case.
+            bool createdSnapshot = false;
             if (currAssertionsSnapshot == null && !forInitialization)
+            {
                 currAssertionsSnapshot =
                     MemProfiler.FastInternalSnapshot(true);
+                createdSnapshot = true;
+            }
 
             // The native handle gathers every entry and type added below, and AssertDefinition
             // then evaluates them all together.
@@ -4650,19 +4698,27 @@ namespace GaltaVan.NetMemProfiler
             // evaluated, so the native assertion code gets JIT-compiled without checking the heap.
             // In every other case the current snapshot is compared against comparisonSnapshot, and
             // a failure is recorded through SetMemoryLeakDetected.
-            if (!forInitialization &&
-                !UnsafeNativeMethods.AssertDefinition(handle, currAssertionsSnapshot.SnapshotId,
-                assertionsThread == AssertionsThread.Caller, comparisonSnapshot.SnapshotId,
-                UnsafeNativeMethods.GetCallStackId()))
+            try
             {
-                SetMemoryLeakDetected();
-                return false;
-            }
+                if (!forInitialization &&
+                    !UnsafeNativeMethods.AssertDefinition(handle, currAssertionsSnapshot.SnapshotId,
+                    assertionsThread == AssertionsThread.Caller, comparisonSnapshot.SnapshotId,
+                    UnsafeNativeMethods.GetCallStackId()))
+                {
+                    SetMemoryLeakDetected();
+                    return false;
+                }
 
-            // This keeps the current snapshot reachable until the native call that uses its id has
-            // returned.
-            GC.KeepAlive(currAssertionsSnapshot);
-            return true;
+                // This keeps the current snapshot reachable until the native call that uses its id has
+                // returned.
+                GC.KeepAlive(currAssertionsSnapshot);
+                return true;
+            }
+            finally
+            {
+                if (createdSnapshot)
+                    currAssertionsSnapshot.Dispose();
+            }
         }
 
         /// <summary>
