@@ -30,7 +30,7 @@ namespace GaltaVan.NetMemProfiler {
                 AppendTypeString(dest, parent, false, false);
                 dest.Append("+");
                 dest.Append(type.Name);
-            } else if (type.Namespace.Length > 0) {
+            } else if (!string.IsNullOrEmpty(type.Namespace)) {
                 dest.Append(type.Namespace + "." + type.Name);
             } else {
                 dest.Append(type.Name);
@@ -74,7 +74,7 @@ namespace GaltaVan.NetMemProfiler {
             if (parent != null) {
                 parentArguments = AppendPrettyTypeString(dest, parent);
                 dest.Append(".");
-            } else if (type.Namespace.Length > 0) {
+            } else if (!string.IsNullOrEmpty(type.Namespace)) {
                 dest.Append(type.Namespace);
                 dest.Append(".");
             }
