@@ -163,7 +163,13 @@ namespace A
         public void UnblockNonBlockingCalls()
         {
             // Only closing the last open scope resumes processing.
-            if (Interlocked.Decrement(ref this.blockCount) == 0)
+            bool unblocked;
+            lock (this.blockLock)
+            {
+                unblocked = --this.blockCount == 0;
+            }
+
+            if (unblocked)
             {
                 if (!InvokeRequired)
                 {
@@ -256,13 +262,18 @@ namespace A
                     running = true;
                 }
 
-                action();
-
-                lock (this.blockLock)
+                try
                 {
-                    running = false;
-                    completed = true;
-                    Monitor.PulseAll(this.blockLock);
+                    action();
+                }
+                finally
+                {
+                    lock (this.blockLock)
+                    {
+                        running = false;
+                        completed = true;
+                        Monitor.PulseAll(this.blockLock);
+                    }
                 }
             };
 
@@ -528,6 +539,10 @@ namespace A
                 catch (Exception ex)
                 {
                     call.Error = ex;
+                    if (call.CompletedEvent == null)
+                    {
+                        this.exceptionHandler.HandleException(ex, UnexpectedExceptionAction.Report);
+                    }
                 }
                 finally
                 {
