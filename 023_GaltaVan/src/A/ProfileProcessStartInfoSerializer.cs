@@ -15,7 +15,7 @@ namespace A
             {
                 var el = new GaltaVan.Profiler.AzureComputeEmulatorStartInfo(azureStartInfo.ProjectName);
                 el.BeginInit();
-                CopyFrom(el, resultInfo);
+                CopyFrom(el, azureStartInfo);
                 el.EndInit();
 
                 return el;
