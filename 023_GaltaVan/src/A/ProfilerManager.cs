@@ -15,6 +15,7 @@ namespace A
         private VsProjectProfileProcessStartInfo(VsProjectProfileProcessStartInfo info)
         {
             // Used by Clone. Assign copies the base state and the project reference.
+            this.canDeploy = info.canDeploy;
             this.Assign(info);
         }
 
