@@ -604,7 +604,8 @@ namespace GaltaVan.NetMemProfiler
                     Properties.Settings.Default.TasksAutoHide = hoverPanelManager.IsAutoHidden;
                     profAppForm.SaveSettings();
                     ILayoutPersistable layout = mainView as ILayoutPersistable;
-                    layout.SaveLayout();
+                    if( layout != null )
+                        layout.SaveLayout();
                     Properties.Settings.Default.MainFormGeometry = FormGeometry.GetGeometry(this);
                     Properties.Settings.Default.Save();
                 }
