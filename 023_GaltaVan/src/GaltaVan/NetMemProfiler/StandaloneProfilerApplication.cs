@@ -809,7 +809,7 @@ namespace GaltaVan.NetMemProfiler
                     case MessageResult.OK:
                         return LaunchMessageResult.Accepted;
                     case MessageResult.Yes:
-                        return LaunchMessageResult.Answered;
+                        return LaunchMessageResult.Accepted;
                     case MessageResult.No:
                         return LaunchMessageResult.Answered;
                     case MessageResult.Cancel:
