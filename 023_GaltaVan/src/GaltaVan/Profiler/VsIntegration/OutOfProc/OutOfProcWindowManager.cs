@@ -534,7 +534,10 @@ namespace GaltaVan.NetMemProfiler
         {
             Logger.Info($"OnWindowClosed {window}");
             // The Closed event is raised only for a registered window, but cleanup always runs.
-            if (windows.Remove(window.WindowId))
+            bool removed;
+            lock (syncRoot)
+                removed = windows.Remove(window.WindowId);
+            if (removed)
                 WindowClosed?.Invoke(this, new OutOfProcWindowEventArgs(window));
             else
                 Logger.Warn($"Closed window not found {window}");
@@ -567,7 +570,9 @@ namespace GaltaVan.NetMemProfiler
         {
             // Copied first because OnWindowClosed removes entries from the dictionary during the
             // loop. A failing window is logged and the rest are still closed.
-            var windowsCopy = this.windows.Values.ToArray();
+            OutOfProcWindow[] windowsCopy;
+            lock (syncRoot)
+                windowsCopy = this.windows.Values.ToArray();
             foreach (var window in windowsCopy)
             {
                 try
