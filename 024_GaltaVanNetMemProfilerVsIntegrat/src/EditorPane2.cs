@@ -524,10 +524,15 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 									var textObject = updater.Text;
 									if( textObject != null && pCmdText != IntPtr.Zero )
 									{
-										var olecmdtxt = (OLECMDTEXT)Marshal.PtrToStructure( pCmdText, typeof( OLECMDTEXT ) );
-										olecmdtxt.rgwz = textObject;
-										olecmdtxt.cwActual = textObject.Length;
-										Marshal.StructureToPtr( olecmdtxt, pCmdText, false );
+										int textOffset = Marshal.OffsetOf( typeof( OLECMDTEXT ), "rgwz" ).ToInt32();
+										int cwBuf = Marshal.ReadInt32( pCmdText, Marshal.OffsetOf( typeof( OLECMDTEXT ), "cwBuf" ).ToInt32() );
+										if( cwBuf > 0 )
+										{
+											int count = Math.Min( cwBuf - 1, textObject.Length );
+											Marshal.Copy( textObject.ToCharArray(), 0, new IntPtr( pCmdText.ToInt64() + textOffset ), count );
+											Marshal.WriteInt16( pCmdText, textOffset + count * 2, 0 );
+											Marshal.WriteInt32( pCmdText, Marshal.OffsetOf( typeof( OLECMDTEXT ), "cwActual" ).ToInt32(), count + 1 );
+										}
 									}
 								}
 								break;
@@ -1317,7 +1322,8 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 		{
 			// The file name is stored before the openSession check so that a pane which does not
 			// load the file still reports it through GetCurFile and the caption.
-			this.fileName = pszFilename;
+			if( pszFilename != null )
+				this.fileName = pszFilename;
 
 			if( !this.openSession )
 			{
@@ -1553,13 +1559,15 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 		#endregion
 
 		/// <summary>
-		/// Mirrors the native OLECMDTEXT with a fixed 32-character buffer, so longer text is cut
-		/// off when marshalled back.
+		/// Mirrors the native OLECMDTEXT layout; text is written within the caller's buffer size,
+		/// so longer text is cut off.
 		/// </summary>
 		[StructLayout( LayoutKind.Sequential, CharSet = CharSet.Unicode )]
 		private sealed class OLECMDTEXT
 		{
+			internal uint cmdtextf;
 			internal int cwActual;
+			internal uint cwBuf;
 			[MarshalAs( UnmanagedType.ByValTStr, SizeConst = 32 )]
 			internal string rgwz;
 		}
