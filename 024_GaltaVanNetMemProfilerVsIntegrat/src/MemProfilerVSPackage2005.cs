@@ -405,11 +405,11 @@ namespace GaltaVan.NetMemProfiler.VsIntegration {
                     if (project.Properties != null) {
                         if (project.UniqueName == projectName)
                             return project;
-
-                        EnvDTE.Project subProject = LocateProject(project.ProjectItems, projectName);
-                        if (subProject != null)
-                            return subProject;
                     }
+
+                    EnvDTE.Project subProject = LocateProject(project.ProjectItems, projectName);
+                    if (subProject != null)
+                        return subProject;
                 }
                 catch (Exception x) {
                     if (ExceptionManager.IsFatalException(x)) {
@@ -1698,7 +1698,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration {
                     Marshal.DestroyStructure(pDebugTargetInfo, typeof(VsDebugTargetInfo2));
                     Marshal.FreeHGlobal(pDebugTargetInfo);
 
-                    if (procInfo == null)
+                    if (hr != VSConstants.S_OK)
                         throw new ProfilerException("Failed to launch debug target.");
 
                     return new StartedProcessInfo
