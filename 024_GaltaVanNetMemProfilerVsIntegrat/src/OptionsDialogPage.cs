@@ -385,8 +385,6 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                 m_page.Dispose();
                 m_page = null;
             }
-
-            this.ClearSettings();
         }
 
         [CLSCompliant(false)]
@@ -485,6 +483,10 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
         [CLSCompliant(false)]
         void IPropertyPage.SetPageSite(IPropertyPageSite pPageSite)
         {
+            // The host passes a null site when it releases the page, so the target is dropped
+            // here rather than on deactivation.
+            if (pPageSite == null)
+                this.ClearSettings();
             m_site = pPageSite;
         }
 
