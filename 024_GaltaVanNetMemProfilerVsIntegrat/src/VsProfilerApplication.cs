@@ -1303,7 +1303,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                 string browseUrl="";
                 int port = 0;
                 
-                string webSiteBrowseUrl = GetPropertyValue(props, webProps.BrowseUrl) as string;
+                string webSiteBrowseUrl = GetPropertyValue(props, webProps.BrowseUrl) as string ?? "";
 
                 switch (webSiteType)
                 {
