@@ -190,11 +190,13 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 
 		private void LayoutMainViewControl()
 		{
-			// Dereferences m_mainViewControl before the null check below, so this must not run
-			// after Dispose has cleared the field.
-			m_mainViewControl.Bounds = viewPanel.ClientRectangle;
-
+			// The field is read once and checked, as a pass queued by OnLayout can run after
+			// Dispose has cleared it.
 			MainViewControl mainView = m_mainViewControl;
+			if ( mainView != null )
+			{
+				mainView.Bounds = viewPanel.ClientRectangle;
+			}
 
             dbgLogger.Info( "Restoring main view layout" );
 			if ( mainView != null )
