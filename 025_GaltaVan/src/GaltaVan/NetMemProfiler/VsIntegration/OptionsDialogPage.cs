@@ -45,6 +45,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
         private ProfileProcessStartInfo m_startInfo;
 
         private const uint SW_SHOW = 5;
+        private const uint SW_HIDE = 0;
 
         #region DLG interop structures and constants
 
@@ -600,11 +601,11 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
         }
 
         /// <summary>
-        /// Any show command other than SW_SHOW hides the page.
+        /// Only SW_HIDE hides the page; any other show command shows it.
         /// </summary>
         void MsVsShellInterop.IPropertyPage.Show(uint nCmdShow)
         {
-            Page.Visible = (nCmdShow == SW_SHOW);
+            Page.Visible = (nCmdShow != SW_HIDE);
         }
 
         /// <summary>
