@@ -782,9 +782,6 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 					frame.ShowNoActivate();
 				}
 
-				Marshal.Release(docData);
-				Marshal.Release(projData);
-
 				return editor.MainPresenter;
 			}
 		}
@@ -1853,7 +1850,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 				var baseUrl = "";
 				int port = 0;
 
-				var browseUrl = GetPropertyValue(projProps, webSiteProps.BrowseUrl) as string;
+				var browseUrl = GetPropertyValue(projProps, webSiteProps.BrowseUrl) as string ?? "";
 				switch( webSiteType )
 				{
 					case VsWebSiteType.File:
