@@ -92,7 +92,7 @@ namespace App.CallStackPresentation
 
         private void ResetEditor()
         {
-            if (!p_editor.r.a)
+            if (p_editor.r.a)
             {
                 // Resetting the editor raises its changed event; the flag stops mPropsChanged from
                 // treating that as a new interaction and resetting again.
