@@ -379,7 +379,7 @@ namespace App.CallStackPresentation
 
             // Roots of the same kind and flags are equivalent. For handle-table, pinned, ref-count
             // and static roots, the roots themselves must also match. Roots of different kinds or
-            // flags still return true here. When either node is not a root node, the method falls
+            // flags are not equivalent. When either node is not a root node, the method falls
             // back to reference equality.
             if (xRoot != null && yRoot != null)
             {
@@ -401,8 +401,9 @@ namespace App.CallStackPresentation
                         default:
                             break;
                     }
+                    return true;
                 }
-                return true;
+                return false;
             }
 
             return x == y;
