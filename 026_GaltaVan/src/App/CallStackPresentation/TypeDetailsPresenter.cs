@@ -712,7 +712,7 @@ namespace App.CallStackPresentation {
                         null,
                         new AsyncWorkerMethodInvoker<FoundAnalysisIssue[]>(delegate(AsyncWorkerBase w) {
                             if (type != null) {
-                                return analysisResult.GetTypeIssues(m_currentType);
+                                return analysisResult.GetTypeIssues(type);
                             }
 
                             return analysisResult.GetFilterIssues(filter);
