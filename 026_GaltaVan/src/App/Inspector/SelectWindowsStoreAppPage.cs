@@ -153,8 +153,8 @@ namespace App.Inspector
         {
             get
             {
-                // IsComplete returns and sets the adapter's SaveMemoryBeforeAppRun value.
-                return this.adapter.SaveMemoryBeforeAppRun;
+                // IsComplete returns whether an app is selected; the setter sets the adapter's SaveMemoryBeforeAppRun value.
+                return this.App != null;
             }
             set
             {
