@@ -799,9 +799,9 @@ namespace App.Inspector
 
         private void OnInstancesRefreshed(object sender, EventArgs e)
         {
-            // Instances are synced only when the active tab equals the enum's default value; a
-            // null active tab does not match here.
-            if (this.activeTab == default(InformationTabKind))
+            // Instances are synced when no tab has been chosen yet or when the instances
+            // information tab is active.
+            if (!this.activeTab.HasValue || this.activeTab == InformationTabKind.InstancesInformation)
             {
                 this.SyncSelection();
             }
