@@ -1509,11 +1509,12 @@ namespace App.Memory.Presenters
         {
             if ((graphNode.NodeType & GraphElementType.RootPath) != 0 || includeReferrers != ReferenceScope.R)
             {
-                var refs = aan.GetReferences(graphNode);
+                var refs = aan.GetReferrerNodes(graphNode);
 
-                foreach (GraphEdge<De> edge in refs)
+                foreach (GraphNode<De> referrerNode in refs)
                 {
-                    GraphNode<De> referrerNode = edge.FromNode;
+                    var edgeKey = new GraphEdgeKey<De>(referrerNode, graphNode);
+                    GraphEdge<De> edge = new GraphEdge<De>(edgeKey, aan.GetEdgeData(edgeKey));
                     if ((referrerNode.NodeType & GraphElementType.RootPath) != 0 || includeReferrers != ReferenceScope.R)
                     {
                         EdgeView conn = AddEdgeView(edge,
