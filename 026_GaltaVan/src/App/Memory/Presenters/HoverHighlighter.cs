@@ -93,7 +93,7 @@ namespace App.Memory.Presenters
 
         private void HidePanel()
         {
-            if (!hoverPanel.F.h)
+            if (hoverPanel.F.h)
             {
                 // suppressRefresh stops OnPanelHidden from resetting the hover while the panel is
                 // being hidden from inside ResetHover.
