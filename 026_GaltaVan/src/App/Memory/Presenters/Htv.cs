@@ -239,6 +239,9 @@ namespace App.Memory.Presenters
 	private void choicesBox_SelectedIndexChanged(object sender, EventArgs e)
 	{
 	    OnValidationChanged(EventArgs.Empty);
+	    EventHandler handler = selectionChanged;
+	    if (handler != null)
+		handler(this, EventArgs.Empty);
 	}
 
 	public t.ProfilingOptions ProfilingOptions
