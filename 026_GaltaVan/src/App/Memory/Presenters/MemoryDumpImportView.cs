@@ -40,9 +40,9 @@ namespace App.Memory.Presenters {
                 if (hasActiveSession) {
                     newSessionCheckEdit.Checked = true;
                 } else {
-                    // With neither radio checked, the description falls through to its error text.
+                    // The new-session radio is checked so the description matches the import.
                     // CreatesNewSession still reports true here, because session-only mode is off.
-                    newSessionCheckEdit.Checked = false;
+                    newSessionCheckEdit.Checked = true;
                     existingSessionCheckEdit.Checked = false;
                 }
             }
