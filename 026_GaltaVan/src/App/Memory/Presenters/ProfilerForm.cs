@@ -181,9 +181,10 @@ namespace App.Memory.Presenters {
                 if (components != null) {
                     components.Dispose();
                 }
-                // quickLinkManager is created only in Attach, so this line needs Attach to have
-                // run first.
-                quickLinkManager.Dispose();
+                // quickLinkManager is created only in Attach, so it is null if Attach never ran.
+                if (quickLinkManager != null) {
+                    quickLinkManager.Dispose();
+                }
 
                 // The settings handler is removed before q is disposed and cleared, because the
                 // settings object can outlive this form.
