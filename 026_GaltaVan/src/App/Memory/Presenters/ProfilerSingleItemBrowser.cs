@@ -680,10 +680,12 @@ namespace App.Memory.Presenters
                                 return false;
                             break;
                     }
+
+                    return true;
                 }
 
-                // Returns true also when the root type or flags differ.
-                return true;
+                // Returns false when the root type or flags differ.
+                return false;
             }
 
             return x == y;
