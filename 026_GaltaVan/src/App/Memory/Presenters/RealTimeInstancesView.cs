@@ -211,11 +211,11 @@ namespace App.Memory.Presenters
 
       setFont();
 
-      // The statistics overlay formats numbers with the "#," pattern, which gives grouped integers
+      // The statistics overlay formats numbers with the "#,0" pattern, which gives grouped integers
       // such as 1,234,567.
       global::T.PlotStatisticsSource statisticsSource = new global::T.PlotStatisticsSource(plotControl1.NZ(), plotControl1, false);
       statisticsSource.i(global::T.xq.Cr);
-      statisticsSource.H("#,");
+      statisticsSource.H("#,0");
       plotControl1.VH(statisticsSource, true);
 
       // This wipes the designer placeholder text "123,123,123" from every value label before any
