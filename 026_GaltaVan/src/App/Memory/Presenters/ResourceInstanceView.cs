@@ -209,7 +209,7 @@ namespace App.Memory.Presenters
                 case NativeBaseType.bool_type:
                     return data.ReadBoolean().ToString(FormatSettings.InvariantCulture);
                 case NativeBaseType.BOOL_type:
-                    return (data.ReadInt16() != 0).ToString(FormatSettings.InvariantCulture);
+                    return (data.ReadInt32() != 0).ToString(FormatSettings.InvariantCulture);
                 case NativeBaseType.BYTE_type:
                     return data.ReadByte().ToString(FormatSettings.InvariantCulture);
                 case NativeBaseType.CHAR_type:
@@ -419,8 +419,7 @@ namespace App.Memory.Presenters
                 this.rootPaths = null;
             }
 
-            // The filter checkbox is not passed here; its CheckedChanged handler only re-runs this
-            // method.
+            // The filter checkbox is not passed here; it only filters the wrapper view.
             this.pathIntersectionEx.UpdateRootPaths(this.rootPaths, null, TypeInstanceId.Empty);
         }
 
@@ -438,6 +437,8 @@ namespace App.Memory.Presenters
 
             this.pathIntersectionEx.UpdateRootPaths(this.rootPaths, null, TypeInstanceId.Empty);
             UpdateFunctionInfo(null, null);
+            UpdateWrapperInfo(null);
+            UpdateRelatedInstanceInfo(null);
         }
 
         private void UpdateWrapperInfo(ResourceInstanceBase instance)
@@ -1113,8 +1114,8 @@ namespace App.Memory.Presenters
         }
 
         /// <summary>
-        /// Only recomputes the root paths when an instance is selected. Changes made while
-        /// suppressSettingChanged is set are ignored.
+        /// Only recomputes the root paths and the wrapper view, which reads the checkbox, when an
+        /// instance is selected. Changes made while suppressSettingChanged is set are ignored.
         /// </summary>
         private void cbOnlyIncludeRoots_CheckedChanged(object sender, EventArgs e)
         {
@@ -1123,6 +1124,7 @@ namespace App.Memory.Presenters
             if (this.HierarchyContentSwitch.SelectedInstance != null)
             {
                 UpdateRootPathInfo();
+                UpdateWrapperInfo(this.HierarchyContentSwitch.SelectedInstance);
             }
         }
 
