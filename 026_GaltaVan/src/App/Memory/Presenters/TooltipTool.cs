@@ -95,6 +95,7 @@ namespace App.Memory.Presenters
 
             // Installs the active overlay on the canvas; Detach clears it again with a null layer.
             canvas.nx(activeTool);
+            canvas.nw(scaleMapper);
 
             ControlHost toolSettings = base.F.Owner;
             toolSettings.e += this.OnHostCancelling;
