@@ -228,9 +228,8 @@ namespace App.MemoryComparison
                     ManagedType[] primaryTypes = (selectedTypes.Length > 1) ? selectedTypes : GetTypeInfos(instanceSummaryEditorGrid.GetUnfilteredItems(), true);
 
                     DocumentManager.ShowTypeDetails(selectedType, primaryTypes, true, true);
-                } else {
-                    // Any focused entry that is not a single type is cast as a resource, so a
-                    // focused info of another kind throws here.
+                } else if (focusedInstanceSetInfo is ComparedResourceInfo) {
+                    // A focused resource opens the resource details view; other kinds open nothing.
                     UnmanagedResource resource = ((ComparedResourceInfo)focusedInstanceSetInfo).Resource;
 
                     UnmanagedResource[] selectedResources = GetResourceTypeInfos(setInfos, true);
