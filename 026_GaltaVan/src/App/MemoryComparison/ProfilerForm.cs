@@ -279,6 +279,7 @@ namespace App.MemoryComparison
 			{
 				if (this.m_StartPage != null)
 				{
+					this.m_StartPage.Controls.Remove(this.m_StartPageBinder.Control);
 					removedPages.Add(this.m_StartPage);
 				}
 				this.m_StartPage = null;
