@@ -137,7 +137,7 @@ namespace App.MemoryComparison
                             actionController.IsAssociatedInstancesShown() && memoryInstance.OuterInstanceId.HasValue;
                     }
 
-                    entries.Add( new InstanceEntry( isNew, callStack.CallContext, ri.InstanceId, ri.WrapperInstances.Count, ri.UnmanagedInstanceId, ri.Size, isAssociatedMemory ) );
+                    entries.Add( new InstanceEntry( isNew, (callStack != null) ? callStack.CallContext : default( CallContext ), ri.InstanceId, ri.WrapperInstances.Count, ri.UnmanagedInstanceId, ri.Size, isAssociatedMemory ) );
                 }
 
                 // The Size column is shown only for memory resources, or for resources with an
