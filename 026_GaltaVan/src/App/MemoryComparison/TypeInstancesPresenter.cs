@@ -1193,7 +1193,8 @@ namespace App.MemoryComparison
 			if ( selectedItems.Length == 1 )
 			{
 				TypeInstance typeInstance = this.m_comparison.GetTypeInstance( selectedItems[ 0 ].InstanceId );
-				this.m_uiManager.ShowTypeDetails( typeInstance.ManagedType, true, true );
+				if ( typeInstance != null )
+					this.m_uiManager.ShowTypeDetails( typeInstance.ManagedType, true, true );
 			}
 
 			e.Handled = true;
@@ -1288,10 +1289,17 @@ namespace App.MemoryComparison
 			{
 				ExtendedSize extSize;
 
-				if ( this.heldInstances != null && this.heldInstances.TryGetValue( id, out extSize ) )
-					return extSize;
-				else
-					return null;
+				if ( this.heldInstances != null )
+				{
+					// Locked because the held-instances calculation writes to it concurrently.
+					lock ( this.heldInstances )
+					{
+						if ( this.heldInstances.TryGetValue( id, out extSize ) )
+							return extSize;
+					}
+				}
+
+				return null;
 			}
 
 			public AnalysisInfoLevel? GetAnalysisIssue( TypeInstanceId id )
