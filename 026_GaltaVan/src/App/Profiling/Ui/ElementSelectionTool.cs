@@ -47,7 +47,7 @@ namespace App.Profiling.Ui
 		}
 		private void ClosePanel()
 		{
-			if (!this.w.o.f)
+			if (this.w.o.f)
 			{
 				// Flag is raised around the close so that OnPanelClosed does not clear the
 				// selection a second time.
