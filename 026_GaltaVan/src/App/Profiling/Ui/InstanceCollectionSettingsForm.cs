@@ -323,11 +323,11 @@ namespace App.Profiling.Ui
 		{
 			base.OnClosing(e);
 
-			// Every panel is validated, not just the first failing one, so each bad size gets its
+			// Every rule's panel is validated, not just the first failing one, so each bad size gets its
 			// error mark before closing is cancelled.
 			if (DialogResult == DialogResult.OK)
 			{
-				for (int i = 0; i < myRuleBoxes.Count; i++)
+				for (int i = 0; i < myCollection.Count && i < myRuleBoxes.Count; i++)
 				{
 					RulePanel box = (RulePanel)myRuleBoxes[i];
 					if (!box.ValidateSize())
