@@ -134,7 +134,7 @@ namespace App.Profiling.Ui
             try
             {
                 bool found = false;
-                ProfilingType profType = this.settings.ProfilingType;
+                ProfilingType profType = this.CurrentProfilingType;
                 // The three ASP.NET variants share one list entry, because FillProfilingTypes only
                 // adds AspNetUnsecure; without this mapping the IIS and secure variants would find
                 // no item and fall back to index 0.
@@ -254,7 +254,7 @@ namespace App.Profiling.Ui
             // is false.
             if (this.showVisualStudioTargets || this.CurrentProfilingType == ProfilingType.VisualStudioProject || this.CurrentProfilingType == ProfilingType.VisualStudioStartupProject)
             {
-                items = new object[] { new ProfilingTypeItem(ProfilingType.VisualStudioStartupProject), new ProfilingTypeItem(ProfilingType.Launch), new ProfilingTypeItem(ProfilingType.WindowsStoreApp), new ProfilingTypeItem(ProfilingType.Silverlight),
+                items = new object[] { new ProfilingTypeItem(ProfilingType.VisualStudioStartupProject), new ProfilingTypeItem(ProfilingType.VisualStudioProject), new ProfilingTypeItem(ProfilingType.Launch), new ProfilingTypeItem(ProfilingType.WindowsStoreApp), new ProfilingTypeItem(ProfilingType.Silverlight),
                     new ProfilingTypeItem(ProfilingType.AspNetUnsecure), new ProfilingTypeItem(ProfilingType.SilverlightApplication), new ProfilingTypeItem(ProfilingType.NTService), new ProfilingTypeItem(ProfilingType.None) };
             }
             else
@@ -991,6 +991,7 @@ namespace App.Profiling.Ui
                     this.wpfBrowserPathEdit.Text = this.settings.ProgramPath;
             }
 
+            this.FillProfilingTypes();
             this.SelectProfilingTypeItem();
 
             this.UpdateEnabledState();
