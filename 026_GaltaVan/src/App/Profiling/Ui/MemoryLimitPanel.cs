@@ -34,6 +34,9 @@ namespace App.Profiling.Ui {
 
             // Binding runs after InitializeComponent because the editors are null until then.
             DataBind();
+
+            this.MemoryCollectedControl.EditValueChanged += new EventHandler(OnFieldChanged);
+            this.MemoryUncollectedControl.EditValueChanged += new EventHandler(OnFieldChanged);
         }
 
         private void DataBind() {
