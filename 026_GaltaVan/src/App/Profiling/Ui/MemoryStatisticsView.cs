@@ -278,7 +278,7 @@ namespace App.Profiling.Ui
 			return processLists;
 		}
 
-		void FillNodeTable(DockState table, LabelControl memLabel, MemoryEntry[] memoryEntries,
+		void FillNodeTable(MemoryTreeList table, LabelControl memLabel, MemoryEntry[] memoryEntries,
 		  bool showThreadsAsMemory,
 		  bool makeStacksUncommitted)
 		{
