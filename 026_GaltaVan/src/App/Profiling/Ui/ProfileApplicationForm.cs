@@ -602,6 +602,7 @@ namespace App.Profiling.Ui
                     }
                     else
                     {
+                        settings.ProfilingLevel = m_ProfilingLevelPage.Level;
                         settings.EnableAllocationCallStacks = m_AllocationStacksDialog.CollectStacks;
                         settings.InstanceTracking = m_InstanceTrackingPage.TrackingLevel;
                         settings.EnableDisposeTracker = m_DisposeTrackerPage.DisposeTrackerEnabled;
@@ -775,6 +776,8 @@ namespace App.Profiling.Ui
                         return m_ServicePage;
                     case ProfilingType.KnownProcess:
                         return m_AttachToProcessPage;
+                    case ProfilingType.FromDump:
+                        return m_DumpFilePage;
                     case ProfilingType.None:
                     case ProfilingType.Unknown:
                         // With navigation locked the wizard stops on this page; CanFinish still
