@@ -426,6 +426,7 @@ namespace App.Profiling.Ui
                 // still parented.
                 foreach (Control page in removedPages)
                 {
+                    page.Controls.Clear();
                     page.Dispose();
                 }
             }
