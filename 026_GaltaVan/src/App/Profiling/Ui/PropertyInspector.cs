@@ -64,7 +64,7 @@ namespace App.Profiling.Ui
 			propertyGrid.Location = new System.Drawing.Point(0, 0);
 			propertyGrid.Name = "propertyGrid";
 			propertyGrid.PropertySort = System.Windows.Forms.PropertySort.Alphabetical;
-			propertyGrid.SelectedObject = this.propertyGrid;
+			propertyGrid.SelectedObject = null;
 			propertyGrid.Size = new System.Drawing.Size(230, 346);
 			propertyGrid.TabIndex = 0;
 			propertyGrid.Text = "propertyGrid1";
