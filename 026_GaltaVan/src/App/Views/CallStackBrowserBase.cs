@@ -192,9 +192,9 @@ namespace App.Views
                 contentsBuilder.AppendValue("NewLiveBytesCount");
             }
             contentsBuilder.AppendSeparator();
-            // The allocated counts are listed here only when there is no allocation info. Delta
+            // The allocated counts are listed here only when there is allocation info. Delta
             // undisposed needs that info as well.
-            if (!HasAllocationInfo)
+            if (HasAllocationInfo)
             {
                 contentsBuilder.AppendValue("AllocatedInstancesCount");
                 contentsBuilder.AppendValue("AllocatedBytesCount");
