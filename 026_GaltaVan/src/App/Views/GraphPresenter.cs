@@ -1506,8 +1506,8 @@ namespace App.Views
                     CombinedGraphNode<GT> collapsedNode = node as CombinedGraphNode<GT>;
                     if (collapsedNode != null && collapsedNode.NodesCount == 1)
                     {
-                        // The details are requested with itemNode, which is null on this branch.
-                        return this.GetItemDetails(itemNode);
+                        // The details are requested for the collapsed node that holds the single member.
+                        return this.GetItemDetails(collapsedNode);
                     }
                 }
             }
