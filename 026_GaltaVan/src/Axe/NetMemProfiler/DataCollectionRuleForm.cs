@@ -319,9 +319,9 @@ namespace Axe.NetMemProfiler
 			{
                 foreach (PanelRuleSelector panel in rulePanels)
                 {
-                    // Every panel is validated, not just the first failing one, so all invalid
-                    // sizes get an error mark.
-                    if (!panel.Validate())
+                    // Every shown panel is validated, not just the first failing one, so all
+                    // invalid sizes get an error mark.
+                    if (panel.Parent == scrolledPanel && !panel.Validate())
                         e.Cancel = true;
                 }			
 			}	
