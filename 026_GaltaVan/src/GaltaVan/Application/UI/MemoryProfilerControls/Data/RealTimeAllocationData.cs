@@ -169,10 +169,10 @@ namespace GaltaVan.Application.UI.MemoryProfilerControls.Data
             // Target indices must be set before UpdateData, because summaries read their target
             // data while they add statistics.
             SetTargetIndices();
-            UpdateData();
             // Indices count as unmodified only with full instance tracking, or when there is no
             // session. The flag is passed to each new type summary.
             m_UnmodifiedIndices = m_Data == null || m_Data.Session.InstanceTracking == InstanceTracking.FullTracking;
+            UpdateData();
             m_GroupAllocations.UnmodifiedIndices = m_UnmodifiedIndices;
             m_GroupAllocations.OnReset();
             m_SummaryAllocations.OnReset();
@@ -501,15 +501,15 @@ namespace GaltaVan.Application.UI.MemoryProfilerControls.Data
             targetData.TimeInterval = 0;
             // Index 0 has no earlier report to measure against, so the interval stays zero.
             if (targetData.ReportIndex > 0) {
-                double unknownGcLimit = 1;
+                double unknownGcLimit = UnknownGcLimit;
                 TimeCollection times = targetData.RuntimeData.AccumulatedReportTimes;
                 int reportIndexDiff = targetData.ReportIndex - times.LinearIndexBase;
                 double endTime = times[targetData.ReportIndex];
                 double startTime = 0;
 
                 int gcCountInterval = 0;
-                // The loop runs until the span reaches 1, but the result is accepted against the
-                // smaller constant UnknownGcLimit below.
+                // The loop runs until the span reaches UnknownGcLimit, and the result is accepted
+                // against the same constant below.
                 while (startTime < unknownGcLimit && gcCountInterval < reportIndexDiff) {
                     gcCountInterval++;
                     startTime = endTime - times[targetData.ReportIndex - gcCountInterval];
