@@ -201,7 +201,7 @@ namespace GaltaVan.Application.UI.MemoryProfilerControls.Data.Summaries
                             UpdateGcStats(ref item);
                             haveDeltaData = true;
                         }
-                        else if (deltaBuffer.InitialialLinearIndexBase < deltaBuffer.InitialialLinearIndexBase) {
+                        else if (targetData.GcIndex < deltaBuffer.InitialialLinearIndexBase) {
                             m_GcDataTruncated = true;
                         }
                     }
@@ -221,7 +221,7 @@ namespace GaltaVan.Application.UI.MemoryProfilerControls.Data.Summaries
                         UpdateFullGcStats(ref fullItem);
                         haveFullData = true;
                     }
-                    else if (fullBuffer.InitialialLinearIndexBase < fullBuffer.InitialialLinearIndexBase) {
+                    else if (targetData.FullGcIndex < fullBuffer.InitialialLinearIndexBase) {
                         m_FullGcDataTruncated = true;
                     }
                 }
