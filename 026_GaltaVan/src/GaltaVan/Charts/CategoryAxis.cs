@@ -210,8 +210,8 @@ namespace GaltaVan.Charts
 
                 if (growRange && base.VisibleRangeLimit != null)
                 {
-                    // ClipTo's return value is not assigned here.
-                    range2.ClipTo(base.VisibleRangeLimit);
+                    // ClipTo's return value replaces the unclipped range.
+                    range2 = range2.ClipTo(base.VisibleRangeLimit);
                 }
             }
             
