@@ -243,7 +243,8 @@ namespace GaltaVan.Charts
 
             IRange result = new DoubleRange(double.NaN, double.NaN);
             var includeHidden = (options & RangeOptions.IncludeHiddenSeries) != 0;
-            // IncludeSecondarySeries is not read here, so secondary series always contribute.
+            // Secondary series contribute only when IncludeSecondarySeries is set.
+            var includeSecondary = (options & RangeOptions.IncludeSecondarySeries) != 0;
             bool growRange = (options & RangeOptions.GrowRange) != 0;
 
             if (axis.ParentSurface is ISciChartSurface surface
@@ -252,7 +253,8 @@ namespace GaltaVan.Charts
             {
                 foreach (var series in surface.RenderableSeries
                     .Where(x => x.YAxisId == axis.Id
-                        && (includeHidden || x.IsVisible)))
+                        && (includeHidden || x.IsVisible)
+                        && (includeSecondary || !ViewportManagerEx.GetIsSecondary((DependencyObject)x))))
                 {
                     IRange xRange;
                     if (xRanges != null && xRanges.ContainsKey(series.XAxisId))
@@ -291,9 +293,8 @@ namespace GaltaVan.Charts
                     }
                 }
 
-                // This branch dereferences axis.GrowBy without a null check, unlike the growRange
-                // branch below.
-                if (result.IsZero)
+                // A zero-width range is widened by the axis GrowBy, when the axis defines one.
+                if (result.IsZero && axis.GrowBy != null)
                 {
                     result = GrowBy(result, axis.GrowBy.Min,
                         axis.GrowBy.Max,
