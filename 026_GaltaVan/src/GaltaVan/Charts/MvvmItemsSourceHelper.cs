@@ -234,7 +234,7 @@ namespace GaltaVan.Charts
                     // Matching is by DataContext, so items that are TElement themselves are never
                     // found as existing and get added again. An existing element found before
                     // iCollection is not reused, and a new one is created instead.
-                    int iExisting = this.IndexOfElement(item);
+                    int iExisting = reset ? -1 : this.IndexOfElement(item);
                     int iCollection = i + iSkip;
                     if (iExisting >= iCollection)
                     {
@@ -356,8 +356,8 @@ namespace GaltaVan.Charts
                 if (this.template != value)
                 {
                     this.template = value;
-                    // The reset flag is never read, so elements that already exist keep their old
-                    // template.
+                    // With the reset flag, elements that already exist are recreated, so the new
+                    // template applies to them.
                     this.UpdateElements(true);
                 }
             }
