@@ -141,6 +141,10 @@ namespace GaltaVan.Charts
                 {
                     this.pendingDragStartPoint = e.MousePoint;
                 }
+                else if (((ModifierEventArgsBase) e).IsMaster)
+                {
+                    base.ModifierSurface.ReleaseMouseCapture();
+                }
             }
         }
 
@@ -275,6 +279,7 @@ namespace GaltaVan.Charts
             if (this.IsDragging)
             {
                 this.dragType = this.pendingDragType = DragType.None;
+                base.ModifierSurface.ReleaseMouseCapture();
                 // Cancelling restores the last committed range. Through the ActiveRange callback,
                 // the rectangle snaps back to it.
                 this.ActiveRange = this.SelectedRange;
@@ -323,7 +328,7 @@ namespace GaltaVan.Charts
             else
             {
                 startPoint = new Point(0.0, startX);
-                endPoint = new Point(base.ModifierSurface.ActualHeight, endX);
+                endPoint = new Point(base.ModifierSurface.ActualWidth, endX);
             }
             // Only the end point is clamped to the surface. For a surface 400 px wide, an end at x
             // = 520 gives a rectangle ending at 400.
