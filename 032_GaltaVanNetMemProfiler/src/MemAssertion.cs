@@ -493,8 +493,8 @@ namespace GaltaVan.NetMemProfiler
         }
 
         /// <summary>
-        /// The caller's text is used both as the type list and as the message text. The last
-        /// argument marks it as user type names rather than formatted Type names.
+        /// The caller's text is sent NUL-terminated as the type list and labelled as the message
+        /// text. The last argument marks it as user type names rather than formatted Type names.
         /// </summary>
         private static bool NoInstancesCore( string typesText, int callStackId )
         {
@@ -513,10 +513,8 @@ namespace GaltaVan.NetMemProfiler
                         localSnapshot = true;
                     }
 
-                    // A single name is passed without a NUL terminator, unlike the
-                    // CreateApiTypeString path.
                     if( !UnsafeNativeMethods.AssertNoInstancesOfTypes(
-                        snapshot.SnapshotId, typesText, false, false, 0, callStackId, title, typesText, true ) )
+                        snapshot.SnapshotId, CreateApiTypeString( typesText ), false, false, 0, callStackId, title, CreateTypeString( typesText ), true ) )
                     {
                         SetMemoryLeakDetected();
                         return false;
