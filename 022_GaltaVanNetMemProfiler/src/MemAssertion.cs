@@ -702,8 +702,8 @@ namespace GaltaVan.NetMemProfiler
         }
 
         /// <summary>
-        /// The type is given as a name, so the text goes to the native side unchanged, and the
-        /// final true flags it as a name that still has to be resolved there.
+        /// The type is given as a name: it goes '\0'-terminated to the native side and labelled to
+        /// the display, and the final true flags it as a name that still has to be resolved there.
         /// </summary>
         static bool NoInstancesCore(string typesText, int callStackId)
         {
@@ -721,8 +721,8 @@ namespace GaltaVan.NetMemProfiler
                         createdSnapshot = true;
                     }
 
-                    if (!UnsafeNativeMethods.AssertNoInstancesOfTypes(currSnapshot.SnapshotId, typesText, false, false,
-                          0, callStackId, assertionsText, typesText, true))
+                    if (!UnsafeNativeMethods.AssertNoInstancesOfTypes(currSnapshot.SnapshotId, CreateTypeString(typesText, true), false, false,
+                          0, callStackId, assertionsText, CreateTypeString(typesText, false), true))
                     {
                         SetMemoryLeakDetected();
                         return false;
