@@ -2295,8 +2295,7 @@ namespace GaltaVan.NetMemProfiler
 
         /// <summary>
         /// Same flow as NoNewInstancesCore, but checks that every type other than the listed ones
-        /// has no new instances. The snapshot is not disposed here; GC.KeepAlive only keeps it
-        /// reachable until the native call has finished.
+        /// has no new instances. A snapshot taken here is disposed when the check ends.
         /// </summary>
         private static bool NoNewInstancesExceptCore(
           MemSnapshot comparisonSnapshot,
@@ -2310,32 +2309,40 @@ namespace GaltaVan.NetMemProfiler
             if( MemProfiler.IsProfiling )
             {
                 MemSnapshot snapshot = CurrAssertionsSnapShot;
+                bool localSnapshot = false;
 
-                if( snapshot == null )
+                try
                 {
-                    snapshot = MemProfiler.FastInternalSnapshot( true );
+                    if( snapshot == null )
+                    {
+                        snapshot = MemProfiler.FastInternalSnapshot( true );
+                        localSnapshot = true;
+                    }
+
+                    string types = CreateApiTypeString( type );
+
+                    // The inverted check. Listed types, with their subclasses when
+                    // includeSubclasses is set, are excluded and every other type is checked.
+                    if( !UnsafeNativeMethods.AssertNoInstancesExceptOfTypes(
+                        snapshot.SnapshotId,
+                        types,
+                        thisThreadOnly,
+                        includeSubclasses,
+                        comparisonSnapshot.SnapshotId,
+                        callStackId,
+                        assertionsText,
+                        typeText,
+                        false ) )
+                    {
+                        SetMemoryLeakDetected();
+                        return false;
+                    }
                 }
-
-                string types = CreateApiTypeString( type );
-
-                // The inverted check. Listed types, with their subclasses when includeSubclasses
-                // is set, are excluded and every other type is checked.
-                if( !UnsafeNativeMethods.AssertNoInstancesExceptOfTypes(
-                    snapshot.SnapshotId,
-                    types,
-                    thisThreadOnly,
-                    includeSubclasses,
-                    comparisonSnapshot.SnapshotId,
-                    callStackId,
-                    assertionsText,
-                    typeText,
-                    false ) )
+                finally
                 {
-                    SetMemoryLeakDetected();
-                    return false;
+                    if( localSnapshot )
+                        snapshot?.Dispose();
                 }
-
-                GC.KeepAlive( snapshot ); // Keeps the snapshot from being freed while the native assertion uses its id.
 
                 return true;
             }
@@ -2357,28 +2364,36 @@ namespace GaltaVan.NetMemProfiler
             if( MemProfiler.IsProfiling )
             {
                 MemSnapshot snapshot = CurrAssertionsSnapShot;
+                bool localSnapshot = false;
 
-                if( snapshot == null )
+                try
                 {
-                    snapshot = MemProfiler.FastInternalSnapshot( true );
-                }
+                    if( snapshot == null )
+                    {
+                        snapshot = MemProfiler.FastInternalSnapshot( true );
+                        localSnapshot = true;
+                    }
 
-                if( !UnsafeNativeMethods.AssertNoInstancesExceptOfTypes(
-                    snapshot.SnapshotId,
-                    CreateApiTypeString( type ),
-                    thisThreadOnly,
-                    false,
-                    comparisonSnapshot.SnapshotId,
-                    callStackId,
-                    assertionsText,
-                    CreateTypeString( type ),
-                    true ) )
+                    if( !UnsafeNativeMethods.AssertNoInstancesExceptOfTypes(
+                        snapshot.SnapshotId,
+                        CreateApiTypeString( type ),
+                        thisThreadOnly,
+                        false,
+                        comparisonSnapshot.SnapshotId,
+                        callStackId,
+                        assertionsText,
+                        CreateTypeString( type ),
+                        true ) )
+                    {
+                        SetMemoryLeakDetected();
+                        return false;
+                    }
+                }
+                finally
                 {
-                    SetMemoryLeakDetected();
-                    return false;
+                    if( localSnapshot )
+                        snapshot?.Dispose();
                 }
-
-                GC.KeepAlive( snapshot );
 
                 return true;
             }
@@ -2401,28 +2416,36 @@ namespace GaltaVan.NetMemProfiler
             if( MemProfiler.IsProfiling )
             {
                 MemSnapshot snapshot = CurrAssertionsSnapShot;
+                bool localSnapshot = false;
 
-                if( snapshot == null )
+                try
                 {
-                    snapshot = MemProfiler.FastInternalSnapshot( true );
-                }
+                    if( snapshot == null )
+                    {
+                        snapshot = MemProfiler.FastInternalSnapshot( true );
+                        localSnapshot = true;
+                    }
 
-                if( !UnsafeNativeMethods.AssertNoInstancesExceptOfTypes(
-                    snapshot.SnapshotId,
-                    CreateApiTypesString( types ),
-                    thisThreadOnly,
-                    includeSubclasses,
-                    comparisonSnapshot.SnapshotId,
-                    callStackId,
-                    assertionsText,
-                    typesText,
-                    false ) )
+                    if( !UnsafeNativeMethods.AssertNoInstancesExceptOfTypes(
+                        snapshot.SnapshotId,
+                        CreateApiTypesString( types ),
+                        thisThreadOnly,
+                        includeSubclasses,
+                        comparisonSnapshot.SnapshotId,
+                        callStackId,
+                        assertionsText,
+                        typesText,
+                        false ) )
+                    {
+                        SetMemoryLeakDetected();
+                        return false;
+                    }
+                }
+                finally
                 {
-                    SetMemoryLeakDetected();
-                    return false;
+                    if( localSnapshot )
+                        snapshot?.Dispose();
                 }
-
-                GC.KeepAlive( snapshot );
 
                 return true;
             }
@@ -2445,28 +2468,36 @@ namespace GaltaVan.NetMemProfiler
             if( MemProfiler.IsProfiling )
             {
                 MemSnapshot snapshot = CurrAssertionsSnapShot;
+                bool localSnapshot = false;
 
-                if( snapshot == null )
+                try
                 {
-                    snapshot = MemProfiler.FastInternalSnapshot( true );
-                }
+                    if( snapshot == null )
+                    {
+                        snapshot = MemProfiler.FastInternalSnapshot( true );
+                        localSnapshot = true;
+                    }
 
-                if( !UnsafeNativeMethods.AssertNoInstancesExceptOfTypes(
-                    snapshot.SnapshotId,
-                    CreateApiTypesString( types ),
-                    thisThreadOnly,
-                    false,
-                    comparisonSnapshot.SnapshotId,
-                    callStackId,
-                    assertionsText,
-                    typesText,
-                    true ) )
+                    if( !UnsafeNativeMethods.AssertNoInstancesExceptOfTypes(
+                        snapshot.SnapshotId,
+                        CreateApiTypesString( types ),
+                        thisThreadOnly,
+                        false,
+                        comparisonSnapshot.SnapshotId,
+                        callStackId,
+                        assertionsText,
+                        typesText,
+                        true ) )
+                    {
+                        SetMemoryLeakDetected();
+                        return false;
+                    }
+                }
+                finally
                 {
-                    SetMemoryLeakDetected();
-                    return false;
+                    if( localSnapshot )
+                        snapshot?.Dispose();
                 }
-
-                GC.KeepAlive( snapshot );
 
                 return true;
             }
