@@ -1760,22 +1760,18 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
             {
                 try
                 {
-                    // Projects whose Properties is null, or that throw a non-fatal exception, are
-                    // skipped, and the search continues.
-                    if( project.Properties != null)
+                    // Projects whose Properties is null, such as solution folders, are not matched
+                    // themselves, but their direct sub-projects are searched. A project that throws
+                    // a non-fatal exception is skipped, and the search continues.
+                    if( project.Properties != null && project.UniqueName == projectName )
                     {
-                        if( project.UniqueName == projectName )
-                        {
-                            return project;
-                        }
-                        else
-                        {
-                            EnvDTE.Project subProject = LocateProject(project.ProjectItems, projectName);
-                            if (subProject != null)
-                            {
-                                return subProject;
-                            }
-                        }
+                        return project;
+                    }
+
+                    EnvDTE.Project subProject = LocateProject(project.ProjectItems, projectName);
+                    if (subProject != null)
+                    {
+                        return subProject;
                     }
                 }
                 catch (Exception ex)
