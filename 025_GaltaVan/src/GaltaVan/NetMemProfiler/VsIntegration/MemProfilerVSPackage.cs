@@ -1293,7 +1293,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                 Marshal.DestroyStructure(dbgInfoPtr, typeof( VsDebugTargetInfo2 ) );
                 Marshal.FreeHGlobal(dbgInfoPtr);
 
-                if (procInfo == null)
+                if (hr != VSConstants.S_OK)
                 {
                     throw new ProfilerException("Failed to launch debug target.");
                 }
