@@ -487,8 +487,8 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
         }
 
         /// <summary>
-        /// The page control is destroyed here and recreated by the next Page access; the edit copy
-        /// is released by ClearSettings.
+        /// The page control is destroyed here and recreated by the next Page access; the target and
+        /// the edit copy stay for the next Activate.
         /// </summary>
         void MsVsShellInterop.IPropertyPage.Deactivate()
         {
@@ -497,8 +497,6 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                 m_page.Dispose();
                 m_page = null;
             }
-            
-            ClearSettings();
         }
 
         void MsVsShellInterop.IPropertyPage.GetPageInfo(MsVsShellInterop.PROPPAGEINFO[] pPageInfo)
@@ -597,6 +595,10 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
 
         void MsVsShellInterop.IPropertyPage.SetPageSite(MsVsShellInterop.IPropertyPageSite pPageSite)
         {
+            // The host passes a null site when it releases the page, so the target is dropped
+            // here rather than on deactivation.
+            if (pPageSite == null)
+                ClearSettings();
             m_site = pPageSite;
         }
 
