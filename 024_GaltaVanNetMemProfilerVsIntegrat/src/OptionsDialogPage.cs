@@ -20,6 +20,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
     public abstract class OptionsDialogPage : DialogPage, IPropertyPage
     {
         private const uint SW_SHOW = 5;
+        private const uint SW_HIDE = 0;
 
         private IPropertyPageSite m_site;
 
@@ -493,8 +494,8 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
         [CLSCompliant(false)]
         void IPropertyPage.Show(uint nCmdShow)
         {
-            // The page is shown only for SW_SHOW. Every other show command hides it.
-            this.Page.Visible = (nCmdShow == SW_SHOW);
+            // Only SW_HIDE hides the page; any other show command shows it.
+            this.Page.Visible = (nCmdShow != SW_HIDE);
         }
 
         [CLSCompliant(false)]
