@@ -38,9 +38,37 @@ namespace GaltaVan.Tests.VsIntegration
         }
 
         [Fact]
+        public void AzureStartInfoKeepsItsEmulatorSettings()
+        {
+            var sent = new Wire.AzureComputeEmulatorStartInfo(@"C:\src\Cloud.sln", @"C:\src\Cloud", "Cloud", @"C:\src\Cloud\bin")
+            {
+                Configuration = "Release",
+                Platform = "x64",
+                UseFullEmulator = true,
+            };
+
+            var info = (GaltaVan.Profiler.AzureComputeEmulatorStartInfo)ProfileProcessStartInfoSerializer.ToProfileProcessStartInfo(sent);
+
+            Assert.Equal(@"C:\src\Cloud", info.ProjectFolder);
+            Assert.Equal("Release", info.Configuration);
+            Assert.Equal("x64", info.Platform);
+            Assert.True(info.UseFullEmulator);
+        }
+
+        [Fact]
         public void UnknownStartInfoTypeIsRefused()
         {
             Assert.Throws<NotImplementedException>(() => ProfileProcessStartInfoSerializer.ToProfileProcessStartInfo(new OtherStartInfo()));
+        }
+
+        [Fact]
+        public void ProjectStartInfoCloneKeepsCanDeploy()
+        {
+            var sent = new Wire.VsProjectProfileProcessStartInfo(null, false, true);
+
+            var info = (VsProjectProfileProcessStartInfo)ProfileProcessStartInfoSerializer.ToProfileProcessStartInfo(sent).Clone();
+
+            Assert.True(info.CanDeploy);
         }
 
         private sealed class OtherStartInfo : Wire.ProfileProcessStartInfo
