@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Threading.Tasks;
 using GaltaVan.UI.RichTexts;
 using Xunit;
 
@@ -33,6 +34,26 @@ namespace GaltaVan.Tests.UI
 			string output = RoundTrip(@"{\rtf1 one\par\qc two\par}");
 
 			Assert.Matches(@"\\qc[\\ ][^{}]*two", output);
+		}
+
+		[Fact]
+		public void AFontEntryWithoutASemicolonAndAnEmptyStringAreParsed()
+		{
+			string output = null;
+			var parse = Task.Run(() => output = RoundTrip(@"{\rtf1{\fonttbl{\f0 Arial}}\f0 text\par}"));
+
+			Assert.True(parse.Wait(10000), "parsing did not end");
+			Assert.Contains("text", output);
+			Assert.StartsWith(@"{\rtf1", RoundTrip(""));
+		}
+
+		[Fact]
+		public void ACharacterAboveFFIsWrittenAsAUnicodeEscape()
+		{
+			string output = RoundTrip("{\\rtf1 \u03A9\\par}");
+
+			Assert.Contains(@"\u937?", output);
+			Assert.DoesNotContain(@"\'3a9", output);
 		}
 	}
 }
