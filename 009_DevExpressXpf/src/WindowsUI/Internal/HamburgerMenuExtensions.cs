@@ -48,7 +48,7 @@ namespace DevExpress.Xpf.WindowsUI.Internal
 		/// second, which is the reverse of how GetItemContainer(obj) reads it, so the argument
 		/// order matters.
 		/// </summary>
-		internal static void SetItemContainer(object container, object item)
+		internal static void SetItemContainer(this object container, object item)
 		{
 			SetWeakRefObject(container, ItemContainerInternalProperty, item);
 		}
@@ -56,20 +56,20 @@ namespace DevExpress.Xpf.WindowsUI.Internal
 		{
 			SetWeakRefObject(container, OwnerInternalProperty, item);
 		}
-		internal static TOwner GetOwner<TOwner>(object container) where TOwner : class
+		internal static TOwner GetOwner<TOwner>(this object container) where TOwner : class
 		{
 			return GetWeakRefObject<TOwner>(container, OwnerInternalProperty);
 		}
-		internal static bool GetIsStyleSet(DependencyObject dp)
+		internal static bool GetIsStyleSet(this DependencyObject dp)
 		{
 			return (bool)dp.GetValue(IsStyleSetProperty);
 		}
-		internal static void SetIsStyleSet(DependencyObject dp, bool value)
+		internal static void SetIsStyleSet(this DependencyObject dp, bool value)
 		{
 			dp.SetValue(IsStyleSetProperty, value);
 		}
 
-		internal static TItem GetWeakRefObject<TItem>(object target, DependencyProperty property) where TItem : class
+		internal static TItem GetWeakRefObject<TItem>(this object target, DependencyProperty property) where TItem : class
 		{
 			// Anything that is not a DependencyObject is ignored: a get returns null and a set
 			// does nothing.
@@ -79,7 +79,7 @@ namespace DevExpress.Xpf.WindowsUI.Internal
 			var weakRef = dp.GetValue(property) as WeakReference;
 			return weakRef.With(x => x.Target as TItem);
 		}
-		internal static void SetWeakRefObject(object target, DependencyProperty property, object value)
+		internal static void SetWeakRefObject(this object target, DependencyProperty property, object value)
 		{
 			var dp = target as DependencyObject;
 			if (dp == null)
