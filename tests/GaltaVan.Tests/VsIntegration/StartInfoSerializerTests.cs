@@ -1,5 +1,8 @@
 using System;
+using System.IO;
+using System.Runtime.Serialization;
 using A;
+using GaltaVan.Profiler.VsIntegration.OutOfProc;
 using GaltaVan.Profiler;
 using Xunit;
 using Wire = GaltaVan.Profiler.VsIntegration.Serialization;
@@ -53,6 +56,23 @@ namespace GaltaVan.Tests.VsIntegration
             Assert.Equal("Release", info.Configuration);
             Assert.Equal("x64", info.Platform);
             Assert.True(info.UseFullEmulator);
+        }
+
+        [Fact]
+        public void ProjectStartInfoCrossesTheDataContractWithProjectAndCanDeploy()
+        {
+            var sent = new Wire.VsProjectProfileProcessStartInfo(new VsProject("App", null), true, true);
+            var serializer = new DataContractSerializer(typeof(Wire.ProfileProcessStartInfo));
+            var stream = new MemoryStream();
+            serializer.WriteObject(stream, sent);
+            stream.Position = 0;
+
+            var info = ProfileProcessStartInfoSerializer.ToProfileProcessStartInfo((Wire.ProfileProcessStartInfo)serializer.ReadObject(stream));
+
+            var projectInfo = (VsProjectProfileProcessStartInfo)info;
+            Assert.True(projectInfo.CanDeploy);
+            // The project goes back to Visual Studio to start it (ProfilerMainView.StartProcessAsync).
+            Assert.Equal("App", projectInfo.Project?.ProjectName);
         }
 
         [Fact]
