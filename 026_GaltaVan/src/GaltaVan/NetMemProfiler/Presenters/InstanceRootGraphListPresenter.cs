@@ -533,8 +533,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
                             break;
 
                     }
+                    return true;
                 }
-                return true;
+                return false;
             }
             return node == otherNode;
         }
