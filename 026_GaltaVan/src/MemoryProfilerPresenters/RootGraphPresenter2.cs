@@ -332,9 +332,8 @@ namespace MemoryProfilerPresenters
 		}
 
 		/// <summary>
-		/// Two root nodes are equivalent when root type or flags differ too, since only matching
-		/// type and flags reach the Matches check; for finalization, handle, static and thread
-		/// roots the referrers must also match. Non-roots compare by reference.
+		/// Two root nodes are equivalent when root type and flags match; for finalization, handle,
+		/// static and thread roots the referrers must also match. Non-roots compare by reference.
 		/// </summary>
 		internal static bool AreEquivalentNodes(GraphNode<TypeInstanceId> a, GraphNode<TypeInstanceId> b)
 		{
@@ -357,8 +356,9 @@ namespace MemoryProfilerPresenters
 						default:
 							break;
 					}
+					return true;
 				}
-				return true;
+				return false;
 			}
 			return a == b;
 		}

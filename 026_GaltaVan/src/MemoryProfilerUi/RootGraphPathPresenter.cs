@@ -356,8 +356,9 @@ namespace MemoryProfilerUi
                                 break;
                             }
                     }
+                    return true;
                 }
-                return true;
+                return false;
             }
             return first == second;
         }

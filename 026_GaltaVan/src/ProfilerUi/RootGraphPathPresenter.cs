@@ -104,8 +104,6 @@ namespace ProfilerUi
                 RootReferrer rootref1 = rn1.Root;
                 RootReferrer rootref2 = rn2.Root;
 
-                // Roots whose type or flags differ still fall through to return true; only the
-                // switch below can reject a pair.
                 if ( rootref1.RootType == rootref2.RootType &&
                     rootref1.RootFlags == rootref2.RootFlags )
                 {
@@ -121,9 +119,11 @@ namespace ProfilerUi
                         default:
                             break;
                     }
+
+                    return true;
                 }
 
-                return true;
+                return false;
             }
             else
             {
