@@ -63,7 +63,7 @@ namespace MemoryProfilerUi
 
         private void ClosePanel()
         {
-            if( !layout.Panel.IsPinned)
+            if( layout.Panel.IsPinned)
             {
                 // isUpdating stops the layout-changed handler from treating this hide as an
                 // outside change and resetting focus again.

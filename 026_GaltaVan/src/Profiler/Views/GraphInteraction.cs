@@ -64,7 +64,7 @@ namespace Profiler.Views {
 		}
 
 		private void UpdateGrabbedObjectSize() {
-			if (!m_panelManager.h.O) {
+			if (m_panelManager.h.O) {
 				m_updatingGrabbedObjectSize = true;
 				m_panelManager.eW();
 				m_updatingGrabbedObjectSize = false;
