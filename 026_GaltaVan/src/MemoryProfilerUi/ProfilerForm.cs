@@ -73,8 +73,8 @@ namespace MemoryProfilerUi
             this.comparison = presenter.Y;
             this.callStackData = presenter.F;
 
-            // The ViewPresenter is created here, and Dispose calls it unconditionally. A form that
-            // is disposed without being bound would therefore depend on this having run.
+            // The ViewPresenter is created here, so it is null in a form disposed without being
+            // bound.
             this.viewPresenter = new ViewPresenter(M,
                 new ProfilerControls(this.snapshotCombo, this.comparisonSnapshotCombo, this.runtimesButton, this.runtimeSelectionPanel, this.runtimeCombo, this.appDomainCombo,
                         appDomainLabel, this.snapshotSelectionSource));
@@ -149,7 +149,8 @@ namespace MemoryProfilerUi
                 if (this.components != null)
                     this.components.Dispose();
 
-                this.viewPresenter.Dispose();
+                if (this.viewPresenter != null)
+                    this.viewPresenter.Dispose();
 
                 if (this.M != null)
                 {
