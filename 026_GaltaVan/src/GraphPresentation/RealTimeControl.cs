@@ -196,7 +196,7 @@ namespace GraphPresentation
             // Axis values use a thousands-grouped number format.
             PlotValueFormatter formatter = new PlotValueFormatter(plot.gD(), plot, false);
             formatter.C(FormatKind.Number);
-            formatter.F("#,");
+            formatter.F("#,0");
             plot.Bj(formatter, true);
             // Replaces the "123,123,123" placeholder text set in the designer.
             this.ClearLabels();

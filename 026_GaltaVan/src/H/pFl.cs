@@ -256,11 +256,11 @@ namespace H
 
 			InitPlotControl();
 
-			// With the custom format "#,", a trailing comma divides by 1000 before display. For
-			// example, 1,234,567 is drawn on the axis as 1235.
+			// The custom format "#,0" gives grouped integers; for example 1234567 is drawn on the
+			// axis as 1,234,567.
 			i.xl valueAxis = new i.xl(plotControl1.FV(), plotControl1, false);
 			valueAxis.q(global::i.xS.Custom);
-			valueAxis.y("#,");
+			valueAxis.y("#,0");
 			plotControl1.Es(valueAxis, true);
 
 			ClearRealTimeData();

@@ -166,11 +166,11 @@ namespace MemoryProfilerPresenters
             // OnParentChanged and OnParentFontChanged.
             UpdateFonts();
 
-            // Auto scaling with the "#," format divides axis labels by 1,000, so 12,345,678 shows
-            // as 12,346.
+            // Auto scaling with the "#,0" format groups axis labels, so 12345678 shows as
+            // 12,345,678.
             I.PlotSetup setup = new I.PlotSetup(barGraphPlotControl.GetValueAxis(), barGraphPlotControl, false);
             setup.SetScaling(I.AxisScaling.Auto);
-            setup.SetNumberFormat("#,");
+            setup.SetNumberFormat("#,0");
             barGraphPlotControl.ApplySetup(setup, true);
 
             // The designer fills every value label with placeholder text, which is cleared here

@@ -252,7 +252,7 @@ namespace MemoryProfilerUi {
 
             O.Pa viewDataPlugIn = new O.Pa(plotControl.rB(), plotControl, false);
             viewDataPlugIn.y(global::O.Pq.Numeric);
-            viewDataPlugIn.i("#,");
+            viewDataPlugIn.i("#,0");
             plotControl.sq(viewDataPlugIn, true);
 
             // This runs after the extra labels are created, so the designer sample text and the

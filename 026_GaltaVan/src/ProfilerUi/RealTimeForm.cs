@@ -846,7 +846,7 @@ namespace ProfilerUi
 
 			AxisFormatter axisFormatter = new AxisFormatter(plotControl.vc(), plotControl, false);
 			axisFormatter.cD(LabelPlacement.Inside);
-			axisFormatter.cm("#,");
+			axisFormatter.cm("#,0");
 			plotControl.Tu(axisFormatter, true);
 
 			updateStatus();

@@ -117,11 +117,11 @@ namespace S
 
             UpdateFonts();
 
-            // The axis format "#," gives thousands-grouped integers; for example 1234567 is shown
+            // The axis format "#,0" gives thousands-grouped integers; for example 1234567 is shown
             // as "1,234,567".
             tC axisFormat = new tC( plotControl.JU(), plotControl, false );
             axisFormat.j( td.Hr );
-            axisFormat.Wd( "#," );
+            axisFormat.Wd( "#,0" );
 			
             plotControl.Dx( axisFormat, true );
 

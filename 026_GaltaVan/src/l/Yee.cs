@@ -317,7 +317,7 @@ namespace L {
 
         I.Dp dp = new I.Dp(plotControl.IH(), plotControl, false);
         dp.J(I.Dm.Custom);
-        dp.n("#,");
+        dp.n("#,0");
         plotControl.fB(dp, true);
 
         // Clears the designer placeholder text from every value label before real data arrives.

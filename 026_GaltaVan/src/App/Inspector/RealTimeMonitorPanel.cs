@@ -896,7 +896,7 @@ namespace App.Inspector
 			q.PlotFormatter formatter;
 			formatter = new q.PlotFormatter(plotControl.mK(), plotControl, false);
 			formatter.A(q.PlotScaleMode.Auto);
-			formatter.J("#,");
+			formatter.J("#,0");
 			plotControl.om(formatter, true);
 			
 			// Clears the placeholder sample text the designer puts in the value labels, so no

@@ -197,7 +197,7 @@ namespace App.Profiling.Ui
 
 			Plotting.AxisLabelDecoration labels = new Plotting.AxisLabelDecoration(plotControl1.GetLeftAxis(), plotControl1, false);
 			labels.SetAlignment(Plotting.LabelAlignment.Right);
-			labels.SetFormat("#,");
+			labels.SetFormat("#,0");
 			plotControl1.AddDecoration(labels, true);
 
 			// Replaces the designer placeholder text so no false figures show before the first

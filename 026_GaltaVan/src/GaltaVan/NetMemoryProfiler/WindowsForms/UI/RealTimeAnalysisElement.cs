@@ -210,9 +210,8 @@ namespace GaltaVan.NetMemoryProfiler.WindowsForms.UI
 
             ValueAxis valueAxis = new ValueAxis(plotControl.GetValueRange(), plotControl, false);
             valueAxis.SetPosition(AxisPosition.Right);
-            // A trailing comma in a .NET number format divides by 1,000. For example, 2,500,000 is
-            // shown as "2500".
-            valueAxis.SetFormat("#,");
+            // The format "#,0" groups thousands. For example, 2500000 is shown as "2,500,000".
+            valueAxis.SetFormat("#,0");
             plotControl.AddAxis(valueAxis, true);
 
             clearValueLabels();
