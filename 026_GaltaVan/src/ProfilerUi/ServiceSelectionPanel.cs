@@ -242,6 +242,8 @@ namespace ProfilerUi
         private void serviceList_SelectedIndexChanged(object sender, EventArgs e)
         {
             this.N(EventArgs.Empty);
+            if (this.SelectionChanged != null)
+                this.SelectionChanged(this, EventArgs.Empty);
         }
 
         public ProfileConfig ProfileOptions
