@@ -228,6 +228,7 @@ namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
             callStackPresenter.CallStack = null;
             referrersPresenter.SetSelectedInstance( (ResourceInstanceBase) null, ViewModel.OnlyIncludeIdentifiedRoots );
             rootPathBrowser.OriginResourceInstance = ResourceInstanceId.Empty;
+            UpdateNestedInstances( null );
             ViewModel.CreationInfo = "Select an instance to view creation info.";
         }
 
