@@ -63,5 +63,18 @@ namespace GaltaVan.Tests.Presenters
             Assert.Equal(new uint[] { 2, 3 }, paths.Select(p => ((ItemGraphNode<TypeInstanceId>)p[1]).ItemId.ToValue()).OrderBy(v => v));
             Assert.NotSame(paths[0][2], paths[1][2]);
         }
+
+        [Fact]
+        public void RootsOfAnotherKindOrFlagsDoNotMatch()
+        {
+            // The node comparer and the path keys hash roots by type and flags, so such roots must
+            // not be equal either; FindMatchingEntry would else reselect a path with another root.
+            var handle = new RootGraphNode<TypeInstanceId>(new GraphNodeId(1), new GCHandleRootReferrer(Id(100), RootFlags.None, new TypeInstanceId[0]), 1);
+            var pinnedHandle = new RootGraphNode<TypeInstanceId>(new GraphNodeId(2), new GCHandleRootReferrer(Id(100), RootFlags.Pinning, new TypeInstanceId[0]), 1);
+            var staticField = new RootGraphNode<TypeInstanceId>(new GraphNodeId(3), new StaticRootReferrer(null, new TypeInstanceId[0]), 1);
+
+            Assert.False(GaltaVan.NetMemProfiler.Presenters.InstanceRootGraphListPresenter.RootsMatch(handle, pinnedHandle));
+            Assert.False(GaltaVan.NetMemProfiler.Presenters.InstanceRootGraphListPresenter.RootsMatch(handle, staticField));
+        }
     }
 }
