@@ -6,8 +6,7 @@ using System.Windows.Forms;
 namespace ProfilerUi {
 	public class PropertyGridView : DevExpress.XtraEditors.XtraUserControl {
 		/// <summary>
-		/// Grid that fills the whole control; it starts out showing its own properties, because it
-		/// is set as its own selected object.
+		/// Grid that fills the whole control; it starts out showing nothing.
 		/// </summary>
 		private System.Windows.Forms.PropertyGrid pg;
 		/// <summary> 
@@ -51,7 +50,7 @@ namespace ProfilerUi {
             this.pg.Location = new System.Drawing.Point(0, 0);
             this.pg.Name = "pg";
             this.pg.PropertySort = System.Windows.Forms.PropertySort.Alphabetical;
-            this.pg.SelectedObject = this.pg;
+            this.pg.SelectedObject = null;
             this.pg.Size = new System.Drawing.Size(230, 346);
             this.pg.TabIndex = 0;
             this.pg.Text = "propertyGrid1";
