@@ -586,6 +586,7 @@ namespace GaltaVan.NetMemProfiler.Settings
 
 			// This must run after the data source is set, because the selected item and the panel
 			// both depend on the new start info.
+			UpdateProcessTypeItems();
 			UpdateSelectedItem();
 			UpdateState();
 		}
