@@ -326,6 +326,7 @@ namespace ProfilerUi
 				}
 			}
 
+			InitializeProfilingTypes();
 			UpdateProfilingType();
 			UpdateEnabledState();
 		}
