@@ -27,6 +27,8 @@ namespace ProfilerUi {
             // the base constructor finishes, or binding has no source.
             txtRTMaxCol.DataBindings.Add("EditValue", this.settingsProxy, "MaxCollectedMemory");
             txtRTMaxUncol.DataBindings.Add("EditValue", this.settingsProxy, "MaxUncollectedMemory");
+            txtRTMaxCol.TextChanged += new EventHandler(textBox1_TextChanged);
+            txtRTMaxUncol.TextChanged += new EventHandler(textBox1_TextChanged);
 		}
 
         protected override void ControlDataChanged()
