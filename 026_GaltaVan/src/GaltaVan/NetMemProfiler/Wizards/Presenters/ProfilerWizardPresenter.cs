@@ -556,6 +556,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.Presenters
                     }
 					else
 				    {
+                        settings.ProfilingLevel = profilingLevelPage.ProfilingLevel;
                         settings.EnableAllocationCallStacks = callStacksPage.EnableCallStacks;
                         settings.InstanceTracking = instanceTrackingPage.InstanceTracking;
                         settings.EnableDisposeTracker = disposeTrackerPage.EnableDisposeTracker;
