@@ -605,6 +605,7 @@ namespace MemoryProfilerUi
                         }
                         else
                         {
+                            retVal.ProfilingLevel = sessionOptionsPage.ProfilingLevel;
                             retVal.EnableAllocationCallStacks = 
                                 allocationPage.CollectCallStacks;
 
