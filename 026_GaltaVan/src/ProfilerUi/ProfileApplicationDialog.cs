@@ -528,6 +528,7 @@ namespace ProfilerUi
                         // are never shown for a preset.
                         if (this.profilingLevelPage.ProfilingLevel == ProfilingLevel.Custom)
                         {
+                            settings.ProfilingLevel = this.profilingLevelPage.ProfilingLevel;
                             settings.EnableAllocationCallStacks = this.allocationPage.EnableAllocationCallStacks;
                             settings.InstanceTracking = this.instanceTrackingPage.InstanceTracking;
                             settings.EnableDisposeTracker = this.disposeTrackingPage.EnableDisposeTracker;
