@@ -300,6 +300,7 @@ namespace App.MemoryComparison
 			{
 				if (this.m_SummaryPage != null)
 				{
+					this.m_SummaryPage.Controls.Remove(this.m_SummaryPageBinder.Control);
 					removedPages.Add(this.m_SummaryPage);
 				}
 				this.m_SummaryPage = null;
