@@ -366,7 +366,10 @@ namespace MemoryProfilerUi
                 tabControl.Visible = true;
 
                 foreach (Control c in removedTabs)
+                {
+                    c.Controls.Clear();
                     c.Dispose();
+                }
             }
             // currentTabs is never empty, because Overview, Class details and the instance page
             // are always added. So index 0 is a valid fallback when the previously selected page
