@@ -398,6 +398,7 @@ namespace App.Memory.Presenters {
                 tabControl.ResumeLayout();
                 tabControl.Visible = true;
                 foreach (System.Windows.Forms.Control page in removePages) {
+                    page.Controls.Clear();
                     page.Dispose();
                 }
             }
