@@ -1161,7 +1161,7 @@ namespace GaltaVan.UI.Grid {
 
 			RectangleF		invalidateBounds = layoutRectangle;
 
-			if (!invalidateHeaders && gridCore.ShowRowHeader)
+			if (!invalidateHeaders && gridCore.ShowColumnHeader)
 				RectangleUtil.SetTop(ref invalidateBounds,
 					gridContents.ColumnHeaderHeight);
 
@@ -1231,7 +1231,8 @@ namespace GaltaVan.UI.Grid {
 				cachedCells[col] =
 					new CachedCell [gridContents.RowCount];
 
-			screenInterface.Invalidate();
+			if (screenInterface != null)
+				screenInterface.Invalidate();
 		}
 
 
