@@ -3941,6 +3941,7 @@ namespace GaltaVan.UI.Grid {
             }
 
             internal override ElementProperties CreateProperties() {
+                fullHeaderProperties = null;
                 if(headerProperties == null) {
                     if(headerType == _HeaderType.Column) {
                         ColumnProperties cp = Owner.CreateColumnProperties(index);
@@ -3983,8 +3984,6 @@ namespace GaltaVan.UI.Grid {
                     return props.HeaderType;
                 }
                 set {
-                    // HeaderType is not in the base CanChange list, so this setter throws
-                    // ArgumentException from CanChange.
                     VerifyCanChange(GridElementProperty.HeaderType);
                     HeaderProperties p = (HeaderProperties)CreateProperties();
                     if(!p.HasProperty((int)GridElementProperty.HeaderType) || p.HeaderType != value) {
@@ -3997,6 +3996,17 @@ namespace GaltaVan.UI.Grid {
                 get {
                     return new HeaderBorders(this, !CanChange(GridElementProperty.Borders));
                 }
+            }
+
+            /// <summary>
+            /// Adds HeaderType to the base list.
+            /// </summary>
+            public override bool CanChange(GridElementProperty property) {
+                if(property == GridElementProperty.HeaderType) {
+                    return true;
+                }
+
+                return base.CanChange(property);
             }
 
             public override IGridFontInfo Font {
