@@ -2259,6 +2259,7 @@ namespace GaltaVan.UI
 								sum += delta;
 							}
 							m_LeftCol = newCol;
+							top = true;
 							return -sum;
 						}
 						default:
