@@ -1,3 +1,6 @@
+using System;
+using System.Drawing;
+using GaltaVan.Drawing;
 using GaltaVan.UI.Grid;
 using Xunit;
 
@@ -41,6 +44,31 @@ namespace GaltaVan.Tests.UI
 			Assert.Null(core.FocusedCell);
 			Assert.Equal(CellState.Selected, core.GetCellState(0, 2));
 			Assert.Equal(CellState.Normal, core.GetCellState(0, 1));
+		}
+
+		// A viewer whose editor is not an in-place one: BeginEdit cancels the edit at once.
+		class DialogViewer : IGridCellViewer, IGridCellEditor
+		{
+			IGridCell cell;
+			public void Draw(HybridGraphics g, IGridCell cell, RectangleF rect, CellAppearance cellAppearance, HybridBrush selectionBrush, HybridBrush selectionTextBrush) { }
+			public IGridCellEditor GetCellEditor(IGridCell cell) { this.cell = cell; return this; }
+			public IGridCell Cell { get { return cell; } }
+			public bool Modified { get { return false; } }
+			public object CellValue { get { return null; } }
+			public GaltaVan.Util.CellType CellType { get { return GaltaVan.Util.CellType.Unknown; } }
+			public event EventHandler ValueChanged { add { } remove { } }
+		}
+
+		[Fact]
+		public void AnEditThatWasCancelledAtOnceLeavesNothingToEnd()
+		{
+			GridContents contents;
+			GridEditorCore core = NewCore(out contents);
+			contents.Rows[0].Cells.Viewer = new DialogViewer();
+
+			core.BeginEdit(new GridArea(core), contents.Cells[0, 0], null);
+			core.EndEdit();
+			core.CancelEdit();
 		}
 	}
 }
