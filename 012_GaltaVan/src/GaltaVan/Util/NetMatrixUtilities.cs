@@ -239,10 +239,11 @@ namespace GaltaVan.Util
                 // Use row indirect addressing in decompose:
                 double pivel = matrix[rowPivot[k], k];
 
-                // With ignoreSingularities, a zero pivot still divides below and gives infinities
-                // or NaN in those rows.
                 if( pivel == 0 && !ignoreSingularities ) {
                     return false; // Matrix is singular
+                }
+                if( pivel == 0 ) {
+                    continue;
                 }
 
                 for( i = k + 1; i < size; i++ ) {
