@@ -96,6 +96,7 @@ namespace GaltaVan.Util.StdMath
 				while(true)
 				{
 					optimizer.iterate( parameters );
+					System.Threading.Thread.Sleep( 0 );
 				}
 			}
 			catch( System.Threading.ThreadInterruptedException )
