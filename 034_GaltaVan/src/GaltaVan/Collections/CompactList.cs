@@ -26,14 +26,14 @@ namespace GaltaVan.Collections
         private object theData;
 
         /// <summary>
-        /// A one-item source is stored bare. Any other count goes through ArrayUtilities.GetArray,
-        /// and a null source gives an empty list.
+        /// A one-item source is stored bare unless the item is null. Any other source goes through
+        /// ArrayUtilities.GetArray, and a null source gives an empty list.
         /// </summary>
         public CompactList(IList<T> data)
         {
             if (data != null)
             {
-                if( data.Count == 1)
+                if( data.Count == 1 && data[0] != null)
                 {
                     theData = data[0];
                 } else {
