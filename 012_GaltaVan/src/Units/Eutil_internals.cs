@@ -8,14 +8,14 @@ namespace Units
     public partial struct SmallList<T> : System.Collections.Generic.IList<T>
     {
         /// <summary>
-        /// A null list gives an empty SmallList, a one-item list is stored bare, and anything else
-        /// is handed to cS.b.
+        /// A null list gives an empty SmallList, a one-item list is stored bare unless the item is
+        /// null, and anything else is handed to cS.b.
         /// </summary>
         public SmallList(System.Collections.Generic.IList<T> items)
         {
             if (items != null)
             {
-                if (items.Count == 1)
+                if (items.Count == 1 && items[0] != null)
                 {
                     aa = items[0];
                 }

@@ -24,13 +24,14 @@ namespace T
 			if (collection != null)
 			{
 				// A single item is stored unboxed in storage itself, so no array is allocated for
-				// it.
+				// it; a null item is boxed in an array, because null storage means empty.
 				if (collection.Count == 1)
 				{
 					storage = null;
 					IEnumerator<T> enumerator = collection.GetEnumerator();
 					enumerator.MoveNext();
-					storage = enumerator.Current;
+					T item = enumerator.Current;
+					storage = item != null ? (object)item : new T[] { item };
 				}
 				else
 				{
