@@ -173,8 +173,9 @@ namespace GaltaVan.Util
           power = e.power;
         }
 
-        // The first factor's prefix is left out here; callers add it through includePrefix.
-        if( (i > 0) || (power < 0.0) )
+        // A first factor with positive power leaves its prefix out here; callers add it through
+        // includePrefix.
+        if( (i > 0) || (e.power < 0.0) )
         {
           lastPrefix = Prefix.None;
           if( e.prefix != Prefix.Undefined )
@@ -223,7 +224,7 @@ namespace GaltaVan.Util
 
       // Here a prefix is added only when it is not None, whereas the plain-text version tests
       // against Undefined.
-      if( includePrefix && (UnitPrefix != Prefix.None) )
+      if( includePrefix && PrefixPower > 0.0 && (UnitPrefix != Prefix.None) )
         return Prefix.GetStr(UnitPrefix) + rtfSymbol;
 
       return rtfSymbol;
@@ -237,7 +238,7 @@ namespace GaltaVan.Util
         lastSymbolFactors = unitFactors;
       }
 
-      if( includePrefix && UnitPrefix != Prefix.Undefined )
+      if( includePrefix && PrefixPower > 0.0 && UnitPrefix != Prefix.Undefined )
         return Prefix.GetStr(UnitPrefix) + symbol;
 
       return symbol;
@@ -345,7 +346,7 @@ namespace GaltaVan.Util
       {
         if( factors[i].unit.GetSiMultiplier() != 1.0 )
         {
-          nonSiFactors.Add(factors[i]);
+          nonSiFactors.Add(new MultipleUnitFactor(factors[i].unit, factors[i].power, factors[i].prefix));
           siMultiplier = siMultiplier / Math.Pow(factors[i].unit.GetSiMultiplier(), factors[i].power);
           for( int j = 0; j < 9; j++ )
             siPowers[j] -= factors[i].unit.GetUnitFactors()[j] * factors[i].power;
@@ -802,7 +803,8 @@ namespace GaltaVan.Util
           MultipleUnitFactor g = (MultipleUnitFactor)factorList[k];
           if( f.unit == g.unit && f.prefix == g.prefix )
           {
-            f.power += g.power;
+            f = new MultipleUnitFactor(f.unit, f.power + g.power, f.prefix);
+            factorList[j] = f;
             factorList.RemoveAt(k);
             k--;
           }
