@@ -650,31 +650,30 @@ namespace GaltaVan.Util
             switch (precision)
             {
                 case TimeBase.SECONDS:
-                    // The DateTime is rebuilt from the calendar's parts without passing the
-                    // calendar. This is only exact when cal is Gregorian; other calendars' year
-                    // and month numbers would be read as Gregorian.
+                    // The DateTime is rebuilt from the calendar's parts, read back in the same
+                    // calendar.
                     return LocalDateTimeToDouble( new DateTime( cal.GetYear(dt), 
                         cal.GetMonth(dt), cal.GetDayOfMonth(dt),
                         cal.GetHour(dt), cal.GetMinute(dt),
-                        cal.GetSecond(dt), 0));
+                        cal.GetSecond(dt), 0, cal));
                 case TimeBase.MINUTES:
                     return LocalDateTimeToDouble( new DateTime( cal.GetYear(dt), 
                         cal.GetMonth(dt), cal.GetDayOfMonth(dt),
                         cal.GetHour(dt), cal.GetMinute(dt),
-                        0, 0));
+                        0, 0, cal));
                 case TimeBase.HOURS:
                     return LocalDateTimeToDouble( new DateTime( cal.GetYear(dt), 
                         cal.GetMonth(dt), cal.GetDayOfMonth(dt),
-                        cal.GetHour(dt), 0, 0, 0));
+                        cal.GetHour(dt), 0, 0, 0, cal));
                 case TimeBase.DAYS:
                     return LocalDateTimeToDouble( new DateTime( cal.GetYear(dt), 
-                        cal.GetMonth(dt), cal.GetDayOfMonth(dt)));
+                        cal.GetMonth(dt), cal.GetDayOfMonth(dt), cal));
                 case TimeBase.MONTHS:
                     return LocalDateTimeToDouble( new DateTime( cal.GetYear(dt), 
-                        cal.GetMonth(dt), 1));
+                        cal.GetMonth(dt), 1, cal));
                 case TimeBase.YEARS:
                     return LocalDateTimeToDouble( new DateTime ( cal.GetYear(dt), 
-                        1, 1));
+                        1, 1, cal));
                 // Units finer than a second, such as milliseconds, are not supported here and
                 // throw.
                 default:
