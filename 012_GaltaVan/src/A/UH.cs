@@ -157,7 +157,7 @@ namespace A
                 // The first component's prefix is left out here because GetSymbolString adds
                 // UnitPrefix in front of the whole string. An exception is the first component
                 // being divided, since its prefix then belongs inside the denominator.
-                if (index > 0 || power < 0.0)
+                if (index > 0 || component.P < 0.0)
                 {
                     prefix = Prefix.None;
                     if (component.L != Prefix.Undefined)
@@ -203,7 +203,7 @@ namespace A
                 rtfSymbolFactors = unitFactors;
             }
             
-            if (includePrefix && UnitPrefix != Prefix.None)
+            if (includePrefix && PrefixPower > 0 && UnitPrefix != Prefix.None)
                 return Prefix.GetStr(UnitPrefix) + rtfSymbolString;
             else
                 return rtfSymbolString;
@@ -218,7 +218,7 @@ namespace A
             }
             
             // This test is against Undefined, while the rtf version tests against None.
-            if (includePrefix && UnitPrefix != Prefix.Undefined)
+            if (includePrefix && PrefixPower > 0 && UnitPrefix != Prefix.Undefined)
                 return Prefix.GetStr(UnitPrefix) + symbolString;
             else
                 return symbolString;
@@ -311,7 +311,7 @@ namespace A
             {
                 if (components[i].S.GetSiMultiplier() != 1.0)
                 {
-                    list.Add(components[i]);
+                    list.Add(new MH(components[i].S, components[i].P, components[i].L));
                     siMultiplier = siMultiplier / Math.Pow(components[i].S.GetSiMultiplier(), components[i].P);
                     for (int j = 0; j < 9; j++)
                         factors[j] -= components[i].S.LE()[j] * components[i].P;
@@ -326,8 +326,6 @@ namespace A
                     MH second = (MH)list[j];
                     if (first.S == second.S)
                     {
-                        // This modifies the MH instance that is also held in components, so the
-                        // summed power shows up there as well.
                         first.P += second.P;
                         list.RemoveAt(j);
                         j--;
@@ -797,9 +795,8 @@ namespace A
                     MH second = (MH)list[j];
                     if (first.S == second.S && first.L == second.L)
                     {
-                        // The power is added onto the shared MH object, so other holders of the
-                        // same instance see the change.
-                        first.P += second.P;
+                        first = new MH(first.S, first.P + second.P, first.L);
+                        list[i] = first;
                         list.RemoveAt(j);
                         j--;
                     }

@@ -285,7 +285,7 @@ namespace Units
       for (int i = 0; i < j.Length; i++)
         if (j[i].g.t() != 1)
         {
-          al.Add(j[i]);
+          al.Add(new UnitTerm(j[i].g, j[i].F, j[i].q));
           factor = factor / Math.Pow(j[i].g.t(), j[i].F);
           for (int k = 0; k < 9; k++)
             baseElement[k] = baseElement[k] - j[i].g.X()[k] * j[i].F;
@@ -701,7 +701,8 @@ namespace Units
           if (ta.g == tb.g && ta.q == tb.q)
           {
             // This unit already exists
-            ta.F += tb.F;
+            ta = new UnitTerm(ta.g, ta.F + tb.F, ta.q);
+            al[i] = ta;
             al.RemoveAt(n);
             n--;
           }

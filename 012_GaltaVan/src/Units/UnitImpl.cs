@@ -361,7 +361,7 @@ namespace Units
 
 				// The first term carries no prefix here because the compound unit's own prefix is
 				// taken from it and added by the callers.
-				if (i > 0 || exponent < 0 )
+				if (i > 0 || term.exponent < 0 )
 				{
 					prefix = Prefix.NONE;
 					if (term.prefix != Prefix.UNDEFINED)
@@ -418,7 +418,7 @@ namespace Units
 				this.oldformat = format;
 			}
 
-			if (tex && this.UnitPrefix != Prefix.NONE)
+			if (tex && Multiplier > 0 && this.UnitPrefix != Prefix.NONE)
 			{
 				return Prefix.ID(this.UnitPrefix) + this.formatted;
 			}
@@ -434,7 +434,7 @@ namespace Units
 			}
 
             // This compares against UNDEFINED, while GetLatexSymbol compares against NONE.
-            if (tex && this.UnitPrefix != Prefix.UNDEFINED)
+            if (tex && Multiplier > 0 && this.UnitPrefix != Prefix.UNDEFINED)
             {
                 return Prefix.ID(this.UnitPrefix) + this.formattedName;
             }
@@ -565,7 +565,7 @@ namespace Units
 				Unit termUnit = terms[i].unit;
 				if (termUnit.getCoefficient() != 1)
 				{
-					prefixTerms.Add(terms[i]);
+					prefixTerms.Add(new Unit.UnitTerm(terms[i].unit, terms[i].exponent, terms[i].prefix));
 					coefficient = coefficient / Math.Pow(termUnit.getCoefficient(), terms[i].exponent);
 					for (int k = 0; k < 9; ++k)
 					{
@@ -575,7 +575,7 @@ namespace Units
 			}
 
 			// Terms that share the same unit are merged and dropped once their exponent sums to
-			// zero. Because the merge mutates the term objects, the original terms change as well.
+			// zero.
 			for (i = 0; i < prefixTerms.Count-1; ++i)
 			{
 				Unit.UnitTerm term = (Unit.UnitTerm)prefixTerms[i];
@@ -1082,7 +1082,8 @@ namespace Units
 						term.prefix == term2.prefix)
 					{
 						// Same unit, merge exponent
-						term.exponent += term2.exponent;
+						term = new Unit.UnitTerm(term.unit, term.exponent + term2.exponent, term.prefix);
+						newterms[i] = term;
 						newterms.RemoveAt(j);
 						--j;
 					}

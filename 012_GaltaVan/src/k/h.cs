@@ -145,7 +145,7 @@ namespace k {
 		
 				// The first numerator keeps no prefix here because the whole unit's prefix is
 				// written in front of the text by the callers.
-				if (i > 0 || power < 0d) {
+				if (i > 0 || component.F < 0d) {
 					prefix = Prefix.NONE;
 					if (component.x != Prefix.UNDEFINED)
 						prefix = component.x;
@@ -185,7 +185,7 @@ namespace k {
                 this.latexText = this.FormatComponents(true, divisionStyle);
                 this.latexDivisionStyle = divisionStyle;
             }
-            if (withPrefix && this.e != Prefix.NONE) {
+            if (withPrefix && this.ot() > 0d && this.e != Prefix.NONE) {
                 return Prefix.YB(this.e) + this.latexText;
             }
             return this.latexText;
@@ -196,7 +196,7 @@ namespace k {
 				this.plainText = this.FormatComponents(false, divisionStyle);
 				this.plainDivisionStyle = divisionStyle;
 			}
-			if(withPrefix && this.e != Prefix.UNDEFINED)
+			if(withPrefix && this.ot() > 0d && this.e != Prefix.UNDEFINED)
 				return Prefix.YB(this.e) + this.plainText;
 			return this.plainText;
         }
