@@ -47,5 +47,16 @@ namespace GaltaVan.Tests.Foundation
 			var whole = new DateTime(2021, 5, 17, 14, 37, 52);
 			Assert.Equal(whole, TimeConvert.DoubleToLocalDateTime(TimeConvert.LocalDateTimeToDouble(whole)));
 		}
+
+		[Fact]
+		public void TruncationReadsTheFieldsBackInTheGivenCalendar()
+		{
+			var dt = new DateTime(2021, 5, 17, 14, 37, 52);
+			var thai = new ThaiBuddhistCalendar();
+			Assert.Equal(TimeConvert.LocalDateTimeToDouble(new DateTime(2021, 5, 17)),
+				TimeConvert.LocalDateTimeToDouble(dt, TimeBase.DAYS, thai));
+			Assert.Equal(TimeConvert.LocalDateTimeToDouble(new DateTime(2021, 5, 17, 14, 37, 52)),
+				TimeConvert.LocalDateTimeToDouble(dt, TimeBase.SECONDS, thai));
+		}
 	}
 }

@@ -34,5 +34,22 @@ namespace GaltaVan.Tests.Foundation
 			Assert.True(Unit.Create("qq", true, UnitTransform.None).IsUnknown);
 			Assert.Null(Unit.Create(""));
 		}
+
+		[Fact]
+		public void MultiplyingLeavesTheOperandUnchanged()
+		{
+			Unit a = Unit.Create("m*s", false, UnitTransform.None);
+			Unit square = Unit.MultiplyUnits(a, a, UnitTransform.CancelFactors);
+			Assert.Equal("m^2*s^2", square.GetSymbolString(true));
+			Assert.Equal("m*s", a.GetSymbolString(true));
+		}
+
+		[Fact]
+		public void PrefixOfALeadingDivisorIsWrittenOnceWithItsUnit()
+		{
+			Unit perMs = Unit.Create("1/ms", false, UnitTransform.None);
+			Assert.Equal("1/ms", perMs.GetSymbolString(true));
+			Assert.Equal("ms^-1", perMs.GetSymbolString(true, UnitFactors.Default));
+		}
 	}
 }
