@@ -1464,7 +1464,7 @@ namespace ProfilerUi
 						{
 							if(type != null)
 							{
-								return analysis.GetTypeIssues(selectedType);
+								return analysis.GetTypeIssues(type);
 							}							
 							else
 							{
