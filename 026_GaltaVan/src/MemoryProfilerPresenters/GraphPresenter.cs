@@ -885,7 +885,7 @@ namespace MemoryProfilerPresenters
         {
             if ((node.NodeType & GraphElementType.Root) != 0 || inclusion != EdgeInclusion.RootPathOnly)
             {
-                ICollection<GraphEdge<CC>> edges = ((RootGraphBase<CC>)collapsedGraph).GetReferences(node);
+                ICollection<GraphEdge<CC>> edges = ((RootGraphBase<CC>)collapsedGraph).GetReferrers(node);
                 foreach (GraphEdge<CC> edge in edges)
                 {
                     GraphNode<CC> fromNode = edge.FromNode;

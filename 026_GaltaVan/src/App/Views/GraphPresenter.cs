@@ -583,7 +583,7 @@ namespace App.Views
         {
             if ((node.NodeType & Nmp.GraphElementType.ShortestRootPath) != 0 || scope != RootPathScope.ShortestPathOnly)
             {
-                ICollection<GraphEdge<GT>> references = this.graph.GetReferences(node);
+                ICollection<GraphEdge<GT>> references = this.graph.GetReferrers(node);
                 foreach (GraphEdge<GT> edge in references)
                 {
                     GraphNode<GT> source = edge.FromNode;
