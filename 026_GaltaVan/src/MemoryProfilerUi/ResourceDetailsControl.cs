@@ -119,7 +119,7 @@ namespace MemoryProfilerUi {
 						// instance.
 						isAssociatedMemory = memoryInstance.IsNestedMemory || base.t.MV() && ((ResourceInstanceBase)memoryInstance).OuterInstanceId.HasValue;
 					}
-					entries.Add(new InstanceEntry(isNew, callStack.CallContext, instance.InstanceId, instance.WrapperInstances.Count, instance.UnmanagedInstanceId, instance.Size, isAssociatedMemory));
+					entries.Add(new InstanceEntry(isNew, callStack != null ? callStack.CallContext : default(CallContext), instance.InstanceId, instance.WrapperInstances.Count, instance.UnmanagedInstanceId, instance.Size, isAssociatedMemory));
 				}
 				// The Size column is shown for memory resources, or, when base.t.MV() holds, for
 				// resources with an associated size.

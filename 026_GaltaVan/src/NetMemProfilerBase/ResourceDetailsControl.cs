@@ -120,7 +120,7 @@ namespace NetMemProfilerBase
                         isAssociatedMemory = memInstance.IsNestedMemory ||
                                             (HeadQuarters.IsFullMemoryProfiling && memInstance.OuterInstanceId.HasValue);
                     }
-                    entries.Add(new InstanceEntry(instanceIsNew, callStack.CallContext, instance.InstanceId,
+                    entries.Add(new InstanceEntry(instanceIsNew, callStack != null ? callStack.CallContext : default(CallContext), instance.InstanceId,
                                     instance.WrapperInstances.Count,
                                     instance.UnmanagedInstanceId, instance.Size, isAssociatedMemory));
                 }

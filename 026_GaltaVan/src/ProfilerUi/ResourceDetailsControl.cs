@@ -169,7 +169,7 @@ namespace ProfilerUi
                             (this.Options.UseAssociatedMemory() && memInst.OuterInstanceId != null);
                     }
 
-                    filteredInstances.Add(new InstanceEntry(instanceNew, callStack.CallContext,
+                    filteredInstances.Add(new InstanceEntry(instanceNew, callStack != null ? callStack.CallContext : default(CallContext),
                         resourceInstance.InstanceId, resourceInstance.WrapperInstances.Count,
                         resourceInstance.UnmanagedInstanceId, resourceInstance.Size, associatedMemory));
                 }

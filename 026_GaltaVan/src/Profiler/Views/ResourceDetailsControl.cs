@@ -146,7 +146,7 @@ namespace Profiler.Views
                             r.Wy() && 
                                 memInst.OuterInstanceId != null;
                     
-                    instances.Add(new InstanceEntry(isNew, callStack.CallContext, instance.InstanceId, 
+                    instances.Add(new InstanceEntry(isNew, callStack != null ? callStack.CallContext : default(CallContext), instance.InstanceId, 
                         instance.WrapperInstances.Count, instance.UnmanagedInstanceId, instance.Size, isAssociatedMemory));
                 }
                 // The Size column is shown for memory resources, or for resources with an

@@ -114,7 +114,7 @@ namespace App.Profiling.Ui
                     }
 
                     entries.Add(
-                        new InstanceEntry( isNew, newStack.CallContext, r.InstanceId, r.WrapperInstances.Count,
+                        new InstanceEntry( isNew, newStack != null ? newStack.CallContext : default( CallContext ), r.InstanceId, r.WrapperInstances.Count,
                         r.UnmanagedInstanceId, r.Size, isAssociatedMemory ) );
                 }
 

@@ -381,7 +381,7 @@ namespace GaltaVan.NetMemProfiler.Controls
                     if ( memInst != null )
                         isAssocMemory = memInst.IsNestedMemory || (ProfilerProductMode.SizeSupported() && inst.OuterInstanceId.HasValue);
 
-                    entries.Add( new InstanceEntry( isNew, callStack.CallContext, inst.InstanceId, inst.WrapperInstances.Count, inst.UnmanagedInstanceId, inst.Size, isAssocMemory ) );
+                    entries.Add( new InstanceEntry( isNew, callStack != null ? callStack.CallContext : default( CallContext ), inst.InstanceId, inst.WrapperInstances.Count, inst.UnmanagedInstanceId, inst.Size, isAssocMemory ) );
                 }
 
                 showAssocSize = details.Resource.IsMemoryResource || (ProfilerProductMode.SizeSupported() && details.HasAssociatedSize);
