@@ -323,7 +323,7 @@ namespace SharedPresentation
 			if ( DialogResult == DialogResult.OK )
 			{
 				// Only validate when closing
-				for (int i = 0 ; i < rulePanels.Count ; i ++)
+				for (int i = 0 ; i < ruleSet.Count && i < rulePanels.Count ; i ++)
 				{
 					RuleRow panel = (RuleRow)rulePanels[i];
 					if ( ! panel.Validate () )

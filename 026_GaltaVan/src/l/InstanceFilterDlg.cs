@@ -290,8 +290,8 @@ namespace L {
             // Only an OK close is validated; every panel is checked so each one shows its own
             // error icon, and any invalid panel keeps the dialog open.
             if (this.DialogResult == DialogResult.OK ) {
-                // Loops over all of rulePanels, including detached surplus panels.
-                for (int i = 0;i < this.rulePanels.Count;i++) {
+                // Detached surplus panels past the rule count are skipped.
+                for (int i = 0;i < this.m_dataCollectionRules.Count && i < this.rulePanels.Count;i++) {
                     InstanceFilterDlg.RulePanel rulePanel = (InstanceFilterDlg.RulePanel)this.rulePanels[i];
                     if (!rulePanel.Validate()) {
                         e.Cancel = true;

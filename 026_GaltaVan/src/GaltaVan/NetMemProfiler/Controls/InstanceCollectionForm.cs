@@ -326,7 +326,7 @@ namespace GaltaVan.NetMemProfiler.Controls
 			// refreshed.
 			if ( DialogResult == DialogResult.OK )
 			{
-				for( int i = 0; i < rulePanels.Count; i++ )
+				for( int i = 0; i < m_rules.Count && i < rulePanels.Count; i++ )
 				{
 					if ( !((RulePanel)rulePanels[i]).Validate() )
 						e.Cancel = true;
