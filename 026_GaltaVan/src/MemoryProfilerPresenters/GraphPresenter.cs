@@ -1785,10 +1785,8 @@ namespace MemoryProfilerPresenters
                 if (itemNode != null)
                     return CreateItemCaption(itemNode);
                 CombinedGraphNode<CC> combinedNode = node as CombinedGraphNode<CC>;
-                // Single-member combined nodes fall into this branch, but only after the
-                // ItemGraphNode cast above has failed.
                 if (combinedNode != null && combinedNode.NodesCount == 1)
-                    return CreateItemCaption(itemNode);
+                    return CreateItemCaption(combinedNode);
             }
             return null;
         }

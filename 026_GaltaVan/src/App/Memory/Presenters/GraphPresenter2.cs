@@ -2578,9 +2578,8 @@ namespace App.Memory.Presenters
                 else
                 {
                     CombinedGraphNode<De> cgn = graphNode as CombinedGraphNode<De>;
-                    // This passes itemNode, which is null in this branch, to DED.
                     if (cgn != null && cgn.NodesCount == 1)
-                        return DED(itemNode);
+                        return DED(cgn);
                 }
             }
 
