@@ -89,16 +89,19 @@ namespace GaltaVan.Util
 			lock (this)
 			{
 				bool result = true;
-				if(!isSet)
+				int start = Environment.TickCount;
+				while(!isSet)
 				{
-					// A timeout above int.MaxValue milliseconds does not fit the int cast.
-					Monitor.Wait(this, (int) timeout);
-					// Rechecks after waking so that a timeout returns false; the signal is only
-					// consumed when it was actually set.
-					if(!isSet)
+					// Another await may take the signal before this one wakes; then the rest of the
+					// timeout is waited again. Only an expired timeout returns false.
+					long left = timeout - (Environment.TickCount - start);
+					if(timeout >= 0 && left <= 0)
 					{
 						result = false;
+						break;
 					}
+					// A timeout above int.MaxValue milliseconds does not fit the int cast.
+					Monitor.Wait(this, (int) (timeout < 0 ? timeout : left));
 				}
 				if (autoReset && !lastingSet)
 				{
