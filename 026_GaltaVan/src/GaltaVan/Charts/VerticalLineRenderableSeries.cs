@@ -102,13 +102,16 @@ namespace GaltaVan.Charts
 					}
 				}
 
-				// Flushes the pending label and line; with no points this draws "0" at x 0.
-				renderContext.DrawText(new Rect(previousVisibleX - fontHeight, y, fontHeight * 2, characterHeight),
-					color, (float)fontHeight, previousVisibleValue.ToString("N0"),
-					this.FontFamily, this.FontWeight, this.FontStyle);
+				// Flushes the pending label and line when there were any points.
+				if (count > 0)
+				{
+					renderContext.DrawText(new Rect(previousVisibleX - fontHeight, y, fontHeight * 2, characterHeight),
+						color, (float)fontHeight, previousVisibleValue.ToString("N0"),
+						this.FontFamily, this.FontWeight, this.FontStyle);
 
-				renderContext.DrawLine(pen2D, new Point(previousLabelX, y + fontHeight + 2),
-					new Point(previousLabelX, renderHeight));
+					renderContext.DrawLine(pen2D, new Point(previousLabelX, y + fontHeight + 2),
+						new Point(previousLabelX, renderHeight));
+				}
 			}
 		}
 
