@@ -952,6 +952,7 @@ namespace GaltaVan.Core.VisualStudioProfiler
             if (resourceController.ActiveInstance != null)
             {
                 UpdateRootPaths();
+                UpdateRootPathDisplayMode(resourceController.ActiveInstance);
             }
         }
 
