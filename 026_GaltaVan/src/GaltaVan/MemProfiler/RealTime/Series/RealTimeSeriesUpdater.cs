@@ -147,6 +147,18 @@ namespace GaltaVan.MemProfiler.RealTime.Series
             catch (Exception ex)
             {
                 Diagnostics.ExceptionManager.UnexpectedException(ex);
+
+                bool restartUpdater;
+                lock (this.syncRoot)
+                {
+                    this.hasPendingUpdates = this.pendingUpdateSeries.Count > 0;
+                    restartUpdater = this.hasPendingUpdates;
+                }
+
+                if (restartUpdater)
+                {
+                    System.Threading.Tasks.Task.Run(() => this.RunUpdater());
+                }
             }
         }
     }
