@@ -112,6 +112,7 @@ namespace GaltaVan.Mvvm
                 if (frame != null)
                     frame.Continue = false;
             };
+            continueEvent?.Set();
             Dispatcher.PushFrame(frame);
         }
 
