@@ -198,8 +198,9 @@ namespace GaltaVan.Mvvm
         /// <returns>The command data command.</returns>
         public static NewCommandData GetCommandDataCommand(DependencyObject obj)
         {
-            // The property holds an ICommand, but it is cast here to command data.
-            return (NewCommandData)obj.GetValue(CommandDataCommandProperty);
+            // The property holds an ICommand, which is wrapped here in command data.
+            ICommand command = obj.GetValue(CommandDataCommandProperty) as ICommand;
+            return command != null ? new NewCommandData(command) : null;
         }
 
         /// <summary>
@@ -207,7 +208,7 @@ namespace GaltaVan.Mvvm
         /// </summary>
         public static void SetCommandDataCommand(DependencyObject obj, NewCommandData value)
         {
-            obj.SetValue(CommandDataCommandProperty, value);
+            obj.SetValue(CommandDataCommandProperty, value != null ? value.Command : null);
         }
 
         #endregion Methods
