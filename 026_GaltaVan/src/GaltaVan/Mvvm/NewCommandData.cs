@@ -92,27 +92,26 @@ namespace GaltaVan.Mvvm
 
         ///<summary>
         /// Initializes a new <see cref="NewCommandData"/> instance, with the specified command.
-        /// The command parameter is set to the <see cref="NewCommandData"/> instance.
+        /// The command parameter is set to the given value.
         ///</summary>
         /// <param name="command">The command to associated with the <see cref="NewCommandData"/> instance.</param>
-        /// <param name="commandParameter">Not used.</param>
+        /// <param name="commandParameter">The parameter passed to the command.</param>
         public NewCommandData(ICommand command, object commandParameter)
             : this()
         {
             this.Command = command;
-            // The given parameter is ignored and the instance itself becomes the parameter, so a
-            // typed command built by Create receives this object rather than the value passed in.
-            this.CommandParameter = this;
+            // The given parameter is passed to the command, so a typed command built by Create
+            // receives the value passed in.
+            this.CommandParameter = commandParameter;
         }
 
         /// <summary>
         /// Creates a new <see cref="NewCommandData"/> with the specified parameter and delegates. The 
-        /// command parameter will be set to the <see cref="NewCommandData"/>. 
+        /// command parameter will be set to the specified parameter. 
         /// </summary>
         public static NewCommandData Create<T>(T parameter, Action<T> executeMethod, Func<T, bool> canExecuteMethod)
         {
-            // The parameter only picks the generic type T; the value itself is dropped by the
-            // constructor above.
+            // The parameter picks the generic type T and becomes the command parameter.
             return new NewCommandData(new DelegateCommand<T>(executeMethod, canExecuteMethod), parameter);
         }
 
