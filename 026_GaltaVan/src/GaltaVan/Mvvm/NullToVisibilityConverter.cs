@@ -5,8 +5,8 @@ using System.Windows.Data;
 namespace GaltaVan.Mvvm
 {
     /// <summary>
-    /// Non-null maps to Visible; null maps to the configured hidden state. The visibleValue field
-    /// is set but never read by Convert, so ToHiddenInverted behaves exactly like ToHidden.
+    /// Non-null maps to Visible; null maps to the configured hidden state. When visibleValue
+    /// is false the mapping is inverted, so ToHiddenInverted shows only for null.
     /// </summary>
     public class NullToVisibilityConverter : IValueConverter
     {
@@ -22,6 +22,7 @@ namespace GaltaVan.Mvvm
         public NullToVisibilityConverter()
         {
             this.invisibleVisibility = Visibility.Hidden;
+            this.visibleValue = true;
         }
 
         public static readonly NullToVisibilityConverter ToHidden = new NullToVisibilityConverter(Visibility.Hidden);
@@ -36,7 +37,7 @@ namespace GaltaVan.Mvvm
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return value != null ? Visibility.Visible : invisibleVisibility;
+            return (value != null) == visibleValue ? Visibility.Visible : invisibleVisibility;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
