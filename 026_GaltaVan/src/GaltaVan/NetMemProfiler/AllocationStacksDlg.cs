@@ -24,6 +24,7 @@ namespace GaltaVan.NetMemProfiler
         private ComboBox allocationStackDepthCombo;
 
         private System.ComponentModel.IContainer components;
+        private AllocationStacksController controller;
         private Button closeButton;
         private ListNavigator stackNavigator;
 
