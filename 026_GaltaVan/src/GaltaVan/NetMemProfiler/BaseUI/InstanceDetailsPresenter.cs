@@ -10,7 +10,8 @@ namespace GaltaVan.NetMemProfiler.BaseUI {
         /// The old view is always cleared first, so a null instance leaves the details empty.
         /// </summary>
         private void navigator_InstanceSelected( object sender, InstanceSelectedEventArgs e ) {
-            Clear();
+            this.instanceView.Instance = null;
+            this.referencesView.Instance = null;
             if( e.Instance != null ) {
                 ShowInstance( e.Snapshot, e.Instance );
             }
