@@ -179,6 +179,12 @@ namespace GaltaVan.NetMemProfiler.Controls
 
 			try
 			{
+				// The radios show the given settings; a click on them is left as the user made it.
+				if (this.m_settings != null)
+				{
+					this.retrieveFromMicrosoftButton.Checked = this.m_settings.AllowMicrosoftSymbolStore;
+					this.retrieveFromDirectoryButton.Checked = !this.m_settings.AllowMicrosoftSymbolStore;
+				}
 				this.UpdateUI();
 			}
 			finally
