@@ -550,6 +550,7 @@ namespace GaltaVan.NetMemProfiler.Controls
                             baseNode.Tag = new PopulatedNodeData(null, null, fr.AdditionalText);
 
                             PopulateInstanceFieldsInternal(typeInstance, baseNode, rt, fields, rt, false);
+                            return;
                         }
                         else
                         {
