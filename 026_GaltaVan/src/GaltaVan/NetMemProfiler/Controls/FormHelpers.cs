@@ -94,7 +94,8 @@ namespace GaltaVan.NetMemProfiler.Controls
 
                     // Applied even when the screens differ, so a maximized window comes back
                     // maximized on the default bounds.
-                    formIn.WindowState = info.WindowState;
+                    if (info.WindowState != FormWindowState.Minimized)
+                        formIn.WindowState = info.WindowState;
                 }
                 catch
                 {
