@@ -234,7 +234,7 @@ namespace GaltaVan.NetMemProfiler.Controls
 
                     // LParam packs the screen coordinates into one int, which Point(int) splits
                     // into X and Y before they are converted to client coordinates.
-                    Point loc = new Point(m.LParam.ToInt32());
+                    Point loc = new Point(unchecked((int)m.LParam.ToInt64()));
                     loc = this.PointToClient(loc);
                     if (loc.X < padding.Left)
                     {
