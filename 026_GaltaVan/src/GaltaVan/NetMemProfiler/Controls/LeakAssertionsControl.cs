@@ -364,6 +364,7 @@ namespace GaltaVan.NetMemProfiler.Controls
             else
             {
                 this.gridControl1.SetFrames( null, false );
+                this.instancesListView.Items.Clear();
                 // Placeholder text shown when no leak is selected.
                 this.assertionLabel.RTF = "Assertion: \r\nTypes:";
             }
