@@ -98,6 +98,8 @@ namespace GaltaVan.NetMemProfiler.Controls
         /// </summary>
         private static void AddMouseHook(ThreadMouseProc mouseHook)
         {
+            if (m_mouseHooks == null)
+                m_mouseHooks = new List<ThreadMouseProc>();
             m_mouseHooks.Add(mouseHook);
             if (m_mouseHooks.Count == 1)
             {
@@ -111,6 +113,8 @@ namespace GaltaVan.NetMemProfiler.Controls
         /// </summary>
         private static void RemoveMouseHook(ThreadMouseProc mouseHook)
         {
+            if (m_mouseHooks == null)
+                m_mouseHooks = new List<ThreadMouseProc>();
             m_mouseHooks.Remove(mouseHook);
 
             if (m_mouseHooks.Count == 0)
