@@ -730,11 +730,12 @@ namespace GaltaVan.NetMemProfiler.Controls
                 }
             }
 
-            i = 0;
-			foreach (GridColumn col in columns)
-			{
-				col.VisibleIndex = visibleColumnIndices[i++];
-			}
+            GridColumn[] orderedCols = ArrayUtilities.ToArray<GridColumn>(columns);
+            Array.Sort(visibleColumnIndices, orderedCols);
+            for (i = 0; i < orderedCols.Length; i++)
+            {
+                orderedCols[i].VisibleIndex = visibleColumnIndices[i];
+            }
 			}
 			finally
 			{
@@ -1691,8 +1692,8 @@ namespace GaltaVan.NetMemProfiler.Controls
 
         /// <summary>
         /// The columns are snapshotted first because assigning AbsoluteIndex reorders view.Columns.
-        /// Each call puts every column at its collection position, which after a new-format restore
-        /// mirrors the saved order, and then reapplies visibility.
+        /// Each call puts every column at its remembered position, with columns not remembered
+        /// after them in collection order, and then reapplies visibility.
         /// </summary>
         private void UpdateAvailableColumnsVisibility(ColumnView view)
         {
@@ -1703,6 +1704,18 @@ namespace GaltaVan.NetMemProfiler.Controls
             try
             {
                 GridColumn[] columns = ArrayUtilities.ToArray<GridColumn>(view.Columns);
+                List<String> orderedColumns = this.GetViewData(view).m_orderedColumns;
+                if (orderedColumns != null)
+                {
+                    Array.Sort(columns, delegate(GridColumn c1, GridColumn c2)
+                    {
+                        int idx1 = orderedColumns.IndexOf(c1.Name);
+                        int idx2 = orderedColumns.IndexOf(c2.Name);
+                        if (idx1 < 0) idx1 = int.MaxValue;
+                        if (idx2 < 0) idx2 = int.MaxValue;
+                        return idx1 != idx2 ? idx1.CompareTo(idx2) : c1.AbsoluteIndex.CompareTo(c2.AbsoluteIndex);
+                    });
+                }
                 for (int i = 0; i < columns.Length; i++)
                 {
                     columns[i].AbsoluteIndex = i;
@@ -2144,14 +2157,14 @@ namespace GaltaVan.NetMemProfiler.Controls
 								break;
 							default:
                                 if (column.GroupIndex == -1)
-                                    this.m_mainView.ClearSorting();
+                                    ((GridView)sender).ClearSorting();
 								break;
 						}
 						column.SortOrder = sortOrder;
                         this.OnSortingChanged(EventArgs.Empty);
 
 						// Scroll to the top, so that the user sees the values that were just sorted.
-						this.m_mainView.TopRowIndex = 0;
+						((GridView)sender).TopRowIndex = 0;
 						e.Handled = true;
 					}
 				}
