@@ -362,9 +362,9 @@ namespace GaltaVan.NetMemProfiler.Controls
                 stepProgressPanel.Visible = false;
             }
 
-            // Polling continues only while the overall percentage is unknown. Once a percentage is
-            // reported, or progress is null, the timer stops and later updates are not pulled.
-            this.timer.Enabled = progress != null && progress.ProgressPercentage == null;
+            // Polling continues until the operation completes; the completion callback stops the
+            // timer, and progress updates never stop it.
+            this.timer.Enabled = this.timer.Enabled && !this.m_completed;
         }
 
         private void cancelButton_Click(object sender, EventArgs e)
