@@ -164,7 +164,7 @@ namespace GaltaVan.NetMemProfiler.Controls
             m_currPages = pages;
 
             // Update the tree view controls.
-            m_activePage = null;
+            m_activePage = selectedPage;
             UpdateTreeView();
 
             if (selectedPage == null)
