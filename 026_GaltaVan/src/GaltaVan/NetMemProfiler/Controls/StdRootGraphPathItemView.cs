@@ -161,9 +161,9 @@ namespace GaltaVan.NetMemProfiler.Controls
             if (keepSelectedItems)
             {
                 m_rootPathsGrid.GridView.FocusedRowHandle = focusRow;
-                // Rows are reselected only when the first selected row differs from the focused
-                // row; restoring focus covers that case.
-                if (!(selectedRows.Length == 0 || selectedRows[0] == focusRow))
+                // Rows are reselected unless the only selected row is the focused row; restoring
+                // focus covers that case.
+                if (!(selectedRows.Length == 0 || (selectedRows.Length == 1 && selectedRows[0] == focusRow)))
                 {
                     foreach (int rowHandle in selectedRows)
                     {
