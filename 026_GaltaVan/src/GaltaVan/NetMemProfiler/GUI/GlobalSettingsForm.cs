@@ -359,6 +359,7 @@ namespace GaltaVan.NetMemProfiler.GUI
         {
             // Help is shown only when the application has a help provider; otherwise clicking the
             // link does nothing.
+            e.Handled = true;
             if (GUIApplication.App.HelpProvider != null)
             {
                 GUIApplication.App.HelpProvider.ShowHelpTopic("GaltaVan.NetMemProfiler.ProfilingLevelsSettings");
