@@ -23,7 +23,7 @@ namespace GaltaVan.NetMemProfiler {
 
         public void SetImmediate(SubRootGraph<TID> subGraph, GraphNode<TID> node, bool highlight) {
             highlightGraph = subGraph;
-            inHighlight = false;
+            inHighlight = highlight;
 
             // SetHighlightNode runs before the rebuild so the new diagram is built against the
             // sub-graph just stored.
@@ -67,7 +67,7 @@ namespace GaltaVan.NetMemProfiler {
 
         public void SetDeferred(SubRootGraph<TID> subGraph, GraphNode<TID> node, bool[] flags) {
             highlightGraph = subGraph;
-            // Set to true here, unlike SetImmediate, so a later ApplyHighlight adds the group.
+            // Always set to true here, so a later ApplyHighlight adds the group.
             inHighlight = true;
 
             graphMgr.extendedModel.Lock();
@@ -165,10 +165,10 @@ namespace GaltaVan.NetMemProfiler {
             this.pendingModel = null;
             this.pendingHighlightGraph = null;
 
-            if (highlightGraph != null) {
-                // Nodes and edges share this one list, which the paint methods search for both.
-                highlightHighlightedNodes.Clear();
+            // Nodes and edges share this one list, which the paint methods search for both.
+            highlightHighlightedNodes.Clear();
 
+            if (highlightGraph != null) {
                 foreach (GraphNode<TID> node in highlightGraph.Nodes) {
                     CollapsedGraphNode plotNode = graphMgr.GetCollapsedGraphNodeOrRoot(node, true);
                     if (plotNode != null) {
