@@ -81,7 +81,15 @@ namespace GaltaVan.NetMemProfiler
                     mDataAccessLibrarySettings = value;
                     // Rebinds the text boxes to the new settings object before the radios are
                     // refreshed from it.
-                    settingsDataSource.Data = mDataAccessLibrarySettings;
+                    this.updatingControls++;
+                    try
+                    {
+                        settingsDataSource.Data = mDataAccessLibrarySettings;
+                    }
+                    finally
+                    {
+                        this.updatingControls--;
+                    }
                     UpdateControlsFromProperties();
                 }
             }
@@ -664,12 +672,15 @@ namespace GaltaVan.NetMemProfiler
         }
 
         /// <summary>
-        /// This runs on every radio toggle and text change. Validation here passes showErrors as
+        /// This runs on every radio toggle and text change made by the user, not while the dialog
+        /// updates its own controls. Validation here passes showErrors as
         /// false, so it can only clear error marks that OK has set; new errors appear only when OK
         /// is pressed.
         /// </summary>
         private void RadioEdit_CheckedChanged(object sender, EventArgs e)
         {
+            if (this.updatingControls > 0)
+                return;
             UpdateStorageFromControls();
             UpdateControlStates();
             // The result is ignored on purpose: this call only removes stale error marks once the
