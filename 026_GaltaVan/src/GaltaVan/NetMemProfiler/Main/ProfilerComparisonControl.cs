@@ -311,6 +311,7 @@ namespace GaltaVan.NetMemProfiler.Main
                 {
                     // Pages are only queued here. They are disposed after the tab control has been
                     // repopulated, so a page is never disposed while still hosted.
+                    this.profileViewTabPage.Controls.Remove(_profilerView.View);
                     controlsToRemove.Add(this.profileViewTabPage);
                 }
                 profileViewTabPage = null;
@@ -332,6 +333,7 @@ namespace GaltaVan.NetMemProfiler.Main
             {
                 if (realTimeTabPage != null)
                 {
+                    this.realTimeTabPage.Controls.Remove(_realTimeView.View);
                     controlsToRemove.Add(this.realTimeTabPage);
                 }
                 realTimeTabPage = null;
