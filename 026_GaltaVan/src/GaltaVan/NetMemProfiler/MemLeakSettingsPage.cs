@@ -94,6 +94,8 @@ namespace GaltaVan.NetMemProfiler
 
             if (EditSettings != null)
             {
+                // Checking the radio loads the settings; it is no edit of the page.
+                BeginUIUpdate();
                 switch(EditSettings.MemLeakAction)
                 {
                     case MemoryLeakAction.AskUser:
@@ -108,6 +110,7 @@ namespace GaltaVan.NetMemProfiler
                         throw new InvalidOperationException(
                             "Unexpected MemoryLeakAction");
                 }
+                EndUIUpdate();
                     
             }
         }
@@ -130,7 +133,10 @@ namespace GaltaVan.NetMemProfiler
                 // only the checked button writes the action.
                 var val = ctrl.EditValue as MemoryLeakAction?;
                 if (val != null)
+                {
                     EditSettings.MemLeakAction = (MemoryLeakAction) val;
+                    SettingsFieldChanged();
+                }
             }
         }
 
