@@ -253,6 +253,11 @@ namespace GaltaVan.NetMemProfiler.Mvvm
             }
             else
             {
+                if (!opCloned)
+                {
+                    baseOp = CriteriaOperator.Clone(baseOp);
+                    opCloned = true;
+                }
                 GroupOperator grpOp = baseOp as GroupOperator;
                 if (grpOp == null || grpOp.OperatorType != GroupOperatorType.And)
                 {
@@ -275,6 +280,11 @@ namespace GaltaVan.NetMemProfiler.Mvvm
                 return;
             }
 
+            if (!opCloned)
+            {
+                baseOp = CriteriaOperator.Clone(baseOp);
+                opCloned = true;
+            }
             GroupOperator grpOp = baseOp as GroupOperator;
             if (grpOp == null || grpOp.OperatorType != GroupOperatorType.And)
             {
