@@ -570,7 +570,10 @@ namespace GaltaVan.NetMemProfiler
                 return;
 
             if( this.viewHandler.SelectedInstance != null )
+            {
                 UpdateCreationInstancePaths();
+                UpdateWrapperInstances( this.viewHandler.SelectedInstance );
+            }
         }
 
         private DevExpress.XtraGrid.Columns.GridColumn gcIsAssociatedMemory;

@@ -442,9 +442,8 @@ namespace GaltaVan.NetMemProfiler
 
             if( instance != null )
             {
-                // Root paths are always requested here with fixed flags and do not read the
-                // identified-roots check box, even though the box's change handler calls this
-                // method.
+                // Root paths are requested with fixed flags; the identified-roots check box filters
+                // the wrapper instances, which its change handler refreshes too.
                 this.rootPaths = InstanceManager.GetRootPaths( instance.InstanceId, false, true );
             }
             else
@@ -470,6 +469,8 @@ namespace GaltaVan.NetMemProfiler
             this.rootPaths = null;
             instanceCreationWhenExecuting.UpdateRootPaths( rootPaths, null, TypeInstanceId.Empty );
             InitCreationFunction( null, null );
+            UpdateWrapperInstances( null );
+            UpdateRelatedInstances( null );
         }
 
         private void UpdateRelatedInstances( ResourceTracker.ResourceInstanceBase instance )
