@@ -104,7 +104,7 @@ namespace GaltaVan.NetMemProfiler.Options
 			    // Source location, inlined methods and method arguments all depend on native stack
 			    // walking being on.
 			    bool nativeWalkEnabled = m_Session.PerformNativeStackWalk;
-			    m_View.NativeStackWalkEnabled = nativeWalkEnabled;
+			    m_View.NativeStackWalkEnabled = true;
 			    m_View.SourceLocationEnabled = nativeWalkEnabled;
 			    m_View.InlineMethodsEnabled = nativeWalkEnabled;
 			    m_View.MethodArgumentsEnabled = nativeWalkEnabled;
