@@ -257,7 +257,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     frameList[i - skipItems] = stackFrame;
                 }
 
-                if (this.m_callStack.IsPartial)
+                if (this.m_callStack.IsPartial && count > 0)
                 {
                     frameList[count - 1] = new CallStackFrameItem(viewModel, null, Properties.Resources.TruncatedStackItem, null, false, false);
                 }
