@@ -1153,7 +1153,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
             var op = Comparison.GetFunctionDetailsAsync(m_currentFilter, this.PresenterSettings.AssociateMemory, callStackPredicate);
             m_activeFunctionDetailsOp = op;
-            this.m_detailsProgressPresenter.ActiveOperation = op;
+            if (this.m_detailsProgressPresenter != null)
+                this.m_detailsProgressPresenter.ActiveOperation = op;
             op.GetResult((res) =>
             {
                 this.activeFunctionDetailsOp_Completed(null, res);
