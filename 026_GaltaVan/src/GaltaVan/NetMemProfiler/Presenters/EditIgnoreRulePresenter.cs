@@ -474,19 +474,21 @@ namespace GaltaVan.NetMemProfiler.Presenters
             {
                 bool gotCallStackMethod;
 
-                // Any option other than IgnoreForCallStack is handled as contained methods.
-                if (this.editSettings.IgnoreAllocationOption == IgnoreAllocationOption.IgnoreForCallStack)
-                {
-                    gotCallStackMethod = this.callStackMethods.Count == 1 || this.editSettings.IgnoreAllocationMethods.Count > 0;
-                }
-                else // IgnoreForContainedMethods
+                // Call stack and contained methods options use the selected stack frames; any
+                // other option uses the allocation methods.
+                if (this.editSettings.IgnoreAllocationOption == IgnoreAllocationOption.IgnoreForCallStack
+                    || this.editSettings.IgnoreAllocationOption == IgnoreAllocationOption.IgnoreForContainedMethods)
                 {
                     gotCallStackMethod = this.editSettings.IgnoreCallStackMethods.Count > 0;
+                }
+                else // Allocation methods
+                {
+                    gotCallStackMethod = this.callStackMethods.Count == 1 || this.editSettings.IgnoreAllocationMethods.Count > 0;
                 }
 
                 if (this.editSettings.IgnoreForAllocation && !gotCallStackMethod)
                 {
-                    if (this.editSettings.IgnoreAllocationOption == IgnoreAllocationOption.IgnoreForCallStack)
+                    if (this.editSettings.IgnoreAllocationOption == IgnoreAllocationOption.IgnoreForMethod)
                     {
                         if (errorsBuilder.Length > 0)
                             errorsBuilder.Append(Environment.NewLine);
