@@ -19,8 +19,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
         /// </summary>
         private static IList EmptyData = new object[0];
         /// <summary>
-        /// The data may hold more items than nEntries; Count reports nEntries, but the enumerator,
-        /// CopyTo and the indexer work on all of data.
+        /// The data may hold more items than nEntries; Count, the enumerator and CopyTo work on
+        /// nEntries items, but the indexer works on all of data.
         /// </summary>
         private IList data;
         private int nEntries;
@@ -404,7 +404,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         public void CopyTo(System.Array array, int index)
         {
-            data.CopyTo(array, index);
+            data.Cast<object>().Take(nEntries).ToArray().CopyTo(array, index);
         }
 
         Object ICollection.SyncRoot
@@ -416,7 +416,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         public IEnumerator GetEnumerator()
         {
-            return data.GetEnumerator();
+            return data.Cast<object>().Take(nEntries).GetEnumerator();
         }
 
         public bool SupportsChangeNotification
@@ -530,8 +530,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         public void CopyTo(T[] array, int arrayIndex)
         {
-            // This copies every item in data, not just Count items, so the target array must be
-            // long enough for all of them.
+            // This copies the first Count items in data, so the target array must be long enough
+            // for them.
             base.CopyTo(array, arrayIndex);
         }
 
@@ -556,8 +556,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         public new IEnumerator<T> GetEnumerator()
         {
-            // Going through the non-generic enumerator goes over the underlying data, which can
-            // hold more items than Count.
+            // Going through the non-generic enumerator goes over the first Count items of the
+            // underlying data.
             foreach (var item in (IEnumerable)this)
                 yield return (T)item;
         }
