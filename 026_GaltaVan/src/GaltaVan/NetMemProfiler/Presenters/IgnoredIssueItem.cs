@@ -47,8 +47,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
 			{
 				if (value != IgnoredIssue.IsRuntimeIssue)
 				{
-					// Uses m_issue.IssueId, so this needs a known issue when the value changes.
-					IgnoredIssue newIgnoredIssue = new IgnoredIssue(m_issue.IssueId,
+					// Uses the stored issue id, so this also works for an unknown issue.
+					IgnoredIssue newIgnoredIssue = new IgnoredIssue(IgnoredIssue.IssueId,
 						IgnoredIssue.Criterias, value);
 
 					this.Value = newIgnoredIssue;
