@@ -73,8 +73,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
                 this.UpdateInstanceList(memLeak.GetInstances());
 
-                // Items are appended to the existing collection, so the rows of the leak shown
-                // before stay unless something else clears them.
+                // The existing rows are cleared first, so only the rows of the leak shown now
+                // remain.
+                viewModel.AssertionItems.Clear();
                 viewModel.AssertionItems.AddRange(this.GenerateAssertionItems(memLeak));
 
                 ComparedInstanceSetCallStack[] allocationCallStacks = memLeak.GetAllocationCallStacks(this.Process);
@@ -149,6 +150,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 }
             }
 
+            viewModel.InstancesList.Clear();
             viewModel.InstancesList.AddRange(instanceItems);
         }
 
