@@ -909,7 +909,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             {
                 foreach (ProjectTreeItem node in nodes)
                 {
-                    SnapshotHeader snapshot = node.Data as SnapshotHeader;
+                    ProcessSnapshotHeader snapshot = node.Data as ProcessSnapshotHeader;
                     node.IsPrimarySnapshot = comparison != null && comparison.PrimarySnapshot.Equals(snapshot);
                     node.IsComparisonSnapshot = comparison != null && comparison.ComparisonSnapshot.Equals(snapshot);
                 }
