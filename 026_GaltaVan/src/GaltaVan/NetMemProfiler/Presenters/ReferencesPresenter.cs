@@ -199,6 +199,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
                     List<TypeInstanceId> refIds = new List<TypeInstanceId>();
                     Dictionary<TypeInstanceId, StructuredField[]> uniqueRefIds = new Dictionary<TypeInstanceId, StructuredField[]>();
+                    bool refsTruncated = false;
                     if (!instance.ManagedType.IsGCHandlePseudoType)
                     {
                         await Task.Run(() =>
@@ -209,6 +210,13 @@ namespace GaltaVan.NetMemProfiler.Presenters
                             foreach (TypeInstanceAndField refTypeId in instance.EnumReferences(
                                 ReferencesOption.Default))
                             {
+                                if (uniqueRefIds.Count >= MaxReferences
+                                    && handledInstanceExists)
+                                {
+                                    refsTruncated = true;
+                                    break;
+                                }
+
                                 TypeInstance? refInstance = this.Comparison.GetTypeInstance(refTypeId.ToInstanceId);
                                 StructuredField? referenceField = refTypeId.Field;
 
@@ -254,12 +262,12 @@ namespace GaltaVan.NetMemProfiler.Presenters
                                                 refIds.Add(refInstanceId);
                                             }
                                         }
+                                        else
+                                        {
+                                            refsTruncated = true;
+                                        }
                                     }
                                 }
-
-                                if (uniqueRefIds.Count >= MaxReferences
-                                    && handledInstanceExists)
-                                    break;
                             }
                         });
                     }
@@ -335,7 +343,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                             FieldViewsCommon.GetFieldsImage(referenceFields, this.NameProvider)));
 
                     }
-                    if (truncated || truncated)
+                    if (truncated || refsTruncated)
                     {
                         childNodes.Add(new ReferencesNode(this, Properties.Resources.TruncatedRootPathItem));
                     }
