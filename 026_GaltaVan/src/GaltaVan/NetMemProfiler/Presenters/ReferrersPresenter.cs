@@ -78,9 +78,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
         {
             if (e.Command == ProfilerUICommands.BrowseItem)
             {
-                // Root referrer rows leave the command disabled, though other handlers may still
-                // decide.
-                if(this.UI.SelectedItem != null && !this.UI.SelectedItem.IsRootReference)
+                // Root referrer rows other than identified GC handles leave the command disabled,
+                // though other handlers may still decide.
+                if(this.UI.SelectedItem != null && (!this.UI.SelectedItem.IsRootReference ||
+                    (this.UI.SelectedItem.RootReference is GCHandleRootReferrer &&
+                    this.Settings.EnableGCHandleIdentification)))
                     e.CommandUpdater.enable();
                 e.Handled = true;
             }
