@@ -239,9 +239,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 }
                 else if (issueLink is IssueDetailsLink)
                 {
-                    // FilterDefinition is dereferenced here without a null check, unlike in the
-                    // click handler.
-                    return new IssueLinkInformation(((IssueDetailsLink)issueLink).FilterDefinition.Name);
+                    // A details link without a filter definition falls back to the generic details
+                    // text.
+                    return new IssueLinkInformation(((IssueDetailsLink)issueLink).FilterDefinition?.Name ?? "Show details");
                 }
                 else
                 {
