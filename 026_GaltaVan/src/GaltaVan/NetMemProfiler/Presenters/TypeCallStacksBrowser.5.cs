@@ -7,7 +7,7 @@ using System.Collections.ObjectModel;
 
 namespace GaltaVan.NetMemProfiler.Presenters
 {
-    public class TypeCallStacksBrowser : CallStacksBrowserBase, AppServices.ICallStacksBrowser, AppServices.IEntryList<ComparedInstanceSetCallStack>, AppServices.IAsyncEntrySource<ComparedInstanceSetCallStack>, AppServices.IPresenter, IDisposable
+    public partial class TypeCallStacksBrowser : CallStacksBrowserBase, AppServices.ICallStacksBrowser, AppServices.IEntryList<ComparedInstanceSetCallStack>, AppServices.IAsyncEntrySource<ComparedInstanceSetCallStack>, AppServices.IPresenter, IDisposable
     {
         internal TypeCallStacksBrowser(MainPresenter mainPresenter, BrowserView browserView, IInfoDisplay progressView)
             : base(mainPresenter, browserView, progressView)
