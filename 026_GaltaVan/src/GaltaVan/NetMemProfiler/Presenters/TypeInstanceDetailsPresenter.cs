@@ -733,13 +733,14 @@ namespace GaltaVan.NetMemProfiler.Presenters
         {
             SP::TypeInstance instance = this.SelectedInstance;
 
-            // The animation handler is removed here, but m_waitingForAnimationFinshed is not
-            // reset. A later AnimationFinished is therefore not delivered to this presenter unless
+            // The animation handler is removed here and m_waitingForAnimationFinshed is reset. A
+            // later AnimationFinished is therefore not delivered to this presenter unless
             // WaitForAnimationFinished subscribes again.
             this.CancelHeldInstancesCalculation();
             if (this.m_waitingForAnimationFinshed)
             {
                 this.m_instanceGraphPresenter.AnimationController.AnimationFinished -= animationController_AnimationFinished;
+                this.m_waitingForAnimationFinshed = false;
             }
 
             m_pendingReferencesSyncInstance = null;
@@ -854,6 +855,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 this.m_sizeWithChildrenOp.Cancel();
                 this.m_sizeWithChildrenOp = null;
             }
+            else if (this.m_reachableInstances != null)
+            {
+                this.m_reachableInstances.Dispose();
+            }
+            this.m_reachableInstances = null;
         }
 
         private void OnSelectedTypeChanged(EventArgs e)
@@ -967,6 +973,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
             if (instanceChanged || navigationInstancesChanged)
             {
+                UpdateSelectedInstance();
                 this.RaiseEvent(this.SelectedInstanceChanged, new NavigationSelectionChangedEventArgs(navigationInstancesChanged));
             }
         }
