@@ -223,7 +223,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
             if (selectedInstances.Length == 1)
             {
                 TypeInstance instance = Comparison.GetTypeInstance(selectedInstances[0].InstanceId);
-                MainPresenter.ShowType(instance.ManagedType, true, true);
+                if (instance != null)
+                    MainPresenter.ShowType(instance.ManagedType, true, true);
             }
             e.Handled = true;
         }
