@@ -306,11 +306,14 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 int iTarget = (int)nEntries - 1;
                 switch( rootPath.Truncated )
                 {
-                    // A path cut short by depth, path count or a cycle gets one extra slot at the
-                    // end for its root referrer.
+                    case RootPathTrunc.AtRoot:
+                        break;
+                    // Every other path, truncated or not, gets one extra slot at the end for its
+                    // root referrer.
                     case RootPathTrunc.DepthExceeded:
                     case RootPathTrunc.PathExceeded:
                     case RootPathTrunc.BreakCycles:
+                    default:
                         ++nEntries;
                         break;
                 }
@@ -337,7 +340,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
                 // When the path is cut for the referrer, there is no extra slot. The last stored
                 // entry stays at the end and no root row is added.
-                if (rootPath.Truncated != RootPathTrunc.RefererExceeded)
+                if (rootPath.Truncated != RootPathTrunc.AtRoot)
                 {
                     if (rootPath.RootReferrer != null)
                     {
