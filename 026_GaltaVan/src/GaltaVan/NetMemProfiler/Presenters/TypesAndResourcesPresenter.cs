@@ -48,11 +48,10 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         private void UpdateAvailableFilters()
         {
-            // Single snapshot and real-time views always get the single snapshot filters, so the
-            // real-time choices on this line and the memory leak one below only take effect for a
-            // comparison of two snapshots.
+            // Single snapshot views always get the single snapshot filters; real-time views and
+            // comparisons get the real-time or comparison filters, or the memory leak ones below.
             EntriesFilter[] filters = IsRealTime ? _realTimeFilters : _comparisonFilters;
-            bool isSingleSnapshotView = IsSingleSnapshot || IsRealTime;
+            bool isSingleSnapshotView = IsSingleSnapshot && !IsRealTime;
             if (isSingleSnapshotView)
             {
                 filters = _singleSnapshotFilters;
