@@ -67,6 +67,7 @@ namespace GaltaVan.NetMemProfiler
             if (!m_workCompleted)
             {
                 WaitUntilCompleted(cancelBehavior);
+                m_workCompleted = asyncOp.IsCompleted;
             }
             // The error is read only after the wait, when the result is final.
             m_error = asyncOp.AsyncResult.Error;
@@ -113,6 +114,7 @@ namespace GaltaVan.NetMemProfiler
             if (!m_workCompleted)
             {
                 await WaitUntilCompletedAsync(cancelBehavior);
+                m_workCompleted = asyncOp.IsCompleted;
             }
             m_error = asyncOp.AsyncResult.Error;
 
