@@ -66,6 +66,7 @@ namespace GaltaVan.NetMemProfiler
                     m_application.DialogServices.ShowDialog("Please wait...", window);
                 });
 
+            thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             
             // Returns once the operation completes; the interface is then refreshed because it may
