@@ -331,10 +331,10 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
             InitBufferData();
             this.lastUpdateDeltaCount = 0;
             this.lastUpdateAveragingReportCount = 0;
-            UpdateEntryProvider();
-            InitRealTimeList();
             // Full instance tracking is assumed when there is no data.
             this.m_hasFullInstanceTracking = (m_realTimeData != null) ? (m_realTimeData.Session.InstanceTracking == InstanceTracking.Full) : true;
+            UpdateEntryProvider();
+            InitRealTimeList();
 
             this.m_managedStatistics.HasFullInstanceTracking = this.m_hasFullInstanceTracking;
 
@@ -1084,9 +1084,9 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
 
             foreach (RealTimeInstanceSetEntry isEntry in entries)
             {
-                // This requires a non-null filter. Entries that are excluded by the execution
+                // A null filter includes all entries. Entries that are excluded by the execution
                 // context filter are never merged.
-                if (ecFilter.Include(isEntry.Runtime, isEntry.AppDomain, isEntry.Thread))
+                if (ecFilter == null || ecFilter.Include(isEntry.Runtime, isEntry.AppDomain, isEntry.Thread))
                 {
                     if (isEntry is RealTimeTypeEntry typeEntry)
                     {
