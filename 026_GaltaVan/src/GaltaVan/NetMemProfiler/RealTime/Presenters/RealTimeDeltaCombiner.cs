@@ -52,6 +52,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
                 if (m_hasFullInstanceTracking != value)
                 {
                     m_hasFullInstanceTracking = value;
+                    m_needPropertiesUpdate = true;
                     if (!m_hasFullInstanceTracking)
                     {
                         // Totals depend on full instance tracking, so they are cleared at once
@@ -328,7 +329,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
                 int subIndex = bufferIndices.ReportSubIndex;
                 // The current item can hold more reports than the window reaches back through;
                 // subIndex + 1 counts only the reports up to the current position.
-                int compressedReports = Math.Min(rtData.m_nAveragingReports, subIndex + 1);
+                int compressedReports = Math.Min(nReports, subIndex + 1);
 
                 //Calculate the total for this interval we do this by summing the sum of the instances/bytes over the entries. How many values there is reference
                 //depends on the ReportCount/the averaging reports count etc.
