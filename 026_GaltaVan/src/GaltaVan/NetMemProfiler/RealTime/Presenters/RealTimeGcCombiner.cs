@@ -157,7 +157,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
 
                                 // A newest item holding at most one report was just started, so
                                 // its value is new and has not been summed yet.
-                                if (gcBuffer.GetAtCompressedIndex(gcBuffer.CompressedCount - 1).ReportCount <= 1)
+                                if (gcBuffer != null && gcBuffer.GetAtCompressedIndex(gcBuffer.CompressedCount - 1).ReportCount <= 1)
                                 {
                                     m_needPropertiesUpdate = true;
                                     return true;
