@@ -423,7 +423,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
         /// </summary>
         protected internal override void SessionChanged(ProfilerSession oldSession)
         {
-            base.SessionChanged();
+            base.SessionChanged(oldSession);
 
             if (oldSession != null)
                 oldSession.SessionFile.SnapshotsChanged -= SessionFile_SnapshotsChanged;
@@ -1554,6 +1554,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
                 : base(realTimeEntry, selector, color,
                  new ResourceDeltaPlotter(realTimeEntry, associateMemory), null, null)
             {
+                this.associateMemory = associateMemory;
             }
 
             /// <summary>
