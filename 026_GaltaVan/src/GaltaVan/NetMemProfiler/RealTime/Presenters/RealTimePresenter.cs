@@ -165,8 +165,8 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
 
         /// <summary>
         /// Unhooks the handlers added in the constructor so the shared Comparison and the
-        /// statistics objects do not keep this presenter alive. HasStaleEntriesChanged and the view
-        /// model's PropertyChanged are left attached.
+        /// statistics objects do not keep this presenter alive, and suspends the provider's sampling.
+        /// HasStaleEntriesChanged is left attached.
         /// </summary>
         public override void Dispose()
         {
@@ -174,6 +174,12 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
             Comparison.ExecutionContextFilterChanged-=Comparison_ExecutionContextFilterChanged;
             m_managedStatistics.PropertiesUpdated -= managedStatistics_PropertiesUpdated;
             m_resourceStatistics.PropertiesUpdated -= resourceStatistics_PropertiesUpdated;
+            viewModel.PropertyChanged -= viewModel_PropertyChanged;
+            if(!isUpdateSuspended)
+            {
+                isUpdateSuspended = true;
+                m_realTimeDataProvider.Suspend();
+            }
         }
         private void UpdateSession()
         {
