@@ -682,7 +682,10 @@ namespace GaltaVan.NetMemProfiler.RealTime.ViewModels
                     TimeCollection reportTimes = ReportTimes;
                     int reportTimesTotalCount = reportTimes.TotalCount;
                     if (xCount > 0)
+                    {
                         Append(reportTimes[reportTimesTotalCount - 1], this.YValues[xCount - 1]);
+                        this.m_deltaAppended = true;
+                    }
                 }
             }
         }
@@ -704,7 +707,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.ViewModels
                     // Index into the report times of the most recent GC report.
                     int reportIndex = m_reportIndices[m_reportIndices.TotalCount - 1];
                     TimeCollection reportTimes = ReportTimes;
-                    int nReportTimes = reportTimes.Count;
+                    int nReportTimes = reportTimes.TotalCount;
 
                     // Append the final Y data point
                     if (reportIndex < nReportTimes - 1)
