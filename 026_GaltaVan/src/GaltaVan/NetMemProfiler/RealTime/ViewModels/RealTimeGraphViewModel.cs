@@ -598,21 +598,20 @@ namespace GaltaVan.NetMemProfiler.RealTime.ViewModels
         }
 
         /// <summary>
-        /// The plotUpdate argument is not forwarded; PlotUpdate.Delta is always passed, so plots
-        /// built through this overload get a delta label.
+        /// The plotUpdate argument is forwarded, so plots built through this overload get the
+        /// label of their update mode.
         /// </summary>
         internal PlotInfo(String name, String unit, RealTimePlotKind plotKind, RealTimePlotType plotType, bool beginGroup = false, PlotUpdate plotUpdate = PlotUpdate.Delta)
-            : this(name, unit, plotKind, plotType, true, true, false, beginGroup, PlotUpdate.Delta)
+            : this(name, unit, plotKind, plotType, true, true, false, beginGroup, plotUpdate)
         {
         }
 
         /// <summary>
-        /// This overload fixes the kind to Class and, as above, always passes PlotUpdate.Delta
-        /// whatever plotUpdate is given.
+        /// This overload fixes the kind to Class and, as above, forwards the given plotUpdate.
         /// </summary>
         internal PlotInfo(String name, String unit, RealTimePlotType plotType, bool stdInclude,
             bool disposeInclude, bool needFullInstanceTracking, bool beginGroup = false, PlotUpdate plotUpdate = PlotUpdate.Delta)
-            : this(name, unit, RealTimePlotKind.Class, plotType, stdInclude, disposeInclude, needFullInstanceTracking, beginGroup, PlotUpdate.Delta)
+            : this(name, unit, RealTimePlotKind.Class, plotType, stdInclude, disposeInclude, needFullInstanceTracking, beginGroup, plotUpdate)
         {
         }
 
