@@ -654,7 +654,7 @@ namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
                 {
                     ResourceInstanceBase instance = this.Comparison.GetResourceInstance(fullCurrentInstances[i]);
                     bool isNew = instance.IsNew;
-                    CallStack callStack = instance.GetCallStack(process)!;
+                    CallStack? callStack = instance.GetCallStack(process);
                     bool isNested = false;
                     if (instance is MemoryResourceInstance memInstance)
                     {
@@ -664,7 +664,7 @@ namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
                             || (this.PresenterSettings.AssociateMemory && memInstance.OuterInstanceId.HasValue);
                     }
 
-                    newInstances[i] = new ResourceInstanceEntry(isNew, callStack.CallContext, instance.InstanceId,
+                    newInstances[i] = new ResourceInstanceEntry(isNew, callStack is not null ? callStack.CallContext : default, instance.InstanceId,
                         instance.WrapperInstances.Count, instance.UnmanagedInstanceId, instance.Size, isNested);
                 }
             }
