@@ -220,6 +220,7 @@ namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
             else
             {
                 ClearInstanceDetails();   
+                RetreiveAndUpdateRootPaths();
             }
         }
 
@@ -421,9 +422,8 @@ namespace GaltaVan.NetMemProfiler.ResourceTracker.Presenters
 
                 UnmanagedResource resource = instance.Resource;
 
-                // This reads the call stack without a null check, whereas UpdateSelectedInstance
-                // checks for a null stack.
-                switch( instance.GetCallStack( Process ).CallContext )
+                // A missing call stack shows no creation context image.
+                switch( instance.GetCallStack( Process )?.CallContext )
                 {
                     case CallContext.UnmanagedInterop:
                         textBuilder.AppendResourcesImage( "UnmanagedInteropSmall", "Creation context: Unmanaged interop" );
