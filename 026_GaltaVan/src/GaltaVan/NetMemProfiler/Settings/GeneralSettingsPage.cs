@@ -216,6 +216,7 @@ namespace GaltaVan.NetMemProfiler.Settings
             this.enableAppDomainTrackerCheckBox.Properties.Caption = "Enable AppDomains tracker";
             this.enableAppDomainTrackerCheckBox.Size = new Size( 286, 19 );
             this.enableAppDomainTrackerCheckBox.TabIndex = 14;
+            this.enableAppDomainTrackerCheckBox.CheckedChanged += new EventHandler( this.SettingsChanged );
 
             this.enableAppDomainTrackerLabel.Location = new Point( 20, 200 );
             this.enableAppDomainTrackerLabel.Name = "enableAppDomainTrackerLabel";
