@@ -154,7 +154,10 @@ namespace GaltaVan.NetMemProfiler.Settings
                 if (_roamingSettingsXML == null)
                 {
                     string fileName = Path.Combine( this.GetAppSettingsPath(true), this.GetAppSettingsFilename() );
-                    _roamingSettingsXML = LoadOrInitXmlSettings( fileName );
+                    if (_localSettingsXML != null && fileName == Path.Combine( this.GetAppSettingsPath(false), this.GetAppSettingsFilename() ))
+                        _roamingSettingsXML = _localSettingsXML;
+                    else
+                        _roamingSettingsXML = LoadOrInitXmlSettings( fileName );
                 }
                 return _roamingSettingsXML;
             }
@@ -167,7 +170,10 @@ namespace GaltaVan.NetMemProfiler.Settings
                 if (_localSettingsXML == null)
                 {
                     string fileName = Path.Combine( this.GetAppSettingsPath(false), this.GetAppSettingsFilename() );
-                    _localSettingsXML = LoadOrInitXmlSettings( fileName);
+                    if (_roamingSettingsXML != null && fileName == Path.Combine( this.GetAppSettingsPath(true), this.GetAppSettingsFilename() ))
+                        _localSettingsXML = _roamingSettingsXML;
+                    else
+                        _localSettingsXML = LoadOrInitXmlSettings( fileName);
                 }
                 return _localSettingsXML;
             }
