@@ -134,6 +134,8 @@ namespace GaltaVan.NetMemProfiler.Settings
 
             this.Settings.AutoCollectSnapshots = this.EditSettings.AutoCollectSnapshots;
             this.Settings.AutoCollectInterval = this.EditSettings.AutoCollectInterval;
+            this.Settings.AutoStopSession = this.EditSettings.AutoStopSession;
+            this.Settings.AutoCollectStopCount = this.EditSettings.AutoCollectStopCount;
         }
 
         /// <summary> 
