@@ -17,7 +17,9 @@ namespace GaltaVan.NetMemProfiler.Settings.ViewModels {
             set {
                 if (collectInstanceData != value) {
                     collectInstanceData = value;
+                    this.collectionRules = null;
                     this.RaisePropertyChanged("CollectInstanceData");
+                    this.RaisePropertyChanged("CollectionRules");
                 }
             }
         }
@@ -86,8 +88,7 @@ namespace GaltaVan.NetMemProfiler.Settings.ViewModels {
         private DataCollectionRuleCollection CreateCollectionRules() {
             DataCollectionRuleCollection rules = new DataCollectionRuleCollection(false);
 
-            // CollectInstanceData does not clear the cache, so changing it after a read leaves the
-            // cached rules stale.
+            // CollectInstanceData clears the cache when it changes, so the rules follow it.
             rules.CollectInstances = CollectInstanceData;
 
             if (this.maxStringSize.HasValue) {
