@@ -33,7 +33,7 @@ namespace GaltaVan.NetMemProfiler
                 throw new ArgumentNullException("value");
             }
 
-            m_type = value.GetType();
+            m_type = value is Array ? value.GetType().GetElementType() : value.GetType();
             DataSource = value;
         }
 
