@@ -164,7 +164,7 @@ namespace GaltaVan.NetMemProfiler
                 if ( value != null )
                     bindingSource.DataSource = value;
                 else
-                    bindingSource.Clear();
+                    bindingSource.DataSource = typeof( SnapshotSelection );
             }
         }
 
