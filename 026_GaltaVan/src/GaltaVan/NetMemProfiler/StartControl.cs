@@ -1079,6 +1079,7 @@ namespace GaltaVan.NetMemProfiler
 			{
 				processTypes = new object[]{
 						new ProjectType( GaltaVan.Profiler.ProfilingType.VSStartupProject ), 
+						new ProjectType( GaltaVan.Profiler.ProfilingType.VSSelectedProject ),
 						new ProjectType( GaltaVan.Profiler.ProfilingType.Win32 ),
 						new ProjectType( GaltaVan.Profiler.ProfilingType.VSWindowsStore ),
 						new ProjectType( GaltaVan.Profiler.ProfilingType.Sl ),
