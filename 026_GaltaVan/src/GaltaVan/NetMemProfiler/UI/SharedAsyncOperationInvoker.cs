@@ -126,7 +126,15 @@ namespace GaltaVan.NetMemProfiler.UI
                 {
                     isStarted = true;
                     // The delegate must return an AsyncOp, or the cast throws.
-                    operation = (AsyncOp)method.DynamicInvoke( args );
+                    try
+                    {
+                        operation = (AsyncOp)method.DynamicInvoke( args );
+                    }
+                    catch
+                    {
+                        isStarted = false;
+                        throw;
+                    }
                     InitChildOperations( new AsyncOp[] { operation } );
                 }
             }
