@@ -1275,6 +1275,12 @@ namespace GaltaVan.NetMemProfiler.ViewModels
         {
 
             List<string> allRequestPages = new List<string>();
+            foreach (string url in recentUrls)
+            {
+                if (!allRequestPages.Contains(url))
+                    allRequestPages.Add(url);
+            }
+
             foreach (string url in requestFiles)
             {
                 if (!allRequestPages.Contains(url))
