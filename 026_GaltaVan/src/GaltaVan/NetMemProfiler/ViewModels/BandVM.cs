@@ -164,6 +164,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
 				{
 					this.visible = value;
 					this.RaisePropertyChanged( "Visible" );
+					this.RaisePropertyChanged( "ActualVisible" );
 				}
 			}
 		}
@@ -181,13 +182,13 @@ namespace GaltaVan.NetMemProfiler.ViewModels
 				{
 					this.available = value;
 					this.RaisePropertyChanged( "Available" );
+					this.RaisePropertyChanged( "ActualVisible" );
 				}
 			}
 		}
 
 		/// <summary>
-		/// No change notification is raised for this property, so bindings to it do not refresh
-		/// when Visible or Available changes.
+		/// Change notification for this property is raised whenever Visible or Available changes.
 		/// </summary>
 		public bool ActualVisible
 		{
