@@ -82,7 +82,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
             {
                 validator.AddError(nameof(SpecifiedFile), "The specified the .NET data access library file does not exist.");
             }
-            else if (!string.IsNullOrWhiteSpace(this.SpecifiedFile) && !this.Runtime.IsMatchingDacLibrary(this.SpecifiedFile))
+            else if (!string.IsNullOrWhiteSpace(this.SpecifiedFile) && this.Runtime != null && !this.Runtime.IsMatchingDacLibrary(this.SpecifiedFile))
             {
                 validator.AddError(nameof(SpecifiedFile), "The specified the .NET data access library does not match the runtime in the memory dump.");
             }
