@@ -69,7 +69,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
                 {
                     // IgnoredIssue is rebuilt with the same id and criteria rather than edited,
                     // and the new instance replaces Value.
-                    IgnoredIssue runtimeIssue = new IgnoredIssue(m_issue.IssueId, IgnoredIssue.Criterias, value);
+                    IgnoredIssue runtimeIssue = new IgnoredIssue(IgnoredIssue.IssueId, IgnoredIssue.Criterias, value);
                     this.Value = runtimeIssue;
                 }
             }
