@@ -100,7 +100,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
             }
         }
 
-        public bool IsActiveProject { get; set; }
+        public virtual bool IsActiveProject { get; set; }
 
         /// <summary>
         /// Computed properties raise no notification of their own; the On...Changed hooks below
