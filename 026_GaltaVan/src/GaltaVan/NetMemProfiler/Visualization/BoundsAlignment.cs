@@ -12,7 +12,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
         None = 0,
         Top = 1,
         Middle = 1 << 1,
-        Bottom = 1 << 1 | 1,
+        Bottom = 1 << 2,
         Left = 1 << 4,
         Center = 1 << 5,
         Right = 1 << 6,
