@@ -23,7 +23,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
         /// scaled by 0.9. For example, a 9 pt dialog font gives 9 / 72 * 96 = 12 px, and 12 * 0.9 =
         /// 10.8.
         /// </summary>
-        private string defaultFontFamily = System.Drawing.SystemFonts.DialogFont.FontFamily.ToString();
+        private string defaultFontFamily = System.Drawing.SystemFonts.DialogFont.FontFamily.Name;
 
         // Size in points converted to pixels, 90% 
         private float defaultFontSize = System.Drawing.SystemFonts.DialogFont.SizeInPoints / 72 * 96 * 0.9f;
