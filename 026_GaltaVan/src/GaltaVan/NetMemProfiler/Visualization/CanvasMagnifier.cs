@@ -20,6 +20,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
         protected CanvasMagnifier(AnimatedCanvas canvas)
         {
             m_canvas=canvas ;
+            m_settings.PropertyChanged += settings_PropertyChanged;
         }
 
 
