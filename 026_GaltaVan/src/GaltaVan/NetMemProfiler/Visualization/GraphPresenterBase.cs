@@ -719,11 +719,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
             {
                 if (modifiedElements.Count == 0)
                 {
-                    this.AnimationController.AnimationFinished += (s, e) =>
-                        {
-                            this.Canvas.BeginAnimations();
-                            this.Canvas.EndAnimations();
-                        };
+                    this.AnimationController.AnimationFinished += this.animationController_AnimationFinished;
                 }
                 this.modifiedElements[element] = animationDuration;
             }
@@ -739,6 +735,13 @@ namespace GaltaVan.NetMemProfiler.Visualization
                     this.Canvas.EndAnimations();
                 }
             }
+        }
+
+        private void animationController_AnimationFinished(object sender, EventArgs e)
+        {
+            this.AnimationController.AnimationFinished -= this.animationController_AnimationFinished;
+            this.Canvas.BeginAnimations();
+            this.Canvas.EndAnimations();
         }
 
         internal void UpdateElementAppearances(IEnumerable<VisualGraphElement> elements, TimeSpan animationDuration)
