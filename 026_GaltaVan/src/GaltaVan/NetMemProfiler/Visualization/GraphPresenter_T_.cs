@@ -464,6 +464,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
             await Task.Run(() =>
             {
                 clonedCollapsedGraph.ResetCollapsedNodes();
+                OnNodesExpanded(clonedCollapsedGraph, opInfo);
             });
         }
 
@@ -476,9 +477,8 @@ namespace GaltaVan.NetMemProfiler.Visualization
 
         private async Task UndoGraph(RevertableGraphChanges<T> undoEntry, OpInfoToken opInfo)
         {
-            // Revert() yields the inverse change set; its NewGraph is cloned as the starting point
-            // for undoing undoEntry.
-            CollapsedRootGraph<T> clonedCollapsedGraph = (CollapsedRootGraph<T>) undoEntry.Revert().NewGraph.Clone();
+            // The entry's NewGraph is cloned as the starting point for undoing undoEntry.
+            CollapsedRootGraph<T> clonedCollapsedGraph = (CollapsedRootGraph<T>) undoEntry.NewGraph.Clone();
 
             await Task.Run(() =>
             {
