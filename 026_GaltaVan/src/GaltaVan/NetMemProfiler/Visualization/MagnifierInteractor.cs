@@ -117,6 +117,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
             m_balloonMagnifier.Settings = m_settings;
 
             Canvas.ActiveMagnifier = m_activeMagnifier;
+            Canvas.MouseFilter = m_mouseFilter;
 
             this.Presenter.ElementPanel.PropertyChanged += panelView_PropertyChanged;
             Canvas.CanvasChanged += canvas_CanvasChanged;  // Update magnifier on canvas change.
