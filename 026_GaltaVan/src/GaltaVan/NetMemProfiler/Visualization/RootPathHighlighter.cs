@@ -394,6 +394,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
             {
 				if (state.RootPathsGroup != null)
 				{
+					this.m_presenter.VisualGraph.RemoveVisualGroup(state.RootPathsGroup);
 					state.RootPathsGroup = null;
 				}
 
