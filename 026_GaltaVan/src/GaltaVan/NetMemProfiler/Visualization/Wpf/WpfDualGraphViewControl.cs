@@ -539,6 +539,7 @@ namespace GaltaVan.NetMemProfiler.Visualization.Wpf
             this.m_overviewCanvas.AnimationController = this.m_animationController;
 
             this.m_canvas.MinZoomFactor = 0.5;
+            this.m_canvas.ZoomFactor = this.ZoomFactor;
 
             // The overview canvas is centred and not clipped, so the whole scaled-down graph stays
             // visible inside the overview pane.
@@ -891,11 +892,11 @@ namespace GaltaVan.NetMemProfiler.Visualization.Wpf
                 SW.Controls.Grid.SetColumn(this.overviewGraphViewControl, overviewColumn);
                 SW.Controls.Grid.SetRow(this.overviewGraphViewControl, overviewRow);
 
-                SW.Controls.Grid.SetRow(this.leftButtonPanel, 0);
+                SW.Controls.Grid.SetRow(this.leftButtonPanel, graphRow);
                 SW.Controls.Grid.SetRowSpan(this.leftButtonPanel, 1);
                 SW.Controls.Grid.SetColumn(this.leftButtonPanel, 0);
 
-                SW.Controls.Grid.SetRow(this.rightButtonPanel, 0);
+                SW.Controls.Grid.SetRow(this.rightButtonPanel, graphRow);
                 SW.Controls.Grid.SetRowSpan(this.rightButtonPanel, 1);
                 SW.Controls.Grid.SetColumn(this.rightButtonPanel, 0);
 
@@ -1216,8 +1217,8 @@ public static readonly DependencyProperty CanvasAppearanceProperty = DependencyP
         
         /// <summary>
         /// This callback writes directly to the canvas. The canvas exists only after
-        /// OnApplyTemplate, so setting ZoomFactor before the template is applied dereferences a
-        /// null Canvas.
+        /// OnApplyTemplate, so a ZoomFactor set before the template is applied is passed to the
+        /// canvas there.
         /// </summary>
         public static readonly DependencyProperty ZoomFactorProperty = DependencyProperty.Register("ZoomFactor",
                     typeof(double), typeof(WpfDualGraphViewControl), new PropertyMetadata((object)1.0,
@@ -1225,7 +1226,8 @@ public static readonly DependencyProperty CanvasAppearanceProperty = DependencyP
                         {
                             var zoomFactor = (double)e.NewValue;
                             var ctrl = (WpfDualGraphViewControl)s;
-                            ctrl.Canvas.ZoomFactor = zoomFactor;
+                            if (ctrl.Canvas != null)
+                                ctrl.Canvas.ZoomFactor = zoomFactor;
                         }));
         private WpfGraphViewControl graphViewControl;
         private SW.Controls.Grid grid;
