@@ -184,10 +184,11 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
             // Reset to unknown before awaiting, so validation reports "failed to validate" rather
             // than a stale result while the check is running.
             this.fileExists = null;
-            this.fileExists = await this.FileExists(this.ToolPath, cancellationToken).ConfigureAwait(continueOnCapturedContext: true);
+            var toolPathExists = await this.FileExists(this.ToolPath, cancellationToken).ConfigureAwait(continueOnCapturedContext: true);
             // A newer check may have cancelled this one while the await ran. Stopping here keeps a
             // superseded result from clearing the path or raising a change.
             cancellationToken.ThrowIfCancellationRequested();
+            this.fileExists = toolPathExists;
 
             if (clearIfNotExists && this.fileExists == false)
             {
@@ -215,9 +216,10 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
         {
             // Reset to unknown while the check is pending, as in UpdateFileExistsAsync.
             this.directoryExists = null;
-            this.directoryExists = await this.DirectoryExists(this.WorkingDirectory, cancellationToken).ConfigureAwait(continueOnCapturedContext: true);
+            var workingDirExists = await this.DirectoryExists(this.WorkingDirectory, cancellationToken).ConfigureAwait(continueOnCapturedContext: true);
             // Drops the result if a newer directory check replaced this one during the await.
             cancellationToken.ThrowIfCancellationRequested();
+            this.directoryExists = workingDirExists;
 
             if (clearIfNotExists && this.directoryExists == false)
             {
@@ -329,7 +331,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
                     new ValueTextItem<UnitTestFramework>("XUnit", UnitTestFramework.XUnit)
                 };
 
-			StringHistory assembliesHist = ProfilerHistories.UnitTestArgumentsHistory;
+			StringHistory assembliesHist = ProfilerHistories.UnitTestAssembliesHistory;
             this.TestAssembliesHistory = assembliesHist.GetStrings();
             // Projects do not prefill from history. Other cases prefill only when the most recent
             // entry is not empty.
@@ -338,7 +340,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
                 this.TestAssemblies = this.TestAssembliesHistory[0];
             }
 
-			StringHistory argsHist = ProfilerHistories.UnitTestAssembliesHistory;
+			StringHistory argsHist = ProfilerHistories.UnitTestArgumentsHistory;
             this.ProgramArgumentsHistory = argsHist.GetStrings();
             if (!this.IsProject && !argsHist.MostRecentIsEmpty)
             {
