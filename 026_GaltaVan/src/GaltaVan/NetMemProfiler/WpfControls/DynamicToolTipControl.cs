@@ -278,6 +278,7 @@ namespace GaltaVan.NetMemProfiler.WpfControls
             {
                 this.MouseLeave -= this.mouseHandler;
                 this.popupChild.MouseLeave -= this.mouseHandler;
+                ((Border)this.popupChild).Child = null;
 
                 this.popup.IsOpen = false;
                 this.popup.HasContextMenuChanged -= this.Popup_HasContextMenuChanged;
