@@ -315,7 +315,8 @@ namespace GaltaVan.NetMemProfiler.WpfControls
             {
                 InfoPartsPanel.SetIsCollapsedPart( this.additionalInfoSeparator, true );
                 InfoPartsPanel.SetIsExpandedPart( this.additionalInfoSeparator, true );
-                InfoPartsPanel.SetFillElement( this.additionalInfoPresenter, true );
+                if( this.additionalInfoPresenter != null )
+                    InfoPartsPanel.SetFillElement( this.additionalInfoPresenter, true );
             }
             if( this.additionalInfoPresenter != null )
             {
@@ -361,7 +362,7 @@ namespace GaltaVan.NetMemProfiler.WpfControls
 
                 var desiredSize = child.DesiredSize;
                 double fullHeight = desiredSize.Height;
-                double extra = partsPanel.ExpandedHeight - partsPanel.CollapsedHeight;
+                double extra = partsPanel != null ? partsPanel.ExpandedHeight - partsPanel.CollapsedHeight : 0;
                 if( isExpandVisible )
                 {
                     this.CollapsedHeight = fullHeight - extra;
