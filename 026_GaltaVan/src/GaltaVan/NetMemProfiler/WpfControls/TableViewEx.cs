@@ -72,7 +72,8 @@ namespace GaltaVan.NetMemProfiler.WpfControls
                 TableViewEx view = (TableViewEx)s;
 
                 GridControlEx grid = view.DataControl as GridControlEx;
-                grid.UpdateSelection(grid.Selection, true);
+                if (grid != null)
+                    grid.UpdateSelection(grid.Selection, true);
             }));
         }
 
