@@ -29,14 +29,15 @@ namespace GaltaVan.Profiler.Gui
 		}
 
 		/// <summary>
-		/// With an array argument _ItemType is the array type itself, so Array.CreateInstance in
-		/// Value builds an array of arrays from it.
+		/// With an array argument _ItemType is the array's element type, so Array.CreateInstance in
+		/// Value builds an array of that element type.
 		/// </summary>
 		public BindingListImpl(object value) {
 			if (value == null)
 				throw new ArgumentNullException("value");
 
-			this._ItemType = value.GetType();
+			Type type = value.GetType();
+			this._ItemType = type.IsArray ? type.GetElementType() : type;
 
 			this.Value = value;
 		}
