@@ -396,6 +396,7 @@ namespace GaltaVan.Profiler.NetMemory.Controls
             // below requires it not to be null.
             CollapsedRootGraph<TNodeId> collGraph = rootGraph.SourceGraph as CollapsedRootGraph<TNodeId>;
             bool updated = highlightedEntitiesUpdated;
+            highlightedEntitiesUpdated = false;
             SubRootGraph<TNodeId> subGraph = highlightedSubRootGraph;
 
             M.ICtrlSubTree existingTree = null;
