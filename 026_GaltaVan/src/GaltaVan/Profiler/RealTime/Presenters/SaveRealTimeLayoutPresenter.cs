@@ -697,6 +697,8 @@ namespace GaltaVan.Profiler.RealTime.Presenters
         public void Reset()
         {
             this.CancelLoadSession();
+            this.lastLoadedFile = null;
+            this.ViewModel.IsLoading = false;
             this.LoadedSession = null;
         }
 
