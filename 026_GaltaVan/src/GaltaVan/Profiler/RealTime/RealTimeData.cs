@@ -69,8 +69,10 @@ namespace GaltaVan.Profiler.RealTime
 					{
 						RealTimeEntriesReportGroup<TRealTimeData, TEntry> group = groups[i];
 						// After the loop, prevRtDataToGroup keeps only the data sources that no
-						// longer have a group.
-						if (!prevRtDataToGroup.Remove(@group.RealTimeData))
+						// longer have a group or whose group object was replaced.
+						if (!(prevRtDataToGroup.TryGetValue(@group.RealTimeData, out var prevGroup)
+							&& ReferenceEquals(prevGroup, @group)
+							&& prevRtDataToGroup.Remove(@group.RealTimeData)))
 						{
 							// A new data source counts as a change.
 							any = true;
