@@ -340,7 +340,7 @@ namespace GaltaVan.Profiler.RealTime
             {
                 if(this.HasReference)
                 {
-                    this.perfCounterSeriesProvider.Update();
+                    this.perfCounterSeriesProvider?.Update();
                 }
 
                 this.hasPendingChanges = false;
