@@ -47,9 +47,9 @@ namespace GaltaVan.Profiler.RealTime.Series
             switch (this.ValueType)
             {
                 case SeriesValueType.PerSecond:
-                    // Unlike AveragingSeries, this adds the trapezoid area to the previous value,
-                    // so the result is cumulative.
-                    value = prevValue.Value + ((sample.Value.Y + prevValue.Value) / 2 * (sample.TimeStamp - prevValue.TimeStamp));
+                    // As in AveragingSeries, this is the trapezoid area between the previous and
+                    // current sample.
+                    value = ((sample.Value.Y + prevValue.Value) / 2 * (sample.TimeStamp - prevValue.TimeStamp));
                     break;
 
                 case SeriesValueType.Accumulated:
