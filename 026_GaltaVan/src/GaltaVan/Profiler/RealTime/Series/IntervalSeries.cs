@@ -122,7 +122,7 @@ namespace GaltaVan.Profiler.RealTime.Series
                         this.intervalSignal.Add(0);
                         changed = true;
 
-                        currentIntervalValue = value;
+                        currentIntervalValue = double.NaN;
                     }
                     else if( intervalIndex != currentIntervalIndex)
                     {
