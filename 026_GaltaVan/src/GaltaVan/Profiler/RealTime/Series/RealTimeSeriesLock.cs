@@ -129,8 +129,8 @@ namespace GaltaVan.Profiler.RealTime.Series
             }
 
             var thisThread = Thread.CurrentThread;
-            // This works only when the previous writer thread is still recorded. writerThread is
-            // never cleared on leave.
+            // writerThread is cleared on leave, so it only matches a write this thread still
+            // holds.
             if (ReferenceEquals(this.writerThread, thisThread) &&
                 !this.hasShallowWriteLock)
             {
@@ -157,6 +157,8 @@ namespace GaltaVan.Profiler.RealTime.Series
                 }
             }
 
+            this.hasShallowWriteLock = false;
+            this.writerThread = null;
             this.LeaveWriteCore();
         }
 
