@@ -259,9 +259,9 @@ namespace GaltaVan.Profiler.RealTime.Series
             else
             {
                 index = ~index;
-                // An insertion point at the start or past the end of the range has no lower sample
-                // inside the range, so -1 is returned.
-                if (index > startIndex && index < (startIndex + count))
+                // An insertion point at the start of the range has no lower sample inside the
+                // range, so -1 is returned.
+                if (index > startIndex && index <= (startIndex + count))
                     return index - 1;
                 else
                     return -1;
