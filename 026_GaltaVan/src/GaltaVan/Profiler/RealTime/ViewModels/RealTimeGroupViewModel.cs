@@ -64,9 +64,24 @@ namespace GaltaVan.Profiler.RealTime.ViewModels
                 {
                     this.isIncluded = value;
                     // Only a group with no children keeps inclusion in its own settings; otherwise
-                    // the value is derived from the children and is not stored.
+                    // a set value is passed down to the children and is not stored.
                     if (this.ChildItems.Count == 0)
                         this.GroupSettings.IsIncluded = value;
+                    else if (!this.updating && value.HasValue)
+                    {
+                        this.updating = true;
+                        try
+                        {
+                            foreach (var child in this.ChildItems)
+                            {
+                                child.IsIncluded = value;
+                            }
+                        }
+                        finally
+                        {
+                            this.updating = false;
+                        }
+                    }
                     this.RaisePropertyChanged(nameof(this.IsIncluded));
                 }
             }
