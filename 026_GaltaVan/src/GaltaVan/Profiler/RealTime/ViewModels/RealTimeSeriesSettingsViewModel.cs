@@ -527,8 +527,8 @@ namespace GaltaVan.Profiler.RealTime.ViewModels
                     if (itemDescription is RealTimeSeriesDescription seriesDescr &&
                         seriesDescr.Group != null)
                     {
-                        return string.Format(this.GetItemTitle(seriesDescr.Group!, accumulationSettings, true) +
-                            " (" + itemDescription.Name + ")");
+                        return string.Format("{0} ({1})", this.GetItemTitle(seriesDescr.Group!, accumulationSettings, true),
+                            itemDescription.Name);
                     }
                 }
 
