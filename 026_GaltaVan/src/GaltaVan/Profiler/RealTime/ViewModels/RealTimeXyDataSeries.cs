@@ -319,12 +319,12 @@ namespace GaltaVan.Profiler.RealTime.ViewModels
         }
 
         /// <summary>
-        /// Disposal drops a reference without calling OnReleased, so the signal stays attached
-        /// until Release reaches zero.
+        /// Disposal drops a reference through Release, so the signal is detached when the count
+        /// reaches zero.
         /// </summary>
         void IDisposable.Dispose()
         {
-            this.refCountImpl.Release();
+            this.Release();
         }
     }
 }
