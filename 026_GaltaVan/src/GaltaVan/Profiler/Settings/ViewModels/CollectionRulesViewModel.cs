@@ -32,7 +32,9 @@ namespace GaltaVan.Profiler.Settings.ViewModels
                 if (collectInstanceData != value)
                 {
                     collectInstanceData = value;
+                    collectionRules = null;
                     RaisePropertyChanged(nameof(CollectInstanceData));
+                    RaisePropertyChanged(nameof(CollectionRules));
                 }
             }
         }
