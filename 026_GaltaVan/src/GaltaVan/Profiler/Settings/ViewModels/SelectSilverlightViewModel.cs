@@ -237,7 +237,7 @@ namespace GaltaVan.Profiler.Settings.ViewModels
                         // An empty path passes this check. The missing-path case is reported by
                         // the rule above it.
                         validator.UpdateError("XapPath",
-                            (string.IsNullOrEmpty(this.XapPath) || (this.IsProject && this.xapPathExists != false)),
+                            (string.IsNullOrEmpty(this.XapPath) || this.IsProject || this.xapPathExists != false),
                             "Silverlight package cannot be found.");
 
                         // Errors belonging to the hidden panels are cleared so that only the
