@@ -167,6 +167,10 @@ namespace GaltaVan.Profiler.Settings.ViewModels
                         {
                             this.WorkingDirectory = string.Empty;
                         }
+                        else
+                        {
+                            this.RaisePropertyChanged(PropertyType.Internal, nameof(this.WorkingDirectory));
+                        }
                     }
                 });
             }
