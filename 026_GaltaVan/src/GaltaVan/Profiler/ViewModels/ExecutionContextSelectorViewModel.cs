@@ -69,7 +69,7 @@ namespace GaltaVan.Profiler.ViewModels
         {
             get
             {
-                if (this.selectedProcess == null)
+                if (this.selectedProcess == null || this.selectedProcess.Process == null)
                     return SessionProcessId.Empty;
 
                 return this.selectedProcess.Process.Id;
