@@ -80,6 +80,10 @@ namespace GaltaVan.Services
                     window.ShowInTaskbar = true;
                 }
             }
+            else if (this.SetWindowOwner)
+            {
+                window.Owner = owner;
+            }
 
             return window;
         }
