@@ -17,7 +17,7 @@ namespace GaltaVan.Services
         }
 
         public static readonly DependencyProperty DataControlProperty =
-           DependencyProperty.Register("DataControl", typeof(DataControlBase), typeof(DxGridService), new PropertyMetadata(null));
+           DependencyProperty.Register("DataControl", typeof(DataControlBase), typeof(DxDataControlService), new PropertyMetadata(null));
 
         public DataControlBase DataControl
         {
