@@ -182,9 +182,8 @@ namespace GaltaVan.Services
                 int rowHandle = grid.FindRow(detailsItem);
                 if (rowHandle != DataControlBase.InvalidRowHandle)
                 {
-                    var detailControl = grid.GetDetail(rowHandle);
-                    if (detailControl != null)
-                        grid.SaveLayout(layoutName, grid.DefaultIncludeLayoutData);
+                    if (grid.GetDetail(rowHandle) is GridControlEx detailControl)
+                        detailControl.SaveLayout(layoutName, detailControl.DefaultIncludeLayoutData);
                 }
             }
         }
