@@ -67,9 +67,9 @@ namespace GaltaVan.Services
 						}
 						else if(!(bool)e.NewValue && (bool)e.OldValue)
 						{
-							// Turning it off keeps the control's StaysOpen set and restores the
+							// Turning it off clears the control's StaysOpen and restores the
 							// 500 ms animation only at Render priority.
-							flyoutControl.StaysOpen = true;
+							flyoutControl.StaysOpen = false;
 
 							flyoutControl.Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
 							{
