@@ -97,7 +97,7 @@ namespace GaltaVan.Threading
                         {
                             // The last operation to finish brings the counter to zero; only that
                             // callback ends the wait.
-                            if (--nActiveOps == 0)
+                            if (Interlocked.Decrement(ref nActiveOps) == 0)
                             {
                                 this.m_lastWorkDescription = null;
                                 workCompleted = true;
