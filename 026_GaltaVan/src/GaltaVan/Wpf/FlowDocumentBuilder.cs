@@ -63,8 +63,14 @@ namespace GaltaVan.Wpf
         {
             FlowDocument document = new FlowDocument();
             document.PagePadding = new Thickness(0);
-            document.FontFamily = this.defaultFont;
-            document.FontSize = this.defaultFontSize;
+            if (this.defaultFont != null)
+            {
+                document.FontFamily = this.defaultFont;
+            }
+            if (this.defaultFontSize > 0)
+            {
+                document.FontSize = this.defaultFontSize;
+            }
             document.TextAlignment = TextAlignment.Left;
             if(formattedText.Blocks != null)
             {
