@@ -30,10 +30,13 @@ namespace GaltaVan.Wpf
         /// <param name="constraint">An upper limit <see cref="T:System.Windows.Size"/> that should not be exceeded.</param>
         protected override Size MeasureOverride(Size constraint)
         {
-            double width = _indicator.Width;
-            // The indicator stays hidden from the measure pass until the base arrange has sized
-            // it. This way it is only shown at its arranged size.
-            _indicator.Visibility = Visibility.Hidden;
+            if (_indicator != null)
+            {
+                double width = _indicator.Width;
+                // The indicator stays hidden from the measure pass until the base arrange has sized
+                // it. This way it is only shown at its arranged size.
+                _indicator.Visibility = Visibility.Hidden;
+            }
             return base.MeasureOverride(constraint);
         }
 
@@ -49,7 +52,10 @@ namespace GaltaVan.Wpf
             Size size = base.ArrangeOverride(arrangeBounds);
             // Visibility is restored only after the base arrange, and this pairs with the hide in
             // MeasureOverride.
-            _indicator.Visibility = Visibility.Visible;
+            if (_indicator != null)
+            {
+                _indicator.Visibility = Visibility.Visible;
+            }
             return size;
         }
         
