@@ -81,7 +81,7 @@ namespace H
         /// </summary>
         void ResetPopup()
         {
-            if (!C.c.F)
+            if (C.c.F)
             {
                 B = true;
                 C.FG();
