@@ -487,7 +487,7 @@ namespace MemoryProfilerPresenters
             if (!contextCache.TryGetValue(moduleKey, out moduleNode))
             {
                 string tooltipTitle = RootLabelFormatter.FormatModule(module);
-                moduleNode = new AllocatorNode(AllocatorNodeKind.NativeModule, ((ModuleBase)module).FullyQualifiedName, tooltipTitle, module);
+                moduleNode = new AllocatorNode(AllocatorNodeKind.NativeModule, (module != null) ? ((ModuleBase)module).FullyQualifiedName : tooltipTitle, tooltipTitle, module);
                 contextCache[moduleKey] = moduleNode;
                 contexts.Add(moduleNode);
                 ComparedAllocator moduleAllocator = allocators[moduleKey];
