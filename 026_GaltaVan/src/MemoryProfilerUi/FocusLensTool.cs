@@ -22,8 +22,8 @@ namespace MemoryProfilerUi
             zoomTool.SetTarget( target);
 
             mode = canvas.GetToolMode();
-            // Only Pan and Zoom pick a selection. Any other canvas mode leaves activeTool null,
-            // and the later calls through it would then throw.
+            // Pan and Zoom pick their own selection. Any other canvas mode starts with the pan
+            // selection.
             switch( mode)
             {
                 case ToolMode.Pan:
@@ -31,6 +31,9 @@ namespace MemoryProfilerUi
                     break;
                 case ToolMode.Zoom:
                     activeTool = zoomTool;
+                    break;
+                default:
+                    activeTool = panTool;
                     break;
             }
 
