@@ -592,9 +592,9 @@ namespace MemoryProfilerUi
                     m_topSubSection = value;
                     if (m_infoBrowser != null)
                     {
-                        // Secondary text appears in both documents. The pinned one is not
-                        // invalidated here, so while extra text is set it is not shown there.
-                        m_infoBrowser.InvalidateContent(true, false);
+                        // Secondary text appears in both documents, so both are invalidated.
+                        // While extra text is set it is not shown in the pinned one.
+                        m_infoBrowser.InvalidateContent(true, true);
                         m_infoBrowser.Invalidate();
                     }
                     UpdateVisibility();
@@ -720,6 +720,11 @@ namespace MemoryProfilerUi
         /// <param name="disposing"><c>true</c> to release both managed and unmanaged resources; <c>false</c> to release only unmanaged resources.</param>
         protected override void Dispose(bool disposing)
         {
+            if (disposing && m_infoBrowser != null)
+            {
+                m_infoBrowser.Dispose();
+                m_infoBrowser = null;
+            }
             base.Dispose(disposing);
         }
 
