@@ -53,6 +53,7 @@ namespace MemoryProfilerUi
             } else
             {
                 ((IInfoBarView)View).q = FormattedText.Empty; 
+                View.A = FormattedText.Empty;
             }
 
             if (referenceInfo != null)
