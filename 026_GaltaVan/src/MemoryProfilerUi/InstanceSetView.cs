@@ -2029,8 +2029,13 @@ namespace MemoryProfilerUi
                 {
                     callStackData = value;
                     grid.CallStackData = value;
-                    // Each change of call stack data adds four more group summary items; earlier
-                    // ones are not removed here.
+                    // Each change of call stack data replaces the four call stack group summary
+                    // items bound to the earlier data.
+                    for (int i = gridView.GroupSummary.Count - 1; i >= 0; i--)
+                    {
+                        if (gridView.GroupSummary[i] is CallStackSummaryItem)
+                            gridView.GroupSummary.RemoveAt(i);
+                    }
                     gridView.GroupSummary.AddRange(new GridSummaryItem[] {
                         new CallStackSummaryItem(callStackData, SummaryItemType.Custom, "Gen0AllocsCount", gcGen0Allocs, ""),
                         new CallStackSummaryItem(callStackData, SummaryItemType.Custom, "Gen1AllocsCount", gcGen1Allocs, ""),
@@ -2302,9 +2307,9 @@ namespace MemoryProfilerUi
                 }
 
                 bool hasCategory = false;
-                // The category comes from callStackData, which must be set before any filter text
-                // is built.
-                InstanceCategory category = Owner.callStackData.GetCategory();
+                // The category comes from callStackData; without it no category clause is added.
+                InstanceCategory category = Owner.callStackData != null ?
+                    Owner.callStackData.GetCategory() : InstanceCategory.All;
                 if (category != InstanceCategory.All)
                 {
                     builder.AppendClause(" " + CategoryDescriptions[(int)category]);
