@@ -37,7 +37,7 @@ namespace MemoryProfilerUi
                 // name.
                 throw new ArgumentNullException("value");
             }
-            this.itemType = o.GetType();
+            this.itemType = (o is Array) ? o.GetType().GetElementType() : o.GetType();
             this.DataSource = o;
         }
 
@@ -348,9 +348,14 @@ namespace MemoryProfilerUi
         {
             if (this.listChanged != null)
             {
-                // Every property change is reported as item 0, which only makes sense for the
-                // single-object case.
-                this.listChanged(this, new ListChangedEventArgs(ListChangedType.ItemChanged, 0, 0));
+                // A property change is reported at the sender's position, or as item 0 when the
+                // sender is no longer in the list.
+                int index = Array.IndexOf(this.items, sender);
+                if (index < 0)
+                {
+                    index = 0;
+                }
+                this.listChanged(this, new ListChangedEventArgs(ListChangedType.ItemChanged, index, index));
             }
         }
     }
