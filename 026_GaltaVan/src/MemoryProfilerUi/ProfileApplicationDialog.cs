@@ -789,6 +789,8 @@ namespace MemoryProfilerUi
                         return servicePage;
                     case ProfilingType.Attach:
                         return attachPage;
+                    case ProfilingType.ImportDump:
+                        return dumpFilePage;
                     case ProfilingType.NoTarget:
                     case ProfilingType.Unspecified:
                         // A locked dialog never moves past target selection to the session
@@ -1032,6 +1034,7 @@ namespace MemoryProfilerUi
                 }
                 else if (activePage == executablePage ||
                     activePage == processPage ||
+                    activePage == launchPage ||
                     activePage == attachPage ||
                     activePage == dumpFilePage ||
                     activePage == servicePage ||
