@@ -1043,12 +1043,12 @@ namespace MemoryProfilerUi {
 
 		/// <summary>
 		/// Each click steps to the next creation-context item. The value goes back to 0 once it
-		/// passes the item count.
+		/// passes the last item.
 		/// </summary>
 		private void OnCreationContextClick(object sender, EventArgs e) {
 			ImageComboBoxEdit editor = (ImageComboBoxEdit)sender;
 			int index = editor.SelectedIndex + 1;
-			if (index > editor.Properties.Items.Count) {
+			if (index >= editor.Properties.Items.Count) {
 				index = 0;
 			}
 			editor.SelectedIndex = index;
