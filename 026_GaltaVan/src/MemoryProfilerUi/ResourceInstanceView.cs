@@ -123,8 +123,8 @@ namespace MemoryProfilerUi
                     bool b = reader.ReadBoolean();
                     return b.ToString(Localization.Culture);
                 case NativeBaseType.Bool32:
-                    // Bool32 is read here as two bytes; any nonzero value shows as True.
-                    return (reader.ReadInt16() != 0).ToString(Localization.Culture);
+                    // Bool32 is read here as four bytes; any nonzero value shows as True.
+                    return (reader.ReadInt32() != 0).ToString(Localization.Culture);
                 case NativeBaseType.Int8:
                     return reader.ReadSByte().ToString(Localization.Culture);
                 case NativeBaseType.UInt8:
@@ -1016,7 +1016,10 @@ namespace MemoryProfilerUi
                 return;
 
             if (ResourceSelection.ResourceInstance != null)
+            {
                 this.FillRootPath();
+                this.ShowWrapperInstances(ResourceSelection.ResourceInstance);
+            }
         }
 
         /// <summary>
