@@ -862,11 +862,14 @@ namespace MemoryProfilerUi
 
         private void HeldInstancesOpCompleted(object sender, OperationCompletedEventArgs e)
         {
-            if (e.HasResult)
+            if (sender == heldInstancesOp)
             {
                 heldInstancesOp = null;
-                isHeldInstancesCompleted = true;
-                PresentPartialHeldBytes();
+                if (e.HasResult)
+                {
+                    isHeldInstancesCompleted = true;
+                    PresentPartialHeldBytes();
+                }
             }
 
             UpdateProgressView();
@@ -1175,10 +1178,9 @@ namespace MemoryProfilerUi
         public override void Dispose()
         {
             base.Dispose();
-            // Background size work is cancelled on dispose so its completion handlers do not reach
+            // Background work is cancelled on dispose so its completion handlers do not reach
             // the view afterwards.
-            CancelHeldInstances();
-            CancelSizeWithChildren();
+            CancelOperations(true);
             m_instancesView.RefreshRequested -= new EventHandler(InstancesView_RefreshRequested);
             ((IInstanceSelectionView)m_instancesView).SelectionChanged -= new EventHandler(View_SelectionChanged);
             m_instancesView.ColumnsChanged -= new EventHandler(this.InstancesView_ColumnsChanged);
