@@ -336,7 +336,7 @@ namespace NetMemProfiler
             if( selectedInstance != null )
             {
                 // The instance id is passed with fixed flags; the identified-roots checkbox is not
-                // passed here.
+                // passed here, it filters the wrappers view.
                 this.instanceRoots = this.SnapshotData.GetRootPaths(selectedInstance.InstanceId, false, true);
             }
             else
@@ -1035,6 +1035,7 @@ namespace NetMemProfiler
             if (this.InstanceSelection.SelectedInstance != null)
             {
                 this.UpdateInstanceRoots();
+                this.UpdateWrappersView(this.InstanceSelection.SelectedInstance);
             }
         }
 
