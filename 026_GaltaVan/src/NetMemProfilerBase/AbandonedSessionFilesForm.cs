@@ -65,7 +65,7 @@ namespace NetMemProfilerBase
 				else if (m_allLastFilterCheckBox.Checked)
 					return SessionFolderFilter.AllLast;
 				else if (m_latestCheckBox.Checked)
-					return SessionFolderFilter.OneLast;
+					return m_latestFilterCheckBox.Checked ? SessionFolderFilter.OneLast : SessionFolderFilter.OneLastUnfiltered;
 				else
 					return SessionFolderFilter.Filtered;
 			}
@@ -83,7 +83,7 @@ namespace NetMemProfilerBase
 						m_allLastFilterCheckBox.Checked = true;
 						break;
 					// OneLast and OneLastUnfiltered share one radio button and differ only by the
-					// sub-checkbox. The getter never returns OneLastUnfiltered.
+					// sub-checkbox. The getter reads the sub-checkbox to tell them apart.
 					case SessionFolderFilter.OneLast:
 						m_latestCheckBox.Checked = true;
 						m_latestFilterCheckBox.Checked = true;
