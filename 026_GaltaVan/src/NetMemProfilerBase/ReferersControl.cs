@@ -281,8 +281,8 @@ namespace NetMemProfilerBase
         }
 
         /// <summary>
-        /// Image 11 is set for method roots, but a non-null field found afterwards overrides it,
-        /// and a null field resets it to the generic image 1.
+        /// Image 11 is set for method roots, but a non-null field found afterwards overrides it;
+        /// otherwise a null field gives the generic image 1.
         /// </summary>
         private void mTreeList_GetStateImage(object sender, GetStateImageEventArgs e)
         {
@@ -312,7 +312,7 @@ namespace NetMemProfilerBase
 
                 if (field != null)
                     e.NodeImageIndex = ProfilerImages.GetImageIndex(field);
-                else
+                else if (!(root is GaltaVan.Profiler.Memory.MethodRootReferrer))
                     e.NodeImageIndex = 1;
             }
             else
