@@ -398,7 +398,8 @@ namespace NetMemProfilerBase
                     throw;
 
                 ExceptionManager.UnexpectedException(err);
-                UpdateInstancesListBox(null, "An error occured while retrieving Resource information.");
+                if (typeInfo != null)
+                    UpdateInstancesListBox(null, "An error occured while retrieving Resource information.");
             }
         }
 
