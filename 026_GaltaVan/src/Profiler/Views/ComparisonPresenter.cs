@@ -177,12 +177,12 @@ namespace Profiler.Views
 
         private void UpdateFilterModes()
         {
-            // Dual sessions start from their own mode list, but the restricted check below then
+            // Dual sessions start from their own mode list; only a time-filtered single session
             // replaces it with the time-filtered list.
             FilterMode[] filterModes = DualSessions ? dualSessionFilterModes : singleSessionFilterModes;
-            // A time-filtered session or dual sessions always get the restricted mode list, even
-            // when leaks were found. The leak mode lists are used only when neither applies.
-            bool restrictedModes = isTimeFiltered || DualSessions;
+            // A time-filtered single session always gets the restricted mode list, even when
+            // leaks were found. Otherwise the leak mode lists are used when leaks were found.
+            bool restrictedModes = isTimeFiltered && !DualSessions;
             if (restrictedModes)
             {
                 filterModes = timeFilteredFilterModes;
@@ -325,8 +325,7 @@ namespace Profiler.Views
             dataProvider.AssignComparisonData(comparedItems);
             view.EndUpdate();
 
-            // The applied mode is stored so that PresenterSettingsChanged can skip rebuilding the
-            // list when the session's filter mode is unchanged.
+            // The applied mode is stored so that the presented filter mode is known.
             presentedCompareMode = this.SnapshotSession.GetFilterMode();
         }
 
@@ -469,12 +468,9 @@ namespace Profiler.Views
         protected internal override void PresenterSettingsChanged(PropertyChangedEventArgs e)
         {
             UpdateSummary();
-            // Only a change of filter mode rebuilds the list; other setting changes refresh just
-            // the summary.
-            if (presentedCompareMode != this.SnapshotSession.GetFilterMode())
-            {
-                UpdateComparisonData();
-            }
+            // Any setting change, such as the filter mode, the filter checkbox or the sort mode,
+            // rebuilds the list.
+            UpdateComparisonData();
 
         }
 
