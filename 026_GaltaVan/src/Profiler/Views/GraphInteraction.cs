@@ -268,7 +268,7 @@ namespace Profiler.Views {
 			node = Xl(p);
 			// The context menu is suppressed over the grabbed element or its rectangle, so a
 			// right-click there does not open it on top of the detail panel.
-			if (IsCloseToGrabbedNode(node, p)) {
+			if (m_grabbedNode != null && IsCloseToGrabbedNode(node, p)) {
 				e.Cancel = true;
 			}
 		}
