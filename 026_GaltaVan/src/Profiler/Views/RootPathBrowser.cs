@@ -19,9 +19,9 @@ namespace Profiler.Views {
                 return _selectedKey;
             }
             set {
-                // Assigning an equal key does not trigger a new retrieval; _selectedKey must be
-                // non-null here for TKey reference types.
-                if( !_selectedKey.Equals( value ) ) {
+                // Assigning an equal key does not trigger a new retrieval; a null key is compared
+                // without calling into it.
+                if( !EqualityComparer<TKey>.Default.Equals( _selectedKey, value ) ) {
                     _selectedKey = value;
                     RetrieveAndUpdateEntries();
                 }
