@@ -484,6 +484,8 @@ namespace Profiler.Views
                 childSet = profileModel.CreateInstanceSet();
                 sizeOperation = profileModel.CalculateSizeWithChildrenAsync(instances, null, childSet, null);
                 sizeOperation.Completed += HandleSizeCalculationCompleted;
+                var sizeSet = childSet;
+                sizeOperation.Completed += (s, args) => { if (!args.HasResult) sizeSet.Dispose(); };
             }
         }
 
@@ -552,6 +554,11 @@ namespace Profiler.Views
                 sizeOperation.Cancel();
                 sizeOperation = null;
             }
+            else if (childSet != null)
+            {
+                childSet.Dispose();
+            }
+            childSet = null;
         }
 
         private void OnTypeChanged(EventArgs e)
