@@ -798,17 +798,21 @@ namespace Profiler.Views
 		}
 
 		/// <summary>
-		/// The worker is only cleared on success; on cancel or error the field is left as it is.
+		/// Only the current worker is handled; it is cleared whatever the outcome, and the sizes are
+		/// marked as initialized only on success.
 		/// </summary>
 		private void OnHeldBytesFetched(object source, OperationCompletedEventArgs e)
 		{
-			if (e.HasResult)
+			if (source == this.m_HeldInstancesAsync)
 			{
 				this.m_HeldInstancesAsync = null;
-				this.m_HeldInstancesInitialized = true;
-				this.RefreshHeldSizes();
+				if (e.HasResult)
+				{
+					this.m_HeldInstancesInitialized = true;
+					this.RefreshHeldSizes();
+				}
+				this.UpdateProgressOp();
 			}
-			this.UpdateProgressOp();
 		}
 
 		private void OnFetchHeldBytesProgressChanged(object source, ProfilerProgressChangedEventArgs e)
@@ -1159,8 +1163,14 @@ namespace Profiler.Views
 			public ExtendedSize? GetHeldInstances( TypeInstanceId instanceId )
 			{
 				ExtendedSize size;
-				if ( this.heldSizes != null && this.heldSizes.TryGetValue( instanceId, out size ) )
-					return size;
+				if ( this.heldSizes != null )
+				{
+					lock ( this.heldSizes )
+					{
+						if ( this.heldSizes.TryGetValue( instanceId, out size ) )
+							return size;
+					}
+				}
 				return null;
 			}
 			
