@@ -340,7 +340,7 @@ namespace ProfilerUi
 
 			int rightPos = panel1.Right;
             
-			if (CurrentSubview == ToolbarMode.Idle)
+			if (CurrentSubview == ToolbarMode.Idle && typePresenter != null)
 			{
                 Rectangle r;
                 if (ViewMode == ViewMode.Standard)
