@@ -118,6 +118,7 @@ namespace ProfilerUi
 			{
 				if (this.m_paddingInside != value)
 				{
+					this.m_paddingInside = value;
 					if (this.m_additionControl != null)
 						this.m_additionControl.ResetState(true, true);
 				}
@@ -389,8 +390,7 @@ namespace ProfilerUi
 					if (this.m_additionControl != null)
 					{
 						// The header only appears in the full layout, so only that cache is reset.
-						// The footer resets only the simple one, though it can also appear in the
-						// full layout.
+						// The footer resets both, because it can also appear in the full layout.
 						this.m_additionControl.ResetState(false, true);
 						this.m_additionControl.Invalidate();
 					}
@@ -411,7 +411,7 @@ namespace ProfilerUi
 					this.m_additional = value;
 					if (this.m_additionControl != null)
 					{
-						this.m_additionControl.ResetState(true, false);
+						this.m_additionControl.ResetState(true, true);
 						this.m_additionControl.Invalidate();
 					}
 					CreateOrUpdateAdditionControl();
@@ -1206,7 +1206,7 @@ namespace ProfilerUi
 
 			private void HandleHover(Point position)
 			{
-				if (this.m_browser != null)
+				if (this.m_browser != null && this.m_browser.Document != null)
 				{
 					// Hovering an image that carries alt text does not expand the panel, so the
 					// image's tooltip can show instead.
