@@ -491,7 +491,7 @@ namespace ProfilerUi
                         sortedArray.Sort(start, sortedArray.Count - start, null );
                         this.cbInstance.Properties.Items.AddRange( sortedArray );
 
-                        this.selectedType = managedType;
+                        this.selectedResource = resource;
 
                         if (currentInstanceId != ResourceInstanceId.Empty)
                         {
