@@ -1098,6 +1098,7 @@ namespace ProfilerUi
             if (this.instanceSelection.SelectedInstance != null)
             {
                 this.UpdateRootPaths();
+                this.UpdateRelatedMemory(this.instanceSelection.SelectedInstance);
             }
         }
 
