@@ -393,7 +393,7 @@ namespace ProfilerUi
 		/// the size with it in brackets. Both totals are rounded to the nearest KB: 1535 bytes
 		/// shows as 1KB and 1536 bytes as 2KB.
 		/// </summary>
-		private void UpdateMemoryDescription( DockLayoutStore treeControl,
+		private void UpdateMemoryDescription( MemoryTree treeControl,
 			LabelControl descLabel, MemoryEntry[] memory, bool physical, bool hasData )
 		{
 			if( ( memory == null ) || ( memory.Length == 0 ) )
