@@ -295,6 +295,8 @@ namespace ProfilerUi
                 if (value is MemoryLeakAction)
                 {
                     this.OriginalUserSettings.MemLeakAction = (MemoryLeakAction)value;
+                    this.UpdateEnabledStates();
+                    this.NotifyPropertyChanged();
                 }
             }
         }
