@@ -146,7 +146,8 @@ namespace ProfilerUi
                 if (xmlRoaming == null)
                 {
                     string path = Path.Combine(GetApplicationDirectory(true), GetUserConfigFileName());
-                    xmlRoaming = LoadSettingsXml(path);
+                    xmlRoaming = (xmlLocal != null && path == Path.Combine(GetApplicationDirectory(false), GetUserConfigFileName()))
+                        ? xmlLocal : LoadSettingsXml(path);
                 }
                 return xmlRoaming;
             }
@@ -159,7 +160,8 @@ namespace ProfilerUi
                 if (xmlLocal == null)
                 {
                     string path = Path.Combine(GetApplicationDirectory(false), GetUserConfigFileName());
-                    xmlLocal = LoadSettingsXml(path);
+                    xmlLocal = (xmlRoaming != null && path == Path.Combine(GetApplicationDirectory(true), GetUserConfigFileName()))
+                        ? xmlRoaming : LoadSettingsXml(path);
                 }
                 return xmlLocal;
             }
