@@ -212,9 +212,8 @@ namespace ProfilerUi
             }
 
             this.pages = controls;
-            // Cleared so that the tree built next does not mark a page from the old set as
-            // selected.
-            this.activePage = null;
+            // The kept page stays tracked, so the tree built next selects it again.
+            this.activePage = controlDesired;
             this.UpdateTreeView();
 
             // If the previously active page was dropped, the first page of the new set is shown.

@@ -205,7 +205,7 @@ namespace L
                 base.ResumeLayout(true);
             }
             this.propertyPages = newPages;
-            this.activePage = null;
+            this.activePage = keptActivePage;
             this.UpdateTreeView();
             if (keptActivePage == null)
             {

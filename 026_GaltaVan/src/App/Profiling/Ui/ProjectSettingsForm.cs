@@ -195,9 +195,9 @@ namespace App.Profiling.Ui
             }
 
 			pages = newPages;
-            // Cleared before the tree is rebuilt so AddNode marks no node from a page that may
-            // have just been disposed.
-            activePage = null;
+            // The kept page stays tracked, so the tree selects it again; a page that was disposed
+            // is dropped.
+            activePage = keepActivePage;
 
 
 			UpdateTreeView();
