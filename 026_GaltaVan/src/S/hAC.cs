@@ -629,6 +629,7 @@ namespace S
             else
             {
                 this.callStackControl.bD(null, false);
+                this.instanceListView.Items.Clear();
                 this.CG.RTF = "Assertion: \r\nTypes:";
             }
         }
