@@ -1283,7 +1283,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     settings.FramesVisibilityLevel);
 
                 m_activeFunctionDetailsOp = op;
-                this.m_detailsProgressPresenter.ActiveOperation = op;
+                if (this.m_detailsProgressPresenter != null)
+                    this.m_detailsProgressPresenter.ActiveOperation = op;
                 op.GetResult((res) =>
                 {
                     this.activeFunctionDetailsOp_Completed(selectedItem, res);
