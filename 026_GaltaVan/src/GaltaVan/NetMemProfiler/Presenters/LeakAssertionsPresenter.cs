@@ -91,6 +91,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             {
                 this.callStackPresenter.CallStack = null;
                 viewModel.AssertionItems.Clear();
+                viewModel.InstancesList.Clear();
                 viewModel.AllocationCallStacks.Visible = false;
                 viewModel.IncludeInstanceList = true;
             }
