@@ -384,6 +384,7 @@ namespace ProfilerUi {
             else {
                 if (this.startTabPage != null)
                 {
+                    this.startTabPage.Controls.Remove(this.startPresenter.View);
                     controlsToRemove.Add(this.startTabPage);
                 }
                 this.startTabPage = null;
@@ -402,6 +403,7 @@ namespace ProfilerUi {
             else {
                 if (this.summaryTabPage != null)
                 {
+                    this.summaryTabPage.Controls.Remove(this.summaryPresenter.View);
                     controlsToRemove.Add(this.summaryTabPage);
                 }
                 this.summaryTabPage = null;
