@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Reflection;
 
 namespace ProfilerUi
@@ -273,8 +274,8 @@ namespace ProfilerUi
         }
 
         /// <summary>
-        /// Count comes from _count, not the list, so it can differ from the items seen through
-        /// CopyTo and GetEnumerator after SetListWithCount.
+        /// Count comes from _count, not the list; CopyTo and GetEnumerator expose the same first
+        /// _count items after SetListWithCount.
         /// </summary>
         public int Count
         {
@@ -283,7 +284,7 @@ namespace ProfilerUi
 
         public void CopyTo( Array array, int index )
         {
-            _list.CopyTo( array, index );
+            _list.Cast<object>().Take( _count ).ToArray().CopyTo( array, index );
         }
 
         object ICollection.SyncRoot
@@ -293,7 +294,7 @@ namespace ProfilerUi
 
         public IEnumerator GetEnumerator()
         {
-            return _list.GetEnumerator();
+            return _list.Cast<object>().Take( _count ).GetEnumerator();
         }
 
         void IBindingList.AddIndex( PropertyDescriptor property )
