@@ -82,7 +82,15 @@ using DevExpress.XtraEditors;
                this.settings = value;
                // Rebinding makes the three text boxes read and write the new settings object,
                // because of the bindings made in the constructor.
-               this.bindingSource1.WrappedValue = this.settings;
+               this.settingsChangingCount++;
+               try
+               {
+                  this.bindingSource1.WrappedValue = this.settings;
+               }
+               finally
+               {
+                  this.settingsChangingCount--;
+               }
                this.EnableControls();
             }
          }
@@ -625,6 +633,8 @@ using DevExpress.XtraEditors;
 
       private void OnSettingsChanged(object sender, EventArgs e)
       {
+         if( this.settingsChangingCount > 0 )
+            return;
          // The order matters here. Location must be updated before the enabled state and
          // validation, since both read it from the settings.
          UpdateCurrentSettings();
