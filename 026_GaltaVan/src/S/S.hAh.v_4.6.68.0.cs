@@ -398,6 +398,7 @@ namespace S
 
         private void OnHelpLinkOpenLink(object sender, DevExpress.XtraEditors.Controls.OpenLinkEventArgs e)
         {
+            e.Handled = true;
             // This page gets its help provider from GH each time instead of holding one, so the
             // link is never disabled.
             if (global::u.GH.GH().HelpProvider != null)

@@ -40,6 +40,7 @@ namespace V
 
         private void OnLearnMoreLinkOpen(object sender, OpenLinkEventArgs e)
         {
+            e.Handled = true;
             // The help topic opens only when a HelpProvider exists; otherwise clicking the link
             // does nothing.
             if (re.Hq().HelpProvider != null)

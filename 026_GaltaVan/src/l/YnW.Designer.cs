@@ -107,6 +107,7 @@ namespace L
 
         void OnHelpLinkOpen(object sender, DevExpress.XtraEditors.Controls.OpenLinkEventArgs e)
         {
+            e.Handled = true;
             if (global::i.Ud.Vx().HelpProvider != null)
             {
                 global::i.Ud.Vx().HelpProvider.ShowHelpTopic("GaltaVan.NetMemProfiler.ProfilingLevelsSettings");

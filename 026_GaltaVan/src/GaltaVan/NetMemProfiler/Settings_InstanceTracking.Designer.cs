@@ -65,6 +65,7 @@ namespace GaltaVan.NetMemProfiler
 
 		private void linkHelp_OpenLink(object sender, DevExpress.XtraEditors.Controls.OpenLinkEventArgs e)
 		{
+			e.Handled = true;
 			if (AppSettings.GetInstance().HelpProvider != null)
 			{
 				AppSettings.GetInstance().HelpProvider.ShowHelpTopic("GaltaVan.NetMemProfiler.InstanceTrackingSettings");

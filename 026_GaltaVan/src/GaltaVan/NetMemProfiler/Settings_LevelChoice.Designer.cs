@@ -119,6 +119,7 @@ namespace GaltaVan.NetMemProfiler
 
 		private void OnLinkLearnMoreOpenLink(object sender, DevExpress.XtraEditors.Controls.OpenLinkEventArgs e)
 		{
+			e.Handled = true;
 			if (AppSettings.GetInstance().HelpProvider != null)
 			{
 				AppSettings.GetInstance().HelpProvider.ShowHelpTopic("GaltaVan.NetMemProfiler.ProfilingLevelsSettings");

@@ -65,6 +65,7 @@ namespace App.Profiling.Ui
         /// </summary>
         private void appDomainUsageHyperlinkLabelControl_OpenLink(object sender, DevExpress.XtraEditors.Controls.OpenLinkEventArgs e)
         {
+            e.Handled = true;
             if (AppServices.ApplicationBase.Al().HelpProvider != null)
             {
                 AppServices.ApplicationBase.Al().HelpProvider.ShowHelpTopic("GaltaVan.NetMemProfiler.AppDomainsTracker");

@@ -140,6 +140,7 @@ namespace App.Profiling.Ui
         /// </summary>
         private void linkLabel3_OpenLink(object sender, DevExpress.XtraEditors.Controls.OpenLinkEventArgs e)
         {
+            e.Handled = true;
             if ((object)ApplicationBase.GetInstance().HelpProvider != null)
                 ApplicationBase.GetInstance().HelpProvider.ShowHelpTopic("GaltaVan.NetMemProfiler.ProfilingLevelsSettings");
         }

@@ -33,6 +33,7 @@ namespace GaltaVan.NetMemProfiler.Controls
 	    }
 		private void learnMoreLink_OpenLink(object sender, OpenLinkEventArgs e)
 		{
+			e.Handled = true;
 			// With no help provider the link click does nothing.
 			if(ProfilerApplication.Current.HelpProvider != null)
 			{

@@ -173,6 +173,7 @@ namespace GaltaVan.NetMemProfiler.Controls
 
         private void hyperLinkEdit1_OpenLink(object sender, DevExpress.XtraEditors.Controls.OpenLinkEventArgs e)
         {
+            e.Handled = true;
             ProcessStartInfo startInfo = new System.Diagnostics.ProcessStartInfo("http://profiler.example/beta", "");
             // Shell execute lets the URL open in the default browser.
             startInfo.UseShellExecute = true;
