@@ -191,7 +191,7 @@ namespace NetMemProfiler
             else if (link is IssueDetailsLink)
             {
                 IssueDetailsLink detailLink = (IssueDetailsLink)link;
-                return new IssueLinkText(detailLink.FilterDefinition.Name);
+                return new IssueLinkText(detailLink.FilterDefinition?.Name ?? "Show details");
             }
 
             // Any link type not handled above falls through to this placeholder text.
