@@ -292,7 +292,7 @@ namespace ProfilerUi
 		{
 			if( e.Command == ProfilerCommands.ShowDetailsCommand  )
 			{
-				if( J.P != null && !J.P.V )
+				if( J.P != null && ( !J.P.V || ( J.P.d is GCHandleRootReferrer && this.f.EnableGCHandleIdentification ) ) )
 					e.CommandUpdater.enable();
 				e.Handled = true;
 			}
