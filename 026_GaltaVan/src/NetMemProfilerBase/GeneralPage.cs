@@ -247,6 +247,7 @@ namespace NetMemProfilerBase
             this.dtEnableAppDomains.Properties.Caption = "Enable AppDomains tracker";
             this.dtEnableAppDomains.Size = new System.Drawing.Size(286, 18);
             this.dtEnableAppDomains.TabIndex = 14;
+            this.dtEnableAppDomains.CheckedChanged += new System.EventHandler(this.DataModified);
             // 
             // label11
             // 

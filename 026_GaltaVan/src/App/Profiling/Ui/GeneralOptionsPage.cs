@@ -249,6 +249,7 @@ namespace App.Profiling.Ui
 			this.cBAppDomains.Properties.Caption = "Enable AppDomains tracker";
 			this.cBAppDomains.Size = new System.Drawing.Size(286, 18);
 			this.cBAppDomains.TabIndex = 14;
+			this.cBAppDomains.CheckedChanged += new System.EventHandler(this.ChangeFlag);
 			// 
 			// labelControl4
 			// 

@@ -171,6 +171,7 @@ namespace GaltaVan.Profiler.Gui.Controls {
             this.chkAppDomainTracker.Properties.Caption = "Enable AppDomains tracker";
             this.chkAppDomainTracker.Size = new System.Drawing.Size(286, 18);
             this.chkAppDomainTracker.TabIndex = 14;
+            this.chkAppDomainTracker.CheckedChanged += new System.EventHandler(this.DataBoundControl_CheckedChanged);
             // 
             // lcAppDomainTrackerReference
             // 
