@@ -309,7 +309,7 @@ namespace L
 			if (o == null)
 				throw new ArgumentNullException("value");
 
-			objType = o.GetType();
+			objType = o is Array ? o.GetType().GetElementType() : o.GetType();
 			Value = o;
 		}
 

@@ -307,7 +307,7 @@ namespace App.Profiling.Ui
         {
             // The parameter name passed here is "value", not the actual parameter name.
             if (instance == null) throw new ArgumentNullException("value");
-            this.m_type = instance.GetType();
+            this.m_type = instance is Array ? instance.GetType().GetElementType() : instance.GetType();
             this.WrappedValue = instance;
         }
 
