@@ -17,7 +17,7 @@ namespace d {
 		/// <summary>
 		/// The default font name.
 		/// </summary>
-		public static readonly String DefaultFontName = SystemFonts.DialogFont.FontFamily.ToString();
+		public static readonly String DefaultFontName = SystemFonts.DialogFont.FontFamily.Name;
 
 		/// <summary>
 		/// The default font size in points.

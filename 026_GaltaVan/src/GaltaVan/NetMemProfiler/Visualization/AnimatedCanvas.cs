@@ -13,7 +13,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
     /// </summary>
     public abstract class AnimatedCanvas
     {
-        public static readonly string DefaultFontName = SystemFonts.DialogFont.FontFamily.ToString();
+        public static readonly string DefaultFontName = SystemFonts.DialogFont.FontFamily.Name;
 
         // Size in points converted to pixels, 90%
         public static readonly float DefaultFontSize = SystemFonts.DialogFont.SizeInPoints / 72 * 96 * 0.9f;
