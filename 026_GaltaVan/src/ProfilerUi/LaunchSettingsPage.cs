@@ -245,6 +245,7 @@ namespace ProfilerUi
 			{
 				items = new object[] {
 					new ProfilingTypeItem( ProfilingType.LaunchVisualStudioStartupProject ),
+					new ProfilingTypeItem( ProfilingType.LaunchSelectedVisualStudioProject ),
 					new ProfilingTypeItem( ProfilingType.LaunchRegularExe ),
 					new ProfilingTypeItem( ProfilingType.LaunchWindowsStoreApp ),
 					new ProfilingTypeItem( ProfilingType.LaunchSilverlightApplication ),

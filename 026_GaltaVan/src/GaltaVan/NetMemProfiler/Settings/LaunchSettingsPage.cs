@@ -239,6 +239,7 @@ namespace GaltaVan.NetMemProfiler.Settings
 				items = new object[]
 							{
 								new ProcessTypeItem(ProfilingType.StartupSolutionTarget),
+								new ProcessTypeItem(ProfilingType.SelectedSolutionTarget),
 								new ProcessTypeItem(ProfilingType.Application),
                                 new ProcessTypeItem(ProfilingType.WinStoreApp),
 								new ProcessTypeItem(ProfilingType.Silverlight),
