@@ -357,6 +357,8 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
                     this.directoryExists = res.Result;
                     if (clearIfNotExists && !res.Result)
                         this.WorkingDirectory = string.Empty;
+                    else
+                        this.RaisePropertyChanged(nameof(this.WorkingDirectory));
                 }
             });
         }
