@@ -280,8 +280,10 @@ namespace GaltaVan.NetMemProfiler
 
         private void notifyItem_PropertyChanged(object sender, PropertyChangedEventArgs e) {
             if (m_listChanged != null) {
-                // Any item change is reported as a change of row 0, whatever item raised it.
-                m_listChanged(this, new ListChangedEventArgs(ListChangedType.ItemChanged, 0, 0));
+                // An item change is reported at the row of the item that raised it, or as row 0
+                // when that item is no longer in the list.
+                int index = Math.Max(Array.IndexOf(m_data, sender), 0);
+                m_listChanged(this, new ListChangedEventArgs(ListChangedType.ItemChanged, index, index));
             }
         }
     }

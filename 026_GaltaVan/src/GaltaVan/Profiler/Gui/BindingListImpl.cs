@@ -266,12 +266,13 @@ namespace GaltaVan.Profiler.Gui
 
 		#region Events
 		/// <summary>
-		/// Any item's change is reported as index 0, so a bound control refreshes the first row
-		/// whichever item changed.
+		/// An item's change is reported at that item's index, or as index 0 when the item is no
+		/// longer in the list.
 		/// </summary>
 		private void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e) {
 			if (this.ListChanged != null) {
-				this.ListChanged(this, new ListChangedEventArgs(ListChangedType.ItemChanged, 0, 0));
+				int index = Math.Max(Array.IndexOf(this._Items, sender), 0);
+				this.ListChanged(this, new ListChangedEventArgs(ListChangedType.ItemChanged, index, index));
 			}
 		}
 		#endregion // Events
