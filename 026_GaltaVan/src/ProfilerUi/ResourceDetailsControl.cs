@@ -1358,7 +1358,7 @@ namespace ProfilerUi
         {
             DevExpress.XtraEditors.ImageComboBoxEdit edit = (DevExpress.XtraEditors.ImageComboBoxEdit)sender;
             int index = edit.SelectedIndex + 1;
-            if (index > edit.Properties.Items.Count)
+            if (index >= edit.Properties.Items.Count)
             {
                 index = 0;
             }

@@ -877,9 +877,9 @@ namespace App.MemoryComparison
             ImageComboBoxEdit comboEdit = ( ImageComboBoxEdit )sender;
 
             // Advances to the next creation context on each click, wrapping back to the start once
-            // past the item count.
+            // past the last item.
             int newIndex = comboEdit.SelectedIndex + 1;
-            if( newIndex > comboEdit.Properties.Items.Count )
+            if( newIndex >= comboEdit.Properties.Items.Count )
                 newIndex = 0;
 
             comboEdit.SelectedIndex = newIndex;

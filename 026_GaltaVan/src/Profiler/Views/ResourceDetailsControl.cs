@@ -1292,11 +1292,9 @@ namespace Profiler.Views
         private void repositoryItemImageComboBox_Click(object sender, EventArgs e)
         {
             DevExpress.XtraEditors.ImageComboBoxEdit combo = (DevExpress.XtraEditors.ImageComboBoxEdit)sender;
-            // Moves to the next creation context on each click. Passing the end wraps to 0.
-            // Because the check uses > and not >=, one index past the last item is also reached
-            // before wrapping.
+            // Moves to the next creation context on each click. Passing the last item wraps to 0.
             int index = (combo.SelectedIndex + 1);
-            if (index > combo.Properties.Items.Count)
+            if (index >= combo.Properties.Items.Count)
             {
                 index = 0;
             }

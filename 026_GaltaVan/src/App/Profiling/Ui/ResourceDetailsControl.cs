@@ -1402,7 +1402,7 @@ namespace App.Profiling.Ui
             DevExpress.XtraEditors.ImageComboBoxEdit box = (DevExpress.XtraEditors.ImageComboBoxEdit)sender;
             
             int selectedIndex = box.SelectedIndex + 1;
-            if ( selectedIndex > box.Properties.Items.Count )
+            if ( selectedIndex >= box.Properties.Items.Count )
                 selectedIndex = 0;
 
             // Set selected index (might trigger validation etc)

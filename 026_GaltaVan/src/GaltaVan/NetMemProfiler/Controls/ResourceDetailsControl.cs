@@ -1738,9 +1738,9 @@ namespace GaltaVan.NetMemProfiler.Controls
         {
             ImageComboBoxEdit edit = (ImageComboBoxEdit)sender;
             // Each click advances the creation context selection by one. Once the index passes the
-            // item count it wraps to the first item.
+            // last item it wraps to the first item.
             int index = edit.SelectedIndex + 1;
-            if ( index > edit.Properties.Items.Count )
+            if ( index >= edit.Properties.Items.Count )
                 index = 0;
 
             edit.SelectedIndex = index;
