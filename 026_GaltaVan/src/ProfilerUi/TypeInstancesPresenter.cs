@@ -1172,15 +1172,18 @@ namespace ProfilerUi
         }
 
         /// <summary>
-        /// A cancelled or failed run leaves A set and aif false.
+        /// A stale sender is ignored; a failed run clears A and leaves aif false.
         /// </summary>
         private void OnHeldCompleted(object sender, OperationCompletedEventArgs e)
         {
-            if (e.HasResult)
+            if (sender == this.A)
             {
                 this.A = null;
-                this.aif = true;
-                this.UpdateHeldInstances();
+                if (e.HasResult)
+                {
+                    this.aif = true;
+                    this.UpdateHeldInstances();
+                }
             }
             this.UpdateStatusText();
         }

@@ -1073,17 +1073,19 @@ namespace GaltaVan.NetMemProfiler.Presenters
         }
 
         /// <summary>
-        /// Unlike the sizes handler, this one does not compare the sender with
-        /// m_calcHeldBytesAsync. It also clears the field only when there is a result, so a
-        /// cancelled or failed run leaves the field as it is.
+        /// Like the sizes handler, a stale sender is ignored; the field is cleared whether the
+        /// run ended with a result or not.
         /// </summary>
         void m_calcHeldBytesAsync_Completed(object sender, OperationCompletedEventArgs e)
         {
-            if (e.HasResult)
+            if (sender == m_calcHeldBytesAsync)
             {
                 m_calcHeldBytesAsync = null;
-                m_heldComplete = true;
-                TryRefreshCalculationsHeld();
+                if (e.HasResult)
+                {
+                    m_heldComplete = true;
+                    TryRefreshCalculationsHeld();
+                }
             }
             UpdateCalcLabel();
         }
