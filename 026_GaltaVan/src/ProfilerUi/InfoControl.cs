@@ -507,6 +507,11 @@ namespace ProfilerUi
 
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing && this.m_additionControl != null)
+			{
+				this.m_additionControl.Dispose();
+				this.m_additionControl = null;
+			}
 			base.Dispose(disposing);
 		}
 

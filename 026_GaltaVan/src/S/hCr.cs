@@ -1724,6 +1724,11 @@ namespace S
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing && infoPanel != null)
+            {
+                infoPanel.Dispose();
+                infoPanel = null;
+            }
             base.Dispose(disposing);
         }
 

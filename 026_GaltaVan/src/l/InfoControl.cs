@@ -650,6 +650,11 @@ namespace L
         
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing && (this.m_infoPanel != null))
+			{
+				this.m_infoPanel.Dispose();
+				this.m_infoPanel = null;
+			}
 			base.Dispose (disposing);
 		}
         
