@@ -510,7 +510,7 @@ namespace S
 
                     if (infoPanel != null)
                     {
-                        infoPanel.UpdateInfoControlBounds(true, false);
+                        infoPanel.UpdateInfoControlBounds(true, true);
                         infoPanel.Invalidate();
                     }
 

@@ -526,7 +526,7 @@ namespace L
                     this.m_hideableText = value;
                     if ((this.m_infoPanel != null))
                     {
-                        this.m_infoPanel.InvalidateText(true, false);
+                        this.m_infoPanel.InvalidateText(true, true);
                         this.m_infoPanel.Invalidate();
                     }
                     this.UpdateVisibility();
