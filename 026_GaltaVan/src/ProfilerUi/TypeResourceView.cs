@@ -2015,8 +2015,13 @@ namespace ProfilerUi
 				{
 					analysisFilter = value;
 					grdInstances.d = value;
-					// Each change of filter adds four more heap generation summaries without
-					// removing those added by earlier calls.
+					// Each change of filter replaces the four heap generation summaries bound to
+					// the earlier filter.
+					for( int i = gridView.GroupSummary.Count - 1; i >= 0; i-- )
+					{
+						if( gridView.GroupSummary[i] is AnalysisSummaryItem )
+							gridView.GroupSummary.RemoveAt( i );
+					}
 					gridView.GroupSummary.AddRange( new GridSummaryItem[] {
 						new AnalysisSummaryItem( analysisFilter, SummaryItemType.Custom, "Gen0AllocsCount", gcGen0Allocs, "" ),
 						new AnalysisSummaryItem( analysisFilter, SummaryItemType.Custom, "Gen1AllocsCount", gcGen1Allocs, "" ),
@@ -2313,9 +2318,8 @@ namespace ProfilerUi
 				}
 
 				bool hasCondition = false;
-				// This assumes analysisFilter has been set; the filter text is built only after
-				// the presenter assigns it.
-				if( (int) owner.analysisFilter.MT() != 0 )
+				// Without analysisFilter no condition clause is added.
+				if( owner.analysisFilter != null && (int) owner.analysisFilter.MT() != 0 )
 				{
 					builder.AppendSeparated( " " + filterDescriptions[(int) owner.analysisFilter.MT()] );
 					hasCondition = true;
