@@ -1468,7 +1468,7 @@ namespace L
             /// </summary>
             private void CheckHoverExpand(System.Drawing.Point mousePos)
             {
-                if ((this.m_infoPane != null))
+                if ((this.m_infoPane != null) && (this.m_infoPane.Document != null))
                 {
                     System.Drawing.Point docMousePos = m_infoPane.PointToClient(PointToScreen(mousePos));
                     System.Windows.Forms.HtmlElement elem = m_infoPane.Document.GetElementFromPoint(docMousePos);
