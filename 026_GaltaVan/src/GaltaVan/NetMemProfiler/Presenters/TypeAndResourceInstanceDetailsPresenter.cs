@@ -499,7 +499,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     list.Sort(sortStart, list.Count - sortStart, null);
 
                     this.viewModel.Instances = list;
-                    this.instanceComboBoxFullClassInfo = currentSelectedType;
+                    this.instanceComboBoxFullResourceInfo = currentSelectedResource;
 
                     if (selectedInstance != ResourceInstanceId.Empty) {
                         this.viewModel.SelectedInstance = selectedInstance;
