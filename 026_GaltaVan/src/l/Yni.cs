@@ -112,7 +112,11 @@ namespace L
 		{
 			CheckEdit checkEdit = sender as CheckEdit;
 			if( checkEdit != null && checkEdit.EditValue is MemoryLeakAction )
+			{
 				g.MemLeakAction = (MemoryLeakAction)checkEdit.EditValue;
+				this.kj();
+				this.JX();
+			}
 		}
 
 		#region Component Designer generated code

@@ -287,6 +287,7 @@ namespace App.Profiling.Ui
                 {
                     // Assumes CtlSettings is set whenever a radio button changes.
                     CtlSettings.MemLeakAction = (MemoryLeakAction)edit.EditValue;
+                    UpdateControl( );
                 }
             }
         }

@@ -155,6 +155,7 @@ namespace GaltaVan.Profiler.NetMemoryProfiler
 			if (checkEdit != null && checkEdit.EditValue is MemoryLeakAction)
 			{
 				ProfilerOptions.MemLeakAction = (MemoryLeakAction)checkEdit.EditValue;
+				RefreshUI();
 			}
 		}
 
