@@ -429,7 +429,8 @@ namespace MemoryProfilerUi {
 					throw;
 				}
 				ExceptionManager.UnexpectedException(ex);
-				SetResource(null, "An error occured while retrieving Resource information.");
+				if (currentResource != null)
+					SetResource(null, "An error occured while retrieving Resource information.");
 			}
 		}
 

@@ -596,7 +596,8 @@ namespace ProfilerUi
                     throw;
 
                 ExceptionManager.UnexpectedException(ex);
-                SetResource(null, "An error occured while retrieving Resource information.");
+                if (resourceInfo != null)
+                    SetResource(null, "An error occured while retrieving Resource information.");
             }
         }
 

@@ -563,7 +563,8 @@ namespace App.MemoryComparison
 
                 ExceptionManager.UnexpectedException( ex );
 
-                SetResource( null, "An error occured while retrieving Resource information." );
+                if( selectedResourceInfo != null )
+                    SetResource( null, "An error occured while retrieving Resource information." );
             }
         }
 

@@ -559,7 +559,8 @@ namespace Profiler.Views
                     throw;
 
                 GaltaVan.Diagnostics.ExceptionManager.UnexpectedException(ex);
-                ShowErrorMessage(null, "An error occured while retrieving Resource information.");
+                if (rt != null)
+                    ShowErrorMessage(null, "An error occured while retrieving Resource information.");
             }
         }
 

@@ -870,7 +870,8 @@ namespace Profiler.Views
                     throw;
 
                 ExceptionManager.UnexpectedException( e );
-                UpdateComparisonResult( null, "An error occured while retrieving Type information.", comparedDetailsType );
+                if( comparedType != null )
+                    UpdateComparisonResult( null, "An error occured while retrieving Type information.", comparedDetailsType );
             }
         }
 

@@ -592,7 +592,8 @@ namespace App.Profiling.Ui
                 }
 
                 ExceptionManager.UnexpectedException( ex );
-                this.SetResource( null, "An error occured while retrieving Resource information." );
+                if ( resource != null )
+                    this.SetResource( null, "An error occured while retrieving Resource information." );
             }
         }
 

@@ -957,7 +957,8 @@ namespace GaltaVan.NetMemProfiler.Controls
                     throw;
                 
                 ExceptionManager.UnexpectedException( e );
-                this.setSortedInstances( null, "An error occured while retrieving Resource information." );
+                if ( resourceInfo != null )
+                    this.setSortedInstances( null, "An error occured while retrieving Resource information." );
             }
         }
 
