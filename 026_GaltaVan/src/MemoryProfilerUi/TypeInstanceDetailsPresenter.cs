@@ -432,6 +432,8 @@ namespace MemoryProfilerUi
 					base.MemoryData.CalculateSizeWithChildrenAsync( rtArray, null, instanceSet, null );
 
 				standaloneSizeJob.Completed += standaloneSizeJob_Completed;
+				InstanceSet sizeSet = instanceSet;
+				standaloneSizeJob.Completed += ( s, args ) => { if ( !args.HasResult ) sizeSet.Dispose(); };
 			}
 		}
 
@@ -502,6 +504,12 @@ namespace MemoryProfilerUi
 				standaloneSizeJob.Cancel();
 				standaloneSizeJob = null;
 			}
+			else if( instanceSet != null )
+			{
+				instanceSet.Dispose();
+			}
+
+			instanceSet = null;
 		}
 
 		private void OnChanged( EventArgs e )

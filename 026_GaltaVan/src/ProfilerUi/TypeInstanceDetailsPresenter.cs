@@ -322,6 +322,8 @@ namespace ProfilerUi
                 calcSizeOp = Snapshot.CalculateSizeWithChildrenAsync(typeInstances, null,
                     filteredReachableInstances, null);
                 calcSizeOp.Completed += this.CalculateSizeWithChildren_CompletedEvent;
+                var sizeSet = filteredReachableInstances;
+                calcSizeOp.Completed += (s, args) => { if (!args.HasResult) sizeSet.Dispose(); };
             }
 		}
 
@@ -401,6 +403,11 @@ namespace ProfilerUi
                 calcSizeOp.Cancel();
                 calcSizeOp = null;
             }
+            else if (filteredReachableInstances != null)
+            {
+                filteredReachableInstances.Dispose();
+            }
+            filteredReachableInstances = null;
 		}
 
         private void OnManagedTypeChanged(EventArgs e)
