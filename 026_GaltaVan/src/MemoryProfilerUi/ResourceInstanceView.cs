@@ -337,7 +337,8 @@ namespace MemoryProfilerUi
             rootPathGridController.UpdateRootPaths(rootPaths, null, TypeInstanceId.Empty);
 
             ShowFunctionArguments(null, null);
-
+            ShowWrapperInstances(null);
+            ShowRelatedInstances(null);
         }
 
         private void ShowWrapperInstances( ResourceInstanceBase instance )

@@ -359,6 +359,8 @@ namespace NetMemProfiler
             // Null creation API makes UpdateFunctionInfo show its "no creation function
             // information" text without touching the instance argument.
             this.UpdateFunctionInfo(null, null);
+            this.UpdateWrappersView(null);
+            this.UpdateRelatedInstancesView(null);
         }
 
         private void UpdateWrappersView(ResourceInstanceBase selectedInstance)

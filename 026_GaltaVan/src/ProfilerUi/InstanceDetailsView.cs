@@ -411,6 +411,8 @@ namespace ProfilerUi
 			this.rootPaths = null;
             this.rootPathsBrowser.UpdateRootPaths(this.rootPaths, null, TypeInstanceId.Empty);
             this.UpdateFunctionArguments(null, null);
+            this.UpdateRelatedMemory(null);
+            this.UpdateRelatedResourceInstances(null);
 		}
 
         private void UpdateRelatedMemory(ResourceInstanceBase instance)
