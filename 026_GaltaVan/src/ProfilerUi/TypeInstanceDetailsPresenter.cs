@@ -505,6 +505,7 @@ namespace ProfilerUi
 
             if (instanceChanged || instanceIdsChanged)
             {
+                ClearView();
                 RaiseEvent(InstancesChanged, new InstanceChangedEventArgs(instanceIdsChanged));
             }
         }
