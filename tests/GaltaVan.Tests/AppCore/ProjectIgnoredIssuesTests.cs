@@ -110,5 +110,22 @@ namespace GaltaVan.Tests.AppCore
             Assert.Equal("items", Assert.IsType<Data.StaticFieldRoot>(rootPath.Root).Field);
             Assert.IsType<Data.TypesAndCallStacksIssueCriteria>(data.IgnoredIssues.IgnoredIssues[1].Criterias.Single());
         }
+
+        // In the ignored issues dialog a rule whose issue this version doesn't know (stored by
+        // another version) can still be switched to a runtime rule.
+        [Fact]
+        public void RuleOfAnUnknownIssueCanBeMadeARuntimeRule()
+        {
+            var rules = new IgnoredIssuesCollection();
+            rules.Add(new IgnoredIssue(new AnalysisIssueId("Test.Unknown"), new IssueCriteria[0], false));
+            var storage = new GaltaVan.NetMemProfiler.ViewModels.IgnoredIssuesStorageItem("Project", ProfilerStorageType.Project, rules);
+            var item = (GaltaVan.NetMemProfiler.ViewModels.IgnoredIssueItem)storage.GetIgnoreIssueItems(true).Single();
+            Assert.Null(item.Issue);
+
+            item.IsRuntimeIssue = true;
+
+            Assert.True(item.IgnoredIssue.IsRuntimeIssue);
+            Assert.Equal(new AnalysisIssueId("Test.Unknown"), item.IgnoredIssue.IssueId);
+        }
     }
 }

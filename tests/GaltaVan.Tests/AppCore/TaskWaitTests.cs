@@ -70,6 +70,25 @@ namespace GaltaVan.Tests.AppCore
         }
 
         [Fact]
+        public void AnOperationThatEndsDuringTheWaitCountsAsCompleted()
+        {
+            foreach (bool async in new[] { false, true })
+            {
+                var waiter = new Waiter();
+                var scheduler = new ProfilerTaskScheduler(new EventInvoker(), waiter);
+                using (ProfilerAsyncTask task = scheduler.BeginTask())
+                {
+                    var op = new AsyncOp(waiter.Work.Task);
+                    if (async)
+                        task.WaitForFinishedAsync(op, WaitBehavior.Default, ErrorAction.Report).Wait();
+                    else
+                        task.WaitForFinished(op, WaitBehavior.Modal, ErrorAction.Report);
+                    Assert.True(task.WorkCompleted);
+                }
+            }
+        }
+
+        [Fact]
         public void AFailedOperationIsShownOrThrownAsAsked()
         {
             var waiter = new Waiter { Failure = new InvalidOperationException("start failed") };

@@ -4,6 +4,8 @@ using GaltaVan.Metadata.Managed.DebugInfo;
 using GaltaVan.Mvvm;
 using GaltaVan.NetMemProfiler.Presenters;
 using GaltaVan.NetMemProfiler.ViewModels;
+using GaltaVan.Profiler;
+using Data = GaltaVan.NetMemProfiler.Core.Serialization;
 using Xunit;
 
 namespace GaltaVan.Tests.Presenters
@@ -56,6 +58,28 @@ namespace GaltaVan.Tests.Presenters
 
 			Assert.IsAssignableFrom<ShowSourceViewModel>(withDocument.ToolTip);
 			Assert.Null(withoutDocument.ToolTip);
+		}
+
+		private sealed class Session : ProfilerSession
+		{
+		}
+
+		// A cut stack of one frame shows that frame and the truncation mark; skipping both leaves
+		// the view empty.
+		[Fact]
+		public void SkippingEveryItemOfACutStackShowsNoFrames()
+		{
+			var process = new ProfiledProcess(new Session(), new ProcessHeader(new Data.ProcessHeader(), true));
+			process.AddCallStack(new CallStackId(1), new CallStackFrame(SpecialFunction.MergedFunction, 10), CallStackId.Empty);
+			process.AddCallStack(new CallStackId(2), new CallStackFrame(SpecialFunction.TruncatedFunction, 20), new CallStackId(1));
+			var stack = new CallStack(process);
+			stack.SetCallStackId(new CallStackId(2));
+			var viewModel = new CallStackFramesViewModel();
+			var presenter = new CallStackPresenter(null, viewModel) { Process = process, SkipFrames = 2 };
+
+			presenter.CallStack = ConstructedCallStack.Create(stack, 1);
+
+			Assert.Empty(viewModel.Frames);
 		}
 	}
 }

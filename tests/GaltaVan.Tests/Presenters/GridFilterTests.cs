@@ -76,6 +76,18 @@ namespace GaltaVan.Tests.Presenters
         }
 
         [Fact]
+        public void Add_WorksOnACopyOfAnAndFilter()
+        {
+            GroupOperator filter = Group(GroupOperatorType.And, new BinaryOperator("A", 1), new BinaryOperator("B", 2));
+            var operators = SimpleOperatorsDictionary.Create(filter);
+
+            operators.Add("LiveBytes", SimpleOperatorType.Less, 3);
+
+            Assert.Equal(2, filter.Operands.Count);
+            Assert.Equal(3, Assert.IsType<GroupOperator>(operators.Filter).Operands.Count);
+        }
+
+        [Fact]
         public void RemainingFilter_ShowsCaptionsAndInvariantValues()
         {
             string text = CriteriaToProfilerStyleParameterlessProcessor.ToString(

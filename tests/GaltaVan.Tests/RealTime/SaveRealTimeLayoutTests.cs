@@ -1,10 +1,13 @@
 using System;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.RealTime.Presenters;
 using GaltaVan.Profiler.RealTime.ViewModels;
 using GaltaVan.Profiler.Storage;
+using GaltaVan.Threading;
 using Xunit;
 
 namespace GaltaVan.Tests.RealTime
@@ -30,6 +33,50 @@ namespace GaltaVan.Tests.RealTime
             public ReadOnlyCollection<RealTimePresentationLayout> CombinedItems => this.DefaultStorage.Storage.Collection.ToList().AsReadOnly();
             public void ApplyChanges() { }
             public void Dispose() { }
+        }
+
+        private sealed class PendingLoads : ISessionFileManager
+        {
+            public event EventHandler ActiveSessionsChanged { add { } remove { } }
+            public ActiveSession GetActiveSession(SessionId sessionId) => null;
+            public ActiveSession[] GetActiveSessions() => new ActiveSession[0];
+            public ProfilerSession LoadSession(SessionFileHeader sessionFile) => null;
+            public async Task<ProfilerSession> LoadSessionAsync(SessionFileHeader sessionFile, OpInfoToken opInfo)
+            {
+                await Task.Delay(-1, opInfo.CancellationToken);
+                return null;
+            }
+            public SessionFileHeader LookupSessionFile(string sessionFilePath) => null;
+            public ProfilerSession LookupSession(SessionFileHeader sessionReference) => null;
+        }
+
+        [Fact]
+        public void Reset_EndsThePendingLoad_AndTheSameFileLoadsAgainAfterwards()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".prfsession");
+            File.WriteAllText(file, "");
+            try
+            {
+                var layouts = new RealTimeLayoutsStorage();
+                var standard = new RealTimePresentationLayout("Standard");
+                layouts.Collection.Add(standard);
+                var provider = new Provider(new StorableStorageItem<RealTimeLayoutsStorage, RealTimePresentationLayout>("Current session", ProfilerStorageType.Session, layouts, false));
+                var presenter = new SaveRealTimeLayoutPresenter(new RealTimeLayoutItem(standard, false), provider, false, new PendingLoads());
+                var vm = presenter.ViewModel;
+                vm.SelectedLayoutFile = file;
+                Assert.True(vm.IsLoading);
+
+                presenter.Reset();
+                Assert.False(vm.IsLoading);
+
+                vm.SelectedLayoutAction = ManageLayoutAction.RetrieveLayouts;
+                Assert.True(vm.IsLoading);
+                presenter.Dispose();
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Linq;
+using GaltaVan.Profiler.RealTime.Presenters;
 using GaltaVan.Profiler.RealTime.Series;
 using Xunit;
 
@@ -54,6 +55,34 @@ namespace GaltaVan.Tests.RealTime
 
             series.AssignValueAfterEnd(7);
             Assert.Equal(7d, series.GetValueAt(5));
+        }
+
+        [Fact]
+        public void IntervalCount_SumsEachSlotOnce()
+        {
+            var intervals = new IntervalSeries(Series(1, 2, 3, 4), new AccumulationSettings { AccumulationInterval = 2 });
+
+            Assert.Equal(2, intervals.Count);
+            Assert.Equal(new[] { 3d, 7d }, Values(intervals));
+        }
+
+        [Fact]
+        public void FindLastLowerOrEqual_PastTheLastSample_GivesTheLastSample()
+        {
+            var series = Series(10, 20, 30);
+
+            Assert.Equal(2, series.FindLastLowerOrEqual(5));
+            Assert.Equal(1, series.FindLastLowerOrEqual(1.5));
+            Assert.Equal(-1, series.FindLastLowerOrEqual(-1));
+        }
+
+        [Fact]
+        public void SeriesLock_WritesAgainAfterAShallowWrite()
+        {
+            var seriesLock = new DefaultRealTimeSeriesLock();
+            using (seriesLock.EnterShallowWrite()) { }
+            using (seriesLock.EnterWrite()) { }
+            using (seriesLock.EnterShallowWrite()) { }
         }
     }
 }

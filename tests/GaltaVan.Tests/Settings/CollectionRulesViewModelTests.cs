@@ -24,5 +24,16 @@ namespace GaltaVan.Tests.Settings
             Assert.Equal(1024, target.MaxStringSize);
             Assert.Null(target.MaxArraySize);
         }
+
+        [Fact]
+        public void CollectInstanceData_ChangedAfterRead_ReachesTheRules()
+        {
+            var vm = new CollectionRulesViewModel();
+            Assert.False(vm.CollectionRules.CollectInstances);
+
+            vm.CollectInstanceData = true;
+
+            Assert.True(vm.CollectionRules.CollectInstances);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Settings.ViewModels;
+using DevExpress.XtraEditors;
 using Xunit;
 
 namespace GaltaVan.Tests.Settings
@@ -25,6 +26,25 @@ namespace GaltaVan.Tests.Settings
             Assert.True(page.IsModified);
             // What the page derives from the settings follows the edit.
             Assert.True(page.AreActionsEnabled);
+        }
+
+        // The same for the WinForms leak page: choosing "perform actions" is an edit and enables
+        // the action check boxes.
+        [Fact]
+        public void MemLeakPageActionChoiceIsAnEdit()
+        {
+            var page = new GaltaVan.NetMemProfiler.MemLeakSettingsPage();
+            page.Settings = new SessionSettings();
+            page.ApplyChanges();
+
+            Field(page, "performActionsRadioButton").Checked = true;
+            Assert.True(page.IsModified);
+            Assert.True(Field(page, "collectSnapshotCheckbox").Enabled);
+        }
+
+        private static CheckEdit Field(object page, string name)
+        {
+            return (CheckEdit)page.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(page);
         }
     }
 }

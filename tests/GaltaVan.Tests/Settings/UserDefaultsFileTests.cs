@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -97,6 +98,35 @@ namespace GaltaVan.Tests.Settings
             Assert.False(read.MatchVsTheme);
             Assert.Equal("Dark", read.Theme);
             Assert.Equal(SyntaxLanguage.FSharp, read.NameProvider.Language);
+        }
+
+        // The window layout and the other user settings go through PortableSettingsProvider; its
+        // roaming and local settings share the one file beside the program.
+        private sealed class SettingsFileProvider : GaltaVan.NetMemProfiler.Settings.PortableSettingsProvider
+        {
+            public override string GetAppSettingsPath(bool roaming) { return Path.Combine(Path.GetTempPath(), "user-defaults"); }
+
+            public override string GetAppSettingsFilename() { return "Profiler.user.config"; }
+        }
+
+        [Fact]
+        public void RoamingAndLocalSettingsBothReadBackFromTheSharedFile()
+        {
+            FreshPath("Profiler.user.config");
+            var roaming = new SettingsProperty("Layout") { PropertyType = typeof(string), SerializeAs = SettingsSerializeAs.String };
+            roaming.Attributes.Add(typeof(SettingsManageabilityAttribute), new SettingsManageabilityAttribute(SettingsManageability.Roaming));
+            var local = new SettingsProperty("LastFolder") { PropertyType = typeof(string), SerializeAs = SettingsSerializeAs.String };
+            var values = new SettingsPropertyValueCollection
+            {
+                new SettingsPropertyValue(roaming) { PropertyValue = "Docked" },
+                new SettingsPropertyValue(local) { PropertyValue = @"C:\Sessions" }
+            };
+            new SettingsFileProvider().SetPropertyValues(new SettingsContext(), values);
+
+            var props = new SettingsPropertyCollection { roaming, local };
+            SettingsPropertyValueCollection read = new SettingsFileProvider().GetPropertyValues(new SettingsContext(), props);
+            Assert.Equal("Docked", read["Layout"].SerializedValue);
+            Assert.Equal(@"C:\Sessions", read["LastFolder"].SerializedValue);
         }
     }
 }

@@ -30,5 +30,43 @@ namespace GaltaVan.Tests.VsIntegration
                 Assert.False(page.IsModified);
             }
         }
+
+        private sealed class SnapshotsPage : SnapshotsSettingsPage
+        {
+            internal SessionSettings Edited => this.EditSettings;
+        }
+
+        [Fact]
+        public void SnapshotsPageAppliesTheAutoStopSettings()
+        {
+            var settings = new SessionSettings();
+            using (var page = new SnapshotsPage())
+            {
+                page.Settings = settings;
+                page.Edited.AutoCollectSnapshots = true;
+                page.Edited.AutoStopSession = true;
+                page.Edited.AutoCollectStopCount = 5;
+
+                page.ApplyChanges();
+
+                Assert.True(settings.AutoStopSession);
+                Assert.Equal(5, settings.AutoCollectStopCount);
+            }
+        }
+
+        [Fact]
+        public void GeneralPageCountsTheAppDomainTrackerAsAnEdit()
+        {
+            using (var page = new GeneralSettingsPage())
+            {
+                page.Settings = new SessionSettings();
+                Assert.False(page.IsModified);
+
+                var appDomains = (DevExpress.XtraEditors.CheckEdit)page.Controls.Find("enableAppDomainTrackerCheckBox", true)[0];
+                appDomains.Checked = !appDomains.Checked;
+
+                Assert.True(page.IsModified);
+            }
+        }
     }
 }

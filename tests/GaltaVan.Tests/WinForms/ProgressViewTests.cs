@@ -1,8 +1,11 @@
 using System;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using GaltaVan.NetMemProfiler.Controls;
+using GaltaVan.Threading;
 using Xunit;
 
 namespace GaltaVan.Tests.WinForms
@@ -56,6 +59,47 @@ namespace GaltaVan.Tests.WinForms
 				Assert.Equal(0, bar.Position);
 				Assert.False(bar.Visible);
 				Assert.True(label.Visible);
+			}
+		}
+
+		private sealed class ReportingOp : AsyncOp
+		{
+			internal ReportingOp(Task task) : base(task) { }
+
+			internal void Report(string message, int? percentage)
+			{
+				OnProgressChanged(new OpProgress(message, ProgressType.Known, percentage, false, null));
+			}
+		}
+
+		private static void Pump(int milliseconds)
+		{
+			DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+			while (DateTime.Now < end)
+			{
+				Application.DoEvents();
+				Thread.Sleep(10);
+			}
+		}
+
+		[Fact]
+		public void WaitFormKeepsFollowingTheProgressAfterAPercentageIsReported()
+		{
+			var done = new TaskCompletionSource<bool>();
+			var op = new ReportingOp(done.Task);
+			op.Report("Reading", 10);
+			using (var form = new ProfilerWaitForm(op, null))
+			{
+				form.Show();
+				Pump(400);
+
+				op.Report("Comparing", 50);
+				Pump(400);
+				string text = form.Text;
+				done.SetResult(true);
+				Pump(100);
+
+				Assert.Equal("Comparing, please wait...", text);
 			}
 		}
 	}
