@@ -580,9 +580,10 @@ namespace L
 
 		private void OnObjectChanged(Object command, PropertyChangedEventArgs e)
 		{
-			// Reports index 0 whichever element changed.
+			// Reports the changed element's index, or 0 when it is no longer held.
+			int index = Math.Max(Array.IndexOf(this.value, command), 0);
 			if (listChanged != null)
-				listChanged(this, new ListChangedEventArgs(ListChangedType.ItemChanged, 0, 0));
+				listChanged(this, new ListChangedEventArgs(ListChangedType.ItemChanged, index, index));
 		}
 	}
 }

@@ -536,11 +536,12 @@ namespace App.Profiling.Ui
 
         private void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Any property change on any held object is reported as an ItemChanged at position 0.
+            // A held object's change is reported at its position, or at 0 when it is no longer held.
             if (ListChanged != null)
             {
+                int index = Math.Max(Array.IndexOf(instances, sender), 0);
                 ListChanged.Invoke(
-                    this, new ListChangedEventArgs(ListChangedType.ItemChanged, 0, 0));
+                    this, new ListChangedEventArgs(ListChangedType.ItemChanged, index, index));
             }
         }
     }
