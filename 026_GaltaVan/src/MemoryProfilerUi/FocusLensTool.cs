@@ -102,6 +102,7 @@ namespace MemoryProfilerUi
             panTool.SetTarget( target);
 
             canvas.SetSelection( activeTool);
+            canvas.SetActiveTool( lens);
 
             IDetailsPresenter commandSink = Presenter.CommandSink;
             commandSink.Changing += new CancelEventHandler( OnCommandSinkChanging);
