@@ -282,7 +282,7 @@ namespace NetMemProfilerBase
 
         /// <summary>
         /// Image 11 is set for method roots, but a non-null field found afterwards overrides it;
-        /// otherwise a null field gives the generic image 1.
+        /// any other node without a field gets the generic image 1.
         /// </summary>
         private void mTreeList_GetStateImage(object sender, GetStateImageEventArgs e)
         {

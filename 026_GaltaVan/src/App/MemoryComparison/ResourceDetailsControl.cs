@@ -557,7 +557,7 @@ namespace App.MemoryComparison
             catch( Exception ex )
             {
                 // Fatal exceptions are rethrown; others are reported and the view falls back to an
-                // empty resource with an error status.
+                // empty resource with an error status when a resource was shown.
                 if( ExceptionManager.IsFatalException( ex ) )
                     throw;
 

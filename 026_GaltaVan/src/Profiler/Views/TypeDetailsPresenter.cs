@@ -865,7 +865,7 @@ namespace Profiler.Views
             catch( Exception e )
             {
                 // Fatal exceptions always propagate. Other exceptions are reported and turned into
-                // an error message on the page.
+                // an error message on the page when a type was shown.
                 if( ExceptionManager.IsFatalException( e ) )
                     throw;
 

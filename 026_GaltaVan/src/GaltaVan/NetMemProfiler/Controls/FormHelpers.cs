@@ -92,8 +92,8 @@ namespace GaltaVan.NetMemProfiler.Controls
                             break;
                     }
 
-                    // Applied even when the screens differ, so a maximized window comes back
-                    // maximized on the default bounds.
+                    // Applied, unless minimized, even when the screens differ, so a maximized
+                    // window comes back maximized on the default bounds.
                     if (info.WindowState != FormWindowState.Minimized)
                         formIn.WindowState = info.WindowState;
                 }

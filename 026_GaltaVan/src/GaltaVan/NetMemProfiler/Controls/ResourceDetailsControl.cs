@@ -952,7 +952,7 @@ namespace GaltaVan.NetMemProfiler.Controls
             catch ( Exception e )
             {
                 // Fatal exceptions are never swallowed. Other exceptions are reported and replaced
-                // by an error message.
+                // by an error message when a resource was shown.
                 if ( ExceptionManager.IsFatalException( e ) )
                     throw;
                 

@@ -338,7 +338,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     --iTarget;
                 }
 
-                // When the path is cut for the referrer, there is no extra slot. The last stored
+                // When the path is AtRoot, there is no extra slot. The last stored
                 // entry stays at the end and no root row is added.
                 if (rootPath.Truncated != RootPathTrunc.AtRoot)
                 {

@@ -48,8 +48,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
         private void UpdateAvailableFilters()
         {
-            // Single snapshot views always get the single snapshot filters; real-time views and
-            // comparisons get the real-time or comparison filters, or the memory leak ones below.
+            // Single snapshot views that are not real-time get the single snapshot filters;
+            // real-time views and comparisons get the real-time or comparison filters, or the
+            // memory leak ones below.
             EntriesFilter[] filters = IsRealTime ? _realTimeFilters : _comparisonFilters;
             bool isSingleSnapshotView = IsSingleSnapshot && !IsRealTime;
             if (isSingleSnapshotView)
