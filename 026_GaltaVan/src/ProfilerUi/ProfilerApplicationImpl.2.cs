@@ -109,8 +109,12 @@ namespace ProfilerUi
                 if ( initConfigurationErrors )
                     this.FinishStartup();
             }
-            catch (Exception)
+            catch (Exception exc)
             {
+                if (GaltaVan.Diagnostics.ExceptionManager.IsFatalException(exc))
+                    throw;
+
+                Log.Warn("Failed to complete profiler startup", exc);
             }
         }
 
