@@ -17,7 +17,7 @@ namespace ProfilerUi {
         { }
 
         int IComparer.Compare (object o1, object o2) {
-            return ((IComparer)this).Compare (o1, o2);
+            return base.Compare (o1, o2);
         }
     }
 }
