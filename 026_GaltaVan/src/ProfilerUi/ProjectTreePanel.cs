@@ -637,9 +637,13 @@ namespace ProfilerUi
                     }
                     else
                     {
-                        // For snapshots, this check runs on the selection as it was before the
-                        // click, so a snapshot menu appears only if that selection was a valid
-                        // comparison.
+                        // For snapshots, a click on an unselected node makes it the only
+                        // selection, while a click inside the selection keeps it, so a chosen
+                        // pair stays intact. The menu appears only for a valid comparison.
+                        if (!info.Node.Selected)
+                        {
+                            tree.Selection.Set(info.Node);
+                        }
                         SnapshotHeader primarySnap, comparedSnap;
                         if (GetSelectedSnapshots(out primarySnap, out comparedSnap))
                         {
@@ -649,9 +653,13 @@ namespace ProfilerUi
 
                     if (menu != null)
                     {
-                        // The clicked node becomes the only selection before the menu items are
-                        // enabled, so the commands act on that node.
-                        tree.Selection.Set(info.Node);
+                        // For projects and session files, the clicked node becomes the only
+                        // selection before the menu items are enabled, so the commands act on
+                        // that node.
+                        if (menu != snapshotPopupMenu)
+                        {
+                            tree.Selection.Set(info.Node);
+                        }
                         Point screenPoint = tree.PointToScreen(hitPoint);
                         UpdateMenuItems();
                         menu.ShowPopup(screenPoint);
