@@ -76,11 +76,11 @@ namespace ProfilerUi
             {
                 // Arrays and ArrayLists are sorted in place, so the caller's list is reordered
                 // too.
-                Array.Sort( (Array) _list, comparer );
+                Array.Sort( (Array) _list, 0, _count, comparer );
             }
             else if ( _list is ArrayList )
             {
-                ( (ArrayList) _list ).Sort( comparer );
+                ( (ArrayList) _list ).Sort( 0, _count, comparer );
             }
             else
             {
@@ -88,7 +88,7 @@ namespace ProfilerUi
                 object[] items = new object[_list.Count];
                 _list.CopyTo( items, 0 );
                 _list = items;
-                Array.Sort( items, comparer );
+                Array.Sort( items, 0, _count, comparer );
             }
 
             if ( ListChanged != null )
@@ -158,7 +158,7 @@ namespace ProfilerUi
                 for ( int i = oldCount; i < _count; i++ )
                     ListChanged( this, new ListChangedEventArgs( ListChangedType.ItemAdded, i ) );
 
-                for ( int i = _count; i < oldCount; i++ )
+                for ( int i = oldCount - 1; i >= _count; i-- )
                     ListChanged( this, new ListChangedEventArgs( ListChangedType.ItemDeleted, i ) );
 
                 foreach ( int index in changedIndices )
