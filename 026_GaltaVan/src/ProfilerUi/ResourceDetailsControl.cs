@@ -361,7 +361,7 @@ namespace ProfilerUi
         {
             itemToSelect = null;
             SelectionState instanceReason = SelectionState.NoSelection;
-            object[] selectedInstances = this.grid.GetValues();
+            object[] selectedInstances = this.grid.GetSelectedValues();
             if (selectedInstances.Length > 0)
             {
                 CallStack currentCallStack = null;
