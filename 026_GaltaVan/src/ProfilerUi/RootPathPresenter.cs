@@ -34,7 +34,7 @@ namespace ProfilerUi
             get { return selectedKey; }
             set
             {
-                if (!selectedKey.Equals(value))
+                if (!EqualityComparer<TKey>.Default.Equals(selectedKey, value))
                 {
                     selectedKey = value;
                     RetrieveAndUpdateEntries();
