@@ -1444,7 +1444,7 @@ namespace ProfilerUi
         }
 
         /// <summary>
-        /// GetTypeInstance may return null; the instance is dereferenced without a check.
+        /// GetTypeInstance may return null; nothing is shown in that case.
         /// </summary>
         private void ExecuteShowTypeDetails(object sender, ProcessUICommandEventArgs args)
         {
@@ -1452,7 +1452,8 @@ namespace ProfilerUi
             if (list.Length == 1)
             {
                 TypeInstance instance = base.N.GetTypeInstance(list[0].InstanceId);
-                base.C.JV(instance.ManagedType, true, true);
+                if (instance != null)
+                    base.C.JV(instance.ManagedType, true, true);
             }
 
             args.Handled = true;
