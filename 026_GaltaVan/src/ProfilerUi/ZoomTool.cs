@@ -257,8 +257,8 @@ namespace ProfilerUi
 
         private void HidePanel()
         {
-            // If we're manipulating the element, don't detach
-            if( !zu.f.Y )
+            // Only detach while the panel is shown
+            if( zu.f.Y )
             {
                 // V is raised while the panel detaches, so TopLayoutChanged, if raised by it,
                 // skips clearing the selection again.
