@@ -86,6 +86,10 @@ namespace S
 
         #region Private static methods
 
+        [DllImport("kernel32.dll", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool CloseHandle(IntPtr hObject);
+
         /// <summary>
         /// Returns null when no handle was obtained. The account and session are left null when the
         /// token can't be opened, but the window title is still looked up because it needs no
@@ -103,8 +107,15 @@ namespace S
                 IntPtr tokenHandle;
                 if (AdvApiMethods.OpenProcessToken(processHandle, TOKEN_QUERY, out tokenHandle))
                 {
-                    account = GetAccount(tokenHandle);
-                    sessionID = GetSessionID(tokenHandle);
+                    try
+                    {
+                        account = GetAccount(tokenHandle);
+                        sessionID = GetSessionID(tokenHandle);
+                    }
+                    finally
+                    {
+                        CloseHandle(tokenHandle);
+                    }
                 }
 
                 String windowTitle = GetWindowTitle(processID);
