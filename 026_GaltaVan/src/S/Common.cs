@@ -111,7 +111,7 @@ namespace S
                 }
                 else
                 {
-                    if( comparison.HasFullInstanceTracking )
+                    if( !comparison.HasFullInstanceTracking )
                     {
                         stringFormat = "Instance bytes: {0:N0}; Reachable bytes: {2:N0}";
                     }
