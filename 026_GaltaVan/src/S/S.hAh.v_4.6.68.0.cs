@@ -177,8 +177,12 @@ namespace S
                 if (this.dataCollectionRules != value)
                 {
                     this.dataCollectionRules = value;
+                    if (this.dataCollectionRules != null)
+                    {
+                        this.collectionRadioGroup.SelectedIndex = this.dataCollectionRules.CollectInstances ? 0 : 1;
+                    }
                     // The button is enabled only when rules exist and collect instances; toggling
-                    // the radio group later does not update it.
+                    // the radio group later updates it as well.
                     this.defineRulesButton.Enabled = (this.dataCollectionRules != null) && this.dataCollectionRules.CollectInstances;
                 }
             }
@@ -209,6 +213,7 @@ namespace S
                 // Index 0 is the "Yes" item; any other index, including -1 for no selection, turns
                 // instance collection off.
                 this.dataCollectionRules.CollectInstances = this.collectionRadioGroup.SelectedIndex == 0;
+                this.defineRulesButton.Enabled = this.dataCollectionRules.CollectInstances;
             }
         }
 
