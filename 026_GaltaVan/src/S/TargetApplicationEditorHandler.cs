@@ -434,7 +434,7 @@ namespace S
                         urlIndex = 0;
                 }
                 m_requestUrlComboBox.SelectedIndex = urlIndex;
-                m_profilingSettings.RequestUrl = m_requestUrlComboBox.Text;
+                m_profilingSettings.RequestUrl = RequestUrl;
 			}
 			finally
 			{
