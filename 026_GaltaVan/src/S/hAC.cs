@@ -531,9 +531,9 @@ namespace S
                 // A null array is treated as empty, so later code can always read Length.
                 this.assertions = value != null ? value : new MemoryLeak[0];
 
-                // With no session, nothing can be shown, so the index stays -1 even when
-                // assertions exist.
-                if (this.assertions.Length > 0 && this.session != null)
+                // The index is set even without a session, so the assertion is drawn once a
+                // session is set.
+                if (this.assertions.Length > 0)
                 {
                     this.currentIndex = 0;
 
