@@ -36,7 +36,7 @@ namespace S
       }
     }
     private void HidePanel() {
-      if(!v.U.R) {
+      if(v.U.R) {
         // F marks a close made by this class, so OnPanelClosed does not run ClosePanel a second
         // time.
         F=true;
