@@ -336,8 +336,7 @@ namespace S
 			}
 
 			// With a target path the source and target are merged to equal length so each canvas
-			// point has both ends. Without one, pointArray must be set, or reading its length
-			// throws.
+			// point has both ends. Without one, a missing current path gives an empty point list.
 			if (points != null)
 			{
 				PointD[] sourcePoints;
@@ -353,6 +352,7 @@ namespace S
 			}
 			else
 			{
+				pointArray = pointArray ?? new PointD[0];
 				pointIndices = new int[pointArray.Length];
 
 				for (int point = 0; point < pointArray.Length; point++)
