@@ -54,12 +54,12 @@ namespace S
                 this.A(this, EventArgs.Empty);
         }
         /// <summary>
-        /// Only the primary counters are refreshed here; the secondary counters are not touched by
-        /// DM.
+        /// Both the primary and the secondary counters are refreshed here.
         /// </summary>
         protected override void DM()
         {
             this.primaryCounters.BV();
+            this.secondaryCounters.BV();
             IC();
         }
         protected override void DG()
