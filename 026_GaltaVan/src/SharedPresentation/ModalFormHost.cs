@@ -58,6 +58,8 @@ namespace SharedPresentation
                activeForm.Controls.Add(dialog);
                dialog.BringToFront();
                dialog.Visible = true;
+               if (readyEvent != null)
+                  readyEvent.Set();
 
                bool wasEnabled = activeForm.Enabled;
                // Disabling the owner blocks input to it while the local loop below still
@@ -89,11 +91,13 @@ namespace SharedPresentation
             {
                this.dialog = dialog;
                this.dialog.StartPosition = FormStartPosition.CenterScreen;
+               if (readyEvent != null)
+                  readyEvent.Set();
             }
 
             // Only the top-level path sets this.dialog, so the embedded path never calls
             // ShowDialog.
-            if(this.dialog != null)
+            if(this.dialog != null && !operation.IsCompleted)
                this.dialog.ShowDialog(activeForm);
 
          }
