@@ -53,7 +53,11 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// copied nodes because the copy holds its own node objects.
         /// </summary>
         internal INodeMap k(CopiedLayoutGraph a) {
-            a.AddDataProvider(GroupingKeys.GroupDpKey, new GroupNodeProvider(this));
+            INodeMap nM_Group = a.CreateNodeMap();
+            foreach (Node groupKey in this.groups.Keys) {
+                nM_Group.SetBool(a.GetCopiedNode(groupKey), true);
+            }
+            a.AddDataProvider(GroupingKeys.GroupDpKey, nM_Group);
             a.AddDataProvider(GroupingKeys.NodeIdDpKey, new NodeIdProvider());
             a.AddDataProvider(GroupingKeys.GroupNodeInsetsDpKey, new GroupNodeInsetsProvider());
             INodeMap nM_Parent = a.CreateNodeMap();
