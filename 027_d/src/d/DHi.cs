@@ -85,10 +85,11 @@ namespace d
         /// </summary>
         protected override void FreezeInternal()
         {
-            // Only the fill properties are frozen here, so the line properties stay modifiable
-            // after this instance is frozen.
+            // The fill and line properties are frozen along with this instance.
             if (this.fillProps != null)
                 this.fillProps.Freeze();
+            if (this.pathProps != null)
+                this.pathProps.Freeze();
           
         }
 
