@@ -24,10 +24,10 @@ namespace d
         {
             if (props != null)
             {
-                // The line and fill properties are shared by reference, not copied. Freezing
-                // either the clone or the source freezes the shared objects for both.
-                this.lineProps = props.lineProps;
-                this.fillProps = props.fillProps;
+                // The line and fill properties are copied, so freezing either the clone or the
+                // source does not affect the other.
+                this.lineProps = props.lineProps != null ? (DHN)props.lineProps.Clone() : null;
+                this.fillProps = props.fillProps != null ? (DHq)props.fillProps.Clone() : null;
             }
         }
 
@@ -39,8 +39,7 @@ namespace d
         /// <returns></returns>
         public override DHl Clone()
         {
-            // The clone starts unfrozen but may hold line and fill properties that are already
-            // frozen.
+            // The clone starts unfrozen, with its own copies of the line and fill properties.
             return new DHt(this);
         }
 
@@ -50,7 +49,7 @@ namespace d
         protected override void FreezeInternal()
         {
             // Nested properties are frozen along with this instance, so guarded setters on the
-            // shared line and fill objects start throwing too.
+            // line and fill objects start throwing too.
             if (this.lineProps != null)
                 this.lineProps.Freeze();
             if (fillProps != null)
