@@ -345,6 +345,7 @@ namespace d
 				// share those objects with the prototype.
 				this.borderFill = (prototype.borderFill != null ? new DHq(prototype.borderFill) : null);
 				this.borderColor = prototype.borderColor;
+				this.borderExtent = prototype.borderExtent;
 				this.row0Line = (prototype.row0Line != null ? new DHi(prototype.row0Line) : null);
 				this.rowNLine = (prototype.rowNLine != null ? new DHi(prototype.rowNLine) : null);
 			}
