@@ -43,6 +43,10 @@ namespace Magnifier
 				// The Newton step is halved until the new error is no larger than the current one.
 				// The residual therefore never grows between iterations.
 				double deltat = -difference / valdeltx;
+				if (double.IsNaN(deltat) || double.IsInfinity(deltat))
+				{
+					break;
+				}
 				double posi2 = t + deltat;
 				double absolutedif = Math.Abs(difference);
 				while (true)
