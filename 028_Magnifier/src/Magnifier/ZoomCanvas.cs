@@ -2180,7 +2180,7 @@ namespace GaltaVan.NetMemProfiler.Visualization.Wpf
                 }
 
                 DrawingContext dc = (DrawingContext)context;
-                dc.DrawGeometry( Brushes.Red, null, geometry );
+                dc.DrawGeometry( this.brush, null, geometry );
             }
 
             public override void ChangePenAppearance( PenAppearance stroke, TimeSpan? duration )
