@@ -150,11 +150,13 @@ namespace GaltaVan.Serialization
         /// is assigned to the matching property of destObject.</param>
         public void ReadUnorderedElements( object destObject, string containerElementName, ElementReader[] elementReaders )
         {
-            // Consumes the container start tag, so the check below looks at the first child node,
-            // not at the container.
+            // Captured before the container start tag is consumed, since the reader then moves to
+            // the first child node.
+            m_reader.MoveToContent();
+            bool containerIsEmpty = m_reader.IsEmptyElement;
             m_reader.ReadStartElement( containerElementName );
 
-            if( m_reader.IsEmptyElement )
+            if( containerIsEmpty )
                 return;
 
             // MoveToContent skips whitespace and comments; the loop ends at the container's end
@@ -171,9 +173,7 @@ namespace GaltaVan.Serialization
 
                 m_reader.Read();
 
-                // This tests the node after the start tag, not the child element itself, so it is
-                // false for text content and true when that next node is itself an empty element.
-                if( !m_reader.IsEmptyElement )
+                // Every child element, empty or not, is matched against the reader list.
                 {
                     bool foundReader = false;
                     for( int i = 0; i < elementReaders.Length; i++ )
