@@ -18,8 +18,8 @@ namespace GaltaVan.Serialization
         private const string SerializerContractName = "Microsoft.Xml.Serialization.GeneratedAssembly.XmlSerializerContract";
 
         /// <summary>
-        /// Cached on the first call and reused for every later type, even types from other
-        /// assemblies.
+        /// Cached on the first call and replaced when a requested type is not known to the
+        /// cached contract, such as a type from another assembly.
         /// </summary>
         private static XmlSerializerImplementation m_serializerImplementation;
 
@@ -166,7 +166,8 @@ namespace GaltaVan.Serialization
         {
             // The check and assignment run outside any lock, so concurrent first calls may each
             // build an implementation.
-            if( m_serializerImplementation == null )
+            var implementation = m_serializerImplementation;
+            if( implementation == null || !implementation.CanSerialize( type ) )
             {
                 var assembly = type.Assembly;
 
@@ -188,14 +189,15 @@ namespace GaltaVan.Serialization
                 if( contractType == null )
                     throw new ArgumentException( "No pregenerated XML serializer could be found for type" + type, "type" );
 
-                m_serializerImplementation = (XmlSerializerImplementation)contractType.GetConstructor( Type.EmptyTypes ).Invoke( null );
+                implementation = (XmlSerializerImplementation)contractType.GetConstructor( Type.EmptyTypes ).Invoke( null );
+                m_serializerImplementation = implementation;
             }
 
-            if( m_serializerImplementation != null )
+            if( implementation != null )
             {
                 // The generated contract only knows the types it was generated for; other types
                 // come back as null.
-                var result = m_serializerImplementation.GetSerializer( type );
+                var result = implementation.GetSerializer( type );
                 if( result != null )
                     return result;
             }
