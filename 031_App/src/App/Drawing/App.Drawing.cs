@@ -528,6 +528,11 @@
 					nativeRegion.Dispose();
 					nativeRegion = null;
 				}
+				if(cachedNativeRegion!=null) {
+					cachedNativeRegion.Dispose();
+					cachedNativeRegion = null;
+					cachedGraphics = null;
+				}
 			}
 		}
 	}
