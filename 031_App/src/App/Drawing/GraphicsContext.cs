@@ -920,20 +920,21 @@ public sealed class GraphicsContext : IDisposable
             {
                 return this.graphics;
             }
+            System.Drawing.Region clipRegion = null;
             // With a managed origin, the wrapper made by NativeTarget is disposed and the original
             // graphics is used again.
             if (this.originalKind == BackingKind.W)
             {
                 if (this.gdiGraphics != null)
                 {
-                    this.gdiGraphics.ClipArea.GetRegion();
+                    clipRegion = this.gdiGraphics.ClipArea.GetRegion();
                     this.gdiGraphics.Dispose();
                 }
                 this.gdiGraphics = null;
             }
             else
             {
-                this.gdiGraphics.ClipArea.GetRegion();
+                clipRegion = this.gdiGraphics.ClipArea.GetRegion();
                 // With a native origin, a fresh Graphics is built over a handle taken from the
                 // native target. The handle is kept in hdc and released on the switch back or in
                 // Dispose.
@@ -943,6 +944,11 @@ public sealed class GraphicsContext : IDisposable
             this.currentKind = BackingKind.W;
             this.ApplyPageSettings();
             this.ApplyTextRenderingHint();
+            if (clipRegion != null)
+            {
+                this.graphics.Clip = clipRegion;
+                clipRegion.Dispose();
+            }
             return this.graphics;
         }
     }
