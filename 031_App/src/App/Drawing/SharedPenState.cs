@@ -202,8 +202,11 @@ namespace App.Drawing
 
         internal void AddRef()
 		{
-			// This runs outside syncRoot, unlike Intern and Release.
-			refCount++;
+			// This runs under syncRoot, like Intern and Release.
+			lock (syncRoot)
+			{
+				refCount++;
+			}
 		}
 
         internal static void Release(SharedPenState state)
