@@ -116,9 +116,13 @@ namespace App.Drawing
 
         private void Dispose(bool disposing)
 		{
-			// Runs from both Dispose and the finalizer, so disposing and then finalizing would
-			// release the shared state twice; SuppressFinalize in Dispose prevents that.
-			SharedPenState.Release(state);
+			// Runs from both Dispose and the finalizer; the state is cleared once released, so a
+			// second Dispose or a later finalizer releases nothing more.
+			if (state != null)
+			{
+				SharedPenState.Release(state);
+				state = null;
+			}
 		}
 
         public void Dispose()
