@@ -90,7 +90,7 @@ namespace GaltaVan.Drawing
         private GdiFont(GdiFontEntry entry)
         {
             this.entry = entry;
-            // The reference is taken outside the cache lock, unlike Create and Free, which adjust
+            // The reference is taken under the cache lock, like Create and Free, which adjust
             // the count while holding syncRoot.
             entry.AddReference();
         }
@@ -150,12 +150,15 @@ namespace GaltaVan.Drawing
         }
 
         /// <summary>
-        /// Disposing twice, or disposing and then finalizing without the SuppressFinalize call,
-        /// would decrement the shared count more than once.
+        /// The entry is released only once, however often Dispose or the finalizer runs.
         /// </summary>
         private void Dispose(bool disposing)
         {
-            GdiFontEntry.Free(this.entry);
+            if (this.entry != null)
+            {
+                GdiFontEntry.Free(this.entry);
+                this.entry = null;
+            }
         }
 
         public void Dispose()
@@ -304,7 +307,10 @@ namespace GaltaVan.Drawing
 
         internal void AddReference()
         {
-            refCount++;
+            lock (syncRoot)
+            {
+                refCount++;
+            }
         }
 
         internal static void Free(GdiFontEntry fontEntry)
