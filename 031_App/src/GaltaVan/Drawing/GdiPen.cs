@@ -128,7 +128,9 @@ namespace GaltaVan.Drawing
         /// </summary>
         private void Dispose( bool disposing )
 		{
-            GdiPenEntry.Free(entry);
+            if (entry != null)
+                GdiPenEntry.Free(entry);
+            entry = null;
 		}
 
 		public void Dispose()
