@@ -215,10 +215,12 @@ namespace GaltaVan.Drawing
             set
             {
                 // There is no equality check here, so every assignment reapplies the GDI+ hint.
-                // The GDI side only picks up the flag on the next switch to GDI.
+                // The GDI side gets the flag directly when it is active.
                 this.resolutionIndependentText = value;
                 if ( this.activeGraphics == GraphicsType.GdiPlus)
                     this.UpdateGdiPlusTextRendering();
+                else
+                    this.gdiGraphics.ResolutionIndependentText = value;
             }
         }
 
@@ -979,11 +981,12 @@ namespace GaltaVan.Drawing
                     // original, the GDI wrapper around it is disposed and the Graphics is used
                     // again. If the GdiGraphics was the original, a Graphics is created over its
                     // HDC and that HDC stays taken until the next switch back or Dispose.
+                    Region region = null;
                     if (this.initialGraphics == GraphicsType.GdiPlus)
                     {
                         if (this.gdiGraphics != null)
                         {
-                            this.gdiGraphics.Clip.ToRegion();
+                            region = this.gdiGraphics.Clip.ToRegion();
                             this.gdiGraphics.Dispose();
                         }
                         this.gdiGraphics = null;
@@ -999,6 +1002,17 @@ namespace GaltaVan.Drawing
                     // activeGraphics must be set first so that UpdateScaling and
                     // UpdateGdiPlusTextRendering target the Graphics.
                     this.activeGraphics = GraphicsType.GdiPlus;
+                    if (region != null)
+                    {
+                        // The GDI clip is in device pixels, so it is set while the Graphics maps
+                        // one unit to one pixel. GDI+ keeps the clip in device space, so
+                        // UpdateScaling below does not move it.
+                        this.graphics.ResetTransform();
+                        this.graphics.PageUnit = GraphicsUnit.Pixel;
+                        this.graphics.PageScale = 1f;
+                        this.graphics.Clip = region;
+                        region.Dispose();
+                    }
                     this.UpdateScaling();
                     this.UpdateGdiPlusTextRendering();
                     return this.graphics;
