@@ -55,7 +55,9 @@ namespace GaltaVan.Drawing
 
         public static HybridRegion FromHrgn (IntPtr hRgn)
         {
-            return new HybridRegion (GdiRegion.FromHrgn (hRgn));
+            HybridRegion res = new HybridRegion (GdiRegion.FromHrgn (hRgn));
+            res.GetRegion ();
+            return res;
         }
 
         public void Intersect (RectangleF rect)
@@ -225,6 +227,13 @@ namespace GaltaVan.Drawing
             {
                 gdiRegion.Dispose ();
                 gdiRegion = null;
+            }
+
+            if (cachedGdiRegion != null)
+            {
+                cachedGdiRegion.Dispose ();
+                cachedGdiRegion = null;
+                cachedGdiRegionGraphics = null;
             }
         }
     }
