@@ -301,7 +301,7 @@ namespace GaltaVan.NetMemProfiler.Application.Util
                     return "AssociatedNewLiveInstancesCount";
                 case "RemovedLiveInstancesCount":
                     return "AssociatedRemovedLiveInstancesCount";
-                case "DeltaInstancesCount":
+                case "DeltaLiveInstancesCount":
                     return "AssociatedDeltaLiveInstancesCount";
                 case "LiveBytesCount":
                     return "AssociatedLiveBytesCount";
@@ -311,7 +311,7 @@ namespace GaltaVan.NetMemProfiler.Application.Util
                     return "AssociatedMaxSize";
                 case "MinSize":
                     return "AssociatedMinSize";
-                case "DeltaBytesCount":
+                case "DeltaLiveBytesCount":
                     return "AssociatedDeltaLiveBytesCount";
                 case "AllocatedInstancesCount":
                     return "AssociatedAllocatedInstancesCount";
