@@ -125,6 +125,10 @@ namespace A
                 // The thread handle is not used, so it is closed straight away to avoid leaking
                 // it.
                 UnsafeNativeMethods.CloseHandle(processInfo.hThread);
+                // The helper now holds its own inherited copies of its pipe ends, so ours are
+                // closed.
+                UnsafeNativeMethods.CloseHandle(pipeServerRead);
+                UnsafeNativeMethods.CloseHandle(pipeClientWrite);
             }
             else
             {
