@@ -658,9 +658,9 @@ namespace A
 					TypeInstanceId currentId = referenceEntry.P;
 					StructuredField structuredField = null;
 					// A reference with a field index can be matched to a known delegate field.
-					// Other references (index below zero) are classified by the type of the
-					// referenced object instead.
-					if (referenceEntry.J >= 0)
+					// Other references (index below zero, or a delegate type without known fields)
+					// are classified by the type of the referenced object instead.
+					if (referenceEntry.J >= 0 && knownCompilerClosureFields != null)
 					{
 
 						structuredField = referenceEntry.K(sourceType, process, null, false);
