@@ -116,15 +116,21 @@ namespace A
 
             // Called outside the lock because the provider may block for a long time; only the
             // flag keeps other callers out.
-            RemoteProfilingCredentials credentials = CredentialsProvider.GetCredentials(lastCredentials, error);
-
-            lock (credentialsLock)
+            RemoteProfilingCredentials credentials = null;
+            try
             {
-                this.credentials = credentials;
-                isRequestingCredentials = false;
-                // Wakes every waiter, even when the provider returned null, so that none stays
-                // blocked forever.
-                Monitor.PulseAll(credentialsLock);
+                credentials = CredentialsProvider.GetCredentials(lastCredentials, error);
+            }
+            finally
+            {
+                lock (credentialsLock)
+                {
+                    this.credentials = credentials;
+                    isRequestingCredentials = false;
+                    // Wakes every waiter, even when the provider returned null, so that none stays
+                    // blocked forever.
+                    Monitor.PulseAll(credentialsLock);
+                }
             }
 
             return credentials;
@@ -336,14 +342,17 @@ namespace A
         /// </summary>
         internal void RegisterClientService(object connectionId, object clientService, string serviceName)
         {
-            if (this.ConnectionId == connectionId)
+            lock (EH)
             {
-                IClientChannel clientChannel = clientService as IClientChannel;
-                if (clientChannel != null)
+                if (this.ConnectionId == connectionId)
                 {
-                    this.clientChannels.Add(clientChannel, serviceName);
-                    clientChannel.Faulted += this.OnClientChannelFaulted;
-                    clientChannel.Closed += this.OnClientChannelClosed;
+                    IClientChannel clientChannel = clientService as IClientChannel;
+                    if (clientChannel != null)
+                    {
+                        this.clientChannels.Add(clientChannel, serviceName);
+                        clientChannel.Faulted += this.OnClientChannelFaulted;
+                        clientChannel.Closed += this.OnClientChannelClosed;
+                    }
                 }
             }
         }
