@@ -52,6 +52,8 @@ namespace A
             }
             if (this.discoveryClient != null)
             {
+                this.discoveryClient.FindCompleted -= this.OnFindCompleted;
+                this.discoveryClient.FindProgressChanged -= this.OnFindProgressChanged;
                 this.discoveryClient.Close();
                 this.discoveryClient = null;
             }
