@@ -1522,7 +1522,7 @@ namespace A
 						{
 							if( compareTypes )
 							{
-								this.comparison.HX( typeInstanceHeldBytes.F, typeInstanceHeldBytes.R ).PJ( typeInstanceHeldBytes.P, typeInstanceHeldBytes.K, typeInstanceHeldBytes.O, typeInstanceHeldBytes.V, typeInstanceHeldBytes.G, typeInstanceHeldBytes.H );
+								this.comparison.HX( typeInstanceHeldBytes.F, managedType ).PJ( typeInstanceHeldBytes.P, typeInstanceHeldBytes.K, typeInstanceHeldBytes.O, typeInstanceHeldBytes.V, typeInstanceHeldBytes.G, typeInstanceHeldBytes.H );
 							}
 
 							if( filters != null )
