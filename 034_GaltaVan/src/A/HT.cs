@@ -96,6 +96,7 @@ namespace A
                             // filteredHeld is shared across filters and must be emptied before it
                             // is filled for this one.
                             filteredHeld.Clear();
+                            extraInstances.Clear();
                             cp.GetFilteredHeldInstances(ofu.Filter, true, filteredHeld, opToken.AddChildOp());
 
                             heldWalker.Walk(filteredHeld, extraInstances);
