@@ -28,10 +28,11 @@ namespace A
                 {
                     this.items = null;
                     var enumer = items.GetEnumerator();
-                    // Count is exactly 1 here, so MoveNext is not checked. A single null item ends
-                    // up in the field as null, which reads as an empty collection.
+                    // Count is exactly 1 here, so MoveNext is not checked. A single null item goes
+                    // into a one-element array, because a null field already means empty.
                     enumer.MoveNext();
-                    this.items = enumer.Current;  
+                    var item = enumer.Current;
+                    this.items = item != null ? (object)item : new T[] { item };
                 }
                 else
                 { 
