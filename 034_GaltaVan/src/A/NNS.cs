@@ -248,9 +248,10 @@ namespace A {
                 // taken, waits for the caller doing the work. That caller completes stopTask in
                 // its finally block.
                 if(this.sessionState != ActiveSessionState.Stopping || this.stopHandled) {
-                    // A waiter created here replaces any stopTask set earlier by StopAsync. Only
-                    // the latest one is completed in the finally block.
-                    this.stopTask = new TaskCompletionSource<bool>();
+                    // A waiter reuses a pending stopTask set earlier by StopAsync, so the task
+                    // captured there is the one completed in the finally block.
+                    if(this.stopTask == null || this.stopTask.Task.IsCompleted)
+                        this.stopTask = new TaskCompletionSource<bool>();
                     waitForStop = true;
                 } else {
                     this.stopHandled = true;
