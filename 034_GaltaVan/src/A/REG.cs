@@ -70,7 +70,7 @@ namespace A
                 throw new ArgumentNullException(nameof(callStack));
 
             this.m_Comparison = comparison;
-            this.m_Version = comparison.Version;
+            this.m_Version = version;
 
             this.m_OpInfoToken = opInfoToken;
 
