@@ -237,6 +237,11 @@ namespace A
                     }
                 }
             }
+            catch
+            {
+                _referencesDict = null;
+                throw;
+            }
             finally
             {
                 if (instancesFilter != null)
