@@ -313,7 +313,22 @@ namespace A
                 while (this.syncData == null)
                 {
                     await this.UpdateSessionSyncDataAsync(progressToken);
-                    progressToken.CheckCancelled();
+                    try
+                    {
+                        progressToken.CheckCancelled();
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        lock (syncLock)
+                        {
+                            var cancelledState = this.activeState;
+                            this.activeState = null;
+                            if (cancelledState != null)
+                                cancelledState.Completion.TrySetCanceled();
+                        }
+
+                        return;
+                    }
                 }
 
                 this.stopwatch.Reset();
@@ -514,11 +529,10 @@ namespace A
 
                 // Full session streams are left out while anything is missing, so they are only
                 // fetched once every snapshot and incremental stream is available. Real-time
-                // streams are included only when the sync parameters ask for them. This line reads
-                // syncParams without a null check, unlike the snapshot branch.
+                // streams are included only when the sync parameters ask for them.
                 if (!state.HasMissingStreams && streams.FullStreams != null)
                     foreach (var fi in streams.FullStreams)
-                        if (syncParams.IncludeRealTime || !fi.IsRealTime)
+                        if ((syncParams != null && syncParams.IncludeRealTime) || !fi.IsRealTime)
                             pdStreams.Add(fi.Id, fi);
 
                 foreach (var info in pdStreams.Values)
@@ -606,10 +620,10 @@ namespace A
         }
 
         /// <summary>
-        /// Downloading resumes from DownloadedBytes when a data stream is already held. On a
-        /// remoting error the partial data is discarded, and the stream returns to Pending so it is
-        /// retried from byte 0. Any other error marks the stream Failed and is rethrown as a
-        /// ProfilerException.
+        /// Downloading resumes from DownloadedBytes when a data stream is already held. On
+        /// cancellation or a remoting error the partial data is discarded, and the stream returns to
+        /// Pending so it is retried from byte 0. Any other error marks the stream Failed and is
+        /// rethrown as a ProfilerException.
         /// </summary>
         private async Task DownloadStreamAsync(ActiveDownload stream, OpInfoToken progressToken)
         {
@@ -674,7 +688,11 @@ namespace A
                     // cannot seek past the start of a new, empty stream.
                     stream.DownloadedBytes = 0;
                     stream.DataStream = null;
-                    if (ExceptionManager.IsRemotingException(ex))
+                    if (ex is OperationCanceledException)
+                    {
+                        stream.Status = DownloadStatus.Pending;
+                    }
+                    else if (ExceptionManager.IsRemotingException(ex))
                     {
                         logger.Warn(string.Format("Communication error when downloading session stream '{0}'.",
                             stream.Info), ex);
