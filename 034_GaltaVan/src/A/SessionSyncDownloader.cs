@@ -97,6 +97,8 @@ namespace A
                 catch ( Exception x)
                 {
                     logger.Warn("Failed to retrieve session sync data", x);
+                    if ( sessionSyncData == null && !( x is OperationCanceledException ) )
+                        throw;
                 }
             }
         }
@@ -306,9 +308,8 @@ namespace A
         {
             try
             {
-                // A download can start before any sync data is fetched. A failed fetch is only
-                // logged, and PopulateDownloadSet then does nothing, so the loop completes with no
-                // streams.
+                // A download can start before any sync data is fetched. A failed fetch with no
+                // earlier sync data faults the request.
                 if ( this.sessionSyncData == null ) 
                 {
                     await this.UpdateSessionSyncDataAsync( opInfo );
@@ -329,7 +330,10 @@ namespace A
                         if ( controller == null )
                             return;
 
-                        PopulateDownloadSet( controller);
+                        lock ( syncObj )
+                        {
+                            PopulateDownloadSet( controller);
+                        }
                         // Streams not yet started come before streams in Error, so a stream that
                         // keeps failing is retried only when nothing new is pending.
                         failedStream = controller.AllDownloadStreams.FirstOrDefault( s => s.State == DownloadState.NotStarted );
@@ -398,7 +402,15 @@ namespace A
             }
             catch ( Exception ex )
             {
-                ExceptionManager.UnexpectedException( ex );
+                DownloadController pending;
+                lock ( syncObj )
+                {
+                    pending = this.currentDownloader;
+                    this.currentDownloader = null;
+                }
+
+                if ( pending == null || !pending.CompletionSource.TrySetException( ex ) )
+                    ExceptionManager.UnexpectedException( ex );
             }
         }
 
