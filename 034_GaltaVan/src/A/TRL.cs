@@ -257,6 +257,7 @@ namespace A {
                         }
                         else if (nextBranch == null) {
                             // Leaf node, matching complete
+                            currentBranch = null;
                             break;
                         }
 
