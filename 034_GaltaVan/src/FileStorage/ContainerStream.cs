@@ -281,7 +281,7 @@ namespace FileStorage
 
 		public override bool StreamExists(string name)
 		{
-			return m_ReadStream.RemoveStream(name);
+			return m_ReadStream.GetItem(name) != null;
 		}
 
 		public override void CopyFrom(SessionSource src, string filter, string altName)
