@@ -124,9 +124,9 @@ namespace GaltaVan.Metadata.Managed
                 mParameters = GaltaVan.Collections.ArrayUtilities<ParameterName>.EmptyCollection;
                 mGenericArguments = GaltaVan.Collections.ArrayUtilities<TypeName>.EmptyCollection;
             }
-            // This overwrites the value taken from method.HasArgumentInfo, so ToString always
-            // writes the argument parts for this constructor.
-            mHasArgumentInfo = true;
+            // This keeps the value taken from method.HasArgumentInfo, so ToString writes the
+            // argument parts only when the method reports them.
+            mHasArgumentInfo = method.HasArgumentInfo;
         }
 
         private MethodName(TypeName declaringType, string name, ICollection<ParameterName> parameters, ICollection<TypeName> genericArguments, bool parametersSpecified)
