@@ -14,6 +14,11 @@ namespace GaltaVan.NetMemProfiler.Core.Internal
 
         public bool Equals(RootReferrerKey other)
         {
+            if (this.rootReferrer == null || other.rootReferrer == null)
+            {
+                return this.rootReferrer == null && other.rootReferrer == null;
+            }
+
             return this.rootReferrer.Matches(other.rootReferrer);
         }
 
