@@ -198,7 +198,7 @@ namespace GaltaVan.Profiler.Memory
 
             // With recursion hidden, the function's assembly, namespace and type (or module) also
             // get the allocation, each at most once per instance through the same processed set.
-            if (hideRecursion)
+            if (hideRecursion && function != null)
             {
                 GetParents(function, parentList);
                 foreach (object parentFunction in parentList)
