@@ -197,7 +197,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     List<TypeInstanceId> instanceIds = kv.Value;
 
                     // Walks backwards so that RemoveAt does not shift indices still to be visited.
-                    // Emptied lists stay in the dictionary and resultCount is not reduced here.
+                    // Emptied lists stay in the dictionary, and resultCount drops with each removal.
                     for (int i = instanceIds.Count - 1; i >= 0; i--)
                     {
                         AnalysisIssue issueInfo = default(AnalysisIssue);
@@ -207,7 +207,10 @@ namespace GaltaVan.Profiler.Memory.Analysis
                         issueInfo.L = linkKey.Tag;
 
                         if (disposeFilter(issueInfo))
+                        {
                             instanceIds.RemoveAt(i);
+                            resultCount--;
+                        }
                     }
                 }
 
