@@ -813,9 +813,9 @@ namespace GaltaVan.Profiler.Memory.Analysis
 					TypeInstanceId refInstanceId = refInfo.A;
 
 					// References with a non-negative N are matched by field identity against the
-					// structure info. The others are classified only by the type of the referenced
-					// instance.
-					if (refInfo.N >= 0)
+					// structure info, when one exists. The others are classified only by the type
+					// of the referenced instance.
+					if (refInfo.N >= 0 && baseStructureInfo != null)
 					{
 						var sField = refInfo.R(rBaseType, profiledProcess, null, false);
 						// The casts to object force reference comparison. The structure info holds
