@@ -944,7 +944,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
             for (int i = 0; i < this.hashLookup.Length; i++)
             {
                 Dictionary<Hash128, HashGroup> map = new Dictionary<Hash128, HashGroup>();
-                bool filtered = phase == DuplicatePhase.Filtered;
+                bool filtered = (phase & DuplicatePhase.Filtered) != 0;
 
                 // A group that HashInstances rejects, because of a stop or the type filter, is
                 // kept unchanged in the pending groups instead of being lost.
@@ -1393,9 +1393,9 @@ namespace GaltaVan.Profiler.Memory.Analysis
                             commonHolders.IntersectWith(holders);
                         }
 
-                        // The loop stops early once at most one common holder is left, because
-                        // more members can only narrow it further.
-                        if (commonHolders.Count <= 1)
+                        // The loop stops early once no common holder is left, because more
+                        // members can only narrow it further.
+                        if (commonHolders.Count == 0)
                             break;
                     }
                 }
@@ -1405,16 +1405,19 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     foreach (int holderIndex in commonHolders)
                     {
                         // A set is never its own holder. The first other common holder is chosen,
-                        // and if that holder already has a holder, that one is taken instead.
+                        // and its holder chain is followed to the top holder. A holder whose chain
+                        // leads back to this set is skipped.
                         if (holderIndex != i)
                         {
-                            DuplicateSetData holder = this.duplicateSets[holderIndex];
-                            if (holder.IndexFullyHeldBy == -1)
-                                entry.IndexFullyHeldBy = holderIndex;
-                            else
-                                entry.IndexFullyHeldBy = holder.IndexFullyHeldBy;
+                            int rootIndex = holderIndex;
+                            while (this.duplicateSets[rootIndex].IndexFullyHeldBy != -1)
+                                rootIndex = this.duplicateSets[rootIndex].IndexFullyHeldBy;
 
-                            break;
+                            if (rootIndex != i)
+                            {
+                                entry.IndexFullyHeldBy = rootIndex;
+                                break;
+                            }
                         }
                     }
                 }
