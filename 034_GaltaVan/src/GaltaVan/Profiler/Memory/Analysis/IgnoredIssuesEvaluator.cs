@@ -103,7 +103,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     if (!mComparisonsTypeInstancesFilter.IsInstanceIncluded(source.TypeInstanceId, source.Type, source.CallStack, source.Generation))
                         return true;
                 }
-                else if (source.Type != null && !mComparisonsTypeInstancesFilter.IsTypeExcluded(source.Type))
+                else if (source.Type != null && mComparisonsTypeInstancesFilter.IsTypeExcluded(source.Type))
                     return true;
             }
 
