@@ -208,11 +208,11 @@ namespace GaltaVan.Profiler.Memory.Analysis.SessionIssueAnalysers
             RuntimeType runtimeType = process.GetRuntimeType(instance.TypeId);
 
             bool isCustom = false;
-            if (this.customAttachedDepPropType.IsMatch(runtimeType))
+            if (this.customAttachedDepPropType != null && this.customAttachedDepPropType.IsMatch(runtimeType))
             {
                 isCustom = true;
             }
-            else if (!this.customDepPropType.IsMatch(runtimeType))
+            else if (this.customDepPropType == null || !this.customDepPropType.IsMatch(runtimeType))
             {
                 return null;
             }
