@@ -267,11 +267,11 @@ namespace GaltaVan.Profiler.Memory.Analysis
             RuntimeType depPropType = process.GetRuntimeType(instAcc.TypeId);
 
             bool isAttached = false;
-            if (this.customAttachedDependencyPropertyType.IsAssignableFromProxyId(depPropType))
+            if (this.customAttachedDependencyPropertyType != null && this.customAttachedDependencyPropertyType.IsAssignableFromProxyId(depPropType))
             {
                 isAttached = true;
             }
-            else if(!this.customDependencyPropertyType.IsAssignableFromProxyId(depPropType))
+            else if(this.customDependencyPropertyType == null || !this.customDependencyPropertyType.IsAssignableFromProxyId(depPropType))
             {
                 return null;
             }
