@@ -128,12 +128,18 @@ namespace GaltaVan.Profiler.Memory
             // A duplicate add returns false and changes nothing.
             if (fNodes.Add(node))
             {
-                // The range is only widened when it is already valid. Otherwise the next read
-                // recomputes it from all nodes.
-                if (fMinMaxValid)
+                // The range is only widened when it is already valid and not collapsed by a node off
+                // the root path; a node off the root path collapses it, as in CalculateMinMax.
+                // Otherwise the next read recomputes it from all nodes.
+                if (fMinMaxValid && fMinShortestDistance != int.MaxValue)
                 {
-                    fMinShortestDistance = Math.Min(node.ShortestDistance, fMinShortestDistance);
-                    fMaxShortestDistance = Math.Max(node.MaxShortestDistance, fMaxShortestDistance);
+                    if (node.IsRootPathNode || node.IsRootNode)
+                    {
+                        fMinShortestDistance = Math.Min(node.ShortestDistance, fMinShortestDistance);
+                        fMaxShortestDistance = Math.Max(node.MaxShortestDistance, fMaxShortestDistance);
+                    }
+                    else
+                        fMinShortestDistance = fMaxShortestDistance = int.MaxValue;
                 }
 
                 fDirection = null; // Reset direction to ensure that is is recalculated
