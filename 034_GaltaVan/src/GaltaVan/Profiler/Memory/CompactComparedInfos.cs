@@ -244,8 +244,9 @@ namespace GaltaVan.Profiler.Memory
         {
             get
             {
-                // This set omits InstanceStatistics, unlike the sibling records.
-                return ProfilerOptions.AllocationStatistics | ProfilerOptions.GenerationStatistics;
+                // This set includes InstanceStatistics, like the sibling records.
+                return ProfilerOptions.InstanceStatistics | ProfilerOptions.AllocationStatistics
+                    | ProfilerOptions.GenerationStatistics;
             }
         }
 
