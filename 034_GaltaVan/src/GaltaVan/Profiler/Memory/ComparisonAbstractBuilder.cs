@@ -470,7 +470,7 @@ namespace GaltaVan.Profiler.Memory
                         }
                     }
 
-                    UnmanagedModule um = f.Module as UnmanagedModule;
+                    UnmanagedModule um = f != null ? f.Module as UnmanagedModule : null;
                     callstack.Add(um ?? ProfilerComparison.MissingModuleAllocator);
                 }
 
