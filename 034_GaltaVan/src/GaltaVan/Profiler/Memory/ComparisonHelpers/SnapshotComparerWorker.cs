@@ -1382,7 +1382,7 @@ namespace GaltaVan.Profiler.Memory.ComparisonHelpers
                                     if (isFirst)
                                     {
                                         // First update the info for the type or totals
-                                        this.comparison.GetComparedType(sct.ManagedTypeId, sct.ManagedType).AddUsageCounts(
+                                        this.comparison.GetComparedType(sct.ManagedTypeId, mType).AddUsageCounts(
                                             sct.InstancesCount, sct.InstancesSize,
                                             sct.AllocationsCount, sct.AllocationsSize,
                                             sct.PeakCount, sct.PeakSize);
