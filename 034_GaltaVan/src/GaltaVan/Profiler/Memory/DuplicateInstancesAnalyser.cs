@@ -1432,9 +1432,9 @@ namespace  GaltaVan.Profiler.Memory
                             temp.F(kvp);
                         }
 
-                        // Once one candidate or none is left, checking more instances cannot add
+                        // Once no candidate is left, checking more instances cannot add
                         // anything.
-                        if (temp.G <= 1)
+                        if (temp.G == 0)
                             break;
                     }
                 }
@@ -1887,14 +1887,14 @@ namespace  GaltaVan.Profiler.Memory
                             String text;
                             if (foundIssue.IssueLinks.Count == 1)
                             {
-                                if (foundIssue.Count != 1)
+                                if (intraData.SetCount != 1)
                                     text = formatTextRes;
                                 else
                                     text = formatTextSingleNewRes;
                             }
                             else
                             {
-                                if (foundIssue.Count != 1)
+                                if (intraData.SetCount != 1)
                                     text = formatTextsRes;
                                 else
                                     text = formatTextsSingleNewRes;
