@@ -101,6 +101,7 @@ namespace GaltaVan.Profiler.Memory
                 }
 
                 ProcessInstances(preAddFunc, Comparison.CreatedInstances, instanceSets);
+                ProcessInstances(preAddFunc, Comparison.FreedInstances, instanceSets);
             }
         }
 
