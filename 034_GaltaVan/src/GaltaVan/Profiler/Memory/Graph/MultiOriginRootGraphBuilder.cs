@@ -21,6 +21,7 @@ namespace GaltaVan.Profiler.Memory.Graph
         private static StopwatchEx s_AddSRPInstancesFromOriginsSW = new StopwatchEx("AddShortestRootPathInstancesFromOrigins");
 
         private ICollection<TypeInstanceId>? originInits;
+        private TypeInstanceId primaryOriginId;
         /// <summary>
         /// Maps a node to its path number, which indexes nodePaths. Merged paths leave a null slot
         /// in nodePaths, so path numbers are never reused.
@@ -45,6 +46,7 @@ namespace GaltaVan.Profiler.Memory.Graph
             : base(comparison, originInstanceId, null, null, shortestRootPathsGraph)
         {
             this.originInits = additionalOriginInstanceIds;
+            this.primaryOriginId = originInstanceId;
             this.reduceEdges = reduceEdges;
         }
 
@@ -65,10 +67,10 @@ namespace GaltaVan.Profiler.Memory.Graph
                     return;
                 }
 
-                // Only the additional origins are searched. The originInstanceId given to the base
-                // is not added here. With a null collection the set stays empty, yet the contents
-                // flags below are still set.
+                // The originInstanceId given to the constructor is searched together with any
+                // additional origins.
                 InstanceSet originSet = this.InstanceComparison.CreateInstanceSet();
+                originSet.Add(this.primaryOriginId);
 
                 if (this.originInits != null)
                 {
