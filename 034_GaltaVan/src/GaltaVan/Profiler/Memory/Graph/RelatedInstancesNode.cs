@@ -242,9 +242,9 @@ namespace GaltaVan.Profiler.Memory.Graph
                 throw new InvalidOperationException();
 
             CloneIfModified(node.NodeType, node.NonShortestRootPathLevel);
-            // After the merge, this node adopts the other node's caches and key, so both share one
-            // identity.
-            _cachedTypes = node._cachedTypes;
+            // After the merge, this node adopts the other node's key, so both share one identity,
+            // and rebuilds its caches from its own membership.
+            _cachedTypes = null;
             _lockObject = node.NodeKey;
             _cachedInstanceCount = node._cachedInstanceCount;
             _cachedBytesCount = node._cachedBytesCount;
