@@ -74,8 +74,8 @@ namespace GaltaVan.Profiler.Memory.Graph
 
             this.contents = other.contents;
 
-            // The allocator is shared with the source graph rather than copied, so indices
-            // allocated or released by either graph affect which indices the other can hand out.
+            // The allocator is shared with the source graph rather than copied, so the ids that
+            // either graph hands out never collide.
             this.indexAllocator = other.indexAllocator;
         }
 
@@ -813,9 +813,8 @@ namespace GaltaVan.Profiler.Memory.Graph
             if (nodeIndex < this.nodeIndices.Count)
                 this.nodeIndices[nodeIndex] = null;
 
-            // The index is released even if it lay beyond the list. Because the allocator is
-            // shared, a clone may later be handed this same index.
-            this.indexAllocator.Release(nodeIndex);
+            // The index is not released: the allocator is shared with clones that may still
+            // hold a node at that index.
         }
 
         internal GraphNodeId GetNextNodeId()
