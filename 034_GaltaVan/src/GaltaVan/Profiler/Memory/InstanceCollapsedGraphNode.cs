@@ -48,6 +48,7 @@ namespace GaltaVan.Profiler.Memory
             }
 
             this.commonType = node.commonType;
+            this.bytesCount = node.bytesCount;
         }
 
         internal override CollapsedGraphNode<TypeInstanceId> CopyForRoot(CollapsedRootGraph<TypeInstanceId> collapsedGraph)
@@ -149,7 +150,11 @@ namespace GaltaVan.Profiler.Memory
                 {
                     data.RemoveInstance(instance.Size);
                     if (data.InstancesCount == 0)
+                    {
                         this.collapsedTypes.Remove(type);
+                        if (this.commonType == type)
+                            this.commonType = null;
+                    }
                 }
             }
         }
