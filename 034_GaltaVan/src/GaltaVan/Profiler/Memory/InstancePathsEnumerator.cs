@@ -243,7 +243,7 @@ namespace GaltaVan.Profiler.Memory
                             // Instance actually references other instances
 
                             var runtimeType = process.GetRuntimeType(accessor.TypeId);
-                            if (queuePos > targetInstances.Count && runtimeType.IsGCHandlePseudoType)
+                            if (instance != firstTarget && runtimeType.IsGCHandlePseudoType)
                             {
                                 // Probably contains a root ref, but always root so skip
 
