@@ -19,6 +19,8 @@ namespace GaltaVan.Profiler.Memory
 
         public bool Equals( LPO other )
         {
+            if( this.rootReferrer == null || other.rootReferrer == null )
+                return object.ReferenceEquals( this.rootReferrer, other.rootReferrer );
             return this.rootReferrer.Matches( other.rootReferrer );
         }
 
