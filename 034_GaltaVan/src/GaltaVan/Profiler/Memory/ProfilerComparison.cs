@@ -249,7 +249,7 @@ namespace GaltaVan.Profiler.Memory
                         var curRuntimeType = profiledProcess.GetRuntimeType(instanceAccessor.TypeId);
                         // Visit 1 is the requested instance itself, so a GC handle pseudo-type
                         // there is still reported; at any later visit such an instance is skipped.
-                        if (iVisit > instances.Count && curRuntimeType.IsGCHandlePseudoType)
+                        if (iVisit > 1 && curRuntimeType.IsGCHandlePseudoType)
                         {
                             continue;
                         }
