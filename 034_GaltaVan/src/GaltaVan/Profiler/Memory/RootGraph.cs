@@ -611,13 +611,12 @@ namespace GaltaVan.Profiler.Memory
                     updated = true;
                 }
             }
-            // These fields are overwritten from the other graph rather than combined, so after a
-            // merge maxDepth, contents, hot path level and the max-level flag equal the merged
-            // graph's values even if this graph's were larger.
-            this.maxDepth = other.maxDepth;
-            this.contentsType = other.contentsType;
-            this.hotPathLevel = other.hotPathLevel;
-            this.maxHotPathLevelReached = other.maxHotPathLevelReached;
+            // These fields are combined with the other graph's values, so after a merge maxDepth,
+            // contents, hot path level and the max-level flag cover both graphs.
+            this.maxDepth = Math.Max(this.maxDepth, other.maxDepth);
+            this.contentsType |= other.contentsType;
+            this.hotPathLevel = Math.Max(this.hotPathLevel, other.hotPathLevel);
+            this.maxHotPathLevelReached |= other.maxHotPathLevelReached;
             // The layers are rebuilt eagerly because the node set and distances may have changed,
             // and a cached array from before the merge would be stale.
             BuildShortestNodeLayers();
@@ -835,10 +834,9 @@ namespace GaltaVan.Profiler.Memory
                 rootInstancesFilter = new RootGraphNode<T>[] { rootFromNode };
                 foreach (GraphEdge<T> edge in GetReferences(rootFromNode))
                 {
-                    // This checks for an edge type equal to ShortestPath alone, while the node
-                    // overload tests the bit, so an edge that has other flags set as well is
-                    // skipped here.
-                    if (edge.EdgeType == GraphElementType.ShortestPath)
+                    // This tests the ShortestPath bit, like the node overload, so an edge that has
+                    // other flags set as well is still included.
+                    if ((edge.EdgeType & GraphElementType.ShortestPath) != 0)
                     {
                         shortestRootPathNodes.Add((SingleGraphNode<T>)edge.ToNode);
                     }
