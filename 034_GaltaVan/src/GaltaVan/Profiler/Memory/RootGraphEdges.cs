@@ -139,7 +139,7 @@ namespace GaltaVan.Profiler.Memory
         internal virtual bool UpdateInternal( GraphEdgeData<T> newData )
         {
             bool retValue = false;
-            if( newData.hotReferenceLevel != int.MaxValue && this.hotReferenceLevel != newData.hotReferenceLevel )
+            if( newData.hotReferenceLevel != int.MaxValue && newData.hotReferenceLevel < this.hotReferenceLevel )
             {
                 retValue = true;
                 this.hotReferenceLevel = newData.hotReferenceLevel;
