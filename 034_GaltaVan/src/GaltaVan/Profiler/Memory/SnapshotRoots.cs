@@ -528,7 +528,7 @@ namespace GaltaVan.Profiler.Memory
             {
                 // Matching relies on RootReferrer equality with an Other root holding only this
                 // instance id.
-                var newUnmanagedRef = new RootReferrer(RootType.Other, RootFlags.None, new[] { new TypeInstanceId(instanceId) });
+                var newUnmanagedRef = new RootReferrer(RootType.Other, RootFlags.Unknown, new[] { new TypeInstanceId(instanceId) });
                 if (list.Remove(newUnmanagedRef))
                 {
                     numUnidentified--;
