@@ -93,9 +93,9 @@ namespace GaltaVan.Profiler.Memory
             CorElementType elemType = getElementType(staticField);
             // END signals an unresolvable enum type; out-of-range element types yield an empty
             // result.
-            if (elemType != CorElementType.END && ((int)elemType)<this.fieldValuesByType.Length)
+            if (elemType != CorElementType.END && ((int)elemType)<this.fieldValuesByType.Length && this.fieldValuesByType[(int)elemType] != null)
             {
-                // Throws if elemType maps to a null slot, such as BYREF or VAR.
+                // Null slots, such as BYREF or VAR, fall through to the empty result.
                 return this.fieldValuesByType[(int)elemType].GetValues(staticField.MetadataToken, session);
             } else
             {
