@@ -113,6 +113,11 @@ namespace GaltaVan.Profiler.Memory
                 if (typeof(string).Equals(destinationType))
                     return typeInstanceId.ToString("", culture);
             }
+            else if( value is uint rawId)
+            {
+                if (typeof(string).Equals(destinationType))
+                    return new TypeInstanceId( rawId).ToString("", culture);
+            }
 
             throw new NotSupportedException();
         }
