@@ -31,9 +31,9 @@ namespace GaltaVan.Profiler.Memory
             {
                 GaltaVan.Diagnostics.ArgumentChecker.NotNull(filter, nameof(filters));
 
-                // Only an all-match combined filter is flattened, including when this one is a
-                // union. Nested union filters are kept as single entries.
-                if (filter is CombinedTypeInstancesFilterDefinition combinedType)
+                // Only an all-match combined filter is flattened, and only when this one is also
+                // an all-match filter. Nested union filters are kept as single entries.
+                if (filter is CombinedTypeInstancesFilterDefinition combinedType && this is CombinedTypeInstancesFilterDefinition)
                 {
                     // Simplification: Just add the filters of the combined instance.
                     adjustedFilters.AddRange(combinedType.Filters);
@@ -585,17 +585,17 @@ namespace GaltaVan.Profiler.Memory
             }
 
             /// <summary>
-            /// Exclusion still needs only one inner filter, just as in the all-match filter.
+            /// A type is excluded only when every inner filter excludes it.
             /// </summary>
             public bool IsTypeExcluded(ManagedType type)
             {
                 for (int i = 0; i < this.m_filters.Length; i++)
                 {
-                    if (this.m_filters[i].IsTypeExcluded(type))
-                        return true;
+                    if (!this.m_filters[i].IsTypeExcluded(type))
+                        return false;
                 }
 
-                return false;
+                return true;
             }
 
             public PartialTypeCallStackFlags IsAllocationIncluded(ManagedType type, CallStack callStack, CompactComparedInfo partialCallStackInfo)
