@@ -104,9 +104,9 @@ namespace GaltaVan.Profiler
 		            }
 		        }
 
-		        // Outside IIS Express the IIS profiling is started before csrun, so it is in place
-		        // when the role starts.
-		        if (!startInfo.UseIisExpress)
+		        // Under the full emulator outside IIS Express the IIS profiling is started before
+		        // csrun, so it is in place when the role starts.
+		        if (startInfo.UseFullEmulator && !startInfo.UseIisExpress)
 		        {
 		            StartIisProfiling();
 		        }
@@ -153,8 +153,8 @@ namespace GaltaVan.Profiler
 				progress.AddChildOp(OpIdShutdownDevFabric);
 				if (this.StartInfo.StartStorageEmulator)
 					progress.AddChildOp(OpIdStartStorageEmulator);
-				// This condition differs from the one guarding StartIisProfiling in
-				// StartProcessAsync, which does not check UseFullEmulator.
+				// This condition matches the one guarding StartIisProfiling in
+				// StartProcessAsync.
 				if (this.StartInfo.UseFullEmulator && !this.StartInfo.UseIisExpress)
 				{
 					AddIisStartProgress(progress, GetIisStartOptions());
