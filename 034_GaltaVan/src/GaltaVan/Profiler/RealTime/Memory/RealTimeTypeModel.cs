@@ -456,6 +456,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
          RealTimeTypeFullGcBufferItem zero = typeEntry.FullGcBuffer.LastItem;
          this.fullGcLiveInstances += zero.LiveInstancesCount;
          this.fullGcLiveBytes += zero.LiveBytesCount;
+         this.fullGcSumAge += zero.SumAge;
       }
 
       internal void VolatileCleanUp()
