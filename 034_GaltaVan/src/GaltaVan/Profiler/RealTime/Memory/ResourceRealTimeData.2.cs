@@ -151,6 +151,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 if ( !resourceEntries.TryGetValue( key, out profiledInfo ) )
                 {
                     UnmanagedResource resource = prof.GetUnmanagedResource( resourceId );
+                    if ( resource == null )
+                        resource = prof.AddUnitializedUnmanagedResource( resourceId );
 
                     RuntimeContext context = prof.GetResourceContext( null, contextId );
 
