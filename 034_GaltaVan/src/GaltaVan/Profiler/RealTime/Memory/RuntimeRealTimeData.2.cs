@@ -211,8 +211,6 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// </summary>
         internal static int FindReportIndex( HistoryBuffer<int> historyBuffer, int reportId )
         {
-            historyBuffer.ReduceCount( reportId );
-
             for( int first = historyBuffer.LinearIndexBase, i = historyBuffer.TotalCount-1;
                 i >= first; i-- )
             {
