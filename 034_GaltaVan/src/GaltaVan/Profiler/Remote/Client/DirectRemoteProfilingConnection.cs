@@ -240,20 +240,23 @@ namespace GaltaVan.Profiler.Remote.Client
 		}
 
 		/// <summary>
-		/// This method does not take syncRoot, although other threads change activeChannels under
+		/// This method takes syncRoot, because other threads change activeChannels under
 		/// that lock.
 		/// </summary>
 		internal void RegisterChannel(object connectionId, object channel, string svcName)
 		{
-			if (this.ConnectionId == connectionId)
+			lock (this.syncRoot)
 			{
-				var clientChannel = channel as IClientChannel;
-				if (clientChannel != null)
+				if (this.ConnectionId == connectionId)
 				{
-					this.activeChannels.Add(clientChannel, svcName);
+					var clientChannel = channel as IClientChannel;
+					if (clientChannel != null)
+					{
+						this.activeChannels.Add(clientChannel, svcName);
 
-					clientChannel.Faulted += this.Callback_Faulted;
-					clientChannel.Closed += this.Service_Closed;
+						clientChannel.Faulted += this.Callback_Faulted;
+						clientChannel.Closed += this.Service_Closed;
+					}
 				}
 			}
 		}
