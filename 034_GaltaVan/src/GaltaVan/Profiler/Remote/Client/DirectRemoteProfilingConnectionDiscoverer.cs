@@ -109,6 +109,10 @@ namespace GaltaVan.Profiler.Remote.Client
 
 			// A new search starts immediately after each one completes, until Stop clears the
 			// client.
+			if ( lastState != e.UserState )
+			{
+				return;
+			}
 			this.lastState = null;
 
 			// default is to stay in discovery mode
