@@ -88,9 +88,9 @@ namespace GaltaVan.Profiler.Remote.Client
             // The service host has to be opened in a separate thread, since the Open method may block...
             ThreadPool.QueueUserWorkItem(delegate
             {
-                this.profServiceHost.Open();
                 try
                 {
+                    this.profServiceHost.Open();
                     // Each pulse on lockObject, whether from Stop or any other caller, sends
                     // another discovery request until running becomes false.
                     while (this.running)
@@ -98,7 +98,10 @@ namespace GaltaVan.Profiler.Remote.Client
                         this.bindingProvider.SendDiscoveryRequest(guid);
                         lock (this.lockObject)
                         {
-                            Monitor.Wait(this.lockObject);
+                            if (this.running)
+                            {
+                                Monitor.Wait(this.lockObject);
+                            }
                         }
                     }
                 }
@@ -137,9 +140,9 @@ namespace GaltaVan.Profiler.Remote.Client
                 Monitor.PulseAll(this.lockObject);
             }
 
-            while (this.profServiceHost != null)
+            lock (this.lockObject)
             {
-                lock (this.lockObject)
+                while (this.profServiceHost != null)
                 {
                     Monitor.Wait(this.lockObject);
                 }
