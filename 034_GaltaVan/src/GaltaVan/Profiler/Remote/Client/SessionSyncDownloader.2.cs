@@ -310,6 +310,11 @@ namespace GaltaVan.Profiler.Remote.Client
                 {
                     await this.UpdateSessionSyncDataAsync(opToken);
                     opToken.CheckCancelled();
+                    if (this.syncData == null)
+                    {
+                        opToken.SetText("Waiting for session data.");
+                        await this.WaitForAvailableSyncDataAsync(opToken);
+                    }
                 }
  
                 this.downloadStopwatch.Reset();
@@ -600,10 +605,10 @@ namespace GaltaVan.Profiler.Remote.Client
                                 if ((state & SnapshotDownloadState.Current) == 0)
                                 {
                                     bool foundSnapshot = false;
-                                    // This uses queryInfo.SnapshotStreams directly, not the
-                                    // empty-list fallback above. A snapshot is only reached here
+                                    // This uses the same empty-list fallback as above. A snapshot
+                                    // is only reached here
                                     // when it is requested and not yet Current.
-                                    foreach (SnapshotStreamsInfo snapshotStreams in queryInfo.SnapshotStreams)
+                                    foreach (SnapshotStreamsInfo snapshotStreams in snapshots)
                                     {
                                         if (snapshotStreams.SnapshotNo == includedSnapshot)
                                         {
@@ -646,14 +651,14 @@ namespace GaltaVan.Profiler.Remote.Client
 
 
                 // Full streams are added only if every requested snapshot could be planned. With
-                // no options, opts is null and this line throws.
+                // no options, opts is null and real-time streams are left out.
                 if (
                     !download.AbortDownload &&
                     queryInfo.FullStreams != null)
                 {
                     foreach (SessionStreamInfo stream in queryInfo.FullStreams)
                     {
-                        if (opts.IncludeRealTime || !stream.IsRealTime)
+                        if ((opts != null && opts.IncludeRealTime) || !stream.IsRealTime)
                         {
                             streams.Add(stream.Id, stream);
                         }
