@@ -321,6 +321,7 @@ namespace GaltaVan.Profiler.Remote.Client
         private Dictionary<int, SnapshotDownloadState> downloadSnapshotStates = new Dictionary<int, SnapshotDownloadState>();
         private List<TaskCompletionSource<object?>> streamWaiters = new List<TaskCompletionSource<object?>>();
         private object lockObj = new object();
+        private bool streamsChangedSinceScan;
 
         private MovingAverageCalculator progressCalculator = new MovingAverageCalculator(10);
 
@@ -417,6 +418,7 @@ namespace GaltaVan.Profiler.Remote.Client
 
             lock (lockObj)
             {
+                streamsChangedSinceScan = true;
                 currentWaiters = streamWaiters.ToArray();
                 streamWaiters.Clear();
             }
@@ -493,6 +495,7 @@ namespace GaltaVan.Profiler.Remote.Client
                             if (!info.IsAvailable)
                             {
                                 info.IsAvailable = true;
+                                streamsChangedSinceScan = true;
                                 logger.Info("Stream available: " + info);
                                 // Waiters are woken only when the stream changes to available; a
                                 // repeated notice for an already-available stream wakes no one.
@@ -566,6 +569,10 @@ namespace GaltaVan.Profiler.Remote.Client
 
                     try
                     {
+                        lock (lockObj)
+                        {
+                            streamsChangedSinceScan = false;
+                        }
                         GetSyncNeededDownloads(currentActiveData);
 
                         // New streams are tried before Failed ones, so a stream that keeps failing
@@ -645,6 +652,15 @@ namespace GaltaVan.Profiler.Remote.Client
                     }
                 }
             }
+            catch (OperationCanceledException)
+            {
+                lock (lockObj)
+                {
+                    var cancelledData = activeData;
+                    activeData = null;
+                    cancelledData?.TaskSource.TrySetCanceled();
+                }
+            }
             catch (Exception x)
             {
                 ExceptionManager.UnexpectedException(x);
@@ -656,6 +672,9 @@ namespace GaltaVan.Profiler.Remote.Client
             TaskCompletionSource<object?>? waiter = null;
             lock (lockObj)
             {
+                if (streamsChangedSinceScan)
+                    return;
+
                 waiter = new TaskCompletionSource<object?>();
 
                 streamWaiters.Add(waiter);
@@ -742,7 +761,7 @@ namespace GaltaVan.Profiler.Remote.Client
                                 if ((GetSnapshotState(snapshotNo) & SnapshotDownloadState.FullDataDownloaded) == 0)
                                 {
                                     bool foundInfo = false;
-                                    foreach (var snapshotInfo in currentSyncData.StreamsInfo.SnapshotStreams)
+                                    foreach (var snapshotInfo in snapshotStreams)
                                     {
                                         if (snapshotInfo.SnapshotNo == snapshotNo)
                                         {
@@ -770,7 +789,7 @@ namespace GaltaVan.Profiler.Remote.Client
                     }
                 }
 
-                if (downloadStreams!.IncrementalStreams != null)
+                if (downloadStreams?.IncrementalStreams != null)
                 {
                     foreach (IncrementalStreamInfo incrementalInfo in downloadStreams.IncrementalStreams)
                     {
@@ -783,7 +802,7 @@ namespace GaltaVan.Profiler.Remote.Client
 
                 // While data is missing, session-wide full streams are left out; they are added on
                 // the pass that finds nothing missing.
-                if (!activeDownload.CriticalMissingStream && downloadStreams.FullStreams != null)
+                if (!activeDownload.CriticalMissingStream && downloadStreams?.FullStreams != null)
                 {
                     foreach (SessionStreamInfo info in downloadStreams.FullStreams)
                     {
