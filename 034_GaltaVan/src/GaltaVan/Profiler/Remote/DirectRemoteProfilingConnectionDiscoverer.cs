@@ -101,6 +101,15 @@ namespace GaltaVan.Profiler.Remote
         {
             if (this.asyncState == e.UserState)
             {
+                if (e.Error != null)
+                {
+                    // A failed search leaves the published list as it is and ends the loop until
+                    // the discoverer is stopped and started again.
+                    this.foundConnections.Clear();
+                    this.asyncState = null;
+                    return;
+                }
+
                 // The published list is replaced by this search's results only when the two lists
                 // differ in count.
                 if (this.connections.Count != this.foundConnections.Count)
@@ -113,15 +122,15 @@ namespace GaltaVan.Profiler.Remote
 
                 // Emptied so the next search collects its results from scratch.
                 foundConnections.Clear();
-            }
 
-            this.asyncState = null;
+                this.asyncState = null;
 
-            // A new search starts only while the client still exists; after Stop the loop ends.
-            if (this.discoveryClient != null)
-            {
-                this.asyncState = new object();
-                this.discoveryClient.FindAsync(new FindCriteria(typeof(IDirectRemoteClientService)), this.asyncState);
+                // A new search starts only while the client still exists; after Stop the loop ends.
+                if (this.discoveryClient != null)
+                {
+                    this.asyncState = new object();
+                    this.discoveryClient.FindAsync(new FindCriteria(typeof(IDirectRemoteClientService)), this.asyncState);
+                }
             }
         }
     }
