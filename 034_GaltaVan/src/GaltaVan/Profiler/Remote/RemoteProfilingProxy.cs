@@ -352,6 +352,12 @@ namespace GaltaVan.Profiler.Remote
                 syncData.PeakSnapshotChangeCount = this.PeakSnapshotChangeCount;
             }
 
+            if (this.PerfCountersChangeCount > knownChangeCount)
+            {
+                syncData.CollectedPerfCounters = this.CollectedPerfCounters;
+                syncData.PerfCountersChangeCount = this.PerfCountersChangeCount;
+            }
+
             if (this.StreamsInfo != null)
             {
                 syncData.StreamsInfo = this.StreamsInfo.GetFromChangeCount(knownChangeCount);
