@@ -29,7 +29,7 @@ namespace GaltaVan.Profiler.Remote
 
             if (ExceptionManager.IsRemotingException(ex))
             {
-                throw new ProfilerException("");
+                throw new ProfilerException(ex.Message, ex);
             }
 
             return false;
