@@ -4,15 +4,18 @@ using System.ServiceModel;
 namespace GaltaVan.Profiler.Remote.Services
 {
     /// <summary>
-    /// Its members have no OperationContract attribute, so WCF exposes none of them as operations.
+    /// Its members carry the OperationContract attribute, so WCF exposes them as operations.
     /// </summary>
     [ServiceContract]
     public interface IPerfCountersProviderService
     {
+        [OperationContract]
         RealTime.PerfCounters.PerfCounterCategoryInfo[] GetAvailableCategories();
 
+        [OperationContract]
         RealTime.PerfCounters.PerformanceCounterInfo[] GetAvailableCounters(string category);
 
+        [OperationContract]
         RealTime.PerfCounters.PerformanceCounterInfo GetPerfCounterInfo(string perfCounterPath);
     }
 }
