@@ -20,8 +20,8 @@ namespace MemoryAnalysis.Internal
             private Op analyser;
             private System.Nullable<GaltaVan.Profiler.Memory.ExtendedSize> extendedSize;
             /// <summary>
-            /// This cached total must stay equal to the sum of the set sizes; only AddSet and
-            /// RemoveSet keep it current.
+            /// This cached total must stay equal to the sum of the set sizes; AddSet, RemoveSet
+            /// and FilterIssues keep it current.
             /// </summary>
             private int instancesCount;
 
@@ -125,7 +125,7 @@ namespace MemoryAnalysis.Internal
                 }
 
                 this.foldableSets.Add(set);
-                // A set added here and shrunk later by FilterIssues leaves this count unchanged.
+                // A set added here and shrunk later by FilterIssues lowers this count there.
                 this.instancesCount += set.Instances.Count;
                 return true;
             }
@@ -173,7 +173,10 @@ namespace MemoryAnalysis.Internal
 
                     // Replace the instances of the set by the remaining ones.
                     if (remainingInstances.Count < set.Instances.Count)
+                    {
+                        this.instancesCount -= set.Instances.Count - remainingInstances.Count;
                         set.G(remainingInstances.ToArray());
+                    }
                 }
             }
         }
