@@ -112,8 +112,8 @@ namespace ProfilerInternals
                 else
                 {
                     dupSets.Add(dupSet);
-                    // resultCount records the size of the set when it is added. It goes stale if
-                    // the set's Instances change afterwards.
+                    // resultCount records the size of the set when it is added; RemoveIssues
+                    // lowers it by the instances it drops from the set.
                     resultCount += dupSet.Instances.Count;
                     return true;
                 }
@@ -133,8 +133,8 @@ namespace ProfilerInternals
             {
                 if (dupSets.Remove(dupSet))
                 {
-                    // This subtracts the set's current size. If the set was shrunk after it was
-                    // added, resultCount no longer matches the sum.
+                    // This subtracts the set's current size, which RemoveIssues keeps counted in
+                    // resultCount.
                     resultCount -= dupSet.Instances.Count;
                     return true;
                 }
@@ -145,7 +145,7 @@ namespace ProfilerInternals
             internal override void RemoveIssues(Predicate<AnalysisIssue> disposeFilter)
             {
                 // Each set is filtered in place through m. The sets stay in dupSets and
-                // resultCount is not adjusted.
+                // resultCount is reduced by the number of dropped instances.
                 foreach (var dupSet in dupSets)
                 {
                     IssueLink[] issueLinks = new IssueLink[] { new DuplicateSetIssueLink(dupSet, false) };
@@ -158,7 +158,10 @@ namespace ProfilerInternals
 
                     // The set is rewritten only if the filter actually dropped something.
                     if (newInstances.Count < dupSet.Instances.Count)
+                    {
+                        resultCount -= dupSet.Instances.Count - newInstances.Count;
                         dupSet.m(newInstances.ToArray());
+                    }
                 }
             }
 
