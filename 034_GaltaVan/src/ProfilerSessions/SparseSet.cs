@@ -57,6 +57,7 @@ namespace ProfilerSessions
                     throw new System.ArgumentOutOfRangeException();
                 }
                 int b = this.Capacity;
+                int s = this.maxIndex;
                 if (value != b)
                 {
                     // A capacity of zero drops the backing array entirely, so every reader checks
@@ -82,21 +83,33 @@ namespace ProfilerSessions
                     else if (value != 0)
                     {
                         // When shrinking, only the first value bits are kept, so entries at or
-                        // above the new capacity are lost. count is not lowered here.
+                        // above the new capacity are lost. count is lowered to the kept entries.
                         System.Collections.BitArray m = new System.Collections.BitArray(value);
+                        int q = 0;
                         for (int p = 0; p < value; p++)
                         {
                             m[p] = this.present[p];
+                            if (m[p])
+                            {
+                                q++;
+                            }
                         }
                         this.present = m;
+                        this.count = q;
+                        if (this.maxIndex >= value)
+                        {
+                            this.maxIndex = value - 1;
+                        }
                     }
                     else
                     {
                         this.present = null;
+                        this.count = 0;
+                        this.maxIndex = -1;
                     }
                     // This check runs after the arrays have already been replaced, so the shrink
                     // has taken effect even though the exception is thrown.
-                    if (value <= this.maxIndex && this.trackChanges)
+                    if (value <= s && this.trackChanges)
                     {
                         throw new System.NotImplementedException("Cannot track changes if capacity decreases");
                     }
