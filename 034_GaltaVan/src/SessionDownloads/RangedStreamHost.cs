@@ -136,6 +136,11 @@ namespace SessionDownloads
 
             public override void Write(byte[] buffer, int sourceIndex, int count)
             {
+                if (count > offset + length - baseStream.Position)
+                {
+                    throw new IOException("Cannot write beyond the end of the range.");
+                }
+
                 baseStream.Write(buffer, sourceIndex, count);
             }
 
