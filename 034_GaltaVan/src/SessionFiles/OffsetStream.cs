@@ -112,9 +112,14 @@ namespace SessionFiles
         {
             if (origin == SeekOrigin.Begin)
             {
-                // Only Begin offsets are shifted by the start. Current and End are passed through,
-                // and every result is converted back to a relative position.
+                // Begin offsets are shifted by the start. Current is passed through, End is measured
+                // from the declared length when there is one, and every result is converted back to a
+                // relative position.
                 return (this.baseStream.Seek(this.startOffset + offset, origin) - this.startOffset);
+            }
+            if (origin == SeekOrigin.End && this.declaredLength.HasValue)
+            {
+                return (this.baseStream.Seek(this.startOffset + this.declaredLength.Value + offset, SeekOrigin.Begin) - this.startOffset);
             }
             return (this.baseStream.Seek(offset, origin) - this.startOffset);
         }
