@@ -365,6 +365,7 @@ namespace SessionFiles
                     switch (fileName)
                     {
                         case "oldinstanceheap.bin":
+                        case "snapshotdata.bin":
                             return true;
                         default:
                             break;
