@@ -249,9 +249,17 @@ namespace SessionStorage
                             // closed, so the caller owns its lifetime. CreateNew fails rather than
                             // overwriting if the random name already exists.
                             Stream tempStream = new FileStream(tempPath, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None, 4096, FileOptions.DeleteOnClose);
-                            entry.ExtractTo(tempStream);
-                            // Rewinds after extraction so the caller reads from the start.
-                            tempStream.Seek(0L, SeekOrigin.Begin);
+                            try
+                            {
+                                entry.ExtractTo(tempStream);
+                                // Rewinds after extraction so the caller reads from the start.
+                                tempStream.Seek(0L, SeekOrigin.Begin);
+                            }
+                            catch
+                            {
+                                tempStream.Dispose();
+                                throw;
+                            }
                             return tempStream;
                         }
                     }
