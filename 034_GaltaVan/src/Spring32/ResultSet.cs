@@ -86,15 +86,24 @@ namespace Spring32
                     else if (value != 0)
                     {
                         // Shrinking rebuilds the flags bit by bit; flags at positions >= value are
-                        // dropped, but _count is not lowered here.
+                        // dropped, and _count is recomputed from the flags that are kept.
                         BitArray ns = new BitArray(value);
+                        int kept = 0;
                         for (int i = 0; i < value; i++)
+                        {
                             ns[i] = _isSet[i]; // copy over the matching bits...
+                            if (ns[i])
+                                ++kept;
+                        }
 
                         _isSet = ns;
+                        _count = kept;
                     }
                     else
+                    {
                         _isSet = null;
+                        _count = 0;
+                    }
 
                     // This runs after _elts and _isSet were already replaced, so the resize has
                     // taken effect when the exception is thrown.
