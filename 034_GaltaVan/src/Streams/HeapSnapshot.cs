@@ -78,9 +78,9 @@ namespace Streams
                     }
                 }
 
-                // Yields at most one supplied reference per call; a rejected one ends the
-                // enumeration instead of trying the next.
-                if (T < S)
+                // Yields at most one supplied reference per call; a rejected one is skipped
+                // and the next is tried.
+                while (T < S)
                 {
                     HeapReference reference = n[T];
                     T++;
