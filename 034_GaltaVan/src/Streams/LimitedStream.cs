@@ -83,10 +83,12 @@ namespace Streams
 
         public override long Seek(long offset, SeekOrigin origin)
         {
-            // Only offsets from the beginning are shifted; offsets from the current position or
-            // end use source coordinates directly.
+            // Offsets from the beginning are shifted; offsets from the end use the explicit length
+            // when one is given; other offsets use source coordinates directly.
             if (origin == SeekOrigin.Begin)
                 return m_Stream.Seek(m_StartPosition + offset, origin) - m_StartPosition;
+            else if (origin == SeekOrigin.End && m_Length != null)
+                return m_Stream.Seek(m_StartPosition + m_Length.Value + offset, SeekOrigin.Begin) - m_StartPosition;
             else
                 return m_Stream.Seek(offset, origin) - m_StartPosition;
         }
