@@ -17,6 +17,7 @@ namespace Streams
             private bool m_DisposeSession;
             private long m_Start;
             private long m_Length;
+            private long m_Consumed;
 
             internal StreamSegment(StreamSegmentOwner a_Owner, Stream a_Stream, long a_Start, long a_Length, bool a_CloseSourceStream, bool a_DisposeSession)
             {
@@ -84,7 +85,7 @@ namespace Streams
             {
                 // Example: start 100, length 50, source position 140 leaves 10 bytes, so a request
                 // for 64 reads only 10.
-                long remainingLength = (m_Start + m_Length) - m_Stream.Position;
+                long remainingLength = m_Stream.CanSeek ? (m_Start + m_Length) - m_Stream.Position : m_Length - m_Consumed;
                 if (remainingLength <= 0)
                     // End of stream
                     return 0;
@@ -93,7 +94,9 @@ namespace Streams
                 if (remainingLength < count)
                     count = (int)remainingLength;
 
-                return m_Stream.Read(buffer, offset, count);
+                int read = m_Stream.Read(buffer, offset, count);
+                m_Consumed += read;
+                return read;
             }
 
             public override long Seek(long offset, SeekOrigin origin)
