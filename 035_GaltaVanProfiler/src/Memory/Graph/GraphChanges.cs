@@ -455,8 +455,8 @@ namespace GaltaVan.Profiler.Memory.Graph
                 {
                     var node = this.oldGraph.RootGraph.GetNode(id);
                     var newNodeInDiffGraph = this.newGraph.RootGraph.GetMatchingNode(node);
-                    // The cast throws if a new combined node is not a collapsed node.
-                    var newCombinedNodeForNode = (CollapsedGraphNode<T>)this.newGraph.GetCombinedNodeFor(newNodeInDiffGraph, false);
+                    // A new combined node that is not a collapsed node is skipped.
+                    var newCombinedNodeForNode = this.newGraph.GetCombinedNodeFor(newNodeInDiffGraph, false) as CollapsedGraphNode<T>;
                     if (newCombinedNodeForNode != null)
                     {
                         var oldId = this.GetOldNodeId(newCombinedNodeForNode.Id);
