@@ -667,6 +667,7 @@ namespace GaltaVan.Profiler.Memory.Presenters
                 this.HeldInstances = session.HeldInstances;
                 this.ReachableInstances = session.ReachableInstances;
                 this.dataRetriever = new InstanceDataRetriever(this.Session);
+                this.instanceIssues = instanceIssues;
             }
 
             private static readonly ReferenceNodeNameOptions ValueNameOptions = new ReferenceNodeNameOptions { IncludeId = true, IncludeType = true, IncludeValueType = true };
