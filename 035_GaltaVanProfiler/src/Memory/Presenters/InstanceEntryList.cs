@@ -100,6 +100,7 @@ namespace GaltaVan.Profiler.Memory.Presenters
                 else if (this.Items.Count == 0)
                 {
                     this.summaryFlags.HasAllInstanceValue = true;
+                    this.summaryFlags.HasAllInstanceNumericValue = true;
                     this.summaryFlags.HasAllArrayUsage = true;
                     this.summaryFlags.HasAnyArrayUsage = false;
                     this.summaryFlags.HasMemLeak = false;
