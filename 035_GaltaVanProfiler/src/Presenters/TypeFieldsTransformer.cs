@@ -48,7 +48,7 @@ namespace GaltaVan.Profiler.Presenters
                     // The top two bits of the raw DateTime value hold the DateTimeKind and the low
                     // 62 bits hold the ticks. For example, 0x4000000000000001 gives kind 1 (Utc)
                     // and 1 tick.
-                    DateTimeKind kind = (DateTimeKind)(int)((ulong)intValue >> 62);
+                    DateTimeKind kind = (DateTimeKind)Math.Min((int)DateTimeKind.Local, (int)((ulong)intValue >> 62));
                     // The kind bits must be cleared before building the DateTime. If they stay
                     // set, any Utc or Local value is far past the maximum tick count and the
                     // constructor throws.
@@ -79,7 +79,7 @@ namespace GaltaVan.Profiler.Presenters
                     long intValue = (long)dateNumValue;
                     // Same decoding as GetFormattedValue: the kind comes from the top two bits,
                     // and the remaining 62 bits are the ticks.
-                    DateTimeKind kind = (DateTimeKind)(int)((ulong)intValue >> 62);
+                    DateTimeKind kind = (DateTimeKind)Math.Min((int)DateTimeKind.Local, (int)((ulong)intValue >> 62));
                     intValue &= 0x3FFFFFFFFFFFFFFF;
                     DateTime dt = new DateTime(intValue, kind);
                     // TimeOfDay is shown as a nested TimeSpan only when that type resolves in the
