@@ -173,7 +173,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 }
 
                 return new FullAggregatedRealTimeData(
-                    processRealTimeData.ReportTimes.Count,
+                    processRealTimeData.ReportTimes.TotalCount,
                     processedCount,
                     typeDict.Values,
                     resourceDict.Values);
