@@ -184,7 +184,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 averagingIndexCount = lastIndex;
                 averagingTime = totalTime;
-                firstReportIndex = expandedCurIndex - lastIndex;
+                firstReportIndex = expandedCurIndex - lastIndex + 1;
             }
         }
     }
