@@ -51,7 +51,10 @@ namespace GaltaVan.Profiler
             // The remote stream is copied into memory first, so parsing does not run over the
             // connection and can seek back to the start.
             var ms = new MemoryStream();
-            await StreamHelper.CopyAsync(dataStream, ms, CopyBufferSize, opInfo.CancellationToken);
+            using (dataStream)
+            {
+                await StreamHelper.CopyAsync(dataStream, ms, CopyBufferSize, opInfo.CancellationToken);
+            }
             // The copy is already cancellable, but this check also stops parsing when cancellation
             // arrives just after the copy ends.
             opInfo.CheckCancelled();
@@ -75,7 +78,10 @@ namespace GaltaVan.Profiler
                 client.BeginGetRealTimeEntries(session.Id, process.Id, (uint)(executionContextFilter.Runtime != null ? (int)executionContextFilter.Runtime.AppDomainId : 0), threadId, reportTime, averagingTime, 0, associateMemory, 0, null, null),
                 client.EndGetRealTimeEntries);
             var ms = new MemoryStream();
-            await StreamHelper.CopyAsync(dataStream, ms, CopyBufferSize, opInfo.CancellationToken);
+            using (dataStream)
+            {
+                await StreamHelper.CopyAsync(dataStream, ms, CopyBufferSize, opInfo.CancellationToken);
+            }
             opInfo.CheckCancelled();
             ms.Seek(0, SeekOrigin.Begin);
             using (var dataReader = new RealTimeDataReader(ms, true))
