@@ -720,7 +720,7 @@ namespace App.Forking {
                 A = value;
                 //If we have some invalid min/max-values, we set them to default but remain the shift value
                 if (!AcceptsRange(gd))
-                    jq(new global::e.Range(1 + A, 100 + A));
+                    jq(new global::e.Range(1 - A, 100 - A));
                 else
                     if (((ResolvedItem) this).j != null) UpdateLayout();
             }
@@ -728,7 +728,7 @@ namespace App.Forking {
 
         /// <summary>Checks if MIN and MAX will not be parallel-shifted to the singularity.</summary>
         protected override bool AcceptsRange(global::e.Range m) {
-            return (m.L() - A) * (m.q() - A) > 0;
+            return (m.L() + A) * (m.q() + A) > 0;
         }
 
         /// <summary>Inverts the number.</summary>
