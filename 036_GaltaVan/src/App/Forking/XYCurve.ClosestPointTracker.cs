@@ -27,8 +27,8 @@ namespace App.Forking {
 					double projSq=(dot*dot)/lengthSq;
 					// projSq < lengthSq and dot > 0 keep the foot strictly inside the segment;
 					// perpSq is the squared perpendicular distance.
-					if(projSq < lengthSq && dot>0 && distSq > projSq){
-						double perpSq=distSq-projSq;
+					if(projSq < lengthSq && dot>0){
+						double perpSq=distSq > projSq ? distSq-projSq : 0;
 						if(perpSq < closestDistanceSquared){
 							closestDistanceSquared=perpSq;
 							closestIndex=currentIndex;
