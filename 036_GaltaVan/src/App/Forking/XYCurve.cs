@@ -763,9 +763,9 @@ namespace App.Forking
             }
             if (clipped2)
             {
-                // Uses B here where the other branches use Qs.
-                float cx2 = xAxis.B(clipX2);
-                float cy2 = yAxis.B(clipY2);
+                // Uses Qs here like the other branches.
+                float cx2 = (float)xAxis.Qs(clipX2);
+                float cy2 = (float)yAxis.Qs(clipY2);
                 sink.AddSegment(px1, py1, cx2, cy2, valid1, false);
                 sink.AddSegment(cx2, cy2, px2, py2, false, valid2);
                 return;
@@ -2292,16 +2292,16 @@ namespace App.Forking
         }
 
         /// <summary>
-        /// Releases the point source only while attached. If not attached, dataSource keeps its
-        /// value, and RecalculateBounds checks dataSource before curveData.
+        /// Releases the point source only while attached. dataSource is cleared in either case,
+        /// because RecalculateBounds checks dataSource before curveData.
         /// </summary>
         public void SetCurveData(CurveData data)
         {
             if (dataSource != null && base.f)
             {
                 dataSource.nP();
-                dataSource = null;
             }
+            dataSource = null;
             curveData = data;
             curveDirty = true;
         }
