@@ -1109,8 +1109,8 @@ namespace App.Layout
 				ce *= cr;
 				cq = 1F / cr;
 			}
-			var cs = System.Math.Log10(cn) / cc;
-			var cu = System.Math.Log10(ce) / cc;
+			var cs = System.Math.Log(cn) / cc;
+			var cu = System.Math.Log(ce) / cc;
 			// Check drawing area
 			var cx = cu - cs;
 			double dd;
@@ -1174,12 +1174,12 @@ namespace App.Layout
 		public double Offset {
 			get { return f; }set {
 				f = value;
-				// Changing the offset can make the current range cross the pole at f. In that case
-				// the range is reset to 1..100 shifted by f. Otherwise the axis is relaid out, but
+				// Changing the offset can make the current range cross the pole at -f. In that case
+				// the range is reset to 1..100 shifted by -f. Otherwise the axis is relaid out, but
 				// only once it is attached.
 				if (!IsValidRange(gh))
 				{
-					kJ(new Interval (1 + f, 100 + f));
+					kJ(new Interval (1 - f, 100 - f));
 				}
 				else
 				{
@@ -1192,9 +1192,9 @@ namespace App.Layout
 		}
 		protected override bool IsValidRange(Interval a)
 		{
-			// The range is valid only if both ends lie on the same side of f, where 1 / (k + f) is
+			// The range is valid only if both ends lie on the same side of -f, where 1 / (k + f) is
 			// undefined.
-			return (a.a() - f) * (a.Pm() - f) > 0;
+			return (a.a() + f) * (a.Pm() + f) > 0;
 		}
 		#region AxisTransform
 		/// @brief Converts linear scale to current scale.
