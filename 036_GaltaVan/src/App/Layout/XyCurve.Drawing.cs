@@ -661,6 +661,7 @@ namespace App.Layout
 							int slot = segment.Reserve();
 							segment.Mins[slot] = m_PieceExtent.Min;
 							segment.Maxs[slot] = m_PieceExtent.Max;
+							newColumn = false;
 						}
 						else
 						{
@@ -690,6 +691,7 @@ namespace App.Layout
 								}
 								else if (next.StartX() > end)
 								{
+									columnDone = true;
 									finished = true;
 								}
 								else
@@ -703,6 +705,7 @@ namespace App.Layout
 									pixelStart = m_XCanvas.FromPixel(pixel);
 									pixelEnd = m_XCanvas.FromPixel(pixel + 1);
 									columnDone = true;
+									newColumn = true;
 								}
 							}
 							else
@@ -720,9 +723,9 @@ namespace App.Layout
 							pixel++;
 							pixelStart = pixelEnd;
 							pixelEnd = m_XCanvas.FromPixel(pixel + 1);
-							// Moving to the next pixel sets newColumn, but nothing resets it
-							// afterwards. Later pieces in the same pixel still go through the
-							// widening branch.
+							// Moving to the next pixel sets newColumn, and the first piece
+							// sampled there clears it. Later pieces in the same pixel go through
+							// the widening branch.
 							newColumn = true;
 						}
 					}
