@@ -425,7 +425,8 @@ namespace App.Layout
 			}
 			while (high - low > 1);
 
-			if (!aBelow)
+			DrawPointInternal(high);
+			if (!aBelow || m_Record.Values[m_XColumn].Value == aValue)
 				return high;
 			return low;
 		}
