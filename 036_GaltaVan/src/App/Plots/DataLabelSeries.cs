@@ -110,7 +110,7 @@ namespace App.Plots {
 					}
 					// V: 3 unknown, 0 rising, 1 falling, 2 mixed; once mixed, no further direction
 					// tracking is needed.
-					for (int k = i; k < h && this.V != 2; k++)
+					for (int k = i; k < h; k++)
 					{
 						this.A.Z(k, es);
 						double n = this.es.Q[ed].I;
@@ -311,6 +311,12 @@ namespace App.Plots {
 			DoubleRange k = this.dv.GetRange();
 			double n = k.eG();
 			double o = k.eh();
+			if (n > o)
+			{
+				double p = n;
+				n = o;
+				o = p;
+			}
 			A.j();
 			m = Math.Min(m, A.Vp());
 			for (int q = 0; q < m; q++)
@@ -394,13 +400,14 @@ namespace App.Plots {
 		}
 
 		/// <summary>
-		/// Reads the width from ek after disposing it, and fails if no pen was set.
+		/// Keeps the width of the current pen, or 1 when no pen was set.
 		/// </summary>
 		public void SetPenColor( Color g ) {
-			if ( this.ek != null ) {
-				ek.Dispose( );
+			LinePen h = this.ek;
+			this.ek = new LinePen( g, ( h != null )? h.Ih( ): 1f );
+			if ( h != null ) {
+				h.Dispose( );
 			}
-			this.ek = new LinePen( g, ek.Ih( ) );
 		}
 
 		public LinePen GetPen( ) {
