@@ -16,12 +16,12 @@ namespace App.Plots {
 			get {
 				return this.l;
 			}
-			// A range now crossing the offset is reset to 1..100 shifted by the offset, keeping
-			// 1/(w+l) off its pole.
+			// A range now crossing minus the offset is reset to 1..100 shifted by minus the offset,
+			// keeping 1/(w+l) off its pole.
 			set {
 				this.l = value;
 				if ( !this.IsValidRange( ht ) ) {
-					this.Hn( new DoubleRange( 1.0 + l, 100.0 + l ) );
+					this.Hn( new DoubleRange( 1.0 - l, 100.0 - l ) );
 				}
 				else if ( ((PlotObserver)this).H != null ) {
 					this.RebuildTicks( );
@@ -30,11 +30,11 @@ namespace App.Plots {
 		}
 
         /// <summary>
-        /// Valid only when both ends lie on the same side of l.
+        /// Valid only when both ends lie on the same side of -l.
         /// </summary>
         protected override bool IsValidRange(DoubleRange i)
         {
-            return (i.F() - l) * (i.eI() - l) > 0.0;
+            return (i.F() + l) * (i.eI() + l) > 0.0;
         }
 
         protected override double Transform(Axis.AxisDomain i, double w)
