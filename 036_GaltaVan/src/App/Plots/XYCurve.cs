@@ -1990,6 +1990,7 @@ namespace App.Plots
 							sampleIndex=segment.AddSample();
 							segment.MinValues[sampleIndex]=ClipBounds.p;
 							segment.MaxValues[sampleIndex]=ClipBounds.u;
+							newColumn=false;
 						}
 						else
 						{
@@ -2027,6 +2028,7 @@ namespace App.Plots
 								}
 								else if(next.md()>end)
 								{
+									nextColumn=true;
 									done=true;
 								}
 								else
@@ -2037,6 +2039,7 @@ namespace App.Plots
 									Segments.Add(segment);
 									column=XAxisField.j(part.md());
 									segment.StartIndex=column-(int) XSource.s.Left;
+									newColumn=true;
 									columnStart=XAxisField.Jy(column);
 									columnEnd=XAxisField.Jy(column+1);
 									nextColumn=true;
@@ -3018,9 +3021,12 @@ namespace App.Plots
 
 		public void SetFunctionSource(M.PlotDataSource source)
 		{
-			if(DataSource!=null&&y)
+			if(DataSource!=null)
 			{
-				DataSource.fd();
+				if(y)
+				{
+					DataSource.fd();
+				}
 				DataSource=null;
 			}
 			FunctionSource=source;
