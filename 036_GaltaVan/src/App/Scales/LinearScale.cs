@@ -38,9 +38,9 @@ namespace App.Scales {
             set {
                 i = value;
                 // A shift that puts zero inside the current limits makes 1/(v+shift) blow up, so
-                // the limits are reset to 1..100 offset by the shift.
+                // the limits are reset to 1..100 offset by minus the shift.
                 if (!EndsOnSameSide(gn)) {
-                    Va(new Interval(1 + i, 100 + i));
+                    Va(new Interval(1 - i, 100 - i));
                 } else {
                     if (((Axis)this).i != null)
                         Mf();
@@ -55,9 +55,9 @@ namespace App.Scales {
         /// <returns>True if the value is OK, false otherwise.</returns>
 		
         protected override bool EndsOnSameSide(Interval limits) {
-            // Both ends must lie on the same side of the shift value i, otherwise the reciprocal
+            // Both ends must lie on the same side of minus the shift value i, otherwise the reciprocal
             // would pass through infinity between them.
-            return (limits.b() - i) * (limits.DV() - i) > 0;
+            return (limits.b() + i) * (limits.DV() + i) > 0;
         }
 		
         /// <summary>
