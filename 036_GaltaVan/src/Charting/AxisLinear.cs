@@ -172,11 +172,9 @@ namespace Charting
                     if (!m_effectiveXRange.g)
                         m_effectiveXRange.mn(m_prevCoord);
 
-                    // Once the order becomes 2 (unsorted), it can never change back, so the rest
-                    // of the scan is skipped. The extent then only covers the points read up to
-                    // that moment.
-                    for (int i = startFrom; i < count &&
-                        m_sortOrder != 2; ++i)
+                    // Once the order becomes 2 (unsorted), it can never change back, but the scan
+                    // continues so that the extent covers every point.
+                    for (int i = startFrom; i < count; ++i)
                     {
                         m_cat.W(i, m_dataPoint);
 
@@ -230,6 +228,13 @@ namespace Charting
 
             double rangeMin = r.rN();
             double rangeMax = r.rb();
+
+            if (rangeMin > rangeMax)
+            {
+                double temp = rangeMin;
+                rangeMin = rangeMax;
+                rangeMax = temp;
+            }
 
             float distSquaredToAxis = float.MaxValue;
 
@@ -677,6 +682,13 @@ namespace Charting
             double rangeMin = r.rN();
             double rangeMax = r.rb();
 
+            if (rangeMin > rangeMax)
+            {
+                double temp = rangeMin;
+                rangeMin = rangeMax;
+                rangeMax = temp;
+            }
+
             m_cat.JB();
 
             m_dataPointCount = Math.Min(m_dataPointCount, m_cat.Gm());
@@ -773,12 +785,14 @@ namespace Charting
 
         public void SetFillColor(System.Drawing.Color aa)
         {
-            if (m_pen != null)
-                m_pen.Dispose();
+            T.Brush old = m_pen;
 
-            // The width is read from m_pen after Dispose, so the new brush takes the old brush's
-            // width.
-            m_pen = new T.Brush(aa, m_pen.AB());
+            // The width is read from the old brush before Dispose, so the new brush takes the old
+            // brush's width.
+            m_pen = new T.Brush(aa, old != null ? old.AB() : 1f);
+
+            if (old != null)
+                old.Dispose();
         }
 
         public T.Brush GetFill()
