@@ -188,10 +188,10 @@ namespace Charting
             {
                 m_offset = value;
                 // If the new offset makes the current range cross the pole, the range is reset to
-                // [1,100] shifted by the offset. The early return skips the GP call.
+                // [1,100] shifted by minus the offset. The early return skips the GP call.
                 if (!IsValidRange(S))
                 {
-                    tM(new Interval(1.0 + m_offset, 100.0 + m_offset));
+                    tM(new Interval(1.0 - m_offset, 100.0 - m_offset));
                     return;
                 }
                 if (((ScaleOwner)this).q != null)
@@ -203,9 +203,9 @@ namespace Charting
 
         protected override bool IsValidRange(Interval range)
         {
-            // The range must stay on one side of -m_offset... here, the value equal to m_offset,
+            // The range must stay on one side of -m_offset,
             // where 1/(v+offset) reaches its pole.
-            return (((range.KY() - m_offset) * (range.KV() - m_offset)) > 0.0);
+            return (((range.KY() + m_offset) * (range.KV() + m_offset)) > 0.0);
         }
 
         /// <summary>
