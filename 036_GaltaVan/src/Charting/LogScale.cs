@@ -113,10 +113,10 @@ namespace Charting
         
         protected override AxisTick ImplForPatternTest(Rectangle rect)
         {
-            // The side is chosen by whichever of Height or Width has the larger magnitude.
-            if (Math.Abs(rect.Height) >= Math.Abs(rect.Width))
-                return GetImplBySignum(rect.Height);
-            return GetImplBySignum(rect.Width);		
+            // The side is chosen by whichever range end, Right or X, has the larger magnitude.
+            if (Math.Abs(rect.Right) >= Math.Abs(rect.X))
+                return GetImplBySignum(rect.Right);
+            return GetImplBySignum(rect.X);		
         }
 
         protected override Rectangle CheckRectDimentions(AxisTick aai, Rectangle rect)
