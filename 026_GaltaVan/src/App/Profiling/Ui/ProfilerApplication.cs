@@ -1325,8 +1325,13 @@ namespace App.Profiling.Ui
                     this.OnStartupFinished();
                 }
             }
-            catch (Exception)
+            catch (Exception exc)
             {
+                if (ExceptionManager.IsFatalException(exc))
+                {
+                    throw;
+                }
+                Log.Warn("Failed to complete profiler startup", exc);
             }
         }
 
