@@ -106,11 +106,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
             // collection as well.
             if (data is Array)
             {
-                Array.Sort((Array)data, comparer);
+                Array.Sort((Array)data, 0, nEntries, comparer);
             }
             else if (data is ArrayList)
             {
-                ((ArrayList)data).Sort(comparer);
+                ((ArrayList)data).Sort(0, nEntries, comparer);
             }
             else
             {
@@ -121,7 +121,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 // The data is replaced without resetting nEntries, so Count still equals the old
                 // item count.
                 data = sortedData;
-                Array.Sort((Array)data, comparer); 
+                Array.Sort((Array)data, 0, nEntries, comparer); 
             }
 
             RaiseListReset();
