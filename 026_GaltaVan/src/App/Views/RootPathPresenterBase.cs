@@ -23,15 +23,14 @@ namespace App.Views
         #region Presenter Implementation
         /// <summary>
         /// Setting an equal id does nothing. Any other id clears the current entries and starts a
-        /// new retrieve. Equals is called on the stored id, so a reference-type TId must not be
-        /// null here.
+        /// new retrieve.
         /// </summary>
         public TId Id
         {
             get { return m_retrieveId; }
             set
             {
-                if (!m_retrieveId.Equals(value))
+                if (!EqualityComparer<TId>.Default.Equals(m_retrieveId, value))
                 {
                     m_retrieveId = value;
                     RetrieveAndUpdateEntries();
