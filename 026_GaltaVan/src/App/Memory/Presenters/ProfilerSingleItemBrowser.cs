@@ -41,7 +41,7 @@ namespace App.Memory.Presenters
             {
                 // The entries are only fetched again when the key really changes; setting the same
                 // key again does no work.
-                if (!currentKey.Equals(value))
+                if (!EqualityComparer<T>.Default.Equals(currentKey, value))
                 {
                     currentKey = value;
                     RetrieveAndUpdateEntries();
