@@ -464,8 +464,8 @@ namespace GaltaVan.NetMemProfiler.Controls
                 }
                 this.requestPageEdit.SelectedIndex = selIndex;
                 // The selection is written back so the start info always names an item that is in
-                // the list, or "(none)" when the list is empty.
-                this.m_startInfo.RequestUrl = this.requestPageEdit.Text;
+                // the list, or is empty when the list is empty.
+                this.m_startInfo.RequestUrl = this.RequestUrl;
             }
             finally
             {
