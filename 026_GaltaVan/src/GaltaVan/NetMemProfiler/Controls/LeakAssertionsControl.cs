@@ -200,9 +200,9 @@ namespace GaltaVan.NetMemProfiler.Controls
                 else
                     this.leaks = value;
 
-                // A selection is made only when there are leaks and a session. Otherwise the index
-                // stays at -1 and ShowLeak shows the empty placeholder.
-                if( this.leaks.Length > 0 && this.profilerSession != null )
+                // A selection is made whenever there are leaks, so the leak is shown once a session
+                // is set. Otherwise the index stays at -1 and ShowLeak shows the empty placeholder.
+                if( this.leaks.Length > 0 )
                 {
                     this.selectedLeakIndex = 0;
                     this.leakCountLabel.Visible = (this.leaks.Length != 1 );
