@@ -69,6 +69,8 @@ namespace GaltaVan.NetMemProfiler.Controls
                     currForm.Controls.Add(waitForm);
                     waitForm.BringToFront();
                     waitForm.Visible = true;
+                    if (continueEvent != null)
+                        continueEvent.Set();
 
                     bool oldEnableState = currForm.Enabled;
                     UnsafeNativeMethods.EnableWindow(currForm.Handle, false);
@@ -98,6 +100,8 @@ namespace GaltaVan.NetMemProfiler.Controls
                     // It is used only when there is no host form.
                     this.m_waitForm = waitForm;
                     m_waitForm.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
+                    if (continueEvent != null)
+                        continueEvent.Set();
                 }
 
                 // In the host case m_waitForm is still null, so no dialog is shown. The check on
