@@ -36,6 +36,8 @@ namespace GaltaVan.NetMemProfiler.Visualization.Magnifier
 				if ( y_error == 0 )
 					break;
 				double stepStart = -y_error / slope;
+				if ( double.IsNaN(stepStart) || double.IsInfinity(stepStart) )
+					break;
 
 				double step = stepStart;
 
