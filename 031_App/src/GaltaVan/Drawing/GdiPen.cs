@@ -387,7 +387,10 @@ namespace GaltaVan.Drawing
         
         internal void AddReference() 
 		{ 
-			refCount++; 
+			lock (syncRoot)
+			{
+				refCount++;
+			}
 		}
 
         internal static void Free( GdiPenEntry penEntry)
