@@ -37,14 +37,14 @@ namespace d
             if (properties != null)
             {
                 this.type = properties.type;
-                // Nested properties are shared by reference. Freezing this instance or its clone
-                // also freezes the line, fill, text and border-fill objects the other one sees.
-                this.lineProps = properties.lineProps;
-                this.fillProps = properties.fillProps;
-                this.textProps = properties.textProps;
+                // Nested properties are copied, so freezing either the clone or the source does
+                // not affect the other.
+                this.lineProps = properties.lineProps != null ? (DHN)properties.lineProps.Clone() : null;
+                this.fillProps = properties.fillProps != null ? (DHq)properties.fillProps.Clone() : null;
+                this.textProps = properties.textProps != null ? (DHs)properties.textProps.Clone() : null;
                 this.radius = properties.radius;
                 this.padding = properties.padding;
-                this.borderFillProps = properties.borderFillProps;
+                this.borderFillProps = properties.borderFillProps != null ? (DHq)properties.borderFillProps.Clone() : null;
 
             }
         }
@@ -57,8 +57,7 @@ namespace d
         /// <returns></returns>
         public override DHl Clone()
         {
-            // The clone is unfrozen, but its nested properties may already be frozen because they
-            // are shared.
+            // The clone starts unfrozen, with its own copies of the nested properties.
             return new DHZ(this);
         }
 
