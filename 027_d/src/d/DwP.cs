@@ -27,9 +27,10 @@ namespace d
         {
             if (properties != null)
             {
-                // The selection state and text properties are shared with the source, not copied.
-                this.textSelectState = properties.textSelectState;
-                this.textProps = properties.textProps;  
+                // The selection state and text properties are copied, so freezing either the
+                // clone or the source does not affect the other.
+                this.textSelectState = properties.textSelectState != null ? (DHj)properties.textSelectState.Clone() : null;
+                this.textProps = properties.textProps != null ? (DHs)properties.textProps.Clone() : null;
             }
         }
 
@@ -48,8 +49,7 @@ namespace d
         /// <returns></returns>
         public override DHl Clone()
         {
-            // The clone starts unfrozen, but shared nested objects keep whatever frozen state they
-            // already have.
+            // The clone starts unfrozen, with its own copies of the nested objects.
             return new DwP(this);
         }
 
@@ -58,8 +58,7 @@ namespace d
         /// </summary>
         protected override void FreezeInternal()
         {
-            // Both nested objects are frozen together with this instance, which also affects any
-            // clones that share them.
+            // Both nested objects are frozen together with this instance.
             if (this.textSelectState!= null)
                 this.textSelectState.Freeze();
             if (this.textProps != null)
