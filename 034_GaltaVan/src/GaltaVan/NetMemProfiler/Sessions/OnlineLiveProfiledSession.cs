@@ -260,11 +260,12 @@ namespace GaltaVan.NetMemProfiler.Sessions
                     return;
 
                 // A second caller, or any caller that arrives before the remote stop is seen,
-                // waits on stopTaskSource. This creates a fresh source, so any earlier waiter that
-                // holds the old source's task is not released by this path.
+                // waits on stopTaskSource. A pending source set earlier by StopAsync is reused, so
+                // the task that StopAsync captured is the one completed by the stopping caller.
                 if (this.state != ActiveSessionState.Stopping || this.endSyncStarted)
                 {
-                    this.stopTaskSource = new TaskCompletionSource<bool>();
+                    if (this.stopTaskSource == null || this.stopTaskSource.Task.IsCompleted)
+                        this.stopTaskSource = new TaskCompletionSource<bool>();
                     waitForStop = true;
                 }
                 else
