@@ -54,6 +54,7 @@ namespace GaltaVan.Profiler.Remote.Client
         private List<TaskCompletionSource<object>> availableWaiters = new List<TaskCompletionSource<object>>();
 
         private object syncRoot = new object();
+        private bool streamsChangedSinceScan;
 
         /// <summary>
         /// It is seeded with a zero sample after every reset, so the average has a starting point
@@ -195,9 +196,10 @@ namespace GaltaVan.Profiler.Remote.Client
                     }
                 }
 
-                // StreamsInfo is dereferenced without a null check, so applied sync data must
-                // always carry streams info.
-                foreach (SessionStreamInfo streamInfo in syncData.StreamsInfo.AllStreams)
+                // A download also completes on sync data that has no streams info yet; such data
+                // has no streams to release.
+                IEnumerable<SessionStreamInfo> appliedStreams = syncData.StreamsInfo != null ? syncData.StreamsInfo.AllStreams : Enumerable.Empty<SessionStreamInfo>();
+                foreach (SessionStreamInfo streamInfo in appliedStreams)
                 {
                     StreamDownload download;
                     this.sessionStreamInfos.TryGetValue(streamInfo.Id, out download);
@@ -244,6 +246,7 @@ namespace GaltaVan.Profiler.Remote.Client
                                 break;
                             }
                             streamInfo.IsAvailable = true;
+                            this.streamsChangedSinceScan = true;
                             this.log.Info("Stream available: " + streamInfo);
 
                             // The waiters are completed outside the lock, so continuations that
@@ -308,6 +311,10 @@ namespace GaltaVan.Profiler.Remote.Client
                 // Make sure the sync data is updated in case we just connected to the remote agent and we don't have sync data yet...          
                 while (this.syncData == null)
                 {
+                    lock (this.syncRoot)
+                    {
+                        this.streamsChangedSinceScan = false;
+                    }
                     await this.UpdateSessionSyncDataAsync(opToken);
                     opToken.CheckCancelled();
                     if (this.syncData == null)
@@ -328,6 +335,10 @@ namespace GaltaVan.Profiler.Remote.Client
                     StreamDownload download = null;
                     try
                     {
+                        lock (this.syncRoot)
+                        {
+                            this.streamsChangedSinceScan = false;
+                        }
                         this.ScheduleStreamsDownloads(currentDownload);
 
                         download = currentDownload.PendingStreams.FirstOrDefault(pending => pending.State == StreamDownload.DownloadState.Pending);
@@ -397,6 +408,16 @@ namespace GaltaVan.Profiler.Remote.Client
                             return;
                         }
                     }
+                }
+            }
+            catch (OperationCanceledException)
+            {
+                lock (this.syncRoot)
+                {
+                    OngoingDownload cancelledDownload = this.activeDownload;
+                    this.activeDownload = null;
+                    if (cancelledDownload != null)
+                        cancelledDownload.Tcs.TrySetCanceled();
                 }
             }
             catch (Exception ex)
@@ -518,12 +539,16 @@ namespace GaltaVan.Profiler.Remote.Client
 
         /// <summary>
         /// The waiter is removed and cancelled when the operation is cancelled, so the awaiting
-        /// loop throws OperationCanceledException and ends the download.
+        /// loop throws OperationCanceledException and ends the download. A change since the last
+        /// scan completes the wait at once, so a notice that came before the waiter is not lost.
         /// </summary>
         private Task WaitForAvailableSyncDataAsync(OpInfoToken opToken)
         {
             lock (this.syncRoot)
             {
+                if (this.streamsChangedSinceScan)
+                    return Task.FromResult<object>(null);
+
                 TaskCompletionSource<object> waiter = new TaskCompletionSource<object>();
 
                 this.availableWaiters.Add(waiter);
@@ -567,7 +592,7 @@ namespace GaltaVan.Profiler.Remote.Client
                 {
 
                     int maxSnapshotNo = opts.IncludeSnapshots.Max();
-                    IList<SnapshotStreamsInfo> snapshots = (IList<SnapshotStreamsInfo>)queryInfo.SnapshotStreams ?? ArrayUtilities<SnapshotStreamsInfo>.Empty;
+                    IList<SnapshotStreamsInfo> snapshots = (IList<SnapshotStreamsInfo>)queryInfo?.SnapshotStreams ?? ArrayUtilities<SnapshotStreamsInfo>.Empty;
 
                     // Delta streams are needed for every snapshot up to the highest requested one.
                     // If the highest requested snapshot has no streams yet, it takes only what
@@ -638,7 +663,7 @@ namespace GaltaVan.Profiler.Remote.Client
                     }
                 }
 
-                if (queryInfo.IncrementalStreams != null)
+                if (queryInfo?.IncrementalStreams != null)
                 {
                     foreach (IncrementalStreamInfo incrementalStreams in queryInfo.IncrementalStreams)
                     {
@@ -654,7 +679,7 @@ namespace GaltaVan.Profiler.Remote.Client
                 // no options, opts is null and real-time streams are left out.
                 if (
                     !download.AbortDownload &&
-                    queryInfo.FullStreams != null)
+                    queryInfo?.FullStreams != null)
                 {
                     foreach (SessionStreamInfo stream in queryInfo.FullStreams)
                     {
@@ -749,6 +774,7 @@ namespace GaltaVan.Profiler.Remote.Client
 
             lock (this.syncRoot)
             {
+                this.streamsChangedSinceScan = true;
                 waitersCopy = this.availableWaiters.ToArray();
                 this.availableWaiters.Clear();
             }
