@@ -513,7 +513,12 @@ namespace GaltaVan.Profiler.Remote.Client
                 {
                     download.Position = 0;
                     download.Stream = null;
-                    if (ExceptionManager.IsRemotingException(ex))
+                    if (ex is OperationCanceledException)
+                    {
+                        // A cancelled stream is Pending again, so a later download fetches it.
+                        download.State = StreamDownload.DownloadState.Pending;
+                    }
+                    else if (ExceptionManager.IsRemotingException(ex))
                     {
                         this.log.Warn(string.Format("Communication error when downloading session stream '{0}'.", download.Info), ex);
                         // A communication error makes the stream Pending again for the loop's next
