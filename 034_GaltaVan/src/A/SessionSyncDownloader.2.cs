@@ -345,7 +345,10 @@ namespace A
 
                     try
                     {
-                        UpdateDownloadStreams(state);
+                        lock (syncLock)
+                        {
+                            UpdateDownloadStreams(state);
+                        }
 
                         s = state.ActiveDownloads.FirstOrDefault(
                             x => x.Status == DownloadStatus.Pending);
