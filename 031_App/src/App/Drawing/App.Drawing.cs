@@ -404,7 +404,9 @@
 				this.region = rgn;
 			}
 			public static ClipRegion FromHandle(IntPtr hRrgn) {
-				return new ClipRegion(GdiRegion.FromHrgn(hRrgn));
+				ClipRegion result = new ClipRegion(GdiRegion.FromHrgn(hRrgn));
+				result.GetRegion();
+				return result;
 			}
 			/// <summary>
 			/// Every set operation is applied to both forms in the same order, so that the managed
