@@ -146,14 +146,18 @@ public sealed class GraphicsContext : IDisposable
         {
             return this.overrideTextQuality;
         }
-        // This reaches only the managed backing. An already active native target gets the value
-        // only on the next switch into it.
+        // Only the active backing is updated. The other side picks the value up when the context
+        // switches to it.
         set
         {
             this.overrideTextQuality = value;
             if (this.currentKind == BackingKind.W)
             {
                 this.ApplyTextRenderingHint();
+            }
+            else
+            {
+                this.gdiGraphics.DeviceWidth = value;
             }
         }
     }
