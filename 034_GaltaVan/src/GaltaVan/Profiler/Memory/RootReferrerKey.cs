@@ -20,6 +20,8 @@ namespace GaltaVan.Profiler.Memory
 
 		public bool Equals( RootReferrerKey other )
 		{
+			if ( this.rootReferrer == null )
+				return other.rootReferrer == null;
 			return this.rootReferrer.Matches( other.rootReferrer );
 		}
 
