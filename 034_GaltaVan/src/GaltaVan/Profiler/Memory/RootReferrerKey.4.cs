@@ -17,6 +17,8 @@ namespace GaltaVan.Profiler.Memory
 
         public bool Equals(RootReferrerKey other)
         {
+            if (referrer == null)
+                return other.referrer == null;
             return referrer.Matches(other.referrer);
         }
 
