@@ -23,6 +23,9 @@ namespace GaltaVan.NetMemProfiler.Database {
 		public bool Equals(RootReferrerKey other) {
 			// Equality follows RootReferrer.Matches, so matching referrers must also return equal
 			// hash codes.
+			if(referrer == null) {
+				return other.referrer == null;
+			}
 			return referrer.Matches(other.referrer);
 		}
 
