@@ -995,7 +995,7 @@ namespace  GaltaVan.Profiler.Memory
             for (Int32 i = 0; i < candidateLists.Length; i++)
             {
                 Dictionary<Hash128, NewData> allNewData = new Dictionary<Hash128, NewData>();
-                bool includeTypeFilter = mode == DuplicateAnalysisMode.SelectedTypes;
+                bool includeTypeFilter = (mode & DuplicateAnalysisMode.SelectedTypes) != DuplicateAnalysisMode.None;
                 if (this.CollectNewData(candidateLists[i], level, includeTypeFilter,
                     allNewData))
                 {
@@ -1446,16 +1446,19 @@ namespace  GaltaVan.Profiler.Memory
                         while (enumerator.MoveNext())
                         {
                             Int32 key = enumerator.Current;
-                            // A set is never marked as held by itself.
+                            // A set is never marked as held by itself, nor by a holder whose
+                            // chain leads back to it.
                             if (key != i)
                             {
-                                var fullyHeldBy = this.setInfos[key];
-                                if (fullyHeldBy.IndexFullyHeldBy == -1)
-                                    item.IndexFullyHeldBy = key;
-                                else
-                                    item.IndexFullyHeldBy = fullyHeldBy.IndexFullyHeldBy;
+                                Int32 top = key;
+                                while (this.setInfos[top].IndexFullyHeldBy != -1)
+                                    top = this.setInfos[top].IndexFullyHeldBy;
 
-                                break;
+                                if (top != i)
+                                {
+                                    item.IndexFullyHeldBy = top;
+                                    break;
+                                }
                             }
                         }
                     }
