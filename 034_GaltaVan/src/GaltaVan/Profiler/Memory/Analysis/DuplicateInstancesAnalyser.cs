@@ -1790,12 +1790,12 @@ namespace GaltaVan.Profiler.Memory.Analysis
                             {
                                 if (foundIssue.IssueLinks.Count == 1)
                                 {
-                                    if (foundIssue.Count != 1)
+                                    if (summaryData.SetCount != 1)
                                         summaryText = "One type has {1} instances ({2:N0} sets, {3:N0} duplicated bytes). Duplicate instances can cause unnecessary memory consumption.\r\nInvestigate the type below for more information.";
                                     else
                                         summaryText = "One type has {1} instances (1 set, {3:N0} duplicated bytes). Duplicate instances can cause unnecessary memory consumption.\r\nInvestigate the type below for more information.";
                                 }
-                                else if (foundIssue.Count != 1)
+                                else if (summaryData.SetCount != 1)
                                 {
                                     summaryText = "{0:N0} types have {1} instances ({2:N0} sets, {3:N0} duplicated bytes). Duplicate instances can cause unnecessary memory consumption.\r\nInvestigate the types below for more information.";
                                 }
