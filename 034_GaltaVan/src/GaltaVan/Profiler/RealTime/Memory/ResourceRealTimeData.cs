@@ -159,7 +159,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 ResourceKey key = new ResourceKey(resourceId, kindId);
                 if (!this.resourceEntries.TryGetValue(key, out resourceEntry))
                 {
-                    var unmanagedResource = process.GetUnmanagedResource(resourceId);
+                    var unmanagedResource = process.GetUnmanagedResource(resourceId) ?? process.AddUnitializedUnmanagedResource(resourceId);
                     var resourceKind = process.GetResourceDescriptor((ManagedRuntime)null, kindId);
                     resourceEntry = new RealTimeResourceEntry(unmanagedResource, index, resourceKind);
                     newEntries.Add(resourceEntry);
