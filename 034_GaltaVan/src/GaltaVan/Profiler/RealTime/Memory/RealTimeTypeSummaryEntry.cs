@@ -281,6 +281,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             var lastItem = entry.FullGcBuffer.LastItem;
             _liveInstances += lastItem.LiveInstancesCount;
             _liveBytes += lastItem.LiveBytesCount;
+            _collectionCount += lastItem.DisposedInstancesCount;
         }
 
         internal void CreateAggregateDeltaBufferItem()
