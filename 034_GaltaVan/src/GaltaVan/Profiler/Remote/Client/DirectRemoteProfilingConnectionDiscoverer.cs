@@ -92,6 +92,15 @@ namespace GaltaVan.Profiler.Remote.Client
 
 		private void DiscoveryClient_FindCompleted(object sender, FindCompletedEventArgs e)
 		{
+			if ( lastState == e.UserState && e.Error != null )
+			{
+				// A failed search leaves the published list as it is and ends the loop until
+				// the discoverer is stopped and started again.
+				this.eventConnections.Clear();
+				this.lastState = null;
+				return;
+			}
+
 			if ( lastState == e.UserState )
 			{
 
