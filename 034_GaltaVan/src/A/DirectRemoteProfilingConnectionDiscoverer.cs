@@ -90,6 +90,15 @@ namespace A
 
         private void OnFindCompleted(object sender, FindCompletedEventArgs e)
         {
+            if (this.findState == e.UserState && e.Error != null)
+            {
+                // A failed search leaves the published list as it is and ends the loop until
+                // the discoverer is stopped and started again.
+                this.foundConnections.Clear();
+                this.findState = null;
+                return;
+            }
+
             if (this.findState == e.UserState)
             {
                 // Only the counts are compared, so a result set of the same size but different
