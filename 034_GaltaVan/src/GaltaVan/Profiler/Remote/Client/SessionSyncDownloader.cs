@@ -552,12 +552,21 @@ namespace GaltaVan.Profiler.Remote.Client
         {
             try
             {
-                // Keeps polling until the first sync data arrives; a cancel raised by
-                // CheckCancelled is caught by the outer handler.
+                // Keeps asking until the first sync data arrives, waiting between tries for a
+                // connect or new data; a cancel is caught by the outer handler.
                 while (this.sessionSyncData is null)
                 {
+                    lock (lockObj)
+                    {
+                        streamsChangedSinceScan = false;
+                    }
                     await UpdateSessionSyncDataAsync(opToken);
                     opToken.CheckCancelled();
+                    if (this.sessionSyncData is null)
+                    {
+                        opToken.SetText("Waiting for session data.");
+                        await AwaitStreamAvailableAsync(opToken);
+                    }
                 }
 
                 stopWatch.Reset();
