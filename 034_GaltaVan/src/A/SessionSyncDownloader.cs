@@ -45,6 +45,7 @@ namespace A
         private List<TaskCompletionSource<object>> synCompletionSources = new List<TaskCompletionSource<object>>();
 
         private object syncObj = new object();
+        private bool changedSinceScan;
 
         private MovingAverageCalculator calc = new MovingAverageCalculator(10);
         private Stopwatch calcTimer = new Stopwatch();
@@ -169,6 +170,7 @@ namespace A
             {
                 // The list is swapped out under the lock, and TrySetResult runs outside it,
                 // because completing a task can run continuations inline.
+                changedSinceScan = true;
                 tempCompletionSources = this.synCompletionSources.ToArray();
                 this.synCompletionSources.Clear();
             }
@@ -252,6 +254,7 @@ namespace A
                             if ( !item.IsAvailable )
                             {
                                 item.IsAvailable = true;
+                                changedSinceScan = true;
                                 this.logger.Info( "Stream available: " + item );
                                 tempCompletionSources = this.synCompletionSources.ToArray();
                                 this.synCompletionSources.Clear();
@@ -332,6 +335,7 @@ namespace A
 
                         lock ( syncObj )
                         {
+                            changedSinceScan = false;
                             PopulateDownloadSet( controller);
                         }
                         // Streams not yet started come before streams in Error, so a stream that
@@ -595,7 +599,7 @@ namespace A
                     // but full streams only for 2 and 5.
                     int maxSnapshots = updatedRequest.IncludeSnapshots.Max();
 
-                    var snapshotStreams = syncStreams.SnapshotStreams ?? ArrayUtilities< SnapshotStreamsInfo>.Empty;
+                    var snapshotStreams = syncStreams?.SnapshotStreams ?? ArrayUtilities< SnapshotStreamsInfo>.Empty;
 
                     if ( maxSnapshots > 0)
                     {
@@ -670,7 +674,7 @@ namespace A
                     }
                 }
 
-                if ( syncStreams.IncrementalStreams != null )
+                if ( syncStreams?.IncrementalStreams != null )
                 {
                     // Sync streams
                     foreach ( var syncStream in syncStreams.IncrementalStreams )
@@ -684,13 +688,12 @@ namespace A
 
                 // Session-level full streams are added only once every requested snapshot is
                 // available, so they match the same point in the session.
-                if ( !request.MissingStreams && syncStreams.FullStreams != null)
+                if ( !request.MissingStreams && syncStreams?.FullStreams != null)
                 {
                     foreach ( var item in syncStreams.FullStreams )
                     {
-                        // updatedRequest is dereferenced here without the null check used for
-                        // snapshots, so a null request throws at this point.
-                        if ( updatedRequest.IncludeRealTime || !item.IsRealTime )
+                        // Without a request, real-time streams are left out.
+                        if ( ( updatedRequest != null && updatedRequest.IncludeRealTime ) || !item.IsRealTime )
                             newRequest.Add( item.Id, item );
                     }
                 }
@@ -838,6 +841,11 @@ namespace A
         {
             lock ( syncObj )
             {
+                // A change since the last scan ends the wait at once, so a wake-up that came
+                // before this source was added is not lost.
+                if ( changedSinceScan )
+                    return Task.FromResult<object>( null );
+
                 // The sync complete source is needed to wait for more data. It's cleared in the AwakeWaiters method.
                 TaskCompletionSource<object> syncCompleteSource = new TaskCompletionSource<object>();
                 this.synCompletionSources.Add( syncCompleteSource );
