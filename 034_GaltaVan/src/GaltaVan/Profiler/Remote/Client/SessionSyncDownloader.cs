@@ -222,8 +222,16 @@ namespace GaltaVan.Profiler.Remote.Client
                                 FileAccess.ReadWrite, FileShare.None, 4096,
                                 FileOptions.DeleteOnClose);
 
-                            entry.Extract(tempStream);
-                            tempStream.Seek(0, SeekOrigin.Begin);
+                            try
+                            {
+                                entry.Extract(tempStream);
+                                tempStream.Seek(0, SeekOrigin.Begin);
+                            }
+                            catch
+                            {
+                                tempStream.Dispose();
+                                throw;
+                            }
 
                             return tempStream;
                         }
