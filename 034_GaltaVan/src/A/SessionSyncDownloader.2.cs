@@ -811,8 +811,16 @@ namespace A
                             // the returned stream is closed, so the caller must dispose it.
                             var ts = new FileStream(Path.GetTempPath() + Path.GetRandomFileName(),
                             FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None, 4096, FileOptions.DeleteOnClose);
-                            ze.Extract(ts);
-                            ts.Seek(0, SeekOrigin.Begin);
+                            try
+                            {
+                                ze.Extract(ts);
+                                ts.Seek(0, SeekOrigin.Begin);
+                            }
+                            catch
+                            {
+                                ts.Dispose();
+                                throw;
+                            }
                             return ts;
                         }
                     }
