@@ -951,8 +951,16 @@ namespace A
                             Stream result = new FileStream(
                                 Path.GetTempPath() + Path.GetRandomFileName(),
                                 FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None, 4096, FileOptions.DeleteOnClose );
-                            entry.Extract( result );
-                            result.Seek( 0, SeekOrigin.Begin );
+                            try
+                            {
+                                entry.Extract( result );
+                                result.Seek( 0, SeekOrigin.Begin );
+                            }
+                            catch
+                            {
+                                result.Dispose();
+                                throw;
+                            }
                             return result;
                         }
                     }
