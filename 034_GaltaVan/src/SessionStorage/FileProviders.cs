@@ -666,8 +666,16 @@ namespace SessionStorage
                 // The extracted copy goes into a temporary file that is deleted when the returned
                 // stream is closed; the caller owns it.
                 Stream tempStream = new FileStream(tempPath, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None, 4096, FileOptions.DeleteOnClose);
-                entry.ExtractTo(tempStream);
-                tempStream.Seek(0L, SeekOrigin.Begin);
+                try
+                {
+                    entry.ExtractTo(tempStream);
+                    tempStream.Seek(0L, SeekOrigin.Begin);
+                }
+                catch
+                {
+                    tempStream.Dispose();
+                    throw;
+                }
                 return tempStream;
             }
             return null;
