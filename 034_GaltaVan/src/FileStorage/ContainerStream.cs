@@ -158,9 +158,17 @@ namespace FileStorage
 				// caller owns its lifetime.
 				Stream tempFile = new FileStream(tempName, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None, 4096, FileOptions.DeleteOnClose);
 
-				item.Copy(tempFile);
-				// Rewinds after the copy so the caller reads from the first byte.
-				tempFile.Seek(0,SeekOrigin.Begin);
+				try
+				{
+					item.Copy(tempFile);
+					// Rewinds after the copy so the caller reads from the first byte.
+					tempFile.Seek(0,SeekOrigin.Begin);
+				}
+				catch
+				{
+					tempFile.Dispose();
+					throw;
+				}
 				return tempFile;
 				
 			}
