@@ -101,10 +101,18 @@ namespace ProfilerInternals
                     fileName += Path.GetRandomFileName();
 
                     var fs = new FileStream(fileName, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None, 4096, FileOptions.DeleteOnClose);
-                    entry.mg(fs);
+                    try
+                    {
+                        entry.mg(fs);
 
-                    // Rewinds after mg wrote the entry's data, so callers read from the start.
-                    fs.Seek(0, SeekOrigin.Begin);
+                        // Rewinds after mg wrote the entry's data, so callers read from the start.
+                        fs.Seek(0, SeekOrigin.Begin);
+                    }
+                    catch
+                    {
+                        fs.Dispose();
+                        throw;
+                    }
                     return fs;
                 }
             }
