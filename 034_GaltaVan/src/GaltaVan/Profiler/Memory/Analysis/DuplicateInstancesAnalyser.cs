@@ -1760,6 +1760,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
                     if (remainingInstances.Count < set.Instances.Count)
                     {
+                        this.instanceCount -= set.Instances.Count - remainingInstances.Count;
                         set.SetInstances(remainingInstances.ToArray());
                     }
                 }
