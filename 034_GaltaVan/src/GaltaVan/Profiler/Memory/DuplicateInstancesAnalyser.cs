@@ -1855,7 +1855,10 @@ namespace  GaltaVan.Profiler.Memory
                     }
 
                     if (ids.Count < i.Instances.Count)
+                    {
+                        instanceCount -= i.Instances.Count - ids.Count;
                         i.M(ids.ToArray());
+                    }
 
                 }
             }
