@@ -210,8 +210,10 @@ namespace T
       /// <exception cref="T:System.ObjectDisposedException">Methods were called after the stream was closed.</exception>
       public override void Write(byte[] buffer, int offset, int count)
       {
-        // Writes are not limited to the slice and can go past sliceLength into the rest of the
-        // backing stream.
+        // Writes are limited to the slice; one that would go past sliceLength is refused.
+        if (count > this.startOffset + this.sliceLength - s_backingStream.Position)
+          throw new IOException("Cannot write beyond the end of the slice.");
+
         s_backingStream.Write(buffer, offset, count);
       }
 
