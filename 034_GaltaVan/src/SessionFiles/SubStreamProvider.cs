@@ -117,10 +117,15 @@ namespace SessionFiles
             }
 
             /// <summary>
-            /// Writes are not limited to the range and can go past offset + length.
+            /// Writes are limited to the range; one that would go past offset + length is refused.
             /// </summary>
             public override void Write( byte[] buffer, int offset, int count )
             {
+                if( count > this.offset + length - innerStream.Position )
+                {
+                    throw new IOException( "Cannot write beyond the end of the range." );
+                }
+
                 innerStream.Write( buffer, offset, count );
             }
 
