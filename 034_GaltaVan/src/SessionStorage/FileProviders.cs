@@ -113,9 +113,14 @@ namespace SessionStorage
         {
             if (origin == SeekOrigin.Begin)
             {
-                // Only Begin is shifted by the start offset; Current and End seeks go to the base
-                // stream unchanged, and only the result is made relative.
+                // Begin is shifted by the start offset; Current goes to the base stream unchanged,
+                // End is measured from the limit when there is one, and only the result is made
+                // relative.
                 return this.baseStream.Seek(this.startPosition + offset, origin) - this.startPosition;
+            }
+            if (origin == SeekOrigin.End && this.limit.HasValue)
+            {
+                return this.baseStream.Seek(this.startPosition + this.limit.Value + offset, SeekOrigin.Begin) - this.startPosition;
             }
             return this.baseStream.Seek(offset, origin) - this.startPosition;
         }
