@@ -426,7 +426,7 @@ namespace SessionStorage
                 if (snapshot != null)
                 {
                     string fileName = Path.GetFileName(streamName);
-                    if (fileName == "oldinstanceheap.bin")
+                    if (fileName == "oldinstanceheap.bin" || fileName == "snapshotdata.bin")
                     {
                         return true;
                     }
