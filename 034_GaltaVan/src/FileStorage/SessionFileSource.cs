@@ -294,7 +294,7 @@ namespace FileStorage
                 if (snapshot != null)
                 {
                     string file = Path.GetFileName(entryName);
-                    if (file == "oldinstanceheap.bin")
+                    if (file == "oldinstanceheap.bin" || file == "snapshotdata.bin")
                         return true;
                 }
             }
