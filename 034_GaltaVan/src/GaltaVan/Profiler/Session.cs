@@ -312,7 +312,7 @@ namespace GaltaVan.Profiler
                 if (entry != null)
                 {
                     string file = Path.GetFileName(relativePath);
-                    if (file == FilePaths.OldInstanceHeapPath)
+                    if (file == FilePaths.OldInstanceHeapPath || file == FilePaths.SnapshotDataPath)
                         return true;
                 }
             }
