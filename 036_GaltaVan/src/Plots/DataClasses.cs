@@ -294,11 +294,11 @@ namespace Plots {
             {
                 offset = value;
                 // If the new offset puts the pole inside the current range, the range is reset to
-                // the default 1..100 shifted by the offset. Otherwise only the layout is
+                // the default 1..100 shifted by minus the offset. Otherwise only the layout is
                 // recalculated, and only while the axis is attached to a host.
                 if (!IsInRange(CurrentRange))
                 {
-                    SetRangeNoFixup(new PlotCore.AxisRange(1 + offset, 100 + offset));
+                    SetRangeNoFixup(new PlotCore.AxisRange(1 - offset, 100 - offset));
                 }
                 else if (((PlotElement)this).Host != null)
                 {
@@ -312,7 +312,7 @@ namespace Plots {
             // A range is valid only when both ends lie on the same side of -offset, where
             // 1/(x+offset) has its pole. A range that spans or touches the pole gives a product of
             // zero or less.
-            return (Q.J() - offset) * (Q.c() - offset) > 0;
+            return (Q.J() + offset) * (Q.c() + offset) > 0;
         }
 
         /// <summary>
