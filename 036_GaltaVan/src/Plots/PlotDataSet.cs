@@ -983,7 +983,7 @@ namespace Plots
 
 		/// <summary>
 		/// If the new offset puts the singularity inside the current range, the range is reset to
-		/// [1+offset, 100+offset] instead of recalculating.
+		/// [1-offset, 100-offset] instead of recalculating.
 		/// </summary>
 		public double Offset
 		{
@@ -993,7 +993,7 @@ namespace Plots
 				offset = value;
 				if( !IsValidRange( Range))
 				{
-					SetRange( new ValueRange( 1.0 + offset, 100.0 + offset));
+					SetRange( new ValueRange( 1.0 - offset, 100.0 - offset));
 					return;
 				}
 				if( Plot != null)
@@ -1005,9 +1005,9 @@ namespace Plots
 
 		protected override bool IsValidRange(ValueRange r)
 		{
-			// Valid only when both ends lie on the same side of the offset point, with neither end
+			// Valid only when both ends lie on the same side of minus the offset, with neither end
 			// on it.
-			return (r.First() - offset) * (r.Last() - offset) > 0.0;
+			return (r.First() + offset) * (r.Last() + offset) > 0.0;
 		}
 
 		protected override double ForwardTransform( IAxis.Polarity polarity, double value)
