@@ -27,10 +27,10 @@ namespace Charting
             {
                 c = value;
                 // When the current boundary no longer suits the new offset, the default 1 to 100
-                // boundary is reset, shifted by c.
+                // boundary is reset, shifted by -c.
                 if (!CheckRect(fBoundary))
                 {
-                    SetBoundary(new Rectangle(1 + c, 100 + c));
+                    SetBoundary(new Rectangle(1 - c, 100 - c));
                 }
                 else 
                     if (fPlot != null)
@@ -40,9 +40,9 @@ namespace Charting
 
         protected override bool CheckRect(Rectangle rect)
         {
-            // The range must not contain c, or straddle it, so that the reciprocal does not pass
+            // The range must not contain -c, or straddle it, so that the reciprocal does not pass
             // through a pole.
-            return (rect.X - c) * (rect.Right - c) > 0;
+            return (rect.X + c) * (rect.Right + c) > 0;
         }
 
         protected override double DoDirectConvert(AxisTick sender, double val)
