@@ -458,8 +458,8 @@ namespace GaltaVan.UI.Plots
             }
 
 
-            double minExp = Math.Log10(minVal) / expStep;
-            double maxExp = Math.Log10(maxVal) / expStep;
+            double minExp = Math.Log(minVal) / expStep;
+            double maxExp = Math.Log(maxVal) / expStep;
             double expRange = maxExp - minExp;
 
             double factTickDist;
