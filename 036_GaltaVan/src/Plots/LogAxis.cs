@@ -365,7 +365,7 @@ namespace Plots
         }
         protected override void BuildTicks()
         {
-            // Natural log of the base, used to convert Log10 results to the axis base.
+            // Natural log of the base, used to convert natural logs to the axis base.
             double log = System.Math.Log(logBase);
             double absMax = System.Math.Max(System.Math.Abs(CurrentRange.t()), System.Math.Abs(CurrentRange.u()));
             double minor0;
@@ -399,9 +399,9 @@ namespace Plots
                 multiplier = 1 / prefixMultiply;
             }
 
-            double log10 = System.Math.Log10(minor0);
+            double log10 = System.Math.Log(minor0);
             double logBase20 = log10 / log;
-            double logBase2 = System.Math.Log10(absMax) / log;
+            double logBase2 = System.Math.Log(absMax) / log;
             double logRange = logBase2 - logBase20;
 
             double rangeFrac;
