@@ -916,8 +916,8 @@ namespace Plots
 				pr = Prefix.NONE;
 			}
 		
-			double clog = Math.Log10(mapat) / lng;
-			double gint = Math.Log10(mapmin) / lng;
+			double clog = Math.Log(mapat) / lng;
+			double gint = Math.Log(mapmin) / lng;
 			double timp = gint - clog;
 
 			double appl;
