@@ -663,8 +663,8 @@ namespace App.Forking {
                 inv_pre = 1 / newpre;
             }
             //Compute a prelim. range in logpower-space
-            double min0 = Math.Log10(vmin0) / lb;
-            double max0 = Math.Log10(vmax0) / lb;
+            double min0 = Math.Log(vmin0) / lb;
+            double max0 = Math.Log(vmax0) / lb;
             double blah = max0 - min0;
 
             double comp1;
