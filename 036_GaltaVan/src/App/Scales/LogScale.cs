@@ -394,10 +394,10 @@ namespace App.Scales {
             }
 
 
-            // Log10 divided by the natural log of the base only equals the log in that base when
-            // the base is e; the spacing estimate is fed into VI, so it can be rough.
-            double lmin = Math.Log10(cmin) / lb;
-            double lmax = Math.Log10(cmax) / lb;
+            // The natural log divided by the natural log of the base gives the log in that base;
+            // the spacing estimate is fed into VI, so it can be rough.
+            double lmin = Math.Log(cmin) / lb;
+            double lmax = Math.Log(cmax) / lb;
             double labspan = lmax - lmin;
 
             double wl;
