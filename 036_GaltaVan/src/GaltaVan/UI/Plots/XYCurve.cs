@@ -71,9 +71,9 @@ namespace GaltaVan.UI.Plots{
 					double startToPerpendicularDistSq=dotProduct*dotProduct/lineLengthSq;
 					//The perpendicular is most useful if the distance from the start of the line segment
 					//to the perpendicular is less than the length of the line segment.
-					if(startToPerpendicularDistSq<lineLengthSq && dotProduct>0 && refMinStartDistSq>startToPerpendicularDistSq){
+					if(startToPerpendicularDistSq<lineLengthSq && dotProduct>0){
 						//distance from refPt to perpendicularFootPt:
-						double refToPerpendicularDistSq=refMinStartDistSq-startToPerpendicularDistSq;
+						double refToPerpendicularDistSq=refMinStartDistSq>startToPerpendicularDistSq ? refMinStartDistSq-startToPerpendicularDistSq : 0;
 						if(refToPerpendicularDistSq<shortestDistSq){
 							shortestDistSq=refToPerpendicularDistSq;
 							// Index of the data point where the closest line starts. The caller
@@ -108,9 +108,9 @@ namespace GaltaVan.UI.Plots{
 					double startToPerpendicularDistSq=dotProduct*dotProduct/lineLengthSq;
 					//The perpendicular is most useful if the distance from the start of the line segment
 					//to the perpendicular is less than the length of the line segment.
-					if(startToPerpendicularDistSq<lineLengthSq && dotProduct>0 && refMinStartDistSq>startToPerpendicularDistSq){
+					if(startToPerpendicularDistSq<lineLengthSq && dotProduct>0){
 						//distance from refPt to perpendicularFootPt:
-						double refToPerpendicularDistSq=refMinStartDistSq-startToPerpendicularDistSq;
+						double refToPerpendicularDistSq=refMinStartDistSq>startToPerpendicularDistSq ? refMinStartDistSq-startToPerpendicularDistSq : 0;
 						// Distance is rounded to whole pixels. For example, a squared distance of
 						// 6.25 gives 2.5, which rounds to 3.
 						int dist=(int)(Math.Sqrt(refToPerpendicularDistSq)+0.5);
@@ -2983,7 +2983,7 @@ namespace GaltaVan.UI.Plots{
 				double startToPerpendicularDistSq=dotProduct*dotProduct/lineLengthSq;
 				//The perpendicular is most useful if the distance from the start of the line segment
 				//to the perpendicular is less than the length of the line segment.
-				if(startToPerpendicularDistSq<lineLengthSq && dotProduct>0 && refMinStartDistSq>startToPerpendicularDistSq){
+				if(startToPerpendicularDistSq<lineLengthSq && dotProduct>0){
 					// The ratio is the fraction of the line from start to the foot of the
 					// perpendicular. For example, with start (0,0), end (10,0) and ref (4,3) it is
 					// 0.4, so the foot is (4,0).
