@@ -1960,7 +1960,7 @@ namespace App.Forking
             {
                 double dot = dx * sx + dy * sy;
                 double projSq = dot * dot / lengthSq;
-                if (projSq < lengthSq && dot > 0d && distSq > projSq)
+                if (projSq < lengthSq && dot > 0d)
                 {
                     // dot > 0 has been checked, so the square root gives the signed fraction along
                     // the segment.
