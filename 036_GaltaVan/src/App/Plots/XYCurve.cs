@@ -43,9 +43,9 @@ namespace App.Plots
 				{
 					double dot=dx*segmentX+dy*segmentY;
 					double projected=dot*dot/segmentLength;
-					if(projected<segmentLength&&dot>0&&targetDistance>projected)
+					if(projected<segmentLength&&dot>0)
 					{
-						double distance=targetDistance-projected;
+						double distance=targetDistance>projected ? targetDistance-projected : 0;
 						if(distance<BestDistance)
 						{
 							BestDistance=distance;
@@ -2811,7 +2811,7 @@ namespace App.Plots
 			{
 				double dot=dx*segmentX+dy*segmentY;
 				double projected=dot*dot/segmentLength;
-				if(projected<segmentLength&&dot>0&&pointDistance>projected)
+				if(projected<segmentLength&&dot>0)
 				{
 					double ratio=Math.Sqrt(projected/segmentLength);
 					double x=x1+ratio*(x2-x1);
