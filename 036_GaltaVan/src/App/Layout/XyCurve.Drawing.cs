@@ -1173,9 +1173,9 @@ namespace App.Layout
 				{
 					double dot = dx * sx + dy * sy;
 					double projected = dot * dot / segmentLength;
-					if (projected < segmentLength && dot > 0d && pointDist > projected)
+					if (projected < segmentLength && dot > 0d)
 					{
-						double distance = pointDist - projected;
+						double distance = pointDist > projected ? pointDist - projected : 0;
 						if (distance < BestDistance)
 						{
 							BestDistance = distance;
