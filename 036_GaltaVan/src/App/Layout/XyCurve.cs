@@ -632,7 +632,7 @@ namespace App.Layout
 			{
 				double dot = dx * sx + dy * sy;
 				double projected = dot * dot / segmentLength;
-				if (projected < segmentLength && dot > 0d && pointDist > projected)
+				if (projected < segmentLength && dot > 0d)
 				{
 					// Scales by sqrt(projected/length), which equals dot/length because dot>0.
 					// Example: segment (0,0)-(10,0) with P=(3,4) gives (3,0).
