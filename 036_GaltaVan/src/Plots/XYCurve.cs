@@ -2745,7 +2745,7 @@ namespace Plots
                 double dot = dx * sx + dy * sy;
                 double projectedSquared = dot * dot / lengthSquared;
 
-                if ( projectedSquared < lengthSquared && dot > 0d && distanceSquared > projectedSquared )
+                if ( projectedSquared < lengthSquared && dot > 0d )
                 {
                     double t = Math.Sqrt(projectedSquared / lengthSquared);
                     return new DataSource(x1 + t * ( x2 - x1 ), y1 + t * ( y2 - y1 ));
@@ -3102,9 +3102,9 @@ namespace Plots
                     double numerator = dx * tdx + dy * tdy;
                     double psdistance = ( numerator * numerator ) / slsquared;
 
-                    if ( psdistance < slsquared && numerator > 0 && lsquared > psdistance )
+                    if ( psdistance < slsquared && numerator > 0 )
                     {
-                        double distance = lsquared - psdistance;
+                        double distance = lsquared > psdistance ? lsquared - psdistance : 0;
 
                         if ( distance < BestDistanceSquared )
                         {
