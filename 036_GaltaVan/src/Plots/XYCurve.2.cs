@@ -2031,7 +2031,7 @@ namespace Plots
 
                 double d = (dk * dk) / da2;
 
-                if (d < da2 && dk > 0 && dp2 > d)
+                if (d < da2 && dk > 0)
                 {
                     double hyp = Math.Sqrt(d / da2);
 
@@ -2302,9 +2302,9 @@ namespace Plots
 					double dk = dpx * dax + dpy * day;
 					double d = dk * dk / da2;
 
-					if(d < da2 && dk > 0d && dp2 > d)
+					if(d < da2 && dk > 0d)
 					{
-						double dist = dp2 - d;
+						double dist = dp2 > d ? dp2 - d : 0;
 						if(dist < distance)
 						{
 							distance = dist;
