@@ -1259,8 +1259,8 @@ namespace GaltaVan.UI.Plots{
 				}
 			}else{
 				if(addHorizontalLine2){
-					float middleX=xAxisScaler.PlotToScreen(horizontalLineEndX);
-					float middleY=yAxisScaler.PlotToScreen(horizontalLineEndY);
+					float middleX=(float)xAxisScaler.PlotToScreenDouble(horizontalLineEndX);
+					float middleY=(float)yAxisScaler.PlotToScreenDouble(horizontalLineEndY);
 					sink.addLine(windowStartX,windowStartY,middleX,middleY,startIsSource,false);
 					sink.addLine(middleX,middleY,windowEndX,windowEndY,false,endIsSource);
 				}else{
