@@ -221,8 +221,8 @@ namespace App.Layout
 
 			if(extraDest)
 			{
-				float X4=m_XCanvas.ToPixel(DX2);
-				float Y4=m_YCanvas.ToPixel(DY2);
+				float X4=(float)m_XCanvas.ToScreen(DX2);
+				float Y4=(float)m_YCanvas.ToScreen(DY2);
 				aPen.AddSegment(X1, Y1, X4, Y4, keepSource, false);
 				aPen.AddSegment(X4, Y4, X2, Y2, false, keepDest);
 				return;
