@@ -1320,8 +1320,8 @@ namespace App.Plots
 			{
 				if(hasEndBreak)
 				{
-					float endScreenX=XAxisField.j(breakEndX);
-					float endScreenY=YAxisField.j(breakEndY);
+					float endScreenX=(float) XAxisField.JH(breakEndX);
+					float endScreenY=(float) YAxisField.JH(breakEndY);
 					builder.AddSegmentPoints(screenX1,screenY1,endScreenX,endScreenY,startVisible,false);
 					builder.AddSegmentPoints(endScreenX,endScreenY,screenX2,screenY2,false,endVisible);
 				}
