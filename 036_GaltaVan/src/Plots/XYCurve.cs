@@ -755,8 +755,8 @@ namespace Plots
 
             if ( clampedEnd )
             {
-                float ex = xScale.ToPixelInt(endCornerX);
-                float ey = yScale.ToPixelInt(endCornerY);
+                float ex = (float)xScale.ToPixel(endCornerX);
+                float ey = (float)yScale.ToPixel(endCornerY);
                 sink.AddSegment(px1, py1, ex, ey, startIsReal, false);
                 sink.AddSegment(ex, ey, px2, py2, false, endIsReal);
                 return;
