@@ -743,8 +743,8 @@ namespace Plots
 
 			if(endClipped)
 			{
-				float clipX				= xMap.ToPixelInt(clipX2);
-				float clipY				= yMap.ToPixelInt(clipY2);
+				float clipX				= (float)xMap.ToPixel(clipX2);
+				float clipY				= (float)yMap.ToPixel(clipY2);
 				sink.AddSegment( x, y, clipX, clipY, firstInside, false );
 				sink.AddSegment( clipX, clipY, x2, y2, false, lastInside );
 				return;
