@@ -3299,8 +3299,8 @@ namespace GaltaVan.UI.Plots{
         public void setPlotFunction(SimpleFunction plotFunction){
             if(this.plotDataArray!=null && Active){
                 this.plotDataArray.RemoveReference();
-                this.plotDataArray=null;
             }
+            this.plotDataArray=null;
             this.plotFunction=plotFunction;
             this.plotFunctionChanged=true;
         }
