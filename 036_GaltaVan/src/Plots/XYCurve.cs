@@ -2953,8 +2953,8 @@ namespace Plots
             if ( source != null && IsAttached )
             {
                 source.Unlock();
-                source = null;
             }
+            source = null;
 
             function = segmentSource;
             functionDirty = true;
