@@ -2232,8 +2232,8 @@ namespace Plots
 			if(dataSource != null && Enabled)
 			{
 				dataSource.Disconnect();
-				dataSource = null;
 			}
+			dataSource = null;
 
 			dataProvider = filter;
 			needsReload = true;
