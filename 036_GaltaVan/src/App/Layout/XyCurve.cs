@@ -716,16 +716,16 @@ namespace App.Layout
 		}
 
 		/// <summary>
-		/// The sample source is only detached when statistics are on. Otherwise it stays assigned
-		/// next to the new data.
+		/// The sample source is only detached when statistics are on, but it is dropped in either
+		/// case, so the new data is drawn.
 		/// </summary>
 		public void SetData(MathUtil.PiecewiseData aData)
 		{
 			if (m_DataSetAxis != null && this.Statistics)
 			{
 				m_DataSetAxis.PrepareForData();
-				m_DataSetAxis = null;
 			}
+			m_DataSetAxis = null;
 
 			m_XYDataSet = aData;
 			m_DataDirty = true;
