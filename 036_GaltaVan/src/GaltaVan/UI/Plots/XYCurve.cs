@@ -1901,6 +1901,7 @@ namespace GaltaVan.UI.Plots{
                             }else{
                                 segment.AppendGap();
                             }
+                            newX=false;
                         }else if(functionMinMaxOver.Valid){
                             int i=segment.currLine();
                             segment.minY[i]=Math.Min(functionMinMaxOver.min,segment.minY[i]);
@@ -1930,6 +1931,7 @@ namespace GaltaVan.UI.Plots{
                                     lenientBoundsFlag=iv_current.AreBoundsLenient;
                                 }else if(iveCandidate.MinX>to) {
                                     //there is a new segment, but it is beyond the end of the requested range.
+                                    exit=true;
                                     hadGap=true;
                                 }else{ // another subrange additionally to our current subrange, here the line must be discontinuous.
                                     iv_current=iveCandidate;
@@ -1940,6 +1942,7 @@ namespace GaltaVan.UI.Plots{
                                     segment.startX=ix-(int)xAxis.PlotPartArea.Left;
                                     frontCoordSampleF=xAxisScaler.ScreenToPlot(ix);
                                     backCoordSampleF=xAxisScaler.ScreenToPlot(ix+1);
+                                    newX=true;
                                     exit=true;
                                 }
                             }else{
