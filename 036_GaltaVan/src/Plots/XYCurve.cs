@@ -1516,6 +1516,7 @@ namespace Plots
                             int slot = buffer.AllocateSlot();
                             buffer.Mins[slot] = pieceExtrema.Min;
                             buffer.Maxs[slot] = pieceExtrema.Max;
+                            newColumn = false;
                         }
                         else
                         {
@@ -1549,6 +1550,7 @@ namespace Plots
                                 }
                                 else if ( next.Start() > max )
                                 {
+                                    advance = true;
                                     finished = true;
                                 }
                                 else
@@ -1561,6 +1563,7 @@ namespace Plots
                                     buffer.Offset = column - (int)xHost.Bounds.Left;
                                     columnStart = xScale.FromPixel(column);
                                     columnEnd = xScale.FromPixel(column + 1);
+                                    newColumn = true;
                                     advance = true;
                                 }
                             }
