@@ -1379,6 +1379,7 @@ namespace Plots
 							int column = run.AddSample();
 							run.minimums[column] = pointBuffer.Min;
 							run.maximums[column] = pointBuffer.Max;
+							newColumn = false;
 						}
 						else
 						{
@@ -1408,6 +1409,7 @@ namespace Plots
 								}
 								else if(next.GetStart() > high)
 								{
+									pixelDone = true;
 									done = true;
 								}
 								else
@@ -1420,6 +1422,7 @@ namespace Plots
 									run.startX = pixel - (int)xAxis.Area.Left;
 									pixelStart = xMap.FromPixel(pixel);
 									pixelEnd = xMap.FromPixel(pixel + 1);
+									newColumn = true;
 									pixelDone = true;
 								}
 							}
