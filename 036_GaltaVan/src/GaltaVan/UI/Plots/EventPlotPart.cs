@@ -225,9 +225,9 @@ namespace GaltaVan.UI.Plots
 					if ( !minMaxPos.isValid )
 						minMaxPos.include(lastPos);
 					
-					// Once the data is UNSORTED no early stop is possible, so the scan ends and
-					// the bounds are not widened by the rest of the points.
-					for ( int j=first; j<nNumData && dataOrder != PlotPartInfo.UNSORTED; j++ ) 
+					// Once the data is UNSORTED it stays so, but the scan goes on so that the
+					// bounds take in every point.
+					for ( int j=first; j<nNumData; j++ ) 
 					{
 						plotDataArray.getDataAt(j,plotData);
 						double pos = plotData.entries[indexEventPos].val;
