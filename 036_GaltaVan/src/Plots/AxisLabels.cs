@@ -68,6 +68,12 @@ namespace Plots
                 AxisRange range = ScaleSource.GetRange();
                 double min = range.GetLow();
                 double max = range.GetHigh();
+                if ( min > max )
+                {
+                    double swap = min;
+                    min = max;
+                    max = swap;
+                }
                 Data.BeginUpdate();
                 bool done = false;
                 bool outside = true;
@@ -167,9 +173,9 @@ namespace Plots
                         Tracker.Add( LastValue );
                     }
 
-                    // Scanning stops once the trend is Mixed. After that the tracker misses later
-                    // rows, so the extrema can be narrower than the data.
-                    for ( int i = st; ( i < count ) && ( TrendState != TrendMixed ); i++ )
+                    // Once the trend is Mixed it stays so, but scanning goes on so that the
+                    // tracker takes in every row.
+                    for ( int i = st; i < count; i++ )
                     {
                         Data.FillRow( i, row );
                         double val = row.Slots[ValueColumn].Number;
@@ -231,6 +237,12 @@ namespace Plots
             AxisRange range = ScaleSource.GetRange();
 			double min = range.GetLow();
 			double max = range.GetHigh();
+			if ( min > max )
+			{
+				double swap = min;
+				min = max;
+				max = swap;
+			}
 			float bestX = 3.40282347E+38f;
 			float bestY = 3.40282347E+38f;
 			Data.BeginUpdate();
@@ -631,6 +643,12 @@ namespace Plots
 			AxisRange range = ScaleSource.GetRange();
 			double min = range.GetLow();
 			double max = range.GetHigh();
+			if ( min > max )
+			{
+				double swap = min;
+				min = max;
+				max = swap;
+			}
 			Data.BeginUpdate();
 			ItemCount = Math.Min( ItemCount, Data.CountSource() );
 			for ( int i = 0; i < ItemCount; i++ )
@@ -729,14 +747,14 @@ namespace Plots
 		}
         public void SetLineColor( Color color )
         {
-            if ( lineStyle != null )
-            {
-                lineStyle.Dispose();
-            }
+            DrawPen old = lineStyle;
 
-            // The width is read from the pen just disposed, so lineStyle must be non-null when
-            // this is called.
-            lineStyle = new DrawPen( color, lineStyle.GetWidth());
+            // The width is read from the old pen before it is disposed, or is 1 when none was set.
+            lineStyle = new DrawPen( color, old != null ? old.GetWidth() : 1f );
+            if ( old != null )
+            {
+                old.Dispose();
+            }
         }
         public DrawPen GetLineStyle()
         {
