@@ -39,6 +39,11 @@ namespace App.Plots {
 				DoubleRange h = this.dv.GetRange( );
 				double i = h.eG( );
 				double k = h.eh( );
+				if ( i > k ) {
+					double p = i;
+					i = k;
+					k = p;
+				}
 				this.A.j( );
 				bool n = false;
 				bool o = true;
@@ -157,6 +162,11 @@ namespace App.Plots {
 			DoubleRange h = this.dv.GetRange( );
 			double i = h.eG( );
 			double k = h.eh( );
+			if ( i > k ) {
+				double p = i;
+				i = k;
+				k = p;
+			}
 			float n = float.MaxValue;
 			this.A.j( );
 			// Clamps the cached count so a shrunk data array is never read past its end.
