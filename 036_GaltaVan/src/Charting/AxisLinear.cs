@@ -78,6 +78,13 @@ namespace Charting
             double rangeMin = r.rN();
             double rangeMax = r.rb();
 
+            if (rangeMin > rangeMax)
+            {
+                double temp = rangeMin;
+                rangeMin = rangeMax;
+                rangeMax = temp;
+            }
+
             // Every JB call on the data source is paired with a JJ call before return, around all
             // point reads.
             m_cat.JB();
