@@ -668,6 +668,9 @@ namespace ProfilerUi
                     case ProfilingType.AttachToProcess:
                         return this.attachPage;
 
+                    case ProfilingType.ArbitraryExecutable:
+                        return this.dumpPage;
+
                     case ProfilingType.Profiler:
                         // A locked dialog stops after the start details, so no option pages follow
                         // and Finish becomes the only way forward.
