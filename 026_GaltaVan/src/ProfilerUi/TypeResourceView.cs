@@ -2027,6 +2027,7 @@ namespace ProfilerUi
 						new AnalysisSummaryItem( analysisFilter, SummaryItemType.Custom, "Gen1AllocsCount", gcGen1Allocs, "" ),
 						new AnalysisSummaryItem( analysisFilter, SummaryItemType.Custom, "Gen2AllocsCount", gcGen2Allocs, "" ),
 						new AnalysisSummaryItem( analysisFilter, SummaryItemType.Custom, "LargeAllocsCount", gcLargeAllocs, "" )} );
+					grdInstances.ApplyGroupSummaries();
 				}
 			}
 		}
