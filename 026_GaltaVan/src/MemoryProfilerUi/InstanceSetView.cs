@@ -2041,6 +2041,7 @@ namespace MemoryProfilerUi
                         new CallStackSummaryItem(callStackData, SummaryItemType.Custom, "Gen1AllocsCount", gcGen1Allocs, ""),
                         new CallStackSummaryItem(callStackData, SummaryItemType.Custom, "Gen2AllocsCount", gcGen2Allocs, ""),
                         new CallStackSummaryItem(callStackData, SummaryItemType.Custom, "LargeAllocsCount", gcLargeAllocs, "")});
+                    grid.ApplySortAndGroupSummaries();
                 }
             }
         }
