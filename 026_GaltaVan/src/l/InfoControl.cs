@@ -161,7 +161,7 @@ namespace L
                     this.m_displayHeight = value;
                     if ((!(this.m_infoPanel == null)))
                     {
-                        this.m_infoPanel.UpdateContent();
+                        this.m_infoPanel.InvalidateText(false, true);
                     }
                 }
             }
