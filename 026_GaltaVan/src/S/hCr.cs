@@ -108,7 +108,7 @@ namespace S
                     maximumHeight = value;
                     if (infoPanel != null)
                     {
-                        infoPanel.UpdateBoundsAndText();
+                        infoPanel.UpdateInfoControlBounds(false, true);
                     }
                 }
             }
