@@ -70,7 +70,7 @@ namespace ProfilerUi
 				{
 					this.m_maximumAdditionalSize = value;
 					if (this.m_additionControl != null)
-						this.m_additionControl.RefreshLayout();
+						this.m_additionControl.ResetState(false, true);
 				}
 			}
 		}
