@@ -136,7 +136,7 @@ namespace MemoryProfilerUi
                 if (m_ControlMaximumHeight != value) {
                     m_ControlMaximumHeight = value;
                     if (m_infoBrowser != null) {
-                        m_infoBrowser.RefreshLayout();
+                        m_infoBrowser.InvalidateContent(false, true);
                     }
                 }
             }
