@@ -923,6 +923,7 @@ namespace SessionStorage
             private readonly bool notifyOwner;
             private readonly long offset;
             private readonly long length;
+            private long consumed;
 
             internal SegmentStream(StreamProviderBase owner, Stream baseStream, long offset, long length, bool closeBaseStream, bool notifyOwner)
             {
@@ -975,7 +976,7 @@ namespace SessionStorage
                 long end = this.offset + this.length;
                 // The remaining count comes from the base stream's actual position, so other users
                 // moving that stream change what this window reads.
-                long remaining = end - this.baseStream.Position;
+                long remaining = this.baseStream.CanSeek ? end - this.baseStream.Position : this.length - this.consumed;
                 if (remaining <= 0L)
                 {
                     return 0;
@@ -984,7 +985,9 @@ namespace SessionStorage
                 {
                     count = (int)remaining;
                 }
-                return this.baseStream.Read(buffer, offset, count);
+                int read = this.baseStream.Read(buffer, offset, count);
+                this.consumed += read;
+                return read;
             }
 
             public override long Seek(long offset, SeekOrigin origin)
