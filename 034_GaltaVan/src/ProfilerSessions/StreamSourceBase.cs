@@ -74,7 +74,7 @@ namespace ProfilerSessions
                 long end = this.offset + this.length;
                 // Reads are clipped at the end of the range. For example, with offset 100, length
                 // 50 and the base at 140, at most 10 bytes are read.
-                long remaining = end - this.baseStream.Position;
+                long remaining = this.baseStream.CanSeek ? end - this.baseStream.Position : this.length - this.consumed;
                 if (remaining <= 0L)
                 {
                     return 0;
@@ -85,7 +85,9 @@ namespace ProfilerSessions
                     count = (int)remaining;
                 }
 
-                return this.baseStream.Read(buffer, offset, count);
+                int read = this.baseStream.Read(buffer, offset, count);
+                this.consumed += read;
+                return read;
             }
 
             public override long Seek(long offset, SeekOrigin origin)
@@ -144,6 +146,7 @@ namespace ProfilerSessions
             private readonly bool notifyOwner;
             private readonly long offset;
             private readonly long length;
+            private long consumed;
 
             #endregion
         }
