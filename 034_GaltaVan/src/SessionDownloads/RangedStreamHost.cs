@@ -21,6 +21,7 @@ namespace SessionDownloads
             private readonly Stream baseStream;
             private readonly long length;
             private readonly long offset;
+            private long consumed;
 
             /// <summary>
             /// When set, closing this view also closes the base stream, which other views over the
@@ -97,7 +98,7 @@ namespace SessionDownloads
                 long endPos = offset + length;
                 // Reads stop at the range end. With offset 100, length 50 and a base position of
                 // 140, only 10 bytes remain, so a 64-byte request returns at most 10.
-                long readableLength = endPos - baseStream.Position;
+                long readableLength = baseStream.CanSeek ? endPos - baseStream.Position : length - consumed;
 
                 if (readableLength <= 0)
                 {
@@ -109,7 +110,9 @@ namespace SessionDownloads
                     count = (int)readableLength;
                 }
 
-                return baseStream.Read(buffer, outputStart, count);
+                int read = baseStream.Read(buffer, outputStart, count);
+                consumed += read;
+                return read;
             }
 
             public override long Seek(long offset, SeekOrigin origin)
