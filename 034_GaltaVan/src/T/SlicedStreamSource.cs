@@ -145,7 +145,7 @@ namespace T
 
         // Reads stop at startOffset + sliceLength. For example, with start 100, length 50,
         // position 140 and count 20, count becomes 10.
-        var remaining = length - s_backingStream.Position;
+        var remaining = s_backingStream.CanSeek ? length - s_backingStream.Position : this.sliceLength - this.consumed;
         // A position past the end gives remaining <= 0, so no bytes are read and no exception is
         // thrown.
         if (remaining <= 0)
@@ -154,7 +154,9 @@ namespace T
         if (remaining < count)
           count = (int)remaining;
 
-        return s_backingStream.Read(buffer, offset, count);
+        int read = s_backingStream.Read(buffer, offset, count);
+        this.consumed += read;
+        return read;
       }
 
       /// <summary>
@@ -252,6 +254,8 @@ namespace T
       private readonly long startOffset;
 
       private readonly long sliceLength;
+
+      private long consumed;
 
       private GaltaVan.Threading.AcquiredSlimReadLock ownedLock;
     }
