@@ -70,7 +70,7 @@ namespace FileStorage
 			public override int Read(byte[] buffer, int offset, int count)
 			{
 				long maxPos = m_entryStart + m_entryLength;
-				long availableLength = maxPos - m_bufferStream.Position;
+				long availableLength = m_bufferStream.CanSeek ? maxPos - m_bufferStream.Position : m_entryLength - m_consumed;
 
 				if (availableLength <= 0)
 					return 0;
@@ -78,7 +78,9 @@ namespace FileStorage
 				if (availableLength < count)
 					count = (int)availableLength;
 
-				return m_bufferStream.Read(buffer, offset, count);
+				int read = m_bufferStream.Read(buffer, offset, count);
+				m_consumed += read;
+				return read;
 			}
 
 			public override long Seek(long offset, SeekOrigin origin)
@@ -134,6 +136,7 @@ namespace FileStorage
 
 			private long m_entryStart;
 			private long m_entryLength;
+			private long m_consumed;
 			private SessionSource m_dataFile;
 			private bool m_disposeDataFile;
 			private bool m_trackLoadedData;
