@@ -20,6 +20,7 @@ namespace SessionFiles
             private bool ownsLock;
             private readonly long offset;
             private readonly long length;
+            private long consumed;
             private GaltaVan.Threading.AcquiredSlimReadLock acquiredLock;
 
             internal SubStream( SubStreamProvider owner, Stream innerStream, long offset, long length, bool ownsInnerStream, bool ownsLock, GaltaVan.Threading.AcquiredSlimReadLock acquiredLock )
@@ -81,7 +82,7 @@ namespace SessionFiles
             {
                 // Bytes left before the end of the range. For example, with offset 100, length 50
                 // and position 130, rem is 20, so a read of 64 becomes 20.
-                long rem = ( this.offset + length ) - innerStream.Position;
+                long rem = innerStream.CanSeek ? ( this.offset + length ) - innerStream.Position : length - consumed;
 
                 if( rem <= 0 )
                 {
@@ -92,7 +93,9 @@ namespace SessionFiles
                     count = (int)rem;
                 }
 
-                return innerStream.Read( buffer, offset, count );
+                int read = innerStream.Read( buffer, offset, count );
+                consumed += read;
+                return read;
             }
 
             public override long Seek( long offset, SeekOrigin origin )
