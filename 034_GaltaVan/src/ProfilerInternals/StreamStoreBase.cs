@@ -9,6 +9,8 @@ namespace ProfilerInternals
     {
         private partial class SegmentStream : Stream
         {
+            private long consumed;
+
             internal SegmentStream(StreamStoreBase owningStore, Stream stream, long offset, long segmentLength, bool closeBaseStream, bool ownsLock, AcquiredSlimReadLock acquiredLock)
             {
                 this.store = owningStore;
@@ -43,7 +45,7 @@ namespace ProfilerInternals
             public override int Read(byte[] buffer, int offset, int count)
             {
                 long end = startOffset + length;
-                long available = end - baseStream.Position;
+                long available = baseStream.CanSeek ? end - baseStream.Position : length - consumed;
 
                 if (available <= 0)
                     return 0;
@@ -53,7 +55,9 @@ namespace ProfilerInternals
                 if (available < count)
                     count = (int)available;
 
-                return baseStream.Read(buffer, offset, count);
+                int read = baseStream.Read(buffer, offset, count);
+                consumed += read;
+                return read;
             }
 
             public override long Seek(long offset, SeekOrigin origin)
