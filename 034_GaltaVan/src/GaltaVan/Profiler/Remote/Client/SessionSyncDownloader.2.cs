@@ -338,8 +338,8 @@ namespace GaltaVan.Profiler.Remote.Client
                         lock (this.syncRoot)
                         {
                             this.streamsChangedSinceScan = false;
+                            this.ScheduleStreamsDownloads(currentDownload);
                         }
-                        this.ScheduleStreamsDownloads(currentDownload);
 
                         download = currentDownload.PendingStreams.FirstOrDefault(pending => pending.State == StreamDownload.DownloadState.Pending);
                         if (download != null)
