@@ -33,6 +33,7 @@ namespace A
         private List<TaskCompletionSource<object>> waiters = 
             new List<TaskCompletionSource<object>>();
         private object syncLock = new object();
+        private bool changedSinceScan;
         private MovingAverageCalculator averageCalculator = new MovingAverageCalculator(10.0);
         private Stopwatch stopwatch = new Stopwatch();
 
@@ -161,6 +162,7 @@ namespace A
 
             lock (syncLock)
             {
+                changedSinceScan = true;
                 cpls = waiters.ToArray();
                 waiters.Clear();
             }
@@ -247,6 +249,7 @@ namespace A
                             if (s.IsAvailable)
                                 break;
                             s.IsAvailable = true;
+                            changedSinceScan = true;
                             logger.Info("Stream available: " + s);
                             
                             cpls = waiters.ToArray();
@@ -308,14 +311,23 @@ namespace A
         {
             try
             {
-                // The loop repeats until some sync data exists. Each failed attempt returns
-                // quietly, and only progress-token cancellation ends the loop early.
+                // The loop repeats until some sync data exists. After each failed attempt it waits
+                // for a connect or new data, and only progress-token cancellation ends it early.
                 while (this.syncData == null)
                 {
+                    lock (syncLock)
+                    {
+                        changedSinceScan = false;
+                    }
                     await this.UpdateSessionSyncDataAsync(progressToken);
                     try
                     {
                         progressToken.CheckCancelled();
+                        if (this.syncData == null)
+                        {
+                            progressToken.SetText("Waiting for session data.");
+                            await WaitForPendingStreamAvailable(progressToken);
+                        }
                     }
                     catch (OperationCanceledException)
                     {
@@ -347,6 +359,7 @@ namespace A
                     {
                         lock (syncLock)
                         {
+                            changedSinceScan = false;
                             UpdateDownloadStreams(state);
                         }
 
@@ -460,7 +473,7 @@ namespace A
                     // for the rest.
                     int maxSnapshotId = syncParams.IncludeSnapshots.Max();
 
-                    var snapshotStreams = streams.SnapshotStreams ?? ArrayUtilities<SnapshotStreamsInfo>.Empty;
+                    var snapshotStreams = streams?.SnapshotStreams ?? ArrayUtilities<SnapshotStreamsInfo>.Empty;
                     if (maxSnapshotId > 0)
                     {
                         int maxAvailableId = snapshotStreams.Count > 0 ?
@@ -525,7 +538,7 @@ namespace A
                     }
                 }
 
-                if (streams.IncrementalStreams != null)
+                if (streams?.IncrementalStreams != null)
                     foreach (var incInfo in streams.IncrementalStreams)
                         foreach (var ii in incInfo.IncrementalStreams)
                             pdStreams.Add(ii.Id, ii);
@@ -533,7 +546,7 @@ namespace A
                 // Full session streams are left out while anything is missing, so they are only
                 // fetched once every snapshot and incremental stream is available. Real-time
                 // streams are included only when the sync parameters ask for them.
-                if (!state.HasMissingStreams && streams.FullStreams != null)
+                if (!state.HasMissingStreams && streams?.FullStreams != null)
                     foreach (var fi in streams.FullStreams)
                         if ((syncParams != null && syncParams.IncludeRealTime) || !fi.IsRealTime)
                             pdStreams.Add(fi.Id, fi);
@@ -723,6 +736,10 @@ namespace A
             var t = new TaskCompletionSource<object>();
             lock (syncLock)
             {
+                // A change since the last scan ends the wait at once, so a wake-up that came
+                // before this waiter was added is not lost.
+                if (changedSinceScan)
+                    return Task.FromResult<object>(null);
                 waiters.Add(t);
                 // Cancelling removes the waiter before cancelling its task, so a later wake-up
                 // will not touch it. TrySetCanceled is used because a wake-up may already have
