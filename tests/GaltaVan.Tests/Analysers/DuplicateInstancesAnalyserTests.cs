@@ -87,5 +87,72 @@ namespace GaltaVan.Tests.Analysers
 			AnalysisResult resumed = await AnalyseAsync(session, primary, previous);
 			Assert.True(IsDuplicate(resumed, 4) && IsDuplicate(resumed, 5));
 		}
+
+		[Fact]
+		public async Task SetsThatHoldEachOtherAreAnalysedToTheEnd()
+		{
+			var session = new Session();
+			var runtime = new ManagedRuntime(new Version(4, 0));
+			var nodeType = new TestType(1, "Node", CorElementType.CLASS);
+			var peerType = new TestType(2, "Peer", CorElementType.CLASS);
+			var node = new RuntimeType(runtime, new RuntimeTypeId(1), nodeType, null);
+			var peer = new RuntimeType(runtime, new RuntimeTypeId(2), peerType, null);
+			node.AddField(new TypeField(1, node, "peer", FieldAttributes.Private, 0, CorElementType.CLASS, peer, false, false));
+			peer.AddField(new TypeField(2, peer, "node", FieldAttributes.Private, 0, CorElementType.CLASS, node, false, false));
+			session.PrimaryProcess.AddManagedType(nodeType);
+			session.PrimaryProcess.AddManagedType(peerType);
+
+			// Two equal pairs, each node and its peer holding each other: the node set is held by the
+			// peer set, and the peer set by the node set.
+			var snapshot = new InstanceSnapshot();
+			snapshot.AddInstance(Id(4), node, 12, InstanceState.Reachable, null, 0, Id(6));
+			snapshot.AddInstance(Id(5), node, 12, InstanceState.Reachable, null, 0, Id(7));
+			snapshot.AddInstance(Id(6), peer, 12, InstanceState.Reachable, null, 0, Id(4));
+			snapshot.AddInstance(Id(7), peer, 12, InstanceState.Reachable, null, 0, Id(5));
+			snapshot.SetFieldValues(Id(4), Id(6));
+			snapshot.SetFieldValues(Id(5), Id(7));
+			snapshot.SetFieldValues(Id(6), Id(4));
+			snapshot.SetFieldValues(Id(7), Id(5));
+			var primary = new SnapshotHeader(session, 2, "#2", SnapshotCollection.FullGC);
+			primary.AddProcess(ProfilerSession.MainProcessId, snapshot);
+			var previous = new SnapshotHeader(session, 1, "#1", SnapshotCollection.FullGC);
+			previous.AddProcess(ProfilerSession.MainProcessId, new InstanceSnapshot());
+
+			Task<AnalysisResult> analysis = Task.Run(() => AnalyseAsync(session, primary, previous));
+			Assert.Same(analysis, await Task.WhenAny(analysis, Task.Delay(TimeSpan.FromSeconds(20))));
+			AnalysisResult result = await analysis;
+			// One set is reported as held by the other, not both by each other.
+			Assert.NotEqual(IsDuplicate(result, 4), IsDuplicate(result, 6));
+		}
+
+		[Fact]
+		public async Task IgnoringOneDuplicateLowersTheCountOfItsType()
+		{
+			var session = new Session();
+			var stringType = new TestType(1, "String", CorElementType.STRING);
+			var str = new RuntimeType(new ManagedRuntime(new Version(4, 0)), new RuntimeTypeId(1), stringType, null);
+			session.PrimaryProcess.AddManagedType(stringType);
+
+			var snapshot = new InstanceSnapshot();
+			foreach (uint id in new uint[] { 4, 5, 6 })
+			{
+				snapshot.AddInstance(Id(id), str, 20, InstanceState.Reachable, null, 0);
+				snapshot.SetFieldValues(Id(id), "text");
+			}
+			var primary = new SnapshotHeader(session, 2, "#2", SnapshotCollection.FullGC);
+			primary.AddProcess(ProfilerSession.MainProcessId, snapshot);
+			var previous = new SnapshotHeader(session, 1, "#1", SnapshotCollection.FullGC);
+			previous.AddProcess(ProfilerSession.MainProcessId, new InstanceSnapshot());
+
+			AnalysisResult result = await AnalyseAsync(session, primary, previous);
+			var ignored = new IgnoredIssuesCollection();
+			result.SetIgnoredIssues(new[] { ignored }, false);
+			ignored.Add(new IgnoredIssue(InstanceIssueIds.DuplicateInstance, new IssueCriteria[] { new InstanceIssueCriteria(new[] { Id(5) }) }, false));
+			result.RemoveIgnoredIssues(false);
+
+			Assert.False(IsDuplicate(result, 5));
+			FoundAnalysisIssue duplicates = result.GetTypeIssues(stringType).Single(issue => issue.Issue.IssueId == InstanceIssueIds.DuplicateInstance);
+			Assert.Equal(2, duplicates.Count);
+		}
 	}
 }

@@ -37,6 +37,16 @@ namespace GaltaVan.Tests.Core
 		}
 
 		[Fact]
+		public void MethodWithoutArgumentInfoIsWrittenWithoutAnArgumentList()
+		{
+			var unknown = new ManagedMethod(1, null, 0, null, "Resize", null, null, true, null);
+			var parameterless = new ManagedMethod(2, null, 0, null, "Resize", new ManagedParameter[0], null, true, null);
+
+			Assert.Equal("Resize", unknown.ToString(SyntaxLanguage.CSharp, TypeNameOptions.None, MethodNameOptions.WithParameters));
+			Assert.Equal("Resize()", parameterless.ToString(SyntaxLanguage.CSharp, TypeNameOptions.None, MethodNameOptions.WithParameters));
+		}
+
+		[Fact]
 		public void DeclaringTypeMustBeFollowedByDoubleColon()
 		{
 			Assert.Null(MethodName.FromReflectionMethodName("Ns.Widget:Resize()", false));

@@ -5,6 +5,7 @@ using GaltaVan.Metadata.Managed;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Analysis;
+using GaltaVan.Profiler.Memory.Filters;
 using GaltaVan.Profiler.Runtime;
 using GaltaVan.Threading;
 using Xunit;
@@ -84,6 +85,27 @@ namespace GaltaVan.Tests.Engine
 			result.RemoveIgnoredIssues(false);
 			Assert.Empty(result.GetInstanceIssues(new TypeInstanceId(4)));
 			Assert.False(result.AddInstanceIssue(IssueId, new TypeInstanceId(4)));
+		}
+
+		// With the comparison limited to a filter, a type the filter doesn't exclude keeps its
+		// issues.
+		[Fact]
+		public async Task ATypeThatTheComparisonFilterKeepsIsNotIgnored()
+		{
+			var runtime = new ManagedRuntime(new Version(4, 0));
+			var type = new RuntimeType(runtime, new RuntimeTypeId(1), new ManagedType(new ManagedTypeId(1)), null);
+			var session = new Session();
+			var instances = new InstanceSnapshot();
+			instances.AddInstance(new TypeInstanceId(2), type, 50, InstanceState.Reachable | InstanceState.LargeOrGen2, null, 0);
+			var comparison = new ProfilerComparison(new EventInvoker((SynchronizationContext)null));
+			comparison.PrimarySession = session;
+			await comparison.UpdateComparisonAsync(
+				new SnapshotHeader(session, 1, "#1", SnapshotCollection.FullGC).AddProcess(ProfilerSession.MainProcessId, instances),
+				null, null, null, null, new GenerationFilterDefinition(2), new OpInfoToken(CancellationToken.None));
+			var result = new AnalysisResult(comparison);
+			result.SetIgnoredIssues(new[] { new IgnoredIssuesCollection() }, false);
+
+			Assert.False(result.IsIssueIgnored(IssueId, type.ManagedType));
 		}
 	}
 }

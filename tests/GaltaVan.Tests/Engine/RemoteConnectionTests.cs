@@ -2,8 +2,11 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using GaltaVan.NetMemProfiler;
+using GaltaVan.Profiler;
 using GaltaVan.Profiler.Remote.Client;
+using GaltaVan.Threading;
 using Xunit;
 
 namespace GaltaVan.Tests.Engine
@@ -41,6 +44,32 @@ namespace GaltaVan.Tests.Engine
 			connection.Disconnect();
 			Assert.Equal(RemoteConnectionState.NotConnected, connection.ConnectionState);
 			Assert.Empty(connection.GetRemoteAgents());
+		}
+
+		[Fact]
+		public async Task ADownloadBeforeTheAgentIsReachedWaitsForItAndEndsWhenCancelled()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			var type = new DirectRemoteProfilingConnectionType();
+			var manager = new RemoteProfilingManager(new SessionFileManager(), new[] { type });
+			RemoteProfilingConnection connection = manager.CreateConnection(type, type.CreateConnectionSettings("localhost:" + port), null);
+			var op = new OpInfo();
+
+			using (var downloader = new SessionSyncDownloader(SessionId.NewId(), connection.GetRemoteAgentConnector(Guid.NewGuid())))
+			{
+				// Without a session service the call returns at once, with a download that waits.
+				var call = Task.Factory.StartNew(() => downloader.DownloadSyncStreamsAsync(null, op.Token));
+				Assert.Same(call, await Task.WhenAny(call, Task.Delay(TimeSpan.FromSeconds(10))));
+				var download = await call;
+				Assert.False(download.IsCompleted);
+
+				op.Cancel();
+				Assert.Same(download, await Task.WhenAny(download, Task.Delay(TimeSpan.FromSeconds(10))));
+				Assert.True(download.IsCanceled);
+			}
 		}
 	}
 }

@@ -69,5 +69,31 @@ namespace GaltaVan.Tests.Foundation
 				Assert.Equal(pen.StartCap, second.EndCap);
 			}
 		}
+
+		[Fact]
+		public void GdiPenAndFontDisposedTwiceLeaveTheirClonesTheSharedEntry()
+		{
+			var pen = new GdiPen(Color.Teal, 3f);
+			var penClone = (GdiPen)pen.Clone();
+			pen.Dispose();
+			pen.Dispose();
+			// The clone still holds the entry, so a pen with the same settings shares it.
+			using (var same = new GdiPen(Color.Teal, 3f))
+				Assert.Same(EntryOf(penClone), EntryOf(same));
+			penClone.Dispose();
+
+			var font = new GdiFont(FontFamily.GenericSansSerif, 11f, FontStyle.Italic, GraphicsUnit.Point);
+			var fontClone = (GdiFont)font.Clone();
+			font.Dispose();
+			font.Dispose();
+			using (var same = new GdiFont(FontFamily.GenericSansSerif, 11f, FontStyle.Italic, GraphicsUnit.Point))
+				Assert.Same(EntryOf(fontClone), EntryOf(same));
+			fontClone.Dispose();
+		}
+
+		private static object EntryOf(object owner)
+		{
+			return owner.GetType().GetField("entry", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
+		}
 	}
 }

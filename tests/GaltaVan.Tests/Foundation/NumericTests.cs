@@ -52,5 +52,14 @@ namespace GaltaVan.Tests.Foundation
 			Assert.True(open.Contains(double.MinValue));
 			Assert.Throws<InvalidOperationException>(() => open.Low.Value);
 		}
+
+		[Fact]
+		public void NewtonInversionStopsWhereTheCurveIsFlat()
+		{
+			// The curve is flat around the start, so the slope there is zero.
+			var solve = System.Threading.Tasks.Task.Run(() => global::Magnifier.NumericSolver.SolveNewton(x => Math.Max(x, 5.0), 6.0, 1.0, 0.1, 20));
+			Assert.True(solve.Wait(TimeSpan.FromSeconds(10)));
+			Assert.Equal(1.0, solve.Result);
+		}
 	}
 }

@@ -70,6 +70,22 @@ namespace GaltaVan.Tests.Graph
         }
 
         [Fact]
+        public async Task ACopyOfTheCollapsedGraphKeepsTheBytesOfItsCollapsedNodes()
+        {
+            var comparison = await CompareAsync();
+            var builder = new RootGraphBuilder(comparison, Id(1), InstanceGraphRoots.All);
+            builder.AddShortestRootPaths(false, new OpInfoToken(CancellationToken.None));
+            var collapsed = new CollapsedInstanceRootGraph(comparison, builder.RootGraph, new GaltaVan.Profiler.Memory.Graph.CollapseSettings { MaxShortestRootPathHeight = 2 });
+            collapsed.Update(0, GraphElementType.ShortestPath);
+            Assert.Equal(20, ((InstanceCollapsedGraphNode)collapsed[Id(5)]).BytesCount);
+
+            collapsed.Freeze();
+            var copy = collapsed.Clone(null);
+
+            Assert.Equal(20, ((InstanceCollapsedGraphNode)copy[Id(5)]).BytesCount);
+        }
+
+        [Fact]
         public async Task AnInstanceHoldsWhatIsReachableOnlyThroughIt()
         {
             var comparison = await CompareAsync();

@@ -62,5 +62,34 @@ namespace GaltaVan.Tests.Presenters
 			// A value that no member has is shown as its number.
 			Assert.Equal(new[] { "Green", "5" }, fields.Select(f => textProvider.GetFormattedValue(f, default(ReferenceNodeNameOptions)).ValueText));
 		}
+
+		[Fact]
+		public async Task ALocalTimeInTheRepeatedHourOfAClockChangeIsShown()
+		{
+			var process = new ProfiledProcess(new Session(), new ProcessHeader(new Data.ProcessHeader(), true));
+			var runtime = new ManagedRuntime(new Version(4, 0));
+			var uint64 = new RuntimeType(runtime, new RuntimeTypeId(1), new TestType(1, "System", "UInt64", CorElementType.U8), null);
+			var dateTimeType = new TestType(2, "System", "DateTime", CorElementType.VALUETYPE);
+			process.AddManagedType(dateTimeType);
+			var dateTime = new RuntimeType(runtime, new RuntimeTypeId(2), dateTimeType, null);
+			dateTime.AddField(new TypeField(1, dateTime, "dateData", FieldAttributes.Private, 0, CorElementType.U8, uint64, false, false));
+			var log = new RuntimeType(runtime, new RuntimeTypeId(3), new TestType(3, "Demo", "Log", CorElementType.CLASS), null);
+			log.AddField(new TypeField(2, log, "when", FieldAttributes.Private, 0, CorElementType.VALUETYPE, dateTime, false, false));
+
+			// Both kind bits set: a local time in the second pass of the hour that a clock change repeats.
+			var when = new DateTime(2024, 10, 27, 2, 30, 0);
+			var instances = new InstanceSnapshot();
+			instances.AddInstance(new TypeInstanceId(1), log, 16, InstanceState.Reachable, null, 0);
+			instances.SetFieldValues(new TypeInstanceId(1), (object)new object[] { 0xC000000000000000UL | (ulong)when.Ticks });
+			ProcessSnapshotHeader snapshot = new SnapshotHeader(process.Session, 1, "#1", SnapshotCollection.FullGC).AddProcess(ProfilerSession.MainProcessId, instances);
+			var comparison = new ProfilerComparison(new EventInvoker((SynchronizationContext)null));
+			await comparison.CompareSnapshotsAsync(snapshot, ProcessSnapshotHeader.Empty, new OpInfoToken(CancellationToken.None));
+
+			new TransformedFieldsBuilder(process, comparison.ReferencesFilter).Register(new DateTimeFieldsTransformer());
+			var textProvider = new FieldTextProvider(comparison, process, NameProvider.Default);
+			RetrievedFieldDataCollection fields = textProvider.GetTransformedFields(new RetrievedInstanceData(log, new TypeInstanceId(1)), false, int.MaxValue);
+
+			Assert.Equal("{" + when + "}", textProvider.GetFormattedValue(fields[0], default(ReferenceNodeNameOptions)).ValueText);
+		}
 	}
 }

@@ -96,6 +96,29 @@ namespace GaltaVan.Tests.Presenters
         }
 
         [Fact]
+        public async Task AListOfBoxedNumbersGetsTheNumericValueColumn()
+        {
+            var session = new LoadedSession();
+            session.Process = new ProfiledProcess(session, new ProcessHeader(new Data.ProcessHeader(), true));
+            var int32Type = new Int32Type();
+            session.Process.AddManagedType(int32Type);
+            var int32 = new RuntimeType(new ManagedRuntime(new Version(4, 0)), new RuntimeTypeId(9), int32Type, null);
+            var snapshot = new InstanceSnapshot();
+            snapshot.AddInstance(Id(1), int32, 12, InstanceState.Reachable, null, 0);
+            snapshot.AddInstance(Id(2), int32, 12, InstanceState.Reachable, null, 0);
+            var primary = new SnapshotHeader(session, 1, "#1", SnapshotCollection.FullGC).AddProcess(ProfilerSession.MainProcessId, snapshot);
+            var comparison = new ProfilerComparison(new EventInvoker((SynchronizationContext)null));
+            comparison.PrimarySession = session;
+            await comparison.CompareSnapshotsAsync(primary, ProcessSnapshotHeader.Empty, new OpInfoToken(CancellationToken.None));
+
+            var list = new InstanceEntryList(comparison, ReferencesOption.Default, new FieldTextProvider(comparison, session.Process, NameProvider.Default));
+            list.Add(Id(1));
+            list.Add(Id(2));
+
+            Assert.True(list.SummaryFlags.HasAllInstanceNumericValue);
+        }
+
+        [Fact]
         public async Task ReferrersAreThoseTheFilterKeepsAndThoseTheAnalysersAdded()
         {
             var (comparison, list) = await ListAsync();

@@ -67,6 +67,22 @@ namespace GaltaVan.Tests.RealTime
         }
 
         [Fact]
+        public void AllocationRate_CountsOnlyTheReportsOfTheAveragingTime()
+        {
+            ProcessRealTimeData data = this.process.RealTimeData;
+            for (int seconds = 0; seconds < 3; seconds++)
+            {
+                data.ReportTimes.I(seconds);
+                var update = new[] { new GcDataEntry { s = this.type.Id, referenceCount = 10 * (seconds + 1), referenceBytes = 100 * (seconds + 1) } };
+                data.GetRuntimeData(this.runtime1).ApplyTypeDelta(
+                    new TypeDeltaReport { U = TimeSpan.FromSeconds(seconds), Q = update }, new List<RealTimeInstanceSetEntry>());
+            }
+
+            // Averaged over the last second, only the 30 allocations of the last report count.
+            Assert.Equal(30, Entry(ManagedExecutionContextFilter.Empty).AllocsPerSec);
+        }
+
+        [Fact]
         public void CombinedList_HasOneEntryForTheTypeOfBothRuntimes()
         {
             this.Report(0, 1, 1);

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.ComponentModel;
 using MemoryProfilerUi;
 using Xunit;
@@ -36,6 +37,35 @@ namespace GaltaVan.Tests.UI
             Assert.Equal(2, list.Count);
             Assert.Equal("b", ((Row)list[1]).Name);
             Assert.NotNull(((ITypedList)list).GetItemProperties(null)["Name"]);
+        }
+
+        [Fact]
+        public void ReadOnlyBindingList_AShrinkReportsEachDeletedRowWhileItStillExists()
+        {
+            var list = new ProfilerUi.ReadOnlyBindingList(typeof(Row));
+            list.NotifyListChanges(new[] { new Row(), new Row(), new Row(), new Row() }, new int[0]);
+            int rows = 4;
+            ((IBindingList)list).ListChanged += (s, e) =>
+            {
+                if (e.ListChangedType == ListChangedType.ItemDeleted)
+                {
+                    Assert.InRange(e.NewIndex, 0, rows - 1);
+                    rows--;
+                }
+            };
+            list.NotifyListChanges(new[] { new Row(), new Row() }, new int[0]);
+            Assert.Equal(2, rows);
+        }
+
+        [Fact]
+        public void ReadOnlyBindingList_SortingKeepsTheItemsPastTheCountHidden()
+        {
+            Row a = new Row { Name = "a" }, b = new Row { Name = "b" }, hidden = new Row { Name = "0" };
+            var list = new ProfilerUi.ReadOnlyBindingList(typeof(Row));
+            list.SetListWithCount(new[] { b, a, hidden }, 2);
+            list.SortList(Comparer<Row>.Create((x, y) => string.CompareOrdinal(x.Name, y.Name)));
+            Assert.Same(a, ((IList)list)[0]);
+            Assert.Same(b, ((IList)list)[1]);
         }
     }
 }
