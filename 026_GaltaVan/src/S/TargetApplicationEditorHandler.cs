@@ -360,8 +360,8 @@ namespace S
         
 		/// <summary>
 		/// Rebuilds the start page list for the current mode and reselects the stored URL. Entry 0
-		/// is always "(none)"; the selected text is written back to RequestUrl, so this also
-		/// changes the settings.
+		/// is always "(none)"; the selected URL, or "" for "(none)", is written back to RequestUrl,
+		/// so this also changes the settings.
 		/// </summary>
 		private void UpdateUrlCombo()
 		{

@@ -51,14 +51,13 @@ namespace S
         PointD? location=view.Br(R);
         if(location.HasValue) {
           PointD offsetCoordinate=view.Ad(location.Value);
-          // W.B places the panel from the item bounds and the pointer position in view
-          // coordinates, and a is that area widened to reach the pointer, so moving from item to
-          // panel does not count as leaving.
+          // W.B places the panel from the item bounds and the opening pointer position R in view
+          // coordinates, and a is that area widened to reach R, so moving from item to panel does
+          // not count as leaving.
           d=W.B(itemBounds,offsetCoordinate);
           a=base.KE().gM(d);
           a=InflateToPointer(a,location.Value);
-          // The panel follows the pointer only while it is over the edge label bounds in M;
-          // elsewhere it stays put.
+          // The panel is redrawn only while the pointer is over the edge label bounds in M.
           if(M.Contains(mouse)) {
             v.H(m,d,C);
           }
@@ -219,8 +218,8 @@ namespace S
           }
         }
       }
-      // Nodes, and edges with no XG label, get empty bounds, so the panel never follows the
-      // pointer for them.
+      // Nodes, and edges with no XG label, get empty bounds, so pointer moves never redraw the
+      // panel for them.
       return RectangleD.Empty;
     }
     private void RepaintItem(Q.IT item) {

@@ -8,8 +8,8 @@ using System.ServiceModel.Discovery;
 namespace A
 {
     /// <summary>
-    /// Discovers agents over UDP WS-Discovery and restarts a search each time one completes, so the
-    /// list keeps refreshing until Stop.
+    /// Discovers agents over UDP WS-Discovery and restarts a search each time one completes without
+    /// error, so the list keeps refreshing until Stop or a failed search.
     /// </summary>
     internal class DirectRemoteProfilingConnectionDiscoverer : RemoteProfilingConnectionDiscoverer
     {

@@ -974,8 +974,8 @@ namespace SessionStorage
             public override int Read(byte[] buffer, int offset, int count)
             {
                 long end = this.offset + this.length;
-                // The remaining count comes from the base stream's actual position, so other users
-                // moving that stream change what this window reads.
+                // For a seekable base stream the remaining count comes from its actual position, so
+                // other users moving that stream change what this window reads.
                 long remaining = this.baseStream.CanSeek ? end - this.baseStream.Position : this.length - this.consumed;
                 if (remaining <= 0L)
                 {

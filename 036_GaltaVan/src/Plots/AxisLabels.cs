@@ -216,8 +216,8 @@ namespace Plots
 
                 }
 
-                // Count and versions are stored even when the loop stopped early on Mixed, so the
-                // skipped rows are not rescanned until a version changes again.
+                // Count and versions are stored, so the scanned rows are not rescanned until a
+                // version changes again.
                 ItemCount = Data.CountSource();
                 CachedStart = Data.GetShapeVersion();
                 CachedEnd = Data.GetValueVersion();

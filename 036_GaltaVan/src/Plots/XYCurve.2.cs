@@ -2013,8 +2013,8 @@ namespace Plots
 
         /// <summary>
         /// Returns the perpendicular foot of (px, py) on the segment. It returns null when the
-        /// projection falls at or behind the start, at or past the end, on a zero-length segment,
-        /// or when the point lies on the line itself.
+        /// projection falls at or behind the start, at or past the end, or on a zero-length
+        /// segment.
         /// </summary>
         private PointD getClosestPoint(double ax1, double by1, double ax2, double by2, double px, double py)
         {

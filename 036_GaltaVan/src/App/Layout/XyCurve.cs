@@ -616,8 +616,7 @@ namespace App.Layout
 
 		/// <summary>
 		/// Returns the foot of the perpendicular from P only if it falls strictly inside the
-		/// segment and P lies off the line. Otherwise, including for a zero-length segment, it
-		/// returns null.
+		/// segment. Otherwise, including for a zero-length segment, it returns null.
 		/// </summary>
 		private MathUtil.DoublePoint ProjectOnSegment(double aX1, double aY1, double aX2, double aY2, double aPX, double aPY)
 		{

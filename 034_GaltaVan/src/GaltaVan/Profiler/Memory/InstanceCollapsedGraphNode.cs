@@ -19,7 +19,8 @@ namespace GaltaVan.Profiler.Memory
         Dictionary<ManagedType, Graph.CollapsedInstancesData>? collapsedTypes;
         long bytesCount;
         /// <summary>
-        /// Cached only while exactly one type is present; cleared whenever a second type appears.
+        /// Cached only while exactly one type is present; cleared whenever a second type appears
+        /// or the cached type's last instance is removed.
         /// </summary>
         ManagedType? commonType;
         readonly ProfilerComparison comparison;

@@ -13,7 +13,7 @@ namespace GaltaVan.Profiler.Remote
 
     /// <summary>
     /// Keeps searching the local network over UDP for IDirectRemoteClientService endpoints,
-    /// starting a new search each time one completes.
+    /// starting a new search each time one completes without error.
     /// </summary>
     internal class DirectRemoteProfilingConnectionDiscoverer : RemoteProfilingConnectionDiscoverer
     {

@@ -343,9 +343,9 @@ namespace GaltaVan.Profiler.Remote
                 syncData.SettingsChangeCount = this.SettingsChangeCount;
             }
 
-            // Unlike the parts above, this test is strict and does not check for null, so peak
-            // snapshots at exactly knownChangeCount are left out, while a higher count is sent
-            // even with a null array.
+            // Unlike the parts above, this test and the perf counters one are strict and do not
+            // check for null, so these parts at exactly knownChangeCount are left out, while a
+            // higher count is sent even with null data.
             if (this.PeakSnapshotChangeCount > knownChangeCount)
             {
                 syncData.PeakSnapshots = this.PeakSnapshots;

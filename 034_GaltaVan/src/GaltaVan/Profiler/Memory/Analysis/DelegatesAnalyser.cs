@@ -798,8 +798,8 @@ namespace GaltaVan.Profiler.Memory.Analysis
 			PWH analysisReferenceData = this.CW;
 
 			RuntimeTypeId baseTypeId = delegateAccessor.TypeId;
-			// The lookup result is not checked. A type id missing from delegateStructures leaves
-			// baseStructureInfo null.
+			// A type id missing from delegateStructures leaves baseStructureInfo null, which the
+			// loop below checks.
 			this.delegateStructures.TryGetValue(baseTypeId, out DelegateStructureInfo baseStructureInfo);
 
 			ProfiledProcess profiledProcess = this.Process;

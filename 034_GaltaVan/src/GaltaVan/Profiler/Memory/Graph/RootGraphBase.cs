@@ -39,7 +39,8 @@ namespace GaltaVan.Profiler.Memory.Graph
         private GraphElementType contents;
 
         /// <summary>
-        /// Allocates and releases the indices of the nodes in the graph.
+        /// Allocates the indices of the nodes in the graph; removed nodes' indices are not
+        /// released, since clones share the allocator.
         /// </summary>
         private IndexAllocator indexAllocator;
 

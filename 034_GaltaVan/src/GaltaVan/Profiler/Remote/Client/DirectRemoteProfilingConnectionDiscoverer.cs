@@ -10,7 +10,7 @@ using System.ServiceModel.Discovery;
 namespace GaltaVan.Profiler.Remote.Client
 {
 	/// <summary>
-	/// Keeps a UDP WCF Discovery search running all the time and publishes a connection for each
+	/// Keeps a UDP WCF Discovery search running until one fails and publishes a connection for each
 	/// agent endpoint it finds.
 	/// </summary>
 	internal class DirectRemoteProfilingConnectionDiscoverer : RemoteProfilingConnectionDiscoverer
@@ -116,8 +116,8 @@ namespace GaltaVan.Profiler.Remote.Client
 
 			}
 
-			// A new search starts immediately after each one completes, until Stop clears the
-			// client.
+			// A new search starts immediately after the current one completes without error, until
+			// Stop clears the client.
 			if ( lastState != e.UserState )
 			{
 				return;

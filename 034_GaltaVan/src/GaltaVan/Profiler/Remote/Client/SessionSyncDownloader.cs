@@ -552,9 +552,9 @@ namespace GaltaVan.Profiler.Remote.Client
         }
 
         /// <summary>
-        /// Fire-and-forget: results and failures reach the caller only through
-        /// activeData.TaskSource, and anything escaping the loop goes to the unexpected-exception
-        /// handler.
+        /// Fire-and-forget: results, failures and cancellation reach the caller only through
+        /// activeData.TaskSource, and anything else escaping the loop goes to the
+        /// unexpected-exception handler.
         /// </summary>
         private async void DownloadFilesAsync(OpInfoToken opToken)
         {
