@@ -55,8 +55,8 @@ namespace Charting
             if (GetScaleMode() == ScaleMode.Fit)
             {
                 Rectangle bounds = PixelBounds;
-                // A series with no data range, or a zero span, keeps its current scale.
-                if (item.DataRange == null)
+                // A series with no valid data range, or a zero span, keeps its current scale.
+                if (item.DataRange == null || !item.DataRange.IsValid)
                     return;
                 double min = item.DataRange.X;
                 double max = item.DataRange.Y;
