@@ -118,7 +118,7 @@ namespace GaltaVan.UI.Plots
 				// Only pixels of the old low mask that the new column lines cover are carried into
 				// the high mask. After the XOR into hLowDC, the low pixel is set where the lines
 				// are not. This ROP keeps line pixels where the low pixel is now clear.
-				Gdi.BitBlt( hTmpDC, minLineX, minLineY, a, b, hLowDC, minLineX, minLineY, (TernaryRasterOperations)0x220326C );
+				Gdi.BitBlt( hTmpDC, minLineX, minLineY, a, b, hLowDC, minLineX, minLineY, (TernaryRasterOperations)0x220326 );
 				Gdi.BitBlt( hHighDC, minLineX, minLineY, a, b, hTmpDC, minLineX, minLineY, TernaryRasterOperations.SourceInvert );
 				int ii = 0;
 
