@@ -521,12 +521,14 @@ namespace GaltaVan.UI.Plots
                 }
 
 
-                // Rebuilds when either this part or the filler says the cache is stale. This
-                // assumes both scalers resolve; mixed scalers give null here.
+                // Rebuilds when either this part or the filler says the cache is stale. Mixed
+                // scalers give null here, and then no fill is built or drawn.
                 if (!this.canUseSegmentBuffer() || !areaFiller.CanUseSegmentBuffer)
                 {
                     ScalarAxisScaler xAxisScaler = this.GetXAxisScaler();
                     ScalarAxisScaler yAxisScaler = this.GetYAxisScaler();
+
+                    if (xAxisScaler == null || yAxisScaler == null) return RectangleF.Empty;
 
                     this.xBufferRange.SetRange(xAxisScaler.GetRange());
                     this.yBufferRange.SetRange(yAxisScaler.GetRange());
@@ -587,6 +589,8 @@ namespace GaltaVan.UI.Plots
 		/// </param>
         public override void Draw(HybridGraphics g, RectangleF paintRect)
 		{
+            if (!updated) return;
+
             Color backColor = plot.getPlotPartBkColor();
             // The back colour is passed to the filler together with both brushes.
             areaFiller.Draw(g, this.positiveBrush, negativeBrush, backColor, false);
