@@ -258,6 +258,7 @@ namespace GaltaVan.UI.Plots
                 // by a handler is drawn exactly where the handler put it.
                 currentPos = movingPlotPart.AxisScaler.ScreenToPlot(x);
 
+                eventMoveEvent.eventIndex = indexMovingEvent;
                 eventMoveEvent.pos = currentPos;
                 OnEventMoving(eventMoveEvent);
                 currentPos = (double) eventMoveEvent.pos;
@@ -559,7 +560,9 @@ namespace GaltaVan.UI.Plots
                 }
                 else if (indexEventToMove >= 0)
                 {
-                    startMove(this.eventPlotPartToMove, e.X, e.Y, indexEventToMove, false);
+                    int index = indexEventToMove;
+                    indexEventToMove = -1;
+                    startMove(this.eventPlotPartToMove, e.X, e.Y, index, false);
                     return true;
 
                 }
