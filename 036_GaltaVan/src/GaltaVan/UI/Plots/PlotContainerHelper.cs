@@ -917,10 +917,10 @@ namespace GaltaVan.UI.Plots
                             highUnlocked = !asdata.highEnd.locked;
                             break;
                         case Ranging.LOCKED_RANGE:
-                            highUnlocked = !asdata.highEnd.locked && !asdata.highEnd.locked;
+                            highUnlocked = !asdata.lowEnd.locked && !asdata.highEnd.locked;
                             break;
                         case Ranging.EXPANDING_RANGE:
-                            lowUnlocked = !asdata.highEnd.locked && !asdata.highEnd.locked;
+                            lowUnlocked = !asdata.lowEnd.locked && !asdata.highEnd.locked;
                             break;
                     }
 
