@@ -104,6 +104,10 @@ namespace GaltaVan.UI.Plots
 				HybridGraphics maskHGraphics = new HybridGraphics(backGraphics, GraphicsType.Gdi);
 				maskHGraphics.FillRectangle(GaltaVan.Drawing.HybridBrushes.White, 0, 0, width, height);
 				backHGraphics.FillRectangle(GaltaVan.Drawing.HybridBrushes.White, 0, 0, width, height);
+				// Parts draw in control coordinates; the bitmap starts at the graph bounds' corner.
+				System.Drawing.Drawing2D.Matrix m = new System.Drawing.Drawing2D.Matrix();
+				m.Translate(-(int)plotBounds.Left, -(int)plotBounds.Top);
+				backHGraphics.Transform = maskHGraphics.Transform = m;
 				for (int i=0; i < selectedPlotParts.Length; ++i)
 				{
 					if (selectedPlotParts[i] != null)
@@ -176,7 +180,7 @@ namespace GaltaVan.UI.Plots
 			Gdi.SetTextColor(destGraphicsDc, Gdi.RGB(Color.Black));
 			IntPtr dest = selectionBitmap.GetHdc();
 			RectangleF plotBounds = plotContainer.getPlot().GraphBounds;
-			Gdi.BitBlt(destGraphicsDc, (int)plotBounds.Left, (int)plotBounds.Top, (int)plotBounds.Width, (int)plotBounds.Height, dest, (int)plotBounds.Left, (int)plotBounds.Top, SrcInvert);
+			Gdi.BitBlt(destGraphicsDc, (int)plotBounds.Left, (int)plotBounds.Top, (int)plotBounds.Width, (int)plotBounds.Height, dest, 0, 0, SrcInvert);
 			selectionBitmap.ReleaseHdc(dest);
 			destGraphics.ReleaseHdc(destGraphicsDc);
 		}
@@ -185,6 +189,8 @@ namespace GaltaVan.UI.Plots
 		{
 			if (hoverSelectionInvalid)
 			{
+				if (hoverSelectionBitmap != null)
+					hoverSelectionBitmap.Dispose();
 				hoverSelectionBitmap = createSelectionBitmap((PlotPart[])currentHoverSelection.ToArray(typeof(PlotPart)));
 				hoverSelectionInvalid = false;
 			}
@@ -200,6 +206,8 @@ namespace GaltaVan.UI.Plots
 		{
 			if (standardSelectionInvalid)
 			{
+				if (standardSelectionBitmap != null)
+					standardSelectionBitmap.Dispose();
 				standardSelectionBitmap = createSelectionBitmap((PlotPart[])currentStandardSelection.ToArray(typeof(PlotPart)));
 				standardSelectionInvalid = false;
 			}
