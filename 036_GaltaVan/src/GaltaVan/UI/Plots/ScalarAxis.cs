@@ -966,8 +966,8 @@ namespace GaltaVan.UI.Plots
                 maxTextSize.Width = Math.Max(maxTextSize.Width,axisLineSizes[axisLine].lowTextSize.Width);
                 maxTextSize.Height = Math.Max(maxTextSize.Height, axisLineSizes[axisLine].lowTextSize.Height);
 
-                maxOppTextSize.Width = Math.Max(maxOppTextSize.Width, axisLineSizes[axisLine].lowTextSize.Width);
-                maxOppTextSize.Height = Math.Max(maxOppTextSize.Height, axisLineSizes[axisLine].lowTextSize.Height);
+                maxOppTextSize.Width = Math.Max(maxOppTextSize.Width, axisLineSizes[axisLine].highTextSize.Width);
+                maxOppTextSize.Height = Math.Max(maxOppTextSize.Height, axisLineSizes[axisLine].highTextSize.Height);
             }
             float thickness = axisLinePen.GetWidth(Plot.GraphicsScale);
             if (AxisType == AxisType.X) {
@@ -2105,11 +2105,10 @@ namespace GaltaVan.UI.Plots
                             }
                             if (!autoScaleData.highEnd.locked) {
                                 if (!useMargins || linearLastPoint > lowLimit) {
-                                    // This branch scales the padding by rangeLength, which is in
-                                    // axis units, while the other branches use spaceLength in
-                                    // function units. The two are the same only on a linear axis.
+                                    // Like the other branches, this one scales the padding by
+                                    // spaceLength in function units.
                                     newFromToSpace.To = linearLastPoint
-                                            + (rangeLength * autoScaleData.highEnd.minHysteresis);
+                                            + (spaceLength * autoScaleData.highEnd.minHysteresis);
                                     shouldSetRange = true;
                                 }
                                 else if (linearLastPoint < lowMaxLimit) {
