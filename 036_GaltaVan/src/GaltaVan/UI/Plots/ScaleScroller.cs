@@ -806,15 +806,18 @@ namespace GaltaVan.UI.Plots {
 				DrawArrow(g, r, ArrowDirection.Down, m_pressedPart == ScrollerPart.HighArrow);
 
 				// Draw resize arrows
-				if (m_scrollerPositions.m_lowResizeArrowStart != m_scrollerPositions.m_lowResizeArrowEnd && m_scrollerPositions.m_highResizeArrowStart != m_scrollerPositions.m_highResizeArrowEnd) {
+				if (m_scrollerPositions.m_lowResizeArrowStart != m_scrollerPositions.m_lowResizeArrowEnd) {
 					r.Y = m_scrollerPositions.m_lowResizeArrowStart;
 					r.Height = m_scrollerPositions.m_lowResizeArrowEnd - r.Y;
 					DrawArrow(g, r, ArrowDirection.Up, false);
-					r.Y = m_scrollerPositions.m_highResizeArrowStart;
-					DrawArrow(g, r, ArrowDirection.Down, false);
 					int y = (m_scrollerPositions.m_lowResizeArrowStart + CalcArrowBack(arrowHeight) + m_scrollerPositions.m_lowResizeArrowEnd) / 2 - GetStripeSize(2) / 2;
 					DrawStripes(g, clientRect.X + borderWidth + 1, y, clientRect.Width - 2 * borderWidth - 2, 2);
-					y = (m_scrollerPositions.m_highResizeArrowStart + m_scrollerPositions.m_highResizeArrowEnd - CalcArrowBack(arrowHeight)) / 2 - GetStripeSize(2) / 2;
+				}
+				if (m_scrollerPositions.m_highResizeArrowStart != m_scrollerPositions.m_highResizeArrowEnd) {
+					r.Y = m_scrollerPositions.m_highResizeArrowStart;
+					r.Height = m_scrollerPositions.m_highResizeArrowEnd - r.Y;
+					DrawArrow(g, r, ArrowDirection.Down, false);
+					int y = (m_scrollerPositions.m_highResizeArrowStart + m_scrollerPositions.m_highResizeArrowEnd - CalcArrowBack(arrowHeight)) / 2 - GetStripeSize(2) / 2;
 					DrawStripes(g, clientRect.X + borderWidth + 1, y, clientRect.Width - 2 * borderWidth - 2, 2);
 				}
 			}
