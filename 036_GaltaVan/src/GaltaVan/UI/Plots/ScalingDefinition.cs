@@ -22,9 +22,9 @@ namespace GaltaVan.UI.Plots
 
         public override int GetHashCode()
         {
-            // This keeps reference hashing while Equals is value-based. Equal definitions can
-            // therefore hash differently, which breaks hash-based lookups.
-            return base.GetHashCode();
+            // Equal definitions always share the same runtime type, so hashing on the type keeps
+            // hash-based lookups consistent with Equals.
+            return GetType().GetHashCode();
         }
 	}
 
