@@ -170,15 +170,21 @@ namespace Plots
 
 		/// <summary>
 		/// A slot without its own scale falls back to the default. Null means the two slots use
-		/// different scales, and the series then has no common X scale.
+		/// different scales, and the series then has no common X scale. A slot left with no scale
+		/// takes the other slot's.
 		/// </summary>
 		private global::AxisScale2 GetXScale()
 		{
 			global::AxisScale2 first = this.xScales[0] != null ? this.xScales[0] : this.defaultXScale;
 			global::AxisScale2 second = this.xScales[1] != null ? this.xScales[1] : this.defaultXScale;
-			if (object.Equals(first, second))
+			if (second == null || object.Equals(first, second))
 			{
 				return first;
+			}
+
+			if (first == null)
+			{
+				return second;
 			}
 
 			return null;
@@ -188,9 +194,14 @@ namespace Plots
 		{
 			global::AxisScale2 first = this.yScales[0] != null ? this.yScales[0] : this.defaultYScale;
 			global::AxisScale2 second = this.yScales[1] != null ? this.yScales[1] : this.defaultYScale;
-			if (object.Equals(first, second))
+			if (second == null || object.Equals(first, second))
 			{
 				return first;
+			}
+
+			if (first == null)
+			{
+				return second;
 			}
 
 			return null;
