@@ -192,8 +192,8 @@ namespace Plots {
 
         public void Lock() {
             ++lockCount;
-            // The first Lock forces a full rescan. The final Unlock drops the index array so it is
-            // reallocated.
+            // The first Lock forces a full rescan. The final Unlock drops the index array and
+            // forces one too, so the array is reallocated and refilled.
             if (lockCount == 1) {
                 shapeChanged = true;
                 OnChanged(EventArgs.Empty);
@@ -204,6 +204,7 @@ namespace Plots {
             --lockCount;
             if (lockCount == 0) {
                 indices = null;
+                shapeChanged = true;
                 OnChanged(EventArgs.Empty);
             }
         }
