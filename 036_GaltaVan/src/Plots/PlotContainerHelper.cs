@@ -394,8 +394,8 @@ namespace Plots
 			set { SelectTool.SetEnabled(value); }
 		}
 
-		public bool IsXActive() { return !(xMode == PlotTool.Off); }
-		public bool IsYActive() { return !(yMode == PlotTool.Off); }
+		public bool IsXActive() { return !(xMode == PlotTool.Off || xMode == PlotTool.Fixed); }
+		public bool IsYActive() { return !(yMode == PlotTool.Off || yMode == PlotTool.Fixed); }
 		public void SetXMode(PlotTool v)
 		{
 			bool changed = false;
