@@ -129,8 +129,8 @@ namespace Plots {
         private AxisMode scale;
         private AxisKind owner;
         protected double TitleValue;
-        protected AxisRange HiRange;
-        protected AxisRange LoRange;
+        protected AxisRange HiRange = new AxisRange(AxisRange.P);
+        protected AxisRange LoRange = new AxisRange(AxisRange.P);
         protected long rangeTimestamp;
         private int layoutVersion;
         private RectangleF bounds;
