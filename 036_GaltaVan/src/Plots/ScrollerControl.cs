@@ -162,7 +162,8 @@ namespace Plots
  protected void DrawArrowButton(Graphics graphics,Rectangle bounds,int direction,bool pressed){bool isStandard;int arrowWidth=SystemInformation.HorizontalScrollBarArrowWidth;
  int barHeight=SystemInformation.HorizontalScrollBarHeight;int barWidth=SystemInformation.VerticalScrollBarWidth;int arrowHeight=SystemInformation.VerticalScrollBarArrowHeight;
  System.Drawing.Size border=SystemInformation.BorderSize;int borderWidth=border.Width;int borderHeight=border.Height;
- // System-sized buttons use the stock scroll button look. Other sizes fall back to a plain button.
+ // System-sized buttons use the stock scroll button look. Other sizes fall back to a plain button
+ // with a hand-drawn arrow.
  if(orientation==0){isStandard=arrowWidth==bounds.Width&&barHeight==bounds.Height;}else{
  isStandard=barWidth==bounds.Width&&arrowHeight==bounds.Height;}if(isStandard){ScrollButton button=ScrollButton.Up;int kind=direction;switch(kind){case 0:button=ScrollButton.Left;break;case 1:button=ScrollButton.Right;break;
  case 2:button=ScrollButton.Up;break;case 3:button=ScrollButton.Down;
@@ -182,6 +183,7 @@ namespace Plots
  half,points[0].Y);
  break;}if(pressed){for(int index=0;index<3;index++){
  points[index].X+=1;points[index].Y+=1;}}
+ graphics.FillPolygon(SystemBrushes.ControlText,points);
  bounds.Inflate(borderWidth,borderHeight);}
  protected void DrawTrack(Graphics graphics,Rectangle client){Rectangle thumb;thumb=new Rectangle();int center;int length;System.Drawing.Size border=
  SystemInformation.BorderSize;int borderWidth=border.Width;int borderHeight=border.Height;if(orientation==0){thumb.X=this.layout.ThumbStart;thumb.Y=client.Y;
@@ -222,10 +224,10 @@ namespace Plots
 
  GdiNative.h(hdc,oldBrush);graphics.ReleaseHdc(hdc);Rectangle button=new Rectangle(client.X,this.layout.ArrowStart,client.Width,this.layout.TrackStart-this.layout.ArrowStart);
  DrawArrowButton(graphics,button,2,this.hitPart==HitBeforeStart);button.Y=this.layout.TrackEnd;
- DrawArrowButton(graphics,button,3,this.hitPart==HitAfterEnd);if(this.layout.StartGrip!=this.layout.ThumbStart&&this.layout.ThumbEnd!=this.layout.EndGrip){button.Y=this.layout.StartGrip;
- button.Height=this.layout.ThumbStart-button.Y;DrawArrowButton(graphics,button,2,false);button.Y=this.layout.ThumbEnd;DrawArrowButton(graphics,button,3,false);int gripY=(this.layout.StartGrip+GetArrowInset(arrowHeight)+
- this.layout.ThumbStart)/2-GetGripSpacing(2)/2;DrawGripLines(graphics,client.X+borderWidth+1,gripY,client.Width-2*borderWidth-2,2);
- gripY=(this.layout.ThumbEnd+this.layout.EndGrip-GetArrowInset(arrowHeight))/2-GetGripSpacing(2)/2;DrawGripLines(graphics,client.X+borderWidth+1,gripY,client.Width-2*borderWidth-2,2);}}GdiNative.Us(brush);}
+ DrawArrowButton(graphics,button,3,this.hitPart==HitAfterEnd);if(this.layout.StartGrip!=this.layout.ThumbStart){button.Y=this.layout.StartGrip;
+ button.Height=this.layout.ThumbStart-button.Y;DrawArrowButton(graphics,button,2,false);int gripY=(this.layout.StartGrip+GetArrowInset(arrowHeight)+
+ this.layout.ThumbStart)/2-GetGripSpacing(2)/2;DrawGripLines(graphics,client.X+borderWidth+1,gripY,client.Width-2*borderWidth-2,2);}
+ if(this.layout.ThumbEnd!=this.layout.EndGrip){button.Y=this.layout.ThumbEnd;button.Height=this.layout.EndGrip-button.Y;DrawArrowButton(graphics,button,3,false);int gripY=(this.layout.ThumbEnd+this.layout.EndGrip-GetArrowInset(arrowHeight))/2-GetGripSpacing(2)/2;DrawGripLines(graphics,client.X+borderWidth+1,gripY,client.Width-2*borderWidth-2,2);}}GdiNative.Us(brush);}
  /// <summary>
  /// Subtracting dragOffset keeps the spot where the thumb or grip was grabbed under the pointer.
  /// </summary>
