@@ -183,6 +183,8 @@ public class WpfCleanupHelper
                 }
                 // Reset counter to track number of invocations of s_cleanupDelegate which need to complete on Dispatchers before we continue.
                 s_nPendingCleanups = dispatcherCopy.Length;
+                if (dispatcherCopy.Length == 0)
+                    s_cleanupFinishedEvent.Set();
 
                 // When operations complete on each Dispatcher, the last one to call `NotifyCleanupFinished` will set `s_cleanupFinishedEvent`.
                 for (int i = 0; i < dispatcherCopy.Length; ++i)
