@@ -503,7 +503,7 @@ namespace GaltaVan.UI.Plots
 
             Bounds autoscaleBounds = scaler.MinMaxOnScreen;
 
-            if (autoscaleBounds == null)
+            if (autoscaleBounds == null || !autoscaleBounds.isValid)
                 return;
 
             double minOld = autoscaleBounds.min;
