@@ -61,7 +61,7 @@ namespace App.Plots {
 		private void FitTickGrid( LinearCurve i ) {
 			if ( this.fo(  ) == ScaleMode.S ) {
 				DoubleRange w = this.U;
-				if ( i.I == null ) {
+				if ( i.I == null || !i.I.g ) {
 					return;
 				}
 				double z = i.I.p;
