@@ -39,7 +39,7 @@ namespace App.Forking {
 
                 //We start with n=0 and raise or lower it.
                 int n = 0;
-                if ((object) m.e == null)
+                if ((object) m.e == null || !m.e.A)
                     return;
                 double min = m.e.k;
                 double max = m.e.Q;
