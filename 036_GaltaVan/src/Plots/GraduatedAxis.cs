@@ -395,7 +395,7 @@ namespace Plots {
         private void AlignTicks(AxisBlock bt) {
             if (this.GetStandardAutoScale() == PlotTool.V) {
                 var p = bt.p;
-                if (p == null) {
+                if (p == null || !p.k) {
                     return;
                 }
                 double P = p.L;
