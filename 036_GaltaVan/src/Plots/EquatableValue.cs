@@ -19,9 +19,9 @@ namespace Plots
 
 		public override int GetHashCode()
 		{
-			// The hash stays reference-based. Subclasses that override value equality must also
-			// override GetHashCode for use as hash keys.
-			return base.GetHashCode();
+			// Equal values always share the same runtime type, so hashing on the type keeps
+			// hash-based lookups consistent with Equals.
+			return GetType().GetHashCode();
 		}
 
 		protected EquatableValue()
