@@ -798,13 +798,18 @@ namespace GaltaVan.UI.Plots
 	
 		public void setPlotDataArray(PlotDataArray plotDataArray) 
 		{
+			if ( plotDataArray != null )
+				plotDataArray.AddReference();
+			if ( this.plotDataArray != null )
+				this.plotDataArray.RemoveReference();
+
 			this.plotDataArray = plotDataArray;
 			nData = 0;
 			
-			// Set to 0, not -1, so an array that reports no changes or appends since creation will
-			// not trigger a rebuild.
-			nDataChanges = 0;
-			nDataAppends = 0;
+			// Set to -1 so the next Update rebuilds from the new array even when its counters
+			// are still 0.
+			nDataChanges = -1;
+			nDataAppends = -1;
 			
 			getPlotDataIndices();
 		}
@@ -845,7 +850,7 @@ namespace GaltaVan.UI.Plots
 
 		public void setTextColor(Color textColor) 
 		{
-			if ( textBrush != null )
+			if ( textBrush != null && textBrush != HybridBrushes.Cyan )
 				textBrush.Dispose();
 			
 			textBrush = new HybridSolidBrush(textColor);
