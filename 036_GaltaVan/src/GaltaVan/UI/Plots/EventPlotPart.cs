@@ -613,32 +613,32 @@ namespace GaltaVan.UI.Plots
 					strSize.Height = rotStrSize.Height;
 				}
 
-				switch ( horizontalAlignment ) 
+				switch ( verticalAlignment ) 
 				{
 					case StringAlignment.Near:
-						if (verticalAlignment == StringAlignment.Center) 
+						if (horizontalAlignment == StringAlignment.Center) 
 						{
 							filledGraphics.FillRectangle(HybridBrushes.White, (float) (screenPos - 2), (float) innerRect.Bottom, 5, (float) (plotPartRect.Bottom - innerRect.Bottom));
 							filledGraphics.FillRectangle(HybridBrushes.White, (float) (screenPos - 2), (float) plotPartRect.Top, 5, (float) (innerRect.Bottom - strSize.Height - plotPartRect.Top));
 						}
 						break;
 					case StringAlignment.Center:
-						if (verticalAlignment == StringAlignment.Center) 
+						if (horizontalAlignment == StringAlignment.Center) 
 						{
-							filledGraphics.FillRectangle(HybridBrushes.White, screenPos, plotPartRect.Bottom, screenPos, (float) ((innerRect.Bottom + innerRect.Top + strSize.Height) / 2));
-							filledGraphics.FillRectangle(HybridBrushes.White, screenPos, (float) ((innerRect.Bottom + innerRect.Top - strSize.Height) / 2), screenPos, plotPartRect.Top);
+							filledGraphics.FillRectangle(HybridBrushes.White, (float) (screenPos - 2), (float) ((innerRect.Bottom + innerRect.Top + strSize.Height) / 2), 5, (float) (plotPartRect.Bottom - (innerRect.Bottom + innerRect.Top + strSize.Height) / 2));
+							filledGraphics.FillRectangle(HybridBrushes.White, (float) (screenPos - 2), (float) plotPartRect.Top, 5, (float) ((innerRect.Bottom + innerRect.Top - strSize.Height) / 2 - plotPartRect.Top));
 						}
 						break;
 					case StringAlignment.Far:
-						if (verticalAlignment == StringAlignment.Center) 
+						if (horizontalAlignment == StringAlignment.Center) 
 						{
-							filledGraphics.FillRectangle(HybridBrushes.White, (float) (screenPos - 2), plotPartRect.Top, (float) (screenPos + 2), (float) (innerRect.Top + strSize.Height));
-							filledGraphics.FillRectangle(HybridBrushes.White, (float) (screenPos - 2), (float) (innerRect.Top + strSize.Height), (float) (screenPos + 2), plotPartRect.Bottom);
+							filledGraphics.FillRectangle(HybridBrushes.White, (float) (screenPos - 2), plotPartRect.Top, 5, (float) (innerRect.Top - plotPartRect.Top));
+							filledGraphics.FillRectangle(HybridBrushes.White, (float) (screenPos - 2), (float) (innerRect.Top + strSize.Height), 5, (float) (plotPartRect.Bottom - innerRect.Top - strSize.Height));
 						}
 						break;
 				}
 
-				if (verticalAlignment != StringAlignment.Center) 
+				if (horizontalAlignment != StringAlignment.Center) 
 				{
 					filledGraphics.DrawLine(eventLinePen, (float) (screenPos - 2), (float) plotPartRect.Top, (float) (screenPos + 2), (float) plotPartRect.Bottom);
 				}
