@@ -391,10 +391,16 @@ namespace App.Plots {
 		}
 
 		public void SetData( PlotDataArray g ) {
+			if ( g != null ) {
+				g.fQ( );
+			}
+			if ( this.A != null ) {
+				this.A.fd( );
+			}
 			A = g;
 			m = 0;
-			E = 0;
-			dx = 0;
+			E = -1;
+			dx = -1;
 			ResolveColumns( );
 		}
 
@@ -434,7 +440,7 @@ namespace App.Plots {
 		}
 
 		public void SetTextColor( Color g ) {
-			if ( this.R != null ) {
+			if ( this.R != null && this.R != RenderDefaults.mf( ) ) {
 				R.Dispose( );
 			}
 			R = new ColorBrush( g);
