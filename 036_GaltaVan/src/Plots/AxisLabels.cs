@@ -771,7 +771,7 @@ namespace Plots
 		}
         public void SetFillColor( Color color )
         {
-            if (fillStyle != null)
+            if (fillStyle != null && fillStyle != Defaults.GetDefaultFill())
             {
                 fillStyle.Dispose();
             }
