@@ -155,18 +155,23 @@ namespace GaltaVan.UI.Plots
 		}
 
         /// <summary>
-        /// Each curve slot falls back to the default scaler. Returns null when the two curves
-        /// resolve to different scalers, because a single shared scale is needed to fill between
-        /// them.
+        /// Each curve slot falls back to the default scaler, and a slot left with no scaler at all
+        /// takes the other slot's. Returns null when the two curves resolve to different scalers,
+        /// because a single shared scale is needed to fill between them.
         /// </summary>
         private ScalarAxisScaler GetXAxisScaler()
         {
             ScalarAxisScaler s1 = this.xAxisScalers[0] != null ? this.xAxisScalers[0] : this.defXAxisScaler;
             ScalarAxisScaler s2 = this.xAxisScalers[1] != null ? this.xAxisScalers[1] : this.defXAxisScaler;
 
-            if (object.Equals(s1, s2))
+            if (s2 == null || object.Equals(s1, s2))
             {
                 return s1;
+            }
+
+            if (s1 == null)
+            {
+                return s2;
             }
 
             return null;
@@ -177,9 +182,14 @@ namespace GaltaVan.UI.Plots
             ScalarAxisScaler s1 = this.yAxisScalers[0] != null ? this.yAxisScalers[0] : this.defYAxisScaler;
             ScalarAxisScaler s2 = this.yAxisScalers[1] != null ? this.yAxisScalers[1] : this.defYAxisScaler;
 
-            if (object.Equals(s1, s2))
+            if (s2 == null || object.Equals(s1, s2))
             {
                 return s1;
+            }
+
+            if (s1 == null)
+            {
+                return s2;
             }
 
             return null;
