@@ -770,10 +770,10 @@ namespace Plots
                             endFixed = !limits.End.IsAuto;
                             break;
                         case 2:
-                            endFixed = !limits.End.IsAuto && !limits.End.IsAuto;
+                            endFixed = !limits.Start.IsAuto && !limits.End.IsAuto;
                             break;
                         case 1:
-                            startFixed = !limits.End.IsAuto && !limits.End.IsAuto;
+                            startFixed = !limits.Start.IsAuto && !limits.End.IsAuto;
                             break;
                         case 3:
                             startFixed = !limits.Start.IsAuto;
