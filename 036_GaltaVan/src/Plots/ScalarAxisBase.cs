@@ -1879,9 +1879,9 @@ namespace Plots {
                             {
                                 if (!incremental || anchor > highLimit)
                                 {
-                                    // Unlike the other margins this one uses RangeHead, the length
-                                    // of the last range set, not the current length.
-                                    target.R(anchor + (RangeHead * this.AutoScaleSettings.End.MaxX));
+                                    // Like the other margins this one uses span, the current
+                                    // length in scaled units.
+                                    target.R(anchor + (span * this.AutoScaleSettings.End.MaxX));
                                     rescale = true;
                                 }
                                 else if (anchor < highMinimum)
