@@ -607,10 +607,11 @@ namespace GaltaVan.UI.Plots{
 			}
 
             private void Expand(){
-                double[] t=new double[minY.Length*2];
-                double[] b=new double[maxY.Length*2];
-                Array.Copy(minY,0,t,0,nEntries-1);
-                Array.Copy(maxY,0,b,0,nEntries-1);
+                int size=Math.Max(minY.Length*2,nEntries);
+                double[] t=new double[size];
+                double[] b=new double[size];
+                Array.Copy(minY,0,t,0,Math.Min(minY.Length,nEntries-1));
+                Array.Copy(maxY,0,b,0,Math.Min(maxY.Length,nEntries-1));
                 minY=t;
                 maxY=b;
             }
@@ -2007,9 +2008,9 @@ namespace GaltaVan.UI.Plots{
 
                 // Step size is one device unit of screen width, expressed in plot units, so the
                 // function is sampled once per device pixel.
-                double oneUnitOnWindowInPlotCoords=
+                double oneUnitOnWindowInPlotCoords=Math.Abs(
                     xAxisScaler.ScreenToPlot(plot.DeviceUnitSize)-
-                    xAxisScaler.ScreenToPlot(0.0);
+                    xAxisScaler.ScreenToPlot(0.0));
                 for(; range_count<ivs.Length; range_count++){
                     SimpleFunction.Interval iv=ivs[range_count];
                     
