@@ -689,7 +689,7 @@ namespace Plots
 					{
 						x1 = xCut;
 						y1 = clipMaxY;
-						firstInside = false;
+						lastInside = false;
 					}
 				}
 			}
@@ -921,7 +921,7 @@ namespace Plots
 					{
 						x1 = xCut;
 						y1 = clipMaxY;
-						firstInside = false;
+						lastInside = false;
 					}
 				}
 			}
