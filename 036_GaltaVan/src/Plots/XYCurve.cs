@@ -745,7 +745,7 @@ namespace Plots
                     float ex = (float)xScale.ToPixel(endCornerX);
                     float ey = (float)yScale.ToPixel(endCornerY);
                     sink.AddSegment(cx, cy, ex, ey, false, false);
-                    sink.AddSegment(ex, ey, ex, ey, false, endIsReal);
+                    sink.AddSegment(ex, ey, px2, py2, false, endIsReal);
                     return;
                 }
 
@@ -1639,7 +1639,10 @@ namespace Plots
                     return;
 
                 // Data width of Plot.Scale pixels. A zero or negative step would never advance x.
-                double step = xScale.FromPixel(Plot.Scale) - xScale.FromPixel(0d);
+                double step = Math.Abs(xScale.FromPixel(Plot.Scale) - xScale.FromPixel(0d));
+
+                if ( !( step > 0d ) )
+                    return;
 
                 for ( ; index < pieces.Length; index++ )
                 {
