@@ -1252,9 +1252,9 @@ namespace GaltaVan.UI.Plots{
 					float middleY2=(float)yAxisScaler.PlotToScreenDouble(horizontalLineEndY);
                     
 					sink.addLine(middleX,middleY,middleX2,middleY2,false,false);
-					// A zero-length line is added so that the end's symbol flag is recorded at the
-					// last point.
-					sink.addLine(middleX2,middleY2,middleX2,middleY2,false,endIsSource);
+					// The last line runs along the border from the crossing to the end point, which
+					// carries the end's symbol flag.
+					sink.addLine(middleX2,middleY2,windowEndX,windowEndY,false,endIsSource);
 				}else{
 					sink.addLine(middleX,middleY,windowEndX,windowEndY,false,endIsSource);
 				}
