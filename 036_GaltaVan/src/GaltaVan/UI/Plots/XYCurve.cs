@@ -1416,7 +1416,7 @@ namespace GaltaVan.UI.Plots{
 						}else{
 							endX=newX;
 							endY=yMax;
-                            startIsSource=false;
+                            endIsSource=false;
 						}
 					}
 				}
