@@ -1442,7 +1442,7 @@ namespace App.Forking
                 if (index < 0 || index >= curveSegments.Length)
                     return;
 
-                double step = xAxis.QR(av.j) - xAxis.QR(0d);
+                double step = Math.Abs(xAxis.QR(av.j) - xAxis.QR(0d));
                 for (; index < curveSegments.Length; index++)
                 {
                     CurveData.CurveSegment segment = curveSegments[index];
