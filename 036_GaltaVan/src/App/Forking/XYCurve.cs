@@ -743,8 +743,8 @@ namespace App.Forking
 
             // With clamp on, a clipped end produces a two- or three-part path: from the pinned end
             // along the Y limit to the crossing point, then on to the other end. When both ends
-            // are pinned, the middle part is the run along the limit and the last call is a
-            // zero-length step that carries valid2.
+            // are pinned, the middle part runs between the two crossings and the last part runs
+            // along the limit to the pinned end, carrying valid2.
             if (clipped1)
             {
                 float cx1 = (float)xAxis.Qs(clipX1);
@@ -755,7 +755,7 @@ namespace App.Forking
                     float cx2 = (float)xAxis.Qs(clipX2);
                     float cy2 = (float)yAxis.Qs(clipY2);
                     sink.AddSegment(cx1, cy1, cx2, cy2, false, false);
-                    sink.AddSegment(cx2, cy2, cx2, cy2, false, valid2);
+                    sink.AddSegment(cx2, cy2, px2, py2, false, valid2);
                     return;
                 }
                 sink.AddSegment(cx1, cy1, px2, py2, false, valid2);
