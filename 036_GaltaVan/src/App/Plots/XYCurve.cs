@@ -2120,7 +2120,7 @@ namespace App.Plots
 				}
 				// Step in world units for one sampling interval of Owner.t pixels, found from the
 				// X axis mapping at 0 and at Owner.t.
-				double step=XAxisField.Jy(Owner.t)-XAxisField.Jy(0.0);
+				double step=Math.Abs(XAxisField.Jy(Owner.t)-XAxisField.Jy(0.0));
 				for(;index<parts.Length;index++)
 				{
 					M.PlotDataSource.irA part=parts[index];
