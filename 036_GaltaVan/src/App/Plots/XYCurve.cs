@@ -1309,7 +1309,7 @@ namespace App.Plots
 					float endScreenX=(float) XAxisField.JH(breakEndX);
 					float endScreenY=(float) YAxisField.JH(breakEndY);
 					builder.AddSegmentPoints(breakScreenX,breakScreenY,endScreenX,endScreenY,false,false);
-					builder.AddSegmentPoints(endScreenX,endScreenY,endScreenX,endScreenY,false,endVisible);
+					builder.AddSegmentPoints(endScreenX,endScreenY,screenX2,screenY2,false,endVisible);
 				}
 				else
 				{
