@@ -1265,7 +1265,7 @@ namespace App.Plots
 						{
 							x2=crossingMax;
 							y2=MaxY;
-							startVisible=false;
+							endVisible=false;
 						}
 					}
 				}
