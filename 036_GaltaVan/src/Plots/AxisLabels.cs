@@ -535,34 +535,34 @@ namespace Plots
 					size.Height = rotatedSizeExtent.Height;
 				}
 
-                switch ( tickAlignment ) 
+                switch ( labelAlignment ) 
                 {
 				    case StringAlignment.Near:
-				        if ( labelAlignment == StringAlignment.Center )
+				        if ( tickAlignment == StringAlignment.Center )
                         {
  					        target.FillRectangle(Defaults.GetBackgroundFill(), position - 2f, content.Bottom, 5f, area.Bottom - content.Bottom);
  					        target.FillRectangle(Defaults.GetBackgroundFill(), position - 2f, area.Top, 5f, content.Bottom - size.Height - area.Top);
 				        }
 				        break;
 				    case StringAlignment.Center:
-				        if ( labelAlignment == StringAlignment.Center )
+				        if ( tickAlignment == StringAlignment.Center )
                         {
-					        target.FillRectangle(Defaults.GetBackgroundFill(), position, area.Bottom, position, ( content.Bottom + content.Top + size.Height ) / 2f);
-					        target.FillRectangle(Defaults.GetBackgroundFill(), position, ( content.Bottom + content.Top - size.Height ) / 2f, position, area.Top);
+					        target.FillRectangle(Defaults.GetBackgroundFill(), position - 2f, ( content.Bottom + content.Top + size.Height ) / 2f, 5f, area.Bottom - ( content.Bottom + content.Top + size.Height ) / 2f);
+					        target.FillRectangle(Defaults.GetBackgroundFill(), position - 2f, area.Top, 5f, ( content.Bottom + content.Top - size.Height ) / 2f - area.Top);
 				        }
 				        break;
 				    case StringAlignment.Far:
-				        if ( labelAlignment == StringAlignment.Center )
+				        if ( tickAlignment == StringAlignment.Center )
                         {
-					        target.FillRectangle(Defaults.GetBackgroundFill(), position - 2f, area.Top, position + 2f, content.Top + size.Height);
-					        target.FillRectangle(Defaults.GetBackgroundFill(), position - 2f, content.Top + size.Height, position + 2f, area.Bottom);
+					        target.FillRectangle(Defaults.GetBackgroundFill(), position - 2f, area.Top, 5f, content.Top - area.Top);
+					        target.FillRectangle(Defaults.GetBackgroundFill(), position - 2f, content.Top + size.Height, 5f, area.Bottom - content.Top - size.Height);
 				        }
 				        break;
 				}
 
-				if ( labelAlignment != StringAlignment.Center )
+				if ( tickAlignment != StringAlignment.Center )
                 {
-                    target.DrawRectangle(this.lineStyle, position - 2f, area.Top, position + 2f, area.Bottom);
+                    target.DrawRectangle(this.lineStyle, position - 2f, area.Top, 4f, area.Bottom - area.Top);
 				}
 			}
 		}
@@ -720,15 +720,23 @@ namespace Plots
 			}
 		}
         /// <summary>
-        /// Resets the counts and versions to 0 so the next GetBounds rescans the new source from
-        /// the start.
+        /// Resets the count to 0 and the versions to -1 so the next GetBounds rescans the new
+        /// source from the start.
         /// </summary>
         public void SetData( DataSourceBase source )
         {
+			if ( Data != null )
+			{
+				Data.Unlock();
+			}
 			Data = source;
+			if ( source != null )
+			{
+				source.Lock();
+			}
             ItemCount = 0;
-            CachedStart = 0;
-            CachedEnd = 0;
+            CachedStart = -1;
+            CachedEnd = -1;
 			InitColumns();
 		}
         public DataSourceBase GetData()
