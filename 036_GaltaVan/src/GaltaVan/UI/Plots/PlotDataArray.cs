@@ -231,6 +231,7 @@ namespace GaltaVan.UI.Plots
       if(nReferences==0)
       {
         indices=null;
+        dataChanged=true;
         OnActiveChanged(EventArgs.Empty);
       }              
     }
