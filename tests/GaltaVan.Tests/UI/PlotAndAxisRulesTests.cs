@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Text;
+using System.Threading.Tasks;
 using GaltaVan.Drawing;
 using GaltaVan.UI.Plots;
 using GaltaVan.Util;
+using GaltaVan.Util.StdMath.Function;
 using Xunit;
 
 namespace GaltaVan.Tests.UI
@@ -21,6 +24,17 @@ namespace GaltaVan.Tests.UI
 			Assert.Equal(10, ScalarAxis.CalcTickDistanceIndex(7, index), 9);
 			Assert.Equal(200, ScalarAxis.CalcTickDistanceIndex(150, index), 9);
 			Assert.Equal(2, ScalarAxis.CalcTickDistanceIndex(2, index), 9);
+		}
+
+		// Scaling definitions that are equal must find each other as keys, or axes that should
+		// share a scaler do not.
+		[Fact]
+		public void EqualScalingDefinitionsFindEachOtherAsKeys()
+		{
+			var definitions = new HashSet<ScalingDefinition> { new LinearScalingDefinition(), new LogScalingDefinition(10) };
+			Assert.Contains(new LinearScalingDefinition(), definitions);
+			Assert.Contains(new LogScalingDefinition(10), definitions);
+			Assert.DoesNotContain(new LogScalingDefinition(2), definitions);
 		}
 
 		[Fact]
@@ -142,10 +156,65 @@ namespace GaltaVan.Tests.UI
 			data.Unlock();
 		}
 
+		// An area part whose two curves end on different scalers: there is no common scale to fill
+		// between them, so it builds no fill and draws none, and neither step throws.
+		[Fact]
+		public void CurvesOnDifferentScalersBuildAndDrawNoFill()
+		{
+			var byDefault = new Scale();
+			var own = new Scale();
+			var plot = new Plot(CultureInfo.InvariantCulture);
+			var part = new AreaPlotPart(byDefault, byDefault);
+			part.SetCurve(own, own, new Values(1, 2), CurveType.Positive);
+			part.SetCurve(new Values(0, 0), CurveType.Negative);
+			plot.addPlotPart(part);
+
+			using (var bitmap = new Bitmap(10, 10))
+			using (var g = new HybridGraphics(Graphics.FromImage(bitmap), GraphicsType.GdiPlus, true))
+			{
+				plot.GraphicsScale = GraphicsScale.FromSource(g);
+				Assert.Equal(RectangleF.Empty, part.Update());
+				part.Draw(g, new RectangleF(0, 0, 10, 10));
+			}
+		}
+
+		sealed class Scale : ScalarAxisScaler
+		{
+			public Scale() : base(null) { }
+			public override int ScaleChangesCount { get { return 0; } }
+			public override double ScreenToPlot(double value) { return value; }
+			public override double PlotToScreenDouble(double value) { return value; }
+			public override Range GetRange() { return new Range(0, 10); }
+			public override bool Equals(ScalarAxisScaler other) { return ReferenceEquals(this, other); }
+		}
+
+		// The last part to let go of an array drops its list of valid points; a later lock, after an
+		// append or none, builds it again.
+		[Fact]
+		public void AnArrayLockedAgainAfterItsLastReferenceWentRebuildsItsValidPoints()
+		{
+			var data = new Values(1, 2);
+			data.AddReference();
+			data.Lock();
+			data.Unlock();
+			data.RemoveReference();
+			data.Append(3);
+			data.Lock();
+			Assert.Equal(3, data.getNumValidData());
+			Assert.Equal(2, data.getRealIndex(2));
+			data.Unlock();
+		}
+
 		sealed class Values : PlotDataArray
 		{
-			readonly double[] ys;
+			double[] ys;
 			public Values(params double[] ys) { this.ys = ys; }
+			public void Append(double y)
+			{
+				Array.Resize(ref ys, ys.Length + 1);
+				ys[ys.Length - 1] = y;
+				DataAppended();
+			}
 			public override int getNumData() { return ys.Length; }
 			public override bool getDataAt(int pos, PlotData plotData)
 			{
@@ -154,6 +223,39 @@ namespace GaltaVan.Tests.UI
 				return true;
 			}
 			public override PlotDataType[] getDataTypes() { return new[] { PlotDataType.X, PlotDataType.Y }; }
+		}
+
+		// A function curve drawn as polylines (here at a print scale) on an X axis that runs from
+		// right to left is still sampled from its low end to its high end, so Update ends.
+		[Fact]
+		public void AFunctionCurveOnAnInvertedXAxisIsBuiltAndUpdateEnds()
+		{
+			var plot = new Plot(CultureInfo.InvariantCulture);
+			plot.DeviceUnitSize = 2f;
+			var curve = new XYCurve(new Mirrored(), new Mirrored(), new Identity());
+			plot.addPlotPart(curve);
+
+			Task update = Task.Run(() => curve.Update());
+			Assert.True(update.Wait(TimeSpan.FromSeconds(20)), "Update did not end");
+		}
+
+		sealed class Identity : CompleteFunction
+		{
+			public Identity() : base(0, true, 100, true) { }
+			protected override double evaluateCompleteFunction(double x) { return x; }
+		}
+
+		// Screen 0..100 shows the values 100..0, as a scaler with a negative factor does. Its axis
+		// is made without running the constructor, which needs the native rich-text library; the
+		// curve only reads the axis's scroll offset.
+		sealed class Mirrored : ScalarAxisScaler
+		{
+			public Mirrored() : base((LinearAxis)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(LinearAxis))) { }
+			public override int ScaleChangesCount { get { return 0; } }
+			public override double ScreenToPlot(double value) { return 100 - value; }
+			public override double PlotToScreenDouble(double value) { return 100 - value; }
+			public override Range GetRange() { return new Range(100, 0); }
+			public override bool Equals(ScalarAxisScaler other) { return ReferenceEquals(this, other); }
 		}
 
 		sealed class FixedAxis : Axis
