@@ -78,20 +78,20 @@ namespace GaltaVan.Profiler.Memory
                 // Set of every instance already queued; each instance is visited at most once,
                 // which keeps the search finite on cyclic graphs and makes the first path found to
                 // a target a shortest one.
-                HashSet<TypeInstanceId> path = new HashSet<TypeInstanceId>();
-                // The queue is never dequeued from; entries stay in place so that RG.PosInQueue
+                HashSet<TypeInstanceId> queuedInstances = new HashSet<TypeInstanceId>();
+                // The queue is never dequeued from; entries stay in place so that QueueEntry.PosInQueue
                 // can walk back through the parents to rebuild a path.
-                List<RG> queue = new List<RG>();
+                List<QueueEntry> queue = new List<QueueEntry>();
                 List<TypeInstanceId> finalPath = new List<TypeInstanceId>(100);
 
                 int queuePos = 0;
-                path.Clear();
+                queuedInstances.Clear();
                 queue.Clear();
 
                 {
                     TypeInstanceId id = fromInstance;
-                    queue.Add(new RG(id, -1));
-                    path.Add(id);
+                    queue.Add(new QueueEntry(id, -1));
+                    queuedInstances.Add(id);
                 }
 
                 while (queuePos < queue.Count)
@@ -101,7 +101,7 @@ namespace GaltaVan.Profiler.Memory
                     this.OpInfo.CheckCancelled();
 
                     int currentId = queuePos;
-                    RG entry = queue[queuePos++];
+                    QueueEntry entry = queue[queuePos++];
 
                     TypeInstanceId instance = entry.Id;
 
@@ -137,12 +137,12 @@ namespace GaltaVan.Profiler.Memory
 
                             finalPath.Add(entry.Id);
 
-                            ReferencesPath<TypeInstanceId> path2 = this.CreateRootPath(finalPath);
+                            ReferencesPath<TypeInstanceId> foundPath = this.CreateRootPath(finalPath);
                             // Cleared before the yield so the list can be reused for the next
                             // target; CreateRootPath has already copied what it needs.
                             finalPath.Clear();
 
-                            yield return path2;
+                            yield return foundPath;
                             
                             continue;
                         }
@@ -158,11 +158,11 @@ namespace GaltaVan.Profiler.Memory
 
                             // HashSet.Add returns false for an instance already seen, which drops
                             // duplicates and cycles.
-                            if (path.Add(newRef))
+                            if (queuedInstances.Add(newRef))
                             {
                                 // Not previously checked, enque the reference for processing
 
-                                queue.Add(new RG(newRef, currentId));
+                                queue.Add(new QueueEntry(newRef, currentId));
                             }
                         }
                     }
@@ -179,12 +179,12 @@ namespace GaltaVan.Profiler.Memory
         /// <summary>
         /// Internal entry.
         /// </summary>
-        internal class RG
+        internal class QueueEntry
         {
             internal readonly TypeInstanceId Id;
             internal readonly int PosInQueue;
 
-            internal RG(TypeInstanceId id, int posInQueue)
+            internal QueueEntry(TypeInstanceId id, int posInQueue)
             {
                 this.Id = id;
                 this.PosInQueue = posInQueue;
@@ -207,8 +207,8 @@ namespace GaltaVan.Profiler.Memory
             try
             {
                 ProfiledProcess process = profilerData.Process;
-                HashSet<TypeInstanceId> path = new HashSet<TypeInstanceId>();
-                List<RG> queue = new List<RG>();
+                HashSet<TypeInstanceId> queuedInstances = new HashSet<TypeInstanceId>();
+                List<QueueEntry> queue = new List<QueueEntry>();
                 List<TypeInstanceId> finalPath = new List<TypeInstanceId>(100);
 
                 int queuePos = 0;
@@ -218,13 +218,13 @@ namespace GaltaVan.Profiler.Memory
                     // State is reset for every target, so each search is independent and the same
                     // root can be reported once per target.
                     queuePos = 0;
-                    path.Clear();
+                    queuedInstances.Clear();
                     queue.Clear();
 
                     {
                         TypeInstanceId id = firstTarget;
-                        queue.Add(new RG(id, -1));
-                        path.Add(id);
+                        queue.Add(new QueueEntry(id, -1));
+                        queuedInstances.Add(id);
                     }
 
                     while (queuePos < queue.Count)
@@ -232,7 +232,7 @@ namespace GaltaVan.Profiler.Memory
                         this.OpInfo.CheckCancelled();
 
                         int currentId = queuePos;
-                        RG entry = queue[queuePos++];
+                        QueueEntry entry = queue[queuePos++];
 
                         TypeInstanceId instance = entry.Id;
 
@@ -262,10 +262,10 @@ namespace GaltaVan.Profiler.Memory
 
                                 finalPath.Add(entry.Id);
 
-                                ReferencesPath<TypeInstanceId> path2 = this.CreateRootPath(finalPath);
+                                ReferencesPath<TypeInstanceId> foundPath = this.CreateRootPath(finalPath);
                                 finalPath.Clear();
 
-                                yield return path2;
+                                yield return foundPath;
 
                                 continue;
                             }
@@ -279,13 +279,13 @@ namespace GaltaVan.Profiler.Memory
                                         continue;
                                 }
 
-                                if (!path.Contains(newRef))
+                                if (!queuedInstances.Contains(newRef))
                                 {
-                                    path.Add(newRef);
+                                    queuedInstances.Add(newRef);
 
                                     // Not previously checked, enque the reference for processing
 
-                                    queue.Add(new RG(newRef, currentId));
+                                    queue.Add(new QueueEntry(newRef, currentId));
                                 }
                             }
                         }
