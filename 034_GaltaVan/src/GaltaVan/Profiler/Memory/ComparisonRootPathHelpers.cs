@@ -205,7 +205,7 @@ namespace GaltaVan.Profiler.Memory
                                 if (includeRoot)
                                 {
                                     queue.Add(new QueueItem(rootId.ToValue(), -1, -1));
-                                    visitedInstances.B(rootId.ToValue());
+                                    visitedInstances.Add(rootId.ToValue());
                                 }
                             }
                         }
@@ -336,9 +336,9 @@ namespace GaltaVan.Profiler.Memory
                                 // Marking instances when they are queued, not when they are
                                 // dequeued, keeps every instance in the queue only once. That
                                 // keeps the first path found, which is the shortest.
-                                if (!visitedInstances.Q(referencedId.ToValue()))
+                                if (!visitedInstances.Contains(referencedId.ToValue()))
                                 {
-                                    visitedInstances.B(referencedId.ToValue());
+                                    visitedInstances.Add(referencedId.ToValue());
                                     queue.Add(new QueueItem(referencedId.ToValue(), parentIndex, reference.Index));
                                 }
                             }

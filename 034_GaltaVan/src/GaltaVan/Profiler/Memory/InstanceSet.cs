@@ -6,8 +6,8 @@ namespace GaltaVan.Profiler.Memory
 {
     /// <summary>
     /// Set of instance ids of a snapshot, created by the comparison (CreateInstanceSet). The
-    /// short-named members are the raw-id forms used by the reference walkers: D and Q test,
-    /// M, B, K and wO add, P removes. Dispose empties the set.
+    /// internal Contains, Add and Remove take the raw ids used by the reference walkers.
+    /// Dispose empties the set.
     /// </summary>
     public class InstanceSet : ICollection<TypeInstanceId>, IDisposable
     {
@@ -40,7 +40,7 @@ namespace GaltaVan.Profiler.Memory
         /// </summary>
         public bool Add(TypeInstanceId instanceId)
         {
-            return this.M(instanceId.ToValue());
+            return this.Add(instanceId.ToValue());
         }
 
         void ICollection<TypeInstanceId>.Add(TypeInstanceId instanceId)
@@ -102,47 +102,17 @@ namespace GaltaVan.Profiler.Memory
             this.ids.Clear();
         }
 
-        internal bool D(uint instanceId)
+        internal bool Contains(uint instanceId)
         {
             return this.ids.Contains(instanceId);
         }
 
-        internal bool D(TypeInstanceId instanceId)
-        {
-            return this.Contains(instanceId);
-        }
-
-        internal bool Q(uint instanceId)
-        {
-            return this.ids.Contains(instanceId);
-        }
-
-        internal bool M(uint instanceId)
+        internal bool Add(uint instanceId)
         {
             return this.ids.Add(instanceId);
         }
 
-        internal bool M(TypeInstanceId instanceId)
-        {
-            return this.M(instanceId.ToValue());
-        }
-
-        internal bool B(uint instanceId)
-        {
-            return this.M(instanceId);
-        }
-
-        internal bool K(TypeInstanceId instanceId)
-        {
-            return this.Add(instanceId);
-        }
-
-        internal bool wO(TypeInstanceId instanceId)
-        {
-            return this.Add(instanceId);
-        }
-
-        internal bool P(uint instanceId)
+        internal bool Remove(uint instanceId)
         {
             return this.ids.Remove(instanceId);
         }
