@@ -259,7 +259,7 @@ namespace GaltaVan.Profiler.Memory
                                             structuredFields.Add(structuredField);
                                         }
                                         TypeRootPathEntry entry = entryPool.Get();
-                                        entry.E(runtimeType.ManagedType, new TypeInstanceId(parentValue), structuredFields, false);
+                                        entry.Set(runtimeType.ManagedType, new TypeInstanceId(parentValue), structuredFields, false);
                                         path.Add(entry);
                                         rootValue = parentValue;
                                     } while (item.ParentIndex != -1);
@@ -312,7 +312,7 @@ namespace GaltaVan.Profiler.Memory
                                 if (pathInfo != null)
                                 {
                                     bool isNew = instanceAccessor.IsNew;
-                                    pathInfo.E(instanceAccessor, isNew);
+                                    pathInfo.AddInstance(instanceAccessor, isNew);
                                     instanceCount++;
                                     if (isNew)
                                     {
@@ -515,7 +515,7 @@ namespace GaltaVan.Profiler.Memory
                     TypeRootPathEntry entry = entries[i];
                     if (entry != null)
                     {
-                        entry.W();
+                        entry.Reset();
                         this.freeEntries.Push(entry);
                     }
                 }
@@ -525,7 +525,7 @@ namespace GaltaVan.Profiler.Memory
             {
                 if (entry != null)
                 {
-                    entry.W();
+                    entry.Reset();
                 }
             }
         }

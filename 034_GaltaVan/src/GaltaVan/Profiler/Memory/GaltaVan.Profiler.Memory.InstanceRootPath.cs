@@ -36,7 +36,7 @@ namespace GaltaVan.Profiler.Memory
 				}
 
 				ManagedType managedType = primaryProcess.GetManagedType(instance.TypeId);
-				InlineValueCollection<StructuredField> references = entry.C;
+				InlineValueCollection<StructuredField> references = entry.StoredReferenceFields;
 				// Unless array indexes are requested, fields that differ only by index collapse
 				// into one, so paths through different slots of the same array become equal.
 				if (managedType.IsArray && (options & TypeRootPathOptions.IncludeArrayIndexes) == 0)

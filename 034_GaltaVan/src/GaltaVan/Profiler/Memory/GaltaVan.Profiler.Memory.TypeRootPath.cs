@@ -74,13 +74,13 @@ namespace GaltaVan.Profiler.Memory
 				if (sourceEntry is null)
 					continue;
 
-				sourceEntry.S(compareEntry);
+				sourceEntry.MergeInstances(compareEntry);
 
 				filteredFields.Clear();
 				int sourceIndex = 0, compareIndex = 0;
 				bool changed = false;
-				InlineValueCollection<StructuredField> sourceFields = sourceEntry.C;
-				InlineValueCollection<StructuredField> compareFields = compareEntry.C;
+				InlineValueCollection<StructuredField> sourceFields = sourceEntry.StoredReferenceFields;
+				InlineValueCollection<StructuredField> compareFields = compareEntry.StoredReferenceFields;
 
 				// Standard sorted merge. Equal fields are added once. For example, source [a, c]
 				// and compare [b, c] give [a, b, c].
@@ -127,7 +127,7 @@ namespace GaltaVan.Profiler.Memory
 					}
 
 					var filteredReferences = new InlineValueCollection<StructuredField>(filteredFields);
-					sourceEntry.C = filteredReferences;
+					sourceEntry.StoredReferenceFields = filteredReferences;
 				}
 
 				// Compare fields that were left out because of the cap, or an already truncated

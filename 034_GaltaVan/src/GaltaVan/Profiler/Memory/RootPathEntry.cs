@@ -23,7 +23,7 @@ namespace GaltaVan.Profiler.Memory
         internal RootPathEntry(T value, InlineValueCollection<StructuredField> referenceFields, bool referenceFieldsTruncated)
         {
             this.value = value;
-            this.C = referenceFields;
+            this.StoredReferenceFields = referenceFields;
             this.ReferenceFieldsTruncated = referenceFieldsTruncated;
         }
 
@@ -35,7 +35,7 @@ namespace GaltaVan.Profiler.Memory
 
         public IReadOnlyList<StructuredField> ReferenceFields
         {
-            get { return this.C.AsReadOnlyList(); }
+            get { return this.StoredReferenceFields.AsReadOnlyList(); }
         }
 
         public bool ReferenceFieldsTruncated { get; internal set; }
@@ -43,7 +43,7 @@ namespace GaltaVan.Profiler.Memory
         /// <summary>
         /// The reference fields as stored.
         /// </summary>
-        internal InlineValueCollection<StructuredField> C { get; set; }
+        internal InlineValueCollection<StructuredField> StoredReferenceFields { get; set; }
 
         /// <summary>
         /// Entries are equal when they hold the same value and, unless <paramref name="ignoreFields"/>
@@ -56,11 +56,11 @@ namespace GaltaVan.Profiler.Memory
             if (ignoreFields)
                 return true;
 
-            if (this.C.Count != other.C.Count || this.ReferenceFieldsTruncated != other.ReferenceFieldsTruncated)
+            if (this.StoredReferenceFields.Count != other.StoredReferenceFields.Count || this.ReferenceFieldsTruncated != other.ReferenceFieldsTruncated)
                 return false;
-            for (int i = 0; i < this.C.Count; i++)
+            for (int i = 0; i < this.StoredReferenceFields.Count; i++)
             {
-                if (!object.Equals(this.C[i], other.C[i]))
+                if (!object.Equals(this.StoredReferenceFields[i], other.StoredReferenceFields[i]))
                     return false;
             }
             return true;
@@ -69,7 +69,7 @@ namespace GaltaVan.Profiler.Memory
         public int GetHashCode(bool ignoreFields)
         {
             int hash = EqualityComparer<T>.Default.GetHashCode(this.value);
-            return ignoreFields ? hash : hash * 31 + this.C.Count;
+            return ignoreFields ? hash : hash * 31 + this.StoredReferenceFields.Count;
         }
     }
 }

@@ -7,7 +7,7 @@ namespace GaltaVan.Profiler.Memory
     /// <summary>
     /// One step of a type root path: the type, the fields through which it references the next
     /// step, and the instances of the type that stand at this step in the paths merged into it.
-    /// Entries are pooled by the root path retriever, so they can be set (E) and reset (W).
+    /// Entries are pooled by the root path retriever, so they can be set and reset.
     /// </summary>
     public class TypeRootPathEntry : RootPathEntry<ManagedType>
     {
@@ -33,11 +33,11 @@ namespace GaltaVan.Profiler.Memory
         /// Sets the entry to the type of an instance on a path, the fields of it that hold the
         /// next step, and that instance.
         /// </summary>
-        internal void E(ManagedType type, TypeInstanceId instanceId, InlineValueCollection<StructuredField> referenceFields, bool referenceFieldsTruncated)
+        internal void Set(ManagedType type, TypeInstanceId instanceId, InlineValueCollection<StructuredField> referenceFields, bool referenceFieldsTruncated)
         {
-            this.W();
+            this.Reset();
             this.Value = type;
-            this.C = referenceFields;
+            this.StoredReferenceFields = referenceFields;
             this.ReferenceFieldsTruncated = referenceFieldsTruncated;
             this.AddInstance(instanceId);
         }
@@ -45,7 +45,7 @@ namespace GaltaVan.Profiler.Memory
         /// <summary>
         /// Adds the instances of an equal entry of another path merged into this one.
         /// </summary>
-        internal void S(TypeRootPathEntry other)
+        internal void MergeInstances(TypeRootPathEntry other)
         {
             foreach (TypeInstanceId instanceId in other.instances)
             {
@@ -56,10 +56,10 @@ namespace GaltaVan.Profiler.Memory
         /// <summary>
         /// Resets the entry for reuse.
         /// </summary>
-        internal void W()
+        internal void Reset()
         {
             this.Value = null;
-            this.C = InlineValueCollection<StructuredField>.Empty;
+            this.StoredReferenceFields = InlineValueCollection<StructuredField>.Empty;
             this.ReferenceFieldsTruncated = false;
             this.instances.Clear();
             this.instanceSet.Clear();

@@ -50,7 +50,7 @@ namespace GaltaVan.Profiler.Memory
         /// <summary>
         /// Counts an instance whose shortest root path this is.
         /// </summary>
-        internal void E(TypeInstanceAccessor instance, bool isNew)
+        internal void AddInstance(TypeInstanceAccessor instance, bool isNew)
         {
             if (!this.instances.Add(instance.InstanceId))
             {
