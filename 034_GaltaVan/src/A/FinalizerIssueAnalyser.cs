@@ -232,7 +232,7 @@ namespace A
                         {
                             // The full count is passed even when the links are capped, so the
                             // total can exceed the number of links shown.
-                            this.Result.BH(extraIssueId, instanceId, null, directLinks, finalizable.Count, null);
+                            this.Result.AddInstanceIssue(extraIssueId, instanceId, null, directLinks, finalizable.Count, null);
                         }
                     }
                 }

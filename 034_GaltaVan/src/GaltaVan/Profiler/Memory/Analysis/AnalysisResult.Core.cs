@@ -89,7 +89,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// <summary>
         /// Ends a run: the issues added since the last notification are announced.
         /// </summary>
-        internal void DQ()
+        internal void OnAnalysisEnded()
         {
             this.OnProgress(this.comparison.EventInvoker);
         }
@@ -128,7 +128,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// </summary>
         internal bool AddInstanceIssue(AnalysisIssueId issueId, TypeInstanceId instanceId, params IssueLink[] links)
         {
-            return this.BH(issueId, instanceId, null, links, 0, null);
+            return this.AddInstanceIssue(issueId, instanceId, null, links, 0, null);
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// <summary>
         /// Adds an instance issue with its source, links, count and tag, as AddInstanceIssue does.
         /// </summary>
-        internal bool BH(AnalysisIssueId issueId, TypeInstanceId instanceId, CombinedIssueSource issueSource, IssueLink[] links, int count, object tag)
+        internal bool AddInstanceIssue(AnalysisIssueId issueId, TypeInstanceId instanceId, CombinedIssueSource issueSource, IssueLink[] links, int count, object tag)
         {
             TypeInstance instance = this.comparison.GetTypeInstance(instanceId);
             if (instance == null || (this.onlyNewIssues && !instance.IsNew))

@@ -18,7 +18,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// issueSource; its count is the number of links. False when the issue is ignored or not
         /// registered.
         /// </summary>
-        internal bool GJ(AnalysisIssueId issueId, CombinedIssueSource issueSource, object data, params IssueLink[] links)
+        internal bool AddSummaryIssue(AnalysisIssueId issueId, CombinedIssueSource issueSource, object data, params IssueLink[] links)
         {
             AnalysisIssue issue = AnalysisIssueManager.GetIssue(issueId);
             if (issue == null)
@@ -41,7 +41,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// </summary>
         internal bool AddGeneralIssue(AnalysisIssueId issueId, object data, params IssueLink[] links)
         {
-            return this.GJ(issueId, CombinedIssueSource.Empty, data, links);
+            return this.AddSummaryIssue(issueId, CombinedIssueSource.Empty, data, links);
         }
     }
 }

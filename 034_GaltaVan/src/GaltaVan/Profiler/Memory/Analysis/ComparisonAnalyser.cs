@@ -337,7 +337,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     // Runs on success, failure and cancellation alike, so analysers are disposed
                     // even when the run stops early.
                     if(this._results != null)
-                        this._results.DQ();
+                        this._results.OnAnalysisEnded();
 
                     if(this._analysers != null)
                     {

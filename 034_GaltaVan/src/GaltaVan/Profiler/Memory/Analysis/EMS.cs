@@ -640,7 +640,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     this.refWalker.WalkReferences(value, true, new ReferenceWalkerCallback(soCallback.CallbackValue));
                 }
 
-                this.Result.BH(
+                this.Result.AddInstanceIssue(
                     InstanceIssueIds.SessionState,
                     instance,
                     null,

@@ -549,7 +549,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
             {
                 var rootIssueTypeIds = targetTypes.ToArray();
 
-                this.Result.GJ(results, links.Build(), null, Array.ConvertAll(rootIssueTypeIds, t => new TypeIssueLink(t)));
+                this.Result.AddSummaryIssue(results, links.Build(), null, Array.ConvertAll(rootIssueTypeIds, t => new TypeIssueLink(t)));
             }
         }
 
