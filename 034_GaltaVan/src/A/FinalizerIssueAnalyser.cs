@@ -164,7 +164,7 @@ namespace A
             {
                 // Only instances that pass this check are considered; the same test is applied
                 // again to the indirectly held instances further down.
-                if (Comparison.UB(instanceId))
+                if (Comparison.IsAnalysedInstance(instanceId))
                 {
                     GaltaVan.Profiler.Memory.TypeInstance instance = Comparison.GetTypeInstance(instanceId);
                     foreach (GaltaVan.Profiler.Memory.RootReferrer rootReferrer in instance.GetIdentifiedRootReferrers())
@@ -228,7 +228,7 @@ namespace A
                     // again under the indirect issue.
                     if (!finalizable.Contains(instanceId))
                     {
-                        if (Comparison.UB(instanceId))
+                        if (Comparison.IsAnalysedInstance(instanceId))
                         {
                             // The full count is passed even when the links are capped, so the
                             // total can exceed the number of links shown.

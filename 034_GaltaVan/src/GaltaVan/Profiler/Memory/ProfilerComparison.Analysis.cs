@@ -47,7 +47,7 @@ namespace GaltaVan.Profiler.Memory
         /// True when the instance is in the primary snapshot and its runtime is included by the
         /// execution context filter: the instances that the analysers look at.
         /// </summary>
-        internal bool UB(TypeInstanceId instanceId)
+        internal bool IsAnalysedInstance(TypeInstanceId instanceId)
         {
             TypeInstance instance = this.GetTypeInstance(instanceId);
             return instance != null && this.ExecutionContextFilter.IsIncluded(instance.Runtime);

@@ -604,7 +604,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     if (cachedInstanceSet.Contains(targetInstanceId))
                     {
                         TypeInstanceAccessor target = this.GetTypeInstanceAccessor(targetInstanceId);
-                        bool add = this.Comparison.UB(targetInstanceId);
+                        bool add = this.Comparison.IsAnalysedInstance(targetInstanceId);
                         if (add)
                         {
                             // A closure target is reported only if every captured-outer field path
@@ -802,7 +802,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
                                         // Sources from excluded execution contexts are still
                                         // followed but not recorded.
-                                        if (this.Comparison.UB(sourceId))
+                                        if (this.Comparison.IsAnalysedInstance(sourceId))
                                         {
                                             // Found an ignored source in the current reference path.
                                             EventHandlerTemp temp2;
