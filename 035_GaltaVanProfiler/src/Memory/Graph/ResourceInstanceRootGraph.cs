@@ -9,7 +9,7 @@ namespace GaltaVan.Profiler.Memory.Graph
     public class ResourceInstanceRootGraph: InstanceRootGraph
     {
         public ResourceInstanceRootGraph(ResourceTracker.ResourceInstanceId originInstance, InstanceGraphRoots includedRoots, object comparisonVersion)
-            :base(TypeInstanceId.P(originInstance), false, includedRoots, comparisonVersion)
+            :base(TypeInstanceId.FromResourceInstanceId(originInstance), false, includedRoots, comparisonVersion)
         {
             
         }

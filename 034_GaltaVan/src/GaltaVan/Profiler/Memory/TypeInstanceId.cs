@@ -24,7 +24,7 @@ namespace GaltaVan.Profiler.Memory
 
         /// <summary>
         /// An id that stands for a graph's origin rather than for a heap instance: the empty id of a
-        /// graph built from several referrers, or a wrapped resource instance (see P).
+        /// graph built from several referrers, or a wrapped resource instance (see FromResourceInstanceId).
         /// </summary>
         public bool IsOriginId
         {
@@ -39,18 +39,18 @@ namespace GaltaVan.Profiler.Memory
         /// <summary>
         /// The id that stands for a resource instance, as the origin of a resource root graph.
         /// </summary>
-        internal static TypeInstanceId P(ResourceTracker.ResourceInstanceId resourceInstanceId)
+        internal static TypeInstanceId FromResourceInstanceId(ResourceTracker.ResourceInstanceId resourceInstanceId)
         {
             return new TypeInstanceId(resourceInstanceId.Value | ResourceInstanceFlag);
         }
 
         public static TypeInstanceId FromInstanceId(ResourceTracker.ResourceInstanceId resourceInstanceId)
         {
-            return P(resourceInstanceId);
+            return FromResourceInstanceId(resourceInstanceId);
         }
 
         /// <summary>
-        /// Whether the id wraps a resource instance (see P).
+        /// Whether the id wraps a resource instance (see FromResourceInstanceId).
         /// </summary>
         public bool IsResource
         {
@@ -58,7 +58,7 @@ namespace GaltaVan.Profiler.Memory
         }
 
         /// <summary>
-        /// The resource instance that the id wraps (see P).
+        /// The resource instance that the id wraps (see FromResourceInstanceId).
         /// </summary>
         public ResourceTracker.ResourceInstanceId GetResourceAddressId()
         {
