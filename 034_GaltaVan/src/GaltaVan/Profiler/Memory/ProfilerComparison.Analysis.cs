@@ -17,7 +17,7 @@ namespace GaltaVan.Profiler.Memory
         /// <summary>
         /// The ignored issues that the comparison applies before those of its session.
         /// </summary>
-        internal ComparisonIgnoredIssues PI
+        internal ComparisonIgnoredIssues ComparisonIgnoredIssues
         {
             get { return this.ignoredIssues; }
         }
@@ -25,7 +25,7 @@ namespace GaltaVan.Profiler.Memory
         /// <summary>
         /// The instances of the primary snapshot, with their roots.
         /// </summary>
-        internal InstanceSnapshot EI
+        internal InstanceSnapshot PrimaryInstances
         {
             get { return this.primarySnapshot.Instances; }
         }

@@ -9,7 +9,7 @@ namespace GaltaVan.Profiler.Memory
         /// </summary>
         public InstancePathsEnumerator CreateInstancePathsEnumerator(bool rawReferences)
         {
-            return new InstancePathsEnumerator(new ProfilerData(this.PrimaryProcess, this.EI),
+            return new InstancePathsEnumerator(new ProfilerData(this.PrimaryProcess, this.PrimaryInstances),
                 rawReferences ? null : this.ReferencesFilter);
         }
     }

@@ -425,7 +425,7 @@ namespace GaltaVan.Profiler.Memory
             {
                 this.definition = definition;
 
-                roots = comparison.EI;
+                roots = comparison.PrimaryInstances;
             }
 
             public bool IsTypeIncluded(ManagedType type)

@@ -233,8 +233,8 @@ namespace GaltaVan.Profiler.Memory.Analysis
                     IgnoredIssuesCollection[] ignored = new IgnoredIssuesCollection[l2];
                     int pos = 0;
 
-                    ignored[pos++] = this._comparison.PI.IgnoredIssues;
-                    ignored[pos++] = this._comparison.PI.DefaultIgnoredIssues;
+                    ignored[pos++] = this._comparison.ComparisonIgnoredIssues.IgnoredIssues;
+                    ignored[pos++] = this._comparison.ComparisonIgnoredIssues.DefaultIgnoredIssues;
 
                     if(this._primarySession != null)
                         ignored[pos++] = this._primarySession.IgnoredIssues;
@@ -534,7 +534,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
                             bool isFixedValueType = false;
 
                             var rootReferrers = 
-                                this.Comparison.EI.GetRootReferrers(processRecord.TypeInstanceId);
+                                this.Comparison.PrimaryInstances.GetRootReferrers(processRecord.TypeInstanceId);
 
                             if(rootReferrers.Count > 0)
                             {

@@ -117,7 +117,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
                 if (mStringArrayType.IsAssignableFrom(manType))
                 {
-                    var referrers = compState.EI.GetRootReferrers(typeInstance.ToValue());
+                    var referrers = compState.PrimaryInstances.GetRootReferrers(typeInstance.ToValue());
 
                     // Exactly one root, and it must be a GC handle; several roots or any other
                     // root type leave result false.

@@ -100,7 +100,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 		private ExtendedSize ComputeHeldSize( ITypeInstancesFilter filter )
 		{
 			IEnumerable<TypeInstanceId> filterInstances = this.Comparison.EnumInstances( filter, true );
-			InstanceSnapshot snapshot = this.Comparison.EI;
+			InstanceSnapshot snapshot = this.Comparison.PrimaryInstances;
 
 			InstanceSet reachedInstances = this.Comparison.CreateInstanceSet();
 			// Root instances stop the walk, so memory held by roots is not charged to the filter.
