@@ -65,7 +65,7 @@ namespace A {
             this.connector = connector;
             this.remoteAgentConnectionInfo = connector.ConnectionInfo;
             this.credentialsProvider = this.connector.CredentialsProvider;
-            this.asyncOpHandler = connector.SS;
+            this.asyncOpHandler = connector.AsyncOpTracker;
 
             this.dataSync = new SessionSyncDownloader(this.Id, connector);
             this.connector.Connect();

@@ -37,7 +37,7 @@ namespace GaltaVan.Profiler.Client
             {
                 // A null service means the connection is gone; the request is then dropped and the
                 // operation stays tracked until Completed is called for it.
-                var remoteService = connector.MN;
+                var remoteService = connector.RemoteAsyncService;
                 if (remoteService != null)
                 {
                     await Task.Factory.FromAsync<RemoteAsyncOp>(

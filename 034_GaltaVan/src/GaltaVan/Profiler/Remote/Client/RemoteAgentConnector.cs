@@ -94,7 +94,7 @@ namespace GaltaVan.Profiler.Remote.Client
         /// <summary>
         /// The remote operations started through this agent that are still running.
         /// </summary>
-        internal RemoteAsyncOpTracker SS
+        internal RemoteAsyncOpTracker AsyncOpTracker
         {
             get { return this.asyncOpTracker; }
         }
@@ -103,7 +103,7 @@ namespace GaltaVan.Profiler.Remote.Client
         /// The session service, through which remote operations are cancelled; null while not
         /// connected.
         /// </summary>
-        internal IRemoteAsyncServiceClient MN
+        internal IRemoteAsyncServiceClient RemoteAsyncService
         {
             get
             {
