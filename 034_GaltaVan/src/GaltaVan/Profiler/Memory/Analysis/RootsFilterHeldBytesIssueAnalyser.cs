@@ -87,8 +87,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
 
 		private OpInfoToken CreateOpInfo( TypeInstancesFilterDefinition definition, int filterIndex, int filterCount )
 		{
-			string text = string.Format( CultureInfo.CurrentCulture, "Held bytes for filter '{0}'", definition.Name );
-			return this.CreateOp( text, false );
+			return this.CreateOp( string.Format( CultureInfo.CurrentCulture, "Held bytes for filter '{0}'", definition.Name ), false );
 		}
 
 		/// <summary>

@@ -158,8 +158,7 @@ namespace GaltaVan.Profiler.Remote.Client
                 {
                     // The incoming data is merged into the current data instead of replacing it,
                     // so state set locally, such as IsAvailable flags, goes through Merge.
-                    SessionSyncData newSync = this.syncData.Merge(syncData, this.log);
-                    this.syncData = newSync;
+                    this.syncData = this.syncData.Merge(syncData, this.log);
                 }
                 else
                 {
