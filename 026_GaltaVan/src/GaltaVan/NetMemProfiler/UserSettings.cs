@@ -82,7 +82,7 @@ namespace GaltaVan.NetMemProfiler
         public bool Get(string key, bool defaultValue)
         {
             // Booleans are stored as DWORD 0 or 1; any nonzero value reads as true.
-            return (int)GetSetting(key, defaultValue ? (int)1 : (int)0) != 0;
+            return (int)GetSetting(key, defaultValue ? 1 : 0) != 0;
         }
 
         void SetSetting(string key, object value)
