@@ -12,7 +12,7 @@ namespace GaltaVan.NetMemProfiler
     public class UserSettings
     {
         string settingsKeyName;
-        Hashtable dictionary = new Hashtable();
+        Hashtable cachedValues = new Hashtable();
 
         public UserSettings(string settingsKeyName)
         {
@@ -39,28 +39,28 @@ namespace GaltaVan.NetMemProfiler
 
         object GetSetting(string key, object defaultValue)
         {
-            object val = dictionary[key];
+            object value = cachedValues[key];
 
             // Only a non-null value counts as cached, so a missing value with a null default is
             // read from the registry on every call.
-            if (val == null)
+            if (value == null)
             {
                 using (RegistryKey rk = Registry.CurrentUser.OpenSubKey(settingsKeyName))
                 {
                     if (rk != null)
-                        val = rk.GetValue(key);
+                        value = rk.GetValue(key);
                 }
 
-                if (val == null)
-                    val = defaultValue;
+                if (value == null)
+                    value = defaultValue;
 
                 // The default is cached too, so later registry changes written by other code are
                 // not seen.
-                if (val != null)
-                    dictionary[key] = val;
+                if (value != null)
+                    cachedValues[key] = value;
             }
 
-            return val;
+            return value;
         }
 
         public string Get(string key, string defaultValue)
@@ -95,7 +95,7 @@ namespace GaltaVan.NetMemProfiler
                 {
                     rk.SetValue(key, value);
                     // The cache is updated only after the registry write succeeds.
-                    dictionary[key] = value;
+                    cachedValues[key] = value;
                 }
             }
         }
