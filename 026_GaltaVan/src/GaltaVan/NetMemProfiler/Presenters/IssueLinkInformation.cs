@@ -9,7 +9,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
     public class IssueLinkInformation
     {
         public IssueLinkInformation(string text)
-            : this(text, (string)null)
+            : this(text, null)
         {
         }
 
@@ -21,7 +21,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
         }
 
         public IssueLinkInformation(string text, bool newLine)
-            : this(text, (string)null)
+            : this(text, null)
         {
             this.NewLine = newLine;
         }
