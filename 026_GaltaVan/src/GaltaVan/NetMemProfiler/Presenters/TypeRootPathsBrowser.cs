@@ -303,7 +303,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
                 // Paths are stored starting from the target, while the view shows the root first,
                 // so the entries are filled backwards.
-                int iTarget = (int)nEntries - 1;
+                int iTarget = nEntries - 1;
                 switch( rootPath.Truncated )
                 {
                     case RootPathTrunc.AtRoot:
