@@ -41,7 +41,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
 
         public static DefineSilverlightViewModel Create(RemoteProfilingManager remoteProfilingManager)
         {
-            return (DefineSilverlightViewModel)ViewModelSource.Create(() => new DefineSilverlightViewModel(remoteProfilingManager));
+            return ViewModelSource.Create(() => new DefineSilverlightViewModel(remoteProfilingManager));
         }
 
         public AspViewModel Asp { get; private set; }
