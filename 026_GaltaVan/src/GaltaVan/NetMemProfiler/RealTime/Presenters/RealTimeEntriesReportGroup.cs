@@ -28,7 +28,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
             object[] entries = m_entries;
             // Duplicates are ignored and reported by returning false, so Count only grows with new
             // entries.
-            if (!GaltaVan.Util.ArrayUtilities.Contains(entries, (object)entry))
+            if (!GaltaVan.Util.ArrayUtilities.Contains(entries, entry))
             {
                 // Grows by one each add, so building a group of n entries copies O(n²) elements;
                 // fine for small groups.
