@@ -50,7 +50,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     // This cast requires the navigator to be the ProfilerMainPresenter; any other
                     // implementation throws InvalidCastException.
                     ProfilerMainPresenter pb = (ProfilerMainPresenter)m_snapshotNavigator;
-                    ((IDetailsPresenter)pb.CallStacksAndMethodsPresenter).Activate();
+                    pb.CallStacksAndMethodsPresenter.Activate();
                     pb.CallStacksAndMethodsPresenter.ActiveSubView = CallStacksAndMethodsSubView.Methods;
                     pb.CallStacksAndMethodsPresenter.GotoFunction(cs.Frame.Function);
                 }
