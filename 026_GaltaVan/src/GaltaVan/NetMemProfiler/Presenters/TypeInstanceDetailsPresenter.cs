@@ -84,7 +84,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             this.m_referersPresenter = new ReferrersPresenter(owner, viewModel.Referrers);
             this.m_referencesPresenter = new ReferencesPresenter(owner, viewModel.References, formatters);
             this.m_rootPathBrowser = new InstanceRootGraphListPresenter(owner, viewModel.RootGraphList);
-            this.m_callStackPresenter = new CallStackPresenter(Comparison, (ISnapshotNavigator)owner, this.viewModel.CallStackFrames, this.Application?.DecompilerService);
+            this.m_callStackPresenter = new CallStackPresenter(Comparison, owner, this.viewModel.CallStackFrames, this.Application?.DecompilerService);
             this.m_fieldsPresenter = new FieldsPresenter(owner, ViewModel.Fields, false, formatters);
             // Adds the field as an extra column of the instance list of the shown instance's type.
             this.m_fieldsPresenter.ViewModel.AddFieldCommand = new DelegateCommand<FieldsTreeNode>(
