@@ -356,8 +356,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 // full root graph, and nodes with no match are skipped.
                 foreach (var browserMergedId in mergedItem.MergedNodes)
                 {
-                    var tmpNode = browserCollapsedGraph.GetNode(browserMergedId);
-                    var instanceMatchingNode = fullRootGraph.GetMatchingNode(tmpNode);
+                    var browserNode = browserCollapsedGraph.GetNode(browserMergedId);
+                    var instanceMatchingNode = fullRootGraph.GetMatchingNode(browserNode);
                     if (instanceMatchingNode != null)
                     {
                         DbgLogger.Debug("Matching node found");
