@@ -1200,7 +1200,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 viewUserActivated = false;
                 // Assigning through the property moves BeforeSave, peak snapshot and real-time
                 // subscriptions to the new session, and recomputes the active filters.
-                Session = (ProfilerSession?)session;
+                Session = session;
             }
 
             if (processChanged)
