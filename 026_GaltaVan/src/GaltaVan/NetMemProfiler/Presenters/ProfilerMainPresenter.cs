@@ -4380,8 +4380,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             IgnoreAnalysisIssueViewModel model = IgnoreAnalysisIssueViewModel.Create();
             using (IgnoreAnalysisIssuePresenter presenter = new IgnoreAnalysisIssuePresenter(this, model, Comparison, issue, m_application.Preferences))
             {
-                bool? retVal = DialogServices.ShowDialog("Ignore Analysis Issue", model);
-                if (retVal == true)
+                if (DialogServices.ShowDialog("Ignore Analysis Issue", model) == true)
                 {
                     m_application.SaveDefaultIgnoredIssues();
                     m_application.NotifyIgnoredIssuesChanged();
@@ -4398,9 +4397,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             ProfilerApplication application = Application;
             using (SaveFilterPresenter presenter = new SaveFilterPresenter(application, Comparison, filter, application.Preferences))
             {
-                bool? retVal = dialogService.ShowDialog(presenter.ViewModel);
-
-                if (retVal == true)
+                if (dialogService.ShowDialog(presenter.ViewModel) == true)
                 {
                     application.NotifyFiltersChanged();
                 }
