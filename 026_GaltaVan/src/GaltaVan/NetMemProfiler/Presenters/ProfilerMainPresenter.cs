@@ -2786,14 +2786,14 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         if (IisExpressHelper.AcquireAspProfiling())
                         {
                             acquiredIis = true;
-                            OptionalDialogResult2 retVal = DialogServices.ShowOptionalMessage("RestartAzureIIS",
+                            OptionalDialogResult2 answer = DialogServices.ShowOptionalMessage("RestartAzureIIS",
                                 $"Profiling the Azure compute emulator using IIS will stop and restart the emulator, the World Wide Web Publishing Service (W3SVC) and other related services. Are you sure you want to continue?"
                                 ,
                                 ApplicationName,
                                 MessageButton.YesNo,
                                 MessageIcon.Warning,
                                 MessageResult.Yes);
-                            return retVal.IsHidden || retVal.DialogResult == MessageBoxResult.Yes;
+                            return answer.IsHidden || answer.DialogResult == MessageBoxResult.Yes;
                         }
                         else
                         {
@@ -2807,14 +2807,14 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     else
                     {
                         // Ask for confirmation that the emulator will be restarted.
-                        OptionalDialogResult2 retVal = DialogServices.ShowOptionalMessage("RestartAzure",
+                        OptionalDialogResult2 answer = DialogServices.ShowOptionalMessage("RestartAzure",
                             $"Profiling the Azure compute emulator will stop and restart the emulator. Are you sure you want to continue?"
                             ,
                             ApplicationName,
                             MessageButton.YesNo,
                             MessageIcon.Warning,
                             MessageResult.Yes);
-                        return retVal.IsHidden || retVal.DialogResult == MessageBoxResult.Yes;
+                        return answer.IsHidden || answer.DialogResult == MessageBoxResult.Yes;
                     }
                 }
                 case ProfilingType.IIS:
@@ -2825,14 +2825,14 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         if (IisExpressHelper.AcquireAspProfiling())
                         {
                             acquiredIis = true;
-                            OptionalDialogResult2 retVal = DialogServices.ShowOptionalMessage("RestartIIS",
+                            OptionalDialogResult2 answer = DialogServices.ShowOptionalMessage("RestartIIS",
                                 "Profiling ASP.NET will stop and restart the World Wide Web Publishing Service (W3SVC) and other related services. Are you sure you want to continue?"
                                 ,
                                 ApplicationName,
                                 MessageButton.YesNo,
                                 MessageIcon.Warning,
                                 MessageResult.Yes);
-                            return retVal.IsHidden || retVal.DialogResult == MessageBoxResult.Yes;
+                            return answer.IsHidden || answer.DialogResult == MessageBoxResult.Yes;
                         }
                         else
                         {
@@ -2853,14 +2853,14 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
                     // The key includes the service name, so "don't show again" is remembered per
                     // service.
-                    OptionalDialogResult2 retVal =
+                    OptionalDialogResult2 answer =
                         DialogServices.ShowOptionalMessage("RestartService" + serviceName,
                             FormattedText.FromPlain($"Profiling service \"{serviceName}\" will stop and restart the service and all dependent services. Are you sure you want to continue?")
                         , ApplicationName,
                             MessageButton.YesNo,
                             MessageIcon.Warning,
                             MessageResult.Yes);
-                    return retVal.IsHidden || retVal.DialogResult == MessageBoxResult.Yes;
+                    return answer.IsHidden || answer.DialogResult == MessageBoxResult.Yes;
                 }
                 case ProfilingType.None:
                 {
