@@ -213,9 +213,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
         {
             if (m_type != null)
             {
-                var entries = await this.Comparison.GetComparedCallStacksAsync(new TypeAndResourceFilter(m_type),
+                return await this.Comparison.GetComparedCallStacksAsync(new TypeAndResourceFilter(m_type),
                     this.StackDepth, this.FunctionVisibilityLevel, opInfo);
-                return entries;
             }
             else
             {
