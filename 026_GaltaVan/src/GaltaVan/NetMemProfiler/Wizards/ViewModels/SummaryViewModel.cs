@@ -169,8 +169,7 @@ namespace GaltaVan.NetMemProfiler.Wizards.ViewModels
             if (Settings.CallStacksSettings.PerformNativeStackWalk && Settings.EnableResourceTracker)
                 sb.Append("- Perform native stack walks\r\n");
 
-            string summaryText = sb.ToString();
-            return summaryText;
+            return sb.ToString();
         }
 
         /// <summary>
