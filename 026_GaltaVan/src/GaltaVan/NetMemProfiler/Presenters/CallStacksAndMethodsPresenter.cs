@@ -459,15 +459,15 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     }
                     else
                     {
-                        var selectedItem2 = this.methodsViewModel.SelectedItem;
-                        var callStackPredicate = GetCallStackPredicate(selectedItem2);
+                        var selectedMethodsItem = this.methodsViewModel.SelectedItem;
+                        var callStackPredicate = GetCallStackPredicate(selectedMethodsItem);
                         if (callStackPredicate != null)
                         instancePredicate = ri => callStackPredicate(ri.CallStack);
                     }
 
                     if (instancePredicate != null)
                     {
-                        var res = Array.FindAll(this.Comparison.GetResourceInstances(unmanagedResource), id =>
+                        var matchingInstances = Array.FindAll(this.Comparison.GetResourceInstances(unmanagedResource), id =>
                         {
                             var resourceInstance = this.Comparison.GetResourceInstance(id);
                             return instancePredicate(resourceInstance);
@@ -475,11 +475,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
                         // The first matching instance is the one shown. All matches are passed
                         // along as the set to browse.
-                        if (res.Length > 0)
+                        if (matchingInstances.Length > 0)
                         {
                             MainPresenter.ShowResourceInstanceDetails(
-                                res[0],
-                                new ResourceInstanceIdCollection(res), true, true);
+                                matchingInstances[0],
+                                new ResourceInstanceIdCollection(matchingInstances), true, true);
                         }
                     }
                 }
@@ -1024,7 +1024,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
         internal static IList<FunctionBase> GetFunctionsFromItem(MethodsViewItem item, 
             bool onlyPrimaryFrames, out int nPrimaryFrames, out bool isTruncated)
         {
-            List<FunctionBase> res = new List<FunctionBase>();
+            List<FunctionBase> functions = new List<FunctionBase>();
             isTruncated = false;
             nPrimaryFrames = 0;
 
@@ -1049,9 +1049,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
                             if (func != SpecialFunction.MergedFunction)
                             {
                                 if (func != null)
-                                    res.Add((FunctionBase)func);
+                                    functions.Add((FunctionBase)func);
                                 if (skipped && (item.Type == MethodsViewItemType.CalledFunction || item.Type == MethodsViewItemType.CallerFunction))
-                                    res.Add(SpecialFunction.SkippedFrames);
+                                    functions.Add(SpecialFunction.SkippedFrames);
                             }
                         }
                     }
@@ -1083,7 +1083,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     // example 3 when two merged children sit below a regular function item.
                     if (item.Parent == null || item.Parent.MergedSingleChild != item)
                     {
-                        nPrimaryFrames = res.Count;
+                        nPrimaryFrames = functions.Count;
                         isPrimaryFrame = false;
                         if (onlyPrimaryFrames)
                             break;
@@ -1097,9 +1097,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
             // they are reversed so that the outermost caller comes first. For a callee chain the
             // collected order is kept.
             if (ascending.HasValue && ascending.Value)
-                res.Reverse();
+                functions.Reverse();
 
-            return res;
+            return functions;
         }
 
         IList<FunctionBase> GetFunctionsFromItem(MethodsViewItem item, out int nPrimaryFrames, out bool isTruncated)
