@@ -376,11 +376,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     ManagedType managedType = ((TypeIssueLink)e.IssueLink).Type;
                     AsyncOp op = null;
 
-                    var istr = e.BaseIssue;
+                    var baseIssue = e.BaseIssue;
                     // When the issue has a filter, each type is shown combined with that filter,
                     // so the view lists only the instances the issue covers. Otherwise the plain
                     // type details are shown.
-                    if (istr != null && istr.FilterDefinition != null)
+                    if (baseIssue != null && baseIssue.FilterDefinition != null)
                     {
                         var typeFilters = new System.Collections.Generic.List<TypeInstancesFilterDefinition>();
                         var comp = m_mainPresenter.Comparison;
@@ -389,14 +389,14 @@ namespace GaltaVan.NetMemProfiler.Presenters
                             if (l is TypeIssueLink tl)
                             {
                                 var typeFilterDef = new SingleTypeInstancesFilterDefinition(new PersistableType(comp, tl.Type));
-                                var combinedDef = TypeInstancesFilterDefinition.Combine(istr.FilterDefinition, typeFilterDef);
+                                var combinedDef = TypeInstancesFilterDefinition.Combine(baseIssue.FilterDefinition, typeFilterDef);
                                 typeFilters.Add(combinedDef);
                             }
                         }
 
-                        var typeFilterDef2 = new SingleTypeInstancesFilterDefinition(new PersistableType(comp, managedType));
-                        var combinedDef2 = TypeInstancesFilterDefinition.Combine(istr.FilterDefinition, typeFilterDef2);
-                        op = m_mainPresenter.ShowFilterDetails(combinedDef2, typeFilters, true, true);
+                        var clickedTypeFilterDef = new SingleTypeInstancesFilterDefinition(new PersistableType(comp, managedType));
+                        var clickedCombinedDef = TypeInstancesFilterDefinition.Combine(baseIssue.FilterDefinition, clickedTypeFilterDef);
+                        op = m_mainPresenter.ShowFilterDetails(clickedCombinedDef, typeFilters, true, true);
                     }
                     else
                     {
@@ -445,8 +445,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 }
                 else if (e.IssueLink is MemoryLeakInstanceIssueLink)
                 {
-                    var memoryLeakIsse = (MemoryLeakInstanceIssueLink)e.IssueLink;
-                    var typeInstanceId = memoryLeakIsse.InstanceId;
+                    var memoryLeakLink = (MemoryLeakInstanceIssueLink)e.IssueLink;
+                    var typeInstanceId = memoryLeakLink.InstanceId;
 
                     // The instance details are shown first, then the leak information for the same
                     // instance.
