@@ -399,8 +399,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
         {
             if (memStatistics != null)
             {
-                var sb = new StringBuilder();
-                var sb2 = new StringBuilder();
+                var headerBuilder = new StringBuilder();
+                var contentsBuilder = new StringBuilder();
 
                 long size;
 
@@ -410,21 +410,21 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     // Both percentages are shown with "p0" formatting, so a ratio of 0.425 is
                     // displayed as about "43 %", depending on the culture.
                     var ratio = (double)size / (double)memStatistics.TotalPrivateCommittedMemory;
-                    sb.AppendFormat(
+                    headerBuilder.AppendFormat(
                         ProfilerCultureInfo.CurrentCulture,
                         "Total managed heaps usage: {0:p0} of private committed memory\r\n",
                         ratio);
 
                     size = memStatistics.ManagedHeapsReachableSize.Value;
                     var usage = (double)size / (double)memStatistics.ManagedHeapsSize.Value;
-                    sb.AppendFormat(
+                    headerBuilder.AppendFormat(
                         ProfilerCultureInfo.CurrentCulture,
                         "Managed heaps utilization: {0:p0}\r\n",
                         usage);
                 }
 
                 if (memStatistics.AvailableVirtualMemory != null)
-                    sb.AppendFormat(
+                    headerBuilder.AppendFormat(
                         ProfilerCultureInfo.CurrentCulture,
                         "Available virtual memory: {0}\r\n",
                         this.GetSizeText(memStatistics.AvailableVirtualMemory.Value, false));
@@ -438,7 +438,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 // This line has no trailing line break because it is the last line of the header
                 // text.
                 if (largestBlock != null)
-                    sb.AppendFormat(
+                    headerBuilder.AppendFormat(
                         ProfilerCultureInfo.CurrentCulture,
                         "Largest allocatable block: {0}",
                         this.GetSizeText(largestBlock.Value, false));
@@ -449,19 +449,19 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 {
                     size = memStatistics.LargeHeapSize.Value;
                     var ratio = (double)size / (double)memStatistics.TotalPrivateCommittedMemory;
-                    sb2.AppendFormat(
+                    contentsBuilder.AppendFormat(
                         ProfilerCultureInfo.CurrentCulture,
                         "Large heap usage: {0:p0} of private committed memory\r\n",
                         ratio);
 
                     size = memStatistics.LargeHeapReachableSize.Value;
                     var usage = (double)size / (double)memStatistics.LargeHeapSize.Value;
-                    sb2.AppendFormat(
+                    contentsBuilder.AppendFormat(
                         ProfilerCultureInfo.CurrentCulture,
                         "Large heap utilization: {0:p0}\r\n",
                         usage);
 
-                    sb2.AppendFormat(
+                    contentsBuilder.AppendFormat(
                         ProfilerCultureInfo.CurrentCulture,
                         "Large heap fragments: {0:N0}\r\n",
                         memStatistics.LargeHeapFragmentsCount);
@@ -469,15 +469,15 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     // Waste is always shown in KB. The ratio divides by a nullable value, so the
                     // percentage is taken from LargeHeapSize, which is checked for null just
                     // above.
-                    sb2.AppendFormat(
+                    contentsBuilder.AppendFormat(
                         ProfilerCultureInfo.CurrentCulture,
                         "Wasted large heap memory (small gaps): {0} ({1:p0} of large heap memory)",
                         this.GetSizeText(memStatistics.LohCommitteddWaste.Value, true),
                         (double)memStatistics.LohCommitteddWaste.Value / memStatistics.LargeHeapSize);
                 }
 
-                this.ViewModel.CommittedMemory.InfoHeader = FormattedText.FromPlain(sb.ToString());
-                this.ViewModel.CommittedMemory.InfoContents = FormattedText.FromPlain(sb2.ToString());
+                this.ViewModel.CommittedMemory.InfoHeader = FormattedText.FromPlain(headerBuilder.ToString());
+                this.ViewModel.CommittedMemory.InfoContents = FormattedText.FromPlain(contentsBuilder.ToString());
             }
             else
             {
