@@ -60,9 +60,9 @@ namespace GaltaVan.NetMemProfiler.Presenters {
                         entryCount = items.Count;
                     }
 
-                    IgnoreRootPathEntry[] array = new IgnoreRootPathEntry[entryCount];
+                    IgnoreRootPathEntry[] entries = new IgnoreRootPathEntry[entryCount];
                     for (int i = 0; i < entryCount; ++i) {
-                        // Selected items are copied in reverse, so array[0] comes from
+                        // Selected items are copied in reverse, so entries[0] comes from
                         // items[entryCount - 1]. This undoes the reversed display order that
                         // UpdateEntry builds.
                         RootPathViewItem<ManagedType> item = items[entryCount - i - 1];
@@ -79,10 +79,10 @@ namespace GaltaVan.NetMemProfiler.Presenters {
                             fieldNames[j++] = field.GetFullName(SyntaxLanguage.CSharp);
                         }
 
-                        array[i] = new IgnoreRootPathEntry(canonicalName, fieldNames);
+                        entries[i] = new IgnoreRootPathEntry(canonicalName, fieldNames);
                     }
 
-                    return new IgnoreRootPath(array,  root);
+                    return new IgnoreRootPath(entries,  root);
                 }
             }
 
