@@ -212,7 +212,7 @@ namespace GaltaVan.NetMemProfiler.Settings
 
         private string GetValue(SettingsProperty setting)
         {
-            string ret = "";
+            string value = "";
 
             XmlNode settingNode= null;
 
@@ -230,7 +230,7 @@ namespace GaltaVan.NetMemProfiler.Settings
 
             if (settingNode != null)
             {
-                ret = settingNode.InnerText; 
+                value = settingNode.InnerText; 
             }
             else
             {
@@ -240,15 +240,15 @@ namespace GaltaVan.NetMemProfiler.Settings
 
                 if (setting.DefaultValue != null)
                 {
-                    ret = setting.DefaultValue.ToString();
+                    value = setting.DefaultValue.ToString();
                 }
                 else
                 {
-                    ret = "";
+                    value = "";
                 }
             }
 
-            return ret;
+            return value;
         }
 
         private XmlDocument GetXmlSettings( SettingsProperty setting)
