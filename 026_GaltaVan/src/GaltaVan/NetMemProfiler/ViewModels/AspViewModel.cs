@@ -1245,7 +1245,7 @@ namespace GaltaVan.NetMemProfiler.ViewModels
 
         private string FixUrl(string currUrl)
         {
-            string s = currUrl;
+            string fixedUrl = currUrl;
             if (this.UseWebDev)
             {
                 if (!currUrl.StartsWith("http://<webdev>/"))
@@ -1256,19 +1256,19 @@ namespace GaltaVan.NetMemProfiler.ViewModels
                         string absPath = uri.AbsolutePath;
                         if (absPath.StartsWith("/"))
                             absPath = absPath.Substring(1);
-                        s = "http://<webdev>/" + absPath;
+                        fixedUrl = "http://<webdev>/" + absPath;
                     }
                     catch (Exception x)
                     {
                         if (ExceptionManager.IsFatalException(x))
                             throw;
 
-                        s = "http://<webdev>/" + currUrl;
+                        fixedUrl = "http://<webdev>/" + currUrl;
                     }
                 }
             }
 
-            return s;
+            return fixedUrl;
         }
 
         private string[] MergeUrls(IList<string> requestFiles, string[] recentUrls)
