@@ -70,8 +70,8 @@ namespace GaltaVan.NetMemProfiler.Views
                     // Rows with a null field value are skipped and not counted.
                     if (e.FieldValue != null)
                     {
-                        TypesAndResourcesSummaryValue? val = (TypesAndResourcesSummaryValue)e.TotalValue;
-                        object myvalue = e.FieldValue;
+                        TypesAndResourcesSummaryValue? runningSum = (TypesAndResourcesSummaryValue)e.TotalValue;
+                        object fieldValue = e.FieldValue;
                         object? rowHandle = this.gridControl.GetRow(e.RowHandle);
                         // Rows that are not MergedInstanceSetEntry are ignored. A row with both
                         // TypeInfo and ResourceInfo counts as managed only.
@@ -79,25 +79,25 @@ namespace GaltaVan.NetMemProfiler.Views
                         {
                             if (rowHandleSetEntry.TypeInfo != null)
                             {
-                                val.managed += Convert.ToDouble(myvalue);
+                                runningSum.managed += Convert.ToDouble(fieldValue);
                                 // Only managed rows are counted, so nManaged is the divisor for
                                 // the average in Finalize.
-                                val.nManaged++;
+                                runningSum.nManaged++;
                             }
                             else if (rowHandleSetEntry.ResourceInfo is {})
                             {
-                                val.unmanaged += Convert.ToDouble(myvalue);
+                                runningSum.unmanaged += Convert.ToDouble(fieldValue);
                                 // Unmanaged values are summed but not counted; only a flag records
                                 // that any were seen.
-                                val.HasUnmanaged = true;
+                                runningSum.HasUnmanaged = true;
 
                             }
                         }
                     }
                     break;
                 case DevExpress.Data.CustomSummaryProcess.Finalize: // Finalization  
-                    TypesAndResourcesSummaryValue? x = (TypesAndResourcesSummaryValue)e.TotalValue;
-                    if (x != null)
+                    TypesAndResourcesSummaryValue? finalSum = (TypesAndResourcesSummaryValue)e.TotalValue;
+                    if (finalSum != null)
                     {
                         TypesAndResourcesListViewModel? listViewModel = this.DataContext as TypesAndResourcesListViewModel;
                         if (listViewModel != null && listViewModel.FieldCaptions.ShowUtilPercent)
@@ -115,8 +115,8 @@ namespace GaltaVan.NetMemProfiler.Views
                                         // and 70 percent over three types gives 50. With no
                                         // managed rows the sum stays as it is, and unmanaged
                                         // totals are never averaged.
-                                        if (x.nManaged > 0)
-                                            x.managed /= x.nManaged;
+                                        if (finalSum.nManaged > 0)
+                                            finalSum.managed /= finalSum.nManaged;
                                         break;
                                 }
                             }
@@ -126,10 +126,10 @@ namespace GaltaVan.NetMemProfiler.Views
                         // unmanaged text. Total summaries keep the summary object itself.
                         if (e.IsGroupSummary)
                         {
-                            if(x.nManaged > 0)
-                                e.TotalValue = x.ManagedText;
+                            if(finalSum.nManaged > 0)
+                                e.TotalValue = finalSum.ManagedText;
                             else
-                                e.TotalValue = x.UnmanagedText;
+                                e.TotalValue = finalSum.UnmanagedText;
                         }
                     }
 
