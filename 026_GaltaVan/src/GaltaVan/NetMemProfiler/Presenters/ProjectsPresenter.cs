@@ -337,13 +337,13 @@ namespace GaltaVan.NetMemProfiler.Presenters
             selectedNodes.CopyTo(nodes, 0);
 
 
-            ProcessSnapshotHeader selected0 = nodes[0].Data as ProcessSnapshotHeader;
-            if (selected0 == null)
+            ProcessSnapshotHeader firstSnapshot = nodes[0].Data as ProcessSnapshotHeader;
+            if (firstSnapshot == null)
                 return false;
 
             if (selectedCount == 1)
             {
-                selectedSnapshot = selected0;
+                selectedSnapshot = firstSnapshot;
                 // A single selected snapshot is compared against ProcessSnapshotHeader.Empty
                 // rather than null, so later calls such as SameProcess and ContainsSnapshot always
                 // get a real comparison object.
@@ -351,37 +351,37 @@ namespace GaltaVan.NetMemProfiler.Presenters
             }
             else
             {
-                ProcessSnapshotHeader selected1 = nodes[1].Data as ProcessSnapshotHeader;
-                if (selected1 == null)
+                ProcessSnapshotHeader secondSnapshot = nodes[1].Data as ProcessSnapshotHeader;
+                if (secondSnapshot == null)
                     return false;
 
                 // When both snapshots come from the same process, the one with the higher
                 // SnapShotNumber becomes the primary snapshot. For example, snapshots 3 and 7 give
                 // 7 as selected and 3 as comparison, whatever order they were clicked in.
-                if (selected0.SameProcess(selected1))
+                if (firstSnapshot.SameProcess(secondSnapshot))
                 {
-                    if (selected0.Snapshot.SnapShotNumber > selected1.Snapshot.SnapShotNumber)
+                    if (firstSnapshot.Snapshot.SnapShotNumber > secondSnapshot.Snapshot.SnapShotNumber)
                     {
-                        // selected0 is the later one.
-                        selectedSnapshot = selected0;
-                        comparisonSnapshot = selected1;
+                        // firstSnapshot is the later one.
+                        selectedSnapshot = firstSnapshot;
+                        comparisonSnapshot = secondSnapshot;
                     }
                     else
                     {
-                        // selected1 is the later one.
-                        selectedSnapshot = selected1;
-                        comparisonSnapshot = selected0;
+                        // secondSnapshot is the later one.
+                        selectedSnapshot = secondSnapshot;
+                        comparisonSnapshot = firstSnapshot;
                     }
                 }
                 else if (this.ViewModel.FocusedNode == nodes[0])
                 {
-                    selectedSnapshot = selected0;
-                    comparisonSnapshot = selected1;
+                    selectedSnapshot = firstSnapshot;
+                    comparisonSnapshot = secondSnapshot;
                 }
                 else
                 {
-                    selectedSnapshot = selected1;
-                    comparisonSnapshot = selected0;
+                    selectedSnapshot = secondSnapshot;
+                    comparisonSnapshot = firstSnapshot;
                 }
             }
 
