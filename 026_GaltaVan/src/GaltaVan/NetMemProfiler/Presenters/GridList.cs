@@ -38,15 +38,15 @@ namespace GaltaVan.NetMemProfiler.Presenters
             // Each descriptor reads values through owner.GetValue, which looks in getMethods, and
             // this constructor never fills getMethods. A derived class must override GetValue, or
             // reading any value throws.
-            ListPropertyDescriptor[] list = new ListPropertyDescriptor[properties.Length];
+            ListPropertyDescriptor[] descriptors = new ListPropertyDescriptor[properties.Length];
 
             for (int i = 0; i < properties.Length; i++)
             {
                 Property property = properties[i];
-                list[i] = new ListPropertyDescriptor(this , property.Field, property.PropertyType, property.IsReadOnly);
+                descriptors[i] = new ListPropertyDescriptor(this , property.Field, property.PropertyType, property.IsReadOnly);
             }
 
-            this.propDescrCollection = new PropertyDescriptorCollection(list);
+            this.propDescrCollection = new PropertyDescriptorCollection(descriptors);
         }
 
         private Type itemType;
@@ -60,7 +60,7 @@ namespace GaltaVan.NetMemProfiler.Presenters
             // Only public properties are exposed, one column per property, in the order reflection
             // returns them.
             PropertyInfo[] properties = type.GetProperties();
-            ListPropertyDescriptor[] list = new ListPropertyDescriptor[properties.Length];
+            ListPropertyDescriptor[] descriptors = new ListPropertyDescriptor[properties.Length];
 
             getMethods = new Hashtable(properties.Length);
             for (int i = 0; i < properties.Length; i++)
@@ -75,14 +75,14 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 }
                 // A column is writable only when the property has a public setter.
                 bool isReadOnly = properties[i].GetSetMethod() == null;
-                list[i] = new ListPropertyDescriptor(this, properties[i].Name, properties[i].PropertyType, isReadOnly);
+                descriptors[i] = new ListPropertyDescriptor(this, properties[i].Name, properties[i].PropertyType, isReadOnly);
 
                 // Keyed by property name, so for properties with the same name, such as indexers,
                 // the last one read wins.
                 getMethods[properties[i].Name] = mi;
             }
 
-            propDescrCollection = new PropertyDescriptorCollection(list);
+            propDescrCollection = new PropertyDescriptorCollection(descriptors);
         }
 
         public event NotifyCollectionChangedEventHandler CollectionChanged;
