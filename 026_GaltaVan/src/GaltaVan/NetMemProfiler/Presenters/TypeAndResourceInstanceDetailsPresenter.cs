@@ -478,10 +478,10 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     // becomes [7, 3, 1, 5].
                     HashSet<ResourceInstanceId> added = new HashSet<ResourceInstanceId>();
 
-                    List<object> list = new List<object>(instanceIds.Length);
+                    List<object> instanceList = new List<object>(instanceIds.Length);
 
                     for (int i = 0; i < this.currResourceNavigationInstances.Count; i++) {
-                        list.Add(this.currResourceNavigationInstances[i]);
+                        instanceList.Add(this.currResourceNavigationInstances[i]);
                         added.Add(this.currResourceNavigationInstances[i]);
                     }
 
@@ -489,16 +489,16 @@ namespace GaltaVan.NetMemProfiler.Presenters
                         ResourceInstanceId id = instanceIds[i];
                         if (!added.Contains(id)) {
                             added.Add(id);
-                            list.Add(id);
+                            instanceList.Add(id);
                         }
                     }
 
                     int sortStart = this.currResourceNavigationInstances.Count;
                     // Sorts from index sortStart onward with the default comparer, leaving the
                     // navigation prefix untouched.
-                    list.Sort(sortStart, list.Count - sortStart, null);
+                    instanceList.Sort(sortStart, instanceList.Count - sortStart, null);
 
-                    this.viewModel.Instances = list;
+                    this.viewModel.Instances = instanceList;
                     this.instanceComboBoxFullResourceInfo = currentSelectedResource;
 
                     if (selectedInstance != ResourceInstanceId.Empty) {
@@ -525,26 +525,26 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
                 HashSet<TypeInstanceId> added = new HashSet<TypeInstanceId>();
 
-                List<object> list = new List<object>(instances.Length);
+                List<object> instanceList = new List<object>(instances.Length);
 
                 for (int i = 0; i < this.currTypeNavigationInstances.Count; i++) {
                     TypeInstanceId instanceId = this.currTypeNavigationInstances[i];
-                    list.Add(instanceId);
+                    instanceList.Add(instanceId);
                     added.Add(instanceId);
                 }
 
                 for (int i = 0; i < instances.Length; i++) {
                     TypeInstanceId instance = instances[i];
                     if (!added.Contains(instance)) {
-                        list.Add(instance);
+                        instanceList.Add(instance);
                         added.Add(instance);
                     }
                 }
 
                 int sortStart = this.currTypeNavigationInstances.Count;
-                list.Sort(sortStart, list.Count - sortStart, null);
+                instanceList.Sort(sortStart, instanceList.Count - sortStart, null);
 
-                this.viewModel.Instances = list;
+                this.viewModel.Instances = instanceList;
 
                 if (this.typeInstanceDetailsPresenter.SelectedInstance != null) {
                     this.viewModel.SelectedInstance = this.typeInstanceDetailsPresenter.SelectedInstance.InstanceId;
