@@ -165,12 +165,12 @@ namespace GaltaVan.NetMemProfiler.ViewModels
 
         private void UpdateDumpInfo()
         {
-            var r = this.Runtime;
-            if (r != null)
+            var runtime = this.Runtime;
+            if (runtime != null)
             {
                 // Any architecture other than X64 is shown as 32 bit.
-                bool is64bit = r.Architecture == Architecture.X64;
-                Version version = r.Version;
+                bool is64bit = runtime.Architecture == Architecture.X64;
+                Version version = runtime.Version;
 
                 // For example, version 4.0.30319.42000 on X64 gives "(should be v4.0.30319.42000,
                 // 64 bit)".
@@ -182,9 +182,9 @@ namespace GaltaVan.NetMemProfiler.ViewModels
                 string clr = "";
                 try
                 {
-                    if (!string.IsNullOrEmpty(r.ClrPath))
+                    if (!string.IsNullOrEmpty(runtime.ClrPath))
                     {
-                        clr = Path.GetDirectoryName(r.ClrPath);
+                        clr = Path.GetDirectoryName(runtime.ClrPath);
                     }
                 }
                 catch (Exception)
