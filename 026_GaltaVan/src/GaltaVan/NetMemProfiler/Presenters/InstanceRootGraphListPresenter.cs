@@ -389,14 +389,14 @@ namespace GaltaVan.NetMemProfiler.Presenters
             // items are rebuilt.
             this.pendingFieldsOp = op;
 
-            var r = await op.GetResultAsync();
+            var result = await op.GetResultAsync();
             // A cancelled operation may already have been replaced by a newer one, so the field is
             // cleared and the view items are written only when this operation was not cancelled.
-            if (!r.IsCanceled)
+            if (!result.IsCanceled)
             {
                 this.pendingFieldsOp = null;
 
-                if (r.HasResult)
+                if (result.HasResult)
                 {
                     for (int i = 0; i < pendingItems.Count; i++)
                     {
