@@ -131,10 +131,10 @@ namespace GaltaVan.NetMemProfiler
             {
                 // A radio button's EditValue is not a MemoryLeakAction when it is unchecked, so
                 // only the checked button writes the action.
-                var val = ctrl.EditValue as MemoryLeakAction?;
-                if (val != null)
+                var action = ctrl.EditValue as MemoryLeakAction?;
+                if (action != null)
                 {
-                    EditSettings.MemLeakAction = (MemoryLeakAction) val;
+                    EditSettings.MemLeakAction = (MemoryLeakAction) action;
                     SettingsFieldChanged();
                 }
             }
