@@ -189,13 +189,13 @@ namespace GaltaVan.NetMemProfiler.ViewModels
 		/// </summary>
 		public int CompareTo( MethodsCount<T> other )
 		{
-			T? val = other?.SortValue;
+			T? otherVal = other?.SortValue;
 			T? thisVal = this.SortValue;
 
-			if( val != null )
+			if( otherVal != null )
 			{
 				if( thisVal != null )
-					return thisVal.Value.CompareTo( val.Value );
+					return thisVal.Value.CompareTo( otherVal.Value );
 				else
 					return 1;
 			}
