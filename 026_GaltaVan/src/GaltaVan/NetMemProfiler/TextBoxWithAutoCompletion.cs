@@ -85,7 +85,7 @@ namespace GaltaVan.NetMemProfiler
             
             // Backspace with the selection running to the end grows the selection one character
             // left, so the deletion removes that character along with the suggested tail.
-            if ( e.KeyChar == (char)8 )
+            if ( e.KeyChar == (char)Keys.Back )
             {
                 int selectionStart = this.SelectionStart;
                 int selectionEnd = selectionStart + SelectionLength;
