@@ -61,7 +61,7 @@ namespace GaltaVan.NetMemProfiler.Settings
 							 useIISExpressCb, 
 							 iisSiteEdit,
 							 errorProvider,
-							 (IWin32Window)this.TopLevelControl);
+							 this.TopLevelControl);
 
 			m_aspUIHelper.SettingsChanged += new EventHandler( aspUIHelper_SettingsChanged );
 
