@@ -67,11 +67,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
                    var frame = this.viewModel.SelectedFrame;
                    if (frame != null && snapshotNavigator != null)
                    {
-                       var f = frame.Frame?.Function;
-                       if (f != null && f.SourceInfo != null)
+                       var function = frame.Frame?.Function;
+                       if (function != null && function.SourceInfo != null)
                        {
-                           string documentPath = f.SourceInfo.DocumentPath;
-                           int lineNumber = f.SourceInfo.LineNumber;
+                           string documentPath = function.SourceInfo.DocumentPath;
+                           int lineNumber = function.SourceInfo.LineNumber;
                            // A frame line number of 0 means no frame-specific line, so the
                            // function's own source line is used.
                            if (frame.Frame.LineNumber != 0)
@@ -126,10 +126,10 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 (cd) =>
                 {
                     var frame = (cd.DataContext as CallStackFrameItem)?.Frame;
-                    var f = frame?.Function;
-                    if (f != null && f.SourceInfo != null)
+                    var function = frame?.Function;
+                    if (function != null && function.SourceInfo != null)
                     {
-                        var src = f.SourceInfo;
+                        var src = function.SourceInfo;
                         if (!string.IsNullOrEmpty(src.DocumentPath))
                         {
                             cd.ToolTip = ShowSourceViewModel.Create(
@@ -142,8 +142,8 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     // This check looks only at SourceInfo; the execute step also requires a
                     // non-empty document path before it sets a tooltip.
                     var frame = (cd.DataContext as CallStackFrameItem)?.Frame;
-                    var f = frame?.Function;
-                    return f != null && f.SourceInfo != null;
+                    var function = frame?.Function;
+                    return function != null && function.SourceInfo != null;
                 });
         }
 
@@ -246,10 +246,10 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     }
 
                     string? assemblyName = null;
-                    ManagedAssembly? m = FunctionHelper.GetAssemblyFromFunction(frame.Function);
-                    if (m != null)
+                    ManagedAssembly? assembly = FunctionHelper.GetAssemblyFromFunction(frame.Function);
+                    if (assembly != null)
                     {
-                        assemblyName = Metadata.Managed.TypeName.GetAssemblyName(m, SyntaxLanguage.CSharp, Metadata.Managed.TypeNameOptions.FullName | Metadata.Managed.TypeNameOptions.IncludePublicKey);
+                        assemblyName = Metadata.Managed.TypeName.GetAssemblyName(assembly, SyntaxLanguage.CSharp, Metadata.Managed.TypeNameOptions.FullName | Metadata.Managed.TypeNameOptions.IncludePublicKey);
                     }
 
                     var stackFrame = new CallStackFrameItem(viewModel, frame, 
