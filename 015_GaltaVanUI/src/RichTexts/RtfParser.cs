@@ -252,12 +252,12 @@ namespace GaltaVan.UI.RichTexts
             parsedCtrlWordsInfo.charPropsChanged = false;
             parsedCtrlWordsInfo.paraPropsChanged = false;
             parsedCtrlWordsInfo.ch = '\0';
-            bool flag = false;
+            bool done = false;
             do
             {
                 if (index >= str.Length)
                 {
-                    flag = true;
+                    done = true;
                     // Running off the end stops the loop; ParseEnd is then set to ErroneousGroup
                     // below because no text follows.
                     continue;
@@ -297,13 +297,13 @@ namespace GaltaVan.UI.RichTexts
                     {
                         // Any other character begins plain text; it is left unconsumed for the
                         // caller.
-                        flag = true;
+                        done = true;
                         continue;
                     }
                 }
                 continue;
             }
-            while (!flag && (parsedCtrlWordsInfo.parseEnd == ParseEnd.Unknown));
+            while (!done && (parsedCtrlWordsInfo.parseEnd == ParseEnd.Unknown));
             if (parsedCtrlWordsInfo.parseEnd == ParseEnd.Unknown)
             {
                 if (index < str.Length)
@@ -347,7 +347,7 @@ namespace GaltaVan.UI.RichTexts
         /// </summary>
         private int ParseFontTableEntry(string str, int index)
         {
-            bool flag = false;
+            bool inBraces = false;
             char ch = str[index];
             while ((ch == '\n') || (ch == '\r'))
             {
@@ -356,28 +356,27 @@ namespace GaltaVan.UI.RichTexts
             if (ch == '{')
             {
                 ch = str[++index];
-                flag = true;
+                inBraces = true;
             }
             int fontIndex = -1;
             RtfFont font = new RtfFont();
             font.family = null;
             for (; (ch != ';') && (ch != '}'); ch = str[index])
             {
-                int num2;
-                char ch2 = ch;
-                switch (ch2)
+                int nameLength;
+                switch (ch)
                 {
                     case '{':
                     {
                         // A nested group inside an entry is skipped by jumping past the next '}';
                         // it is not parsed.
-                        int num3 = str.IndexOf('}', index);
-                        if (num3 < 0)
+                        int closeBrace = str.IndexOf('}', index);
+                        if (closeBrace < 0)
                         {
                             index = str.Length;
                             continue;
                         }
-                        index = num3 + 1;
+                        index = closeBrace + 1;
                         continue;
                     }
                     case '\\':
@@ -397,24 +396,24 @@ namespace GaltaVan.UI.RichTexts
 
                     default:
                     {
-                        num2 = str.IndexOfAny(fontNameEnders, index);
-                        if (num2 >= 0)
+                        nameLength = str.IndexOfAny(fontNameEnders, index);
+                        if (nameLength >= 0)
                         {
-                            num2 -= index;
+                            nameLength -= index;
                         }
                         else
                         {
-                            num2 = str.Length - index;
+                            nameLength = str.Length - index;
                         }
-                        string str2 = str.Substring(index, num2);
+                        string familyName = str.Substring(index, nameLength);
                         try
                         {
-                            font.family = new FontFamily(str2);
+                            font.family = new FontFamily(familyName);
                         }
                         catch (ArgumentException)
                         {
                         }
-                        index += num2;
+                        index += nameLength;
                         continue;
                     }
                 }
@@ -425,7 +424,7 @@ namespace GaltaVan.UI.RichTexts
             }
             if (str[index] == '}')
             {
-                if (flag)
+                if (inBraces)
                 {
                     index++;
                 }
@@ -450,7 +449,7 @@ namespace GaltaVan.UI.RichTexts
         /// Parses content until the group it starts in closes or the string ends. With a null dest
         /// the text is skipped; otherwise text is appended to dest.plainText, and character runs
         /// and paragraphs are emitted as their formats change. charCount counts the open run and
-        /// num2 the open paragraph.
+        /// paraLength the open paragraph.
         /// </summary>
         private int ParseRtfDestination(string str, int index, StateStack stateStack, RichTextData dest)
         {
@@ -458,9 +457,9 @@ namespace GaltaVan.UI.RichTexts
             {
                 dest.Clear();
             }
-            bool flag = false;
+            bool done = false;
             int charCount = 0;
-            int num2 = 0;
+            int paraLength = 0;
             ParagraphProperties paraProps = null;
             CharProperties properties = null;
             bool paraPropsChanged = true;
@@ -477,20 +476,20 @@ namespace GaltaVan.UI.RichTexts
                     {
                         // With no target, plain text is skipped by jumping to the next control
                         // character.
-                        int num3 = str.IndexOfAny(richTextCtrlChars, index);
-                        if (num3 < 0)
+                        int nextCtrlChar = str.IndexOfAny(richTextCtrlChars, index);
+                        if (nextCtrlChar < 0)
                         {
                             index = str.Length;
-                            flag = true;
+                            done = true;
                         }
                         else
                         {
-                            index = num3;
+                            index = nextCtrlChar;
                         }
                     }
                     else
                     {
-                        flag = true;
+                        done = true;
                     }
                     continue;
                 }
@@ -512,7 +511,7 @@ namespace GaltaVan.UI.RichTexts
                 paraPropsChanged = parsedCtrlWordsInfo.paraPropsChanged;
                 // Paragraph properties are only refreshed at the start of a paragraph, so a change
                 // in mid-paragraph takes effect from the next one.
-                if (((num2 == 0) && (paraPropsChanged != false)) || (paraProps == null))
+                if (((paraLength == 0) && (paraPropsChanged != false)) || (paraProps == null))
                 {
                     paraProps = ParagraphPropertiesCache.GetParagraphProperties(stateStack.Peek.paraFormat);
                 }
@@ -523,60 +522,60 @@ namespace GaltaVan.UI.RichTexts
                         char ch = parsedCtrlWordsInfo.ch;
                         dest.plainText.Append(ch);
                         charCount++;
-                        num2++;
+                        paraLength++;
                         if (RichTextChars.IsParagraphEnder(ch))
                         {
                             // A paragraph includes its ending character; e.g. "ab" then a
                             // paragraph break gives a paragraph of length 3.
-                            dest.AddParagraph(new Paragraph(num2, paraProps));
-                            num2 = 0;
+                            dest.AddParagraph(new Paragraph(paraLength, paraProps));
+                            paraLength = 0;
                         }
                         break;
                     }
                     case ParseEnd.PlainChars:
                     {
-                        int num4 = str.IndexOfAny(plainBlockEnders, index);
-                        if (num4 < 0)
+                        int blockEnd = str.IndexOfAny(plainBlockEnders, index);
+                        if (blockEnd < 0)
                         {
                             int length = str.Length - index;
                             dest.plainText.Append(str, index, length);
                             charCount += length;
-                            num2 += length;
+                            paraLength += length;
                             index += length;
-                            flag = true;
+                            done = true;
                         }
                         else
                         {
-                            int num6 = num4 - index;
-                            dest.plainText.Append(str, index, num6);
-                            charCount += num6;
-                            num2 += num6;
-                            char ch2 = str[num4];
+                            int blockLength = blockEnd - index;
+                            dest.plainText.Append(str, index, blockLength);
+                            charCount += blockLength;
+                            paraLength += blockLength;
+                            char endChar = str[blockEnd];
                             // Raw line breaks in RTF are not content and are skipped.
-                            if ((ch2 == '\n') || (ch2 == '\r'))
+                            if ((endChar == '\n') || (endChar == '\r'))
                             {
-                                index = this.SkipDummyChars(str, num4 + 1);
+                                index = this.SkipDummyChars(str, blockEnd + 1);
                             }
                             else
                             {
-                                index = num4;
+                                index = blockEnd;
                             }
                         }
                         break;
                     }
                     case ParseEnd.ErroneousGroup:
-                        flag = true;
+                        done = true;
                         break;
                 }
                 continue;
             }
-            while (!flag);
+            while (!done);
             if (dest != null)
             {
                 // Flushes the unterminated last paragraph and the final run.
-                if (num2 > 0)
+                if (paraLength > 0)
                 {
-                    dest.AddParagraph(new Paragraph(num2, paraProps));
+                    dest.AddParagraph(new Paragraph(paraLength, paraProps));
                 }
                 if (charCount > 0)
                 {
@@ -589,64 +588,64 @@ namespace GaltaVan.UI.RichTexts
 
         /// <summary>
         /// Scans the header from the start, loading the font and colour tables and document
-        /// defaults, and returns the index where body parsing should begin. num counts open groups,
-        /// num4 is the depth of a group being skipped (int.MaxValue when none), and num2 is the
+        /// defaults, and returns the index where body parsing should begin. depth counts open groups,
+        /// skipDepth is the depth of a group being skipped (int.MaxValue when none), and headerEnd is the
         /// last position known to be header.
         /// </summary>
         private int ParseRtfHeader(string str)
         {
-            int num = 0;
-            int num2 = 0;
-            int num3 = 0;
-            bool flag = false;
-            int num4 = 0x7fffffff;
-            bool flag2;
+            int depth = 0;
+            int headerEnd = 0;
+            int index = 0;
+            bool afterStar = false;
+            int skipDepth = int.MaxValue;
+            bool headerDone;
             do
             {
-                flag2 = false;
+                headerDone = false;
                 ParsedControlWord cwInfo;
-                if (num3 >= str.Length)
+                if (index >= str.Length)
                 {
                     return str.Length;
                 }
-                char ch = str[num3];
+                char ch = str[index];
                 switch (ch)
                 {
                     case '\n':
                     case '\r':
-                        num3++;
+                        index++;
                         break;
 
                     case '{':
-                        num++;
-                        num3++;
+                        depth++;
+                        index++;
                         break;
 
                     case '}':
-                        if (num > 0)
+                        if (depth > 0)
                         {
-                            num--;
-                            num3++;
+                            depth--;
+                            index++;
                             // Leaving the skipped group ends skipping.
-                            if (num < num4)
+                            if (depth < skipDepth)
                             {
-                                num4 = 0x7fffffff;
+                                skipDepth = int.MaxValue;
                             }
                         }
                         else
                         {
-                            flag2 = true;
+                            headerDone = true;
                         }
-                        num2 = num3;
+                        headerEnd = index;
                         break;
 
                     case '\\':
-                        num3 = RTFCtrlWordParser.ParseControlWord(str, num3 + 1, out cwInfo);
+                        index = RTFCtrlWordParser.ParseControlWord(str, index + 1, out cwInfo);
                         // While inside a skipped group every control word is consumed without
                         // effect.
-                        if (num >= num4)
+                        if (depth >= skipDepth)
                         {
-                            num2 = num3;
+                            headerEnd = index;
                             break;
                         }
                         switch (cwInfo.cwType)
@@ -655,13 +654,13 @@ namespace GaltaVan.UI.RichTexts
                                 switch (cwInfo.cwId)
                                 {
                                     case CtrlWordId.Fonttbl:
-                                        num3 = this.ParseFontTable(str, num3);
-                                        num2 = num3;
+                                        index = this.ParseFontTable(str, index);
+                                        headerEnd = index;
                                         break;
 
                                     case CtrlWordId.Colortbl:
-                                        num3 = this.ParseColorTable(str, num3);
-                                        num2 = num3;
+                                        index = this.ParseColorTable(str, index);
+                                        headerEnd = index;
                                         break;
 
                                     case CtrlWordId.Aftnettbl:
@@ -670,11 +669,11 @@ namespace GaltaVan.UI.RichTexts
                                     case CtrlWordId.Themedata:
                                         // These destinations are skipped whole by marking the
                                         // current depth as the skip depth.
-                                        num4 = num;
+                                        skipDepth = depth;
                                         break;
 
                                     default:
-                                        flag2 = true;
+                                        headerDone = true;
                                         break;
                                 }
                                 break;
@@ -682,12 +681,12 @@ namespace GaltaVan.UI.RichTexts
                             case CtrlWordType.ToggleDest:
                                 if (cwInfo.cwId == CtrlWordId.Star)
                                 {
-                                    // continue skips the reset of flag at the loop end, so the
+                                    // continue skips the reset of afterStar at the loop end, so the
                                     // star carries over to the next control word.
-                                    flag = true;
+                                    afterStar = true;
                                     continue;
                                 }
-                                flag2 = true;
+                                headerDone = true;
                                 break;
 
                             case CtrlWordType.DocAttr:
@@ -706,50 +705,50 @@ namespace GaltaVan.UI.RichTexts
                                         this.defaultParaFormat.OrphanControl = true;
                                         break;
                                 }
-                                num2 = num3;
+                                headerEnd = index;
                                 break;
 
                             case CtrlWordType.Info:
-                                num2 = num3;
+                                headerEnd = index;
                                 break;
 
                             case CtrlWordType.Unknown:
-                                num2 = num3;
+                                headerEnd = index;
                                 // An unknown word after a star opens an ignorable group, which is
                                 // skipped.
-                                if (flag)
+                                if (afterStar)
                                 {
-                                    num4 = num;
+                                    skipDepth = depth;
                                 }
                                 break;
 
                             default:
-                                flag2 = true;
+                                headerDone = true;
                                 break;
                         }
                         break;
 
                     default:
                         // Text outside a skipped group marks the start of the body.
-                        if (num < num4)
+                        if (depth < skipDepth)
                         {
-                            flag2 = true;
+                            headerDone = true;
                         }
                         else
                         {
-                            int num5 = str.IndexOfAny(richTextCtrlChars, num3);
-                            if (num5 < 0)
+                            int nextCtrlChar = str.IndexOfAny(richTextCtrlChars, index);
+                            if (nextCtrlChar < 0)
                             {
                                 return str.Length;
                             }
-                            num3 = num5;
+                            index = nextCtrlChar;
                         }
                         break;
                 }
-                flag = false;
+                afterStar = false;
             }
-            while (!flag2);
-            return num2;
+            while (!headerDone);
+            return headerEnd;
         }
 
         /// <summary>
@@ -774,24 +773,24 @@ namespace GaltaVan.UI.RichTexts
         /// </summary>
         private int ParseTabs(string str, int index, ref ParsedControlWord ctrlWord, ParagraphFormat paraFormat)
         {
-            int num = 0;
+            int tabCount = 0;
             Tab[] tmpTabArray = this.tmpTabArray;
-            Justification left = Justification.Left;
-            int num2;
+            Justification justification = Justification.Left;
+            int wordStart;
             do
             {
-                num2 = index;
+                wordStart = index;
                 // At most 99 tabs are stored; further words are still consumed but ignored.
-                if (num < 0x63)
+                if (tabCount < 0x63)
                 {
                     if (ctrlWord.cwId == CtrlWordId.TabJust)
                     {
-                        left = (Justification) ctrlWord.parameter;
+                        justification = (Justification) ctrlWord.parameter;
                     }
                     if (ctrlWord.cwId == CtrlWordId.TabDef)
                     {
-                        tmpTabArray[num++] = new Tab(((float) ctrlWord.parameter) / 20f, left);
-                        left = Justification.Left;
+                        tmpTabArray[tabCount++] = new Tab(((float) ctrlWord.parameter) / 20f, justification);
+                        justification = Justification.Left;
                     }
                 }
                 index = this.SkipDummyChars(str, index);
@@ -806,10 +805,10 @@ namespace GaltaVan.UI.RichTexts
                 }
             }
             while ((ctrlWord.cwType == CtrlWordType.Paragraph) && ((ctrlWord.cwId == CtrlWordId.TabDef) || (ctrlWord.cwId == CtrlWordId.TabJust)));
-            paraFormat.Tabs = new Tabs(tmpTabArray, num);
+            paraFormat.Tabs = new Tabs(tmpTabArray, tabCount);
             // Returns the start of the first word that was not a tab word, so the caller parses it
             // normally.
-            return num2;
+            return wordStart;
         }
 
         /// <summary>
