@@ -1526,29 +1526,29 @@ namespace GaltaVan.Drawing
 
             if (transformationScale != 0)
             {
-                int num1 = this.resolution.Width;
-                int num2 = 1;
-                int num3 = 1;
+                int dpi = this.resolution.Width;
+                int windowExtent = 1;
+                int viewportExtent = 1;
 
                 switch (this.pageUnit)
                 {
                     case GraphicsUnit.Point:
-                        num2 = 72;
-                        num3 = num1;
+                        windowExtent = 72;
+                        viewportExtent = dpi;
                         break;
                     case GraphicsUnit.Inch:
-                        num2 = 1;
-                        num3 = num1;
+                        windowExtent = 1;
+                        viewportExtent = dpi;
                         break;
                     case GraphicsUnit.Document:
-                        num2 = 300;
-                        num3 = num1;
+                        windowExtent = 300;
+                        viewportExtent = dpi;
                         break;
                     case GraphicsUnit.Millimeter:
-                        num2 = 254;
+                        windowExtent = 254;
                         // Millimetres use 254 per 10 inches, keeping the ratio in integers: at 96
                         // DPI, 254 logical units map to 960 pixels.
-                        num3 = num1 * 10;
+                        viewportExtent = dpi * 10;
                         break;
                 }
 
@@ -1556,8 +1556,8 @@ namespace GaltaVan.Drawing
                 // itself; 1 hands over the full page scale.
                 float zoom = this.pageScale / transformationScale;
 
-                float num7 = 0;
-                float num8 = 0;
+                float originX = 0;
+                float originY = 0;
 
                 if (transformElements[1] == 0.0F &&
                     transformElements[2] == 0.0F &&
@@ -1568,8 +1568,8 @@ namespace GaltaVan.Drawing
 
                     // scale already holds worldScale in the uniform branch, so dividing it back
                     // out gives the translation in device pixels under page scaling only.
-                    num7 = (transformElements[4] * scale) / worldScale;
-                    num8 = (transformElements[5] * scale) / worldScale;
+                    originX = (transformElements[4] * scale) / worldScale;
+                    originY = (transformElements[5] * scale) / worldScale;
                 }
                 else
                 {
@@ -1589,20 +1589,20 @@ namespace GaltaVan.Drawing
                 // Integer extents lose precision, so the larger side of the ratio is scaled up.
                 // Example: Inch at 96 DPI with zoom 2 gives window 1 and viewport 192.
                 if ((double)zoom > 1)
-                    num3 = (int)((float)num3 * zoom + 0.5f);
+                    viewportExtent = (int)((float)viewportExtent * zoom + 0.5f);
                 else
-                    num2 = (int)((float)num2 / zoom + 0.5f);
+                    windowExtent = (int)((float)windowExtent / zoom + 0.5f);
 
                 // Equal extents mean a 1:1 mapping, and the mapping mode is left unchanged.
-                if (num2 != num3)
+                if (windowExtent != viewportExtent)
                 {
                     Gdi.SetMapMode(hDC, Gdi.MM_ANISOTROPIC);
 
-                    Gdi.SetWindowExtEx(hDC, num2, num2, null);
-                    Gdi.SetViewportExtEx(hDC, num3, num3, null);
+                    Gdi.SetWindowExtEx(hDC, windowExtent, windowExtent, null);
+                    Gdi.SetViewportExtEx(hDC, viewportExtent, viewportExtent, null);
                 }
 
-                Gdi.SetViewportOrgEx(this.hDC, (int)Math.Round(num7), (int)Math.Round(num8), null);
+                Gdi.SetViewportOrgEx(this.hDC, (int)Math.Round(originX), (int)Math.Round(originY), null);
             }
             else if (advancedMode)
             {
