@@ -463,7 +463,7 @@ namespace GaltaVan.Drawing
             int wx2 = (int)(x2 * scale + xOffset + 0.5f);
             int wy2 = (int)(y2 * scale + yOffset + 0.5f);
 
-            int rop2 = (int)rasterOp.GetRop2();
+            int rop2 = rasterOp.GetRop2();
             // The ROP2 is changed only for a non-copy operation and put back right after drawing,
             // so later calls see the mode that was there before.
             if (rop2 != Gdi.R2_COPYPEN)
@@ -700,7 +700,7 @@ namespace GaltaVan.Drawing
             int iRight = (int)((x + width) * scale + xOffset + 0.5f);
             int iBottom = (int)((y + height) * scale + yOffset + 0.5f);
 
-            int rop2 = (int)rasterOp.GetRop2();
+            int rop2 = rasterOp.GetRop2();
             if (rop2 != Gdi.R2_COPYPEN)
             {
                 int oldRop2 = Gdi.SetROP2(hDC, rop2);
@@ -800,7 +800,7 @@ namespace GaltaVan.Drawing
             int wWidth = (int)(ellipseWidth * scale + 0.5f);
             int wHeight = (int)(ellipseHeight * scale + 0.5f);
 
-            int rop2 = (int)rasterOp.GetRop2();
+            int rop2 = rasterOp.GetRop2();
             if (rop2 != Gdi.R2_COPYPEN)
             {
                 int oldRop2 = Gdi.SetROP2(hDC, rop2);
