@@ -768,7 +768,7 @@ namespace GaltaVan.UI.Plots
 				IntPtr selBrush = Gdi.CreateSolidBrush( Gdi.RGB( CalculateBrushColor( ( (HybridSolidBrush)positiveBrush ).Color, backColor, xor ) ) );
 				IntPtr oldBrush = Gdi.SelectObject( destDC, selBrush );
 
-				Gdi.StretchBlt( destDC, (ix+xx) * destDotsPerDots + coordOffset.X, (iy+yy) * destDotsPerDots + coordOffset.Y, aa * destDotsPerDots, bb * destDotsPerDots, posMaskDC, xx, yy, aa, bb, (TernaryRasterOperations)tRop );
+				Gdi.StretchBlt( destDC, (ix+xx) * destDotsPerDots + coordOffset.X, (iy+yy) * destDotsPerDots + coordOffset.Y, aa * destDotsPerDots, bb * destDotsPerDots, posMaskDC, xx, yy, aa, bb, tRop );
 				// Restore old brush - pen combination
 				Gdi.SelectObject( destDC, oldBrush );
 				Gdi.DeleteObject( selBrush );
@@ -803,7 +803,7 @@ namespace GaltaVan.UI.Plots
 				IntPtr selBrush = Gdi.CreateSolidBrush( Gdi.RGB( CalculateBrushColor( ( (HybridSolidBrush)negativeBrush ).Color, backColor, xor ) ) );
 				IntPtr oldBrush = Gdi.SelectObject( destDC, selBrush );
 				IntPtr negMaskDC = negativeMask.GetHdc();
-				Gdi.StretchBlt( destDC, (ix+xx) * destDotsPerDots + coordOffset.X, (iy+yy) * destDotsPerDots + coordOffset.Y, aa * destDotsPerDots, bb * destDotsPerDots, negMaskDC, xx, yy, aa, bb, (TernaryRasterOperations)tRop );
+				Gdi.StretchBlt( destDC, (ix+xx) * destDotsPerDots + coordOffset.X, (iy+yy) * destDotsPerDots + coordOffset.Y, aa * destDotsPerDots, bb * destDotsPerDots, negMaskDC, xx, yy, aa, bb, tRop );
 				Gdi.SelectObject( destDC, oldBrush );
 				negativeMask.ReleaseHdc( negMaskDC );
 				Gdi.DeleteObject( selBrush );
@@ -857,11 +857,11 @@ namespace GaltaVan.UI.Plots
 			TernaryRasterOperations tRop = xor ? (TernaryRasterOperations)0x9A0709 : (TernaryRasterOperations)0xB8074A;
 			if( nearestNeighbour )
 			{
-				Gdi.StretchBlt( destDC, (this.leftOrg+minX)*this.destDotsPerDots + coordOffset.X, (this.topOrg+minY)*this.destDotsPerDots + coordOffset.Y, maxX*this.destDotsPerDots, maxY*this.destDotsPerDots, tmpBitmapDC, minX, minY, maxX, maxY, (TernaryRasterOperations)tRop );
+				Gdi.StretchBlt( destDC, (this.leftOrg+minX)*this.destDotsPerDots + coordOffset.X, (this.topOrg+minY)*this.destDotsPerDots + coordOffset.Y, maxX*this.destDotsPerDots, maxY*this.destDotsPerDots, tmpBitmapDC, minX, minY, maxX, maxY, tRop );
 			}
 			else
 			{
-				Gdi.BitBlt( destDC, this.leftOrg+minX + coordOffset.X, this.topOrg+minY + coordOffset.Y, maxX, maxY, tmpBitmapDC, minX, minY, (TernaryRasterOperations)tRop );
+				Gdi.BitBlt( destDC, this.leftOrg+minX + coordOffset.X, this.topOrg+minY + coordOffset.Y, maxX, maxY, tmpBitmapDC, minX, minY, tRop );
 			}
 
 			Gdi.SelectObject( destDC, selNegBrush );
@@ -877,11 +877,11 @@ namespace GaltaVan.UI.Plots
 
 			if( nearestNeighbour )
 			{
-				Gdi.StretchBlt( destDC, (this.leftOrg+minX)*this.destDotsPerDots + coordOffset.X, (this.topOrg+minY)*this.destDotsPerDots + coordOffset.Y, maxX*this.destDotsPerDots, maxY*this.destDotsPerDots, tmpBitmapDC, minX, minY, maxX, maxY, (TernaryRasterOperations)tRop );
+				Gdi.StretchBlt( destDC, (this.leftOrg+minX)*this.destDotsPerDots + coordOffset.X, (this.topOrg+minY)*this.destDotsPerDots + coordOffset.Y, maxX*this.destDotsPerDots, maxY*this.destDotsPerDots, tmpBitmapDC, minX, minY, maxX, maxY, tRop );
 			}
 			else
 			{
-				Gdi.BitBlt( destDC, this.leftOrg+minX + coordOffset.X, this.topOrg+minY + coordOffset.Y, maxX, maxY, tmpBitmapDC, minX, minY, (TernaryRasterOperations)tRop );
+				Gdi.BitBlt( destDC, this.leftOrg+minX + coordOffset.X, this.topOrg+minY + coordOffset.Y, maxX, maxY, tmpBitmapDC, minX, minY, tRop );
 			}
 
 			tmpBitmap.ReleaseHdc( tmpBitmapDC );

@@ -261,7 +261,7 @@ namespace GaltaVan.UI.Plots
                 eventMoveEvent.eventIndex = indexMovingEvent;
                 eventMoveEvent.pos = currentPos;
                 OnEventMoving(eventMoveEvent);
-                currentPos = (double) eventMoveEvent.pos;
+                currentPos = eventMoveEvent.pos;
 
                 currentScreenPos = movingPlotPart.AxisScaler.PlotToScreen(currentPos);
                 movingPlotPart.DrawEventAt(g, indexMovingEvent, currentPos, currentScreenPos, true);
@@ -449,7 +449,7 @@ namespace GaltaVan.UI.Plots
                 ea.Lock();
                 try
                 {
-                    ScalarAxis scalarAxis = (ScalarAxis) ep.getAxis();
+                    ScalarAxis scalarAxis = ep.getAxis();
                     Range plotRange = ep.AxisScaler.GetRange();
 
 

@@ -32,7 +32,7 @@ namespace GaltaVan.UI.Plots
         protected void OnPlotPartRemoved(PlotPartEventArgs e)
         {
             if (PlotPartRemoved != null)
-                PlotPartRemoved(this, e as PlotPartEventArgs);
+                PlotPartRemoved(this, e);
         }
         private void plot_plotPartRemoved(object source, PlotPartEventArgs e)
         {
@@ -50,7 +50,7 @@ namespace GaltaVan.UI.Plots
         protected void OnSingleEndScaleChange(SingleEndScaleChangeEventArgs e)
         {
             if (SingleEndScaleChange != null)
-                SingleEndScaleChange(this, e as SingleEndScaleChangeEventArgs);
+                SingleEndScaleChange(this, e);
         }
         private void helper_SingleEndScaleChange(object source, SingleEndScaleChangeEventArgs e)
         {

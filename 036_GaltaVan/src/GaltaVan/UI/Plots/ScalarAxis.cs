@@ -1313,7 +1313,7 @@ namespace GaltaVan.UI.Plots
                     for (int axisLine = 0; axisLine < NUM_SCALAR_AXISLINES; axisLine++) {
                         if (axisLine != SCALAR_AXISLINE_MIDDLE || !noMiddleAxisLine) {
                             if (axisLines[axisLine].wantAxisLine) {
-                                float sPos = (float)axisLinePositions[axisLine];
+                                float sPos = axisLinePositions[axisLine];
                                 if (AxisType == AxisType.X)
                                     g.DrawLine(axisPen, plotPartArea.Left, sPos, plotPartArea.Right, sPos);
                                 else
@@ -1424,7 +1424,7 @@ namespace GaltaVan.UI.Plots
                         if (axisLine != SCALAR_AXISLINE_MIDDLE || !noMiddleAxisLine) {
                             if ((isDrawingInside && axisLines[axisLine].wantTicksIn)
                                     || (!isDrawingInside && axisLines[axisLine].wantTicksOut)) {
-                                float linePos = (float)axisLinePositions[axisLine];
+                                float linePos = axisLinePositions[axisLine];
                                 bool drawLeft = false;
                                 bool drawRight = false;
                                 // The middle line matches both tests. The second one wins, so it

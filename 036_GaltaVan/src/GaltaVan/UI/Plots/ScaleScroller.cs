@@ -178,11 +178,11 @@ namespace GaltaVan.UI.Plots {
 		}
 
 		private static int CalcArrowBack(int x) {
-			return (int)(7 * x / 12) - 1;
+			return 7 * x / 12 - 1;
 		}
 
 		private static int CalcArrowSize(int x) {
-			return (int)(x / 3);
+			return x / 3;
 		}
 
 		private static int CalcPlotScrollXRange(int x) {
