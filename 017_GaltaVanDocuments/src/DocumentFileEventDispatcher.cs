@@ -63,7 +63,7 @@ namespace GaltaVan.Documents
             object state)
         {
             return ((DocumentFileEventHandler)d).BeginInvoke(
-                (object)args[0],
+                args[0],
                 (DocumentFileEventArgs)args[1],
                 ac,
                 state);
@@ -73,7 +73,7 @@ namespace GaltaVan.Documents
             Delegate d,
             IAsyncResult ar)
         {
-            ((DocumentFileEventHandler)d).EndInvoke((IAsyncResult)ar);
+            ((DocumentFileEventHandler)d).EndInvoke(ar);
         }
     }
 

@@ -576,7 +576,7 @@ namespace GaltaVan.Documents
             object state)
         {
             return ((DocumentEventHandler)d).BeginInvoke(
-                (object)args[0],
+                args[0],
                 (DocumentEventArgs)args[1],
                 ac,
                 state);
@@ -586,7 +586,7 @@ namespace GaltaVan.Documents
             Delegate d,
             IAsyncResult ar)
         {
-            ((DocumentEventHandler)d).EndInvoke((IAsyncResult)ar);
+            ((DocumentEventHandler)d).EndInvoke(ar);
         }
     }
 
