@@ -245,7 +245,7 @@ namespace GaltaVan.Util
 		{
 			// After trimming, the backing array is returned and shared with the caller.
 			if (elements.Length != nElements)
-				elements = (double[]) MemUtilities.realloc(elements,nElements);
+				elements = MemUtilities.realloc(elements,nElements);
 			return elements;
 		}
 

@@ -1081,7 +1081,7 @@ namespace GaltaVan.Drawing
                     this.transform.Dispose();
                     // A private clone is kept, so the caller can dispose or change its own matrix
                     // afterwards without affecting this object.
-                    this.transform = (Matrix)value.Clone();
+                    this.transform = value.Clone();
                     if (this.activeGraphics == GraphicsType.Gdi)
                         this.gdiGraphics.Transform = this.transform;
                     else
