@@ -69,7 +69,7 @@ namespace GaltaVan.UI {
                     (Control[])extractDestinations[dests[i]];
 
                 for (int childIdx = 0; childIdx < destChildren.Length; childIdx++) {
-                    if ((Control)destChildren[childIdx] == source) {
+                    if (destChildren[childIdx] == source) {
                         // Keeps the other entries in their order. A destination that loses its
                         // last source is removed, and its Disposed hook goes with it.
                         if (destChildren.Length > 1) {

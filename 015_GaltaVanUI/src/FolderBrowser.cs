@@ -310,7 +310,7 @@ namespace GaltaVan.UI
 				return DialogResult.Cancel;
 			}
 
-			int flags       = (int)(this.publicOptions | this.privateOptions);
+			int flags       = this.publicOptions | this.privateOptions;
 		
 			// BIF_NEWDIALOGSTYLE needs OLE initialized on the calling thread; OleRequired does
 			// that.

@@ -105,7 +105,7 @@ namespace GaltaVan.UI
                     OnModeAboutToChange(new UIModeChangedEventArgs(fromMode,mode));
 
 				mode.onEnterMode( fromMode );
-				temporaryMode = (IUIMode)mode;
+				temporaryMode = mode;
 			}
 
 			OnModeChanged(new UIModeChangedEventArgs(fromMode,mode));

@@ -62,7 +62,7 @@ namespace GaltaVan.UI.RichTexts
             // its properties overrides this one's.
             CharFormat charFormat = new CharFormat(other, true);
 
-            return CharPropertiesCache.GetCharProperties((CharProperties)this, charFormat);
+            return CharPropertiesCache.GetCharProperties(this, charFormat);
         }
 
         internal static float CalculateScriptSize(float fontSize)

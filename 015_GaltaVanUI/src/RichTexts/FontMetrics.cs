@@ -15,7 +15,7 @@ namespace GaltaVan.UI.RichTexts
 			int emHeight = fontFamily.GetEmHeight(font.Style);
 			// Design units are converted by the ratio of font height to em height, e.g. height 16
 			// with em 2048 gives 16/2048 per unit.
-			metricsMultiplier = (float)(font.GetHeight() / emHeight);
+			metricsMultiplier = font.GetHeight() / emHeight;
 			lineSpacing = fontFamily.GetLineSpacing(font.Style) * metricsMultiplier;
 			descent = fontFamily.GetCellDescent(font.Style) * metricsMultiplier;
 			// Ascent is derived as line spacing minus descent, so any internal leading is counted
