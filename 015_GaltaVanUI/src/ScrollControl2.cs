@@ -538,30 +538,30 @@ namespace GaltaVan.UI
 			Rectangle client = base.ClientRectangle;
 			Rectangle r1 = new Rectangle();
 
-			bool flag = false;
+			bool hasHorizontalRect = false;
 			if( dx != 0 ) 
 			{
 				r1 = GetHorizontalScrollRect( client );
 			}
-			// flag is set whether or not dx is 0, so r1 stays an empty rectangle when only dy
+			// hasHorizontalRect is set whether or not dx is 0, so r1 stays an empty rectangle when only dy
 			// changes.
-			flag = true;
+			hasHorizontalRect = true;
 
 			Rectangle r2 = new Rectangle();
-			bool flag2 = false;
+			bool hasVerticalRect = false;
 
 			if( dy != 0 ) 
 			{
 				r2 = GetVerticalScrollRect( client );
-				flag2 = true;
+				hasVerticalRect = true;
 			}
 			
 
-			if( !flag ) 
+			if( !hasHorizontalRect ) 
 			{
 				r1 = r2;
 			} 
-			else if( !flag2 ) 
+			else if( !hasVerticalRect ) 
 			{
 				r2 = r1;
 			}
