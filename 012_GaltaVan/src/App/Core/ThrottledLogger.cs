@@ -26,7 +26,7 @@ namespace App.Core {
         /// <summary>
         /// Separate monitor used only to wake the flusher, so waiting never holds padlock.
         /// </summary>
-        static object ex = new Object();
+        static object flusherSignal = new Object();
         static bool shutdownRequested;
         bool validStat;
         DateTime lastStat;
@@ -98,11 +98,11 @@ namespace App.Core {
         /// Stops the background flusher after a last flush of all loggers
         /// </summary>
         public static void Shutdown() {
-            lock (ex) {
+            lock (flusherSignal) {
                 shutdownRequested = true;
                 // Wakes the flusher early; it still runs one last pass over all loggers before the
                 // loop ends.
-                Monitor.PulseAll(ex);
+                Monitor.PulseAll(flusherSignal);
             }
         }
 
@@ -226,10 +226,10 @@ namespace App.Core {
 
         private static void Flusher() {
             while (!shutdownRequested) {
-                lock (ex) {
+                lock (flusherSignal) {
                     // Waits at most 60 seconds, so flushes happen about once a minute unless
                     // Shutdown wakes it.
-                    Monitor.Wait(ex, TimeSpan.FromSeconds(60));
+                    Monitor.Wait(flusherSignal, TimeSpan.FromSeconds(60));
                 }
 
                 // Taken again inside Flush; Monitor locks are re-entrant, so this does not
