@@ -114,8 +114,7 @@ namespace App.Core {
                 internalLogger = value;
             }
             get {
-                ILogger copyLogger = internalLogger;
-                return copyLogger;
+                return internalLogger;
             }
         }
 

@@ -85,8 +85,7 @@ namespace GaltaVan.Util {
       }
 
      byte[] floatVal = BitConverter.GetBytes(intBits);
-     float returnValue = BitConverter.ToSingle(floatVal, 0);
-     return returnValue;
+     return BitConverter.ToSingle(floatVal, 0);
     }
 
     public override int GetHashCode() {

@@ -150,8 +150,7 @@ namespace GaltaVan.Util
             double div = Math.Round(val / divisor);
 
             // The product may carry binary rounding error, e.g. 0.012 need not be stored exactly.
-            double result = (div * divisor);
-			return result;
+            return div * divisor;
 		}
 	}
 }

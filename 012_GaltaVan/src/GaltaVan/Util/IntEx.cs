@@ -103,8 +103,7 @@ namespace GaltaVan.Util
         {
             get
             {
-                IntEx e = new IntEx();
-                return e;
+                return new IntEx();
             }
         }
 

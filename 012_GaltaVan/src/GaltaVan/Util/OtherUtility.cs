@@ -191,8 +191,7 @@ namespace GaltaVan.Util
 
             try
             {
-                double output = Convert.ToDouble(str, provider);
-                return output;
+                return Convert.ToDouble(str, provider);
             }
             catch
             {
@@ -215,8 +214,7 @@ namespace GaltaVan.Util
 
             try
             {
-                Int32 output = Convert.ToInt32(str, provider);
-                return output;
+                return Convert.ToInt32(str, provider);
             }
             catch
             {
@@ -239,8 +237,7 @@ namespace GaltaVan.Util
 
             try
             {
-                String output = Convert.ToString(value, provider);
-                return output;
+                return Convert.ToString(value, provider);
             }
             catch
             {
@@ -262,8 +259,7 @@ namespace GaltaVan.Util
 
             try
             {
-                String output = Convert.ToString(value, provider);
-                return output;
+                return Convert.ToString(value, provider);
             }
             catch
             {

@@ -274,8 +274,7 @@ namespace GaltaVan.Util {
 			if(stateQueue == null) {
 				return null;
 			}
-			ThreadState response = stateQueue.AwaitState();
-			return response;
+			return stateQueue.AwaitState();
 		}
 
 		private static ThreadState GetThreadState(Thread thread, TimeSpan timeout) {
@@ -283,8 +282,7 @@ namespace GaltaVan.Util {
 			if(stateQueue == null) {
 				return null;
 			}
-			ThreadState response = stateQueue.AwaitState(timeout);
-			return response;
+			return stateQueue.AwaitState(timeout);
 		}
 
 		/// <summary>
@@ -308,8 +306,7 @@ namespace GaltaVan.Util {
 			if(stateQueue == null) {
 				return null;
 			}
-			StackTraceSample response = stateQueue.PeekStack();
-			return response;
+			return stateQueue.PeekStack();
 		}
 
 		public static StackTraceSample GetExactThreadStackTrace(Thread thread) {
@@ -385,8 +382,7 @@ namespace GaltaVan.Util {
 				return null;
 			}
 
-			int approxID = stateQueue.ApproxThreadID;
-			return approxID;
+			return stateQueue.ApproxThreadID;
 		}
 
 		public static int? GetExactThreadID(Thread thread) {

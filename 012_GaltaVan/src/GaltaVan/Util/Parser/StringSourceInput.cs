@@ -135,8 +135,7 @@ namespace GaltaVan.Util.Parser
         public override SourceExcerpt end(SourceMarker from)
         {
             StringMarker smarker = (StringMarker)from;
-            StringExcerpt e = new StringExcerpt(this, smarker.markIndex, index);
-            return e;
+            return new StringExcerpt(this, smarker.markIndex, index);
         }
 	}
 }

@@ -48,8 +48,7 @@ namespace GaltaVan.Util.Parser.ContextFree
         public SourceParser buildParser(Concept root)
         {
             verifyTree(root);
-            ContextFreeParser p = new ContextFreeParser(root);
-            return p;
+            return new ContextFreeParser(root);
         }
         #endregion
 
@@ -68,8 +67,7 @@ namespace GaltaVan.Util.Parser.ContextFree
             public object parse(SourceInput input)
             {
                 string firstToken = input.peekToken();
-                object o = root.match(firstToken, input);
-                return o;
+                return root.match(firstToken, input);
             }
             #endregion
         }

@@ -258,8 +258,7 @@ namespace GaltaVan.Util.StdMath.Optimizer
 			calculateTangentPlane(restraint, activeSet, indexParameter);
 			// The parameter that best controls the restraint leaves the free set, so each applied
 			// restraint removes one degree of freedom.
-			ActiveSet newSet = new ActiveSet(activeSet, indexParameter);
-			return newSet;
+			return new ActiveSet(activeSet, indexParameter);
 		}
 
 		private ActiveSet applyRestraints(Restraint[] restraints, int nRestraints)
@@ -470,8 +469,7 @@ namespace GaltaVan.Util.StdMath.Optimizer
 			notifyListeners(tmpStateVector);
 			// The inner iterator sees only the free parameters. Restrained ones follow through
 			// their subscribers.
-			ParameterIteratorResponse response = parameterIterator.iterate(setters, tmpStateVector, nParameters);
-			return response;
+			return parameterIterator.iterate(setters, tmpStateVector, nParameters);
 		}
 
 		private void clearActiveRestraints()
