@@ -175,8 +175,7 @@ namespace GaltaVan.UI
 			{
 				get 
 				{
-					CreateParams cp = base.CreateParams;
-					return cp;
+					return base.CreateParams;
 				}
 			}
 
@@ -773,8 +772,7 @@ namespace GaltaVan.UI
 		{
 			get 
 			{
-				CreateParams cp = base.CreateParams;
-				return cp;
+				return base.CreateParams;
 			}
 		}
 		

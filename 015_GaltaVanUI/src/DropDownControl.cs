@@ -153,8 +153,7 @@ namespace GaltaVan.UI
 		{
 			Rectangle rect = ClientRectangle;
 			int icon_width = SystemInformation.VerticalScrollBarWidth;
-			Rectangle comboRect = new Rectangle( rect.X + rect.Width - icon_width, rect.Y, icon_width, rect.Height );
-			return comboRect;
+			return new Rectangle( rect.X + rect.Width - icon_width, rect.Y, icon_width, rect.Height );
 		}
 
 		/// <summary>
