@@ -609,8 +609,7 @@ namespace GaltaVan.UI.Plots
 					((ScalarPlotPart)items[i]).informAxisAboutBounds(AW.AxisType);
 
 			// True when the autoscale asked for the data to be recalculated.
-			bool result = AW.AutoScaleRange(recalcData);
-			return result;
+			return AW.AutoScaleRange(recalcData);
 		}
 
 		public bool AutoScale(AxisType AZ)

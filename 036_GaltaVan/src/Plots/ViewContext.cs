@@ -17,8 +17,7 @@ namespace GaltaVan.UI.Plots
 		public override PlotPart create(Plot host)
 		{
 			// Rebuilds a curve on the given plot from this snapshot.
-			XYCurve newVal = new XYCurve(host, this);
-			return newVal;
+			return new XYCurve(host, this);
 		}
 	}
 }

@@ -662,8 +662,7 @@ namespace GaltaVan.UI.Plots
 				// background then yields the blended colour, and a second draw restores the
 				// background.
 				int effBrushValue = backColor.ToArgb() ^ brushColor.ToArgb();
-				Color effBrushColor = Color.FromArgb( effBrushValue | unchecked((int)0xFF000000) );
-				return effBrushColor;
+				return Color.FromArgb( effBrushValue | unchecked((int)0xFF000000) );
 			}
 			else
 			{

@@ -164,8 +164,7 @@ namespace GaltaVan.UI.Plots
 
         private HybridGraphics createGraphics(EventPlotPart plotPart)
         {
-            HybridGraphics g = plotContainer.CreateGraphics();
-            return g;
+            return plotContainer.CreateGraphics();
         }
 
 
@@ -384,8 +383,7 @@ namespace GaltaVan.UI.Plots
         {
             if (singleEventPlotPart != null)
             {
-                EventPlotPart[] plotParts = new EventPlotPart[]{ singleEventPlotPart };
-                return plotParts;
+                return new EventPlotPart[]{ singleEventPlotPart };
             }
             else
             {

@@ -42,8 +42,7 @@ public class EventPlotPartInfo : PlotPartInfo
     {
         // Builds a new part on the given plot from this snapshot rather than reattaching the
         // original part.
-        var part = new EventPlotPart(plot, this);
-        return part;
+        return new EventPlotPart(plot, this);
     }
 
 }

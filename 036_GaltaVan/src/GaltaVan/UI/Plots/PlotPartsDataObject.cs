@@ -17,20 +17,17 @@ namespace GaltaVan.UI.Plots
 		/// </summary>
 		public override object GetData(string format)
 		{
-			object result = base.GetData(format);
-			return result;
+			return base.GetData(format);
 		}
 
 		public override bool GetDataPresent(string format)
 		{
-			bool result = base.GetDataPresent(format);
-			return result;
+			return base.GetDataPresent(format);
 		}
 
 		public override string[] GetFormats()
 		{
-			string[] result = base.GetFormats();
-			return result;
+			return base.GetFormats();
 		}
 	}
 }
