@@ -503,8 +503,7 @@ namespace GaltaVan.Util
             // Cloned because Invert overwrites its input, and pOut must stay as returned.
             double[,] matrixTmp = (double[,]) pOut.Clone();
 
-            bool retVal = Invert(matrixTmp, pInvOut);
-            if( !retVal ) {
+            if( !Invert(matrixTmp, pInvOut) ) {
                 // Couldn't invert, i.e. matrix singular
                 return false;
             }
