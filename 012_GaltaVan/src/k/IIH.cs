@@ -17,7 +17,7 @@ namespace k{
 
 		#region Properties
 
-		public object Y{
+		public object SyncRoot{
 			get{ return (this); }
 		}
 
@@ -31,7 +31,7 @@ namespace k{
 		/// Object to add
 		/// </param>
 		public void Add(object value){
-			ss();
+			Flush();
 			references.Add(new WeakReference(value));
 		}
 
@@ -44,8 +44,8 @@ namespace k{
 		/// <remarks> 
 		/// Object is identified by it's reference, implicitly cast to Object
 		/// </remarks>
-		public void Th(object item){
-			ss();
+		public void Remove(object item){
+			Flush();
 			int index = references.Count;
 
 			// The loop runs backwards so that RemoveAt does not shift entries that have not been
@@ -61,7 +61,7 @@ namespace k{
 		/// <summary> 
 		/// Scan the array, removing any expired (dead) entries from it.
 		/// </summary>
-		public void ss(){
+		public void Flush(){
 			int index = references.Count;
 			while((--index)>=0){
 				if(!(((WeakReference)references[index]).IsAlive)){
@@ -80,7 +80,7 @@ namespace k{
 		/// Enumerator that accesses the collection
 		/// </returns>
 		public IEnumerator GetEnumerator(){
-			ss();
+			Flush();
 			return new IIHEnumerator(this);
 		}
 		private sealed class IIHEnumerator: IEnumerator{

@@ -37,16 +37,16 @@ namespace k{
 		#endregion
 		#region Functions
 
-		public void rT(int dueTime,int period){
+		public void Change(int dueTime,int period){
 			timer.Change(dueTime,period);
 		}
-		public void rr(long dueTime,long period){
+		public void Change(long dueTime,long period){
 			timer.Change(dueTime,period);
 		}
-		public void ro(TimeSpan dueTime,TimeSpan period){
+		public void Change(TimeSpan dueTime,TimeSpan period){
 			timer.Change(dueTime,period);
 		}
-		public void rg(uint dueTime,uint period){
+		public void Change(uint dueTime,uint period){
 			timer.Change(dueTime,period);
 		}
 
