@@ -6,12 +6,12 @@ namespace k{
 	/// <summary> 
 	/// A collection of weak references to objects
 	/// </summary>
-	public class IIH: IEnumerable{
+	public class WeakReferenceCollection: IEnumerable{
 		/// <summary>
 		/// Entries do not keep their targets alive. Dead entries are removed whenever the
 		/// collection is touched.
 		/// </summary>
-		public IIH(){}
+		public WeakReferenceCollection(){}
 
 		private ArrayList references = new ArrayList();
 
@@ -81,16 +81,16 @@ namespace k{
 		/// </returns>
 		public IEnumerator GetEnumerator(){
 			Flush();
-			return new IIHEnumerator(this);
+			return new Enumerator(this);
 		}
-		private sealed class IIHEnumerator: IEnumerator{
+		private sealed class Enumerator: IEnumerator{
 			private ArrayList targets = new ArrayList();
 			private int index = -1;
 			/// <summary>
 			/// Takes a snapshot of the live targets as strong references. This means items cannot
 			/// be collected partway through the enumeration, and later changes do not affect it.
 			/// </summary>
-			internal IIHEnumerator(IIH collection){
+			internal Enumerator(WeakReferenceCollection collection){
 				object target;
 				foreach(WeakReference reference in collection.references){
 					target = reference.Target;

@@ -8,28 +8,28 @@ namespace k{
 	/// Wraps System.Threading.Timer so that any exception thrown by the callback goes to
 	/// ExceptionManager instead of escaping on the thread-pool thread.
 	/// </summary>
-	public class IIP : IDisposable{
+	public class ExceptionSafeTimer : IDisposable{
 		#region Constructors
 
-		public IIP(TimerCallback callback){
+		public ExceptionSafeTimer(TimerCallback callback){
 			this.callback = callback;
 			// Passing -1 for both times creates the timer stopped. It only runs after one of the
 			// Change methods is called.
 			timer = new Timer(new TimerCallback(OnTimer),null,-1,-1);
 		}
-		public IIP(TimerCallback callback,object state,int dueTime,int period){
+		public ExceptionSafeTimer(TimerCallback callback,object state,int dueTime,int period){
 			this.callback = callback;
 			timer = new Timer(new TimerCallback(this.OnTimer),state,dueTime,period);
 		}
-		public IIP(TimerCallback callback,object state,long dueTime,long period){
+		public ExceptionSafeTimer(TimerCallback callback,object state,long dueTime,long period){
 			this.callback = callback;
 			timer = new Timer(new TimerCallback(this.OnTimer),state,dueTime,period);
 		}
-		public IIP(TimerCallback callback,object state,TimeSpan dueTime,TimeSpan period){
+		public ExceptionSafeTimer(TimerCallback callback,object state,TimeSpan dueTime,TimeSpan period){
 			this.callback = callback;
 			timer = new Timer(new TimerCallback(this.OnTimer),state,dueTime,period);
 		}
-		public IIP(TimerCallback callback,object state,UInt32 dueTime,UInt32 period){
+		public ExceptionSafeTimer(TimerCallback callback,object state,UInt32 dueTime,UInt32 period){
 			this.callback = callback;
 			timer = new Timer(new TimerCallback(this.OnTimer),state,dueTime,period);
 		}
