@@ -122,10 +122,10 @@ namespace GaltaVan.UI.Plots
 				}
 			}
 		}
-		protected void OnItemsChanged(PlotPartEventArgs E)
+		protected void OnItemsChanged(PlotPartEventArgs e)
 		{
 			if (null != PlotPartRemoved)
-				PlotPartRemoved(this, E);
+				PlotPartRemoved(this, e);
 		}
 		/// <summary>
 		/// Transparent clears the fill so nothing is painted; a brush of the same colour is kept
@@ -273,7 +273,7 @@ namespace GaltaVan.UI.Plots
 		/// Returns the closest item only when it lies within HitTolerance; with no items, or all
 		/// too far, returns null. On ties the earlier item wins.
 		/// </summary>
-		public PlotPart getPlotPartAt(Point A)
+		public PlotPart getPlotPartAt(Point point)
 		{
 			PlotPart dataMatch = null;
 			float dataDistance = 0;
@@ -282,7 +282,7 @@ namespace GaltaVan.UI.Plots
 			{
 				// The first item always becomes the candidate so dataDistance starts from a real
 				// distance.
-				float distance = ((PlotPart)items[i]).distanceFromPoint(A);
+				float distance = ((PlotPart)items[i]).distanceFromPoint(point);
 				if (dataMatch == null || distance < dataDistance)
 				{
 					dataDistance = distance;
@@ -313,21 +313,21 @@ namespace GaltaVan.UI.Plots
 		/// <summary>
 		/// The element learns its host before it is listed, so it can reach the plot from then on.
 		/// </summary>
-		public void addAxis(Axis A)
+		public void addAxis(Axis axis)
 		{
-			A.setPlot(this);
-			entries.Add(new AxisData(A));
+			axis.setPlot(this);
+			entries.Add(new AxisData(axis));
 		}
 
-		public void removeAxis(Axis A)
+		public void removeAxis(Axis axis)
 		{
-			if (A != null)
+			if (axis != null)
 			{
 				int i;
 				int iCount = entries.Count;
 				// Linear scan for reference equality; only the first matching entry is disposed
 				// and removed.
-				for (i = 0; i < iCount && ((AxisData)entries[i]).axis != A; i++)
+				for (i = 0; i < iCount && ((AxisData)entries[i]).axis != axis; i++)
 					;
 				if (i < iCount)
 				{
@@ -505,7 +505,7 @@ namespace GaltaVan.UI.Plots
 		{
 			selectedItems = data;
 		}
-		public int scrollRange(AxisType AX, int i)
+		public int scrollRange(AxisType axisType, int i)
 		{
 			bool found = false;
 
@@ -514,7 +514,7 @@ namespace GaltaVan.UI.Plots
 				AxisData axis = (AxisData)entries[j];
 				if (axis.axis != null)
 				{
-					if (axis.axis.AxisType == AX)
+					if (axis.axis.AxisType == axisType)
 					{
 						// Every entry of a horizontal or vertical kind is assumed to be a
 						// ScalarAxis; other element types of those kinds would throw here.
@@ -534,33 +534,33 @@ namespace GaltaVan.UI.Plots
 			if (!found)
 			{
 				for (int j = 0; j < items.Count; j++)
-					if (!((PlotPart)items[j]).canScroll(AX))
+					if (!((PlotPart)items[j]).canScroll(axisType))
 						break;
 			}
 
 			// The index is returned unchanged whatever the checks found.
 			return i;
 		}
-		public void resetRelativeRange(AxisType AX)
+		public void resetRelativeRange(AxisType axisType)
 		{
 			for (int i = 0; i < entries.Count; i++)
 			{
 				AxisData axis = (AxisData)entries[i];
 				if (axis.axis != null)
 				{
-					if (axis.axis.AxisType == AX)
+					if (axis.axis.AxisType == axisType)
 						((ScalarAxis)axis.axis).resetRelativeRange();
 				}
 			}
 		}
-		public void setRelativeRange(AxisType AX, Range tickType)
+		public void setRelativeRange(AxisType axisType, Range tickType)
 		{
 			for (int i = 0; i < entries.Count; i++)
 			{
 				AxisData axis = (AxisData)entries[i];
 				if (axis.axis != null)
 				{
-					if (axis.axis.AxisType == AX)
+					if (axis.axis.AxisType == axisType)
 						((ScalarAxis)axis.axis).setRelativeRange(tickType);
 				}
 			}
@@ -598,34 +598,34 @@ namespace GaltaVan.UI.Plots
 		/// Ranges and bins must be cleared before autoscaling, or stale counts would feed the new
 		/// range.
 		/// </summary>
-		public bool AutoScale(ScalarAxis AW, bool recalcData)
+		public bool AutoScale(ScalarAxis axis, bool recalcData)
 		{
 			// Reset NiceNumber info
-			AW.resetAutoScaleData();
+			axis.resetAutoScaleData();
 
 			// Reset bin counts
 			for (int i = 0; i < items.Count; i++)
 				if (items[i] is ScalarPlotPart)
-					((ScalarPlotPart)items[i]).informAxisAboutBounds(AW.AxisType);
+					((ScalarPlotPart)items[i]).informAxisAboutBounds(axis.AxisType);
 
 			// True when the autoscale asked for the data to be recalculated.
-			return AW.AutoScaleRange(recalcData);
+			return axis.AutoScaleRange(recalcData);
 		}
 
-		public bool AutoScale(AxisType AZ)
+		public bool AutoScale(AxisType axisType)
 		{
 			// Reset NiceNumber info
 			for (int i = 0; i < entries.Count; i++)
 			{
 				AxisData axis = (AxisData)entries[i];
-				if (axis.axis.AxisType == AZ)
+				if (axis.axis.AxisType == axisType)
 					((ScalarAxis)axis.axis).resetAutoScaleData();
 			}
 
 			// Reset bin counts
 			for (int i = 0; i < items.Count; i++)
 				if (items[i] is ScalarPlotPart)
-					((ScalarPlotPart)items[i]).informAxisAboutBounds(AZ);
+					((ScalarPlotPart)items[i]).informAxisAboutBounds(axisType);
 
 			// See if any axis needs to recalc ranges
 			bool recalcRanges = false;
@@ -634,7 +634,7 @@ namespace GaltaVan.UI.Plots
 			for (int i = 0; i < entries.Count; i++)
 			{
 				Axis axis = ((AxisData)entries[i]).axis;
-				if (axis.AxisType == AZ && ((ScalarAxis)axis).AutoScaleRange(true))
+				if (axis.AxisType == axisType && ((ScalarAxis)axis).AutoScaleRange(true))
 					recalcRanges = true;
 			}
 
@@ -644,43 +644,43 @@ namespace GaltaVan.UI.Plots
 		/// <summary>
 		/// Recalculates all ranges for a given AXIS Type.
 		/// </summary>
-		/// <param name="AZ">AXIS Type which needs to recalc ranges</param>
-		public void scaleToShowAll(AxisType AZ)
+		/// <param name="axisType">AXIS Type which needs to recalc ranges</param>
+		public void scaleToShowAll(AxisType axisType)
 		{
 			// Reset NiceNumber info
 			for (int i = 0; i < entries.Count; i++)
 			{
 				AxisData axis = (AxisData)entries[i];
-				if (axis.axis.AxisType == AZ)
+				if (axis.axis.AxisType == axisType)
 					((ScalarAxis)axis.axis).resetAutoScaleData();
 			}
 
 			// Reset bin counts
 			for (int i = 0; i < items.Count; i++)
 				if (items[i] is ScalarPlotPart)
-					((ScalarPlotPart)items[i]).informAxisAboutBounds(AZ);
+					((ScalarPlotPart)items[i]).informAxisAboutBounds(axisType);
 
 			// Runs only after all ranges and bins for the kind are reset, so each axis pans
 			// against fresh state.
 			for (int i = 0; i < entries.Count; i++)
 			{
 				AxisData axis = (AxisData)entries[i];
-				if (axis.axis.AxisType == AZ)
+				if (axis.axis.AxisType == axisType)
 					((ScalarAxis)axis.axis).scaleToShowAll();
 			}
 		}
-		public void zoomIn(Point iZ)
+		public void zoomIn(Point point)
 		{
 			for (int i = 0; i < entries.Count; i++)
 			{
-				((AxisData)entries[i]).axis.zoomIn(iZ);
+				((AxisData)entries[i]).axis.zoomIn(point);
 			}
 		}
-		public void zoomOut(Point sA)
+		public void zoomOut(Point point)
 		{
 			for (int i = 0; i < entries.Count; i++)
 			{
-				((AxisData)entries[i]).axis.zoomOut(sA);
+				((AxisData)entries[i]).axis.zoomOut(point);
 			}
 		}
 		public void zoomRect(RectangleF rect, ZoomDirection draggingPart)
@@ -690,11 +690,11 @@ namespace GaltaVan.UI.Plots
 				((AxisData)entries[i]).axis.zoomRect(rect, draggingPart);
 			}
 		}
-		public void zoomRect(RectangleF Z)
+		public void zoomRect(RectangleF rect)
 		{
 			for (int i = 0; i < entries.Count; i++)
 			{
-				((AxisData)entries[i]).axis.zoomRect(Z, ZoomDirection.BOTH);
+				((AxisData)entries[i]).axis.zoomRect(rect, ZoomDirection.BOTH);
 			}
 		}
 		public void addPlotText(PlotText Info, int layer)
