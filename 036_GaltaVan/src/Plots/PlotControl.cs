@@ -353,12 +353,12 @@ namespace GaltaVan.UI.Plots
 		}
 		public Axis[] getAxes()
 		{
-			Axis[] A = new Axis[entries.Count];
+			Axis[] axes = new Axis[entries.Count];
 			for (int i = 0; i < entries.Count; i++)
 			{
-				A[i] = ((AxisData)entries[i]).axis;
+				axes[i] = ((AxisData)entries[i]).axis;
 			}
-			return A;
+			return axes;
 		}
 		/// <summary>
 		/// Returns the first entry whose sameInfo accepts the state, or null when none does.
@@ -736,8 +736,7 @@ namespace GaltaVan.UI.Plots
 				AxisData curAxis = (AxisData)entries[i];
 				ExtraAxisSize plotSize = curAxis.axis.GetExtraAxisSize(graph);
 
-				AxisType AX = curAxis.axis.AxisType;
-				switch (AX)
+				switch (curAxis.axis.AxisType)
 				{
 					// Bottom and top are handled symmetrically: the outer size, then the inner
 					// size, are taken from contentArea. E.g. an axis with Bottom 20 and InHigh 5
