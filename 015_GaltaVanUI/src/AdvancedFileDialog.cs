@@ -1895,8 +1895,8 @@ namespace GaltaVan.UI {
 						User.SendMessage( templateForm.Handle, msg.Msg, msg.WParam, msg.LParam );
 						base.WndProc (ref msg);
 						break;
-					case 0x111:     // WM_COMMAND
-						if ( HIWORD((int)msg.WParam) == 0  && LOWORD((int)msg.WParam) == 1 ) { // Click on OK button
+					case WM_COMMAND:
+						if ( HIWORD((int)msg.WParam) == BN_CLICKED  && LOWORD((int)msg.WParam) == IDOK ) { // Click on OK button
 							// With the browser hidden, OK is handled here: FileOk is raised and,
 							// unless cancelled, the dialog is closed through DialogResult.
 							if ( ! fileDialog.BrowserVisible )  { // Button OK but no browser. Hence, this window is processing ok, thus we need to handle it
@@ -1908,7 +1908,7 @@ namespace GaltaVan.UI {
 							}
 						} 
 						break;
-					case 0x02:  // WM_DESTROY
+					case WM_DESTROY:
 						for (int i = 0; i < fileDialog.children.Length; i++) {
 							// Hands the embedded controls back to the template form before the
 							// dialog is destroyed, so they are not destroyed with it.
