@@ -7,7 +7,7 @@ namespace S {
 	using GaltaVan.UI;
 	using GaltaVan.Presenters;
 
-	internal sealed class OptionalMessageForm : xA
+	internal sealed class OptionalMessageForm : BaseDialogForm
 	{
 		private System.Windows.Forms.Button firstButton;
 		private System.Windows.Forms.Button secondButton;

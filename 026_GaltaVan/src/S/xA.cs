@@ -2,7 +2,7 @@ namespace S {
 	/// <summary>
 	/// Base form of the profiler's small dialogs.
 	/// </summary>
-	internal class xA : System.Windows.Forms.Form
+	internal class BaseDialogForm : System.Windows.Forms.Form
 	{
 	}
 }
