@@ -14,7 +14,7 @@ namespace S {
 		/// Stored answers live under this key, one integer value per message key, holding a
 		/// DialogResult.
 		/// </summary>
-		static hPD optionalMessagesKey = hPD.us(@"Software\GaltaVan\MemProfiler3\OptionalMessages");
+		static OptionStore optionalMessagesKey = OptionStore.Open(@"Software\GaltaVan\MemProfiler3\OptionalMessages");
 		private const string RegistryKeyPath = @"Software\GaltaVan\MemProfiler3";
 		private OptionalMessageBox()
 		{
@@ -26,7 +26,7 @@ namespace S {
 		/// </summary>
 		public static bool HasStoredResult(string messageKey)
 		{
-			DialogResult storedResult = (DialogResult)optionalMessagesKey.ph(messageKey,(int)DialogResult.None);
+			DialogResult storedResult = (DialogResult)optionalMessagesKey.GetInt(messageKey,(int)DialogResult.None);
 			return storedResult != DialogResult.None;
 		}
 		
@@ -41,7 +41,7 @@ namespace S {
 		{
 			// None doubles as the "nothing stored" marker, so an answer of None is never
 			// remembered as a real choice.
-			DialogResult result = (DialogResult)optionalMessagesKey.ph(messageKey,(int)DialogResult.None);
+			DialogResult result = (DialogResult)optionalMessagesKey.GetInt(messageKey,(int)DialogResult.None);
 
 			if(result == DialogResult.None)
 			{
@@ -53,7 +53,7 @@ namespace S {
 						// The answer is saved only after the dialog closes and only when the box
 						// was ticked, so whichever button ended the dialog becomes the permanent
 						// answer for this key.
-						optionalMessagesKey.pl(messageKey,(int)result);
+						optionalMessagesKey.SetInt(messageKey,(int)result);
 					}
 					return new OptionalMessageResult(result,false);
 				}

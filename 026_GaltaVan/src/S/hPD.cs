@@ -4,11 +4,11 @@ namespace S {
 	/// <summary>
 	/// A key under HKEY_CURRENT_USER holding integer values by name.
 	/// </summary>
-	internal sealed class hPD
+	internal sealed class OptionStore
 	{
 		private readonly string keyPath;
 
-		private hPD(string keyPath)
+		private OptionStore(string keyPath)
 		{
 			this.keyPath = keyPath;
 		}
@@ -16,15 +16,15 @@ namespace S {
 		/// <summary>
 		/// The key at the given path below HKEY_CURRENT_USER; it is created on the first write.
 		/// </summary>
-		internal static hPD us(string keyPath)
+		internal static OptionStore Open(string keyPath)
 		{
-			return new hPD(keyPath);
+			return new OptionStore(keyPath);
 		}
 
 		/// <summary>
 		/// The integer value stored under the name, or defaultValue when there is none.
 		/// </summary>
-		internal int ph(string name, int defaultValue)
+		internal int GetInt(string name, int defaultValue)
 		{
 			using (RegistryKey key = Registry.CurrentUser.OpenSubKey(this.keyPath))
 			{
@@ -33,7 +33,7 @@ namespace S {
 			}
 		}
 
-		internal void pl(string name, int value)
+		internal void SetInt(string name, int value)
 		{
 			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(this.keyPath))
 			{
