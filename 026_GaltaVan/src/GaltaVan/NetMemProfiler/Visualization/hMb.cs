@@ -5,7 +5,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
     /// <summary>
     /// Command for expanding a given number of collapsed nodes.
     /// </summary>
-    sealed class hMb : UICommand
+    sealed class ExpandCountCommand : UICommand
     {
         private object target;
         private int count;
@@ -15,24 +15,24 @@ namespace GaltaVan.NetMemProfiler.Visualization
         /// The target may be null, meaning no specific target. isTypeFilter is true only when
         /// target is a type whose instances alone should be expanded.
         /// </summary>
-        internal hMb(object target, int count, bool isTypeFilter)
+        internal ExpandCountCommand(object target, int count, bool isTypeFilter)
         {
             this.target = target;
             this.count = count;
             this.isTypeFilter = isTypeFilter;
         }
 
-        internal object B
+        internal object Target
         {
             get { return target; }
         }
 
-        internal int n
+        internal int Count
         {
             get { return count; }
         }
 
-        internal bool f
+        internal bool IsTypeFilter
         {
             get { return isTypeFilter; }
         }
