@@ -17,7 +17,7 @@ namespace H
         {
         }
 
-        public static readonly UICommand n = UICommandManager.AddCommand("rtpConnectGcs");
-        public static readonly UICommand U = UICommandManager.AddCommand("rtpIncludeZero");
+        public static readonly UICommand ConnectGcsCommand = UICommandManager.AddCommand("rtpConnectGcs");
+        public static readonly UICommand IncludeZeroCommand = UICommandManager.AddCommand("rtpIncludeZero");
     }
 }
