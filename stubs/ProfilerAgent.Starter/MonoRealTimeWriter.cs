@@ -1,7 +1,7 @@
 // Stand-in for the native profiler agent (a CLR profiler that the profiled process loads; it is not in the
 // tree), its part in the profiler's own process: the real-time figures of a program that runs under Mono's log
 // profiler, kept in the profiler's own real-time buffers and written as the increments of the process' real-time
-// data that the session reads (the layout that ProcessRealTimeData.SX reads, as remote sessions deliver it). A report
+// data that the session reads (the layout that ProcessRealTimeData.ReadIncrement reads, as remote sessions deliver it). A report
 // is taken each time the session asks: for the runtime a GC sample with the collections per generation when the log
 // tells of new ones, and for its managed heap (one summary of all types) the allocations since the last report and
 // the heap's size at its last resize. What the log doesn't tell (instance totals and live instances, undisposed
@@ -65,7 +65,7 @@ namespace GaltaVan.ProfilerAgent
 
 		/// <summary>
 		/// Writes the reports from <paramref name="heldReports"/> on (those that the session doesn't hold yet), in
-		/// the order that ProcessRealTimeData.SX and RuntimeRealTimeData.ReadReports read them.
+		/// the order that ProcessRealTimeData.ReadIncrement and RuntimeRealTimeData.ReadReports read them.
 		/// </summary>
 		public void Write(BinaryWriter writer, int heldReports)
 		{

@@ -396,7 +396,7 @@ namespace A {
 
                         Log.Info("StartAsync->ApplySyncData");
                         this.ApplySyncData(syncData);
-                        this.RealTimeData.NS(this.YB());
+                        this.RealTimeData.SetInstanceTracking(this.YB());
                     } catch (Exception ex) {
                         if(!HandleRemoteException(ex))
                             throw;
@@ -1144,12 +1144,12 @@ namespace A {
 
                     foreach(ManagedType type in this.data.GetCollectedTypes()) {
                         collectedTypes.Add(type.Id.ToUInt32());
-                        collectedTypesMask.Add(this.data.ZS(type));
+                        collectedTypesMask.Add(this.data.GetTypeReportCount(type));
                     }
 
                     foreach(UnmanagedResource resource in this.data.GetCollectedResources()) {
                         collectedResources.Add(resource.ResourceId);
-                        collectedResourcesMask.Add(this.data.HS(resource));
+                        collectedResourcesMask.Add(this.data.GetResourceReportCount(resource));
                     }
 
                     commentCount = this.data.Comments.Count;
@@ -1182,8 +1182,8 @@ namespace A {
                 if(!this.session.HW && this.process.RealTimeData != null) {
                     using(var reader = new MF(stream, true)) {
                         try {
-                            var readResult = this.data.SX(reader);
-                            this.data.VS(readResult.N, readResult.Q, readResult.E);
+                            var readResult = this.data.ReadIncrement(reader);
+                            this.data.NotifyIncrement(readResult.NewReports, readResult.NewComments, readResult.NewEntries);
                         } catch(Exception ex) {
                             Log.Error("Failed to read incremental real-time data.", ex);
                             this.StopSession();

@@ -82,7 +82,7 @@ namespace ProfilerSessions
 
         /// <summary>
         /// Agent: the increment of the process's real-time data, in the layout that remote
-        /// sessions read (ProcessRealTimeData.SX).
+        /// sessions read (ProcessRealTimeData.ReadIncrement).
         /// </summary>
         RealTimeData = 33,
 

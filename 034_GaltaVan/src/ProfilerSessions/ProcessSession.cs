@@ -184,8 +184,8 @@ namespace ProfilerSessions
                     }, AgentMessage.RealTimeData, OpInfoToken.Empty);
                     using (var reader = new MF(new MemoryStream(increment), true))
                     {
-                        ProcessRealTimeUpdate update = data.SX(reader);
-                        data.VS(update.N, update.Q, update.E);
+                        ProcessRealTimeUpdate update = data.ReadIncrement(reader);
+                        data.NotifyIncrement(update.NewReports, update.NewComments, update.NewEntries);
                     }
                 }
                 catch (Exception ex) when (ex is ProfilerException || ex is OperationCanceledException)

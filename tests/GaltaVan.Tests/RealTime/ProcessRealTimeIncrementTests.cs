@@ -64,13 +64,13 @@ namespace GaltaVan.Tests.RealTime
             local.RealTimeCommentAdded += (s, e) => commentsAdded++;
             local.RealTimeDataUpdated += (s, e) => updates++;
 
-            ProcessRealTimeUpdate first = local.SX(Increment(agent, 0, "GC"));
-            local.VS(first.N, first.Q, first.E);
+            ProcessRealTimeUpdate first = local.ReadIncrement(Increment(agent, 0, "GC"));
+            local.NotifyIncrement(first.NewReports, first.NewComments, first.NewEntries);
             agent.ReportTimes.I(2.5);
-            ProcessRealTimeUpdate second = local.SX(Increment(agent, local.ReportTimes.TotalCount, null));
-            local.VS(second.N, second.Q, second.E);
+            ProcessRealTimeUpdate second = local.ReadIncrement(Increment(agent, local.ReportTimes.TotalCount, null));
+            local.NotifyIncrement(second.NewReports, second.NewComments, second.NewEntries);
 
-            Assert.Equal(new[] { 2, 1 }, new[] { first.N, second.N });
+            Assert.Equal(new[] { 2, 1 }, new[] { first.NewReports, second.NewReports });
             Assert.Equal(new[] { 0.5, 1.5, 2.5 }, Enumerable.Range(0, 3).Select(i => local.ReportTimes[i]));
             Assert.Equal("GC", local.Comments.Single().Comment);
             Assert.Equal(new Version(4, 0), local.GetRuntimes().Single().Runtime.Version);

@@ -14,7 +14,7 @@ namespace GaltaVan.Profiler.RealTime
     /// The real-time data of a process of a remote session (NNS): what the session asks the agent
     /// for (the reports held per collected type and resource) and the reading of the increment
     /// the agent sends (a local session's agent sends the same, ProcessSession). The agent's wire format is not in the tree: the increment has a plain
-    /// layout of ours, read by SX: the report times (TimeCollection layout); a comment count and
+    /// layout of ours, read by ReadIncrement: the report times (TimeCollection layout); a comment count and
     /// per comment its time in ticks and text; a runtime count and per runtime its version, app
     /// domain id and reports (RuntimeRealTimeData.ReadReports); then whether resource data
     /// follows and, if so, the resources (ResourceRealTimeData.ReadResources).
@@ -25,7 +25,7 @@ namespace GaltaVan.Profiler.RealTime
         /// The number of reports held for the type: the fewest of its entries', 0 when it has none.
         /// Called under the read lock.
         /// </summary>
-        internal int ZS(ManagedType type)
+        internal int GetTypeReportCount(ManagedType type)
         {
             var counts = this.instanceSetEntries.OfType<RealTimeTypeEntry>().Where(e => e.Type == type).Select(e => e.DeltaBuffer.ExpandedTotalCount);
             return counts.Any() ? counts.Min() : 0;
@@ -35,7 +35,7 @@ namespace GaltaVan.Profiler.RealTime
         /// The number of reports held for the resource: the fewest of its entries', 0 when it has
         /// none. Called under the read lock.
         /// </summary>
-        internal int HS(UnmanagedResource resource)
+        internal int GetResourceReportCount(UnmanagedResource resource)
         {
             var counts = this.instanceSetEntries.OfType<RealTimeResourceEntry>().Where(e => e.Resource == resource).Select(e => e.DeltaBuffer.ExpandedTotalCount);
             return counts.Any() ? counts.Min() : 0;
@@ -45,7 +45,7 @@ namespace GaltaVan.Profiler.RealTime
         /// Reads an increment (the layout above) into the data under the write lock. Types and
         /// resources met for the first time are added unresolved, to be named later.
         /// </summary>
-        internal ProcessRealTimeUpdate SX(MF reader)
+        internal ProcessRealTimeUpdate ReadIncrement(MF reader)
         {
             var changes = new ReportChanges();
             int reportCount;
@@ -86,10 +86,10 @@ namespace GaltaVan.Profiler.RealTime
         }
 
         /// <summary>
-        /// Tells what SX added: RealTimeCommentAdded when comments came, RealTimeDataUpdated (with
+        /// Tells what ReadIncrement added: RealTimeCommentAdded when comments came, RealTimeDataUpdated (with
         /// the new entries) when reports or entries came.
         /// </summary>
-        internal void VS(int newReports, int newComments, System.Collections.Generic.ICollection<RealTimeInstanceSetEntry> newEntries)
+        internal void NotifyIncrement(int newReports, int newComments, System.Collections.Generic.ICollection<RealTimeInstanceSetEntry> newEntries)
         {
             if (newComments > 0)
                 this.RealTimeCommentAdded?.Invoke(this, EventArgs.Empty);

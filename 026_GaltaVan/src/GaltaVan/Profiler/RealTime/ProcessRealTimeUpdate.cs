@@ -4,22 +4,22 @@ using GaltaVan.Profiler.RealTime.Memory;
 namespace GaltaVan.Profiler.RealTime
 {
     /// <summary>
-    /// What one read of a process's incremental real-time data (ProcessRealTimeData.SX) added: the
-    /// number of new reports (N) and comments (Q), and the new type and resource entries (E).
+    /// What one read of a process's incremental real-time data (ProcessRealTimeData.ReadIncrement) added: the
+    /// number of new reports and comments, and the new type and resource entries.
     /// </summary>
     internal sealed class ProcessRealTimeUpdate
     {
         internal ProcessRealTimeUpdate(int newReports, int newComments, ICollection<RealTimeInstanceSetEntry> newEntries)
         {
-            this.N = newReports;
-            this.Q = newComments;
-            this.E = newEntries;
+            this.NewReports = newReports;
+            this.NewComments = newComments;
+            this.NewEntries = newEntries;
         }
 
-        internal int N { get; }
+        internal int NewReports { get; }
 
-        internal int Q { get; }
+        internal int NewComments { get; }
 
-        internal ICollection<RealTimeInstanceSetEntry> E { get; }
+        internal ICollection<RealTimeInstanceSetEntry> NewEntries { get; }
     }
 }

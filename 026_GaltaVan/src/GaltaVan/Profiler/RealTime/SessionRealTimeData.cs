@@ -116,7 +116,7 @@ namespace GaltaVan.Profiler.RealTime
         /// Takes the instance tracking of the session once the profiling run has reported it (a
         /// remote session); it decides which series are available.
         /// </summary>
-        internal void NS(InstanceTracking instanceTracking)
+        internal void SetInstanceTracking(InstanceTracking instanceTracking)
         {
             this.instanceTracking = instanceTracking;
         }
