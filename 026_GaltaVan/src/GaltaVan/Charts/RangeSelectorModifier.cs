@@ -302,13 +302,13 @@ namespace GaltaVan.Charts
             DoubleRange range = this.ActiveRange;
             // Edge hit tolerance is a fixed 2 px on either side of the edge's pixel coordinate,
             // independent of MinDragDistance.
-            return ((range != null) && (Math.Abs((double) (pixelX - this.XAxis.GetCoordinate(range.Max))) <= 2.0));
+            return ((range != null) && (Math.Abs(pixelX - this.XAxis.GetCoordinate(range.Max)) <= 2.0));
         }
 
         private bool IsOverMin(double pixelX)
         {
             DoubleRange range = this.ActiveRange;
-            return ((range != null) && (Math.Abs((double) (pixelX - this.XAxis.GetCoordinate(range.Min))) <= 2.0));
+            return ((range != null) && (Math.Abs(pixelX - this.XAxis.GetCoordinate(range.Min)) <= 2.0));
         }
 
         private void SelectedRangeChanged(DoubleRange range)
@@ -351,9 +351,9 @@ namespace GaltaVan.Charts
                 double b = (double) dataValue;
                 if (a > b)
                 {
-                    double num3 = a;
+                    double swap = a;
                     a = b;
-                    b = num3;
+                    b = swap;
                 }
                 this.ActiveRange = new DoubleRange(a, b);
             }
