@@ -62,17 +62,17 @@ namespace MemoryProfilerUi
                     // Arrays are copied element by element into a new array of the item type, so
                     // an element of the wrong type fails here. The cast to object[] also assumes
                     // the item type is a reference type.
-                    Array array = value as Array;
-                    if (array != null)
+                    Array sourceArray = value as Array;
+                    if (sourceArray != null)
                     {
-                        int length = array.Length;
-                        Array array2 = Array.CreateInstance(this.itemType, length);
+                        int length = sourceArray.Length;
+                        Array itemArray = Array.CreateInstance(this.itemType, length);
                         for (int i = 0; i < length; i++)
                         {
-                            array2.SetValue(array.GetValue(i), i);
+                            itemArray.SetValue(sourceArray.GetValue(i), i);
                         }
                         this.isArray = true;
-                        this.items = (object[])array2;
+                        this.items = (object[])itemArray;
                     }
                     else
                     {
@@ -99,8 +99,8 @@ namespace MemoryProfilerUi
                 // so a replaced item can still raise events for this list.
                 for (int j = 0; j < currentItems.Length; j++)
                 {
-                    object obj = currentItems[j];
-                    INotifyPropertyChanged notifyPropertyChanged = obj as INotifyPropertyChanged;
+                    object item = currentItems[j];
+                    INotifyPropertyChanged notifyPropertyChanged = item as INotifyPropertyChanged;
                     if (notifyPropertyChanged != null)
                     {
                         notifyPropertyChanged.PropertyChanged += new PropertyChangedEventHandler(this.Item_PropertyChanged);

@@ -206,7 +206,7 @@ namespace GaltaVan.Charts
 
             var obsCollection = this.useObservableCollection ? this.elementCollection as System.Collections.ObjectModel.ObservableCollection<TElement> : null;
 
-            var list = obsCollection == null ? new List<TElement>() : null;
+            var rebuiltElements = obsCollection == null ? new List<TElement>() : null;
 
             // iSkip counts initial elements still present. Generated elements start at that index.
             int iSkip = 0;
@@ -249,7 +249,7 @@ namespace GaltaVan.Charts
                         {
                             // In list mode, all elements are rebuilt in order and then put back
                             // after the initial ones, all at once.
-                            list.Add((TElement)this.elementCollection[iExisting]);
+                            rebuiltElements.Add((TElement)this.elementCollection[iExisting]);
                         }
                     }
                     else
@@ -263,7 +263,7 @@ namespace GaltaVan.Charts
                             }
                             else
                             {
-                                list.Add(newSeries);
+                                rebuiltElements.Add(newSeries);
                             }
                         }
                         else
@@ -285,16 +285,16 @@ namespace GaltaVan.Charts
             }
             else
             {
-                var list2 = this.elementCollection as List<TElement>;
+                var elementList = this.elementCollection as List<TElement>;
                 // With no initial elements, everything is cleared. The reused elements are already
-                // kept in list.
+                // kept in rebuiltElements.
                 if (iSkip == 0)
                 {
                     this.elementCollection.Clear();
                 }
-                else if (list2 != null)
+                else if (elementList != null)
                 {
-                    list2.RemoveRange(iSkip, list2.Count - iSkip);
+                    elementList.RemoveRange(iSkip, elementList.Count - iSkip);
                 }
                 else
                 {
@@ -305,13 +305,13 @@ namespace GaltaVan.Charts
                     }
                 }
 
-                if (list2 != null)
+                if (elementList != null)
                 {
-                    list2.AddRange(list);
+                    elementList.AddRange(rebuiltElements);
                 }
-                else if (list != null)
+                else if (rebuiltElements != null)
                 {
-                    foreach (var elem in list)
+                    foreach (var elem in rebuiltElements)
                     {
                         this.elementCollection.Add(elem);
                     }

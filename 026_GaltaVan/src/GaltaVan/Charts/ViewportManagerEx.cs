@@ -55,8 +55,8 @@ namespace GaltaVan.Charts
             if (axis == null)
                 return null;
 
-            DependencyObject obj = axis as DependencyObject;
-            return (obj != null ? GetTargetVisibleRange(obj) : null) ?? axis.VisibleRange;
+            DependencyObject axisObject = axis as DependencyObject;
+            return (axisObject != null ? GetTargetVisibleRange(axisObject) : null) ?? axis.VisibleRange;
         }
 
         /// <summary>

@@ -800,8 +800,8 @@ namespace GaltaVan.NetMemProfiler.WpfControls
         /// </summary>
         private static object GetValue(TreeListNode node, PropertyDescriptor descriptor)
         {
-            object obj = descriptor is TreeListUnboundPropertyDescriptor || descriptor is TreeListDisplayTextPropertyDescriptor || descriptor is TreeListSearchDisplayTextPropertyDescriptor ? node : node.Content;
-            return descriptor == null ? obj : descriptor.GetValue(obj);
+            object component = descriptor is TreeListUnboundPropertyDescriptor || descriptor is TreeListDisplayTextPropertyDescriptor || descriptor is TreeListSearchDisplayTextPropertyDescriptor ? node : node.Content;
+            return descriptor == null ? component : descriptor.GetValue(component);
         }
 
 

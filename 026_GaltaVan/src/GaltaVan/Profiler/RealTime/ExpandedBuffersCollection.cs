@@ -248,14 +248,14 @@ namespace GaltaVan.Profiler.RealTime
                         // When AlwaysIncludeLastReport is set, actualIncludedReports is only ever
                         // a List<int> created here, because the constructor and the reset step
                         // leave it null in that mode, so the cast holds.
-                        var list = (List<int>)this.actualIncludedReports;
-                        int count = list.Count;
-                        int curMax = count > 0 ? list[count - 1] : -1;
+                        var actualReports = (List<int>)this.actualIncludedReports;
+                        int count = actualReports.Count;
+                        int curMax = count > 0 ? actualReports[count - 1] : -1;
 
                         int reportsCount = includedReports.Count;
                         // This scans backwards from the end of IncludedReports to find the first
                         // index past the last one already copied, so only the new tail is
-                        // appended. Example: with list [2, 5] and included [2, 5, 7, 9], the scan
+                        // appended. Example: with actualReports [2, 5] and included [2, 5, 7, 9], the scan
                         // stops at i = 2 and adds 7 and 9. This assumes IncludedReports is sorted
                         // ascending.
                         int i = reportsCount;
@@ -272,19 +272,19 @@ namespace GaltaVan.Profiler.RealTime
                         // All indices under i are included
                         while (i < reportsCount)
                         {
-                            list.Add(includedReports[i]);
+                            actualReports.Add(includedReports[i]);
                             i++;
                         }
 
                         // Add the last index to go beyond (bring everything to the last time).
                         if (maxReportIndex >= 0)
                         {
-                            count = list.Count;
+                            count = actualReports.Count;
                             // Nothing is added when the list is empty. An empty IncludedReports
                             // therefore gives no expanded indices, even when reports exist.
-                            if (count > 0 && list[count - 1] < maxReportIndex)
+                            if (count > 0 && actualReports[count - 1] < maxReportIndex)
                             {
-                                list.Add(maxReportIndex);
+                                actualReports.Add(maxReportIndex);
                             }
                         }
                     }
