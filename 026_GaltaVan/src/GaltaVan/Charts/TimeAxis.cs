@@ -120,8 +120,7 @@ namespace GaltaVan.Charts
 				if (convertible != null) // Can be null when cursor out of bounds
 				{
 					double value = convertible.ToDouble(CultureInfo.InvariantCulture);
-					var relTime = NumberConvert.DoubleToString(value, "##d ##h ##m #0s");
-					return relTime;
+					return NumberConvert.DoubleToString(value, "##d ##h ##m #0s");
 				}
 
 				return "";

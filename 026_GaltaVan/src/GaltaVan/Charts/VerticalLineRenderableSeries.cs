@@ -127,8 +127,7 @@ namespace GaltaVan.Charts
 			element.Measure(new System.Windows.Size(
 				double.PositiveInfinity,
 				double.PositiveInfinity));
-			var size = element.DesiredSize;
-			return size;
+			return element.DesiredSize;
 		}
 	}
 }

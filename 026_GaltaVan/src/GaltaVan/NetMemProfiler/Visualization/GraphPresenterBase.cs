@@ -1039,8 +1039,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
 
         protected async Task<VisualGraphLayout> PerformIncrementalLayoutAsync(VisualGraph visualGraph, VisualGraphChanges graphChanges, NodeLayer[] nodeLayers, VisualNode stableNode, OpInfoToken opInfo)
         {
-            var layout = await this.graphProvider.PerformIncrementalLayoutAsync(visualGraph, nodeLayers, stableNode, graphChanges, opInfo).ConfigureAwait(false);
-            return layout;
+            return await this.graphProvider.PerformIncrementalLayoutAsync(visualGraph, nodeLayers, stableNode, graphChanges, opInfo).ConfigureAwait(false);
         }
 
         protected void ResetOrigin(VisibleBounds wantedVisibleBounds, TimeSpan animationDuration)

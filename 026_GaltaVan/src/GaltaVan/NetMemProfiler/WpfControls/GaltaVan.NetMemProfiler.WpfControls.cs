@@ -89,8 +89,7 @@ namespace GaltaVan.NetMemProfiler.WpfControls
             {
                 if (child.Visibility != Visibility.Collapsed)
                 {
-                    var fillElement = GetFillElement(child);
-                    if (!fillElement)
+                    if (!GetFillElement(child))
                     {
                         child.Measure(availableSize);
 

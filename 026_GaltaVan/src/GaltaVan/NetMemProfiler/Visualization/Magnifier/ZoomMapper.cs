@@ -62,8 +62,7 @@ namespace GaltaVan.NetMemProfiler.Visualization.Magnifier
 			internal double EvuluateZoomCoord( double radius )
 			{
 				double zoomFactor = EvaluateZoomFactor(radius);
-				double zoomR = radius * zoomFactor;
-				return zoomR;
+				return radius * zoomFactor;
 			}
 		}
 
@@ -178,8 +177,7 @@ namespace GaltaVan.NetMemProfiler.Visualization.Magnifier
 			}
 
 			double texViewportExtent = this.m_textureViewportExtents[indexTexture];
-			double texRadius = LocateZoomCoord(texViewportExtent);
-			return texRadius;
+			return LocateZoomCoord(texViewportExtent);
 		}
 
 		private double[] CalculateTextureRadii()
@@ -243,8 +241,7 @@ namespace GaltaVan.NetMemProfiler.Visualization.Magnifier
 		internal double EvaluateTextureCoord( double radius, int indexTexture )
 		{
 			double zoomedCoord = EvaluateZoomedCoord(radius);
-			double texCoord = (m_outerTexRadius * zoomedCoord) / (m_textureViewportExtents[indexTexture]);
-			return texCoord;
+			return (m_outerTexRadius * zoomedCoord) / (m_textureViewportExtents[indexTexture]);
 		}
 
 		/// <summary>

@@ -291,8 +291,7 @@ namespace GaltaVan.NetMemProfiler.Visualization.Wpf
             {
                 parentClock = null;
 
-                AnimationClock[] result = ArrayUtilities<AnimationClock>.Empty;
-                return result;
+                return ArrayUtilities<AnimationClock>.Empty;
             }
         }
 

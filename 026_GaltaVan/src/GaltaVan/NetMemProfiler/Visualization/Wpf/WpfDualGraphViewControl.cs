@@ -422,8 +422,7 @@ namespace GaltaVan.NetMemProfiler.Visualization.Wpf
 
         private GraphPresenterAppearance CreateDefaultGraphAppearance(ResourceDictionary resourceDictionary)
         {
-            var appearance = new GraphPresenterAppearance();
-            return appearance;
+            return new GraphPresenterAppearance();
         }
 
         /// <summary>

@@ -673,8 +673,7 @@ namespace GaltaVan.Profiler.RealTime.Presenters
         {
             await Task.Delay(200, opInfo.CancellationToken);
 
-            var result = await provider.GetEntriesAtAsync(reportTime, averagingTime, associateMemory, opInfo);
-            return result;
+            return await provider.GetEntriesAtAsync(reportTime, averagingTime, associateMemory, opInfo);
         }
 
         #region Apply entries
