@@ -709,7 +709,7 @@ namespace GaltaVan.NetMemProfiler.Controls
             {
                 // The error is cleared even when updateError is false, while a new error is shown
                 // only when asked for.
-                errorProvider.SetError(this.webSiteDirEdit, (string)null);
+                errorProvider.SetError(this.webSiteDirEdit, null);
                 return true;
             }
             else
@@ -1055,7 +1055,7 @@ namespace GaltaVan.NetMemProfiler.Controls
 
                     if (port_valid)
                     {
-                        errorProvider.SetError(this.m_portEdit, (string)null);
+                        errorProvider.SetError(this.m_portEdit, null);
                     }
                     else
                     {
