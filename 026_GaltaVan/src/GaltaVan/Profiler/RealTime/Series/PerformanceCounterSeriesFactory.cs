@@ -554,15 +554,15 @@ namespace GaltaVan.Profiler.RealTime.Series
             // Only the bits under 0x70000000 choose the scaling and name rewrite. Any value
             // outside the listed cases sets hasValue to false, so the counter is reported as
             // unusable while its fields stay filled.
-            switch ((int)counterInfo.CounterType & 0x70000000)
+            switch ((int)counterInfo.CounterType & PerfCounterFlags.PERF_DISPLAY_MASK)
             {
-                case 0x20000000:
+                case PerfCounterFlags.PERF_DISPLAY_PERCENT:
                     isCumulative = true;
                     break;
-                case 0x30000000:
+                case PerfCounterFlags.PERF_DISPLAY_SECONDS:
                     data.NumericScaling = NumericScaling.Time;
                     break;
-                case 0x10000000:
+                case PerfCounterFlags.PERF_DISPLAY_PER_SEC:
                     // Only rate counters whose name holds a bytes-per-second unit get byte
                     // scaling. The unit text is rewritten so NamePerTimeUnit can insert a time
                     // unit through the {0} placeholder, e.g. "Disk Bytes/sec" becomes "Disk
@@ -581,8 +581,8 @@ namespace GaltaVan.Profiler.RealTime.Series
                         data.NamePerTimeUnit = parsedName.ReplaceUnit("/{0}");
                     }
                     break;
-                case 0x00000000:
-                case 0x40000000:
+                case PerfCounterFlags.PERF_DISPLAY_NO_SUFFIX:
+                case PerfCounterFlags.PERF_DISPLAY_NOSHOW:
                     if (parsedName.KnownUnit == KnownUnit.Bytes)
                     {
                         data.NumericScaling = NumericScaling.Byte;
@@ -607,19 +607,19 @@ namespace GaltaVan.Profiler.RealTime.Series
             }
 
             // Type: Count/ Value
-            switch ((int)counterInfo.CounterType & 0x00000C00)
+            switch ((int)counterInfo.CounterType & PerfCounterFlags.PERF_TYPE_MASK)
             {
-                case 0x00000400:
-                    switch ((int)counterInfo.CounterType & 0x00070000)
+                case PerfCounterFlags.PERF_TYPE_COUNTER:
+                    switch ((int)counterInfo.CounterType & PerfCounterFlags.PERF_COUNTER_MASK)
                     {
-                        case 0x00010000:
+                        case PerfCounterFlags.PERF_COUNTER_RATE:
                             data.ValueType = isCumulative ? SeriesValueType.CumulativeLong : SeriesValueType.Long;
                             break;
                         // The same 0x00020000 sub-value means Percentage only when the 0x70000000
                         // bits are 0x20000000. Otherwise it is shown as HexInteger. Both switches
                         // must read the same CounterType.
-                        case 0x00020000:
-                            if (((int)counterInfo.CounterType & 0x70000000) == 0x20000000)
+                        case PerfCounterFlags.PERF_COUNTER_FRACTION:
+                            if (((int)counterInfo.CounterType & PerfCounterFlags.PERF_DISPLAY_MASK) == PerfCounterFlags.PERF_DISPLAY_PERCENT)
                             {
                                 data.ValueType = SeriesValueType.Percentage;
                             }
@@ -628,8 +628,8 @@ namespace GaltaVan.Profiler.RealTime.Series
                                 data.ValueType = SeriesValueType.HexInteger;
                             }
                             break;
-                        case 0x00000000:
-                        case 0x00040000:
+                        case PerfCounterFlags.PERF_COUNTER_VALUE:
+                        case PerfCounterFlags.PERF_COUNTER_ELAPSED:
                             data.ValueType = SeriesValueType.Integer;
                             break;
                         default:
@@ -637,7 +637,7 @@ namespace GaltaVan.Profiler.RealTime.Series
                             break;
                     }
                     break;
-                case 0x00000000:
+                case PerfCounterFlags.PERF_TYPE_NUMBER:
                     data.ValueType = SeriesValueType.Percentage;
                     break;
                 default:
@@ -667,13 +667,13 @@ namespace GaltaVan.Profiler.RealTime.Series
             // Unit and format follow the same 0x70000000 bits as the item description. Values not
             // listed leave Unit and DisplayFormat untouched. The 0x40000000 case is handled only
             // in the item description, not here.
-            switch ((int)counterInfo.CounterType & 0x70000000)
+            switch ((int)counterInfo.CounterType & PerfCounterFlags.PERF_DISPLAY_MASK)
             {
-                case 0x20000000:
+                case PerfCounterFlags.PERF_DISPLAY_PERCENT:
                     data.Unit = data.UnitPerTimeUnit = "%";
                     data.DisplayFormat = "N1";
                     break;
-                case 0x10000000:
+                case PerfCounterFlags.PERF_DISPLAY_PER_SEC:
                     if (parsedName.KnownUnit == KnownUnit.BytesPerSec)
                     {
                         data.Unit = "Bytes";
@@ -686,11 +686,11 @@ namespace GaltaVan.Profiler.RealTime.Series
                     }
                     data.DisplayFormat = "";
                     break;
-                case 0x30000000:
+                case PerfCounterFlags.PERF_DISPLAY_SECONDS:
                     data.Unit = data.UnitPerTimeUnit = "{0}";
                     data.DisplayFormat = "";
                     break;
-                case 0x00000000:
+                case PerfCounterFlags.PERF_DISPLAY_NO_SUFFIX:
                     if (parsedName.KnownUnit == KnownUnit.Bytes)
                     {
                         data.Unit = "Bytes";
@@ -714,14 +714,14 @@ namespace GaltaVan.Profiler.RealTime.Series
         private static SeriesValueType GetPerfCounterValueType(PerformanceCounterInfo counterInfo)
         {
             // Type: Count/ Value
-            switch ((int)counterInfo.CounterType & 0x00000C00)
+            switch ((int)counterInfo.CounterType & PerfCounterFlags.PERF_TYPE_MASK)
             {
-                case 0x00000400:
-                    switch ((int)counterInfo.CounterType & 0x00070000)
+                case PerfCounterFlags.PERF_TYPE_COUNTER:
+                    switch ((int)counterInfo.CounterType & PerfCounterFlags.PERF_COUNTER_MASK)
                     {
-                        case 0x00010000:
+                        case PerfCounterFlags.PERF_COUNTER_RATE:
                             return SeriesValueType.CumulativeLong;
-                        case 0x00020000:
+                        case PerfCounterFlags.PERF_COUNTER_FRACTION:
                             return SeriesValueType.HexInteger;
                     }
                     break;
