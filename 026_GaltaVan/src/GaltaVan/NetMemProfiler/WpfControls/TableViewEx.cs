@@ -203,7 +203,7 @@ namespace GaltaVan.NetMemProfiler.WpfControls
             {
                 if (grid.SelectionMode == MultiSelectMode.Row ||
                     grid.SelectionMode == MultiSelectMode.MultipleRow ||
-                    ((TableView)gridView).NavigationStyle == GridViewNavigationStyle.Row)
+                    gridView.NavigationStyle == GridViewNavigationStyle.Row)
                 {
                     return new SelectionStrategyRowEx(this);
                 }

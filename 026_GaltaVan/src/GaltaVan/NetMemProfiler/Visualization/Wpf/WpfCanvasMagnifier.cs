@@ -89,7 +89,7 @@ namespace GaltaVan.NetMemProfiler.Visualization.Wpf
                     // Each ring samples a region scaled by its extent relative to the last extent.
                     // With extents {0.25, 1}, ring 0 samples a quarter-size area, which magnifies
                     // it four times.
-                    double currentZoomFactor = (double)m_vpExtents[i] / (double)m_vpExtents[m_vpExtents.Length - 1];
+                    double currentZoomFactor = m_vpExtents[i] / m_vpExtents[m_vpExtents.Length - 1];
                     Size renderSize = new Size( (int)(renderRadiusX * currentZoomFactor), (int)(renderRadiusY * currentZoomFactor) );
 
                     Rect sourceRect = new Rect(

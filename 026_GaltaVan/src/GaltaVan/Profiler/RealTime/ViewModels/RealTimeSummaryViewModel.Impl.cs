@@ -118,7 +118,7 @@ namespace GaltaVan.Profiler.RealTime.ViewModels
             {
                 foreach (var item in cat.VisibleItems)
                 {
-                    yield return (RealTimeItemViewModel)item;
+                    yield return item;
                 }
             }
         }
