@@ -44,11 +44,11 @@ namespace GaltaVan.ProfilerAgent
 		public void AddReport(double time, MonoLogReader log)
 		{
 			int report = this.reportTimes.TotalCount;
-			this.reportTimes.I(time);
+			this.reportTimes.Add(time);
 			int gcs = log.GetGcCount(0) + log.GetGcCount(1) + log.GetGcCount(2);
 			if (gcs != this.reportedGcs)
 			{
-				this.gcReportIndices.I(report);
+				this.gcReportIndices.Add(report);
 				this.gcReports.AddRuntimeStatsNotification(this.gcReports.ExpandedTotalCount, new RuntimeStatsNotification
 				{
 					Gen0GcCount = log.GetGcCount(0),
@@ -57,7 +57,7 @@ namespace GaltaVan.ProfilerAgent
 				});
 				this.reportedGcs = gcs;
 			}
-			this.heapDeltas.VQ(report, new RealTimeDeltaBufferItem((int)(log.AllocationCount - this.reportedAllocations),
+			this.heapDeltas.SetItem(report, new RealTimeDeltaBufferItem((int)(log.AllocationCount - this.reportedAllocations),
 				log.AllocatedBytes - this.reportedBytes, 0, log.HeapSize));
 			this.reportedAllocations = log.AllocationCount;
 			this.reportedBytes = log.AllocatedBytes;
@@ -69,23 +69,23 @@ namespace GaltaVan.ProfilerAgent
 		/// </summary>
 		public void Write(BinaryWriter writer, int heldReports)
 		{
-			this.reportTimes.D(writer, true, heldReports);
+			this.reportTimes.Write(writer, true, heldReports);
 			writer.Write(0); // no comments
 			writer.Write(1); // one runtime
 			writer.Write(this.runtimeVersion);
 			writer.Write(AppDomainId);
 			int heldGcs = RuntimeRealTimeData.FindStartIndex(this.gcReportIndices, heldReports);
-			this.gcReportIndices.D(writer, true, heldGcs);
-			this.fullGcReportIndices.D(writer, true, 0);
-			this.reportTimes.D(writer, true, heldReports);
-			this.gcReports.D(writer, true, heldGcs);
-			this.fullGcReports.D(writer, true, 0);
+			this.gcReportIndices.Write(writer, true, heldGcs);
+			this.fullGcReportIndices.Write(writer, true, 0);
+			this.reportTimes.Write(writer, true, heldReports);
+			this.gcReports.Write(writer, true, heldGcs);
+			this.fullGcReports.Write(writer, true, 0);
 			writer.Write(0); // no type entries
 			writer.Write(1); // the managed heap's summary
 			writer.Write(ManagedHeapKind);
-			this.heapDeltas.D(writer, true, heldReports);
-			this.heapGcs.D(writer, true, heldGcs);
-			this.heapFullGcs.D(writer, true, 0);
+			this.heapDeltas.Write(writer, true, heldReports);
+			this.heapGcs.Write(writer, true, heldGcs);
+			this.heapFullGcs.Write(writer, true, 0);
 			writer.Write(false); // no resources
 		}
 	}

@@ -92,10 +92,10 @@ namespace GaltaVan.Tests.Engine
         private static void Read(RealTimeRuntimeFullGcBuffer target, RealTimeRuntimeFullGcBuffer source, bool current, int index)
         {
             var stream = new MemoryStream();
-            source.D(new BinaryWriter(stream), current, index);
+            source.Write(new BinaryWriter(stream), current, index);
             stream.Position = 0;
             using (var reader = new BJ(stream, true, Encoding.UTF8))
-                target.L(reader, current, index);
+                target.Read(reader, current, index);
         }
 
         [Fact]

@@ -16,21 +16,21 @@ namespace GaltaVan.Tests.Engine
         public void TypeAndResourceSamplesReadBackWithEveryCount()
         {
             var types = new RealTimeDeltaBuffer(0);
-            types.VQ(0, new RealTimeDeltaBufferItem(1, 2L << 33, 3, 4L << 34));
+            types.SetItem(0, new RealTimeDeltaBufferItem(1, 2L << 33, 3, 4L << 34));
             var typesCopy = new RealTimeDeltaBuffer(0);
-            Copy(types.D, typesCopy.L);
+            Copy(types.Write, typesCopy.Read);
             Assert.Equal(types[0], typesCopy[0]);
 
             var resources = new RealTimeResourceDeltaBuffer(0);
-            resources.VQ(0, new RealTimeResourceDeltaBufferItem(1, 2L << 33, 3, 4L << 34, 5, 6L << 35, 7, 8L << 36));
+            resources.SetItem(0, new RealTimeResourceDeltaBufferItem(1, 2L << 33, 3, 4L << 34, 5, 6L << 35, 7, 8L << 36));
             var resourcesCopy = new RealTimeResourceDeltaBuffer(0);
-            Copy(resources.D, resourcesCopy.L);
+            Copy(resources.Write, resourcesCopy.Read);
             Assert.Equal(resources[0], resourcesCopy[0]);
 
             var fullGc = new RealTimeTypeFullGcBuffer(0);
-            fullGc.VQ(0, new RealTimeTypeFullGcBufferItem(1, 2L << 33, 3));
+            fullGc.SetItem(0, new RealTimeTypeFullGcBufferItem(1, 2L << 33, 3));
             var fullGcCopy = new RealTimeTypeFullGcBuffer(0);
-            Copy(fullGc.D, fullGcCopy.L);
+            Copy(fullGc.Write, fullGcCopy.Read);
             Assert.Equal(fullGc[0], fullGcCopy[0]);
         }
 

@@ -31,7 +31,7 @@ namespace GaltaVan.Tests.RealTime
         {
             var stream = new MemoryStream();
             var writer = new BinaryWriter(stream);
-            source.ReportTimes.D(writer, true, heldReports);
+            source.ReportTimes.Write(writer, true, heldReports);
             writer.Write(comment != null ? 1 : 0);
             if (comment != null)
             {
@@ -56,8 +56,8 @@ namespace GaltaVan.Tests.RealTime
         public void IncrementsAddTheirReportsCommentsAndRuntimes()
         {
             ProcessRealTimeData agent = NewData();
-            agent.ReportTimes.I(0.5);
-            agent.ReportTimes.I(1.5);
+            agent.ReportTimes.Add(0.5);
+            agent.ReportTimes.Add(1.5);
             agent.GetRuntimeData(new ManagedRuntime(new Version(4, 0)) { AppDomainId = 1 });
             ProcessRealTimeData local = NewData();
             int commentsAdded = 0, updates = 0;
@@ -66,7 +66,7 @@ namespace GaltaVan.Tests.RealTime
 
             ProcessRealTimeUpdate first = local.ReadIncrement(Increment(agent, 0, "GC"));
             local.NotifyIncrement(first.NewReports, first.NewComments, first.NewEntries);
-            agent.ReportTimes.I(2.5);
+            agent.ReportTimes.Add(2.5);
             ProcessRealTimeUpdate second = local.ReadIncrement(Increment(agent, local.ReportTimes.TotalCount, null));
             local.NotifyIncrement(second.NewReports, second.NewComments, second.NewEntries);
 

@@ -39,7 +39,7 @@ namespace GaltaVan.Tests.RealTime
         private void Report(double seconds, int instances1, int instances2)
         {
             ProcessRealTimeData data = this.process.RealTimeData;
-            data.ReportTimes.I(seconds);
+            data.ReportTimes.Add(seconds);
             var runtimes = new[] { this.runtime1, this.runtime2 };
             var instances = new[] { instances1, instances2 };
             for (int i = 0; i < 2; i++)
@@ -72,7 +72,7 @@ namespace GaltaVan.Tests.RealTime
             ProcessRealTimeData data = this.process.RealTimeData;
             for (int seconds = 0; seconds < 3; seconds++)
             {
-                data.ReportTimes.I(seconds);
+                data.ReportTimes.Add(seconds);
                 var update = new[] { new GcDataEntry { s = this.type.Id, referenceCount = 10 * (seconds + 1), referenceBytes = 100 * (seconds + 1) } };
                 data.GetRuntimeData(this.runtime1).ApplyTypeDelta(
                     new TypeDeltaReport { U = TimeSpan.FromSeconds(seconds), Q = update }, new List<RealTimeInstanceSetEntry>());

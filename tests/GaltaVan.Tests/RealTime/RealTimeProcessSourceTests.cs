@@ -48,7 +48,7 @@ namespace GaltaVan.Tests.RealTime
         private void Report(double seconds, params int[] instancesPerRuntime)
         {
             ProcessRealTimeData data = this.process.RealTimeData;
-            data.ReportTimes.I(seconds);
+            data.ReportTimes.Add(seconds);
             ManagedRuntime[] runtimes = { this.runtime1, this.runtime2 };
             for (int i = 0; i < instancesPerRuntime.Length; i++)
             {
@@ -109,7 +109,7 @@ namespace GaltaVan.Tests.RealTime
             this.Report(0, 0);
             this.Report(1, 3);
             this.Report(2, 3);
-            data.ReportTimes.I(5);
+            data.ReportTimes.Add(5);
             runtimeData.ApplyTypeSnapshot(new TypeSnapshot { s = TimeSpan.FromSeconds(5), bxy = this.Update(3, 2) }, new List<RealTimeInstanceSetEntry>());
             var source = new RealTimeProcessSource(this.process, ManagedExecutionContextFilter.Empty, null);
 

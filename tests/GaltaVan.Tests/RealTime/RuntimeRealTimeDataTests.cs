@@ -15,9 +15,9 @@ namespace GaltaVan.Tests.RealTime
         public void FindStartIndex_GivesFirstSampleAtOrAfterReport(int reportIndex, int expected)
         {
             var indices = new IndicesHistoryBuffer(0);
-            indices.I(3);
-            indices.I(5);
-            indices.I(8);
+            indices.Add(3);
+            indices.Add(5);
+            indices.Add(8);
 
             Assert.Equal(expected, RuntimeRealTimeData.FindStartIndex(indices, reportIndex));
         }

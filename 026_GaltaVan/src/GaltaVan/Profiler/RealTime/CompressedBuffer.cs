@@ -28,15 +28,15 @@ namespace GaltaVan.Profiler.RealTime
         }
 
         /// <summary>
-        /// True when items are written without their size, so none is passed to B when reading.
+        /// True when items are written without their size, so none is passed to ReadItem when reading.
         /// </summary>
-        internal abstract bool UQ { get; }
+        internal abstract bool ItemsWithoutSize { get; }
 
-        /// <summary>Reads one item; itemSize is the stored size, or 0 when UQ is set.</summary>
-        internal abstract T B(BJ reader, int itemSize);
+        /// <summary>Reads one item; itemSize is the stored size, or 0 when ItemsWithoutSize is set.</summary>
+        internal abstract T ReadItem(BJ reader, int itemSize);
 
         /// <summary>Writes one item.</summary>
-        internal abstract void QQ(BinaryWriter writer, T item);
+        internal abstract void WriteItem(BinaryWriter writer, T item);
 
         public int InitialLinearIndexBase => this.initialLinearIndexBase;
 
@@ -165,7 +165,7 @@ namespace GaltaVan.Profiler.RealTime
         /// Stores item at linear index. An index past the last report extends the last item over
         /// the reports between; the last report added may be replaced; earlier ones may not.
         /// </summary>
-        internal void VQ(int index, T item)
+        internal void SetItem(int index, T item)
         {
             int count = this.items.Count;
             if (count == 0)
@@ -216,7 +216,7 @@ namespace GaltaVan.Profiler.RealTime
         /// <summary>
         /// Writes the reports from linear index on (all held reports when current is false).
         /// </summary>
-        internal void D(BinaryWriter writer, bool current, int index)
+        internal void Write(BinaryWriter writer, bool current, int index)
         {
             int start = current ? Math.Max(index, this.linearIndexBase) : this.linearIndexBase;
             int firstRun = start < this.expandedTotalCount ? this.FindRun(start) : this.items.Count;
@@ -228,9 +228,9 @@ namespace GaltaVan.Profiler.RealTime
             for (int i = firstRun; i < this.items.Count; i++)
             {
                 writer.Write(Math.Max(this.reportIndices[i], start));
-                if (this.UQ)
+                if (this.ItemsWithoutSize)
                 {
-                    this.QQ(writer, this.items[i]);
+                    this.WriteItem(writer, this.items[i]);
                 }
                 else
                 {
@@ -238,7 +238,7 @@ namespace GaltaVan.Profiler.RealTime
                     var itemStream = new MemoryStream();
                     using (var itemWriter = new BinaryWriter(itemStream))
                     {
-                        this.QQ(itemWriter, this.items[i]);
+                        this.WriteItem(itemWriter, this.items[i]);
                     }
 
                     byte[] itemBytes = itemStream.ToArray();
@@ -249,10 +249,10 @@ namespace GaltaVan.Profiler.RealTime
         }
 
         /// <summary>
-        /// Reads what D wrote. When current is true, the reports read replace those from their start
+        /// Reads what Write wrote. When current is true, the reports read replace those from their start
         /// on; otherwise they replace the whole buffer.
         /// </summary>
-        internal void L(BJ reader, bool current, int index)
+        internal void Read(BJ reader, bool current, int index)
         {
             int newBase = reader.UQ();
             int totalCount = reader.UQ();
@@ -274,8 +274,8 @@ namespace GaltaVan.Profiler.RealTime
             for (int i = 0; i < runCount; i++)
             {
                 int reportIndex = reader.UQ();
-                T item = this.UQ ? this.B(reader, 0) : this.B(reader, reader.UQ());
-                this.VQ(reportIndex, item);
+                T item = this.ItemsWithoutSize ? this.ReadItem(reader, 0) : this.ReadItem(reader, reader.UQ());
+                this.SetItem(reportIndex, item);
             }
 
             this.expandedTotalCount = Math.Max(this.expandedTotalCount, totalCount);

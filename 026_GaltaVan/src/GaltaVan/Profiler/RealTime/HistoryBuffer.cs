@@ -73,7 +73,7 @@ namespace GaltaVan.Profiler.RealTime
         }
 
         /// <summary>Adds a value at TotalCount.</summary>
-        internal void I(T value)
+        internal void Add(T value)
         {
             this.values.Add(value);
         }
@@ -81,7 +81,7 @@ namespace GaltaVan.Profiler.RealTime
         /// <summary>
         /// Writes the values from linear index on (all held values when current is false).
         /// </summary>
-        internal void D(BinaryWriter writer, bool current, int index)
+        internal void Write(BinaryWriter writer, bool current, int index)
         {
             int start = current ? Math.Min(Math.Max(index, this.linearIndexBase), this.TotalCount) : this.linearIndexBase;
             writer.Write(this.linearIndexBase);
@@ -91,10 +91,10 @@ namespace GaltaVan.Profiler.RealTime
         }
 
         /// <summary>
-        /// Reads what D wrote. When current is true, the values read replace those from their start
+        /// Reads what Write wrote. When current is true, the values read replace those from their start
         /// on; otherwise they replace the whole buffer.
         /// </summary>
-        internal void L(BJ reader, bool current, int index)
+        internal void Read(BJ reader, bool current, int index)
         {
             int newBase = reader.UQ();
             int totalCount = reader.UQ();

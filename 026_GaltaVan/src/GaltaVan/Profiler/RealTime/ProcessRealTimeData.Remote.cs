@@ -55,7 +55,7 @@ namespace GaltaVan.Profiler.RealTime
             {
                 reportCount = this.ReportTimes.TotalCount;
                 commentCount = this.Comments.Count;
-                this.ReportTimes.L(reader, true, reportCount);
+                this.ReportTimes.Read(reader, true, reportCount);
                 for (int count = reader.UQ(); count > 0; count--)
                 {
                     this.Comments.Add(new RealTimeComment(new TimeSpan(reader.IQ()), reader.RQ()));

@@ -8,7 +8,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
     /// </summary>
     public class RealTimeDeltaBuffer : CompressedBuffer<RealTimeDeltaBufferItem>
     {
-        // The bytes QQ stores for one item.
+        // The bytes WriteItem stores for one item.
         private const int ItemSize = 24;
 
         internal RealTimeDeltaBuffer(int linearIndexBase)
@@ -16,15 +16,15 @@ namespace GaltaVan.Profiler.RealTime.Memory
         {
         }
 
-        internal override bool UQ
+        internal override bool ItemsWithoutSize
         {
             get { return false; }
         }
 
         /// <summary>
-        /// Reads what QQ stored; bytes of a larger stored item are skipped.
+        /// Reads what WriteItem stored; bytes of a larger stored item are skipped.
         /// </summary>
-        internal override RealTimeDeltaBufferItem B(BJ reader, int itemSize)
+        internal override RealTimeDeltaBufferItem ReadItem(BJ reader, int itemSize)
         {
             var item = new RealTimeDeltaBufferItem(reader.UQ(), reader.IQ(), reader.UQ(), reader.IQ());
             if (itemSize > ItemSize)
@@ -35,7 +35,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             return item;
         }
 
-        internal override void QQ(BinaryWriter writer, RealTimeDeltaBufferItem item)
+        internal override void WriteItem(BinaryWriter writer, RealTimeDeltaBufferItem item)
         {
             writer.Write(item.AllocsCount);
             writer.Write(item.BytesCount);

@@ -8,7 +8,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
     /// </summary>
     public class RealTimeResourceDeltaBuffer : CompressedBuffer<RealTimeResourceDeltaBufferItem>
     {
-        // The bytes QQ stores for one item.
+        // The bytes WriteItem stores for one item.
         private const int ItemSize = 48;
 
         internal RealTimeResourceDeltaBuffer(int linearIndexBase)
@@ -16,15 +16,15 @@ namespace GaltaVan.Profiler.RealTime.Memory
         {
         }
 
-        internal override bool UQ
+        internal override bool ItemsWithoutSize
         {
             get { return false; }
         }
 
         /// <summary>
-        /// Reads what QQ stored; bytes of a larger stored item are skipped.
+        /// Reads what WriteItem stored; bytes of a larger stored item are skipped.
         /// </summary>
-        internal override RealTimeResourceDeltaBufferItem B(BJ reader, int itemSize)
+        internal override RealTimeResourceDeltaBufferItem ReadItem(BJ reader, int itemSize)
         {
             var item = new RealTimeResourceDeltaBufferItem(reader.UQ(), reader.IQ(), reader.UQ(), reader.IQ(), reader.UQ(), reader.IQ(), reader.UQ(), reader.IQ());
             if (itemSize > ItemSize)
@@ -35,7 +35,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             return item;
         }
 
-        internal override void QQ(BinaryWriter writer, RealTimeResourceDeltaBufferItem item)
+        internal override void WriteItem(BinaryWriter writer, RealTimeResourceDeltaBufferItem item)
         {
             writer.Write(item.AllocedInstancesCount);
             writer.Write(item.AllocedBytesCount);

@@ -24,7 +24,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         {
             this.resource = resource;
             this.DeltaBuffer = new RealTimeResourceDeltaBuffer(analysisIndex - 1);
-            this.DeltaBuffer.VQ(analysisIndex - 1, default(RealTimeResourceDeltaBufferItem));
+            this.DeltaBuffer.SetItem(analysisIndex - 1, default(RealTimeResourceDeltaBufferItem));
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// <summary>Reads the stored delta history.</summary>
         internal void u(BJ reader, bool current, int index)
         {
-            this.DeltaBuffer.L(reader, current, index);
+            this.DeltaBuffer.Read(reader, current, index);
         }
 
         /// <summary>Sets the number of reports the read history covers.</summary>
@@ -75,13 +75,13 @@ namespace GaltaVan.Profiler.RealTime.Memory
         {
             if (current && index == this.DeltaBuffer.InitialLinearIndexBase + 1)
                 index--;
-            this.DeltaBuffer.D(writer, current, index);
+            this.DeltaBuffer.Write(writer, current, index);
         }
 
         /// <summary>Adds the counts of a report as the next item.</summary>
         internal void I(ref ResourceDeltaItem item)
         {
-            this.DeltaBuffer.VQ(this.DeltaBuffer.ExpandedTotalCount, item.counts);
+            this.DeltaBuffer.SetItem(this.DeltaBuffer.ExpandedTotalCount, item.counts);
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         internal void @as()
         {
             RealTimeResourceDeltaBufferItem last = this.DeltaBuffer.LastItem;
-            this.DeltaBuffer.VQ(this.DeltaBuffer.ExpandedTotalCount, new RealTimeResourceDeltaBufferItem(0, 0L, 0, 0L,
+            this.DeltaBuffer.SetItem(this.DeltaBuffer.ExpandedTotalCount, new RealTimeResourceDeltaBufferItem(0, 0L, 0, 0L,
                 last.TotalInstancesCount, last.TotalBytesCount, last.TotalAssociatedInstancesCount, last.TotalAssociatedBytesCount));
         }
 

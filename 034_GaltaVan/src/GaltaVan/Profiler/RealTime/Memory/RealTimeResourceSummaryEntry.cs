@@ -50,7 +50,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 		/// </summary>
 		internal void F()
 		{
-			this.DeltaBuffer.VQ(this.DeltaBuffer.ExpandedTotalCount, new RealTimeResourceDeltaBufferItem(
+			this.DeltaBuffer.SetItem(this.DeltaBuffer.ExpandedTotalCount, new RealTimeResourceDeltaBufferItem(
 				this.allocedInstances, this.allocedBytes, this.allocedAssociatedInstances, this.allocedAssociatedBytes,
 				this.totalInstances, this.totalBytes, this.totalAssociatedInstances, this.totalAssociatedBytes));
 			this.allocedInstances = this.allocedAssociatedInstances = this.totalInstances = this.totalAssociatedInstances = 0;

@@ -9,12 +9,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
         internal RealTimeRuntimeFullGcBuffer(int capacity)
             : base(capacity) { }
 
-        internal override bool UQ
+        internal override bool ItemsWithoutSize
         {
             get { return false; }
         }
 
-        internal override RealTimeRuntimeFullGcBufferItem B(BJ reader, int index)
+        internal override RealTimeRuntimeFullGcBufferItem ReadItem(BJ reader, int index)
         {
             return new RealTimeRuntimeFullGcBufferItem(reader, index);
         }
@@ -22,7 +22,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// <summary>
         /// Serialization is left to the item, so the byte layout is defined in one place.
         /// </summary>
-        internal override void QQ(BinaryWriter writer, RealTimeRuntimeFullGcBufferItem item)
+        internal override void WriteItem(BinaryWriter writer, RealTimeRuntimeFullGcBufferItem item)
         {
             item.P(writer);
         }
@@ -34,7 +34,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         internal void AddItem(int position, int value)
         {
             var item = new RealTimeRuntimeFullGcBufferItem(value);
-            VQ(position, item);
+            SetItem(position, item);
         }
     }
 }

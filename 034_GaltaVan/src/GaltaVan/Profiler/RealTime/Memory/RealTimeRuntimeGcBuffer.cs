@@ -14,7 +14,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 		/// False here means the size stored with each item is passed on to CreateItem and used when
 		/// reading it back.
 		/// </summary>
-		internal override bool UQ
+		internal override bool ItemsWithoutSize
 		{
 			get
 			{
@@ -22,12 +22,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
 			}
 		}
 
-		internal override RealTimeRuntimeGcBufferItem B(BJ reader, int itemSize)
+		internal override RealTimeRuntimeGcBufferItem ReadItem(BJ reader, int itemSize)
 		{
 			return new RealTimeRuntimeGcBufferItem(reader, itemSize);
 		}
 
-		internal override void QQ(BinaryWriter writer, RealTimeRuntimeGcBufferItem item)
+		internal override void WriteItem(BinaryWriter writer, RealTimeRuntimeGcBufferItem item)
 		{
 			item.Write(writer);
 		}
@@ -38,7 +38,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 		internal void AddRuntimeStatsNotification(int index, RuntimeStatsNotification itemNotification)
 		{
 			RealTimeRuntimeGcBufferItem packet = new RealTimeRuntimeGcBufferItem(itemNotification);
-			VQ(index, packet);
+			SetItem(index, packet);
 		}
 	}
 }

@@ -28,7 +28,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             _type = type;
             _deltaBuffer = new RealTimeDeltaBuffer(analysisIndex - 1);
             // Make sure delta buffer is never empty. Just to make it eaiser to calculate derived values.
-            _deltaBuffer.VQ(analysisIndex - 1, default(RealTimeDeltaBufferItem));
+            _deltaBuffer.SetItem(analysisIndex - 1, default(RealTimeDeltaBufferItem));
 
             _gcBuffer = new RealTimeTypeGcBuffer(0);
             _fullGcBuffer = new RealTimeTypeFullGcBuffer(0);
@@ -94,18 +94,18 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 int gcIndex = GetGcIndex(summaryEntry);
                 int fullGcIndex = GetFullGcIndex(summaryEntry);
 
-                _deltaBuffer.D(writer, true, deltaIndex);
-                _gcBuffer.D(writer, true, gcIndex);
+                _deltaBuffer.Write(writer, true, deltaIndex);
+                _gcBuffer.Write(writer, true, gcIndex);
 
-                _fullGcBuffer.D(writer, true, fullGcIndex);
+                _fullGcBuffer.Write(writer, true, fullGcIndex);
             }
             else
             {
                 // Without a summary, each buffer is written uncompressed from index 0.
-                _deltaBuffer.D(writer, false, 0);
-                _gcBuffer.D(writer, false, 0);
+                _deltaBuffer.Write(writer, false, 0);
+                _gcBuffer.Write(writer, false, 0);
 
-                _fullGcBuffer.D(writer, false, 0);
+                _fullGcBuffer.Write(writer, false, 0);
             }
         }
 
@@ -142,10 +142,10 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
         internal void SerializeData(BJ reader, bool current, int index)
         {
-            _deltaBuffer.L(reader, current, index);
+            _deltaBuffer.Read(reader, current, index);
 
-            _gcBuffer.L(reader, current, index);
-            _fullGcBuffer.L(reader, current, index);
+            _gcBuffer.Read(reader, current, index);
+            _fullGcBuffer.Read(reader, current, index);
         }
 
         internal void UpdateItemCounts(AnalysisSummaryEntry item)
@@ -273,7 +273,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 _gcBuffer.ExpandedTotalCount = analysisIndex - 1;
                 // Ensure values are available
-                _gcBuffer.VQ(_gcBuffer.ExpandedTotalCount, default(RealTimeTypeGcBufferItem));
+                _gcBuffer.SetItem(_gcBuffer.ExpandedTotalCount, default(RealTimeTypeGcBufferItem));
             }
         }
 
@@ -283,14 +283,14 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 _fullGcBuffer.ExpandedTotalCount = analysisIndex - 1;
                 // Ensure values are available
-                _fullGcBuffer.VQ(_fullGcBuffer.ExpandedTotalCount, default(RealTimeTypeFullGcBufferItem));
+                _fullGcBuffer.SetItem(_fullGcBuffer.ExpandedTotalCount, default(RealTimeTypeFullGcBufferItem));
             }
         }
 
         internal void AddGcItem(ref GcDataEntry item, int finalizationIndex)
         {
             EnsureFinalizationExists(finalizationIndex);
-            _gcBuffer.VQ(finalizationIndex, new RealTimeTypeGcBufferItem(_undisposedInstances, _finalizedInstances));
+            _gcBuffer.SetItem(finalizationIndex, new RealTimeTypeGcBufferItem(_undisposedInstances, _finalizedInstances));
         }
 
         internal void AddFullGcItem(ref GcDataEntry item, int fullGcIndex)
@@ -298,7 +298,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             EnsureFullGcExists(fullGcIndex);
 
             // Full-GC values are taken straight from the GC item.
-            _fullGcBuffer.VQ(fullGcIndex, new RealTimeTypeFullGcBufferItem(item.LiveInstanceCount, item.LiveBytes, item.CollectionCount));
+            _fullGcBuffer.SetItem(fullGcIndex, new RealTimeTypeFullGcBufferItem(item.LiveInstanceCount, item.LiveBytes, item.CollectionCount));
         }
 
         internal bool SetLatestFullGC(int fullGcIndex)
@@ -306,7 +306,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             EnsureFullGcExists(fullGcIndex);
             // Records a zero full-GC item at the given index and passes AddData's result back to
             // the caller.
-            _fullGcBuffer.VQ(fullGcIndex, default(RealTimeTypeFullGcBufferItem));
+            _fullGcBuffer.SetItem(fullGcIndex, default(RealTimeTypeFullGcBufferItem));
             bool retVal = _fullGcBuffer.LastChangeCount == _fullGcBuffer.ExpandedTotalCount;
             
             return retVal;
@@ -317,7 +317,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             EnsureFinalizationExists(finalizationIndex);
             // Stores the undisposed and finalized counts gathered by IncorporateInstantUpdate.
             // These fields are not reset here, so repeated calls store the running totals.
-            _gcBuffer.VQ(finalizationIndex, new RealTimeTypeGcBufferItem(_undisposedInstances, _finalizedInstances));
+            _gcBuffer.SetItem(finalizationIndex, new RealTimeTypeGcBufferItem(_undisposedInstances, _finalizedInstances));
             bool retVal = _gcBuffer.LastChangeCount == _gcBuffer.ExpandedTotalCount;
 
             return retVal;
@@ -337,7 +337,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             _finalizedInstances += item.FinalizedCount;
             int referenceCount = item.ReferenceCount;
             long referenceBytes = item.ReferenceBytes;
-            _deltaBuffer.VQ(_deltaBuffer.ExpandedTotalCount, new RealTimeDeltaBufferItem(referenceCount, referenceBytes, item.InstanceCount, item.TotalBytes));
+            _deltaBuffer.SetItem(_deltaBuffer.ExpandedTotalCount, new RealTimeDeltaBufferItem(referenceCount, referenceBytes, item.InstanceCount, item.TotalBytes));
         }
 
         internal void AddCurrentAggregations()
@@ -345,7 +345,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             // Adds an item that carries the last instance and byte totals with zero reference
             // counts.
             var lastItem = _deltaBuffer.LastItem;
-            _deltaBuffer.VQ(_deltaBuffer.ExpandedTotalCount, new RealTimeDeltaBufferItem(0, 0L, lastItem.TotalInstancesCount, lastItem.TotalBytesCount));
+            _deltaBuffer.SetItem(_deltaBuffer.ExpandedTotalCount, new RealTimeDeltaBufferItem(0, 0L, lastItem.TotalInstancesCount, lastItem.TotalBytesCount));
         }
 
         internal void SetInitialLinearIndexBase(int deltaLinearIndexBase)

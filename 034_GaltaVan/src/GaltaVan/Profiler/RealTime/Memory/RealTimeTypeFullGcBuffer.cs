@@ -8,7 +8,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
     /// </summary>
     public class RealTimeTypeFullGcBuffer : CompressedBuffer<RealTimeTypeFullGcBufferItem>
     {
-        // The bytes QQ stores for one item.
+        // The bytes WriteItem stores for one item.
         private const int ItemSize = 16;
 
         internal RealTimeTypeFullGcBuffer(int linearIndexBase)
@@ -16,15 +16,15 @@ namespace GaltaVan.Profiler.RealTime.Memory
         {
         }
 
-        internal override bool UQ
+        internal override bool ItemsWithoutSize
         {
             get { return false; }
         }
 
         /// <summary>
-        /// Reads what QQ stored; bytes of a larger stored item are skipped.
+        /// Reads what WriteItem stored; bytes of a larger stored item are skipped.
         /// </summary>
-        internal override RealTimeTypeFullGcBufferItem B(BJ reader, int itemSize)
+        internal override RealTimeTypeFullGcBufferItem ReadItem(BJ reader, int itemSize)
         {
             var item = new RealTimeTypeFullGcBufferItem(reader.UQ(), reader.IQ(), reader.UQ());
             if (itemSize > ItemSize)
@@ -35,7 +35,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             return item;
         }
 
-        internal override void QQ(BinaryWriter writer, RealTimeTypeFullGcBufferItem item)
+        internal override void WriteItem(BinaryWriter writer, RealTimeTypeFullGcBufferItem item)
         {
             writer.Write(item.LiveInstancesCount);
             writer.Write(item.LiveBytesCount);

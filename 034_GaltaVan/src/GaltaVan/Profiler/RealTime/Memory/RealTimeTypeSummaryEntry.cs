@@ -31,7 +31,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         {
             _deltaBuffer = new RealTimeDeltaBuffer(analysisIndex - 1);
             // Make sure delta buffer is never empty. Just to make it eaiser to calculate derived values.
-            _deltaBuffer.VQ(analysisIndex - 1, default(RealTimeDeltaBufferItem));
+            _deltaBuffer.SetItem(analysisIndex - 1, default(RealTimeDeltaBufferItem));
 
             _gcBuffer = new RealTimeTypeGcBuffer(0);
             _fullGcBuffer = new RealTimeTypeFullGcBuffer(0);
@@ -99,10 +99,10 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
         internal void SerializeData(BJ reader, bool current, int index)
         {
-            _deltaBuffer.L(reader, current, index);
+            _deltaBuffer.Read(reader, current, index);
 
-            _gcBuffer.L(reader, current, index);
-            _fullGcBuffer.L(reader, current, index);
+            _gcBuffer.Read(reader, current, index);
+            _fullGcBuffer.Read(reader, current, index);
         }
 
         internal void SerializeLastItem(BinaryWriter writer, AnalysisSummaryEntry summaryEntry)
@@ -114,16 +114,16 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 int deltaIndex = summaryEntry.ItemCount;
                 if (deltaIndex == _deltaBuffer.LinearIndexBase + 1)
                     deltaIndex--; // Include last item if not included in _deltaBuffer
-                _deltaBuffer.D(writer, true, deltaIndex);
-                _gcBuffer.D(writer, true, summaryEntry.FinalizationBufferItemCount);
-                _fullGcBuffer.D(writer, true, summaryEntry.FullGcItemCount);
+                _deltaBuffer.Write(writer, true, deltaIndex);
+                _gcBuffer.Write(writer, true, summaryEntry.FinalizationBufferItemCount);
+                _fullGcBuffer.Write(writer, true, summaryEntry.FullGcItemCount);
             }
             else
             {
                 // Without a summary, each buffer is written uncompressed from index 0.
-                _deltaBuffer.D(writer, false, 0);
-                _gcBuffer.D(writer, false, 0);
-                _fullGcBuffer.D(writer, false, 0);
+                _deltaBuffer.Write(writer, false, 0);
+                _gcBuffer.Write(writer, false, 0);
+                _fullGcBuffer.Write(writer, false, 0);
             }
         }
 
@@ -207,7 +207,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 _gcBuffer.ExpandedTotalCount = analysisIndex - 1;
                 // Ensure values are available
-                _gcBuffer.VQ(_gcBuffer.ExpandedTotalCount, default(RealTimeTypeGcBufferItem));
+                _gcBuffer.SetItem(_gcBuffer.ExpandedTotalCount, default(RealTimeTypeGcBufferItem));
             }
         }
 
@@ -217,7 +217,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 _fullGcBuffer.ExpandedTotalCount = analysisIndex - 1;
                 // Ensure values are available
-                _fullGcBuffer.VQ(_fullGcBuffer.ExpandedTotalCount, default(RealTimeTypeFullGcBufferItem));
+                _fullGcBuffer.SetItem(_fullGcBuffer.ExpandedTotalCount, default(RealTimeTypeFullGcBufferItem));
             }
         }
 
@@ -288,7 +288,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         {
             // The sums are written as one delta item and then zeroed, so the next round starts
             // from nothing.
-            _deltaBuffer.VQ(_deltaBuffer.ExpandedTotalCount, new RealTimeDeltaBufferItem(_newReferences,
+            _deltaBuffer.SetItem(_deltaBuffer.ExpandedTotalCount, new RealTimeDeltaBufferItem(_newReferences,
                 _newTotalRefBytes,
                 _newInstances,
                 _newTotalBytes));
@@ -305,7 +305,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             // This runs first, so an empty buffer gets its base and zero seed before the
             // aggregated item is added.
             EnsureFinalizationExists(finalizationIndex);
-            _gcBuffer.VQ(finalizationIndex, new RealTimeTypeGcBufferItem(_undisposedInstances,
+            _gcBuffer.SetItem(finalizationIndex, new RealTimeTypeGcBufferItem(_undisposedInstances,
                 _finalizedInstances));
             _undisposedInstances = 0;
             _finalizedInstances = 0;
@@ -316,7 +316,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         internal void CreateAggregateFullGcBufferItem(int fullGcIndex)
         {
             EnsureFullGcExists(fullGcIndex);
-            _fullGcBuffer.VQ(fullGcIndex, new RealTimeTypeFullGcBufferItem(_liveInstances, _liveBytes, _collectionCount));
+            _fullGcBuffer.SetItem(fullGcIndex, new RealTimeTypeFullGcBufferItem(_liveInstances, _liveBytes, _collectionCount));
 
             _liveInstances = 0;
             _liveBytes = 0L;

@@ -49,7 +49,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             this.report.LinearIndexBase = initialReportCount - 1;
 
             // Sets the time of index -1, so the first report is at time 0. 
-            this.report.I(0d);
+            this.report.Add(0d);
 
         }
 
@@ -60,11 +60,11 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             // The read order must mirror the write order in WriteData: GC indices, full GC
             // indices, report times, GC samples, full GC samples.
-            this.gcReportIndices.L(reader, current, index);
-            this.fullGcReportIndices.L(reader, current, index);
-            this.report.L(reader, current, index);
-            this.gcReports.L(reader, current, index);
-            this.fullGcReports.L(reader, current, index);
+            this.gcReportIndices.Read(reader, current, index);
+            this.fullGcReportIndices.Read(reader, current, index);
+            this.report.Read(reader, current, index);
+            this.gcReports.Read(reader, current, index);
+            this.fullGcReports.Read(reader, current, index);
 
             // The counts are taken after the history buffers are read, so entries and summaries
             // see the updated totals.
@@ -240,8 +240,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 fullGcReportIndex = 0;
             }
 
-            this.gcReportIndices.D(writer, current, gcReportIndex);
-            this.fullGcReportIndices.D(writer, current, fullGcReportIndex);
+            this.gcReportIndices.Write(writer, current, gcReportIndex);
+            this.fullGcReportIndices.Write(writer, current, fullGcReportIndex);
 
             // When reportIndex is the first index after LinearIndexBase, the report times are
             // given the base instead. With base 9 and reportIndex 10, the value passed is 9.
@@ -250,9 +250,9 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 damagedReportIndex--;
             }
-            this.report.D(writer, current, damagedReportIndex);
-            this.gcReports.D(writer, current, gcReportIndex);
-            this.fullGcReports.D(writer, current, fullGcReportIndex);
+            this.report.Write(writer, current, damagedReportIndex);
+            this.gcReports.Write(writer, current, gcReportIndex);
+            this.fullGcReports.Write(writer, current, fullGcReportIndex);
 
             Dictionary<ManagedTypeId, AnalysisSummaryEntry> typeIndices = null;
 
@@ -359,13 +359,13 @@ namespace GaltaVan.Profiler.RealTime.Memory
             if (this.gcReports.ExpandedCount == 0 && !this.gcReports.IsReduced)
             {
                 this.gcReports.AddRuntimeStatsNotification(this.gcReports.ExpandedTotalCount, new RuntimeStatsNotification { Generation = -1 });
-                this.gcReportIndices.I(totalCount - 1);
+                this.gcReportIndices.Add(totalCount - 1);
             }
 
             if (full && this.fullGcReports.ExpandedCount == 0 && !this.fullGcReports.IsReduced)
             {
                 this.fullGcReports.AddItem(this.fullGcReports.ExpandedTotalCount, 0);
-                this.fullGcReportIndices.I(totalCount - 1);
+                this.fullGcReportIndices.Add(totalCount - 1);
             }
         }
 
@@ -401,7 +401,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             int gcReportTotalCount = this.gcReportIndices.TotalCount;
             int fullGcReportTotalCount = this.fullGcReportIndices.TotalCount;
 
-            this.report.I(reportTimeSeconds);
+            this.report.Add(reportTimeSeconds);
 
             // After the time is appended, this equals previousTotalCount + 1, the length every
             // delta buffer must reach.
@@ -434,7 +434,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             }
 
             // Update time indices
-            this.gcReportIndices.I(previousTotalCount);
+            this.gcReportIndices.Add(previousTotalCount);
 
             // Update Gc stats
             this.gcReports.AddRuntimeStatsNotification(this.gcReports.ExpandedTotalCount, snapshot.x);
@@ -442,7 +442,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             // full GC buffers can be shorter than the GC buffers.
             if (hasHeapInformation)
             {
-                this.fullGcReportIndices.I(previousTotalCount);
+                this.fullGcReportIndices.Add(previousTotalCount);
                 this.fullGcReports.AddItem(this.fullGcReports.ExpandedTotalCount, snapshot.x.ObjectReferencesCount);
             }
 
@@ -531,7 +531,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             double reportTimeSeconds = reportTime.TotalSeconds;
 
             var reportTotalCount = this.report.TotalCount;
-            this.report.I(reportTimeSeconds);
+            this.report.Add(reportTimeSeconds);
             int newReportTotalCount = this.report.TotalCount;
 
             int typeCount = snapshot.Q.Length;

@@ -23,17 +23,17 @@ namespace GaltaVan.Profiler.RealTime.PerfCounters
 
         public string InstanceName { get; }
 
-        internal override bool UQ
+        internal override bool ItemsWithoutSize
         {
             get { return true; }
         }
 
-        internal override double B(BJ reader, int itemSize)
+        internal override double ReadItem(BJ reader, int itemSize)
         {
             return reader.ZQ();
         }
 
-        internal override void QQ(BinaryWriter writer, double item)
+        internal override void WriteItem(BinaryWriter writer, double item)
         {
             writer.Write(item);
         }

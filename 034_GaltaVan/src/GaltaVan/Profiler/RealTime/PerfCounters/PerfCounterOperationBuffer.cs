@@ -24,18 +24,18 @@ namespace GaltaVan.Profiler.RealTime.PerfCounters
 
         public string InstanceName { get; }
 
-        internal override bool UQ
+        internal override bool ItemsWithoutSize
         {
             get { return true; }
         }
 
-        internal override OperationValue B(BJ reader, int itemSize)
+        internal override OperationValue ReadItem(BJ reader, int itemSize)
         {
             double value = reader.ZQ();
             return new OperationValue(value, reader.UQ());
         }
 
-        internal override void QQ(BinaryWriter writer, OperationValue item)
+        internal override void WriteItem(BinaryWriter writer, OperationValue item)
         {
             writer.Write(item.Value);
             writer.Write(item.SampleCount);

@@ -102,7 +102,7 @@ namespace GaltaVan.Profiler.RealTime.PerfCounters
             this.dataLock.AcquireWriterLock(Timeout.Infinite);
             try
             {
-                this.ReportTimes.L(reader, true, this.ReportTimes.TotalCount);
+                this.ReportTimes.Read(reader, true, this.ReportTimes.TotalCount);
                 for (int count = reader.UQ(); count > 0; count--)
                 {
                     var bufferId = new BufferId(reader.UQ());
@@ -123,7 +123,7 @@ namespace GaltaVan.Profiler.RealTime.PerfCounters
                         }
                     }
 
-                    buffer.L(reader, true, buffer.ExpandedTotalCount);
+                    buffer.Read(reader, true, buffer.ExpandedTotalCount);
                 }
             }
             finally
