@@ -229,11 +229,11 @@ namespace GaltaVan.Charts
 			/// </summary>
 			public IAxisDelta GetDeltaFromRange(IComparable min, IComparable max, int minorsPerMajor, uint maxTicks)
 			{
-				double max2 = (double)max;
-				double min2 = (double)min;
-				double scaleFactor = InitScaleFactor(min2, max2, (int)maxTicks);
+				double maxValue = (double)max;
+				double minValue = (double)min;
+				double scaleFactor = InitScaleFactor(minValue, maxValue, (int)maxTicks);
 
-				IAxisDelta scaledDelta = baseDeltaCalculator.GetDeltaFromRange(min2 / scaleFactor, max2 / scaleFactor, minorsPerMajor, maxTicks);
+				IAxisDelta scaledDelta = baseDeltaCalculator.GetDeltaFromRange(minValue / scaleFactor, maxValue / scaleFactor, minorsPerMajor, maxTicks);
 				return new DoubleAxisDelta((double)scaledDelta.MinorDelta * scaleFactor,
 					(double)scaledDelta.MajorDelta * scaleFactor);
 			}

@@ -98,14 +98,14 @@ namespace GaltaVan.Profiler.RealTime.ViewModels
         public static RealTimeSeriesViewModel Create(RealTimeSeriesDescription seriesDescription,
             RealTimeSeriesSettings settings, RealTimeSeriesCategorySettings category)
         {
-            var param1 = Expression.Parameter(typeof(RealTimeSeriesDescription), "sd");
-            var param2 = Expression.Parameter(typeof(RealTimeSeriesSettings), "s");
-            var param3 = Expression.Parameter(typeof(RealTimeSeriesCategorySettings), "c");
+            var descriptionParam = Expression.Parameter(typeof(RealTimeSeriesDescription), "sd");
+            var settingsParam = Expression.Parameter(typeof(RealTimeSeriesSettings), "s");
+            var categoryParam = Expression.Parameter(typeof(RealTimeSeriesCategorySettings), "c");
             return ViewModelSource.Factory(
                 Expression.Lambda<Func<RealTimeSeriesDescription, RealTimeSeriesSettings, RealTimeSeriesCategorySettings, RealTimeSeriesViewModel>>
                 (
                     Expression.New(typeof(RealTimeSeriesViewModel).GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, 
-                    Type.DefaultBinder, new Type[] {typeof(RealTimeSeriesDescription), typeof(RealTimeSeriesSettings), typeof(RealTimeSeriesCategorySettings)}, null), param1, param2, param3), param1, param2, param3
+                    Type.DefaultBinder, new Type[] {typeof(RealTimeSeriesDescription), typeof(RealTimeSeriesSettings), typeof(RealTimeSeriesCategorySettings)}, null), descriptionParam, settingsParam, categoryParam), descriptionParam, settingsParam, categoryParam
                 )).Invoke(seriesDescription, settings, category);
         }
         
