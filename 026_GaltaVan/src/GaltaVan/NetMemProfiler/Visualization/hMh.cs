@@ -503,13 +503,13 @@ namespace GaltaVan.NetMemProfiler.Visualization
                 int commandN = ExpandCounts[i];
                 if (count > commandN)
                 {
-                    CommandData partialData = new CommandData(new hMb(target, commandN, false),
+                    CommandData partialData = new CommandData(new ExpandCountCommand(target, commandN, false),
                         String.Format(hgI.f, commandN, count), false);
                     commands.Add(partialData);
                 }
                 else
                 {
-                    CommandData allData = new CommandData(new hMb(target, count, false), hgI.v);
+                    CommandData allData = new CommandData(new ExpandCountCommand(target, count, false), hgI.v);
                     commands.Add(allData);
                     break;
                 }
@@ -527,7 +527,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
                 // replaces the submenu.
                 if (nCount <= ExpandCounts[0] && types.Count <= 1)
                 {   // In this case a single expand command will do
-                    hMb expandCommand = new hMb(null, nCount, false);
+                    ExpandCountCommand expandCommand = new ExpandCountCommand(null, nCount, false);
                     CommandData expandCnt = new CommandData(expandCommand,
                         expandNodeData);
                     expandCnt.Text = hgI.v;
@@ -554,7 +554,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
                             int count = typeEntry.Value.InstancesCount;
                             // The count comes from that type's own entry, so "expand type" expands
                             // every collapsed instance of that type.
-                            hMb typeCommand = new hMb(typeEntry.Key, count, true);
+                            ExpandCountCommand typeCommand = new ExpandCountCommand(typeEntry.Key, count, true);
                             commands.Add(new CommandData(typeCommand,
                                 String.Format("Expand type '{0}' ({1:N0} instances)", text, count)));
                         }
@@ -590,14 +590,14 @@ namespace GaltaVan.NetMemProfiler.Visualization
                 int count = ExpandCounts[i];
                 if (totalCount > count)
                 {
-                    hMb partialCommand = new hMb(target, count, false);
+                    ExpandCountCommand partialCommand = new ExpandCountCommand(target, count, false);
                     CommandData partialData = new CommandData(partialCommand,
                         String.Format(hgI.f, count, totalCount), false);
                     commands.Add(partialData);
                 }
                 else
                 {
-                    hMb allCommand = new hMb(target, totalCount, false);
+                    ExpandCountCommand allCommand = new ExpandCountCommand(target, totalCount, false);
                     CommandData allData = new CommandData(allCommand,
                         hgI.v);
                     commands.Add(allData);
