@@ -378,8 +378,8 @@ namespace A
 				{
 					if (conflicts[i] != info.Argument && this.argumentValues.Contains(conflicts[i]))
 					{
-						object obj = this.argumentValues[conflicts[i]];
-						if (!(obj is bool) || (bool)obj)
+						object conflictValue = this.argumentValues[conflicts[i]];
+						if (!(conflictValue is bool) || (bool)conflictValue)
 						{
 							// GetDefinition returns the first definition with that ProfilerArgument. Where
 							// several share a ProfilerArgument (asp/iis, nativeprofiling/lowimpactprofiling),
@@ -415,101 +415,101 @@ namespace A
 		{
 			try
 			{
-				ArrayList arrayList = new ArrayList();
+				ArrayList tokens = new ArrayList();
 				using (TextReader textReader = new StreamReader(path))
 				{
 					while (true)
 					{
-						string text = textReader.ReadLine();
-						if (text == null)
+						string line = textReader.ReadLine();
+						if (line == null)
 						{
 							break;
 						}
-						int num = 0;
+						int pos = 0;
 						// Anything from '#' onward is dropped before the line is trimmed, so
 						// "/noui   # note" gives "/noui".
-						int num2 = text.IndexOf('#');
-						if (num2 < 0)
+						int end = line.IndexOf('#');
+						if (end < 0)
 						{
-							num2 = text.Length;
+							end = line.Length;
 						}
 						// Trailing whitespace is trimmed so that an unquoted value does not keep
 						// the spaces before a comment.
-						while (num2 > num && char.IsWhiteSpace(text[num2 - 1]))
+						while (end > pos && char.IsWhiteSpace(line[end - 1]))
 						{
-							num2--;
+							end--;
 						}
-						while (num < num2)
+						while (pos < end)
 						{
-							while (num < num2 && char.IsWhiteSpace(text[num]))
+							while (pos < end && char.IsWhiteSpace(line[pos]))
 							{
-								num++;
+								pos++;
 							}
-							int num3;
+							int tokenEnd;
 							// A token that does not start with '/' or '-' is not split into a
 							// name, and the whole rest of the line becomes one value.
-							if (text[num] == '/' || text[num] == '-')
+							if (line[pos] == '/' || line[pos] == '-')
 							{
-								num3 = num + 1;
-								while (num3 < num2)
+								tokenEnd = pos + 1;
+								while (tokenEnd < end)
 								{
-									char c = text[num3];
+									char c = line[tokenEnd];
 									if (char.IsWhiteSpace(c) || c == ':')
 									{
 										break;
 									}
-									num3++;
+									tokenEnd++;
 								}
-								arrayList.Add(text.Substring(num, num3 - num));
+								tokens.Add(line.Substring(pos, tokenEnd - pos));
 							}
 							else
 							{
-								num3 = num;
+								tokenEnd = pos;
 							}
-							bool flag = false;
-							num = num3;
-							while (num < num2)
+							bool quoted = false;
+							pos = tokenEnd;
+							while (pos < end)
 							{
-								char c2 = text[num];
+								char c2 = line[pos];
 								if (c2 == '"')
 								{
 									// Seeing any quote while skipping separators switches the
 									// value to quoted mode, which stops at the next quote instead
 									// of at the end of the line.
-									flag = true;
+									quoted = true;
 								}
 								if (c2 != ':' && c2 != '"' && !char.IsWhiteSpace(c2))
 								{
 									break;
 								}
-								num++;
+								pos++;
 							}
-							if (flag)
+							if (quoted)
 							{
-								num3 = num;
-								while (num3 < num2 && text[num3] != '"')
+								tokenEnd = pos;
+								while (tokenEnd < end && line[tokenEnd] != '"')
 								{
-									num3++;
+									tokenEnd++;
 								}
 							}
 							else
 							{
-								num3 = num2;
+								tokenEnd = end;
 							}
-							if (num < num3)
+							if (pos < tokenEnd)
 							{
-								arrayList.Add(text.Substring(num, num3 - num));
+								tokens.Add(line.Substring(pos, tokenEnd - pos));
 							}
-							num = num3;
+							pos = tokenEnd;
 							// Steps over the closing quote so the next pass starts after it.
-							if (num < num2 && text[num] == '"')
+							if (pos < end && line[pos] == '"')
 							{
-								num++;
+								pos++;
 							}
 						}
 					}
 				}
-				return (string[])arrayList.ToArray(typeof(string));
+				return (string[])tokens.ToArray(typeof(string));
 			}
 			catch (Exception ex)
 			{
@@ -541,8 +541,8 @@ namespace A
 				int i = 0;
 				while (i < args.Length)
 				{
-					string text = args[i];
-					if (text.StartsWith("/") || text.StartsWith("-"))
+					string arg = args[i];
+					if (arg.StartsWith("/") || arg.StartsWith("-"))
 					{
 						ArgumentInfo info;
 						object value;
@@ -556,7 +556,7 @@ namespace A
 							{
 								this.errorMessage = string.Format(CultureInfo.CurrentCulture, "Unknown argument: {0}", new object[]
 								{
-									text
+									arg
 								});
 								continue;
 							}
@@ -571,7 +571,7 @@ namespace A
 						{
 							this.errorMessage = string.Format(CultureInfo.CurrentCulture, "The argument \"{0}\" has been supplied more than once.", new object[]
 							{
-								text
+								arg
 							});
 						}
 						else
@@ -591,9 +591,9 @@ namespace A
 					{
 						// "@path" names an option file. Its tokens are parsed recursively, as if
 						// they stood here in place of "@path".
-						if (text.StartsWith("@"))
+						if (arg.StartsWith("@"))
 						{
-							string path = text.Substring(1);
+							string path = arg.Substring(1);
 							string[] fileArgs = this.ReadResponseFile(path);
 							// A read failure stops parsing at once. Otherwise the partly filled
 							// message would be overwritten or mixed with later errors.
@@ -609,7 +609,7 @@ namespace A
 							// The first bare token is the file to open or run. Every later
 							// element, including ones that look like options, becomes a process
 							// argument.
-							this.fileArgument = text;
+							this.fileArgument = arg;
 							this.processArguments = ProfilerCommandLine.JoinArguments(args, ++i);
 							break;
 						}
@@ -723,50 +723,50 @@ namespace A
 					return;
 				}
 			}
-			int num = 0;
+			int targetCount = 0;
 			if (this.sessionFile != null)
 			{
-				num++;
+				targetCount++;
 			}
 			if (this.programPath != null)
 			{
-				num++;
+				targetCount++;
 			}
 			// A project counts as a separate target only when no program is given. A project
 			// combined with a program is allowed, because the project supplies the settings for
 			// that program.
 			if (this.projectFile != null && this.programPath == null)
 			{
-				num++;
+				targetCount++;
 			}
 			if (this.IsSet(ProfilerArgument.Service))
 			{
-				num++;
+				targetCount++;
 			}
 			if (this.IsSet(ProfilerArgument.ASP))
 			{
-				num++;
+				targetCount++;
 			}
 			if (this.IsSet(ProfilerArgument.SilverlightXap))
 			{
-				num++;
+				targetCount++;
 			}
 			if (this.IsSet(ProfilerArgument.SilverlightUrl))
 			{
-				num++;
+				targetCount++;
 			}
-			if (num > 1)
+			if (targetCount > 1)
 			{
 				this.errorMessage = "You can only specify one file to open, project to profile, or process to profile.";
 				return;
 			}
-			// flag records whether anything to profile was named, including attach, import or an
+			// hasTarget records whether anything to profile was named, including attach, import or an
 			// explicit profiling type. Only when nothing was named are the process-only options
 			// rejected below.
-			bool flag = false;
+			bool hasTarget = false;
 			if (this.programPath != null || this.projectFile != null)
 			{
-				flag = true;
+				hasTarget = true;
 			}
 			else
 			{
@@ -775,38 +775,38 @@ namespace A
 				this.serviceName = (string)this.GetValue(ProfilerArgument.Service);
 				if (this.serviceName != null)
 				{
-					flag = true;
+					hasTarget = true;
 				}
 				else
 				{
 					if (this.IsSet(ProfilerArgument.ASP))
 					{
-						flag = true;
+						hasTarget = true;
 					}
 					else
 					{
 						if (this.IsSet(ProfilerArgument.Attach) || this.IsSet(ProfilerArgument.DbgAttach) || this.IsSet(ProfilerArgument.Import))
 						{
-							flag = true;
+							hasTarget = true;
 						}
 						else
 						{
 							if (this.IsSet(ProfilerArgument.SilverlightUrl) || this.IsSet(ProfilerArgument.SilverlightXap))
 							{
-								flag = true;
+								hasTarget = true;
 							}
 							else
 							{
 								if (this.IsSet(ProfilerArgument.ProfilingType))
 								{
-									flag = true;
+									hasTarget = true;
 								}
 							}
 						}
 					}
 				}
 			}
-			if (!flag)
+			if (!hasTarget)
 			{
 				// Lists every process-only option that was given, in ProcessOptions order. For
 				// example, with /dt and /hu set and no target, the message reads "The arguments
@@ -814,7 +814,7 @@ namespace A
 				// been specified."
 				StringBuilder stringBuilder = new StringBuilder();
 				int i = 0;
-				int num2 = 0;
+				int listedCount = 0;
 				while (i < ProfilerCommandLine.ProcessOptions.Length)
 				{
 					if (this.IsSet(ProfilerCommandLine.ProcessOptions[i]))
@@ -825,13 +825,13 @@ namespace A
 							stringBuilder.Append(", ");
 						}
 						stringBuilder.Append("/" + info.Name);
-						num2++;
+						listedCount++;
 					}
 					i++;
 				}
-				if (num2 > 0)
+				if (listedCount > 0)
 				{
-					if (num2 == 1)
+					if (listedCount == 1)
 					{
 						this.errorMessage = string.Format(CultureInfo.CurrentCulture, "The argument {0} should not be used unless a process to profile has been specified.", new object[]
 						{
@@ -872,23 +872,23 @@ namespace A
 		/// </summary>
 		private static ArgumentInfo ParseArgument(string[] args, ref int index, out object value)
 		{
-			string text = args[index++];
+			string arg = args[index++];
 			value = null;
-			int num = 1;
-			while (num < text.Length && ProfilerCommandLine.IsNameChar(text[num]))
+			int position = 1;
+			while (position < arg.Length && ProfilerCommandLine.IsNameChar(arg[position]))
 			{
-				num++;
+				position++;
 			}
-			if (num <= 1)
+			if (position <= 1)
 			{
 				return null;
 			}
-			string text2 = text.Substring(1, num - 1);
+			string name = arg.Substring(1, position - 1);
 			ArgumentInfo info = null;
 			for (int i = 0; i < ProfilerCommandLine.Definitions.Length && info == null; i++)
 			{
 				ArgumentInfo candidate = ProfilerCommandLine.Definitions[i];
-				if (candidate.Matches(text2))
+				if (candidate.Matches(name))
 				{
 					info = candidate;
 				}
@@ -899,41 +899,41 @@ namespace A
 				{
 				// A switch takes no value, so any character after its name, even ':', is rejected.
 				case ArgumentKind.Switch:
-					if (num < text.Length)
+					if (position < arg.Length)
 					{
 						throw new FormatException(string.Format(CultureInfo.CurrentCulture, "Unexpected character after argument: {0}", new object[]
 						{
-							text
+							arg
 						}));
 					}
 					break;
 				case ArgumentKind.Boolean:
-					value = ProfilerCommandLine.ParseBoolean(text, ref num);
+					value = ProfilerCommandLine.ParseBoolean(arg, ref position);
 					break;
 				// Tries an integer first, without failing. If the next element is not a number, it
 				// is left in place, and ParseText then takes it as text. For example, "/a 1234"
 				// gives the int 1234, and "/a myapp" gives "myapp".
 				case ArgumentKind.IntegerOrText:
-					value = ProfilerCommandLine.ParseInteger(args, ref index, text, ref num, true);
+					value = ProfilerCommandLine.ParseInteger(args, ref index, arg, ref position, true);
 					if (value == null)
 					{
-						value = ProfilerCommandLine.ParseText(args, ref index, text, false, ref num);
+						value = ProfilerCommandLine.ParseText(args, ref index, arg, false, ref position);
 					}
 					break;
 				case ArgumentKind.Integer:
-					value = ProfilerCommandLine.ParseInteger(args, ref index, text, ref num, false);
+					value = ProfilerCommandLine.ParseInteger(args, ref index, arg, ref position, false);
 					break;
 				case ArgumentKind.Text:
-					value = ProfilerCommandLine.ParseText(args, ref index, text, false, ref num);
+					value = ProfilerCommandLine.ParseText(args, ref index, arg, false, ref position);
 					break;
 				case ArgumentKind.OptionalText:
-					value = ProfilerCommandLine.ParseText(args, ref index, text, true, ref num);
+					value = ProfilerCommandLine.ParseText(args, ref index, arg, true, ref position);
 					break;
 				case ArgumentKind.Choice:
-					value = ProfilerCommandLine.ParseChoice(info.Options, args, ref index, text, ref num);
+					value = ProfilerCommandLine.ParseChoice(info.Options, args, ref index, arg, ref position);
 					break;
 				case ArgumentKind.GuidValue:
-					value = ProfilerCommandLine.ParseGuid(args, ref index, text, ref num);
+					value = ProfilerCommandLine.ParseGuid(args, ref index, arg, ref position);
 					break;
 				default:
 					throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, "Unexpected argument type '{0}'.", new object[]
@@ -956,14 +956,14 @@ namespace A
 		/// </summary>
 		private static string ParseText(string[] args, ref int index, string arg, bool optional, ref int position)
 		{
-			string text = "";
+			string value = "";
 			if (position == arg.Length)
 			{
 				if (!optional)
 				{
 					if (index < args.Length)
 					{
-						text = args[index++];
+						value = args[index++];
 					}
 					else
 					{
@@ -987,9 +987,9 @@ namespace A
 						arg
 					}));
 				}
-				text = arg.Substring(position);
+				value = arg.Substring(position);
 			}
-			return text;
+			return value;
 		}
 		/// <summary>
 		/// Accepts an inline value (after an optional ':') or the next element. When optional, a
@@ -999,14 +999,14 @@ namespace A
 		/// </summary>
 		private static int? ParseInteger(string[] args, ref int index, string arg, ref int position, bool optional)
 		{
-			bool flag = false;
-			string text;
+			bool fromNextArg = false;
+			string valueText;
 			if (position == arg.Length)
 			{
 				if (index < args.Length)
 				{
-					text = args[index];
-					flag = true;
+					valueText = args[index];
+					fromNextArg = true;
 				}
 				else
 				{
@@ -1039,17 +1039,17 @@ namespace A
 				}
 				else
 				{
-					text = arg.Substring(position);
+					valueText = arg.Substring(position);
 				}
 			}
 			if (optional)
 			{
 				int value;
-				if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
+				if (int.TryParse(valueText, NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
 				{
-					// flag marks a value that came from the next element. Only then is index moved
+					// fromNextArg marks a value that came from the next element. Only then is index moved
 					// past it.
-					if (flag)
+					if (fromNextArg)
 					{
 						index++;
 					}
@@ -1059,11 +1059,11 @@ namespace A
 			}
 			else
 			{
-				if (flag)
+				if (fromNextArg)
 				{
 					index++;
 				}
-				return new int?(int.Parse(text, CultureInfo.InvariantCulture));
+				return new int?(int.Parse(valueText, CultureInfo.InvariantCulture));
 			}
 		}
 		/// <summary>
@@ -1072,14 +1072,14 @@ namespace A
 		/// </summary>
 		private static Guid? ParseGuid(string[] args, ref int index, string arg, ref int position)
 		{
-			bool flag = false;
-			string text;
+			bool fromNextArg = false;
+			string valueText;
 			if (position == arg.Length)
 			{
 				if (index < args.Length)
 				{
-					text = args[index];
-					flag = true;
+					valueText = args[index];
+					fromNextArg = true;
 				}
 				else
 				{
@@ -1104,14 +1104,14 @@ namespace A
 				}
 				else
 				{
-					text = arg.Substring(position);
+					valueText = arg.Substring(position);
 				}
 			}
-			if (flag)
+			if (fromNextArg)
 			{
 				index++;
 			}
-			return new Guid(text);
+			return new Guid(valueText);
 		}
 		/// <summary>
 		/// A number selects an option by NumericValue. Otherwise the text is matched
@@ -1199,13 +1199,13 @@ namespace A
 				{
 					stringBuilder.Append(" ");
 				}
-				bool flag = args[i].IndexOf(' ') >= 0;
-				if (flag)
+				bool hasSpace = args[i].IndexOf(' ') >= 0;
+				if (hasSpace)
 				{
 					stringBuilder.Append("\"");
 				}
 				stringBuilder.Append(args[i]);
-				if (flag)
+				if (hasSpace)
 				{
 					stringBuilder.Append("\"");
 				}
