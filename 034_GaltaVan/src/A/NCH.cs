@@ -1,4 +1,5 @@
 using GaltaVan.Diagnostics;
+using GaltaVan.IO;
 
 namespace A {
     //
@@ -21,10 +22,10 @@ namespace A {
         // Exceptions:
         //   T:System.IO.EndOfStreamException:
         //     The end of the stream was encountered while parsing the report.
-        internal NCH(AO reader) : base(reader, CCH.H) {
+        internal NCH(BufferReader reader) : base(reader, CCH.H) {
             // The base constructor has already read the runtime id and elapsed time, so A and R
             // are set before this log call. A count of zero gives an empty array.
-            int count = reader.CH();
+            int count = reader.ReadInt32();
             NCH.Log.Debug(string.Format("Runtime delta report, runtimeId: {0}, runtimeElapsed: {1}, typesCount: {2}", this.A, this.R, count));
             this.C = new ZCH[count];
             for (int i = 0; i < count; i++) {

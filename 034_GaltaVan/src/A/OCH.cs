@@ -2,6 +2,7 @@ using GaltaVan.Metadata.Managed;
 using System;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.RealTime;
+using GaltaVan.IO;
 
 namespace A {
     //
@@ -29,21 +30,21 @@ namespace A {
         //
         // Note:
         //     Must initialize all private members.
-        internal void E(AO reader) {
+        internal void E(BufferReader reader) {
             // The read order must match the stream: two uints, three count and size pairs, then
             // three counts. Every field is assigned here, so a reused element keeps no stale
             // values.
-            this.typeId = new ManagedTypeId(reader.FH());
-            this.typeKind = reader.FH();
-            this.betweenDelta = reader.CH();
-            this.betweenSizeDelta = reader.AH();
-            this.withinDelta = reader.CH();
-            this.withinSizeDelta = reader.AH();
-            this.gcDelta = reader.CH();
-            this.gcSizeDelta = reader.AH();
-            this.gcUnloadedCount = reader.CH();
-            this.inducedUnloadedCount = reader.CH();
-            this.relocatedCount = reader.CH();
+            this.typeId = new ManagedTypeId(reader.ReadUInt32());
+            this.typeKind = reader.ReadUInt32();
+            this.betweenDelta = reader.ReadInt32();
+            this.betweenSizeDelta = reader.ReadInt64();
+            this.withinDelta = reader.ReadInt32();
+            this.withinSizeDelta = reader.ReadInt64();
+            this.gcDelta = reader.ReadInt32();
+            this.gcSizeDelta = reader.ReadInt64();
+            this.gcUnloadedCount = reader.ReadInt32();
+            this.inducedUnloadedCount = reader.ReadInt32();
+            this.relocatedCount = reader.ReadInt32();
         }
         //
         // Summary:

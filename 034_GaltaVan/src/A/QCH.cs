@@ -1,6 +1,7 @@
 using GaltaVan.Profiler.RealTime.Memory;
 using System;
 using System.IO;
+using GaltaVan.IO;
 
 namespace A {
     //
@@ -47,17 +48,17 @@ namespace A {
         // Parameters:
         //   reader:
         //     The reader to parse.
-        internal QCH(AO reader) {
-            // The maximum generation is read with IH, while the counts use CH. F writes it back as
+        internal QCH(BufferReader reader) {
+            // The maximum generation is read with ReadSByte, while the counts use ReadInt32. F writes it back as
             // an sbyte, so the reader and the writer must keep the same field widths and order.
-            this.maxGeneration = reader.IH();
-            this.gen0Count = reader.CH();
-            this.gen1Count = reader.CH();
-            this.gen2Count = reader.CH();
-            this.inducedGen0Count = reader.CH();
-            this.inducedGen1Count = reader.CH();
-            this.inducedGen2Count = reader.CH();
-            this.fullGen2Count = reader.CH();
+            this.maxGeneration = reader.ReadSByte();
+            this.gen0Count = reader.ReadInt32();
+            this.gen1Count = reader.ReadInt32();
+            this.gen2Count = reader.ReadInt32();
+            this.inducedGen0Count = reader.ReadInt32();
+            this.inducedGen1Count = reader.ReadInt32();
+            this.inducedGen2Count = reader.ReadInt32();
+            this.fullGen2Count = reader.ReadInt32();
         }
         /// <summary>
         /// A value of -1 means no GC information has been read yet. All counts start at zero.

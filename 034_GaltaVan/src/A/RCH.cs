@@ -4,6 +4,7 @@ using System.IO;
 using GaltaVan.Diagnostics;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.RealTime;
+using GaltaVan.IO;
 
 namespace A {
     //
@@ -33,11 +34,11 @@ namespace A {
         // Exceptions:
         //   T:System.IO.EndOfStreamException:
         //     The end of the stream was encountered while parsing the report.
-        internal RCH(AO reader, CCH contentType) : base(reader, contentType) {
+        internal RCH(BufferReader reader, CCH contentType) : base(reader, contentType) {
             // The GC summary comes before the per-type count. Moving this read misaligns the count
             // and every type entry after it.
             this.N = new QCH(reader);
-            int count = reader.CH();
+            int count = reader.ReadInt32();
             RCH.Log.Debug(string.Format("Runtime GC report, runtimeId: {0}, runtimeElapsed: {1}, typesCount: {2}", this.A, this.R, count));
             this.C = new OCH[count];
             for (int i = 0; i < count; i++) {

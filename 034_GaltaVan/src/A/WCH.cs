@@ -1,5 +1,6 @@
 using GaltaVan.Profiler;
 using System;
+using GaltaVan.IO;
 
 namespace A {
     //
@@ -25,11 +26,11 @@ namespace A {
         //
         //   type:
         //     The type of the report.
-        protected WCH(AO reader, CCH type) {
+        protected WCH(BufferReader reader, CCH type) {
             // The header is read as runtime id, then elapsed time. Derived constructors run after
             // this one, so their data follows this header in the stream.
-            this.A = reader.FH();
-            this.R = FL.YN(reader.AH());
+            this.A = reader.ReadUInt32();
+            this.R = new TimeSpan(reader.ReadInt64());
             this.W = type;
         }
     }

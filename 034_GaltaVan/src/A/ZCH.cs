@@ -1,6 +1,7 @@
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Profiler;
 using GaltaVan.Profiler.RealTime;
+using GaltaVan.IO;
 
 namespace A {
     //
@@ -25,18 +26,18 @@ namespace A {
         //
         // Note:
         //     Must initialize all private members.
-        internal void E(AO reader) {
+        internal void E(BufferReader reader) {
             // The read order must match the stream: two uints, two count and size pairs, then the
             // unloaded and relocated counts. Every field is assigned here, so nothing from an
             // earlier parse of the same element is left behind.
-            this.typeId = new ManagedTypeId(reader.FH());
-            this.typeKind = reader.FH();
-            this.betweenDelta = reader.CH();
-            this.betweenSizeDelta = reader.AH();
-            this.withinDelta = reader.CH();
-            this.withinSizeDelta = reader.AH();
-            this.unloadedCount = reader.CH();
-            this.relocatedCount = reader.CH();
+            this.typeId = new ManagedTypeId(reader.ReadUInt32());
+            this.typeKind = reader.ReadUInt32();
+            this.betweenDelta = reader.ReadInt32();
+            this.betweenSizeDelta = reader.ReadInt64();
+            this.withinDelta = reader.ReadInt32();
+            this.withinSizeDelta = reader.ReadInt64();
+            this.unloadedCount = reader.ReadInt32();
+            this.relocatedCount = reader.ReadInt32();
         }
         //
         // Summary:
