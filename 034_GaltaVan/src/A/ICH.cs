@@ -8,7 +8,7 @@ namespace A {
     /// contents change. Because they are HashSets, adding a value that is already present has no
     /// effect.
     /// </summary>
-    internal class ICH {
+    internal class RealTimeIntervalState {
         //
         // Summary:
         //     Controls the dirty state of the runtime: True if new object types (classes) were

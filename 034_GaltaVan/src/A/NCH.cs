@@ -5,12 +5,12 @@ namespace A {
     //
     // Summary:
     //     Encapsulates the real time information about a runtime's managed objects.
-    internal class NCH : WCH {
+    internal class DeltaManagedRealTimeReport : RealTimeReport {
         private static readonly ILogger Log = LoggerManager.GetLogger("-GaltaVan.Profiler.RealTime.DeltaManagedRealTimeReport");
         //
         // Summary:
         //     Gets the managed per-type delta information in the report.
-        internal ZCH[] C;
+        internal TypeDeltaInfo[] C;
         //
         // Summary:
         //     Creates an object based on a report read from the supplied reader.
@@ -22,14 +22,14 @@ namespace A {
         // Exceptions:
         //   T:System.IO.EndOfStreamException:
         //     The end of the stream was encountered while parsing the report.
-        internal NCH(BufferReader reader) : base(reader, CCH.H) {
+        internal DeltaManagedRealTimeReport(BufferReader reader) : base(reader, RealTimeReportContentType.H) {
             // The base constructor has already read the runtime id and elapsed time, so A and R
             // are set before this log call. A count of zero gives an empty array.
             int count = reader.ReadInt32();
-            NCH.Log.Debug(string.Format("Runtime delta report, runtimeId: {0}, runtimeElapsed: {1}, typesCount: {2}", this.A, this.R, count));
-            this.C = new ZCH[count];
+            DeltaManagedRealTimeReport.Log.Debug(string.Format("Runtime delta report, runtimeId: {0}, runtimeElapsed: {1}, typesCount: {2}", this.A, this.R, count));
+            this.C = new TypeDeltaInfo[count];
             for (int i = 0; i < count; i++) {
-                // ZCH is a struct, and E is called on the array element itself, so the stored
+                // TypeDeltaInfo is a struct, and E is called on the array element itself, so the stored
                 // entry is filled in rather than a copy.
                 this.C[i].E(reader);
             }

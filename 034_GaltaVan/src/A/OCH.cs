@@ -8,7 +8,7 @@ namespace A {
     //
     // Summary:
     //     Encapsulates the real time information about a managed runtime.
-    internal struct OCH : UCH {
+    internal struct TypeGcInfo : ITypeRealTimeInfo {
         private ManagedTypeId typeId;
         private uint typeKind;
         private int betweenDelta;

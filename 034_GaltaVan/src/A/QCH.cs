@@ -7,7 +7,7 @@ namespace A {
     //
     // Summary:
     //     Encapsulates GC information about a runtime.
-    internal class QCH {
+    internal class RuntimeGcInfo {
         //
         // Summary:
         //     Returns the maximum GC generation, i.e. the number of generations.
@@ -48,7 +48,7 @@ namespace A {
         // Parameters:
         //   reader:
         //     The reader to parse.
-        internal QCH(BufferReader reader) {
+        internal RuntimeGcInfo(BufferReader reader) {
             // The maximum generation is read with ReadSByte, while the counts use ReadInt32. F writes it back as
             // an sbyte, so the reader and the writer must keep the same field widths and order.
             this.maxGeneration = reader.ReadSByte();
@@ -63,7 +63,7 @@ namespace A {
         /// <summary>
         /// A value of -1 means no GC information has been read yet. All counts start at zero.
         /// </summary>
-        internal QCH() {
+        internal RuntimeGcInfo() {
             this.maxGeneration = -1;
         }
         /// <summary>

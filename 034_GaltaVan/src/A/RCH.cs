@@ -10,16 +10,16 @@ namespace A {
     //
     // Summary:
     //     Encapsulates the high-level garbage collection statistics for a runtime.
-    internal class RCH : WCH {
+    internal class GcRealTimeReport : RealTimeReport {
         private static readonly ILogger Log = LoggerManager.GetLogger("-GaltaVan.Profiler.RealTime.GcRealTimeReport");
         //
         // Summary:
         //     Gets the GC information for the runtime.
-        internal QCH N;
+        internal RuntimeGcInfo N;
         //
         // Summary:
         //     Gets the managed per-type GC information for the runtime.
-        internal OCH[] C;
+        internal TypeGcInfo[] C;
         //
         // Summary:
         //     Creates an instance based on a report read from the supplied reader.
@@ -34,13 +34,13 @@ namespace A {
         // Exceptions:
         //   T:System.IO.EndOfStreamException:
         //     The end of the stream was encountered while parsing the report.
-        internal RCH(BufferReader reader, CCH contentType) : base(reader, contentType) {
+        internal GcRealTimeReport(BufferReader reader, RealTimeReportContentType contentType) : base(reader, contentType) {
             // The GC summary comes before the per-type count. Moving this read misaligns the count
             // and every type entry after it.
-            this.N = new QCH(reader);
+            this.N = new RuntimeGcInfo(reader);
             int count = reader.ReadInt32();
-            RCH.Log.Debug(string.Format("Runtime GC report, runtimeId: {0}, runtimeElapsed: {1}, typesCount: {2}", this.A, this.R, count));
-            this.C = new OCH[count];
+            GcRealTimeReport.Log.Debug(string.Format("Runtime GC report, runtimeId: {0}, runtimeElapsed: {1}, typesCount: {2}", this.A, this.R, count));
+            this.C = new TypeGcInfo[count];
             for (int i = 0; i < count; i++) {
                 // E fills the struct element in place. A copy taken out of the array would keep
                 // the parsed values only in that copy.

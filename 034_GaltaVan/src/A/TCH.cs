@@ -2,7 +2,7 @@ namespace A {
     //
     // Summary:
     //     Manages report index values for delta, gen0, gen1 and gen2 collections.
-    internal class TCH {
+    internal class RealTimeReportIndices {
         //
         // Summary:
         //     Creates a new state container.
@@ -16,7 +16,7 @@ namespace A {
         //
         //   fullGcIndex:
         //     The initial full index.
-        internal TCH(int deltaIndex, int gcIndex, int fullGcIndex, int otherIndex, int inducedIndex) {
+        internal RealTimeReportIndices(int deltaIndex, int gcIndex, int fullGcIndex, int otherIndex, int inducedIndex) {
             // All five indices are stored unchanged. The fields are readonly, so a change means
             // building a new instance.
             this.C = deltaIndex;

@@ -3,10 +3,10 @@ using GaltaVan.Metadata.Managed;
 namespace A
 {
     /// <summary>
-    /// The per-type real time information that the GC report entries (OCH) and the managed delta
-    /// entries (ZCH) share.
+    /// The per-type real time information that the GC report entries (TypeGcInfo) and the managed delta
+    /// entries (TypeDeltaInfo) share.
     /// </summary>
-    internal interface UCH
+    internal interface ITypeRealTimeInfo
     {
         ManagedTypeId Z { get; }
 

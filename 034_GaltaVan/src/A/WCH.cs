@@ -6,7 +6,7 @@ namespace A {
     //
     // Summary:
     //     Abstract parent class for the Gc and delta reports.
-    internal class WCH {
+    internal class RealTimeReport {
         //
         // Summary:
         //     Returns the process-specific runtime id for the runtime.
@@ -15,7 +15,7 @@ namespace A {
         // Summary:
         //     Returns the number of ticks elapsed since the runtime was started.
         internal readonly TimeSpan R;
-        internal readonly CCH W;
+        internal readonly RealTimeReportContentType W;
         //
         // Summary:
         //     Parses the supplied reader to extract the underlying object state information.
@@ -26,7 +26,7 @@ namespace A {
         //
         //   type:
         //     The type of the report.
-        protected WCH(BufferReader reader, CCH type) {
+        protected RealTimeReport(BufferReader reader, RealTimeReportContentType type) {
             // The header is read as runtime id, then elapsed time. Derived constructors run after
             // this one, so their data follows this header in the stream.
             this.A = reader.ReadUInt32();

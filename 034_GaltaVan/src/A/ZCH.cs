@@ -7,7 +7,7 @@ namespace A {
     //
     // Summary:
     //     Encapsulates the real time information about a runtime's managed delta.
-    internal struct ZCH : UCH {
+    internal struct TypeDeltaInfo : ITypeRealTimeInfo {
         private ManagedTypeId typeId;
         private uint typeKind;
         private int betweenDelta;
