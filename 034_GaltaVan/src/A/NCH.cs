@@ -10,7 +10,7 @@ namespace A {
         //
         // Summary:
         //     Gets the managed per-type delta information in the report.
-        internal TypeDeltaInfo[] C;
+        internal TypeDeltaInfo[] TypeDeltas;
         //
         // Summary:
         //     Creates an object based on a report read from the supplied reader.
@@ -23,15 +23,15 @@ namespace A {
         //   T:System.IO.EndOfStreamException:
         //     The end of the stream was encountered while parsing the report.
         internal DeltaManagedRealTimeReport(BufferReader reader) : base(reader, RealTimeReportContentType.H) {
-            // The base constructor has already read the runtime id and elapsed time, so A and R
+            // The base constructor has already read the runtime id and elapsed time, so RuntimeId and RuntimeElapsed
             // are set before this log call. A count of zero gives an empty array.
             int count = reader.ReadInt32();
-            DeltaManagedRealTimeReport.Log.Debug(string.Format("Runtime delta report, runtimeId: {0}, runtimeElapsed: {1}, typesCount: {2}", this.A, this.R, count));
-            this.C = new TypeDeltaInfo[count];
+            DeltaManagedRealTimeReport.Log.Debug(string.Format("Runtime delta report, runtimeId: {0}, runtimeElapsed: {1}, typesCount: {2}", this.RuntimeId, this.RuntimeElapsed, count));
+            this.TypeDeltas = new TypeDeltaInfo[count];
             for (int i = 0; i < count; i++) {
-                // TypeDeltaInfo is a struct, and E is called on the array element itself, so the stored
+                // TypeDeltaInfo is a struct, and Read is called on the array element itself, so the stored
                 // entry is filled in rather than a copy.
-                this.C[i].E(reader);
+                this.TypeDeltas[i].Read(reader);
             }
         }
     }

@@ -30,7 +30,7 @@ namespace A {
         //
         // Note:
         //     Must initialize all private members.
-        internal void E(BufferReader reader) {
+        internal void Read(BufferReader reader) {
             // The read order must match the stream: two uints, three count and size pairs, then
             // three counts. Every field is assigned here, so a reused element keeps no stale
             // values.
@@ -49,7 +49,7 @@ namespace A {
         //
         // Summary:
         //     Returns the type metadata id for to the object type.
-        public ManagedTypeId Z {
+        public ManagedTypeId TypeId {
             get {
                 return this.typeId;
             }
@@ -57,7 +57,7 @@ namespace A {
         //
         // Summary:
         //     Gets 0 (unknown), 1 (user type) or 2 (system type).
-        public uint O {
+        public uint TypeKind {
             // Only 0, 1 and 2 are documented. The value is returned as read, without any check.
             get {
                 return this.typeKind;
@@ -67,7 +67,7 @@ namespace A {
         // Summary:
         //     Gets the runtime's accumulated between-report delta for the type. The accumulation
         //     is calculated from the start of the report.
-        public int T {
+        public int BetweenDelta {
             get {
                 return this.betweenDelta;
             }
@@ -76,7 +76,7 @@ namespace A {
         // Summary:
         //     Gets the runtime's accumulated between-report size delta for the object type. The
         //     accumulation is calculated from the start of the report.
-        public long V {
+        public long BetweenSizeDelta {
             get {
                 return this.betweenSizeDelta;
             }
@@ -84,7 +84,7 @@ namespace A {
         //
         // Summary:
         //     Gets the runtime's accumulated within-report delta for the type.
-        public int S {
+        public int WithinDelta {
             get {
                 return this.withinDelta;
             }
@@ -92,20 +92,20 @@ namespace A {
         //
         // Summary:
         //     Gets the runtime's accumulated within-report size delta for the object type.
-        public long K {
+        public long WithinSizeDelta {
             get {
                 return this.withinSizeDelta;
             }
         }
         /// <summary>
-        /// Returns the GC count delta as read from the stream. G returns the matching size delta.
+        /// Returns the GC count delta as read from the stream. GcSizeDelta returns the matching size delta.
         /// </summary>
-        public int L {
+        public int GcDelta {
             get {
                 return this.gcDelta;
             }
         }
-        public long G {
+        public long GcSizeDelta {
             get {
                 return this.gcSizeDelta;
             }
@@ -114,7 +114,7 @@ namespace A {
         // Summary:
         //     Gets the number of objects of the type that were unloaded by the GC since the
         //     previous report.
-        public int CH {
+        public int GcUnloadedCount {
             // Unloads by the GC and unloads by induced GC are kept as two separate counts. P
             // returns the induced one.
             get {
@@ -134,7 +134,7 @@ namespace A {
         // Summary:
         //     Gets the number of objects of the type that were moved/relocated by the GC since
         //     the previous report.
-        public int B {
+        public int RelocatedCount {
             get {
                 return this.relocatedCount;
             }

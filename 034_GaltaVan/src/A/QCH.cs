@@ -49,7 +49,7 @@ namespace A {
         //   reader:
         //     The reader to parse.
         internal RuntimeGcInfo(BufferReader reader) {
-            // The maximum generation is read with ReadSByte, while the counts use ReadInt32. F writes it back as
+            // The maximum generation is read with ReadSByte, while the counts use ReadInt32. Write writes it back as
             // an sbyte, so the reader and the writer must keep the same field widths and order.
             this.maxGeneration = reader.ReadSByte();
             this.gen0Count = reader.ReadInt32();
@@ -70,7 +70,7 @@ namespace A {
         /// Writes fields in the same order the reading constructor reads them: an sbyte, then seven
         /// ints. The sbyte cast keeps -1 as -1. A value outside -128 to 127 would be truncated.
         /// </summary>
-        internal void F(BinaryWriter writer) {
+        internal void Write(BinaryWriter writer) {
             writer.Write((sbyte)this.maxGeneration);
             writer.Write(this.gen0Count);
             writer.Write(this.gen1Count);
@@ -84,7 +84,7 @@ namespace A {
         /// The setters are internal, so only code in this assembly can change the counts after
         /// parsing.
         /// </summary>
-        public int M {
+        public int MaxGeneration {
             get {
                 return this.maxGeneration;
             }
@@ -92,7 +92,7 @@ namespace A {
                 this.maxGeneration = value;
             }
         }
-        public int Q {
+        public int Gen0Count {
             get {
                 return this.gen0Count;
             }
@@ -100,7 +100,7 @@ namespace A {
                 this.gen0Count = value;
             }
         }
-        public int Z {
+        public int Gen1Count {
             get {
                 return this.gen1Count;
             }
@@ -108,7 +108,7 @@ namespace A {
                 this.gen1Count = value;
             }
         }
-        public int O {
+        public int Gen2Count {
             get {
                 return this.gen2Count;
             }
@@ -116,7 +116,7 @@ namespace A {
                 this.gen2Count = value;
             }
         }
-        public int T {
+        public int InducedGen0Count {
             get {
                 return this.inducedGen0Count;
             }
@@ -124,7 +124,7 @@ namespace A {
                 this.inducedGen0Count = value;
             }
         }
-        public int V {
+        public int InducedGen1Count {
             get {
                 return this.inducedGen1Count;
             }
@@ -132,7 +132,7 @@ namespace A {
                 this.inducedGen1Count = value;
             }
         }
-        public int S {
+        public int InducedGen2Count {
             get {
                 return this.inducedGen2Count;
             }
@@ -140,7 +140,7 @@ namespace A {
                 this.inducedGen2Count = value;
             }
         }
-        public int K {
+        public int FullGen2Count {
             get {
                 return this.fullGen2Count;
             }

@@ -15,11 +15,11 @@ namespace A {
         //
         // Summary:
         //     Gets the GC information for the runtime.
-        internal RuntimeGcInfo N;
+        internal RuntimeGcInfo GcInfo;
         //
         // Summary:
         //     Gets the managed per-type GC information for the runtime.
-        internal TypeGcInfo[] C;
+        internal TypeGcInfo[] TypeGcInfos;
         //
         // Summary:
         //     Creates an instance based on a report read from the supplied reader.
@@ -37,14 +37,14 @@ namespace A {
         internal GcRealTimeReport(BufferReader reader, RealTimeReportContentType contentType) : base(reader, contentType) {
             // The GC summary comes before the per-type count. Moving this read misaligns the count
             // and every type entry after it.
-            this.N = new RuntimeGcInfo(reader);
+            this.GcInfo = new RuntimeGcInfo(reader);
             int count = reader.ReadInt32();
-            GcRealTimeReport.Log.Debug(string.Format("Runtime GC report, runtimeId: {0}, runtimeElapsed: {1}, typesCount: {2}", this.A, this.R, count));
-            this.C = new TypeGcInfo[count];
+            GcRealTimeReport.Log.Debug(string.Format("Runtime GC report, runtimeId: {0}, runtimeElapsed: {1}, typesCount: {2}", this.RuntimeId, this.RuntimeElapsed, count));
+            this.TypeGcInfos = new TypeGcInfo[count];
             for (int i = 0; i < count; i++) {
-                // E fills the struct element in place. A copy taken out of the array would keep
+                // Read fills the struct element in place. A copy taken out of the array would keep
                 // the parsed values only in that copy.
-                this.C[i].E(reader);
+                this.TypeGcInfos[i].Read(reader);
             }
         }
     }

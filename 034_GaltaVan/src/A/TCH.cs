@@ -19,31 +19,31 @@ namespace A {
         internal RealTimeReportIndices(int deltaIndex, int gcIndex, int fullGcIndex, int otherIndex, int inducedIndex) {
             // All five indices are stored unchanged. The fields are readonly, so a change means
             // building a new instance.
-            this.C = deltaIndex;
-            this.H = gcIndex;
-            this.N = fullGcIndex;
-            this.A = otherIndex;
-            this.R = inducedIndex;
+            this.DeltaIndex = deltaIndex;
+            this.GcIndex = gcIndex;
+            this.FullGcIndex = fullGcIndex;
+            this.OtherIndex = otherIndex;
+            this.InducedIndex = inducedIndex;
         }
         //
         // Summary:
         //     Gets the delta index.
-        internal readonly int C;
+        internal readonly int DeltaIndex;
         //
         // Summary:
         //     Gets the gc index.
-        internal readonly int H;
+        internal readonly int GcIndex;
         //
         // Summary:
         //     Gets the full index.
-        internal readonly int N;
-        internal readonly int A;
-        internal readonly int R;
+        internal readonly int FullGcIndex;
+        internal readonly int OtherIndex;
+        internal readonly int InducedIndex;
         /// <summary>
-        /// The output includes only the delta, gc and full indices. A and R are left out.
+        /// The output includes only the delta, gc and full indices. OtherIndex and InducedIndex are left out.
         /// </summary>
         public override string ToString() {
-            return "DeltaIndex: " + this.C + ", GcIndex: " + this.H + ", FullGcIndex: " + this.N;
+            return "DeltaIndex: " + this.DeltaIndex + ", GcIndex: " + this.GcIndex + ", FullGcIndex: " + this.FullGcIndex;
         }
     }
 }

@@ -8,20 +8,20 @@ namespace A
     /// </summary>
     internal interface ITypeRealTimeInfo
     {
-        ManagedTypeId Z { get; }
+        ManagedTypeId TypeId { get; }
 
-        uint O { get; }
+        uint TypeKind { get; }
 
-        int T { get; }
+        int BetweenDelta { get; }
 
-        long V { get; }
+        long BetweenSizeDelta { get; }
 
-        int S { get; }
+        int WithinDelta { get; }
 
-        long K { get; }
+        long WithinSizeDelta { get; }
 
         int P { get; }
 
-        int B { get; }
+        int RelocatedCount { get; }
     }
 }

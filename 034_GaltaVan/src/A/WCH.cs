@@ -10,12 +10,12 @@ namespace A {
         //
         // Summary:
         //     Returns the process-specific runtime id for the runtime.
-        internal readonly uint A;
+        internal readonly uint RuntimeId;
         //
         // Summary:
         //     Returns the number of ticks elapsed since the runtime was started.
-        internal readonly TimeSpan R;
-        internal readonly RealTimeReportContentType W;
+        internal readonly TimeSpan RuntimeElapsed;
+        internal readonly RealTimeReportContentType ContentType;
         //
         // Summary:
         //     Parses the supplied reader to extract the underlying object state information.
@@ -29,9 +29,9 @@ namespace A {
         protected RealTimeReport(BufferReader reader, RealTimeReportContentType type) {
             // The header is read as runtime id, then elapsed time. Derived constructors run after
             // this one, so their data follows this header in the stream.
-            this.A = reader.ReadUInt32();
-            this.R = new TimeSpan(reader.ReadInt64());
-            this.W = type;
+            this.RuntimeId = reader.ReadUInt32();
+            this.RuntimeElapsed = new TimeSpan(reader.ReadInt64());
+            this.ContentType = type;
         }
     }
 }

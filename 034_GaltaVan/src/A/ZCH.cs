@@ -26,7 +26,7 @@ namespace A {
         //
         // Note:
         //     Must initialize all private members.
-        internal void E(BufferReader reader) {
+        internal void Read(BufferReader reader) {
             // The read order must match the stream: two uints, two count and size pairs, then the
             // unloaded and relocated counts. Every field is assigned here, so nothing from an
             // earlier parse of the same element is left behind.
@@ -42,7 +42,7 @@ namespace A {
         //
         // Summary:
         //     Returns the type metadata id for to the object type.
-        public ManagedTypeId Z {
+        public ManagedTypeId TypeId {
             get {
                 return this.typeId;
             }
@@ -50,7 +50,7 @@ namespace A {
         //
         // Summary:
         //     Gets 0 (unknown), 1 (user type) or 2 (system type).
-        public uint O {
+        public uint TypeKind {
             // Only 0, 1 and 2 are documented. The value is passed through without being checked.
             get {
                 return this.typeKind;
@@ -60,7 +60,7 @@ namespace A {
         // Summary:
         //     Gets the runtime's accumulated between-report delta for the type. The accumulation
         //     is calculated from the start of the report.
-        public int T {
+        public int BetweenDelta {
             get {
                 return this.betweenDelta;
             }
@@ -69,7 +69,7 @@ namespace A {
         // Summary:
         //     Gets the runtime's accumulated between-report size delta for the object type. The
         //     accumulation is calculated from the start of the report.
-        public long V {
+        public long BetweenSizeDelta {
             get {
                 return this.betweenSizeDelta;
             }
@@ -77,7 +77,7 @@ namespace A {
         //
         // Summary:
         //     Gets the runtime's accumulated within-report delta for the type.
-        public int S {
+        public int WithinDelta {
             get {
                 return this.withinDelta;
             }
@@ -85,7 +85,7 @@ namespace A {
         //
         // Summary:
         //     Gets the runtime's accumulated within-report size delta for the object type.
-        public long K {
+        public long WithinSizeDelta {
             get {
                 return this.withinSizeDelta;
             }
@@ -101,7 +101,7 @@ namespace A {
         //
         // Summary:
         //     Gets the number of relocated objects of the type.
-        public int B {
+        public int RelocatedCount {
             get {
                 return this.relocatedCount;
             }
