@@ -1,6 +1,7 @@
 using System.IO;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Profiler;
+using GaltaVan.IO;
 
 namespace A
 {
@@ -11,20 +12,20 @@ namespace A
 		internal readonly GaltaVan.Profiler.CallStackId CallStackId;
 		internal readonly long AllocatedBytes;
 
-		public AllocationRecord(BJ reader, int version)
+		public AllocationRecord(BufferReader reader, int version)
 		{
-			this.TypeId = new GaltaVan.Metadata.Managed.RuntimeTypeId(reader.DQ());
-			this.AllocationCount = reader.DQ();
-			this.CallStackId = new GaltaVan.Profiler.CallStackId(reader.DQ());
+			this.TypeId = new GaltaVan.Metadata.Managed.RuntimeTypeId(reader.ReadUInt32());
+			this.AllocationCount = reader.ReadUInt32();
+			this.CallStackId = new GaltaVan.Profiler.CallStackId(reader.ReadUInt32());
 			// Format 1105 and later stores the byte total through IQ; older data is read through
 			// UQ. Write always emits the long field, whatever version was read.
 			if (version >= 1105)
 			{
-				this.AllocatedBytes = reader.IQ();
+				this.AllocatedBytes = reader.ReadInt64();
 				return;
 			}
 
-			this.AllocatedBytes = reader.UQ();
+			this.AllocatedBytes = reader.ReadInt32();
 		}
 
 		internal void Write(BinaryWriter writer)

@@ -8,6 +8,7 @@ namespace A
 	using GaltaVan.Threading;
 	using GaltaVan.Profiler.RealTime.PerfCounters;
 	using System.Runtime.InteropServices;
+	using GaltaVan.IO;
 #pragma warning disable 1591
 	/// <summary>
 	/// Field order and widths mirror the native PDH raw counter layout filled by
@@ -57,7 +58,7 @@ namespace A
 	}
 	internal interface IPerfCounterBufferStorage : IPerfCounterBuffer
 	{
-		void Read(BJ reader, bool includeHeader, int version);
+		void Read(BufferReader reader, bool includeHeader, int version);
 		void Write(BinaryWriter writer, bool includeHeader, int version);
 		CollectedPerformanceCounterBufferData GetCollectedData();
 		int BufferIndex

@@ -20,6 +20,7 @@ namespace A {
     using GaltaVan.Profiler.Remote.Client;
     using GaltaVan.Profiler.Remote.Services;
     using GaltaVan.Threading;
+    using GaltaVan.IO;
     using RemoteAgentConnectionInfo = GaltaVan.NetMemProfiler.Core.Serialization.RemoteAgentConnectionInfo;
 
     internal class NNS : ActiveSession {
@@ -1180,7 +1181,7 @@ namespace A {
                 // disposed without being read. A read error stops this updater permanently through
                 // StopSession.
                 if(!this.session.HW && this.process.RealTimeData != null) {
-                    using(var reader = new MF(stream, true)) {
+                    using(var reader = new BufferReader(stream, true)) {
                         try {
                             var readResult = this.data.ReadIncrement(reader);
                             this.data.NotifyIncrement(readResult.NewReports, readResult.NewComments, readResult.NewEntries);
@@ -1242,7 +1243,7 @@ namespace A {
                 // object this updater was created for. This keeps a replaced or removed counter
                 // set from receiving stale data.
                 if(!this.session.HW && (object)this.session.RealTimeData.PerfCountersRealTimeData == (object)this.data) {
-                    using(var reader = new MF(stream, true)) {
+                    using(var reader = new BufferReader(stream, true)) {
                         try {
                             this.data.VS(reader);
                             this.data.QX();

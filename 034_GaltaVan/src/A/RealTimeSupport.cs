@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using GaltaVan.IO;
 
 namespace A
 {
@@ -24,18 +25,18 @@ namespace A
         /// Read order fixes the stream layout: key, subKey, then a count and size pair for each of
         /// the four groups.
         /// </summary>
-        internal void Read(BJ reader)
+        internal void Read(BufferReader reader)
         {
-            this.key = reader.DQ();
-            this.subKey = reader.DQ();
-            this.firstCount = reader.UQ();
-            this.firstSize = reader.IQ();
-            this.secondCount = reader.UQ();
-            this.secondSize = reader.IQ();
-            this.thirdCount = reader.UQ();
-            this.thirdSize = reader.IQ();
-            this.fourthCount = reader.UQ();
-            this.fourthSize = reader.IQ();
+            this.key = reader.ReadUInt32();
+            this.subKey = reader.ReadUInt32();
+            this.firstCount = reader.ReadInt32();
+            this.firstSize = reader.ReadInt64();
+            this.secondCount = reader.ReadInt32();
+            this.secondSize = reader.ReadInt64();
+            this.thirdCount = reader.ReadInt32();
+            this.thirdSize = reader.ReadInt64();
+            this.fourthCount = reader.ReadInt32();
+            this.fourthSize = reader.ReadInt64();
         }
 
         internal uint Key
@@ -120,16 +121,16 @@ namespace A
         /// Fields are read in the same order Write emits them: index first, then Value1 through
         /// Value7. Changing either side breaks the stream format.
         /// </summary>
-        internal IndexedCounterRecord(BJ reader)
+        internal IndexedCounterRecord(BufferReader reader)
         {
-            this.index = reader.PQ();
-            this.value1 = reader.UQ();
-            this.value2 = reader.UQ();
-            this.value3 = reader.UQ();
-            this.value4 = reader.UQ();
-            this.value5 = reader.UQ();
-            this.value6 = reader.UQ();
-            this.value7 = reader.UQ();
+            this.index = reader.ReadSByte();
+            this.value1 = reader.ReadInt32();
+            this.value2 = reader.ReadInt32();
+            this.value3 = reader.ReadInt32();
+            this.value4 = reader.ReadInt32();
+            this.value5 = reader.ReadInt32();
+            this.value6 = reader.ReadInt32();
+            this.value7 = reader.ReadInt32();
         }
 
         /// <summary>

@@ -9,6 +9,7 @@ using GaltaVan.Profiler;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.RealTime;
 using GaltaVan.Threading;
+using GaltaVan.IO;
 
 namespace ProfilerSessions
 {
@@ -182,7 +183,7 @@ namespace ProfilerSessions
                         writer.Write(reportCount);
                         writer.Write(reportTime);
                     }, AgentMessage.RealTimeData, OpInfoToken.Empty);
-                    using (var reader = new MF(new MemoryStream(increment), true))
+                    using (var reader = new BufferReader(new MemoryStream(increment), true))
                     {
                         ProcessRealTimeUpdate update = data.ReadIncrement(reader);
                         data.NotifyIncrement(update.NewReports, update.NewComments, update.NewEntries);

@@ -4,6 +4,7 @@ using A;
 using GaltaVan.Metadata.Managed;
 using GaltaVan.Profiler;
 using Xunit;
+using GaltaVan.IO;
 
 namespace GaltaVan.Tests.CoreA
 {
@@ -12,10 +13,10 @@ namespace GaltaVan.Tests.CoreA
     /// </summary>
     public class AllocationRecordTests
     {
-        private static BJ Reader(MemoryStream stream)
+        private static BufferReader Reader(MemoryStream stream)
         {
             stream.Position = 0;
-            return new BJ(stream, false, Encoding.UTF8);
+            return new BufferReader(stream, false, Encoding.UTF8);
         }
 
         [Fact]
@@ -44,14 +45,14 @@ namespace GaltaVan.Tests.CoreA
             writer.Write(99);
             writer.Flush();
 
-            BJ reader = Reader(stream);
+            BufferReader reader = Reader(stream);
             var read = new AllocationRecord(reader, 1104);
 
             Assert.Equal(-2L, read.AllocatedBytes);
-            Assert.Equal(99, reader.UQ());
+            Assert.Equal(99, reader.ReadInt32());
         }
 
-        private static BJ ReaderOf(uint typeId, uint count, uint callStackId, long bytes)
+        private static BufferReader ReaderOf(uint typeId, uint count, uint callStackId, long bytes)
         {
             var stream = new MemoryStream();
             var writer = new BinaryWriter(stream);

@@ -6,6 +6,7 @@ using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.RealTime;
 using GaltaVan.Profiler.RealTime.Memory;
 using Xunit;
+using GaltaVan.IO;
 
 namespace GaltaVan.Tests.Engine
 {
@@ -94,7 +95,7 @@ namespace GaltaVan.Tests.Engine
             var stream = new MemoryStream();
             source.Write(new BinaryWriter(stream), current, index);
             stream.Position = 0;
-            using (var reader = new BJ(stream, true, Encoding.UTF8))
+            using (var reader = new BufferReader(stream, true, Encoding.UTF8))
                 target.Read(reader, current, index);
         }
 

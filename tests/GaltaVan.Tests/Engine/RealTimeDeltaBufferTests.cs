@@ -3,6 +3,7 @@ using System.Text;
 using A;
 using GaltaVan.Profiler.RealTime.Memory;
 using Xunit;
+using GaltaVan.IO;
 
 namespace GaltaVan.Tests.Engine
 {
@@ -36,14 +37,14 @@ namespace GaltaVan.Tests.Engine
 
         private delegate void Writer(BinaryWriter writer, bool current, int index);
 
-        private delegate void Reader(BJ reader, bool current, int index);
+        private delegate void Reader(BufferReader reader, bool current, int index);
 
         private static void Copy(Writer write, Reader read)
         {
             var stream = new MemoryStream();
             write(new BinaryWriter(stream), false, 0);
             stream.Position = 0;
-            using (var reader = new BJ(stream, true, Encoding.UTF8))
+            using (var reader = new BufferReader(stream, true, Encoding.UTF8))
                 read(reader, false, 0);
         }
     }

@@ -8,6 +8,7 @@ using GaltaVan.Profiler.RealTime.Memory;
 using GaltaVan.Profiler.Runtime;
 using Data = GaltaVan.NetMemProfiler.Core.Serialization;
 using Xunit;
+using GaltaVan.IO;
 
 namespace GaltaVan.Tests.RealTime
 {
@@ -27,7 +28,7 @@ namespace GaltaVan.Tests.RealTime
             return new ProcessRealTimeData(new ProfiledProcess(new Session(), new ProcessHeader(new Data.ProcessHeader(), true)));
         }
 
-        private static MF Increment(ProcessRealTimeData source, int heldReports, string comment)
+        private static BufferReader Increment(ProcessRealTimeData source, int heldReports, string comment)
         {
             var stream = new MemoryStream();
             var writer = new BinaryWriter(stream);
@@ -49,7 +50,7 @@ namespace GaltaVan.Tests.RealTime
             writer.Write(false);
             writer.Flush();
             stream.Position = 0;
-            return new MF(stream, true);
+            return new BufferReader(stream, true);
         }
 
         [Fact]

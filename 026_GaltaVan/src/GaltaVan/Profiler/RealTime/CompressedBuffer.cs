@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using A;
+using GaltaVan.IO;
 
 namespace GaltaVan.Profiler.RealTime
 {
@@ -33,7 +34,7 @@ namespace GaltaVan.Profiler.RealTime
         internal abstract bool ItemsWithoutSize { get; }
 
         /// <summary>Reads one item; itemSize is the stored size, or 0 when ItemsWithoutSize is set.</summary>
-        internal abstract T ReadItem(BJ reader, int itemSize);
+        internal abstract T ReadItem(BufferReader reader, int itemSize);
 
         /// <summary>Writes one item.</summary>
         internal abstract void WriteItem(BinaryWriter writer, T item);
@@ -252,12 +253,12 @@ namespace GaltaVan.Profiler.RealTime
         /// Reads what Write wrote. When current is true, the reports read replace those from their start
         /// on; otherwise they replace the whole buffer.
         /// </summary>
-        internal void Read(BJ reader, bool current, int index)
+        internal void Read(BufferReader reader, bool current, int index)
         {
-            int newBase = reader.UQ();
-            int totalCount = reader.UQ();
-            int start = reader.UQ();
-            int runCount = reader.UQ();
+            int newBase = reader.ReadInt32();
+            int totalCount = reader.ReadInt32();
+            int start = reader.ReadInt32();
+            int runCount = reader.ReadInt32();
 
             if (!current)
             {
@@ -273,8 +274,8 @@ namespace GaltaVan.Profiler.RealTime
 
             for (int i = 0; i < runCount; i++)
             {
-                int reportIndex = reader.UQ();
-                T item = this.ItemsWithoutSize ? this.ReadItem(reader, 0) : this.ReadItem(reader, reader.UQ());
+                int reportIndex = reader.ReadInt32();
+                T item = this.ItemsWithoutSize ? this.ReadItem(reader, 0) : this.ReadItem(reader, reader.ReadInt32());
                 this.SetItem(reportIndex, item);
             }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using A;
+using GaltaVan.IO;
 
 namespace GaltaVan.Profiler.RealTime
 {
@@ -19,13 +20,13 @@ namespace GaltaVan.Profiler.RealTime
             this.values = new List<T>(reservedBufferSize);
         }
 
-        internal HistoryBuffer(BJ data, int count)
+        internal HistoryBuffer(BufferReader data, int count)
         {
             this.values = new List<T>(this.FillBuffer(data, count, 0));
         }
 
         /// <summary>Reads dataCount values, the first one for linear index index.</summary>
-        internal abstract T[] FillBuffer(BJ data, int dataCount, int index);
+        internal abstract T[] FillBuffer(BufferReader data, int dataCount, int index);
 
         /// <summary>Writes the values from linear index count up to TotalCount.</summary>
         internal abstract void FillData(BinaryWriter data, int count);
@@ -94,11 +95,11 @@ namespace GaltaVan.Profiler.RealTime
         /// Reads what Write wrote. When current is true, the values read replace those from their start
         /// on; otherwise they replace the whole buffer.
         /// </summary>
-        internal void Read(BJ reader, bool current, int index)
+        internal void Read(BufferReader reader, bool current, int index)
         {
-            int newBase = reader.UQ();
-            int totalCount = reader.UQ();
-            int start = reader.UQ();
+            int newBase = reader.ReadInt32();
+            int totalCount = reader.ReadInt32();
+            int start = reader.ReadInt32();
 
             if (!current || this.values.Count == 0)
             {

@@ -7,6 +7,7 @@ using GaltaVan.Metadata.Managed;
 using GaltaVan.Metadata.Native;
 using GaltaVan.Profiler.RealTime.Memory;
 using GaltaVan.Profiler.Runtime;
+using GaltaVan.IO;
 
 namespace GaltaVan.Profiler.RealTime
 {
@@ -45,7 +46,7 @@ namespace GaltaVan.Profiler.RealTime
         /// Reads an increment (the layout above) into the data under the write lock. Types and
         /// resources met for the first time are added unresolved, to be named later.
         /// </summary>
-        internal ProcessRealTimeUpdate ReadIncrement(MF reader)
+        internal ProcessRealTimeUpdate ReadIncrement(BufferReader reader)
         {
             var changes = new ReportChanges();
             int reportCount;
@@ -56,21 +57,21 @@ namespace GaltaVan.Profiler.RealTime
                 reportCount = this.ReportTimes.TotalCount;
                 commentCount = this.Comments.Count;
                 this.ReportTimes.Read(reader, true, reportCount);
-                for (int count = reader.UQ(); count > 0; count--)
+                for (int count = reader.ReadInt32(); count > 0; count--)
                 {
-                    this.Comments.Add(new RealTimeComment(new TimeSpan(reader.IQ()), reader.RQ()));
+                    this.Comments.Add(new RealTimeComment(new TimeSpan(reader.ReadInt64()), reader.ReadString()));
                 }
 
-                for (int count = reader.UQ(); count > 0; count--)
+                for (int count = reader.ReadInt32(); count > 0; count--)
                 {
-                    var version = new Version(reader.RQ());
-                    uint appDomainId = reader.DQ();
+                    var version = new Version(reader.ReadString());
+                    uint appDomainId = reader.ReadUInt32();
                     ManagedRuntime runtime = this.GetRuntimes().Select(r => r.Runtime).FirstOrDefault(r => r.Version == version && r.AppDomainId == appDomainId)
                         ?? new ManagedRuntime(version) { AppDomainId = appDomainId };
                     this.GetRuntimeData(runtime).ReadReports(reader, true, reportCount, changes);
                 }
 
-                if (reader.NQ())
+                if (reader.ReadBoolean())
                 {
                     if (this.ResourceRealTimeData == null)
                         throw new IOException("Resource real-time data of a process that doesn't track resources.");

@@ -1,6 +1,7 @@
 using System;
 using A;
 using GaltaVan.Profiler;
+using GaltaVan.IO;
 
 namespace GaltaVan.Profiler.Memory
 {
@@ -13,11 +14,11 @@ namespace GaltaVan.Profiler.Memory
 		/// <summary>
 		/// Reads must stay in this order: call stack id, instance count, byte count.
 		/// </summary>
-		internal AllocationsCallStack(BJ reader)
+		internal AllocationsCallStack(BufferReader reader)
 		{
-			this.callStackId = new CallStackId(reader.DQ());
-			this.allocatedInstancesCount = reader.UQ();
-			this.allocatedBytesCount = reader.IQ();
+			this.callStackId = new CallStackId(reader.ReadUInt32());
+			this.allocatedInstancesCount = reader.ReadInt32();
+			this.allocatedBytesCount = reader.ReadInt64();
 		}
 
 		internal CallStackId CallStackId

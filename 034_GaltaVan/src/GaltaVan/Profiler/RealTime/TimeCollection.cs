@@ -1,4 +1,5 @@
 using A;
+using GaltaVan.IO;
 
 namespace GaltaVan.Profiler.RealTime
 {
@@ -12,7 +13,7 @@ namespace GaltaVan.Profiler.RealTime
         {
         }
 
-        internal TimeCollection( BJ data, int count )
+        internal TimeCollection( BufferReader data, int count )
             : base( data, count )
         {
         }
@@ -37,14 +38,14 @@ namespace GaltaVan.Profiler.RealTime
             return high;
         }
 
-        internal override double[] FillBuffer( BJ data, int dataCount, int index )
+        internal override double[] FillBuffer( BufferReader data, int dataCount, int index )
         {
             var buffer = new double[dataCount];
             // Reads exactly dataCount values in stream order, so the stream must hold that many
             // doubles.
             for(int i = 0; i < buffer.Length; i++)
             {
-                buffer[i] = data.ZQ();
+                buffer[i] = data.ReadDouble();
             }
 
             return buffer;

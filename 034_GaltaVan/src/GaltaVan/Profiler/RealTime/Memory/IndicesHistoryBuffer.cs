@@ -1,5 +1,6 @@
 using System.IO;
 using A;
+using GaltaVan.IO;
 
 namespace GaltaVan.Profiler.RealTime.Memory
 {
@@ -13,12 +14,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
         {
         }
 
-        internal override int[] FillBuffer(BJ data, int dataCount, int index)
+        internal override int[] FillBuffer(BufferReader data, int dataCount, int index)
         {
             var buffer = new int[dataCount];
             for (int i = 0; i < buffer.Length; i++)
             {
-                buffer[i] = data.UQ();
+                buffer[i] = data.ReadInt32();
             }
 
             return buffer;

@@ -1,5 +1,6 @@
 using System.IO;
 using A;
+using GaltaVan.IO;
 
 namespace GaltaVan.Profiler.RealTime.Memory
 {
@@ -24,9 +25,9 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// <summary>
         /// Reads what WriteItem stored; bytes of a larger stored item are skipped.
         /// </summary>
-        internal override RealTimeDeltaBufferItem ReadItem(BJ reader, int itemSize)
+        internal override RealTimeDeltaBufferItem ReadItem(BufferReader reader, int itemSize)
         {
-            var item = new RealTimeDeltaBufferItem(reader.UQ(), reader.IQ(), reader.UQ(), reader.IQ());
+            var item = new RealTimeDeltaBufferItem(reader.ReadInt32(), reader.ReadInt64(), reader.ReadInt32(), reader.ReadInt64());
             if (itemSize > ItemSize)
             {
                 reader.SkipBytes(itemSize - ItemSize);

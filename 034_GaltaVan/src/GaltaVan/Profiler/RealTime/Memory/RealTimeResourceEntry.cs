@@ -1,6 +1,7 @@
 using System.IO;
 using A;
 using GaltaVan.Metadata.Native;
+using GaltaVan.IO;
 
 namespace GaltaVan.Profiler.RealTime.Memory
 {
@@ -56,7 +57,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         }
 
         /// <summary>Reads the stored delta history.</summary>
-        internal void u(BJ reader, bool current, int index)
+        internal void u(BufferReader reader, bool current, int index)
         {
             this.DeltaBuffer.Read(reader, current, index);
         }

@@ -1,6 +1,7 @@
 using A;
 using GaltaVan.Profiler.RealTime.Memory;
 using System.IO;
+using GaltaVan.IO;
 
 namespace GaltaVan.Profiler.RealTime.Memory
 {
@@ -14,7 +15,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             get { return false; }
         }
 
-        internal override RealTimeRuntimeFullGcBufferItem ReadItem(BJ reader, int index)
+        internal override RealTimeRuntimeFullGcBufferItem ReadItem(BufferReader reader, int index)
         {
             return new RealTimeRuntimeFullGcBufferItem(reader, index);
         }

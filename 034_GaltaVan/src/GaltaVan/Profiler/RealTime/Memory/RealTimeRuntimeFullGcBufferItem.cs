@@ -1,5 +1,6 @@
 using System.IO;
 using A;
+using GaltaVan.IO;
 
 namespace GaltaVan.Profiler.RealTime.Memory
 {
@@ -16,9 +17,9 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// <summary>
         /// Reads what P stored; bytes of a larger stored item are skipped.
         /// </summary>
-        internal RealTimeRuntimeFullGcBufferItem(BJ reader, int itemSize)
+        internal RealTimeRuntimeFullGcBufferItem(BufferReader reader, int itemSize)
         {
-            this.ObjectReferencesCount = reader.UQ();
+            this.ObjectReferencesCount = reader.ReadInt32();
             if (itemSize > sizeof(int))
             {
                 reader.SkipBytes(itemSize - sizeof(int));

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using A;
+using GaltaVan.IO;
 
 namespace GaltaVan.Profiler.RealTime.Memory
 {
@@ -22,7 +23,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 			}
 		}
 
-		internal override RealTimeRuntimeGcBufferItem ReadItem(BJ reader, int itemSize)
+		internal override RealTimeRuntimeGcBufferItem ReadItem(BufferReader reader, int itemSize)
 		{
 			return new RealTimeRuntimeGcBufferItem(reader, itemSize);
 		}

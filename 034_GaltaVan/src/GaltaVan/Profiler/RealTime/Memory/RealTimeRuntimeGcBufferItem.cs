@@ -1,5 +1,6 @@
 using System.IO;
 using A;
+using GaltaVan.IO;
 
 namespace GaltaVan.Profiler.RealTime.Memory
 {
@@ -33,14 +34,14 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// <summary>
         /// Reads what Write stored; bytes of a larger stored item are skipped.
         /// </summary>
-        internal RealTimeRuntimeGcBufferItem(BJ reader, int itemSize)
+        internal RealTimeRuntimeGcBufferItem(BufferReader reader, int itemSize)
         {
-            this.Gen0GcCount = reader.UQ();
-            this.Gen1GcCount = reader.UQ();
-            this.Gen2GcCount = reader.UQ();
-            this.BytesMoved = reader.IQ();
-            this.RootReferencesCount = reader.UQ();
-            this.NonNullRootReferencesCount = reader.UQ();
+            this.Gen0GcCount = reader.ReadInt32();
+            this.Gen1GcCount = reader.ReadInt32();
+            this.Gen2GcCount = reader.ReadInt32();
+            this.BytesMoved = reader.ReadInt64();
+            this.RootReferencesCount = reader.ReadInt32();
+            this.NonNullRootReferencesCount = reader.ReadInt32();
             this.Generation = 0;
             if (itemSize > ItemSize)
             {

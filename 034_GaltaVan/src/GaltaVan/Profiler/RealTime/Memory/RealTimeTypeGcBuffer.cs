@@ -1,5 +1,6 @@
 using System.IO;
 using A;
+using GaltaVan.IO;
 
 namespace GaltaVan.Profiler.RealTime.Memory
 {
@@ -24,9 +25,9 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// <summary>
         /// Reads what WriteItem stored; bytes of a larger stored item are skipped.
         /// </summary>
-        internal override RealTimeTypeGcBufferItem ReadItem(BJ reader, int itemSize)
+        internal override RealTimeTypeGcBufferItem ReadItem(BufferReader reader, int itemSize)
         {
-            var item = new RealTimeTypeGcBufferItem(reader.UQ(), reader.UQ());
+            var item = new RealTimeTypeGcBufferItem(reader.ReadInt32(), reader.ReadInt32());
             if (itemSize > ItemSize)
             {
                 reader.SkipBytes(itemSize - ItemSize);

@@ -3,6 +3,7 @@ using GaltaVan.Metadata.Managed;
 using System;
 using System.IO;
 using A;
+using GaltaVan.IO;
 
 namespace GaltaVan.Profiler.RealTime.Memory
 {
@@ -97,7 +98,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 _fullGcBuffer.ExpandedTotalCount = item.FullGcItemCount;
         }
 
-        internal void SerializeData(BJ reader, bool current, int index)
+        internal void SerializeData(BufferReader reader, bool current, int index)
         {
             _deltaBuffer.Read(reader, current, index);
 

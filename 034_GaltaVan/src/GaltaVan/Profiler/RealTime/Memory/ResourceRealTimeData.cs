@@ -6,6 +6,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
     using System;
     using System.Collections.Generic;
     using System.IO;
+    using GaltaVan.IO;
 
     /// <summary>
     /// Per-resource entries are keyed by resource id plus kind id, so one resource can hold one
@@ -27,7 +28,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// place. An unknown resource id gets a placeholder and is listed in scanResult; without a
         /// scanResult it throws IOException.
         /// </summary>
-        internal void ReadResources(BJ reader, bool initial, int index, ReportChanges scanResult)
+        internal void ReadResources(BufferReader reader, bool initial, int index, ReportChanges scanResult)
         {
             ProfiledProcess process = this.Owner.Process;
 
@@ -35,7 +36,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             // the same count.
             int totalCount = this.AccumulatedReportTimes.TotalCount;
 
-            int size = reader.UQ();
+            int size = reader.ReadInt32();
             if (!initial)
             {
                 // The new dictionary is sized from the record count that was just read.
@@ -44,8 +45,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             for (int i = 0; i < size; i++)
             {
-                uint resourceId = reader.DQ();
-                uint kindId = reader.DQ();
+                uint resourceId = reader.ReadUInt32();
+                uint kindId = reader.ReadUInt32();
                 ResourceDescriptor kind = process.GetResourceDescriptor((ManagedRuntime)null, kindId);
                 ResourceKey key = new ResourceKey(resourceId, kindId);
                 RealTimeResourceEntry entry;
@@ -86,7 +87,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             }
 
             // Read summary data
-            int summaryCount = reader.UQ();
+            int summaryCount = reader.ReadInt32();
             // The summary section follows the resource section in the stream, and the same
             // replace-or-update rule applies.
             if (!initial)
@@ -96,7 +97,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             for (int s = 0; s < summaryCount; s++)
             {
-                uint kindId = reader.DQ();
+                uint kindId = reader.ReadUInt32();
                 ResourceDescriptor kind = process.GetResourceDescriptor((ManagedRuntime)null, kindId);
                 RealTimeResourceSummaryEntry summaryEntry;
                 if (!this.summaryEntries.TryGetValue(kindId, out summaryEntry))

@@ -7,6 +7,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
     using System;
     using System.Collections.Generic;
     using System.IO;
+    using GaltaVan.IO;
 
     /// <summary>
     /// Holds one runtime's type entries, per-kind summaries, report times and GC sample buffers.
@@ -54,7 +55,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         }
 
 
-        internal void ReadReports(BJ reader, bool current, int index, ReportChanges scanResult)
+        internal void ReadReports(BufferReader reader, bool current, int index, ReportChanges scanResult)
         {
             ProfiledProcess process = this.Owner.Process;
 
@@ -73,7 +74,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             // When current is false, the type and summary maps are replaced. When it is true,
             // existing entries are updated in place.
-            int size = reader.UQ();
+            int size = reader.ReadInt32();
             if (!current)
             {
                 this.typeEntries = new Dictionary<TypeKey, RealTimeTypeEntry>(size);
@@ -82,8 +83,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
             var fullData = this.Owner;
             for (int i = 0; i < size; i++)
             {
-                var typeId = new ManagedTypeId(reader.DQ());
-                uint kindId = reader.DQ();
+                var typeId = new ManagedTypeId(reader.ReadUInt32());
+                uint kindId = reader.ReadUInt32();
                 ResourceDescriptor kind = process.GetResourceDescriptor(this.runtime, kindId);
 
                 TypeKey key = new TypeKey(typeId, kindId);
@@ -122,7 +123,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             }
 
             // Read summary data
-            int summaryCount = reader.UQ();
+            int summaryCount = reader.ReadInt32();
             if (!current)
             {
                 this.summaryEntries = new Dictionary<uint,RealTimeTypeSummaryEntry>(summaryCount);
@@ -130,7 +131,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             for (int s = 0; s < summaryCount; s++)
             {
-                uint kindId = reader.DQ();
+                uint kindId = reader.ReadUInt32();
                 ResourceDescriptor kind = process.GetResourceDescriptor(this.runtime, kindId);
                 RealTimeTypeSummaryEntry summaryEntry;
                 if (!this.summaryEntries.TryGetValue(kindId, out summaryEntry))

@@ -1,5 +1,6 @@
 using System.IO;
 using A;
+using GaltaVan.IO;
 
 namespace GaltaVan.Profiler.RealTime.PerfCounters
 {
@@ -28,9 +29,9 @@ namespace GaltaVan.Profiler.RealTime.PerfCounters
             get { return true; }
         }
 
-        internal override double ReadItem(BJ reader, int itemSize)
+        internal override double ReadItem(BufferReader reader, int itemSize)
         {
-            return reader.ZQ();
+            return reader.ReadDouble();
         }
 
         internal override void WriteItem(BinaryWriter writer, double item)

@@ -1,6 +1,7 @@
 using System.IO;
 using A;
 using GaltaVan.Profiler.RealTime.Series;
+using GaltaVan.IO;
 
 namespace GaltaVan.Profiler.RealTime.PerfCounters
 {
@@ -29,10 +30,10 @@ namespace GaltaVan.Profiler.RealTime.PerfCounters
             get { return true; }
         }
 
-        internal override OperationValue ReadItem(BJ reader, int itemSize)
+        internal override OperationValue ReadItem(BufferReader reader, int itemSize)
         {
-            double value = reader.ZQ();
-            return new OperationValue(value, reader.UQ());
+            double value = reader.ReadDouble();
+            return new OperationValue(value, reader.ReadInt32());
         }
 
         internal override void WriteItem(BinaryWriter writer, OperationValue item)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using A;
+using GaltaVan.IO;
 
 namespace GaltaVan.Profiler.RealTime.PerfCounters
 {
@@ -96,19 +97,19 @@ namespace GaltaVan.Profiler.RealTime.PerfCounters
         /// A buffer of a counter that is not collected is read and dropped; a new buffer of a
         /// collected counter is added, and AvailableBuffersChanged raised.
         /// </summary>
-        internal void VS(MF reader)
+        internal void VS(BufferReader reader)
         {
             bool buffersAdded = false;
             this.dataLock.AcquireWriterLock(Timeout.Infinite);
             try
             {
                 this.ReportTimes.Read(reader, true, this.ReportTimes.TotalCount);
-                for (int count = reader.UQ(); count > 0; count--)
+                for (int count = reader.ReadInt32(); count > 0; count--)
                 {
-                    var bufferId = new BufferId(reader.UQ());
-                    var processId = new SessionProcessId(reader.UQ());
-                    string counterPath = reader.RQ();
-                    string instanceName = reader.RQ();
+                    var bufferId = new BufferId(reader.ReadInt32());
+                    var processId = new SessionProcessId(reader.ReadInt32());
+                    string counterPath = reader.ReadString();
+                    string instanceName = reader.ReadString();
                     CollectedPerformanceCounter counter = this.collectedCounters.Find(c => c.Path == counterPath);
                     PerfCounterBuffer buffer = counter != null
                         ? counter.GetBuffers().OfType<PerfCounterBuffer>().FirstOrDefault(b => b.BufferId == bufferId)
