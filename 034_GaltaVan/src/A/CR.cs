@@ -4,16 +4,16 @@ namespace A
 {
     /// <summary>
     /// Holds back the garbage collector's background work while a bulk of session data is read
-    /// (W), until the last reader is done (C): calls nest, and the latency mode that was set
-    /// before the first W is set again by the last C.
+    /// (Enter), until the last reader is done (Exit): calls nest, and the latency mode that was set
+    /// before the first Enter is set again by the last Exit.
     /// </summary>
-    internal static class CR
+    internal static class BulkReadGcLatency
     {
         private static readonly object syncRoot = new object();
         private static int depth;
         private static GCLatencyMode previousMode;
 
-        internal static void W()
+        internal static void Enter()
         {
             lock (syncRoot)
             {
@@ -25,7 +25,7 @@ namespace A
             }
         }
 
-        internal static void C()
+        internal static void Exit()
         {
             lock (syncRoot)
             {

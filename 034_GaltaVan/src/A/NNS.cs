@@ -407,13 +407,13 @@ namespace A {
         }
 
         /// <summary>
-        /// CR.W and CR.C bracket the whole import and run even when it fails. If the import throws,
+        /// BulkReadGcLatency.Enter and Exit bracket the whole import and run even when it fails. If the import throws,
         /// the session data built here is disposed before the exception is rethrown. Snapshots with
         /// no downloaded contents are skipped.
         /// </summary>
         private void ImportSyncedData(ITempStreamProvider importData, IDictionary<int, SnapshotDownloadState> snapshotContents, OpInfoToken opInfo) {
             MU sessionData = null;
-            CR.W();
+            BulkReadGcLatency.Enter();
             try {
                 sessionData = MU.E(importData);
                 this.JW(sessionData, this.stopHandled, true);
@@ -443,7 +443,7 @@ namespace A {
                 }
                 throw;
             } finally {
-                CR.C();
+                BulkReadGcLatency.Exit();
             }
         }
 
