@@ -41,7 +41,7 @@ namespace A
                     // ResumePrimaryThread is called.
                     ProcessInfo processInfo = ProcessInfo.StartProcess(startInfo, true);
                     processInitializer(processInfo);
-                    startedProcess = this.application.VsService.AttachDebugger(EK.S(processInfo), (GaltaVan.Profiler.VsIntegration.Serialization.ProcessType)processType);
+                    startedProcess = this.application.VsService.AttachDebugger(VsProcessInfoConverter.ToVsProcessInfo(processInfo), (GaltaVan.Profiler.VsIntegration.Serialization.ProcessType)processType);
                     processInfo.ResumePrimaryThread();
                 }
                 else
@@ -62,7 +62,7 @@ namespace A
                 return null;
             }
 
-            return EK.P(startedProcess.ProcessInfo);
+            return VsProcessInfoConverter.FromVsProcessInfo(startedProcess.ProcessInfo);
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace A
                     return null;
                 }
 
-                return EK.P(startedProcess.ProcessInfo);
+                return VsProcessInfoConverter.FromVsProcessInfo(startedProcess.ProcessInfo);
             }
 
             return null;
@@ -109,7 +109,7 @@ namespace A
             {
                 try
                 {
-                    startedProcess = this.application.VsService.AttachDebugger(EK.S(procInfo), (GaltaVan.Profiler.VsIntegration.Serialization.ProcessType)processType);
+                    startedProcess = this.application.VsService.AttachDebugger(VsProcessInfoConverter.ToVsProcessInfo(procInfo), (GaltaVan.Profiler.VsIntegration.Serialization.ProcessType)processType);
                 }
                 catch (Exception ex)
                 {
@@ -132,7 +132,7 @@ namespace A
                 return null;
             }
 
-            return EK.P(startedProcess.ProcessInfo);
+            return VsProcessInfoConverter.FromVsProcessInfo(startedProcess.ProcessInfo);
         }
 
         /// <summary>

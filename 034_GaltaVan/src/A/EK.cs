@@ -7,9 +7,9 @@ namespace A
     /// Converts between a process of this machine and the process information that is passed
     /// to and from the development environment.
     /// </summary>
-    internal static class EK
+    internal static class VsProcessInfoConverter
     {
-        internal static GaltaVan.Profiler.VsIntegration.Serialization.ProcessInfo S(ProcessInfo processInfo)
+        internal static GaltaVan.Profiler.VsIntegration.Serialization.ProcessInfo ToVsProcessInfo(ProcessInfo processInfo)
         {
             return new GaltaVan.Profiler.VsIntegration.Serialization.ProcessInfo
             {
@@ -24,7 +24,7 @@ namespace A
         /// <summary>
         /// Opens the process; throws when it can't be opened (it may have exited).
         /// </summary>
-        internal static ProcessInfo P(GaltaVan.Profiler.VsIntegration.Serialization.ProcessInfo processInfo)
+        internal static ProcessInfo FromVsProcessInfo(GaltaVan.Profiler.VsIntegration.Serialization.ProcessInfo processInfo)
         {
             return ProcessInfo.FromProcessId(processInfo.Pid);
         }

@@ -268,7 +268,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
                 try
                 {
                     // A null startedProcessInfo is passed on as null to NotifyStarted.
-                    ProcessInfo? proc = startedProcessInfo != null ? global::A.EK.P(startedProcessInfo.ProcessInfo) : null;
+                    ProcessInfo? proc = startedProcessInfo != null ? global::A.VsProcessInfoConverter.FromVsProcessInfo(startedProcessInfo.ProcessInfo) : null;
 
                     pending._processStart?.NotifyStarted(proc);
                 }
