@@ -4,18 +4,18 @@ namespace A
 {
     /// <summary>
     /// A buffer of a collected performance counter as a remote session asks for its new values:
-    /// the buffer's id and the number of reports it holds (OS), taken under the data's read lock.
+    /// the buffer's id and the number of reports it holds (ReportCount), taken under the data's read lock.
     /// </summary>
-    internal sealed class GAS
+    internal sealed class CollectedCounterBufferInfo
     {
-        internal GAS(BufferId bufferId, int reportCount)
+        internal CollectedCounterBufferInfo(BufferId bufferId, int reportCount)
         {
             this.BufferId = bufferId;
-            this.OS = reportCount;
+            this.ReportCount = reportCount;
         }
 
         internal BufferId BufferId { get; }
 
-        internal int OS { get; }
+        internal int ReportCount { get; }
     }
 }

@@ -1216,9 +1216,9 @@ namespace A {
                 using(this.data.EnterRead()) {
                     entryTimesCount = this.data.ReportTimes.TotalCount;
 
-                    foreach(GAS cpc in this.data.US()) {
+                    foreach(CollectedCounterBufferInfo cpc in this.data.GetCollectedCounterBuffers()) {
                         collectedCounters.Add(cpc.BufferId.ToValue());
-                        collectedCountersMask.Add(cpc.OS);
+                        collectedCountersMask.Add(cpc.ReportCount);
                     }
                 }
 

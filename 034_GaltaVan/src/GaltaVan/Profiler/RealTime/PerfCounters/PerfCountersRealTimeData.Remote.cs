@@ -77,15 +77,15 @@ namespace GaltaVan.Profiler.RealTime.PerfCounters
         /// The buffers of the collected counters with the number of reports each holds; called
         /// under the read lock.
         /// </summary>
-        internal GAS[] US()
+        internal CollectedCounterBufferInfo[] GetCollectedCounterBuffers()
         {
-            var buffers = new List<GAS>();
+            var buffers = new List<CollectedCounterBufferInfo>();
             foreach (CollectedPerformanceCounter counter in this.collectedCounters)
             {
                 foreach (IPerfCounterBuffer buffer in counter.GetBuffers())
                 {
                     var values = buffer as PerfCounterBuffer;
-                    buffers.Add(new GAS(buffer.BufferId, values != null ? values.ExpandedTotalCount : 0));
+                    buffers.Add(new CollectedCounterBufferInfo(buffer.BufferId, values != null ? values.ExpandedTotalCount : 0));
                 }
             }
 
