@@ -1,17 +1,17 @@
 namespace A
 {
     /// <summary>
-    /// The single root kind of a collapsed root node; Q stands for none or mixed.
+    /// The single root kind of a collapsed root node; NoneOrMixed stands for none or mixed.
     /// </summary>
-    internal enum JBQ
+    internal enum CollapsedRootKind
     {
-        Q,
-        J,
-        P,
-        W,
-        D,
-        S,
-        Z,
-        K
+        NoneOrMixed,
+        Methods,
+        StaticFields,
+        GcHandles,
+        RefCountedGcHandles,
+        WeakGcHandles,
+        OtherRoots,
+        FinalizerQueues
     }
 }

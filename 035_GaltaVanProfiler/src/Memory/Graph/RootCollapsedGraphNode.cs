@@ -134,84 +134,84 @@ namespace GaltaVan.Profiler.Memory.Graph
         }
 
         /// <summary>
-        /// Returns the one root kind when exactly one tally is non-zero; returns Q both when no
-        /// tally is non-zero and as soon as a second kind is found, so Q means "none or mixed".
+        /// Returns the one root kind when exactly one tally is non-zero; returns NoneOrMixed both when no
+        /// tally is non-zero and as soon as a second kind is found, so NoneOrMixed means "none or mixed".
         /// </summary>
-        internal A.JBQ SingleRootKind
+        internal A.CollapsedRootKind SingleRootKind
         {
             get
             {
-                // Q doubles as "nothing seen yet"; each later check relies on this to tell a first
+                // NoneOrMixed doubles as "nothing seen yet"; each later check relies on this to tell a first
                 // kind from a second.
-                A.JBQ rootKind = A.JBQ.Q;
+                A.CollapsedRootKind rootKind = A.CollapsedRootKind.NoneOrMixed;
                 if (this.methodsCount > 0)
                 {
-                    rootKind = A.JBQ.J;
+                    rootKind = A.CollapsedRootKind.Methods;
                 }
                 if (this.staticFieldsCount > 0)
                 {
-                    if (rootKind == A.JBQ.Q)
+                    if (rootKind == A.CollapsedRootKind.NoneOrMixed)
                     {
-                        rootKind = A.JBQ.P;
+                        rootKind = A.CollapsedRootKind.StaticFields;
                     }
                     else
                     {
-                        return A.JBQ.Q;
+                        return A.CollapsedRootKind.NoneOrMixed;
                     }
                 }
                 if (this.gcHandlesCount > 0)
                 {
-                    if (rootKind == A.JBQ.Q)
+                    if (rootKind == A.CollapsedRootKind.NoneOrMixed)
                     {
-                        rootKind = A.JBQ.W;
+                        rootKind = A.CollapsedRootKind.GcHandles;
                     }
                     else
                     {
-                        return A.JBQ.Q;
+                        return A.CollapsedRootKind.NoneOrMixed;
                     }
                 }
                 if (this.refCountedGcHandlesCount > 0)
                 {
-                    if (rootKind == A.JBQ.Q)
+                    if (rootKind == A.CollapsedRootKind.NoneOrMixed)
                     {
-                        rootKind = A.JBQ.D;
+                        rootKind = A.CollapsedRootKind.RefCountedGcHandles;
                     }
                     else
                     {
-                        return A.JBQ.Q;
+                        return A.CollapsedRootKind.NoneOrMixed;
                     }
                 }
                 if (this.weakGcHandlesCount > 0)
                 {
-                    if (rootKind == A.JBQ.Q)
+                    if (rootKind == A.CollapsedRootKind.NoneOrMixed)
                     {
-                        rootKind = A.JBQ.S;
+                        rootKind = A.CollapsedRootKind.WeakGcHandles;
                     }
                     else
                     {
-                        return A.JBQ.Q;
+                        return A.CollapsedRootKind.NoneOrMixed;
                     }
                 }
                 if (this.otherRootsCount > 0)
                 {
-                    if (rootKind == A.JBQ.Q)
+                    if (rootKind == A.CollapsedRootKind.NoneOrMixed)
                     {
-                        rootKind = A.JBQ.Z;
+                        rootKind = A.CollapsedRootKind.OtherRoots;
                     }
                     else
                     {
-                        return A.JBQ.Q;
+                        return A.CollapsedRootKind.NoneOrMixed;
                     }
                 }
                 if (this.finalizerQueuesCount > 0)
                 {
-                    if (rootKind == A.JBQ.Q)
+                    if (rootKind == A.CollapsedRootKind.NoneOrMixed)
                     {
-                        rootKind = A.JBQ.K;
+                        rootKind = A.CollapsedRootKind.FinalizerQueues;
                     }
                     else
                     {
-                        return A.JBQ.Q;
+                        return A.CollapsedRootKind.NoneOrMixed;
                     }
                 }
                 return rootKind;
