@@ -8,9 +8,9 @@ namespace A
     /// through the runtime's attach API. Neither it nor the agent is in this program, so an attach
     /// through it is refused.
     /// </summary>
-    internal sealed class ED : IDisposable
+    internal sealed class NativeProfilerAttacher : IDisposable
     {
-        internal ED(bool use64Bit, bool useDebuggerAttach)
+        internal NativeProfilerAttacher(bool use64Bit, bool useDebuggerAttach)
         {
         }
 
@@ -18,7 +18,7 @@ namespace A
         /// Attaches the profiler (profilerClsid, at profilerPath) to the process, which then connects
         /// to channelName with options; returns 0 when it is attached.
         /// </summary>
-        internal int YQ(int processId, int timeout, ref Guid profilerClsid, string profilerPath, string channelName, string options)
+        internal int Attach(int processId, int timeout, ref Guid profilerClsid, string profilerPath, string channelName, string options)
         {
             throw new ProfilerException("The native profiler agent is not available, so it cannot be attached to process " + processId + ".");
         }

@@ -33,14 +33,14 @@ namespace A
             }
             catch (Exception ex)
             {
-                // Any failure, including a timeout, is logged and falls through to ED instead of
+                // Any failure, including a timeout, is logged and falls through to NativeProfilerAttacher instead of
                 // propagating.
                 Log.Warn("Failed to attach using DiagnosticsClient.", ex);
             }
 
-            using (ED attacher = new ED(flag, false))
+            using (NativeProfilerAttacher attacher = new NativeProfilerAttacher(flag, false))
             {
-                return attacher.YQ(processId, timeout, ref profilerClsid, profilerPath, channelName, options);
+                return attacher.Attach(processId, timeout, ref profilerClsid, profilerPath, channelName, options);
             }
         }
     }
