@@ -65,7 +65,7 @@ namespace ProfilerSessions
                     Z[] c = value != 0 ? new Z[value] : null;
                     if (c != null && this.values != null)
                     {
-                        System.Array.Copy((System.Array)this.values, 0, (System.Array)c, 0, System.Math.Min(this.values.Length, c.Length));
+                        System.Array.Copy(this.values, 0, c, 0, System.Math.Min(this.values.Length, c.Length));
                     }
                     this.values = c;
                     if (value > b)
@@ -76,7 +76,7 @@ namespace ProfilerSessions
                         int[] k = new int[(value + 31) / 32];
                         if (this.present != null)
                         {
-                            this.present.CopyTo((System.Array)k, 0);
+                            this.present.CopyTo(k, 0);
                         }
                         this.present = new System.Collections.BitArray(k);
                     }
@@ -407,7 +407,7 @@ namespace ProfilerSessions
             }
             if (this.values != null)
             {
-                System.Array.Clear((System.Array)this.values, 0, this.values.Length);
+                System.Array.Clear(this.values, 0, this.values.Length);
             }
             this.count = 0;
             this.maxIndex = -1;
