@@ -30,9 +30,9 @@ namespace SessionDownloads
 			// for 0 bytes and returns 0.
 			if (_c4MAXLEN.HasValue)
 			{
-				long num=_c4MAXLEN.Value-this.Position;
-				int count2=(int)System.Math.Min(num,(long)count);
-				return _baseStream.Read(buffer,offset,count2);
+				long remaining=_c4MAXLEN.Value-this.Position;
+				int boundedCount=(int)System.Math.Min(remaining,(long)count);
+				return _baseStream.Read(buffer,offset,boundedCount);
 			}
 			return _baseStream.Read(buffer,offset,count);
 		}
@@ -41,10 +41,9 @@ namespace SessionDownloads
 		{
 			if (_c4MAXLEN.HasValue)
 			{
-				long num=_c4MAXLEN.Value-this.Position;
-				int count2=(int)System.Math.Min(num,(long)count);
-				System.IAsyncResult result=_baseStream.BeginRead(buffer,offset,count2,callback,state);
-				return result;
+				long remaining=_c4MAXLEN.Value-this.Position;
+				int boundedCount=(int)System.Math.Min(remaining,(long)count);
+				return _baseStream.BeginRead(buffer,offset,boundedCount,callback,state);
 			}
 			return _baseStream.BeginRead(buffer,offset,count,callback,state);
 		}
