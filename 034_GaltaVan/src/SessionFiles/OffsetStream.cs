@@ -26,8 +26,8 @@ namespace SessionFiles
             {
                 // Reads stop at the declared length. With length 100, Position 96 and count 10, at
                 // most 4 bytes are requested.
-                int num = (int)Math.Min((this.declaredLength.Value - this.Position), (long)count);
-                return this.baseStream.Read(array, offset, num);
+                int boundedCount = (int)Math.Min((this.declaredLength.Value - this.Position), (long)count);
+                return this.baseStream.Read(array, offset, boundedCount);
             }
             return this.baseStream.Read(array, offset, count);
         }
@@ -36,9 +36,8 @@ namespace SessionFiles
         {
             if (this.declaredLength.HasValue)
             {
-                int count2 = (int)Math.Min((this.declaredLength.Value - this.Position), (long)count);
-                IAsyncResult result = this.baseStream.BeginRead(array, offset, count2, callback, state);
-                return result;
+                int boundedCount = (int)Math.Min((this.declaredLength.Value - this.Position), (long)count);
+                return this.baseStream.BeginRead(array, offset, boundedCount, callback, state);
             }
             return this.baseStream.BeginRead(array, offset, count, callback, state);
         }
