@@ -46,8 +46,7 @@ namespace Streams
             if(m_Length != null)
             {
                 var l_CorCount = (int)Math.Min(m_Length.Value - Position, count);
-                var l_Result = m_Stream.BeginRead(buffer, offset, l_CorCount, callback, state);
-                return l_Result;
+                return m_Stream.BeginRead(buffer, offset, l_CorCount, callback, state);
             }
 
             return m_Stream.BeginRead(buffer, offset, count, callback, state);
