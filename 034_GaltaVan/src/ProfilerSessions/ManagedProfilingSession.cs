@@ -395,14 +395,12 @@ namespace ProfilerSessions
         {
             // The indexer is expected to return null for unknown ids, since callers test the
             // result for null.
-            ProcessSession value = activeSessions[process.Id.ToValue()];
-            return value;
+            return activeSessions[process.Id.ToValue()];
         }
 
         private ProcessSession FindProcessData(SessionProcessId sesProcessId)
         {
-            ProcessSession value = activeSessions[sesProcessId.ToValue()];
-            return value;
+            return activeSessions[sesProcessId.ToValue()];
         }
 
         /// <summary>
