@@ -445,8 +445,7 @@ namespace GaltaVan.Collections
                     else
                     {
                         // Arrays are enumerated through IList<T>.
-                        IList<T> list = (IList<T>)theData;
-                        return list.GetEnumerator();
+                        return ((IList<T>)theData).GetEnumerator();
                     }
                 }
             }
