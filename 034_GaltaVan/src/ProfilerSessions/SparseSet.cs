@@ -21,19 +21,19 @@ namespace ProfilerSessions
         private int addedBeyondTracked;
 
         /// <summary>
-        /// b is the initial capacity and c turns change tracking on.
+        /// capacity is the initial capacity and trackChanges turns change tracking on.
         /// </summary>
-        public SparseSet(int b, bool c) : this(c)
+        public SparseSet(int capacity, bool trackChanges) : this(trackChanges)
         {
-            this.Capacity = b;
+            this.Capacity = capacity;
         }
-        public SparseSet(bool b)
+        public SparseSet(bool trackChanges)
         {
             // -1 means no index has been set yet, so the scans up to maxIndex do nothing while the
             // set is empty.
             this.maxIndex = -1;
-            this.trackChanges = b;
-            if (b)
+            this.trackChanges = trackChanges;
+            if (trackChanges)
             {
                 this.changedSet = new System.Collections.Generic.HashSet<int>();
                 this.removedSet = new System.Collections.Generic.HashSet<int>();
@@ -56,46 +56,46 @@ namespace ProfilerSessions
                 {
                     throw new System.ArgumentOutOfRangeException();
                 }
-                int b = this.Capacity;
-                int s = this.maxIndex;
-                if (value != b)
+                int oldCapacity = this.Capacity;
+                int oldMaxIndex = this.maxIndex;
+                if (value != oldCapacity)
                 {
                     // A capacity of zero drops the backing array entirely, so every reader checks
                     // values for null first.
-                    Z[] c = value != 0 ? new Z[value] : null;
-                    if (c != null && this.values != null)
+                    Z[] newValues = value != 0 ? new Z[value] : null;
+                    if (newValues != null && this.values != null)
                     {
-                        System.Array.Copy(this.values, 0, c, 0, System.Math.Min(this.values.Length, c.Length));
+                        System.Array.Copy(this.values, 0, newValues, 0, System.Math.Min(this.values.Length, newValues.Length));
                     }
-                    this.values = c;
-                    if (value > b)
+                    this.values = newValues;
+                    if (value > oldCapacity)
                     {
                         // BitArray(int[]) takes 32 bits per int, so growing to 40 slots allocates
                         // two ints (64 bits). The old bits are copied in, and the extra bits
                         // beyond the new capacity stay false.
-                        int[] k = new int[(value + 31) / 32];
+                        int[] bits = new int[(value + 31) / 32];
                         if (this.present != null)
                         {
-                            this.present.CopyTo(k, 0);
+                            this.present.CopyTo(bits, 0);
                         }
-                        this.present = new System.Collections.BitArray(k);
+                        this.present = new System.Collections.BitArray(bits);
                     }
                     else if (value != 0)
                     {
                         // When shrinking, only the first value bits are kept, so entries at or
                         // above the new capacity are lost. count is lowered to the kept entries.
-                        System.Collections.BitArray m = new System.Collections.BitArray(value);
-                        int q = 0;
+                        System.Collections.BitArray newPresent = new System.Collections.BitArray(value);
+                        int kept = 0;
                         for (int p = 0; p < value; p++)
                         {
-                            m[p] = this.present[p];
-                            if (m[p])
+                            newPresent[p] = this.present[p];
+                            if (newPresent[p])
                             {
-                                q++;
+                                kept++;
                             }
                         }
-                        this.present = m;
-                        this.count = q;
+                        this.present = newPresent;
+                        this.count = kept;
                         if (this.maxIndex >= value)
                         {
                             this.maxIndex = value - 1;
@@ -109,41 +109,41 @@ namespace ProfilerSessions
                     }
                     // This check runs after the arrays have already been replaced, so the shrink
                     // has taken effect even though the exception is thrown.
-                    if (value <= s && this.trackChanges)
+                    if (value <= oldMaxIndex && this.trackChanges)
                     {
                         throw new System.NotImplementedException("Cannot track changes if capacity decreases");
                     }
                 }
             }
         }
-        public Z this[int b]
+        public Z this[int index]
         {
             get
             {
-                Z[] c = this.values;
+                Z[] values = this.values;
                 // Reading an out-of-range or never-set index gives default(Z) rather than
                 // throwing, and a stored default value cannot be told apart from an absent one.
                 // Use HasIndex for that.
-                if (c == null || b < 0 || b >= c.Length)
+                if (values == null || index < 0 || index >= values.Length)
                 {
                     return default(Z);
                 }
-                return c[b];
+                return values[index];
             }
             set
             {
                 // Grows to double the index, with a minimum of 10. For example, setting index 7 on
                 // an empty set gives capacity 14, and setting index 0 gives 10. A negative index
                 // is not caught and fails on the array access.
-                if (b >= this.Capacity)
+                if (index >= this.Capacity)
                 {
-                    this.Capacity = System.Math.Max(10, b * 2);
+                    this.Capacity = System.Math.Max(10, index * 2);
                 }
-                this.values[b] = value;
-                bool c = this.present[b];
-                if (!c)
+                this.values[index] = value;
+                bool wasPresent = this.present[index];
+                if (!wasPresent)
                 {
-                    this.present[b] = true;
+                    this.present[index] = true;
                     this.count++;
                 }
                 if (this.trackChanges)
@@ -151,33 +151,33 @@ namespace ProfilerSessions
                     // Indices at or below the checkpoint are recorded individually. Indices above
                     // it are only counted, because AddedIndices rescans that range from the
                     // presence bits.
-                    if (b <= this.trackedMaxIndex)
+                    if (index <= this.trackedMaxIndex)
                     {
                         // Setting an index again after removing it since the checkpoint counts as
                         // a change, not a removal.
-                        this.removedSet.Remove(b);
-                        this.changedSet.Add(b);
+                        this.removedSet.Remove(index);
+                        this.changedSet.Add(index);
                     }
-                    else if (!c)
+                    else if (!wasPresent)
                     {
                         // Overwriting an index that is already present beyond the checkpoint does
                         // not count it twice.
                         this.addedBeyondTracked++;
                     }
                 }
-                if (b > this.maxIndex)
+                if (index > this.maxIndex)
                 {
-                    this.maxIndex = b;
+                    this.maxIndex = index;
                 }
             }
         }
-        public bool HasIndex(int b)
+        public bool HasIndex(int index)
         {
-            if (b < 0 || b >= this.Capacity)
+            if (index < 0 || index >= this.Capacity)
             {
                 return false;
             }
-            return this.present[b];
+            return this.present[index];
         }
         public int Count
         {
@@ -206,39 +206,35 @@ namespace ProfilerSessions
         /// </summary>
         public int[] GetIndices()
         {
-            int[] b = new int[this.count];
-            int c = this.Capacity;
-            int k = 0;
-            for (int m = 0; m < c; m++)
+            int[] indices = new int[this.count];
+            int capacity = this.Capacity;
+            int found = 0;
+            for (int m = 0; m < capacity; m++)
             {
                 if (present[m])
                 {
-                    b[k++] = m;
+                    indices[found++] = m;
                 }
-                if (k >= count)
+                if (found >= count)
                 {
                     break;
                 }
             }
-            return b;
+            return indices;
         }
-        public void RemoveIndex(int b)
+        public void RemoveIndex(int index)
         {
-            if (this.values != null && b >= 0 && b < this.values.Length && present[b])
+            if (this.values != null && index >= 0 && index < this.values.Length && present[index])
             {
-                Z[] k = this.values;
-                int m = b;
-                Z c;
-                c = default(Z);
-                k[m] = c;
-                this.present[b] = false;
+                this.values[index] = default(Z);
+                this.present[index] = false;
                 this.count--;
                 if (trackChanges)
                 {
-                    if (b <= this.trackedMaxIndex)
+                    if (index <= this.trackedMaxIndex)
                     {
-                        this.changedSet.Remove(b);
-                        this.removedSet.Add(b);
+                        this.changedSet.Remove(index);
+                        this.removedSet.Add(index);
                     }
                     else
                     {
@@ -315,9 +311,9 @@ namespace ProfilerSessions
         /// An index counts as current if tracking is off, if it lies beyond the checkpoint, or if
         /// it has been set since the checkpoint.
         /// </summary>
-        internal bool IsCurrent(int b)
+        internal bool IsCurrent(int index)
         {
-            return !this.trackChanges || (b > this.trackedMaxIndex || this.changedSet.Contains(b));
+            return !this.trackChanges || (index > this.trackedMaxIndex || this.changedSet.Contains(index));
         }
 
         IEnumerator IEnumerable.GetEnumerator()
@@ -331,18 +327,18 @@ namespace ProfilerSessions
                 return false;
             }
         }
-        public void CopyTo2(System.Array b, int c)
+        public void CopyTo2(System.Array array, int index)
         {
             // Only works when the target is an object[]. Any other array type throws
             // InvalidCastException.
-            object[] k = (object[])(object)b;
-            int m = 0;
+            object[] objects = (object[])(object)array;
+            int copied = 0;
             for (int p = Capacity, q = 0; q < p; q++)
             {
                 if (this.present[q])
                 {
-                    k[c + m++] = (object)this.values[q];
-                    if (m >= this.count)
+                    objects[index + copied++] = (object)this.values[q];
+                    if (copied >= this.count)
                     {
                         return;
                     }
@@ -395,9 +391,9 @@ namespace ProfilerSessions
         }
         public Z[] ToArray()
         {
-            Z[] b = new Z[this.Count];
-            this.CopyTo(b, 0);
-            return b;
+            Z[] array = new Z[this.Count];
+            this.CopyTo(array, 0);
+            return array;
         }
         public void Clear()
         {
@@ -444,10 +440,10 @@ namespace ProfilerSessions
             private int position;
             private SparseSet<Z> owner;
 
-            internal ValueEnumerator(SparseSet<Z> b)
+            internal ValueEnumerator(SparseSet<Z> owner)
             {
                 this.position = -1;
-                this.owner = b;
+                this.owner = owner;
             }
             public void Reset()
             {
@@ -489,9 +485,9 @@ namespace ProfilerSessions
         {
             private SparseSet<Z> owner;
 
-            internal IndexEnumerable(SparseSet<Z> b)
+            internal IndexEnumerable(SparseSet<Z> owner)
             {
-                this.owner = b;
+                this.owner = owner;
             }
             public IEnumerator<int> GetEnumerator()
             {
@@ -508,10 +504,10 @@ namespace ProfilerSessions
             private int position;
             private SparseSet<Z> owner;
 
-            internal IndexEnumerator(SparseSet<Z> b)
+            internal IndexEnumerator(SparseSet<Z> owner)
             {
                 this.position = -1;
-                this.owner = b;
+                this.owner = owner;
             }
             public void Reset()
             {
