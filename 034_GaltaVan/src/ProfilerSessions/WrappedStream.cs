@@ -12,11 +12,11 @@ namespace ProfilerSessions
     {
         private Stream baseStream;
 
-        public WrappedStream(Stream a)
+        public WrappedStream(Stream stream)
         {
             // A null stream is accepted here, but every forwarding member would then throw until
             // ReplaceStream sets one.
-            this.baseStream = a;
+            this.baseStream = stream;
         }
         public Stream BaseStream
         {
@@ -76,61 +76,61 @@ namespace ProfilerSessions
         /// The async calls go straight to the inner stream, so the IAsyncResult must be ended on
         /// the same wrapper before ReplaceStream is called.
         /// </summary>
-        public override IAsyncResult BeginRead(byte[] a, int b, int c, System.AsyncCallback e, object g)
+        public override IAsyncResult BeginRead(byte[] buffer, int offset, int count, System.AsyncCallback callback, object state)
         {
-            return this.baseStream.BeginRead(a, b, c, e, g);
+            return this.baseStream.BeginRead(buffer, offset, count, callback, state);
         }
-        public override IAsyncResult BeginWrite(byte[] a, int b, int c, System.AsyncCallback e, object g)
+        public override IAsyncResult BeginWrite(byte[] buffer, int offset, int count, System.AsyncCallback callback, object state)
         {
-            return this.baseStream.BeginWrite(a, b, c, e, g);
+            return this.baseStream.BeginWrite(buffer, offset, count, callback, state);
         }
-        public override int EndRead(IAsyncResult a)
+        public override int EndRead(IAsyncResult asyncResult)
         {
-            return this.baseStream.EndRead(a);
+            return this.baseStream.EndRead(asyncResult);
         }
-        public override void EndWrite(IAsyncResult a)
+        public override void EndWrite(IAsyncResult asyncResult)
         {
-            this.baseStream.EndWrite(a);
+            this.baseStream.EndWrite(asyncResult);
         }
         public override void Flush()
         {
             this.baseStream.Flush();
         }
-        public override int Read(byte[] a, int b, int c)
+        public override int Read(byte[] buffer, int offset, int count)
         {
-            return this.baseStream.Read(a, b, c);
+            return this.baseStream.Read(buffer, offset, count);
         }
         public override int ReadByte()
         {
             return this.baseStream.ReadByte();
         }
-        public override long Seek(long a, System.IO.SeekOrigin b)
+        public override long Seek(long offset, System.IO.SeekOrigin origin)
         {
-            return this.baseStream.Seek(a, b);
+            return this.baseStream.Seek(offset, origin);
         }
-        public override void SetLength(long a)
+        public override void SetLength(long value)
         {
-            this.baseStream.SetLength(a);
+            this.baseStream.SetLength(value);
         }
-        public override void Write(byte[] a, int b, int c)
+        public override void Write(byte[] buffer, int offset, int count)
         {
-            this.baseStream.Write(a, b, c);
+            this.baseStream.Write(buffer, offset, count);
         }
-        public override void WriteByte(byte a)
+        public override void WriteByte(byte value)
         {
-            this.baseStream.WriteByte(a);
+            this.baseStream.WriteByte(value);
         }
         /// <summary>
         /// The wrapper owns its inner stream, so the old one is closed before being replaced.
         /// Callers must not keep using the old stream after this call.
         /// </summary>
-        protected void ReplaceStream(Stream a)
+        protected void ReplaceStream(Stream stream)
         {
             if (this.baseStream != null)
             {
                 this.baseStream.Close();
             }
-            this.baseStream = a;
+            this.baseStream = stream;
         }
     }
 }
