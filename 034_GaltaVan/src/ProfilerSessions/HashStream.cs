@@ -12,11 +12,11 @@ namespace ProfilerSessions
         private GaltaVan.IO.HashBuilder hashBuilder;
 
         /// <summary>
-        /// a is passed to HashBuilder unchanged.
+        /// seed is passed to HashBuilder unchanged.
         /// </summary>
-        public HashStream(int a)
+        public HashStream(int seed)
         {
-            this.hashBuilder = new GaltaVan.IO.HashBuilder(a);
+            this.hashBuilder = new GaltaVan.IO.HashBuilder(seed);
         }
         /// <summary>
         /// This can be read at any point and reflects all bytes written so far.
@@ -68,25 +68,25 @@ namespace ProfilerSessions
                 throw new InvalidOperationException();
             }
         }
-        public override int Read(byte[] a, int b, int c)
+        public override int Read(byte[] buffer, int offset, int count)
         {
             throw new InvalidOperationException();
         }
-        public override long Seek(long a, System.IO.SeekOrigin b)
+        public override long Seek(long offset, System.IO.SeekOrigin origin)
         {
             throw new InvalidOperationException();
         }
-        public override void SetLength(long a)
+        public override void SetLength(long value)
         {
             throw new InvalidOperationException();
         }
-        public override void Write(byte[] a, int b, int c)
+        public override void Write(byte[] buffer, int offset, int count)
         {
-            this.hashBuilder.Append(a, b, c);
+            this.hashBuilder.Append(buffer, offset, count);
         }
-        public override void WriteByte(byte a)
+        public override void WriteByte(byte value)
         {
-            this.hashBuilder.Append(a);
+            this.hashBuilder.Append(value);
         }
     }
 }
