@@ -352,18 +352,18 @@ namespace ProfilerSessions
                 return this;
             }
         }
-        void System.Collections.Generic.ICollection<Z>.Add(Z b)
+        void System.Collections.Generic.ICollection<Z>.Add(Z item)
         {
             throw new System.NotSupportedException();
         }
-        public bool Contains(Z b)
+        public bool Contains(Z item)
         {
             // Matching uses ordering comparison rather than equality, so Z must be comparable
             // through Comparer<Z>.Default.
-            System.Collections.Generic.Comparer<Z> c = System.Collections.Generic.Comparer<Z>.Default;
+            System.Collections.Generic.Comparer<Z> comparer = System.Collections.Generic.Comparer<Z>.Default;
             for (int k = this.Capacity, m = 0; m < k; m++)
             {
-                if (this.present[m] && c.Compare(this.values[m], b) == 0)
+                if (this.present[m] && comparer.Compare(this.values[m], item) == 0)
                 {
                     return true;
                 }
@@ -372,17 +372,17 @@ namespace ProfilerSessions
         }
         /// <summary>
         /// Values are copied in index order. The target array must have room for Count items
-        /// starting at c.
+        /// starting at arrayIndex.
         /// </summary>
-        public void CopyTo(Z[] b, int c)
+        public void CopyTo(Z[] array, int arrayIndex)
         {
-            int k = 0;
+            int copied = 0;
             for (int m = this.Capacity, p = 0; p < m; p++)
             {
                 if (this.present[p])
                 {
-                    b[c + k++] = this.values[p];
-                    if (k >= this.count)
+                    array[arrayIndex + copied++] = this.values[p];
+                    if (copied >= this.count)
                     {
                         break;
                     }
@@ -426,7 +426,7 @@ namespace ProfilerSessions
                 return true;
             }
         }
-        bool ICollection<Z>.Remove(Z b)
+        bool ICollection<Z>.Remove(Z item)
         {
             throw new NotSupportedException();
         }
