@@ -3,10 +3,10 @@ using GaltaVan.Threading;
 namespace A
 {
     /// <summary>
-    /// Local progress counter behind an OpProgressToken: P counts progress locally, K adds what was
+    /// Local progress counter behind an OpProgressToken: IncreaseProgress counts progress locally, ApplyProgress adds what was
     /// counted to the owning operation.
     /// </summary>
-    internal sealed class UI
+    internal sealed class LocalProgressCounter
     {
         private readonly OpInfoToken owner;
 
@@ -14,20 +14,20 @@ namespace A
 
         private long pending;
 
-        internal UI(OpInfoToken owner, long applyInterval)
+        internal LocalProgressCounter(OpInfoToken owner, long applyInterval)
         {
             this.owner = owner;
             this.applyInterval = applyInterval;
         }
 
-        internal void P(long value)
+        internal void IncreaseProgress(long value)
         {
             this.pending += value;
             if (this.applyInterval > 0 && this.pending >= this.applyInterval)
-                this.K();
+                this.ApplyProgress();
         }
 
-        internal void K()
+        internal void ApplyProgress()
         {
             if (this.pending != 0)
             {

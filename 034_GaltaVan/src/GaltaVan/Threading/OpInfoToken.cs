@@ -396,7 +396,7 @@ namespace GaltaVan.Threading
         /// 0 applies it only on ApplyProgress.</param>
         public OpProgressToken CreateLocalProgress(long applyInterval)
         {
-            return new OpProgressToken(new A.UI(this, applyInterval));
+            return new OpProgressToken(new A.LocalProgressCounter(this, applyInterval));
         }
 
         private void OnChanged()

@@ -8,9 +8,9 @@ namespace GaltaVan.Threading {
 		/// </summary>
 		internal static readonly OpProgressToken None = new OpProgressToken(null);
 
-		private readonly A.UI progressTracker;
+		private readonly A.LocalProgressCounter progressTracker;
 
-		internal OpProgressToken(A.UI progressTracker) {
+		internal OpProgressToken(A.LocalProgressCounter progressTracker) {
 			this.progressTracker = progressTracker;
 		}
 
@@ -19,15 +19,15 @@ namespace GaltaVan.Threading {
 		/// </summary>
 		public void IncreaseProgress() {
 			if (progressTracker != null)
-				progressTracker.P(1);
+				progressTracker.IncreaseProgress(1);
 		}
 		public void IncreaseProgress(long value) {
 			if (progressTracker != null)
-				progressTracker.P(value);
+				progressTracker.IncreaseProgress(value);
 		}
 		public void ApplyProgress() {
 			if (progressTracker != null)
-				progressTracker.K();
+				progressTracker.ApplyProgress();
 		}
 	}
 }
