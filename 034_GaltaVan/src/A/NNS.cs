@@ -98,8 +98,8 @@ namespace A {
                 ThreadPool.QueueUserWorkItem(this.StartUpdateRealTimeData);
         }
 
-        internal override void UB() {
-            base.UB();
+        internal override void Close() {
+            base.Close();
 
             this.DisconnectAsync();
 
@@ -107,7 +107,7 @@ namespace A {
         }
 
         /// <summary>
-        /// Starts the remote disconnect without being awaited by UB, so errors are only logged
+        /// Starts the remote disconnect without being awaited by Close, so errors are only logged
         /// here. The connector field is cleared first so that later calls to GetSessionServiceAsync
         /// or GetRealTimeServiceAsync throw instead of using a connector that is being torn down.
         /// </summary>
@@ -227,7 +227,7 @@ namespace A {
                 try {
                     await this.HandleStoppedAsync(stopOp.OpInfo.Token);
                 } finally {
-                    this.UQ.SS();
+                    this.ModifyLock.SS();
                 }
             } catch(Exception) {
                 // Ignore errors.
@@ -276,7 +276,7 @@ namespace A {
                 this.entryRealTimeUpdater?.Stop();
                 this.entryRealTimeUpdater = null;
 
-                string sessionFileName = this.SE();
+                string sessionFileName = this.GetAutosaveFilePath();
                 // A final sync runs when the session is to be saved or real-time data was
                 // collected. If that sync fails, the method returns without saving, but the
                 // finally block still marks the session Stopped.
@@ -355,7 +355,7 @@ namespace A {
                 try {
                     var downloadOp = opInfo.StartChildOp(this.downloadOpId, "Downloading session data", ProgressType.Unknown, false);
                     VersionedAppliedSyncData syncResult;
-                    using(this.WE()) {
+                    using(this.EnterBusy()) {
                         syncResult = await this.dataSync.DownloadSyncStreamsAsync(syncOptions, downloadOp);
                     }
                     // Cancellation is checked after the download and before anything is applied,
@@ -388,7 +388,7 @@ namespace A {
                     
                     try {
                         SessionSyncData syncData;
-                        using(this.WE()) {
+                        using(this.EnterBusy()) {
                             var startOp = await Task.Factory.FromAsync(
                                 sessionService.BeginStart(this.Id, connectTimeout, this.DW, null, null),
                                 sessionService.EndStart).ConfigureAwait(false);
@@ -397,7 +397,7 @@ namespace A {
 
                         Log.Info("StartAsync->ApplySyncData");
                         this.ApplySyncData(syncData);
-                        this.RealTimeData.SetInstanceTracking(this.YB());
+                        this.RealTimeData.SetInstanceTracking(this.ApplyReportedSettings());
                     } catch (Exception ex) {
                         if(!HandleRemoteException(ex))
                             throw;
@@ -416,7 +416,7 @@ namespace A {
             BulkReadGcLatency.Enter();
             try {
                 sessionData = MU.E(importData);
-                this.JW(sessionData, this.stopHandled, true);
+                this.AttachSessionData(sessionData, this.stopHandled, true);
                 foreach(SnapshotHeader snapshotHeader in this.SessionFile.NX()) {
                     SnapshotDownloadState contents;
                     // A missing entry leaves contents at its default, so the snapshot is skipped
@@ -424,19 +424,19 @@ namespace A {
                     snapshotContents.TryGetValue(snapshotHeader.SnapShotNumber, out contents);
                     if(contents != default(SnapshotDownloadState)) {
                         foreach(ProcessSnapshotHeader processSnapshotHeader in snapshotHeader.Processes) {
-                            this.TQ.W();
+                            this.SnapshotImporter.W();
                             try {
-                                this.TQ.J(processSnapshotHeader, importData, contents, opInfo);
+                                this.SnapshotImporter.J(processSnapshotHeader, importData, contents, opInfo);
                             } finally {
-                                // TQ.F runs even if J throws, so every W call is paired with an F
+                                // SnapshotImporter.F runs even if J throws, so every W call is paired with an F
                                 // call.
-                                this.TQ.F(null, null, opInfo);
+                                this.SnapshotImporter.F(null, null, opInfo);
                             }
                         }
                     }
                 }
-                this.TB();
-                this.HB();
+                this.OnSnapshotsRead();
+                this.ReleaseFinalData();
             } catch {
                 if(sessionData != null) {
                     sessionData.Dispose();
@@ -470,7 +470,7 @@ namespace A {
                         }
 
                         if(sessionSync.StartInfos != null) {
-                            this.PQ(Array.ConvertAll(sessionSync.StartInfos, ProfilerProject.ToStartInfo));
+                            this.SetStartProcesses(Array.ConvertAll(sessionSync.StartInfos, ProfilerProject.ToStartInfo));
                         }
 
                         var stateChanged = false;
@@ -481,7 +481,7 @@ namespace A {
                             // StopSessionAsync is queued to do the end-of-session work. Stopped is
                             // set only by HandleStoppedAsync, after the final sync and save.
                             if(sState == ActiveSessionState.Stopped && !this.stopHandled) {
-                                this.GQ(this.StopSessionAsync);
+                                this.RunAsOperation(this.StopSessionAsync);
                                 sState = ActiveSessionState.Stopping;
                             }
                             stateChanged = this.sessionState != sState;
@@ -528,7 +528,7 @@ namespace A {
 
         /// <summary>
         /// Merges the remote header into the session. Processes that are not yet known are added;
-        /// known ones get their headers updated. XQ runs only when XX reports that the snapshot
+        /// known ones get their headers updated. MarkModified runs only when XX reports that the snapshot
         /// headers changed.
         /// </summary>
         private void SetSessionFileHeader(GaltaVan.NetMemProfiler.Core.Serialization.SessionFileHeader header) {
@@ -549,7 +549,7 @@ namespace A {
             }
 
             if(sessionFile.XX(header.SnapshotHeaders))
-                this.XQ();
+                this.MarkModified();
         }
 
         public override void QuickStop() {
@@ -564,13 +564,13 @@ namespace A {
         /// before the sync data was applied.
         /// </summary>
         public override async Task StopAsync(OpInfoToken opInfo) {
-            using(this.UQ.NS()) {
+            using(this.ModifyLock.NS()) {
                 using (Logger.LogScope(Log, "StopAsync")) {
                     this.stopTask = new TaskCompletionSource<bool>();
                     Task stoppedTask = null;
                     try {
                         SessionSyncData syncData;
-                        using(this.WE()) {
+                        using(this.EnterBusy()) {
                             var sessionService = await this.GetSessionServiceAsync(opInfo);
                             var stopOp = await Task.Factory.FromAsync(sessionService.BeginStop, sessionService.EndStop,
                                 this.Id, this.DW, null);
@@ -618,7 +618,7 @@ namespace A {
 
             using(var l = this.CE()) {
                 IProfilerSessionServiceClient sessionService;
-                using(this.WE()) {
+                using(this.EnterBusy()) {
                     sessionService = await this.GetSessionServiceAsync(opInfo);
                 }
                 opInfo.AddChildOp(cpMemOpInfo);
@@ -631,7 +631,7 @@ namespace A {
                     }
 
                     SessionSyncData syncData;
-                    using(this.WE()) {
+                    using(this.EnterBusy()) {
                         var asyncResult = sessionService.BeginCollectSnapshot(this.Id, name, procIds, SerialConverters.Convert(snapshotGC), this.DW, null, null);
                         var startOp = await Task.Factory.FromAsync(asyncResult, sessionService.EndCollectSnapshot).ConfigureAwait(false);
                         syncData = await this.asyncOpHandler.BoomOp<SessionSyncData>(startOp, opInfo).ConfigureAwait(false);
@@ -657,8 +657,8 @@ namespace A {
                     }
 
                     if(snapshotNo != 0 && this.AutoCompare) {
-                        using(this.WE()) {
-                            await this.MQ(snapshotNo, opInfo);
+                        using(this.EnterBusy()) {
+                            await this.CompareWithPreviousSnapshotAsync(snapshotNo, opInfo);
                         }
                     }
                     return snapshotNo;
@@ -750,14 +750,14 @@ namespace A {
             opInfo.Start("Collecting peak snapshot", true);
             using(var l = this.CE()) {
                 IProfilerSessionServiceClient sessionService;
-                using(this.WE()) {
+                using(this.EnterBusy()) {
                     sessionService = await this.GetSessionServiceAsync(opInfo);
                 }
                 opInfo.AddChildOp(cpMemOpInfo);
 
                 try {
                     SessionSyncData syncData;
-                    using(this.WE()) {
+                    using(this.EnterBusy()) {
                         var asyncResult = sessionService.BeginCollectPendingPeakSnapshot(this.Id, this.DW, null, null);
                         var startOp = await Task.Factory.FromAsync(asyncResult, sessionService.EndCollectPendingPeakSnapshot).ConfigureAwait(false);
                         syncData = await this.asyncOpHandler.BoomOp<SessionSyncData>(startOp, opInfo).ConfigureAwait(false);
@@ -782,8 +782,8 @@ namespace A {
                     }
 
                     if(snapshotNo != 0 && this.AutoCompare) {
-                        using(this.WE()) {
-                            await this.MQ(snapshotNo, opInfo);
+                        using(this.EnterBusy()) {
+                            await this.CompareWithPreviousSnapshotAsync(snapshotNo, opInfo);
                         }
                     }
                 } catch (Exception e) {
@@ -1177,10 +1177,10 @@ namespace A {
             }
 
             private void ApplyData(Stream stream) {
-                // When HW is set or the process no longer has real-time data, the stream is
+                // When IsClosed is set or the process no longer has real-time data, the stream is
                 // disposed without being read. A read error stops this updater permanently through
                 // StopSession.
-                if(!this.session.HW && this.process.RealTimeData != null) {
+                if(!this.session.IsClosed && this.process.RealTimeData != null) {
                     using(var reader = new BufferReader(stream, true)) {
                         try {
                             var readResult = this.data.ReadIncrement(reader);
@@ -1242,7 +1242,7 @@ namespace A {
                 // Applies the data only if the session still holds the same performance-counter
                 // object this updater was created for. This keeps a replaced or removed counter
                 // set from receiving stale data.
-                if(!this.session.HW && (object)this.session.RealTimeData.PerfCountersRealTimeData == (object)this.data) {
+                if(!this.session.IsClosed && (object)this.session.RealTimeData.PerfCountersRealTimeData == (object)this.data) {
                     using(var reader = new BufferReader(stream, true)) {
                         try {
                             this.data.VS(reader);

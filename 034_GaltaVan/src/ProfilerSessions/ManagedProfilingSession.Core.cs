@@ -74,10 +74,10 @@ namespace ProfilerSessions
                 throw new ArgumentException("No process to profile.", nameof(startInfos));
 
             this.Project = project;
-            this.PQ(startInfos.ToArray());
+            this.SetStartProcesses(startInfos.ToArray());
             if (settings != null)
                 this.Settings.Assign(settings);
-            this.YB();
+            this.ApplyReportedSettings();
             this.LoadSymbols = loadSymbols;
             this.IsAttached = this.StartInfo.ProfilingType == ProfilingType.Attach;
             this.DisplayName = project != null ? project.NameWithoutExtension : this.StartInfo.ProfilingName;
@@ -138,9 +138,9 @@ namespace ProfilerSessions
             return Task.FromResult(true);
         }
 
-        internal override void UB()
+        internal override void Close()
         {
-            base.UB();
+            base.Close();
             if (this.InstanceDataCollectionRules != null)
                 this.InstanceDataCollectionRules.RulesChanged -= this.OnInstanceDataCollectionRulesChanged;
             this.SnapshotLoader.Dispose();
@@ -240,7 +240,7 @@ namespace ProfilerSessions
                     this.Comparison.CompareSnapshotsAsync(snapshot.Header, comparison.Header, token).Wait();
                 }
 
-                this.TB();
+                this.OnSnapshotsRead();
                 return header.SnapShotNumber;
             }
         }
@@ -310,7 +310,7 @@ namespace ProfilerSessions
 
                 if (wasRunning && reason != ProfilerStopReason.Quick && this.Settings.SessionEndAction == SessionEndAction.SaveSession)
                 {
-                    string sessionFileName = this.SE();
+                    string sessionFileName = this.GetAutosaveFilePath();
                     try
                     {
                         this.SaveAsync(sessionFileName, null, true, token).Wait();

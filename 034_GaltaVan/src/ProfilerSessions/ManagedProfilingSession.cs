@@ -82,7 +82,7 @@ namespace ProfilerSessions
 
         public override async Task StopAsync(OpInfoToken token)
         {
-            using (UQ.NS()) {
+            using (ModifyLock.NS()) {
                 token.Start("Stopping session", ProgressType.Unknown, false);
                 // The registrations are made before the background stop starts, so a cancel during
                 // the stop reaches every process session.
@@ -1059,7 +1059,7 @@ namespace ProfilerSessions
                 if (collecting) {
                     OnSnapshotCollecting(token);
                     OnPeakSnapshotChanged(EventArgs.Empty);
-                    TB();
+                    OnSnapshotsRead();
                 }
             }
         }

@@ -4,8 +4,8 @@ namespace GaltaVan.Profiler
 {
     /// <summary>
     /// What a session that follows a profiling run elsewhere (NNS) does with the data it downloads:
-    /// it attaches the download's session data (JW), reads its snapshots (TQ), then tells its
-    /// snapshots' listeners (TB) and closes data that no later download follows (HB).
+    /// it attaches the download's session data (AttachSessionData), reads its snapshots (SnapshotImporter), then tells its
+    /// snapshots' listeners (OnSnapshotsRead) and closes data that no later download follows (ReleaseFinalData).
     /// </summary>
     public abstract partial class ActiveSession
     {
@@ -16,7 +16,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Reads the snapshot data of a download into the session's snapshots.
         /// </summary>
-        internal SnapshotImporter TQ
+        internal SnapshotImporter SnapshotImporter
         {
             get
             {
@@ -27,9 +27,9 @@ namespace GaltaVan.Profiler
         }
 
         /// <summary>
-        /// The session data attached last (JW); its types are those the snapshot streams refer to.
+        /// The session data attached last (AttachSessionData); its types are those the snapshot streams refer to.
         /// </summary>
-        internal MU JX
+        internal MU AttachedData
         {
             get { return this.attachedData; }
         }
@@ -37,9 +37,9 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Attaches the session data of a download; the session owns it from now on. With
         /// replace, the data attached before is disposed. Final tells that no download follows (the
-        /// one after the session stopped): HB then closes the data.
+        /// one after the session stopped): ReleaseFinalData then closes the data.
         /// </summary>
-        internal void JW(MU sessionData, bool final, bool replace)
+        internal void AttachSessionData(MU sessionData, bool final, bool replace)
         {
             MU previous = this.attachedData;
             this.attachedData = sessionData;
@@ -51,7 +51,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Tells the listeners of the session's snapshots that their data has been read.
         /// </summary>
-        internal void TB()
+        internal void OnSnapshotsRead()
         {
             this.SessionFile.OnSnapshotsChanged();
         }
@@ -59,7 +59,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// The downloaded data has been applied: data that no download follows is closed.
         /// </summary>
-        internal void HB()
+        internal void ReleaseFinalData()
         {
             if (this.attachedDataFinal && this.attachedData != null)
             {
@@ -72,7 +72,7 @@ namespace GaltaVan.Profiler
         /// The snapshot headers changed (added, renamed or commented): the session has changes
         /// not yet saved.
         /// </summary>
-        internal void XQ()
+        internal void MarkModified()
         {
             this.IsModified = true;
         }
@@ -81,7 +81,7 @@ namespace GaltaVan.Profiler
         /// Takes the session flags from the settings that the profiling run reported (a remote
         /// session is created before it knows them); returns the instance tracking.
         /// </summary>
-        internal InstanceTracking YB()
+        internal InstanceTracking ApplyReportedSettings()
         {
             SessionSettings settings = this.Settings;
             this.InstanceTracking = settings.InstanceTracking;

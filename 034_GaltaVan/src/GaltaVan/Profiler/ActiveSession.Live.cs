@@ -23,10 +23,10 @@ namespace GaltaVan.Profiler
         private readonly IPropertiesProvider configProperties;
 
         /// <summary>
-        /// A session shown in comparison and known to fileTracker until it is closed (UB). The
+        /// A session shown in comparison and known to fileTracker until it is closed (Close). The
         /// properties expand the name of the file the session is saved to when it ends. A session
         /// that follows a remote run (MK.S) holds real-time data until the run reports its settings
-        /// (YB).
+        /// (ApplyReportedSettings).
         /// </summary>
         internal ActiveSession(SessionId sessionId, ProfilerComparison comparison, bool sessionPlayback, bool isAttached,
             MK command, ISessionFileTracker fileTracker, IPropertiesProvider configProperties)
@@ -47,14 +47,14 @@ namespace GaltaVan.Profiler
         internal int DW { get; set; }
 
         /// <summary>
-        /// True once the session has been closed (UB); data that arrives later is not applied.
+        /// True once the session has been closed (Close); data that arrives later is not applied.
         /// </summary>
-        internal bool HW { get; private set; }
+        internal bool IsClosed { get; private set; }
 
         /// <summary>
         /// The lock that one changing operation (start, stop, snapshot) holds at a time.
         /// </summary>
-        internal ModifyLock UQ
+        internal ModifyLock ModifyLock
         {
             get { return this.modifyLock; }
         }
@@ -65,7 +65,7 @@ namespace GaltaVan.Profiler
         }
 
         /// <summary>
-        /// Takes the modify lock for op, which gives it back (UQ.SS) when it is done.
+        /// Takes the modify lock for op, which gives it back (ModifyLock.SS) when it is done.
         /// </summary>
         internal void RE(AsyncOp op)
         {
@@ -75,7 +75,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Marks the session busy while the returned scope is not disposed (a remote call runs).
         /// </summary>
-        internal IDisposable WE()
+        internal IDisposable EnterBusy()
         {
             Interlocked.Increment(ref this.busyCount);
             return new BusyScope(this);
@@ -91,9 +91,9 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Closes the session once it is no longer referenced.
         /// </summary>
-        internal virtual void UB()
+        internal virtual void Close()
         {
-            this.HW = true;
+            this.IsClosed = true;
             this.DisposeProcesses();
             this.fileTracker?.RemoveActiveSession(this);
         }
@@ -145,7 +145,7 @@ namespace GaltaVan.Profiler
         /// The file the session is saved to when it ends: the autosave pattern of its settings in
         /// the autosave folder.
         /// </summary>
-        internal string SE()
+        internal string GetAutosaveFilePath()
         {
             return SessionPathUtilities.CreateSessionPath(this.Settings.AutosaveFilePattern, this.Project?.NameWithoutExtension,
                 this.Settings.AutosaveFolder, this.configProperties);
@@ -155,7 +155,7 @@ namespace GaltaVan.Profiler
         /// Takes the start infos of the processes that the session runs; the first one is the
         /// primary process's.
         /// </summary>
-        internal void PQ(ProfileProcessStartInfo[] startInfos)
+        internal void SetStartProcesses(ProfileProcessStartInfo[] startInfos)
         {
             this.StartProcesses = startInfos;
             this.StartInfo = startInfos.Length > 0 ? startInfos[0] : null;
@@ -164,7 +164,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Runs method as an operation of its own, handed the operation it runs in.
         /// </summary>
-        internal AsyncOp GQ(Func<AsyncOp, Task> method)
+        internal AsyncOp RunAsOperation(Func<AsyncOp, Task> method)
         {
             var started = new TaskCompletionSource<AsyncOp>();
             Task task = started.Task.ContinueWith(t => method(t.Result), TaskScheduler.Default).Unwrap();
@@ -177,7 +177,7 @@ namespace GaltaVan.Profiler
         /// Compares the primary process's snapshot of snapshot number snapshotNo with the one of
         /// the snapshot before it (with nothing, when it is the first).
         /// </summary>
-        internal async Task MQ(int snapshotNo, OpInfoToken opInfo)
+        internal async Task CompareWithPreviousSnapshotAsync(int snapshotNo, OpInfoToken opInfo)
         {
             ProfilerComparison comparison = this.Comparison;
             SnapshotHeader[] headers = this.SessionFile.GetSnapshotHeaders();

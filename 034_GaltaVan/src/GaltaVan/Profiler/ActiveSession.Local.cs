@@ -63,7 +63,7 @@ namespace GaltaVan.Profiler
         /// </summary>
         internal AsyncOp BackgroundProcess(AsyncOpMethodInvoker invoker)
         {
-            return this.GQ(operation => Task.Run(() =>
+            return this.RunAsOperation(operation => Task.Run(() =>
             {
                 this.BQ(operation);
                 invoker(operation);

@@ -196,7 +196,7 @@ namespace GaltaVan.Profiler
             {
                 if (this.State != ActiveSessionState.Stopped && this.State != ActiveSessionState.Idle)
                     this.QuickStop();
-                this.UB();
+                this.Close();
             }
         }
 

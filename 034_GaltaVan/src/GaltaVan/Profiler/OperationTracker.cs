@@ -21,7 +21,7 @@ namespace GaltaVan.Profiler
 
         internal IDisposable BeginOperation()
         {
-            return this.session.WE();
+            return this.session.EnterBusy();
         }
 
         internal IDisposable EnterOperation()

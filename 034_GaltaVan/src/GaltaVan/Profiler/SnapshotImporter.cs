@@ -12,7 +12,7 @@ namespace GaltaVan.Profiler
     /// Reads the snapshot data of a download from the agent into the session's snapshots: W,
     /// then J for each process snapshot, then F. The streams have the layout of our session files
     /// (SessionFileWriter), named by their entry paths; their types are those of the data the
-    /// session attached last (ActiveSession.JW).
+    /// session attached last (ActiveSession.AttachSessionData).
     /// </summary>
     internal sealed class SnapshotImporter
     {
@@ -47,7 +47,7 @@ namespace GaltaVan.Profiler
 
             opInfo.CheckCancelled();
             string dir = SessionFileWriter.GetSnapshotDir(header.Snapshot.SnapShotNumber, header.ProcessId);
-            SessionFileReader reader = this.session.JX.Reader;
+            SessionFileReader reader = this.session.AttachedData.Reader;
             using (Stream stream = data.GetDataStream(dir + SessionFileWriter.SnapshotDataPath, 0))
             {
                 if (stream == null)
