@@ -91,8 +91,8 @@ namespace A {
             get { return this.credentialsProvider; }
         }
 
-        internal override void ZB() {
-            base.ZB();
+        internal override void OnStarting() {
+            base.OnStarting();
 
             if(this.CollectRealTime)
                 ThreadPool.QueueUserWorkItem(this.StartUpdateRealTimeData);
@@ -137,7 +137,7 @@ namespace A {
             }
         }
 
-        internal override void KQ(SnapShotSaveSelection[] selections, bool extraInfo) {
+        internal override void PrepareSave(SnapShotSaveSelection[] selections, bool extraInfo) {
             throw new NotImplementedException("Cannot save a remote session synchronously.");
         }
 
@@ -227,7 +227,7 @@ namespace A {
                 try {
                     await this.HandleStoppedAsync(stopOp.OpInfo.Token);
                 } finally {
-                    this.ModifyLock.SS();
+                    this.ModifyLock.Exit();
                 }
             } catch(Exception) {
                 // Ignore errors.
@@ -285,7 +285,7 @@ namespace A {
                         var syncOptions = new QuerySessionOptions();
                         syncOptions.IncludeRealTime = true;
                         try {
-                            await this.KB(syncOptions, opInfo);
+                            await this.SyncAsync(syncOptions, opInfo);
                             // HasEndSync is set only after a successful final sync that included
                             // real-time data.
                             this.HasEndSync = true;
@@ -322,7 +322,7 @@ namespace A {
         /// With no selections, every snapshot header in the session file is synced. Otherwise only
         /// the selected snapshot numbers are synced.
         /// </summary>
-        internal override async Task JQ(SnapShotSaveSelection[] selections, bool extraInfo, OpInfoToken opInfo) {
+        internal override async Task PrepareSaveAsync(SnapShotSaveSelection[] selections, bool extraInfo, OpInfoToken opInfo) {
             var snapshotNumbers = new List<int>();
             if(selections != null) {
                 foreach(var selection in selections) {
@@ -335,7 +335,7 @@ namespace A {
             }
 
             var syncOptions = new QuerySessionOptions() { IncludeSnapshots = snapshotNumbers };
-            await this.KB(syncOptions, opInfo);
+            await this.SyncAsync(syncOptions, opInfo);
         }
 
         /// <summary>
@@ -344,7 +344,7 @@ namespace A {
         /// snapshot data, then pass the result to dataSync.SyncDataAndStreamsApplied. The syncing flag is cleared even on
         /// failure.
         /// </summary>
-        internal override async Task KB(QuerySessionOptions syncOptions, OpInfoToken opInfo) {
+        internal override async Task SyncAsync(QuerySessionOptions syncOptions, OpInfoToken opInfo) {
             using(Logger.LogScope(Log, "SyncAsync")) {
                 using(this.EnterWrite()) {
                     if(this.syncing) {
@@ -374,15 +374,15 @@ namespace A {
             }
         }
 
-        internal override void GB(OpInfoToken opInfo) {
-            // Reserves the progress weights for the two child steps started in KB: download at 5 s
+        internal override void ReserveSyncProgress(OpInfoToken opInfo) {
+            // Reserves the progress weights for the two child steps started in SyncAsync: download at 5 s
             // and import at 1 s.
             opInfo.AddChildOp(this.downloadOpId, TimeSpan.FromSeconds(5));
             opInfo.AddChildOp(this.importOpId, TimeSpan.FromSeconds(1));
         }
 
         public override async Task StartAsync(TimeSpan connectTimeout, OpInfoToken opInfo) {
-            using(var l = this.CE()) {
+            using(var l = this.EnterModifyLock()) {
                 using(Logger.LogScope(Log, "StartAsync")) {
                     var sessionService = await this.GetSessionServiceAsync(opInfo);
                     
@@ -390,7 +390,7 @@ namespace A {
                         SessionSyncData syncData;
                         using(this.EnterBusy()) {
                             var startOp = await Task.Factory.FromAsync(
-                                sessionService.BeginStart(this.Id, connectTimeout, this.DW, null, null),
+                                sessionService.BeginStart(this.Id, connectTimeout, this.SyncChangeCount, null, null),
                                 sessionService.EndStart).ConfigureAwait(false);
                             syncData = await this.asyncOpHandler.BoomOp<SessionSyncData>(startOp, opInfo).ConfigureAwait(false);
                         }
@@ -458,10 +458,10 @@ namespace A {
             try {
                 this.dataSync.UpdateSessionSyncData(sessionSync);
                 using(var l = this.EnterWrite()) {
-                    // The data is applied only if its SyncChangeCount is newer than DW. A stale or
-                    // duplicate reply, for example one with count 7 when DW is already 9, is
-                    // ignored, and DW never moves backward.
-                    if(sessionSync.SyncChangeCount > this.DW) {
+                    // The data is applied only if its SyncChangeCount is newer than the session's own. A stale or
+                    // duplicate reply, for example one with count 7 when the session's is already 9, is
+                    // ignored, and the session's count never moves backward.
+                    if(sessionSync.SyncChangeCount > this.SyncChangeCount) {
                         if(sessionSync.Header != null) {
                             this.SetSessionFileHeader(sessionSync.Header);
                         }
@@ -512,9 +512,9 @@ namespace A {
                             this.RealTimeData.PerfCountersRealTimeData.SX(sessionSync.CollectedPerfCounters);
                         }
 
-                        // DW is updated before the state event is raised, so handlers that read DW
+                        // SyncChangeCount is updated before the state event is raised, so handlers that read SyncChangeCount
                         // see the new count.
-                        this.DW = sessionSync.SyncChangeCount;
+                        this.SyncChangeCount = sessionSync.SyncChangeCount;
 
                         if(stateChanged) {
                             this.OnSessionStateChanged(new SessionStateEventArgs(this.sessionState));
@@ -542,7 +542,7 @@ namespace A {
                 var process = procProcesses.SingleOrDefault(p => p.Id == sessionProcId);
                 if(process == null) {
                     var newProcess = new ProfiledProcess(this, new ProcessHeader(procHeader, false));
-                    this.XC(newProcess);
+                    this.AddProcess(newProcess);
                 } else {
                     process.Header.D(procHeader);
                 }
@@ -564,7 +564,7 @@ namespace A {
         /// before the sync data was applied.
         /// </summary>
         public override async Task StopAsync(OpInfoToken opInfo) {
-            using(this.ModifyLock.NS()) {
+            using(this.ModifyLock.Enter()) {
                 using (Logger.LogScope(Log, "StopAsync")) {
                     this.stopTask = new TaskCompletionSource<bool>();
                     Task stoppedTask = null;
@@ -573,7 +573,7 @@ namespace A {
                         using(this.EnterBusy()) {
                             var sessionService = await this.GetSessionServiceAsync(opInfo);
                             var stopOp = await Task.Factory.FromAsync(sessionService.BeginStop, sessionService.EndStop,
-                                this.Id, this.DW, null);
+                                this.Id, this.SyncChangeCount, null);
                             syncData = await this.asyncOpHandler.BoomOp<SessionSyncData>(stopOp, opInfo);
                         }
 
@@ -616,7 +616,7 @@ namespace A {
             Log.Info("Begin CollectSnapshotAsync");
             opInfo.Start("Collecting snapshot", true);
 
-            using(var l = this.CE()) {
+            using(var l = this.EnterModifyLock()) {
                 IProfilerSessionServiceClient sessionService;
                 using(this.EnterBusy()) {
                     sessionService = await this.GetSessionServiceAsync(opInfo);
@@ -632,7 +632,7 @@ namespace A {
 
                     SessionSyncData syncData;
                     using(this.EnterBusy()) {
-                        var asyncResult = sessionService.BeginCollectSnapshot(this.Id, name, procIds, SerialConverters.Convert(snapshotGC), this.DW, null, null);
+                        var asyncResult = sessionService.BeginCollectSnapshot(this.Id, name, procIds, SerialConverters.Convert(snapshotGC), this.SyncChangeCount, null, null);
                         var startOp = await Task.Factory.FromAsync(asyncResult, sessionService.EndCollectSnapshot).ConfigureAwait(false);
                         syncData = await this.asyncOpHandler.BoomOp<SessionSyncData>(startOp, opInfo).ConfigureAwait(false);
                     }
@@ -733,7 +733,7 @@ namespace A {
                 try {
                     var resetOp = new OpInfo();
                     var sessionService = await this.GetSessionServiceAsync(resetOp.Token);
-                    var asyncResult = sessionService.BeginResetPeakSnapshot(this.Id, this.DW, null, null);
+                    var asyncResult = sessionService.BeginResetPeakSnapshot(this.Id, this.SyncChangeCount, null, null);
                     var syncData = await Task.Factory.FromAsync(asyncResult, sessionService.EndResetPeakSnapshot);
                     using(this.EnterWrite()) {
                         Log.Info("ResetPeakSnapshot->ApplySyncData");
@@ -748,7 +748,7 @@ namespace A {
         public override async Task CollectPendingPeakSnapshotAsync(OpInfoToken opInfo) {
             Log.Info("Begin CollectPendingPeakSnapshotAsync");
             opInfo.Start("Collecting peak snapshot", true);
-            using(var l = this.CE()) {
+            using(var l = this.EnterModifyLock()) {
                 IProfilerSessionServiceClient sessionService;
                 using(this.EnterBusy()) {
                     sessionService = await this.GetSessionServiceAsync(opInfo);
@@ -758,7 +758,7 @@ namespace A {
                 try {
                     SessionSyncData syncData;
                     using(this.EnterBusy()) {
-                        var asyncResult = sessionService.BeginCollectPendingPeakSnapshot(this.Id, this.DW, null, null);
+                        var asyncResult = sessionService.BeginCollectPendingPeakSnapshot(this.Id, this.SyncChangeCount, null, null);
                         var startOp = await Task.Factory.FromAsync(asyncResult, sessionService.EndCollectPendingPeakSnapshot).ConfigureAwait(false);
                         syncData = await this.asyncOpHandler.BoomOp<SessionSyncData>(startOp, opInfo).ConfigureAwait(false);
                     }
@@ -819,7 +819,7 @@ namespace A {
         /// Blocks the calling thread until the session callbacks signal the event. Nothing waits
         /// when no callbacks are set.
         /// </summary>
-        internal override void BQ(AsyncOp bgOp) {
+        internal override void OnBackgroundOperationStarted(AsyncOp bgOp) {
             if(this.SessionCallbacks != null) {
                 using(var evt = new ManualResetEvent(false)) {
                     SessionCallbacks.BackgroundWorkBegin(bgOp, evt);

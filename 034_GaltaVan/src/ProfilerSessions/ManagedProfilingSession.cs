@@ -67,7 +67,7 @@ namespace ProfilerSessions
 
         public override async Task StartAsync(TimeSpan timeout, OpInfoToken token)
         {
-            using (CE()) {
+            using (EnterModifyLock()) {
                 token.Start("Starting session", ProgressType.Unknown, false);
                 var operations = OperationTracker;
                 using (operations.BeginOperation()) {
@@ -82,7 +82,7 @@ namespace ProfilerSessions
 
         public override async Task StopAsync(OpInfoToken token)
         {
-            using (ModifyLock.NS()) {
+            using (ModifyLock.Enter()) {
                 token.Start("Stopping session", ProgressType.Unknown, false);
                 // The registrations are made before the background stop starts, so a cancel during
                 // the stop reaches every process session.
@@ -132,7 +132,7 @@ namespace ProfilerSessions
             OpInfoToken token)
         {
             token.Start("Collecting snapshot", true);
-            using (CE()) {
+            using (EnterModifyLock()) {
                 // A null or empty process list means all processes currently profiled.
                 if (processes == null || processes.Count == 0) {
                     processes = GetProfiledProcesses();
@@ -155,7 +155,7 @@ namespace ProfilerSessions
 
         public override Task CollectPendingPeakSnapshotAsync(OpInfoToken token)
         {
-            using (CE()) {
+            using (EnterModifyLock()) {
                 token.Start("Collecting peak snapshot", ProgressType.Unknown, false);
                 ProfiledProcess[] processes = GetProfiledProcesses();
                 // The lock covers only the gathering of processes. The returned task runs after
@@ -284,7 +284,7 @@ namespace ProfilerSessions
 
         public override void QuickStop()
         {
-            using (CE()) {
+            using (EnterModifyLock()) {
                 QuickStopCore();
             }
         }
@@ -563,7 +563,7 @@ namespace ProfilerSessions
         /// Blocks the calling thread until the callback sets the event. Without callbacks, it
         /// returns at once.
         /// </summary>
-        internal override void BQ(AsyncOp asyncOp)
+        internal override void OnBackgroundOperationStarted(AsyncOp asyncOp)
         {
             if (SessionCallbacks != null) {
                 using (ManualResetEvent resetEvent = new ManualResetEvent(false)) {

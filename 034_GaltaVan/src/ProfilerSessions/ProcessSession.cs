@@ -92,7 +92,7 @@ namespace ProfilerSessions
 
             if (session.SessionFile.SessionStartTime == null)
                 session.SessionFile.SessionStartTime = DateTime.Now;
-            session.XC(this.Process);
+            session.AddProcess(this.Process);
             if (session.SnapshotCallback != null)
                 session.SnapshotCallback.SessionConnected(this.ProcessInfo, 0);
             try

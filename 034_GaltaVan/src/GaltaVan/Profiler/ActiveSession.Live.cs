@@ -44,7 +44,7 @@ namespace GaltaVan.Profiler
         /// The change count of the session data this session holds; data of an older or equal
         /// count is stale.
         /// </summary>
-        internal int DW { get; set; }
+        internal int SyncChangeCount { get; set; }
 
         /// <summary>
         /// True once the session has been closed (Close); data that arrives later is not applied.
@@ -59,17 +59,17 @@ namespace GaltaVan.Profiler
             get { return this.modifyLock; }
         }
 
-        internal IDisposable CE()
+        internal IDisposable EnterModifyLock()
         {
-            return this.modifyLock.NS();
+            return this.modifyLock.Enter();
         }
 
         /// <summary>
-        /// Takes the modify lock for op, which gives it back (ModifyLock.SS) when it is done.
+        /// Takes the modify lock for op, which gives it back (ModifyLock.Exit) when it is done.
         /// </summary>
         internal void RE(AsyncOp op)
         {
-            this.modifyLock.NS(op.OpInfo.CancellationToken);
+            this.modifyLock.Enter(op.OpInfo.CancellationToken);
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Starts the session's background work; called as the session is started.
         /// </summary>
-        internal virtual void ZB()
+        internal virtual void OnStarting()
         {
         }
 
@@ -101,14 +101,14 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Gets the data of the selected snapshots ready to be saved synchronously.
         /// </summary>
-        internal virtual void KQ(SnapShotSaveSelection[] selections, bool extraInfo)
+        internal virtual void PrepareSave(SnapShotSaveSelection[] selections, bool extraInfo)
         {
         }
 
         /// <summary>
         /// Gets the data of the selected snapshots (all when selections is null) ready to be saved.
         /// </summary>
-        internal virtual Task JQ(SnapShotSaveSelection[] selections, bool extraInfo, OpInfoToken opInfo)
+        internal virtual Task PrepareSaveAsync(SnapShotSaveSelection[] selections, bool extraInfo, OpInfoToken opInfo)
         {
             return Task.CompletedTask;
         }
@@ -116,22 +116,22 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Brings the session's data up to date with what syncOptions asks for.
         /// </summary>
-        internal virtual Task KB(QuerySessionOptions syncOptions, OpInfoToken opInfo)
+        internal virtual Task SyncAsync(QuerySessionOptions syncOptions, OpInfoToken opInfo)
         {
             return Task.CompletedTask;
         }
 
         /// <summary>
-        /// Reserves the progress of the child operations of KB in opInfo.
+        /// Reserves the progress of the child operations of SyncAsync in opInfo.
         /// </summary>
-        internal virtual void GB(OpInfoToken opInfo)
+        internal virtual void ReserveSyncProgress(OpInfoToken opInfo)
         {
         }
 
         /// <summary>
         /// Tells the host that the background operation bgOp has begun.
         /// </summary>
-        internal virtual void BQ(AsyncOp bgOp)
+        internal virtual void OnBackgroundOperationStarted(AsyncOp bgOp)
         {
         }
 

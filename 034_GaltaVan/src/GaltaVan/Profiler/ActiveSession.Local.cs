@@ -54,18 +54,18 @@ namespace GaltaVan.Profiler
         /// </summary>
         internal IDisposable ManualOpLock(AsyncOp operation)
         {
-            return this.modifyLock.NS(operation.OpInfo.CancellationToken);
+            return this.modifyLock.Enter(operation.OpInfo.CancellationToken);
         }
 
         /// <summary>
-        /// Runs invoker as a background operation of its own; the host is told of the operation (BQ)
+        /// Runs invoker as a background operation of its own; the host is told of the operation (OnBackgroundOperationStarted)
         /// before its work starts.
         /// </summary>
         internal AsyncOp BackgroundProcess(AsyncOpMethodInvoker invoker)
         {
             return this.RunAsOperation(operation => Task.Run(() =>
             {
-                this.BQ(operation);
+                this.OnBackgroundOperationStarted(operation);
                 invoker(operation);
             }));
         }

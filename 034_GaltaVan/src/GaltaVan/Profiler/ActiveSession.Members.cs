@@ -84,8 +84,8 @@ namespace GaltaVan.Profiler
             this.OnBeforeSave(EventArgs.Empty);
             return this.RunBusy(async token =>
             {
-                this.GB(token);
-                await this.JQ(selections, saveAll, token);
+                this.ReserveSyncProgress(token);
+                await this.PrepareSaveAsync(selections, saveAll, token);
                 await this.SaveAsync(fileName, selections, saveAll, token);
                 this.SavedSessionFile = new SessionFileHeader(fileName);
                 this.ClearModified();

@@ -173,7 +173,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Adds a process that has connected to the session.
         /// </summary>
-        internal void XC(ProfiledProcess process)
+        internal void AddProcess(ProfiledProcess process)
         {
             lock (this.processes)
             {
@@ -226,7 +226,7 @@ namespace GaltaVan.Profiler
 
         public AsyncOp StartAsync(TimeSpan connectTimeout)
         {
-            this.ZB();
+            this.OnStarting();
             return this.RunBusy(token => this.StartAsync(connectTimeout, token));
         }
 

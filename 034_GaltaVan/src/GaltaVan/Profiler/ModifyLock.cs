@@ -5,25 +5,25 @@ namespace GaltaVan.Profiler
 {
     /// <summary>
     /// Lets one operation at a time change a running session (start, stop, snapshot). It is held
-    /// across awaits, so it is not bound to a thread: NS waits for it and returns the scope that
-    /// gives it back, SS gives it back.
+    /// across awaits, so it is not bound to a thread: Enter waits for it and returns the scope that
+    /// gives it back, Exit gives it back.
     /// </summary>
     internal sealed class ModifyLock
     {
         private readonly SemaphoreSlim semaphore = new SemaphoreSlim(1, 1);
 
-        internal IDisposable NS()
+        internal IDisposable Enter()
         {
-            return this.NS(CancellationToken.None);
+            return this.Enter(CancellationToken.None);
         }
 
-        internal IDisposable NS(CancellationToken cancellationToken)
+        internal IDisposable Enter(CancellationToken cancellationToken)
         {
             this.semaphore.Wait(cancellationToken);
             return new Scope(this);
         }
 
-        internal void SS()
+        internal void Exit()
         {
             this.semaphore.Release();
         }
@@ -39,7 +39,7 @@ namespace GaltaVan.Profiler
 
             public void Dispose()
             {
-                Interlocked.Exchange(ref this.owner, null)?.SS();
+                Interlocked.Exchange(ref this.owner, null)?.Exit();
             }
         }
     }
