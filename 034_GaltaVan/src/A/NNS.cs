@@ -161,7 +161,7 @@ namespace A {
                     var asyncResult = sessionService.BeginAddPerfCounter(this.Id, perfCounterPath, null, null);
                     var addedCounter = await Task.Factory.FromAsync(asyncResult, sessionService.EndAddPerfCounter);
                     if(addedCounter != null)
-                        perfCountersData.BX(addedCounter);
+                        perfCountersData.AddCollectedCounters(addedCounter);
                 } catch(Exception ex) {
                     if(!HandleRemoteException(ex))
                         throw;
@@ -417,7 +417,7 @@ namespace A {
             try {
                 sessionData = MU.E(importData);
                 this.AttachSessionData(sessionData, this.stopHandled, true);
-                foreach(SnapshotHeader snapshotHeader in this.SessionFile.NX()) {
+                foreach(SnapshotHeader snapshotHeader in this.SessionFile.GetAllSnapshotHeaders()) {
                     SnapshotDownloadState contents;
                     // A missing entry leaves contents at its default, so the snapshot is skipped
                     // by the check below.
@@ -509,7 +509,7 @@ namespace A {
                             // This assumes the performance-counter data exists whenever the
                             // counter change count is non-zero. If it is null, a
                             // NullReferenceException is thrown here.
-                            this.RealTimeData.PerfCountersRealTimeData.SX(sessionSync.CollectedPerfCounters);
+                            this.RealTimeData.PerfCountersRealTimeData.SetCollectedCounters(sessionSync.CollectedPerfCounters);
                         }
 
                         // SyncChangeCount is updated before the state event is raised, so handlers that read SyncChangeCount
@@ -528,12 +528,12 @@ namespace A {
 
         /// <summary>
         /// Merges the remote header into the session. Processes that are not yet known are added;
-        /// known ones get their headers updated. MarkModified runs only when XX reports that the snapshot
+        /// known ones get their headers updated. MarkModified runs only when UpdateSnapshotHeaders reports that the snapshot
         /// headers changed.
         /// </summary>
         private void SetSessionFileHeader(GaltaVan.NetMemProfiler.Core.Serialization.SessionFileHeader header) {
             var sessionFile = this.SessionFile;
-            sessionFile.SX(header);
+            sessionFile.TakeReportedHeader(header);
 
             var procProcesses = this.GetProfiledProcesses();
             foreach(var procHeader in header.ProcessHeaders) {
@@ -548,7 +548,7 @@ namespace A {
                 }
             }
 
-            if(sessionFile.XX(header.SnapshotHeaders))
+            if(sessionFile.UpdateSnapshotHeaders(header.SnapshotHeaders))
                 this.MarkModified();
         }
 
@@ -1245,8 +1245,8 @@ namespace A {
                 if(!this.session.IsClosed && (object)this.session.RealTimeData.PerfCountersRealTimeData == (object)this.data) {
                     using(var reader = new BufferReader(stream, true)) {
                         try {
-                            this.data.VS(reader);
-                            this.data.QX();
+                            this.data.ReadIncrementalData(reader);
+                            this.data.OnRealTimeDataUpdated();
                         } catch(Exception ex) {
                             Log.Error("Failed to read incremental real-time data.", ex);
                             this.StopSession();

@@ -26,11 +26,11 @@ namespace GaltaVan.Tests.Engine
 		{
 			SessionFile file = new Session().SessionFile;
 
-			Assert.True(file.XX(new[] { Header(1, "#1") }));
-			Assert.False(file.XX(new[] { Header(1, "#1") }));
-			Assert.True(file.XX(new[] { Header(1, "Before load"), Header(2, "#2") }));
+			Assert.True(file.UpdateSnapshotHeaders(new[] { Header(1, "#1") }));
+			Assert.False(file.UpdateSnapshotHeaders(new[] { Header(1, "#1") }));
+			Assert.True(file.UpdateSnapshotHeaders(new[] { Header(1, "Before load"), Header(2, "#2") }));
 
-			SnapshotHeader[] headers = file.NX();
+			SnapshotHeader[] headers = file.GetAllSnapshotHeaders();
 			Assert.Equal(new[] { 1, 2 }, System.Array.ConvertAll(headers, h => h.SnapShotNumber));
 			Assert.Equal("Before load", headers[0].Name);
 			Assert.Equal(SnapshotCollection.FullGC, headers[1].SnapshotGC);
@@ -41,12 +41,12 @@ namespace GaltaVan.Tests.Engine
 		{
 			SessionFile file = new Session().SessionFile;
 			Data.SnapshotHeader header = Header(1, "#1");
-			file.XX(new[] { header });
+			file.UpdateSnapshotHeaders(new[] { header });
 			Assert.Empty(file.GetSnapshotHeaders());
 
 			header.Processes = new[] { new Data.ProcessSnapshotHeader { ProcessId = 1 } };
-			Assert.True(file.XX(new[] { header }));
-			Assert.False(file.XX(new[] { header }));
+			Assert.True(file.UpdateSnapshotHeaders(new[] { header }));
+			Assert.False(file.UpdateSnapshotHeaders(new[] { header }));
 
 			ProcessSnapshotHeader process = System.Linq.Enumerable.Single(System.Linq.Enumerable.Single(file.GetSnapshotHeaders()).Processes);
 			Assert.Equal(new SessionProcessId(1), process.ProcessId);

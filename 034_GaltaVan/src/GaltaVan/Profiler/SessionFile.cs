@@ -97,7 +97,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// All the snapshots, also those whose data hasn't arrived yet.
         /// </summary>
-        internal SnapshotHeader[] NX()
+        internal SnapshotHeader[] GetAllSnapshotHeaders()
         {
             return this.GetSnapshotHeaders(true);
         }
@@ -105,7 +105,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Takes the session id and start time of the header that the profiling run reports.
         /// </summary>
-        internal void SX(GaltaVan.NetMemProfiler.Core.Serialization.SessionFileHeader header)
+        internal void TakeReportedHeader(GaltaVan.NetMemProfiler.Core.Serialization.SessionFileHeader header)
         {
             if (!string.IsNullOrEmpty(header.SessionId))
                 this.headerSessionId = new SessionId(header.SessionId);
@@ -119,7 +119,7 @@ namespace GaltaVan.Profiler
         /// Adds the snapshots of headers that the file doesn't hold yet and takes the names,
         /// comments and new processes of the others; true when a snapshot was added or changed.
         /// </summary>
-        internal bool XX(GaltaVan.NetMemProfiler.Core.Serialization.SnapshotHeader[] headers)
+        internal bool UpdateSnapshotHeaders(GaltaVan.NetMemProfiler.Core.Serialization.SnapshotHeader[] headers)
         {
             if (headers == null)
                 return false;

@@ -10,7 +10,7 @@ namespace GaltaVan.Profiler.RealTime.PerfCounters
     /// <summary>
     /// The performance counters of a remote session (NNS): the collected counters that the agent
     /// lists with each session sync, and the values that its real-time service sends. The agent's
-    /// wire format is not in the tree: the values stream has a plain layout of ours, read by VS:
+    /// wire format is not in the tree: the values stream has a plain layout of ours, read by ReadIncrementalData:
     /// the report times (TimeCollection layout), a buffer count, and per buffer its id, process
     /// number, counter path and instance name (empty for none) followed by its values
     /// (CompressedBuffer layout).
@@ -20,7 +20,7 @@ namespace GaltaVan.Profiler.RealTime.PerfCounters
         /// <summary>
         /// Adds the counters of data that are not collected yet (the counter just added remotely).
         /// </summary>
-        internal void BX(CollectedPerformanceCounterData data)
+        internal void AddCollectedCounters(CollectedPerformanceCounterData data)
         {
             foreach (PerformanceCounterInfo info in data.Counters ?? new PerformanceCounterInfo[0])
             {
@@ -47,7 +47,7 @@ namespace GaltaVan.Profiler.RealTime.PerfCounters
         /// Makes the collected counters those that data lists: the others are dropped, the new ones
         /// added; CollectedCountersChanged is raised once when anything changed.
         /// </summary>
-        internal void SX(CollectedPerformanceCounterData data)
+        internal void SetCollectedCounters(CollectedPerformanceCounterData data)
         {
             PerformanceCounterInfo[] infos = data != null && data.Counters != null ? data.Counters : new PerformanceCounterInfo[0];
             bool changed = false;
@@ -97,7 +97,7 @@ namespace GaltaVan.Profiler.RealTime.PerfCounters
         /// A buffer of a counter that is not collected is read and dropped; a new buffer of a
         /// collected counter is added, and AvailableBuffersChanged raised.
         /// </summary>
-        internal void VS(BufferReader reader)
+        internal void ReadIncrementalData(BufferReader reader)
         {
             bool buffersAdded = false;
             this.dataLock.AcquireWriterLock(Timeout.Infinite);
@@ -137,9 +137,9 @@ namespace GaltaVan.Profiler.RealTime.PerfCounters
         }
 
         /// <summary>
-        /// Tells that counter values have been added (after VS).
+        /// Tells that counter values have been added (after ReadIncrementalData).
         /// </summary>
-        internal void QX()
+        internal void OnRealTimeDataUpdated()
         {
             this.RealTimeDataUpdated?.Invoke(this, EventArgs.Empty);
         }
