@@ -32,9 +32,9 @@ namespace A
 		{
 			// Field order must match the constructor's read order: type id, count, call stack id,
 			// bytes.
-			writer.Write(this.TypeId.J());
+			writer.Write(this.TypeId.ToUInt32());
 			writer.Write(this.AllocationCount);
-			writer.Write(this.CallStackId.R());
+			writer.Write(this.CallStackId.ToUInt32());
 			writer.Write(this.AllocatedBytes);
 		}
 	}

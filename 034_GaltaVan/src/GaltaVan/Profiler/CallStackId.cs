@@ -27,11 +27,6 @@ namespace GaltaVan.Profiler
             return id;
         }
 
-        internal uint R()
-        {
-            return id;
-        }
-
         public static bool operator ==(CallStackId x, CallStackId y)
         {
             return x.id == y.id;

@@ -23,11 +23,6 @@ namespace GaltaVan.Metadata.Managed
             return id;
         }
 
-        internal uint J()
-        {
-            return id;
-        }
-
         public static bool operator ==(RuntimeTypeId x, RuntimeTypeId y)
         {
             return x.id == y.id;
