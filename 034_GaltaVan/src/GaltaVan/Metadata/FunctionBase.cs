@@ -7,7 +7,7 @@ namespace GaltaVan.Metadata
 {
     /// <summary>
     /// A function of a call stack frame: a managed method, or a reduced function standing for a
-    /// module, a type or special frames. Known to the session by its id (QL).
+    /// module, a type or special frames. Known to the session by its id (Id).
     /// </summary>
     public abstract class FunctionBase
     {
@@ -23,7 +23,7 @@ namespace GaltaVan.Metadata
         /// <summary>
         /// The id of the function in the session.
         /// </summary>
-        internal uint QL
+        internal uint Id
         {
             get { return id; }
         }
@@ -32,7 +32,7 @@ namespace GaltaVan.Metadata
         /// Whether this function stands for any run of frames (see SpecialFunction.SkippedFrames):
         /// matching may pass over frames while it is the function looked for.
         /// </summary>
-        internal virtual bool NT
+        internal virtual bool MatchesAnyFrames
         {
             get { return false; }
         }
@@ -42,7 +42,7 @@ namespace GaltaVan.Metadata
         /// </summary>
         internal bool GL
         {
-            get { return NT; }
+            get { return MatchesAnyFrames; }
         }
 
         public ModuleBase Module

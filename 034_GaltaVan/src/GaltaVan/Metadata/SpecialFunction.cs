@@ -24,7 +24,7 @@ namespace GaltaVan.Metadata
             this.matchesAnyFrames = matchesAnyFrames;
         }
 
-        internal override bool NT
+        internal override bool MatchesAnyFrames
         {
             get { return matchesAnyFrames; }
         }

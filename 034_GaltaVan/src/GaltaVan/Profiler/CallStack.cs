@@ -25,7 +25,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// The id of the call stack this instance currently stands for.
         /// </summary>
-        public CallStackId B
+        public CallStackId CallStackId
         {
             get { return this.callStackId; }
         }
@@ -65,7 +65,7 @@ namespace GaltaVan.Profiler
         /// </summary>
         public CallStackFrame GetCallStackFrame(CallTreeNode node)
         {
-            return node.HasFrame ? this.process.GetFrame(node.T) : null;
+            return node.HasFrame ? this.process.GetFrame(node.FrameIndex) : null;
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace GaltaVan.Profiler
         public ICallStackFrame[] GetCallStackFrames()
         {
             List<ICallStackFrame> frames = new List<ICallStackFrame>();
-            for (CallTreeNode node = TopNode; node.HasFrame; node = this.process.ZT(node.R))
+            for (CallTreeNode node = TopNode; node.HasFrame; node = this.process.ZT(node.ParentId))
                 frames.Add(GetCallStackFrame(node));
             return frames.ToArray();
         }

@@ -27,7 +27,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Index of the frame in the process' frame list.
         /// </summary>
-        public int T
+        public int FrameIndex
         {
             get { return frameIndex; }
         }
@@ -35,7 +35,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Id of the call stack of the caller (the parent node).
         /// </summary>
-        public CallStackId R
+        public CallStackId ParentId
         {
             get { return parentId; }
         }

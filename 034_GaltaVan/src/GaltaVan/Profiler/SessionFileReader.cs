@@ -261,7 +261,7 @@ namespace GaltaVan.Profiler
                                 hasArgumentInfo ? parameters : null, genericArguments, isExternallyVisible, null));
                             break;
                         case SessionFileWriter.SpecialFunctionKind:
-                            this.functions.Add(new[] { SpecialFunction.SkippedFrames, SpecialFunction.TruncatedFunction, SpecialFunction.MergedFunction }.FirstOrDefault(f => f.QL == id)
+                            this.functions.Add(new[] { SpecialFunction.SkippedFrames, SpecialFunction.TruncatedFunction, SpecialFunction.MergedFunction }.FirstOrDefault(f => f.Id == id)
                                 ?? throw new InvalidDataException("Unknown special function " + id + "."));
                             break;
                         case SessionFileWriter.NativeFunctionKind:

@@ -227,7 +227,7 @@ namespace GaltaVan.Profiler
             if (callStack == null)
                 return;
             foreach (KeyValuePair<CallStackId, CallTreeNode> node in GetCallTree(callStack))
-                this.AddFunction(callStack.Process.GetFrame(node.Value.T).Function);
+                this.AddFunction(callStack.Process.GetFrame(node.Value.FrameIndex).Function);
         }
 
         /// <summary>
@@ -237,13 +237,13 @@ namespace GaltaVan.Profiler
         private static IEnumerable<KeyValuePair<CallStackId, CallTreeNode>> GetCallTree(CallStack callStack)
         {
             ProfiledProcess process = callStack.Process;
-            for (CallStackId id = callStack.B; ; )
+            for (CallStackId id = callStack.CallStackId; ; )
             {
                 CallTreeNode node = process.ZT(id);
                 if (!node.HasFrame)
                     yield break;
                 yield return new KeyValuePair<CallStackId, CallTreeNode>(id, node);
-                id = node.R;
+                id = node.ParentId;
             }
         }
 
@@ -462,7 +462,7 @@ namespace GaltaVan.Profiler
         private void WriteFunctionHeader(BinaryWriter writer, byte kind, FunctionBase function)
         {
             writer.Write(kind);
-            writer.Write(function.QL);
+            writer.Write(function.Id);
             writer.Write(this.IndexOf(function.Module));
         }
 
@@ -490,18 +490,18 @@ namespace GaltaVan.Profiler
                 foreach (KeyValuePair<CallStackId, KeyValuePair<ProfiledProcess, CallTreeNode>> node in nodes)
                 {
                     ProfiledProcess process = node.Value.Key;
-                    CallStackFrame frame = process.GetFrame(node.Value.Value.T);
+                    CallStackFrame frame = process.GetFrame(node.Value.Value.FrameIndex);
                     writer.Write(node.Key.Value);
                     writer.Write(this.IndexOf(frame.Function));
                     writer.Write(frame.LineNumber);
-                    writer.Write(node.Value.Value.R.Value);
+                    writer.Write(node.Value.Value.ParentId.Value);
                     writer.Write((byte)process.GetCallContext(node.Key));
                 }
                 writer.Write(stacks.Count);
                 foreach (TypeInstance instance in stacks)
                 {
                     writer.Write(instance.InstanceId.ToValue());
-                    writer.Write(instance.CallStack.B.Value);
+                    writer.Write(instance.CallStack.CallStackId.Value);
                 }
             }
         }

@@ -38,12 +38,12 @@ namespace GaltaVan.Profiler.Memory
 
         internal override void WriteData(BinaryWriter writer)
         {
-            writer.Write(this.function.QL);
+            writer.Write(this.function.Id);
         }
 
         public override int GetMatchHashCode()
         {
-            return base.GetMatchHashCode() + (int)this.function.QL;
+            return base.GetMatchHashCode() + (int)this.function.Id;
         }
 
         public override string ToString()

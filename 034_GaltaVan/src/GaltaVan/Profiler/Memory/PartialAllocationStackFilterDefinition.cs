@@ -80,7 +80,7 @@ namespace GaltaVan.Profiler.Memory
                 foreach (var stack in this.definition.m_stacks)
                 {
                     foreach (var function in stack)
-                        hashBuilder.Append(function == null ? 0u : function.QL);
+                        hashBuilder.Append(function == null ? 0u : function.Id);
                 }
                 hashBuilder.Append((int)this.definition.m_includeAllocations);
                 hashBuilder.Append((int)this.definition.m_framesVisibilityLevel);

@@ -86,7 +86,7 @@ namespace GaltaVan.Profiler.Memory
         /// </summary>
         public CallStackId CreatedByCallStackId
         {
-            get { return this.instance != null && this.instance.CallStack != null ? this.instance.CallStack.B : default(CallStackId); }
+            get { return this.instance != null && this.instance.CallStack != null ? this.instance.CallStack.CallStackId : default(CallStackId); }
         }
 
         /// <summary>

@@ -61,7 +61,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
         /// </summary>
         internal void Init(TypeInstance instance)
         {
-            this.Init(instance.ManagedType, instance.CallStack != null ? instance.CallStack.B : default(CallStackId));
+            this.Init(instance.ManagedType, instance.CallStack != null ? instance.CallStack.CallStackId : default(CallStackId));
             this.TypeInstanceId = instance.InstanceId;
             this.Generation = ProfilerComparison.GetGeneration(instance);
         }

@@ -73,7 +73,7 @@ namespace GaltaVan.Profiler.Memory.ResourceTracker
             if (this.callStack == null || process == null)
                 return this.callStack;
             CallStack processCallStack = new CallStack(process);
-            processCallStack.SetCallStackId(this.callStack.B);
+            processCallStack.SetCallStackId(this.callStack.CallStackId);
             return processCallStack;
         }
 
