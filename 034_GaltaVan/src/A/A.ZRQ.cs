@@ -44,9 +44,9 @@ namespace A
 			// uint.
 			if ((fieldIndex & 1073741824) != 0)
 			{
-				return process.HJ((uint)fieldIndex);
+				return process.GetCustomField((uint)fieldIndex);
 			}
-			return runtimeType.B(fieldIndex, arrayLayout, flag);
+			return runtimeType.GetReferenceField(fieldIndex, arrayLayout, flag);
 		}
 
 		internal GaltaVan.Metadata.Managed.StructuredField GetStructuredField(GaltaVan.Metadata.Managed.RuntimeType runtimeType, GaltaVan.Profiler.ProfiledProcess process, GaltaVan.Metadata.Managed.ArrayLayout arrayLayout, bool flag)

@@ -125,7 +125,7 @@ namespace GaltaVan.Tests.Analysers
 
 			AdditionalReference reference = Assert.Single(comparison.ReferencesFilter.GetAdditionalReferences(Id(1)));
 			Assert.Equal(Id(9), reference.ReferencingInstanceId);
-			Assert.Equal("Text", session.PrimaryProcess.HJ(reference.InternalId).Field.Name);
+			Assert.Equal("Text", session.PrimaryProcess.GetCustomField(reference.InternalId).Field.Name);
 			Assert.True(comparison.ReferencesFilter.IsReferenceHidden(Id(2), Id(9)));
 		}
 	}

@@ -57,7 +57,7 @@ namespace GaltaVan.Profiler
         /// </summary>
         public CallTreeNode TopNode
         {
-            get { return this.process.ZT(this.callStackId); }
+            get { return this.process.GetCallTreeNode(this.callStackId); }
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace GaltaVan.Profiler
         public ICallStackFrame[] GetCallStackFrames()
         {
             List<ICallStackFrame> frames = new List<ICallStackFrame>();
-            for (CallTreeNode node = TopNode; node.HasFrame; node = this.process.ZT(node.ParentId))
+            for (CallTreeNode node = TopNode; node.HasFrame; node = this.process.GetCallTreeNode(node.ParentId))
                 frames.Add(GetCallStackFrame(node));
             return frames.ToArray();
         }

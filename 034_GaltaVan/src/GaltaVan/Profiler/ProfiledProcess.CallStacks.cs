@@ -48,7 +48,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// The node of the call stack id; the root node (no frame) for the empty or an unknown id.
         /// </summary>
-        internal CallTreeNode ZT(CallStackId callStackId)
+        internal CallTreeNode GetCallTreeNode(CallStackId callStackId)
         {
             lock (this.callTree)
             {

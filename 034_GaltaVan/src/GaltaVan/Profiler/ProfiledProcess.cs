@@ -113,7 +113,7 @@ namespace GaltaVan.Profiler
         }
 
         /// <summary>
-        /// Set in the field index of a custom field: such an index is resolved through HJ instead of
+        /// Set in the field index of a custom field: such an index is resolved through GetCustomField instead of
         /// the field table of a type.
         /// </summary>
         private const uint CustomFieldFlag = 0x40000000;
@@ -148,7 +148,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// The custom field of the given id (see GetOrAddCustomField); null for an unknown id.
         /// </summary>
-        internal StructuredField HJ(uint id)
+        internal StructuredField GetCustomField(uint id)
         {
             int index = (int)(id & ~CustomFieldFlag);
             lock (this.customFields)

@@ -303,7 +303,7 @@ namespace GaltaVan.Profiler
                     var frame = new CallStackFrame(this.Get(this.functions, reader.ReadInt32()), reader.ReadInt32());
                     var parentId = new CallStackId(reader.ReadUInt32());
                     var callContext = (CallContext)reader.ReadByte();
-                    if (!process.ZT(id).HasFrame)
+                    if (!process.GetCallTreeNode(id).HasFrame)
                         process.AddCallStack(id, frame, parentId, callContext);
                 }
                 for (int count = reader.ReadInt32(); count > 0; count--)

@@ -239,7 +239,7 @@ namespace GaltaVan.Profiler
             ProfiledProcess process = callStack.Process;
             for (CallStackId id = callStack.CallStackId; ; )
             {
-                CallTreeNode node = process.ZT(id);
+                CallTreeNode node = process.GetCallTreeNode(id);
                 if (!node.HasFrame)
                     yield break;
                 yield return new KeyValuePair<CallStackId, CallTreeNode>(id, node);

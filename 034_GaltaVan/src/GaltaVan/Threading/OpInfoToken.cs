@@ -325,7 +325,7 @@ namespace GaltaVan.Threading
         /// Takes over the progress that a remote operation reported: its message and, when known,
         /// its percentage.
         /// </summary>
-        internal void N(OpProgress remoteProgress)
+        internal void ApplyRemoteProgress(OpProgress remoteProgress)
         {
             lock (this.syncLock)
             {

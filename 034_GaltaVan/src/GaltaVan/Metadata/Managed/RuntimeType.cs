@@ -46,16 +46,6 @@ namespace GaltaVan.Metadata.Managed
             get { return id; }
         }
 
-        internal RuntimeTypeId T
-        {
-            get { return id; }
-        }
-
-        internal RuntimeTypeId O
-        {
-            get { return id; }
-        }
-
         public ManagedType ManagedType
         {
             get { return managedType; }
@@ -273,7 +263,7 @@ namespace GaltaVan.Metadata.Managed
         /// flat index; no caller hands in a layout yet), with the index kept when
         /// <paramref name="includeArrayIndices"/> is set. Null for an index out of range.
         /// </summary>
-        internal StructuredField B(int fieldIndex, ArrayLayout arrayLayout, bool includeArrayIndices)
+        internal StructuredField GetReferenceField(int fieldIndex, ArrayLayout arrayLayout, bool includeArrayIndices)
         {
             if (IsArray)
             {

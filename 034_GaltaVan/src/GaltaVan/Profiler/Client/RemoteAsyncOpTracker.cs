@@ -111,7 +111,7 @@ namespace GaltaVan.Profiler.Client
             }
             // Progress for an unknown or already completed operation is silently dropped.
             if( info != null )
-                info.OpToken.N( progress );
+                info.OpToken.ApplyRemoteProgress( progress );
         }
 
         internal void Completed( RemoteAsyncOp asyncOp, RemoteAsyncResult result )

@@ -40,7 +40,7 @@ namespace GaltaVan.Profiler.Memory
         /// </summary>
         public static StructuredField GetField(int index, RuntimeType type, ProfiledProcess process, ulong address, bool includeArrayIndices)
         {
-            return type != null ? type.B(index, null, includeArrayIndices) : null;
+            return type != null ? type.GetReferenceField(index, null, includeArrayIndices) : null;
         }
     }
 }
