@@ -544,7 +544,7 @@ namespace A {
                     var newProcess = new ProfiledProcess(this, new ProcessHeader(procHeader, false));
                     this.AddProcess(newProcess);
                 } else {
-                    process.Header.D(procHeader);
+                    process.Header.UpdateFrom(procHeader);
                 }
             }
 

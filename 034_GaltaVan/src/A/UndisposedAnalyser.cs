@@ -29,7 +29,7 @@ namespace A
             Logger = LoggerManager.GetLogger("A.RDQ");
             Logger.Info("static UndisposedAnalyser() enter");
             DisposableTypes = new DisposableTypeCatalog();
-            foreach (string file in GaltaVan.Profiler.ProfilerFolders.QQ("*.disposedef", FT.R))
+            foreach (string file in GaltaVan.Profiler.ProfilerFolders.GetDefinitionFiles("*.disposedef", DefinitionFolders.ProfilerAndApplicationData))
             {
                 Logger.Info("Reading disposable types definition files: " + file);
                 try
@@ -37,7 +37,7 @@ namespace A
                     using (GaltaVan.Serialization.HierarchicalReader hierarchicalReader = new GaltaVan.Serialization.HierarchicalReader(file))
                     {
                         // Definitions from all files are merged into the one shared
-                        // DisposableTypes store. Files are read in the order QQ returns them.
+                        // DisposableTypes store. Files are read in the order GetDefinitionFiles returns them.
                         DisposableTypes.Read(hierarchicalReader, false);
                     }
                 }

@@ -41,7 +41,7 @@ namespace GaltaVan.Profiler
                 return null;
 
             ConstructedCallStack constructedCallStack = new ConstructedCallStack();
-            constructedCallStack.H(callStack, maxDepth, visibilityLevel, visibilityLevel, includeSkippedFrames);
+            constructedCallStack.Refill(callStack, maxDepth, visibilityLevel, visibilityLevel, includeSkippedFrames);
             constructedCallStack.isReadOnly = true;
             return constructedCallStack;
         }
@@ -68,7 +68,7 @@ namespace GaltaVan.Profiler
         /// as one frame of SpecialFunction.SkippedFrames. At most maxDepth frames are kept; a depth
         /// of 0 keeps them all (see IComparedCallStackBrowser.StackDepth).
         /// </summary>
-        internal void H(CallStack callStack, int maxDepth, FunctionVisibilityLevel visibilityLevel, FunctionVisibilityLevel displayLevel, bool includeSkippedFrames)
+        internal void Refill(CallStack callStack, int maxDepth, FunctionVisibilityLevel visibilityLevel, FunctionVisibilityLevel displayLevel, bool includeSkippedFrames)
         {
             if (isReadOnly)
                 throw new InvalidOperationException("The call stack is read-only.");

@@ -35,7 +35,7 @@ namespace GaltaVan.Profiler
             this.typeName = typeName;
         }
 
-        internal static PersistableType W(ProfilerComparison comparison, ManagedType type)
+        internal static PersistableType Create(ProfilerComparison comparison, ManagedType type)
         {
             return new PersistableType(comparison, type);
         }

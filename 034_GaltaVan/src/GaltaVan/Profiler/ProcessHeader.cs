@@ -15,7 +15,7 @@ namespace GaltaVan.Profiler
         public ProcessHeader(Data.ProcessHeader header, bool isPrimaryProcess)
         {
             this.ProcessId = new SessionProcessId(header.ProcessNo);
-            this.D(header);
+            this.UpdateFrom(header);
             this.IsPrimaryProcess |= isPrimaryProcess;
         }
 
@@ -54,7 +54,7 @@ namespace GaltaVan.Profiler
         /// <summary>
         /// Takes the values of a newer header of the same process.
         /// </summary>
-        public void D(Data.ProcessHeader header)
+        public void UpdateFrom(Data.ProcessHeader header)
         {
             this.OsPid = header.Pid;
             this.ProcessName = header.ProcessName;

@@ -238,10 +238,10 @@ namespace GaltaVan.Profiler
         }
 
         /// <summary>
-        /// The definition files matching <paramref name="searchPattern"/> (FT.R): those shipped
+        /// The definition files matching <paramref name="searchPattern"/> (DefinitionFolders.ProfilerAndApplicationData): those shipped
         /// in the profiler's folder, then the user's in the application data folder.
         /// </summary>
-        internal static string[] QQ(string searchPattern, FT folders)
+        internal static string[] GetDefinitionFiles(string searchPattern, DefinitionFolders folders)
         {
             var files = new List<string>();
             foreach (string folder in new[] { GetProfilerBasePath(), ApplicationDataFolder })
