@@ -57,13 +57,13 @@ namespace GaltaVan.Profiler.RealTime.Memory
         }
 
         /// <summary>Reads the stored delta history.</summary>
-        internal void u(BufferReader reader, bool current, int index)
+        internal void ReadReport(BufferReader reader, bool current, int index)
         {
             this.DeltaBuffer.Read(reader, current, index);
         }
 
         /// <summary>Sets the number of reports the read history covers.</summary>
-        internal void y(int totalCount)
+        internal void SetExpandedTotalCount(int totalCount)
         {
             this.DeltaBuffer.ExpandedTotalCount = totalCount;
         }
@@ -72,7 +72,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// Writes the delta history; a write from the first report after the initial base starts at
         /// the base, so the seed item is included.
         /// </summary>
-        internal void G(BinaryWriter writer, bool current, int index)
+        internal void WriteReport(BinaryWriter writer, bool current, int index)
         {
             if (current && index == this.DeltaBuffer.InitialLinearIndexBase + 1)
                 index--;
@@ -80,7 +80,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         }
 
         /// <summary>Adds the counts of a report as the next item.</summary>
-        internal void I(ref ResourceDeltaItem item)
+        internal void ApplyResourceDelta(ref ResourceDeltaItem item)
         {
             this.DeltaBuffer.SetItem(this.DeltaBuffer.ExpandedTotalCount, item.counts);
         }
@@ -89,7 +89,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// Adds an item for a report that had no counts of the resource: the last totals carried on,
         /// with nothing allocated.
         /// </summary>
-        internal void @as()
+        internal void AddCarriedItem()
         {
             RealTimeResourceDeltaBufferItem last = this.DeltaBuffer.LastItem;
             this.DeltaBuffer.SetItem(this.DeltaBuffer.ExpandedTotalCount, new RealTimeResourceDeltaBufferItem(0, 0L, 0, 0L,
@@ -97,7 +97,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         }
 
         /// <summary>Drops the history before analysisIndex; the base only moves forward.</summary>
-        internal void V(int analysisIndex, int finalizationBufferIndex, int fullGCBufferIndex)
+        internal void Reduce(int analysisIndex, int finalizationBufferIndex, int fullGCBufferIndex)
         {
             if (this.DeltaBuffer.LinearIndexBase < analysisIndex)
                 this.DeltaBuffer.LinearIndexBase = analysisIndex;

@@ -30,9 +30,9 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
 		/// <summary>
 		/// Adds the last item of a resource entry to the running sums; call it for every entry of
-		/// the kind, then F once.
+		/// the kind, then FlushDelta once.
 		/// </summary>
-		internal void A(RealTimeResourceEntry entry)
+		internal void AccumulateFrom(RealTimeResourceEntry entry)
 		{
 			RealTimeResourceDeltaBufferItem item = entry.DeltaBuffer.LastItem;
 			this.allocedInstances += item.AllocedInstancesCount;
@@ -48,7 +48,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 		/// <summary>
 		/// Stores the sums as the next item and clears them, so each report starts from zero.
 		/// </summary>
-		internal void F()
+		internal void FlushDelta()
 		{
 			this.DeltaBuffer.SetItem(this.DeltaBuffer.ExpandedTotalCount, new RealTimeResourceDeltaBufferItem(
 				this.allocedInstances, this.allocedBytes, this.allocedAssociatedInstances, this.allocedAssociatedBytes,

@@ -25,7 +25,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         /// </summary>
         internal override void WriteItem(BinaryWriter writer, RealTimeRuntimeFullGcBufferItem item)
         {
-            item.P(writer);
+            item.Write(writer);
         }
 
         /// <summary>

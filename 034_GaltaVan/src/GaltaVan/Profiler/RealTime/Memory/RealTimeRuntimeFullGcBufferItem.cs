@@ -28,7 +28,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
         public int ObjectReferencesCount { get; }
 
-        internal void P(BinaryWriter writer)
+        internal void Write(BinaryWriter writer)
         {
             writer.Write(this.ObjectReferencesCount);
         }

@@ -79,9 +79,9 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
                 // This is called for every record, new or existing, and is handed the reader, so
                 // the data that follows the two ids is handled before the next ids are read.
-                entry.u(reader, initial, index);
+                entry.ReadReport(reader, initial, index);
 
-                entry.y(totalCount);
+                entry.SetExpandedTotalCount(totalCount);
 
                 this.Owner.NoteResourceIdToUpdate(resourceId);
             }
@@ -107,8 +107,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
                     this.Owner.AddResourceSummaryEntry(summaryEntry);
                 }
 
-                summaryEntry.u(reader, initial, index);
-                summaryEntry.y(totalCount);
+                summaryEntry.ReadReport(reader, initial, index);
+                summaryEntry.SetExpandedTotalCount(totalCount);
             }
         }
 
@@ -167,7 +167,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                     this.AddResourceEntry(resourceEntry);
                 }
 
-                resourceEntry.I(ref resInfo);
+                resourceEntry.ApplyResourceDelta(ref resInfo);
             }
 
             // Totals are rebuilt from every entry, not only from those named in this report.
@@ -178,14 +178,14 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 // Fill in missing history
                 if (resourceEntry.DeltaBuffer.ExpandedTotalCount < totalCount)
                 {
-                    resourceEntry.@as();
+                    resourceEntry.AddCarriedItem();
                 }
 
                 ResourceDescriptor kind = ((RealTimeDataEntry)resourceEntry).u;
                 // A summary is created the first time its kind is seen, starting at the current
                 // index.
                 RealTimeResourceSummaryEntry summaryEntry = this.GetSummaryEntry(index, kind);
-                summaryEntry.A(resourceEntry);
+                summaryEntry.AccumulateFrom(resourceEntry);
 
                 if (this.Owner.IsActiveEntry(resourceEntry))
                 {
@@ -203,7 +203,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             // count on the active side.
             foreach (RealTimeResourceSummaryEntry summaryEntry in this.summaryEntries.Values)
             {
-                summaryEntry.F();
+                summaryEntry.FlushDelta();
 
                 this.ownedSum += summaryEntry.s;
                 this.activeTotal += summaryEntry.f;
@@ -261,7 +261,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
             foreach (RealTimeResourceSummaryEntry summaryEntry in this.summaryEntries.Values)
             {
-                summaryEntry.V(recentIndex, 0, 0);
+                summaryEntry.Reduce(recentIndex, 0, 0);
                 this.activeTotal += summaryEntry.f;
             }
 
@@ -269,12 +269,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 if (this.Owner.IsActiveEntry(resEntry))
                 {
-                    resEntry.V(recentIndex, 0, 0);
+                    resEntry.Reduce(recentIndex, 0, 0);
                     this.activeTotal += resEntry.f;
                 }
                 else
                 {
-                    resEntry.V(finishedIndex, 0, 0);
+                    resEntry.Reduce(finishedIndex, 0, 0);
                     this.inactiveTotal += resEntry.f;
                 }
             }
@@ -362,7 +362,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                         // back.
                         writer.Write(pair.Key.L);
                         writer.Write(pair.Key.p);
-                        pair.Value.G(writer, current, resActiveIndex);
+                        pair.Value.WriteReport(writer, current, resActiveIndex);
                     }
                 }
             }
@@ -375,7 +375,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             foreach (var summary in this.summaryEntries)
             {
                 writer.Write(summary.Key);
-                summary.Value.G(writer, current, resSetIndex);
+                summary.Value.WriteReport(writer, current, resSetIndex);
             }
         }
     }
