@@ -27,16 +27,11 @@ namespace GaltaVan.Metadata.Native
         internal UnmanagedResource(uint id)
             : this(Guid.Empty, null, null, false)
         {
-            this.s = id;
+            this.ResourceId = id;
         }
 
         /// <summary>The id of the resource in its profiled process.</summary>
-        internal uint s { get; }
-
-        public uint ResourceId
-        {
-            get { return this.s; }
-        }
+        public uint ResourceId { get; }
 
         public Guid ResourceGuid
         {

@@ -16,11 +16,11 @@ namespace GaltaVan.Profiler.RealTime.Memory
         protected RealTimeDataEntry(IRealTimeDataHandler handler)
             : this(handler.ExecutionContext)
         {
-            this.u = (ResourceDescriptor)handler;
+            this.ResourceKind = (ResourceDescriptor)handler;
         }
 
         /// <summary>The resource kind the entry is collected for; null for a runtime entry.</summary>
-        internal ResourceDescriptor u { get; }
+        internal ResourceDescriptor ResourceKind { get; }
 
         /// <summary>
         /// The runtime whose data this entry holds, or null for data of the whole process. An

@@ -46,12 +46,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
         public RealTimeResourceDeltaBuffer DeltaBuffer { get; }
 
-        internal int s
+        internal int CompressedSize
         {
             get { return this.DeltaBuffer.CompressedCount * ItemSize; }
         }
 
-        internal int f
+        internal int ExpandedSize
         {
             get { return this.DeltaBuffer.ExpandedCount * ItemSize; }
         }

@@ -3,23 +3,23 @@ using System;
 namespace GaltaVan.Profiler.RealTime.Memory
 {
     /// <summary>
-    /// Keys the unmanaged resource entries: a resource id (L) and the resource kind id (p) it is
+    /// Keys the unmanaged resource entries: a resource id (ResourceId) and the resource kind id (KindId) it is
     /// counted under.
     /// </summary>
     internal struct ResourceKey : IEquatable<ResourceKey>
     {
-        internal readonly uint L;
-        internal readonly uint p;
+        internal readonly uint ResourceId;
+        internal readonly uint KindId;
 
         internal ResourceKey(uint resourceId, uint kindId)
         {
-            this.L = resourceId;
-            this.p = kindId;
+            this.ResourceId = resourceId;
+            this.KindId = kindId;
         }
 
         public bool Equals(ResourceKey other)
         {
-            return this.L == other.L && this.p == other.p;
+            return this.ResourceId == other.ResourceId && this.KindId == other.KindId;
         }
 
         public override bool Equals(object obj)
@@ -29,7 +29,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
         public override int GetHashCode()
         {
-            return (int)this.L * 31 + (int)this.p;
+            return (int)this.ResourceId * 31 + (int)this.KindId;
         }
     }
 }

@@ -181,7 +181,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                     resourceEntry.AddCarriedItem();
                 }
 
-                ResourceDescriptor kind = ((RealTimeDataEntry)resourceEntry).u;
+                ResourceDescriptor kind = ((RealTimeDataEntry)resourceEntry).ResourceKind;
                 // A summary is created the first time its kind is seen, starting at the current
                 // index.
                 RealTimeResourceSummaryEntry summaryEntry = this.GetSummaryEntry(index, kind);
@@ -189,13 +189,13 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
                 if (this.Owner.IsActiveEntry(resourceEntry))
                 {
-                    this.ownedSum += resourceEntry.s;
-                    this.activeTotal += resourceEntry.f;
+                    this.ownedSum += resourceEntry.CompressedSize;
+                    this.activeTotal += resourceEntry.ExpandedSize;
                 }
                 else
                 {
-                    this.inactiveSum += resourceEntry.s;
-                    this.inactiveTotal += resourceEntry.f;
+                    this.inactiveSum += resourceEntry.CompressedSize;
+                    this.inactiveTotal += resourceEntry.ExpandedSize;
                 }
             }
 
@@ -205,15 +205,15 @@ namespace GaltaVan.Profiler.RealTime.Memory
             {
                 summaryEntry.FlushDelta();
 
-                this.ownedSum += summaryEntry.s;
-                this.activeTotal += summaryEntry.f;
+                this.ownedSum += summaryEntry.CompressedSize;
+                this.activeTotal += summaryEntry.ExpandedSize;
             }
 
         }
 
         RealTimeResourceSummaryEntry GetSummaryEntry(int index, ResourceDescriptor kind)
         {
-            uint kindId = kind.i;
+            uint kindId = kind.KindId;
 
             RealTimeResourceSummaryEntry summaryEntry;
             if (!this.summaryEntries.TryGetValue(kindId, out summaryEntry))
@@ -232,7 +232,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         void AddResourceEntry(RealTimeResourceEntry resourceEntry)
         {
             this.Owner.AddInstanceSetEntry(resourceEntry);
-            this.resourceEntries[new ResourceKey(resourceEntry.Resource.s, ((RealTimeDataEntry)resourceEntry).u.i)] = resourceEntry;
+            this.resourceEntries[new ResourceKey(resourceEntry.Resource.ResourceId, ((RealTimeDataEntry)resourceEntry).ResourceKind.KindId)] = resourceEntry;
         }
 
         public override TimeCollection AccumulatedReportTimes
@@ -262,7 +262,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
             foreach (RealTimeResourceSummaryEntry summaryEntry in this.summaryEntries.Values)
             {
                 summaryEntry.Reduce(recentIndex, 0, 0);
-                this.activeTotal += summaryEntry.f;
+                this.activeTotal += summaryEntry.ExpandedSize;
             }
 
             foreach (RealTimeResourceEntry resEntry in this.resourceEntries.Values)
@@ -270,12 +270,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 if (this.Owner.IsActiveEntry(resEntry))
                 {
                     resEntry.Reduce(recentIndex, 0, 0);
-                    this.activeTotal += resEntry.f;
+                    this.activeTotal += resEntry.ExpandedSize;
                 }
                 else
                 {
                     resEntry.Reduce(finishedIndex, 0, 0);
-                    this.inactiveTotal += resEntry.f;
+                    this.inactiveTotal += resEntry.ExpandedSize;
                 }
             }
         }
@@ -301,7 +301,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 foreach (RealTimeResourceSummaryEntry summaryEntry in this.summaryEntries.Values)
                 {
                     summaryEntry.Compact();
-                    this.activeTotal += summaryEntry.f;
+                    this.activeTotal += summaryEntry.ExpandedSize;
                 }
             }
 
@@ -312,11 +312,11 @@ namespace GaltaVan.Profiler.RealTime.Memory
                     resEntry.Compact();
                     if (finished)
                     {
-                        this.activeTotal += resEntry.f;
+                        this.activeTotal += resEntry.ExpandedSize;
                     }
                     else
                     {
-                        this.inactiveTotal += resEntry.f;
+                        this.inactiveTotal += resEntry.ExpandedSize;
                     }
                 }
             }
@@ -338,7 +338,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 {
                     foreach (var pair in this.resourceEntries)
                     {
-                        if (resActiveIndices.ContainsKey(pair.Key.L))
+                        if (resActiveIndices.ContainsKey(pair.Key.ResourceId))
                         {
                             resCount++;
                         }
@@ -356,12 +356,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 {
                     int resActiveIndex = 0;
                     // resActiveIndex stays 0 when current is false.
-                    if (!current || resActiveIndices.TryGetValue(pair.Key.L, out resActiveIndex))
+                    if (!current || resActiveIndices.TryGetValue(pair.Key.ResourceId, out resActiveIndex))
                     {
                         // The key fields must be written in the order ReadResources reads them
                         // back.
-                        writer.Write(pair.Key.L);
-                        writer.Write(pair.Key.p);
+                        writer.Write(pair.Key.ResourceId);
+                        writer.Write(pair.Key.KindId);
                         pair.Value.WriteReport(writer, current, resActiveIndex);
                     }
                 }

@@ -277,10 +277,10 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 foreach (var pair in this.typeEntries)
                 {
                     AnalysisSummaryEntry typeIndicies = null;
-                    if (!current || typeIndices.TryGetValue(pair.Key.n, out typeIndicies))
+                    if (!current || typeIndices.TryGetValue(pair.Key.TypeId, out typeIndicies))
                     {
-                        writer.Write(pair.Key.n.ToUInt32());
-                        writer.Write(pair.Key.o);
+                        writer.Write(pair.Key.TypeId.ToUInt32());
+                        writer.Write(pair.Key.KindId);
                         pair.Value.SerializeLastItem(writer, typeIndicies);
                     }
                 }
@@ -316,7 +316,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                 AnalysisSummaryEntry typeIndexValue;
                 foreach (var pair in this.typeEntries)
                 {
-                    if (typeIndices.TryGetValue(pair.Key.n, out typeIndexValue))
+                    if (typeIndices.TryGetValue(pair.Key.TypeId, out typeIndexValue))
                     {
                         typeCount++;
                     }
@@ -345,7 +345,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         void AddTypeEntry(RealTimeTypeEntry typeEntry)
         {
             this.Owner.AddInstanceSetEntry(typeEntry);
-            this.typeEntries[new TypeKey(typeEntry.Type.Id, ((RealTimeDataEntry)typeEntry).u.i)] = typeEntry;
+            this.typeEntries[new TypeKey(typeEntry.Type.Id, ((RealTimeDataEntry)typeEntry).ResourceKind.KindId)] = typeEntry;
         }
 
         /// <summary>
@@ -465,7 +465,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                     }
                 }
 
-                ResourceDescriptor kind = ((RealTimeDataEntry)typeEntry).u;
+                ResourceDescriptor kind = ((RealTimeDataEntry)typeEntry).ResourceKind;
 
                 RealTimeTypeSummaryEntry typeSummaryEntry = this.GetSummaryEntry(previousTotalCount, kind);
                 typeSummaryEntry.IncorporateInstantUpdate(typeEntry);
@@ -570,7 +570,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                     typeEntry.AddCurrentAggregations();
                 }
 
-                ResourceDescriptor kind = ((RealTimeDataEntry)typeEntry).u;
+                ResourceDescriptor kind = ((RealTimeDataEntry)typeEntry).ResourceKind;
 
                 // A summary first created here starts at the index of the report being applied.
                 RealTimeTypeSummaryEntry typeSummaryEntry = this.GetSummaryEntry(reportTotalCount, kind);
@@ -602,7 +602,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
         RealTimeTypeSummaryEntry GetSummaryEntry(int index, ResourceDescriptor kind)
         {
-            uint kindId = kind.i;
+            uint kindId = kind.KindId;
 
             RealTimeTypeSummaryEntry summaryEntry;
             if (!this.summaryEntries.TryGetValue(kindId, out summaryEntry))

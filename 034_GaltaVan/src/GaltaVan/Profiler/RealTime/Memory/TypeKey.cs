@@ -8,18 +8,18 @@ namespace GaltaVan.Profiler.RealTime.Memory
     /// </summary>
     internal struct TypeKey : IEquatable<TypeKey>
     {
-        internal readonly ManagedTypeId n;
-        internal readonly uint o;
+        internal readonly ManagedTypeId TypeId;
+        internal readonly uint KindId;
 
         internal TypeKey(ManagedTypeId typeId, uint kindId)
         {
-            this.n = typeId;
-            this.o = kindId;
+            this.TypeId = typeId;
+            this.KindId = kindId;
         }
 
         public bool Equals(TypeKey other)
         {
-            return this.n == other.n && this.o == other.o;
+            return this.TypeId == other.TypeId && this.KindId == other.KindId;
         }
 
         public override bool Equals(object obj)
@@ -29,7 +29,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
         public override int GetHashCode()
         {
-            return this.n.GetHashCode() * 31 + (int)this.o;
+            return this.TypeId.GetHashCode() * 31 + (int)this.KindId;
         }
     }
 }
