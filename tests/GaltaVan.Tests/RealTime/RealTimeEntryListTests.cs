@@ -44,9 +44,9 @@ namespace GaltaVan.Tests.RealTime
             var instances = new[] { instances1, instances2 };
             for (int i = 0; i < 2; i++)
             {
-                var update = new[] { new GcDataEntry { s = this.type.Id, instanceCount = instances[i], totalBytes = instances[i] * 10 } };
+                var update = new[] { new GcDataEntry { TypeId = this.type.Id, instanceCount = instances[i], totalBytes = instances[i] * 10 } };
                 data.GetRuntimeData(runtimes[i]).ApplyTypeDelta(
-                    new TypeDeltaReport { U = TimeSpan.FromSeconds(seconds), Q = update }, new List<RealTimeInstanceSetEntry>());
+                    new TypeDeltaReport { Time = TimeSpan.FromSeconds(seconds), Entries = update }, new List<RealTimeInstanceSetEntry>());
             }
         }
 
@@ -73,9 +73,9 @@ namespace GaltaVan.Tests.RealTime
             for (int seconds = 0; seconds < 3; seconds++)
             {
                 data.ReportTimes.Add(seconds);
-                var update = new[] { new GcDataEntry { s = this.type.Id, referenceCount = 10 * (seconds + 1), referenceBytes = 100 * (seconds + 1) } };
+                var update = new[] { new GcDataEntry { TypeId = this.type.Id, referenceCount = 10 * (seconds + 1), referenceBytes = 100 * (seconds + 1) } };
                 data.GetRuntimeData(this.runtime1).ApplyTypeDelta(
-                    new TypeDeltaReport { U = TimeSpan.FromSeconds(seconds), Q = update }, new List<RealTimeInstanceSetEntry>());
+                    new TypeDeltaReport { Time = TimeSpan.FromSeconds(seconds), Entries = update }, new List<RealTimeInstanceSetEntry>());
             }
 
             // Averaged over the last second, only the 30 allocations of the last report count.

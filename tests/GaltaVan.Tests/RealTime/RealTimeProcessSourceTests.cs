@@ -40,7 +40,7 @@ namespace GaltaVan.Tests.RealTime
         {
             if (instances == 0)
                 return new GcDataEntry[0];
-            return new[] { new GcDataEntry { s = this.type.Id, instanceCount = instances, totalBytes = instances * 10, undisposedCount = undisposed } };
+            return new[] { new GcDataEntry { TypeId = this.type.Id, instanceCount = instances, totalBytes = instances * 10, undisposedCount = undisposed } };
         }
 
         // As the report reader does: the process' report time, then each runtime's report of it
@@ -53,7 +53,7 @@ namespace GaltaVan.Tests.RealTime
             for (int i = 0; i < instancesPerRuntime.Length; i++)
             {
                 data.GetRuntimeData(runtimes[i]).ApplyTypeDelta(
-                    new TypeDeltaReport { U = TimeSpan.FromSeconds(seconds), Q = this.Update(instancesPerRuntime[i]) }, new List<RealTimeInstanceSetEntry>());
+                    new TypeDeltaReport { Time = TimeSpan.FromSeconds(seconds), Entries = this.Update(instancesPerRuntime[i]) }, new List<RealTimeInstanceSetEntry>());
             }
         }
 
@@ -110,7 +110,7 @@ namespace GaltaVan.Tests.RealTime
             this.Report(1, 3);
             this.Report(2, 3);
             data.ReportTimes.Add(5);
-            runtimeData.ApplyTypeSnapshot(new TypeSnapshot { s = TimeSpan.FromSeconds(5), bxy = this.Update(3, 2) }, new List<RealTimeInstanceSetEntry>());
+            runtimeData.ApplyTypeSnapshot(new TypeSnapshot { Time = TimeSpan.FromSeconds(5), Entries = this.Update(3, 2) }, new List<RealTimeInstanceSetEntry>());
             var source = new RealTimeProcessSource(this.process, ManagedExecutionContextFilter.Empty, null);
 
             var series = Updated(source.GetTypeSource(this.type).GcSeriesProvider.CreateDataSeries(RealTimePlotType.UndisposedInstances, true).Single());

@@ -83,7 +83,7 @@ namespace GaltaVan.Profiler.RealTime
                 this.dataLock.ReleaseWriterLock();
             }
 
-            return new ProcessRealTimeUpdate(this.ReportTimes.TotalCount - reportCount, this.Comments.Count - commentCount, changes.n);
+            return new ProcessRealTimeUpdate(this.ReportTimes.TotalCount - reportCount, this.Comments.Count - commentCount, changes.NewEntries);
         }
 
         /// <summary>

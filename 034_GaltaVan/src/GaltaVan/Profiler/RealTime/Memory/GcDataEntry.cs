@@ -3,15 +3,15 @@ using GaltaVan.Metadata.Managed;
 namespace GaltaVan.Profiler.RealTime.Memory
 {
     /// <summary>
-    /// The data of one type (s) under one resource kind (n) in a real-time report of the agent: its
+    /// The data of one type (TypeId) under one resource kind (KindId) in a real-time report of the agent: its
     /// instance update and, after a full GC, its live instances and bytes.
     /// </summary>
     internal struct GcDataEntry : IInstanceUpdateEntry
     {
-        internal ManagedTypeId s;
-        internal uint n;
+        internal ManagedTypeId TypeId;
+        internal uint KindId;
         // The allocations since the previous report.
-        internal long B;
+        internal long AllocCount;
         internal int instanceCount;
         internal long totalBytes;
         internal int referenceCount;

@@ -9,8 +9,8 @@ namespace GaltaVan.Profiler.RealTime.Memory
     /// </summary>
     internal sealed class ReportChanges
     {
-        internal readonly List<ManagedTypeId> P = new List<ManagedTypeId>();
-        internal readonly List<RealTimeInstanceSetEntry> n = new List<RealTimeInstanceSetEntry>();
-        internal readonly List<uint> s = new List<uint>();
+        internal readonly List<ManagedTypeId> NewTypeIds = new List<ManagedTypeId>();
+        internal readonly List<RealTimeInstanceSetEntry> NewEntries = new List<RealTimeInstanceSetEntry>();
+        internal readonly List<uint> NewResourceIds = new List<uint>();
     }
 }

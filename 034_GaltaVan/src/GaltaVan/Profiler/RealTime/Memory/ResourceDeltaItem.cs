@@ -1,12 +1,12 @@
 namespace GaltaVan.Profiler.RealTime.Memory
 {
     /// <summary>
-    /// The update of one unmanaged resource (u) under one resource kind (n) in a real-time report.
+    /// The update of one unmanaged resource (ResourceId) under one resource kind (KindId) in a real-time report.
     /// </summary>
     internal struct ResourceDeltaItem
     {
-        internal uint u;
-        internal uint n;
+        internal uint ResourceId;
+        internal uint KindId;
         // The resource's counts in the report.
         internal RealTimeResourceDeltaBufferItem counts;
     }

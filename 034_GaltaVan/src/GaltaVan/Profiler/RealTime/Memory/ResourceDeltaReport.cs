@@ -5,6 +5,6 @@ namespace GaltaVan.Profiler.RealTime.Memory
     /// </summary>
     internal sealed class ResourceDeltaReport
     {
-        internal ResourceDeltaItem[] P;
+        internal ResourceDeltaItem[] Items;
     }
 }

@@ -58,7 +58,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                         if (scanResult != null)
                         {
                             resource = process.AddUnitializedUnmanagedResource(resourceId);
-                            scanResult.s.Add(resourceId);
+                            scanResult.NewResourceIds.Add(resourceId);
                         }
                         else
                         {
@@ -71,7 +71,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
                     if (scanResult != null)
                     {
-                        scanResult.n.Add(entry);
+                        scanResult.NewEntries.Add(entry);
                     }
 
                     this.Owner.AddInstanceSetEntry(entry);
@@ -146,12 +146,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
             int totalCount = this.Owner.ReportTimes.TotalCount;
             int index = totalCount - 1;
 
-            int resourceCount = snapshot.P.Length;
+            int resourceCount = snapshot.Items.Length;
             for (int r = 0; r < resourceCount; r++)
             {
-                ResourceDeltaItem resInfo = snapshot.P[r];
-                uint resourceId = resInfo.u;
-                uint kindId = resInfo.n;
+                ResourceDeltaItem resInfo = snapshot.Items[r];
+                uint resourceId = resInfo.ResourceId;
+                uint kindId = resInfo.KindId;
                 this.Owner.NoteResourceIdToUpdate(kindId);
 
                 var process = this.Owner.Process;

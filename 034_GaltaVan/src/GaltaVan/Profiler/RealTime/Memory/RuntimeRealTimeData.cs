@@ -98,7 +98,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
                         if (scanResult != null)
                         {
                             type = process.AddUnitializedManagedType(typeId);
-                            scanResult.P.Add(typeId);
+                            scanResult.NewTypeIds.Add(typeId);
                         }
                         else
                         {
@@ -111,7 +111,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
                     if (scanResult != null)
                     {
-                        scanResult.n.Add(entry);
+                        scanResult.NewEntries.Add(entry);
                     }
 
                     fullData.AddInstanceSetEntry(entry);
@@ -388,10 +388,10 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
         internal void ApplyTypeSnapshot(TypeSnapshot snapshot, List<RealTimeInstanceSetEntry> newEntries)
         {
-            TimeSpan reportTime = snapshot.s;
+            TimeSpan reportTime = snapshot.Time;
             double reportTimeSeconds = reportTime.TotalSeconds;
 
-            bool hasHeapInformation = (snapshot.p & ReportFlags.t) != 0;
+            bool hasHeapInformation = (snapshot.Flags & ReportFlags.t) != 0;
 
             this.PrepareGcStatsUpdate(hasHeapInformation);
 
@@ -408,12 +408,12 @@ namespace GaltaVan.Profiler.RealTime.Memory
             // delta buffer must reach.
             int report_index = this.report.TotalCount;
 
-            int typeCount = snapshot.bxy.Length;
+            int typeCount = snapshot.Entries.Length;
             for (int t = 0; t < typeCount; t++)
             {
-                var typeInfo = snapshot.bxy[t];
-                var typeId = typeInfo.s;
-                uint kindId = typeInfo.n;
+                var typeInfo = snapshot.Entries[t];
+                var typeId = typeInfo.TypeId;
+                uint kindId = typeInfo.KindId;
                 RealTimeTypeEntry typeEntry;
                 if (!this.typeEntries.TryGetValue(new TypeKey(typeId, kindId), out typeEntry))
                 {
@@ -438,13 +438,13 @@ namespace GaltaVan.Profiler.RealTime.Memory
             this.gcReportIndices.Add(previousTotalCount);
 
             // Update Gc stats
-            this.gcReports.AddRuntimeStatsNotification(this.gcReports.ExpandedTotalCount, snapshot.x);
+            this.gcReports.AddRuntimeStatsNotification(this.gcReports.ExpandedTotalCount, snapshot.RuntimeStats);
             // Full GC data is appended only when the snapshot carries heap information, so the
             // full GC buffers can be shorter than the GC buffers.
             if (hasHeapInformation)
             {
                 this.fullGcReportIndices.Add(previousTotalCount);
-                this.fullGcReports.AddItem(this.fullGcReports.ExpandedTotalCount, snapshot.x.ObjectReferencesCount);
+                this.fullGcReports.AddItem(this.fullGcReports.ExpandedTotalCount, snapshot.RuntimeStats.ObjectReferencesCount);
             }
 
             this.ownedSum = 0;
@@ -528,19 +528,19 @@ namespace GaltaVan.Profiler.RealTime.Memory
         internal void ApplyTypeDelta(TypeDeltaReport snapshot, 
             List<RealTimeInstanceSetEntry> newEntries)
         {
-            TimeSpan reportTime = snapshot.U;
+            TimeSpan reportTime = snapshot.Time;
             double reportTimeSeconds = reportTime.TotalSeconds;
 
             var reportTotalCount = this.report.TotalCount;
             this.report.Add(reportTimeSeconds);
             int newReportTotalCount = this.report.TotalCount;
 
-            int typeCount = snapshot.Q.Length;
+            int typeCount = snapshot.Entries.Length;
             for (int t = 0; t < typeCount; t++)
             {
-                var typeInfo = snapshot.Q[t];
-                var typeId = typeInfo.s;
-                uint kindId = typeInfo.n;
+                var typeInfo = snapshot.Entries[t];
+                var typeId = typeInfo.TypeId;
+                uint kindId = typeInfo.KindId;
                 this.Owner.NoteResourceIdToUpdate(kindId);
                 RealTimeTypeEntry typeEntry;
                 if (!this.typeEntries.TryGetValue(new TypeKey(typeId, kindId), out typeEntry))
@@ -554,7 +554,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 
                 typeEntry.IncorporateInstantUpdate(ref typeInfo);
 
-                this.accumulatedAllocCount += typeInfo.B;
+                this.accumulatedAllocCount += typeInfo.AllocCount;
             }
 
             this.ownedSum = 0;

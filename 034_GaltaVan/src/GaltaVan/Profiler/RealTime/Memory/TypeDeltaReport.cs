@@ -7,7 +7,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
     /// </summary>
     internal sealed class TypeDeltaReport
     {
-        internal TimeSpan U;
-        internal GcDataEntry[] Q;
+        internal TimeSpan Time;
+        internal GcDataEntry[] Entries;
     }
 }

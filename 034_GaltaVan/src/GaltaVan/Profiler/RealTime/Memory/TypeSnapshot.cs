@@ -8,9 +8,9 @@ namespace GaltaVan.Profiler.RealTime.Memory
     /// </summary>
     internal sealed class TypeSnapshot
     {
-        internal TimeSpan s;
-        internal ReportFlags p;
-        internal GcDataEntry[] bxy;
-        internal RuntimeStatsNotification x;
+        internal TimeSpan Time;
+        internal ReportFlags Flags;
+        internal GcDataEntry[] Entries;
+        internal RuntimeStatsNotification RuntimeStats;
     }
 }
