@@ -3,24 +3,24 @@ namespace A
     using GaltaVan.Profiler.Memory.Analysis;
 
     /// <summary>
-    /// Key of a type issue: the issue id (Q) and the type (R). No file held it; written from
+    /// Key of a type issue: the issue id (IssueId) and the type (Type). No file held it; written from
     /// UndisposedAnalyser, its caller, which gathers call stacks per key.
     /// </summary>
     internal struct TypeIssueKey : System.IEquatable<TypeIssueKey>
     {
-        internal readonly AnalysisIssueId Q;
+        internal readonly AnalysisIssueId IssueId;
 
-        internal readonly GaltaVan.Metadata.Managed.ManagedType R;
+        internal readonly GaltaVan.Metadata.Managed.ManagedType Type;
 
         internal TypeIssueKey(AnalysisIssueId issueId, GaltaVan.Metadata.Managed.ManagedType type)
         {
-            Q = issueId;
-            R = type;
+            IssueId = issueId;
+            Type = type;
         }
 
         public bool Equals(TypeIssueKey other)
         {
-            return Q == other.Q && Equals(R, other.R);
+            return IssueId == other.IssueId && Equals(Type, other.Type);
         }
 
         public override bool Equals(object obj)
@@ -30,7 +30,7 @@ namespace A
 
         public override int GetHashCode()
         {
-            return Q.GetHashCode() ^ (R != null ? R.GetHashCode() : 0);
+            return IssueId.GetHashCode() ^ (Type != null ? Type.GetHashCode() : 0);
         }
     }
 }

@@ -111,9 +111,9 @@ namespace A
                 GaltaVan.Metadata.Managed.ManagedType inheritedFrom;
                 // Only inheritedFrom is used here. The info itself was already used to pick the
                 // issue id.
-                GetDisposableTypeInfo(Process, key.R, out inheritedFrom);
-                list.Add(new UndisposedTypeIssueLink(key.R, inheritedFrom, "DeltaUndisposedInstancesCount"));
-                AddTypeIssue(key.Q, key.R, new CombinedIssueSource(value), list.ToArray());
+                GetDisposableTypeInfo(Process, key.Type, out inheritedFrom);
+                list.Add(new UndisposedTypeIssueLink(key.Type, inheritedFrom, "DeltaUndisposedInstancesCount"));
+                AddTypeIssue(key.IssueId, key.Type, new CombinedIssueSource(value), list.ToArray());
             }
         }
 
