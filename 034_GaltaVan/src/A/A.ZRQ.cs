@@ -37,7 +37,7 @@ namespace A
 			}
 		}
 
-		internal static GaltaVan.Metadata.Managed.StructuredField GetStructuredField(int fieldIndex, GaltaVan.Metadata.Managed.RuntimeType runtimeType, GaltaVan.Profiler.ProfiledProcess process, GaltaVan.Metadata.Managed.ArrayLayout arrayLayout, bool flag)
+		internal static GaltaVan.Metadata.Managed.StructuredField GetStructuredField(int fieldIndex, GaltaVan.Metadata.Managed.RuntimeType runtimeType, GaltaVan.Profiler.ProfiledProcess process, GaltaVan.Metadata.Managed.ArrayLayout arrayLayout, bool includeArrayIndices)
 		{
 			// When bit 30 is set (mask 0x40000000), the index is resolved through the process
 			// instead of the runtime type, and the whole value, flag included, is passed on as a
@@ -46,12 +46,12 @@ namespace A
 			{
 				return process.GetCustomField((uint)fieldIndex);
 			}
-			return runtimeType.GetReferenceField(fieldIndex, arrayLayout, flag);
+			return runtimeType.GetReferenceField(fieldIndex, arrayLayout, includeArrayIndices);
 		}
 
-		internal GaltaVan.Metadata.Managed.StructuredField GetStructuredField(GaltaVan.Metadata.Managed.RuntimeType runtimeType, GaltaVan.Profiler.ProfiledProcess process, GaltaVan.Metadata.Managed.ArrayLayout arrayLayout, bool flag)
+		internal GaltaVan.Metadata.Managed.StructuredField GetStructuredField(GaltaVan.Metadata.Managed.RuntimeType runtimeType, GaltaVan.Profiler.ProfiledProcess process, GaltaVan.Metadata.Managed.ArrayLayout arrayLayout, bool includeArrayIndices)
 		{
-			return InstanceFieldReference.GetStructuredField(this.fieldIndex, runtimeType, process, arrayLayout, flag);
+			return InstanceFieldReference.GetStructuredField(this.fieldIndex, runtimeType, process, arrayLayout, includeArrayIndices);
 		}
 	}
 }
