@@ -41,14 +41,14 @@ namespace A {
                 // Each entry starts with its content type. Both N and A are parsed as GC reports
                 // and H as a managed delta report. Any other value throws, because the bytes that
                 // follow could not be lined up.
-                CCH contentType = (CCH)reader.CH();
-                if (contentType == CCH.N || contentType == CCH.A) {
-                    this.N.Add(new RCH(reader, contentType));
+                RealTimeReportContentType contentType = (RealTimeReportContentType)reader.CH();
+                if (contentType == RealTimeReportContentType.N || contentType == RealTimeReportContentType.A) {
+                    this.N.Add(new GcRealTimeReport(reader, contentType));
                 } else {
-                    if (contentType != CCH.H) {
+                    if (contentType != RealTimeReportContentType.H) {
                         throw new ProfilerException("Unexpected real time contents");
                     }
-                    this.N.Add(new NCH(reader));
+                    this.N.Add(new DeltaManagedRealTimeReport(reader));
                 }
             }
             // The native block comes after all entries, so it can only be read once the loop is
@@ -60,6 +60,6 @@ namespace A {
         //
         // Summary:
         //     Gets the combined entries containing Gc, native delta and runtime delta reports.
-        internal List<WCH> N = new List<WCH>();
+        internal List<RealTimeReport> N = new List<RealTimeReport>();
     }
 }
