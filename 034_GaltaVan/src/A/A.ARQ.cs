@@ -17,8 +17,8 @@ namespace A
 			this.TypeId = new GaltaVan.Metadata.Managed.RuntimeTypeId(reader.ReadUInt32());
 			this.AllocationCount = reader.ReadUInt32();
 			this.CallStackId = new GaltaVan.Profiler.CallStackId(reader.ReadUInt32());
-			// Format 1105 and later stores the byte total through IQ; older data is read through
-			// UQ. Write always emits the long field, whatever version was read.
+			// Format 1105 and later stores the byte total as an Int64; older data is read as an
+			// Int32. Write always emits the long field, whatever version was read.
 			if (version >= 1105)
 			{
 				this.AllocatedBytes = reader.ReadInt64();
