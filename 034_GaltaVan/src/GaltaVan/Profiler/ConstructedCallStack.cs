@@ -8,7 +8,7 @@ namespace GaltaVan.Profiler
     /// The frames of a call stack as shown and compared: the frames of the functions visible at a
     /// level, cut at a depth. Two constructed call stacks with the same functions are equal, so
     /// stacks that become equal once cut are merged when used as keys. A stack used as a key is
-    /// made read-only first (MakeReadOnly); a writable one can be refilled (H) for the next one.
+    /// made read-only first (MakeReadOnly); a writable one can be refilled (Refill) for the next one.
     /// </summary>
     public sealed class ConstructedCallStack : IEquatable<ConstructedCallStack>
     {

@@ -8,7 +8,7 @@ namespace GaltaVan.Profiler
     /// <summary>
     /// What a session knows about one of its profiled processes: its number in the session, its OS
     /// process id, name and start time. It is read from the session file's process header and updated
-    /// from it (D) while the session runs.
+    /// from it (UpdateFrom) while the session runs.
     /// </summary>
     public sealed class ProcessHeader
     {

@@ -15,7 +15,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
         }
 
         /// <summary>
-        /// Reads what P stored; bytes of a larger stored item are skipped.
+        /// Reads what Write stored; bytes of a larger stored item are skipped.
         /// </summary>
         internal RealTimeRuntimeFullGcBufferItem(BufferReader reader, int itemSize)
         {
