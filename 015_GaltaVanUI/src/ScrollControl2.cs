@@ -538,14 +538,14 @@ namespace GaltaVan.UI
 			Rectangle client = base.ClientRectangle;
 			Rectangle r1 = new Rectangle();
 
-			bool hasHorizontalRect = false;
+			bool keepHorizontalRect = false;
 			if( dx != 0 ) 
 			{
 				r1 = GetHorizontalScrollRect( client );
 			}
-			// hasHorizontalRect is set whether or not dx is 0, so r1 stays an empty rectangle when only dy
+			// keepHorizontalRect is set whether or not dx is 0, so r1 stays an empty rectangle when only dy
 			// changes.
-			hasHorizontalRect = true;
+			keepHorizontalRect = true;
 
 			Rectangle r2 = new Rectangle();
 			bool hasVerticalRect = false;
@@ -557,7 +557,7 @@ namespace GaltaVan.UI
 			}
 			
 
-			if( !hasHorizontalRect ) 
+			if( !keepHorizontalRect ) 
 			{
 				r1 = r2;
 			} 

@@ -443,7 +443,7 @@ namespace GaltaVan.UI.Plots
 
                 PlotDataArray ea = this.getPlotDataArray(ep);
                 // The array stays locked while rows are read, and the finally block releases it
-                // even when the axis cast or a row read throws.
+                // even when a row read throws.
                 ea.Lock();
                 try
                 {

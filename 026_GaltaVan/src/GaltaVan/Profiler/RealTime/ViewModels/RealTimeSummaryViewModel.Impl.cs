@@ -109,8 +109,7 @@ namespace GaltaVan.Profiler.RealTime.ViewModels
         public ICommand AddSeriesCommand { get; internal set; }
 
         /// <summary>
-        /// Each visible item of every category, in category order. The cast assumes every visible
-        /// item is a RealTimeItemViewModel.
+        /// Each visible item of every category, in category order.
         /// </summary>
         public IEnumerable<RealTimeItemViewModel> EnumItems()
         {

@@ -12,7 +12,7 @@ namespace GaltaVan.Profiler.RealTime.Memory
 		}
 
 		/// <summary>
-		/// False here means the size stored with each item is passed on to CreateItem and used when
+		/// False here means the size stored with each item is passed on to ReadItem and used when
 		/// reading it back.
 		/// </summary>
 		internal override bool ItemsWithoutSize
