@@ -106,8 +106,8 @@ namespace A
             {
                 return this.activePresenter;
             }
-            // activePresenter is assigned only in CS, so the getter reflects a new value only
-            // after CS has run.
+            // activePresenter is assigned only in AssignCurrentView, so the getter reflects a new value only
+            // after AssignCurrentView has run.
             set
             {
                 if (this.activePresenter != value)
@@ -130,7 +130,7 @@ namespace A
             }
         }
 
-        internal string BS
+        internal string VsTheme
         {
             get
             {
@@ -241,7 +241,7 @@ namespace A
         /// <summary>
         /// Asked from the IDE once and cached. Later calls never query again.
         /// </summary>
-        public Version ES
+        public Version DevEnvVersion
         {
             get
             {
@@ -325,29 +325,29 @@ namespace A
         {
             if (settings.SendSessionForTestCase != SendProfilerSession.Never || settings.SendSessionForTestSession != SendProfilerSession.Never)
             {
-                string text = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+                string tempFolder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
                 try
                 {
-                    Directory.CreateDirectory(text);
+                    Directory.CreateDirectory(tempFolder);
                 }
                 catch
                 {
-                    text = null;
+                    tempFolder = null;
                 }
-                if (text != null)
+                if (tempFolder != null)
                 {
-                    string text2 = "";
-                    string text3 = "";
+                    string testCaseFile = "";
+                    string testSessionFile = "";
                     if (settings.SendSessionForTestCase != SendProfilerSession.Never)
                     {
-                        text2 = Path.Combine(text, "TestCase.prfsession");
+                        testCaseFile = Path.Combine(tempFolder, "TestCase.prfsession");
                     }
                     if (settings.SendSessionForTestSession != SendProfilerSession.Never)
                     {
-                        text3 = SessionPathUtilities.CreateSessionPath("NmpDataCollector (%DATE% %TIME%)", null, text, null);
+                        testSessionFile = SessionPathUtilities.CreateSessionPath("NmpDataCollector (%DATE% %TIME%)", null, tempFolder, null);
                     }
                     // A fresh Guid string is used as TestSessionFileEvent for each test session.
-                    return new MP.TestSessionFiles(text, text2, text3, Guid.NewGuid().ToString());
+                    return new MP.TestSessionFiles(tempFolder, testCaseFile, testSessionFile, Guid.NewGuid().ToString());
                 }
             }
             return null;
@@ -357,7 +357,7 @@ namespace A
         /// Clears the test runner environment. It is called from the session-ended handler, so
         /// errors are only logged.
         /// </summary>
-        internal void RC()
+        internal void ClearTestEnvironment()
         {
             try
             {
@@ -369,7 +369,7 @@ namespace A
             }
         }
 
-        internal bool SC
+        internal bool RunTestsUnderProfiler
         {
             get
             {
@@ -382,7 +382,7 @@ namespace A
         /// published only on the call that switches profiling on. Every other successful call
         /// clears it, including a repeat call with the same value.
         /// </summary>
-        internal async Task NC(bool enable)
+        internal async Task SetRunTestsUnderProfilerAsync(bool enable)
         {
             try
             {
@@ -460,8 +460,7 @@ namespace A
                 ActiveSession activeSession = this.testSession;
                 if (activeSession == null || activeSession.State == ActiveSessionState.Stopped)
                 {
-                    IProfilerMainPresenter obj = await this.CreateSessionPresenterAsync(CancellationToken.None);
-                    this.testSessionPresenter = (ProfilerMainPresenter)obj;
+                    this.testSessionPresenter = (ProfilerMainPresenter)await this.CreateSessionPresenterAsync(CancellationToken.None);
                     ProfileProcessStartInfo processStartInfo = new ProfileProcessStartInfo(ProfilingType.TestRunner, null);
                     ActiveSession localSession = null;
                     this.testSession = null;
@@ -503,18 +502,18 @@ namespace A
 
         /// <summary>
         /// When the test session ends, the runner environment is cleared, references are dropped,
-        /// and temporary files are deleted. NC(false) then runs fire-and-forget to switch test
+        /// and temporary files are deleted. SetRunTestsUnderProfilerAsync(false) then runs fire-and-forget to switch test
         /// profiling off.
         /// </summary>
         private void OnTestSessionStateChanged(object sender, SessionStateEventArgs e)
         {
             if (e.State == ActiveSessionState.Stopped)
             {
-                this.RC();
+                this.ClearTestEnvironment();
                 this.testSessionPresenter = null;
                 this.testSession = null;
                 this.DeleteTestSessionFiles();
-                NC(false).Forget();
+                SetRunTestsUnderProfilerAsync(false).Forget();
             }
         }
 
@@ -673,14 +672,14 @@ namespace A
 
         public override IProfilerMainPresenter CreateView()
         {
-            return this.NS(true);
+            return this.CreateView(true);
         }
 
         /// <summary>
         /// Returns the first running session's presenter that has a process with this OS process
         /// id, or null if there is none.
         /// </summary>
-        public ProfilerMainPresenter SS(int processId)
+        public ProfilerMainPresenter FindPresenterForProcess(int processId)
         {
             IProfilerMainPresenter[] presenters = this.GetAllPresenters();
             foreach (ProfilerMainPresenter presenter in presenters)
@@ -706,7 +705,7 @@ namespace A
             // other project takes the base path.
             if (project != null && project.StartInfo.ProfilingType == ProfilingType.VisualStudioSolution)
             {
-                this.YS(VsService.GetStartupProjects(), true, null, new SessionStartSettings
+                this.BeginProfileProjects(VsService.GetStartupProjects(), true, null, new SessionStartSettings
                 {
                     Project = project,
                     LoadSymbols = project.Settings.LoadSymbols != SymbolLoad.WhenViewable
@@ -735,7 +734,7 @@ namespace A
 
         /// <summary>
         /// Once a Visual Studio project or solution entry has been seen, any further entry throws.
-        /// A Visual Studio target goes through OS rather than the base start path.
+        /// A Visual Studio target goes through BeginProfileProject rather than the base start path.
         /// </summary>
         public override async Task StartProfilerAsync(IProfilerMainPresenter presenter, IEnumerable<ProfileProcessStartInfo> processStartInfos, RemoteAgentConnectionInfo agentConnectionInfo, RemoteProfilingCredentials credentials, SessionStartSettings startInfo)
         {
@@ -754,7 +753,7 @@ namespace A
 
             if (vsProfilingType.HasValue)
             {
-                await this.OS(presenter, vsProfilingType.Value, startInfo, ProjectStartType.Normal);
+                await this.BeginProfileProject(presenter, vsProfilingType.Value, startInfo, ProjectStartType.Normal);
             }
             else
             {
@@ -843,7 +842,7 @@ namespace A
                 // A process id of 0 is treated as no process being debugged.
                 if (currentDbgProcessId != 0)
                 {
-                    return this.SS(currentDbgProcessId);
+                    return this.FindPresenterForProcess(currentDbgProcessId);
                 }
                 else
                 {
@@ -921,7 +920,7 @@ namespace A
 
             if (ProfilerSettings.Edition == ProfilerEdition.Enterprise)
             {
-                commandData.IsChecked = this.SC;
+                commandData.IsChecked = this.RunTestsUnderProfiler;
                 return true;
             }
             return false;
@@ -1020,7 +1019,7 @@ namespace A
                             break;
                         case ProfilingType.VisualStudioSolution:
                             {
-                                Task task = YS(VsService.GetStartupProjects(), true, null, new SessionStartSettings
+                                Task task = BeginProfileProjects(VsService.GetStartupProjects(), true, null, new SessionStartSettings
                                 {
                                     Project = activeProject,
                                     LoadSymbols = loadSymbols != SymbolLoad.WhenViewable
@@ -1065,7 +1064,7 @@ namespace A
                     LoadSymbols = loadSymbols != SymbolLoad.WhenViewable,
                     Project = activeProject
                 };
-                this.YS(projects, buildSolution, null, settings, mode).Forget(this.exceptionHandler.UnhandledException);
+                this.BeginProfileProjects(projects, buildSolution, null, settings, mode).Forget(this.exceptionHandler.UnhandledException);
             }
             return true;
         }
@@ -1101,7 +1100,7 @@ namespace A
         /// Fire-and-forget entry point: every exception is caught and routed to exceptionHandler,
         /// since callers only call Forget on the task.
         /// </summary>
-        internal async Task YS(VsProject[] projects, bool buildSolution, IProfilerMainPresenter presenter, SessionStartSettings settings, ProjectStartType mode)
+        internal async Task BeginProfileProjects(VsProject[] projects, bool buildSolution, IProfilerMainPresenter presenter, SessionStartSettings settings, ProjectStartType mode)
         {
             try
             {
@@ -1202,15 +1201,15 @@ namespace A
             }
         }
 
-        internal Task OS(IProfilerMainPresenter presenter, ProfilingType profilingType, SessionStartSettings settings, ProjectStartType mode)
+        internal Task BeginProfileProject(IProfilerMainPresenter presenter, ProfilingType profilingType, SessionStartSettings settings, ProjectStartType mode)
         {
             if (profilingType == ProfilingType.VisualStudioSolution)
             {
-                return YS(VsService.GetStartupProjects(), true, presenter, settings, mode);
+                return BeginProfileProjects(VsService.GetStartupProjects(), true, presenter, settings, mode);
             }
             if (profilingType == ProfilingType.VisualStudioProject)
             {
-                return YS(VsService.GetStartupProjects(), true, presenter, settings, mode);
+                return BeginProfileProjects(VsService.GetStartupProjects(), true, presenter, settings, mode);
             }
             throw new InvalidOperationException("Cannot only use BeginProfileProject for solution targets");
         }
@@ -1225,8 +1224,7 @@ namespace A
             using (Logger.LogScope(MP.log, "FinishProfileProject"))
             {
                 List<ProfileProcessStartInfo> list = new List<ProfileProcessStartInfo>();
-                ProfileProcessStartInfo[] array = startInfos;
-                foreach (ProfileProcessStartInfo processStarterInfo in array)
+                foreach (ProfileProcessStartInfo processStarterInfo in startInfos)
                 {
                     try
                     {
@@ -1289,7 +1287,7 @@ namespace A
             {
                 if (this.DoInitialize() && this.PS())
                 {
-                    Version devEnvVersion = this.ES;
+                    Version devEnvVersion = this.DevEnvVersion;
                     // A major version below 15 gets the message and no toggle.
                     if (devEnvVersion.Major < 15)
                     {
@@ -1297,7 +1295,7 @@ namespace A
                     }
                     else
                     {
-                        await this.NC(!this.SC);
+                        await this.SetRunTestsUnderProfilerAsync(!this.RunTestsUnderProfiler);
                     }
                 }
             }
@@ -1309,17 +1307,17 @@ namespace A
 
         private void OnWindowActivated(object sender, OutOfProcWindowEventArgs e)
         {
-            this.CS(e.Window.WindowData as ProfilerMainPresenter);
+            this.AssignCurrentView(e.Window.WindowData as ProfilerMainPresenter);
         }
 
         private void OnWindowClosed(object sender, OutOfProcWindowEventArgs e)
         {
-            this.TS(e.Window.WindowData as ProfilerMainPresenter);
+            this.ViewClosed(e.Window.WindowData as ProfilerMainPresenter);
         }
 
         private void OnWindowDeactivated(object sender, OutOfProcWindowEventArgs e)
         {
-            this.CS(null);
+            this.AssignCurrentView(null);
         }
 
         /// <summary>
@@ -1364,7 +1362,7 @@ namespace A
         /// marked inactive before the new one is marked active, and CurrentViewChanged is raised
         /// once. null clears the active document.
         /// </summary>
-        internal void CS(ProfilerMainPresenter presenter)
+        internal void AssignCurrentView(ProfilerMainPresenter presenter)
         {
             if (presenter != this.activePresenter)
             {
@@ -1388,18 +1386,18 @@ namespace A
         /// Closing a window clears the active presenter only when that window's presenter is the
         /// active one.
         /// </summary>
-        internal void TS(ProfilerMainPresenter presenter)
+        internal void ViewClosed(ProfilerMainPresenter presenter)
         {
             if (presenter == this.activePresenter)
             {
-                CS(null);
+                AssignCurrentView(null);
             }
         }
 
         /// <summary>
         /// Blocks the calling thread until the IDE has created the editor host window.
         /// </summary>
-        internal IProfilerMainPresenter NS(bool S)
+        internal IProfilerMainPresenter CreateView(bool activate)
         {
             using (Logger.LogScope(MP.log, "CreateView"))
             {

@@ -187,7 +187,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
             {
                 var profApp = (global::A.MP)profilerApp;
 
-                profApp.BS = themeName;
+                profApp.VsTheme = themeName;
             });
             
         }
