@@ -34,7 +34,7 @@ namespace A
     /// live in IDE editor windows reached through WindowManager, and IDE state comes from
     /// VsService.
     /// </summary>
-    internal class MP : StandaloneProfilerApplication
+    internal class VsOutOfProcProfilerApplication : StandaloneProfilerApplication
     {
         private static readonly ILogger log = LoggerManager.GetLogger("A.MP");
 
@@ -54,15 +54,15 @@ namespace A
         private readonly ISnapshotCallback snapshotCallback;
         private ProfilerMainPresenter testSessionPresenter;
         private ActiveSession testSession;
-        private MP.TestSessionFiles testSessionFiles;
+        private VsOutOfProcProfilerApplication.TestSessionFiles testSessionFiles;
         private string testConnectorPipeName;
         private bool profileTests;
 
-        public MP(Args arguments)
+        public VsOutOfProcProfilerApplication(Args arguments)
             : base(arguments, false)
         {
-            this.exceptionHandler = new LoggingExceptionHandler(MP.log);
-            this.outOfProcExceptionHandler = new OutOfProcExceptionHandler(MP.log);
+            this.exceptionHandler = new LoggingExceptionHandler(VsOutOfProcProfilerApplication.log);
+            this.outOfProcExceptionHandler = new OutOfProcExceptionHandler(VsOutOfProcProfilerApplication.log);
             // Null when the argument is missing or not a string.
             this.outOfProcServiceName = arguments.GetValue(ProfilerArgument.OutOfProc) as string;
             this.snapshotCallback = new VsSnapshotCallback(this, this.outOfProcExceptionHandler);
@@ -280,7 +280,7 @@ namespace A
                 log.Info("Begin  CanStartProfiling");
                 try
                 {
-                    bool? canStart = this.outOfProcDispatcher.InvokeInBackgroundValue<IOutOfProcVsService, bool>(this.VsService, MP.CanStartFromVisualStudio);
+                    bool? canStart = this.outOfProcDispatcher.InvokeInBackgroundValue<IOutOfProcVsService, bool>(this.VsService, VsOutOfProcProfilerApplication.CanStartFromVisualStudio);
                     return canStart.GetValueOrDefault();
                 }
                 finally
@@ -321,7 +321,7 @@ namespace A
         /// disabled path stays an empty string. For example,
         /// "&lt;temp&gt;\k3j2m1xq.5ab\TestCase.prfsession" is used for the test-case file.
         /// </summary>
-        private MP.TestSessionFiles CreateTestSessionFiles(SessionSettings settings)
+        private VsOutOfProcProfilerApplication.TestSessionFiles CreateTestSessionFiles(SessionSettings settings)
         {
             if (settings.SendSessionForTestCase != SendProfilerSession.Never || settings.SendSessionForTestSession != SendProfilerSession.Never)
             {
@@ -347,7 +347,7 @@ namespace A
                         testSessionFile = SessionPathUtilities.CreateSessionPath("NmpDataCollector (%DATE% %TIME%)", null, tempFolder, null);
                     }
                     // A fresh Guid string is used as TestSessionFileEvent for each test session.
-                    return new MP.TestSessionFiles(tempFolder, testCaseFile, testSessionFile, Guid.NewGuid().ToString());
+                    return new VsOutOfProcProfilerApplication.TestSessionFiles(tempFolder, testCaseFile, testSessionFile, Guid.NewGuid().ToString());
                 }
             }
             return null;
@@ -365,7 +365,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                MP.log.Error("ClearTestEnvironment failed.", ex);
+                VsOutOfProcProfilerApplication.log.Error("ClearTestEnvironment failed.", ex);
             }
         }
 
@@ -401,7 +401,7 @@ namespace A
                     if (activeSession != null)
                     {
                         ActiveSession activeSessionInfo = activeSession;
-                        OutOfProcSessionInformation environment = MP.CreateSessionInformation(activeSessionInfo);
+                        OutOfProcSessionInformation environment = VsOutOfProcProfilerApplication.CreateSessionInformation(activeSessionInfo);
                         this.VsService.UpdateTestRunnerEnvironment(environment);
                     }
                     else
@@ -412,7 +412,7 @@ namespace A
             }
             catch (Exception ex)
             {
-                MP.log.Error("Failed to initialize test runner.", ex);
+                VsOutOfProcProfilerApplication.log.Error("Failed to initialize test runner.", ex);
                 // Failures are logged and reported to the user, so the awaiting caller never sees
                 // an exception.
                 MessageBoxServiceExtensions.ShowMessage(this.MessageBoxService, "Failed to initialize profiler test runner. If this problem persists, please contact Northwind Labs at support@northwind.example.", ".NET Memory Profiler", MessageButton.OK, MessageIcon.Error);
@@ -455,7 +455,7 @@ namespace A
         /// </summary>
         private async Task<ActiveSession> InitTestSessionAsync()
         {
-            using (Logger.LogScope(MP.log, "InitTestSession"))
+            using (Logger.LogScope(VsOutOfProcProfilerApplication.log, "InitTestSession"))
             {
                 ActiveSession activeSession = this.testSession;
                 if (activeSession == null || activeSession.State == ActiveSessionState.Stopped)
@@ -653,7 +653,7 @@ namespace A
         /// </summary>
         public override async Task<IProfilerMainPresenter> CreateSessionPresenterAsync(CancellationToken cancellationToken)
         {
-            using (Logger.LogScope(MP.log, "CreateSessionPresenterAsync"))
+            using (Logger.LogScope(VsOutOfProcProfilerApplication.log, "CreateSessionPresenterAsync"))
             {
                 BeginBlockingOperation();
                 try
@@ -1221,7 +1221,7 @@ namespace A
         /// </summary>
         private async Task<bool> FinishProfileProjectAsync(ProfileProcessStartInfo[] startInfos, SessionStartSettings settings, IProfilerMainPresenter presenter, ProjectStartType mode)
         {
-            using (Logger.LogScope(MP.log, "FinishProfileProject"))
+            using (Logger.LogScope(VsOutOfProcProfilerApplication.log, "FinishProfileProject"))
             {
                 List<ProfileProcessStartInfo> list = new List<ProfileProcessStartInfo>();
                 foreach (ProfileProcessStartInfo processStarterInfo in startInfos)
@@ -1399,7 +1399,7 @@ namespace A
         /// </summary>
         internal IProfilerMainPresenter CreateView(bool activate)
         {
-            using (Logger.LogScope(MP.log, "CreateView"))
+            using (Logger.LogScope(VsOutOfProcProfilerApplication.log, "CreateView"))
             {
                 OutOfProcWindow editorWindowData = this.WindowManager.CreateWindow();
                 this.WindowHostService.CreateEditorWindowHostAsync(editorWindowData.WindowId, "ProfilerSession", true).Wait();

@@ -12,9 +12,9 @@ namespace A
     /// </summary>
     internal class ProfilerCommandHost : OutOfProcWindowBase
     {
-        private readonly MP application;
+        private readonly VsOutOfProcProfilerApplication application;
 
-        public ProfilerCommandHost(MP application, IOutOfProcWindowHostService windowHostService)
+        public ProfilerCommandHost(VsOutOfProcProfilerApplication application, IOutOfProcWindowHostService windowHostService)
             : base(OutOfProcGuids.guidProjectToolWindowPackage, null, null, OutOfProcWindowId.Empty, windowHostService, new Func<bool>(application.DoInitialize))
         {
             this.application = application;

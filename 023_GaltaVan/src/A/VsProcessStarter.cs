@@ -15,11 +15,11 @@ namespace A
     /// </summary>
     internal class VsProcessStarter : ICustomProcessStarter
     {
-        private readonly MP application;
+        private readonly VsOutOfProcProfilerApplication application;
         private readonly EventInvoker eventInvoker;
         private IExceptionHandler exceptionHandler;
 
-        internal VsProcessStarter(MP application, IExceptionHandler exceptionHandler, EventInvoker eventInvoker)
+        internal VsProcessStarter(VsOutOfProcProfilerApplication application, IExceptionHandler exceptionHandler, EventInvoker eventInvoker)
         {
             this.application = application;
             this.eventInvoker = eventInvoker;

@@ -7,10 +7,10 @@ namespace A
 {
     internal class VsSnapshotCallback : ISnapshotCallback
     {
-        private readonly MP application;
+        private readonly VsOutOfProcProfilerApplication application;
         private readonly IExceptionHandler exceptionHandler;
 
-        internal VsSnapshotCallback(MP application, IExceptionHandler exceptionHandler)
+        internal VsSnapshotCallback(VsOutOfProcProfilerApplication application, IExceptionHandler exceptionHandler)
         {
             this.application = application;
             this.exceptionHandler = exceptionHandler;

@@ -378,7 +378,7 @@ namespace GaltaVan.NetMemProfiler
                 if (isOutOfProcProfilerServer)
                 {
                     // Out of proc profiler server
-                    app = new global::A.MP(argInfo);
+                    app = new global::A.VsOutOfProcProfilerApplication(argInfo);
                 }
                 else
                 {

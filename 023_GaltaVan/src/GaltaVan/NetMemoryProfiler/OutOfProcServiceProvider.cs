@@ -25,7 +25,7 @@ namespace GaltaVan.NetMemoryProfiler
 
         #region Private Fields
 
-        private readonly global::A.MP mpApp;
+        private readonly global::A.VsOutOfProcProfilerApplication mpApp;
         private readonly string baseServiceName;
         private readonly global::A.DispatcherReentrantSyncContext dispContext;
         private readonly object initSync = new object();
@@ -57,7 +57,7 @@ namespace GaltaVan.NetMemoryProfiler
         /// Only CreateInstance calls this, so a process holds at most one provider, reachable
         /// through Instance.
         /// </summary>
-        private OutOfProcServiceProvider(global::A.MP ctx, global::A.DispatcherReentrantSyncContext dispContext, string baseServiceName, int initProcessId, Action shutdownAction)
+        private OutOfProcServiceProvider(global::A.VsOutOfProcProfilerApplication ctx, global::A.DispatcherReentrantSyncContext dispContext, string baseServiceName, int initProcessId, Action shutdownAction)
         {
             this.mpApp = ctx;
             this.dispContext = dispContext;
@@ -170,7 +170,7 @@ namespace GaltaVan.NetMemoryProfiler
         /// Throws on a second call, so StartServices and the exit watch can run for one provider
         /// only.
         /// </summary>
-        internal static void CreateInstance(global::A.MP ctx, global::A.DispatcherReentrantSyncContext dispContext, string baseServiceName, int initProcessId, Action shutdownAction)
+        internal static void CreateInstance(global::A.VsOutOfProcProfilerApplication ctx, global::A.DispatcherReentrantSyncContext dispContext, string baseServiceName, int initProcessId, Action shutdownAction)
         {
             if (Instance != null)
                 throw new InvalidOperationException("OutOfProcServiceProvider already initialized.");

@@ -185,7 +185,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
             // The caller does not wait for this; the theme is applied later on the sync context.
             syncContext.BeginInvokeAlways(() =>
             {
-                var profApp = (global::A.MP)profilerApp;
+                var profApp = (global::A.VsOutOfProcProfilerApplication)profilerApp;
 
                 profApp.VsTheme = themeName;
             });
