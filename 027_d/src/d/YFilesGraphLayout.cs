@@ -21,44 +21,44 @@ namespace d {
         {
             // Only graphs produced alongside this layout expose the yFiles graph through k(); any
             // other implementation is rejected.
-            DwM visualGraph = graph as DwM;
+            YFilesVisualGraph visualGraph = graph as YFilesVisualGraph;
             if(visualGraph == null)
             {
                 throw new System.ArgumentException("VisualGraph and VisualGraphLayout must be created by the same IVisualGraphProvider");
             }
             // Copies the computed coordinates into the layout graph before the visual nodes and
             // edges refresh, so they read the new positions.
-            yWorks.yFiles.Layout.LayoutTool.ApplyGraphLayout((yWorks.yFiles.Layout.LayoutGraph)visualGraph.k(), C);
-            foreach(DwZ node in visualGraph.Nodes)
+            yWorks.yFiles.Layout.LayoutTool.ApplyGraphLayout((yWorks.yFiles.Layout.LayoutGraph)visualGraph.GetLayoutGraph(), C);
+            foreach(YFilesVisualNode node in visualGraph.Nodes)
             {
                 // Nodes are refreshed before edges, since edge paths are computed relative to node
                 // centers.
-                node.NN();
+                node.SetHasLocation();
             }
-            foreach(Dwe edge in ((VisualGraph)visualGraph).Edges)
+            foreach(YFilesVisualEdge edge in ((VisualGraph)visualGraph).Edges)
             {
-                edge.y();
+                edge.SetHasPoints();
             }
         }
 
         public override GaltaVan.UI.PointD[] GetEdgePoints(VisualEdge edge)
         {
-            Dwe visualEdge = edge as Dwe;
+            YFilesVisualEdge visualEdge = edge as YFilesVisualEdge;
             // An element whose yFiles counterpart is no longer in a graph gets null, because the
             // layout holds no geometry for it.
-            if(visualEdge != null && visualEdge.k().Graph != null)
+            if(visualEdge != null && visualEdge.GetLayoutEdge().Graph != null)
             {
-                return GetEdgePoints(visualEdge.k(), this.C);
+                return GetEdgePoints(visualEdge.GetLayoutEdge(), this.C);
             }
             return null;
         }
 
         public override System.Nullable<GaltaVan.UI.RectangleD> GetGroupBounds(VisualGroup item)
         {
-            Dwt visualItem = item as Dwt;
-            if(visualItem != null && visualItem.k().Graph != null)
+            YFilesVisualGroup visualItem = item as YFilesVisualGroup;
+            if(visualItem != null && visualItem.GetLayoutNode().Graph != null)
             {
-                yWorks.yFiles.Layout.INodeLayout nodeLayout = this.C.GetNodeLayout(visualItem.k());
+                yWorks.yFiles.Layout.INodeLayout nodeLayout = this.C.GetNodeLayout(visualItem.GetLayoutNode());
                 if(nodeLayout != null)
                 {
                     return new System.Nullable<GaltaVan.UI.RectangleD>(GetNodeBounds(nodeLayout));
@@ -71,20 +71,20 @@ namespace d {
 
         public override System.Nullable<GaltaVan.UI.RectangleD> GetLabelBounds(VisualEdge edge)
         {
-            Dwe visualEdge = edge as Dwe;
-            if(visualEdge != null && visualEdge.k().Graph != null)
+            YFilesVisualEdge visualEdge = edge as YFilesVisualEdge;
+            if(visualEdge != null && visualEdge.GetLayoutEdge().Graph != null)
             {
-                return new System.Nullable<GaltaVan.UI.RectangleD>(GetEdgeLabelBounds(visualEdge.k(), this.C));
+                return new System.Nullable<GaltaVan.UI.RectangleD>(GetEdgeLabelBounds(visualEdge.GetLayoutEdge(), this.C));
             }
             return default(System.Nullable<GaltaVan.UI.RectangleD>);
         }
 
         public override System.Nullable<GaltaVan.UI.RectangleD> GetNodeBounds(VisualNode node)
         {
-            DwZ visualNode = node as DwZ;
-            if(visualNode != null && visualNode.NT().Graph != null)
+            YFilesVisualNode visualNode = node as YFilesVisualNode;
+            if(visualNode != null && visualNode.GetLayoutNode().Graph != null)
             {
-                yWorks.yFiles.Layout.INodeLayout nodeLayout = this.C.GetNodeLayout(visualNode.NT());
+                yWorks.yFiles.Layout.INodeLayout nodeLayout = this.C.GetNodeLayout(visualNode.GetLayoutNode());
                 if(nodeLayout != null)
                 {
                     return new System.Nullable<GaltaVan.UI.RectangleD>(GetNodeBounds(nodeLayout));
@@ -95,10 +95,10 @@ namespace d {
 
         public override void SetNodeBounds(VisualNode node, GaltaVan.UI.RectangleD bounds)
         {
-            DwZ visualNode = node as DwZ;
-            if(visualNode != null && visualNode.NT().Graph != null)
+            YFilesVisualNode visualNode = node as YFilesVisualNode;
+            if(visualNode != null && visualNode.GetLayoutNode().Graph != null)
             {
-                yWorks.yFiles.Layout.INodeLayout nodeLayout = this.C.GetNodeLayout(visualNode.NT());
+                yWorks.yFiles.Layout.INodeLayout nodeLayout = this.C.GetNodeLayout(visualNode.GetLayoutNode());
                 if(nodeLayout != null)
                 {
                     // Location is the top-left corner, which matches what GetNodeBounds reports,

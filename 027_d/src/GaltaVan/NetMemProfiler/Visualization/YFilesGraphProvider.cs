@@ -34,19 +34,19 @@ namespace GaltaVan.NetMemProfiler.Visualization {
         }
 
         public VisualGraph Uv(object source) {
-            return new DwM(source);
+            return new YFilesVisualGraph(source);
         }
 
         public VisualGraphLayout q(VisualGraph visualGraph, NodeLayer[] layers, VisualNode anchorNode, VisualGraphChanges changes) {
-            if (!(visualGraph is DwM)) {
+            if (!(visualGraph is YFilesVisualGraph)) {
                 // Only graphs created by Uv are accepted, because the layout works on the yFiles
-                // graph that DwM wraps.
+                // graph that YFilesVisualGraph wraps.
                 throw new ArgumentException("The VisualGraph must be created using YFilesGraphProvider");
             }
-            DwM graph = (DwM)visualGraph;
-            DefaultLayoutGraph layoutGraph = graph.k();
+            YFilesVisualGraph graph = (YFilesVisualGraph)visualGraph;
+            DefaultLayoutGraph layoutGraph = graph.GetLayoutGraph();
             IncrementalHierarchicLayouter layouter = CreateHierarchicLayouter();
-            INodeMap nodeIdMap = graph.Fq(layoutGraph);
+            INodeMap nodeIdMap = graph.SetUpGrouping(layoutGraph);
             IGraphLayout layout;
             Dictionary<VisualNode, NodeLayer> nodeLayers = new Dictionary<VisualNode, NodeLayer>();
             HashSet<VisualNode> incrementalNodes = new HashSet<VisualNode>();
@@ -58,12 +58,12 @@ namespace GaltaVan.NetMemProfiler.Visualization {
             IDataMap hints = Maps.CreateHashedDataMap();
             // Nodes that get an incremental hint are laid out again around the existing drawing.
             // Nodes without a hint keep their current layer and order.
-            foreach (DwZ node in incrementalNodes) {
-                hints.Set(node.NT(), hintsFactory.CreateLayerIncrementallyHint(node.NT()));
+            foreach (YFilesVisualNode node in incrementalNodes) {
+                hints.Set(node.GetLayoutNode(), hintsFactory.CreateLayerIncrementallyHint(node.GetLayoutNode()));
             }
             Edge edge;
-            foreach (Dwe visualEdge in changes.AffectedEdges) {
-                edge = visualEdge.k();
+            foreach (YFilesVisualEdge visualEdge in changes.AffectedEdges) {
+                edge = visualEdge.GetLayoutEdge();
                 hints.Set(edge, hintsFactory.CreateSequenceIncrementallyHint(edge));
             }
             // First the layout is tried incrementally. If it throws anything that is not fatal,
@@ -99,7 +99,7 @@ namespace GaltaVan.NetMemProfiler.Visualization {
             // every node and bend point moves by (60, 30).
             if (anchorNode != null) {
                 RectangleD anchorBounds = anchorNode.Bounds;
-                INodeLayout anchorLayout = layout.GetNodeLayout(((DwZ)anchorNode).NT());
+                INodeLayout anchorLayout = layout.GetNodeLayout(((YFilesVisualNode)anchorNode).GetLayoutNode());
                 double dx = anchorBounds.X - anchorLayout.X;
                 double dy = anchorBounds.Y - anchorLayout.Y;
                 ShiftContents(layoutGraph, layout, dx, dy);
@@ -112,10 +112,10 @@ namespace GaltaVan.NetMemProfiler.Visualization {
         /// state is released only after the result has been built from it.
         /// </summary>
         public VisualGraphLayout a(VisualGraph visualGraph, NodeLayer[] layers, VisualNode anchorNode, bool[] constrainSequence) {
-            if (!(visualGraph is DwM)) {
+            if (!(visualGraph is YFilesVisualGraph)) {
                 throw new ArgumentException("The VisualGraph must be created using YFilesGraphProvider");
             }
-            DwM graph = (DwM)visualGraph;
+            YFilesVisualGraph graph = (YFilesVisualGraph)visualGraph;
             LayoutState state = CreateLayoutState(graph, layers, anchorNode, null, constrainSequence);
             state.Layouter.LayoutMode = LayoutMode.FromScratch;
             state.Layouter.DoLayout(state.CopiedGraph);
@@ -132,10 +132,10 @@ namespace GaltaVan.NetMemProfiler.Visualization {
         public AsyncOp<VisualGraphLayout> Y(VisualGraph visualGraph, NodeLayer[] layers, VisualNode anchorNode, ICollection<GraphNodeId[]> nodeOrder, bool[] constrainSequence) {
             LayoutOperation operation = new LayoutOperation();
             operation.Owner = this;
-            if (!(visualGraph is DwM)) {
+            if (!(visualGraph is YFilesVisualGraph)) {
                 throw new ArgumentException("The VisualGraph must be created using YFilesGraphProvider");
             }
-            operation.VisualGraph = (DwM)visualGraph;
+            operation.VisualGraph = (YFilesVisualGraph)visualGraph;
             operation.State = CreateLayoutState(operation.VisualGraph, layers, anchorNode, nodeOrder, constrainSequence);
             operation.Worker = new LayoutWorker();
             operation.Worker.ProgressTracker.StartWork("Calculating graph layout", ProgressType.Unknown, false);
@@ -165,10 +165,10 @@ namespace GaltaVan.NetMemProfiler.Visualization {
         /// The layout is read back for the original graph. The anchor shift is applied to the
         /// copied graph, which serves as both the graph and its layout.
         /// </summary>
-        private VisualGraphLayout CreateResult(DwM graph, LayoutState state) {
+        private VisualGraphLayout CreateResult(YFilesVisualGraph graph, LayoutState state) {
             IGraphLayout layout = state.CopiedGraph.LayoutForOriginalGraph;
             if (state.AnchorNode != null) {
-                INodeLayout anchorLayout = layout.GetNodeLayout(((DwZ)state.AnchorNode).NT());
+                INodeLayout anchorLayout = layout.GetNodeLayout(((YFilesVisualNode)state.AnchorNode).GetLayoutNode());
                 double dx = state.AnchorBounds.X - anchorLayout.X;
                 double dy = state.AnchorBounds.Y - anchorLayout.Y;
                 ShiftContents(state.CopiedGraph, state.CopiedGraph, dx, dy);
@@ -185,7 +185,7 @@ namespace GaltaVan.NetMemProfiler.Visualization {
         /// constrainSequence is indexed per layer, so it must have at least layers.Length entries.
         /// A layer with a false entry, or with a single node, gets no order constraint.
         /// </summary>
-        private void ConstrainSequence(DwM graph, LayoutState state, NodeLayer[] layers, DwZ anchorNode, bool[] constrainSequence) {
+        private void ConstrainSequence(YFilesVisualGraph graph, LayoutState state, NodeLayer[] layers, YFilesVisualNode anchorNode, bool[] constrainSequence) {
             CopiedLayoutGraph layoutGraph = state.CopiedGraph;
             ISequenceConstraintFactory sequenceConstraints = state.Layouter.CreateSequenceConstraintFactory(state.CopiedGraph);
             state.SequenceConstraints = sequenceConstraints;
@@ -197,7 +197,7 @@ namespace GaltaVan.NetMemProfiler.Visualization {
                     // left neighbour in the chain.
                     System.Array.Sort(nodes, (x, y) => x.Bounds.Left.CompareTo(y.Bounds.Left));
                     for (int r = 1; r < layer.Nodes.Count; r++) {
-                        sequenceConstraints.AddPlaceNodeAfterConstraint(((DwZ)nodes[r - 1]).NT(), ((DwZ)nodes[r]).NT());
+                        sequenceConstraints.AddPlaceNodeAfterConstraint(((YFilesVisualNode)nodes[r - 1]).GetLayoutNode(), ((YFilesVisualNode)nodes[r]).GetLayoutNode());
                     }
                 }
             }
@@ -209,14 +209,14 @@ namespace GaltaVan.NetMemProfiler.Visualization {
         /// tied to it with same-layer constraints. Layers are stacked through these representatives
         /// in array order.
         /// </summary>
-        private ILayerConstraintFactory CreateLayerConstraints(DwM graph, IncrementalHierarchicLayouter layouter, Graph layoutGraph, NodeLayer[] layers, ICollection<VisualNode> incrementalNodes, Dictionary<VisualNode, NodeLayer> nodeLayers) {
+        private ILayerConstraintFactory CreateLayerConstraints(YFilesVisualGraph graph, IncrementalHierarchicLayouter layouter, Graph layoutGraph, NodeLayer[] layers, ICollection<VisualNode> incrementalNodes, Dictionary<VisualNode, NodeLayer> nodeLayers) {
             ILayerConstraintFactory layerConstraints = layouter.CreateLayerConstraintFactory(layoutGraph);
             NodeLayer previousLayer = null;
             foreach (NodeLayer layer in layers) {
                 if (layer.Nodes.Count > 0) {
-                    DwZ firstNode = (DwZ)layer.Nodes[0];
+                    YFilesVisualNode firstNode = (YFilesVisualNode)layer.Nodes[0];
                     bool addLayer = false;
-                    foreach (DwZ node in layer.Nodes) {
+                    foreach (YFilesVisualNode node in layer.Nodes) {
                         // If any node of a layer is not yet incremental, the whole layer is marked
                         // incremental, so its nodes are placed together. When incrementalNodes is
                         // null this never happens.
@@ -228,14 +228,14 @@ namespace GaltaVan.NetMemProfiler.Visualization {
                     if (addLayer) {
                         incrementalNodes.Add((VisualNode)firstNode);
                     }
-                    Node firstLayoutNode = firstNode.NT();
+                    Node firstLayoutNode = firstNode.GetLayoutNode();
                     if (nodeLayers != null) {
                         nodeLayers.Add((VisualNode)firstNode, layer);
                     }
                     if (layer.Nodes.Count > 1) {
                         for (int index = 1; index < layer.Nodes.Count; index++) {
-                            DwZ node = (DwZ)layer.Nodes[index];
-                            Node layoutNode = node.NT();
+                            YFilesVisualNode node = (YFilesVisualNode)layer.Nodes[index];
+                            Node layoutNode = node.GetLayoutNode();
                             if (addLayer) {
                                 incrementalNodes.Add((VisualNode)node);
                             }
@@ -248,11 +248,11 @@ namespace GaltaVan.NetMemProfiler.Visualization {
                     // Each layer goes above the previous non-empty layer. Empty layers are skipped
                     // and do not break the chain.
                     if (previousLayer != null) {
-                        Node previousLayoutNode = ((DwZ)previousLayer.Nodes[0]).NT();
+                        Node previousLayoutNode = ((YFilesVisualNode)previousLayer.Nodes[0]).GetLayoutNode();
                         layerConstraints.AddPlaceNodeAboveConstraint(previousLayoutNode, firstLayoutNode);
                     }
                     foreach (VisualNode below in layer.NodesBelow) {
-                        Node belowNode = ((DwZ)below).NT();
+                        Node belowNode = ((YFilesVisualNode)below).GetLayoutNode();
                         // Nodes with no edges are skipped here. Isolated nodes are handled
                         // separately below.
                         if (belowNode.Degree > 0) {
@@ -260,7 +260,7 @@ namespace GaltaVan.NetMemProfiler.Visualization {
                         }
                     }
                     foreach (VisualNode above in layer.NodesAbove) {
-                        Node aboveNode = ((DwZ)above).NT();
+                        Node aboveNode = ((YFilesVisualNode)above).GetLayoutNode();
                         if (aboveNode.Degree > 0) {
                             layerConstraints.AddPlaceNodeAboveConstraint(aboveNode, firstLayoutNode);
                         }
@@ -272,20 +272,20 @@ namespace GaltaVan.NetMemProfiler.Visualization {
             // incremental. If every node there is incremental, isolated nodes get no layer
             // constraint.
             if (layers.Length > 0 && layers[0].Nodes.Count > 0) {
-                DwZ reference = null;
-                foreach (DwZ node in layers[0].Nodes) {
+                YFilesVisualNode reference = null;
+                foreach (YFilesVisualNode node in layers[0].Nodes) {
                     if (incrementalNodes == null || !incrementalNodes.Contains((VisualNode)node)) {
                         reference = node;
                         break;
                     }
                 }
                 if (reference != null) {
-                    foreach (DwZ isolated in graph.Nodes) {
-                        if (isolated.NT().Degree == 0) {
+                    foreach (YFilesVisualNode isolated in graph.Nodes) {
+                        if (isolated.GetLayoutNode().Degree == 0) {
                             if (nodeLayers != null) {
                                 nodeLayers.Add((VisualNode)isolated, layers[0]);
                             }
-                            layerConstraints.AddPlaceNodeInSameLayerConstraint(reference.NT(), isolated.NT());
+                            layerConstraints.AddPlaceNodeInSameLayerConstraint(reference.GetLayoutNode(), isolated.GetLayoutNode());
                             if (incrementalNodes != null) {
                                 // If either node of the pair is incremental, both are marked
                                 // incremental, so the same-layer constraint is not pulled against
@@ -306,19 +306,19 @@ namespace GaltaVan.NetMemProfiler.Visualization {
         /// The anchor bounds are captured before the layout runs, because the layout changes node
         /// positions.
         /// </summary>
-        private LayoutState CreateLayoutState(DwM graph, NodeLayer[] layers, VisualNode anchorNode, ICollection<GraphNodeId[]> nodeOrder, bool[] constrainSequence) {
+        private LayoutState CreateLayoutState(YFilesVisualGraph graph, NodeLayer[] layers, VisualNode anchorNode, ICollection<GraphNodeId[]> nodeOrder, bool[] constrainSequence) {
             LayoutState state = new LayoutState();
             if (anchorNode != null) {
                 state.AnchorNode = anchorNode;
                 state.AnchorBounds = anchorNode.Bounds;
             }
-            DwZ firstNode = null;
+            YFilesVisualNode firstNode = null;
             if (layers.Length > 0 && layers[0].Nodes.Count > 0) {
-                firstNode = (DwZ)layers[0].Nodes[0];
+                firstNode = (YFilesVisualNode)layers[0].Nodes[0];
             }
             state.Layouter = CreateHierarchicLayouter();
-            state.CopiedGraph = new CopiedLayoutGraph(graph.k());
-            state.NodeIdMap = graph.k(state.CopiedGraph);
+            state.CopiedGraph = new CopiedLayoutGraph(graph.GetLayoutGraph());
+            state.NodeIdMap = graph.SetUpCopiedGrouping(state.CopiedGraph);
             state.LayerConstraints = CreateLayerConstraints(graph, state.Layouter, state.CopiedGraph, layers, null, null);
             // An explicit constrainSequence takes precedence, and nodeOrder is then ignored.
             if (constrainSequence != null) {
@@ -355,7 +355,7 @@ namespace GaltaVan.NetMemProfiler.Visualization {
             return layouter;
         }
 
-        private void CreateSequenceConstraints(DwM graph, LayoutState state, DwZ anchorNode, ICollection<GraphNodeId[]> nodeOrder) {
+        private void CreateSequenceConstraints(YFilesVisualGraph graph, LayoutState state, YFilesVisualNode anchorNode, ICollection<GraphNodeId[]> nodeOrder) {
             // Without a first-layer node there is nothing to attach isolated nodes to, so no
             // sequence constraints are created at all, not even those from nodeOrder.
             if (anchorNode != null) {
@@ -365,23 +365,23 @@ namespace GaltaVan.NetMemProfiler.Visualization {
             }
         }
 
-        private void AddSequenceConstraints(DwM graph, CopiedLayoutGraph layoutGraph, DwZ anchorNode, ISequenceConstraintFactory sequenceConstraints, ICollection<GraphNodeId[]> nodeOrder) {
+        private void AddSequenceConstraints(YFilesVisualGraph graph, CopiedLayoutGraph layoutGraph, YFilesVisualNode anchorNode, ISequenceConstraintFactory sequenceConstraints, ICollection<GraphNodeId[]> nodeOrder) {
             if (nodeOrder != null) {
                 foreach (GraphNodeId[] ids in nodeOrder) {
                     // Each id group is ordered by the current left edge of its nodes and then
                     // chained with place-after constraints.
-                    DwZ[] nodes = System.Array.ConvertAll(ids, id => (DwZ)graph.GetVisualNode(id));
+                    YFilesVisualNode[] nodes = System.Array.ConvertAll(ids, id => (YFilesVisualNode)graph.GetVisualNode(id));
                     System.Array.Sort(nodes, (x, y) => x.Bounds.Left.CompareTo(y.Bounds.Left));
                     for (int index = 1; index < nodes.Length; index++) {
-                        sequenceConstraints.AddPlaceNodeAfterConstraint(nodes[index - 1].NT(), nodes[index].NT());
+                        sequenceConstraints.AddPlaceNodeAfterConstraint(nodes[index - 1].GetLayoutNode(), nodes[index].GetLayoutNode());
                     }
                 }
             }
             // Isolated nodes are placed after the first-layer node, so they line up beside it.
             if (anchorNode != null) {
-                foreach (DwZ node in graph.Nodes) {
-                    if (node.NT().Degree == 0) {
-                        sequenceConstraints.AddPlaceNodeAfterConstraint(anchorNode.NT(), node.NT());
+                foreach (YFilesVisualNode node in graph.Nodes) {
+                    if (node.GetLayoutNode().Degree == 0) {
+                        sequenceConstraints.AddPlaceNodeAfterConstraint(anchorNode.GetLayoutNode(), node.GetLayoutNode());
                     }
                 }
             }
@@ -392,7 +392,7 @@ namespace GaltaVan.NetMemProfiler.Visualization {
         /// has been placed in an earlier pass. The loop stops when a pass places nothing. The
         /// result status says whether no node, or only some nodes, could be placed.
         /// </summary>
-        private void PlaceUnpositionedNodes(DwM graph, VisualGraphLayout layout) {
+        private void PlaceUnpositionedNodes(YFilesVisualGraph graph, VisualGraphLayout layout) {
             List<VisualNode> pending = new List<VisualNode>(graph.Nodes);
             List<VisualNode> unplaced = new List<VisualNode>();
             int total = pending.Count;
@@ -425,7 +425,7 @@ namespace GaltaVan.NetMemProfiler.Visualization {
         /// placed neighbour nearest to the average centre of its placed neighbours. With no placed
         /// neighbour it is left for a later pass.
         /// </summary>
-        private bool TryPlaceNode(DwM graph, VisualNode node, VisualGraphLayout layout) {
+        private bool TryPlaceNode(YFilesVisualGraph graph, VisualNode node, VisualGraphLayout layout) {
             if (node.Location.HasValue) {
                 return true;
             }
@@ -541,7 +541,7 @@ namespace GaltaVan.NetMemProfiler.Visualization {
         }
 
         private sealed class LayoutOperation {
-            public DwM VisualGraph;
+            public YFilesVisualGraph VisualGraph;
             public LayoutState State;
             public LayoutWorker Worker;
             public YFilesGraphProvider Owner;

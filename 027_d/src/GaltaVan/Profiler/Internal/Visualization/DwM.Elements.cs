@@ -17,17 +17,17 @@ namespace GaltaVan.Profiler.Internal.Visualization {
     /// Wraps one layout edge; label and bend data live in the owner's layout graph, not in this
     /// object.
     /// </summary>
-    internal sealed class Dwe : VisualEdge {
-        private readonly DwM owner;
+    internal sealed class YFilesVisualEdge : VisualEdge {
+        private readonly YFilesVisualGraph owner;
         private readonly Edge edge;
-        private readonly DwZ source;
-        private readonly DwZ target;
+        private readonly YFilesVisualNode source;
+        private readonly YFilesVisualNode target;
         /// <summary>
         /// Once set, the edge counts as routed even if its end nodes lose their locations.
         /// </summary>
         private bool hasPoints;
 
-        internal Dwe( DwM owner, Edge edge, DwZ source, DwZ target, object data )
+        internal YFilesVisualEdge( YFilesVisualGraph owner, Edge edge, YFilesVisualNode source, YFilesVisualNode target, object data )
             : base( data ) {
             this.owner = owner;
             this.edge = edge;
@@ -35,48 +35,48 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             this.target = target;
         }
 
-        public override VisualNode FromNode => UY();
-        public override RectangleD LabelBounds { get => UU(); set => UR( value ); }
-        public override SizeD LabelSize { get => Ub(); set => UD( value ); }
-        public override VisualNode ToNode => Ul();
-        public override bool HasPoints => Uq();
+        public override VisualNode FromNode => GetFromNode();
+        public override RectangleD LabelBounds { get => GetLabelBounds(); set => SetLabelBounds( value ); }
+        public override SizeD LabelSize { get => GetLabelSize(); set => SetLabelSize( value ); }
+        public override VisualNode ToNode => GetToNode();
+        public override bool HasPoints => GetHasPoints();
 
-        private VisualNode UY() {
+        private VisualNode GetFromNode() {
             return source;
         }
 
-        private RectangleD UU() {
-            return YFilesGraphLayout.GetEdgeLabelBounds( edge, owner.k() );
+        private RectangleD GetLabelBounds() {
+            return YFilesGraphLayout.GetEdgeLabelBounds( edge, owner.GetLayoutGraph() );
         }
 
-        private void UR( RectangleD c ) {
+        private void SetLabelBounds( RectangleD c ) {
             // The label is rewritten only on a real change, which avoids rebuilding the label
             // model parameter.
             if( LabelBounds != c ) {
-                owner.h( edge, c );
+                owner.SetEdgeLabelBounds( edge, c );
             }
         }
 
-        private SizeD Ub() {
+        private SizeD GetLabelSize() {
             return LabelBounds.Size;
         }
 
-        private void UD( SizeD c ) {
+        private void SetLabelSize( SizeD c ) {
             // A label is resized only when the size really changes; a zero size removes it in the
             // owner.
             if( LabelSize != c ) {
-                owner.y( edge, c );
+                owner.SetEdgeLabelSize( edge, c );
             }
         }
 
-        private VisualNode Ul() {
+        private VisualNode GetToNode() {
             return target;
         }
 
         /// <summary>
         /// Without set points, an edge is routed only when both ends have a location.
         /// </summary>
-        private bool Uq() {
+        private bool GetHasPoints() {
             if( !hasPoints ) {
                 PointD? location = source.Location;
                 if( location.HasValue ) {
@@ -87,23 +87,23 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             return true;
         }
 
-        internal Edge k() {
+        internal Edge GetLayoutEdge() {
             return edge;
         }
 
         public override PointD[] GetPoints() {
-            return YFilesGraphLayout.GetEdgePoints( edge, owner.k() );
+            return YFilesGraphLayout.GetEdgePoints( edge, owner.GetLayoutGraph() );
         }
 
         /// <summary>
-        /// Setting points marks the edge as routed, so Uq is true afterwards.
+        /// Setting points marks the edge as routed, so GetHasPoints is true afterwards.
         /// </summary>
         public override void SetPoints( PointD[] c ) {
-            YFilesGraphLayout.SetEdgePoints( edge, owner.k(), c );
+            YFilesGraphLayout.SetEdgePoints( edge, owner.GetLayoutGraph(), c );
             hasPoints = true;
         }
 
-        internal void y() {
+        internal void SetHasPoints() {
             hasPoints = true;
         }
     }
@@ -112,14 +112,14 @@ namespace GaltaVan.Profiler.Internal.Visualization {
     /// Wraps a group's layout node; its member lists are filled by the caller and read when
     /// grouping keys are built.
     /// </summary>
-    internal sealed class Dwt : VisualGroup {
+    internal sealed class YFilesVisualGroup : VisualGroup {
         private readonly NodeCollection nodes = new NodeCollection();
         private readonly EdgeCollection edges = new EdgeCollection();
         private bool hasBounds;
         private readonly Node node;
         private readonly INodeLayout layout;
 
-        internal Dwt( Node node, INodeLayout layout, object data )
+        internal YFilesVisualGroup( Node node, INodeLayout layout, object data )
             : base( data ) {
             this.node = node;
             this.layout = layout;
@@ -129,11 +129,11 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// Returns null until bounds are set, because the initial one by one layout size is no real
         /// value.
         /// </summary>
-        public override RectangleD? Bounds { get => UF(); set => bo( value ); }
-        public override ICollection<VisualNode> Nodes => UR();
-        public override ICollection<VisualEdge> Edges => Uo();
+        public override RectangleD? Bounds { get => GetBounds(); set => SetBounds( value ); }
+        public override ICollection<VisualNode> Nodes => GetNodes();
+        public override ICollection<VisualEdge> Edges => GetEdges();
 
-        private RectangleD? UF() {
+        private RectangleD? GetBounds() {
             if( hasBounds ) {
                 return new RectangleD?( new RectangleD( layout.X, layout.Y, layout.Width, layout.Height ) );
             }
@@ -143,7 +143,7 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// <summary>
         /// Passing null only clears the flag and leaves the layout's last values in place.
         /// </summary>
-        private void bo( RectangleD? a ) {
+        private void SetBounds( RectangleD? a ) {
             if( a.HasValue ) {
                 layout.SetLocation( a.Value.X, a.Value.Y );
                 layout.SetSize( a.Value.Width, a.Value.Height );
@@ -154,15 +154,15 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             }
         }
 
-        private IList<VisualNode> UR() {
+        private IList<VisualNode> GetNodes() {
             return nodes;
         }
 
-        private IList<VisualEdge> Uo() {
+        private IList<VisualEdge> GetEdges() {
             return edges;
         }
 
-        internal Node k() {
+        internal Node GetLayoutNode() {
             return node;
         }
 
@@ -185,12 +185,12 @@ namespace GaltaVan.Profiler.Internal.Visualization {
     /// Wraps a displayed node; the location flag tells a set position from the layout's default
     /// origin.
     /// </summary>
-    internal sealed class DwZ : VisualNode {
+    internal sealed class YFilesVisualNode : VisualNode {
         private bool hasLocation;
         private readonly Node node;
         private readonly INodeLayout layout;
 
-        internal DwZ( Node node, INodeLayout layout, bool hasLocation, object data )
+        internal YFilesVisualNode( Node node, INodeLayout layout, bool hasLocation, object data )
             : base( data ) {
             this.node = node;
             this.layout = layout;
@@ -200,24 +200,24 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// <summary>
         /// Always returns the layout values, even while no location has been set.
         /// </summary>
-        public override RectangleD Bounds { get => US(); set => bR( value ); }
-        public override PointD? Location { get => Ua(); set => bD( value ); }
-        public override SizeD Size { get => Ug(); set => bS( value ); }
+        public override RectangleD Bounds { get => GetBounds(); set => SetBounds( value ); }
+        public override PointD? Location { get => GetLocation(); set => SetLocation( value ); }
+        public override SizeD Size { get => GetSize(); set => SetSize( value ); }
 
-        private RectangleD US() {
+        private RectangleD GetBounds() {
             return new RectangleD( layout.X, layout.Y, layout.Width, layout.Height );
         }
 
         /// <summary>
-        /// Setting bounds also fixes the location, so Ua returns it afterwards.
+        /// Setting bounds also fixes the location, so GetLocation returns it afterwards.
         /// </summary>
-        private void bR( RectangleD a ) {
+        private void SetBounds( RectangleD a ) {
             layout.SetLocation( a.X, a.Y );
             layout.SetSize( a.Width, a.Height );
             hasLocation = true;
         }
 
-        private PointD? Ua() {
+        private PointD? GetLocation() {
             if( !hasLocation ) {
                 return default( PointD? );
             }
@@ -227,7 +227,7 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// <summary>
         /// Null clears only the flag; the old coordinates stay in the layout.
         /// </summary>
-        private void bD( PointD? a ) {
+        private void SetLocation( PointD? a ) {
             if( a.HasValue ) {
                 layout.SetLocation( a.Value.X, a.Value.Y );
                 hasLocation = true;
@@ -237,15 +237,15 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             }
         }
 
-        private SizeD Ug() {
+        private SizeD GetSize() {
             return new SizeD( layout.Width, layout.Height );
         }
 
-        private void bS( SizeD a ) {
+        private void SetSize( SizeD a ) {
             layout.SetSize( a.Width, a.Height );
         }
 
-        internal Node NT() {
+        internal Node GetLayoutNode() {
             return node;
         }
 
@@ -253,7 +253,7 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// Marks the current layout position as set, for example after a layout run has placed the
         /// node.
         /// </summary>
-        internal void NN() {
+        internal void SetHasLocation() {
             hasLocation = true;
         }
     }

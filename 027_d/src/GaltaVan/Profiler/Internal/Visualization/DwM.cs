@@ -18,33 +18,31 @@ namespace GaltaVan.Profiler.Internal.Visualization {
     /// Holds one yFiles layout graph with a wrapper per node and group, so that layout results
     /// written to the graph are seen directly through the wrappers.
     /// </summary>
-    internal sealed class DwM : VisualGraph {
+    internal sealed class YFilesVisualGraph : VisualGraph {
         private readonly FreeEdgeLabelLayoutModel labelModel = new FreeEdgeLabelLayoutModel();
         /// <summary>
         /// Keyed by layout node so neighbour lookups and removals map back to the wrapper; group
         /// nodes are kept apart in the groups dictionary.
         /// </summary>
-        private readonly Dictionary<Node, DwZ> nodes = new Dictionary<Node, DwZ>();
-        private readonly Dictionary<Node, Dwt> groups = new Dictionary<Node, Dwt>();
+        private readonly Dictionary<Node, YFilesVisualNode> nodes = new Dictionary<Node, YFilesVisualNode>();
+        private readonly Dictionary<Node, YFilesVisualGroup> groups = new Dictionary<Node, YFilesVisualGroup>();
         private readonly DefaultLayoutGraph graph = new DefaultLayoutGraph();
 
-        internal DwM(object a)
+        internal YFilesVisualGraph(object a)
             : base(a) {
         }
 
-        internal DefaultLayoutGraph k() {
+        internal DefaultLayoutGraph GetLayoutGraph() {
             return this.graph;
         }
 
         /// <summary>
-        /// Every neighbour must have been created through q, since a node with no entry in the
+        /// Every neighbour must have been created through CreateVisualNode, since a node with no entry in the
         /// nodes dictionary throws here.
         /// </summary>
         public override IEnumerable<VisualNode> GetNodeNeighbours( VisualNode a) {
-            VisualNode node = a;
-            foreach (Node neighbor in ((DwZ)node).NT().Neighbors) {
-                VisualNode neighborNode = this.nodes[neighbor];
-                yield return neighborNode;
+            foreach (Node neighbor in ((YFilesVisualNode)a).GetLayoutNode().Neighbors) {
+                yield return this.nodes[neighbor];
             }
         }
 
@@ -52,7 +50,7 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// Sets up grouping data on a copy of the layout graph; parent links are set through the
         /// copied nodes because the copy holds its own node objects.
         /// </summary>
-        internal INodeMap k(CopiedLayoutGraph a) {
+        internal INodeMap SetUpCopiedGrouping(CopiedLayoutGraph a) {
             INodeMap nM_Group = a.CreateNodeMap();
             foreach (Node groupKey in this.groups.Keys) {
                 nM_Group.SetBool(a.GetCopiedNode(groupKey), true);
@@ -65,10 +63,9 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             IEdgeMap edgeMap = a.CreateEdgeMap();
             // The critical edge map is registered but left empty, so no edge is marked critical.
             a.AddDataProvider(IncrementalHierarchicLayouter.CriticalEdgeDpKey, edgeMap);
-            foreach (Dwt groupNode in this.Groups) {
-                foreach (DwZ item in groupNode.Nodes) {
-                    DwZ current2 = item;
-                    nM_Parent.Set(a.GetCopiedNode(current2.NT()), a.GetCopiedNode(groupNode.k()));
+            foreach (YFilesVisualGroup groupNode in this.Groups) {
+                foreach (YFilesVisualNode item in groupNode.Nodes) {
+                    nM_Parent.Set(a.GetCopiedNode(item.GetLayoutNode()), a.GetCopiedNode(groupNode.GetLayoutNode()));
                 }
             }
             return nM_Parent;
@@ -78,16 +75,15 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// Same grouping setup as for a copied graph, but applied straight to the owned graph, so
         /// its nodes need no mapping.
         /// </summary>
-        internal INodeMap Fq( Graph a) {
+        internal INodeMap SetUpGrouping( Graph a) {
             this.graph.AddDataProvider(GroupingKeys.GroupDpKey, new GroupNodeProvider(this));
             this.graph.AddDataProvider(GroupingKeys.NodeIdDpKey, new NodeIdProvider());
             this.graph.AddDataProvider(GroupingKeys.GroupNodeInsetsDpKey, new GroupNodeInsetsProvider());
             INodeMap nodeMap = this.graph.CreateNodeMap();
             this.graph.AddDataProvider(GroupingKeys.ParentNodeIdDpKey, nodeMap);
-            foreach (Dwt groupNode in this.Groups) {
-                foreach (DwZ item in groupNode.Nodes) {
-                    DwZ current = item;
-                    nodeMap.Set(current.NT(), groupNode.k());
+            foreach (YFilesVisualGroup groupNode in this.Groups) {
+                foreach (YFilesVisualNode item in groupNode.Nodes) {
+                    nodeMap.Set(item.GetLayoutNode(), groupNode.GetLayoutNode());
                 }
             }
             return nodeMap;
@@ -97,7 +93,7 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// An empty rectangle removes the edge label; otherwise a single free label is placed at
         /// the given box.
         /// </summary>
-        internal void h(Edge a, RectangleD b) {
+        internal void SetEdgeLabelBounds(Edge a, RectangleD b) {
             if (b.IsEmpty) {
                 this.graph.SetLabelLayout(a, ArrayUtilities<IEdgeLabelLayout>.Empty);
             }
@@ -125,7 +121,7 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// A zero width or height removes the label, so a later size change builds a fresh label at
         /// the model's default position.
         /// </summary>
-        internal void y(Edge a, SizeD b) {
+        internal void SetEdgeLabelSize(Edge a, SizeD b) {
             if (b.Width == 0.0 || b.Height == 0.0 || b.IsEmpty) {
                 this.graph.SetLabelLayout(a, ArrayUtilities<IEdgeLabelLayout>.Empty);
                 return;
@@ -160,9 +156,7 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// places it.
         /// </summary>
         protected override VisualEdge CreateVisualEdge(VisualNode a, VisualNode b, object c, SizeD e) {
-            VisualNode dwu = a;
-            VisualNode dwu2 = b;
-            Edge edge = this.graph.CreateEdge(((DwZ)dwu).NT(), ((DwZ)dwu2).NT());
+            Edge edge = this.graph.CreateEdge(((YFilesVisualNode)a).GetLayoutNode(), ((YFilesVisualNode)b).GetLayoutNode());
             if (e != SizeD.Empty) {
                 EdgeLabelLayoutImpl edgeLabelLayoutImpl = new EdgeLabelLayoutImpl {
                     Box = new YRectangle(0.0, 0.0, e.Width, e.Height),
@@ -177,19 +171,19 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             else {
                 this.graph.SetLabelLayout(edge, ArrayUtilities<IEdgeLabelLayout>.Empty);
             }
-            return new Dwe(this, edge, (DwZ)a, (DwZ)b, c);
+            return new YFilesVisualEdge(this, edge, (YFilesVisualNode)a, (YFilesVisualNode)b, c);
         }
 
         /// <summary>
-        /// Group nodes start at one by one; their real bounds come from the layout or from Dwt.bo.
+        /// Group nodes start at one by one; their real bounds come from the layout or from SetBounds of the group.
         /// </summary>
         protected override  VisualGroup CreateVisualGroup(object a) {
             Node node = this.graph.CreateNode();
             INodeLayout nodeLayout = this.graph.GetNodeLayout(node);
             nodeLayout.SetSize(1.0, 1.0);
-            Dwt dwt = new Dwt(node, nodeLayout, a);
-            this.groups.Add(node, dwt);
-            return dwt;
+            YFilesVisualGroup visualGroup = new YFilesVisualGroup(node, nodeLayout, a);
+            this.groups.Add(node, visualGroup);
+            return visualGroup;
         }
 
         protected override VisualNode CreateVisualNode(object a, PointD? b, SizeD c) {
@@ -199,9 +193,9 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             if (b.HasValue) {
                 nodeLayout.SetLocation(b.Value.X, b.Value.Y);
             }
-            DwZ dwZ = new DwZ(node, nodeLayout, b.HasValue, a);
-            this.nodes.Add(node, dwZ);
-            return dwZ;
+            YFilesVisualNode visualNode = new YFilesVisualNode(node, nodeLayout, b.HasValue, a);
+            this.nodes.Add(node, visualNode);
+            return visualNode;
         }
 
         /// <summary>
@@ -209,40 +203,40 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// removed only while still present.
         /// </summary>
         protected override void DestroyVisualEdge(VisualEdge a) {
-            Dwe dwe = (Dwe)a;
-            if (this.graph.Contains(dwe.k())) {
-                this.graph.RemoveEdge(dwe.k());
+            YFilesVisualEdge visualEdge = (YFilesVisualEdge)a;
+            if (this.graph.Contains(visualEdge.GetLayoutEdge())) {
+                this.graph.RemoveEdge(visualEdge.GetLayoutEdge());
             }
         }
 
         protected override void DestroyVisualGroup( VisualGroup a) {
-            Dwt dwt = (Dwt)a;
+            YFilesVisualGroup visualGroup = (YFilesVisualGroup)a;
             // Removing from the dictionary first means a group removed twice leaves the graph
             // alone on the second call.
-            if (this.groups.Remove(dwt.k())) {
-                this.graph.RemoveNode(dwt.k());
+            if (this.groups.Remove(visualGroup.GetLayoutNode())) {
+                this.graph.RemoveNode(visualGroup.GetLayoutNode());
             }
         }
 
         protected override void DestroyVisualNode( VisualNode a) {
-            DwZ dwZ = (DwZ)a;
+            YFilesVisualNode visualNode = (YFilesVisualNode)a;
             // A hidden node is unhidden first so that it can be removed from the graph.
-            this.nodes.Remove(dwZ.NT());
-            this.graph.Unhide(dwZ.NT());
-            this.graph.RemoveNode(dwZ.NT());
+            this.nodes.Remove(visualNode.GetLayoutNode());
+            this.graph.Unhide(visualNode.GetLayoutNode());
+            this.graph.RemoveNode(visualNode.GetLayoutNode());
         }
 
         /// <summary>
         /// Hiding keeps the edge and its layout for later unhiding, unlike removal.
         /// </summary>
         protected override void HideVisualEdge( VisualEdge a) {
-            Dwe dwe = (Dwe)a;
-            this.graph.Hide(dwe.k());
+            YFilesVisualEdge visualEdge = (YFilesVisualEdge)a;
+            this.graph.Hide(visualEdge.GetLayoutEdge());
         }
 
         protected override void HideVisualNode( VisualNode a) {
-            DwZ dwZ = (DwZ)a;
-            this.graph.Hide(dwZ.NT());
+            YFilesVisualNode visualNode = (YFilesVisualNode)a;
+            this.graph.Hide(visualNode.GetLayoutNode());
         }
 
         /// <summary>
@@ -272,9 +266,9 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         }
 
         private sealed class GroupNodeProvider : IDataProvider {
-            private readonly DwM owner;
+            private readonly YFilesVisualGraph owner;
 
-            internal GroupNodeProvider(DwM owner) {
+            internal GroupNodeProvider(YFilesVisualGraph owner) {
                 this.owner = owner;
             }
 
