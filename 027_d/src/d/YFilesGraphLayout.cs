@@ -3,23 +3,23 @@ using GaltaVan.Profiler.Internal.Visualization;
 
 namespace d {
     internal sealed class YFilesGraphLayout : VisualGraphLayout {
-        private readonly yWorks.yFiles.Layout.IGraphLayout C;
+        private readonly yWorks.yFiles.Layout.IGraphLayout graphLayout;
 
         internal YFilesGraphLayout(yWorks.yFiles.Layout.IGraphLayout graphLayout) {
-            C = graphLayout;
+            this.graphLayout = graphLayout;
         }
 
-        public override GaltaVan.UI.RectangleD Bounds => UI();
+        public override GaltaVan.UI.RectangleD Bounds => GetBounds();
 
-        private GaltaVan.UI.RectangleD UI()
+        private GaltaVan.UI.RectangleD GetBounds()
         {
-            yWorks.yFiles.Util.Geom.Rectangle yd = C.GetBoundingBox();
+            yWorks.yFiles.Util.Geom.Rectangle yd = graphLayout.GetBoundingBox();
             return new GaltaVan.UI.RectangleD(yd.X, yd.Y, yd.Width, yd.Height);
         }
 
         public override void ApplyLayout(VisualGraph graph)
         {
-            // Only graphs produced alongside this layout expose the yFiles graph through k(); any
+            // Only graphs produced alongside this layout expose the yFiles graph through GetLayoutGraph(); any
             // other implementation is rejected.
             YFilesVisualGraph visualGraph = graph as YFilesVisualGraph;
             if(visualGraph == null)
@@ -28,7 +28,7 @@ namespace d {
             }
             // Copies the computed coordinates into the layout graph before the visual nodes and
             // edges refresh, so they read the new positions.
-            yWorks.yFiles.Layout.LayoutTool.ApplyGraphLayout((yWorks.yFiles.Layout.LayoutGraph)visualGraph.GetLayoutGraph(), C);
+            yWorks.yFiles.Layout.LayoutTool.ApplyGraphLayout((yWorks.yFiles.Layout.LayoutGraph)visualGraph.GetLayoutGraph(), graphLayout);
             foreach(YFilesVisualNode node in visualGraph.Nodes)
             {
                 // Nodes are refreshed before edges, since edge paths are computed relative to node
@@ -48,7 +48,7 @@ namespace d {
             // layout holds no geometry for it.
             if(visualEdge != null && visualEdge.GetLayoutEdge().Graph != null)
             {
-                return GetEdgePoints(visualEdge.GetLayoutEdge(), this.C);
+                return GetEdgePoints(visualEdge.GetLayoutEdge(), this.graphLayout);
             }
             return null;
         }
@@ -58,7 +58,7 @@ namespace d {
             YFilesVisualGroup visualItem = item as YFilesVisualGroup;
             if(visualItem != null && visualItem.GetLayoutNode().Graph != null)
             {
-                yWorks.yFiles.Layout.INodeLayout nodeLayout = this.C.GetNodeLayout(visualItem.GetLayoutNode());
+                yWorks.yFiles.Layout.INodeLayout nodeLayout = this.graphLayout.GetNodeLayout(visualItem.GetLayoutNode());
                 if(nodeLayout != null)
                 {
                     return new System.Nullable<GaltaVan.UI.RectangleD>(GetNodeBounds(nodeLayout));
@@ -74,7 +74,7 @@ namespace d {
             YFilesVisualEdge visualEdge = edge as YFilesVisualEdge;
             if(visualEdge != null && visualEdge.GetLayoutEdge().Graph != null)
             {
-                return new System.Nullable<GaltaVan.UI.RectangleD>(GetEdgeLabelBounds(visualEdge.GetLayoutEdge(), this.C));
+                return new System.Nullable<GaltaVan.UI.RectangleD>(GetEdgeLabelBounds(visualEdge.GetLayoutEdge(), this.graphLayout));
             }
             return default(System.Nullable<GaltaVan.UI.RectangleD>);
         }
@@ -84,7 +84,7 @@ namespace d {
             YFilesVisualNode visualNode = node as YFilesVisualNode;
             if(visualNode != null && visualNode.GetLayoutNode().Graph != null)
             {
-                yWorks.yFiles.Layout.INodeLayout nodeLayout = this.C.GetNodeLayout(visualNode.GetLayoutNode());
+                yWorks.yFiles.Layout.INodeLayout nodeLayout = this.graphLayout.GetNodeLayout(visualNode.GetLayoutNode());
                 if(nodeLayout != null)
                 {
                     return new System.Nullable<GaltaVan.UI.RectangleD>(GetNodeBounds(nodeLayout));
@@ -98,7 +98,7 @@ namespace d {
             YFilesVisualNode visualNode = node as YFilesVisualNode;
             if(visualNode != null && visualNode.GetLayoutNode().Graph != null)
             {
-                yWorks.yFiles.Layout.INodeLayout nodeLayout = this.C.GetNodeLayout(visualNode.GetLayoutNode());
+                yWorks.yFiles.Layout.INodeLayout nodeLayout = this.graphLayout.GetNodeLayout(visualNode.GetLayoutNode());
                 if(nodeLayout != null)
                 {
                     // Location is the top-left corner, which matches what GetNodeBounds reports,

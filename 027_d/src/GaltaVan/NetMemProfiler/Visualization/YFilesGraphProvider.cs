@@ -21,25 +21,25 @@ namespace GaltaVan.NetMemProfiler.Visualization {
         }
 
         VisualGraph IVisualGraphProvider.CreateVisualGraph(object data) {
-            return Uv(data);
+            return CreateVisualGraph(data);
         }
 
         public System.Threading.Tasks.Task<VisualGraphLayout> PerformLayoutAsync(VisualGraph visualGraph, NodeLayer[] nodeLayers, VisualNode stableNode, ICollection<GraphNodeId[]> nodeOrders, bool[] fixedLayers, OpInfoToken opInfo) {
             // An error or cancellation of the layout operation is rethrown by the returned task.
-            return Y(visualGraph, nodeLayers, stableNode, nodeOrders, fixedLayers).GetResultAsync().ContinueWith(t => t.Result.HasResult ? t.Result.Result : throw t.Result.Error, System.Threading.Tasks.TaskContinuationOptions.ExecuteSynchronously);
+            return BeginLayout(visualGraph, nodeLayers, stableNode, nodeOrders, fixedLayers).GetResultAsync().ContinueWith(t => t.Result.HasResult ? t.Result.Result : throw t.Result.Error, System.Threading.Tasks.TaskContinuationOptions.ExecuteSynchronously);
         }
 
         public System.Threading.Tasks.Task<VisualGraphLayout> PerformIncrementalLayoutAsync(VisualGraph visualGraph, NodeLayer[] nodeLayers, VisualNode stableNode, VisualGraphChanges graphChanges, OpInfoToken opInfo) {
-            return System.Threading.Tasks.Task.FromResult(q(visualGraph, nodeLayers, stableNode, graphChanges));
+            return System.Threading.Tasks.Task.FromResult(PerformIncrementalLayout(visualGraph, nodeLayers, stableNode, graphChanges));
         }
 
-        public VisualGraph Uv(object source) {
+        public VisualGraph CreateVisualGraph(object source) {
             return new YFilesVisualGraph(source);
         }
 
-        public VisualGraphLayout q(VisualGraph visualGraph, NodeLayer[] layers, VisualNode anchorNode, VisualGraphChanges changes) {
+        public VisualGraphLayout PerformIncrementalLayout(VisualGraph visualGraph, NodeLayer[] layers, VisualNode anchorNode, VisualGraphChanges changes) {
             if (!(visualGraph is YFilesVisualGraph)) {
-                // Only graphs created by Uv are accepted, because the layout works on the yFiles
+                // Only graphs created by CreateVisualGraph are accepted, because the layout works on the yFiles
                 // graph that YFilesVisualGraph wraps.
                 throw new ArgumentException("The VisualGraph must be created using YFilesGraphProvider");
             }
@@ -111,7 +111,7 @@ namespace GaltaVan.NetMemProfiler.Visualization {
         /// This always lays out from scratch on a copy of the graph, on the calling thread. The
         /// state is released only after the result has been built from it.
         /// </summary>
-        public VisualGraphLayout a(VisualGraph visualGraph, NodeLayer[] layers, VisualNode anchorNode, bool[] constrainSequence) {
+        public VisualGraphLayout PerformLayout(VisualGraph visualGraph, NodeLayer[] layers, VisualNode anchorNode, bool[] constrainSequence) {
             if (!(visualGraph is YFilesVisualGraph)) {
                 throw new ArgumentException("The VisualGraph must be created using YFilesGraphProvider");
             }
@@ -125,11 +125,11 @@ namespace GaltaVan.NetMemProfiler.Visualization {
         }
 
         /// <summary>
-        /// This is the same as a, but the layout runs on a background worker. The returned
+        /// This is the same as PerformLayout, but the layout runs on a background worker. The returned
         /// operation reports progress and can be cancelled. The state is released in
         /// OnLayoutCompleted.
         /// </summary>
-        public AsyncOp<VisualGraphLayout> Y(VisualGraph visualGraph, NodeLayer[] layers, VisualNode anchorNode, ICollection<GraphNodeId[]> nodeOrder, bool[] constrainSequence) {
+        public AsyncOp<VisualGraphLayout> BeginLayout(VisualGraph visualGraph, NodeLayer[] layers, VisualNode anchorNode, ICollection<GraphNodeId[]> nodeOrder, bool[] constrainSequence) {
             LayoutOperation operation = new LayoutOperation();
             operation.Owner = this;
             if (!(visualGraph is YFilesVisualGraph)) {
