@@ -5,15 +5,15 @@ namespace d
     /// <summary>
     /// Represents the visual properties of a shape.
     /// </summary>
-    public class DHZ : DHl
+    public class ShapeProperties : CanvasAppearance
     {
 
         private DvY? type;
-        private DHN lineProps;
-        private DHq fillProps;
-        private DHq borderFillProps;
+        private LineProperties lineProps;
+        private FillProperties fillProps;
+        private FillProperties borderFillProps;
 
-        private DHs textProps;
+        private TextProperties textProps;
 
         /// <summary>
         /// Padding and radius default to 0 and, unlike the other members, have no "not set" null
@@ -25,26 +25,26 @@ namespace d
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
-        public DHZ()
+        public ShapeProperties()
         {
         }
 
         /// <summary>
         /// Initializes a new instance of the class from existing properties.
         /// </summary>
-        public DHZ(DHZ properties)
+        public ShapeProperties(ShapeProperties properties)
         {
             if (properties != null)
             {
                 this.type = properties.type;
                 // Nested properties are copied, so freezing either the clone or the source does
                 // not affect the other.
-                this.lineProps = properties.lineProps != null ? (DHN)properties.lineProps.Clone() : null;
-                this.fillProps = properties.fillProps != null ? (DHq)properties.fillProps.Clone() : null;
-                this.textProps = properties.textProps != null ? (DHs)properties.textProps.Clone() : null;
+                this.lineProps = properties.lineProps != null ? (LineProperties)properties.lineProps.Clone() : null;
+                this.fillProps = properties.fillProps != null ? (FillProperties)properties.fillProps.Clone() : null;
+                this.textProps = properties.textProps != null ? (TextProperties)properties.textProps.Clone() : null;
                 this.radius = properties.radius;
                 this.padding = properties.padding;
-                this.borderFillProps = properties.borderFillProps != null ? (DHq)properties.borderFillProps.Clone() : null;
+                this.borderFillProps = properties.borderFillProps != null ? (FillProperties)properties.borderFillProps.Clone() : null;
 
             }
         }
@@ -55,10 +55,10 @@ namespace d
         /// Clones the instance.
         /// </summary>
         /// <returns></returns>
-        public override DHl Clone()
+        public override CanvasAppearance Clone()
         {
             // The clone starts unfrozen, with its own copies of the nested properties.
-            return new DHZ(this);
+            return new ShapeProperties(this);
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace d
         /// <summary>
         /// Gets or sets the line properties.
         /// </summary>
-        public DHN LineProps
+        public LineProperties LineProps
         {
             get { return this.lineProps; }
             set
@@ -107,7 +107,7 @@ namespace d
         /// <summary>
         /// Gets or sets the fill properties.
         /// </summary>
-        public DHq FillProps
+        public FillProperties FillProps
         {
             get { return this.fillProps; }
             set
@@ -120,7 +120,7 @@ namespace d
         /// <summary>
         /// Gets or sets the border fill properties.
         /// </summary>
-        public DHq BorderFillProps
+        public FillProperties BorderFillProps
         {
             get { return this.borderFillProps; }
             set
@@ -132,7 +132,7 @@ namespace d
         /// <summary>
         /// Gets or sets the text properties.
         /// </summary>
-        public DHs TextProps
+        public TextProperties TextProps
         {
             get { return this.textProps; }
             set

@@ -6,13 +6,13 @@ namespace d
     /// Represents the properties of a path object.
     /// </summary>
     /// <remarks>
-    /// Instances of <see cref="DHi" /> can be frozen to prevent modification.
+    /// Instances of <see cref="PathProperties" /> can be frozen to prevent modification.
     /// </remarks>
-    public class DHi : DHl
+    public class PathProperties : CanvasAppearance
     {
 
-        private DHq fillProps;
-        private DHN pathProps;
+        private FillProperties fillProps;
+        private LineProperties pathProps;
         private Dvf? arrowType;
         private double? arrowLength;
         private double? arrowWidth;
@@ -22,15 +22,15 @@ namespace d
         /// Initializes a new instance of the class.
         /// </summary>
         /// <param name="properties">The properties.</param>
-        public DHi(DHi properties)
+        public PathProperties(PathProperties properties)
         {
             if (properties != null)
             {
                 this.arrowType = properties.arrowType;
                 // Fill and line properties are deep-copied through their own copy constructors, so
                 // the clone does not share them with the source.
-                this.fillProps = properties.fillProps != null ? new DHq(properties.fillProps) : null;
-                this.pathProps = properties.pathProps != null ? new DHN(properties.pathProps) : null;
+                this.fillProps = properties.fillProps != null ? new FillProperties(properties.fillProps) : null;
+                this.pathProps = properties.pathProps != null ? new LineProperties(properties.pathProps) : null;
                 this.arrowLength = properties.arrowLength;
                 this.arrowWidth = properties.arrowWidth;
             }
@@ -39,7 +39,7 @@ namespace d
         /// Initializes a new instance of the class.
         /// </summary>
         /// <param name="arrowType">Type of the arrow.</param>
-        public DHi(Dvf? arrowType)
+        public PathProperties(Dvf? arrowType)
         {
             // This assignment behaves the same as assigning arrowType directly.
             this.arrowType = !arrowType.HasValue ? null : arrowType;
@@ -52,7 +52,7 @@ namespace d
         /// <param name="lineProps">The line props.</param>
         /// <param name="arrowLength">The arrow length.</param>
         /// <param name="arrowWidth">The arrow width.</param>
-        public DHi(Dvf? arrowType, DHq fillProps, DHN lineProps,
+        public PathProperties(Dvf? arrowType, FillProperties fillProps, LineProperties lineProps,
             double? arrowLength, double? arrowWidth)
         {
             this.arrowType = !arrowType.HasValue ? null : arrowType;
@@ -64,7 +64,7 @@ namespace d
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
-        public DHi()
+        public PathProperties()
         {
         }
 
@@ -74,10 +74,10 @@ namespace d
         /// Clones the instance.
         /// </summary>
         /// <returns></returns>
-        public override DHl Clone()
+        public override CanvasAppearance Clone()
         {
             // The clone starts unfrozen and holds its own copies of the fill and line properties.
-            return new DHi(this);
+            return new PathProperties(this);
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace d
         /// Gets or sets the fill props.
         /// </summary>
         /// <value>The fill props.</value>
-        public DHq FillProps
+        public FillProperties FillProps
         {
             get { return this.fillProps; }
             set
@@ -124,7 +124,7 @@ namespace d
         /// Gets or sets the line props.
         /// </summary>
         /// <value>The line props.</value>
-        public DHN LineProps
+        public LineProperties LineProps
         {
             get { return this.pathProps; }
             set

@@ -5,14 +5,14 @@ namespace d
     /// <summary>
     /// Represents a base clas for definning a set of visual properties
     /// </summary>
-    public abstract class DHl : ICloneable
+    public abstract class CanvasAppearance : ICloneable
     {
         private bool isFrozen;
         /// <summary>
         /// Clones
         /// </summary>
         /// <returns>A simple Clone</returns>
-        public abstract DHl Clone();
+        public abstract CanvasAppearance Clone();
        
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace d
         /// <see cref="IsFrozen"/> property to <see langword="true"/>.
         /// </summary>
         /// <returns></returns>
-        public DHl Freeze()
+        public CanvasAppearance Freeze()
         {
             // Freezing is one-way and idempotent. FreezeInternal runs only on the first call, so
             // subclasses can freeze nested properties without repeating the work.

@@ -6,7 +6,7 @@ namespace d
     /// <summary>
     /// Represents the visual properties used for drawing text.
     /// </summary>
-    public class DHs : DHl
+    public class TextProperties : CanvasAppearance
     {
 
         private string fontName;
@@ -23,7 +23,7 @@ namespace d
         /// <param name="fontSize">Size of the font.</param>
         /// <param name="fontStyle">The font style.</param>
         /// <param name="fontColor">Color of the font.</param>
-        public DHs(string fontName, float? fontSize, FontStyle? fontStyle, Color? fontColor)
+        public TextProperties(string fontName, float? fontSize, FontStyle? fontStyle, Color? fontColor)
         {
             this.fontName = fontName;
             this.fontSize = fontSize;
@@ -34,7 +34,7 @@ namespace d
         /// Initializes a new instance of the class.
         /// </summary>
         /// <param name="properties">The properties.</param>
-        public DHs(DHs properties)
+        public TextProperties(TextProperties properties)
         {
             // Copying from null leaves every field null, meaning no font settings are set.
             if (properties != null)
@@ -49,7 +49,7 @@ namespace d
         /// Initializes a new instance of the class.
         /// </summary>
         /// <param name="color">The color.</param>
-        public DHs(Color? color)
+        public TextProperties(Color? color)
         {
             // Only the color is set; name, size and style stay null.
             this.fontColor = color;
@@ -123,11 +123,11 @@ namespace d
         /// Clones this instance.
         /// </summary>
         /// <returns></returns>
-        public override DHl Clone()
+        public override CanvasAppearance Clone()
         {
             // The copy does not carry the frozen flag, so a clone of a frozen instance can be
             // modified.
-            return new DHs(this);
+            return new TextProperties(this);
         }
 
         #endregion

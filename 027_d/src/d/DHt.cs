@@ -5,29 +5,29 @@ namespace d
     /// <summary>
     /// Represents line and fill properties.
     /// </summary>
-    public class DHt: DHl
+    public class LineAndFillProperties: CanvasAppearance
     {
-        private DHN lineProps;
-        private DHq fillProps;
+        private LineProperties lineProps;
+        private FillProperties fillProps;
 
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
-        public DHt()
+        public LineAndFillProperties()
         {
         }
 
         /// <summary>
         /// Initializes a new instance of the class from existing properties.
         /// </summary>
-        public DHt(DHt props)
+        public LineAndFillProperties(LineAndFillProperties props)
         {
             if (props != null)
             {
                 // The line and fill properties are copied, so freezing either the clone or the
                 // source does not affect the other.
-                this.lineProps = props.lineProps != null ? (DHN)props.lineProps.Clone() : null;
-                this.fillProps = props.fillProps != null ? (DHq)props.fillProps.Clone() : null;
+                this.lineProps = props.lineProps != null ? (LineProperties)props.lineProps.Clone() : null;
+                this.fillProps = props.fillProps != null ? (FillProperties)props.fillProps.Clone() : null;
             }
         }
 
@@ -37,10 +37,10 @@ namespace d
         /// Clones the instance.
         /// </summary>
         /// <returns></returns>
-        public override DHl Clone()
+        public override CanvasAppearance Clone()
         {
             // The clone starts unfrozen, with its own copies of the line and fill properties.
-            return new DHt(this);
+            return new LineAndFillProperties(this);
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace d
         /// <summary>
         /// Gets or sets the line properties.
         /// </summary>
-        public DHN LineProps
+        public LineProperties LineProps
         {
             get { return this.lineProps; }
             set
@@ -73,7 +73,7 @@ namespace d
         /// <summary>
         /// Gets or sets the fill properties.
         /// </summary>
-        public DHq FillProps
+        public FillProperties FillProps
         {
             get { return this.fillProps; }
             set

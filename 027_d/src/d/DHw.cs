@@ -28,7 +28,7 @@ namespace d
         /// Raises the <see cref="CanvasBoundsChanged"/> event.
         /// </summary>
         /// <param name="e"></param>
-        protected virtual void pw(EventArgs e)
+        protected virtual void OnCanvasBoundsChanged(EventArgs e)
         {
             // The handler is read twice, so a handler removed on another thread between the check
             // and the call can cause a NullReferenceException.
@@ -42,7 +42,7 @@ namespace d
         /// Raises the <see cref="CanvasTransformChanged"/> event.
         /// </summary>
         /// <param name="e"></param>
-        protected virtual void pj(EventArgs e)
+        protected virtual void OnCanvasTransformChanged(EventArgs e)
         {
             // This uses the same check-then-invoke pattern as the bounds event.
             if (CanvasTransformChanged != null)

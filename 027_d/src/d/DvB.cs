@@ -84,10 +84,10 @@ namespace d {
 		private int topLeftIndex;
 		private Dvq interactiveLayer;
 		private DHf container;
-		private DHN extendedBorderBrush;
-		private DHN borderBrush;
-		private DHq outlinePen;
-		private DHs labelFont;
+		private LineProperties extendedBorderBrush;
+		private LineProperties borderBrush;
+		private FillProperties outlinePen;
+		private TextProperties labelFont;
 		private HorizontalAlignment horizontalAlignment = HorizontalAlignment.Center;
 		private Dvl[] features = ArrayUtilities<Dvl>.Empty;
 		private SizeD gridSize = new SizeD( 30, 30 );
@@ -103,7 +103,7 @@ namespace d {
 
 		protected DvB( DHf container, DHw animationController )
 		{
-			Dvv.h( container, "container" );
+			Dvv.CheckNotNull( container, "container" );
 			this.container = container;
 			this.animationController = animationController;
 		}
@@ -152,21 +152,21 @@ namespace d {
 
 		public abstract RectangleD FromLayout( RectangleD rect );
 
-		protected abstract Dve CreateAreaObject( DHi style, DHN brush, int startIndex, int endIndex, DvO animation );
+		protected abstract Dve CreateAreaObject( PathProperties style, LineProperties brush, int startIndex, int endIndex, DvO animation );
 
 		protected abstract Dvg CreateCurveObject( DHj style, int[] indexes, DvO animation );
 
-		protected abstract DvZ CreateTextObject( string text, DHs font, int index, PointD alignment, DvO animation );
+		protected abstract DvZ CreateTextObject( string text, TextProperties font, int index, PointD alignment, DvO animation );
 
 		protected abstract DHP CreateImageObject( DHr bitmap, int index, PointD alignment, DvO animation );
 
-		protected abstract DvM CreatePolylineObject( DHq pen, int[] indexes, DvO animation );
+		protected abstract DvM CreatePolylineObject( FillProperties pen, int[] indexes, DvO animation );
 
-		protected abstract DHD CreateShapeObject( DvY shape, DHq pen, DHN brush, SizeD size, int index, DvO animation );
+		protected abstract DHD CreateShapeObject( DvY shape, FillProperties pen, LineProperties brush, SizeD size, int index, DvO animation );
 
-		protected abstract DHD CreateShapeObject( DvY shape, DHq pen, DHN brush, int startIndex, int endIndex, DvO animation );
+		protected abstract DHD CreateShapeObject( DvY shape, FillProperties pen, LineProperties brush, int startIndex, int endIndex, DvO animation );
 
-		protected abstract Dvt CreateLabelObject( string text, DHs font, int index, PointD alignment, DvO animation );
+		protected abstract Dvt CreateLabelObject( string text, TextProperties font, int index, PointD alignment, DvO animation );
 
 		protected abstract DHw CreateAnimationController();
 
@@ -282,49 +282,49 @@ namespace d {
 		/// <summary>
 		/// Alpha 64 of 255 gives roughly a quarter-opaque tint of the font color.
 		/// </summary>
-		public DHN ExtendedBorderBrush
+		public LineProperties ExtendedBorderBrush
 		{
 			get
 			{
 				if( extendedBorderBrush == null )
 				{
 					Color color = DefaultFontColor;
-					extendedBorderBrush = new DHN( Color.FromArgb( 64, color.R, color.G, color.B ) );
+					extendedBorderBrush = new LineProperties( Color.FromArgb( 64, color.R, color.G, color.B ) );
 				}
 				return extendedBorderBrush;
 			}
 		}
 
-		public DHN BorderBrush
+		public LineProperties BorderBrush
 		{
 			get
 			{
 				if( borderBrush == null )
-					borderBrush = new DHN( DefaultBorderColor );
+					borderBrush = new LineProperties( DefaultBorderColor );
 				return borderBrush;
 			}
 		}
 
-		public DHq OutlinePen
+		public FillProperties OutlinePen
 		{
 			get
 			{
 				if( outlinePen == null )
-					outlinePen = new DHq()
+					outlinePen = new FillProperties()
 					 {
-						 Y = DefaultOutlineColor,
-						 U = 1.0
+						 FillColor = DefaultOutlineColor,
+						 FillScale = 1.0
 					 };
 				return outlinePen;
 			}
 		}
 
-		public DHs LabelFont
+		public TextProperties LabelFont
 		{
 			get
 			{
 				if( labelFont == null )
-					labelFont = new DHs( DefaultFontName, DefaultFontSizeInPoints, DefaultFontStyle, DefaultFontColor );
+					labelFont = new TextProperties( DefaultFontName, DefaultFontSizeInPoints, DefaultFontStyle, DefaultFontColor );
 				return labelFont;
 			}
 		}
@@ -491,13 +491,13 @@ namespace d {
 		/// <param name="a">The brush to take if value specified.</param>
 		/// <param name="b">The brush to default to.</param>
 		/// <returns>The combined brush.</returns>
-		public static DHN OverrideLayout( DHN a, DHN b )
+		public static LineProperties OverrideLayout( LineProperties a, LineProperties b )
 		{
 			if( a == null )
 				return b;
 
-			if( a.H == null && a.b == null )
-				return new DHN( b.H, b.b );
+			if( a.LineColor1 == null && a.LineColor2 == null )
+				return new LineProperties( b.LineColor1, b.LineColor2 );
 			return a;
 		}
 
@@ -507,19 +507,19 @@ namespace d {
 		/// <param name="a">The pen to take if value specified.</param>
 		/// <param name="b">The pen to default to.</param>
 		/// <returns>The combined pen.</returns>
-		public static DHq OverrideLayout( DHq a, DHq b )
+		public static FillProperties OverrideLayout( FillProperties a, FillProperties b )
 		{
 			if( a == null )
 				return b;
 
 			// When any part is missing, a new pen is built from both inputs, so neither input is
 			// modified.
-			if( a.Y == null || a.U == null )
+			if( a.FillColor == null || a.FillScale == null )
 			{
-				var newPen = new DHq();
+				var newPen = new FillProperties();
 
-				newPen.Y = a.Y ?? b.Y;
-				newPen.U = a.U ?? b.U;
+				newPen.FillColor = a.FillColor ?? b.FillColor;
+				newPen.FillScale = a.FillScale ?? b.FillScale;
 
 				return newPen;
 			}
@@ -533,14 +533,14 @@ namespace d {
 		/// <param name="a">The font to take if value specified.</param>
 		/// <param name="b">The font to default to.</param>
 		/// <returns>The combined font.</returns>
-		public static DHs OverrideLayout( DHs a, DHs b )
+		public static TextProperties OverrideLayout( TextProperties a, TextProperties b )
 		{
 			if( a == null )
 				return b;
 
 			// The same merge applies to fonts: missing members come from b, and a stays unchanged.
 			if( a.FontColor == null || a.FontName == null || a.FontStyle == null || a.FontSize == null )
-				return new DHs( a.FontName ?? b.FontName, a.FontSize ?? b.FontSize, a.FontStyle ?? b.FontStyle, a.FontColor ?? b.FontColor );
+				return new TextProperties( a.FontName ?? b.FontName, a.FontSize ?? b.FontSize, a.FontStyle ?? b.FontStyle, a.FontColor ?? b.FontColor );
 
 			return a;
 		}
@@ -681,14 +681,14 @@ namespace d {
 			return index;
 		}
 
-		public Dve AddArea( Dvi drawMode, DHi style, DHN brush, int startIndex, int endIndex, DvO animation )
+		public Dve AddArea( Dvi drawMode, PathProperties style, LineProperties brush, int startIndex, int endIndex, DvO animation )
 		{
 			Dve areaObject = CreateAreaObject( style, brush, startIndex, endIndex, animation );
 			GetDrawObjects( drawMode ).Add( areaObject );
 			return areaObject;
 		}
 
-		public Dve AddArea( Dvi drawMode, DHi style, DHN brush, int startIndex, int endIndex )
+		public Dve AddArea( Dvi drawMode, PathProperties style, LineProperties brush, int startIndex, int endIndex )
 		{
 			return AddArea( drawMode, style, brush, startIndex, endIndex, DvO.d );
 		}
@@ -705,14 +705,14 @@ namespace d {
 			return AddCurve( drawMode, style, indexes, DvO.d );
 		}
 
-		public DvZ AddText( Dvi drawMode, string text, DHs font, int index, PointD alignment, DvO animation )
+		public DvZ AddText( Dvi drawMode, string text, TextProperties font, int index, PointD alignment, DvO animation )
 		{
 			DvZ textObject = CreateTextObject( text, font, index, alignment, animation );
 			GetDrawObjects( drawMode ).Add( textObject );
 			return textObject;
 		}
 
-		public DvZ AddText( Dvi drawMode, string text, DHs font, int index, PointD alignment )
+		public DvZ AddText( Dvi drawMode, string text, TextProperties font, int index, PointD alignment )
 		{
 			return AddText( drawMode, text, font, index, alignment, DvO.d );
 		}
@@ -729,14 +729,14 @@ namespace d {
 			return AddImage( drawMode, bitmap, index, alignment, DvO.d );
 		}
 
-		public DvM AddPolyline( Dvi drawMode, DHq pen, int[] indexes, DvO animation )
+		public DvM AddPolyline( Dvi drawMode, FillProperties pen, int[] indexes, DvO animation )
 		{
 			DvM polylineObject = CreatePolylineObject( pen, indexes, animation );
 			GetDrawObjects( drawMode ).Add( polylineObject );
 			return polylineObject;
 		}
 
-		public DvM AddPolyline( Dvi drawMode, DHq pen, int[] indexes )
+		public DvM AddPolyline( Dvi drawMode, FillProperties pen, int[] indexes )
 		{
 			return AddPolyline( drawMode, pen, indexes, DvO.d );
 		}
@@ -744,7 +744,7 @@ namespace d {
 		/// <summary>
 		/// Shapes with animation mode N are excluded from both bounds.
 		/// </summary>
-		public DHD AddShape( Dvi drawMode, DvY shape, DHq pen, DHN brush, SizeD size, int index, DvO animation )
+		public DHD AddShape( Dvi drawMode, DvY shape, FillProperties pen, LineProperties brush, SizeD size, int index, DvO animation )
 		{
 			DHD shapeObject = CreateShapeObject( shape, pen, brush, size, index, animation );
 			GetDrawObjects( drawMode ).Add( shapeObject );
@@ -756,12 +756,12 @@ namespace d {
 			return shapeObject;
 		}
 
-		public DHD AddShape( Dvi drawMode, DvY shape, DHq pen, DHN brush, SizeD size, int index )
+		public DHD AddShape( Dvi drawMode, DvY shape, FillProperties pen, LineProperties brush, SizeD size, int index )
 		{
 			return AddShape( drawMode, shape, pen, brush, size, index, DvO.d );
 		}
 
-		public DHD AddShape( Dvi drawMode, DvY shape, DHq pen, DHN brush, int startIndex, int endIndex, DvO animation )
+		public DHD AddShape( Dvi drawMode, DvY shape, FillProperties pen, LineProperties brush, int startIndex, int endIndex, DvO animation )
 		{
 			DHD shapeObject = CreateShapeObject( shape, pen, brush, startIndex, endIndex, animation );
 			GetDrawObjects( drawMode ).Add( shapeObject );
@@ -773,19 +773,19 @@ namespace d {
 			return shapeObject;
 		}
 
-		public DHD AddShape( Dvi drawMode, DvY shape, DHq pen, DHN brush, int startIndex, int endIndex )
+		public DHD AddShape( Dvi drawMode, DvY shape, FillProperties pen, LineProperties brush, int startIndex, int endIndex )
 		{
 			return AddShape( drawMode, shape, pen, brush, startIndex, endIndex, DvO.d );
 		}
 
-		public Dvt AddLabel( Dvi drawMode, string text, DHs font, int index, PointD alignment, DvO animation )
+		public Dvt AddLabel( Dvi drawMode, string text, TextProperties font, int index, PointD alignment, DvO animation )
 		{
 			Dvt labelObject = CreateLabelObject( text, font, index, alignment, animation );
 			GetDrawObjects( drawMode ).Add( labelObject );
 			return labelObject;
 		}
 
-		public Dvt AddLabel( Dvi drawMode, string text, DHs font, int index, PointD alignment )
+		public Dvt AddLabel( Dvi drawMode, string text, TextProperties font, int index, PointD alignment )
 		{
 			return AddLabel( drawMode, text, font, index, alignment, DvO.d );
 		}
@@ -949,7 +949,7 @@ namespace d {
 			return fixedPoints[ index ];
 		}
 
-		public DHq GetEffectiveOutlinePen( DHq pen )
+		public FillProperties GetEffectiveOutlinePen( FillProperties pen )
 		{
 			return OverrideLayout( pen, OutlinePen );
 		}
@@ -1020,7 +1020,7 @@ namespace d {
 			foreach( Dvl feature in features )
 				feature.KU();
 
-			features = global::f.rH.J<Dvl>( newFeatures ) ?? ArrayUtilities<Dvl>.Empty;
+			features = global::f.rH.ToArray<Dvl>( newFeatures ) ?? ArrayUtilities<Dvl>.Empty;
 
 			foreach( Dvl feature in features )
 				feature.SH( this );

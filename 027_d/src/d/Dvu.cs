@@ -80,7 +80,7 @@ namespace d
         /// </summary>
         /// <param name="bounds">The line properties.</param>
         /// <param name="time">The time of the update.</param>
-        public virtual void Update(DHN bounds, TimeSpan? time)
+        public virtual void Update(LineProperties bounds, TimeSpan? time)
         {
         }
 
@@ -89,7 +89,7 @@ namespace d
         /// </summary>
         /// <param name="bounds">The fill properties.</param>
         /// <param name="time">The time of the update.</param>
-        public virtual void Update(DHq bounds, TimeSpan? time)
+        public virtual void Update(FillProperties bounds, TimeSpan? time)
         {
         }
 
@@ -265,7 +265,7 @@ namespace d
     {
         private static readonly ArrowOnWayPoints[] arrowPoints;
 
-        private DHi styleProperties;
+        private PathProperties styleProperties;
         private int centerIndex;
         private int endIndex;
      
@@ -277,7 +277,7 @@ namespace d
         /// <param name="style">The style.</param>
         /// <param name="centerIndex">Index of the center.</param>
         /// <param name="endIndex">Index of the end.</param>
-        protected Dve(DvB canvas, DvO viewArea, DHi style, int centerIndex, int endIndex)
+        protected Dve(DvB canvas, DvO viewArea, PathProperties style, int centerIndex, int endIndex)
             : base(canvas, viewArea)
         {
             this.styleProperties = style;
@@ -305,7 +305,7 @@ namespace d
         /// <param name="start">The start point of the direction.</param>
         /// <param name="size">The size.</param>
         /// <returns></returns>
-        public  static PointD[] CreateArrowPoints(PointD center, PointD end, PointD start, DHi.ArrowCreationDefinition size)
+        public  static PointD[] CreateArrowPoints(PointD center, PointD end, PointD start, PathProperties.ArrowCreationDefinition size)
         {
      
             // The direction is classified from center to start, but the sign or angle below is

@@ -7,7 +7,7 @@ namespace d
 	    /// Throws ArgumentNullException naming paramName when value is null; any non-null value
 	    /// passes through with no effect.
 	    /// </summary>
-	    internal static void h(object value, string paramName)
+	    internal static void CheckNotNull(object value, string paramName)
 	    {
 		    if (value == null)
 		    {

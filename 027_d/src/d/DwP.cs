@@ -5,17 +5,17 @@ namespace d
     /// <summary>
     /// Represents text visual properties together with a selection state.
     /// </summary>
-    public class DwP : DHl
+    public class SelectableTextProperties : CanvasAppearance
     {
       
 
         private DHj textSelectState;
-        private DHs textProps;
+        private TextProperties textProps;
 
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
-        public DwP(DHj textSelectState)
+        public SelectableTextProperties(DHj textSelectState)
         {
             this.textSelectState = textSelectState;
 
@@ -23,21 +23,21 @@ namespace d
         /// <summary>
         /// Initializes a new instance of the class from existing properties.
         /// </summary>
-        public DwP(DwP properties)
+        public SelectableTextProperties(SelectableTextProperties properties)
         {
             if (properties != null)
             {
                 // The selection state and text properties are copied, so freezing either the
                 // clone or the source does not affect the other.
                 this.textSelectState = properties.textSelectState != null ? (DHj)properties.textSelectState.Clone() : null;
-                this.textProps = properties.textProps != null ? (DHs)properties.textProps.Clone() : null;
+                this.textProps = properties.textProps != null ? (TextProperties)properties.textProps.Clone() : null;
             }
         }
 
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
-        public DwP()
+        public SelectableTextProperties()
         {
         }
 
@@ -47,10 +47,10 @@ namespace d
         /// Clones the instance.
         /// </summary>
         /// <returns></returns>
-        public override DHl Clone()
+        public override CanvasAppearance Clone()
         {
             // The clone starts unfrozen, with its own copies of the nested objects.
-            return new DwP(this);
+            return new SelectableTextProperties(this);
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace d
         /// <summary>
         /// Gets or sets the text properties.
         /// </summary>
-        public DHs TextProps
+        public TextProperties TextProps
         {
             get { return this.textProps; }
             set

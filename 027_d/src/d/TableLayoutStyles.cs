@@ -3,9 +3,9 @@ using System.Drawing;
 
 namespace d
 {
-	public class DHq : DHl, System.IEquatable<DHq>
+	public class FillProperties : CanvasAppearance, System.IEquatable<FillProperties>
 	{
-		public static readonly DHq J = new DHq();
+		public static readonly FillProperties Empty = new FillProperties();
 
 		private System.Nullable<Color> fillColor;
 
@@ -16,7 +16,7 @@ namespace d
 		/// <summary>
 		/// A null source leaves every field unset.
 		/// </summary>
-		public DHq(DHq fillValues)
+		public FillProperties(FillProperties fillValues)
 		{
 			if (fillValues != null)
 			{
@@ -26,34 +26,34 @@ namespace d
 			}
 		}
 
-		public DHq(System.Nullable<Color> fillColor, System.Nullable<double> fillScale, System.Nullable<double> fillBasis)
+		public FillProperties(System.Nullable<Color> fillColor, System.Nullable<double> fillScale, System.Nullable<double> fillBasis)
 		{
 			this.fillColor = fillColor;
 			this.fillScale = fillScale;
 			this.fillBasis = fillBasis;
 		}
 
-		public DHq(System.Nullable<Color> fillColor, System.Nullable<double> fillScale)
+		public FillProperties(System.Nullable<Color> fillColor, System.Nullable<double> fillScale)
 		{
 			this.fillColor = fillColor;
 			this.fillScale = fillScale;
 		}
 
-		public DHq(System.Nullable<Color> fillColor)
+		public FillProperties(System.Nullable<Color> fillColor)
 		{
 			this.fillColor = fillColor;
 		}
 
-		public DHq()
+		public FillProperties()
 		{
 		}
 
-		static DHq()
+		static FillProperties()
 		{
-			DHq.J.Freeze();
+			FillProperties.Empty.Freeze();
 		}
 
-		public System.Nullable<Color> Y
+		public System.Nullable<Color> FillColor
 		{
 			get
 			{
@@ -66,7 +66,7 @@ namespace d
 			}
 		}
 
-		public System.Nullable<double> U
+		public System.Nullable<double> FillScale
 		{
 			get
 			{
@@ -79,7 +79,7 @@ namespace d
 			}
 		}
 
-		public System.Nullable<double> j
+		public System.Nullable<double> FillBasis
 		{
 			get
 			{
@@ -137,16 +137,16 @@ namespace d
 			return new System.Nullable<double>();
 		}
 
-		public override DHl Clone()
+		public override CanvasAppearance Clone()
 		{
-			return new DHq(this.fillColor, this.fillScale, this.fillBasis);
+			return new FillProperties(this.fillColor, this.fillScale, this.fillBasis);
 		}
 
 		/// <summary>
 		/// Only the colour and the scale take part in equality. GetHashCode uses the same two
 		/// fields, so equal values hash alike.
 		/// </summary>
-		public bool Equals(DHq other)
+		public bool Equals(FillProperties other)
 		{
 			bool matches;
 			bool isEqual;
@@ -188,13 +188,13 @@ namespace d
 
 		public override bool Equals(object other)
 		{
-			return this.Equals(other as DHq);
+			return this.Equals(other as FillProperties);
 		}
 	}
 
-	public class DHN : DHl, System.IEquatable<DHN>
+	public class LineProperties : CanvasAppearance, System.IEquatable<LineProperties>
 	{
-		public static readonly DHN Y = new DHN();
+		public static readonly LineProperties Empty = new LineProperties();
 
 		private System.Nullable<Color> lineColor1;
 
@@ -203,7 +203,7 @@ namespace d
 		/// <summary>
 		/// A null source leaves both colours unset.
 		/// </summary>
-		public DHN(DHN lineValues)
+		public LineProperties(LineProperties lineValues)
 		{
 			if (lineValues != null)
 			{
@@ -212,27 +212,27 @@ namespace d
 			}
 		}
 
-		public DHN(System.Nullable<Color> lineColor1, System.Nullable<Color> lineColor2)
+		public LineProperties(System.Nullable<Color> lineColor1, System.Nullable<Color> lineColor2)
 		{
 			this.lineColor1 = lineColor1;
 			this.lineColor2 = lineColor2;
 		}
 
-		public DHN(System.Nullable<Color> lineColor1)
+		public LineProperties(System.Nullable<Color> lineColor1)
 		{
 			this.lineColor1 = lineColor1;
 		}
 
-		public DHN()
+		public LineProperties()
 		{
 		}
 
-		static DHN()
+		static LineProperties()
 		{
-			DHN.Y.Freeze();
+			LineProperties.Empty.Freeze();
 		}
 
-		public System.Nullable<Color> H
+		public System.Nullable<Color> LineColor1
 		{
 			get
 			{
@@ -245,7 +245,7 @@ namespace d
 			}
 		}
 
-		public System.Nullable<Color> b
+		public System.Nullable<Color> LineColor2
 		{
 			get
 			{
@@ -262,18 +262,18 @@ namespace d
 		/// When only one line colour is set, it is used for both. When both are set, this same
 		/// instance is returned rather than a copy. When neither is set, both stay null.
 		/// </summary>
-		public DHN Vk()
+		public LineProperties Normalize()
 		{
-			DHN normalized;
+			LineProperties normalized;
 			if (this.lineColor1 == null)
 			{
-				normalized = new DHN(this.lineColor2, this.lineColor2);
+				normalized = new LineProperties(this.lineColor2, this.lineColor2);
 			}
 			else
 			{
 				if (this.lineColor2 == null)
 				{
-					normalized = new DHN(this.lineColor1, this.lineColor1);
+					normalized = new LineProperties(this.lineColor1, this.lineColor1);
 				}
 				else
 				{
@@ -283,12 +283,12 @@ namespace d
 			return normalized;
 		}
 
-		public override DHl Clone()
+		public override CanvasAppearance Clone()
 		{
-			return new DHN(this);
+			return new LineProperties(this);
 		}
 
-		public bool Equals(DHN other)
+		public bool Equals(LineProperties other)
 		{
 			bool matches;
 			bool isEqual;
@@ -313,7 +313,7 @@ namespace d
 
 		public override bool Equals(object other)
 		{
-			return this.Equals(other as DHN);
+			return this.Equals(other as LineProperties);
 		}
 
 		public override int GetHashCode()
@@ -322,17 +322,17 @@ namespace d
 		}
 	}
 
-	public class DHj : DHl
+	public class DHj : CanvasAppearance
 	{
-		private DHq borderFill;
+		private FillProperties borderFill;
 
 		private System.Nullable<Color> borderColor;
 
 		private System.Nullable<double> borderExtent;
 
-		private DHi row0Line;
+		private PathProperties row0Line;
 
-		private DHi rowNLine;
+		private PathProperties rowNLine;
 
 		/// <summary>
 		/// A null prototype leaves every field unset.
@@ -343,31 +343,31 @@ namespace d
 			{
 				// The nested fill and row lines are built as new instances, so the copy does not
 				// share those objects with the prototype.
-				this.borderFill = (prototype.borderFill != null ? new DHq(prototype.borderFill) : null);
+				this.borderFill = (prototype.borderFill != null ? new FillProperties(prototype.borderFill) : null);
 				this.borderColor = prototype.borderColor;
 				this.borderExtent = prototype.borderExtent;
-				this.row0Line = (prototype.row0Line != null ? new DHi(prototype.row0Line) : null);
-				this.rowNLine = (prototype.rowNLine != null ? new DHi(prototype.rowNLine) : null);
+				this.row0Line = (prototype.row0Line != null ? new PathProperties(prototype.row0Line) : null);
+				this.rowNLine = (prototype.rowNLine != null ? new PathProperties(prototype.rowNLine) : null);
 			}
 		}
 
-		public DHj(DHq borderFillValues) : this(borderFillValues, null, null)
+		public DHj(FillProperties borderFillValues) : this(borderFillValues, null, null)
 		{
 		}
 
 		/// <summary>
-		/// borderFillValues must not be null, because its Y is read to seed the border colour. The
+		/// borderFillValues must not be null, because its FillColor is read to seed the border colour. The
 		/// two row lines may be null.
 		/// </summary>
-		public DHj(DHq borderFillValues, DHi row0Line, DHi rowNLine)
+		public DHj(FillProperties borderFillValues, PathProperties row0Line, PathProperties rowNLine)
 		{
-			this.b = borderFillValues;
-			this.o = row0Line;
-			this.x = rowNLine;
-			this.borderColor = borderFillValues.Y;
+			this.BorderFill = borderFillValues;
+			this.Row0Line = row0Line;
+			this.RowNLine = rowNLine;
+			this.borderColor = borderFillValues.FillColor;
 		}
 
-		public override DHl Clone()
+		public override CanvasAppearance Clone()
 		{
 			return new DHj(this);
 		}
@@ -391,7 +391,7 @@ namespace d
 			}
 		}
 
-		public DHq b
+		public FillProperties BorderFill
 		{
 			get
 			{
@@ -404,7 +404,7 @@ namespace d
 			}
 		}
 
-		public System.Nullable<Color> V
+		public System.Nullable<Color> BorderColor
 		{
 			get
 			{
@@ -417,7 +417,7 @@ namespace d
 			}
 		}
 
-		public DHi o
+		public PathProperties Row0Line
 		{
 			get
 			{
@@ -430,7 +430,7 @@ namespace d
 			}
 		}
 
-		public DHi x
+		public PathProperties RowNLine
 		{
 			get
 			{
@@ -443,7 +443,7 @@ namespace d
 			}
 		}
 
-		public System.Nullable<double> O
+		public System.Nullable<double> BorderExtent
 		{
 			get
 			{

@@ -11,7 +11,7 @@ namespace f
         /// Copies the collection into a new array, so later changes to the collection don't reach
         /// it. A null collection gives null.
         /// </summary>
-        internal static T[] J<T>( ICollection<T> a )
+        internal static T[] ToArray<T>( ICollection<T> a )
         {
             if( a == null )
                 return null;
