@@ -28,14 +28,14 @@ namespace d {
             }
             // Copies the computed coordinates into the layout graph before the visual nodes and
             // edges refresh, so they read the new positions.
-            yWorks.yFiles.Layout.LayoutTool.ApplyGraphLayout((yWorks.yFiles.Layout.LayoutGraph)visualGraph.GetLayoutGraph(), graphLayout);
+            yWorks.yFiles.Layout.LayoutTool.ApplyGraphLayout(visualGraph.GetLayoutGraph(), graphLayout);
             foreach(YFilesVisualNode node in visualGraph.Nodes)
             {
                 // Nodes are refreshed before edges, since edge paths are computed relative to node
                 // centers.
                 node.SetHasLocation();
             }
-            foreach(YFilesVisualEdge edge in ((VisualGraph)visualGraph).Edges)
+            foreach(YFilesVisualEdge edge in visualGraph.Edges)
             {
                 edge.SetHasPoints();
             }

@@ -50,7 +50,7 @@ namespace GaltaVan.NetMemProfiler.Visualization {
             IGraphLayout layout;
             Dictionary<VisualNode, NodeLayer> nodeLayers = new Dictionary<VisualNode, NodeLayer>();
             HashSet<VisualNode> incrementalNodes = new HashSet<VisualNode>();
-            incrementalNodes.UnionWith((IEnumerable<VisualNode>)changes.AffectedNodes);
+            incrementalNodes.UnionWith(changes.AffectedNodes);
             // This call can add nodes to incrementalNodes, so it has to run before the hint loop
             // below, or those nodes would get no layer hint.
             ILayerConstraintFactory layerConstraints = CreateLayerConstraints(graph, layouter, layoutGraph, layers, incrementalNodes, nodeLayers);
@@ -192,7 +192,7 @@ namespace GaltaVan.NetMemProfiler.Visualization {
             for (int index = 0; index < layers.Length; index++) {
                 NodeLayer layer = layers[index];
                 if (layer.Nodes.Count > 1 && constrainSequence[index]) {
-                    VisualNode[] nodes = System.Linq.Enumerable.ToArray((ICollection<VisualNode>)layer.Nodes);
+                    VisualNode[] nodes = System.Linq.Enumerable.ToArray(layer.Nodes);
                     // Nodes keep their current left-to-right order: each node is placed after its
                     // left neighbour in the chain.
                     System.Array.Sort(nodes, (x, y) => x.Bounds.Left.CompareTo(y.Bounds.Left));
@@ -220,28 +220,28 @@ namespace GaltaVan.NetMemProfiler.Visualization {
                         // If any node of a layer is not yet incremental, the whole layer is marked
                         // incremental, so its nodes are placed together. When incrementalNodes is
                         // null this never happens.
-                        if (incrementalNodes != null && !incrementalNodes.Contains((VisualNode)node)) {
+                        if (incrementalNodes != null && !incrementalNodes.Contains(node)) {
                             addLayer = true;
                             break;
                         }
                     }
                     if (addLayer) {
-                        incrementalNodes.Add((VisualNode)firstNode);
+                        incrementalNodes.Add(firstNode);
                     }
                     Node firstLayoutNode = firstNode.GetLayoutNode();
                     if (nodeLayers != null) {
-                        nodeLayers.Add((VisualNode)firstNode, layer);
+                        nodeLayers.Add(firstNode, layer);
                     }
                     if (layer.Nodes.Count > 1) {
                         for (int index = 1; index < layer.Nodes.Count; index++) {
                             YFilesVisualNode node = (YFilesVisualNode)layer.Nodes[index];
                             Node layoutNode = node.GetLayoutNode();
                             if (addLayer) {
-                                incrementalNodes.Add((VisualNode)node);
+                                incrementalNodes.Add(node);
                             }
                             layerConstraints.AddPlaceNodeInSameLayerConstraint(firstLayoutNode, layoutNode);
                             if (nodeLayers != null) {
-                                nodeLayers.Add((VisualNode)node, layer);
+                                nodeLayers.Add(node, layer);
                             }
                         }
                     }
@@ -274,7 +274,7 @@ namespace GaltaVan.NetMemProfiler.Visualization {
             if (layers.Length > 0 && layers[0].Nodes.Count > 0) {
                 YFilesVisualNode reference = null;
                 foreach (YFilesVisualNode node in layers[0].Nodes) {
-                    if (incrementalNodes == null || !incrementalNodes.Contains((VisualNode)node)) {
+                    if (incrementalNodes == null || !incrementalNodes.Contains(node)) {
                         reference = node;
                         break;
                     }
@@ -283,16 +283,16 @@ namespace GaltaVan.NetMemProfiler.Visualization {
                     foreach (YFilesVisualNode isolated in graph.Nodes) {
                         if (isolated.GetLayoutNode().Degree == 0) {
                             if (nodeLayers != null) {
-                                nodeLayers.Add((VisualNode)isolated, layers[0]);
+                                nodeLayers.Add(isolated, layers[0]);
                             }
                             layerConstraints.AddPlaceNodeInSameLayerConstraint(reference.GetLayoutNode(), isolated.GetLayoutNode());
                             if (incrementalNodes != null) {
                                 // If either node of the pair is incremental, both are marked
                                 // incremental, so the same-layer constraint is not pulled against
                                 // a fixed node.
-                                if (incrementalNodes.Contains((VisualNode)reference) || incrementalNodes.Contains((VisualNode)isolated)) {
-                                    incrementalNodes.Add((VisualNode)reference);
-                                    incrementalNodes.Add((VisualNode)isolated);
+                                if (incrementalNodes.Contains(reference) || incrementalNodes.Contains(isolated)) {
+                                    incrementalNodes.Add(reference);
+                                    incrementalNodes.Add(isolated);
                                 }
                             }
                         }
@@ -565,7 +565,7 @@ namespace GaltaVan.NetMemProfiler.Visualization {
                 } else if (operation.Error != null) {
                     Worker.NotifyFinished(new AsyncResult<VisualGraphLayout>(operation.Error));
                 } else {
-                    Worker.NotifyFinished(new AsyncResult<VisualGraphLayout>((Exception)new OperationCanceledException()));
+                    Worker.NotifyFinished(new AsyncResult<VisualGraphLayout>(new OperationCanceledException()));
                 }
                 // The state is released after every outcome, and only after CreateResult has read
                 // the layout.
