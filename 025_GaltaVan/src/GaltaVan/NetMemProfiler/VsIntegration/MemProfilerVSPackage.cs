@@ -301,9 +301,9 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                     bool isWin2000 = ProfilerSettings.IsWin2000;
                     switch (cmdId)
                     {
-                        case (uint) PkgCmdIDList.cmdidLauncher:
-                        case (uint) PkgCmdIDList.cmdidAspLauncher:
-                        case (uint)PkgCmdIDList.cmdidServiceLauncher:
+                        case PkgCmdIDList.cmdidLauncher:
+                        case PkgCmdIDList.cmdidAspLauncher:
+                        case PkgCmdIDList.cmdidServiceLauncher:
                         {
                             olecmdf |= OLECMDF.OLECMDF_SUPPORTED;
                             // Launch commands stay disabled while a build started by this package
@@ -315,7 +315,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                             hr = VSConstants.S_OK;
                             break;
                         }
-                        case (uint)PkgCmdIDList.cmdidStartNewSession:
+                        case PkgCmdIDList.cmdidStartNewSession:
                         {
                             olecmdf |= OLECMDF.OLECMDF_SUPPORTED;
                             if( !this.building )
@@ -325,7 +325,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                             hr = VSConstants.S_OK;
                             break;
                         }
-                        case (uint)PkgCmdIDList.cmdidWpfBrowserLauncher:
+                        case PkgCmdIDList.cmdidWpfBrowserLauncher:
                         {
                             olecmdf |= OLECMDF.OLECMDF_SUPPORTED;
                             if( !this.building && (WpfBrowserHelper.RetrieveWpfPresentationHost().Length > 0 ) )
@@ -335,7 +335,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                             hr = VSConstants.S_OK;
                             break;
                         }
-                        case (uint)PkgCmdIDList.cmdidSilverlight:
+                        case PkgCmdIDList.cmdidSilverlight:
                         {
                             olecmdf |= OLECMDF.OLECMDF_SUPPORTED;
                             if( !this.building && m_application.CanProfileSilverlight )
@@ -345,7 +345,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                             hr = VSConstants.S_OK;
                             break;
                         }
-                        case (uint)PkgCmdIDList.cmdidWinStore:
+                        case PkgCmdIDList.cmdidWinStore:
                         {
                             olecmdf |= OLECMDF.OLECMDF_SUPPORTED;
                             if( !this.building && m_application.CanProfileWinStore )
@@ -355,7 +355,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                             hr = VSConstants.S_OK;
                             break;
                         }
-                        case (uint)PkgCmdIDList.cmdidAttachToProcess:
+                        case PkgCmdIDList.cmdidAttachToProcess:
                         {
                             olecmdf |= OLECMDF.OLECMDF_SUPPORTED;
                             if( !canConfigure )
@@ -366,7 +366,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                             {
                                 // Do nothing
                             }
-                            else if( (cmdId == (uint)PkgCmdIDList.cmdidAttachToProcess)
+                            else if( (cmdId == PkgCmdIDList.cmdidAttachToProcess)
                                 && isWin2000 )
                             {
                                 // Do nothing
@@ -379,7 +379,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                             break;
                         }
 
-                        case (uint) PkgCmdIDList.cmdidTestRunner:
+                        case PkgCmdIDList.cmdidTestRunner:
                         {
                             olecmdf |= OLECMDF.OLECMDF_SUPPORTED;
 
@@ -397,7 +397,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                             hr = VSConstants.S_OK;
                             break;
                         }
-                        case (uint)PkgCmdIDList.cmdidImportMemoryDump:
+                        case PkgCmdIDList.cmdidImportMemoryDump:
                         {
                             olecmdf |= OLECMDF.OLECMDF_SUPPORTED;
 
@@ -417,8 +417,8 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                             hr = VSConstants.S_OK;
                             break;
                         }
-                        case (uint)PkgCmdIDList.cmdidOpenProject:
-                        case (uint)PkgCmdIDList.cmdidNewProject:
+                        case PkgCmdIDList.cmdidOpenProject:
+                        case PkgCmdIDList.cmdidNewProject:
                         {
                             olecmdf |= OLECMDF.OLECMDF_SUPPORTED;
 
@@ -434,7 +434,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                             hr = VSConstants.S_OK;
                             break;
                         }
-                        case ((uint)PkgCmdIDList.cmdidSaveProject):
+                        case (PkgCmdIDList.cmdidSaveProject):
                         {
                             olecmdf |= OLECMDF.OLECMDF_SUPPORTED;
 
@@ -453,7 +453,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                             // Unlike the other cases, hr keeps its S_OK starting value here.
                             break;
                         }
-                        case ((uint)PkgCmdIDList.cmdidSaveProjectAs):
+                        case (PkgCmdIDList.cmdidSaveProjectAs):
                         {
                             olecmdf |= OLECMDF.OLECMDF_SUPPORTED;
 
@@ -481,7 +481,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                             }
                             break;
                         }
-                        case ((uint)PkgCmdIDList.cmdidShowProjectsWindow):
+                        case (PkgCmdIDList.cmdidShowProjectsWindow):
                         {
                             olecmdf |= OLECMDF.OLECMDF_SUPPORTED;
 

@@ -84,7 +84,7 @@ namespace GaltaVan.NetMemProfiler.VsIntegration
                 if (m_page == null)
                 {
                     m_page = CreatePage();
-                    m_page.HelpProvider = ((ProfilerApplication)VsProfilerApplication.Instance).HelpProvider;
+                    m_page.HelpProvider = VsProfilerApplication.Instance.HelpProvider;
                     m_page.Visible = true;
                     m_handle = m_page.Handle;
 
