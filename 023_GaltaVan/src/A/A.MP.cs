@@ -1368,15 +1368,15 @@ namespace A
             {
                 if (this.activePresenter != null && this.activePresenter.DocumentModel != null)
                 {
-                    ((DocumentViewModel)this.activePresenter.DocumentModel).Active = false;
+                    this.activePresenter.DocumentModel.Active = false;
                 }
 
                 this.activePresenter = presenter;
-                SessionDocumentViewModel documentModel = this.activePresenter?.DocumentModel as SessionDocumentViewModel;
-                base.ViewModel.ActiveDocument = (DocumentViewModel)documentModel;
+                SessionDocumentViewModel documentModel = this.activePresenter?.DocumentModel;
+                base.ViewModel.ActiveDocument = documentModel;
                 if (documentModel != null)
                 {
-                    ((DocumentViewModel)this.activePresenter.DocumentModel).Active = true;
+                    this.activePresenter.DocumentModel.Active = true;
                 }
                 currentViewChanged?.Invoke(this, EventArgs.Empty);
             }

@@ -567,7 +567,7 @@ namespace GaltaVan.NetMemProfiler
 
                 StringBuilder callbackPath = new StringBuilder(260);
                 UnsafeNativeMethods.GetModuleFileName(
-                    (IntPtr)hModule,
+                    hModule,
                     callbackPath,
                     callbackPath.Capacity);
 

@@ -97,7 +97,7 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
             if (activeSession == null)
                 throw new ArgumentException("Unknown session: " + sessionId);
 
-            var processStarter = activeSession.ActiveProcessStarter as ProcessStarter;
+            var processStarter = activeSession.ActiveProcessStarter;
 
             if (processStarter == null)
                 throw new InvalidOperationException("Session has no active process starter: " + sessionId);
