@@ -92,7 +92,7 @@ namespace GaltaVan.IO
             this.m_bufferHandle = GCHandle.Alloc(this.m_buffer, GCHandleType.Pinned);
             // This pointer skips the MaxPreBytes prefix. Example: with the array at address A,
             // buffer data starts at A+8 and may run to A+8+4096.
-            this.m_pBufferStart = (byte*)((IntPtr)this.m_bufferHandle.AddrOfPinnedObject() + MaxPreBytes);
+            this.m_pBufferStart = (byte*)(this.m_bufferHandle.AddrOfPinnedObject() + MaxPreBytes);
             this.m_pBufferEnd = this.m_pBufferStart;
             this.m_pReadPos = this.m_pBufferStart;
         }

@@ -460,7 +460,7 @@ namespace GaltaVan.Profiler.Presenters
                 for (int i = 0; i<additionalRefs.Count;i++)
                 {
                     var addRef = additionalRefs[i];
-                    StructuredField structuredField = Process.GetInternalField((uint)addRef.InternalId);
+                    StructuredField structuredField = Process.GetInternalField(addRef.InternalId);
                     // A reference whose internal field cannot be resolved is skipped. The list is
                     // copied from the result only when the first usable reference turns up, so the
                     // original collection is left untouched when there are none.

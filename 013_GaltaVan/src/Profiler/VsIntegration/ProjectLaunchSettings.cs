@@ -89,9 +89,9 @@ namespace GaltaVan.Profiler.VsIntegration
             if (native.pStartupInfo != IntPtr.Zero)
             {
                 var vsInfo = Marshal.PtrToStructure<VsDebugStartupInfo>(native.pStartupInfo);
-                this.StandardErrorHandle = (IntPtr)vsInfo.hStdError;
-                this.StandardInputHandle = (IntPtr)vsInfo.hStdInput;
-                this.StandardOutputHandle = (IntPtr)vsInfo.hStdOutput;
+                this.StandardErrorHandle = vsInfo.hStdError;
+                this.StandardInputHandle = vsInfo.hStdInput;
+                this.StandardOutputHandle = vsInfo.hStdOutput;
             }
 
             this.Arguments = native.bstrArg;
