@@ -993,7 +993,7 @@ namespace d {
 			if( interactiveLayer != null )
 			{
 				interactiveLayer = null;
-				container.R();
+				container.ReleaseMouseCapture();
 			}
 		}
 

@@ -28,13 +28,13 @@ namespace d {
 
     /// <summary>
     /// Implementations convert between screen and graph coordinates and must keep mouse capture
-    /// paired with R.
+    /// paired with ReleaseMouseCapture.
     /// </summary>
     public interface DHf : DHY {
         /// <summary>
         /// Gets the graph that this graph view shows.
         /// </summary>
-        DvB p { get; }
+        DvB Graph { get; }
 
         /// <summary>
         /// Treat mouse input as captured
@@ -44,14 +44,14 @@ namespace d {
         /// <summary>
         /// Ends mouse capture
         /// </summary>
-        void R();
+        void ReleaseMouseCapture();
 
         /// <summary>
         /// Converts the screen coordinates to graph coordinates.
         /// </summary>
         /// <param name="point">The position in screen coordinates.</param>
         /// <returns>The corresponding position in graph coordinates.</returns>
-        PointD j( Point point );
+        PointD ScreenToGraph( Point point );
 
         /// <summary>
         /// The four rectangles are in graph coordinates, as RectangleD is used elsewhere for layout
@@ -77,7 +77,7 @@ namespace d {
     /// Specifies the transformation between two coordinate systems.
     /// </summary>
     public interface DHu {
-        PointD Sz( PointD p );
+        PointD Transform( PointD p );
     }
 
     public interface DHv : IDisposable {
@@ -96,14 +96,14 @@ namespace d {
         object s( Dvi a, DHx b, bool c );
         void D( Dvi a, object b );
     }
-    public interface DvH {
-        bool P { get; set; }
-        string O { get; set; }
-        int? K { get; set; }
-        bool w { get; set; }
-        bool A { get; set; }
-        event EventHandler F;
-        event EventHandler n;
+    public interface IProgressPanel {
+        bool IsShown { get; set; }
+        string MessageText { get; set; }
+        int? ProgressValue { get; set; }
+        bool IsDetailFirst { get; set; }
+        bool IsButtonVisible { get; set; }
+        event EventHandler LinkClicked;
+        event EventHandler ButtonClicked;
     }
     public enum DvO : byte {
         d = 0,
@@ -176,8 +176,8 @@ namespace d {
         bool y { get; set; }
         string L { get; set; }
         Dwr e { get; }
-        DvH r { get; }
-        DvH i { get; }
+        IProgressPanel r { get; }
+        IProgressPanel i { get; }
         void Ci( Dwx[] a );
         event EventHandler<Dwv> W;
         UICommandBindingCollection m { get; }

@@ -8,7 +8,7 @@ namespace Magnifier {
     /// Wraps caller-supplied WPF controls and drives their visibility from three flags: shown,
     /// detail-first and button-visible. Every control except the progress bar may be null.
     /// </summary>
-    internal class ProgressPanel : d.DvH {
+    internal class ProgressPanel : d.IProgressPanel {
         private ProgressBar progressBar;
         private TextBlock messageText;
         private TextBlock detailText;
@@ -20,13 +20,13 @@ namespace Magnifier {
         private EventHandler linkClicked;
         private EventHandler buttonClicked;
 
-        bool d.DvH.P { get => GetIsShown(); set => SetIsShown(value); }
-        string d.DvH.O { get => GetMessageText(); set => SetMessageText(value); }
-        int? d.DvH.K { get => GetProgressValue(); set => SetProgressValue(value); }
-        bool d.DvH.w { get => GetIsDetailFirst(); set => SetIsDetailFirst(value); }
-        bool d.DvH.A { get => GetIsButtonVisible(); set => SetIsButtonVisible(value); }
-        event EventHandler d.DvH.F { add => AddLinkClicked(value); remove => RemoveLinkClicked(value); }
-        event EventHandler d.DvH.n { add => AddButtonClicked(value); remove => RemoveButtonClicked(value); }
+        bool d.IProgressPanel.IsShown { get => GetIsShown(); set => SetIsShown(value); }
+        string d.IProgressPanel.MessageText { get => GetMessageText(); set => SetMessageText(value); }
+        int? d.IProgressPanel.ProgressValue { get => GetProgressValue(); set => SetProgressValue(value); }
+        bool d.IProgressPanel.IsDetailFirst { get => GetIsDetailFirst(); set => SetIsDetailFirst(value); }
+        bool d.IProgressPanel.IsButtonVisible { get => GetIsButtonVisible(); set => SetIsButtonVisible(value); }
+        event EventHandler d.IProgressPanel.LinkClicked { add => AddLinkClicked(value); remove => RemoveLinkClicked(value); }
+        event EventHandler d.IProgressPanel.ButtonClicked { add => AddButtonClicked(value); remove => RemoveButtonClicked(value); }
 
         public void AddLinkClicked(EventHandler value) {
             linkClicked = (EventHandler)Delegate.Combine(linkClicked, value);
