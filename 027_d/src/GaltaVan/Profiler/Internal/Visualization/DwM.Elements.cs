@@ -49,11 +49,11 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             return YFilesGraphLayout.GetEdgeLabelBounds( edge, owner.GetLayoutGraph() );
         }
 
-        private void SetLabelBounds( RectangleD c ) {
+        private void SetLabelBounds( RectangleD bounds ) {
             // The label is rewritten only on a real change, which avoids rebuilding the label
             // model parameter.
-            if( LabelBounds != c ) {
-                owner.SetEdgeLabelBounds( edge, c );
+            if( LabelBounds != bounds ) {
+                owner.SetEdgeLabelBounds( edge, bounds );
             }
         }
 
@@ -61,11 +61,11 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             return LabelBounds.Size;
         }
 
-        private void SetLabelSize( SizeD c ) {
+        private void SetLabelSize( SizeD size ) {
             // A label is resized only when the size really changes; a zero size removes it in the
             // owner.
-            if( LabelSize != c ) {
-                owner.SetEdgeLabelSize( edge, c );
+            if( LabelSize != size ) {
+                owner.SetEdgeLabelSize( edge, size );
             }
         }
 
@@ -143,10 +143,10 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// <summary>
         /// Passing null only clears the flag and leaves the layout's last values in place.
         /// </summary>
-        private void SetBounds( RectangleD? a ) {
-            if( a.HasValue ) {
-                layout.SetLocation( a.Value.X, a.Value.Y );
-                layout.SetSize( a.Value.Width, a.Value.Height );
+        private void SetBounds( RectangleD? bounds ) {
+            if( bounds.HasValue ) {
+                layout.SetLocation( bounds.Value.X, bounds.Value.Y );
+                layout.SetSize( bounds.Value.Width, bounds.Value.Height );
                 hasBounds = true;
             }
             else {
@@ -211,9 +211,9 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// <summary>
         /// Setting bounds also fixes the location, so GetLocation returns it afterwards.
         /// </summary>
-        private void SetBounds( RectangleD a ) {
-            layout.SetLocation( a.X, a.Y );
-            layout.SetSize( a.Width, a.Height );
+        private void SetBounds( RectangleD bounds ) {
+            layout.SetLocation( bounds.X, bounds.Y );
+            layout.SetSize( bounds.Width, bounds.Height );
             hasLocation = true;
         }
 
@@ -227,9 +227,9 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// <summary>
         /// Null clears only the flag; the old coordinates stay in the layout.
         /// </summary>
-        private void SetLocation( PointD? a ) {
-            if( a.HasValue ) {
-                layout.SetLocation( a.Value.X, a.Value.Y );
+        private void SetLocation( PointD? location ) {
+            if( location.HasValue ) {
+                layout.SetLocation( location.Value.X, location.Value.Y );
                 hasLocation = true;
             }
             else {
@@ -241,8 +241,8 @@ namespace GaltaVan.Profiler.Internal.Visualization {
             return new SizeD( layout.Width, layout.Height );
         }
 
-        private void SetSize( SizeD a ) {
-            layout.SetSize( a.Width, a.Height );
+        private void SetSize( SizeD size ) {
+            layout.SetSize( size.Width, size.Height );
         }
 
         internal Node GetLayoutNode() {

@@ -50,22 +50,22 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// Sets up grouping data on a copy of the layout graph; parent links are set through the
         /// copied nodes because the copy holds its own node objects.
         /// </summary>
-        internal INodeMap SetUpCopiedGrouping(CopiedLayoutGraph a) {
-            INodeMap nM_Group = a.CreateNodeMap();
+        internal INodeMap SetUpCopiedGrouping(CopiedLayoutGraph copiedGraph) {
+            INodeMap nM_Group = copiedGraph.CreateNodeMap();
             foreach (Node groupKey in this.groups.Keys) {
-                nM_Group.SetBool(a.GetCopiedNode(groupKey), true);
+                nM_Group.SetBool(copiedGraph.GetCopiedNode(groupKey), true);
             }
-            a.AddDataProvider(GroupingKeys.GroupDpKey, nM_Group);
-            a.AddDataProvider(GroupingKeys.NodeIdDpKey, new NodeIdProvider());
-            a.AddDataProvider(GroupingKeys.GroupNodeInsetsDpKey, new GroupNodeInsetsProvider());
-            INodeMap nM_Parent = a.CreateNodeMap();
-            a.AddDataProvider(GroupingKeys.ParentNodeIdDpKey, nM_Parent);
-            IEdgeMap edgeMap = a.CreateEdgeMap();
+            copiedGraph.AddDataProvider(GroupingKeys.GroupDpKey, nM_Group);
+            copiedGraph.AddDataProvider(GroupingKeys.NodeIdDpKey, new NodeIdProvider());
+            copiedGraph.AddDataProvider(GroupingKeys.GroupNodeInsetsDpKey, new GroupNodeInsetsProvider());
+            INodeMap nM_Parent = copiedGraph.CreateNodeMap();
+            copiedGraph.AddDataProvider(GroupingKeys.ParentNodeIdDpKey, nM_Parent);
+            IEdgeMap edgeMap = copiedGraph.CreateEdgeMap();
             // The critical edge map is registered but left empty, so no edge is marked critical.
-            a.AddDataProvider(IncrementalHierarchicLayouter.CriticalEdgeDpKey, edgeMap);
+            copiedGraph.AddDataProvider(IncrementalHierarchicLayouter.CriticalEdgeDpKey, edgeMap);
             foreach (YFilesVisualGroup groupNode in this.Groups) {
                 foreach (YFilesVisualNode item in groupNode.Nodes) {
-                    nM_Parent.Set(a.GetCopiedNode(item.GetLayoutNode()), a.GetCopiedNode(groupNode.GetLayoutNode()));
+                    nM_Parent.Set(copiedGraph.GetCopiedNode(item.GetLayoutNode()), copiedGraph.GetCopiedNode(groupNode.GetLayoutNode()));
                 }
             }
             return nM_Parent;
@@ -93,26 +93,25 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// An empty rectangle removes the edge label; otherwise a single free label is placed at
         /// the given box.
         /// </summary>
-        internal void SetEdgeLabelBounds(Edge a, RectangleD b) {
-            if (b.IsEmpty) {
-                this.graph.SetLabelLayout(a, ArrayUtilities<IEdgeLabelLayout>.Empty);
+        internal void SetEdgeLabelBounds(Edge edge, RectangleD bounds) {
+            if (bounds.IsEmpty) {
+                this.graph.SetLabelLayout(edge, ArrayUtilities<IEdgeLabelLayout>.Empty);
             }
             else {
-                INodeLayout nodeLayout = this.graph.GetNodeLayout(a.Source);
-                INodeLayout nodeLayout2 = this.graph.GetNodeLayout(a.Target);
-                IEdgeLayout edgeLayout = this.graph.GetEdgeLayout(a);
+                INodeLayout sourceLayout = this.graph.GetNodeLayout(edge.Source);
+                INodeLayout targetLayout = this.graph.GetNodeLayout(edge.Target);
+                IEdgeLayout edgeLayout = this.graph.GetEdgeLayout(edge);
                 // The oriented rectangle is anchored at its lower left corner, so Y is moved down
                 // by the height while the box keeps the top left.
-                object obj = this.labelModel.CreateModelParameter(new YOrientedRectangle(b.X, b.Y + b.Height, b.Width, b.Height), edgeLayout, nodeLayout, nodeLayout2);
+                object modelParameter = this.labelModel.CreateModelParameter(new YOrientedRectangle(bounds.X, bounds.Y + bounds.Height, bounds.Width, bounds.Height), edgeLayout, sourceLayout, targetLayout);
                 EdgeLabelLayoutImpl edgeLabelLayoutImpl = new EdgeLabelLayoutImpl {
                     PreferredPlacement = LabelPlacements.RightOfEdge,
                     EdgeLabelModel = this.labelModel,
-                    ModelParameter = obj,
-                    Box = new YRectangle(b.X, b.Y, b.Width, b.Height)
+                    ModelParameter = modelParameter,
+                    Box = new YRectangle(bounds.X, bounds.Y, bounds.Width, bounds.Height)
                 };
-                EdgeLabelLayoutImpl edgeLabelLayoutImpl2 = edgeLabelLayoutImpl;
-                this.graph.SetLabelLayout(a, new IEdgeLabelLayout[] {
-                    edgeLabelLayoutImpl2
+                this.graph.SetLabelLayout(edge, new IEdgeLabelLayout[] {
+                    edgeLabelLayoutImpl
                 });
             }
         }
@@ -121,32 +120,31 @@ namespace GaltaVan.Profiler.Internal.Visualization {
         /// A zero width or height removes the label, so a later size change builds a fresh label at
         /// the model's default position.
         /// </summary>
-        internal void SetEdgeLabelSize(Edge a, SizeD b) {
-            if (b.Width == 0.0 || b.Height == 0.0 || b.IsEmpty) {
-                this.graph.SetLabelLayout(a, ArrayUtilities<IEdgeLabelLayout>.Empty);
+        internal void SetEdgeLabelSize(Edge edge, SizeD size) {
+            if (size.Width == 0.0 || size.Height == 0.0 || size.IsEmpty) {
+                this.graph.SetLabelLayout(edge, ArrayUtilities<IEdgeLabelLayout>.Empty);
                 return;
             }
-            IEdgeLabelLayout[] edgeLabelLayout = this.graph.GetEdgeLabelLayout(a);
+            IEdgeLabelLayout[] edgeLabelLayout = this.graph.GetEdgeLabelLayout(edge);
             EdgeLabelLayoutImpl edgeLabelLayoutImpl;
             // An edge with no label, or with more than one, is given one new default label instead
             // of the existing ones.
             if (edgeLabelLayout == null || (edgeLabelLayout.Length != 1)) {
-                EdgeLabelLayoutImpl edgeLabelLayoutImpl2 = new EdgeLabelLayoutImpl {
+                edgeLabelLayoutImpl = new EdgeLabelLayoutImpl {
                     PreferredPlacement = LabelPlacements.RightOfEdge,
                     EdgeLabelModel = this.labelModel,
                     ModelParameter = this.labelModel.DefaultParameter
                 };
-                edgeLabelLayoutImpl = edgeLabelLayoutImpl2;
             }
             else {
                 edgeLabelLayoutImpl = (EdgeLabelLayoutImpl)edgeLabelLayout[0];
             }
             YRectangle box = edgeLabelLayoutImpl.Box;
             // A label without a box keeps its place at the origin, so only the size changes.
-            double num = box != (YRectangle)null ? box.X : 0.0;
-            double num2 = box != (YRectangle)null ? box.Y : 0.0;
-            edgeLabelLayoutImpl.Box = new YRectangle(num, num2, b.Width, b.Height);
-            this.graph.SetLabelLayout(a, new IEdgeLabelLayout[] {
+            double x = box != (YRectangle)null ? box.X : 0.0;
+            double y = box != (YRectangle)null ? box.Y : 0.0;
+            edgeLabelLayoutImpl.Box = new YRectangle(x, y, size.Width, size.Height);
+            this.graph.SetLabelLayout(edge, new IEdgeLabelLayout[] {
                 edgeLabelLayoutImpl
             });
         }
