@@ -853,8 +853,8 @@ namespace GaltaVan.Profiler.Memory.Presenters
                         if (referencedItems[i].InternalId == fieldMD)
                         {
                             TypeInstanceId referencedInstanceId = referencedItems[i].ReferencingInstanceId;
-                            var i1 = this.GetRuntimeType(referencedInstanceId);
-                            return new RetrievedFieldData(field, i1, referencedInstanceId, null, null);
+                            var runtimeType = this.GetRuntimeType(referencedInstanceId);
+                            return new RetrievedFieldData(field, runtimeType, referencedInstanceId, null, null);
                         }
                     }
                 }
