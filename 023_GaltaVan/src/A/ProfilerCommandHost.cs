@@ -1,5 +1,6 @@
 using GaltaVan.Mvvm;
 using GaltaVan.NetMemProfiler;
+using PkgCmdIDList = GaltaVan.NetMemProfiler.VsIntegration.PkgCmdIDList;
 using GaltaVan.Profiler.VsIntegration;
 using GaltaVan.Profiler.VsIntegration.OutOfProc;
 using System;
@@ -27,11 +28,11 @@ namespace A
         {
             VsProfilerApplicationViewModel viewModel = this.application.ViewModel;
 
-            this.RegisterCommand(8198u, ProfilerCommands.CollectSnapshot);
-            this.RegisterCommand(8199u, ProfilerCommands.CollectGen0Snapshot);
-            this.RegisterCommand(8321u, ProfilerCommands.CollectPeakSnapshot);
-            this.RegisterCommand(8324u, viewModel.NewSessionCommand);
-            this.RegisterCommand(8705u, viewModel.ClearSessionCommand);
+            this.RegisterCommand(PkgCmdIDList.cmdidCollectSnapshot, ProfilerCommands.CollectSnapshot);
+            this.RegisterCommand(PkgCmdIDList.cmdidCollectGen0Snapshot, ProfilerCommands.CollectGen0Snapshot);
+            this.RegisterCommand(PkgCmdIDList.cmdidCollectPeakSnapshot, ProfilerCommands.CollectPeakSnapshot);
+            this.RegisterCommand(PkgCmdIDList.cmdidStartNewSession, viewModel.NewSessionCommand);
+            this.RegisterCommand(PkgCmdIDList.cmdidClearSession, viewModel.ClearSessionCommand);
             // Command data entries go straight to base.AddCommand. Plain commands go through
             // RegisterCommand, which casts the id to int.
             base.AddCommand(8192, viewModel.StartVsProjectCommandData);
@@ -41,27 +42,27 @@ namespace A
             base.AddCommand(8449, viewModel.StartSelectedVsWebProjectCommandData);
             base.AddCommand(8328, viewModel.DebugSelectedVsWebProjectCommandData);
             base.AddCommand(8305, viewModel.StartProjectActiveCommandData);
-            this.RegisterCommand(8272u, ProfilerCommands.CopyAll);
-            this.RegisterCommand(8311u, ProfilerCommands.ColumnChooser);
-            this.RegisterCommand(8309u, viewModel.ResetLayoutCommand);
-            this.RegisterCommand(8314u, viewModel.ShowIgnoredIssuesCommand);
-            this.RegisterCommand(8345u, viewModel.OptionsCommand);
-            this.RegisterCommand(8194u, viewModel.StartExeCommand);
+            this.RegisterCommand(PkgCmdIDList.cmdidCopyAll, ProfilerCommands.CopyAll);
+            this.RegisterCommand(PkgCmdIDList.cmdidColumnChooser, ProfilerCommands.ColumnChooser);
+            this.RegisterCommand(PkgCmdIDList.cmdidResetLayout, viewModel.ResetLayoutCommand);
+            this.RegisterCommand(PkgCmdIDList.cmdidShowIgnoredIssues, viewModel.ShowIgnoredIssuesCommand);
+            this.RegisterCommand(PkgCmdIDList.cmdidSettings, viewModel.OptionsCommand);
+            this.RegisterCommand(PkgCmdIDList.cmdidLauncher, viewModel.StartExeCommand);
             this.RegisterCommand(8450u, viewModel.StartUnitTestCommand);
-            this.RegisterCommand(8195u, viewModel.StartAspNetCommand);
-            this.RegisterCommand(8196u, viewModel.StartServiceCommand);
-            this.RegisterCommand(8310u, viewModel.StartWpfAppCommand);
+            this.RegisterCommand(PkgCmdIDList.cmdidAspLauncher, viewModel.StartAspNetCommand);
+            this.RegisterCommand(PkgCmdIDList.cmdidServiceLauncher, viewModel.StartServiceCommand);
+            this.RegisterCommand(PkgCmdIDList.cmdidWpfBrowserLauncher, viewModel.StartWpfAppCommand);
             // The cast picks the base.AddCommand overload that takes NewCommandData.
             base.AddCommand(8704, (NewCommandData)viewModel.ProfileTestsCommandData);
-            this.RegisterCommand(8320u, viewModel.StartSilverlightCommand);
-            this.RegisterCommand(8337u, viewModel.StartWinStoreCommand);
+            this.RegisterCommand(PkgCmdIDList.cmdidSilverlight, viewModel.StartSilverlightCommand);
+            this.RegisterCommand(PkgCmdIDList.cmdidWinStore, viewModel.StartWinStoreCommand);
             base.AddCommand(8297, viewModel.AttachCommandData);
             base.AddCommand(8308, viewModel.ImportDumpCommandData);
-            this.RegisterCommand(8294u, viewModel.OpenProjectCommand);
-            this.RegisterCommand(8293u, viewModel.NewProjectCommand);
-            this.RegisterCommand(8295u, viewModel.SaveProjectCommand);
-            this.RegisterCommand(8296u, viewModel.SaveProjectAsCommand);
-            this.RegisterCommand(8292u, viewModel.ShowProjectsExplorer);
+            this.RegisterCommand(PkgCmdIDList.cmdidOpenProject, viewModel.OpenProjectCommand);
+            this.RegisterCommand(PkgCmdIDList.cmdidNewProject, viewModel.NewProjectCommand);
+            this.RegisterCommand(PkgCmdIDList.cmdidSaveProject, viewModel.SaveProjectCommand);
+            this.RegisterCommand(PkgCmdIDList.cmdidSaveProjectAs, viewModel.SaveProjectAsCommand);
+            this.RegisterCommand(PkgCmdIDList.cmdidShowProjectsWindow, viewModel.ShowProjectsExplorer);
         }
 
         /// <summary>
