@@ -19,10 +19,10 @@ namespace Magnifier
 		/// <returns></returns>
 		static internal double CentralDifference(ScaleFunction function, double x, double delta)
 		{
-			double positiveData = function(x - delta);
-			double negativeData = function(x + delta);
+			double below = function(x - delta);
+			double above = function(x + delta);
 			// delta must be nonzero. The result is the slope across [x - delta, x + delta].
-			double slope = (negativeData - positiveData) / (2.0 * delta);
+			double slope = (above - below) / (2.0 * delta);
 			return slope;
 		}
 
