@@ -9,9 +9,9 @@ namespace d
     {
 
         private DvY? type;
-        private LineProperties lineProps;
         private FillProperties fillProps;
-        private FillProperties borderFillProps;
+        private PenProperties outlineProps;
+        private PenProperties borderOutlineProps;
 
         private TextProperties textProps;
 
@@ -39,12 +39,12 @@ namespace d
                 this.type = properties.type;
                 // Nested properties are copied, so freezing either the clone or the source does
                 // not affect the other.
-                this.lineProps = properties.lineProps != null ? (LineProperties)properties.lineProps.Clone() : null;
                 this.fillProps = properties.fillProps != null ? (FillProperties)properties.fillProps.Clone() : null;
+                this.outlineProps = properties.outlineProps != null ? (PenProperties)properties.outlineProps.Clone() : null;
                 this.textProps = properties.textProps != null ? (TextProperties)properties.textProps.Clone() : null;
                 this.radius = properties.radius;
                 this.padding = properties.padding;
-                this.borderFillProps = properties.borderFillProps != null ? (FillProperties)properties.borderFillProps.Clone() : null;
+                this.borderOutlineProps = properties.borderOutlineProps != null ? (PenProperties)properties.borderOutlineProps.Clone() : null;
 
             }
         }
@@ -68,14 +68,14 @@ namespace d
         {
             // All four nested property objects are frozen whenever they are present. The type,
             // padding and radius are values and are covered by the frozen flag alone.
-            if (this.lineProps != null)
-                this.lineProps.Freeze();
             if (this.fillProps != null)
                 this.fillProps.Freeze();
+            if (this.outlineProps != null)
+                this.outlineProps.Freeze();
             if (this.textProps != null)
                 this.textProps.Freeze();
-            if (this.borderFillProps != null)
-                this.borderFillProps.Freeze();
+            if (this.borderOutlineProps != null)
+                this.borderOutlineProps.Freeze();
         }
 
         #endregion
@@ -93,18 +93,6 @@ namespace d
             }
         }
         /// <summary>
-        /// Gets or sets the line properties.
-        /// </summary>
-        public LineProperties LineProps
-        {
-            get { return this.lineProps; }
-            set
-            {
-                CheckIfFrozen();
-                this.lineProps = value;
-            }
-        }
-        /// <summary>
         /// Gets or sets the fill properties.
         /// </summary>
         public FillProperties FillProps
@@ -116,17 +104,29 @@ namespace d
                 this.fillProps = value;
             }
         }
-
         /// <summary>
-        /// Gets or sets the border fill properties.
+        /// Gets or sets the outline properties.
         /// </summary>
-        public FillProperties BorderFillProps
+        public PenProperties OutlineProps
         {
-            get { return this.borderFillProps; }
+            get { return this.outlineProps; }
             set
             {
                 CheckIfFrozen();
-                this.borderFillProps = value;
+                this.outlineProps = value;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the border outline properties.
+        /// </summary>
+        public PenProperties BorderOutlineProps
+        {
+            get { return this.borderOutlineProps; }
+            set
+            {
+                CheckIfFrozen();
+                this.borderOutlineProps = value;
             }
         }
         /// <summary>

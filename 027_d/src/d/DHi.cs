@@ -11,8 +11,8 @@ namespace d
     public class PathProperties : CanvasAppearance
     {
 
+        private PenProperties outlineProps;
         private FillProperties fillProps;
-        private LineProperties pathProps;
         private Dvf? arrowType;
         private double? arrowLength;
         private double? arrowWidth;
@@ -29,8 +29,8 @@ namespace d
                 this.arrowType = properties.arrowType;
                 // Fill and line properties are deep-copied through their own copy constructors, so
                 // the clone does not share them with the source.
+                this.outlineProps = properties.outlineProps != null ? new PenProperties(properties.outlineProps) : null;
                 this.fillProps = properties.fillProps != null ? new FillProperties(properties.fillProps) : null;
-                this.pathProps = properties.pathProps != null ? new LineProperties(properties.pathProps) : null;
                 this.arrowLength = properties.arrowLength;
                 this.arrowWidth = properties.arrowWidth;
             }
@@ -48,16 +48,16 @@ namespace d
         /// Initializes a new instance of the class.
         /// </summary>
         /// <param name="arrowType">Type of the arrow.</param>
+        /// <param name="outlineProps">The outline props.</param>
         /// <param name="fillProps">The fill props.</param>
-        /// <param name="lineProps">The line props.</param>
         /// <param name="arrowLength">The arrow length.</param>
         /// <param name="arrowWidth">The arrow width.</param>
-        public PathProperties(Dvf? arrowType, FillProperties fillProps, LineProperties lineProps,
+        public PathProperties(Dvf? arrowType, PenProperties outlineProps, FillProperties fillProps,
             double? arrowLength, double? arrowWidth)
         {
             this.arrowType = !arrowType.HasValue ? null : arrowType;
+            this.outlineProps = outlineProps;
             this.fillProps = fillProps;
-            this.pathProps = lineProps;
             this.arrowLength = arrowLength;
             this.arrowWidth = arrowWidth;
         }
@@ -86,10 +86,10 @@ namespace d
         protected override void FreezeInternal()
         {
             // The fill and line properties are frozen along with this instance.
+            if (this.outlineProps != null)
+                this.outlineProps.Freeze();
             if (this.fillProps != null)
                 this.fillProps.Freeze();
-            if (this.pathProps != null)
-                this.pathProps.Freeze();
           
         }
 
@@ -108,6 +108,19 @@ namespace d
             }
         }
         /// <summary>
+        /// Gets or sets the outline props.
+        /// </summary>
+        /// <value>The outline props.</value>
+        public PenProperties OutlineProps
+        {
+            get { return this.outlineProps; }
+            set
+            {
+                CheckIfFrozen();
+                this.outlineProps = value;
+            }
+        }
+        /// <summary>
         /// Gets or sets the fill props.
         /// </summary>
         /// <value>The fill props.</value>
@@ -118,19 +131,6 @@ namespace d
             {
                 CheckIfFrozen();
                 this.fillProps = value;
-            }
-        }
-        /// <summary>
-        /// Gets or sets the line props.
-        /// </summary>
-        /// <value>The line props.</value>
-        public LineProperties LineProps
-        {
-            get { return this.pathProps; }
-            set
-            {
-                CheckIfFrozen();
-                this.pathProps = value;
             }
         }
         /// <summary>

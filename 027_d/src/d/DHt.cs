@@ -7,8 +7,8 @@ namespace d
     /// </summary>
     public class LineAndFillProperties: CanvasAppearance
     {
-        private LineProperties lineProps;
         private FillProperties fillProps;
+        private PenProperties outlineProps;
 
         /// <summary>
         /// Initializes a new instance of the class.
@@ -26,8 +26,8 @@ namespace d
             {
                 // The line and fill properties are copied, so freezing either the clone or the
                 // source does not affect the other.
-                this.lineProps = props.lineProps != null ? (LineProperties)props.lineProps.Clone() : null;
                 this.fillProps = props.fillProps != null ? (FillProperties)props.fillProps.Clone() : null;
+                this.outlineProps = props.outlineProps != null ? (PenProperties)props.outlineProps.Clone() : null;
             }
         }
 
@@ -50,26 +50,14 @@ namespace d
         {
             // Nested properties are frozen along with this instance, so guarded setters on the
             // line and fill objects start throwing too.
-            if (this.lineProps != null)
-                this.lineProps.Freeze();
-            if (fillProps != null)
+            if (this.fillProps != null)
                 this.fillProps.Freeze();
+            if (outlineProps != null)
+                this.outlineProps.Freeze();
         }
 
         #endregion
 
-        /// <summary>
-        /// Gets or sets the line properties.
-        /// </summary>
-        public LineProperties LineProps
-        {
-            get { return this.lineProps; }
-            set
-            {
-                CheckIfFrozen();
-                this.lineProps = value;
-            }
-        }
         /// <summary>
         /// Gets or sets the fill properties.
         /// </summary>
@@ -80,6 +68,18 @@ namespace d
             {
                 CheckIfFrozen();
                 this.fillProps = value;
+            }
+        }
+        /// <summary>
+        /// Gets or sets the outline properties.
+        /// </summary>
+        public PenProperties OutlineProps
+        {
+            get { return this.outlineProps; }
+            set
+            {
+                CheckIfFrozen();
+                this.outlineProps = value;
             }
         }
     }

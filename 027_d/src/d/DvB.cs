@@ -84,9 +84,9 @@ namespace d {
 		private int topLeftIndex;
 		private Dvq interactiveLayer;
 		private DHf container;
-		private LineProperties extendedBorderBrush;
-		private LineProperties borderBrush;
-		private FillProperties outlinePen;
+		private FillProperties extendedBorderBrush;
+		private FillProperties borderBrush;
+		private PenProperties outlinePen;
 		private TextProperties labelFont;
 		private HorizontalAlignment horizontalAlignment = HorizontalAlignment.Center;
 		private Dvl[] features = ArrayUtilities<Dvl>.Empty;
@@ -152,7 +152,7 @@ namespace d {
 
 		public abstract RectangleD FromLayout( RectangleD rect );
 
-		protected abstract Dve CreateAreaObject( PathProperties style, LineProperties brush, int startIndex, int endIndex, DvO animation );
+		protected abstract Dve CreateAreaObject( PathProperties style, FillProperties brush, int startIndex, int endIndex, DvO animation );
 
 		protected abstract Dvg CreateCurveObject( DHj style, int[] indexes, DvO animation );
 
@@ -160,11 +160,11 @@ namespace d {
 
 		protected abstract DHP CreateImageObject( DHr bitmap, int index, PointD alignment, DvO animation );
 
-		protected abstract DvM CreatePolylineObject( FillProperties pen, int[] indexes, DvO animation );
+		protected abstract DvM CreatePolylineObject( PenProperties pen, int[] indexes, DvO animation );
 
-		protected abstract DHD CreateShapeObject( DvY shape, FillProperties pen, LineProperties brush, SizeD size, int index, DvO animation );
+		protected abstract DHD CreateShapeObject( DvY shape, PenProperties pen, FillProperties brush, SizeD size, int index, DvO animation );
 
-		protected abstract DHD CreateShapeObject( DvY shape, FillProperties pen, LineProperties brush, int startIndex, int endIndex, DvO animation );
+		protected abstract DHD CreateShapeObject( DvY shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex, DvO animation );
 
 		protected abstract Dvt CreateLabelObject( string text, TextProperties font, int index, PointD alignment, DvO animation );
 
@@ -282,38 +282,38 @@ namespace d {
 		/// <summary>
 		/// Alpha 64 of 255 gives roughly a quarter-opaque tint of the font color.
 		/// </summary>
-		public LineProperties ExtendedBorderBrush
+		public FillProperties ExtendedBorderBrush
 		{
 			get
 			{
 				if( extendedBorderBrush == null )
 				{
 					Color color = DefaultFontColor;
-					extendedBorderBrush = new LineProperties( Color.FromArgb( 64, color.R, color.G, color.B ) );
+					extendedBorderBrush = new FillProperties( Color.FromArgb( 64, color.R, color.G, color.B ) );
 				}
 				return extendedBorderBrush;
 			}
 		}
 
-		public LineProperties BorderBrush
+		public FillProperties BorderBrush
 		{
 			get
 			{
 				if( borderBrush == null )
-					borderBrush = new LineProperties( DefaultBorderColor );
+					borderBrush = new FillProperties( DefaultBorderColor );
 				return borderBrush;
 			}
 		}
 
-		public FillProperties OutlinePen
+		public PenProperties OutlinePen
 		{
 			get
 			{
 				if( outlinePen == null )
-					outlinePen = new FillProperties()
+					outlinePen = new PenProperties()
 					 {
-						 FillColor = DefaultOutlineColor,
-						 FillScale = 1.0
+						 Color = DefaultOutlineColor,
+						 Width = 1.0
 					 };
 				return outlinePen;
 			}
@@ -491,13 +491,13 @@ namespace d {
 		/// <param name="a">The brush to take if value specified.</param>
 		/// <param name="b">The brush to default to.</param>
 		/// <returns>The combined brush.</returns>
-		public static LineProperties OverrideLayout( LineProperties a, LineProperties b )
+		public static FillProperties OverrideLayout( FillProperties a, FillProperties b )
 		{
 			if( a == null )
 				return b;
 
-			if( a.LineColor1 == null && a.LineColor2 == null )
-				return new LineProperties( b.LineColor1, b.LineColor2 );
+			if( a.FillStart == null && a.FillEnd == null )
+				return new FillProperties( b.FillStart, b.FillEnd );
 			return a;
 		}
 
@@ -507,19 +507,19 @@ namespace d {
 		/// <param name="a">The pen to take if value specified.</param>
 		/// <param name="b">The pen to default to.</param>
 		/// <returns>The combined pen.</returns>
-		public static FillProperties OverrideLayout( FillProperties a, FillProperties b )
+		public static PenProperties OverrideLayout( PenProperties a, PenProperties b )
 		{
 			if( a == null )
 				return b;
 
 			// When any part is missing, a new pen is built from both inputs, so neither input is
 			// modified.
-			if( a.FillColor == null || a.FillScale == null )
+			if( a.Color == null || a.Width == null )
 			{
-				var newPen = new FillProperties();
+				var newPen = new PenProperties();
 
-				newPen.FillColor = a.FillColor ?? b.FillColor;
-				newPen.FillScale = a.FillScale ?? b.FillScale;
+				newPen.Color = a.Color ?? b.Color;
+				newPen.Width = a.Width ?? b.Width;
 
 				return newPen;
 			}
@@ -681,14 +681,14 @@ namespace d {
 			return index;
 		}
 
-		public Dve AddArea( Dvi drawMode, PathProperties style, LineProperties brush, int startIndex, int endIndex, DvO animation )
+		public Dve AddArea( Dvi drawMode, PathProperties style, FillProperties brush, int startIndex, int endIndex, DvO animation )
 		{
 			Dve areaObject = CreateAreaObject( style, brush, startIndex, endIndex, animation );
 			GetDrawObjects( drawMode ).Add( areaObject );
 			return areaObject;
 		}
 
-		public Dve AddArea( Dvi drawMode, PathProperties style, LineProperties brush, int startIndex, int endIndex )
+		public Dve AddArea( Dvi drawMode, PathProperties style, FillProperties brush, int startIndex, int endIndex )
 		{
 			return AddArea( drawMode, style, brush, startIndex, endIndex, DvO.d );
 		}
@@ -729,14 +729,14 @@ namespace d {
 			return AddImage( drawMode, bitmap, index, alignment, DvO.d );
 		}
 
-		public DvM AddPolyline( Dvi drawMode, FillProperties pen, int[] indexes, DvO animation )
+		public DvM AddPolyline( Dvi drawMode, PenProperties pen, int[] indexes, DvO animation )
 		{
 			DvM polylineObject = CreatePolylineObject( pen, indexes, animation );
 			GetDrawObjects( drawMode ).Add( polylineObject );
 			return polylineObject;
 		}
 
-		public DvM AddPolyline( Dvi drawMode, FillProperties pen, int[] indexes )
+		public DvM AddPolyline( Dvi drawMode, PenProperties pen, int[] indexes )
 		{
 			return AddPolyline( drawMode, pen, indexes, DvO.d );
 		}
@@ -744,7 +744,7 @@ namespace d {
 		/// <summary>
 		/// Shapes with animation mode N are excluded from both bounds.
 		/// </summary>
-		public DHD AddShape( Dvi drawMode, DvY shape, FillProperties pen, LineProperties brush, SizeD size, int index, DvO animation )
+		public DHD AddShape( Dvi drawMode, DvY shape, PenProperties pen, FillProperties brush, SizeD size, int index, DvO animation )
 		{
 			DHD shapeObject = CreateShapeObject( shape, pen, brush, size, index, animation );
 			GetDrawObjects( drawMode ).Add( shapeObject );
@@ -756,12 +756,12 @@ namespace d {
 			return shapeObject;
 		}
 
-		public DHD AddShape( Dvi drawMode, DvY shape, FillProperties pen, LineProperties brush, SizeD size, int index )
+		public DHD AddShape( Dvi drawMode, DvY shape, PenProperties pen, FillProperties brush, SizeD size, int index )
 		{
 			return AddShape( drawMode, shape, pen, brush, size, index, DvO.d );
 		}
 
-		public DHD AddShape( Dvi drawMode, DvY shape, FillProperties pen, LineProperties brush, int startIndex, int endIndex, DvO animation )
+		public DHD AddShape( Dvi drawMode, DvY shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex, DvO animation )
 		{
 			DHD shapeObject = CreateShapeObject( shape, pen, brush, startIndex, endIndex, animation );
 			GetDrawObjects( drawMode ).Add( shapeObject );
@@ -773,7 +773,7 @@ namespace d {
 			return shapeObject;
 		}
 
-		public DHD AddShape( Dvi drawMode, DvY shape, FillProperties pen, LineProperties brush, int startIndex, int endIndex )
+		public DHD AddShape( Dvi drawMode, DvY shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex )
 		{
 			return AddShape( drawMode, shape, pen, brush, startIndex, endIndex, DvO.d );
 		}
@@ -949,7 +949,7 @@ namespace d {
 			return fixedPoints[ index ];
 		}
 
-		public FillProperties GetEffectiveOutlinePen( FillProperties pen )
+		public PenProperties GetEffectiveOutlinePen( PenProperties pen )
 		{
 			return OverrideLayout( pen, OutlinePen );
 		}

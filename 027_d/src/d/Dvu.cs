@@ -80,7 +80,7 @@ namespace d
         /// </summary>
         /// <param name="bounds">The line properties.</param>
         /// <param name="time">The time of the update.</param>
-        public virtual void Update(LineProperties bounds, TimeSpan? time)
+        public virtual void Update(FillProperties bounds, TimeSpan? time)
         {
         }
 
@@ -89,7 +89,7 @@ namespace d
         /// </summary>
         /// <param name="bounds">The fill properties.</param>
         /// <param name="time">The time of the update.</param>
-        public virtual void Update(FillProperties bounds, TimeSpan? time)
+        public virtual void Update(PenProperties bounds, TimeSpan? time)
         {
         }
 

@@ -3,92 +3,92 @@ using System.Drawing;
 
 namespace d
 {
-	public class FillProperties : CanvasAppearance, System.IEquatable<FillProperties>
+	public class PenProperties : CanvasAppearance, System.IEquatable<PenProperties>
 	{
-		public static readonly FillProperties Empty = new FillProperties();
+		public static readonly PenProperties Empty = new PenProperties();
 
-		private System.Nullable<Color> fillColor;
+		private System.Nullable<Color> color;
 
-		private System.Nullable<double> fillScale;
+		private System.Nullable<double> width;
 
-		private System.Nullable<double> fillBasis;
+		private System.Nullable<double> pixelWidth;
 
 		/// <summary>
 		/// A null source leaves every field unset.
 		/// </summary>
-		public FillProperties(FillProperties fillValues)
+		public PenProperties(PenProperties other)
 		{
-			if (fillValues != null)
+			if (other != null)
 			{
-				this.fillColor = fillValues.fillColor;
-				this.fillScale = fillValues.fillScale;
-				this.fillBasis = fillValues.fillBasis;
+				this.color = other.color;
+				this.width = other.width;
+				this.pixelWidth = other.pixelWidth;
 			}
 		}
 
-		public FillProperties(System.Nullable<Color> fillColor, System.Nullable<double> fillScale, System.Nullable<double> fillBasis)
+		public PenProperties(System.Nullable<Color> color, System.Nullable<double> width, System.Nullable<double> pixelWidth)
 		{
-			this.fillColor = fillColor;
-			this.fillScale = fillScale;
-			this.fillBasis = fillBasis;
+			this.color = color;
+			this.width = width;
+			this.pixelWidth = pixelWidth;
 		}
 
-		public FillProperties(System.Nullable<Color> fillColor, System.Nullable<double> fillScale)
+		public PenProperties(System.Nullable<Color> color, System.Nullable<double> width)
 		{
-			this.fillColor = fillColor;
-			this.fillScale = fillScale;
+			this.color = color;
+			this.width = width;
 		}
 
-		public FillProperties(System.Nullable<Color> fillColor)
+		public PenProperties(System.Nullable<Color> color)
 		{
-			this.fillColor = fillColor;
+			this.color = color;
 		}
 
-		public FillProperties()
+		public PenProperties()
 		{
 		}
 
-		static FillProperties()
+		static PenProperties()
 		{
-			FillProperties.Empty.Freeze();
+			PenProperties.Empty.Freeze();
 		}
 
-		public System.Nullable<Color> FillColor
+		public System.Nullable<Color> Color
 		{
 			get
 			{
-				return this.fillColor;
+				return this.color;
 			}
 			set
 			{
 				this.CheckIfFrozen();
-				this.fillColor = value;
+				this.color = value;
 			}
 		}
 
-		public System.Nullable<double> FillScale
+		public System.Nullable<double> Width
 		{
 			get
 			{
-				return this.fillScale;
+				return this.width;
 			}
 			set
 			{
 				this.CheckIfFrozen();
-				this.fillScale = value;
+				this.width = value;
 			}
 		}
 
-		public System.Nullable<double> FillBasis
+		public System.Nullable<double> PixelWidth
 		{
 			get
 			{
-				return this.fillBasis;
+				return this.pixelWidth;
 			}
 			set
 			{
 				this.CheckIfFrozen();
-				this.fillBasis = value;
+				this.pixelWidth = value;
 			}
 		}
 
@@ -98,14 +98,14 @@ namespace d
 		/// the factor. With only a basis, the result is basis times factor (3 × 10 = 30). With
 		/// neither set, the result is null.
 		/// </summary>
-		public System.Nullable<double> bL(double factor)
+		public System.Nullable<double> GetWidth(double factor)
 		{
-			if (this.fillScale != null)
+			if (this.width != null)
 			{
-				if (this.fillBasis != null)
+				if (this.pixelWidth != null)
 				{
-					System.Nullable<double> scale = this.fillScale;
-					System.Nullable<double> basis = this.fillBasis;
+					System.Nullable<double> scale = this.width;
+					System.Nullable<double> basis = this.pixelWidth;
 					double multiplier = factor;
 					System.Nullable<double> scaledBasis;
 					if (basis == null)
@@ -122,11 +122,11 @@ namespace d
 					}
 					return (new System.Nullable<double>(scale.GetValueOrDefault() + scaledBasis.GetValueOrDefault()));
 				}
-				return (this.fillScale);
+				return (this.width);
 			}
-			if (this.fillBasis != null)
+			if (this.pixelWidth != null)
 			{
-				System.Nullable<double> basis2 = this.fillBasis;
+				System.Nullable<double> basis2 = this.pixelWidth;
 				double multiplier2 = factor;
 				if (basis2 == null)
 				{
@@ -139,14 +139,14 @@ namespace d
 
 		public override CanvasAppearance Clone()
 		{
-			return new FillProperties(this.fillColor, this.fillScale, this.fillBasis);
+			return new PenProperties(this.color, this.width, this.pixelWidth);
 		}
 
 		/// <summary>
 		/// Only the colour and the scale take part in equality. GetHashCode uses the same two
 		/// fields, so equal values hash alike.
 		/// </summary>
-		public bool Equals(FillProperties other)
+		public bool Equals(PenProperties other)
 		{
 			bool matches;
 			bool isEqual;
@@ -156,10 +156,10 @@ namespace d
 			}
 			else
 			{
-				if (!(other.fillColor != this.fillColor))
+				if (!(other.color != this.color))
 				{
-					System.Nullable<double> otherScale = other.fillScale;
-					System.Nullable<double> scale = this.fillScale;
+					System.Nullable<double> otherScale = other.width;
+					System.Nullable<double> scale = this.width;
 					// HasValue is compared as well, so an unset scale does not match an explicit
 					// 0.
 					if (otherScale.GetValueOrDefault() == scale.GetValueOrDefault() && otherScale.HasValue == scale.HasValue)
@@ -183,78 +183,78 @@ namespace d
 		public override int GetHashCode()
 		{
 			// An unset Nullable hashes to 0, so a value with nothing set hashes to 0.
-			return this.fillColor.GetHashCode() + this.fillScale.GetHashCode();
+			return this.color.GetHashCode() + this.width.GetHashCode();
 		}
 
 		public override bool Equals(object other)
 		{
-			return this.Equals(other as FillProperties);
+			return this.Equals(other as PenProperties);
 		}
 	}
 
-	public class LineProperties : CanvasAppearance, System.IEquatable<LineProperties>
+	public class FillProperties : CanvasAppearance, System.IEquatable<FillProperties>
 	{
-		public static readonly LineProperties Empty = new LineProperties();
+		public static readonly FillProperties Empty = new FillProperties();
 
-		private System.Nullable<Color> lineColor1;
+		private System.Nullable<Color> fillStart;
 
-		private System.Nullable<Color> lineColor2;
+		private System.Nullable<Color> fillEnd;
 
 		/// <summary>
 		/// A null source leaves both colours unset.
 		/// </summary>
-		public LineProperties(LineProperties lineValues)
+		public FillProperties(FillProperties other)
 		{
-			if (lineValues != null)
+			if (other != null)
 			{
-				this.lineColor1 = lineValues.lineColor1;
-				this.lineColor2 = lineValues.lineColor2;
+				this.fillStart = other.fillStart;
+				this.fillEnd = other.fillEnd;
 			}
 		}
 
-		public LineProperties(System.Nullable<Color> lineColor1, System.Nullable<Color> lineColor2)
+		public FillProperties(System.Nullable<Color> fillStart, System.Nullable<Color> fillEnd)
 		{
-			this.lineColor1 = lineColor1;
-			this.lineColor2 = lineColor2;
+			this.fillStart = fillStart;
+			this.fillEnd = fillEnd;
 		}
 
-		public LineProperties(System.Nullable<Color> lineColor1)
+		public FillProperties(System.Nullable<Color> fillStart)
 		{
-			this.lineColor1 = lineColor1;
+			this.fillStart = fillStart;
 		}
 
-		public LineProperties()
+		public FillProperties()
 		{
 		}
 
-		static LineProperties()
+		static FillProperties()
 		{
-			LineProperties.Empty.Freeze();
+			FillProperties.Empty.Freeze();
 		}
 
-		public System.Nullable<Color> LineColor1
+		public System.Nullable<Color> FillStart
 		{
 			get
 			{
-				return this.lineColor1;
+				return this.fillStart;
 			}
 			set
 			{
 				this.CheckIfFrozen();
-				this.lineColor1 = value;
+				this.fillStart = value;
 			}
 		}
 
-		public System.Nullable<Color> LineColor2
+		public System.Nullable<Color> FillEnd
 		{
 			get
 			{
-				return this.lineColor2;
+				return this.fillEnd;
 			}
 			set
 			{
 				this.CheckIfFrozen();
-				this.lineColor2 = value;
+				this.fillEnd = value;
 			}
 		}
 
@@ -262,18 +262,18 @@ namespace d
 		/// When only one line colour is set, it is used for both. When both are set, this same
 		/// instance is returned rather than a copy. When neither is set, both stay null.
 		/// </summary>
-		public LineProperties Normalize()
+		public FillProperties Normalize()
 		{
-			LineProperties normalized;
-			if (this.lineColor1 == null)
+			FillProperties normalized;
+			if (this.fillStart == null)
 			{
-				normalized = new LineProperties(this.lineColor2, this.lineColor2);
+				normalized = new FillProperties(this.fillEnd, this.fillEnd);
 			}
 			else
 			{
-				if (this.lineColor2 == null)
+				if (this.fillEnd == null)
 				{
-					normalized = new LineProperties(this.lineColor1, this.lineColor1);
+					normalized = new FillProperties(this.fillStart, this.fillStart);
 				}
 				else
 				{
@@ -285,10 +285,10 @@ namespace d
 
 		public override CanvasAppearance Clone()
 		{
-			return new LineProperties(this);
+			return new FillProperties(this);
 		}
 
-		public bool Equals(LineProperties other)
+		public bool Equals(FillProperties other)
 		{
 			bool matches;
 			bool isEqual;
@@ -298,7 +298,7 @@ namespace d
 			}
 			else
 			{
-				if (this.lineColor1 != other.lineColor1 || this.lineColor2 != other.lineColor2)
+				if (this.fillStart != other.fillStart || this.fillEnd != other.fillEnd)
 				{
 					matches = false;
 				}
@@ -313,18 +313,18 @@ namespace d
 
 		public override bool Equals(object other)
 		{
-			return this.Equals(other as LineProperties);
+			return this.Equals(other as FillProperties);
 		}
 
 		public override int GetHashCode()
 		{
-			return this.lineColor1.GetHashCode() + this.lineColor2.GetHashCode();
+			return this.fillStart.GetHashCode() + this.fillEnd.GetHashCode();
 		}
 	}
 
 	public class DHj : CanvasAppearance
 	{
-		private FillProperties borderFill;
+		private PenProperties borderPen;
 
 		private System.Nullable<Color> borderColor;
 
@@ -343,7 +343,7 @@ namespace d
 			{
 				// The nested fill and row lines are built as new instances, so the copy does not
 				// share those objects with the prototype.
-				this.borderFill = (prototype.borderFill != null ? new FillProperties(prototype.borderFill) : null);
+				this.borderPen = (prototype.borderPen != null ? new PenProperties(prototype.borderPen) : null);
 				this.borderColor = prototype.borderColor;
 				this.borderExtent = prototype.borderExtent;
 				this.row0Line = (prototype.row0Line != null ? new PathProperties(prototype.row0Line) : null);
@@ -351,20 +351,20 @@ namespace d
 			}
 		}
 
-		public DHj(FillProperties borderFillValues) : this(borderFillValues, null, null)
+		public DHj(PenProperties borderPen) : this(borderPen, null, null)
 		{
 		}
 
 		/// <summary>
-		/// borderFillValues must not be null, because its FillColor is read to seed the border colour. The
+		/// borderPen must not be null, because its Color is read to seed the border colour. The
 		/// two row lines may be null.
 		/// </summary>
-		public DHj(FillProperties borderFillValues, PathProperties row0Line, PathProperties rowNLine)
+		public DHj(PenProperties borderPen, PathProperties row0Line, PathProperties rowNLine)
 		{
-			this.BorderFill = borderFillValues;
+			this.BorderPen = borderPen;
 			this.Row0Line = row0Line;
 			this.RowNLine = rowNLine;
-			this.borderColor = borderFillValues.FillColor;
+			this.borderColor = borderPen.Color;
 		}
 
 		public override CanvasAppearance Clone()
@@ -377,9 +377,9 @@ namespace d
 		/// </summary>
 		protected override void FreezeInternal()
 		{
-			if (this.borderFill != null)
+			if (this.borderPen != null)
 			{
-				this.borderFill.Freeze();
+				this.borderPen.Freeze();
 			}
 			if (this.row0Line != null)
 			{
@@ -391,16 +391,16 @@ namespace d
 			}
 		}
 
-		public FillProperties BorderFill
+		public PenProperties BorderPen
 		{
 			get
 			{
-				return this.borderFill;
+				return this.borderPen;
 			}
 			set
 			{
 				this.CheckIfFrozen();
-				this.borderFill = value;
+				this.borderPen = value;
 			}
 		}
 
