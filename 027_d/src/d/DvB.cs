@@ -1018,12 +1018,12 @@ namespace d {
 		public void SetFeatures( ICollection<Dvl> newFeatures )
 		{
 			foreach( Dvl feature in features )
-				feature.KU();
+				feature.Stop();
 
 			features = global::f.rH.ToArray<Dvl>( newFeatures ) ?? ArrayUtilities<Dvl>.Empty;
 
 			foreach( Dvl feature in features )
-				feature.SH( this );
+				feature.Start( this );
 		}
 
 		public void Update()
@@ -1178,114 +1178,114 @@ namespace d {
 		/// An active interactive layer receives events exclusively. Otherwise features run in order
 		/// until one sets B to stop the chain. The handlers below follow the same rule.
 		/// </summary>
-		protected void RenderFeatures( DHc args )
+		protected void OnMouseDown( DHc args )
 		{
 			if( interactiveLayer != null )
 			{
-				interactiveLayer.QJ( args );
+				interactiveLayer.MouseDown( args );
 				return;
 			}
 
 			foreach( Dvl feature in features )
 			{
-				Dvq featureLayer = feature.r;
-				if( featureLayer != null )
-					featureLayer.QJ( args );
+				Dvq mouseHandler = feature.MouseHandler;
+				if( mouseHandler != null )
+					mouseHandler.MouseDown( args );
 
 				if( args.Finished )
 					return;
 			}
 		}
 
-		protected void RenderFeatureBackgrounds( DHO args )
+		protected void OnMouseEnter( DHO args )
 		{
 			if( interactiveLayer != null )
 			{
-				interactiveLayer.Sd( args );
+				interactiveLayer.MouseEnter( args );
 				return;
 			}
 
 			foreach( Dvl feature in features )
 			{
-				Dvq featureLayer = feature.r;
-				if( featureLayer != null )
-					featureLayer.Sd( args );
+				Dvq mouseHandler = feature.MouseHandler;
+				if( mouseHandler != null )
+					mouseHandler.MouseEnter( args );
 
 				if( args.Finished )
 					return;
 			}
 		}
 
-		protected void RenderFeatureOverlays( DHO args )
+		protected void OnMouseLeave( DHO args )
 		{
 			if( interactiveLayer != null )
 			{
-				interactiveLayer.So( args );
+				interactiveLayer.MouseLeave( args );
 				return;
 			}
 
 			foreach( Dvl feature in features )
 			{
-				Dvq featureLayer = feature.r;
-				if( featureLayer != null )
-					featureLayer.So( args );
+				Dvq mouseHandler = feature.MouseHandler;
+				if( mouseHandler != null )
+					mouseHandler.MouseLeave( args );
 
 				if( args.Finished )
 					return;
 			}
 		}
 
-		protected void RenderFeatureDecorators( DHO args )
+		protected void OnMouseMove( DHO args )
 		{
 			if( interactiveLayer != null )
 			{
-				interactiveLayer.Sx( args );
+				interactiveLayer.MouseMove( args );
 				return;
 			}
 
 			foreach( Dvl feature in features )
 			{
-				Dvq featureLayer = feature.r;
-				if( featureLayer != null )
-					featureLayer.Sx( args );
+				Dvq mouseHandler = feature.MouseHandler;
+				if( mouseHandler != null )
+					mouseHandler.MouseMove( args );
 
 				if( args.Finished )
 					return;
 			}
 		}
 
-		protected void HitTestFeatures( DHc args )
+		protected void OnMouseUp( DHc args )
 		{
 			if( interactiveLayer != null )
 			{
-				interactiveLayer.q( args );
+				interactiveLayer.MouseUp( args );
 				return;
 			}
 
 			foreach( Dvl feature in features )
 			{
-				Dvq featureLayer = feature.r;
-				if( featureLayer != null )
-					featureLayer.q( args );
+				Dvq mouseHandler = feature.MouseHandler;
+				if( mouseHandler != null )
+					mouseHandler.MouseUp( args );
 
 				if( args.Finished )
 					return;
 			}
 		}
 
-		protected void HandleFeatureKeys( DHa args )
+		protected void OnMouseWheel( DHa args )
 		{
 			if( interactiveLayer != null )
 			{
-				interactiveLayer.Sg( args );
+				interactiveLayer.MouseWheel( args );
 				return;
 			}
 
 			foreach( Dvl feature in features )
 			{
-				Dvq featureLayer = feature.r;
-				if( featureLayer != null )
-					featureLayer.Sg( args );
+				Dvq mouseHandler = feature.MouseHandler;
+				if( mouseHandler != null )
+					mouseHandler.MouseWheel( args );
 
 				if( args.Finished )
 					return;

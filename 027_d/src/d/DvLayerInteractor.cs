@@ -8,9 +8,9 @@ namespace d
         /// Called when the interactor is added to the animation area's list of interactors.
         /// </summary>
         /// <param name="animArea"></param>
-        public virtual void SH(DvB animArea)
+        public virtual void Start(DvB animArea)
         {
-            // An interactor belongs to one area at a time; attaching it again before KU clears the
+            // An interactor belongs to one area at a time; attaching it again before Stop clears the
             // field throws.
             if (this.animationArea != null)
                 throw new InvalidOperationException("Interactor already used in an AnimatedCanvas");
@@ -20,29 +20,29 @@ namespace d
         /// <summary>
         /// Called when the interactor is removed from the animation area's list of interactors.
         /// </summary>
-		public virtual void KU()
+		public virtual void Stop()
         {
             this.animationArea = null;
         }
 
         DvB animationArea;
-        public DvB M => this.animationArea;
+        public DvB AnimationArea => this.animationArea;
 
-        public Dvq r => this;
+        public Dvq MouseHandler => this;
 
         #region IInteractor Members
-        public virtual void Sx(DHO e)  { }
+        public virtual void MouseMove(DHO e)  { }
 
-        public virtual void Sd(DHO e) { }
-        public virtual void So(DHO e) { }
+        public virtual void MouseEnter(DHO e) { }
+        public virtual void MouseLeave(DHO e) { }
 
-        public virtual void QJ(DHc e) { }
-        public virtual void q(DHc e) { }
-        public virtual void Ub(DHc e) { }
+        public virtual void MouseDown(DHc e) { }
+        public virtual void MouseUp(DHc e) { }
+        public virtual void MouseClick(DHc e) { }
 
-        public virtual void Sg(DHa e) { }
+        public virtual void MouseWheel(DHa e) { }
 		
-        public PointD Uq(PointD point) { return point; }
+        public PointD TranslateMousePosition(PointD point) { return point; }
         #endregion
     }
 
@@ -57,9 +57,9 @@ namespace d
         /// Called when the interactor is added to the animation area's list of interactors.
         /// </summary>
         /// <param name="animArea"></param>
-		public override void SH(DvB animArea)
+		public override void Start(DvB animArea)
         {
-            base.SH(animArea);
+            base.Start(animArea);
             // Starts this area's visible region at linkedArea.ViewBounds, so both views agree before either
             // change event is wired up.
             animArea.LayoutRect = linkedArea.ViewBounds;
@@ -70,13 +70,13 @@ namespace d
         /// <summary>
         /// Called when the interactor is removed from the animation area's list of interactors.
         /// </summary>
-		public override void KU()
+		public override void Stop()
         {
-            // Unhooks from the area still held in M, so this must run before base.KU sets it to
+            // Unhooks from the area still held in AnimationArea, so this must run before base.Stop sets it to
             // null.
             linkedArea.ViewChanged -= linkedArea_ViewChanged;
-            M.LayoutRectChanged -= new EventHandler(animArea_ViewChanged);
-            base.KU();
+            AnimationArea.LayoutRectChanged -= new EventHandler(animArea_ViewChanged);
+            base.Stop();
         }
 
         private void animArea_ViewChanged(object sender, EventArgs e)
@@ -85,13 +85,13 @@ namespace d
             // ViewChanged handlers from calling each other without end.
             if (updating) return;
 
-            if (M.LayoutRect != null)
+            if (AnimationArea.LayoutRect != null)
             {
                 updating = true;
-                // After linkedArea.ViewRect is assigned, the value is read back into M.LayoutRect, so whatever
+                // After linkedArea.ViewRect is assigned, the value is read back into AnimationArea.LayoutRect, so whatever
                 // linkedArea keeps for R is also what this view shows.
-                linkedArea.ViewRect = M.LayoutRect.Value;
-                M.LayoutRect = linkedArea.ViewRect;
+                linkedArea.ViewRect = AnimationArea.LayoutRect.Value;
+                AnimationArea.LayoutRect = linkedArea.ViewRect;
                 updating = false;
             }
         }
@@ -103,31 +103,31 @@ namespace d
             updating = true;
 
 			RectangleD  newBounds = linkedArea.ViewRect;
-			M.LayoutRect = newBounds;
+			AnimationArea.LayoutRect = newBounds;
 
 			updating = false;
         }
 
- 		public event EventHandler W;
+ 		public event EventHandler Grabbed;
 		
 		void OnGrabbed(EventArgs e)
         {
-            if (W != null)
-                W(this, e);
+            if (Grabbed != null)
+                Grabbed(this, e);
         }
 
-        public event EventHandler b;
+        public event EventHandler Released;
 		
 		void OnReleased(EventArgs e)
         {
-            if (b != null)
-                b(this, e);
+            if (Released != null)
+                Released(this, e);
         }
 
         #region IInteractor Members
-        public override void QJ(DHc e)
+        public override void MouseDown(DHc e)
         {
-            base.QJ(e);
+            base.MouseDown(e);
             // Only the left button can grab; any other button leaves both regions unchanged.
             if (e.EventHandler == (DHB)GaltaVan.NetMemProfiler.Visualization.CanvasMouseButton.Left)
             {
@@ -145,9 +145,9 @@ namespace d
                     double offsetX = mouseDown.X - bounds.X;
                     double offsetY = mouseDown.Y - bounds.Y;
 
-                    // Mouse events go to the DragInteractor until q calls Xq; W has already been
+                    // Mouse events go to the DragInteractor until MouseUp calls EndInteractive; Grabbed has already been
                     // raised at this point.
-                    M.BeginInteractive(new DragInteractor(this, offsetX, offsetY));
+                    AnimationArea.BeginInteractive(new DragInteractor(this, offsetX, offsetY));
                 }
             }
         }
@@ -162,21 +162,21 @@ namespace d
                 _offsetY = offsetY;
             }
 
-            public override void Sx(DHO e)
+            public override void MouseMove(DHO e)
             {
                 // Move the element with the mouse, keeping the offset where it was grabbed.
-                RectangleD oldBounds = owner.M.LayoutRect.Value;
-                owner.M.LayoutRect = new RectangleD(e.X - _offsetX, e.Y - _offsetY,
+                RectangleD oldBounds = owner.AnimationArea.LayoutRect.Value;
+                owner.AnimationArea.LayoutRect = new RectangleD(e.X - _offsetX, e.Y - _offsetY,
                     oldBounds.Width, oldBounds.Height);
             }
 
-            public override void q(DHc e)
+            public override void MouseUp(DHc e)
             {
                 // Mouse button released. Release the element.
                 if (e.EventHandler == (DHB)GaltaVan.NetMemProfiler.Visualization.CanvasMouseButton.Left)
                 {
-                    // Xq is called before b is raised, so listeners see the drag already ended.
-                    owner.M.EndInteractive();
+                    // EndInteractive is called before Released is raised, so listeners see the drag already ended.
+                    owner.AnimationArea.EndInteractive();
                     owner.OnReleased(EventArgs.Empty);
                 }
             }
@@ -199,22 +199,22 @@ namespace d
     public abstract class Dvs : Dvq
     {
         #region IInteractor methods
-        public virtual void Sx(DHO e) { }
+        public virtual void MouseMove(DHO e) { }
 
-		public virtual void Sd(DHO e) { }
+		public virtual void MouseEnter(DHO e) { }
 
-		public virtual void So(DHO e) { }
+		public virtual void MouseLeave(DHO e) { }
 
-        public virtual void QJ(DHc e) { }
+        public virtual void MouseDown(DHc e) { }
 
-        public virtual void q(DHc e) { }
+        public virtual void MouseUp(DHc e) { }
 
-        public virtual void Ub(DHc e) { }
+        public virtual void MouseClick(DHc e) { }
 
 
-		public virtual void Sg(DHa e) { }
+		public virtual void MouseWheel(DHa e) { }
 		
-        public PointD Uq(PointD point)  { return point; }
+        public PointD TranslateMousePosition(PointD point)  { return point; }
 		
 		#endregion
 	}

@@ -137,19 +137,19 @@ namespace d {
         A = 2
     }
     public interface Dvl {
-        Dvq r { get; }
-        void SH( DvB a );
-        void KU();
+        Dvq MouseHandler { get; }
+        void Start( DvB a );
+        void Stop();
     }
     public interface Dvq {
-        void Sx( DHO a );
-        void Sd( DHO a );
-        void So( DHO a );
-        void QJ( DHc a );
-        void q( DHc a );
-        void Ub( DHc a );
-        void Sg( DHa a );
-        PointD Uq( PointD p );
+        void MouseMove( DHO a );
+        void MouseEnter( DHO a );
+        void MouseLeave( DHO a );
+        void MouseDown( DHc a );
+        void MouseUp( DHc a );
+        void MouseClick( DHc a );
+        void MouseWheel( DHa a );
+        PointD TranslateMousePosition( PointD p );
     }
 
     public enum Dvi {
