@@ -1378,7 +1378,7 @@ namespace d {
 		/// </summary>
 		private void RenderLayer( Dvi drawMode, RectangleD bounds )
 		{
-			object context = Container.s( drawMode, DHx.b, true );
+			object context = Container.BeginLayerDrawing( drawMode, DHx.b, true );
 			try
 			{
 				foreach( Dvu drawObject in GetDrawObjects( drawMode ) )
@@ -1389,7 +1389,7 @@ namespace d {
 			}
 			finally
 			{
-				( ( DHY )Container ).D( drawMode, context );
+				Container.EndLayerDrawing( drawMode, context );
 			}
 		}
 
@@ -1398,7 +1398,7 @@ namespace d {
 		/// </summary>
 		private void RenderLayer( DHY target, Dvi drawMode )
 		{
-			object context = target.s( drawMode, DHx.b, true );
+			object context = target.BeginLayerDrawing( drawMode, DHx.b, true );
 			try
 			{
 				foreach( Dvu drawObject in GetDrawObjects( drawMode ) )
@@ -1408,20 +1408,20 @@ namespace d {
 			}
 			finally
 			{
-				target.D( drawMode, context );
+				target.EndLayerDrawing( drawMode, context );
 			}
 		}
 
 		private void RenderLayer( DHY target, Dvi drawMode, RectangleD bounds )
 		{
-			object context = target.s( drawMode, DHx.b, true );
+			object context = target.BeginLayerDrawing( drawMode, DHx.b, true );
 			try
 			{
 				Render( drawMode, context, bounds );
 			}
 			finally
 			{
-				target.D( drawMode, context );
+				target.EndLayerDrawing( drawMode, context );
 			}
 		}
 

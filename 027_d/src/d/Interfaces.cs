@@ -93,8 +93,8 @@ namespace d {
     }
     public delegate void DHH();
     public interface DHY {
-        object s( Dvi a, DHx b, bool c );
-        void D( Dvi a, object b );
+        object BeginLayerDrawing( Dvi layer, DHx contents, bool freezable );
+        void EndLayerDrawing( Dvi layer, object drawingContext );
     }
     public interface IProgressPanel {
         bool IsShown { get; set; }
