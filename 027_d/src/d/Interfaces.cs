@@ -81,11 +81,11 @@ namespace d {
     }
 
     public interface DHv : IDisposable {
-        event EventHandler s;
+        event EventHandler Tick;
 
-        TimeSpan D { get; set; }
-        void fm();
-        void fA();
+        TimeSpan Interval { get; set; }
+        void Start();
+        void Stop();
     }
     public enum DHx {
         b,
