@@ -1432,7 +1432,7 @@ namespace d {
 		private void StartAnimation( TimeSpan duration )
 		{
 			DHk animation = animationController.Schedule( duration );
-			animation.x += ( sender, e ) => ApplyAnimationStep( animation.k ?? 0.0 );
+			animation.ProgressChanged += ( sender, e ) => ApplyAnimationStep( animation.CurrentProgress ?? 0.0 );
 		}
 
 		/// <summary>

@@ -69,9 +69,9 @@ namespace d {
 
     }
     public interface DHk {
-        event EventHandler d;
-        event EventHandler x;
-        double? k { get; }
+        event EventHandler Completed;
+        event EventHandler ProgressChanged;
+        double? CurrentProgress { get; }
     }
     /// <summary>
     /// Specifies the transformation between two coordinate systems.
