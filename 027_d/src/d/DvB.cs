@@ -993,7 +993,7 @@ namespace d {
 			if( interactiveLayer != null )
 			{
 				interactiveLayer = null;
-				container.ReleaseMouseCapture();
+				container.ReleaseCapture();
 			}
 		}
 
@@ -1176,7 +1176,7 @@ namespace d {
 
 		/// <summary>
 		/// An active interactive layer receives events exclusively. Otherwise features run in order
-		/// until one sets B to stop the chain. The handlers below follow the same rule.
+		/// until one sets Finished to stop the chain. The handlers below follow the same rule.
 		/// </summary>
 		protected void OnMouseDown( DHc args )
 		{

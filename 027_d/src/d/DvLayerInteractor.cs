@@ -89,7 +89,7 @@ namespace d
             {
                 updating = true;
                 // After linkedArea.ViewRect is assigned, the value is read back into AnimationArea.LayoutRect, so whatever
-                // linkedArea keeps for R is also what this view shows.
+                // linkedArea keeps for ViewRect is also what this view shows.
                 linkedArea.ViewRect = AnimationArea.LayoutRect.Value;
                 AnimationArea.LayoutRect = linkedArea.ViewRect;
                 updating = false;

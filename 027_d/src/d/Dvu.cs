@@ -76,18 +76,18 @@ namespace d
         }
 
         /// <summary>
-        /// Updates the element using the specified line properties.
+        /// Updates the element using the specified fill properties.
         /// </summary>
-        /// <param name="bounds">The line properties.</param>
+        /// <param name="bounds">The fill properties.</param>
         /// <param name="time">The time of the update.</param>
         public virtual void Update(FillProperties bounds, TimeSpan? time)
         {
         }
 
         /// <summary>
-        /// Updates the element using the specified fill properties.
+        /// Updates the element using the specified pen properties.
         /// </summary>
-        /// <param name="bounds">The fill properties.</param>
+        /// <param name="bounds">The pen properties.</param>
         /// <param name="time">The time of the update.</param>
         public virtual void Update(PenProperties bounds, TimeSpan? time)
         {

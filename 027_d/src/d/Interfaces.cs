@@ -28,7 +28,7 @@ namespace d {
 
     /// <summary>
     /// Implementations convert between screen and graph coordinates and must keep mouse capture
-    /// paired with ReleaseMouseCapture.
+    /// paired with ReleaseCapture.
     /// </summary>
     public interface DHf : DHY {
         /// <summary>
@@ -44,7 +44,7 @@ namespace d {
         /// <summary>
         /// Ends mouse capture
         /// </summary>
-        void ReleaseMouseCapture();
+        void ReleaseCapture();
 
         /// <summary>
         /// Converts the screen coordinates to graph coordinates.

@@ -93,9 +93,9 @@ namespace d
 		}
 
 		/// <summary>
-		/// Combines the scale with the basis times factor. With both set, scale 2, basis 3 and
-		/// factor 10 give 2 + 30 = 32. With only a scale, the scale comes back unchanged whatever
-		/// the factor. With only a basis, the result is basis times factor (3 × 10 = 30). With
+		/// Combines the width with the pixel width times factor. With both set, width 2, pixel width 3 and
+		/// factor 10 give 2 + 30 = 32. With only a width, the width comes back unchanged whatever
+		/// the factor. With only a pixel width, the result is pixel width times factor (3 × 10 = 30). With
 		/// neither set, the result is null.
 		/// </summary>
 		public System.Nullable<double> GetWidth(double factor)
@@ -143,7 +143,7 @@ namespace d
 		}
 
 		/// <summary>
-		/// Only the colour and the scale take part in equality. GetHashCode uses the same two
+		/// Only the colour and the width take part in equality. GetHashCode uses the same two
 		/// fields, so equal values hash alike.
 		/// </summary>
 		public bool Equals(PenProperties other)
@@ -259,7 +259,7 @@ namespace d
 		}
 
 		/// <summary>
-		/// When only one line colour is set, it is used for both. When both are set, this same
+		/// When only one fill colour is set, it is used for both. When both are set, this same
 		/// instance is returned rather than a copy. When neither is set, both stay null.
 		/// </summary>
 		public FillProperties Normalize()
@@ -341,7 +341,7 @@ namespace d
 		{
 			if (prototype != null)
 			{
-				// The nested fill and row lines are built as new instances, so the copy does not
+				// The nested pen and row lines are built as new instances, so the copy does not
 				// share those objects with the prototype.
 				this.borderPen = (prototype.borderPen != null ? new PenProperties(prototype.borderPen) : null);
 				this.borderColor = prototype.borderColor;
