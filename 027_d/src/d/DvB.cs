@@ -681,62 +681,62 @@ namespace d {
 			return index;
 		}
 
-		public Dve AddArea( Dvi drawMode, PathProperties style, FillProperties brush, int startIndex, int endIndex, DvO animation )
+		public Dve AddArea( CanvasLayer drawMode, PathProperties style, FillProperties brush, int startIndex, int endIndex, DvO animation )
 		{
 			Dve areaObject = CreateAreaObject( style, brush, startIndex, endIndex, animation );
 			GetDrawObjects( drawMode ).Add( areaObject );
 			return areaObject;
 		}
 
-		public Dve AddArea( Dvi drawMode, PathProperties style, FillProperties brush, int startIndex, int endIndex )
+		public Dve AddArea( CanvasLayer drawMode, PathProperties style, FillProperties brush, int startIndex, int endIndex )
 		{
 			return AddArea( drawMode, style, brush, startIndex, endIndex, DvO.d );
 		}
 
-		public Dvg AddCurve( Dvi drawMode, DHj style, int[] indexes, DvO animation )
+		public Dvg AddCurve( CanvasLayer drawMode, DHj style, int[] indexes, DvO animation )
 		{
 			Dvg curveObject = CreateCurveObject( style, indexes, animation );
 			GetDrawObjects( drawMode ).Add( curveObject );
 			return curveObject;
 		}
 
-		public Dvg AddCurve( Dvi drawMode, DHj style, int[] indexes )
+		public Dvg AddCurve( CanvasLayer drawMode, DHj style, int[] indexes )
 		{
 			return AddCurve( drawMode, style, indexes, DvO.d );
 		}
 
-		public DvZ AddText( Dvi drawMode, string text, TextProperties font, int index, PointD alignment, DvO animation )
+		public DvZ AddText( CanvasLayer drawMode, string text, TextProperties font, int index, PointD alignment, DvO animation )
 		{
 			DvZ textObject = CreateTextObject( text, font, index, alignment, animation );
 			GetDrawObjects( drawMode ).Add( textObject );
 			return textObject;
 		}
 
-		public DvZ AddText( Dvi drawMode, string text, TextProperties font, int index, PointD alignment )
+		public DvZ AddText( CanvasLayer drawMode, string text, TextProperties font, int index, PointD alignment )
 		{
 			return AddText( drawMode, text, font, index, alignment, DvO.d );
 		}
 
-		public DHP AddImage( Dvi drawMode, DHr bitmap, int index, PointD alignment, DvO animation )
+		public DHP AddImage( CanvasLayer drawMode, DHr bitmap, int index, PointD alignment, DvO animation )
 		{
 			DHP imageObject = CreateImageObject( bitmap, index, alignment, animation );
 			GetDrawObjects( drawMode ).Add( imageObject );
 			return imageObject;
 		}
 
-		public DHP AddImage( Dvi drawMode, DHr bitmap, int index, PointD alignment )
+		public DHP AddImage( CanvasLayer drawMode, DHr bitmap, int index, PointD alignment )
 		{
 			return AddImage( drawMode, bitmap, index, alignment, DvO.d );
 		}
 
-		public DvM AddPolyline( Dvi drawMode, PenProperties pen, int[] indexes, DvO animation )
+		public DvM AddPolyline( CanvasLayer drawMode, PenProperties pen, int[] indexes, DvO animation )
 		{
 			DvM polylineObject = CreatePolylineObject( pen, indexes, animation );
 			GetDrawObjects( drawMode ).Add( polylineObject );
 			return polylineObject;
 		}
 
-		public DvM AddPolyline( Dvi drawMode, PenProperties pen, int[] indexes )
+		public DvM AddPolyline( CanvasLayer drawMode, PenProperties pen, int[] indexes )
 		{
 			return AddPolyline( drawMode, pen, indexes, DvO.d );
 		}
@@ -744,7 +744,7 @@ namespace d {
 		/// <summary>
 		/// Shapes with animation mode N are excluded from both bounds.
 		/// </summary>
-		public DHD AddShape( Dvi drawMode, DvY shape, PenProperties pen, FillProperties brush, SizeD size, int index, DvO animation )
+		public DHD AddShape( CanvasLayer drawMode, DvY shape, PenProperties pen, FillProperties brush, SizeD size, int index, DvO animation )
 		{
 			DHD shapeObject = CreateShapeObject( shape, pen, brush, size, index, animation );
 			GetDrawObjects( drawMode ).Add( shapeObject );
@@ -756,12 +756,12 @@ namespace d {
 			return shapeObject;
 		}
 
-		public DHD AddShape( Dvi drawMode, DvY shape, PenProperties pen, FillProperties brush, SizeD size, int index )
+		public DHD AddShape( CanvasLayer drawMode, DvY shape, PenProperties pen, FillProperties brush, SizeD size, int index )
 		{
 			return AddShape( drawMode, shape, pen, brush, size, index, DvO.d );
 		}
 
-		public DHD AddShape( Dvi drawMode, DvY shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex, DvO animation )
+		public DHD AddShape( CanvasLayer drawMode, DvY shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex, DvO animation )
 		{
 			DHD shapeObject = CreateShapeObject( shape, pen, brush, startIndex, endIndex, animation );
 			GetDrawObjects( drawMode ).Add( shapeObject );
@@ -773,19 +773,19 @@ namespace d {
 			return shapeObject;
 		}
 
-		public DHD AddShape( Dvi drawMode, DvY shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex )
+		public DHD AddShape( CanvasLayer drawMode, DvY shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex )
 		{
 			return AddShape( drawMode, shape, pen, brush, startIndex, endIndex, DvO.d );
 		}
 
-		public Dvt AddLabel( Dvi drawMode, string text, TextProperties font, int index, PointD alignment, DvO animation )
+		public Dvt AddLabel( CanvasLayer drawMode, string text, TextProperties font, int index, PointD alignment, DvO animation )
 		{
 			Dvt labelObject = CreateLabelObject( text, font, index, alignment, animation );
 			GetDrawObjects( drawMode ).Add( labelObject );
 			return labelObject;
 		}
 
-		public Dvt AddLabel( Dvi drawMode, string text, TextProperties font, int index, PointD alignment )
+		public Dvt AddLabel( CanvasLayer drawMode, string text, TextProperties font, int index, PointD alignment )
 		{
 			return AddLabel( drawMode, text, font, index, alignment, DvO.d );
 		}
@@ -1002,7 +1002,7 @@ namespace d {
 			RenderVisible( Container );
 		}
 
-		public void Render( Dvi drawMode, object context, RectangleD bounds )
+		public void Render( CanvasLayer drawMode, object context, RectangleD bounds )
 		{
 			foreach( Dvu drawObject in GetDrawObjects( drawMode ) )
 			{
@@ -1101,7 +1101,7 @@ namespace d {
 			SetView( updatedScale, newOrigin, true, TimeSpan.Zero );
 		}
 
-		protected IList<Dvu> GetDrawObjects( Dvi drawMode )
+		protected IList<Dvu> GetDrawObjects( CanvasLayer drawMode )
 		{
 			return drawObjects[ ( int )drawMode ];
 		}
@@ -1292,17 +1292,17 @@ namespace d {
 			}
 		}
 
-		protected void RenderAll( DHY target )
+		protected void RenderAll( ICanvasLayerProvider target )
 		{
-			RenderLayer( target, Dvi.h );
-			RenderLayer( target, Dvi.X );
+			RenderLayer( target, CanvasLayer.h );
+			RenderLayer( target, CanvasLayer.X );
 		}
 
-		protected void RenderVisible( DHY target )
+		protected void RenderVisible( ICanvasLayerProvider target )
 		{
 			RectangleD bounds = ToLayout( Container.U );
-			RenderLayer( target, Dvi.h, bounds );
-			RenderLayer( target, Dvi.X, bounds );
+			RenderLayer( target, CanvasLayer.h, bounds );
+			RenderLayer( target, CanvasLayer.X, bounds );
 		}
 
 		/// <summary>
@@ -1376,9 +1376,9 @@ namespace d {
 		/// When animation is off, every object is drawn whatever the bounds. The context is always
 		/// returned to the container, even if drawing fails.
 		/// </summary>
-		private void RenderLayer( Dvi drawMode, RectangleD bounds )
+		private void RenderLayer( CanvasLayer drawMode, RectangleD bounds )
 		{
-			object context = Container.BeginLayerDrawing( drawMode, DHx.b, true );
+			object context = Container.BeginLayerDrawing( drawMode, CanvasRenderContents.b, true );
 			try
 			{
 				foreach( Dvu drawObject in GetDrawObjects( drawMode ) )
@@ -1396,9 +1396,9 @@ namespace d {
 		/// <summary>
 		/// Draws every object without a bounds test. The context is returned in finally.
 		/// </summary>
-		private void RenderLayer( DHY target, Dvi drawMode )
+		private void RenderLayer( ICanvasLayerProvider target, CanvasLayer drawMode )
 		{
-			object context = target.BeginLayerDrawing( drawMode, DHx.b, true );
+			object context = target.BeginLayerDrawing( drawMode, CanvasRenderContents.b, true );
 			try
 			{
 				foreach( Dvu drawObject in GetDrawObjects( drawMode ) )
@@ -1412,9 +1412,9 @@ namespace d {
 			}
 		}
 
-		private void RenderLayer( DHY target, Dvi drawMode, RectangleD bounds )
+		private void RenderLayer( ICanvasLayerProvider target, CanvasLayer drawMode, RectangleD bounds )
 		{
-			object context = target.BeginLayerDrawing( drawMode, DHx.b, true );
+			object context = target.BeginLayerDrawing( drawMode, CanvasRenderContents.b, true );
 			try
 			{
 				Render( drawMode, context, bounds );
@@ -1466,8 +1466,8 @@ namespace d {
 			Interpolate( time );
 			RenewLayoutToken();
 			RectangleD bounds = ToLayout( Container.U );
-			RenderLayer( Dvi.h, bounds );
-			RenderLayer( Dvi.X, bounds );
+			RenderLayer( CanvasLayer.h, bounds );
+			RenderLayer( CanvasLayer.X, bounds );
 
 			this.OnLayoutUpdated( EventArgs.Empty );
 			// Stops the shared expand-animation measurement at the first step that runs after it

@@ -30,7 +30,7 @@ namespace d {
     /// Implementations convert between screen and graph coordinates and must keep mouse capture
     /// paired with ReleaseCapture.
     /// </summary>
-    public interface DHf : DHY {
+    public interface DHf : ICanvasLayerProvider {
         /// <summary>
         /// Gets the graph that this graph view shows.
         /// </summary>
@@ -87,14 +87,14 @@ namespace d {
         void Start();
         void Stop();
     }
-    public enum DHx {
+    public enum CanvasRenderContents {
         b,
         f
     }
     public delegate void DHH();
-    public interface DHY {
-        object BeginLayerDrawing( Dvi layer, DHx contents, bool freezable );
-        void EndLayerDrawing( Dvi layer, object drawingContext );
+    public interface ICanvasLayerProvider {
+        object BeginLayerDrawing( CanvasLayer layer, CanvasRenderContents contents, bool freezable );
+        void EndLayerDrawing( CanvasLayer layer, object drawingContext );
     }
     public interface IProgressPanel {
         bool IsShown { get; set; }
@@ -152,7 +152,7 @@ namespace d {
         PointD TranslateMousePosition( PointD p );
     }
 
-    public enum Dvi {
+    public enum CanvasLayer {
         h,
         X,
         y,

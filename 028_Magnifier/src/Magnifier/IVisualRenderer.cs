@@ -14,6 +14,6 @@ namespace Magnifier
         
         void Attach(System.Windows.UIElement element);
         
-        void ProgressUi(System.Windows.Media.DrawingVisual visual, GaltaVan.UI.RectangleD bounds, d.Dvi options);
+        void ProgressUi(System.Windows.Media.DrawingVisual visual, GaltaVan.UI.RectangleD bounds, d.CanvasLayer options);
     }
 }
