@@ -83,7 +83,7 @@ namespace d {
 		private int bottomRightIndex;
 		private int topLeftIndex;
 		private Dvq interactiveLayer;
-		private DHf container;
+		private ICanvasContainer container;
 		private FillProperties extendedBorderBrush;
 		private FillProperties borderBrush;
 		private PenProperties outlinePen;
@@ -101,7 +101,7 @@ namespace d {
 		private List<PointD> fixedPoints = new List<PointD>();
 		private object layoutToken = new object();
 
-		protected DvB( DHf container, DHw animationController )
+		protected DvB( ICanvasContainer container, DHw animationController )
 		{
 			Dvv.CheckNotNull( container, "container" );
 			this.container = container;
@@ -274,7 +274,7 @@ namespace d {
 		/// <summary>
 		/// Get the container managed by this controller.
 		/// </summary>
-		public DHf Container
+		public ICanvasContainer Container
 		{
 			get { return container; }
 		}

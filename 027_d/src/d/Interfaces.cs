@@ -30,7 +30,7 @@ namespace d {
     /// Implementations convert between screen and graph coordinates and must keep mouse capture
     /// paired with ReleaseCapture.
     /// </summary>
-    public interface DHf : ICanvasLayerProvider {
+    public interface ICanvasContainer : ICanvasLayerProvider {
         /// <summary>
         /// Gets the graph that this graph view shows.
         /// </summary>

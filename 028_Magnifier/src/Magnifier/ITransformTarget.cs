@@ -6,7 +6,7 @@ namespace Magnifier
     /// A visual whose render transform can be read and replaced, with an input target and a
     /// renderer.
     /// </summary>
-    internal interface ITransformTarget : d.DHf
+    internal interface ITransformTarget : d.ICanvasContainer
     {
         System.Windows.Media.Transform GetTransform();
         
