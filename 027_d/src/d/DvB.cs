@@ -79,7 +79,7 @@ namespace d {
 			null
 		};
 		private RectangleD sourceBounds;
-		private DHw animationController;
+		private AnimationController animationController;
 		private int bottomRightIndex;
 		private int topLeftIndex;
 		private Dvq interactiveLayer;
@@ -101,7 +101,7 @@ namespace d {
 		private List<PointD> fixedPoints = new List<PointD>();
 		private object layoutToken = new object();
 
-		protected DvB( ICanvasContainer container, DHw animationController )
+		protected DvB( ICanvasContainer container, AnimationController animationController )
 		{
 			Dvv.CheckNotNull( container, "container" );
 			this.container = container;
@@ -136,7 +136,7 @@ namespace d {
 
 		public abstract DHg CreateLayout( DHe source );
 
-		public abstract DHv CreateTimer( TimeSpan interval, EventHandler handler );
+		public abstract ICanvasTimer CreateTimer( TimeSpan interval, EventHandler handler );
 
 		public abstract Dvu HitTest( PointD point );
 
@@ -168,7 +168,7 @@ namespace d {
 
 		protected abstract Dvt CreateLabelObject( string text, TextProperties font, int index, PointD alignment, DvO animation );
 
-		protected abstract DHw CreateAnimationController();
+		protected abstract AnimationController CreateAnimationController();
 
 		/// <summary>
 		/// The layout point shown at the view's top left corner.
@@ -228,7 +228,7 @@ namespace d {
 			set { this.layout = value; }
 		}
 
-		public DHw AnimationController
+		public AnimationController AnimationController
 		{
 			get
 			{
@@ -1431,7 +1431,7 @@ namespace d {
 		/// </summary>
 		private void StartAnimation( TimeSpan duration )
 		{
-			DHk animation = animationController.Schedule( duration );
+			IGraphAnimationClock animation = animationController.Schedule( duration );
 			animation.ProgressChanged += ( sender, e ) => ApplyAnimationStep( animation.CurrentProgress ?? 0.0 );
 		}
 

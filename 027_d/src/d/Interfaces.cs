@@ -68,7 +68,7 @@ namespace d {
 
 
     }
-    public interface DHk {
+    public interface IGraphAnimationClock {
         event EventHandler Completed;
         event EventHandler ProgressChanged;
         double? CurrentProgress { get; }
@@ -80,7 +80,7 @@ namespace d {
         PointD Transform( PointD p );
     }
 
-    public interface DHv : IDisposable {
+    public interface ICanvasTimer : IDisposable {
         event EventHandler Tick;
 
         TimeSpan Interval { get; set; }

@@ -15,7 +15,7 @@ namespace Magnifier
     /// Collects animations into nested batches; only the outermost EndBatch starts them and tracks
     /// completion, and nested Begin/End pairs just adjust the depth.
     /// </summary>
-    internal sealed class AnimationBatch : d.DHw
+    internal sealed class AnimationBatch : d.AnimationController
     {
         TimelineGroup storyboard;
 
@@ -160,7 +160,7 @@ namespace Magnifier
         /// Wraps the call in its own batch so a progress animation can be scheduled with or without
         /// an enclosing batch; outside one it starts immediately.
         /// </summary>
-        public override d.DHk Schedule(TimeSpan duration)
+        public override d.IGraphAnimationClock Schedule(TimeSpan duration)
         {
             BeginBatch();
             try
@@ -359,7 +359,7 @@ namespace Magnifier
     /// A 0 to 1 double animation inside a batch that reports clock progress and fires once when the
     /// batch's group is completed.
     /// </summary>
-    internal sealed class ProgressAnimation : d.DHk
+    internal sealed class ProgressAnimation : d.IGraphAnimationClock
     {
         readonly DoubleAnimation anim;
 
@@ -394,19 +394,19 @@ namespace Magnifier
             }
         }
 
-        event EventHandler d.DHk.d
+        event EventHandler d.IGraphAnimationClock.d
         {
             add { this.AddCompletedHandler(value); }
             remove { this.RemoveCompletedHandler(value); }
         }
 
-        event EventHandler d.DHk.x
+        event EventHandler d.IGraphAnimationClock.x
         {
             add { this.AddProgressChangedHandler(value); }
             remove { this.RemoveProgressChangedHandler(value); }
         }
 
-        double? d.DHk.k
+        double? d.IGraphAnimationClock.k
         {
             get { return this.Progress; }
         }

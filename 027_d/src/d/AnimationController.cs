@@ -5,7 +5,7 @@ namespace d
     /// <summary>
     /// Represents a canvas that can be used to paint visualizations
     /// </summary>
-    public abstract class DHw
+    public abstract class AnimationController
     {
         /// <summary>
         /// The field is static and therefore shared by every canvas instance, not per canvas.
@@ -71,7 +71,7 @@ namespace d
         /// Schedules a progress animation of the given duration.
         /// </summary>
         /// <param name="duration">The duration of the animation.</param>
-        public abstract DHk Schedule(TimeSpan duration);
+        public abstract IGraphAnimationClock Schedule(TimeSpan duration);
 
         /// <summary>
         /// Gets whether batches are still animating.
