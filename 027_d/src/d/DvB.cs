@@ -82,7 +82,7 @@ namespace d {
 		private AnimationController animationController;
 		private int bottomRightIndex;
 		private int topLeftIndex;
-		private Dvq interactiveLayer;
+		private ICanvasMouseHandler interactiveLayer;
 		private ICanvasContainer container;
 		private FillProperties extendedBorderBrush;
 		private FillProperties borderBrush;
@@ -882,7 +882,7 @@ namespace d {
 		/// Only one interactive layer can be active. The previous one is ended first, which
 		/// releases mouse capture before capture is taken again.
 		/// </summary>
-		public void BeginInteractive( Dvq interactive )
+		public void BeginInteractive( ICanvasMouseHandler interactive )
 		{
 			if( this.interactiveLayer != null )
 				EndInteractive();
@@ -1178,7 +1178,7 @@ namespace d {
 		/// An active interactive layer receives events exclusively. Otherwise features run in order
 		/// until one sets Finished to stop the chain. The handlers below follow the same rule.
 		/// </summary>
-		protected void OnMouseDown( DHc args )
+		protected void OnMouseDown( CanvasMouseButtonEventArgs args )
 		{
 			if( interactiveLayer != null )
 			{
@@ -1188,7 +1188,7 @@ namespace d {
 
 			foreach( Dvl feature in features )
 			{
-				Dvq mouseHandler = feature.MouseHandler;
+				ICanvasMouseHandler mouseHandler = feature.MouseHandler;
 				if( mouseHandler != null )
 					mouseHandler.MouseDown( args );
 
@@ -1197,7 +1197,7 @@ namespace d {
 			}
 		}
 
-		protected void OnMouseEnter( DHO args )
+		protected void OnMouseEnter( CanvasMouseEventArgs args )
 		{
 			if( interactiveLayer != null )
 			{
@@ -1207,7 +1207,7 @@ namespace d {
 
 			foreach( Dvl feature in features )
 			{
-				Dvq mouseHandler = feature.MouseHandler;
+				ICanvasMouseHandler mouseHandler = feature.MouseHandler;
 				if( mouseHandler != null )
 					mouseHandler.MouseEnter( args );
 
@@ -1216,7 +1216,7 @@ namespace d {
 			}
 		}
 
-		protected void OnMouseLeave( DHO args )
+		protected void OnMouseLeave( CanvasMouseEventArgs args )
 		{
 			if( interactiveLayer != null )
 			{
@@ -1226,7 +1226,7 @@ namespace d {
 
 			foreach( Dvl feature in features )
 			{
-				Dvq mouseHandler = feature.MouseHandler;
+				ICanvasMouseHandler mouseHandler = feature.MouseHandler;
 				if( mouseHandler != null )
 					mouseHandler.MouseLeave( args );
 
@@ -1235,7 +1235,7 @@ namespace d {
 			}
 		}
 
-		protected void OnMouseMove( DHO args )
+		protected void OnMouseMove( CanvasMouseEventArgs args )
 		{
 			if( interactiveLayer != null )
 			{
@@ -1245,7 +1245,7 @@ namespace d {
 
 			foreach( Dvl feature in features )
 			{
-				Dvq mouseHandler = feature.MouseHandler;
+				ICanvasMouseHandler mouseHandler = feature.MouseHandler;
 				if( mouseHandler != null )
 					mouseHandler.MouseMove( args );
 
@@ -1254,7 +1254,7 @@ namespace d {
 			}
 		}
 
-		protected void OnMouseUp( DHc args )
+		protected void OnMouseUp( CanvasMouseButtonEventArgs args )
 		{
 			if( interactiveLayer != null )
 			{
@@ -1264,7 +1264,7 @@ namespace d {
 
 			foreach( Dvl feature in features )
 			{
-				Dvq mouseHandler = feature.MouseHandler;
+				ICanvasMouseHandler mouseHandler = feature.MouseHandler;
 				if( mouseHandler != null )
 					mouseHandler.MouseUp( args );
 
@@ -1273,7 +1273,7 @@ namespace d {
 			}
 		}
 
-		protected void OnMouseWheel( DHa args )
+		protected void OnMouseWheel( CanvasMouseWheelEventArgs args )
 		{
 			if( interactiveLayer != null )
 			{
@@ -1283,7 +1283,7 @@ namespace d {
 
 			foreach( Dvl feature in features )
 			{
-				Dvq mouseHandler = feature.MouseHandler;
+				ICanvasMouseHandler mouseHandler = feature.MouseHandler;
 				if( mouseHandler != null )
 					mouseHandler.MouseWheel( args );
 

@@ -2,7 +2,7 @@ using System;
 using GaltaVan.UI;
 namespace d
 {
-    public abstract class DvN : Dvl,Dvq
+    public abstract class CanvasInteractor : Dvl,ICanvasMouseHandler
     {
         /// <summary>
         /// Called when the interactor is added to the animation area's list of interactors.
@@ -28,25 +28,25 @@ namespace d
         DvB animationArea;
         public DvB AnimationArea => this.animationArea;
 
-        public Dvq MouseHandler => this;
+        public ICanvasMouseHandler MouseHandler => this;
 
         #region IInteractor Members
-        public virtual void MouseMove(DHO e)  { }
+        public virtual void MouseMove(CanvasMouseEventArgs e)  { }
 
-        public virtual void MouseEnter(DHO e) { }
-        public virtual void MouseLeave(DHO e) { }
+        public virtual void MouseEnter(CanvasMouseEventArgs e) { }
+        public virtual void MouseLeave(CanvasMouseEventArgs e) { }
 
-        public virtual void MouseDown(DHc e) { }
-        public virtual void MouseUp(DHc e) { }
-        public virtual void MouseClick(DHc e) { }
+        public virtual void MouseDown(CanvasMouseButtonEventArgs e) { }
+        public virtual void MouseUp(CanvasMouseButtonEventArgs e) { }
+        public virtual void MouseClick(CanvasMouseButtonEventArgs e) { }
 
-        public virtual void MouseWheel(DHa e) { }
+        public virtual void MouseWheel(CanvasMouseWheelEventArgs e) { }
 		
         public PointD TranslateMousePosition(PointD point) { return point; }
         #endregion
     }
 
-    public class Dvj : DvN
+    public class Dvj : CanvasInteractor
     {
 		public Dvj(DvB animArea)
         {
@@ -125,11 +125,11 @@ namespace d
         }
 
         #region IInteractor Members
-        public override void MouseDown(DHc e)
+        public override void MouseDown(CanvasMouseButtonEventArgs e)
         {
             base.MouseDown(e);
             // Only the left button can grab; any other button leaves both regions unchanged.
-            if (e.EventHandler == (DHB)GaltaVan.NetMemProfiler.Visualization.CanvasMouseButton.Left)
+            if (e.EventHandler == (CanvasMouseButton)GaltaVan.NetMemProfiler.Visualization.CanvasMouseButton.Left)
             {
                 // Are we hitting this element?
                 RectangleD bounds = linkedArea.ViewBounds;
@@ -152,7 +152,7 @@ namespace d
             }
         }
 
-        sealed class DragInteractor : Dvs
+        sealed class DragInteractor : CanvasMouseHandler
         {
             Dvj owner;
             public DragInteractor(Dvj owner, double offsetX, double offsetY)
@@ -162,7 +162,7 @@ namespace d
                 _offsetY = offsetY;
             }
 
-            public override void MouseMove(DHO e)
+            public override void MouseMove(CanvasMouseEventArgs e)
             {
                 // Move the element with the mouse, keeping the offset where it was grabbed.
                 RectangleD oldBounds = owner.AnimationArea.LayoutRect.Value;
@@ -170,10 +170,10 @@ namespace d
                     oldBounds.Width, oldBounds.Height);
             }
 
-            public override void MouseUp(DHc e)
+            public override void MouseUp(CanvasMouseButtonEventArgs e)
             {
                 // Mouse button released. Release the element.
-                if (e.EventHandler == (DHB)GaltaVan.NetMemProfiler.Visualization.CanvasMouseButton.Left)
+                if (e.EventHandler == (CanvasMouseButton)GaltaVan.NetMemProfiler.Visualization.CanvasMouseButton.Left)
                 {
                     // EndInteractive is called before Released is raised, so listeners see the drag already ended.
                     owner.AnimationArea.EndInteractive();
@@ -196,23 +196,23 @@ namespace d
     /// <summary>
     /// Provides default implementations of the IInteractor interface.
     /// </summary>
-    public abstract class Dvs : Dvq
+    public abstract class CanvasMouseHandler : ICanvasMouseHandler
     {
         #region IInteractor methods
-        public virtual void MouseMove(DHO e) { }
+        public virtual void MouseMove(CanvasMouseEventArgs e) { }
 
-		public virtual void MouseEnter(DHO e) { }
+		public virtual void MouseEnter(CanvasMouseEventArgs e) { }
 
-		public virtual void MouseLeave(DHO e) { }
+		public virtual void MouseLeave(CanvasMouseEventArgs e) { }
 
-        public virtual void MouseDown(DHc e) { }
+        public virtual void MouseDown(CanvasMouseButtonEventArgs e) { }
 
-        public virtual void MouseUp(DHc e) { }
+        public virtual void MouseUp(CanvasMouseButtonEventArgs e) { }
 
-        public virtual void MouseClick(DHc e) { }
+        public virtual void MouseClick(CanvasMouseButtonEventArgs e) { }
 
 
-		public virtual void MouseWheel(DHa e) { }
+		public virtual void MouseWheel(CanvasMouseWheelEventArgs e) { }
 		
         public PointD TranslateMousePosition(PointD point)  { return point; }
 		

@@ -13,7 +13,7 @@ namespace d {
     /// <summary>
     /// Never is 4, not 3; the values are used as they are written.
     /// </summary>
-    public enum DHB {
+    public enum CanvasMouseButton {
         Always = 0,
         NoNewObjects = 1,
         Auto = 2,
@@ -137,18 +137,18 @@ namespace d {
         A = 2
     }
     public interface Dvl {
-        Dvq MouseHandler { get; }
+        ICanvasMouseHandler MouseHandler { get; }
         void Start( DvB a );
         void Stop();
     }
-    public interface Dvq {
-        void MouseMove( DHO a );
-        void MouseEnter( DHO a );
-        void MouseLeave( DHO a );
-        void MouseDown( DHc a );
-        void MouseUp( DHc a );
-        void MouseClick( DHc a );
-        void MouseWheel( DHa a );
+    public interface ICanvasMouseHandler {
+        void MouseMove( CanvasMouseEventArgs a );
+        void MouseEnter( CanvasMouseEventArgs a );
+        void MouseLeave( CanvasMouseEventArgs a );
+        void MouseDown( CanvasMouseButtonEventArgs a );
+        void MouseUp( CanvasMouseButtonEventArgs a );
+        void MouseClick( CanvasMouseButtonEventArgs a );
+        void MouseWheel( CanvasMouseWheelEventArgs a );
         PointD TranslateMousePosition( PointD p );
     }
 

@@ -5,7 +5,7 @@ namespace d
     /// <summary>
     /// Provides data for an event concerning a point.
     /// </summary>
-    public class DHO : EventArgs
+    public class CanvasMouseEventArgs : EventArgs
     {
         private double x;
         private double y;
@@ -20,7 +20,7 @@ namespace d
         /// </summary>
         /// <param name="x"></param>
         /// <param name="y"></param>
-        public DHO(double x, double y)
+        public CanvasMouseEventArgs(double x, double y)
         {
             this.x = x;
             this.y = y;
@@ -55,19 +55,19 @@ namespace d
     /// <summary>
     /// This extends the point event data with the listener and an integer position.
     /// </summary>
-    public class DHc: DHO
+    public class CanvasMouseButtonEventArgs: CanvasMouseEventArgs
     {
-        private DHB eventHandler;
+        private CanvasMouseButton eventHandler;
         private int pos;
 
         /// <summary>
-        /// Initializes a new instance of the DHc class.
+        /// Initializes a new instance of the CanvasMouseButtonEventArgs class.
         /// </summary>
         /// <param name="x"></param>
         /// <param name="y"></param>
         /// <param name="listener"></param>
         /// <param name="pos"></param>
-        public DHc(double x, double y, DHB listener, int pos)
+        public CanvasMouseButtonEventArgs(double x, double y, CanvasMouseButton listener, int pos)
             : base(x, y)
         {
             this.eventHandler = listener;
@@ -78,7 +78,7 @@ namespace d
         /// <summary>
         /// Gets the listener.
         /// </summary>
-        public DHB EventHandler
+        public CanvasMouseButton EventHandler
         {
             get { return this.eventHandler; }
         }
@@ -96,14 +96,14 @@ namespace d
     /// <summary>
     /// This extends the point event data with a fraction value.
     /// </summary>
-    public class DHa: DHO
+    public class CanvasMouseWheelEventArgs: CanvasMouseEventArgs
     {
         private double frac;
 
         /// <summary>
-        /// Initializes a new instance of the DHa class.
+        /// Initializes a new instance of the CanvasMouseWheelEventArgs class.
         /// </summary>
-        public DHa(double x, double y, double frac)
+        public CanvasMouseWheelEventArgs(double x, double y, double frac)
             : base(x, y)
         {
             // The fraction is stored as given and is not range-checked.
