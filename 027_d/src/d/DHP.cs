@@ -4,7 +4,7 @@ using GaltaVan.UI;
 namespace d
 {
     /// <summary>
-    /// Encapsulates a visual element on a <see cref="DvB"/> that is placed at a point and has a variable size.
+    /// Encapsulates a visual element on a <see cref="AnimatedCanvas"/> that is placed at a point and has a variable size.
     /// </summary>
     public abstract class DHP : Dvu
     {
@@ -20,7 +20,7 @@ namespace d
         /// <param name="viewArea"></param>
         /// <param name="pointIndex"></param>
         /// <param name="offset"></param>
-        protected DHP(DvB canvas, DvO viewArea, int pointIndex, PointD offset)
+        protected DHP(AnimatedCanvas canvas, DvO viewArea, int pointIndex, PointD offset)
             : base(canvas, viewArea)
         {
             this.topLeftIndex = pointIndex;
@@ -74,7 +74,7 @@ namespace d
     }
 
     /// <summary>
-    /// Encapsulates a rectangular visual element on a <see cref="DvB"/> that is defined by one or two points.
+    /// Encapsulates a rectangular visual element on a <see cref="AnimatedCanvas"/> that is defined by one or two points.
     /// </summary>
     public abstract class DHD : Dvu
     {
@@ -89,7 +89,7 @@ namespace d
         /// <summary>
         /// Initializes a new instance of the class with a fixed size centered on a point.
         /// </summary>
-        protected DHD(DvB canvas, DvO viewArea, DvY type, SizeD fixedSize, int pIndex)
+        protected DHD(AnimatedCanvas canvas, DvO viewArea, DvY type, SizeD fixedSize, int pIndex)
             : base(canvas, viewArea)
         {
             this.type = type;
@@ -106,7 +106,7 @@ namespace d
         /// <param name="type"></param>
         /// <param name="pStartIndex"></param>
         /// <param name="pEndIndex"></param>
-        protected DHD(DvB canvas, DvO viewArea, DvY type, int pStartIndex, int pEndIndex)
+        protected DHD(AnimatedCanvas canvas, DvO viewArea, DvY type, int pStartIndex, int pEndIndex)
             : base(canvas, viewArea)
         {
             this.type = type;

@@ -15,13 +15,13 @@ namespace d
         private DHM geomentry = new DHM();
         private PointD location;
         private bool selected;
-        private DvB canvas;
+        private AnimatedCanvas canvas;
 
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
         /// <param name="canvasRegion"></param>
-        protected DHg(DvB canvasRegion)
+        protected DHg(AnimatedCanvas canvasRegion)
         {
             this.canvas = canvasRegion;
         }

@@ -8,7 +8,7 @@ namespace d
         /// Called when the interactor is added to the animation area's list of interactors.
         /// </summary>
         /// <param name="animArea"></param>
-        public virtual void Start(DvB animArea)
+        public virtual void Start(AnimatedCanvas animArea)
         {
             // An interactor belongs to one area at a time; attaching it again before Stop clears the
             // field throws.
@@ -25,8 +25,8 @@ namespace d
             this.animationArea = null;
         }
 
-        DvB animationArea;
-        public DvB AnimationArea => this.animationArea;
+        AnimatedCanvas animationArea;
+        public AnimatedCanvas AnimationArea => this.animationArea;
 
         public ICanvasMouseHandler MouseHandler => this;
 
@@ -48,7 +48,7 @@ namespace d
 
     public class Dvj : CanvasInteractor
     {
-		public Dvj(DvB animArea)
+		public Dvj(AnimatedCanvas animArea)
         {
             linkedArea = animArea;
         }
@@ -57,7 +57,7 @@ namespace d
         /// Called when the interactor is added to the animation area's list of interactors.
         /// </summary>
         /// <param name="animArea"></param>
-		public override void Start(DvB animArea)
+		public override void Start(AnimatedCanvas animArea)
         {
             base.Start(animArea);
             // Starts this area's visible region at linkedArea.ViewBounds, so both views agree before either
@@ -189,7 +189,7 @@ namespace d
         
         #endregion
 		
-		DvB linkedArea;
+		AnimatedCanvas linkedArea;
         bool updating;
     }
 

@@ -11,7 +11,7 @@ namespace d
         private DvO viewArea;
         private RectangleD bounds;
         private object lastCanvasTransform;
-        private DvB canvas;
+        private AnimatedCanvas canvas;
         private object disposeState;
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace d
         /// <summary>
         /// Initializes a new instance of the Dvu class.
         /// </summary>
-        protected Dvu(DvB canvas, DvO viewArea)
+        protected Dvu(AnimatedCanvas canvas, DvO viewArea)
         {
             // The canvas is required because bounds, painting and node lookup all go through it.
             // The view area may be null.
@@ -70,7 +70,7 @@ namespace d
         /// <summary>
         /// Gets the canvas that contains this element.
         /// </summary>
-        public DvB Canvas
+        public AnimatedCanvas Canvas
         {
             get { return this.canvas; }
         }
@@ -138,7 +138,7 @@ namespace d
     }
 
     /// <summary>
-    /// Encapsulates a visual element on a <see cref="DvB"/> that is defined by a set of points.
+    /// Encapsulates a visual element on a <see cref="AnimatedCanvas"/> that is defined by a set of points.
     /// </summary>
     /// <remarks>
     /// <para>This class holds a set of canvas node indexes that define the points to draw the visual element.</para>
@@ -161,7 +161,7 @@ namespace d
         /// <param name="viewArea">The view area that defines the canvas area to use.</param>
         /// <param name="pointIndexes">The indexes of the points in the canvas that defines 
         /// this visual element.</param>
-        protected Dvg(DvB canvas, DvO viewArea, int[] pointIndexes)
+        protected Dvg(AnimatedCanvas canvas, DvO viewArea, int[] pointIndexes)
             : base(canvas, viewArea)
         {
             // The array is stored as given and not copied, so later changes the caller makes to it
@@ -180,7 +180,7 @@ namespace d
                 // rectangle. A null array throws on Length.
                 RectangleD result = RectangleD.Empty;
                 int[] vIndexes = this.GetVirtualNodeIndexes();
-                DvB canvas = this.Canvas;
+                AnimatedCanvas canvas = this.Canvas;
                 for (int i = 0; i < vIndexes.Length; i++)
                 {
                     // Each point is resolved through the canvas at the moment the bounds are
@@ -204,7 +204,7 @@ namespace d
     }
 
     /// <summary>
-    /// Encapsulates a visual element on a <see cref="DvB"/> that is defined by a set of points.
+    /// Encapsulates a visual element on a <see cref="AnimatedCanvas"/> that is defined by a set of points.
     /// </summary>
     /// <remarks>
     /// <para>This class holds a set of canvas node indexes that define the points to draw the visual element.</para>
@@ -220,7 +220,7 @@ namespace d
         /// <param name="viewArea">The view area that defines the canvas area to use.</param>
         /// <param name="pointIndexes">The indexes of the points in the canvas that defines 
         /// this visual element.</param>
-        protected DvM(DvB canvas, DvO viewArea, int[] pointIndexes)
+        protected DvM(AnimatedCanvas canvas, DvO viewArea, int[] pointIndexes)
             : base(canvas, viewArea)
         {
             this.virtualNodeIndexes = pointIndexes;
@@ -235,7 +235,7 @@ namespace d
             {
                 RectangleD result = RectangleD.Empty;
                 int[] vIndexes = this.GetVirtualNodeIndexes();
-                DvB canvas = this.Canvas;
+                AnimatedCanvas canvas = this.Canvas;
                 for (int i = 0; i < vIndexes.Length; i++)
                 {
                     // The logic matches the bounds computation in Dvg: an empty index array gives
@@ -277,7 +277,7 @@ namespace d
         /// <param name="style">The style.</param>
         /// <param name="centerIndex">Index of the center.</param>
         /// <param name="endIndex">Index of the end.</param>
-        protected Dve(DvB canvas, DvO viewArea, PathProperties style, int centerIndex, int endIndex)
+        protected Dve(AnimatedCanvas canvas, DvO viewArea, PathProperties style, int centerIndex, int endIndex)
             : base(canvas, viewArea)
         {
             this.styleProperties = style;
@@ -310,7 +310,7 @@ namespace d
      
             // The direction is classified from center to start, but the sign or angle below is
             // taken from start to end.
-            Dvc dir = DvB.GetLineSegmentDirection(center, start);
+            Dvc dir = AnimatedCanvas.GetLineSegmentDirection(center, start);
             double dx= 0, dy= 0; 
             switch (dir)
             {
@@ -445,7 +445,7 @@ namespace d
 
 
     /// <summary>
-    /// Encapsulates a visual element on a <see cref="DvB"/> that is centered on a point and has a fixed size.
+    /// Encapsulates a visual element on a <see cref="AnimatedCanvas"/> that is centered on a point and has a fixed size.
     /// </summary>
     public abstract class Dvt : Dvu
     {
@@ -461,7 +461,7 @@ namespace d
         /// <param name="basicSize"></param>
         /// <param name="pointIndex"></param>
         /// <param name="offset"></param>
-        protected Dvt(DvB canvas, DvO viewArea, SizeD basicSize, int pointIndex, PointD offset)
+        protected Dvt(AnimatedCanvas canvas, DvO viewArea, SizeD basicSize, int pointIndex, PointD offset)
             : base(canvas, viewArea)
         {
             this.topLeftIndex = pointIndex;
@@ -516,7 +516,7 @@ namespace d
     }
 
     /// <summary>
-    /// Encapsulates a visual element on a <see cref="DvB"/> that is placed at a point and has a fixed size.
+    /// Encapsulates a visual element on a <see cref="AnimatedCanvas"/> that is placed at a point and has a fixed size.
     /// </summary>
     public abstract class DvZ : Dvu
     {
@@ -532,7 +532,7 @@ namespace d
         /// <param name="basicSize"></param>
         /// <param name="pointIndex"></param>
         /// <param name="offset"></param>
-        protected DvZ(DvB canvas, DvO viewArea, SizeD basicSize, int pointIndex, PointD offset)
+        protected DvZ(AnimatedCanvas canvas, DvO viewArea, SizeD basicSize, int pointIndex, PointD offset)
             : base(canvas, viewArea)
         {
             this.bottomRightIndex = pointIndex;

@@ -34,7 +34,7 @@ namespace d {
         /// <summary>
         /// Gets the graph that this graph view shows.
         /// </summary>
-        DvB Graph { get; }
+        AnimatedCanvas Graph { get; }
 
         /// <summary>
         /// Treat mouse input as captured
@@ -138,7 +138,7 @@ namespace d {
     }
     public interface Dvl {
         ICanvasMouseHandler MouseHandler { get; }
-        void Start( DvB a );
+        void Start( AnimatedCanvas a );
         void Stop();
     }
     public interface ICanvasMouseHandler {
@@ -171,8 +171,8 @@ namespace d {
     }
     public interface DwD {
         Dwl s { get; }
-        DvB Vq { get; }
-        DvB x { get; }
+        AnimatedCanvas Vq { get; }
+        AnimatedCanvas x { get; }
         bool y { get; set; }
         string L { get; set; }
         Dwr e { get; }

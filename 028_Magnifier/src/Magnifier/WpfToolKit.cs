@@ -582,7 +582,7 @@ namespace Magnifier
         DrawingVisual sourceVisual = new DrawingVisual();
 
         internal MagnifierAdorner(Jz view)
-            : base((d.DvB)view)
+            : base((d.AnimatedCanvas)view)
         {
             this.view = view;
             this.renderer = view.k().S();

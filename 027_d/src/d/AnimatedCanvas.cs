@@ -7,7 +7,7 @@ namespace d {
 	using GaltaVan.Diagnostics;
 	using GaltaVan.UI;
 
-	public abstract partial class DvB
+	public abstract partial class AnimatedCanvas
 	{
 		/// <summary>
 		/// The default border color.
@@ -101,7 +101,7 @@ namespace d {
 		private List<PointD> fixedPoints = new List<PointD>();
 		private object layoutToken = new object();
 
-		protected DvB( ICanvasContainer container, AnimationController animationController )
+		protected AnimatedCanvas( ICanvasContainer container, AnimationController animationController )
 		{
 			Dvv.CheckNotNull( container, "container" );
 			this.container = container;
