@@ -72,10 +72,10 @@ namespace d {
 		private List<PointD> currentPoints = new List<PointD>();
 		private List<int> sourceOffsetIndexes = new List<int>();
 		private List<int> targetOffsetIndexes = new List<int>();
-		private List<Dvu>[] drawObjects = new List<Dvu>[] {
-			new List<Dvu>(),
-			new List<Dvu>(),
-			new List<Dvu>(),
+		private List<CanvasElement>[] drawObjects = new List<CanvasElement>[] {
+			new List<CanvasElement>(),
+			new List<CanvasElement>(),
+			new List<CanvasElement>(),
 			null
 		};
 		private RectangleD sourceBounds;
@@ -138,9 +138,9 @@ namespace d {
 
 		public abstract ICanvasTimer CreateTimer( TimeSpan interval, EventHandler handler );
 
-		public abstract Dvu HitTest( PointD point );
+		public abstract CanvasElement HitTest( PointD point );
 
-		public abstract SizeD MeasureImage( DHr bitmap );
+		public abstract SizeD MeasureImage( CanvasImage bitmap );
 
 		public abstract PointD ToLayout( PointD point );
 
@@ -152,19 +152,19 @@ namespace d {
 
 		public abstract RectangleD FromLayout( RectangleD rect );
 
-		protected abstract Dve CreateAreaObject( PathProperties style, FillProperties brush, int startIndex, int endIndex, DvO animation );
+		protected abstract ArrowElement CreateAreaObject( PathProperties style, FillProperties brush, int startIndex, int endIndex, DvO animation );
 
-		protected abstract Dvg CreateCurveObject( DHj style, int[] indexes, DvO animation );
+		protected abstract ArrowPolylineElement CreateCurveObject( LineAppearance style, int[] indexes, DvO animation );
 
 		protected abstract DvZ CreateTextObject( string text, TextProperties font, int index, PointD alignment, DvO animation );
 
-		protected abstract DHP CreateImageObject( DHr bitmap, int index, PointD alignment, DvO animation );
+		protected abstract ImageElement CreateImageObject( CanvasImage bitmap, int index, PointD alignment, DvO animation );
 
-		protected abstract DvM CreatePolylineObject( PenProperties pen, int[] indexes, DvO animation );
+		protected abstract PolylineElement CreatePolylineObject( PenProperties pen, int[] indexes, DvO animation );
 
-		protected abstract DHD CreateShapeObject( DvY shape, PenProperties pen, FillProperties brush, SizeD size, int index, DvO animation );
+		protected abstract ShapeElement CreateShapeObject( DvY shape, PenProperties pen, FillProperties brush, SizeD size, int index, DvO animation );
 
-		protected abstract DHD CreateShapeObject( DvY shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex, DvO animation );
+		protected abstract ShapeElement CreateShapeObject( DvY shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex, DvO animation );
 
 		protected abstract Dvt CreateLabelObject( string text, TextProperties font, int index, PointD alignment, DvO animation );
 
@@ -681,26 +681,26 @@ namespace d {
 			return index;
 		}
 
-		public Dve AddArea( CanvasLayer drawMode, PathProperties style, FillProperties brush, int startIndex, int endIndex, DvO animation )
+		public ArrowElement AddArea( CanvasLayer drawMode, PathProperties style, FillProperties brush, int startIndex, int endIndex, DvO animation )
 		{
-			Dve areaObject = CreateAreaObject( style, brush, startIndex, endIndex, animation );
+			ArrowElement areaObject = CreateAreaObject( style, brush, startIndex, endIndex, animation );
 			GetDrawObjects( drawMode ).Add( areaObject );
 			return areaObject;
 		}
 
-		public Dve AddArea( CanvasLayer drawMode, PathProperties style, FillProperties brush, int startIndex, int endIndex )
+		public ArrowElement AddArea( CanvasLayer drawMode, PathProperties style, FillProperties brush, int startIndex, int endIndex )
 		{
 			return AddArea( drawMode, style, brush, startIndex, endIndex, DvO.d );
 		}
 
-		public Dvg AddCurve( CanvasLayer drawMode, DHj style, int[] indexes, DvO animation )
+		public ArrowPolylineElement AddCurve( CanvasLayer drawMode, LineAppearance style, int[] indexes, DvO animation )
 		{
-			Dvg curveObject = CreateCurveObject( style, indexes, animation );
+			ArrowPolylineElement curveObject = CreateCurveObject( style, indexes, animation );
 			GetDrawObjects( drawMode ).Add( curveObject );
 			return curveObject;
 		}
 
-		public Dvg AddCurve( CanvasLayer drawMode, DHj style, int[] indexes )
+		public ArrowPolylineElement AddCurve( CanvasLayer drawMode, LineAppearance style, int[] indexes )
 		{
 			return AddCurve( drawMode, style, indexes, DvO.d );
 		}
@@ -717,26 +717,26 @@ namespace d {
 			return AddText( drawMode, text, font, index, alignment, DvO.d );
 		}
 
-		public DHP AddImage( CanvasLayer drawMode, DHr bitmap, int index, PointD alignment, DvO animation )
+		public ImageElement AddImage( CanvasLayer drawMode, CanvasImage bitmap, int index, PointD alignment, DvO animation )
 		{
-			DHP imageObject = CreateImageObject( bitmap, index, alignment, animation );
+			ImageElement imageObject = CreateImageObject( bitmap, index, alignment, animation );
 			GetDrawObjects( drawMode ).Add( imageObject );
 			return imageObject;
 		}
 
-		public DHP AddImage( CanvasLayer drawMode, DHr bitmap, int index, PointD alignment )
+		public ImageElement AddImage( CanvasLayer drawMode, CanvasImage bitmap, int index, PointD alignment )
 		{
 			return AddImage( drawMode, bitmap, index, alignment, DvO.d );
 		}
 
-		public DvM AddPolyline( CanvasLayer drawMode, PenProperties pen, int[] indexes, DvO animation )
+		public PolylineElement AddPolyline( CanvasLayer drawMode, PenProperties pen, int[] indexes, DvO animation )
 		{
-			DvM polylineObject = CreatePolylineObject( pen, indexes, animation );
+			PolylineElement polylineObject = CreatePolylineObject( pen, indexes, animation );
 			GetDrawObjects( drawMode ).Add( polylineObject );
 			return polylineObject;
 		}
 
-		public DvM AddPolyline( CanvasLayer drawMode, PenProperties pen, int[] indexes )
+		public PolylineElement AddPolyline( CanvasLayer drawMode, PenProperties pen, int[] indexes )
 		{
 			return AddPolyline( drawMode, pen, indexes, DvO.d );
 		}
@@ -744,9 +744,9 @@ namespace d {
 		/// <summary>
 		/// Shapes with animation mode N are excluded from both bounds.
 		/// </summary>
-		public DHD AddShape( CanvasLayer drawMode, DvY shape, PenProperties pen, FillProperties brush, SizeD size, int index, DvO animation )
+		public ShapeElement AddShape( CanvasLayer drawMode, DvY shape, PenProperties pen, FillProperties brush, SizeD size, int index, DvO animation )
 		{
-			DHD shapeObject = CreateShapeObject( shape, pen, brush, size, index, animation );
+			ShapeElement shapeObject = CreateShapeObject( shape, pen, brush, size, index, animation );
 			GetDrawObjects( drawMode ).Add( shapeObject );
 			if( animation != DvO.N )
 			{
@@ -756,14 +756,14 @@ namespace d {
 			return shapeObject;
 		}
 
-		public DHD AddShape( CanvasLayer drawMode, DvY shape, PenProperties pen, FillProperties brush, SizeD size, int index )
+		public ShapeElement AddShape( CanvasLayer drawMode, DvY shape, PenProperties pen, FillProperties brush, SizeD size, int index )
 		{
 			return AddShape( drawMode, shape, pen, brush, size, index, DvO.d );
 		}
 
-		public DHD AddShape( CanvasLayer drawMode, DvY shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex, DvO animation )
+		public ShapeElement AddShape( CanvasLayer drawMode, DvY shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex, DvO animation )
 		{
-			DHD shapeObject = CreateShapeObject( shape, pen, brush, startIndex, endIndex, animation );
+			ShapeElement shapeObject = CreateShapeObject( shape, pen, brush, startIndex, endIndex, animation );
 			GetDrawObjects( drawMode ).Add( shapeObject );
 			if( animation != DvO.N )
 			{
@@ -773,7 +773,7 @@ namespace d {
 			return shapeObject;
 		}
 
-		public DHD AddShape( CanvasLayer drawMode, DvY shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex )
+		public ShapeElement AddShape( CanvasLayer drawMode, DvY shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex )
 		{
 			return AddShape( drawMode, shape, pen, brush, startIndex, endIndex, DvO.d );
 		}
@@ -1004,7 +1004,7 @@ namespace d {
 
 		public void Render( CanvasLayer drawMode, object context, RectangleD bounds )
 		{
-			foreach( Dvu drawObject in GetDrawObjects( drawMode ) )
+			foreach( CanvasElement drawObject in GetDrawObjects( drawMode ) )
 			{
 				if( drawObject.Intersects( bounds ) )
 					drawObject.Paint( context );
@@ -1101,7 +1101,7 @@ namespace d {
 			SetView( updatedScale, newOrigin, true, TimeSpan.Zero );
 		}
 
-		protected IList<Dvu> GetDrawObjects( CanvasLayer drawMode )
+		protected IList<CanvasElement> GetDrawObjects( CanvasLayer drawMode )
 		{
 			return drawObjects[ ( int )drawMode ];
 		}
@@ -1381,7 +1381,7 @@ namespace d {
 			object context = Container.BeginLayerDrawing( drawMode, CanvasRenderContents.b, true );
 			try
 			{
-				foreach( Dvu drawObject in GetDrawObjects( drawMode ) )
+				foreach( CanvasElement drawObject in GetDrawObjects( drawMode ) )
 				{
 					if( !animated || drawObject.Intersects( bounds ) )
 						drawObject.Paint( context );
@@ -1401,7 +1401,7 @@ namespace d {
 			object context = target.BeginLayerDrawing( drawMode, CanvasRenderContents.b, true );
 			try
 			{
-				foreach( Dvu drawObject in GetDrawObjects( drawMode ) )
+				foreach( CanvasElement drawObject in GetDrawObjects( drawMode ) )
 				{
 					drawObject.Paint( context );
 				}

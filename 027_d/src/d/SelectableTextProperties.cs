@@ -9,13 +9,13 @@ namespace d
     {
       
 
-        private DHj textSelectState;
+        private LineAppearance textSelectState;
         private TextProperties textProps;
 
         /// <summary>
         /// Initializes a new instance of the class.
         /// </summary>
-        public SelectableTextProperties(DHj textSelectState)
+        public SelectableTextProperties(LineAppearance textSelectState)
         {
             this.textSelectState = textSelectState;
 
@@ -29,7 +29,7 @@ namespace d
             {
                 // The selection state and text properties are copied, so freezing either the
                 // clone or the source does not affect the other.
-                this.textSelectState = properties.textSelectState != null ? (DHj)properties.textSelectState.Clone() : null;
+                this.textSelectState = properties.textSelectState != null ? (LineAppearance)properties.textSelectState.Clone() : null;
                 this.textProps = properties.textProps != null ? (TextProperties)properties.textProps.Clone() : null;
             }
         }
@@ -70,7 +70,7 @@ namespace d
         /// <summary>
         /// Gets or sets the text selection state.
         /// </summary>
-        public DHj TextSelectState
+        public LineAppearance TextSelectState
         {
             get { return this.textSelectState; }
             set

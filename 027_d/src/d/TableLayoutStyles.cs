@@ -322,7 +322,7 @@ namespace d
 		}
 	}
 
-	public class DHj : CanvasAppearance
+	public class LineAppearance : CanvasAppearance
 	{
 		private PenProperties borderPen;
 
@@ -337,7 +337,7 @@ namespace d
 		/// <summary>
 		/// A null prototype leaves every field unset.
 		/// </summary>
-		public DHj(DHj prototype)
+		public LineAppearance(LineAppearance prototype)
 		{
 			if (prototype != null)
 			{
@@ -351,7 +351,7 @@ namespace d
 			}
 		}
 
-		public DHj(PenProperties borderPen) : this(borderPen, null, null)
+		public LineAppearance(PenProperties borderPen) : this(borderPen, null, null)
 		{
 		}
 
@@ -359,7 +359,7 @@ namespace d
 		/// borderPen must not be null, because its Color is read to seed the border colour. The
 		/// two row lines may be null.
 		/// </summary>
-		public DHj(PenProperties borderPen, PathProperties row0Line, PathProperties rowNLine)
+		public LineAppearance(PenProperties borderPen, PathProperties row0Line, PathProperties rowNLine)
 		{
 			this.BorderPen = borderPen;
 			this.Row0Line = row0Line;
@@ -369,7 +369,7 @@ namespace d
 
 		public override CanvasAppearance Clone()
 		{
-			return new DHj(this);
+			return new LineAppearance(this);
 		}
 
 		/// <summary>

@@ -7,6 +7,6 @@ namespace Magnifier
     /// </summary>
     internal interface IImageProvider
     {
-        System.Windows.Media.ImageSource CreateImage(d.DHr request);
+        System.Windows.Media.ImageSource CreateImage(d.CanvasImage request);
     }
 }

@@ -6,7 +6,7 @@ namespace d
     /// <summary>
     /// Encapsulates a visual element on a <see cref="AnimatedCanvas"/> that is placed at a point and has a variable size.
     /// </summary>
-    public abstract class DHP : Dvu
+    public abstract class ImageElement : CanvasElement
     {
         private PointD offsetInLayout;
 
@@ -20,7 +20,7 @@ namespace d
         /// <param name="viewArea"></param>
         /// <param name="pointIndex"></param>
         /// <param name="offset"></param>
-        protected DHP(AnimatedCanvas canvas, DvO viewArea, int pointIndex, PointD offset)
+        protected ImageElement(AnimatedCanvas canvas, DvO viewArea, int pointIndex, PointD offset)
             : base(canvas, viewArea)
         {
             this.topLeftIndex = pointIndex;
@@ -76,7 +76,7 @@ namespace d
     /// <summary>
     /// Encapsulates a rectangular visual element on a <see cref="AnimatedCanvas"/> that is defined by one or two points.
     /// </summary>
-    public abstract class DHD : Dvu
+    public abstract class ShapeElement : CanvasElement
     {
         private int endIndex;
         private bool isSingle;
@@ -89,7 +89,7 @@ namespace d
         /// <summary>
         /// Initializes a new instance of the class with a fixed size centered on a point.
         /// </summary>
-        protected DHD(AnimatedCanvas canvas, DvO viewArea, DvY type, SizeD fixedSize, int pIndex)
+        protected ShapeElement(AnimatedCanvas canvas, DvO viewArea, DvY type, SizeD fixedSize, int pIndex)
             : base(canvas, viewArea)
         {
             this.type = type;
@@ -106,7 +106,7 @@ namespace d
         /// <param name="type"></param>
         /// <param name="pStartIndex"></param>
         /// <param name="pEndIndex"></param>
-        protected DHD(AnimatedCanvas canvas, DvO viewArea, DvY type, int pStartIndex, int pEndIndex)
+        protected ShapeElement(AnimatedCanvas canvas, DvO viewArea, DvY type, int pStartIndex, int pEndIndex)
             : base(canvas, viewArea)
         {
             this.type = type;
@@ -177,11 +177,11 @@ namespace d
     /// <summary>
     /// Holds a text.
     /// </summary>
-    public class DHr
+    public class CanvasImage
     {
         private string text;
 
-        public DHr(string text)
+        public CanvasImage(string text)
         {
             this.text = text;
         }

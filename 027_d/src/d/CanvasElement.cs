@@ -6,7 +6,7 @@ namespace d
     /// <summary>
     /// Provides a base class for different object visual elements
     /// </summary>
-    public abstract class Dvu
+    public abstract class CanvasElement
     {
         private DvO viewArea;
         private RectangleD bounds;
@@ -23,9 +23,9 @@ namespace d
         }
 
         /// <summary>
-        /// Initializes a new instance of the Dvu class.
+        /// Initializes a new instance of the CanvasElement class.
         /// </summary>
-        protected Dvu(AnimatedCanvas canvas, DvO viewArea)
+        protected CanvasElement(AnimatedCanvas canvas, DvO viewArea)
         {
             // The canvas is required because bounds, painting and node lookup all go through it.
             // The view area may be null.
@@ -143,7 +143,7 @@ namespace d
     /// <remarks>
     /// <para>This class holds a set of canvas node indexes that define the points to draw the visual element.</para>
     /// </remarks>
-    public abstract class Dvg : Dvu
+    public abstract class ArrowPolylineElement : CanvasElement
     {
         private int[] virtualNodeIndexes;
 
@@ -152,16 +152,16 @@ namespace d
         /// </summary>
         /// <param name="state">The state to update for.</param>
         /// <param name="time">The time of the update.</param>
-        public abstract bool Update(DHj state, TimeSpan? time);
+        public abstract bool Update(LineAppearance state, TimeSpan? time);
 
         /// <summary>
-        /// Initializes a new instance of the Dvg class.
+        /// Initializes a new instance of the ArrowPolylineElement class.
         /// </summary>
         /// <param name="canvas">The canvas associated with this visual.</param>
         /// <param name="viewArea">The view area that defines the canvas area to use.</param>
         /// <param name="pointIndexes">The indexes of the points in the canvas that defines 
         /// this visual element.</param>
-        protected Dvg(AnimatedCanvas canvas, DvO viewArea, int[] pointIndexes)
+        protected ArrowPolylineElement(AnimatedCanvas canvas, DvO viewArea, int[] pointIndexes)
             : base(canvas, viewArea)
         {
             // The array is stored as given and not copied, so later changes the caller makes to it
@@ -209,18 +209,18 @@ namespace d
     /// <remarks>
     /// <para>This class holds a set of canvas node indexes that define the points to draw the visual element.</para>
     /// </remarks>
-    public abstract class DvM : Dvu
+    public abstract class PolylineElement : CanvasElement
     {
         private int[] virtualNodeIndexes;
 
         /// <summary>
-        /// Initializes a new instance of the DvM class.
+        /// Initializes a new instance of the PolylineElement class.
         /// </summary>
         /// <param name="canvas">The canvas associated with this visual.</param>
         /// <param name="viewArea">The view area that defines the canvas area to use.</param>
         /// <param name="pointIndexes">The indexes of the points in the canvas that defines 
         /// this visual element.</param>
-        protected DvM(AnimatedCanvas canvas, DvO viewArea, int[] pointIndexes)
+        protected PolylineElement(AnimatedCanvas canvas, DvO viewArea, int[] pointIndexes)
             : base(canvas, viewArea)
         {
             this.virtualNodeIndexes = pointIndexes;
@@ -238,7 +238,7 @@ namespace d
                 AnimatedCanvas canvas = this.Canvas;
                 for (int i = 0; i < vIndexes.Length; i++)
                 {
-                    // The logic matches the bounds computation in Dvg: an empty index array gives
+                    // The logic matches the bounds computation in ArrowPolylineElement: an empty index array gives
                     // an empty rectangle, and each node is resolved through the canvas.
                     PointD p = canvas.GetCurrentPoint(vIndexes[i]);
                     result.Union(p);
@@ -261,7 +261,7 @@ namespace d
     /// <summary>
     /// Represents a arrow head to connect to a visual path element.
     /// </summary>
-    public abstract class Dve: Dvu
+    public abstract class ArrowElement: CanvasElement
     {
         private static readonly ArrowOnWayPoints[] arrowPoints;
 
@@ -270,14 +270,14 @@ namespace d
         private int endIndex;
      
         /// <summary>
-        /// Initializes a new instance of the <see cref="Dve"/> class.
+        /// Initializes a new instance of the <see cref="ArrowElement"/> class.
         /// </summary>
         /// <param name="canvas">The canvas.</param>
         /// <param name="viewArea">The view area.</param>
         /// <param name="style">The style.</param>
         /// <param name="centerIndex">Index of the center.</param>
         /// <param name="endIndex">Index of the end.</param>
-        protected Dve(AnimatedCanvas canvas, DvO viewArea, PathProperties style, int centerIndex, int endIndex)
+        protected ArrowElement(AnimatedCanvas canvas, DvO viewArea, PathProperties style, int centerIndex, int endIndex)
             : base(canvas, viewArea)
         {
             this.styleProperties = style;
@@ -406,7 +406,7 @@ namespace d
 
         #endregion
 
-        static Dve()
+        static ArrowElement()
         {
             // The order of entries is significant because they are indexed by the numeric value of
             // the arrow type. Type 1 adds a fourth point at (-0.7,0) that notches the back of the
@@ -447,7 +447,7 @@ namespace d
     /// <summary>
     /// Encapsulates a visual element on a <see cref="AnimatedCanvas"/> that is centered on a point and has a fixed size.
     /// </summary>
-    public abstract class Dvt : Dvu
+    public abstract class Dvt : CanvasElement
     {
         private PointD offsetInLayout;
         private int topLeftIndex;
@@ -518,7 +518,7 @@ namespace d
     /// <summary>
     /// Encapsulates a visual element on a <see cref="AnimatedCanvas"/> that is placed at a point and has a fixed size.
     /// </summary>
-    public abstract class DvZ : Dvu
+    public abstract class DvZ : CanvasElement
     {
         private PointD offsetInLayout;
         private int bottomRightIndex;
