@@ -41,7 +41,7 @@ namespace d {
 		/// <summary>
 		/// The default orthogonal line algorithm.
 		/// </summary>
-		public const Dvf DefaultOrthoLineAlgorithm = Dvf.Q;
+		public const CanvasArrowType DefaultOrthoLineAlgorithm = CanvasArrowType.Q;
 
 		public const double DefaultWindowExtensionTolerance = 4;
 
@@ -152,21 +152,21 @@ namespace d {
 
 		public abstract RectangleD FromLayout( RectangleD rect );
 
-		protected abstract ArrowElement CreateAreaObject( PathProperties style, FillProperties brush, int startIndex, int endIndex, DvO animation );
+		protected abstract ArrowElement CreateAreaObject( PathProperties style, FillProperties brush, int startIndex, int endIndex, ElementAnimation animation );
 
-		protected abstract ArrowPolylineElement CreateCurveObject( LineAppearance style, int[] indexes, DvO animation );
+		protected abstract ArrowPolylineElement CreateCurveObject( LineAppearance style, int[] indexes, ElementAnimation animation );
 
-		protected abstract DvZ CreateTextObject( string text, TextProperties font, int index, PointD alignment, DvO animation );
+		protected abstract DvZ CreateTextObject( string text, TextProperties font, int index, PointD alignment, ElementAnimation animation );
 
-		protected abstract ImageElement CreateImageObject( CanvasImage bitmap, int index, PointD alignment, DvO animation );
+		protected abstract ImageElement CreateImageObject( CanvasImage bitmap, int index, PointD alignment, ElementAnimation animation );
 
-		protected abstract PolylineElement CreatePolylineObject( PenProperties pen, int[] indexes, DvO animation );
+		protected abstract PolylineElement CreatePolylineObject( PenProperties pen, int[] indexes, ElementAnimation animation );
 
-		protected abstract ShapeElement CreateShapeObject( DvY shape, PenProperties pen, FillProperties brush, SizeD size, int index, DvO animation );
+		protected abstract ShapeElement CreateShapeObject( CanvasShapeType shape, PenProperties pen, FillProperties brush, SizeD size, int index, ElementAnimation animation );
 
-		protected abstract ShapeElement CreateShapeObject( DvY shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex, DvO animation );
+		protected abstract ShapeElement CreateShapeObject( CanvasShapeType shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex, ElementAnimation animation );
 
-		protected abstract Dvt CreateLabelObject( string text, TextProperties font, int index, PointD alignment, DvO animation );
+		protected abstract Dvt CreateLabelObject( string text, TextProperties font, int index, PointD alignment, ElementAnimation animation );
 
 		protected abstract AnimationController CreateAnimationController();
 
@@ -551,12 +551,12 @@ namespace d {
 		/// <param name="start">Line segment start point</param>
 		/// <param name="end">Line segment end point</param>
 		/// <returns>The calculated line segment direction</returns>
-		public static Dvc GetLineSegmentDirection( PointD start, PointD end )
+		public static LineDirection GetLineSegmentDirection( PointD start, PointD end )
 		{
 			// Four cases are possible: same point, same X only, same Y only, or neither.
 			if( EqualsDelta( start.X, end.X ) )
-				return EqualsDelta( start.Y, end.Y ) ? Dvc.N : Dvc.A;
-			return EqualsDelta( start.Y, end.Y ) ? Dvc.s : Dvc.Q;
+				return EqualsDelta( start.Y, end.Y ) ? LineDirection.N : LineDirection.A;
+			return EqualsDelta( start.Y, end.Y ) ? LineDirection.s : LineDirection.Q;
 		}
 
 		/// <summary>
@@ -607,13 +607,13 @@ namespace d {
 		/// Returns a negative index for a point that moves from "from" to "to" during the layout
 		/// animation.
 		/// </summary>
-		public int AddPoint( PointD from, PointD to, Dva options )
+		public int AddPoint( PointD from, PointD to, PointOptions options )
 		{
 			// A point that does not move becomes a fixed point, unless it is flagged for a source
 			// or target offset. Those offsets act on one end only, so the point must keep separate
 			// From and To values.
 			if( from == to &&
-				( options & ( Dva.b | Dva.H ) ) == 0 )
+				( options & ( PointOptions.b | PointOptions.H ) ) == 0 )
 			{
 				return AddPoint( from, options );
 			}
@@ -638,12 +638,12 @@ namespace d {
 			int pointIndex = -index - 1;
 			// Source and target offsets are exclusive. If both flags are set, only the source list
 			// records the point.
-			if( ( options & Dva.b ) != 0 )
+			if( ( options & PointOptions.b ) != 0 )
 				sourceOffsetIndexes.Add( pointIndex );
-			else if( ( options & Dva.H ) != 0 )
+			else if( ( options & PointOptions.H ) != 0 )
 				targetOffsetIndexes.Add( pointIndex );
 
-			if( ( options & Dva.R ) != 0 )
+			if( ( options & PointOptions.R ) != 0 )
 			{
 				IncludeInTargetBounds( pointIndex );
 				IncludeInSourceBounds( pointIndex );
@@ -655,7 +655,7 @@ namespace d {
 		/// Returns a non-negative index into fixedPoints. A fixed point has the same source, target
 		/// and current position.
 		/// </summary>
-		public int AddPoint( PointD location, Dva options )
+		public int AddPoint( PointD location, PointOptions options )
 		{
 			if( double.IsNaN( location.X ) || double.IsInfinity( location.X ) )
 				throw new ArgumentException();
@@ -666,22 +666,22 @@ namespace d {
 
 			fixedPoints.Add( location );
 
-			if( ( options & Dva.R ) != 0 )
+			if( ( options & PointOptions.R ) != 0 )
 			{
 				IncludeInTargetBounds( index );
 				IncludeInSourceBounds( index );
 			}
 			// Fixed points can be listed for a source offset, but OffsetSourcePoint only moves
 			// negative indexes, so such entries leave the point unchanged.
-			if( ( options & Dva.b ) != 0 )
+			if( ( options & PointOptions.b ) != 0 )
 				sourceOffsetIndexes.Add( index );
-			else if( ( options & Dva.H ) != 0 )
+			else if( ( options & PointOptions.H ) != 0 )
 				targetOffsetIndexes.Add( index );
 
 			return index;
 		}
 
-		public ArrowElement AddArea( CanvasLayer drawMode, PathProperties style, FillProperties brush, int startIndex, int endIndex, DvO animation )
+		public ArrowElement AddArea( CanvasLayer drawMode, PathProperties style, FillProperties brush, int startIndex, int endIndex, ElementAnimation animation )
 		{
 			ArrowElement areaObject = CreateAreaObject( style, brush, startIndex, endIndex, animation );
 			GetDrawObjects( drawMode ).Add( areaObject );
@@ -690,10 +690,10 @@ namespace d {
 
 		public ArrowElement AddArea( CanvasLayer drawMode, PathProperties style, FillProperties brush, int startIndex, int endIndex )
 		{
-			return AddArea( drawMode, style, brush, startIndex, endIndex, DvO.d );
+			return AddArea( drawMode, style, brush, startIndex, endIndex, ElementAnimation.d );
 		}
 
-		public ArrowPolylineElement AddCurve( CanvasLayer drawMode, LineAppearance style, int[] indexes, DvO animation )
+		public ArrowPolylineElement AddCurve( CanvasLayer drawMode, LineAppearance style, int[] indexes, ElementAnimation animation )
 		{
 			ArrowPolylineElement curveObject = CreateCurveObject( style, indexes, animation );
 			GetDrawObjects( drawMode ).Add( curveObject );
@@ -702,10 +702,10 @@ namespace d {
 
 		public ArrowPolylineElement AddCurve( CanvasLayer drawMode, LineAppearance style, int[] indexes )
 		{
-			return AddCurve( drawMode, style, indexes, DvO.d );
+			return AddCurve( drawMode, style, indexes, ElementAnimation.d );
 		}
 
-		public DvZ AddText( CanvasLayer drawMode, string text, TextProperties font, int index, PointD alignment, DvO animation )
+		public DvZ AddText( CanvasLayer drawMode, string text, TextProperties font, int index, PointD alignment, ElementAnimation animation )
 		{
 			DvZ textObject = CreateTextObject( text, font, index, alignment, animation );
 			GetDrawObjects( drawMode ).Add( textObject );
@@ -714,10 +714,10 @@ namespace d {
 
 		public DvZ AddText( CanvasLayer drawMode, string text, TextProperties font, int index, PointD alignment )
 		{
-			return AddText( drawMode, text, font, index, alignment, DvO.d );
+			return AddText( drawMode, text, font, index, alignment, ElementAnimation.d );
 		}
 
-		public ImageElement AddImage( CanvasLayer drawMode, CanvasImage bitmap, int index, PointD alignment, DvO animation )
+		public ImageElement AddImage( CanvasLayer drawMode, CanvasImage bitmap, int index, PointD alignment, ElementAnimation animation )
 		{
 			ImageElement imageObject = CreateImageObject( bitmap, index, alignment, animation );
 			GetDrawObjects( drawMode ).Add( imageObject );
@@ -726,10 +726,10 @@ namespace d {
 
 		public ImageElement AddImage( CanvasLayer drawMode, CanvasImage bitmap, int index, PointD alignment )
 		{
-			return AddImage( drawMode, bitmap, index, alignment, DvO.d );
+			return AddImage( drawMode, bitmap, index, alignment, ElementAnimation.d );
 		}
 
-		public PolylineElement AddPolyline( CanvasLayer drawMode, PenProperties pen, int[] indexes, DvO animation )
+		public PolylineElement AddPolyline( CanvasLayer drawMode, PenProperties pen, int[] indexes, ElementAnimation animation )
 		{
 			PolylineElement polylineObject = CreatePolylineObject( pen, indexes, animation );
 			GetDrawObjects( drawMode ).Add( polylineObject );
@@ -738,17 +738,17 @@ namespace d {
 
 		public PolylineElement AddPolyline( CanvasLayer drawMode, PenProperties pen, int[] indexes )
 		{
-			return AddPolyline( drawMode, pen, indexes, DvO.d );
+			return AddPolyline( drawMode, pen, indexes, ElementAnimation.d );
 		}
 
 		/// <summary>
 		/// Shapes with animation mode N are excluded from both bounds.
 		/// </summary>
-		public ShapeElement AddShape( CanvasLayer drawMode, DvY shape, PenProperties pen, FillProperties brush, SizeD size, int index, DvO animation )
+		public ShapeElement AddShape( CanvasLayer drawMode, CanvasShapeType shape, PenProperties pen, FillProperties brush, SizeD size, int index, ElementAnimation animation )
 		{
 			ShapeElement shapeObject = CreateShapeObject( shape, pen, brush, size, index, animation );
 			GetDrawObjects( drawMode ).Add( shapeObject );
-			if( animation != DvO.N )
+			if( animation != ElementAnimation.N )
 			{
 				IncludeInTargetBounds( index, size );
 				IncludeInSourceBounds( index, size );
@@ -756,16 +756,16 @@ namespace d {
 			return shapeObject;
 		}
 
-		public ShapeElement AddShape( CanvasLayer drawMode, DvY shape, PenProperties pen, FillProperties brush, SizeD size, int index )
+		public ShapeElement AddShape( CanvasLayer drawMode, CanvasShapeType shape, PenProperties pen, FillProperties brush, SizeD size, int index )
 		{
-			return AddShape( drawMode, shape, pen, brush, size, index, DvO.d );
+			return AddShape( drawMode, shape, pen, brush, size, index, ElementAnimation.d );
 		}
 
-		public ShapeElement AddShape( CanvasLayer drawMode, DvY shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex, DvO animation )
+		public ShapeElement AddShape( CanvasLayer drawMode, CanvasShapeType shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex, ElementAnimation animation )
 		{
 			ShapeElement shapeObject = CreateShapeObject( shape, pen, brush, startIndex, endIndex, animation );
 			GetDrawObjects( drawMode ).Add( shapeObject );
-			if( animation != DvO.N )
+			if( animation != ElementAnimation.N )
 			{
 				IncludeInTargetBounds( startIndex, endIndex );
 				IncludeInSourceBounds( startIndex, endIndex );
@@ -773,12 +773,12 @@ namespace d {
 			return shapeObject;
 		}
 
-		public ShapeElement AddShape( CanvasLayer drawMode, DvY shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex )
+		public ShapeElement AddShape( CanvasLayer drawMode, CanvasShapeType shape, PenProperties pen, FillProperties brush, int startIndex, int endIndex )
 		{
-			return AddShape( drawMode, shape, pen, brush, startIndex, endIndex, DvO.d );
+			return AddShape( drawMode, shape, pen, brush, startIndex, endIndex, ElementAnimation.d );
 		}
 
-		public Dvt AddLabel( CanvasLayer drawMode, string text, TextProperties font, int index, PointD alignment, DvO animation )
+		public Dvt AddLabel( CanvasLayer drawMode, string text, TextProperties font, int index, PointD alignment, ElementAnimation animation )
 		{
 			Dvt labelObject = CreateLabelObject( text, font, index, alignment, animation );
 			GetDrawObjects( drawMode ).Add( labelObject );
@@ -787,7 +787,7 @@ namespace d {
 
 		public Dvt AddLabel( CanvasLayer drawMode, string text, TextProperties font, int index, PointD alignment )
 		{
-			return AddLabel( drawMode, text, font, index, alignment, DvO.d );
+			return AddLabel( drawMode, text, font, index, alignment, ElementAnimation.d );
 		}
 
 		/// <summary>
@@ -906,13 +906,13 @@ namespace d {
 			// default origin, which gives an empty LayoutBounds.
 			if( !sourceBounds.IsEmpty && !targetBounds.IsEmpty )
 			{
-				topLeftIndex = AddPoint( sourceBounds.Location, targetBounds.Location, Dva.O );
-				bottomRightIndex = AddPoint( new PointD( sourceBounds.Right, sourceBounds.Bottom ), new PointD( targetBounds.Right, targetBounds.Bottom ), Dva.O );
+				topLeftIndex = AddPoint( sourceBounds.Location, targetBounds.Location, PointOptions.O );
+				bottomRightIndex = AddPoint( new PointD( sourceBounds.Right, sourceBounds.Bottom ), new PointD( targetBounds.Right, targetBounds.Bottom ), PointOptions.O );
 			}
 			else
 			{
-				topLeftIndex = AddPoint( default( PointD ), Dva.O );
-				bottomRightIndex = AddPoint( default( PointD ), Dva.O );
+				topLeftIndex = AddPoint( default( PointD ), PointOptions.O );
+				bottomRightIndex = AddPoint( default( PointD ), PointOptions.O );
 			}
 			// The offset lists are cleared after the corner points are added, so offsets applied
 			// later cannot affect this pass.

@@ -8,7 +8,7 @@ namespace d
     /// </summary>
     public abstract class CanvasElement
     {
-        private DvO viewArea;
+        private ElementAnimation viewArea;
         private RectangleD bounds;
         private object lastCanvasTransform;
         private AnimatedCanvas canvas;
@@ -25,7 +25,7 @@ namespace d
         /// <summary>
         /// Initializes a new instance of the CanvasElement class.
         /// </summary>
-        protected CanvasElement(AnimatedCanvas canvas, DvO viewArea)
+        protected CanvasElement(AnimatedCanvas canvas, ElementAnimation viewArea)
         {
             // The canvas is required because bounds, painting and node lookup all go through it.
             // The view area may be null.
@@ -37,9 +37,9 @@ namespace d
         }
 
         /// <summary>
-        /// Gets the DvO that represents the view area.
+        /// Gets the ElementAnimation that represents the view area.
         /// </summary>
-        public DvO ViewArea
+        public ElementAnimation ViewArea
         {
             get { return this.viewArea; }
         }
@@ -161,7 +161,7 @@ namespace d
         /// <param name="viewArea">The view area that defines the canvas area to use.</param>
         /// <param name="pointIndexes">The indexes of the points in the canvas that defines 
         /// this visual element.</param>
-        protected ArrowPolylineElement(AnimatedCanvas canvas, DvO viewArea, int[] pointIndexes)
+        protected ArrowPolylineElement(AnimatedCanvas canvas, ElementAnimation viewArea, int[] pointIndexes)
             : base(canvas, viewArea)
         {
             // The array is stored as given and not copied, so later changes the caller makes to it
@@ -220,7 +220,7 @@ namespace d
         /// <param name="viewArea">The view area that defines the canvas area to use.</param>
         /// <param name="pointIndexes">The indexes of the points in the canvas that defines 
         /// this visual element.</param>
-        protected PolylineElement(AnimatedCanvas canvas, DvO viewArea, int[] pointIndexes)
+        protected PolylineElement(AnimatedCanvas canvas, ElementAnimation viewArea, int[] pointIndexes)
             : base(canvas, viewArea)
         {
             this.virtualNodeIndexes = pointIndexes;
@@ -277,7 +277,7 @@ namespace d
         /// <param name="style">The style.</param>
         /// <param name="centerIndex">Index of the center.</param>
         /// <param name="endIndex">Index of the end.</param>
-        protected ArrowElement(AnimatedCanvas canvas, DvO viewArea, PathProperties style, int centerIndex, int endIndex)
+        protected ArrowElement(AnimatedCanvas canvas, ElementAnimation viewArea, PathProperties style, int centerIndex, int endIndex)
             : base(canvas, viewArea)
         {
             this.styleProperties = style;
@@ -291,7 +291,7 @@ namespace d
         /// Gets the type of the arrow.
         /// </summary>
         /// <value>The type of the arrow.</value>
-        public Dvf ArrowType { get; }
+        public CanvasArrowType ArrowType { get; }
       
         #endregion
 
@@ -310,23 +310,23 @@ namespace d
      
             // The direction is classified from center to start, but the sign or angle below is
             // taken from start to end.
-            Dvc dir = AnimatedCanvas.GetLineSegmentDirection(center, start);
+            LineDirection dir = AnimatedCanvas.GetLineSegmentDirection(center, start);
             double dx= 0, dy= 0; 
             switch (dir)
             {
-                case Dvc.s: 
+                case LineDirection.s: 
                     // A horizontal arrow points toward +X when end lies right of start, otherwise
                     // toward -X. Equal X gives -1.
                     dx = end.X > start.X ? 1 : -1;
                     dy = 0;
                     break;
-                case Dvc.A:
+                case LineDirection.A:
                     dx = 0;
                     // A vertical arrow points toward -Y when end lies above start (smaller Y),
                     // otherwise toward +Y.
                     dy = end.Y < start.Y ? -1:1 ;
                     break;
-                case Dvc.Q: 
+                case LineDirection.Q: 
      
                     // For a diagonal the unit direction comes from the start-to-end angle. For
                     // example, start (0,0) and end (1,1) give dx = dy ≈ 0.707.
@@ -372,7 +372,7 @@ namespace d
         /// </summary>
         /// <param name="type">The type.</param>
         /// <returns><c>true</c> if [is center arrow type] [the specified type]; otherwise, <c>false</c>.</returns>
-        public static bool IsCenterArrowType(Dvf type)
+        public static bool IsCenterArrowType(CanvasArrowType type)
         {
             // This reads the per-type table entry, so it has the same valid index range as
             // CreateArrowPoints.
@@ -384,7 +384,7 @@ namespace d
         /// </summary>
         /// <param name="type">The type.</param>
         /// <returns><c>true</c> if [is arrow open type] [the specified type]; otherwise, <c>false</c>.</returns>
-        public static bool IsArrowOpenType(Dvf type)
+        public static bool IsArrowOpenType(CanvasArrowType type)
         {
          
                 // This returns the table's Cloased flag, which is true for types 0 and 1 and false
@@ -461,7 +461,7 @@ namespace d
         /// <param name="basicSize"></param>
         /// <param name="pointIndex"></param>
         /// <param name="offset"></param>
-        protected Dvt(AnimatedCanvas canvas, DvO viewArea, SizeD basicSize, int pointIndex, PointD offset)
+        protected Dvt(AnimatedCanvas canvas, ElementAnimation viewArea, SizeD basicSize, int pointIndex, PointD offset)
             : base(canvas, viewArea)
         {
             this.topLeftIndex = pointIndex;
@@ -532,7 +532,7 @@ namespace d
         /// <param name="basicSize"></param>
         /// <param name="pointIndex"></param>
         /// <param name="offset"></param>
-        protected DvZ(AnimatedCanvas canvas, DvO viewArea, SizeD basicSize, int pointIndex, PointD offset)
+        protected DvZ(AnimatedCanvas canvas, ElementAnimation viewArea, SizeD basicSize, int pointIndex, PointD offset)
             : base(canvas, viewArea)
         {
             this.bottomRightIndex = pointIndex;

@@ -20,7 +20,7 @@ namespace d
         /// <param name="viewArea"></param>
         /// <param name="pointIndex"></param>
         /// <param name="offset"></param>
-        protected ImageElement(AnimatedCanvas canvas, DvO viewArea, int pointIndex, PointD offset)
+        protected ImageElement(AnimatedCanvas canvas, ElementAnimation viewArea, int pointIndex, PointD offset)
             : base(canvas, viewArea)
         {
             this.topLeftIndex = pointIndex;
@@ -83,13 +83,13 @@ namespace d
 
         private int pIndex;
 
-        private DvY type;
+        private CanvasShapeType type;
         private SizeD size;
 
         /// <summary>
         /// Initializes a new instance of the class with a fixed size centered on a point.
         /// </summary>
-        protected ShapeElement(AnimatedCanvas canvas, DvO viewArea, DvY type, SizeD fixedSize, int pIndex)
+        protected ShapeElement(AnimatedCanvas canvas, ElementAnimation viewArea, CanvasShapeType type, SizeD fixedSize, int pIndex)
             : base(canvas, viewArea)
         {
             this.type = type;
@@ -106,7 +106,7 @@ namespace d
         /// <param name="type"></param>
         /// <param name="pStartIndex"></param>
         /// <param name="pEndIndex"></param>
-        protected ShapeElement(AnimatedCanvas canvas, DvO viewArea, DvY type, int pStartIndex, int pEndIndex)
+        protected ShapeElement(AnimatedCanvas canvas, ElementAnimation viewArea, CanvasShapeType type, int pStartIndex, int pEndIndex)
             : base(canvas, viewArea)
         {
             this.type = type;
@@ -118,7 +118,7 @@ namespace d
         /// <summary>
         /// Gets the type of the rectangle
         /// </summary>
-        public DvY RectType
+        public CanvasShapeType RectType
         {
             get { return this.type; }
         }

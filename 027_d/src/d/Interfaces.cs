@@ -105,12 +105,12 @@ namespace d {
         event EventHandler LinkClicked;
         event EventHandler ButtonClicked;
     }
-    public enum DvO : byte {
+    public enum ElementAnimation : byte {
         d = 0,
         l = 1,
         N = 2
     }
-    public enum DvY : byte {
+    public enum CanvasShapeType : byte {
         M = 0,
         F = 1,
         l = 2
@@ -119,19 +119,19 @@ namespace d {
     /// Flags enum: O means no flags, and the other values combine bitwise.
     /// </summary>
     [Flags]
-    public enum Dva {
+    public enum PointOptions {
         O = 0,
         b = 1,
         H = 2,
         R = 4
     }
-    public enum Dvc : byte {
+    public enum LineDirection : byte {
         N = 0,
         s = 1,
         A = 2,
         Q = 3
     }
-    public enum Dvf : byte {
+    public enum CanvasArrowType : byte {
         p = 0,
         Q = 1,
         A = 2

@@ -13,7 +13,7 @@ namespace d
 
         private PenProperties outlineProps;
         private FillProperties fillProps;
-        private Dvf? arrowType;
+        private CanvasArrowType? arrowType;
         private double? arrowLength;
         private double? arrowWidth;
         private ArrowCreationDefinition buf;
@@ -39,7 +39,7 @@ namespace d
         /// Initializes a new instance of the class.
         /// </summary>
         /// <param name="arrowType">Type of the arrow.</param>
-        public PathProperties(Dvf? arrowType)
+        public PathProperties(CanvasArrowType? arrowType)
         {
             // This assignment behaves the same as assigning arrowType directly.
             this.arrowType = !arrowType.HasValue ? null : arrowType;
@@ -52,7 +52,7 @@ namespace d
         /// <param name="fillProps">The fill props.</param>
         /// <param name="arrowLength">The arrow length.</param>
         /// <param name="arrowWidth">The arrow width.</param>
-        public PathProperties(Dvf? arrowType, PenProperties outlineProps, FillProperties fillProps,
+        public PathProperties(CanvasArrowType? arrowType, PenProperties outlineProps, FillProperties fillProps,
             double? arrowLength, double? arrowWidth)
         {
             this.arrowType = !arrowType.HasValue ? null : arrowType;
@@ -98,7 +98,7 @@ namespace d
         /// Gets or sets the type of the arrow.
         /// </summary>
         /// <value>The type of the arrow.</value>
-        public Dvf? ArrowType
+        public CanvasArrowType? ArrowType
         {
             get { return this.arrowType; }
             set
@@ -168,11 +168,11 @@ namespace d
         /// <param name="maxYLen">The width to use if none is set.</param>
         /// <param name="maxXLen">The length to use if none is set.</param>
         /// <returns></returns>
-        public ArrowCreationDefinition GetSize(Dvf type, double maxYLen, double maxXLen)
+        public ArrowCreationDefinition GetSize(CanvasArrowType type, double maxYLen, double maxXLen)
         {
             // Unset values fall back to the caller's defaults, so a null arrow type, width or
             // length takes the type, maxYLen or maxXLen argument.
-            Dvf attype = this.arrowType??type;
+            CanvasArrowType attype = this.arrowType??type;
             double ysize = this.arrowWidth??maxYLen;
             double xsize = this.arrowLength??maxXLen;
 
@@ -205,7 +205,7 @@ namespace d
             /// <param name="type"></param>
             /// <param name="yLen"></param>
             /// <param name="xLen"></param>
-            internal ArrowCreationDefinition(Dvf type, double yLen, double xLen)
+            internal ArrowCreationDefinition(CanvasArrowType type, double yLen, double xLen)
             {
                 this.ArrowType = type;
                 this.YLen = yLen;
@@ -215,7 +215,7 @@ namespace d
             /// <summary>
             /// The type of the arrow
             /// </summary>
-            public readonly Dvf ArrowType;
+            public readonly CanvasArrowType ArrowType;
             /// <summary>
             /// The extent of the arrow across its direction
             /// </summary>

@@ -8,7 +8,7 @@ namespace d
     public class ShapeProperties : CanvasAppearance
     {
 
-        private DvY? type;
+        private CanvasShapeType? type;
         private FillProperties fillProps;
         private PenProperties outlineProps;
         private PenProperties borderOutlineProps;
@@ -83,7 +83,7 @@ namespace d
         /// <summary>
         /// Gets or sets the shape type.
         /// </summary>
-        public DvY? Type
+        public CanvasShapeType? Type
         {
             get { return this.type; }
             set

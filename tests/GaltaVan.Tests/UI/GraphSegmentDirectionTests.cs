@@ -13,10 +13,10 @@ namespace GaltaVan.Tests.UI
 		{
 			var start = new PointD(0, 0);
 
-			Assert.Equal(Dvc.s, AnimatedCanvas.GetLineSegmentDirection(start, new PointD(10, 0.05)));
-			Assert.Equal(Dvc.A, AnimatedCanvas.GetLineSegmentDirection(start, new PointD(0.05, 10)));
-			Assert.Equal(Dvc.Q, AnimatedCanvas.GetLineSegmentDirection(start, new PointD(10, 10)));
-			Assert.Equal(Dvc.N, AnimatedCanvas.GetLineSegmentDirection(start, new PointD(0.05, -0.05)));
+			Assert.Equal(LineDirection.s, AnimatedCanvas.GetLineSegmentDirection(start, new PointD(10, 0.05)));
+			Assert.Equal(LineDirection.A, AnimatedCanvas.GetLineSegmentDirection(start, new PointD(0.05, 10)));
+			Assert.Equal(LineDirection.Q, AnimatedCanvas.GetLineSegmentDirection(start, new PointD(10, 10)));
+			Assert.Equal(LineDirection.N, AnimatedCanvas.GetLineSegmentDirection(start, new PointD(0.05, -0.05)));
 		}
 	}
 }
