@@ -169,8 +169,8 @@ namespace d {
         f,
         Q
     }
-    public interface DwD {
-        Dwl s { get; }
+    public interface IGraphView {
+        IVisualGraphProvider s { get; }
         AnimatedCanvas Vq { get; }
         AnimatedCanvas x { get; }
         bool y { get; set; }
@@ -182,8 +182,8 @@ namespace d {
         event EventHandler<Dwv> W;
         UICommandBindingCollection m { get; }
     }
-    public interface DwH : DwD {
-        Dww d { get; set; }
+    public interface IDualGraphView : IGraphView {
+        GraphOverviewPlacement d { get; set; }
     }
     /// <summary>
     /// Explicit values keep k as the default zero value.
@@ -192,7 +192,7 @@ namespace d {
         k = 0,
         E = 1
     }
-    public interface Dwl {
+    public interface IVisualGraphProvider {
         VisualGraph Uv( object a );
         VisualGraphLayout q( VisualGraph a, NodeLayer[] b, VisualNode c, VisualGraphChanges d );
         VisualGraphLayout a( VisualGraph a, NodeLayer[] b, VisualNode c, bool[] d );
@@ -211,7 +211,7 @@ namespace d {
         event EventHandler X;
         event EventHandler L;
     }
-    public enum Dww {
+    public enum GraphOverviewPlacement {
         l,
         r,
         A,
