@@ -175,7 +175,7 @@ namespace d {
         AnimatedCanvas x { get; }
         bool y { get; set; }
         string L { get; set; }
-        Dwr e { get; }
+        IGraphElementPanelButtonView e { get; }
         IProgressPanel r { get; }
         IProgressPanel i { get; }
         void Ci( Dwx[] a );
@@ -203,7 +203,7 @@ namespace d {
         AsyncOp<VisualGraphLayout> Y( VisualGraph a, NodeLayer[] b, VisualNode c, ICollection<GraphNodeId[]> d, bool[] e );
     }
 
-    public interface Dwr {
+    public interface IGraphElementPanelButtonView {
         bool D { get; }
 
         GaltaVan.UI.RectangleD e( GaltaVan.UI.RectangleD a, GaltaVan.UI.PointD p );
