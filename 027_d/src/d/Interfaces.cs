@@ -159,7 +159,7 @@ namespace d {
         I
     }
 
-    public interface Dvw {
+    public interface IUICommandProvider {
         event GaltaVan.UI.ProcessUICommandEventHandler rJ;
         event GaltaVan.UI.UpdateUICommandEventHandler j;
     }
