@@ -67,7 +67,7 @@ namespace d {
 		private List<AnimatedPoint> animatedPoints = new List<AnimatedPoint>();
 		private bool animated = true;
 		private RectangleD? layoutRect;
-		private DHg layout;
+		private CanvasMagnifier layout;
 		public static readonly StopwatchEx expandAnimStopwatch = new StopwatchEx( "ExpandAnim" );
 		private List<PointD> currentPoints = new List<PointD>();
 		private List<int> sourceOffsetIndexes = new List<int>();
@@ -134,7 +134,7 @@ namespace d {
 
 		public abstract double Scale { get; set; }
 
-		public abstract DHg CreateLayout( DHe source );
+		public abstract CanvasMagnifier CreateLayout( DHe source );
 
 		public abstract ICanvasTimer CreateTimer( TimeSpan interval, EventHandler handler );
 
@@ -222,7 +222,7 @@ namespace d {
 			}
 		}
 
-		public DHg Layout
+		public CanvasMagnifier Layout
 		{
 			get { return this.layout; }
 			set { this.layout = value; }

@@ -560,7 +560,7 @@ namespace Magnifier
     /// Draws a square lens over the view, made of a 3D viewport whose layered segments each show a
     /// VisualBrush of the area under the lens at a different zoom.
     /// </summary>
-    internal sealed class MagnifierAdorner : d.DHg
+    internal sealed class MagnifierAdorner : d.CanvasMagnifier
     {
         readonly IVisualRenderer renderer;
 

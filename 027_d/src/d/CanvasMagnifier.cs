@@ -7,12 +7,12 @@ namespace d
     /// <summary>
     /// Base class for an element placed on a canvas region.
     /// </summary>
-    public abstract class DHg
+    public abstract class CanvasMagnifier
     {
         /// <summary>
         /// A default geometry object always exists, so InnerZoomLevel never sees a null geometry.
         /// </summary>
-        private DHM geomentry = new DHM();
+        private MagnifierSettings geomentry = new MagnifierSettings();
         private PointD location;
         private bool selected;
         private AnimatedCanvas canvas;
@@ -21,7 +21,7 @@ namespace d
         /// Initializes a new instance of the class.
         /// </summary>
         /// <param name="canvasRegion"></param>
-        protected DHg(AnimatedCanvas canvasRegion)
+        protected CanvasMagnifier(AnimatedCanvas canvasRegion)
         {
             this.canvas = canvasRegion;
         }
@@ -56,7 +56,7 @@ namespace d
         /// <summary>
         /// Gets or sets the geometry settings.
         /// </summary>
-        public DHM Geometry
+        public MagnifierSettings Geometry
         {
             get { return this.geomentry; }
             set
@@ -72,7 +72,7 @@ namespace d
                     // returns null.
                     if (this.geomentry == null)
                     {
-                        this.geomentry = new DHM();
+                        this.geomentry = new MagnifierSettings();
                     }
                     this.geomentry.PropertyChanged += OnGeometryChanged;
                     this.Refresh();
@@ -140,7 +140,7 @@ namespace d
     /// <summary>
     /// Holds geometry settings and notifies about their changes.
     /// </summary>
-    public class DHM : INotifyPropertyChanged
+    public class MagnifierSettings : INotifyPropertyChanged
     {
         /// <summary>
         /// The defaults are 200 to 400 for the clamp range and 0.8 for the ratio.
