@@ -46,9 +46,9 @@ namespace d
         #endregion
     }
 
-    public class Dvj : CanvasInteractor
+    public class ActiveAreaInteractor : CanvasInteractor
     {
-		public Dvj(AnimatedCanvas animArea)
+		public ActiveAreaInteractor(AnimatedCanvas animArea)
         {
             linkedArea = animArea;
         }
@@ -154,8 +154,8 @@ namespace d
 
         sealed class DragInteractor : CanvasMouseHandler
         {
-            Dvj owner;
-            public DragInteractor(Dvj owner, double offsetX, double offsetY)
+            ActiveAreaInteractor owner;
+            public DragInteractor(ActiveAreaInteractor owner, double offsetX, double offsetY)
             {
                 this.owner = owner;
                 _offsetX = offsetX;
