@@ -103,7 +103,7 @@ namespace d {
 
 		protected AnimatedCanvas( ICanvasContainer container, AnimationController animationController )
 		{
-			Dvv.CheckNotNull( container, "container" );
+			ArgumentChecker.CheckNotNull( container, "container" );
 			this.container = container;
 			this.animationController = animationController;
 		}

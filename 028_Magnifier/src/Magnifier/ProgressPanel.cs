@@ -49,7 +49,7 @@ namespace Magnifier {
         /// skipped throughout.
         /// </summary>
         public ProgressPanel(ProgressBar progressControl, TextBlock messageControl, TextBlock detailControl, Hyperlink linkControl, Button buttonControl) {
-            d.Dvv.CheckNotNull(progressControl, "progressControl");
+            d.ArgumentChecker.CheckNotNull(progressControl, "progressControl");
             this.progressBar = progressControl;
             this.messageText = messageControl;
             this.detailText = detailControl;

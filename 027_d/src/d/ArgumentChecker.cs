@@ -1,7 +1,7 @@
 using System;
 namespace d
 {
-    internal static class Dvv
+    internal static class ArgumentChecker
     {
 	    /// <summary>
 	    /// Throws ArgumentNullException naming paramName when value is null; any non-null value
