@@ -93,7 +93,7 @@ namespace d {
 		private SizeD gridSize = new SizeD( 30, 30 );
 		private double maximumScale = 1;
 		private double minimumScale = 0;
-		private DHu options;
+		private ICoordinateTransform options;
 		private TimeSpan? animationDuration;
 		private RectangleD previousTargetBounds;
 		private RectangleD targetBounds;
@@ -404,7 +404,7 @@ namespace d {
 			}
 		}
 
-		public DHu Options
+		public ICoordinateTransform Options
 		{
 			get
 			{

@@ -76,7 +76,7 @@ namespace d {
     /// <summary>
     /// Specifies the transformation between two coordinate systems.
     /// </summary>
-    public interface DHu {
+    public interface ICoordinateTransform {
         PointD Transform( PointD p );
     }
 
