@@ -172,7 +172,7 @@ namespace ProfilerUi
             if (loader.dV())
             {
                 this.instanceGraphSource = loader.n;
-                this.instanceGraphPresenter = new DetailsPresenter(((IGraphView)this.instanceGraphSource).Cb().jw());
+                this.instanceGraphPresenter = new DetailsPresenter(((DwD)this.instanceGraphSource).Cb().jw());
                 this.instanceGraphPresenter.Pu(loader);
                 loader.Dock = DockStyle.Fill;
 

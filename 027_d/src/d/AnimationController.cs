@@ -3,7 +3,7 @@ namespace d
     using System;
 
     /// <summary>
-    /// Represents a canvas that can be used to paint visualizations
+    /// Runs canvas animations in nested batches and hands out their progress clocks.
     /// </summary>
     public abstract class AnimationController
     {
