@@ -135,11 +135,11 @@ namespace App.Views
 
         protected override void AppendHeapUtilizationViewInfo(CallStackInfoBuilder headerBuilder, CallStackInfoBuilder contentsBuilder)
         {
-            // Without heap utilization allocations, the standard values are added first and the
-            // heap values are still appended after them.
+            // Without heap utilization allocations, the standard values are shown instead.
             if (!IncludeHeapUtilizationAllocs)
             {
                 AppendStandardViewInfo(headerBuilder, contentsBuilder, false);
+                return;
             }
             headerBuilder.AppendValue("AllocatedInstancesCount");
             if (NarrowDetailsInfo)

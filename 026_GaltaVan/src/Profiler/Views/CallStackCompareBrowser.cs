@@ -366,6 +366,7 @@ namespace Profiler.Views
             if (!IncludeHeapUtilizationAllocs)
             {
                 AppendStandardViewInfo(pri, sec, false);
+                return;
             }
             
             pri.AddWithValuePercent("AllocatedInstancesCount");

@@ -225,7 +225,10 @@ namespace App.Memory.Presenters
         protected override void AppendHeapUtilizationViewInfo(InfoBuilder headerBuilder, InfoBuilder contentsBuilder)
         {
             if (!this.IncludeHeapUtilizationAllocs)
+            {
                 this.AppendStandardViewInfo(headerBuilder, contentsBuilder, false);
+                return;
+            }
 
             headerBuilder.AppendItem("AllocatedInstancesCount");
             if (NarrowDetailsInfo)
