@@ -24,13 +24,13 @@ namespace App.Memory.Presenters {
 
         /// <summary>
         /// Decides whether the target choice is visible and which radio is checked. In session-only
-        /// mode without an active session, the only choice is the existing session, so the group is
+        /// mode without an active session, the only choice is a new session, so the group is
         /// hidden. Outside session-only mode, the group is always hidden.
         /// </summary>
         private void UpdateImportTarget() {
             if (importFromSessionOnly) {
                 if (!hasActiveSession) {
-                    existingSessionCheckEdit.Checked = true;
+                    newSessionCheckEdit.Checked = true;
                     importTargetGroup.Visible = false;
                 } else {
                     importTargetGroup.Visible = true;
