@@ -39,12 +39,11 @@ namespace Profiler.Views
                 if (selectedFromNode != null && selectedToNode != null)
                 {
                     Details.SelectedRefInfo = GetRefInfoText(selectedFromNode, selectedToNode);
+                    return;
                 }
             }
-            else
-            {
-                Details.SelectedRefInfo = FormattedText.Empty;
-            }
+
+            Details.SelectedRefInfo = FormattedText.Empty;
         }
 
         public int MaxItemCount

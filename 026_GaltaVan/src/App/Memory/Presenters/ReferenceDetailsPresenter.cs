@@ -41,10 +41,8 @@ namespace App.Memory.Presenters
                     return;
                 }
             }
-            else
-            {
-                this.Model.InfoText = FormattedText.Empty;
-            }
+
+            this.Model.InfoText = FormattedText.Empty;
         }
 
         public int MaxItems
