@@ -112,7 +112,7 @@ namespace App.MemoryComparison
 
 		private ProcessItem[] GetTrimProcessInfos( bool managedOnly )
 		{
-			ProcessInfo[] processes = ProcessInfo.GetProcesses( managedOnly ? ProcessType.ManagedApplications : ProcessType.Native);
+			ProcessInfo[] processes = ProcessInfo.GetProcesses( managedOnly ? ProcessType.ManagedApplications : ProcessType.Any);
 
 			ProcessInfo profiledProcess = null;
 			
