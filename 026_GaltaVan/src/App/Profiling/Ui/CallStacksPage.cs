@@ -46,7 +46,7 @@ namespace App.Profiling.Ui
 
         protected override void ApplySettings()
         {
-            this.workingSettings.CallStacksSettings.Assign(this.WorkingSettings.CallStacksSettings);
+            base.TargetSettings.CallStacksSettings.Assign(this.WorkingSettings.CallStacksSettings);
         }
 
         protected override void Dispose(bool disposing)
