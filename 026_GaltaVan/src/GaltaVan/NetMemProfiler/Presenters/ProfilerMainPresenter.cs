@@ -2735,15 +2735,33 @@ namespace GaltaVan.NetMemProfiler.Presenters
                 finally
                 {
                     // The IIS lock is released when starting failed before an import took
-                    // ownership. For a normal run it is released when the session stops, in
-                    // session_StateChanged.
+                    // ownership. For a session that started it is released when that session
+                    // stops, in ReleaseAspProfilingOnStop, even when this view no longer shows it.
                     if (acquiredIis && !importStarted)
                     {
-                        IisExpressHelper.ReleaseAspProfiling();
+                        session.StateChanged += ReleaseAspProfilingOnStop;
+                        if (session.State == ActiveSessionState.Idle || session.State == ActiveSessionState.Stopped)
+                        {
+                            session.StateChanged -= ReleaseAspProfilingOnStop;
+                            IisExpressHelper.ReleaseAspProfiling();
+                        }
                     }
                 }
 
                 return false;
+            }
+        }
+
+        /// <summary>
+        /// Releases the ASP profiling lock that a started IIS or full-emulator Azure session holds,
+        /// once that session has stopped.
+        /// </summary>
+        private static void ReleaseAspProfilingOnStop(object? sender, SessionStateEventArgs e)
+        {
+            if (e.State == ActiveSessionState.Stopped)
+            {
+                ((ActiveSession)sender!).StateChanged -= ReleaseAspProfilingOnStop;
+                IisExpressHelper.ReleaseAspProfiling();
             }
         }
 
