@@ -45,15 +45,13 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
             bool fullReset = false;
             bool added = false;
 
-            // Recomputed from scratch on each call. The count is read before the buffer's own
-            // UpdateExpansion, so the maximum reflects each buffer's state before this expansion
-            // step.
+            // Recomputed from scratch on each call. The count is read after the buffer's own
+            // UpdateExpansion, so the maximum includes the items added in this expansion step.
             m_maxExpandedItemCount = 0;
             for (int i = 0; i < m_expandedBuffers.Length; i++)
             {
                 ExpandedBuffer<T> expandedBuffer = m_expandedBuffers[i];
 
-                m_maxExpandedItemCount = Math.Max(expandedBuffer.ExpandedCount, m_maxExpandedItemCount);
                 switch (expandedBuffer.UpdateExpansion())
                 {
                     case BufferModification.Added:
@@ -63,6 +61,7 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
                         fullReset = true;
                         break;
                 }
+                m_maxExpandedItemCount = Math.Max(expandedBuffer.ExpandedCount, m_maxExpandedItemCount);
             }
 
             // Reset outranks Added: if any buffer reset, the caller must rebuild everything, even
