@@ -84,6 +84,17 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters
                         Add(typeEntry, bufferData);
                     }
                 }
+
+                // The GC statistics are gathered anew from the runtimes that pass the filter.
+                m_gcStatistics.Clear();
+                foreach (RuntimeRealTimeData runtimeData in realTimeData.GetRuntimes())
+                {
+                    if (filter.Include(runtimeData.Runtime))
+                    {
+                        AccumulateGcStatistics(runtimeData);
+                        AccumulateFullGcStatistics(runtimeData);
+                    }
+                }
             }
         }
 
