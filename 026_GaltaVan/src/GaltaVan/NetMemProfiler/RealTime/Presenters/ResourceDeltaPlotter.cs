@@ -32,17 +32,17 @@ namespace GaltaVan.NetMemProfiler.RealTime.Presenters {
     }
 
     /// <summary>
-    /// Delta and Sum share one series type, AvgDelta and AvgSum the averaging type; any other plot
-    /// type throws ArgumentException.
+    /// Count and size share one series type, the two cumulative averages the averaging type; any
+    /// other plot type throws ArgumentException.
     /// </summary>
     public override RealTimeDataSeries CreateDataSeries(RealTimeEntriesReportGroup reportGroup, RealTimePlotType plotType) {
       ExpandedBuffersCollection<RealTimeResourceDeltaBufferItem> buffers = this.GetExpandedBuffers(reportGroup);
       switch (plotType) {
-        case RealTimePlotType.Delta:
-        case RealTimePlotType.Sum:
+        case RealTimePlotType.ObjectCount:
+        case RealTimePlotType.SampledObjectSize:
           return new RealTimeResourceDeltaDataSeries(plotType, reportGroup, buffers, this.m_associateMemory);
-        case RealTimePlotType.AvgDelta:
-        case RealTimePlotType.AvgSum:
+        case RealTimePlotType.CumulativeObjectCountAverage:
+        case RealTimePlotType.CumulativeObjectSizeAverage:
           return new RealTimeResourceAveragingDataSeries(plotType, reportGroup, buffers, this.m_associateMemory);
         default:
           throw new ArgumentException();
