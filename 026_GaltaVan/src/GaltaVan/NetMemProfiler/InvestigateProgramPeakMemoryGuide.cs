@@ -181,7 +181,7 @@ namespace GaltaVan.NetMemProfiler
 					}
 					else if (op == opInvestigatePeak)
 					{
-						Controller.GuideWindow.NavigateMethodPage();
+						Controller.GuideWindow.NavigateOverviewPage();
 					}
 					else if (op == opRestart)
 					{
