@@ -76,5 +76,17 @@ namespace GaltaVan.Tests.Presenters
             Assert.False(GaltaVan.NetMemProfiler.Presenters.InstanceRootGraphListPresenter.RootsMatch(handle, pinnedHandle));
             Assert.False(GaltaVan.NetMemProfiler.Presenters.InstanceRootGraphListPresenter.RootsMatch(handle, staticField));
         }
+
+        [Fact]
+        public void MergedPathItemKeepsItsNodeAndCountsTheMergedOne()
+        {
+            var first = new RootGraphNode<TypeInstanceId>(new GraphNodeId(1), new GCHandleRootReferrer(Id(100), RootFlags.None, new TypeInstanceId[0]), 1);
+            var second = new RootGraphNode<TypeInstanceId>(new GraphNodeId(2), new GCHandleRootReferrer(Id(101), RootFlags.None, new TypeInstanceId[0]), 1);
+
+            var merged = new GaltaVan.NetMemProfiler.Presenters.MergedRootGraphPathItem<TypeInstanceId>(first).Merge(second);
+
+            Assert.Same(first, merged.Node);
+            Assert.Equal(new[] { new GraphNodeId(1), new GraphNodeId(2) }, merged.MergedNodes);
+        }
     }
 }

@@ -16,6 +16,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
         /// </summary>
         private GraphNode<T> m_node;
 
+        /// <summary>
+        /// The ids of all the nodes merged into this item by Merge; null for an item of one node.
+        /// </summary>
+        private ICollection<GraphNodeId> m_mergedNodes;
+
         internal MergedRootGraphPathItem(GraphNode<T> node)
         {
             this.m_node = node;
@@ -24,6 +29,9 @@ namespace GaltaVan.NetMemProfiler.Presenters
         private MergedRootGraphPathItem(MergedRootGraphPathItem<T> other, GraphNode<T> node)
         {
             this.m_node = other.m_node;
+            var mergedNodes = new List<GraphNodeId>(other.MergedNodes);
+            mergedNodes.AddRange(new MergedRootGraphPathItem<T>(node).MergedNodes);
+            this.m_mergedNodes = mergedNodes;
         }
 
         /// <summary>
@@ -40,12 +48,15 @@ namespace GaltaVan.NetMemProfiler.Presenters
         /// <inheritdoc cref="GraphNode{T}.Id"/>
         public ICollection<GraphNodeId> MergedNodes
         {
-            // A single node reports only its own id, and a collapsed node reports the ids it
+            // An item built by Merge reports the ids of all the nodes merged into it. Otherwise a
+            // single node reports only its own id, and a collapsed node reports the ids it
             // groups. Any other node kind, or no node, gives an empty collection. For a single
             // node a new one-element array is allocated on each call.
             get
             {
-                if (m_node is SingleGraphNode<T> singleNode)
+                if (m_mergedNodes != null)
+                    return m_mergedNodes;
+                else if (m_node is SingleGraphNode<T> singleNode)
                     return new[] { singleNode.Id };
                 else if (m_node is CollapsedGraphNode<T> collpasedNode)
                     return collpasedNode.Nodes;
