@@ -62,6 +62,23 @@ namespace GaltaVan.Tests.WinForms
 			}
 		}
 
+		[Fact]
+		public void StdProgressViewShowsAPlainProgressBarOnceThePositionIsKnown()
+		{
+			using (var bar = new ProgressBar())
+			using (var form = new Form())
+			{
+				form.Controls.Add(bar);
+				form.Show();
+				Type type = typeof(ProgressViewControl).Assembly.GetType("GaltaVan.NetMemProfiler.Controls.StdProgressView");
+				object view = Activator.CreateInstance(type, Any, null, new object[] { bar, null }, null);
+				type.GetProperty("Visible").SetValue(view, true);
+				type.GetProperty("ProgressPosition").SetValue(view, (int?)40);
+				Assert.Equal(40, bar.Value);
+				Assert.True(bar.Visible);
+			}
+		}
+
 		private sealed class ReportingOp : AsyncOp
 		{
 			internal ReportingOp(Task task) : base(task) { }

@@ -74,8 +74,8 @@ namespace App.Views
 
         /// <summary>
         /// With a link label, busy mode shows only the link and hides every bar. Without one, the
-        /// busy state has no effect and only the determinate choice picks the bar. The legacy bar
-        /// shows only in indeterminate mode.
+        /// busy state has no effect and only the determinate choice picks the bar. The legacy bar,
+        /// like the positioned bar, shows only in determinate mode.
         /// </summary>
         private void UpdateVisibility()
         {
@@ -91,7 +91,7 @@ namespace App.Views
                 }
                 if (legacyProgressBar != null)
                 {
-                    legacyProgressBar.Visible = showProgress && !isBusy && !isDeterminate;
+                    legacyProgressBar.Visible = showProgress && !isBusy && isDeterminate;
                 }
                 linkLabel.Visible = showProgress && isBusy;
             }
@@ -107,7 +107,7 @@ namespace App.Views
                 }
                 if (legacyProgressBar != null)
                 {
-                    legacyProgressBar.Visible = showProgress && !isDeterminate;
+                    legacyProgressBar.Visible = showProgress && isDeterminate;
                 }
             }
             if (messageLabel != null)

@@ -81,7 +81,7 @@ namespace GaltaVan.NetMemProfiler
                 }
                 if (progressBar != null)
                 {
-                    progressBar.Visible = visible && !marqueeInProgress && !determinate;
+                    progressBar.Visible = visible && !marqueeInProgress && determinate;
                 }
                 cancelLink.Visible = visible && marqueeInProgress;
 
@@ -99,7 +99,7 @@ namespace GaltaVan.NetMemProfiler
                 }
                 if (progressBar != null)
                 {
-                    progressBar.Visible = visible && !determinate;
+                    progressBar.Visible = visible && determinate;
                 }
             }
 

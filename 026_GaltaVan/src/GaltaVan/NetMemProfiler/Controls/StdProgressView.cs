@@ -81,8 +81,8 @@ namespace GaltaVan.NetMemProfiler.Controls
 
 		/// <summary>
 		/// With a pending link, a pending calculation hides every bar and shows only the link.
-		/// Otherwise a known position shows the positioned bar, and an unknown one shows the
-		/// marquee or the WinForms bar.
+		/// Otherwise a known position shows the positioned bar or the WinForms bar, and an unknown
+		/// one shows the marquee.
 		/// </summary>
 		private void UpdateVisibility()
 		{
@@ -101,7 +101,7 @@ namespace GaltaVan.NetMemProfiler.Controls
 				}
 				if( m_winProgressBar != null )
 				{
-					m_winProgressBar.Visible = ( m_visible && !m_progressPending && !m_hasProgress );
+					m_winProgressBar.Visible = ( m_visible && !m_progressPending && m_hasProgress );
 				}
 				m_pendingCalculationLink.Visible = ( m_visible && m_progressPending );
 			}
@@ -118,7 +118,7 @@ namespace GaltaVan.NetMemProfiler.Controls
 				}
 				if( m_winProgressBar != null )
 				{
-					m_winProgressBar.Visible = ( m_visible && !m_hasProgress );
+					m_winProgressBar.Visible = ( m_visible && m_hasProgress );
 				}
 			}
 
@@ -169,7 +169,7 @@ namespace GaltaVan.NetMemProfiler.Controls
 				return ( m_hasProgress && m_progressControl != null ) ? m_progressControl.Position : default( int? );
 			}
 			// Null means the position is unknown. The bars still get a position of 0, but only the
-			// marquee or WinForms bar is shown.
+			// marquee is shown.
 			set
 			{
 				bool hasProgress = value.HasValue;
