@@ -563,15 +563,16 @@ namespace DevExpress.Xpf.Grid {
         /// <summary>
         /// Export value for an item that is not tied to a row handle. An enum item is turned into
         /// the column's display text before any lookup check is made. For lookup or converter
-        /// columns the value is first taken from the item through the lookup edit settings and then
-        /// formatted as display text. Any other item is returned unchanged.
+        /// columns the value is first taken from the item through the lookup edit settings (a
+        /// converter column without them uses the item itself) and then formatted as display text.
+        /// Any other item is returned unchanged.
         /// </summary>
         protected internal virtual object GetExportValueFromItem(object item, ColumnBase column) {
             if (item is Enum)
                 return GetColumnDisplayText(item, column);
             if (IsInLookUpMode(column) || column.ActualEditSettings.DisplayTextConverter != null)
             {
-                var value = ((LookUpEditSettingsBase)column.ActualEditSettings).GetValueFromItem(item);
+                var value = column.ActualEditSettings is LookUpEditSettingsBase ? ((LookUpEditSettingsBase)column.ActualEditSettings).GetValueFromItem(item) : item;
                 return GetColumnDisplayText(value, column);
             }
             return item;
