@@ -196,13 +196,13 @@ namespace GaltaVan.UI
 		///</summary>
 		public string getFullRTF ()
 		{
-			// The Font default wins when it is set. Otherwise the FontDescr default is used, and
-			// that may be null if no default font was ever set.
+			// The Font default wins when it is set. Otherwise the FontDescr default is used, or the
+			// system default font if no default font was ever set.
 			if (defaultFont != null) {
 				return convertSimpleRTFtoFullRTF (this.text, new FontDescr (defaultFont));
 			}
 			else {
-				return convertSimpleRTFtoFullRTF (this.text, defaultFontDescr);
+				return convertSimpleRTFtoFullRTF (this.text, defaultFontDescr ?? new FontDescr (SystemFonts.DefaultFont));
 			}
 		}
 
