@@ -90,7 +90,8 @@ namespace GaltaVan.Profiler.VsIntegration.OutOfProc
             return syncContext.InvokeAsync<int>(async () =>
             {
                 var data = windowManager.GetWindow(windowId);
-                var result = await data.GetHandle();
+                // An unknown window yields a zero handle.
+                var result = data != null ? await data.GetHandle() : IntPtr.Zero;
                 // The contract carries the handle as an int, so it is narrowed here.
                 return OutOfProcParameter.NarrowSigned(result);
             });
