@@ -26,15 +26,15 @@ namespace GaltaVan
         private const string REGPATH = @"Software\ExampleVendor\MemProfiler3";
 
         /// <summary>
-        /// Returns true when an answer has already been stored, so the dialog would be skipped;
-        /// despite the name, true means the message will not be shown.
+        /// Returns true when no answer has been stored yet, so the message will be shown; false
+        /// when a stored answer makes Show skip the dialog.
         /// </summary>
         public static bool WantOptionalMessage(string registryKeyName)
         {
             // A missing value reads back as DialogResult.None, which means the user never chose to
             // suppress this message.
             DialogResult result = (DialogResult)regAccess.GetValue(registryKeyName, (int)DialogResult.None);
-            return result != DialogResult.None;
+            return result == DialogResult.None;
         }
 
         /// <summary>
