@@ -150,11 +150,9 @@ namespace GaltaVan.Mvvm
         ///</summary>
         /// <param name="obj">The element.</param>
         ///<returns>The command binding mappings source.</returns>
-        public static IList<CommandBinding> GetCommandMappingsSource(DependencyObject obj)
+        public static IList<CommandMapping> GetCommandMappingsSource(DependencyObject obj)
         {
-            // The property is registered as IList<CommandMapping>, but it is read here as
-            // IList<CommandBinding>, so this cast only succeeds for null.
-            return (IList<CommandBinding>)obj.GetValue(CommandMappingsSourceProperty);
+            return (IList<CommandMapping>)obj.GetValue(CommandMappingsSourceProperty);
         }
 
         ///<summary>
@@ -162,7 +160,7 @@ namespace GaltaVan.Mvvm
         ///</summary>
         /// <param name="obj">The element.</param>
         /// <param name="value">The command bindings mappings source.</param>
-        public static void SetCommandMappingsSource(DependencyObject obj, IList<CommandBinding> value)
+        public static void SetCommandMappingsSource(DependencyObject obj, IList<CommandMapping> value)
         {
             obj.SetValue(CommandMappingsSourceProperty, value);
         }
