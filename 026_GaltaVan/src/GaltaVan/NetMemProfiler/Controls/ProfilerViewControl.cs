@@ -54,8 +54,9 @@ namespace GaltaVan.NetMemProfiler.Controls
         /// <exception cref="InvalidOperationException">If Activator has already been initialized to a  different <paramref name="activator"/> value.</exception>
         public virtual void InitActivator(IViewActivator activator)
         {
-            // A null argument passes this check and clears the activator, so a later call may set
-            // a different one without throwing.
+            // A null argument leaves the current activator in place.
+            if (activator == null)
+                return;
             if (m_activator != null && m_activator != activator)
             {
                 throw new InvalidOperationException("Activator already initialized");
