@@ -42,6 +42,21 @@ namespace GaltaVan.Tests.Foundation
 			Assert.Equal(-1.0, x[1], 3);
 		}
 
+		private sealed class Offset : IResidualFunction
+		{
+			public double[] ComputeResiduals(double[] p) { return new[] { p[0] - 3.0, p[1] + 1.0 }; }
+		}
+
+		[Fact]
+		public void LeastSquaresRunReportsConvergenceAtTheMinimum()
+		{
+			var optimiser = new IRLSOptimiser(20);
+			double[] p = optimiser.Optimise(new Offset(), new[] { 0.0, 0.0 }, new[] { 1e-3, 1e-3 });
+			Assert.Equal(3.0, p[0], 9);
+			Assert.Equal(-1.0, p[1], 9);
+			Assert.True(optimiser.Converged);
+		}
+
 		[Fact]
 		public void RangeBoundsAreInclusiveAndUndefinedBoundsOpen()
 		{

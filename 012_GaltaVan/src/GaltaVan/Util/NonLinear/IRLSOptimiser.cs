@@ -5,7 +5,7 @@ namespace GaltaVan.Util.NonLinear {
 	/// <summary>
 	/// Performs a nonlinear downhill minimization of the sum of squared residuals of a function
 	/// using an Iteratively Reweighted Least Square (IRLS) algorithm. The Jacobian is estimated
-	/// by central differences and each step is damped until the cost decreases.
+	/// by central differences and each step is damped until the cost no longer rises.
 	/// </summary>
 	public class IRLSOptimiser {
 		private int maxIter;										/* Maximum iterations			*/
@@ -177,9 +177,9 @@ namespace GaltaVan.Util.NonLinear {
 						// overwrites it again, and if none is accepted the method returns.
 						residuals = costVec.GetData();
 						double c = computeCost(costVec);
-						// Only a strict decrease is accepted. A failed evaluation counts as a
-						// rejected try.
-						if (c < cost) {
+						// A cost that does not rise is accepted, so an unchanged point is taken and
+						// ends the run as converged. A failed evaluation counts as a rejected try.
+						if (c <= cost) {
 							b = true;
 							cost = c;
 						}
