@@ -26,6 +26,14 @@ namespace GaltaVan.Tests.Foundation
 		}
 
 		[Fact]
+		public void ShortFormatRowsFollowTheMinimumPrecision()
+		{
+			var culture = CultureInfo.InvariantCulture;
+			Assert.Equal("M/d/yy H:mm", TimeConvert.GetTimeFormatString(DateTimeFormat.Short, TimeBase.YEARS, TimeBase.MINUTES, culture));
+			Assert.Equal("yy", TimeConvert.GetTimeFormatString(DateTimeFormat.Short, TimeBase.YEARS, TimeBase.YEARS, culture));
+		}
+
+		[Fact]
 		public void DurationFormatsSplitSecondsAndDropLeadingZeroParts()
 		{
 			Assert.Equal("1d 2h 3m 4s", DoubleUtilities.toString(93784, "##d ##h ##m #0s"));

@@ -92,9 +92,8 @@ namespace GaltaVan.Util
         /// <summary>
         /// One block per DateTimeFormat value, in enum order. Inside a block, row N is the format
         /// for minimum precision N, so rows must stay in TimeBase order. Rows get shorter as
-        /// precision coarsens, and indexing past a row's end throws IndexOutOfRangeException. For
-        /// example, the first block has 11 rows, while the others have 9, so minimum
-        /// precisions 9 and 10 only exist in the first block. The last three blocks, SmartDate
+        /// precision coarsens, and indexing past a row's end throws IndexOutOfRangeException. Every
+        /// block has 9 rows, one per TimeBase. The last three blocks, SmartDate
         /// (abbreviated month, for a time read against today), AbsoluteTime (numeric, for time
         /// axis ticks) and Fixed13 (fixed-width, zero-padded fields), write fractions with "f".
         /// </summary>
@@ -105,8 +104,6 @@ namespace GaltaVan.Util
                     new string[] { "M/d/yy H:mm:ss.000000000", "M/d H:mm:ss.000000000", "M/d H:mm:ss.000000000", "H:mm:ss.000000000" },
                     new string[] { "M/d/yy H:mm:ss.000000", "M/d H:mm:ss.000000", "M/d H:mm:ss.000000", "H:mm:ss.000000" },
                     new string[] { "M/d/yy H:mm:ss.000", "M/d H:mm:ss.000", "M/d H:mm:ss.000", "H:mm:ss.000" },
-                    new string[] { "M/d/yy H:mm:ss", "M/d H:mm:ss", "M/d H:mm:ss", "H:mm:ss" },
-                    new string[] { "M/d/yy H:mm:ss", "M/d H:mm:ss", "M/d H:mm:ss", "H:mm:ss" },
                     new string[] { "M/d/yy H:mm:ss", "M/d H:mm:ss", "M/d H:mm:ss", "H:mm:ss" },
                     new string[] { "M/d/yy H:mm", "M/d H:mm", "M/d H:mm", "H:mm" },
                     new string[] { "M/d/yy H:mm", "M/d H:mm", "M/d h:mm", "H:mm" },
