@@ -27,6 +27,12 @@ namespace GaltaVan.Tests.Foundation
 		}
 
 		[Fact]
+		public void GrayIsEnergyPerKilogram()
+		{
+			Assert.True(Unit.Create("Gy").DerivedFrom("J/kg"));
+		}
+
+		[Fact]
 		public void UnitStringErrorsAreRejected()
 		{
 			Assert.Throws<ArgumentException>(() => Unit.Create("m/(s"));

@@ -84,7 +84,7 @@ namespace GaltaVan.Util
 					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Second,-1d) }), 
 
 			Gray  =new DerivedUnit("Gy", "gray", "Adsorbed dose", SI_TYPE.Unspecified,
-					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter,-2d), new Unit.MultipleUnitFactor(Second,-2d) }), 
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Meter,2d), new Unit.MultipleUnitFactor(Second,-2d) }), 
 
 			Celcius    =new DerivedUnit("°C", "°C", "Temperature", SI_TYPE.Unspecified,
 					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Kelvin) });
