@@ -33,6 +33,15 @@ namespace GaltaVan.Tests.Foundation
 		}
 
 		[Fact]
+		public void RadiationForceAndConcentrationUnitsConvertByTheirDefinitions()
+		{
+			Assert.Equal(3.7e10, Unit.Create("Ci").WantUnit("Bq").Multiplier, 0);
+			Assert.Equal(2.58e-4, Unit.Create("R").WantUnit("C/kg").Multiplier, 12);
+			Assert.Equal(9.80665, Unit.Create("kgf").WantUnit("N").Multiplier, 9);
+			Assert.Equal(1000.0, GaltaVan.Util.Units.Molar.WantUnit(Unit.Create("mol/m^3")).Multiplier, 9);
+		}
+
+		[Fact]
 		public void UnitStringErrorsAreRejected()
 		{
 			Assert.Throws<ArgumentException>(() => Unit.Create("m/(s"));

@@ -118,10 +118,10 @@ namespace GaltaVan.Util
 					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Pascal) }, 100000d), 
 
 			Curie =new DerivedUnit("Ci", "curie", "Radioactivity", 
-					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Becquerel) }, 30700000000d), 
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Becquerel) }, 37000000000d), 
 
 			Rontgen=new DerivedUnit("R", "röntgen", "Exposure to radiation",
-					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Coulomb), new Unit.MultipleUnitFactor(Kilogram,-1d) }, 0.0002058),
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Coulomb), new Unit.MultipleUnitFactor(Kilogram,-1d) }, 0.000258),
 
 			Rad   =new DerivedUnit("rd", "rad", "Ionizing radiation adsorbed", 
 					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Gray) }, 0.01), 
@@ -136,7 +136,7 @@ namespace GaltaVan.Util
 					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Kilogram) }, 0.45359237), 
 
 			KgForce= new DerivedUnit("kgf", "kilogram-force", "Force", 
-					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Newton) }, 9.080665), 
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Newton) }, 9.80665), 
 
 			Atmosphere=new DerivedUnit("atm", "standard atmosphere", "Pressure", 
 					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Pascal) }, 101325d), 
@@ -148,7 +148,7 @@ namespace GaltaVan.Util
 					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Second) }, 60d), 
 
 			Molar =new DerivedUnit("M", "molar", "Concentration", 
-					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Mole), new Unit.MultipleUnitFactor(Meter, -3d) }, 0.001);
+					new Unit.MultipleUnitFactor[] { new Unit.MultipleUnitFactor(Mole), new Unit.MultipleUnitFactor(Meter, -3d) }, 1000d);
 
 
 		/// <summary>
