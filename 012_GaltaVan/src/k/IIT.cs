@@ -395,7 +395,7 @@ namespace k{
 				new string[]{
 					"M/d/yy H:mm",
 					"M/d H:mm",
-					"M/d h:mm",
+					"M/d H:mm",
 					"H:mm"
 				},
 				new string[]{

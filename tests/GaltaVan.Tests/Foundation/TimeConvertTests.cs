@@ -34,6 +34,14 @@ namespace GaltaVan.Tests.Foundation
 		}
 
 		[Fact]
+		public void HourFormatUsesTheDayClockAndMicrosecondsTheirSymbol()
+		{
+			var culture = CultureInfo.InvariantCulture;
+			Assert.Equal("M/d H:mm", TimeConvert.GetTimeFormatString(DateTimeFormat.Short, TimeBase.DAYS, TimeBase.HOURS, culture));
+			Assert.Equal("\u00b5s", TimeConvert.GetShortTimeString(TimeBase.MicroSeconds, culture));
+		}
+
+		[Fact]
 		public void DurationFormatsSplitSecondsAndDropLeadingZeroParts()
 		{
 			Assert.Equal("1d 2h 3m 4s", DoubleUtilities.toString(93784, "##d ##h ##m #0s"));

@@ -106,7 +106,7 @@ namespace GaltaVan.Util
                     new string[] { "M/d/yy H:mm:ss.000", "M/d H:mm:ss.000", "M/d H:mm:ss.000", "H:mm:ss.000" },
                     new string[] { "M/d/yy H:mm:ss", "M/d H:mm:ss", "M/d H:mm:ss", "H:mm:ss" },
                     new string[] { "M/d/yy H:mm", "M/d H:mm", "M/d H:mm", "H:mm" },
-                    new string[] { "M/d/yy H:mm", "M/d H:mm", "M/d h:mm", "H:mm" },
+                    new string[] { "M/d/yy H:mm", "M/d H:mm", "M/d H:mm", "H:mm" },
                     new string[] { "M/d/yy", "M/d", "M/d"},
                     new string[] { "M/d/yy", "M/d" },
                     new string[] { "yy" }
@@ -187,9 +187,9 @@ namespace GaltaVan.Util
 
         /// <summary>
         /// Indexed by (int)TimeBase, so entries must follow TimeBase order from nanoseconds up to
-        /// years. The second entry here reads "s" where the long table has microseconds.
+        /// years.
         /// </summary>
-        static string[] englishTimeShortStr = new string[] { "ns", "s", "ms", "s", "min", "hour", "day", "month", "year" };
+        static string[] englishTimeShortStr = new string[] { "ns", "\u00b5s", "ms", "s", "min", "hour", "day", "month", "year" };
         static string[] englishTimeLongStr = new string[] { "nanoseconds", "microseconds", "milliseconds", "seconds", "minutes",
                                                                 "hours", "days", "months", "years" };
         /// <summary>
