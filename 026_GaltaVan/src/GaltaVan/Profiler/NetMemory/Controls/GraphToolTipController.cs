@@ -145,8 +145,7 @@ namespace GaltaVan.Profiler.NetMemory.Controls
         }
 
         /// <summary>
-        /// Key names for each level. Error maps to "SeriousWarning". The two information levels
-        /// give each other's names.
+        /// Key names for each level. Error maps to "SeriousWarning".
         /// </summary>
         internal static string GetAnalysisInfoLevelName(AnalysisInfoLevel level)
         {
@@ -157,8 +156,8 @@ namespace GaltaVan.Profiler.NetMemory.Controls
                 case AnalysisInfoLevel.IndirectWarning: return "IndirectWarning";
                 case AnalysisInfoLevel.Warning: return "Warning";
                 case AnalysisInfoLevel.MinorWarning: return "MinorWarning";
-                case AnalysisInfoLevel.IndirectInformation: return "Information";
-                case AnalysisInfoLevel.Information: return "IndirectInformation";
+                case AnalysisInfoLevel.IndirectInformation: return "IndirectInformation";
+                case AnalysisInfoLevel.Information: return "Information";
                 case AnalysisInfoLevel.Suggestion: return "Suggestion";
                 case AnalysisInfoLevel.Pending: return "Pending";
                 default:
