@@ -808,8 +808,10 @@ namespace DevExpress.XtraEditors
 		protected override void OnResize(EventArgs e) { base.OnResize(e); if (buttons.Count > 0) OnPropertiesChanged(); }
 	}
 
-	public class BaseListBoxControl : BaseStyleControl
+	public class BaseListBoxControl : BaseStyleControl, ISupportInitialize
 	{
+		public void BeginInit() { }
+		public void EndInit() { }
 		protected override Control CreateInnerControl()
 		{
 			ListBox box = new ListBox { IntegralHeight = false };
