@@ -402,7 +402,7 @@ namespace GaltaVan.NetMemProfiler.Visualization
                     bAddedItem = true;
                 }
 
-                if (rootCollapsedNode.GcHandlesCount > 0)
+                if (rootCollapsedNode.GcHandlesCount > 0 || rootCollapsedNode.RefCountedGcHandlesCount > 0)
                 {
                     if (bAddedItem)
                         formattedBuilder.AppendNewline();
