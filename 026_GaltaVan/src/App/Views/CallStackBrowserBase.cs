@@ -109,6 +109,7 @@ namespace App.Views
             if (!IncludeHeapUtilizationAllocs)
             {
                 AppendStandardSortEntries(headerEntries, contentsEntries, false);
+                return;
             }
             headerEntries.Add("AllocatedInstancesCount");
             headerEntries.Add("Gen0AllocsCount");

@@ -232,6 +232,7 @@ namespace Profiler.Views
             if (!IncludeHeapUtilizationAllocs)
             {
                 AppendStandardSortEntries(configurableFields, nonConfigurableFields, false);
+                return;
             }
             configurableFields.Add("AllocatedInstancesCount");
             configurableFields.Add("Gen0AllocsCount");

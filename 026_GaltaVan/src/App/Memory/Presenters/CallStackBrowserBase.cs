@@ -135,7 +135,10 @@ namespace App.Memory.Presenters
         protected override void AppendHeapUtilizationSortEntries(List<string> sortItems, List<string> secondarySortItems)
         {
             if (!this.IncludeHeapUtilizationAllocs)
+            {
                 AppendStandardSortEntries(sortItems, secondarySortItems, false);
+                return;
+            }
 
             sortItems.Add("AllocatedInstancesCount");
             sortItems.Add("Gen0AllocsCount");
