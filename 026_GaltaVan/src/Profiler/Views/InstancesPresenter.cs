@@ -8,9 +8,9 @@ namespace Profiler.Views
         {
         }
 
-        internal new DetailsView Model
+        internal new CollapsedPresenterModel Model
         {
-            get { return (DetailsView)base.Model; }
+            get { return (CollapsedPresenterModel)base.Model; }
         }
     }
 }
