@@ -6,8 +6,8 @@ using GaltaVan.Profiler.RealTime.Memory;
 namespace ProfilerUi
 {
 	/// <summary>
-	/// Turns resource delta buffers into chart series; new counts use ResourceDeltaSeries and live
-	/// counts the windowed variant.
+	/// Turns resource delta buffers into chart series; totals use ResourceDeltaSeries and allocation
+	/// rates the windowed variant.
 	/// </summary>
 	internal sealed class ResourceDeltaBufferPresenter : DeltaBufferPresenterBase<RealTimeResourceDeltaBufferItem>
 	{
@@ -40,15 +40,15 @@ namespace ProfilerUi
 
             switch (metric)
             {
-                case PlotMetric.GcTimeNewCount:
-                case PlotMetric.GcTimeNewBytes:
+                case PlotMetric.TotalInstances:
+                case PlotMetric.TotalBytes:
                     return new ResourceDeltaSeries(metric, context, view, includeZero);
 
-                case PlotMetric.GcTimeLiveCount:
-                case PlotMetric.GcTimeLiveBytes:
+                case PlotMetric.AllocsPerSec:
+                case PlotMetric.BytesPerSec:
                     return new WindowedResourceDeltaSeries(metric, context, view, includeZero);
 
-                // Metrics other than the four GC-time count and byte metrics are rejected with
+                // Metrics other than these four count and byte metrics are rejected with
                 // ArgumentException.
                 default:
                     throw new ArgumentException();

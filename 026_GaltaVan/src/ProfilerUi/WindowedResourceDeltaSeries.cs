@@ -20,8 +20,8 @@ namespace ProfilerUi {
         /// </summary>
         protected override long GetWindowedDeltaValue(ref RealTimeResourceDeltaBufferItem item) {
             switch (Kind) {
-                case j.PlotMetric.AllocCount: return Throwing ? item.AllocedAssociatedInstancesCount : item.AllocedInstancesCount;
-                case j.PlotMetric.AllocBytes: return Throwing ? item.AllocedAssociatedBytesCount : item.AllocedBytesCount;
+                case j.PlotMetric.AllocsPerSec: return Throwing ? item.AllocedAssociatedInstancesCount : item.AllocedInstancesCount;
+                case j.PlotMetric.BytesPerSec: return Throwing ? item.AllocedAssociatedBytesCount : item.AllocedBytesCount;
                 default: throw new InvalidOperationException();
             }
         }
