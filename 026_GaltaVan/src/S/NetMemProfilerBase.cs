@@ -651,7 +651,7 @@ namespace S {
                         }
                         currentIndex = value;
                     }
-                    UpdateView();
+                    ShowCurrent();
                     RaiseChanged();
                 }
             }
