@@ -322,8 +322,9 @@ namespace GaltaVan.Drawing
 				result = new GdiHandle(regionHandle);
 				return result;
 			}
-			result = ((HandleOp)op).Handle;
-			result.AddReference();
+			// A copy with combine mode 5, because BuildHandle combines into the handle it gets.
+			result = new GdiHandle(Gdi.CreateRectRgn(0, 0, 0, 0));
+			Gdi.CombineRgn(result.Handle, ((HandleOp)op).Handle.Handle, IntPtr.Zero, 5);
 			return result;
 		}
 
