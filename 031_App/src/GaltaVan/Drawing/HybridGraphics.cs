@@ -993,7 +993,7 @@ namespace GaltaVan.Drawing
                     }
                     else
                     {
-                        this.gdiGraphics.Clip.ToRegion();
+                        region = this.gdiGraphics.Clip.ToRegion();
 
                         this.graphicsHdc = this.gdiGraphics.GetHdc();
                         this.graphics = Graphics.FromHdc(this.graphicsHdc);
