@@ -120,13 +120,12 @@ namespace A
                 }
                 else
                 {
-                    // A hidden frame ends the search when output is None. Otherwise it would mark
-                    // the result Indirect, but tempOutput starts as Direct, so this assignment
-                    // never takes effect.
+                    // A hidden frame ends the search when output is None. Otherwise it marks a
+                    // Direct result Indirect; a Child result stays Child.
                     if (output == IncludeAllocations.None)
                         break;
 
-                    if (tempOutput == IncludeAllocations.None)
+                    if (tempOutput == IncludeAllocations.Direct)
                         tempOutput = IncludeAllocations.Indirect;
                 }
             }
