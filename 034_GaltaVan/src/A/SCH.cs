@@ -20,8 +20,8 @@ namespace A {
                 // The buffer is freed in the finally block, even if the second call throws.
                 IntPtr buffer = Marshal.AllocHGlobal((int)length);
                 try {
-                    Marshal.PtrToStringUni(buffer);
                     FHH.C(null, null, buffer, ref length, 300u, false);
+                    Marshal.PtrToStringUni(buffer);
                 } finally {
                     if (buffer != IntPtr.Zero) {
                         Marshal.FreeHGlobal(buffer);
