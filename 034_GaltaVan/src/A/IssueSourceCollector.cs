@@ -102,13 +102,11 @@ namespace A
             }
         }
 
-        internal ICollection<CallStack> CallStacks
+        internal ICollection<CallStackId> CallStacks
         {
             get
             {
-                // The set is cast through object to ICollection of CallStack even though it holds
-                // CallStackId values.
-                return (ICollection<CallStack>)(object)callStacks ?? ArrayUtilities<CallStack>.EmptyCollection;
+                return (ICollection<CallStackId>)callStacks ?? ArrayUtilities<CallStackId>.EmptyCollection;
             }
         }
 

@@ -83,5 +83,15 @@ namespace GaltaVan.Tests.Engine
             Assert.Empty(new CombinedIssueSource(null, default(GaltaVan.Profiler.CallStackId), TypeInstanceId.Empty).TypeInstanceIds);
             Assert.Same(first, first.Combine(null));
         }
+
+        [Fact]
+        public void ACollectorListsTheCallStacksAddedToIt()
+        {
+            var collector = new A.IssueSourceCollector();
+            collector.AddCallStack(new GaltaVan.Profiler.CallStackId(5));
+            collector.AddSource(new CombinedIssueSource(new[] { new GaltaVan.Profiler.CallStackId(5), new GaltaVan.Profiler.CallStackId(6) }));
+
+            Assert.Equal(2, collector.CallStacks.Count);
+        }
     }
 }
