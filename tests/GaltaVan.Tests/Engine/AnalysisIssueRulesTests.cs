@@ -85,6 +85,16 @@ namespace GaltaVan.Tests.Engine
         }
 
         [Fact]
+        public void ABuilderListsTheCallStacksAppendedToIt()
+        {
+            var builder = new CombinedIssueSourceBuilder();
+            builder.Append(new GaltaVan.Profiler.CallStackId(5));
+            builder.Append(new CombinedIssueSource(new[] { new GaltaVan.Profiler.CallStackId(5), new GaltaVan.Profiler.CallStackId(6) }));
+
+            Assert.Equal(2, builder.callStacks.Count);
+        }
+
+        [Fact]
         public void ACollectorListsTheCallStacksAddedToIt()
         {
             var collector = new A.IssueSourceCollector();

@@ -97,11 +97,7 @@ namespace GaltaVan.Profiler.Memory.Analysis
             }
         }
 
-        /// <summary>
-        /// Casts the CallStackId set to a CallStack collection; no conversion of elements happens
-        /// here.
-        /// </summary>
-        internal ICollection<CallStack> callStacks => (ICollection<CallStack>)haveCallStacks ?? ArrayUtilities<CallStack>.EmptyCollection;
+        internal ICollection<CallStackId> callStacks => (ICollection<CallStackId>)haveCallStacks ?? ArrayUtilities<CallStackId>.EmptyCollection;
 
         internal ICollection<TypeInstanceId> instances
         {
