@@ -40,5 +40,14 @@ namespace GaltaVan.Tests.Engine
             Assert.Equal(1, counts.UnreachableInstancesCount);
             Assert.Equal(0, CompactComparedInfo.Empty.UnreachableInstancesCount);
         }
+
+        [Fact]
+        public void ACopyClaimsOnlyTheGroupsThatHoldData()
+        {
+            var counts = new MutableCompactComparedInfo();
+            counts.AddInstance(InstanceState.Reachable, 100);
+
+            Assert.Equal(ComparedInfoFlags.Instance, new MutableCompactComparedInfo(counts).CreatePartialInfo().Flags);
+        }
     }
 }

@@ -117,9 +117,9 @@ namespace GaltaVan.Profiler.Memory
                 return;
             }
 
-            // The flags are taken from other's Flags, not its RepFlags, so the copy claims whatever groups
-            // the source type declares it supports.
-            includedData = other.Flags;
+            // The flags are taken from other's RepFlags, so the copy claims only the groups that hold data in
+            // the source, not every group that the source type supports.
+            includedData = other.RepFlags;
             if ((includedData & ComparedInfoFlags.Instance) != 0)
             {
                 // The Instance group carries live, new-live, unreachable, disposed and memory-leak counts
