@@ -48,6 +48,7 @@ namespace GaltaVan.Tests.Engine
             counts.AddInstance(InstanceState.Reachable, 100);
 
             Assert.Equal(ComparedInfoFlags.Instance, new MutableCompactComparedInfo(counts).CreatePartialInfo().Flags);
+            Assert.Equal(ComparedInfoFlags.Instance, CompactComparedInfo.Empty.Add(counts).Flags);
         }
     }
 }

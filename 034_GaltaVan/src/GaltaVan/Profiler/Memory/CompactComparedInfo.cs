@@ -408,7 +408,7 @@ namespace GaltaVan.Profiler.Memory
         /// </summary>
         public CompactComparedInfo AddToNew( CompactComparedInfo other )
         {
-            ComparedInfoFlags resFlags = other.Flags;
+            ComparedInfoFlags resFlags = other.RepFlags;
             var newCI = CreateInfo( this.Flags | resFlags, this, true );
 
             newCI.AddCore( other, resFlags );
@@ -423,7 +423,7 @@ namespace GaltaVan.Profiler.Memory
         /// </summary>
         public CompactComparedInfo Add( CompactComparedInfo other )
         {
-            ComparedInfoFlags resFlags = other.Flags;
+            ComparedInfoFlags resFlags = other.RepFlags;
             var currFlags = this.Flags;
             var newFlags = currFlags | resFlags;
             var newCI = this;
