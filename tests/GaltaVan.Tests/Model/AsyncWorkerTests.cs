@@ -71,5 +71,26 @@ namespace GaltaVan.Tests.Model
 			Assert.Equal("done", worker.ActiveOperation.Result);
 			Assert.Throws<InvalidOperationException>(() => worker.NotifyFinished(new AsyncResult<string>("again")));
 		}
+
+		private sealed class KeyedWorker : AsyncWorkerBase
+		{
+			public KeyedWorker(AsyncWorkerCollection collection, object workKey, object groupKey)
+				: base(null, collection, null, null, workKey, groupKey) { }
+
+			protected override AsyncResult ExecuteCore() { return null; }
+		}
+
+		[Fact]
+		public void ExclusiveGroupCancelStopsTheWorkerWithThatGroupAndWorkKey()
+		{
+			var workers = new AsyncWorkerCollection();
+			var match = new KeyedWorker(workers, "work", "group");
+			var crossed = new KeyedWorker(workers, "group", "work");
+
+			workers.CancelExclusiveGroupWorkers("group", "work");
+
+			Assert.True(match.ActiveOperation.IsCancelled);
+			Assert.False(crossed.ActiveOperation.IsCancelled);
+		}
 	}
 }

@@ -85,9 +85,9 @@ namespace GaltaVan.Threading
                 {
                     var worker = this.workers[i];
 
-                    // WorkKey is compared with groupKey and GroupKey with workKey, so callers must
-                    // pass the arguments in the order this test uses.
-                    if (Object.Equals(worker.ContinuationKey, groupKey) && Object.Equals(worker.ContinuationArgument, workKey))
+                    // The group is the worker's user state and the work key its worker id, as in
+                    // CancelGroupWorkers.
+                    if (Object.Equals(worker.ContinuationArgument, groupKey) && Object.Equals(worker.ContinuationKey, workKey))
                     {
                         stopWorkers.Add(worker);
                         this.workers.RemoveAt(i);
