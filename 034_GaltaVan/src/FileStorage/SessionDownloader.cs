@@ -76,10 +76,11 @@ namespace FileStorage
                     {
                         item.TotalBytesReceived = 0;
                         item.OutputStream = null;
-                        // Remoting failures leave the item NotDownloaded and rethrow the original
-                        // exception so it can be retried. Any other failure marks the item Error
-                        // and throws a ProfilerException, which replaces the original exception.
-                        if (ExceptionManager.IsRemotingException(x))
+                        // Cancellations and remoting failures leave the item NotDownloaded and
+                        // rethrow the original exception so it can be retried. Any other failure
+                        // marks the item Error and throws a ProfilerException, which replaces the
+                        // original exception.
+                        if (x is OperationCanceledException || ExceptionManager.IsRemotingException(x))
                         {
                             item.State = DownloadState.NotDownloaded;
                         }

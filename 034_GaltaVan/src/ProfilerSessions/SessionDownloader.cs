@@ -147,10 +147,10 @@ namespace ProfilerSessions
                     {
                         record.DownloadedBytes = 0L;
                         record.TempFile = null;
-                        // Remoting exceptions count as cancellation and are rethrown as they are.
-                        // Any other exception marks the download failed and is replaced by a
-                        // ProfilerException that names the session.
-                        if (ExceptionManager.IsRemotingException(ex))
+                        // Cancellations and remoting exceptions mark the download cancelled and
+                        // are rethrown as they are. Any other exception marks it failed and is
+                        // replaced by a ProfilerException that names the session.
+                        if (ex is OperationCanceledException || ExceptionManager.IsRemotingException(ex))
                         {
                             record.DownloadState = DownloadState.Cancelled;
                         }

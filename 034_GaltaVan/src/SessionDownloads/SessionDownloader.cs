@@ -80,10 +80,15 @@ namespace SessionDownloads
                     {
                         download.DownloadedBytes = 0;
                         download.Stream = null;
-                        // Remoting errors are logged as warnings, leave the state
-                        // CommunicationError and are rethrown unchanged. Other errors set Failed
-                        // and surface as a ProfilerException that carries only the stream name.
-                        if (ExceptionManager.IsRemotingException(e))
+                        // A cancellation leaves the state CommunicationError, and remoting errors
+                        // are also logged as warnings; both are rethrown unchanged. Other errors
+                        // set Failed and surface as a ProfilerException that carries only the
+                        // stream name.
+                        if (e is OperationCanceledException)
+                        {
+                            download.State = DownloadState.CommunicationError;
+                        }
+                        else if (ExceptionManager.IsRemotingException(e))
                         {
                             this.log.Warn(string.Format("Communication error when downloading session stream '{0}'.", download.Info), e);
                             download.State = DownloadState.CommunicationError;

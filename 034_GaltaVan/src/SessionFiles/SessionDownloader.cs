@@ -137,7 +137,7 @@ namespace SessionFiles
                         download.DownloadOffset = 0;
                         download.TempStream = null;
 
-                        if (ExceptionManager.IsRemotingException(ex))
+                        if (ex is OperationCanceledException || ExceptionManager.IsRemotingException(ex))
                         {
                             download.State = DownloadState.CallException;
                             // Rethrow and let the caller catch specific exceptions

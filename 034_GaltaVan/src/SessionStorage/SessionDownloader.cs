@@ -86,10 +86,10 @@ namespace SessionStorage
                     {
                         download.BytesDownloaded = 0L;
                         download.DataStream = null;
-                        // A remoting failure marks the stream Disconnected and rethrows the
-                        // original exception; any other failure marks it Failed and throws a
-                        // ProfilerException naming the stream instead.
-                        if (ExceptionManager.IsRemotingException(e))
+                        // A cancellation or a remoting failure marks the stream Disconnected and
+                        // rethrows the original exception; any other failure marks it Failed and
+                        // throws a ProfilerException naming the stream instead.
+                        if (e is OperationCanceledException || ExceptionManager.IsRemotingException(e))
                         {
                             download.State = DownloadState.Disconnected;
                         }

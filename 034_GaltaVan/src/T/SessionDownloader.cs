@@ -79,9 +79,13 @@ namespace T
           {
             streamProgress.i = 0;
             streamProgress.Y = null;
-            // A communication error is marked G and the original exception is rethrown. Any other
-            // failure is marked l and wrapped in a ProfilerException.
-            if (ExceptionManager.IsRemotingException(ex))
+            // A cancellation or a communication error is marked G and the original exception is
+            // rethrown. Any other failure is marked l and wrapped in a ProfilerException.
+            if (ex is OperationCanceledException)
+            {
+              streamProgress.w = DownloadState.G;
+            }
+            else if (ExceptionManager.IsRemotingException(ex))
             {
               this.C.Warn(string.Format("Communication error when downloading session stream '{0}'.", streamProgress.S), ex);
               streamProgress.w = DownloadState.G;
