@@ -122,7 +122,7 @@ namespace Measurement
                         return;
                     }
                     if (index == 0) {
-                        i = value;
+                        i = value != null ? (object) value : new T[]{value};
                         return;
                     }
                 }

@@ -164,10 +164,9 @@ namespace Units
                         }
                         else if (index == 0)
                         {
-                            // Setting index 0 on a bare item replaces it bare, even when value is
-                            // null. A null value there leaves aa null, so the list then reads as
-                            // empty.
-                            aa = value;
+                            // Setting index 0 on a bare item replaces it bare; a null value is
+                            // wrapped in an array, because a null aa means empty.
+                            aa = (object)value != null ? (object)value : new T[1] { value };
                             return;
                         }
                     }

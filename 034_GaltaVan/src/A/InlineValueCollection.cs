@@ -245,8 +245,9 @@ namespace A
                     }
                     else if (index == 0)
                     {
-                        // Only one item, so just replace and return
-                        items = value;
+                        // Only one item, so just replace and return; a null item goes into a
+                        // one-element array, as in Add
+                        items = value != null ? (object)value : new T[] { value };
                         return;
                     }
                 }

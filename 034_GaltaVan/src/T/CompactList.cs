@@ -191,9 +191,9 @@ namespace T
 						}
             else if (index == 0)
             {
-              // Assigning replaces the single item. A null value clears storage, so Count drops
-              // from 1 to 0.
-              storage = value;
+              // Assigning replaces the single item. A null value is kept in a one-element array,
+              // because null storage means empty.
+              storage = value != null ? (object)value : new T[] { value };
               return;
             }
 					}
