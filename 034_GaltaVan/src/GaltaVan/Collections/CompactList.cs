@@ -26,6 +26,15 @@ namespace GaltaVan.Collections
         private object theData;
 
         /// <summary>
+        /// True when theData is one bare item. Arrays and List&lt;T&gt; are ruled out by type, because
+        /// for T = object (or an interface they implement) "is T" is true for them as well.
+        /// </summary>
+        private bool IsSingleItem
+        {
+            get { return theData != null && !(theData is T[]) && !(theData is List<T>); }
+        }
+
+        /// <summary>
         /// A one-item source is stored bare unless the item is null. Any other source goes through
         /// ArrayUtilities.GetArray, and a null source gives an empty list.
         /// </summary>
@@ -50,9 +59,9 @@ namespace GaltaVan.Collections
         {
             get
             {
-                // A null item is never stored bare, because "is T" is false for null. This check
+                // A null item is never stored bare, so IsSingleItem is false for null. This check
                 // must come before the IList cast, since a lone item is stored unwrapped.
-                if (theData is T)
+                if (IsSingleItem)
                 {
                     // A lone item is wrapped in a new array on each call, so writes to the result
                     // don't reach this list. For arrays and List<T> the backing store itself is
@@ -80,7 +89,7 @@ namespace GaltaVan.Collections
         {
             if (theData != null)
             {
-                if (theData is T)
+                if (IsSingleItem)
                 {
                     if (theData.Equals(item))
                         return 0;
@@ -115,7 +124,7 @@ namespace GaltaVan.Collections
         {
             if (theData != null)
             {
-                if (theData is T)
+                if (IsSingleItem)
                 {
                     if (index == 0)
                         theData = null;
@@ -143,7 +152,7 @@ namespace GaltaVan.Collections
             {
                 if (theData != null)
                 {
-                    if (theData is T)
+                    if (IsSingleItem)
                     {
                         if (index == 0)
                             return (T)theData;
@@ -167,7 +176,7 @@ namespace GaltaVan.Collections
             {
                 if (theData != null)
                 {
-                    if (theData is T)
+                    if (IsSingleItem)
                     {
                         if (index == 0)
                         {
@@ -231,7 +240,7 @@ namespace GaltaVan.Collections
                     theData = new T[] { item };
                 }
             }
-            else if (theData is T)
+            else if (IsSingleItem)
             {
                 // The second item moves storage from a bare item to a two-element array.
                 theData = new T[] { (T)theData, item };
@@ -281,7 +290,7 @@ namespace GaltaVan.Collections
                     return new CompactList<T>() { theData = new T[] { item } };
                 }
             }
-            else if (theData is T)
+            else if (IsSingleItem)
             {
                 return new CompactList<T>() { theData = new T[] { (T)theData, item } };
             }
@@ -325,7 +334,7 @@ namespace GaltaVan.Collections
         {
             if (theData != null)
             {
-                if (theData is T)
+                if (IsSingleItem)
                 {
                     return theData.Equals(item);
                 }
@@ -348,7 +357,7 @@ namespace GaltaVan.Collections
         {
             if (theData != null)
             {
-                if (theData is T)
+                if (IsSingleItem)
                 {
                     array[arrayIndex] = (T)theData;
                 }
@@ -369,7 +378,7 @@ namespace GaltaVan.Collections
             {
                 if (theData != null)
                 {
-                    if (theData is T)
+                    if (IsSingleItem)
                         return 1;
                     else
                     {
@@ -396,7 +405,7 @@ namespace GaltaVan.Collections
         {
             if (theData != null)
             {
-                if (theData is T)
+                if (IsSingleItem)
                 {
                     if (EqualityComparer<T>.Default.Equals((T)theData, item))
                     {
@@ -435,7 +444,7 @@ namespace GaltaVan.Collections
         {
             if (theData != null)
             {
-                if (theData is T)
+                if (IsSingleItem)
                     return new SingleItemEnumerator((T)theData);
                 else
                 {
