@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Diagnostics;
+using System.Threading;
 using GaltaVan.Collections;
 using GaltaVan.Util;
+using GaltaVan.Util.Event;
 using Xunit;
 
 namespace GaltaVan.Tests.Foundation
@@ -61,6 +64,30 @@ namespace GaltaVan.Tests.Foundation
 			Assert.Equal(1, cache["a"]);
 			cache.Untrack("a");
 			Assert.Null(cache["a"]);
+		}
+
+		private class CountingMulticaster : EventMulticaster
+		{
+			internal int Delivered;
+			protected override object callListener(IEventListener listener, object _event) { Interlocked.Increment(ref Delivered); return null; }
+		}
+
+		private class Sink : IEventListener { }
+
+		[Fact]
+		public void ActiveListenerDeliversAnEventQueuedJustAsItsWorkerFindsTheQueueEmpty()
+		{
+			var multicaster = new CountingMulticaster();
+			var listener = new ActiveListener(new Sink()) { Enabled = true };
+			multicaster.addListener(listener);
+			// Each event is sent as the worker finishes the one before and finds the queue empty.
+			for (int i = 1; i <= 100000; i++)
+			{
+				listener.handleEvent(i);
+				var watch = Stopwatch.StartNew();
+				while (Volatile.Read(ref multicaster.Delivered) < i && watch.ElapsedMilliseconds < 2000) { }
+				Assert.Equal(i, Volatile.Read(ref multicaster.Delivered));
+			}
 		}
 	}
 }

@@ -96,12 +96,11 @@ namespace GaltaVan.Util.Event {
         {
             while (true)
             {
-                // Checked outside the lock, so an event that arrives just after a false reading is
-                // picked up by the new QueuePoll that follows.
-                bool wouldBlock = this.stream.wouldBlock();
-
                 lock (SyncRoot)
                 {
+                    // Checked under the lock that events are queued under, so an event that arrives
+                    // after an empty reading is picked up by the new QueuePoll that follows.
+                    bool wouldBlock = this.stream.wouldBlock();
                     if (wouldBlock || !this.enabled || this.shouldTerminate)
                     {
                         this.isPollPending = false;
