@@ -399,8 +399,7 @@ namespace Measurement
         return ak;
     }
     /// <summary>
-    /// A prefixed copy wraps this unit as one term, and its factor is the ratio between the new
-    /// prefix and the current one.
+    /// A prefixed copy wraps this unit as one term that carries the new prefix, so its factor is 1.
     /// </summary>
     public override Unit WithPrefix(GaltaVan.Util.Prefix prefix)
     {
@@ -413,7 +412,7 @@ namespace Measurement
         string name = this.i;
         UnitPower[] terms = new UnitPower[1];
         terms[0] = new UnitPower(this, 1.0, prefix);
-        return new PlainUnit(symbol, description, name, terms, GaltaVan.Util.Prefix.W(prefix, 1.0, G));
+        return new PlainUnit(symbol, description, name, terms, 1);
     }
     [System.Runtime.CompilerServices.SpecialName]
     public override double Scale()

@@ -80,11 +80,11 @@ sealed class PrefixedUnit : Unit {
     string displayName = "";
     string catId = CategoryId;
 
-    // The conversion factor between the new prefix and the current one becomes the pre-factor, so
-    // the new unit's scale carries the prefix change.
+    // The factor's prefix already carries the prefix change into the new unit's scale, so the
+    // pre-factor is 1.
     return new NamedUnit(name, displayName, catId,
       new UnitFactor[] { new UnitFactor(this, 1.0, newPrefix_) }, 
-      Prefix.GetConvPrefix(newPrefix_, 1.0, m_Prefix));
+      1.0);
   }
 
   /// <summary>Return the fundamental unit coefficient</summary>

@@ -42,15 +42,14 @@ namespace Units
 
     /// <summary>
     /// Returns this when the prefix already matches; otherwise wraps this unit in a literal unit
-    /// whose factor is the scale between the new and current prefix.
+    /// whose one term carries the new prefix, so its factor is 1.
     /// </summary>
     public override Unit ApplyPrefix(Prefix A)
     {
       if (A == l)
         return this;
 
-      double d = GaltaVan.Util.Prefix.K(A, 1, l);
-      LiteralUnit jlV = new LiteralUnit(e, "", this.M, new UnitTerm[]{new UnitTerm(this, 1, A)}, d);
+      LiteralUnit jlV = new LiteralUnit(e, "", this.M, new UnitTerm[]{new UnitTerm(this, 1, A)}, 1);
       return jlV;
     }
 
