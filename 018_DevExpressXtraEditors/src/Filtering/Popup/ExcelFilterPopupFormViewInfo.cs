@@ -29,14 +29,14 @@ namespace DevExpress.XtraEditors.Filtering.Popup {
 			}
 		}
 		/// <summary>
-		/// In immediate mode the close button is reported at the OK button's rectangle.
+		/// In immediate mode the close button is reported at the rectangle laid out for it here.
 		/// </summary>
 		public new Rectangle CloseButtonRect {
 			get {
 				if(!IsImmediateUpdate)
 					return base.CloseButtonRect;
 				else 
-					return OkButtonRect;
+					return fCloseButtonRect;
 			}
 		}
 		public Rectangle ClearButtonRect { get { return clearRect; } }
