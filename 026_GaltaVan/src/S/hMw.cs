@@ -83,8 +83,8 @@ namespace S
       System.ComponentModel.CancelEventHandler cancelHandler;
       cancelHandler=new System.ComponentModel.CancelEventHandler(OnHostCancel);
       g.s.D-=cancelHandler;
-      h.HB(new EventHandler(OnCanvasChanged));
-      h.Hn(new EventHandler(OnCanvasChanged));
+      h.RemoveCanvasChanged(new EventHandler(OnCanvasChanged));
+      h.RemoveTransformChanged(new EventHandler(OnCanvasChanged));
       G.dd(false);
       v.ds(null);
       N.ds(null);

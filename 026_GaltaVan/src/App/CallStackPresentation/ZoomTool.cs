@@ -126,8 +126,8 @@ namespace App.CallStackPresentation
             RD state = a.i;
             state.W -= new System.ComponentModel.CancelEventHandler(this.OnStateChanging);
 
-            m_can.ll(new EventHandler(this.OnCanvasChanged));
-            m_can.lV(new EventHandler(this.OnCanvasChanged));
+            m_can.RemoveCanvasChanged(new EventHandler(this.OnCanvasChanged));
+            m_can.RemoveTransformChanged(new EventHandler(this.OnCanvasChanged));
             m_mouseTool.v(false);
             m_ymouseTool.f(null);
             m_xmouseTool.f(null);

@@ -976,8 +976,8 @@ namespace Profiler.Views
 
             GraphHost host = base.s.L;
             host.x -= new CancelEventHandler(OnHostClosing);
-            E.Tx(new EventHandler(OnCanvasChanged));
-            E.Ta(new EventHandler(OnCanvasChanged));
+            E.RemoveCanvasChanged(new EventHandler(OnCanvasChanged));
+            E.RemoveTransformChanged(new EventHandler(OnCanvasChanged));
             c.HQ(false);
             J.Hb((K.rv)null);
             m.Hb((K.rv)null);
