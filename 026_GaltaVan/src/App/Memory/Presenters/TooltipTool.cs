@@ -100,8 +100,7 @@ namespace App.Memory.Presenters
             ControlHost toolSettings = base.F.Owner;
             toolSettings.e += this.OnHostCancelling;
 
-            // The same handler is passed to both canvas calls, and Detach makes the same two calls
-            // with it.
+            // The same handler is passed to both canvas calls, and Detach removes it from both.
             canvas.mx(this.OnCanvasUpdated);
             canvas.v(this.OnCanvasUpdated);
         }
@@ -120,8 +119,8 @@ namespace App.Memory.Presenters
             ControlHost toolSettings = base.F.Owner;
             toolSettings.e -= this.OnHostCancelling;
 
-            canvas.mx(this.OnCanvasUpdated);
-            canvas.v(this.OnCanvasUpdated);
+            canvas.RemoveCanvasChanged(this.OnCanvasUpdated);
+            canvas.RemoveTransformChanged(this.OnCanvasUpdated);
 
             this.activeTool.x(false);
 
