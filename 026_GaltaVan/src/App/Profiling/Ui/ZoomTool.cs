@@ -93,8 +93,8 @@ namespace App.Profiling.Ui
 			base.Detach();
 			IGraphPresenter chart = this.R.x;
 			chart.I -= this.OnPresenterCancel;
-			this.Q.RL(new System.EventHandler(this.OnCanvasViewChanged));
-			this.Q.RE(new System.EventHandler(this.OnCanvasViewChanged));
+			this.Q.RemoveCanvasChanged(new System.EventHandler(this.OnCanvasViewChanged));
+			this.Q.RemoveTransformChanged(new System.EventHandler(this.OnCanvasViewChanged));
 			this.S.BB(false);
 			this.G.Bt(null);
 			this.C.Bt(null);
