@@ -93,8 +93,8 @@ namespace H
             eK profilerSession = v.S;
             profilerSession.o -= new CancelEventHandler(this.profilerSession_ProfilerSessionChanged);
 
-            this.e.z(new EventHandler(this.ObjectGraphChanged));
-            this.e.xp(new EventHandler(this.ObjectGraphChanged));
+            this.e.RemoveCanvasChanged(new EventHandler(this.ObjectGraphChanged));
+            this.e.RemoveTransformChanged(new EventHandler(this.ObjectGraphChanged));
             F.z(false);
 
             rx.x((n.rr)null);
