@@ -125,8 +125,8 @@ namespace MemoryProfilerUi
             base.Detach();
             IDetailsPresenter commandSink = Presenter.CommandSink;
             commandSink.Changing -= new CancelEventHandler( OnCommandSinkChanging);
-            canvas.HookMouseEnter( new EventHandler( OnMouseCrossing));
-            canvas.HookMouseLeave( new EventHandler( OnMouseCrossing));
+            canvas.UnhookMouseEnter( new EventHandler( OnMouseCrossing));
+            canvas.UnhookMouseLeave( new EventHandler( OnMouseCrossing));
 
             activeTool.SetEnabled( false);
             zoomTool.SetTarget( null);
