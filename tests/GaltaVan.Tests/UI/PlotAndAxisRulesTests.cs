@@ -239,6 +239,18 @@ namespace GaltaVan.Tests.UI
 			Assert.True(update.Wait(TimeSpan.FromSeconds(20)), "Update did not end");
 		}
 
+		// Tick data added again after ClearEntries reuses the pooled entry and takes the axis line
+		// of the new data.
+		[Fact]
+		public void TickDataAddedAfterClearEntriesKeepsItsAxisLine()
+		{
+			var ticks = new FastMajorTickDataVector();
+			ticks.addMajorTickData(new MajorTickData("1", 1, null, ScalarAxis.SCALAR_AXISLINE_LOW));
+			ticks.ClearEntries();
+			ticks.addMajorTickData(new MajorTickData("2", 2, null, ScalarAxis.SCALAR_AXISLINE_HIGH));
+			Assert.Equal(ScalarAxis.SCALAR_AXISLINE_HIGH, ticks.majorTickDataAt(0).tickAxisPosition);
+		}
+
 		sealed class Identity : CompleteFunction
 		{
 			public Identity() : base(0, true, 100, true) { }

@@ -102,8 +102,7 @@ namespace GaltaVan.UI.Plots
         }
 
         /// <summary>
-        /// The pooled object may hold values from an earlier pass, and tickAxisPosition is not
-        /// copied here, so it keeps whatever the reused entry had.
+        /// The pooled object may hold values from an earlier pass, so every field is copied.
         /// </summary>
         public void addMajorTickData(MajorTickData data)
         {
@@ -111,10 +110,11 @@ namespace GaltaVan.UI.Plots
             newData.pos = data.pos;
             newData.plotTextObjectIds = data.plotTextObjectIds;
             newData.str = data.str;
+            newData.tickAxisPosition = data.tickAxisPosition;
         }
 
         /// <summary>
-        /// As above, tickAxisPosition is left as it was on the reused entry.
+        /// tickAxisPosition is not given here, so it is left as it was on the reused entry.
         /// </summary>
         public void addMajorTickData(string str, double pos, object[] objectIds)
         {
