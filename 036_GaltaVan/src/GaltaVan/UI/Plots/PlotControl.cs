@@ -1617,9 +1617,8 @@ namespace GaltaVan.UI.Plots
         {
             base.OnMouseWheel(e);
             System.Drawing.Point loc = new System.Drawing.Point(e.X, e.Y);
-            // The wheel event is converted with PointToClient before being handed on, so the
-            // helper receives the converted point rather than the raw event coordinates.
-            loc = this.PointToClient(loc);
+            // The wheel event already carries client coordinates, so they are handed on as they
+            // are.
 
             this.helper.OnMouseWheel(new MouseEventArgs(e.Button, e.Clicks, loc.X, loc.Y, e.Delta), ModifierKeys); 
         }
