@@ -1771,10 +1771,9 @@ namespace Plots
         {
             base.OnMouseWheel(e);
 
-            // This code treats the wheel coordinates as screen coordinates and converts them to
-            // client coordinates before passing them to the controller.
+            // The wheel coordinates are already client coordinates, so they are passed to the
+            // controller as they are.
             Point point = new Point(e.X, e.Y);
-            point = this.PointToClient(point);
             this.Controller.OnMouseWheel(new MouseEventArgs(e.Button, e.Clicks, point.X, point.Y, e.Delta), ModifierKeys);
         }
 
