@@ -800,6 +800,10 @@ namespace GaltaVan.NetMemProfiler
                 {
                     profAppForm.Stop( StopType.Regular );
                 }
+                else if( session.State == ActiveSessionState.NotStarted )
+                {
+                    profAppForm.StartPresentSession();
+                }
                 else if( session.State == ActiveSessionState.Stopped )
                 {
                     ActiveSession newSession;
