@@ -1,4 +1,5 @@
 using G;
+using GaltaVan.Presenters;
 using GaltaVan.Profiler.Memory;
 using GaltaVan.Profiler.Memory.Graph;
 
@@ -30,6 +31,10 @@ namespace MemoryProfilerUi
                     WorkProfile,
                     true,
                     Controller.NameProvider);
+            }
+            else
+            {
+                ((IInfoBarView)Output).Content = FormattedText.Empty;
             }
 		}
 	}

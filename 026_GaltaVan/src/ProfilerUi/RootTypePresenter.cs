@@ -29,6 +29,10 @@ namespace ProfilerUi
             {
                 TypeSettings.InstanceInfo = InstanceRootGraphView.BuildTypeTooltip(node.Root.Type, MainPresenter, true, Parent.NameProvider);
             }
+            else
+            {
+                TypeSettings.InstanceInfo = FormattedText.Empty;
+            }
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 
+using GaltaVan.Presenters;
 using GaltaVan.Profiler.Memory;
 using X;
 
@@ -22,6 +23,8 @@ namespace App.Memory.Presenters
             RootGraphNode<TypeInstanceId> node = element != null ? element.GetNode() as RootGraphNode<TypeInstanceId> : null;
             if( node != null && node.Root.Type != null )
                 View.Content = InstanceRootGraphProvider.BuildTypeDetailsHtml(node.Root.Type, Session, true);
+            else
+                View.Content = FormattedText.Empty;
         }
     }
 }

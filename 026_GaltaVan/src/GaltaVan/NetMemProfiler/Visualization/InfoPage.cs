@@ -300,10 +300,14 @@ namespace GaltaVan.NetMemProfiler.Visualization
             var node = newElement?.Data as RootGraphNode<TypeInstanceId>;
            
 
-            // When there is no node, or the root has no type, the header is left unchanged.
+            // When there is no node, or the root has no type, the header is cleared.
             if (node != null && node.Root.Type != null)
             {
                 this.InfoAndIssues.HeaderText = InstanceGraphPresenter.GetTypeInfo(node.Root.Type, this.Process, true, this.GraphPresenter.NameProvider);
+            }
+            else
+            {
+                this.InfoAndIssues.HeaderText = FormattedText.Empty;
             }
 
         }
