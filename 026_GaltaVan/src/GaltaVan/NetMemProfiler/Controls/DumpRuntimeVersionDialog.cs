@@ -74,6 +74,14 @@ namespace GaltaVan.NetMemProfiler.Controls
 					false,
 					DataSourceUpdateMode.OnPropertyChanged));
 
+			this.sosEdit.DataBindings.Add(
+				new System.Windows.Forms.Binding(
+					"Text",
+					this.m_settingsBinding,
+					"SosFile",
+					false,
+					DataSourceUpdateMode.OnPropertyChanged));
+
 			// The bindings are already attached at this point but have no data source. With no
 			// settings, UpdateUI disables the cache controls.
 			this.UpdateBindings();
@@ -162,8 +170,8 @@ namespace GaltaVan.NetMemProfiler.Controls
         }
 
 		/// <summary>
-		/// Only the store choice is copied by hand here. The cache folder and the specified file
-		/// reach the settings through the data bindings as the text changes.
+		/// Only the store choice is copied by hand here. The cache folder, the specified file and
+		/// the SOS file reach the settings through the data bindings as the text changes.
 		/// </summary>
 		private void RetrieveFromUI()
 		{
