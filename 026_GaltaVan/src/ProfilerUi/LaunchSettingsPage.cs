@@ -231,6 +231,7 @@ namespace ProfilerUi
 				{
 					hostedInVisualStudio = value;
 					InitializeProfilingTypes();
+					UpdateProfilingType();
 				}
 			}
 		}

@@ -20,5 +20,18 @@ namespace GaltaVan.Tests.Settings
                 Assert.Equal("Selected target of current Visual Studio project", combo.SelectedItem.ToString());
             }
         }
+
+        [Fact]
+        public void TypeStaysShownWhenSolutionItemsAreIncluded()
+        {
+            using (var page = new LaunchSettingsPage())
+            {
+                page.StartInfo = new ProfileProcessStartInfo { ProfilingType = ProfilingType.Application };
+                page.IncludeSolutionItems = true;
+
+                var combo = (ComboBoxEdit)page.Controls.Find("processTypeCombo", true)[0];
+                Assert.Equal("Standalone application", combo.SelectedItem.ToString());
+            }
+        }
     }
 }

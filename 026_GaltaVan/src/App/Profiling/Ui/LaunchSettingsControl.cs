@@ -242,6 +242,7 @@ namespace App.Profiling.Ui
                 {
                     this.showVisualStudioTargets = value;
                     FillProfilingTypes();
+                    SelectProfilingTypeItem();
                 }
             }
         }

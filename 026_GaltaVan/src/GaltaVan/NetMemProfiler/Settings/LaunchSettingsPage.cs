@@ -223,6 +223,7 @@ namespace GaltaVan.NetMemProfiler.Settings
 				{
 					m_includeSolutionItems = value;
 					UpdateProcessTypeItems();
+					UpdateSelectedItem();
 				}
 			}
 		}
