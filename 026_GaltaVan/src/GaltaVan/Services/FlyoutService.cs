@@ -35,7 +35,9 @@ namespace GaltaVan.Services
 				var flyoutService = (FlyoutService)d;
 				var flyoutControl = flyoutService.FlyoutControl;
 				// A non-null result clears StaysOpen so the flyout can close. Resetting it to null
-				// restores the service's StaysOpen. FlyoutControl must be set before this changes.
+				// restores the service's StaysOpen. Without a FlyoutControl there is nothing to change.
+				if(flyoutControl == null)
+					return;
 				if(e.NewValue != null)
 				{
 					flyoutControl.StaysOpen = false;
