@@ -1576,8 +1576,8 @@ namespace App.Views
 
         private void OnUpdateRedoCommand(object sender, UpdateUICommandEventArgs e)
         {
-            // The redo command's enabled state follows CanUndo.
-            e.CommandUpdater.Enabled = this.CanUndo;
+            // The redo command's enabled state follows the undo manager's redo history.
+            e.CommandUpdater.Enabled = this.undoManager.CanRedo;
         }
 
         private void OnResetViewCommand(object sender, ProcessUICommandEventArgs e)
