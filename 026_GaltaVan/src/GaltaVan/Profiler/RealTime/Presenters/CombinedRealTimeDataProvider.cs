@@ -300,11 +300,11 @@ namespace GaltaVan.Profiler.RealTime.Presenters
 
             UpdateEntryProvider();
 
-            this.InitRealTimeList();
-
             // With no data, full instance tracking is assumed. New type entries are created with
             // this flag.
             m_hasFullInstanceTracking = (m_realTimeData == null) ? true : (m_realTimeData.Session.InstanceTracking == InstanceTracking.Full);
+
+            this.InitRealTimeList();
             this.BeginRetrieveEntries(false, true);
         }
 
