@@ -3799,12 +3799,11 @@ namespace GaltaVan.NetMemProfiler.Presenters
                     {
                         if (opInfo.IsCancelled)
                         {
+                            completionsSource.SetResult(false);
                             return;
                         }
 
                         await DoCompareSnapshots(selectedSnapshot, comparisonSnapshot, runtime, appDomain, comparisonFilter, opInfo);
-                        // Not reached when the comparison is skipped or throws, so callers
-                        // awaiting this task can wait forever in those cases.
                         completionsSource.SetResult(true);
                     });
                 return completionsSource.Task;
