@@ -1393,9 +1393,10 @@ namespace GaltaVan.NetMemProfiler.Presenters
 
                 m_filtersAsyncOp.GetResult(res =>
                     {
-                        // A cancelled operation does not finish, so it leaves a newer
-                        // m_filtersAsyncOp and its pending result untouched.
-                        if (!res.IsCanceled)
+                        // A cancelled operation, or one that already finished from inside its
+                        // task (m_filtersAsyncOp is then null or newer), does not finish again,
+                        // so it leaves a newer m_filtersAsyncOp and its pending result untouched.
+                        if (!res.IsCanceled && m_filtersAsyncOp == filtersOp)
                         {
                             FinishFiltersAsyncOp();
                         }
