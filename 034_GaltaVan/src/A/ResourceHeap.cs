@@ -224,6 +224,7 @@ namespace A
 			{
 				case FQH.C:
 				case FQH.N:
+				case FQH.A:
                     ResourceType resourceType = (ResourceType)type.RH();
 					ResourceInstanceBase instance;
 

@@ -228,9 +228,9 @@ namespace A
 		}
 
 		/// <summary>
-		/// Reads one instance record from reader. Kinds H and R are accepted; H adds to the current
-		/// heap while building, R is comparison data and is accepted only while appending. Any
-		/// other kind throws ArgumentException.
+		/// Reads one instance record from reader. Kinds H, R and M are accepted; H adds to the
+		/// current heap while building, R and M are comparison data and are accepted only while
+		/// appending. Any other kind throws ArgumentException.
 		/// </summary>
 		internal void AddInstance(PQ reader, OVD heapInstanceType, int context)
 		{
@@ -241,8 +241,7 @@ namespace A
 					throw new InvalidOperationException(string.Format("Invalid state for AddInstance, buildingHeap={0}, reportingInstances={1}, appendingComparison={2}", this.buildingHeap, this.reportingInstances, this.appendingComparison));
 				}
 			}
-			// While appending, only R and M kinds pass; M passes this check but still reaches the
-			// ArgumentException at the end.
+			// While appending, only R and M kinds pass.
 			if (this.appendingComparison && heapInstanceType != OVD.R && heapInstanceType != OVD.M)
 			{
 				throw new InvalidOperationException("Only comparison objects can be added when appending comparison");
@@ -251,6 +250,7 @@ namespace A
 			{
 			case OVD.H:
 			case OVD.R:
+			case OVD.M:
 			{
 				// The leading type byte picks which instance class reads the rest of the record;
 				// an unknown value throws before anything is added.

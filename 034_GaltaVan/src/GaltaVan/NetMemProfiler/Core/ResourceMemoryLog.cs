@@ -245,7 +245,7 @@ namespace GaltaVan.NetMemProfiler.Core
       if ((!m_buildHeap || !m_reportingInstances) && !m_appendingComparison)
         throw new InvalidOperationException(String.Format("Invalid state for AddInstance, buildingHeap={0}, reportingInstances={1}, appendingComparison={2}",
           m_buildHeap, m_reportingInstances, m_appendingComparison));
-      // InstanceType.Comparison passes this check but reaches the default case below and throws.
+      // While appending, only the two comparison kinds pass this check.
       if (m_appendingComparison && heapInstanceType != InstanceType.MarkedForLaterAppendCompare && heapInstanceType != InstanceType.Comparison)
         throw new InvalidOperationException("Only comparison objects can be added when appending comparison");
       
@@ -253,6 +253,7 @@ namespace GaltaVan.NetMemProfiler.Core
       {
         case InstanceType.Standard:
         case InstanceType.MarkedForLaterAppendCompare:
+        case InstanceType.Comparison:
           {
             
             // The first byte selects the record layout, so it must be read before the instance

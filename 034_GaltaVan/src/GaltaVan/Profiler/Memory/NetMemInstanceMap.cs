@@ -186,8 +186,7 @@ namespace GaltaVan.Profiler.Memory
         {
             if ((!this.buildingHeap || !this.reportingInstances) && !this.appendingComparison)
                 throw new InvalidOperationException(string.Format("Invalid state for AddInstance, buildingHeap={0}, reportingInstances={1}, appendingComparison={2}", this.buildingHeap, this.reportingInstances, this.appendingComparison));
-            // CompareAdditive passes this check but reaches the default case of the switch below
-            // and throws there.
+            // While appending, only the two comparison kinds pass this check.
             if (this.appendingComparison && (heapInstanceType != HeapInstanceAppendType.Compare && heapInstanceType != HeapInstanceAppendType.CompareAdditive))
                 throw new InvalidOperationException("Only comparison objects can be added when appending comparison");
 
@@ -196,6 +195,7 @@ namespace GaltaVan.Profiler.Memory
             {
                 case HeapInstanceAppendType.Build:
                 case HeapInstanceAppendType.Compare:
+                case HeapInstanceAppendType.CompareAdditive:
                     {
 
                         // The leading type byte picks the reader, and it must match the byte

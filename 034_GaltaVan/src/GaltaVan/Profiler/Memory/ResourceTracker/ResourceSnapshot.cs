@@ -274,6 +274,7 @@ namespace GaltaVan.Profiler.Memory.ResourceTracker
             {
                 case LiveInstanceState.LIS_LiveDisp:
                 case LiveInstanceState.LIS_OldLive:
+                case LiveInstanceState.LIS_OldDisp:
                     ResourceType resType = (ResourceType)reader.ReadUInt32();
                     ResourceInstanceBase newInstance;
 
