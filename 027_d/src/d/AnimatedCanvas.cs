@@ -368,7 +368,7 @@ namespace d {
 		{
 			get
 			{
-				return animationController.HasPendingGroups;
+				return AnimationController.HasPendingGroups;
 			}
 		}
 
@@ -848,7 +848,7 @@ namespace d {
 
 		public void InvalidateCache()
 		{
-			animationController.BeginBatch();
+			AnimationController.BeginBatch();
 		}
 
 		/// <summary>
@@ -893,7 +893,7 @@ namespace d {
 
 		public void InvalidateCache( DHH image )
 		{
-			animationController.EndBatch( image );
+			AnimationController.EndBatch( image );
 		}
 
 		/// <summary>
@@ -1032,7 +1032,7 @@ namespace d {
 
 		public void BeginAnimation()
 		{
-			animationController.FlushPending();
+			AnimationController.FlushPending();
 		}
 
 		public RectangleD? MapRect( RectangleD rect )
@@ -1431,7 +1431,7 @@ namespace d {
 		/// </summary>
 		private void StartAnimation( TimeSpan duration )
 		{
-			IGraphAnimationClock animation = animationController.Schedule( duration );
+			IGraphAnimationClock animation = AnimationController.Schedule( duration );
 			animation.ProgressChanged += ( sender, e ) => ApplyAnimationStep( animation.CurrentProgress ?? 0.0 );
 		}
 
