@@ -291,7 +291,10 @@ namespace d
         /// Gets the type of the arrow.
         /// </summary>
         /// <value>The type of the arrow.</value>
-        public CanvasArrowType ArrowType { get; }
+        public CanvasArrowType ArrowType
+        {
+            get { return this.styleProperties.ArrowType.GetValueOrDefault(); }
+        }
       
         #endregion
 

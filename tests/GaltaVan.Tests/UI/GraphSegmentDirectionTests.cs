@@ -31,6 +31,22 @@ namespace GaltaVan.Tests.UI
 			Assert.Equal(1, ((Controller)canvas.AnimationController).Batches);
 		}
 
+		[Fact]
+		public void AnArrowHeadHasTheArrowTypeOfItsStyle()
+		{
+			var arrow = new Arrow(new TestCanvas(), new PathProperties(CanvasArrowType.A));
+
+			Assert.Equal(CanvasArrowType.A, arrow.ArrowType);
+		}
+
+		private sealed class Arrow : ArrowElement
+		{
+			public Arrow(AnimatedCanvas canvas, PathProperties style) : base(canvas, ElementAnimation.d, style, 0, 0) { }
+
+			protected override RectangleD ComputedBounds => RectangleD.Empty;
+			protected override void OnPaint(object drawState) { }
+		}
+
 		private sealed class TestCanvas : AnimatedCanvas
 		{
 			public TestCanvas() : base(new Container(), null) { }
