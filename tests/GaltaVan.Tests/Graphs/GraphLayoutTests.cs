@@ -37,5 +37,24 @@ namespace GaltaVan.Tests.Graphs
             PointD[] path = layout.GetEdgePoints(edge);
             Assert.True(path[0].Y > path[path.Length - 1].Y);
         }
+
+        [Fact]
+        public async Task ANewNodeStartsAtTheNeighbourNearestToItInTheAnchoredLayout()
+        {
+            IVisualGraphProvider provider = new YFilesGraphProvider();
+            VisualGraph graph = provider.CreateVisualGraph(null);
+            var size = new SizeD(40, 20);
+            VisualNode anchor = graph.AddVisualNode(new GraphNodeId(1), "anchor", new PointD(10000, 0), size);
+            VisualNode other = graph.AddVisualNode(new GraphNodeId(2), "other", new PointD(0, 0), size);
+            VisualNode added = graph.AddVisualNode(new GraphNodeId(3), "added", null, size);
+            graph.AddVisualEdge(anchor, added, null, SizeD.Empty);
+            graph.AddVisualEdge(other, added, null, SizeD.Empty);
+
+            await provider.PerformIncrementalLayoutAsync(graph, new NodeLayer[0], anchor, new VisualGraphChanges(), OpInfoToken.Empty);
+
+            // The layout is moved to keep the anchor in place, so the anchor at 10000 is the neighbour
+            // nearest to the new node's neighbours' centre.
+            Assert.Equal(anchor.Bounds.CenterPoint, added.Bounds.CenterPoint);
+        }
     }
 }

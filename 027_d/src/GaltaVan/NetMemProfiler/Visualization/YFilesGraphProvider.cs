@@ -90,10 +90,6 @@ namespace GaltaVan.NetMemProfiler.Visualization {
                 layoutGraph.DisposeNodeMap(nodeIdMap);
             }
             VisualGraphLayout result = new YFilesGraphLayout(layout);
-            PlaceUnpositionedNodes(graph, result);
-            foreach (VisualGroup group in visualGraph.Groups) {
-                ComputeGroupBounds(group, result);
-            }
             // The whole drawing is shifted so the anchor stays where it was on screen. For
             // example, if the anchor was at (100, 50) and the new layout puts it at (40, 20),
             // every node and bend point moves by (60, 30).
@@ -103,6 +99,10 @@ namespace GaltaVan.NetMemProfiler.Visualization {
                 double dx = anchorBounds.X - anchorLayout.X;
                 double dy = anchorBounds.Y - anchorLayout.Y;
                 ShiftContents(layoutGraph, layout, dx, dy);
+            }
+            PlaceUnpositionedNodes(graph, result);
+            foreach (VisualGroup group in visualGraph.Groups) {
+                ComputeGroupBounds(group, result);
             }
             return result;
         }
