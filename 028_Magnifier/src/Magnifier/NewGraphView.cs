@@ -77,11 +77,7 @@ namespace Magnifier
 				double YPos = GetO(o);
 
 				System.Windows.Size desiredSize = o.DesiredSize;
-				double left = 0.0;
-				FrameworkElement fe = o as FrameworkElement;
-				if (fe != null)
-					left += fe.Margin.Left;
-				o.Arrange(new Rect(left, YPos - desiredSize.Height / 2, desiredSize.Width, desiredSize.Height));
+				o.Arrange(new Rect(0.0, YPos - desiredSize.Height / 2, desiredSize.Width, desiredSize.Height));
 			}
 			return arrangeBounds;
 		}

@@ -108,17 +108,10 @@ namespace GaltaVan.NetMemProfiler.Visualization.Wpf
                 // Get child desired size
                 Size childSize = child.DesiredSize;
 
-                // Only the left margin is applied. Top, bottom and right margins do not affect
-                // placement.
-                double left = 0;
-                FrameworkElement fe = child as FrameworkElement;
-                if (fe != null)
-                {
-                    left += fe.Margin.Left;
-                }
-
+                // The desired size holds the child's margins, and the child applies them itself when
+                // it arranges, so the rectangle starts at 0 and the child lands at its left margin.
                 // Have the child arrange itself centered at its position
-                child.Arrange(new Rect(left, position - childSize.Height / 2, childSize.Width, childSize.Height));
+                child.Arrange(new Rect(0, position - childSize.Height / 2, childSize.Width, childSize.Height));
             }
 
             // The full final size is always taken, whatever the children need.
