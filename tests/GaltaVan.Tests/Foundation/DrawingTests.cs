@@ -55,6 +55,19 @@ namespace GaltaVan.Tests.Foundation
 		}
 
 		[Fact]
+		public void GdiRegionCombinedWithAHandleRegionKeepsTheHandleAfterThatRegionIsDisposed()
+		{
+			var handle = new GdiHandle(new IntPtr(1));
+			var region = new GdiRegion(new Rectangle(0, 0, 10, 10));
+			using (var other = new GdiRegion(handle))
+				region.Intersect(other);
+			// The creator's reference and the one the combined region holds.
+			Assert.Equal(2, RefCountOf(handle));
+			region.Dispose();
+			Assert.Equal(1, RefCountOf(handle));
+		}
+
+		[Fact]
 		public void HybridPenKeepsItsCachedPenUntilAPropertyReallyChanges()
 		{
 			using (var pen = new HybridPen(Color.Red, 2f))
@@ -89,6 +102,11 @@ namespace GaltaVan.Tests.Foundation
 			using (var same = new GdiFont(FontFamily.GenericSansSerif, 11f, FontStyle.Italic, GraphicsUnit.Point))
 				Assert.Same(EntryOf(fontClone), EntryOf(same));
 			fontClone.Dispose();
+		}
+
+		private static int RefCountOf(GdiHandle handle)
+		{
+			return (int)typeof(GdiHandle).GetField("refCount", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(handle);
 		}
 
 		private static object EntryOf(object owner)

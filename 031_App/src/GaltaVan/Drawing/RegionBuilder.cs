@@ -63,6 +63,9 @@ namespace GaltaVan.Drawing
             internal NestedOp(RegionOp inner, CombineKind kind) : base(kind)
 			{
 				Inner = inner;
+				// Like a HandleOp, every NestedOp holds its own reference on each handle that the
+				// nested chain reaches, and Dispose releases them.
+				ReferenceHandles(inner, true);
 			}
 
             internal override RegionOp Copy()
@@ -149,6 +152,10 @@ namespace GaltaVan.Drawing
 				{
 					((HandleOp)op).Handle.AddReference();
 				}
+				else if (op is NestedOp)
+				{
+					ReferenceHandles(((NestedOp)op).Inner, true);
+				}
 			}
 			cachedHandle = source.cachedHandle;
 			if (cachedHandle != null)
@@ -171,6 +178,28 @@ namespace GaltaVan.Drawing
 			// Drops the constructor's reference, leaving the HandleOp's reference as the only one.
 			handle.RemoveReference();
 			return builder;
+		}
+
+        private static void ReferenceHandles(RegionOp chain, bool add)
+		{
+			for (RegionOp op = chain; op != null; op = op.Next)
+			{
+				if (op is HandleOp)
+				{
+					if (add)
+					{
+						((HandleOp)op).Handle.AddReference();
+					}
+					else
+					{
+						((HandleOp)op).Handle.RemoveReference();
+					}
+				}
+				else if (op is NestedOp)
+				{
+					ReferenceHandles(((NestedOp)op).Inner, add);
+				}
+			}
 		}
 
         private void FindTail()
@@ -539,6 +568,10 @@ namespace GaltaVan.Drawing
 				if (op is HandleOp)
 				{
 					((HandleOp)op).Handle.RemoveReference();
+				}
+				else if (op is NestedOp)
+				{
+					ReferenceHandles(((NestedOp)op).Inner, false);
 				}
 			}
 			head = null;
