@@ -68,6 +68,19 @@ namespace GaltaVan.Tests.Foundation
 		}
 
 		[Fact]
+		public void GdiRegionCloneChangedAndBothDisposedReleaseTheirHandleReferences()
+		{
+			var handle = new GdiHandle(new IntPtr(1));
+			var region = new GdiRegion(handle);
+			var copy = (GdiRegion)region.Clone();
+			copy.Union(new Rectangle(0, 0, 5, 5));
+			copy.Dispose();
+			region.Dispose();
+			// Only the creator's reference is left.
+			Assert.Equal(1, RefCountOf(handle));
+		}
+
+		[Fact]
 		public void HybridPenKeepsItsCachedPenUntilAPropertyReallyChanges()
 		{
 			using (var pen = new HybridPen(Color.Red, 2f))

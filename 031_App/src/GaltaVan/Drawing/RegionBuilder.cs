@@ -229,8 +229,11 @@ namespace GaltaVan.Drawing
 				if (isShared)
 				{
 					// Copy-on-write: the chain is copied before the tail is linked, so other
-					// builders sharing the old chain are not changed.
+					// builders sharing the old chain are not changed. The copy holds its own
+					// references, so this builder's references on the old chain are released.
+					RegionOp shared = head;
 					head = head.Copy();
+					ReferenceHandles(shared, false);
 					FindTail();
 				}
 				tail.Next = op;
