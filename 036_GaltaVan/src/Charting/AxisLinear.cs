@@ -581,16 +581,16 @@ namespace Charting
                     case StringAlignment.Center:
                         if (m_labelAlignV == StringAlignment.Center)
                         {
-                            a_gridGraphics.a(global::T.Defaults.SS(), pos, diagRect.Bottom, pos, (extents.Bottom + extents.Top + size.Height) / 2);
-                            a_gridGraphics.a(global::T.Defaults.SS(), pos, (extents.Bottom + extents.Top - size.Height) / 2, pos, diagRect.Top);
+                            a_gridGraphics.a(global::T.Defaults.SS(), pos, (extents.Bottom + extents.Top + size.Height) / 2, 0, diagRect.Bottom - (extents.Bottom + extents.Top + size.Height) / 2);
+                            a_gridGraphics.a(global::T.Defaults.SS(), pos, diagRect.Top, 0, (extents.Bottom + extents.Top - size.Height) / 2 - diagRect.Top);
                         }
                         break;
 
                     case StringAlignment.Far:
                         if (m_labelAlignV == StringAlignment.Center)
                         {
-                            a_gridGraphics.a(global::T.Defaults.SS(), pos - 2, diagRect.Top, pos + 2, extents.Top + size.Height);
-                            a_gridGraphics.a(global::T.Defaults.SS(), pos - 2, extents.Top + size.Height, pos + 2, diagRect.Bottom);
+                            a_gridGraphics.a(global::T.Defaults.SS(), pos - 2, diagRect.Top, 4, extents.Top + size.Height - diagRect.Top);
+                            a_gridGraphics.a(global::T.Defaults.SS(), pos - 2, extents.Top + size.Height, 4, diagRect.Bottom - (extents.Top + size.Height));
                         }
                         break;
                 }
